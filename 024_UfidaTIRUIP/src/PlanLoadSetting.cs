@@ -1,0 +1,17 @@
+using Ufida.T.IR.DTO;
+using Ufida.T.IR.Interface;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.IR.UIP
+{
+    public class PlanLoadSetting : TreeCardActionBase
+    {
+        /// <summary>
+        /// Intentionally empty: invoking this action has no server effect.
+        /// </summary>
+        protected override void MyExcute(TreeCardRequestContext paras, TreeCardResponseContext rpsctx)
+        {
+        }
+    }
+}

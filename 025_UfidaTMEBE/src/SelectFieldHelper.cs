@@ -1,0 +1,17 @@
+using Ufida.T.BAP.BusinessApplication.Util.SelectFields;
+using Ufida.T.EAP.BusinessParameter.AF;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.OQL;
+using Ufida.T.EAP.DTOPersister2;
+
+namespace Ufida.T.ME.BE
+{
+    public static class SelectFieldHelper
+    {
+        public static string GetSelectField(string key)
+        {
+            // Returns the select field list registered under key in SelectFieldFactory.
+            return SelectFieldFactory.GetInstance(key).GetSelectField();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Ufida.T.UA.AA.DR.SM.AccountOption
+{
+    /// <summary>
+    /// Registers through UaUtil.SMUtil keyed by its full type name.
+    /// </summary>
+    public class AADRMarketingOrganOperator:AbstractOperator
+    {
+        IList<object> list;
+
+        public AADRMarketingOrganOperator()
+        {
+            list = UaUtil.SMUtil(this.GetType().FullName, this);
+        }
+    }
+}

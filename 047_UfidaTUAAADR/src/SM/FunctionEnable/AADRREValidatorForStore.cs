@@ -1,0 +1,25 @@
+using Ufida.T.BAP.Base.AccountOption.Interface;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.EAP.Dal;
+
+
+namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
+{
+    /// <summary>
+    /// 启用特任机验证
+    /// </summary>
+    public class AADRREValidatorForStore : IOptionValidator
+	{
+		#region IOptionValidator 成员
+
+		/// <summary>
+		/// Always allows the change.
+		/// </summary>
+		public bool Validate(AccInformationDTO accInformationDto, DataStatus dataStatus)
+		{
+			return true;
+		}
+		#endregion
+	}
+}

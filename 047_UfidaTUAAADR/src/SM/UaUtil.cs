@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Ufida.T.UA.AA.DR.SM
+{
+    class UaUtil
+    {
+        /// <summary>
+        /// 按“类型全名 + For + 后缀”的约定创建扩展操作实例
+        /// </summary>
+        /// <param name="common"></param>
+        /// <param name="para"></param>
+        /// <returns></returns>
+        public static IList<object> SMUtil(string common, object para){
+
+            IList<object> list = new List<object>();
+
+
+            //动态加载
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            string[] strArray = { "Member", "MemberType", "Store" ,"MemberBatchAdd"};
+            
+            object[] array = { para };
+            if (para == null)
+            {
+                // A null para means the parameterless constructor is used instead of passing a
+                // one-element array holding null.
+                array = null;
+            }
+
+            foreach (var item in strArray)
+            {
+                // Looks up types named by the convention "<caller full name>For<suffix>" in this
+                // assembly only; missing types are skipped.
+                Type type = assembly.GetType(common + "For" + item);
+                if (type != null)
+                {
+
+                    Object obj = null;
+                    try
+                    {
+                        if (array == null)
+                        {
+                            obj = Activator.CreateInstance(type);
+
+                        }
+                        else
+                        {
+                            obj = Activator.CreateInstance(type, array);
+                        }
+
+                    }
+                    catch
+                    {
+
+                    }
+                    if (obj != null)
+                    {
+                        list.Add(obj);
+                    }
+                }
+
+
+            }
+            return list;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.Base;
+using Ufida.T.SM.VoucherSetting.Interface;
+
+namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
+{
+    /// <summary>
+    /// Adds nothing, so every report step is a no-op.
+    /// </summary>
+    public class StockRequestDetailRptDIEnable : AbstractDIFunctionEnableForReport
+    {
+    }
+}

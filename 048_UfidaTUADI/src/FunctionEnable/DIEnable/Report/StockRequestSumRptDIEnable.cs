@@ -1,0 +1,15 @@
+using Ufida.T.BAP.BusinessApplication;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.BAP.Base.SM.Interface;
+
+namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
+{
+    /// <summary>
+    /// Adds nothing, so every report step is a no-op.
+    /// </summary>
+    public class StockRequestSumRptDIEnable : AbstractDIFunctionEnableForReport
+    {
+    }
+}

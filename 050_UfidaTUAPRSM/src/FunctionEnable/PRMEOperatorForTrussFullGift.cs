@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.UA.PR.SM.FunctionEnable
+{
+  /// <summary>
+  /// Shows or hides the member-related parts of the TrussFullGift promotion voucher according to
+  /// the account option.
+  /// </summary>
+  public class PRMEOperatorForTrussFullGift : AbstractOperator
+  {
+    public PRMEOperatorForTrussFullGift(AbstractOperator o) : base()
+    {
+    }
+
+    public override void Operate(AccInformationDTO accountInfoDTO, BAP.Base.SM.Interface.DataStatus dataStatus)
+    {
+      // On Modify nothing changes, so visibility is only set when the option is created or
+      // removed.
+      if (dataStatus != BAP.Base.SM.Interface.DataStatus.Modify)
+      {
+        List<string> stringList = new List<string>();
+        stringList.Add("TrussFullGift:MemberType");
+        // One entry can carry several properties, separated by semicolons, for the same voucher.
+        stringList.Add("TrussFullGift:IsMemberIntegral;IsUseIntegralAndCash;IsUseStorage");
+        List<string> stringList2 = new List<string>();
+        stringList2.Add("22143");
+        stringList2.Add("22146");
+        stringList2.Add("32023");
+        stringList2.Add("32024");
+        List<string> allColumns = new List<string>();
+        allColumns.Add("PR_TrussFullGift_VoucherList:SalesPromotion.MemberType");
+        allColumns.Add("PR_TrussFullGift_VoucherList:SalesPromotion.IsMemberIntegral");
+        allColumns.Add("PR_TrussFullGift_VoucherList:SalesPromotion.IsUseIntegralAndCash");
+        allColumns.Add("PR_TrussFullGift_VoucherList:SalesPromotion.IsUseStorage");
+        // Only the exact string "1" shows the fields; any other value, null included, hides them.
+        if (accountInfoDTO.Value == "1")
+        {
+          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, true);
+          MetaDataProcessor.SetFindConditionVisibility(stringList2, true);
+          MetaDataProcessor.SetListFieldVisibility(allColumns, true);
+          // The MemberTypes tab follows the same switch as the fields, so the tab and its columns
+          // stay in step.
+          MetaDataProcessor.SetVoucherTabVisibilityByName("TrussFullGift", "MemberTypes", true);
+        }
+        else
+        {
+          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, false);
+          MetaDataProcessor.SetFindConditionVisibility(stringList2, false);
+          MetaDataProcessor.SetListFieldVisibility(allColumns, false);
+          MetaDataProcessor.SetVoucherTabVisibilityByName("TrussFullGift", "MemberTypes", false);
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,40 @@
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.Base;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+namespace Ufida.T.UA.PR.SM.FunctionEnable
+{
+    /// <summary>
+    /// 总部销售单组合满赠PrivilegeEnable
+    /// </summary>
+    public class PRPROperatorForSaleTrussFullGift : AbstractOperator
+    {
+        /// <summary>
+        /// The menu and voucher type codes are registered on the passed operator o, and PR0511 must
+        /// match the code used in Operate.
+        /// </summary>
+        public PRPROperatorForSaleTrussFullGift(AbstractOperator o)
+        {
+            o.MenuCode.Add("PR0511");
+            o.VoucherTypeVisibility.Add("PR0511");
+        }
+
+        public override void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
+        {
+            SetVoucherTypeEnableByCodePara setVoucherTypeEnableByCodePara = new SetVoucherTypeEnableByCodePara();
+            setVoucherTypeEnableByCodePara.SetEnumItems("PR0511");
+
+            // Value "1" passes false to SetVoucherTypeEnableByCode and any other value passes
+            // true, the reverse of the option value.
+            if (accountInfoDTO.Value == "1")
+            {
+                MetaDataProcessor.SetVoucherTypeEnableByCode(setVoucherTypeEnableByCodePara, false);
+            }
+            else
+            {
+                MetaDataProcessor.SetVoucherTypeEnableByCode(setVoucherTypeEnableByCodePara, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.Base;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+namespace Ufida.T.UA.PR.SM.FunctionEnable
+{
+    /// <summary>
+    /// 总部单品满赠PrivilegeEnable
+    /// </summary>
+    public class PRPROperatorForSingleFullGift : AbstractOperator
+    {
+        /// <summary>
+        /// The menu and voucher type codes are registered on the passed operator o, and PR0506 must
+        /// match the code used in Operate.
+        /// </summary>
+        public PRPROperatorForSingleFullGift(AbstractOperator o)
+        {
+            o.MenuCode.Add("PR0506");
+            o.VoucherTypeVisibility.Add("PR0506");
+        }
+
+        public override void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
+        {
+            SetVoucherTypeEnableByCodePara setVoucherTypeEnableByCodePara = new SetVoucherTypeEnableByCodePara();
+            setVoucherTypeEnableByCodePara.SetEnumItems("PR0506");
+
+            // The value passed is inverted: option "1" gives false and anything else gives true.
+            if (accountInfoDTO.Value == "1")
+            {
+                MetaDataProcessor.SetVoucherTypeEnableByCode(setVoucherTypeEnableByCodePara, false);
+            }
+            else
+            {
+                MetaDataProcessor.SetVoucherTypeEnableByCode(setVoucherTypeEnableByCodePara, true);
+            }
+        }
+    }
+}

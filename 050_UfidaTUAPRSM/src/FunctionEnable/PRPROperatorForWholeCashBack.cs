@@ -1,0 +1,34 @@
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+using Ufida.T.BAP.BusinessApplication.SMBase;
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.UA.PR.SM.FunctionEnable
+{
+  /// <summary>
+  /// Turns the WholeCashBack promotion voucher type (PR0503) on or off from the account option.
+  /// </summary>
+  public class PRPROperatorForWholeCashBack : AbstractOperator
+  {
+    /// <summary>
+    /// Registers PR0503 with the parent for both menu and voucher-type visibility; the parent must
+    /// be a BaseOperator or the cast throws.
+    /// </summary>
+    public PRPROperatorForWholeCashBack(AbstractOperator o) : base()
+    {
+      ((BaseOperator) o).MenuCode.Add("PR0503");
+      ((BaseOperator) o).VoucherTypeVisibility.Add("PR0503");
+    }
+
+    public override void Operate(AccInformationDTO accountInfoDTO, BAP.Base.SM.Interface.DataStatus dataStatus)
+    {
+      SetVoucherTypeEnableByCodePara enableByCodePara = new SetVoucherTypeEnableByCodePara();
+      enableByCodePara.SetEnumItems(new string[] { "PR0503" });
+      // The mapping is inverted: "1" disables PR0503 and every other value enables it.
+      if (accountInfoDTO.Value == "1")
+        MetaDataProcessor.SetVoucherTypeEnableByCode(enableByCodePara, false);
+      else
+        MetaDataProcessor.SetVoucherTypeEnableByCode(enableByCodePara, true);
+    }
+  }
+}

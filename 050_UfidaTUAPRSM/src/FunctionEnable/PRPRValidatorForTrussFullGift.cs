@@ -1,0 +1,40 @@
+using Ufida.T.EAP.Interface;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Dal;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.Base.AccountOption.Interface;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Aop;
+using Ufida.T.PR.DTO;
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.UA.PR.SM.FunctionEnable
+{
+    /// <summary>
+    /// Blocks switching on the truss full-gift feature while promotions of that type already exist.
+    /// </summary>
+    public class PRPRValidatorForTrussFullGift : IOptionValidator
+    {
+        public bool Validate(AccInformationDTO accInformationDto, DataStatus dataStatus)
+        {
+            // Only enabling is checked; other statuses return true without a query.
+            if (dataStatus == DataStatus.EnableFunction)
+            {
+                IDBSession dbSession = DBSessionFactory.getDBSession();
+                string tableName = ORM.getTableName(new SalesPromotionDTO());
+                IEnumService es = ServiceFactory.getService() as IEnumService;
+                EnumItem trussFullGift = es.getEnumValue("DR_PromotionType", "07");
+                string condition = " WHERE promotiontype = '" + trussFullGift.Id + "'";
+                string sql = " Select count(*) from " + tableName + condition;
+                // A single matching row of any state or date is enough to refuse.
+                if (int.Parse(dbSession.findValue(sql).ToString()) > 0)
+                {
+                    // The refusal is an exception; the return value is true on every path that
+                    // completes.
+                    throw new BusinessException("PR_SalesPromotion_00020", trussFullGift.Name);
+                }
+            }
+            return true;
+        }
+    }
+}

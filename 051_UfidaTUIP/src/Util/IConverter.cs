@@ -1,0 +1,7 @@
+namespace Ufida.T.UIP.Util
+{
+    internal interface IConverter
+    {
+        string Serialize(object obj);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ufida.T.UIP
+{
+    public interface ICheckExecuting
+    {
+        bool IsExistFollowExecuting();
+    }
+}

@@ -1,0 +1,23 @@
+using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.BAP.BusinessApplication.Entity.Layer;
+using Ufida.T.BAP.BusinessApplication.Entity.Ref;
+using Ufida.T.BAP.BusinessApplication.Entity.Security;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.MDD.Common.Procedure.Step;
+using Ufida.T.PU.DTO.BD;
+using Ufida.T.SCM.DTO;
+using Ufida.T.XT.DTO;
+
+namespace Ufida.T.XT.BE
+{
+	/// <summary>
+	/// Business entity for an inquiry source-relation row; it adds nothing to
+	/// BusinessEntityTemplate.
+	/// </summary>
+	public class QueryPriceSourceRelation : BusinessEntityTemplate<Ufida.T.XT.DTO.QueryPriceSourceRelationDTO>
+	{ 
+ 
+	}
+
+}
