@@ -15,9 +15,9 @@ namespace Ufida.T.EAP.FormReport.BE
     {
         private int counter = 1;
         private const string SYSTemplateId = "00000000-0000-0000-0000-000000000000";
-        private Ufida.T.EAP.Privilege.Interface.IMenuService MenuService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IMenuService;
-        private Ufida.T.EAP.Privilege.Interface.IOperationService OperationService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IOperationService;
-        private Ufida.T.EAP.Privilege.Interface.IFunctionAuthService FunctionAuthService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IFunctionAuthService;
+        private Ufida.T.EAP.Privilege.Interface.IMenuService MenuService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IMenuService>();
+        private Ufida.T.EAP.Privilege.Interface.IOperationService OperationService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IOperationService>();
+        private Ufida.T.EAP.Privilege.Interface.IFunctionAuthService FunctionAuthService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IFunctionAuthService>();
         public ReportTemplateEntity() { }
 
         #region 模板的删除后的操作
@@ -61,7 +61,7 @@ namespace Ufida.T.EAP.FormReport.BE
                     // set to 0 and the caches are kept.
                     new FormReportAuth().DeleteMenuCode(basicDTO);
                     new FormReportAuth().DelButtonAndAuth(basicDTO);
-                    var planForm = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IWorkPlanForm;
+                    var planForm = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Portal.Interface.IWorkPlanForm>();
                     int code = ReportTemplateBasic.GetMenuCodeNumber();
                     DataTable dt = CreateTable(basicDTO.MenuCode, code, false, true, false);
                     planForm.DeleteWorkPlatFormTable("FiReport", dt, Portal.DTO.WorkPlanForm.ListType.List);
@@ -188,7 +188,7 @@ namespace Ufida.T.EAP.FormReport.BE
                     //创建功能按钮和菜单
                     new FormReportAuth().AddMenuCode(reportTemplateBasicDTO);
                     new FormReportAuth().AddButtonAndAuth(reportTemplateBasicDTO);
-                    Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService() as Portal.Interface.IWorkPlanForm;
+                    Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService<Portal.Interface.IWorkPlanForm>();
                     int code = ReportTemplateBasic.GetMenuCodeNumber();
                     DataTable dt = CreateTable(reportTemplateBasicDTO.MenuCode, code, false, true, false);
                     planForm.SaveDefaultWorkPlatFormTable("FiReport", dt, Portal.DTO.WorkPlanForm.ListType.List);
@@ -295,7 +295,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 //创建功能按钮和菜单
                 new FormReportAuth().AddMenuCode(newReportTemplateBasicDTO);
                 new FormReportAuth().AddButtonAndAuth(newReportTemplateBasicDTO);
-                Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService() as Portal.Interface.IWorkPlanForm;
+                Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService<Portal.Interface.IWorkPlanForm>();
                 int code = ReportTemplateBasic.GetMenuCodeNumber();
                 DataTable dt = CreateTable(newReportTemplateBasicDTO.MenuCode, code, false, true, false);
                 planForm.SaveDefaultWorkPlatFormTable("FiReport", dt, Portal.DTO.WorkPlanForm.ListType.List);
@@ -793,7 +793,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 //创建功能按钮和菜单
                 new FormReportAuth().AddMenuCode(reportTemplateBasicDTO);
                 new FormReportAuth().AddButtonAndAuth(reportTemplateBasicDTO);
-                Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService() as Portal.Interface.IWorkPlanForm;
+                Portal.Interface.IWorkPlanForm planForm = Ufida.T.EAP.Aop.ServiceFactory.getService<Portal.Interface.IWorkPlanForm>();
                 int code = ReportTemplateBasic.GetMenuCodeNumber();
                 DataTable dt = CreateTable(reportTemplateBasicDTO.MenuCode, code, false, true, false);
                 planForm.SaveDefaultWorkPlatFormTable("FiReport", dt, Portal.DTO.WorkPlanForm.ListType.List);

@@ -106,7 +106,7 @@ namespace Ufida.T.EAP.FormReport.BE
         {
             UserSession _userSession = ((UserSession)(SessionManager.getSession()));
             UserInfo _user = ((UserInfo)(_userSession["UserInfo"]));
-            IPeriodService _perdioService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService _perdioService = ServiceFactory.getService<IPeriodService>();
             string keyyear = "";
             string keyMonth = "";
             foreach (ReportKeyWordsDataDTO dto in keyList)

@@ -31,10 +31,10 @@ namespace Ufida.T.EAP.Monitor.Controller
         const string accNum = "7956";             
         const string dsName = "uftdata190429_007956";
         const string uesrId = "1071";
-        private static IRedisMonitor redisMonitor = ServiceFactory.getService() as IRedisMonitor;
-        private static ISqlMonitor sqlMonitor = ServiceFactory.getService() as ISqlMonitor;
-        private static IMonitor monitor = ServiceFactory.getService() as IMonitor;
-        private static INodeMonitor serverMonitor = ServiceFactory.getService() as INodeMonitor;
+        private static IRedisMonitor redisMonitor = ServiceFactory.getService<IRedisMonitor>();
+        private static ISqlMonitor sqlMonitor = ServiceFactory.getService<ISqlMonitor>();
+        private static IMonitor monitor = ServiceFactory.getService<IMonitor>();
+        private static INodeMonitor serverMonitor = ServiceFactory.getService<INodeMonitor>();
         private static ILog logSrv = LogManager.GetLogger("monitor.log", "monitorcontroller");
         [HttpGet]
         public IHttpActionResult MonitorRedis() {
@@ -145,7 +145,7 @@ namespace Ufida.T.EAP.Monitor.Controller
         }
         [HttpGet]
         public IHttpActionResult CheckPublish([FromUri] string datetime,[FromUri] string monitorType) {
-            IMonitor monitor = ServiceFactory.getService() as IMonitor;           
+            IMonitor monitor = ServiceFactory.getService<IMonitor>();           
             DateTime dateTime;
             if (!DateTime.TryParse(datetime, out dateTime))
                 dateTime = DateTime.Now;
@@ -277,7 +277,7 @@ namespace Ufida.T.EAP.Monitor.Controller
             }
         }
         private ConfigDTO GetAssebly(string monitorItem) {
-            IConfig config = ServiceFactory.getService() as IConfig;
+            IConfig config = ServiceFactory.getService<IConfig>();
            return config.GetDTOByName(monitorItem);
         }    
         private void SimulateContext()

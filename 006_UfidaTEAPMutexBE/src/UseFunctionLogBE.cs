@@ -221,7 +221,7 @@ namespace Ufida.T.EAP.Mutex.BE
             {
                 log.Warn("GetPagingTasks:" + iAccountID.ToString() + "账套任务数为：" + returnTable.DataTable.Rows.Count.ToString());
             }
-            var accountService = ServiceFactory.getService() as IAccount;
+            var accountService = ServiceFactory.getService<IAccount>();
             var accountBD = accountService.GetAccountByAccNum(iAccountID.ToString());
             int lockMinutes = Convert.ToInt32(GetLockTimeSetting(accountBD.DsName));
             returnTable.DataTable.Columns.Add("cacc_Name", typeof(string));
@@ -251,7 +251,7 @@ namespace Ufida.T.EAP.Mutex.BE
             string strSortExpression = " id desc ";
             UserInfo user = TPContext.Current.User as UserInfo;
             
-            IAccount accountService = ServiceFactory.getService() as IAccount;
+            IAccount accountService = ServiceFactory.getService<IAccount>();
 
             //有权账套;
             List<Dictionary<string, object>> accountList = accountService.GetAccountsByCardNo(user.CardNo, user.CDKey);
@@ -488,7 +488,7 @@ namespace Ufida.T.EAP.Mutex.BE
 
         private int GetMaxId(string cacc_num)
         {
-            IAccount accountService = ServiceFactory.getService() as IAccount;
+            IAccount accountService = ServiceFactory.getService<IAccount>();
             var accountBD = accountService.GetAccountByAccNum(cacc_num);
             DBSession session = DBSessionFactory.getUserCtrlTranSession(accountBD.DsName);
             object id = session.findValue("select max(id) from eap_mutex");
@@ -1586,7 +1586,7 @@ namespace Ufida.T.EAP.Mutex.BE
         private string GetAccFilterSqlByAdmin(UserInfo userInfo, string defaultWhenIsnull, int type)
         {
             string strWhere = string.Empty;
-            var accountService = ServiceFactory.getService() as IAccount;
+            var accountService = ServiceFactory.getService<IAccount>();
             string accinfo = ConvertAccountsFromList(accountService.GetAccountsByCardNo(userInfo.CardNo, userInfo.CDKey));
 
             if (string.IsNullOrEmpty(accinfo))

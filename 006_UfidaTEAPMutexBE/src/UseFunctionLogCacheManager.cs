@@ -57,7 +57,7 @@ namespace Ufida.T.EAP.Mutex.BE
         #region Private method
         private static DeploymentType GetDeployment()
         {
-            ISystemRunTime iSys = ServiceFactory.getService() as ISystemRunTime;
+            ISystemRunTime iSys = ServiceFactory.getService<ISystemRunTime>();
 
             return iSys.GetDeploymentType();
         }
@@ -238,7 +238,7 @@ namespace Ufida.T.EAP.Mutex.BE
                 strWhere = string.Format("ClientType='{0}'", (userTmp.ClientType + string.Empty).Replace("'", "''"));
             }
 
-            IAccount account = ServiceFactory.getService() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             // The account is resolved outside the try, so a failure here is not logged and reaches
             // the caller.
             AccountStruct accStruct = account.GetAccountByDSName(dsName);
@@ -268,7 +268,7 @@ namespace Ufida.T.EAP.Mutex.BE
                 strWhere = string.Format("ClientType='{0}'", (userTmp.ClientType + string.Empty).Replace("'", "''"));
             }
 
-            IAccount account = ServiceFactory.getService() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             AccountStruct accStruct = null;
             // An account number of 0 leaves accStruct null, and that null is what the cache
             // receives.
@@ -514,7 +514,7 @@ namespace Ufida.T.EAP.Mutex.BE
 
         public static DataTable GetDataTableExt(string strWhere, string sort, int caccNum)
         {
-            IAccount account = ServiceFactory.getService() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             AccountStruct accStruct = null;
             if (caccNum != 0)
             {
@@ -531,7 +531,7 @@ namespace Ufida.T.EAP.Mutex.BE
         /// <returns>并发数量列表</returns>
         public static DataTable GetDataTable(IList<string> Columns, bool isDistinct, string strWhere, int cacc_num = 0)
         {
-            IAccount account = ServiceFactory.getService() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             AccountStruct accStruct = null;
             if (cacc_num != 0)
             {
@@ -568,7 +568,7 @@ namespace Ufida.T.EAP.Mutex.BE
         {
             try
             {
-                IAccount account = ServiceFactory.getService() as IAccount;
+                IAccount account = ServiceFactory.getService<IAccount>();
                 AccountStruct accStruct = null;
                 if (!string.IsNullOrEmpty(cacc_num))
                 {

@@ -599,7 +599,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
             // This runs outside the lock and outside the try, so a failing service call propagates
             // to LoadConfig.
-            PatchBuildInfo buildInfo = (ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo).GetPatchBuildInfo();
+            PatchBuildInfo buildInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetPatchBuildInfo();
             // This local shadows the static field. The static item is reached explicitly as
             // ConfigManager.item at the end.
             TPServerDTO item = new TPServerDTO();
@@ -710,7 +710,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                         
                         // This sits inside the loop, so the customer key is fetched once per child
                         // element of Tplus.
-                        ISystemRunTime iSystemRunTime = ServiceFactory.getService() as ISystemRunTime;
+                        ISystemRunTime iSystemRunTime = ServiceFactory.getService<ISystemRunTime>();
                         item.Identifier = iSystemRunTime.GetCustomerKey(); 
 
                         }
@@ -748,7 +748,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             TplusDomain domain = new TplusDomain();
             try
             {
-                var domainReader = ServiceFactory.getService() as IDomainManager;
+                var domainReader = ServiceFactory.getService<IDomainManager>();
                 Dictionary<string,string> domainInfo = domainReader.GetDomainInfor();
                 // All three keys must be present for the service data to be used; otherwise the
                 // values come wholly from the XML Domain section.
@@ -790,7 +790,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         public static string GetWebServerPort()
         {
-            var iSystemRunTime = ServiceFactory.getService() as ISystemRunTime;
+            var iSystemRunTime = ServiceFactory.getService<ISystemRunTime>();
             return iSystemRunTime.GetWebServerPort();
         }
         private List<EnterpriseInfo> GetEnterpriseInfo(PatchBuildInfo compInfo, XmlElement element)
@@ -895,9 +895,9 @@ namespace Ufida.T.EAP.NetJoin.BE
             List<EnterpriseInfo> entList = new List<EnterpriseInfo>();
             try
             {
-                List<Tuple<string, string, string>> entCollection = (ServiceFactory.getService() as ICSPService).GetAccountOrgInfo(version, ref appKey);
+                List<Tuple<string, string, string>> entCollection = (ServiceFactory.getService<ICSPService>()).GetAccountOrgInfo(version, ref appKey);
                 
-                PatchBuildInfo compInfo = (ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo).GetPatchBuildInfo();
+                PatchBuildInfo compInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetPatchBuildInfo();
                
                 foreach (Tuple<string, string, string> ent in entCollection)
                 {
@@ -967,7 +967,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             
             try
             {
-                ISystemRunTime iSystemService = ServiceFactory.getService() as ISystemRunTime;
+                ISystemRunTime iSystemService = ServiceFactory.getService<ISystemRunTime>();
                 Dictionary<string, string> hostInfo = iSystemService.GetHostInfo();
 
                 // An empty dictionary leaves the values read from the file untouched. A null
@@ -1025,7 +1025,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             try
             {
                 
-                ISystemRunTime iSystemService = ServiceFactory.getService() as ISystemRunTime;
+                ISystemRunTime iSystemService = ServiceFactory.getService<ISystemRunTime>();
                 Dictionary<string, string> hostInfo = iSystemService.GetHostInfo();
 
                 if (hostInfo.Count > 0)

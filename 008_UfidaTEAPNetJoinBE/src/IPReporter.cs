@@ -43,7 +43,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         /// Field initializers run before the constructor body, so compileSrv is already set when
         /// the constructor uses it.
         /// </summary>
-        private IBuildInfo compileSrv = ServiceFactory.getService() as IBuildInfo;
+        private IBuildInfo compileSrv = ServiceFactory.getService<IBuildInfo>();
 
         /// <summary>
         /// 获取部署类型
@@ -77,13 +77,13 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private string PublishData(List<EnterpriseInfo> list)
         {
-            string outUrl = (ServiceFactory.getService() as ISystemOptionService).GetValue("tplussite");
+            string outUrl = (ServiceFactory.getService<ISystemOptionService>()).GetValue("tplussite");
             string ret = string.Empty;
             // Market deployments publish one company at a time, each to its own region's URL;
             // other deployments send the whole list to one URL.
             if (ServerConstants.GetDeploymentType() == DeploymentType.Market)
             {
-                IAccount accountComp = ServiceFactory.getService() as IAccount;
+                IAccount accountComp = ServiceFactory.getService<IAccount>();
                 // This loop variable hides the static config field named item.
                 foreach (var item in list)
                 {

@@ -20,7 +20,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private ILog log;
 
-        IBuildInfo compileInfo = ServiceFactory.getService() as IBuildInfo;
+        IBuildInfo compileInfo = ServiceFactory.getService<IBuildInfo>();
 
         private Thread newExecuteFlow;
 
@@ -379,7 +379,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                     authenticationCommand = JDPAuthenticationCommandCreator();
                     break;
                 case ChannelType.TPLUS:
-                    ISystemRunTime srv = ServiceFactory.getService() as ISystemRunTime;
+                    ISystemRunTime srv = ServiceFactory.getService<ISystemRunTime>();
                     //获取域名信息
                     string[] tplusDomain = GetTPlusDomain();
                     if (tplusDomain==null)
@@ -417,7 +417,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             string AppKey = string.Empty;
             try
             {
-                this.cspSrv = ServiceFactory.getService() as ICSPService;
+                this.cspSrv = ServiceFactory.getService<ICSPService>();
         
                 if (info == null)
                 {
@@ -466,7 +466,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         {
             string[] tplusDomain = new string[3];
             #region  基础代码
-            Dictionary<string, string> domianTemp = (ServiceFactory.getService() as IDomainManager).GetDomainInfor();
+            Dictionary<string, string> domianTemp = (ServiceFactory.getService<IDomainManager>()).GetDomainInfor();
             if (domianTemp != null && domianTemp.Count > 0)
             {
                 if (domianTemp.ContainsKey("lanmeriaUserId") && domianTemp.ContainsKey("accessToken")

@@ -333,7 +333,7 @@ namespace Ufida.T.EAP.QueryExt.BE
 
         public static GroupItemInfoCollection GetPlanItemGroupInfoListByPlanId(string searchPlanId, string menuCode, bool isLoadSystemItem)
         {
-            var service = ServiceFactory.getService() as IBusinessAdpterService;
+            var service = ServiceFactory.getService<IBusinessAdpterService>();
             Ufida.T.EAP.DataStruct.Context.UserInfo userInfo = null;
             try
             {

@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 		/// </summary>
 		static SearchPlanSaver()
 		{
-			SearchPlanSaver.aserver = (ServiceFactory.getService() as IPeriodService);
+			SearchPlanSaver.aserver = (ServiceFactory.getService<IPeriodService>());
 			SearchPlanSaver.accService = ServiceFactory.getService<IAccountOptionService>();
 			SearchPlanSaver.log = LogManager.GetLogger("SearchPlanSaver");
 		}
@@ -170,7 +170,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 			{
 				SearchPlanInfoBE.SetDefaultSearchPlan(planInfo);
 			}
-			ISearchServiceEvent service = ServiceFactory.getService() as ISearchServiceEvent;
+			ISearchServiceEvent service = ServiceFactory.getService<ISearchServiceEvent>();
 			try
 			{
 				// Only an empty string selects the overload without a solution ID.
@@ -307,7 +307,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 			{
 				SearchPlanInfoBE.SetDefaultSearchPlan(planInfo);
 			}
-			ISearchServiceEvent service = ServiceFactory.getService() as ISearchServiceEvent;
+			ISearchServiceEvent service = ServiceFactory.getService<ISearchServiceEvent>();
 			try
 			{
 				service.AfterSavePlan(planInfo);
@@ -389,10 +389,10 @@ namespace Ufida.T.EAP.QueryExt.BP
 			SearchContext.ClearCurrentPlan(planInfo.SearchInfo.Name, planInfo.SearchStyle, null);
 			if (planInfo.SearchInfo.SearchType == SearchType.ReferenceType)
 			{
-				IColumnSetService service1 = ServiceFactory.getService() as IColumnSetService;
+				IColumnSetService service1 = ServiceFactory.getService<IColumnSetService>();
 				service1.DeleteColSetSolBySearchPlanId(planInfo.ID.ToString());
 			}
-			ISearchServiceEvent service = ServiceFactory.getService() as ISearchServiceEvent;
+			ISearchServiceEvent service = ServiceFactory.getService<ISearchServiceEvent>();
 			try
 			{
 				// A failing configured hook also skips the AfterDeletePlan event. Both failures
@@ -1494,7 +1494,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 		/// </summary>
 		private ISearchPlanExtender GetExPlanServiceObj(string searchName)
 		{
-			ISearchExtCfg cfgService = (ServiceFactory.getService() as ISearchExtCfg);
+			ISearchExtCfg cfgService = (ServiceFactory.getService<ISearchExtCfg>());
 			ISearchPlanExtender rstService = null;
 			try
 			{

@@ -159,7 +159,7 @@ namespace Ufida.T.EAP.SearchControl
                 // something that is not an ISearchService, and then it is fetched again on the
                 // next access.
                 if (searchSvr == null)
-                    searchSvr = ServiceFactory.getService() as ISearchService;
+                    searchSvr = ServiceFactory.getService<ISearchService>();
                 return searchSvr;
             }
         }

@@ -25,7 +25,7 @@ public class AjaxReportHelp : Page
     [AjaxMethod]
     public static string GetAllFieldNames(string fieldName, string rptName)
     {
-        IReportService reportservice = ServiceFactory.getService() as IReportService;
+        IReportService reportservice = ServiceFactory.getService<IReportService>();
         string platformreportname = string.Empty;
         if (string.IsNullOrEmpty(fieldName) || string.IsNullOrEmpty(rptName))
         {
@@ -76,14 +76,14 @@ public class AjaxReportHelp : Page
     [AjaxMethod]
     public static IList<string> GetCanMatrixFieldNameList(string searchName)
     {
-        var filterItem = ServiceFactory.getService() as IReportFilterItem;
+        var filterItem = ServiceFactory.getService<IReportFilterItem>();
         return filterItem.GetCanMatrixFieldNameList(searchName, string.Empty);
     }
 
     [AjaxMethod]
     public static bool IsCurrentSearchPlanGather(string searchName)
     {
-        ISearchService domainService = ServiceFactory.getService() as ISearchService;
+        ISearchService domainService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = domainService.GetCurrentSearchPlan(searchName, SearchStyle.AdvanceSearch);
 
         if (plan.GroupItemInfos == null || plan.GroupItemInfos.Count == 0)

@@ -22,7 +22,7 @@ public class AjaxSearchHelp : Page
     public static string GetCurrentSearchPlanSQLWhere(string SearchName, string sStyle, string UserID)
     {
         SearchStyle searchStyle = (SearchStyle)Enum.Parse(typeof(SearchStyle), sStyle);
-        ISearchService domainService = ServiceFactory.getService() as ISearchService;
+        ISearchService domainService = ServiceFactory.getService<ISearchService>();
         return domainService.GetCurrentSearchPlanSQLWhere(SearchName, searchStyle);
     }
 
@@ -30,7 +30,7 @@ public class AjaxSearchHelp : Page
     public static string GetCurrentSearchPlanXml(string SearchName, string sStyle, string UserID)
     {
         SearchStyle searchStyle = (SearchStyle)Enum.Parse(typeof(SearchStyle), sStyle);
-        ISearchService domainService = ServiceFactory.getService() as ISearchService;
+        ISearchService domainService = ServiceFactory.getService<ISearchService>();
         return domainService.GetCurrentSearchPlan(SearchName, searchStyle, UserID).GetXmlData();
     }
 
@@ -65,7 +65,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static GroupItemInfo GetGroupItemInfo(string giId)
     {
-        ISearchService domainService = ServiceFactory.getService() as ISearchService;
+        ISearchService domainService = ServiceFactory.getService<ISearchService>();
         return domainService.GetGroupInfoByID(giId);
     }
     #endregion
@@ -76,7 +76,7 @@ public class AjaxSearchHelp : Page
         var result = new List<TreeNodeInfo>();
 
         SearchStyle searchStyle = (SearchStyle)Enum.Parse(typeof(SearchStyle), sStyle, true);
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
 
         TreeNodeInfo publicNode = new TreeNodeInfo();
         result.Add(publicNode);
@@ -192,7 +192,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static string GetSqlWhere4ClientData(string planId, List<SearchItemValue> clientData)
     {
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan4ClientData(planId, clientData);
         string sqlWhere = searchService.GetSearchPlanSQLWhere(plan);
         searchService.SetCurrentSearchPlan(plan);
@@ -207,7 +207,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static string GetSqlWhere(SearchClientData clientData)
     {
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData);
 
         //查询方案中有 多值比较项的，需要将其转换为 以前的简单值的过滤条件信息
@@ -223,7 +223,7 @@ public class AjaxSearchHelp : Page
         searchService.SetCurrentSearchPlan(plan);
         if (clientData.IsReportSearch)
         {
-            IReportService reportService = ServiceFactory.getService() as IReportService;
+            IReportService reportService = ServiceFactory.getService<IReportService>();
             reportService.UpdateIsDirectSearch(plan.SearchInfo.Name, clientData.IsDirectSearch);
         }
 
@@ -238,7 +238,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static void SetCurrentSearchPlanAndSave(SearchClientData clientData, string SearchName)
     {
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData);
         plan.Attributes["IsDirectSearch"] = clientData.IsDirectSearch;
 
@@ -249,7 +249,7 @@ public class AjaxSearchHelp : Page
     public static bool SetCurrentSearchPlanAndSave4Report(SearchClientData clientData, string SearchName)
     {
         bool hasMaultValueCondiction = false; //新的查询方案，若存在多值比较项。那么报表页面创建的过滤器，需要完全匹配前台的查询条件。因此这里需要特殊处理
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData, out hasMaultValueCondiction);
         plan.Attributes["IsDirectSearch"] = clientData.IsDirectSearch;
 
@@ -265,12 +265,12 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static void SetCurrentSearchPlan(SearchClientData clientData)
     {
-        ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        ISearchService searchService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData);
         searchService.SetCurrentSearchPlan(plan);
         if (clientData.IsReportSearch)
         {
-            IReportService reportService = ServiceFactory.getService() as IReportService;
+            IReportService reportService = ServiceFactory.getService<IReportService>();
             reportService.UpdateIsDirectSearch(plan.SearchInfo.Name, clientData.IsDirectSearch);
         }
     }
@@ -281,7 +281,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static void DelSearchPlandItem(string planditemid, string planid, int ordernum)
     {
-        ISearchService convService = ServiceFactory.getService() as ISearchService;
+        ISearchService convService = ServiceFactory.getService<ISearchService>();
         convService.SearchPlanInfoDeleteByID(planditemid);
         convService.SearchItemOrderUpdate(planid, ordernum);
     }
@@ -289,7 +289,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static void UpdateSearchPland(SearchClientData clientData)
     {
-        ISearchService convService = ServiceFactory.getService() as ISearchService;
+        ISearchService convService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData);
         convService.UpdateSearchPlanInfo(plan);
     }
@@ -301,7 +301,7 @@ public class AjaxSearchHelp : Page
         {
             clientData.Expression = Encoding.Default.GetString(Convert.FromBase64String(clientData.Expression));
         }
-        ISearchService convService = ServiceFactory.getService() as ISearchService;
+        ISearchService convService = ServiceFactory.getService<ISearchService>();
         SearchPlanInfo plan = Utility.GetSearchPlan(clientData);
         convService.UpdateSearchPlanInfo(plan);
     }

@@ -33,7 +33,7 @@ namespace Ufida.T.EAP.SearchControl
                 throw new Exception("没有登录，无法得到：当前用户信息！");
             }
 
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
             switch (strPeriod)
             {
                 case "$LoginDate":

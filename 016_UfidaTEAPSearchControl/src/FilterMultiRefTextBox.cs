@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.SearchControl
         /// <summary>
         /// A single service instance shared by all instances of this class.
         /// </summary>
-        private static IColumnSetService columnService = (IColumnSetService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        private static IColumnSetService columnService = Ufida.T.EAP.Aop.ServiceFactory.getService<IColumnSetService>();
         #region  增加自定义控件
         /// <summary>
         /// 增加自定义控件

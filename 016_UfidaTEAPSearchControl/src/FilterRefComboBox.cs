@@ -31,12 +31,12 @@ namespace Ufida.T.EAP.SearchControl
         /// Shared by every instance; looked up once when the class is first used and reused for
         /// column, sort and search-field lookups.
         /// </summary>
-        private static IColumnSetService columnService = (IColumnSetService)ServiceFactory.getService();
+        private static IColumnSetService columnService = ServiceFactory.getService<IColumnSetService>();
 
         /// <summary>
         /// 业务组件spring服务类。（根据名称匹配取网格列字段，是否需要过滤按钮）
         /// </summary>
-        private static IBusinessAdpterService businessAdpterService = ServiceFactory.getService() as IBusinessAdpterService;
+        private static IBusinessAdpterService businessAdpterService = ServiceFactory.getService<IBusinessAdpterService>();
 
         /// <summary>
         /// Builds the dropdown reference box from the plan item's control settings. Enum items, or

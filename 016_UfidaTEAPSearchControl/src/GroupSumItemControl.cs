@@ -46,7 +46,7 @@ namespace Ufida.T.EAP.SearchControl
             {
                 if (_searchService == null)
                 {
-                    _searchService = ServiceFactory.getService() as ISearchService;
+                    _searchService = ServiceFactory.getService<ISearchService>();
                 }
                 return _searchService;
             }
@@ -1351,7 +1351,7 @@ namespace Ufida.T.EAP.SearchControl
         private IList<string> GetCanMatrixFieldNameList(string searchName)
         {
             // The empty second argument is passed on to the service as it stands.
-            return (ServiceFactory.getService() as IReportFilterItem).GetCanMatrixFieldNameList(searchName, string.Empty);
+            return (ServiceFactory.getService<IReportFilterItem>()).GetCanMatrixFieldNameList(searchName, string.Empty);
         }
 
         /// <summary>

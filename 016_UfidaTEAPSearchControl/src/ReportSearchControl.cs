@@ -13,8 +13,8 @@ namespace Ufida.T.EAP.SearchControl
     [ToolboxData("<{0}:ReportSearchControl runat=server></{0}:ReportSearchControl>")]
     public class ReportSearchControl : AdvancedSearchControl
     {
-        private IReportFilterItem reportFilterItemService =  ServiceFactory.getService() as IReportFilterItem;
-        private IReportService reportService = ServiceFactory.getService() as IReportService;
+        private IReportFilterItem reportFilterItemService =  ServiceFactory.getService<IReportFilterItem>();
+        private IReportService reportService = ServiceFactory.getService<IReportService>();
         public string menuCode = "false"; 
         /// <summary>
         /// 不显示查询条件，直接进入报表

@@ -119,7 +119,7 @@ namespace Ufida.T.EAP.SearchControl
             {
                 if (this.searchSvr == null)
                 {
-                    this.searchSvr = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+                    this.searchSvr = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>();
                 }
                 return this.searchSvr;
             }

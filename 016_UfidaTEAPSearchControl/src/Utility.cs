@@ -91,7 +91,7 @@ namespace Ufida.T.EAP.SearchControl
         /// </summary>
         public static SearchPlanInfo GetSearchPlan4ClientData(string planId, IList<SearchItemValue> clientData)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             
             SearchPlanInfo info = searchService.GetSearchPlanInfoByIDWithoutItems(planId);
             foreach (SearchItemValue itemValue in clientData)
@@ -147,7 +147,7 @@ namespace Ufida.T.EAP.SearchControl
         /// </summary>
         public static SearchPlanInfo GetSearchPlan(SearchClientData clientData)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             SearchPlanInfo info = GetSearchPlan4ClientData(clientData.PlanId, clientData.SearchItemValues);
             //绑定方案的“直接查询”属性
             info.IsDirectSearch = clientData.IsDirectSearch;
@@ -215,7 +215,7 @@ namespace Ufida.T.EAP.SearchControl
         /// </summary>
         public static SearchPlanInfo GetSearchPlan(SearchClientData clientData, out bool isGroupChanged)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             SearchPlanInfo info = GetSearchPlan4ClientData(clientData.PlanId, clientData.SearchItemValues);
             //绑定方案的“直接查询”属性
             info.IsDirectSearch = clientData.IsDirectSearch;

@@ -25,7 +25,7 @@ namespace Ufida.T.EAP.WF.Services
         {
             VoucherTypeDTO voucherTypeDto = WFRelativeStaticService.GetVoucherTypeDTO(bizCode);
 
-            IWFSolutionService wfSolutionService = ServiceFactory.getService() as IWFSolutionService;
+            IWFSolutionService wfSolutionService = ServiceFactory.getService<IWFSolutionService>();
             wfSolutionService.RemoveWFSolutionCache(voucherTypeDto.Code);
             // Only the email rules are rebuilt here; the status argument is not read by Operate.
             this.Operate(voucherTypeDto, DataStatus.UnSubmit);

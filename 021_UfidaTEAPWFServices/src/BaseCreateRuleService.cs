@@ -19,7 +19,7 @@ namespace Ufida.T.EAP.WF.Services
         {
             _vouTypeDto = dto;
 
-            IWFSolutionService wfSolutionService = ServiceFactory.getService() as IWFSolutionService;
+            IWFSolutionService wfSolutionService = ServiceFactory.getService<IWFSolutionService>();
             // Can be null when the type has no workflow design; subclasses return early in that
             // case.
             _wfSolution = wfSolutionService.GetWFSolutionByBizCode(dto.Code);

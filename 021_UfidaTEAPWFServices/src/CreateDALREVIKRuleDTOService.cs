@@ -98,7 +98,7 @@ namespace Ufida.T.EAP.WF.Services
                 return;
             }
 
-            var service = ServiceFactory.getService() as IVoucherMessageRule;
+            var service = ServiceFactory.getService<IVoucherMessageRule>();
 
             // Both values go through EscapeOqlValue because they are placed inside quoted OQL
             // literals.

@@ -136,7 +136,7 @@ namespace Ufida.T.EAP.WF.Services {
 
         //获取userdto集合
         private IList<UserDTO> GetUserDTOList(string whereSql) {
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             var result = userService.FindList(whereSql);
             if (result == null) {
                 return new List<UserDTO>();
@@ -229,7 +229,7 @@ namespace Ufida.T.EAP.WF.Services {
                     needGetUserIdByPositions.Add(new WFAuditor(departmentId, position));
                 }
             }
-            var positionUsers = (ServiceFactory.getService() as IWFAuditService).GetDepPositionUsers(needGetUserIdByPositions);
+            var positionUsers = (ServiceFactory.getService<IWFAuditService>()).GetDepPositionUsers(needGetUserIdByPositions);
 
             //将岗位信息获取的所有用户id加入指定用户id集合
             foreach (DepPositionUsers dp in positionUsers) {

@@ -631,7 +631,7 @@ namespace Ufida.T.EAP.WF.Services
             IList<UserDTO> userList = new List<UserDTO>();
             if (!string.IsNullOrEmpty(sessionids))
             {
-                IUserService users = ServiceFactory.getService() as IUserService;
+                IUserService users = ServiceFactory.getService<IUserService>();
                 // Only users that are not stopped (isstoped=0) are returned, together with their
                 // person data.
                 string strRow = " id in (" + sessionids + ") and  isstoped=0";
@@ -948,7 +948,7 @@ namespace Ufida.T.EAP.WF.Services
 
         public bool IsEnableWF(string bizCode)
         {
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             return voucherTypeService.IsNeedWorkFlow(bizCode);
         }
 
@@ -1146,8 +1146,8 @@ namespace Ufida.T.EAP.WF.Services
                 // step. The completing step writes no entry here.
                 if (!isEnd)
                 {
-                    IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
-                    IOperationLogService logService = ServiceFactory.getService() as IOperationLogService;
+                    IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
+                    IOperationLogService logService = ServiceFactory.getService<IOperationLogService>();
                     string moduleName = voucherTypeService.FindByCode(paramObj.BizCode).ModuleName;
                     StringBuilder sb = new StringBuilder();
                     // The ID line becomes "ID=" when the entity ID is null, because ?. yields null
@@ -1204,7 +1204,7 @@ namespace Ufida.T.EAP.WF.Services
             {
                 return interfaceList;
             }
-            IMBAuditConfigService configService = ServiceFactory.getService() as IMBAuditConfigService;
+            IMBAuditConfigService configService = ServiceFactory.getService<IMBAuditConfigService>();
             // Matching is substring-based and case-insensitive. A config row applies when its
             // ControlType occurs anywhere in the comma-joined control list and its ControlVoucher
             // holds "bizCode,". For example, control "Credit,HighestPrice" matches ControlType
@@ -1273,13 +1273,13 @@ namespace Ufida.T.EAP.WF.Services
 
         public string GetToBeAutitSqlForMobile(string bizCode, DateTime? begin, DateTime? end)
         {
-            IToBeAuditForBAP toBeAuditService = ServiceFactory.getService() as IToBeAuditForBAP;
+            IToBeAuditForBAP toBeAuditService = ServiceFactory.getService<IToBeAuditForBAP>();
             return toBeAuditService.GetToBeAutitSqlForMobile(bizCode, begin, end);
         }
 
         public Dictionary<string, string> GetToBeAutitSqlListForMobile(List<string> bizCodeLst, DateTime? begin, DateTime? end)
         {
-            IToBeAuditForBAP toBeAuditService = ServiceFactory.getService() as IToBeAuditForBAP;
+            IToBeAuditForBAP toBeAuditService = ServiceFactory.getService<IToBeAuditForBAP>();
             return toBeAuditService.GetToBeAutitSqlListForMobile(bizCodeLst, begin, end);
         }
 
@@ -1376,12 +1376,12 @@ namespace Ufida.T.EAP.WF.Services
         {
             foreach (string bizCode in bizCodes)
             {
-                IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+                IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
                 voucherTypeService.SetIsCreditControl(bizCode, isControl);
                 if (isControl && voucherTypeService.IsNeedWorkFlow(bizCode))
                 {
                     new WFSolutionBP().SetWFNodesCreditControl(bizCode);
-                    IWFSolutionService solutionService = ServiceFactory.getService() as IWFSolutionService;
+                    IWFSolutionService solutionService = ServiceFactory.getService<IWFSolutionService>();
                     solutionService.RemoveWFSolutionCache(bizCode);
                 }
             }
@@ -1397,7 +1397,7 @@ namespace Ufida.T.EAP.WF.Services
         /// </summary>
         public bool WFIsPassFirstControlNode(string bizCode, string entityId)
         {
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             if (!voucherTypeService.IsCreditControl(bizCode))
             {
                 return false;
@@ -1449,7 +1449,7 @@ namespace Ufida.T.EAP.WF.Services
 
         private SearchPlanInfo GetSearchPlanInfo(string planID)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             return searchService.GetSearchPlanInfoByID(planID);
         }
 
@@ -1500,7 +1500,7 @@ namespace Ufida.T.EAP.WF.Services
         public bool GetCurNodeCreditControl(string bizCode, object entityId)
         {
             WFSolutionBP wfSolutionBp = new WFSolutionBP();
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             if (voucherTypeService.IsCreditControl(bizCode))
             {
                 UserInfo user = TPContext.Current.User as UserInfo;
@@ -1528,15 +1528,15 @@ namespace Ufida.T.EAP.WF.Services
         {
             foreach (string bizCode in bizCodes)
             {
-                IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
-                IWFOptionSettingService optionService = ServiceFactory.getService() as IWFOptionSettingService;
+                IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
+                IWFOptionSettingService optionService = ServiceFactory.getService<IWFOptionSettingService>();
                 // Writes "1" or "0" for the control. Node updates and the cache reset run only
                 // when enabling the control on a workflow-enabled type.
                 optionService.Updata(bizCode, control, isControl ? "1" : "0", "0");
                 if (isControl && voucherTypeService.IsNeedWorkFlow(bizCode))
                 {
                     SetWFNodesAuditControl(bizCode, control);
-                    IWFSolutionService solutionService = ServiceFactory.getService() as IWFSolutionService;
+                    IWFSolutionService solutionService = ServiceFactory.getService<IWFSolutionService>();
                     solutionService.RemoveWFSolutionCache(bizCode);
                 }
             }
@@ -1555,7 +1555,7 @@ namespace Ufida.T.EAP.WF.Services
         public bool GetCurNodeAuditControl(string bizCode, string control, object entityId)
         {
             WFSolutionBP wfSolutionBp = new WFSolutionBP();
-            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO accInfo = accountOptionService.GetAccountInfo("IsWFPriceControl");
             // Comparing against the string "0" means only that exact text turns the option off, so
             // values such as "false" count as on.

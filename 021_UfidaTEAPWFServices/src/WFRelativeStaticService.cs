@@ -26,7 +26,7 @@ namespace Ufida.T.EAP.WF.Services
         /// <returns></returns>
         public static EnumItem GetEnumItemObj(string id)
         {
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService<IEnumService>();
             return service.getEnumItem(id);
         }
 
@@ -37,25 +37,25 @@ namespace Ufida.T.EAP.WF.Services
         /// <returns></returns>
         public static PrintTemplateDTO GetDefaultTemplateByName(string voucherName)
         {
-            IPrintService service = ServiceFactory.getService() as IPrintService;
+            IPrintService service = ServiceFactory.getService<IPrintService>();
             return service.GetDefaultTemplateByName(voucherName);
         }
 
         public static VoucherMessageRuleDTO GetVoucherMessageRuleDTOWithNoDetail(string id)
         {
-            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService<IVoucherMessageRule>();
             return volMessageRuleService.FindByIDNoDetail(id);
         }
 
         public static void DeleteVoucherMessageRule(VoucherMessageRuleDTO dto)
         {
-            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService<IVoucherMessageRule>();
             volMessageRuleService.Delete(dto);
         }
 
         public static void CreateVoucherMessageRule(VoucherMessageRuleDTO dto)
         {
-            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule volMessageRuleService = ServiceFactory.getService<IVoucherMessageRule>();
             volMessageRuleService.Create(dto);
         }
 
@@ -65,7 +65,7 @@ namespace Ufida.T.EAP.WF.Services
         /// </summary>
         public static string GetDALREVIKPrintTemplate(string voucherTypeId)
         {
-            IVoucherMessageRule service = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule service = ServiceFactory.getService<IVoucherMessageRule>();
             string whereOql = " DALREVIK=1 and IdmessageObject=N'" + EscapeOqlValue(voucherTypeId) + "' and sendTimeName like N'工作圈专用%' and name like N'%工作圈专用%'";
             var list = service.FindList(whereOql);
             if (list == null || list.Count == 0)
@@ -77,7 +77,7 @@ namespace Ufida.T.EAP.WF.Services
 
         public static VoucherTypeDTO GetVoucherTypeDTO(string bizCode)
         {
-            var sevice = ServiceFactory.getService() as IVoucherTypeService;
+            var sevice = ServiceFactory.getService<IVoucherTypeService>();
             int totalCount;
             // Returns the first type whose code matches; the value is escaped because it sits
             // inside a quoted literal.

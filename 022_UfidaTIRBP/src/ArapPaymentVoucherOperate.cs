@@ -53,7 +53,7 @@ namespace Ufida.T.IR.BP
 
         public override DTO GetDTO(DTO fromDTO, IRReconciliationSchemeDTO schemeDTO)
         {
-            IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
             // The target voucher is created from the business type, and the base class continues
             // from that instance.
             toDTO = service.GetInstance(busiTypeID);
@@ -69,7 +69,7 @@ namespace Ufida.T.IR.BP
                 ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
                 // Quotes in the account number are doubled before being embedded in the filter
                 // string. If several partners share the account, the first match is used.
-                IList partnerList = (ServiceFactory.getService() as IPartnerService).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
+                IList partnerList = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
                 if (partnerList.Count > 0)
                 {
                     Ufida.T.AA.DTO.PartnerDTO partner = partnerList[0] as Ufida.T.AA.DTO.PartnerDTO;
@@ -136,7 +136,7 @@ namespace Ufida.T.IR.BP
                 dto.BeiChecker = BusinessContext.Current.UserInfo.PersonName;//核销人
                 dto.BeiCheckTime = DateTime.Now;
                 dto.BeiCheckerId = BusinessContext.Current.UserInfo.UserID;
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 dto.DataSource = enumService.getEnumItem("57345");//付款数据来源
             }
             else
@@ -154,9 +154,9 @@ namespace Ufida.T.IR.BP
         public override void Create(DTO toDTO)
         {
             ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
-            IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
             service.Create(dto);
-            IArapCommon arapServie = ServiceFactory.getService() as IArapCommon;
+            IArapCommon arapServie = ServiceFactory.getService<IArapCommon>();
             arapServie.submit("ARAP02", dto);
         }
         private void setDTOFromWLDZDSetDTO(DTO fromDTO, DTO toDTO, IRReconciliationSchemeDTO schemeDTO)
@@ -240,7 +240,7 @@ namespace Ufida.T.IR.BP
             // Any other target only logs a warning and keeps the voucher undivided.
             if (busiTypeID == "17")
             {
-                IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+                IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
                 if (schemeDTO.TCVoucher.ToLower() == "puarrival")
                 {
                     dto.Details = ReceivePaymentHelper.ToReceivePaymentDetail(fromDTO, dto,ReceivePaymentHelper.GetVoucherType("PU03"));

@@ -53,7 +53,7 @@ namespace Ufida.T.IR.BP
 
         public override DTO GetDTO(DTO fromDTO, IRReconciliationSchemeDTO schemeDTO)
         {
-            IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
             toDTO = service.GetInstance(busiTypeID);
 
             return base.GetDTO(fromDTO,schemeDTO);
@@ -68,7 +68,7 @@ namespace Ufida.T.IR.BP
                 ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
                 // Finds the partner by the counterparty bank account, with quotes doubled. Takes
                 // the first match and fails if there is none.
-                IList partnerList = (ServiceFactory.getService() as IPartnerService).FindList("PartnerBankInfoDTOs.PartnerBankAccount='"+ (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
+                IList partnerList = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='"+ (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
                 if (partnerList.Count > 0)
                 {
                     Ufida.T.AA.DTO.PartnerDTO partner = partnerList[0] as Ufida.T.AA.DTO.PartnerDTO;
@@ -133,7 +133,7 @@ namespace Ufida.T.IR.BP
                 dto.BeiChecker = BusinessContext.Current.UserInfo.PersonName;//核销人
                 dto.BeiCheckTime = DateTime.Now;
                 dto.BeiCheckerId = BusinessContext.Current.UserInfo.UserID;     
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 dto.DataSource = enumService.getEnumItem("57345");//收款数据来源
 
             }
@@ -150,9 +150,9 @@ namespace Ufida.T.IR.BP
         public override void Create(DTO toDTO)
         {
             ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
-            IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
             service.Create(dto);
-            IArapCommon arapServie = ServiceFactory.getService() as IArapCommon;
+            IArapCommon arapServie = ServiceFactory.getService<IArapCommon>();
             arapServie.submit("ARAP01", dto);
         }
         private void setDTOFromWLDZDSetDTO(DTO fromDTO, DTO toDTO, IRReconciliationSchemeDTO schemeDTO)
@@ -240,7 +240,7 @@ namespace Ufida.T.IR.BP
             // invoices ("SA05"). Other targets log a warning and are not divided.
             if (busiTypeID=="15")
             {
-                IArapReceivePayment service = ServiceFactory.getService() as IArapReceivePayment;
+                IArapReceivePayment service = ServiceFactory.getService<IArapReceivePayment>();
                 if (schemeDTO.TCVoucher.ToLower() == "saledelivery")
                 {
                     dto.Details = ReceivePaymentHelper.ToReceivePaymentDetail(fromDTO, dto, ReceivePaymentHelper.GetVoucherType("SA04"));

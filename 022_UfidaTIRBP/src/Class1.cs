@@ -73,7 +73,7 @@ namespace Ufida.T.IR.BP
         /// </summary>
         public override EAP.Domains.DTO GetDTO(EAP.Domains.DTO fromDTO, IRReconciliationSchemeDTO schemeDTO)
         {
-            IArapReceivePayment arap = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment arap = ServiceFactory.getService<IArapReceivePayment>();
             toDTO = arap.GetInstance(busiTypeID);
 
             return base.GetDTO(fromDTO, schemeDTO);
@@ -90,7 +90,7 @@ namespace Ufida.T.IR.BP
 
                 // Single quotes are doubled so an account number holding a quote stays inside the
                 // filter literal.
-                var partnerlist = (ServiceFactory.getService() as IPartnerService).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
+                var partnerlist = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
 
                 // When several partners share the counterparty account, the first one returned is
                 // used.
@@ -178,7 +178,7 @@ namespace Ufida.T.IR.BP
                 to.BeiCheckTime = DateTime.Now;
                 to.BeiCheckerId = BusinessContext.Current.UserInfo.UserID;
 
-                IEnumService ienumService = ServiceFactory.getService() as IEnumService;
+                IEnumService ienumService = ServiceFactory.getService<IEnumService>();
                 to.DataSource = ienumService.getEnumItem("57345");
             }
             else
@@ -194,8 +194,8 @@ namespace Ufida.T.IR.BP
         public override void Create(EAP.Domains.DTO toDTO)
         {
             ArapReceivePaymentDTO receiveDTO = (ArapReceivePaymentDTO)toDTO;
-            (ServiceFactory.getService() as IArapReceivePayment).Create(receiveDTO);
-            (ServiceFactory.getService() as IArapCommon).submit("ARAP01", receiveDTO);
+            (ServiceFactory.getService<IArapReceivePayment>()).Create(receiveDTO);
+            (ServiceFactory.getService<IArapCommon>()).submit("ARAP01", receiveDTO);
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace Ufida.T.IR.BP
 
         public override EAP.Domains.DTO GetDTO(EAP.Domains.DTO fromDTO, IRReconciliationSchemeDTO schemeDTO)
         {
-            IArapReceivePayment arap = ServiceFactory.getService() as IArapReceivePayment;
+            IArapReceivePayment arap = ServiceFactory.getService<IArapReceivePayment>();
             toDTO = arap.GetInstance(busiTypeID);
 
             return base.GetDTO(fromDTO, schemeDTO);
@@ -345,7 +345,7 @@ namespace Ufida.T.IR.BP
                 BEIBankAccountStatementDTO from = (BEIBankAccountStatementDTO)fromDTO;
                 ArapReceivePaymentDTO to = (ArapReceivePaymentDTO)toDTO;
 
-                var partnerlist = (ServiceFactory.getService() as IPartnerService).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
+                var partnerlist = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
 
                 if (partnerlist.Count > 0)
                 {
@@ -420,7 +420,7 @@ namespace Ufida.T.IR.BP
                 to.BeiChecker = BusinessContext.Current.UserInfo.PersonName;
                 to.BeiCheckTime = DateTime.Now;
                 to.BeiCheckerId = BusinessContext.Current.UserInfo.UserID;
-                IEnumService ienumService = ServiceFactory.getService() as IEnumService;
+                IEnumService ienumService = ServiceFactory.getService<IEnumService>();
                 to.DataSource = ienumService.getEnumItem("57345");
             }
             else
@@ -434,8 +434,8 @@ namespace Ufida.T.IR.BP
         public override void Create(EAP.Domains.DTO toDTO)
         {
             ArapReceivePaymentDTO receiveDTO = (ArapReceivePaymentDTO)toDTO;
-            (ServiceFactory.getService() as IArapReceivePayment).Create(receiveDTO);
-            (ServiceFactory.getService() as IArapCommon).submit("ARAP02", receiveDTO);
+            (ServiceFactory.getService<IArapReceivePayment>()).Create(receiveDTO);
+            (ServiceFactory.getService<IArapCommon>()).submit("ARAP02", receiveDTO);
         }
 
         private void setDTOFromWLDZDSetDTO(EAP.Domains.DTO fromDTO, EAP.Domains.DTO toDTO, IRReconciliationSchemeDTO schemeDTO)

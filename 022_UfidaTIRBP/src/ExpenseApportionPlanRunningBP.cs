@@ -27,7 +27,7 @@ namespace Ufida.T.IR.BP
         /// </summary>
         public void PlanRunning(CPMExpenseApportionePlanDTO planDTO, string manualTime, DateTime beginTime)
         {
-            Ufida.T.EAP.Mutex.Interface.IMutex mutex = ServiceFactory.getService() as Ufida.T.EAP.Mutex.Interface.IMutex;
+            Ufida.T.EAP.Mutex.Interface.IMutex mutex = ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
 
             // A non-blank manualTime marks a manual run; only manual runs register and release the
             // "CPM99" mutex function.
@@ -98,7 +98,7 @@ namespace Ufida.T.IR.BP
                 {
                     mutex.LogoutFunction(String.Empty, "CPM99");
                 }
-                ISaleExpenseAllocationService saleExpenseAllocationSrv = ServiceFactory.getService() as ISaleExpenseAllocationService;
+                ISaleExpenseAllocationService saleExpenseAllocationSrv = ServiceFactory.getService<ISaleExpenseAllocationService>();
                 saleExpenseAllocationSrv.AutoCreateByPlan();
                 if (isMannual)
                 {

@@ -38,7 +38,7 @@ namespace Ufida.T.IR.BP
                 log.Warn(logKeyword + ":账套" + AccountCode + "未启用合伙人管理");
                 return;
             }
-            IExpenseApportionePlanService expenseApportionePlanService = ServiceFactory.getService() as IExpenseApportionePlanService;
+            IExpenseApportionePlanService expenseApportionePlanService = ServiceFactory.getService<IExpenseApportionePlanService>();
             IList planListIList = new List<CPMExpenseApportionePlanDTO>();
             foreach (CPMExpenseApportionePlanDTO planDTO in expenseApportionePlanService.FindList("*", " disabled = 0 and voucherstate=189"))
             {

@@ -32,7 +32,7 @@ namespace Ufida.T.IR.BP
         {
             ExpenseVoucherDTO dto = (ExpenseVoucherDTO)toDTO;
 
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             IRHelper.validIsNullOrEmpty(dto.Partner, "IR_CreateVoucher_00017");
 
             decimal taxRate = 0;
@@ -64,7 +64,7 @@ namespace Ufida.T.IR.BP
             if (dto.Partner.PartnerType.Id == "211")//借款人
             {
 
-                IEnumService enumService1 = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService1 = ServiceFactory.getService<IEnumService>();
              
                 dto.ARAPAccountDirection = enumService1.getEnumValue("AccountDirection", "00");
             }

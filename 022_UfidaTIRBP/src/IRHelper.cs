@@ -395,7 +395,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static CurrencyDTO GetNativeCurrencyDTO()
         {
-            ICurrencyService icsi = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICurrencyService;
+            ICurrencyService icsi = Ufida.T.EAP.Aop.ServiceFactory.getService<ICurrencyService>();
             return icsi.GetNative();
         }
 
@@ -451,7 +451,7 @@ namespace Ufida.T.IR.BP
         /// <returns>返回一个 凭证相关对象,获取失败返回空.</returns>
         public static VoucherInfo GetVoucherInfoByName(string voucherName)
         {
-            IVoucherService ivs = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherService;
+            IVoucherService ivs = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherService>();
             return ivs.getVoucherInfo(voucherName);
         }
 
@@ -656,7 +656,7 @@ namespace Ufida.T.IR.BP
             int recordCount;
             // FindFirst is given a filter expression in terms of the DTO property,
             // VoucherTypeDTO.VoucherName, not a SQL column.
-            return (VoucherTypeDTO)(ServiceFactory.getService() as IVoucherTypeService).FindFirst(out recordCount, new VoucherTypeDTO(), "VoucherTypeDTO.VoucherName = '" + SqlEscape(voucherName) + "'", 0);
+            return (VoucherTypeDTO)(ServiceFactory.getService<IVoucherTypeService>()).FindFirst(out recordCount, new VoucherTypeDTO(), "VoucherTypeDTO.VoucherName = '" + SqlEscape(voucherName) + "'", 0);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace Ufida.T.IR.BP
         public Dictionary<string, Object> getVoucherInfo(string voucherName)
         {
             Dictionary<string, Object> vouKeyInfo = new Dictionary<string, Object>();
-            var vou = (ServiceFactory.getService() as IVoucherService).getVoucherInfo(voucherName);
+            var vou = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
             if (vou != null)
             {
                 Dictionary<string, LabelControlInfo> keyValuesControls = new Dictionary<string, LabelControlInfo>();
@@ -701,7 +701,7 @@ namespace Ufida.T.IR.BP
         public static Dictionary<string, VoucherDetailsInfo> getVoucherInfoToKeys(string voucherName)
         {
             Dictionary<string, VoucherDetailsInfo> dicVouKeyInfo = null;
-            var vou = (ServiceFactory.getService() as IVoucherService).getVoucherInfo(voucherName);
+            var vou = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
             if (vou != null)
             {
                 dicVouKeyInfo = new Dictionary<string, VoucherDetailsInfo>();
@@ -1041,7 +1041,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static EnumItem GetOppAndTcVoucherTickStateByID(string SchemeID, string voucherID, string DetailID, string OppOrTc)
         {
-            IEnumService ies = ServiceFactory.getService() as IEnumService;
+            IEnumService ies = ServiceFactory.getService<IEnumService>();
             DBSession dbs = DBSessionFactory.getDBSession();
             UFTable table = new UFTable();
             // Fixed enum codes: "00" is the ticked state and "01" the unticked state of TickState.
@@ -1101,7 +1101,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static EnumItem GetOppAndTcVoucherProduceStateByID(string SchemeID, string voucherID, string DetailID, string OppOrTc)
         {
-            IEnumService ies = ServiceFactory.getService() as IEnumService;
+            IEnumService ies = ServiceFactory.getService<IEnumService>();
             DBSession dbs = DBSessionFactory.getDBSession();
             UFTable table = new UFTable();
             EnumItem eiTicketStateNo = ies.GetEnumItembyCode("VoucherProduceResult", "01"); //未生成
@@ -1163,7 +1163,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static EnumItem GetOppAndTcVoucherConfirmStateByID(string SchemeID, string voucherID, string DetailID, string OppOrTc)
         {
-            IEnumService ies = ServiceFactory.getService() as IEnumService;
+            IEnumService ies = ServiceFactory.getService<IEnumService>();
             DBSession dbs = DBSessionFactory.getDBSession();
             UFTable table = new UFTable();
             // The "02" code of ConfirmStatus is the default returned when no confirm status is
@@ -1201,7 +1201,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static string GetOppAndTcVoucherCheckResultFieldByID(string SchemeID, string voucherID, string DetailID, string OppOrTc, string FieldName)
         {
-            IEnumService ies = ServiceFactory.getService() as IEnumService;
+            IEnumService ies = ServiceFactory.getService<IEnumService>();
             DBSession dbs = DBSessionFactory.getDBSession();
             UFTable table = new UFTable();
 
@@ -1260,7 +1260,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public static string GetOppAndTcVoucherCreateResultFieldByID(string SchemeID, string voucherID, string DetailID, string OppOrTc, string FieldName)
         {
-            IEnumService ies = ServiceFactory.getService() as IEnumService;
+            IEnumService ies = ServiceFactory.getService<IEnumService>();
             DBSession dbs = DBSessionFactory.getDBSession();
             UFTable table = new UFTable();
             //如果是测试方案生成数据,就要以勾稽结果表的ID来判断，不然无法清楚的知道到底是那条测试数据

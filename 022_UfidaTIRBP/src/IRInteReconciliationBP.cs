@@ -30,9 +30,9 @@ namespace Ufida.T.IR.BP
     /// </summary>
     public class IRInteReconciliationBP : BusinessEntityBpBase<IRInteReconciliation, IRBankFlowOppVoucherDTO>
     {
-        private ISearchService queryService = ServiceFactory.getService() as ISearchService;
+        private ISearchService queryService = ServiceFactory.getService<ISearchService>();
 
-        private IBankAccountService bankService = ServiceFactory.getService() as IBankAccountService;
+        private IBankAccountService bankService = ServiceFactory.getService<IBankAccountService>();
 
         /// <summary>
         /// 银行存款流水对账单
@@ -1689,7 +1689,7 @@ namespace Ufida.T.IR.BP
             }
             else
             {
-                IRReconciliationSchemeDTO dto = (ServiceFactory.getService() as IIRReconciliationSchemeService).FindByCode(schemeCode);
+                IRReconciliationSchemeDTO dto = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
                 if (dto != null)
                 {
                     UFTable uf = dbSession.findTable("select * from IR_OppTcVoucherContrastViewSetCode where OppVoucher = '" + dto.FromVoucher +
@@ -1858,8 +1858,8 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public string GetToVoucherTitleFromSchemeCode(string schemeCode)
         {
-            IIRReconciliationSchemeService schemeSrv = ServiceFactory.getService() as IIRReconciliationSchemeService;
-            IVoucherService voucherSrv = ServiceFactory.getService() as IVoucherService;
+            IIRReconciliationSchemeService schemeSrv = ServiceFactory.getService<IIRReconciliationSchemeService>();
+            IVoucherService voucherSrv = ServiceFactory.getService<IVoucherService>();
             DBSession dbSession = DBSessionFactory.getDBSession();
             // Throws if the scheme code is not found, because FindByCode's result is used
             // directly.
@@ -1887,7 +1887,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public string GetCreateRuleFromSchemeCode(string schemeCode)
         {
-            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService() as IIRReconciliationSchemeService).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
             // Returns "checked" only when the flag id equals "57674"; any other id gives
             // "unchecked".
             string strSuccessCreateFlag = irReconciliationSchemeDTO.SuccessCreateFlag.Id == "57674" ? "checked" : "unchecked";
@@ -1901,7 +1901,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public string GetCreatedOppVoucherIDs(string schemeCode)
         {
-            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService() as IIRReconciliationSchemeService).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
             string strIDs = string.Empty;
             if (irReconciliationSchemeDTO != null)
             {

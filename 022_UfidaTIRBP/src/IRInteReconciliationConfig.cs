@@ -108,11 +108,11 @@ namespace Ufida.T.IR.BP
         public void InitConfig()
         {
             //获取查询服务
-            ISearchService dbService = ServiceFactory.getService() as ISearchService; //创建service  
+            ISearchService dbService = ServiceFactory.getService<ISearchService>(); //创建service  
             //获取方案
            spinfo = dbService.GetCurrentSearchPlan("IR_InteRecoDoubleList", SearchStyle.QueryDefault);
             schemeCode = spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue;//获取code
-            IIRReconciliationSchemeService service = ServiceFactory.getService() as IIRReconciliationSchemeService;
+            IIRReconciliationSchemeService service = ServiceFactory.getService<IIRReconciliationSchemeService>();
             schemeDTO = service.FindByCode(schemeCode);
             if (schemeDTO != null)
             {

@@ -127,7 +127,7 @@ namespace Ufida.T.IR.BP
             }
             #endregion
 
-            IUserService objUserService = ServiceFactory.getService() as IUserService;
+            IUserService objUserService = ServiceFactory.getService<IUserService>();
             string checkerDate = string.Empty;
             //增加对账批号，对账状态，创建人，创建时间，修改人，修改时间 
             for (int i = 0; i < resultListDtos.Count; i++)

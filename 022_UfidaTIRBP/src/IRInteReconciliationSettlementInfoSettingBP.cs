@@ -26,7 +26,7 @@ namespace Ufida.T.IR.BP
       public class IRInteReconciliationSettlementInfoSettingBP<M> : BusinessVoucherBpBase<IRInteReconciliationSettlementInfoSetting<M>, M>
         where M : IRInteReconciliationSettlementInfoSettingDTO, new()
     {
-        private IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+        private IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
         /// <summary>
         /// The user name and id are captured when the object is constructed. A BusinessContext user
         /// must exist at that time, and the id must parse as an int.
@@ -59,7 +59,7 @@ namespace Ufida.T.IR.BP
             if (objResult != null)
             {
                 //赋值给结算方式
-                ISettleStyleService settleStyleService = ServiceFactory.getService() as ISettleStyleService;
+                ISettleStyleService settleStyleService = ServiceFactory.getService<ISettleStyleService>();
                 objResult.SettleStyle = settleStyleService.FindById(objResult.IdSettleStyle);
             }
 
@@ -86,14 +86,14 @@ namespace Ufida.T.IR.BP
             if (objResult != null)
             {
                 //赋值给结算方式
-                ISettleStyleService settleStyleService = ServiceFactory.getService() as ISettleStyleService;
+                ISettleStyleService settleStyleService = ServiceFactory.getService<ISettleStyleService>();
                 objResult.SettleStyle = settleStyleService.FindById(objResult.IdSettleStyle);
             }
 
             if (objResult != null)
             {
                 //赋值给结算账号
-                IBankAccountService objBankAccountService = ServiceFactory.getService() as IBankAccountService;
+                IBankAccountService objBankAccountService = ServiceFactory.getService<IBankAccountService>();
                 objResult.BankAccount = objBankAccountService.FindById(objResult.IdBankAccount);
             }
 

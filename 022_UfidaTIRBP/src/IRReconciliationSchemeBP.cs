@@ -56,7 +56,7 @@ namespace Ufida.T.IR.BP
         public Dictionary<string, object> getVoucherInfo(string voucherName)
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
-            var voucherInfo = (ServiceFactory.getService() as IVoucherService).getVoucherInfo(voucherName);
+            var voucherInfo = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
             if (voucherInfo != null)
             {
                 Dictionary<string, LabelControlInfo> keyValuesControls = new Dictionary<string, LabelControlInfo>(); //控件集合
@@ -208,7 +208,7 @@ namespace Ufida.T.IR.BP
             // The fixed rules are appended after the user rules, so the factory can throw here for
             // an unsupported target even after the user rules have been built.
             TranslateRuleFactory.GetInatnce(schemeDTO).setTranslateRule(schemeDTO, processInfo, sourceVoucherDic, targetVoucherDic);
-            IDataTranslateService dataTranslateService = ServiceFactory.getService() as IDataTranslateService;
+            IDataTranslateService dataTranslateService = ServiceFactory.getService<IDataTranslateService>();
             try
             {
                 dataTranslateService.SaveProcessInfo(processInfo);

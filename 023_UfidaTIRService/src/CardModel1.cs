@@ -850,7 +850,7 @@ namespace Ufida.T.IR.Service
         private DataTable getEnumItem(string enumName)
         {
             DataTable tb = Ufida.T.IR.DTO.TableUtil.getDatatableInst(new string[] { "id", "name" }, new Type[] { null, null });
-            IEnumService serv = (ServiceFactory.getService() as IEnumService);
+            IEnumService serv = (ServiceFactory.getService<IEnumService>());
             // getEnumByName is used with no null check, so an enum name the service does not know
             // makes this method throw.
             var types = serv.getEnumByName(enumName);
@@ -1123,7 +1123,7 @@ namespace Ufida.T.IR.Service
         {
             // Loading goes through the scheme service by id, so this card shows whatever FindById
             // returns, including null for an unknown id.
-            return (ServiceFactory.getService() as IIRReconciliationSchemeService).FindById(id);
+            return (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindById(id);
         }
 
         public override DTO getDTOInstance(DataModel mdlInfo, TreeCardRequestContext ctx)
@@ -1143,7 +1143,7 @@ namespace Ufida.T.IR.Service
             // Every scheme made from this card gets ReconciliatioinType 2 and IsDefault 0; the
             // property name is spelled as it stands on the DTO.
             dto.ReconciliatioinType = 2;
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             // New schemes default to the ReconciliationDimension enum item whose code is "02",
             // looked up by code rather than by id.
             dto.ReconciliationDimension = enumService.GetEnumItembyCode("ReconciliationDimension", "02");

@@ -122,8 +122,8 @@ namespace Ufida.T.IR.Service
              {
                  id = string.Empty;
              }
-             IEnumService enumService = ServiceFactory.getService() as IEnumService;
-             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+             IEnumService enumService = ServiceFactory.getService<IEnumService>();
+             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
              IRReconciliationSchemeDTO iRReconciliationSchemeDTO = new IRReconciliationSchemeDTO();
              // For an existing scheme, every child row loaded from the store is marked Deleted,
              // and fresh ones are added as New below. A save therefore replaces all rules and
@@ -304,8 +304,8 @@ namespace Ufida.T.IR.Service
          /// </summary>
          protected override void modelUnReview(DataModel dm, TreeCardRequestContext ctx)
          {
-             IEnumService enumService = ServiceFactory.getService() as IEnumService;
-             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+             IEnumService enumService = ServiceFactory.getService<IEnumService>();
+             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
              IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(dm.id);
              iRReconciliationSchemeDTO.Ts = dm.ts;
              iRReconciliationSchemeDTO.AuditorId = null;
@@ -320,8 +320,8 @@ namespace Ufida.T.IR.Service
 
          protected override void modelReview(DataModel dm, TreeCardRequestContext ctx)
          {
-             IEnumService enumService = ServiceFactory.getService() as IEnumService;
-             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+             IEnumService enumService = ServiceFactory.getService<IEnumService>();
+             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
              IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(dm.id);
              iRReconciliationSchemeDTO.Ts = dm.ts;
              UserInfo user1 = EAP.DataStruct.Context.TPContext.Current.User as UserInfo;
@@ -337,7 +337,7 @@ namespace Ufida.T.IR.Service
 
          protected override void modelDelete(DataModel dm, TreeCardRequestContext ctx)
          {
-             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+             IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
              IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(dm.id);
              iRReconciliationSchemeDTO.Ts = dm.ts;
              iSchemeService.Delete(iRReconciliationSchemeDTO);
@@ -364,7 +364,7 @@ namespace Ufida.T.IR.Service
              {
                  foreach(var item in ctx.oprateModels)
                  {
-                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
                      IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(item.id);
                      if (iRReconciliationSchemeDTO.IsStop=="1")
                      {
@@ -391,7 +391,7 @@ namespace Ufida.T.IR.Service
              {
                  foreach (var item in ctx.oprateModels)
                  {
-                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
                      IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(item.id);
                      iRReconciliationSchemeDTO.Ts = item.ts;
                      iRReconciliationSchemeDTO.IsStop = "1";
@@ -412,7 +412,7 @@ namespace Ufida.T.IR.Service
              {
                  foreach (var item in ctx.oprateModels)
                  {
-                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+                     IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
                      IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(item.id);
                      iRReconciliationSchemeDTO.Ts = item.ts;
                      iRReconciliationSchemeDTO.IsStop = "0";
@@ -467,7 +467,7 @@ namespace Ufida.T.IR.Service
             {
                 if (defaultDto.TCField == "ExpenseItem")
                 {
-                    IExpenseItemService expenseItemService = ServiceFactory.getService() as IExpenseItemService;
+                    IExpenseItemService expenseItemService = ServiceFactory.getService<IExpenseItemService>();
                     IList expenseItems = expenseItemService.FindList(" id in ('" + defaultDto.TCValue.Replace("'", "''") + "')");
 
                     IRDefaultValueVO vo = new IRDefaultValueVO();
@@ -502,7 +502,7 @@ namespace Ufida.T.IR.Service
                 }
                 else if (defaultDto.TCField == "SettleStyle")
                 {
-                    ISettleStyleService settleSrv = ServiceFactory.getService() as ISettleStyleService;
+                    ISettleStyleService settleSrv = ServiceFactory.getService<ISettleStyleService>();
                     IList settles = settleSrv.FindList(" id in ('" + defaultDto.TCValue.Replace("'", "''") + "')");
 
                     IRDefaultValueVO vo = new IRDefaultValueVO();
@@ -519,7 +519,7 @@ namespace Ufida.T.IR.Service
                 }
                 else if (defaultDto.TCField == "BankAccount")
                 {
-                    IBankAccountService bankAccountSrv = ServiceFactory.getService() as IBankAccountService;
+                    IBankAccountService bankAccountSrv = ServiceFactory.getService<IBankAccountService>();
                     IList banks = bankAccountSrv.FindList(" id in ('" + defaultDto.TCValue.Replace("'", "''") + "')");
 
                     IRDefaultValueVO vo = new IRDefaultValueVO();

@@ -31,7 +31,7 @@ namespace Ufida.T.IR.UIP
         /// Resolved once per controller instance; spinfo is filled from it in InitControl and again
         /// in LayoutControl, so GetGridData relies on InitControl having run first.
         /// </summary>
-        private ISearchService searchService = ServiceFactory.getService() as ISearchService;
+        private ISearchService searchService = ServiceFactory.getService<ISearchService>();
         private SearchPlanInfo spinfo;
 
         [HiddenFieldAttribute]
@@ -131,7 +131,7 @@ namespace Ufida.T.IR.UIP
             }
             ((DTO)GridInfo).SetFieldValue("ColumnForSaveOrder", string.Empty);
             ((DTO)Grid2Info).SetFieldValue("ColumnForSaveOrder", string.Empty);
-            ((IMutex)ServiceFactory.getService()).RegisterFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
+            (ServiceFactory.getService<IMutex>()).RegisterFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
         }
 
         protected override string GridTitle
@@ -140,7 +140,7 @@ namespace Ufida.T.IR.UIP
             {
                 // The third argument picks which side's title is returned: "Opp" here, "Tc" for
                 // the second grid.
-                return ((IIRInteReconciliationService)ServiceFactory.getService()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Opp");
+                return (ServiceFactory.getService<IIRInteReconciliationService>()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Opp");
             }
         }
 
@@ -148,7 +148,7 @@ namespace Ufida.T.IR.UIP
         {
             get
             {
-                return ((IIRInteReconciliationService)ServiceFactory.getService()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Tc");
+                return (ServiceFactory.getService<IIRInteReconciliationService>()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Tc");
             }
         }
 
@@ -180,7 +180,7 @@ namespace Ufida.T.IR.UIP
             {
                 // FindByCode is dereferenced directly, so an unknown scheme code would throw here
                 // rather than leave the flag unset.
-                string toVoucher = ((IIRReconciliationSchemeService)ServiceFactory.getService()).FindByCode(spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue).ToVoucher;
+                string toVoucher = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue).ToVoucher;
                 if (toVoucher == "ArapReceiveVoucher")
                 {
                     this.hiddenGenVoucherVoucherTypeFlag = "AR";
@@ -253,7 +253,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public List<string> AutoTick(string oppVoucherIDs, string tcVoucherIDs)
         {
-            IIRInteReconciliationService irInteRecService = ServiceFactory.getService() as IIRInteReconciliationService;
+            IIRInteReconciliationService irInteRecService = ServiceFactory.getService<IIRInteReconciliationService>();
             List<string> retStrings = new List<string>();
             try
             {
@@ -293,7 +293,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public List<string> HandTick(string oppVoucherIDs, string tcVoucherIDs)
         {
-            IIRInteReconciliationService irInteRecService = ServiceFactory.getService() as IIRInteReconciliationService;
+            IIRInteReconciliationService irInteRecService = ServiceFactory.getService<IIRInteReconciliationService>();
             List<string> retStrings = new List<string>();
             try
             {
@@ -329,7 +329,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public List<string> UnTick(string schemeCode, string oppVoucherIDs, string tcVoucherIDs)
         {
-            IIRInteReconciliationService irInteRecService = ServiceFactory.getService() as IIRInteReconciliationService;
+            IIRInteReconciliationService irInteRecService = ServiceFactory.getService<IIRInteReconciliationService>();
             List<string> retStrings = new List<string>();
             try
             {
@@ -364,7 +364,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public Dictionary<string, int> BatchGenVoucher(string schemeCode, string[] oppVoucherIDSettleStyleIDs)
         {
-            IIRInteReconciliationService irInteRecService = ServiceFactory.getService() as IIRInteReconciliationService;
+            IIRInteReconciliationService irInteRecService = ServiceFactory.getService<IIRInteReconciliationService>();
             Dictionary<int, int> createdVoucherIDWithSettleID = new Dictionary<int, int>();
             foreach (string voucherIDStyleIDStr in oppVoucherIDSettleStyleIDs)
             {
@@ -385,7 +385,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public Dictionary<string, int> testGenVoucher(string oppVoucherIDSettleStyleIDs)
         {
-            IIRInteReconciliationService irInteRecService = ServiceFactory.getService() as IIRInteReconciliationService;
+            IIRInteReconciliationService irInteRecService = ServiceFactory.getService<IIRInteReconciliationService>();
             return irInteRecService.testReconciliationDocument(null, null);
         }
 
@@ -497,7 +497,7 @@ namespace Ufida.T.IR.UIP
         public Dictionary<string, AAStruct> GetDefaultSettleStyle()
         {
 
-            IIRInteReconciliationSettlementInfoSettingService service = ServiceFactory.getService() as IIRInteReconciliationSettlementInfoSettingService;
+            IIRInteReconciliationSettlementInfoSettingService service = ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>();
             Dictionary<string, AAStruct> s = new Dictionary<string, AAStruct>();
             Ufida.T.AA.DTO.SettleStyleDTO d = new Ufida.T.AA.DTO.SettleStyleDTO();
             //取银行对账的结算设置
@@ -522,7 +522,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetSchemeFromVoucher(string schemeCode)
         {
-            IIRReconciliationSchemeService reconciliationService = ServiceFactory.getService() as IIRReconciliationSchemeService;
+            IIRReconciliationSchemeService reconciliationService = ServiceFactory.getService<IIRReconciliationSchemeService>();
             IRReconciliationSchemeDTO schemeDTO = reconciliationService.FindByCode(schemeCode);
             // An unknown scheme code yields an empty string rather than null.
             if (schemeDTO != null)
@@ -540,13 +540,13 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetViewSetCodeFromSchemeCode(string schemeCode)
         {
-            return ((IIRInteReconciliationService)ServiceFactory.getService()).GetViewSetCodeFromSchemeCode(schemeCode);
+            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetViewSetCodeFromSchemeCode(schemeCode);
         }
 
         [AjaxPro.AjaxMethod]
         public string GetVoucherAmountFieldByGridNames(string oppGridName, string tcGridName, string oppOrTc)
         {
-            return ((IIRInteReconciliationService)ServiceFactory.getService()).GetVoucherAmountFieldByGridNames(oppGridName, tcGridName, oppOrTc);
+            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetVoucherAmountFieldByGridNames(oppGridName, tcGridName, oppOrTc);
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetToVoucherTitleFromSchemeCode(string schemeCode)
         {
-            return ((IIRInteReconciliationService)ServiceFactory.getService()).GetToVoucherTitleFromSchemeCode(schemeCode);
+            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetToVoucherTitleFromSchemeCode(schemeCode);
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetCreateRuleFromSchemeCode(string schemeCode)
         {
-            return ((IIRInteReconciliationService)ServiceFactory.getService()).GetCreateRuleFromSchemeCode(schemeCode);
+            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetCreateRuleFromSchemeCode(schemeCode);
         }
 
         /// <summary>
@@ -602,13 +602,13 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetCreatedOppVoucherIDs(string schemeCode)
         {
-            return ((IIRInteReconciliationService)ServiceFactory.getService()).GetCreatedOppVoucherIDs(schemeCode);
+            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetCreatedOppVoucherIDs(schemeCode);
         }
 
         [AjaxPro.AjaxMethod]
         public void logOutFunction()
         {
-            ((IMutex)ServiceFactory.getService()).LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
+            (ServiceFactory.getService<IMutex>()).LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Ufida.T.IR.UIP
         /// Resolved once per controller instance; if the factory returns another type, the cast
         /// yields null and Save or Load fails with a null reference.
         /// </summary>
-        IIRInteReconciliationSettlementInfoSettingService settlementInfoSettingService = ServiceFactory.getService() as IIRInteReconciliationSettlementInfoSettingService;
+        IIRInteReconciliationSettlementInfoSettingService settlementInfoSettingService = ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>();
         /// <summary>
         ///     渲染卡片的容器
         /// </summary>
@@ -73,7 +73,7 @@ namespace Ufida.T.IR.UIP
                 {
                     // Resolved lazily on first use and then reused for the rest of this instance's
                     // lifetime.
-                    _voucherInfoService = ServiceFactory.getService() as IVoucherService;
+                    _voucherInfoService = ServiceFactory.getService<IVoucherService>();
                 }
                 return _voucherInfoService;
             }
@@ -256,7 +256,7 @@ namespace Ufida.T.IR.UIP
             // A request without "SchemeCode" throws here, from either the indexer or ToString on
             // null.
             string schemeCode = context.RequestData["SchemeCode"].ToString();
-            IRReconciliationSchemeDTO plan = (ServiceFactory.getService() as IIRReconciliationSchemeService).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO plan = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
             IRInteReconciliationSettlementInfoSettingDTO settingDTO;
             // An unknown scheme code gets an empty DTO, so the card shows blank fields instead of
             // failing.
@@ -279,7 +279,7 @@ namespace Ufida.T.IR.UIP
             // Read from the page query string; the Ajax Load path reads the same value from
             // RequestData instead.
             string schemeCode = Request["schemeCode"];
-            IRReconciliationSchemeDTO plan = (ServiceFactory.getService() as IIRReconciliationSchemeService).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO plan = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
             IRInteReconciliationSettlementInfoSettingDTO settingDTO;
             if (plan != null)
             {

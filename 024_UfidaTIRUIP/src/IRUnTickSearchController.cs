@@ -20,7 +20,7 @@ namespace Ufida.T.IR.UIP
     {
         #region 服务引用
 
-        private ISearchService queryService = ServiceFactory.getService() as ISearchService;
+        private ISearchService queryService = ServiceFactory.getService<ISearchService>();
         #endregion
 
         #region 初始化

@@ -26,7 +26,7 @@ namespace Ufida.T.IR.UIP
         public override ITreeCard getService()
         {
             // Returns null if the factory object does not implement IPlanService.
-            return ServiceFactory.getService() as IPlanService;
+            return ServiceFactory.getService<IPlanService>();
         }
         #endregion
 

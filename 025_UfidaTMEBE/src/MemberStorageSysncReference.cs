@@ -21,8 +21,8 @@ namespace Ufida.T.ME.BE
         /// <summary>
         /// Both services are resolved per instance and used by every sync below.
         /// </summary>
-        IVoucherService srv = ServiceFactory.getService() as IVoucherService;
-        IMember member = ServiceFactory.getService() as IMember;
+        IVoucherService srv = ServiceFactory.getService<IVoucherService>();
+        IMember member = ServiceFactory.getService<IMember>();
         public override void SyncReferenceProperty(DTO newDTO, DTO oldDTO, bool withDetail)
         {
             // The base sync runs first. The member-storage fields are filled only if

@@ -40,8 +40,8 @@ namespace Ufida.T.ME.BE
         /// <summary>
         /// Both services are fetched when the instance is created.
         /// </summary>
-        private IVoucherService srv = ServiceFactory.getService() as IVoucherService;
-        private IMember member = ServiceFactory.getService() as IMember;
+        private IVoucherService srv = ServiceFactory.getService<IVoucherService>();
+        private IMember member = ServiceFactory.getService<IMember>();
 
         public void SyncReferenceProperty(bool withDetail, IList<DTO> projectStorageVoucherDTODTOList)
         {

@@ -41,7 +41,7 @@ namespace Ufida.T.ME.BE
             // GetPeriodInfo returns 0 when the date is in an open period, 1 or -1 otherwise, and
             // each non-zero result maps to its own error.
             PeriodDTO periodDTO = new PeriodDTO();
-            int result = (ServiceFactory.getService() as IPeriodService).GetPeriodInfo(bussinessDate, ref periodDTO);
+            int result = (ServiceFactory.getService<IPeriodService>()).GetPeriodInfo(bussinessDate, ref periodDTO);
             // A date before the function's enable period is treated like result -1.
             if (GetFunctionEnableAcc(dto.GetType().Name).EnablePeriod.BeginDate > bussinessDate)
             {
@@ -99,7 +99,7 @@ namespace Ufida.T.ME.BE
             // information is fetched.
             string[] items = _BmDict[dtoName].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
             IList<AccInformationDTO> accList = new List<AccInformationDTO>();
-            IFunctionEnable accInfoService = (ServiceFactory.getService() as IFunctionEnable);
+            IFunctionEnable accInfoService = (ServiceFactory.getService<IFunctionEnable>());
             for (int i = 0, size = items.Length; i < size; i++)
             {
                 AccInformationDTO accInfoDTO = accInfoService.GetAccountInfo("SM", items[i]) as AccInformationDTO;
@@ -131,7 +131,7 @@ namespace Ufida.T.ME.BE
         /// <param name="dto">单据DTO</param>  
         public static void CheckVoucherDate(DTO dto)
         {
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
             PeriodDTO periodDTO = new PeriodDTO();
             // VoucherDate must be a non-null DateTime, or the cast throws.
             DateTime bussinessDate = (DateTime)dto.GetFieldValue("VoucherDate");

@@ -50,7 +50,7 @@ namespace Ufida.T.ME.BP
         public bool IntegralAdjust(string[] ids, IntegralAdjustDTO dto)
         {
             IList<AA.DR.DTO.MemberDTO> mList = new List<AA.DR.DTO.MemberDTO>();
-            var m = ServiceFactory.getService() as AA.DR.Interface.IMember;
+            var m = ServiceFactory.getService<AA.DR.Interface.IMember>();
             foreach (string id in ids)
             {
                 AA.DR.DTO.MemberDTO member = m.FindById("ID,Code,BalanceIntegral,TotalIntegral,MemberState,MemberType.{ID,Code,Name,IsDiscount,IsIntegral},ts,uid", id);
@@ -68,8 +68,8 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         public bool IntegralAdjustAllQuery(IntegralAdjustDTO dto, SearchStyle searchStyle)
         {
-            ISearchService query = ServiceFactory.getService() as ISearchService;
-            AA.DR.Interface.IMember m = ServiceFactory.getService() as AA.DR.Interface.IMember;
+            ISearchService query = ServiceFactory.getService<ISearchService>();
+            AA.DR.Interface.IMember m = ServiceFactory.getService<AA.DR.Interface.IMember>();
             string AuthSql = CommonFunctionHelper.GetMemberDTOAuth();
             // The saved search plan's WHERE text is followed by the member authorization SQL.
             // FindListNoAuth is used because the authorization condition is already appended here.
@@ -85,7 +85,7 @@ namespace Ufida.T.ME.BP
         /// <param name="adjustIntegral"></param>
         private void PersistMemberIntegralAdjust(string idmember, decimal adjustIntegral)
         {
-            var member = (ServiceFactory.getService() as AA.DR.Interface.IMember).FindById(idmember);
+            var member = (ServiceFactory.getService<AA.DR.Interface.IMember>()).FindById(idmember);
             decimal oldBalanceIntegral = member.BalanceIntegral.SafeDecimal();
             decimal oldTotalIntegral = member.TotalIntegral.SafeDecimal();
 
@@ -217,9 +217,9 @@ namespace Ufida.T.ME.BP
             var errorInfo = new Exception("积分调整异常");
 
             var persist = new NewDTOPersister();  //会员积分调整表的DTO
-            var enumService = ServiceFactory.getService() as IEnumService;
-            var memberService = ServiceFactory.getService() as AA.DR.Interface.IMember;
-            var user = (EAP.Privilege.DTO.UserDTO)(ServiceFactory.getService() as EAP.Privilege.Interface.IUserService).GetCurrentUser();
+            var enumService = ServiceFactory.getService<IEnumService>();
+            var memberService = ServiceFactory.getService<AA.DR.Interface.IMember>();
+            var user = (EAP.Privilege.DTO.UserDTO)(ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
             //根据前端传入的member查询数据库中的member
             var tempPersister = new NewDTOPersister();
             var oqlcommand = new OqlCommand();

@@ -39,9 +39,9 @@ namespace Ufida.T.ME.BP
             ServiceFactory.getService();
             Ufida.T.EAP.Domains.NewDTOPersister persister = new Ufida.T.EAP.Domains.NewDTOPersister();
 
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
-            IMember memberS = ServiceFactory.getService() as Ufida.T.AA.DR.Interface.IMember;
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
+            IMember memberS = ServiceFactory.getService<Ufida.T.AA.DR.Interface.IMember>();
+            IUserService userService = ServiceFactory.getService<IUserService>();
             Ufida.T.EAP.Privilege.UserDTO currentUser = userService.GetCurrentUser();
             DateTime nowTime = DateTime.Now;
 
@@ -135,8 +135,8 @@ namespace Ufida.T.ME.BP
         #region 全部积分清除
         public void IntegralClearAllQuery(ME.DTO.IntegralClearDTO dto, SearchStyle searchStyle)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
-            IMember memberService = ServiceFactory.getService() as Ufida.T.AA.DR.Interface.IMember;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
+            IMember memberService = ServiceFactory.getService<Ufida.T.AA.DR.Interface.IMember>();
 
             string memberDTOAuthority = CommonFunctionHelper.GetMemberDTOAuth();
 
@@ -207,7 +207,7 @@ namespace Ufida.T.ME.BP
                 throw new BusinessException("RE_DST_001", "积分清除截止日期为空");
             }
 
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             Ufida.T.EAP.Privilege.UserDTO currentUser = userService.GetCurrentUser();
 
             // Each batch puts up to 1000 member IDs into an IN list.

@@ -53,11 +53,11 @@ namespace Ufida.T.ME.BP
         /// <summary>
         /// 单据类型服务
         /// </summary>
-        private IVoucherTypeService voucherTypeSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherTypeService;
+        private IVoucherTypeService voucherTypeSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherTypeService>();
         /// <summary>
         /// 会员服务
         /// </summary>
-        private IMember memberService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMember;
+        private IMember memberService = Ufida.T.EAP.Aop.ServiceFactory.getService<IMember>();
         private bool isAutoGenerateSaleOut=false;//判断是否自动生成销售出库单
 
 
@@ -70,7 +70,7 @@ namespace Ufida.T.ME.BP
             string storeId = CommonFunctionHelper.GetStoreID();
             if (!string.IsNullOrEmpty(storeId))
             {
-                IStore store = Ufida.T.EAP.Aop.ServiceFactory.getService() as IStore;
+                IStore store = Ufida.T.EAP.Aop.ServiceFactory.getService<IStore>();
                 StoreDTO storeDTO = store.FindById(storeId) as StoreDTO;
                 if (storeDTO != null)
                 {
@@ -81,7 +81,7 @@ namespace Ufida.T.ME.BP
             }
             integralForGiftDTO.AutoOutStock = true;
             //默认营销组织
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             UserDTO userDTO = userService.GetCurrentUser() as UserDTO;
             integralForGiftDTO.MarketingOrgan = userDTO.MarketingOrganDTO;
             integralForGiftDTO.IdmarketingOrgan = userDTO.IdMarketingOrgan;
@@ -148,7 +148,7 @@ namespace Ufida.T.ME.BP
 
             #region 出库状态是“未出库”
             SetIsAllLaborCost(dto);
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             dto.OutStockState = enumService.getEnumValue("VoucherOutStockState", "00");
             if (!BusinessContext.AuditProcessTable["ME25"] && isAllLaborCost)
             {
@@ -167,7 +167,7 @@ namespace Ufida.T.ME.BP
             if (isAutoGenerateSaleOut)
             {
                 dto.SetDynamicFieldValue("__Platform_CheckAssociationIfExist__", "0");
-                IOtherDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                IOtherDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                 RDRecordDTO rd = dispatch.AutoGenDispatch(dto) as RDRecordDTO;
 
                 try
@@ -253,7 +253,7 @@ namespace Ufida.T.ME.BP
                 try
                 {
                     dto.SetDynamicFieldValue("__Platform_CheckAssociationIfExist__", "0");
-                    IReceiveAndDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                    IReceiveAndDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                     dispatch.AutoDelete(dto);
                 }
                 catch (Exception)
@@ -282,7 +282,7 @@ namespace Ufida.T.ME.BP
         public override void Update(IntegralForGiftDTO dto)
         {
             #region 检验
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             EnumItem outStockStateOutted = enumService.getEnumValue("VoucherOutStockState",
                 "01");
             if (dto.OutStockState.Id == outStockStateOutted.Id)
@@ -371,7 +371,7 @@ namespace Ufida.T.ME.BP
                 try
                 {
                     dto.SetDynamicFieldValue("__Platform_CheckAssociationIfExist__", "0");
-                    IReceiveAndDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                    IReceiveAndDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                     dispatch.AutoDelete(oldDTO);
                 }
                 catch (Exception)
@@ -383,7 +383,7 @@ namespace Ufida.T.ME.BP
             SetIsAutoGenerateSaleOut(dto);
             if (isAutoGenerateSaleOut)
             {
-                IOtherDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                IOtherDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                 dto.SetDynamicFieldValue("__Platform_CheckAssociationIfExist__", "0");
                 RDRecordDTO rd = dispatch.AutoGenDispatch(dto) as RDRecordDTO;
 
@@ -500,7 +500,7 @@ namespace Ufida.T.ME.BP
             SetIsAutoGenerateSaleOut(dto, true);
             if (isAutoGenerateSaleOut)
             {
-                IOtherDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                IOtherDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                 RDRecordDTO rd = dispatch.AutoGenDispatch(dto) as RDRecordDTO;
 
                 try
@@ -526,7 +526,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto"></param>
         public override void Unaudit(IntegralForGiftDTO dto)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
             #region 修改出库状态
             SetIsAllLaborCost(dto);
@@ -553,7 +553,7 @@ namespace Ufida.T.ME.BP
             {
                 try
                 {
-                    IReceiveAndDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                    IReceiveAndDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                     dispatch.AutoDelete(dto);
                 }
                 catch (Exception)
@@ -633,7 +633,7 @@ namespace Ufida.T.ME.BP
         public override IntegralForGiftDTO Copy(IntegralForGiftDTO dto)
         {
             IntegralForGiftDTO newDto = base.Copy(dto);
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
             newDto.Code = voucherTypeSrv.GetNewAutoCode("ME25", newDto);
             #region 出库状态
@@ -664,7 +664,7 @@ namespace Ufida.T.ME.BP
 
             #region 过滤不在礼品期间的礼品
             DateTime voucherDate = dto.VoucherDate;
-            IIntegralForGiftSetting integralForGiftSettingService = ServiceFactory.getService() as IIntegralForGiftSetting;
+            IIntegralForGiftSetting integralForGiftSettingService = ServiceFactory.getService<IIntegralForGiftSetting>();
 
             #region 过滤积分兑换礼品表中会员类型不符的
             object oldMemberType = dto.IdmemberType;
@@ -728,7 +728,7 @@ namespace Ufida.T.ME.BP
             #region 送积分兑换礼品后至除连赠品以外其余明细随机带入对应商品的正常仓库（可用量的赋值）
             if (newDto.Details.Count > 0)
             {
-                ICurrentStock iCurrentStock = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICurrentStock;
+                ICurrentStock iCurrentStock = Ufida.T.EAP.Aop.ServiceFactory.getService<ICurrentStock>();
                 newDto.SetDynamicFieldValue("busitypeid", string.Empty);
                 iCurrentStock.GetBatchVoucherCurentStock(newDto);
             }
@@ -819,7 +819,7 @@ namespace Ufida.T.ME.BP
         /// <param name="outStock">true,已出库,false,未出库</param>
         public void UpdateOutStockState(IntegralForGiftDTO dto, bool outStock = true)
         {
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService<IEnumService>();
             if (outStock)
             {
                 EnumItem eni = enumservice.getEnumValue("VoucherOutStockState",
@@ -841,7 +841,7 @@ namespace Ufida.T.ME.BP
         #region 反审核方法
         public void UpdateBack(DTO newDTO, DTO oldDTO, VoucherTypeDTO voucherTypeDTO, string operationType)
         {
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService<IEnumService>();
 
             bool outStock = true;
             if (operationType == "Create")
@@ -934,7 +934,7 @@ namespace Ufida.T.ME.BP
 
             #region 库存检查
 
-            ICurrentStock istock = ServiceFactory.getService() as ICurrentStock;
+            ICurrentStock istock = ServiceFactory.getService<ICurrentStock>();
             IntegralForGiftDTO newDto = new IntegralForGiftDTO();
             newDto.SetDynamicFieldValue("busitypeid", string.Empty);
             newDto.Details = details;
@@ -1014,7 +1014,7 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         public bool IsExecute(IntegralForGiftDTO dto)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
             // 非自动发货销售单业务数据
             if (!dto.AutoOutStock
@@ -1055,7 +1055,7 @@ namespace Ufida.T.ME.BP
             {
                 try
                 {
-                    IReceiveAndDispatch dispatch = ServiceFactory.getService() as IOtherDispatch;
+                    IReceiveAndDispatch dispatch = ServiceFactory.getService<IOtherDispatch>();
                     dispatch.ExtendValidateUpdate(dto);
                 }
                 catch
@@ -1119,7 +1119,7 @@ namespace Ufida.T.ME.BP
             oql.SelectOql = "ID,Code,Name,IdMember,Member.{ID,Code,Name,BalanceIntegral,ts},Integral,ts";
             UFTable resultTable = persister.SearchTable(new MemberIntegralDetailsDTO(),
                 oql);
-            IMember service = ServiceFactory.getService() as IMember;
+            IMember service = ServiceFactory.getService<IMember>();
             IList<MemberIntegralDetailsDTO> memberIntegralDetailsList =
                 new List<MemberIntegralDetailsDTO>(
                 resultTable.getDTOs(new MemberIntegralDetailsDTO()).Cast<MemberIntegralDetailsDTO>());
@@ -1149,7 +1149,7 @@ namespace Ufida.T.ME.BP
             memberIntegralDetailsDTO.IntegralChangeReason = "兑换礼品积分";
             memberIntegralDetailsDTO.IdmarketingOrgan = dto.IdmarketingOrgan;
 
-            IMember service = ServiceFactory.getService() as IMember;
+            IMember service = ServiceFactory.getService<IMember>();
             service.AddMemberIntegralDetail(memberIntegralDetailsDTO);
         }
 

@@ -33,14 +33,14 @@ using System.Data.SqlClient;
 namespace Ufida.T.ME.BP
 {
     public class IntegralForStorageBP : BusinessVoucherBpBase<IntegralForStorage, IntegralForStorageDTO>
-    {   IVoucherTypeService voucherTypeSrv =ServiceFactory.getService() as IVoucherTypeService;
+    {   IVoucherTypeService voucherTypeSrv =ServiceFactory.getService<IVoucherTypeService>();
 
         private static object sLock = new object();
         
         public override IntegralForStorageDTO GetInstance(object args)
         {
             IntegralForStorageDTO dto = base.GetInstance(args);
-            var user = (ServiceFactory.getService() as EAP.Privilege.Interface.IUserService).GetCurrentUser();
+            var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
             dto.MarketingOrgan = user.MarketingOrganDTO;
             dto.IdmarketingOrgan = user.IdMarketingOrgan;
             return dto;
@@ -66,7 +66,7 @@ namespace Ufida.T.ME.BP
 
         public IList<IntegralForStorageDetailDTO> MemberChanged(object memberIds, string voucherDate)
         {
-            IMember iMember = ServiceFactory.getService() as IMember;
+            IMember iMember = ServiceFactory.getService<IMember>();
             string headSqlCols = "MemberDTO.Id,MemberDTO.Code,MemberDTO.CardCode,MemberDTO.Uid,MemberDTO.Name,MemberDTO.balanceintegral,MemberDTO.balancestorage,MemberDTO.balanceinteforstorage,MemberDTO.ts,MemberDTO.MemberState,MemberDTO.ExpirationDate,MemberDTO.IdmemberType,MemberType.{ID,Code,Name}";
             string WhereCondition = " 1=1 ";
             if (memberIds != null)
@@ -92,7 +92,7 @@ namespace Ufida.T.ME.BP
             IList<IntegralForStorageDetailDTO> detailDtoList = new List<IntegralForStorageDetailDTO>();
             IList<object> memberytpeIdList = new List<object>();
             IList<MemberTypeDTO> memberTypeList = new List<MemberTypeDTO>();
-            IMemberType imemberType = ServiceFactory.getService() as IMemberType;
+            IMemberType imemberType = ServiceFactory.getService<IMemberType>();
             //生成明细
             foreach (MemberDTO member in memberlist)
             {
@@ -196,7 +196,7 @@ namespace Ufida.T.ME.BP
                 SyncReferenceHelper.SyncReferenceProperty(dto, null);
                 CheckUpdate(dto);
 
-                var user = (ServiceFactory.getService() as EAP.Privilege.Interface.IUserService).GetCurrentUser();
+                var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
                 var transSrv = new NewDTOPersister();
                 var partnerDto = new AA.DTO.PartnerDTO();
                 var cmd = new OqlCommand();
@@ -285,7 +285,7 @@ namespace Ufida.T.ME.BP
             }
             //判断转储值积分是否符合条件
             int iInvalideIntegralForStorage = 0;
-            IMemberType imemberType = ServiceFactory.getService() as IMemberType;
+            IMemberType imemberType = ServiceFactory.getService<IMemberType>();
             IList<object> memberytpeIdList = new List<object>();
 
             foreach (var detailDto in dto.ForStorageDetails)
@@ -339,12 +339,12 @@ namespace Ufida.T.ME.BP
         {
 
             //修改状态
-            EnumItem enumValue = (ServiceFactory.getService() as EAP.Interface.IEnumService).getEnumValue("DocPostStates", "01");
+            EnumItem enumValue = (ServiceFactory.getService<EAP.Interface.IEnumService>()).getEnumValue("DocPostStates", "01");
             dto.PostState = enumValue;
             //会员更改
 
             ParameterDTOByMember parameterDTOByMember = new ParameterDTOByMember();
-            IMember memberI = ServiceFactory.getService() as IMember;
+            IMember memberI = ServiceFactory.getService<IMember>();
             string voucherIdLiteral = dto.ID.ToString().Replace("'", "''");
             parameterDTOByMember.DicMember.Add("SqlFrom", "AA_DR_Member inner join ME_IntegralForStorage_b b on AA_DR_Member.ID=b.idmember");
             parameterDTOByMember.DicMember.Add("SqlWhere", "b.idIntegralForStorageDTO='" + voucherIdLiteral + "'");
@@ -355,7 +355,7 @@ namespace Ufida.T.ME.BP
             parameterDTOByMember.DicMember.Add("MemberStorageSqlWhere", "b.idIntegralForStorageDTO='" + voucherIdLiteral + "'");
             parameterDTOByMember.DicMember.Add("balancestorage", "b.forstorageamount");
             parameterDTOByMember.DicMember.Add("balanceinteforstorage", "b.forstorageamount");
-            var user = (ServiceFactory.getService() as EAP.Privilege.Interface.IUserService).GetCurrentUser();
+            var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
             Dictionary<string, string> dicMemberStorage = new Dictionary<string, string>();
             dicMemberStorage.Add("SqlFrom", "ME_IntegralForStorage_b a inner join ME_IntegralForStorage b on a.idIntegralForStorageDTO=b.id inner join aa_dr_member member on a.idmember=member.id");
             dicMemberStorage.Add("SqlWhere", "b.id='" + voucherIdLiteral + "'");

@@ -27,8 +27,8 @@ namespace Ufida.T.ME.BP
 {
     public class MemberIntegralBP : BusinessVoucherBpBase<MemberIntegral, MemberDTO>
     {
-        private IInventoryClassService invClassService = ServiceFactory.getService() as IInventoryClassService;
-        private IAccountOptionService optionService = ServiceFactory.getService() as IAccountOptionService;
+        private IInventoryClassService invClassService = ServiceFactory.getService<IInventoryClassService>();
+        private IAccountOptionService optionService = ServiceFactory.getService<IAccountOptionService>();
 
         /// <summary>
         /// 由关联关系取得的积分数据
@@ -69,8 +69,8 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         public bool MemberStateAllDataCheck(SearchStyle searchStyle)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
-            IMember member = ServiceFactory.getService() as IMember;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
+            IMember member = ServiceFactory.getService<IMember>();
             string whereOql = searchService.GetCurrentSearchPlanSQLWhere("AADR_MemberIntegralList", searchStyle);
             var members = member.FindList("ID,Code,MemberState,ts", whereOql);
             foreach (MemberDTO i in members)
@@ -93,7 +93,7 @@ namespace Ufida.T.ME.BP
         /// <returns>1636，正常</returns>
         public bool MemberStateSelectDataCheck(string[] ids, SearchStyle searchStyle)
         {
-            IMember member = ServiceFactory.getService() as IMember;
+            IMember member = ServiceFactory.getService<IMember>();
             foreach (string id in ids)
             {
                 // Each id is looked up on its own; a failed lookup is not checked and would throw
@@ -136,7 +136,7 @@ namespace Ufida.T.ME.BP
             // neither an invoice nor a delivery returns 0 before this check.
             if (dto.IdMember == null || string.IsNullOrEmpty(dto.IdMember.ToString()))
                 return 0;
-            MemberTypeDTO memberType = (ServiceFactory.getService() as IMemberType).FindById(dto.Member.IdmemberType);
+            MemberTypeDTO memberType = (ServiceFactory.getService<IMemberType>()).FindById(dto.Member.IdmemberType);
             // The nullable rates are set to 0 on the fetched member type, so later code can
             // compare them without null errors. The type is then attached to the member, because
             // the multiplier calculation reads member.MemberType.
@@ -484,7 +484,7 @@ namespace Ufida.T.ME.BP
         {
             if (dto.GetFieldValue("PromotionVoucherIds") != null && !string.IsNullOrEmpty(Convert.ToString(dto.GetFieldValue("PromotionVoucherIds"))))
             {
-                ISalesPromotion salesPromotion = ServiceFactory.getService() as ISalesPromotion;
+                ISalesPromotion salesPromotion = ServiceFactory.getService<ISalesPromotion>();
                 foreach (string id in (dto.GetFieldValue("PromotionVoucherIds")).ToString().Split(','))
                 {
                     if (!string.IsNullOrEmpty(id))
@@ -545,7 +545,7 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         public bool IsUMember(string[] ids)
         {
-            var um = ServiceFactory.getService() as IMember;
+            var um = ServiceFactory.getService<IMember>();
             if (!um.IsEnableUMember())
                 return false;
 

@@ -46,7 +46,7 @@ namespace Ufida.T.ME.BP
     /// </summary>
     public class MemberStorageBP : BusinessVoucherBpBase<MemberStorage, MemberStorageDTO>
     {
-        private IVoucherTypeService voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+        private IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
 
         public override MemberStorageDTO FindById(object id)
         {
@@ -120,7 +120,7 @@ namespace Ufida.T.ME.BP
         public override MemberStorageDTO GetInstance(object args)
         {
             MemberStorageDTO instance = base.GetInstance(args);
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService<IEnumService>();
             instance.PostState = service.getEnumValue("DocPostStates", "00");
             UserDTO userDTO = (UserDTO)ServiceFactory.getService<IUserService>().GetCurrentUser();
             instance.MarketingOrgan = userDTO.MarketingOrganDTO;
@@ -211,7 +211,7 @@ namespace Ufida.T.ME.BP
             DataTable dtRules = new DataTable();//满足储值规则
             DataTable dtUpgradeRules = new DataTable();//满足储值升级规则
             StringBuilder sbMemberids = new StringBuilder();//所有储值会员SQL记录表
-            EAP.Interface.IEnumService enumService = ServiceFactory.getService() as EAP.Interface.IEnumService;
+            EAP.Interface.IEnumService enumService = ServiceFactory.getService<EAP.Interface.IEnumService>();
             IList<MemberStorageDetailDTO> storageDetails = dto.StorageDetails;
             if (storageDetails != null && storageDetails.Count > 0)
             {
@@ -310,7 +310,7 @@ namespace Ufida.T.ME.BP
                         if (memberTypeDTO.StorageRuleDetails == null || memberTypeDTO.StorageRuleDetails.Count == 0)
                         {
                             //为了兼容，针对第9补丁通用会员方案之前的老数据了
-                            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                            IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
                             isGiftIntegralForStorage = "1" == accountOptionService.GetAccountInfo("ME", "MemberStorageIsIntegral").Value;
                         }
                         if (memberTypeDTO.GeneraIIntegral != null && memberTypeDTO.GeneraIIntegral != 0
@@ -320,7 +320,7 @@ namespace Ufida.T.ME.BP
                         {
                             int scale = 0;
 
-                            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                            IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
                             var accKeepDecimal = accountOptionService.GetAccountInfo("ME", "MEIntegralKeepDecimal");  //是否保留小数（是：使用小数精度；否：按整数向下取整）
                             var accKeepDecimalPrecision = accountOptionService.GetAccountInfo("ME", "MEIntegralKeepDecimalPrecision");  //小数精度
                             if (accKeepDecimal != null && accKeepDecimalPrecision != null && !String.IsNullOrEmpty(accKeepDecimalPrecision.Value))
@@ -341,7 +341,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto">参数</param>
         public void CheckStorageAmount(MemberStorageDTO dto)
         {
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
             decimal? storageAmount = 0;//储值金额
             decimal? PresentStorageAmount = 0;//储值赠送金额
             foreach (MemberStorageDetailDTO detail in dto.StorageDetails)
@@ -415,7 +415,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto">表头信息</param>
         public void CheckMultiSettleDetailCount(MemberStorageDTO dto)
         {
-            Ufida.T.AA.DR.Interface.IStore storeSrv = ServiceFactory.getService() as Ufida.T.AA.DR.Interface.IStore;
+            Ufida.T.AA.DR.Interface.IStore storeSrv = ServiceFactory.getService<Ufida.T.AA.DR.Interface.IStore>();
             int count = 0;
             StoreDTO storeDTO = null;
             if (dto.Idstore != null)
@@ -423,7 +423,7 @@ namespace Ufida.T.ME.BP
                 storeDTO = storeSrv.FindById(dto.Idstore);
             }
             IList<MemberStorageMutiSettleDetailDTO> detailAccountDTOs = dto.StorageMutiSettleDetails;
-            string vouchercheck = (ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("ME", "IsSettleStyleForStorage").Value;
+            string vouchercheck = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("ME", "IsSettleStyleForStorage").Value;
             //“储值结算方式和银行账户必输”参数为“是”在保存的时候需要检查界面上明细页签的储值结算明细行的条数是否满足“储值结算方式和银行账户必输”参数为“是”的储值结算明细的条数
             if (detailAccountDTOs.Count == 0)
             {
@@ -475,7 +475,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto">参数</param>
         public void CheckSBalancetorage(MemberStorageDTO dto)
         {
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
             StringBuilder sbMember = new StringBuilder(); //记录储值账户可用余额不足的会员卡号
             foreach (MemberStorageDetailDTO storageDetail in dto.StorageDetails)
             {
@@ -501,7 +501,7 @@ namespace Ufida.T.ME.BP
         public void CheckMemberStateBeforeUnaudit(MemberStorageDTO dto)
         {
             #region 储值会员金额可用性判定
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
 
             var UMemberIsEnabled = memberService.IsEnableUMember();
             foreach (MemberStorageDetailDTO storageDetail in dto.StorageDetails)
@@ -616,7 +616,7 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         private bool IsCanAudit(int memberStorageId)
         {
-            EAP.Interface.IEnumService enumService = ServiceFactory.getService() as EAP.Interface.IEnumService;
+            EAP.Interface.IEnumService enumService = ServiceFactory.getService<EAP.Interface.IEnumService>();
             string sql = $"SELECT id FROM ME_MemberStorage WITH ( NOLOCK ) WHERE id={memberStorageId} AND poststate in ({enumService.getEnumValue("DocPostStates", "03").Id }," +
                 $"{enumService.getEnumValue("DocPostStates", "01").Id })";
             return string.IsNullOrEmpty(Convert.ToString(DBSessionFactory.getDBSession().findValue(sql)));
@@ -633,7 +633,7 @@ namespace Ufida.T.ME.BP
                 return;
             }
             //审核通过之后，要判断会员类型是否升级
-            EnumItem EnumState = (ServiceFactory.getService() as IEnumService).getEnumValue("DocPostStates", "03");
+            EnumItem EnumState = (ServiceFactory.getService<IEnumService>()).getEnumValue("DocPostStates", "03");
             bool isUpgrade = false;
             dto.PostState = EnumState;
             dto.AuditedTime = DateTime.Now.ToString("HH:mm:ss");
@@ -709,7 +709,7 @@ namespace Ufida.T.ME.BP
                     param.DicIntegral.Add("SqlWhere", "MemberStorage.id='" + dto.ID?.ToString() + "'");
                 }
             }
-            IMember ser = ServiceFactory.getService() as IMember;
+            IMember ser = ServiceFactory.getService<IMember>();
 
             base.Audit(dto);
             //update member
@@ -722,7 +722,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto"></param>
         public void CheckMemberState(MemberStorageDTO dto)
         {
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
             foreach (MemberStorageDetailDTO storageDetail in dto.StorageDetails)
             {
                 MemberDTO member = memberService.FindByIdNoAuth(storageDetail.Idmember);
@@ -738,7 +738,7 @@ namespace Ufida.T.ME.BP
         /// <param name="dto"></param>
         public override void Unaudit(MemberStorageDTO dto)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             bool isUpgrade = false;
             CheckMemberStateBeforeUnaudit(dto);
             CheckSBalancetorage(dto);
@@ -776,7 +776,7 @@ namespace Ufida.T.ME.BP
             tmp1.Add("vouchercode", dto.Code);
             param.DicStorages.Add(tmp);
             param.DicStorages.Add(tmp1);
-            IMember ser = ServiceFactory.getService() as IMember;
+            IMember ser = ServiceFactory.getService<IMember>();
             ser.DeleteMemberForMemberRelate(param); //因为要删除所有，所以先删除 ，在审核的时候才添加‘审核’时的参数
 
             if (dto.IdIntegralMember != null)
@@ -796,7 +796,7 @@ namespace Ufida.T.ME.BP
             //反记账
             if (dto.PostState.Id.ToUpper() == enumService.getEnumValue("DocPostStates", "01").Id.ToUpper())
             {
-                IArapExtendPrepay arapExtendPrepay = ServiceFactory.getService() as IArapExtendPrepay;
+                IArapExtendPrepay arapExtendPrepay = ServiceFactory.getService<IArapExtendPrepay>();
                 arapExtendPrepay.Delete(dto);
             }
             EnumItem DocPostStates = enumService.getEnumValue("DocPostStates", "00");
@@ -979,7 +979,7 @@ namespace Ufida.T.ME.BP
             }
             if (Idmembers.Count == 1)
             {
-                MemberDTO member = (ServiceFactory.getService() as IMember).FindById(Idmembers[0]);
+                MemberDTO member = (ServiceFactory.getService<IMember>()).FindById(Idmembers[0]);
                 dto.Idmember = member.ID;
                 dto.CardCode = member.CardCode;
             }
@@ -1095,12 +1095,12 @@ namespace Ufida.T.ME.BP
         /// </summary>
         public BankAccountDTO GetBankAccount()
         {
-            var accService = ServiceFactory.getService() as IRowAuthService;  //账户权限服务   
+            var accService = ServiceFactory.getService<IRowAuthService>();  //账户权限服务   
             string bankAccountDTOAuth = string.Empty;
             if (!accService.IsControlArchivesAuth(this.UserInfo.UserID, "94")) //判断是否进行档案权限控制
             {
                 //获取记录行权限
-                var holdRowAuth = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService;
+                var holdRowAuth = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService>();
                 var bankAccountRowAuthArr = holdRowAuth.GetRowAuth(this.UserInfo.UserID, "94");  //得到银行账户的过滤条件
                 if (bankAccountRowAuthArr != null && bankAccountRowAuthArr != " 1=1" && bankAccountRowAuthArr != String.Empty)
                 {
@@ -1135,12 +1135,12 @@ namespace Ufida.T.ME.BP
         /// </summary>
         public IList GetAuthBankAccount()
         {
-            var accService = ServiceFactory.getService() as IRowAuthService;  //账户权限服务   
+            var accService = ServiceFactory.getService<IRowAuthService>();  //账户权限服务   
             string bankAccountDTOAuth = string.Empty;
             if (!accService.IsControlArchivesAuth(this.UserInfo.UserID, "94")) //判断是否进行档案权限控制
             {
                 //获取记录行权限
-                var holdRowAuth = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService;
+                var holdRowAuth = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService>();
                 var bankAccountRowAuthArr = holdRowAuth.GetRowAuth(this.UserInfo.UserID, "94");  //得到银行账户的过滤条件
                 if (bankAccountRowAuthArr != null && bankAccountRowAuthArr != " 1=1" && bankAccountRowAuthArr != String.Empty)
                 {
@@ -1150,7 +1150,7 @@ namespace Ufida.T.ME.BP
             var persister = new NewDTOPersister();//持久层对象
             OqlCommand cmdBankAccount = new OqlCommand();//账户专用的查询Ogl
             UserDTO userDTO = (UserDTO)ServiceFactory.getService<IUserService>().GetCurrentUser();
-            if ((ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("ME", "IsSettleStyleForStorage").Value == "1")
+            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("ME", "IsSettleStyleForStorage").Value == "1")
             {
                 cmdBankAccount.WhereOql = " disabled=0 and idMarketingOrgan='" + userDTO.IdMarketingOrgan?.ToString() + "' " + bankAccountDTOAuth;
             }
@@ -1449,8 +1449,8 @@ namespace Ufida.T.ME.BP
         /// <param name="cAcc_num"></param>
         public void MemberStorageAudit(string cAcc_num)
         {
-            var enumService = ServiceFactory.getService() as IEnumService;
-            var arapExtendPrepay = ServiceFactory.getService() as IArapExtendPrepay;
+            var enumService = ServiceFactory.getService<IEnumService>();
+            var arapExtendPrepay = ServiceFactory.getService<IArapExtendPrepay>();
             MemberStorageDTO dto = null;
             try
             {
@@ -1576,7 +1576,7 @@ namespace Ufida.T.ME.BP
             {
                 return string.Empty;
             }
-            var enumService = ServiceFactory.getService() as IEnumService;
+            var enumService = ServiceFactory.getService<IEnumService>();
             string result = string.Empty;
             string sql = @" select idsettlestyle, sum(ME_MemberStorage_MutiSettle.storageamount) as storageamount 
                             from ME_MemberStorage 
@@ -1613,7 +1613,7 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         public string GetPosMemberStorageAll(string poscode, string shiftCode, string dailyCode)
         {
-            var enumService = ServiceFactory.getService() as IEnumService;
+            var enumService = ServiceFactory.getService<IEnumService>();
             string sql = @" select sum(ME_MemberStorage_MutiSettle.storageamount) as storageamount from ME_MemberStorage inner join ME_MemberStorage_MutiSettle on ME_MemberStorage.id = ME_MemberStorage_MutiSettle.idMemberStorageDTO
 where ME_MemberStorage.PosCode = '" + poscode?.Replace("'", "''") + "' And poststate in ('637','" + enumService.getEnumValue("DocPostStates", "03").Id + "') ";
 
@@ -1702,7 +1702,7 @@ where ME_MemberStorage.PosCode = '" + poscode?.Replace("'", "''") + "' And posts
         public void DownLoadMemberStorageFromUMember(DateTime beginTime, DateTime endTime)
         {
             Dictionary<IList<MemberStorageDTO>, int> dictMemberStorages = new Dictionary<IList<MemberStorageDTO>, int>();
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
             dictMemberStorages = memberService.DownLoadMemberStorage(beginTime, endTime, 1);
             if (dictMemberStorages.Count > 0)
             {
@@ -1816,8 +1816,8 @@ where ME_MemberStorage.PosCode = '" + poscode?.Replace("'", "''") + "' And posts
         /// <param name="dto">会员储值单DTO</param>
         private void SyncMemberStorageDTO(MemberStorageDTO dto)
         {
-            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
+            IEnumService enumservice = ServiceFactory.getService<IEnumService>();
             VoucherTypeDTO voucherTypeDTO = voucherTypeSrv.GetCodeRule("ME26");
             int cMemberQuantity = 1;
             dto.Status = DTOStatus.New; //整单状态为新增

@@ -20,7 +20,7 @@ namespace Ufida.T.ME.BP
         /// The member type service is resolved once when the object is created and shared by every
         /// lookup.
         /// </summary>
-        private Ufida.T.AA.DR.Interface.IMemberType memberTypeService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMemberType;
+        private Ufida.T.AA.DR.Interface.IMemberType memberTypeService = Ufida.T.EAP.Aop.ServiceFactory.getService<IMemberType>();
 
         public MemberStorageExt(MemberStorageBP bp, Ufida.T.ME.BE.MemberStorage be)
         {
@@ -55,7 +55,7 @@ namespace Ufida.T.ME.BP
             Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User as Ufida.T.EAP.DataStruct.Context.UserInfo;
             // The function group "ME26" is passed exactly as written. authName picks the right
             // within it.
-            bool result = ((Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService).IsHasHoldFunctionAuth(user.UserID, "ME26", authName));
+            bool result = ((Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>()).IsHasHoldFunctionAuth(user.UserID, "ME26", authName));
             if (!result)
             {
                 // The message is the same whatever authName was checked.
@@ -73,7 +73,7 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         protected bool IsEnableMemberStorage(int idmember, MethodReturns returns)
         {
-            Ufida.T.SM.AccountOption.Interface.IAccountOptionService aoservice = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            Ufida.T.SM.AccountOption.Interface.IAccountOptionService aoservice = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>();
             Ufida.T.SM.DTO.AccountOptionDTO noption = aoservice.GetAccountInfo("ME", "UMember");
             if (noption.Value == "1")
             {
@@ -370,7 +370,7 @@ namespace Ufida.T.ME.BP
             //计算平均储值
             dto.SingleStorageAmount = dto.StorageAmount / dto.MemberQuantity;
 
-            Ufida.T.EAP.Interface.IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+            Ufida.T.EAP.Interface.IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Interface.IEnumService>();
             //单据处理状态，未处理 00
             dto.PostState = enumService.getEnumValue("DocPostStates", "00");
 

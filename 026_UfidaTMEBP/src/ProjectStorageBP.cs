@@ -57,16 +57,16 @@ namespace Ufida.T.ME.BP
 {
 	public class ProjectStorageBP:BusinessVoucherBpBase<ProjectStorage, ProjectStorageVoucherDTO>
 	{
-         IVoucherTypeService voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
-         IMemberType memberTypeService = ServiceFactory.getService() as IMemberType;
-         IServiceProject serviceProject = ServiceFactory.getService() as IServiceProject;
-         IMember memberService = ServiceFactory.getService() as IMember;
-         IInventoryService inventoryService = ServiceFactory.getService() as IInventoryService;
-         IUserService us = ServiceFactory.getService() as IUserService;
-         IEnumService enumService = ServiceFactory.getService() as IEnumService;
-         IPersonService personService = ServiceFactory.getService() as IPersonService;
-         IAccountOptionService optionService = ServiceFactory.getService() as IAccountOptionService;
-         readonly Ufida.T.ME.Interface.IMemberIntegral memberIntegralService = ServiceFactory.getService() as Ufida.T.ME.Interface.IMemberIntegral;
+         IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
+         IMemberType memberTypeService = ServiceFactory.getService<IMemberType>();
+         IServiceProject serviceProject = ServiceFactory.getService<IServiceProject>();
+         IMember memberService = ServiceFactory.getService<IMember>();
+         IInventoryService inventoryService = ServiceFactory.getService<IInventoryService>();
+         IUserService us = ServiceFactory.getService<IUserService>();
+         IEnumService enumService = ServiceFactory.getService<IEnumService>();
+         IPersonService personService = ServiceFactory.getService<IPersonService>();
+         IAccountOptionService optionService = ServiceFactory.getService<IAccountOptionService>();
+         readonly Ufida.T.ME.Interface.IMemberIntegral memberIntegralService = ServiceFactory.getService<Ufida.T.ME.Interface.IMemberIntegral>();
 		
         #region  增删改档案页面FindById
         /// <summary>
@@ -159,7 +159,7 @@ namespace Ufida.T.ME.BP
             AddMarketingOrgan(dto);
             if (dto.DataSource == null)  //如果前端没有传来DataSource则设置为00
             {
-                IEnumService enumSrv = ServiceFactory.getService() as IEnumService;
+                IEnumService enumSrv = ServiceFactory.getService<IEnumService>();
                 Ufida.T.EAP.Domains.EnumItem emunSrc = enumSrv.getEnumValue("MemberStorageDataSource", "00");
                 dto.DataSource = emunSrc;
             }
@@ -174,8 +174,8 @@ namespace Ufida.T.ME.BP
         //15023批导特殊处理
         private void AddMarketingOrgan(ProjectStorageVoucherDTO dto)
         {
-            IMarketingOrganService marketingOrganService = ServiceFactory.getService() as IMarketingOrganService;
-            IUserService UserService = ServiceFactory.getService() as IUserService;
+            IMarketingOrganService marketingOrganService = ServiceFactory.getService<IMarketingOrganService>();
+            IUserService UserService = ServiceFactory.getService<IUserService>();
             if (dto.IdMarketingOrgan != null)
             {
                 var marketingOrgan = marketingOrganService.FindById(dto.IdMarketingOrgan);
@@ -245,8 +245,8 @@ namespace Ufida.T.ME.BP
             CheckMemberState(dto);
             try
             {
-                var timesCardDetail = ServiceFactory.getService() as ITimesCardDetail;
-                var verType = ((IEnumService)ServiceFactory.getService()).getEnumValue("TimesCardDetailVoucherType", "02");
+                var timesCardDetail = ServiceFactory.getService<ITimesCardDetail>();
+                var verType = (ServiceFactory.getService<IEnumService>()).getEnumValue("TimesCardDetailVoucherType", "02");
                 timesCardDetail.CreateTimesCardDetail(dto.ID, verType);
             }
             catch (Exception e)
@@ -257,7 +257,7 @@ namespace Ufida.T.ME.BP
             HandleProjectStorageIntegral(dto);
 
 
-            IArapExtendPrepay iArapExtendPrepay = ServiceFactory.getService() as IArapExtendPrepay;
+            IArapExtendPrepay iArapExtendPrepay = ServiceFactory.getService<IArapExtendPrepay>();
             var DBSession = DBSessionFactory.getDBSession();
             ServiceFactory.Async(() =>
             {
@@ -278,7 +278,7 @@ namespace Ufida.T.ME.BP
 
         public void CheckMemberState(ProjectStorageVoucherDTO dto)
         {
-            var memberSrv = ServiceFactory.getService() as IMember;
+            var memberSrv = ServiceFactory.getService<IMember>();
             Ufida.T.AA.DR.DTO.MemberDTO memberDTO = memberSrv.FindByIdNoAuth(dto.IdMember);
             if (string.Compare(memberDTO.MemberState.Id, "1636", true) != 0)
             {
@@ -296,7 +296,7 @@ namespace Ufida.T.ME.BP
 
             //作废积分
             HandleProjectStorageIntegral(dto, false);
-            IArapExtendPrepay iArapExtendPrepay = ServiceFactory.getService() as IArapExtendPrepay;
+            IArapExtendPrepay iArapExtendPrepay = ServiceFactory.getService<IArapExtendPrepay>();
             iArapExtendPrepay.Delete(dto);
             base.Unaudit(dto);
         }
@@ -365,7 +365,7 @@ namespace Ufida.T.ME.BP
 
                 Dictionary<object, List<Ufida.T.AA.DR.DTO.TimesCardDTO>> dicRetailIDAndTimesCardDTOs = new Dictionary<object, List<Ufida.T.AA.DR.DTO.TimesCardDTO>>();//生成词典，拆分零售单
                 DicRetailIDAndTimesCardDTOs.ForEach(t => { dicRetailIDAndTimesCardDTOs.Add(t.Key.ID, t.Value); });
-                var timecardsrv = ServiceFactory.getService() as ITimesCardDetail;
+                var timecardsrv = ServiceFactory.getService<ITimesCardDetail>();
                 timecardsrv.SubstractTimesById(dicRetailIDAndTimesCardDTOs);
                 //提价事物
                 ServiceMethodResvol.UserCtrlCommitTrans();
@@ -447,7 +447,7 @@ namespace Ufida.T.ME.BP
 
                 if (checkDto != null)
                 {
-                    feedBackDTO = (ServiceFactory.getService() as INewRetailBaseInfo).InventoryAvailableQuantityCheck(checkDto);
+                    feedBackDTO = (ServiceFactory.getService<INewRetailBaseInfo>()).InventoryAvailableQuantityCheck(checkDto);
                 }
 
                 if (!feedBackDTO.IsEnough)
@@ -484,7 +484,7 @@ namespace Ufida.T.ME.BP
             try
             {
                 Dictionary<Ufida.T.RE.DTO.RetailDTO, List<Ufida.T.AA.DR.DTO.TimesCardDTO>> DicRetailIDAndTimesCardDTOs = new Dictionary<Ufida.T.RE.DTO.RetailDTO, List<Ufida.T.AA.DR.DTO.TimesCardDTO>>();
-                var newRetailService = ServiceFactory.getService() as INewRetail;
+                var newRetailService = ServiceFactory.getService<INewRetail>();
 
 
                 GetRetailDTO(dto).ForEach(t =>
@@ -514,7 +514,7 @@ namespace Ufida.T.ME.BP
         /// <returns>零售单</returns>
         private Dictionary<Ufida.T.RE.DTO.RetailDTO, List<Ufida.T.AA.DR.DTO.TimesCardDTO>> GetRetailDTO(ProjectStorageUseData dto)
         {
-            IStore storeService = ServiceFactory.getService() as IStore;
+            IStore storeService = ServiceFactory.getService<IStore>();
             Dictionary<Ufida.T.RE.DTO.RetailDTO, List<Ufida.T.AA.DR.DTO.TimesCardDTO>> DicRetailIDAndTimesCardDTOs = new Dictionary<Ufida.T.RE.DTO.RetailDTO, List<Ufida.T.AA.DR.DTO.TimesCardDTO>>();
             UserDTO userDto = us.GetCurrentUser();
             Ufida.T.RE.DTO.RetailDTO retailDTO = new Ufida.T.RE.DTO.RetailDTO();
@@ -711,7 +711,7 @@ namespace Ufida.T.ME.BP
                 //此处用来处理前板单独使用储值接口传进来的dataSource为null的问题
                 if (Data.DataSource == null)
                 {
-                    IEnumService enumSrc = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumSrc = ServiceFactory.getService<IEnumService>();
                     Data.DataSource = enumSrc.getEnumValue("MemberStorageDataSource", "01");
                 }
                 PrepareData(Data, isCheckDate);
@@ -787,7 +787,7 @@ namespace Ufida.T.ME.BP
 
                 if (dto.DataSource == null)  //如果前端没有传来DataSource则设置为00
                 {
-                    IEnumService enumSrv = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumSrv = ServiceFactory.getService<IEnumService>();
                     Ufida.T.EAP.Domains.EnumItem emunSrc = enumSrv.getEnumValue("MemberStorageDataSource", "00");
                     dto.DataSource = emunSrc;
                 }
@@ -868,7 +868,7 @@ namespace Ufida.T.ME.BP
             {
                 return;
             }
-            IBankAccountService bankAccountSrv = ServiceFactory.getService() as IBankAccountService;
+            IBankAccountService bankAccountSrv = ServiceFactory.getService<IBankAccountService>();
             foreach (ProjectStorageVoucherMutiSettleDetailDTO orderMutiSettleDetailDTO in dto.StorageMutiSettleDetails)
             {
                 orderMutiSettleDetailDTO.BankAccount = bankAccountSrv.FindById(orderMutiSettleDetailDTO.IdbankAccount);//接口里面BankAccount为null
@@ -1066,7 +1066,7 @@ namespace Ufida.T.ME.BP
 
         private bool ProcStore(ProjectStorageVoucherDTO dto, MethodReturns returns)
         {
-            IStore storService = ServiceFactory.getService() as IStore;
+            IStore storService = ServiceFactory.getService<IStore>();
             StoreDTO store = storService.FindById(dto.IdStore);
             if (store != null && store.Disabled == false)
             {
@@ -1388,7 +1388,7 @@ namespace Ufida.T.ME.BP
             var persister = new NewDTOPersister();
 
             var oql = new OqlCommand() { StandardLevel = 2 };
-            var bankAccountSrv = ServiceFactory.getService() as IBankAccountService;
+            var bankAccountSrv = ServiceFactory.getService<IBankAccountService>();
 
             payment.IdbankAccount = bankAccountId;
             payment.BankAccount = bankAccountSrv.FindById(bankAccountId);
@@ -1674,7 +1674,7 @@ namespace Ufida.T.ME.BP
         {
             if (dto.IdMember == null)
                 return;
-            Ufida.T.ME.Interface.IMemberIntegral objIntegralService = ServiceFactory.getService() as Ufida.T.ME.Interface.IMemberIntegral;
+            Ufida.T.ME.Interface.IMemberIntegral objIntegralService = ServiceFactory.getService<Ufida.T.ME.Interface.IMemberIntegral>();
 
             if (dto.IdMemberType != null)
             {

@@ -19,8 +19,8 @@ namespace Ufida.T.ME.Service
 {
     public class MemberMBService : IMemberMB
     {
-        private ITxBusCommon com = ServiceFactory.getService() as ITxBusCommon;
-        private IParseSql parseSql = ServiceFactory.getService() as IParseSql;
+        private ITxBusCommon com = ServiceFactory.getService<ITxBusCommon>();
+        private IParseSql parseSql = ServiceFactory.getService<IParseSql>();
         private UserInfo _ctx = BusinessContext.Current.UserInfo;
         /// <summary>
         /// 本月新入会会员数明细数据

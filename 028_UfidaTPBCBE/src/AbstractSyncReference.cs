@@ -32,7 +32,7 @@ public class AbstractSyncReference : ISyncReference
     /// The voucher service is fetched once per instance, when the object is built, and reused for
     /// every select-field lookup.
     /// </summary>
-    protected IVoucherService iVoucherService = ServiceFactory.getService() as IVoucherService;
+    protected IVoucherService iVoucherService = ServiceFactory.getService<IVoucherService>();
 
 
     /// <summary>
@@ -119,7 +119,7 @@ public class AbstractSyncReference : ISyncReference
         oqlCommand.WithDetailData = false;
         Dictionary<string, object> contextParameters = new Dictionary<string, object>();
         contextParameters.Add("OqlCommand", oqlCommand);//语句存放到上下文信息中，减少一次oql解析操作
-        IBaseInfoService iBaseInfoService = ServiceFactory.getService() as IBaseInfoService;
+        IBaseInfoService iBaseInfoService = ServiceFactory.getService<IBaseInfoService>();
         var list = iBaseInfoService.Search(beSyncReferencedDTO, contextParameters);
         if (list.Count > 0)
         {
@@ -540,7 +540,7 @@ public class AbstractSyncReference : ISyncReference
 
     public void SyncEnum(IList<DTO> list)
     {
-        var enumService = ServiceFactory.getService() as IEnumService;
+        var enumService = ServiceFactory.getService<IEnumService>();
         if (list == null || list.Count < 1)
         {
             return;

@@ -26,7 +26,7 @@ namespace Ufida.T.PBC.BE
         /// <returns></returns>
         public static EnumItem GetWagePeriodByYM(int Year, int Month)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             // Year 2014 and month 5 give 2014*100+5 = 201405, so the enum code is always the
             // six-digit year-month with the month padded to two digits.
             string code = (Year * 100 + Month).ToString();
@@ -55,7 +55,7 @@ namespace Ufida.T.PBC.BE
         {
             DBSession dbSess = DBSessionFactory.getDBSession();
             StringBuilder oql = new StringBuilder();
-            IEnumService enumSvr = ServiceFactory.getService() as IEnumService;
+            IEnumService enumSvr = ServiceFactory.getService<IEnumService>();
             // Ordering by year then month, both descending, makes the single row the latest wage
             // period.
             oql.Append(" SELECT TOP 1 * FROM PBC_PieceWageSettle ORDER BY WagesYear DESC,WagesMonth DESC");
@@ -85,7 +85,7 @@ namespace Ufida.T.PBC.BE
         /// <returns></returns>
         public static EnumItem GetNextPeriodDtoByPeriod(EnumItem curPeriod)
         {
-            var enumService = ServiceFactory.getService() as IEnumService;
+            var enumService = ServiceFactory.getService<IEnumService>();
             // This assumes wage period items have consecutive numeric Ids, so the next period is
             // Id + 1; a non-numeric Id makes int.Parse throw.
             return enumService.getEnumItem((int.Parse(curPeriod.Id) + 1).ToString());
@@ -113,7 +113,7 @@ namespace Ufida.T.PBC.BE
         /// <returns></returns>
         public static PeriodDTO GetPeriodDtoByDate(DateTime inDate)
         {
-            IPeriodService periodSvr = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodSvr = ServiceFactory.getService<IPeriodService>();
             return periodSvr.GetPeriodInfo(inDate);
         }
 
@@ -125,7 +125,7 @@ namespace Ufida.T.PBC.BE
         /// <returns></returns>
         public static PeriodDTO GetPeriodInfoByYearAndMonth(int year, int month)
         {
-            IPeriodService periodSvr = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodSvr = ServiceFactory.getService<IPeriodService>();
             PeriodDTO periodDto = new PeriodDTO();
             // The out argument replaces the DTO created above, so the service's result, possibly
             // null, is what goes on.
@@ -176,7 +176,7 @@ namespace Ufida.T.PBC.BE
         /// <returns></returns>
         public static EnumItem GetEnumItemByID(string itemid)
         {
-            IEnumService enumSvr = ServiceFactory.getService() as IEnumService;
+            IEnumService enumSvr = ServiceFactory.getService<IEnumService>();
             return (EnumItem)enumSvr.getEnumItem(itemid);
         }
     }

@@ -27,7 +27,7 @@ namespace Ufida.T.PR.BE
         public static void SyncReferenceProperties(List<SalesPromotionParameterDTO> sendDTOList, DTO DTOType, string IDFiledName, string PropertyName)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService Service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService Service = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionParameterDTO p in sendDTOList)
             {
@@ -66,7 +66,7 @@ namespace Ufida.T.PR.BE
         public static void SyncReferenceProperties(List<SalesPromotionParameterDTO> sendDTOList, DTO DTOType, string IDFiledName, string PropertyName, DefaultSelectField defaultObjSelectField)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService Service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService Service = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionParameterDTO p in sendDTOList)
             {
@@ -82,7 +82,7 @@ namespace Ufida.T.PR.BE
         public static void SyncReferenceProperties(List<SalesPromotionParameterDTO> sendDTOList, Dictionary<string, string> dicBaseRefSelectFields)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService Service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService Service = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionParameterDTO p in sendDTOList)
             {
@@ -148,7 +148,7 @@ namespace Ufida.T.PR.BE
         public static void SyncInventoryReferenceProperties(List<SalesPromotionDetailDTO> sendDTOList)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService Service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService Service = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             //1.获取表体的货品信息
             foreach (SalesPromotionDetailDTO p in sendDTOList)
@@ -164,7 +164,7 @@ namespace Ufida.T.PR.BE
         public static void SyncStoreReferenceProperties(List<SalesPromotionParameterDTO> sendDTOList)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService Service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService Service = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionParameterDTO p in sendDTOList)
             {
@@ -250,7 +250,7 @@ namespace Ufida.T.PR.BE
         public static void SyncDepartmentReferenceProperties(List<SalesPromotionCustomerDTO> sendDTOList)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherService = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionCustomerDTO p in sendDTOList)
             {
@@ -269,7 +269,7 @@ namespace Ufida.T.PR.BE
         public static void SyncPersonReferenceProperties(List<SalesPromotionCustomerDTO> sendDTOList)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherService = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionCustomerDTO p in sendDTOList)
             {
@@ -288,7 +288,7 @@ namespace Ufida.T.PR.BE
         public static void SyncMemberTypeReferenceProperties(List<SalesPromotionMemberTypeDTO> sendDTOList)
         {
             IList<DTO> tempList = new List<DTO>();
-            IVoucherService voucherService = ServiceFactory.getService() as IVoucherService;
+            IVoucherService voucherService = ServiceFactory.getService<IVoucherService>();
             AbstractSyncReference syncRef = new AbstractSyncReference();
             foreach (SalesPromotionMemberTypeDTO p in sendDTOList)
             {

@@ -404,6 +404,6 @@ namespace Ufida.T.PR.BE
             base.SyncReferenceProperty(dtoList, new Ufida.T.AA.DR.DTO.MemberTypeDTO(), "Idmembertype", tmpRefName, MemberTypeRefField);
         }
 
-		private Ufida.T.EAP.Interface.IVoucherService srv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Interface.IVoucherService;		
+		private Ufida.T.EAP.Interface.IVoucherService srv = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Interface.IVoucherService>();		
 	}
 }

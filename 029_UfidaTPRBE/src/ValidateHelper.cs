@@ -31,7 +31,7 @@ namespace Ufida.T.PR.BE
         {
             UserInfo userInfo = TPContext.Current.User;
 
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
 
             PeriodDTO periodDTO = new PeriodDTO();
             IList<PeriodDTO> currentPeriodList = new List<PeriodDTO>();
@@ -82,7 +82,7 @@ namespace Ufida.T.PR.BE
             string[] functionNameArray = fuctionNameMap[dtoName].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
 
             IList<AccInformationDTO> accInfoList = new List<AccInformationDTO>();
-            IFunctionEnable service = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable service = ServiceFactory.getService<IFunctionEnable>();
             for (int i = 0, len = functionNameArray.Length; i < len; ++i)
             {
                 AccInformationDTO accInfo = service.GetAccountInfo("SM", functionNameArray[i]);
@@ -117,7 +117,7 @@ namespace Ufida.T.PR.BE
         {
             UserInfo userInfo = BusinessContext.Current.UserInfo;
 
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
 
             PeriodDTO periodDTO = new PeriodDTO();
             IList<PeriodDTO> currentPeriodList = new List<PeriodDTO>();
@@ -196,7 +196,7 @@ namespace Ufida.T.PR.BE
         /// <param name="name">功能名</param>
         public static bool IsFunctionEnable(string sysId, string name)
         {
-            AccInformationDTO accInfo = (ServiceFactory.getService() as IFunctionEnable).GetAccountInfo(sysId, name);
+            AccInformationDTO accInfo = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo(sysId, name);
             if (accInfo != null)
             {
                 if (accInfo.idEnablePeriod.ToString() != string.Empty

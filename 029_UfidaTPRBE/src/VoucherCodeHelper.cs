@@ -23,7 +23,7 @@ namespace Ufida.T.PR.BE
             get
             {
                 if (_voucherTypeSrv == null)
-                    _voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+                    _voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
 
                 return _voucherTypeSrv;
             }

@@ -618,7 +618,7 @@ namespace Ufida.T.PR.BP
                 solution.QueryDetailKeys.Add(queryPromotionDetailParameterDTO.DetailKey);
                 return true;
             }
-            IInventoryService iInventoryService = ServiceFactory.getService() as IInventoryService;
+            IInventoryService iInventoryService = ServiceFactory.getService<IInventoryService>();
             // Loads the inventory record onto detailParam for its IsBatch and IsQualityPeriod
             // flags. A null result here throws when the flags are read.
             detailParam.Inventory = iInventoryService.FindById(detailParam.IdInventory);
@@ -731,7 +731,7 @@ namespace Ufida.T.PR.BP
         private bool MeetPrBatchFull(SolutionDTO solution, QueryPromotionDetailParameterDTO detailParam, DateTime voucherDate)
         {
             // This repeats the inventory lookup that MeetPrBatchSingle may also make.
-            IInventoryService iInventoryService = ServiceFactory.getService() as IInventoryService;
+            IInventoryService iInventoryService = ServiceFactory.getService<IInventoryService>();
             detailParam.Inventory = iInventoryService.FindById(detailParam.IdInventory);
 
             InventoryInfoDTO curInventory;

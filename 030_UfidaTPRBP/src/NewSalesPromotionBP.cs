@@ -172,7 +172,7 @@ namespace Ufida.T.PR.BP
             {
                 return new List<SalesPromotionDTO>();
             }
-            IPartnerService partnerService = ServiceFactory.getService() as IPartnerService;
+            IPartnerService partnerService = ServiceFactory.getService<IPartnerService>();
             PartnerDTO customerDto = partnerService.FindById(idCustomer);
 
             // Each scope is taken from the promotion's PromotionCustomer setting. A promotion

@@ -30,7 +30,7 @@ namespace Ufida.T.PR.BP
         protected List<SalesPromotionDTO> _allPromotionList;
         public List<SalesPromotionDTO> AllPromotionList//促销方案列表
         { get { return _allPromotionList; } }
-        private readonly IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private readonly IEnumService enumService = ServiceFactory.getService<IEnumService>();
         /// <summary>
         /// 过滤门店匹配促销活动
         /// </summary>

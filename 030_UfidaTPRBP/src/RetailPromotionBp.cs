@@ -1112,7 +1112,7 @@ namespace Ufida.T.PR.BP
         /// The stopwatch is shared by every method of the instance and restarted before each timed
         /// query, so one instance should not time overlapping calls.
         /// </summary>
-        private readonly ICacheService iCacheService = ServiceFactory.getService() as ICacheService;
+        private readonly ICacheService iCacheService = ServiceFactory.getService<ICacheService>();
         private readonly System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
 
         private readonly int LIMIT_PROMOTION_QTY = 10;

@@ -476,7 +476,7 @@ namespace Ufida.T.PR.BP
 
         private void ExecSelfFullGift(RetailPromotionReturnDTO returnDTO, List<RetailDetailDTO> giftRetailDetailList, RetailDTO retailDTO)
         {
-            INewRetail newRetailService = ServiceFactory.getService() as INewRetail;
+            INewRetail newRetailService = ServiceFactory.getService<INewRetail>();
             foreach (RetailDetailDTO retailDetail in returnDTO.RetailDetails)
             {
                 // Receipt lines get the promotion applied before gift conversion; ConvertToGift
@@ -538,7 +538,7 @@ namespace Ufida.T.PR.BP
         private void ConvertToGift(RetailPromotionReturnDTO returnDTO, List<RetailDetailDTO> giftRetailDetailList,
             RetailDTO retailDTO)
         {
-            INewRetail newRetailService = ServiceFactory.getService() as INewRetail;
+            INewRetail newRetailService = ServiceFactory.getService<INewRetail>();
             foreach (RetailDetailDTO giftRetail in giftRetailDetailList)
             {
                 // Gift lines are found by Code in the current receipt; a line with no match or a

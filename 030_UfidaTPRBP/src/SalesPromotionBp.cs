@@ -66,7 +66,7 @@ namespace Ufida.T.PR.BP
         {
             int modifyDefValue = 1;
             string[] strDefault = args.ToString().Split('|');
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService<IEnumService>();
 
             SalesPromotionDTO defDto = base.GetInstance((object)strDefault[0]);
 
@@ -205,7 +205,7 @@ namespace Ufida.T.PR.BP
         /// <param name="property"></param>
         public AccInformationDTO GetProperty(string sysId, string property)
         {
-            IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO infoDTO = null;
             if (accountOptionService != null)
             {
@@ -314,7 +314,7 @@ namespace Ufida.T.PR.BP
         public override void ValidateUpdate(SalesPromotionDTO dto)
         {
             base.ValidateUpdate(dto);
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             string vouchertypecode = Ufida.T.PR.BE.VoucherHelper.GetVoucherTypeCode(dto.PromotionType.Code);
             //该单据类型是否需要审核
             bool isNeedAudit = null != voucherTypeService && voucherTypeService.IsNeedAudit(vouchertypecode);
@@ -529,7 +529,7 @@ namespace Ufida.T.PR.BP
                 if (detail.Idinventory != null && detail.Idunit != null)
                 {
                     //获取当前商品的零售价
-                    IPriceStrategyService priceStrategyService = ServiceFactory.getService() as IPriceStrategyService;
+                    IPriceStrategyService priceStrategyService = ServiceFactory.getService<IPriceStrategyService>();
                     if (priceStrategyService != null)
                     {
                         decimal? retailPrice = priceStrategyService.GetInventoryRetailPrice(detail.Idinventory, detail.Idunit);
@@ -568,7 +568,7 @@ namespace Ufida.T.PR.BP
                     if (multiDetail.Idinventory != null && multiDetail.Idunit != null)
                     {
                         //获取当前商品的零售价
-                        IPriceStrategyService priceStrategyService = ServiceFactory.getService() as IPriceStrategyService;
+                        IPriceStrategyService priceStrategyService = ServiceFactory.getService<IPriceStrategyService>();
                         if (priceStrategyService != null)
                         {
                             decimal? retailPrice = priceStrategyService.GetInventoryRetailPrice(multiDetail.Idinventory, multiDetail.Idunit);
@@ -608,7 +608,7 @@ namespace Ufida.T.PR.BP
                 if (item.Idinventory != null && item.Idunit != null)
                 {
                     //获取当前商品的零售价
-                    IPriceStrategyService priceStrategyService = ServiceFactory.getService() as IPriceStrategyService;
+                    IPriceStrategyService priceStrategyService = ServiceFactory.getService<IPriceStrategyService>();
                     if (priceStrategyService != null)
                     {
                         decimal? retailPrice = priceStrategyService.GetInventoryRetailPrice(item.Idinventory, item.Idunit);
@@ -767,7 +767,7 @@ namespace Ufida.T.PR.BP
                 throw new BusinessException("PR_SalesPromotion_00054");
             }
 
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             string voucherTypeCode = VoucherHelper.GetVoucherTypeCode(dto.PromotionType.Code);            
             //该单据类型是否需要审核
             if (voucherTypeService == null || !voucherTypeService.IsNeedAudit(voucherTypeCode))
@@ -1181,7 +1181,7 @@ namespace Ufida.T.PR.BP
 
             CheckSave(dto);
 
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             string vouchertypecode = Ufida.T.PR.BE.VoucherHelper.GetVoucherTypeCode(dto.PromotionType.Code);            
             //该单据类型是否需要审核
             if (voucherTypeService == null || !voucherTypeService.IsNeedAudit(vouchertypecode))
@@ -1205,7 +1205,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto"></param>
         private void CheckDelete(SalesPromotionDTO dto)
         {
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             string vouchertypecode = VoucherHelper.GetVoucherTypeCode(dto.PromotionType.Code);            
             //该单据类型是否需要审核
             bool isNeedAudit = null != voucherTypeService && voucherTypeService.IsNeedAudit(vouchertypecode);
@@ -1297,7 +1297,7 @@ namespace Ufida.T.PR.BP
         private void CheckUnaudit(SalesPromotionDTO dto)
         {
             CheckAudit(dto);
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             string vouchertypecode = VoucherHelper.GetVoucherTypeCode(dto.PromotionType.Code);            
             //该单据类型是否需要审核
             if (voucherTypeService != null && voucherTypeService.IsNeedAudit(vouchertypecode))
@@ -1370,7 +1370,7 @@ namespace Ufida.T.PR.BP
         {
             bool isHasRight = false;
 
-            var service = ServiceFactory.getService() as IHoldFunctionAuthService;
+            var service = ServiceFactory.getService<IHoldFunctionAuthService>();
             if (service != null)
             {
                 isHasRight = service.IsHasHoldFunctionAuth(userId, menuCode, privilegeName);
@@ -1795,7 +1795,7 @@ namespace Ufida.T.PR.BP
             DataTable dt = DBSessionFactory.getDBSession().findDataTable(sql);
             if (dt != null && dt.Rows.Count > 0)
             {
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 if (dt.Rows[0]["cashbackway"].ToString().Equals("2113", StringComparison.OrdinalIgnoreCase))
                 {                    
                     string id = dt.Rows[0]["id"].ToString();
@@ -1908,7 +1908,7 @@ namespace Ufida.T.PR.BP
             DataTable dt = DBSessionFactory.getDBSession().findDataTable(sql);
             if (dt != null && dt.Rows.Count > 0)
             {
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 if (dt.Rows[0]["cashbackway"].ToString().Equals("2113", StringComparison.OrdinalIgnoreCase))
                 {
                     string id = dt.Rows[0]["id"].ToString();
@@ -2114,7 +2114,7 @@ namespace Ufida.T.PR.BP
                     string key;
                     //dto
                     SaleSingleCashBackReturnDTO dto = new SaleSingleCashBackReturnDTO();
-                    IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumService = ServiceFactory.getService<IEnumService>();
                     //拼接key
                     string tmpQuantity = string.Format("{0:F" + dec.ToString() + "}", decimal.Parse(dr["quantity"].ToString()));
                     key = dr["idinventory"].ToString() + "," + dr["idunit"].ToString() + "," + tmpQuantity;
@@ -2220,7 +2220,7 @@ namespace Ufida.T.PR.BP
             string tmpVoucherDate = TPDateTime.ToSQL(queryDto.VoucherDate);
             sb.Append("Insert into " + tmpTable + "(idinventory,idunit,quantity,Batch,DueDate,ProductionDate,VoucherDate)");
             bool isFirst = true;
-            IInventoryService invServ = ServiceFactory.getService() as IInventoryService;
+            IInventoryService invServ = ServiceFactory.getService<IInventoryService>();
             List<InventoryDTO> inventoryDTOList = new List<InventoryDTO>();
             if (queryDto.Details.Any())
             {
@@ -2335,7 +2335,7 @@ namespace Ufida.T.PR.BP
                     Guid newGuid = Guid.NewGuid();
                     string key = newGuid.ToString();
                     SaleSingleCashBackReturnDTO dto = new SaleSingleCashBackReturnDTO();
-                    IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                    IEnumService enumService = ServiceFactory.getService<IEnumService>();
                     
                     dto.ID = dr["idSalesPromotion"];
                     dto.Code = dr["code"].ToString();
@@ -2490,7 +2490,7 @@ namespace Ufida.T.PR.BP
             }
             string sql = "select " + selectedFields + " from AA_InventoryEntity where " + wheresql;
             DataTable dt = DBSessionFactory.getDBSession().findDataTable(sql.ToString());
-            var inventoryService = ServiceFactory.getService() as IInventoryService;
+            var inventoryService = ServiceFactory.getService<IInventoryService>();
             foreach (DataRow dr in dt.Rows)
             {
                 InventoryDTO dto = new InventoryDTO();
@@ -2578,7 +2578,7 @@ namespace Ufida.T.PR.BP
             DataTable dt = DBSessionFactory.getDBSession().findDataTable(sql);
             if (dt != null && dt.Rows.Count > 0)
             {
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 dto.Idinventory = dt.Rows[0]["idinventory"];
 
                 Dictionary<string, object> dicID = new Dictionary<string, object>();
@@ -2726,7 +2726,7 @@ namespace Ufida.T.PR.BP
                         }
                         else
                         {
-                            InventoryDTO inventoryDTO = (ServiceFactory.getService() as IInventoryService).FindById(item.IdInventory);
+                            InventoryDTO inventoryDTO = (ServiceFactory.getService<IInventoryService>()).FindById(item.IdInventory);
                             if(!string.IsNullOrEmpty(idInventoryClass))
                             {
                                 if(inventoryDTO.IdinventoryClass!=null)
@@ -3950,9 +3950,9 @@ namespace Ufida.T.PR.BP
         /// <returns></returns>
         public IList<PartnerDTO> GetPartnerDTO(object IdMarketingOrgan)
         {
-            IPartnerService partnerService = ServiceFactory.getService() as IPartnerService;
-            IPartnerClassService partnerClassService = ServiceFactory.getService() as IPartnerClassService;
-            IMarketingOrganService mService = ServiceFactory.getService() as IMarketingOrganService;
+            IPartnerService partnerService = ServiceFactory.getService<IPartnerService>();
+            IPartnerClassService partnerClassService = ServiceFactory.getService<IPartnerClassService>();
+            IMarketingOrganService mService = ServiceFactory.getService<IMarketingOrganService>();
             List<PartnerDTO> result = new List<PartnerDTO>();
             PartnerDTO partner = null;
             string vil = string.Empty;
@@ -4113,9 +4113,9 @@ namespace Ufida.T.PR.BP
         public List<string> getAuthIdsInfo(string archivesId)
         {
             List<string> auth = new List<string>();
-            if (!(ServiceFactory.getService() as IRowAuthService).IsControlArchivesAuth(UserInfo.UserID, archivesId))
+            if (!(ServiceFactory.getService<IRowAuthService>()).IsControlArchivesAuth(UserInfo.UserID, archivesId))
             {
-                string rowAuth = (ServiceFactory.getService() as IHoldRowAuthService).GetRowAuth(UserInfo.UserID, archivesId);
+                string rowAuth = (ServiceFactory.getService<IHoldRowAuthService>()).GetRowAuth(UserInfo.UserID, archivesId);
                 if (!string.IsNullOrEmpty(rowAuth) && rowAuth != " 1=1" && rowAuth != string.Empty)
                 {
                     UFTable ufTable = DBSessionFactory.getDBSession().findTable(rowAuth);

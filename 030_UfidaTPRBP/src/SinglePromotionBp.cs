@@ -643,7 +643,7 @@ namespace Ufida.T.PR.BP
         {
             bool result = false;
             RetailPromotionReturnDTO dto = null;
-            var retail = EAP.Aop.ServiceFactory.getService() as INewRetail;
+            var retail = EAP.Aop.ServiceFactory.getService<INewRetail>();
             // Lines are grouped by inventory and unit, so cash-back is matched once for each
             // item/unit pair, and the quantities of repeated lines count together.
             var words = _retailDTO.RetailDetails.GroupBy(c => SafeConvert.SafeString(c.Idinventory) + "_" + SafeConvert.SafeString(c.Idunit)).ToList();

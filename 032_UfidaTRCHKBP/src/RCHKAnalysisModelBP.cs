@@ -194,7 +194,7 @@ namespace Ufida.T.RCHK.BP
         private string FormatMemberValue(string content, RCHKMemberDTO memberDTO)
         {
             //数量格式化
-            var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            var service = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO accInformation = service.GetAccountInfo("UA", "QuantityPrecision");
             string format_content = content;
             if (memberDTO.ValueType.Equals("AMOUNT"))

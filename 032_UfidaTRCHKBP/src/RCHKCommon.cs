@@ -116,7 +116,7 @@ namespace Ufida.T.RCHK.BP
         /// </summary>
         public static void UpdateLastViewTime()
         {
-            var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            var service = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO lastViewTime = service.GetAccountInfo("RCHK", "RCHK_LastViewTime");
             DateTime time;
             if (!string.IsNullOrEmpty(lastViewTime?.Value)

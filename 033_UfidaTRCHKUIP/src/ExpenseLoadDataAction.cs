@@ -9,7 +9,7 @@ namespace Ufida.T.RCHK.UIP
     public class ExpenseLoadDataAction : AbsAction<YlfxRequestContext,YlfxLoadInfo>
     {
         public static bool isFirst = true;
-        private IRCHKReportService rCHKReportService = ServiceFactory.getService() as IRCHKReportService;
+        private IRCHKReportService rCHKReportService = ServiceFactory.getService<IRCHKReportService>();
 
         protected override void ExternalExcute(YlfxRequestContext paras)
         {
@@ -18,7 +18,7 @@ namespace Ufida.T.RCHK.UIP
             if (paras.fromAction == "refresh")
             {
                 //执行数据池
-                IRCHKRun iRCHKRun = ServiceFactory.getService() as IRCHKRun;
+                IRCHKRun iRCHKRun = ServiceFactory.getService<IRCHKRun>();
                 iRCHKRun.RCHKRunDataPool();
 
             }

@@ -18,7 +18,7 @@ namespace Ufida.T.RCHK.UIP {
         protected override void ExternalExcute(YlfxRequestContext paras)
         {
             // 权限检查
-            if(!(ServiceFactory.getService() as IHoldFunctionAuthService).IsHasAuth(LoginInfoHelper.GetUserID(), "RCHK1001", "Operation") ){
+            if(!(ServiceFactory.getService<IHoldFunctionAuthService>()).IsHasAuth(LoginInfoHelper.GetUserID(), "RCHK1001", "Operation") ){
                 throw new Exception("没有盈利分析操作权限！");
             }
             // ---报警线数据处理---
@@ -35,7 +35,7 @@ namespace Ufida.T.RCHK.UIP {
             // never a null one.
             if(paras.querySettingsKeys!=null)
             {
-                var _settingService = ServiceFactory.getService() as ISettingOperation;
+                var _settingService = ServiceFactory.getService<ISettingOperation>();
                 foreach (var key in paras.querySettingsKeys)
                 {
                     // The key checks are independent ifs, so a key matching none is skipped
@@ -91,7 +91,7 @@ namespace Ufida.T.RCHK.UIP {
             base.ReturnData = info;
         }
 
-        private IRCHKReportService reportService = ServiceFactory.getService() as IRCHKReportService;
+        private IRCHKReportService reportService = ServiceFactory.getService<IRCHKReportService>();
 
         /// <summary>
         /// Builds the expense-analysis initial data from the department init set plus the
@@ -110,6 +110,6 @@ namespace Ufida.T.RCHK.UIP {
             return set;
         }
 
-        private ISettingOperation settingService = ServiceFactory.getService() as ISettingOperation;
+        private ISettingOperation settingService = ServiceFactory.getService<ISettingOperation>();
     }
 }

@@ -12,14 +12,14 @@ namespace Ufida.T.RCHK.UIP
 {
     public class PersonGetSettingAction:AbsAction<YlfxRequestContext,YlfxLoadInfo>
     {
-        private IRCHKReportService reportService = (ServiceFactory.getService() as IRCHKReportService);
-        private ISettingOperation settingService = ServiceFactory.getService() as ISettingOperation;
+        private IRCHKReportService reportService = (ServiceFactory.getService<IRCHKReportService>());
+        private ISettingOperation settingService = ServiceFactory.getService<ISettingOperation>();
 
         public const string PersonAnalysisCode = "PersonAnalysis";
 
         protected override void ExternalExcute(YlfxRequestContext paras)
         {
-            var authService = ServiceFactory.getService() as EAP.Privilege.Interface.IHoldFunctionAuthService;
+            var authService = ServiceFactory.getService<EAP.Privilege.Interface.IHoldFunctionAuthService>();
             // Requires the "RCHK1003" Operation right; without it the exception reaches the client
             // as a runtime error.
             bool right = authService.IsHasAuth(BAP.Base.Util.LoginInfoHelper.GetUserID(), "RCHK1003", "Operation");

@@ -16,7 +16,7 @@ namespace Ufida.T.RCHK.UIP
             ReturnData = loadInfo;
             // Keywords are cached under the caller's session id at web-session level.
             string key = paras.sessionId;
-            var cacheservice = ServiceFactory.getService() as ICacheService;
+            var cacheservice = ServiceFactory.getService<ICacheService>();
             // An empty or missing keyword list leaves the existing cache entry unchanged.
             if (paras.searchKeywords != null && paras.searchKeywords.Count > 0)
             {

@@ -12,7 +12,7 @@ namespace Ufida.T.RCHK.UIP
             // The response is an empty load info; only the save side effect matters.
             NeedSerializerReturnData = true;
             ReturnData = loadInfo;
-            ISettingOperation s = ServiceFactory.getService() as ISettingOperation; 
+            ISettingOperation s = ServiceFactory.getService<ISettingOperation>(); 
             // Any failure in saving surfaces through Excute as an error message.
             s.PersonSaveSetting(paras);
         }

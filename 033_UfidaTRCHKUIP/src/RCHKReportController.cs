@@ -59,7 +59,7 @@ namespace Ufida.T.RCHK.UIP
             // Usage is recorded before the data is read, even if the read then fails.
             RecordActionByReport(name);
 
-            IRCHKReportService irpt = ServiceFactory.getService() as IRCHKReportService;
+            IRCHKReportService irpt = ServiceFactory.getService<IRCHKReportService>();
             string user = BusinessContext.Current.UserInfo.UserID;
             //用来保存指标类型
             var thisReport = irpt.GetReportByCode(name);
@@ -90,7 +90,7 @@ namespace Ufida.T.RCHK.UIP
         public List<Root> GetChartDataList(List<string> nameList, int type, string range, string selector)
         {
             List<Root> result = new List<Root>();
-            IRCHKReportService irpt = ServiceFactory.getService() as IRCHKReportService;
+            IRCHKReportService irpt = ServiceFactory.getService<IRCHKReportService>();
             // A null nameList throws; each name is loaded separately, in list order.
             foreach (string name in nameList)
             {
@@ -108,7 +108,7 @@ namespace Ufida.T.RCHK.UIP
 
             var jsonSer = new System.Web.Script.Serialization.JavaScriptSerializer();
 
-            IRCHKReportService irpt = ServiceFactory.getService() as IRCHKReportService;
+            IRCHKReportService irpt = ServiceFactory.getService<IRCHKReportService>();
 
             //2016/06/08 将快照转换为dto  注意200次问题
             RequestDto rdt = jsonSer.Deserialize<RequestDto>(data);
@@ -141,7 +141,7 @@ namespace Ufida.T.RCHK.UIP
         [ActionName("GetDetailSettings")]
         public List<Set> GetDetailSettings(string name)
         {
-            IRCHKReportService irpt = ServiceFactory.getService() as IRCHKReportService;
+            IRCHKReportService irpt = ServiceFactory.getService<IRCHKReportService>();
             List<Set> result = irpt.GetDetailSettings(name,"PC",1,int.MaxValue);
             return result;
         }
@@ -155,7 +155,7 @@ namespace Ufida.T.RCHK.UIP
         [ActionName("GetSettings")]
         public Dictionary<string, object> GetSettings(string reportName = "FundAnalysis")
         {
-            var reportService = ServiceFactory.getService() as IRCHKReportService;
+            var reportService = ServiceFactory.getService<IRCHKReportService>();
             // Reading settings also updates the last view time.
             reportService.UpdateLastViewTime();
             // All PC-layout settings are returned in a single page.
@@ -166,7 +166,7 @@ namespace Ufida.T.RCHK.UIP
         [ActionName("Refresh")]
         public bool Refresh()
         {
-            var run = ServiceFactory.getService() as IRCHKRun;
+            var run = ServiceFactory.getService<IRCHKRun>();
             return run.RCHKRunDataPool();
         }
 
@@ -174,7 +174,7 @@ namespace Ufida.T.RCHK.UIP
         public bool SaveTheme([FromBody]string data)
         {
             //2016/06/08 将快照转换为dto  注意200次问题
-            IRCHKReportService irpt = ServiceFactory.getService() as IRCHKReportService;
+            IRCHKReportService irpt = ServiceFactory.getService<IRCHKReportService>();
             var jsonSer = new System.Web.Script.Serialization.JavaScriptSerializer();
             RequestDto rdt = jsonSer.Deserialize<RequestDto>(data);
             String theme = rdt.theme;
@@ -238,7 +238,7 @@ namespace Ufida.T.RCHK.UIP
             string userName = BusinessContext.Current.UserInfo.UserName;
             string accNum = BusinessContext.Current.UserInfo.AccountNum;
 
-            IStatistic service = ServiceFactory.getService() as IStatistic;
+            IStatistic service = ServiceFactory.getService<IStatistic>();
             // No call is made for unmapped report names.
             if (!String.IsNullOrEmpty(funcID))
             {
@@ -266,7 +266,7 @@ namespace Ufida.T.RCHK.UIP
         [ActionName("YlfxGetSetting")]
         public ApiReturn YlfxGetSetting([FromBody]YlfxRequestContext paras)
         {
-            var reportService = ServiceFactory.getService() as IRCHKReportService;
+            var reportService = ServiceFactory.getService<IRCHKReportService>();
             // Like GetSettings, reading settings here updates the last view time.
             reportService.UpdateLastViewTime();
             return new ActionFacede().GetSetting(paras);

@@ -14,7 +14,7 @@ namespace Ufida.T.RCHK.UIP
       this.NeedSerializerReturnData = true;
       this.ReturnData = info;
       // The service is cast with as, so a non-matching service leaves srv null.
-      var srv = ServiceFactory.getService() as ISettingOperation;
+      var srv = ServiceFactory.getService<ISettingOperation>();
       srv.saveAllSetting(paras);
     }
 

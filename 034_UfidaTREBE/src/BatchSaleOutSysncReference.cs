@@ -20,7 +20,7 @@ namespace Ufida.T.RE.BE
         /// <summary>
         /// 查询服务,用于获取自定义显示项
         /// </summary>
-        private IVoucherService srv = ServiceFactory.getService() as IVoucherService;
+        private IVoucherService srv = ServiceFactory.getService<IVoucherService>();
 
         /// <summary>
         /// 同步引用属性

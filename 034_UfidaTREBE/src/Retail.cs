@@ -64,7 +64,7 @@ namespace Ufida.T.RE.BE
         /// <returns></returns>
         public override RetailDTO FindById(object id)
         {
-            IMember memberService = ServiceFactory.getService() as IMember;
+            IMember memberService = ServiceFactory.getService<IMember>();
             RetailDTO result = this.FindById(id, false);
             SyncReferenceHelper.SyncReferenceProperty(result, null);
             //解密会员储值余额

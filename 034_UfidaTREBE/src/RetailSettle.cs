@@ -288,7 +288,7 @@ namespace Ufida.T.RE.BE
 
             bool par010301 = base.BusinessContext.AuditProcessTable["ARAP01"];
             bool par0301 = base.BusinessContext.AuditProcessTable["ARAP0301"];
-            IEnumService srv = ServiceFactory.getService() as IEnumService;
+            IEnumService srv = ServiceFactory.getService<IEnumService>();
 
             // Auto-settle applies only when neither ARAP audit process is enabled, the receivable
             // and stored-value amounts are not both negative, and the stored-value condition above

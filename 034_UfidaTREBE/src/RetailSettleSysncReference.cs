@@ -12,7 +12,7 @@ namespace Ufida.T.RE.BE
 {
     public class RetailSettleSysncReference : AbstractSyncReference
     {
-        private IVoucherService srv = ServiceFactory.getService() as IVoucherService;
+        private IVoucherService srv = ServiceFactory.getService<IVoucherService>();
 
         /// <summary>
         /// Fills header reference properties for the new and old voucher together, then, when

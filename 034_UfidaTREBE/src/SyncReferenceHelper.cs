@@ -70,7 +70,7 @@ namespace Ufida.T.RE.BE
             }
 
             //获取引用数据
-            IVoucherService service = ServiceFactory.getService() as IVoucherService;
+            IVoucherService service = ServiceFactory.getService<IVoucherService>();
             var abrEntity = new AbstractSyncReference();
 
             //存货

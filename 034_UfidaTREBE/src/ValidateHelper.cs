@@ -28,10 +28,10 @@ namespace Ufida.T.RE.BE
         {
             #region 验证营业终结
             //调用期间的接口
-            var periodSer = ServiceFactory.getService() as IPeriodService;
+            var periodSer = ServiceFactory.getService<IPeriodService>();
 
             var periodInfo = new PeriodDTO();
-            var accService = ServiceFactory.getService() as IAccountOptionService;
+            var accService = ServiceFactory.getService<IAccountOptionService>();
             // Read up front. Only used to decide whether a closed franchise retail settle is still
             // rejected.
             AccInformationDTO accInfo = accService.GetAccountInfo("RE", "NotCheckFranchiseRetailOrder");
@@ -105,7 +105,7 @@ namespace Ufida.T.RE.BE
             // NetShop is added after them.
             string[] strModuleAcc = dictModuleAccount[dtoName].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
             IList<AccInformationDTO> accInformationList = new List<AccInformationDTO>();
-            var funcEnbaleService = ServiceFactory.getService() as IFunctionEnable;
+            var funcEnbaleService = ServiceFactory.getService<IFunctionEnable>();
             for (int i = 0, ct = strModuleAcc.Length; i < ct; i++)
             {
                 AccInformationDTO accInformation = funcEnbaleService.GetAccountInfo("SM", strModuleAcc[i]);
@@ -138,7 +138,7 @@ namespace Ufida.T.RE.BE
         public static void CheckVoucherDate(DTO dto)
         {
             //调用期间的接口
-            var periodSer = ServiceFactory.getService() as IPeriodService;
+            var periodSer = ServiceFactory.getService<IPeriodService>();
 
             var periodInfo = new PeriodDTO();
             // VoucherDate must be a non-null DateTime or this cast throws.

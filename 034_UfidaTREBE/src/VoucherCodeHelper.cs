@@ -17,7 +17,7 @@ namespace Ufida.T.RE.BE
             {
                 if (_voucherTypeSrv == null)
                 {
-                    _voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+                    _voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
                 }
                 return _voucherTypeSrv;
             }

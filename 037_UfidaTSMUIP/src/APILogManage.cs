@@ -22,7 +22,7 @@ namespace Ufida.T.SM.UIP
     public class APILogManageController : VoucherListController<IVoucherService<DTO>, DTO>
     {
 
-        private IOpanAPILog logService = (IOpanAPILog)ServiceFactory.getService();
+        private IOpanAPILog logService = ServiceFactory.getService<IOpanAPILog>();
         protected override void InitTemplateInfo()
         {
             base.InitTemplateInfo();
@@ -53,7 +53,7 @@ namespace Ufida.T.SM.UIP
                 refUserID.Value = allEnum.Id;
                 refUserID.Text = allEnum.Name;
 
-                var dataset = ((IOperationLogService)ServiceFactory.getService()).GetFilterAllCategory(true);
+                var dataset = (ServiceFactory.getService<IOperationLogService>()).GetFilterAllCategory(true);
                 if (dataset == null)
                 {
                     return;
@@ -154,7 +154,7 @@ namespace Ufida.T.SM.UIP
             {
                 clientname = metlengh[1];
             }
-            ISystemRunTime RunService = ServiceFactory.getService() as ISystemRunTime;
+            ISystemRunTime RunService = ServiceFactory.getService<ISystemRunTime>();
             switch (method.ToLower())
             {
                 case "isexprised":
@@ -195,7 +195,7 @@ namespace Ufida.T.SM.UIP
 
         private void SetUserInfo()
         {
-            IAccount svr = (IAccount)ServiceFactory.getService();
+            IAccount svr = ServiceFactory.getService<IAccount>();
             var user = InitUserInfo();
             svr.SetSession(user);
         }
@@ -208,7 +208,7 @@ namespace Ufida.T.SM.UIP
             string ac = "000";
             int major = 2008;
             int minor = 8;
-            IBuildInfo infoService = ServiceFactory.getService() as IBuildInfo;
+            IBuildInfo infoService = ServiceFactory.getService<IBuildInfo>();
             UserInfo info = new UserInfo(us, pw, ds, dt, ac, major, minor)
             {
                 IsAdmin = true,

@@ -344,7 +344,7 @@ public class OptionsPage
     /// <returns>页面是否可同时</returns>
     public static bool GetPageVisible(AccountEnum aEnum)
     {
-        IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+        IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
         if (aEnum == AccountEnum.FunctionEnabledSetModel)
         { return true; }
         else if (aEnum == AccountEnum.OptionsModel)
@@ -390,7 +390,7 @@ public class OptionsPage
     public static int OptionsValidate(AccountEnum AE)
     {
         int x = 1;
-        DeploymentType deploymentType =(ServiceFactory.getService() as ISystemRunTime).GetDeploymentType();
+        DeploymentType deploymentType =(ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType();
         if (AE == AccountEnum.FunctionEnabledSetModel)//功能启用
         {
             AccountManager.GetSetupVersion();
@@ -450,7 +450,7 @@ public class OptionsPage
                     list.Add(item.Name);
                 }
             }
-            IAccountOptionService servive = (IAccountOptionService)ServiceFactory.getService();
+            IAccountOptionService servive = ServiceFactory.getService<IAccountOptionService>();
             names = servive.GetSetName(list);
         }
         return names;
@@ -466,7 +466,7 @@ public class OptionsPage
             if (currentVersionType.HasValue && currentVersionType.HasValue)
                 return currentVersionType.Value;
 
-            var buildInfoService = ServiceFactory.getService() as IBuildInfo;
+            var buildInfoService = ServiceFactory.getService<IBuildInfo>();
             currentVersionType = buildInfoService.GetProductBuildInfo().VersionType;
             return currentVersionType.Value;
         }
@@ -478,7 +478,7 @@ public class OptionsPage
 
     public static DeploymentType GetDeployment()
     {
-        return (ServiceFactory.getService() as ISystemRunTime).GetDeploymentType();
+        return (ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType();
     }
 
     /// <summary>
@@ -489,7 +489,7 @@ public class OptionsPage
     {
         IList<Ufida.T.SM.AccountInfo.DTO.AccInformationDTO> infos = (IList<Ufida.T.SM.AccountInfo.DTO.AccInformationDTO>)AccountValue.GetAccount(AccountEnum.FunctionEnabledSetModel);
         IList<string> names = new List<string>();
-        IFunctionEnable service = ServiceFactory.getService() as IFunctionEnable;
+        IFunctionEnable service = ServiceFactory.getService<IFunctionEnable>();
         //判断账套信息是否为空
         if (infos != null)
         {
@@ -508,7 +508,7 @@ public class OptionsPage
                     list.Add(item.Name);
                 }
             }
-            IAccountOptionService servive = (IAccountOptionService)ServiceFactory.getService();
+            IAccountOptionService servive = ServiceFactory.getService<IAccountOptionService>();
             names = servive.GetSetName(list);
         }
         return names;
@@ -549,11 +549,11 @@ public class OptionsPage
                     if (string.IsNullOrEmpty(businessInfo.BuyInfos) || businessInfo.VersionType == null)
                     {
                         string msg;
-                        ISaasAuthentication sAuth = ServiceFactory.getService() as ISaasAuthentication;
+                        ISaasAuthentication sAuth = ServiceFactory.getService<ISaasAuthentication>();
                         businessInfo.VersionType = sAuth.GetVersionType(businessInfo.CardNo, businessInfo.CDKey, out msg);
                     }
                     isTPlusPop = businessInfo.VersionType == VersionTypeEnum.U8CTP_150;
-                    IBuildInfo buildInfoService = ServiceFactory.getService() as IBuildInfo;
+                    IBuildInfo buildInfoService = ServiceFactory.getService<IBuildInfo>();
                     ProductBuildInfo productBuildInfo = buildInfoService.GetProductBuildInfo();
                     if (productBuildInfo.VersionType != businessInfo.VersionType.Value
                         || productBuildInfo.ProductFlag != businessInfo.VersionType.ToString())
@@ -561,12 +561,12 @@ public class OptionsPage
                         buildInfoService.SetProductVersion(businessInfo.VersionType.Value);
                     }
                     user.VersionType = CurrentVersion = businessInfo.VersionType.Value;
-                    var session = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+                    var session = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
                     session.SetSession(user);
                     return isTPlusPop.Value;
                 }
             }
-            var currentVersion = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().VersionType;
+            var currentVersion = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
             isTPlusPop = currentVersion == VersionTypeEnum.U8CTP_150;
             return isTPlusPop.Value;
         }
@@ -582,7 +582,7 @@ public class OptionsPage
     /// <returns></returns>
     private static bool IsDechRds()
     {
-        var accountService = ServiceFactory.getService() as IAccountService;
+        var accountService = ServiceFactory.getService<IAccountService>();
         return accountService.IsDechRds();
     }
 
@@ -592,7 +592,7 @@ public class OptionsPage
         {
             return "dedicatedcloudhost";
         }
-        var deploymentStr = (ServiceFactory.getService() as IAppCrypto).Fetch("deployment");
+        var deploymentStr = (ServiceFactory.getService<IAppCrypto>()).Fetch("deployment");
 
         return deploymentStr;
     }
@@ -603,7 +603,7 @@ public class OptionsPage
     /// <returns></returns>
     public static string GetSpecialEditionType()
     {
-        var productBuildInfo = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo();
+        var productBuildInfo = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
         var productCode = productBuildInfo.ProductFlag;
         string isSpEdition = Convert.ToString(productBuildInfo.SpecialEdition).ToLower();
         log.Warn("获取当前版本GetSpecialEditionType_" + isSpEdition);

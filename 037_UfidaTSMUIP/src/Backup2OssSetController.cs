@@ -14,7 +14,7 @@ namespace Ufida.T.SM.UIP
 {
     class Backup2OssSetController : TApiControllerBase
     {
-        private IBackup2OssSet backup2OssService = ServiceFactory.getService() as IBackup2OssSet;
+        private IBackup2OssSet backup2OssService = ServiceFactory.getService<IBackup2OssSet>();
 
         /// <summary>
         /// 保存数据

@@ -30,7 +30,7 @@ namespace Ufida.T.SM.UIP
 
                 string strWhere = " cState=100 ";
 
-                IAccount acc = ServiceFactory.getService() as IAccount;
+                IAccount acc = ServiceFactory.getService<IAccount>();
                 accountStructs = acc.GetAccountList(strWhere);
 
                 SendWarning(accountStructs);
@@ -73,7 +73,7 @@ namespace Ufida.T.SM.UIP
             }
 
             //发消息
-            IMessageCenterService msgService = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService msgService = ServiceFactory.getService<IMessageCenterService>();
             UFMessage message = new UFMessage();
             message.Subject = "TplusCloud 模版库预警！！";
             message.Body = GenerateMsgBody(popCnt, stdCnt, proCnt);
@@ -147,7 +147,7 @@ namespace Ufida.T.SM.UIP
             InitContext();
 
             List<string> cntList = new List<string>();
-            IAccount acc = ServiceFactory.getService() as IAccount;
+            IAccount acc = ServiceFactory.getService<IAccount>();
             Dictionary<string, int> dict = acc.GetDBInstanceAccount();
             foreach (KeyValuePair<string, int> item in dict)
             {
@@ -179,7 +179,7 @@ namespace Ufida.T.SM.UIP
                 if (totalRemain < 20)
                 {
                     sb.Append("请考虑增加rds资源！<br>");
-                    IMessageCenterService msgService = ServiceFactory.getService() as IMessageCenterService;
+                    IMessageCenterService msgService = ServiceFactory.getService<IMessageCenterService>();
                     UFMessage message = new UFMessage();
                     message.Subject = "TplusCloud Rds实例预警！！";
                     message.Body = sb.ToString();

@@ -45,14 +45,14 @@ namespace Ufida.T.SM.UIP
             // Both retail upload values come from Redis and are keyed by card number plus the
             // current account ID. They are read before the session is switched to the restored
             // set. A missing key gives null, and the retail upload step is then skipped.
-            ICacheService cacheService = ServiceFactory.getService() as ICacheService;
+            ICacheService cacheService = ServiceFactory.getService<ICacheService>();
             string cacheKey = busiInfo.CardNo + TPContext.Current.User.AccountID + "_UploadRdataFile";
             string _UploadRdataFile = cacheService.Get(cacheKey, DataType.String, CacheLevel.Redis)?.ToString();
             string cacheKey1 = busiInfo.CardNo + TPContext.Current.User.AccountID + "_UploadRdataCCBackupId";
             string _UploadRdataCCBackupId = cacheService.Get(cacheKey1, DataType.String, CacheLevel.Redis)?.ToString();
             #endregion
 
-            IAccount iAccountSrv = ServiceFactory.getService() as IAccount;
+            IAccount iAccountSrv = ServiceFactory.getService<IAccount>();
 
             int status = 0;
             string msg = string.Empty;
@@ -90,7 +90,7 @@ namespace Ufida.T.SM.UIP
             try
             {
 
-                IBuildInfo buildInfo = ServiceFactory.getService() as IBuildInfo;
+                IBuildInfo buildInfo = ServiceFactory.getService<IBuildInfo>();
                 if (acc2 != null && !string.IsNullOrEmpty(acc2.DsName))
                 {
                     #region 产品线校验
@@ -106,7 +106,7 @@ namespace Ufida.T.SM.UIP
                     #endregion
 
                     #region 是否是原企业的账套
-                    IAccountOptionService accOptionSvc = ServiceFactory.getService() as IAccountOptionService;
+                    IAccountOptionService accOptionSvc = ServiceFactory.getService<IAccountOptionService>();
 
                     // This is the enterprise database identifier. It is written to the set in
                     // every branch below that goes on.
@@ -151,7 +151,7 @@ namespace Ufida.T.SM.UIP
                                 if (model == "uprestore")
                                 {
                                     log.Warn($"1.1删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                                    (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                                    (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                                 }
                                 return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                             }
@@ -187,7 +187,7 @@ namespace Ufida.T.SM.UIP
                         if (model == "uprestore")
                         {
                             log.Warn($"1.2删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                            (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                            (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                         }
                         return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                     }
@@ -222,7 +222,7 @@ namespace Ufida.T.SM.UIP
                         try
                         {
                             log.Warn("6.0 开始进行版本升级后置：" + acc2.AccountID.ToString());
-                            var upgradeSrc = (Ufida.T.SM.Upgrade.Interface.IUpgrade)ServiceFactory.getService();
+                            var upgradeSrc = ServiceFactory.getService<Ufida.T.SM.Upgrade.Interface.IUpgrade>();
                             Ufida.T.SM.AccountInfo.DTO.UpgradeContext upgradeContext = new Ufida.T.SM.AccountInfo.DTO.UpgradeContext();
                             upgradeContext.CurrentAccDB = acc2.DsName;
                             upgradeContext.UpgradeInfo = upgradeSrc.GetProductInfo(upgradeContext.CurrentAccDB);
@@ -242,7 +242,7 @@ namespace Ufida.T.SM.UIP
                             if (model == "uprestore")
                             {
                                 log.Warn($"1.3删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                                (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                                (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                             }
                             return new { status = 0, msg = "执行后置出错：" + ex.Message, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
 
@@ -270,10 +270,10 @@ namespace Ufida.T.SM.UIP
                         status = 0;
                         msg = string.Format("产品版本是{0}，账套版本是{1}；需要购买对应版本的卡号和CDKey。", authVersion, acc2.Version);
                         log.Warn($"1.4删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                        (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                        (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                         return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                     }
-                    IUserService userService = ServiceFactory.getService() as IUserService;
+                    IUserService userService = ServiceFactory.getService<IUserService>();
                     // The existing user is looked up before the administrator is saved, so the
                     // branch below knows whether to update or create.
                     EAP.Privilege.UserDTO userDtoExt = userService.FindByNameMobileEmail(acc2.DsName, busiInfo.UserName);
@@ -344,8 +344,8 @@ namespace Ufida.T.SM.UIP
                     else
                     {
                         #region 启用新的云应用 原来云应用不存在
-                        Lanmeria.TP.EAP.Cloud.Interface.ICloudService cloudService = ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService;
-                        Lanmeria.TP.EAP.Cloud.Interface.ICloudAppService cloudAppService = ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudAppService;
+                        Lanmeria.TP.EAP.Cloud.Interface.ICloudService cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
+                        Lanmeria.TP.EAP.Cloud.Interface.ICloudAppService cloudAppService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudAppService>();
 
                         Lanmeria.TP.EAP.Cloud.DTO.CloudUserTokenDTO cloudToken = null;
 
@@ -407,9 +407,9 @@ namespace Ufida.T.SM.UIP
                     {
                         try
                         {
-                            IMenuService menuService = ServiceFactory.getService() as IMenuService;
+                            IMenuService menuService = ServiceFactory.getService<IMenuService>();
                             menuService.SetMenuVisibility("MTDataConfigAccountManage", false);
-                            ILinkerUserManageService linkerService = ServiceFactory.getService() as ILinkerUserManageService;
+                            ILinkerUserManageService linkerService = ServiceFactory.getService<ILinkerUserManageService>();
                             linkerService.ClearData();
                         }
                         catch (Exception ex)
@@ -438,17 +438,17 @@ namespace Ufida.T.SM.UIP
                     iAccountSrv.SyncAccountUserToSysDB(acc2.DsName);//增加账套同步用户到系统库
                     log.Warn("12.0 同步系统库User：" + acc2.AccountID.ToString());
                     //同步选项数据
-                    ISYSAccInformationService accOptionSrv = ServiceFactory.getService() as ISYSAccInformationService;
+                    ISYSAccInformationService accOptionSrv = ServiceFactory.getService<ISYSAccInformationService>();
                     accOptionSrv.AccInformationToSysDb(acc2.DsName, true);
                     log.Warn("12.1 同步选项数据完成");
 
                     //激活中加入默认账套
-                    IMultiCompanyClass companySrv = ServiceFactory.getService() as IMultiCompanyClass;
+                    IMultiCompanyClass companySrv = ServiceFactory.getService<IMultiCompanyClass>();
                     companySrv.AddToDefaultClass(acc2.AccountID.ToString(), acc2.AccountNum.ToString(), acc2.AccountName, busiInfo.CardNo);
                     log.Warn("13.0 激活 companySrv.AddToDefaultClass 结束");
 
                     //打印辅助设置
-                    (ServiceFactory.getService() as IBack).UpdatePrintAdditionalInfoForNewAcount(acc2.DsName);
+                    (ServiceFactory.getService<IBack>()).UpdatePrintAdditionalInfoForNewAcount(acc2.DsName);
                     log.Warn("14.0 打印辅助设置结束");
 
                     //生成默认字典，同步默认模板
@@ -470,7 +470,7 @@ namespace Ufida.T.SM.UIP
                     log.Warn("17.0 设置账套状态:" + acc2.AccountID.ToString());
                     //云化回收数据支持重新购买
                     log.Warn("17.1 停用用户:" + acc2.AccountID.ToString());
-                    var userService1 = ServiceFactory.getService() as IUserService;
+                    var userService1 = ServiceFactory.getService<IUserService>();
                     // A non-empty result is added to the success message returned to the caller.
                     string msgInfo = userService1.ApplyBuyingUserRule(acc2.AccountID?.ToString(), busiInfo.UserName);
                     log.Warn("17.1 停用用户完成:" + msgInfo);
@@ -486,7 +486,7 @@ namespace Ufida.T.SM.UIP
                     #region 处理新零售
                     //激活账套设置人脸识别费率
                     log.Warn("19.0开始处理新零售数据！");
-                    (ServiceFactory.getService() as Ufida.T.AA.DR.Interface.IPriritro).EnableFaceRecognition(acc2.DsName);
+                    (ServiceFactory.getService<Ufida.T.AA.DR.Interface.IPriritro>()).EnableFaceRecognition(acc2.DsName);
                     log.Warn("19.1处理新零售数据完成！");
 
                     //减压零售生成的设置数据项在账套激活之后，同步设置数据项到新账套
@@ -499,7 +499,7 @@ namespace Ufida.T.SM.UIP
                         Dictionary<string, string> dicCCBackupInfo = new Dictionary<string, string>();
                         try
                         {
-                            dicCCBackupInfo = (ServiceFactory.getService() as ISMRetailAccountService).CCAccountCloudUploadRestore(_UploadRdataFile, _UploadRdataCCBackupId, acc2.DsName, acc2.AccountName, acc2.TaxCate.ToString());
+                            dicCCBackupInfo = (ServiceFactory.getService<ISMRetailAccountService>()).CCAccountCloudUploadRestore(_UploadRdataFile, _UploadRdataCCBackupId, acc2.DsName, acc2.AccountName, acc2.TaxCate.ToString());
                         }
                         catch (Exception ex)
                         {
@@ -526,7 +526,7 @@ namespace Ufida.T.SM.UIP
                         {
                             foreach (var key in dicCCBackupInfo.Keys)
                             {
-                                IAccountOptionService SrvAcc = ServiceFactory.getService() as IAccountOptionService;
+                                IAccountOptionService SrvAcc = ServiceFactory.getService<IAccountOptionService>();
                                 Ufida.T.SM.AccountInfo.DTO.AccInformationDTO dtoAccInformation = SrvAcc.GetAccountInfoByName(acc2.DsName, key);
                                 dtoAccInformation.Value = dicCCBackupInfo[key];
                                 SrvAcc.UpdateAccInformation(acc2.DsName, dtoAccInformation, true);
@@ -589,7 +589,7 @@ namespace Ufida.T.SM.UIP
                     if (model == "uprestore")
                     {
                         log.Warn($"1.5删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                        (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                        (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                     }
                 }
             }
@@ -599,7 +599,7 @@ namespace Ufida.T.SM.UIP
                 // earlier checks that delete only in "uprestore" mode.
                 log.Warn($"1.6删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
                 // 临时支持异常删除账套避免死账套
-                (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).DeleteRestoreErrorAccount(acc2, busiInfo);
+                (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
                 status = 0;
                 msg = ex.Message;
                 log.Error(ex.StackTrace);
@@ -671,7 +671,7 @@ namespace Ufida.T.SM.UIP
         //获取企业标识（新旧版本都适用）
         private string GetCheckAndSyncCloudEnterprise(BusinessInfo busiInfo, AccountStruct acc2, out string tab01_uniqId)
         {
-            IAccountOptionService accOptionSvc = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOptionSvc = ServiceFactory.getService<IAccountOptionService>();
 
             //正式从账套查询 tab101_stock 服务锁状态表
             var tabStock = accOptionSvc.GetAccountInfoByName(acc2.DsName, "tab101_stock");

@@ -88,7 +88,7 @@ namespace Ufida.T.SM.UIP
             try
             {
                 log.Warn("CloudAppService：B2B停用 开始处理");
-                IB2BComm _b2bSvc = ServiceFactory.getService() as Ufida.T.B2BMall.Interface.IB2BComm;
+                IB2BComm _b2bSvc = ServiceFactory.getService<Ufida.T.B2BMall.Interface.IB2BComm>();
                 string msg = string.Empty;
                 log.Warn("CloudAppService：B2B停用");
                 _b2bSvc.DisableCorpInB2B(account.DsName, account.CloudOrganizationID, out msg);
@@ -124,7 +124,7 @@ namespace Ufida.T.SM.UIP
         {
             IList<AccInformationDTO> infos = new List<AccInformationDTO>();
 
-            IAccountOptionService accSrv = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accSrv = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO stdIERP = accSrv.GetAccountInfo("StdIERP");
             if (stdIERP.Value == "1")
             {
@@ -138,7 +138,7 @@ namespace Ufida.T.SM.UIP
             }
 
             infos.Add(stdIERP);
-            IFunctionEnable funcEnableSrv = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable funcEnableSrv = ServiceFactory.getService<IFunctionEnable>();
             IList<string> preFuis = funcEnableSrv.GetStdIERPPreFunction();
 
             foreach (string fui in preFuis)
@@ -153,7 +153,7 @@ namespace Ufida.T.SM.UIP
                 }
             }
             funcEnableSrv.UpdateFunctions(dsName, infos);
-            IOptExpressionService optExprSrv = ServiceFactory.getService() as IOptExpressionService;
+            IOptExpressionService optExprSrv = ServiceFactory.getService<IOptExpressionService>();
             try
             {
                 optExprSrv.ExecuteOptionOperator();
@@ -185,7 +185,7 @@ namespace Ufida.T.SM.UIP
             AjaxEnumService.Refresh();
             Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.dicCacheRefDropDownGridColumns.Clear();
 
-            (ServiceFactory.getService() as IPrivilegeCacheService).ClearPrivilegeCache(dsName);
+            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(dsName);
 
             accSrv.SynCache();
         }
@@ -209,7 +209,7 @@ namespace Ufida.T.SM.UIP
         /// <returns>账套版本号</returns>
         private UFTable GetVersionAndSIDByCardNo(string cardNo, string cardKey)
         {
-            IAccount accService = ServiceFactory.getService() as IAccount;
+            IAccount accService = ServiceFactory.getService<IAccount>();
             return accService.GetVersionNoAndSIDByCardNo(cardNo, cardKey);
         }
 
@@ -224,7 +224,7 @@ namespace Ufida.T.SM.UIP
         {
             bool bRet = true;
             message = string.Empty;
-            var accountLib = ServiceFactory.getService() as ICloudService;
+            var accountLib = ServiceFactory.getService<ICloudService>();
             var loginResult = accountLib.Logined(userName, password, true);
             if (CloudUserCheckResultEnum.Success != loginResult)
             {
@@ -491,7 +491,7 @@ namespace Ufida.T.SM.UIP
 
         private string GetConfigCloudsys()
         {
-            var cloudsys = (ServiceFactory.getService() as ISystemOptionService).GetValue("cloudsys");
+            var cloudsys = (ServiceFactory.getService<ISystemOptionService>()).GetValue("cloudsys");
             if (string.IsNullOrWhiteSpace(cloudsys))
                 cloudsys = "0";
             return cloudsys;
@@ -503,7 +503,7 @@ namespace Ufida.T.SM.UIP
         {
             try
             {
-                ProductBuildInfo buildInfo = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo();
+                ProductBuildInfo buildInfo = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
                 if ((buildInfo.SpecialEdition == SpecialEditionType.Logistics && ServerConstants.GetProductlineType() != ProductLine.Ufida_U8CLOUD_V3_0)
                     || (buildInfo.SpecialEdition == SpecialEditionType.Standard && ServerConstants.GetProductlineType() != ProductLine.U811))
                 {

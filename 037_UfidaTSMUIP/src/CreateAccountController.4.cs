@@ -102,7 +102,7 @@ namespace Ufida.T.SM.UIP
                     ISaasAuthentication saasService = ServiceFactory.getService<ISaasAuthentication>();
                     var dtSaasInfo = saasService.GetSaasAuthenticationInfo(cardNo, cardKey);
                     var saasOrgId = saasService.GetOrderOrgIdByCardNo(cardNo).Item1;
-                    var productFlag = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().ProductFlag.ToLower();
+                    var productFlag = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductFlag.ToLower();
                     var saasProductId = string.Empty;
                     switch (productFlag.ToLower())
                     {
@@ -208,7 +208,7 @@ namespace Ufida.T.SM.UIP
                 {
                     buyURL = $"{EAP.Config.CloudInterface.domains.newstore.url}?orgId={cardData.orgId}&buyAgain=1&csparam=&agentCode=&productId={productId}&gId=885ac3ed9e774dc5&adAfterPay=true&channel=Tcloudweb&callback={HttpUtility.UrlEncode("https://app.example/tplus/view/login.html")}";
                 }
-                var cardServer = ServiceFactory.getService() as IAccount;
+                var cardServer = ServiceFactory.getService<IAccount>();
                 string versionTypes = string.Empty;
                 switch (versionType)
                 {

@@ -127,7 +127,7 @@ namespace Ufida.T.SM.UIP
                 {
                     string cashDomain = cardNo + "_ccdomain";
                     string cashSys = cardNo + "_cloudsys";
-                    ICacheService cacheSer = ServiceFactory.getService() as Ufida.T.EAP.Cache.Interface.ICacheService;
+                    ICacheService cacheSer = ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>();
                     cacheSer.Delete(cashDomain, Ufida.T.EAP.Cache.Interface.DataType.Domain);
                     cacheSer.Delete(cashSys, Ufida.T.EAP.Cache.Interface.DataType.CloudSys);
                 }
@@ -162,7 +162,7 @@ namespace Ufida.T.SM.UIP
         //判断是否华为云
         public string IsGalvorioCloud()
         {
-            var iservice = ServiceFactory.getService() as ISystemOptionService;
+            var iservice = ServiceFactory.getService<ISystemOptionService>();
             return iservice.GetValue("GalvorioSys");
         }
     }

@@ -32,12 +32,12 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.BackUpRestore_SYS0105")]
     public class DataBackUpPlanListController : BaseInfoListController<IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
     {
-        private IBack back = (IBack)ServiceFactory.getService();
+        private IBack back = ServiceFactory.getService<IBack>();
         private PlaceHolder tipContainer;
         private bool isAdmin;
-        private IOperationLogService oprtLog = (IOperationLogService)ServiceFactory.getService();
+        private IOperationLogService oprtLog = ServiceFactory.getService<IOperationLogService>();
 
-        private IAccount account = (IAccount)ServiceFactory.getService();
+        private IAccount account = ServiceFactory.getService<IAccount>();
        
         protected override String PageTitle
         {

@@ -16,7 +16,7 @@ namespace Ufida.T.SM.UIP
         /// </summary>
         public void AppEventHandler(object sender, AppEventArgs e)
         {
-            IVoucherMessageRule searchRuleService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule searchRuleService = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherMessageRule>();
 
             Dictionary<string, object> dicData = e.Data as Dictionary<string, object>;
             object oPrintTemplateID = null;

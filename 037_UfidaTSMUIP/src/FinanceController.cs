@@ -31,7 +31,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.statisticSrv == null)
                 {
-                    this.statisticSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.Interface.IStatistic;
+                    this.statisticSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Interface.IStatistic>();
                 }
                 return this.statisticSrv;
             }
@@ -57,7 +57,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.operateLogSrv == null)
                 {
-                    this.operateLogSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICloudLog;
+                    this.operateLogSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<ICloudLog>();
                 }
                 return this.operateLogSrv;
             }
@@ -70,7 +70,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.cloudSrv == null)
                 {
-                    this.cloudSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICloudService;
+                    this.cloudSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<ICloudService>();
                 }
                 return this.cloudSrv;
             }
@@ -83,7 +83,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.accountSrv == null)
                 {
-                    this.accountSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+                    this.accountSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
                 }
                 return this.accountSrv;
             }
@@ -96,7 +96,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.dogSrv == null)
                 {
-                    this.dogSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.Login.Interface.IDogWrapper;
+                    this.dogSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.IDogWrapper>();
                 }
                 return this.dogSrv;
             }
@@ -109,7 +109,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.build == null)
                 {
-                    this.build = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo;
+                    this.build = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>();
                 }
                 return this.build;
             }
@@ -122,7 +122,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.holdFuncSrv == null)
                 {
-                    this.holdFuncSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as IHoldFunctionAuthService;
+                    this.holdFuncSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<IHoldFunctionAuthService>();
                 }
                 return holdFuncSrv;
             }
@@ -135,7 +135,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.rowService == null)
                 {
-                    this.rowService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IHoldRowAuthService;
+                    this.rowService = Ufida.T.EAP.Aop.ServiceFactory.getService<IHoldRowAuthService>();
                 }
                 return this.rowService;
             }
@@ -148,7 +148,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (this.checkSrv == null)
                 {
-                    this.checkSrv = Ufida.T.EAP.Aop.ServiceFactory.getService() as INetJoinIPReporter;
+                    this.checkSrv = Ufida.T.EAP.Aop.ServiceFactory.getService<INetJoinIPReporter>();
                 }
                 return this.checkSrv;
             }

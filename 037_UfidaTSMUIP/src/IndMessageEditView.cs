@@ -268,7 +268,7 @@ namespace Ufida.T.SM.UIP
 
         private void InitFestival()
         {
-            var msginfo = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMessageAssociateInfo;
+            var msginfo = Ufida.T.EAP.Aop.ServiceFactory.getService<IMessageAssociateInfo>();
             // Only rows of associate type 930 that are in use are read; associatefield supplies
             // the dates and associateSelectField supplies the titles.
             var dataTable = msginfo.FindTable("associatefield,associateSelectField", "associatetype='930' and isuse=1 ");

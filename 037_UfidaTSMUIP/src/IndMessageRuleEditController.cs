@@ -25,7 +25,7 @@ namespace Ufida.T.SM.UIP
 {
     public class IndMessageRuleEditController : MessageCenterCardTemplate<IIndMessageRule, IndMessageRuleDTO>
     {
-        private IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private IEnumService enumService = ServiceFactory.getService<IEnumService>();
         private string idMessageType = string.Empty;
         private string idSendTime = string.Empty;
         protected override string MenuCode

@@ -26,7 +26,7 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.MessageCenter_SYS2520")]
     public class IndMessageRuleListController : BaseInfoListController<IEntityService<IndMessageRuleDTO>, IndMessageRuleDTO>
     {
-        private IIndMessageRule indMessageRule = ServiceFactory.getService() as IIndMessageRule;
+        private IIndMessageRule indMessageRule = ServiceFactory.getService<IIndMessageRule>();
 
         /// <summary>
         /// On Search, each non-SQL search item whose value is "1" becomes an OR term placed in
@@ -40,7 +40,7 @@ namespace Ufida.T.SM.UIP
                 StringBuilder sbOql = new StringBuilder();
 
 
-                SearchPlan searchPlanCustom = (ServiceFactory.getService() as ISearchService).GetCurrentSearchPlan("IndMessageRuleCondition");
+                SearchPlan searchPlanCustom = (ServiceFactory.getService<ISearchService>()).GetCurrentSearchPlan("IndMessageRuleCondition");
                 // 构造SearchPlan
                 IList<SearchPlanItem> searchPlan = searchPlanCustom.SearchPlanItems;
                 foreach (SearchPlanItem spi in searchPlan)
@@ -72,7 +72,7 @@ namespace Ufida.T.SM.UIP
         {
             indMessageRule.Delete(dto);
 
-            IAttachmentService attachmentService = ServiceFactory.getService() as IAttachmentService;
+            IAttachmentService attachmentService = ServiceFactory.getService<IAttachmentService>();
             string appCode = "SYS2520";
             attachmentService.DeleteAttachment(string.Empty, appCode + "_" + dto.ID);
 

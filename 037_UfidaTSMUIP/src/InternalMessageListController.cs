@@ -38,7 +38,7 @@ namespace Ufida.T.SM.UIP
     [Ufida.T.BAP.Web.Base.Attribute.ClientObject("Ufida.T.SM.Client.MessageCenter_SYS2525")]
     public class InternalMessageListController : BaseInfoListController<IEntityService<UFMessage>, UFMessage>, ITree
     {
-        private IMessageCenterService messageCenterService = ServiceFactory.getService() as IMessageCenterService;
+        private IMessageCenterService messageCenterService = ServiceFactory.getService<IMessageCenterService>();
 
         public override void ProcessPeriodCarry()
         {
@@ -218,7 +218,7 @@ namespace Ufida.T.SM.UIP
                 return new { hasAuth = true, messageType = "other" };
             }
             //单据，组织只有1个
-            UFTable calverix = (ServiceFactory.getService() as IVoucherTypeService).FindTable(string.Format("[name]='{0}'", tagName.Replace("'", "''")));
+            UFTable calverix = (ServiceFactory.getService<IVoucherTypeService>()).FindTable(string.Format("[name]='{0}'", tagName.Replace("'", "''")));
             if (calverix.Count == 0)
             {
                 //客户订货预警的名称在后台存的是"客户未订货预警"，而消息中心的来源是"客户订货预警"，"客户销货预警"，"客户拜访预警"，要进行转换。
@@ -236,7 +236,7 @@ namespace Ufida.T.SM.UIP
                 }
 
                 string param = string.Empty;
-                string[] lstEnable=(ServiceFactory.getService() as IMessage).GetMessageTypeByGroup(new string[] { "alarm" });
+                string[] lstEnable=(ServiceFactory.getService<IMessage>()).GetMessageTypeByGroup(new string[] { "alarm" });
                 if (lstEnable != null && lstEnable.Length > 0)
                 {
                     for (int i = 0; i < lstEnable.Length; i++)
@@ -250,7 +250,7 @@ namespace Ufida.T.SM.UIP
                     }
                 }
                 //预警，需取启用的预警
-                IAccountOptionService accSvr = ServiceFactory.getService() as IAccountOptionService;
+                IAccountOptionService accSvr = ServiceFactory.getService<IAccountOptionService>();
                 string conditon = string.Format(" optiontype=3 and type='bool' and caption=N'{0}'", tagName.Replace("'", "''"));
                 var accList = accSvr.GetAccountInfoList(conditon);
                 if (accList.Count == 0)
@@ -269,7 +269,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod,AjaxPreventInjection(true)]
         public string GetTabName(string menuCode)
         {
-            Ufida.T.EAP.Privilege.DTO.MenuDTO context = (ServiceFactory.getService() as IMenuService).GetMenuNameByCode(menuCode);
+            Ufida.T.EAP.Privilege.DTO.MenuDTO context = (ServiceFactory.getService<IMenuService>()).GetMenuNameByCode(menuCode);
             if (context != null)
             {
                 return context.Name;
@@ -337,7 +337,7 @@ namespace Ufida.T.SM.UIP
         /// <returns>优先级名称</returns>
         public static string GetPriority(MessagePriority priority)
         {
-            var enumSvr = ServiceFactory.getService() as IEnumService;
+            var enumSvr = ServiceFactory.getService<IEnumService>();
             switch (priority)
             {
                 case MessagePriority.Fake:
@@ -360,7 +360,7 @@ namespace Ufida.T.SM.UIP
         public bool IsExistsReportSolution(int id)
         {
             bool isExists = false;
-            if ((ServiceFactory.getService() as IReportService).GetOnlySolutionById(id) != null)
+            if ((ServiceFactory.getService<IReportService>()).GetOnlySolutionById(id) != null)
             {
                 isExists = true;
             }
@@ -383,7 +383,7 @@ namespace Ufida.T.SM.UIP
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
             IList<TreeNodeInfo> infoList = new List<TreeNodeInfo>();
-            IList<EnumItem> lst = (Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService).GetEnumItems("251", 0);
+            IList<EnumItem> lst = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).GetEnumItems("251", 0);
             foreach (EnumItem item in lst)
             {
                 TreeNodeInfo info = new TreeNodeInfo

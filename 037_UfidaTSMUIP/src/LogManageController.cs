@@ -22,7 +22,7 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.LogManage")]
     public class LogManageController : VoucherListController<IVoucherService<DTO>, DTO>
     {
-        private IOperationLogService logService = (IOperationLogService)ServiceFactory.getService();
+        private IOperationLogService logService = ServiceFactory.getService<IOperationLogService>();
 
         private string moduleName = string.Empty;
         private string machineName = string.Empty;

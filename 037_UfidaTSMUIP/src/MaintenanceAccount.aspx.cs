@@ -53,13 +53,13 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.MaintenanceAccount")]
     public class MaintenanceAccountController : ReadonlyListController<IEntityService<EAP.Domains.DTO>, EAP.Domains.DTO>
     {
-        private EAP.CommonInterface.SystemManagement.IAccount Account = (EAP.CommonInterface.SystemManagement.IAccount)ServiceFactory.getService();
+        private EAP.CommonInterface.SystemManagement.IAccount Account = ServiceFactory.getService<EAP.CommonInterface.SystemManagement.IAccount>();
 
-        private EAP.CommonInterface.SystemManagement.AccountInfo aInfo = (EAP.CommonInterface.SystemManagement.AccountInfo)ServiceFactory.getService();
+        private EAP.CommonInterface.SystemManagement.AccountInfo aInfo = ServiceFactory.getService<EAP.CommonInterface.SystemManagement.AccountInfo>();
 
-        private Ufida.T.EAP.Account.Interface.IBack back = (Ufida.T.EAP.Account.Interface.IBack)ServiceFactory.getService();
+        private Ufida.T.EAP.Account.Interface.IBack back = ServiceFactory.getService<Ufida.T.EAP.Account.Interface.IBack>();
 
-        private IUserService user = ServiceFactory.getService() as IUserService;
+        private IUserService user = ServiceFactory.getService<IUserService>();
 
         private ILog log = LogManager.GetLogger(typeof(MaintenanceAccountController));
 
@@ -242,7 +242,7 @@ namespace Ufida.T.SM.UIP
 
         public override void SetPageSize()
         {
-            var value = (ServiceFactory.getService() as ISystemOptionService).GetValue("AccountPageSize");
+            var value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("AccountPageSize");
             PageSize = 20; //默认值设置成 20
             if (!string.IsNullOrWhiteSpace(value))
             {
@@ -300,7 +300,7 @@ namespace Ufida.T.SM.UIP
             }
             else
             {
-                var value = (ServiceFactory.getService() as ISystemOptionService).GetValue("AccountPageSize");
+                var value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("AccountPageSize");
                 PageSize = 20; //默认值设置成 20
                 if (!string.IsNullOrWhiteSpace(value))
                 {
@@ -312,7 +312,7 @@ namespace Ufida.T.SM.UIP
 
         private void _thrmehtod()
         {
-            (ServiceFactory.getService() as ISystemOptionService).Update("AccountPageSize", PageSize.ToString());
+            (ServiceFactory.getService<ISystemOptionService>()).Update("AccountPageSize", PageSize.ToString());
         }
 
         public override UFTable FindPage(String selectedFields, String whereOql)
@@ -358,7 +358,7 @@ namespace Ufida.T.SM.UIP
 
         private bool GetIsUpgrade(string ver, string verNo)
         {
-            var buildInfo = ServiceFactory.getService() as IBuildInfo;
+            var buildInfo = ServiceFactory.getService<IBuildInfo>();
             var patch = buildInfo.GetPatchBuildInfo();
             var curVer = buildInfo.GetProductBuildInfo();
             string curVersionType = curVer.ProductFlag;
@@ -407,7 +407,7 @@ namespace Ufida.T.SM.UIP
             }
             DataTable backConfigDT = new DataTable();
             backConfigDT = back.GetConfigTable();
-            var account = ServiceFactory.getService() as IAccount;
+            var account = ServiceFactory.getService<IAccount>();
             if (backConfigDT.Rows.Count > 0)
             {
 
@@ -439,11 +439,11 @@ namespace Ufida.T.SM.UIP
             var backupDate = DateTime.Now;
             AccountManager.GetHostAndPort();
             IVersionUpdate mehtodProxy = 
-                (IVersionUpdate)ServiceFactory.getService();
+                ServiceFactory.getService<IVersionUpdate>();
             try
             {
                 mehtodProxy.SetUserInfo(this.GetUserInfo());
-                IBack backObj = ServiceFactory.getService() as IBack;
+                IBack backObj = ServiceFactory.getService<IBack>();
                 string backupId = string.Empty;
                 if (IsCloud)
                 {
@@ -520,7 +520,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string CheckMutex(string url, string accNum, string functionTag)
         {
-            IMutex mt = ServiceFactory.getService() as IMutex;
+            IMutex mt = ServiceFactory.getService<IMutex>();
             try
             {
                 if (functionTag == "SYS0104")
@@ -543,7 +543,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string CheckMutexDelete(string url, string accNum, string functionTag, string dsName)
         {
-            IMutex mt = ServiceFactory.getService() as IMutex;
+            IMutex mt = ServiceFactory.getService<IMutex>();
             try
             {
                 if (functionTag == "SYS0104")
@@ -565,7 +565,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public void LogOutFunction(string url, string accNum, string functionTag)
         {
-            IMutex mt = ServiceFactory.getService() as IMutex;
+            IMutex mt = ServiceFactory.getService<IMutex>();
             if (mt != null)
             { mt.LogoutFunction(url, accNum, functionTag); }
         }
@@ -577,7 +577,7 @@ namespace Ufida.T.SM.UIP
             {
                 throw new SessionException();
             }
-            var mt = ServiceFactory.getService() as IMutex;
+            var mt = ServiceFactory.getService<IMutex>();
             bool result = true;
             try
             {
@@ -643,7 +643,7 @@ namespace Ufida.T.SM.UIP
                 backPath = dir.FullName;
             }
             string cacheKey = "BackAccount_" + AccNum;
-            var cacheManager = ServiceFactory.getService() as ICacheService;
+            var cacheManager = ServiceFactory.getService<ICacheService>();
             cacheManager.Set(cacheKey, new string[]{ "false" }, DataType.Object);
             try
             {
@@ -676,7 +676,7 @@ namespace Ufida.T.SM.UIP
         public string[] GetBackAccountResult(string AccNum)
         {
             string cacheKey = "BackAccount_" + AccNum;
-            var cacheManager = ServiceFactory.getService() as ICacheService;
+            var cacheManager = ServiceFactory.getService<ICacheService>();
             var cacheValue = cacheManager.Get(cacheKey, DataType.Object) as string[];
             if (cacheValue==null||cacheValue.Length == 0 || cacheValue[0]== "false")
             {
@@ -694,7 +694,7 @@ namespace Ufida.T.SM.UIP
             }
             try
             {
-                (ServiceFactory.getService() as IUpgrade).VersionCheck();
+                (ServiceFactory.getService<IUpgrade>()).VersionCheck();
                 return "true";
             }
             catch (Exception e)
@@ -717,7 +717,7 @@ namespace Ufida.T.SM.UIP
         {
             try
             {
-                var buildInfo = ServiceFactory.getService() as IBuildInfo;
+                var buildInfo = ServiceFactory.getService<IBuildInfo>();
                 var product = buildInfo.GetProductBuildInfo();
                 VersionTypeEnum curVersionType = product.VersionType;
                 return curVersionType.ToString();
@@ -735,27 +735,27 @@ namespace Ufida.T.SM.UIP
             {
                 throw new SessionException();
             }
-            (ServiceFactory.getService() as IAccount).SyncAccountUserToSysDB(dsName);
+            (ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(dsName);
         }
 
         [FeatureMethod("SM.CheckAccountCount2", OrderId = -1)]
         [AjaxMethod]
         public bool CheckAccountCount2()
         {
-            return (ServiceFactory.getService() as IAccountService).IsAccountExcessive();
+            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive();
         }
 
         [AjaxMethod]
         public bool CheckAccountCount()
         {
-            return (ServiceFactory.getService() as IAccountService).IsAccountExcessive();
+            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive();
         }
 
         [AjaxMethod]
         public object GetVersionInfo()
         {
             var curUserInfo = GetUserInfo();
-            var buildInfo = ServiceFactory.getService() as IBuildInfo;
+            var buildInfo = ServiceFactory.getService<IBuildInfo>();
             var product = buildInfo.GetProductBuildInfo();
             var patch = buildInfo.GetPatchBuildInfo();
             var curVersionType = product.VersionType;
@@ -783,11 +783,11 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDecNotOpenedCloud(string dsName)
         {
-            var accountInfo = (ServiceFactory.getService() as IAccount).GetAccountByDSName(dsName);
-            var patch = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo();
+            var accountInfo = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
+            var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
             var patchVersion = patch.PatchVersion;
             var isOfficalVersion = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.Enterprise;
-            INetJoinIPReporter reporter = ServiceFactory.getService() as INetJoinIPReporter;
+            INetJoinIPReporter reporter = ServiceFactory.getService<INetJoinIPReporter>();
             if (isOfficalVersion && reporter.CheckNetWork() == false)
             {
                 return false;
@@ -802,8 +802,8 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDecAccountNotOpenedCloud(string dsName)
         {
-            var accountInfo = (ServiceFactory.getService() as IAccount).GetAccountByDSName(dsName);
-            var patch = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo();
+            var accountInfo = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
+            var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
             var patchVersion = patch.PatchVersion;
             var isDec = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.Dec; 
             var isDeCH = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.CCPlus;
@@ -818,14 +818,14 @@ namespace Ufida.T.SM.UIP
 
         private bool IsOpenCloud(string dsName)
         {
-            AccInformationDTO accountOption = (ServiceFactory.getService() as IAccountOptionService).GetAccountInfoByName(dsName, "CSPOrgState");
+            AccInformationDTO accountOption = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfoByName(dsName, "CSPOrgState");
             if (accountOption == null || (accountOption.Value.ToString().ToLower() != "Opened".ToLower() && accountOption.Value.ToString().ToLower() != "Stopped".ToLower()))
             {
                 return true;
             }
             else
             {
-                return (accountOption.Value.ToString().ToLower() == "Stopped".ToLower() && !(ServiceFactory.getService() as IUserService).IsHaveAdminCloudUser(dsName));
+                return (accountOption.Value.ToString().ToLower() == "Stopped".ToLower() && !(ServiceFactory.getService<IUserService>()).IsHaveAdminCloudUser(dsName));
             }
         }
 
@@ -837,7 +837,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public object CheckCloudUser(string identify)
         {
-            ICloudService cloudService = ServiceFactory.getService() as ICloudService;
+            ICloudService cloudService = ServiceFactory.getService<ICloudService>();
             string errorMsg = string.Empty;
             CloudUserDTO cloudUser = null;
             try
@@ -867,7 +867,7 @@ namespace Ufida.T.SM.UIP
         {
             //如果密码不为null,那么进行企业云用户密码认证
             //从企业云用户获取token，并获取到企业云id
-            ILogin am = (ILogin)ServiceFactory.getService();
+            ILogin am = ServiceFactory.getService<ILogin>();
             string name = userName;
             string psd = am.EncodeMD5(passWord);
             if (name.Length == 0 || psd.Length == 0)
@@ -879,7 +879,7 @@ namespace Ufida.T.SM.UIP
             string exception = string.Empty;
             try
             {
-                ICloudService cloudService = ServiceFactory.getService() as ICloudService;
+                ICloudService cloudService = ServiceFactory.getService<ICloudService>();
                 CloudUserCheckResultEnum cloudUserResult = new CloudUserCheckResultEnum();
                 CloudUserTokenDTO cloudUserToken = null;
                 cloudUserResult = cloudService.GetCloudUserToken(name, psd, ref cloudUserToken, true);
@@ -956,7 +956,7 @@ namespace Ufida.T.SM.UIP
                 var acc = ServiceFactory.getService<IAccount>();
                 var dogWrapper = ServiceFactory.getService<Ufida.T.SM.Login.Interface.IDogWrapper>();
                 var userService = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
-                var buildInfo = ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo;
+                var buildInfo = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>();
                 var info = buildInfo.GetProductBuildInfo();
                 var hasDec = dogWrapper.IsHasDog(info.VersionType);
                 if (hasDec)
@@ -978,12 +978,12 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDechRds()
         {
-            return (ServiceFactory.getService() as IAccountService).IsDechRds();
+            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
         }
 
         private string GetRdsAccountNewNum()
         {
-            EAP.CommonInterface.SystemManagement.IAccount AccountService = (EAP.CommonInterface.SystemManagement.IAccount)ServiceFactory.getService();
+            EAP.CommonInterface.SystemManagement.IAccount AccountService = ServiceFactory.getService<EAP.CommonInterface.SystemManagement.IAccount>();
 
             var rdsAccountNewNum = AccountService.BuildAccountNumb().ToString();
             var defualtLen = AccountService.GetAccountCodeLength();
@@ -1001,7 +1001,7 @@ namespace Ufida.T.SM.UIP
                     string accountId = string.Empty;
                     string dsName = string.Empty;
                     string  rdsAccountNewNum = string.Empty;
-                    var rdsService = ServiceFactory.getService() as IAccount;
+                    var rdsService = ServiceFactory.getService<IAccount>();
                     var reserveAccount = rdsService.GetMinReserveDechAccounts();
                     if (string.IsNullOrEmpty(reserveAccount.DsName) || string.IsNullOrEmpty(reserveAccount.AccountID.ToString()))
                     {
@@ -1016,7 +1016,7 @@ namespace Ufida.T.SM.UIP
                         accountId = reserveAccount.AccountID.ToString();
                         dsName = reserveAccount.DsName;
                     }
-                    var cacheMgt = ServiceFactory.getService() as ICacheService;
+                    var cacheMgt = ServiceFactory.getService<ICacheService>();
                     var key = TPContext.Current.User.SessionID + "_ReserveDechAccounts";
                     var value = new Dictionary<string,string>();
                     value.Add("accountId", accountId);
@@ -1049,7 +1049,7 @@ namespace Ufida.T.SM.UIP
             var dateTime = DateTime.Now.ToString("yyyyMMddHHmmss");
             var tempPath = BackPath + accNum + accName + dateTime;
             var FileName = accNum + accName + dateTime;
-            IBack backObj = ServiceFactory.getService() as IBack;
+            IBack backObj = ServiceFactory.getService<IBack>();
             result = backObj.BackupAdditionalXml(dsName, tempPath, FileName);
             
             BackPathReturn = BackPath;
@@ -1072,7 +1072,7 @@ namespace Ufida.T.SM.UIP
                 strResult[3] = Server.UrlEncode(UID);
 
                 string path = strResult[0] + strResult[2] + ".zip";
-                (ServiceFactory.getService() as Ufida.T.EAP.Cache.Interface.ICacheService).Set(UID, path, Ufida.T.EAP.Cache.Interface.DataType.String, EAP.VCache.CacheLevel.Global);
+                (ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>()).Set(UID, path, Ufida.T.EAP.Cache.Interface.DataType.String, EAP.VCache.CacheLevel.Global);
             }
 
             int ind = 0;
@@ -1127,7 +1127,7 @@ namespace Ufida.T.SM.UIP
         public String GetTaskidToken()
         {
             string cacheKey = "tctool_verify_taskid";
-            var cacheManager = ServiceFactory.getService() as ICacheService;
+            var cacheManager = ServiceFactory.getService<ICacheService>();
             var value = cacheManager.Get(cacheKey, DataType.String);
             if (value == null)
             {
@@ -1149,7 +1149,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public object SendVerifyCode()
         {
-            return (ServiceFactory.getService() as IAccountService).DechVerifyCode("SendMessage");
+            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("SendMessage");
         }
 
         [AjaxMethod]
@@ -1163,7 +1163,7 @@ namespace Ufida.T.SM.UIP
             }
             else { flag = "R"; }
             log.Warn("发送短信flag" + flag);
-            (ServiceFactory.getService() as IAccount).SendValidCode(flag);
+            (ServiceFactory.getService<IAccount>()).SendValidCode(flag);
         }
 
         [AjaxMethod]
@@ -1174,7 +1174,7 @@ namespace Ufida.T.SM.UIP
             log.Warn("开始验证短信" + bus);
             string userName = (TPContext.Current.User as UserInfo).UserName;
 
-            var account = ServiceFactory.getService() as IAccount;
+            var account = ServiceFactory.getService<IAccount>();
             bool resul = false;
             string messages = String.Empty;
             if (bus == "ossdel")
@@ -1195,24 +1195,24 @@ namespace Ufida.T.SM.UIP
         {
 
            
-            return (ServiceFactory.getService() as IAccountService).DechVerifyCode("VerifyMessage," + code);
+            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("VerifyMessage," + code);
         }
 
         [AjaxMethod]
         public object VerifyCodeTips()
         {
-            return (ServiceFactory.getService() as IAccountService).DechVerifyCode("GetNodifyInfo");
+            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("GetNodifyInfo");
         }
 
         [AjaxMethod]
         public object VerifyCodeTipsForOss()
         {
             string userName = string.Empty;
-            var account = ServiceFactory.getService() as IAccount;
+            var account = ServiceFactory.getService<IAccount>();
             string returnData;
             if (Ufida.T.EAP.Aop.Server.ServerConstants.GetEditionType() == SpecialEditionType.GalvorioActive)
             {
-                dynamic ciaInfo = (ServiceFactory.getService() as IDogWrapper).GetCloudInfo();
+                dynamic ciaInfo = (ServiceFactory.getService<IDogWrapper>()).GetCloudInfo();
                 userName = ciaInfo.value.ciaInfo.mobile.phoneNo;
             }
             else { 
@@ -1243,7 +1243,7 @@ namespace Ufida.T.SM.UIP
                     info.Password = CloudPassword;
                     info.CloudUserId = CloudUserId;
 
-                    AccInformationDTO accountOption = (ServiceFactory.getService() as IAccountOptionService).GetAccountInfoByName(dsName, "CSPOrgState");
+                    AccInformationDTO accountOption = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfoByName(dsName, "CSPOrgState");
                     if (accountOption == null || (accountOption.Value.ToString().ToLower() != "Opened".ToLower() && accountOption.Value.ToString().ToLower() != "Stopped".ToLower()))
                     {
                         info.Users = 0;
@@ -1254,7 +1254,7 @@ namespace Ufida.T.SM.UIP
                     }
 
 
-                    var curVer = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo();
+                    var curVer = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
                     VersionTypeEnum curVersionType = curVer.VersionType;
                     var context = new DTO.ActivateContext()
                     {
@@ -1262,7 +1262,7 @@ namespace Ufida.T.SM.UIP
                         busiInfo = info,
                         VersionType = curVersionType
                     };
-                    var accountService = ServiceFactory.getService() as IAccountService;
+                    var accountService = ServiceFactory.getService<IAccountService>();
                     if (info.Users == 1)
                     {
                         accountService.CreateCloudUser(context);
@@ -1290,7 +1290,7 @@ namespace Ufida.T.SM.UIP
             }
             try
             {
-                if ((ServiceFactory.getService() as ISMRetailService).IsOpenCCApp(dsName))
+                if ((ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsName))
                 {
                     return "启用智慧零售、小畅报销或自配送的账套暂不支持期间结转！";
                 }
@@ -1307,7 +1307,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public void SetSearchAccount(string accountID)
         {
-            (ServiceFactory.getService() as IAccount).SetSearchAccount(accountID);
+            (ServiceFactory.getService<IAccount>()).SetSearchAccount(accountID);
         }
 
 

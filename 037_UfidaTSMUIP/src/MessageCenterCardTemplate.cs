@@ -70,7 +70,7 @@ using System.Reflection;
     protected bool isUpdate;
     #endregion
     // 按钮是否可见
-    private IEnumService enumService = ServiceFactory.getService() as IEnumService;
+    private IEnumService enumService = ServiceFactory.getService<IEnumService>();
     protected bool isHasUpdate = true; 
     protected bool isHasAdd = true;
     protected bool isHasUpdateOrAdd = true;
@@ -269,7 +269,7 @@ using System.Reflection;
       // 统计分析的菜单预置电子传递没有MenuCode
       if (!string.IsNullOrEmpty(MenuCode) && menus.Contains(MenuCode))
       {
-        IAccount account = ServiceFactory.getService() as IAccount;
+        IAccount account = ServiceFactory.getService<IAccount>();
         IUser user = TPContext.Current.User;
         // When the account's period is carried, both rights are cleared and the method returns
         // before isHasUpdateOrAdd is recomputed, so that flag keeps its earlier value of true.
@@ -279,7 +279,7 @@ using System.Reflection;
           isHasUpdate = false;
           return;
         }
-        IHoldFunctionAuthService service = ServiceFactory.getService() as IHoldFunctionAuthService;
+        IHoldFunctionAuthService service = ServiceFactory.getService<IHoldFunctionAuthService>();
         isHasAdd = service.IsHasAuth(string.Empty, MenuCode, "Add");
         isHasUpdate = service.IsHasAuth(string.Empty, MenuCode, "Edit");
         isHasUpdateOrAdd = isHasAdd || isHasUpdate;
@@ -380,7 +380,7 @@ using System.Reflection;
     /// <returns></returns>
     private IList<MessageReceiversDTO> GetReceiversList(string idMessageRule)
     {
-      IMessageReceivers receivers = ServiceFactory.getService() as IMessageReceivers;
+      IMessageReceivers receivers = ServiceFactory.getService<IMessageReceivers>();
       IList<MessageReceiversDTO> receiversList = new List<MessageReceiversDTO>();
       if (!string.IsNullOrEmpty(idMessageRule))
       {

@@ -55,8 +55,8 @@ namespace Ufida.T.SM.UIP
     [AjaxNamespace("MessageTemplate")]
     public abstract class MessageViewBase<I, M> : MessageViewBase where I : class where M : DTO, new()
     {
-        protected IEnumService enumService = ServiceFactory.getService() as IEnumService;
-        protected IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        protected IEnumService enumService = ServiceFactory.getService<IEnumService>();
+        protected IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
         private Dictionary<ControlType, Control> ctls = new Dictionary<ControlType, Control>();
         protected bool isHasUpdate = true;
         protected bool isHasAdd = true;
@@ -396,7 +396,7 @@ namespace Ufida.T.SM.UIP
                 return;
             if (dto.AliName=="IndMessageRuleDTO" || dto.AliName=="VoucherMessageRuleDTO")
             {
-                IAttachmentService attachmentService = ServiceFactory.getService() as IAttachmentService;
+                IAttachmentService attachmentService = ServiceFactory.getService<IAttachmentService>();
                 string menuCode = curPage.Request["MenuCode"];
                 string dtoId = string.Empty;
                 if (string.Equals(this.curPage.Request.QueryString["Action"].ToString(), "edit", StringComparison.OrdinalIgnoreCase))
@@ -451,7 +451,7 @@ namespace Ufida.T.SM.UIP
                 throw new BusinessException("SM_MessageCenter_RecieverIsNotNull");
             }
             //检查网之通连接
-            IMessageCenterService service = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService service = ServiceFactory.getService<IMessageCenterService>();
             if (Convert.ToBoolean(this.currentDTO.GetFieldValue("Mail")) && !service.CheckSettings(Ufida.T.EAP.MessageCenter.DTO.MessageType.Email))
             {
                 ((this.ctls[ControlType.Mail] as CheckBox)).Checked = false;
@@ -915,9 +915,9 @@ namespace Ufida.T.SM.UIP
                     {
                         userInfo = TPContext.Current.User as UserInfo;
                     }
-                    ISearchService service = ServiceFactory.getService() as ISearchService;
+                    ISearchService service = ServiceFactory.getService<ISearchService>();
                     	
-                    IReportService reportService = ServiceFactory.getService() as IReportService;
+                    IReportService reportService = ServiceFactory.getService<IReportService>();
    		
                     SearchPlanInfo searchPlan = service.GetSearchPlanInfoByID(planID);
                     searchPlan.Attributes["ReportDisplayStyle"] = reportService.GetDisplayStyle(searchPlan.SearchInfo.Name, searchPlan.ID);
@@ -941,9 +941,9 @@ namespace Ufida.T.SM.UIP
                     }
                     else
                     {
-                        ISearchService service = ServiceFactory.getService() as ISearchService;
+                        ISearchService service = ServiceFactory.getService<ISearchService>();
                         searchPlan = service.GetSearchPlanInfoByID(TPContext.Current.Session[userInfo.UserID + "_MessageSearchPlanID"].ToString());
-                        IReportService _reportService = ServiceFactory.getService() as IReportService;
+                        IReportService _reportService = ServiceFactory.getService<IReportService>();
                         searchPlan.Attributes["ReportDisplayStyle"] = _reportService.GetDisplayStyle(searchPlan.SearchInfo.Name, searchPlan.ID);
                     }
                     
@@ -956,7 +956,7 @@ namespace Ufida.T.SM.UIP
                     if (this.currentDTO != null && this.currentDTO.GetFieldValue("SearchPlanID") != null
                         && !string.IsNullOrEmpty(this.currentDTO.GetFieldValue("SearchPlanID").ToString()))
                     {
-                        ISearchService service = ServiceFactory.getService() as ISearchService;
+                        ISearchService service = ServiceFactory.getService<ISearchService>();
                         service.DeleteSearchPlanInfo(this.currentDTO.GetFieldValue("SearchPlanID").ToString());
                         this.currentDTO.SetFieldValue("SearchPlanID", null);
                         this.currentDTO.SetFieldValue("SearchPlan", null);
@@ -972,7 +972,7 @@ namespace Ufida.T.SM.UIP
         /// <returns></returns>
         protected bool MemberIsSetup()
         {
-            IAccountOptionService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+            IAccountOptionService service = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>();
             AccInformationDTO dto = service.GetAccountInfo("SM", "Member");
             if ((dto != null) && dto.Value.Equals("1", StringComparison.OrdinalIgnoreCase))
             {
@@ -1273,7 +1273,7 @@ namespace Ufida.T.SM.UIP
         {
             if (!string.IsNullOrEmpty(this.menuCode))
             {
-                IAccount iAcc = ServiceFactory.getService() as IAccount;
+                IAccount iAcc = ServiceFactory.getService<IAccount>();
                 IUser user = TPContext.Current.User;
                 if (iAcc.IsCarryPerioded(user.DataSource))
                 {
@@ -1281,7 +1281,7 @@ namespace Ufida.T.SM.UIP
                     this.isHasUpdate = false;
                     return;
                 }
-                IHoldFunctionAuthService service = ServiceFactory.getService() as IHoldFunctionAuthService;
+                IHoldFunctionAuthService service = ServiceFactory.getService<IHoldFunctionAuthService>();
                 if (string.Compare(menuCode, "SYS252501", StringComparison.InvariantCultureIgnoreCase) == 0)
                 {
                     isHasAdd = service.IsHasAuth(string.Empty, "SYS2525", "Message");
@@ -1342,7 +1342,7 @@ namespace Ufida.T.SM.UIP
         private IList<MessageReceiversDTO> GetReceiversList(string idMessageRule)
         {
             
-            IMessageReceivers mrService = ServiceFactory.getService() as IMessageReceivers;
+            IMessageReceivers mrService = ServiceFactory.getService<IMessageReceivers>();
             IList < MessageReceiversDTO > list = new List<MessageReceiversDTO>();
             if (!string.IsNullOrEmpty(idMessageRule))
             {
@@ -1570,11 +1570,11 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public PersonDTO GetPersonInfo(string userName)
         {
-            IUserService svr = ServiceFactory.getService() as IUserService;
+            IUserService svr = ServiceFactory.getService<IUserService>();
             UFTable userCALVERIX = svr.GetUserByName(userName);
             if (userCALVERIX.Count > 0)
             {
-                IPersonService service = ServiceFactory.getService() as IPersonService;
+                IPersonService service = ServiceFactory.getService<IPersonService>();
                 return service.FindById(userCALVERIX.DataTable.Rows[0]["IdPerson"].ToString());
             }
             return null;
@@ -1588,7 +1588,7 @@ namespace Ufida.T.SM.UIP
             {
                 return false;
             }
-            IMessageCenterService service = ServiceFactory.getService() as IMessageCenterService;
+            IMessageCenterService service = ServiceFactory.getService<IMessageCenterService>();
             Ufida.T.EAP.MessageCenter.DTO.MessageType type = Ufida.T.EAP.MessageCenter.DTO.MessageType.Email;
             switch (strMessageType.ToLower())
             {
@@ -1620,7 +1620,7 @@ namespace Ufida.T.SM.UIP
                 if (this.CurPage != null
                     && !this.CurPage.Request.QueryString["action"].Equals("edit", StringComparison.OrdinalIgnoreCase))
                 {
-                    IAttachmentService attachmentService = ServiceFactory.getService() as IAttachmentService;
+                    IAttachmentService attachmentService = ServiceFactory.getService<IAttachmentService>();
                     attachmentService.DeleteAttachment(string.Empty, idMessageRule);
                     attachmentService.DeleteAttachment(string.Empty, this.ReceiversAttachmentId);
                 }
@@ -1641,7 +1641,7 @@ namespace Ufida.T.SM.UIP
         public List<string> ValidateReciversAttachments(string receiversAttachemntId)
         {
             List<string> errorFiles = new List<string>();
-            IList<AttachmentInfo> infos = ((IAttachmentService)ServiceFactory.getService()).GetAttachmentListByAssociateID(receiversAttachemntId);
+            IList<AttachmentInfo> infos = (ServiceFactory.getService<IAttachmentService>()).GetAttachmentListByAssociateID(receiversAttachemntId);
             if (infos == null || infos.Count < 1)
             {
                 return null;
@@ -1654,7 +1654,7 @@ namespace Ufida.T.SM.UIP
                 {
                     if (info.UploadPath.StartsWith("http"))
                     {
-                        IOssBase service = ServiceFactory.getService() as IOssBase;
+                        IOssBase service = ServiceFactory.getService<IOssBase>();
                         excelStream = StreamToMemoryStream(service.GetObjByUri(info.UploadPath));
                         excel.Open(excelStream);
                     }
@@ -1734,7 +1734,7 @@ namespace Ufida.T.SM.UIP
             {
                 return 0;
             }
-            IList<AttachmentInfo> attachmentInfos = ((IAttachmentService)ServiceFactory.getService()).GetAttachmentListByAssociateID(receiversAttachemntId);
+            IList<AttachmentInfo> attachmentInfos = (ServiceFactory.getService<IAttachmentService>()).GetAttachmentListByAssociateID(receiversAttachemntId);
             if (attachmentInfos == null || attachmentInfos.Count < 1)
             {
                 return 0;
@@ -1749,7 +1749,7 @@ namespace Ufida.T.SM.UIP
                 {
                     if (info.UploadPath.StartsWith("http"))
                     {
-                        IOssBase service = ServiceFactory.getService() as IOssBase;
+                        IOssBase service = ServiceFactory.getService<IOssBase>();
                         excelStream = StreamToMemoryStream(service.GetObjByUri(info.UploadPath));
                         excel.Open(excelStream);
                     }
@@ -1821,7 +1821,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDalrevikForSearchMsg(string MessageObjectId)
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             DataTable dt = searchMsgRule.GetSearchMsgSetting();
             
             foreach (DataRow dr in dt.Rows)
@@ -1838,7 +1838,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsWeixinForSearchMsg(string MessageObjectId)
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             DataTable dt = searchMsgRule.GetSearchMsgSetting();
 
             foreach (DataRow dr in dt.Rows)
@@ -1855,7 +1855,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string GetUserIdsByCsp()
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             IList<string> userIds = searchMsgRule.GetUserIdsByCsp();
 
             StringBuilder strBuilder = new StringBuilder();
@@ -1876,7 +1876,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string GetUserIdsByFunctionAuth()
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             IList<string> userIds = searchMsgRule.GetUserIdsByFunctionAuth();
 
             StringBuilder strBuilder = new StringBuilder();
@@ -1897,7 +1897,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string GetUserIdsByWeixinAuth()
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             IList<string> userIds = searchMsgRule.GetUserIdsByWeixinAuth();
 
             StringBuilder strBuilder = new StringBuilder();
@@ -1924,14 +1924,14 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public int IsOpenDalrevikOrStart()
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             return searchMsgRule.IsOpenDalrevikOrStart();
         }
 
         [AjaxMethod]
         public int GetCspSubsRptStatus()
         {
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             return searchMsgRule.GetCspSubsRptStatus();
         }
 
@@ -1958,7 +1958,7 @@ namespace Ufida.T.SM.UIP
         /// <returns></returns>
         private bool CheckConnection()
         {
-            ICSPSyncService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as ICSPSyncService;
+            ICSPSyncService service = Ufida.T.EAP.Aop.ServiceFactory.getService<ICSPSyncService>();
             try
             {
                 return service.CheckCSPConnection();
@@ -1984,12 +1984,12 @@ namespace Ufida.T.SM.UIP
                 return;
             }
 
-            ISearchMessageRule searchMsgRule = ServiceFactory.getService() as ISearchMessageRule;
+            ISearchMessageRule searchMsgRule = ServiceFactory.getService<ISearchMessageRule>();
             Dictionary<string, string> rptPointIdDic = searchMsgRule.GetRptPointIdDic();
             string key = rptname.ToLower() + "_" + btnname.ToLower();
             if (rptPointIdDic.ContainsKey(key))
             {
-                IStatistic staticStatus = ServiceFactory.getService() as IStatistic;
+                IStatistic staticStatus = ServiceFactory.getService<IStatistic>();
                 UserInfo userinfo = TPContext.Current.User as UserInfo;
 
                 //异步执行
@@ -2011,7 +2011,7 @@ namespace Ufida.T.SM.UIP
 
             if (msgType == "vouchermessagerule")
             {
-                IVoucherMessageRule ivmr = ServiceFactory.getService() as IVoucherMessageRule;
+                IVoucherMessageRule ivmr = ServiceFactory.getService<IVoucherMessageRule>();
                 VoucherMessageRuleDTO vmrDTO = ivmr.FindById(idMsgRule);
                 vmrDTO.Status = DTOStatus.Modified;
                 vmrDTO.IdsMSTemplate = 0;
@@ -2022,7 +2022,7 @@ namespace Ufida.T.SM.UIP
             } 
             else if (msgType == "warningmessagerule")
             {
-                IWarningMessageRule iwmr = ServiceFactory.getService() as IWarningMessageRule;
+                IWarningMessageRule iwmr = ServiceFactory.getService<IWarningMessageRule>();
                 WarningMessageRuleDTO wmrDTO = iwmr.FindById(idMsgRule);
                 wmrDTO.Status = DTOStatus.Modified;
                 wmrDTO.IdsMSTemplate = 0;
@@ -2033,7 +2033,7 @@ namespace Ufida.T.SM.UIP
             }
             else if (msgType == "searchmessagerule")
             {
-                ISearchMessageRule ismr = ServiceFactory.getService() as ISearchMessageRule;
+                ISearchMessageRule ismr = ServiceFactory.getService<ISearchMessageRule>();
                 SearchMessageRuleDTO smrDTO = ismr.FindById(idMsgRule);
                 smrDTO.Status = DTOStatus.Modified;
                 smrDTO.IdsMSTemplate = 0;
@@ -2041,7 +2041,7 @@ namespace Ufida.T.SM.UIP
                 ismr.Update(smrDTO);
             }
 
-            ISMSTemplate iSmsTemplate = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate iSmsTemplate = ServiceFactory.getService<ISMSTemplate>();
             if (!string.IsNullOrWhiteSpace(idDalrevikSendContent) && idDalrevikSendContent != "0")
             {
                 iSmsTemplate.Delete(idDalrevikSendContent);
@@ -2104,7 +2104,7 @@ namespace Ufida.T.SM.UIP
                 return null;
             if (planInfo.SearchInfo.SearchType != SearchType.Filter) // 如果是非“筛选”方式，直接返回空
                 return null;
-            var reportFilterService = ServiceFactory.getService() as IReportFilterItem;
+            var reportFilterService = ServiceFactory.getService<IReportFilterItem>();
             return reportFilterService.GetReportFilterItems(planInfo.ID.ToString());
         }
 
@@ -2114,7 +2114,7 @@ namespace Ufida.T.SM.UIP
                 return;
             if (planInfo.SearchInfo.SearchType != SearchType.Filter)
                 return;
-            var reportFilterService = ServiceFactory.getService() as IReportFilterItem;
+            var reportFilterService = ServiceFactory.getService<IReportFilterItem>();
             reportFilterService.UpdateReportFilterItems(planInfo.ID.ToString(), dt, planInfo.SearchInfo.Name,"");
         }
 
@@ -2124,7 +2124,7 @@ namespace Ufida.T.SM.UIP
                 return;
             if (planInfo.SearchInfo.SearchType != SearchType.Filter)
                 return;
-            var reportFilterService = ServiceFactory.getService() as IReportFilterItem;
+            var reportFilterService = ServiceFactory.getService<IReportFilterItem>();
             reportFilterService.DeleteReportFilterItems(planInfo.ID.ToString());
         }
 

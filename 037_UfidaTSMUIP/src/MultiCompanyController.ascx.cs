@@ -50,16 +50,16 @@ namespace Ufida.T.SM.UIP
         /// <summary>
         /// 获取账套服务
         /// </summary>
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount Account = (Ufida.T.EAP.CommonInterface.SystemManagement.IAccount)ServiceFactory.getService();
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount Account = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
 
-        private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = (Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)ServiceFactory.getService();
+        private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>();
 
-        private Ufida.T.EAP.Account.Interface.IBack back = (Ufida.T.EAP.Account.Interface.IBack)ServiceFactory.getService();
+        private Ufida.T.EAP.Account.Interface.IBack back = ServiceFactory.getService<Ufida.T.EAP.Account.Interface.IBack>();
 
         /// <summary>
         /// 用户Service
         /// </summary>
-        private IUserService user = ServiceFactory.getService() as IUserService;
+        private IUserService user = ServiceFactory.getService<IUserService>();
 
 
         /// <summary>
@@ -374,7 +374,7 @@ namespace Ufida.T.SM.UIP
 
         private bool GetIsUpgrade(string ver, string verNo)
         {
-            IBuildInfo ibi = ServiceFactory.getService() as IBuildInfo;
+            IBuildInfo ibi = ServiceFactory.getService<IBuildInfo>();
             PatchBuildInfo pbi = ibi.GetPatchBuildInfo();
             string cer = ibi.GetProductBuildInfo().ProductFlag;
             // 现有版本  cve5  cve4  ....
@@ -416,7 +416,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public String CheckMutex(String url, String accNum, String functionTag)
         {
-            IMutex imutex = ServiceFactory.getService() as IMutex;
+            IMutex imutex = ServiceFactory.getService<IMutex>();
             try
             {
                 if (functionTag == "SYS0104")
@@ -448,7 +448,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public String CheckMutexDelete(String url, String accNum, String functionTag,string dsName)
         {
-            IMutex imutex = ServiceFactory.getService() as IMutex;
+            IMutex imutex = ServiceFactory.getService<IMutex>();
             try
             {
                 if (functionTag == "SYS0104")
@@ -478,7 +478,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public void LogOutFunction(String url, String accNum, String functionTag)
         {
-            IMutex imutex = ServiceFactory.getService() as IMutex;
+            IMutex imutex = ServiceFactory.getService<IMutex>();
             if (imutex != null)
             {
                 imutex.LogoutFunction(url, accNum, functionTag);
@@ -507,7 +507,7 @@ namespace Ufida.T.SM.UIP
         {
             try
             {
-                VersionTypeEnum verType = (Ufida.T.EAP.Aop.ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().VersionType;
+                VersionTypeEnum verType = (Ufida.T.EAP.Aop.ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
                 return verType.ToString();
             }
             catch (Exception e)
@@ -518,7 +518,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool CheckAccountCount()
         {
-            IAccountService accsvr = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountService;
+            IAccountService accsvr = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountService>();
             return accsvr.IsAccountExcessive(false);
         }
 

@@ -120,7 +120,7 @@ namespace Ufida.T.SM.UIP
         /// <summary>
         /// 获取账套服务
         /// </summary>
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount accountSvc = (Ufida.T.EAP.CommonInterface.SystemManagement.IAccount)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount accountSvc = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
 
         #endregion
 

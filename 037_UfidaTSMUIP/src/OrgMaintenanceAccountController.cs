@@ -45,11 +45,11 @@ namespace Ufida.T.SM.UIP
 	[ClientObject("Ufida.T.SM.Client.OrgMaintenanceAccount")]
 	public class OrgMaintenanceAccountController : ReadonlyListController<IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
 	{
-		private IAccount Account = (IAccount)(object)ServiceFactory.getService();
+		private IAccount Account = (IAccount)ServiceFactory.getService<object>();
 
-		private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = (Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)(object)ServiceFactory.getService();
+		private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = (Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)ServiceFactory.getService<object>();
 
-		private IBack back = (IBack)(object)ServiceFactory.getService();
+		private IBack back = (IBack)ServiceFactory.getService<object>();
 
 		private bool isAdmin;
 
@@ -59,7 +59,7 @@ namespace Ufida.T.SM.UIP
 
 		private static string BackFileName;
 
-		private Ufida.T.EAP.Privilege.Interface.IUserService user = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
+		private Ufida.T.EAP.Privilege.Interface.IUserService user = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
 
 		private Ufida.T.EAP.Logging.ILog log = LogManager.GetLogger(typeof(OrgMaintenanceAccountController));
 
@@ -188,7 +188,7 @@ namespace Ufida.T.SM.UIP
 
 		private bool IsDemoCard(string cardNo)
 		{
-			return (ServiceFactory.getService() as ISaasAuthentication).IsDemoCard(cardNo);
+			return (ServiceFactory.getService<ISaasAuthentication>()).IsDemoCard(cardNo);
 		}
 
 		protected override void InitControl()
@@ -405,7 +405,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string GetPartnerStoreUrl()
 		{
-			string value = (ServiceFactory.getService() as ISystemOptionService).GetValue("partnerstore");
+			string value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("partnerstore");
 			value = (string.IsNullOrWhiteSpace(value) ? "partnerstore.example" : value);
 			return string.Format("https://{0}/corder?productId={1}&orgId={2}", value, 400624, GetOrgId());
 		}
@@ -554,7 +554,7 @@ namespace Ufida.T.SM.UIP
 
 		private string GetOrgId()
 		{
-			ISaasAuthentication saasAuthentication = ServiceFactory.getService() as ISaasAuthentication;
+			ISaasAuthentication saasAuthentication = ServiceFactory.getService<ISaasAuthentication>();
 			string cardNo = (TPContext.Current.User as UserInfo).CardNo;
 			return saasAuthentication.GetOrderOrgIdByCardNo(cardNo).Item1;
 		}
@@ -574,7 +574,7 @@ namespace Ufida.T.SM.UIP
 
 		private bool GetIsUpgrade(string ver, string verNo)
 		{
-			IBuildInfo buildInfo = ServiceFactory.getService() as IBuildInfo;
+			IBuildInfo buildInfo = ServiceFactory.getService<IBuildInfo>();
 			PatchBuildInfo patchBuildInfo = buildInfo.GetPatchBuildInfo();
 			string productFlag = buildInfo.GetProductBuildInfo().ProductFlag;
 			string patchVersion = patchBuildInfo.PatchVersion;
@@ -616,7 +616,7 @@ namespace Ufida.T.SM.UIP
 				}
 				else
 				{
-					IAccount account = ServiceFactory.getService() as IAccount;
+					IAccount account = ServiceFactory.getService<IAccount>();
 					string remoteConfigIP = Convert.ToString(dataTable.Rows[0]["DatabaseServer"]);
 					backPath = account.GetRemoteDBDataPath(remoteConfigIP);
 				}
@@ -632,11 +632,11 @@ namespace Ufida.T.SM.UIP
 			DBName = dsName;
 			DateTime now = DateTime.Now;
 			AccountManager.GetHostAndPort();
-			Ufida.T.EAP.AccountUpdate.IVersionUpdate versionUpdate = (Ufida.T.EAP.AccountUpdate.IVersionUpdate)(object)ServiceFactory.getService();
+			Ufida.T.EAP.AccountUpdate.IVersionUpdate versionUpdate = (Ufida.T.EAP.AccountUpdate.IVersionUpdate)ServiceFactory.getService<object>();
 			try
 			{
 				versionUpdate.SetUserInfo(GetUserInfo());
-				List<string> list = (ServiceFactory.getService() as IBack).BackupDatabaseWithImpersonation(dsName, bakfilename, bakName, "");
+				List<string> list = (ServiceFactory.getService<IBack>()).BackupDatabaseWithImpersonation(dsName, bakfilename, bakName, "");
 				if (list != null && list.Count > 0)
 				{
 					string message = string.Empty;
@@ -684,7 +684,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string CheckMutex(string url, string accNum, string functionTag)
 		{
-			IMutex mutex = ServiceFactory.getService() as IMutex;
+			IMutex mutex = ServiceFactory.getService<IMutex>();
 			try
 			{
 				if (functionTag == "SYS0104")
@@ -707,7 +707,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string CheckMutexDelete(string url, string accNum, string functionTag, string dsName)
 		{
-			IMutex mutex = ServiceFactory.getService() as IMutex;
+			IMutex mutex = ServiceFactory.getService<IMutex>();
 			try
 			{
 				if (functionTag == "SYS0104")
@@ -730,7 +730,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public void LogOutFunction(string url, string accNum, string functionTag)
 		{
-			IMutex mutex = ServiceFactory.getService() as IMutex;
+			IMutex mutex = ServiceFactory.getService<IMutex>();
 			if (mutex != null)
 			{
 				mutex.LogoutFunction(url, accNum, functionTag);
@@ -741,7 +741,7 @@ namespace Ufida.T.SM.UIP
 		public bool DeleteAccount(string AccID, string dsName, string url, string accNum, string functionTag)
 		{
 			log.Warn((object)$"1.0DeleteAccount删除账套开始！账套编码：{accNum}，账套id：{AccID}");
-			IMutex mutex = ServiceFactory.getService() as IMutex;
+			IMutex mutex = ServiceFactory.getService<IMutex>();
 			bool isSuccess = true;
 			string message = string.Empty;
 			try
@@ -757,7 +757,7 @@ namespace Ufida.T.SM.UIP
 				string accountName = accountById.AccountName;
 				int accountNum2 = accountById.AccountNum;
 				log.Warn((object)"3.0DeleteAccount删除账套：获取账套数据成功！");
-				Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService;
+				Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 				log.Warn((object)"3.0DeleteAccount删除账套：前置校验完成！");
 				string response = accountService.DeleteCloudAccount(AccID);
 				log.Warn((object)("4.0DeleteAccount删除账套：调用接口返回值：" + response));
@@ -831,7 +831,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				(ServiceFactory.getService() as Ufida.T.SM.Upgrade.Interface.IUpgrade).VersionCheck();
+				(ServiceFactory.getService<Ufida.T.SM.Upgrade.Interface.IUpgrade>()).VersionCheck();
 				return "true";
 			}
 			catch (Exception ex)
@@ -853,7 +853,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				VersionTypeEnum versionType = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().VersionType;
+				VersionTypeEnum versionType = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
 				return versionType.ToString();
 			}
 			catch (Exception ex)
@@ -865,27 +865,27 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public void SyncAccountUserToSysDB(string dsName)
 		{
-			(ServiceFactory.getService() as IAccount).SyncAccountUserToSysDB(dsName);
+			(ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(dsName);
 		}
 
 		[FeatureMethod("SM.CheckAccountCount2", "", OrderId = -1)]
 		[AjaxMethod]
 		public bool CheckAccountCount2()
 		{
-			return (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsAccountExcessive(hasCheckCard: false);
+			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsAccountExcessive(hasCheckCard: false);
 		}
 
 		[AjaxMethod]
 		public bool CheckAccountCount()
 		{
-			return (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsAccountExcessive(hasCheckCard: false);
+			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsAccountExcessive(hasCheckCard: false);
 		}
 
 		[AjaxMethod]
 		public object GetVersionInfo()
 		{
 			UserInfo userInfo = GetUserInfo();
-			IBuildInfo buildInfo = ServiceFactory.getService() as IBuildInfo;
+			IBuildInfo buildInfo = ServiceFactory.getService<IBuildInfo>();
 			VersionTypeEnum versionType = buildInfo.GetProductBuildInfo().VersionType;
 			string versionNo = buildInfo.GetPatchBuildInfo().PatchVersion;
 			if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Enterprise)
@@ -903,7 +903,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public object SendVerifyCode(string userName, string bus)
 		{
-			Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService;
+			Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 			if (userName.Contains("@"))
 			{
 				return accountService.SendCustomEmailVerifyCode(userName, bus);
@@ -914,7 +914,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public object ValidVerifyCode(string userName, string code, string bus)
 		{
-			return (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).ValidVerifyCode(userName, code, bus);
+			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).ValidVerifyCode(userName, code, bus);
 		}
 
 		[AjaxMethod]
@@ -922,7 +922,7 @@ namespace Ufida.T.SM.UIP
 		{
 			string codeTypeName = string.Empty;
 			string cdKey = (TPContext.Current.User as UserInfo).CDKey;
-			string verifyCodeType = (ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService).GetBuyInfo(cdKey)["ActiveUser"];
+			string verifyCodeType = (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>()).GetBuyInfo(cdKey)["ActiveUser"];
 			if (verifyCodeType.Contains("@"))
 			{
 				codeTypeName = "邮箱";
@@ -933,7 +933,7 @@ namespace Ufida.T.SM.UIP
 			}
 			CloudUserDTO currentUser = null;
 			string cloudUserName = string.Empty;
-			(ServiceFactory.getService() as ICloudService).HasCloudUser(verifyCodeType, ref currentUser, false);
+			(ServiceFactory.getService<ICloudService>()).HasCloudUser(verifyCodeType, ref currentUser, false);
 			if (currentUser != null)
 			{
 				cloudUserName = currentUser.UserName;
@@ -951,7 +951,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				return (ServiceFactory.getService() as Ufida.T.SM.CarryForward.Interface.ICarryForward).CheckCarryForward(caccNum);
+				return (ServiceFactory.getService<Ufida.T.SM.CarryForward.Interface.ICarryForward>()).CheckCarryForward(caccNum);
 			}
 			catch (Exception ex)
 			{
@@ -970,9 +970,9 @@ namespace Ufida.T.SM.UIP
 				string fullVersion = "15.000.000.0000";
 				string reserveMessage = string.Empty;
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				IAccount account = ServiceFactory.getService() as IAccount;
-				ISaasAuthentication saasAuthentication = ServiceFactory.getService() as ISaasAuthentication;
-				UFTable versionNoAndSIDByCardNo = (ServiceFactory.getService() as IAccount).GetVersionNoAndSIDByCardNo(userInfo.CardNo, userInfo.CDKey);
+				IAccount account = ServiceFactory.getService<IAccount>();
+				ISaasAuthentication saasAuthentication = ServiceFactory.getService<ISaasAuthentication>();
+				UFTable versionNoAndSIDByCardNo = (ServiceFactory.getService<IAccount>()).GetVersionNoAndSIDByCardNo(userInfo.CardNo, userInfo.CDKey);
 				if (versionNoAndSIDByCardNo != null && versionNoAndSIDByCardNo.Count > 0)
 				{
 					fullVersion = versionNoAndSIDByCardNo.DataTable.Rows[0]["FullVersion"].ToString();
@@ -1012,7 +1012,7 @@ namespace Ufida.T.SM.UIP
 				{
 					userInfo.DataSource = dsName;
 					log.Warn((object)("获取结转期间:GetAccountCarryForwardPeriod:DataSource" + userInfo.DataSource));
-					var periods = ((Ufida.T.SM.PeriodSetting.Interface.IPeriodService)ServiceFactory.getService()).GetTerminalProcessedPeriods(dsName, GetPeriodType(dsName));
+					var periods = (ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>()).GetTerminalProcessedPeriods(dsName, GetPeriodType(dsName));
 					log.Warn((object)("获取结转期间:GetAccountCarryForwardPeriod:pdsCount" + periods.Count));
 					foreach (var period in periods)
 					{
@@ -1052,7 +1052,7 @@ namespace Ufida.T.SM.UIP
 
 		private bool IsEnable(string dsName, string name)
 		{
-			if ((ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).GetAccountInfoByName(dsName, name).Value == "1")
+			if ((ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfoByName(dsName, name).Value == "1")
 			{
 				return true;
 			}
@@ -1062,7 +1062,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string IsLM(string dsName)
 		{
-			Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accInformationDTO = ((Ufida.T.SM.AccountOption.Interface.IAccountOptionService)ServiceFactory.getService()).FindRowForAdmin(dsName, "LM");
+			Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accInformationDTO = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).FindRowForAdmin(dsName, "LM");
 			if (accInformationDTO != null && accInformationDTO.Value == "1")
 			{
 				return "1";
@@ -1076,7 +1076,7 @@ namespace Ufida.T.SM.UIP
 			if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Enterprise)
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic accountHasData = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
+				dynamic accountHasData = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
 				int buyedCount = accountHasData.Item1;
 				int createdCount = accountHasData.Item2;
 				int queryBuyedCount = accountHasData.Item3;
@@ -1109,7 +1109,7 @@ namespace Ufida.T.SM.UIP
 			if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Enterprise)
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic cardUsed = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).CheckCardUsed(userInfo.CardNo, userInfo.CDKey);
+				dynamic cardUsed = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).CheckCardUsed(userInfo.CardNo, userInfo.CDKey);
 				int buyedCount = cardUsed.Item2;
 				int usedCount = cardUsed.Item3;
 				int remaining = buyedCount - usedCount;
@@ -1128,7 +1128,7 @@ namespace Ufida.T.SM.UIP
 			try
 			{
 				UserInfo user = TPContext.Current.User as UserInfo;
-				IAccount account = ServiceFactory.getService() as IAccount;
+				IAccount account = ServiceFactory.getService<IAccount>();
 				Ufida.T.EAP.DataStruct.Context.AccountStruct accountByDSName = account.GetAccountByDSName(dsName);
 				BeforeRecoverDeleteAccount(accountByDSName);
 				log.Warn((object)"RecoverDeleteAccount删除账套：删除完成！");
@@ -1149,8 +1149,8 @@ namespace Ufida.T.SM.UIP
 		private void CreateAccountCloudAuth(string dsName)
 		{
 			UserInfo userInfo = TPContext.Current.User as UserInfo;
-			IAccount account = ServiceFactory.getService() as IAccount;
-			Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService;
+			IAccount account = ServiceFactory.getService<IAccount>();
+			Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 			DataTable saasAuthenticationInfo = ServiceFactory.getService<ISaasAuthentication>().GetSaasAuthenticationInfo(userInfo.CardNo, userInfo.CDKey);
 			Ufida.T.EAP.DataStruct.Context.AccountStruct accountStruct = new Ufida.T.EAP.DataStruct.Context.AccountStruct();
 			foreach (DataRow row in saasAuthenticationInfo.Rows)
@@ -1170,9 +1170,9 @@ namespace Ufida.T.SM.UIP
 			UserInfo user = TPContext.Current.User as UserInfo;
 			CreateAccountCloudAuth(account.DsName);
 			ActivateRecoverAccount(account);
-			(ServiceFactory.getService() as IAccount).SyncAccountUserToSysDB(account.DsName);
+			(ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(account.DsName);
 			log.Warn((object)("12.0 同步系统库User：dsName:" + account.DsName));
-			(ServiceFactory.getService() as Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, user.CardNo);
+			(ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, user.CardNo);
 			log.Warn((object)"13.0 激活 companySrv.AddToDefaultClass 结束");
 		}
 
@@ -1190,18 +1190,18 @@ namespace Ufida.T.SM.UIP
 			activateContext.VersionType = GetCurrentProduct();
 			activateContext.md5Password = true;
 			activateContext.isLogin = true;
-			(ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).ActivateAccount(activateContext);
+			(ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).ActivateAccount(activateContext);
 		}
 
 		private VersionTypeEnum GetCurrentProduct()
 		{
-			return (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo().CurrentProduct.VersionType;
+			return (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().CurrentProduct.VersionType;
 		}
 
 		[AjaxMethod]
 		public void SetSearchAccount(string accountID)
 		{
-			(ServiceFactory.getService() as IAccount).SetSearchAccount(accountID);
+			(ServiceFactory.getService<IAccount>()).SetSearchAccount(accountID);
 		}
 
 		[AjaxMethod]
@@ -1210,13 +1210,13 @@ namespace Ufida.T.SM.UIP
 			try
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic accountHasData = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
+				dynamic accountHasData = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
 				int usedCount = accountHasData.Item3;
 				int allCount = accountHasData.Item4;
-				ISaasAuthentication saasAuthentication = ServiceFactory.getService() as ISaasAuthentication;
+				ISaasAuthentication saasAuthentication = ServiceFactory.getService<ISaasAuthentication>();
 				string cardNo = (TPContext.Current.User as UserInfo).CardNo;
 				string orgid = saasAuthentication.GetOrderOrgIdByCardNo(cardNo).Item1;
-				string productFlag = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().ProductFlag.ToLower();
+				string productFlag = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductFlag.ToLower();
 				string productId = string.Empty;
 				switch (productFlag)
 				{
@@ -1260,10 +1260,10 @@ namespace Ufida.T.SM.UIP
 		{
 			UserInfo userInfo = TPContext.Current.User as UserInfo;
 			string cDKey = userInfo.CDKey;
-			string activeUser = (ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService).GetBuyInfo(cDKey)["ActiveUser"];
+			string activeUser = (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>()).GetBuyInfo(cDKey)["ActiveUser"];
 			CloudUserDTO currentUser = null;
 			string cloudUserName = string.Empty;
-			(ServiceFactory.getService() as ICloudService).HasCloudUser(activeUser, ref currentUser, false);
+			(ServiceFactory.getService<ICloudService>()).HasCloudUser(activeUser, ref currentUser, false);
 			if (currentUser != null)
 			{
 				cloudUserName = currentUser.UserName;
@@ -1281,13 +1281,13 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public bool IsOpenBCRetail(string dsName)
 		{
-			return (ServiceFactory.getService() as ISMRetailService).IsOpenBCRetailByDsName(dsName);
+			return (ServiceFactory.getService<ISMRetailService>()).IsOpenBCRetailByDsName(dsName);
 		}
 
 		[AjaxMethod]
 		public bool IsOpenCCApp(string dsName)
 		{
-			return (ServiceFactory.getService() as ISMRetailService).IsOpenCCApp(dsName);
+			return (ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsName);
 		}
 	}
 }

@@ -32,11 +32,11 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.BackUpRestore_SYS0105")]
     public class POSDataBackUpPlanListController : BaseInfoListController<IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
     {
-        private IPOSBack back = (IPOSBack)ServiceFactory.getService();
+        private IPOSBack back = ServiceFactory.getService<IPOSBack>();
         private PlaceHolder tipContainer;
-        private IOperationLogService oprtLog = (IOperationLogService)ServiceFactory.getService();
+        private IOperationLogService oprtLog = ServiceFactory.getService<IOperationLogService>();
 
-        private IAccount account = (IAccount)ServiceFactory.getService();
+        private IAccount account = ServiceFactory.getService<IAccount>();
         protected override string PageTitle
         {
             get { return ResourceHelper.GetResourceValue("Account", "Account1188"); }

@@ -13,7 +13,7 @@ namespace Ufida.T.SM.UIP
         public object GetProductState()
         {
             UserInfo userInfo = TPContext.Current.User as UserInfo;
-            var saas = ServiceFactory.getService() as ISaasAuthentication;
+            var saas = ServiceFactory.getService<ISaasAuthentication>();
             DataTable datatable = saas.GetSaasAuthenticationInfo(userInfo.DataSource);
 
             bool isSuccess = false;

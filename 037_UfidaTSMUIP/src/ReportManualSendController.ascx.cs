@@ -14,7 +14,7 @@ namespace Ufida.T.SM.UIP
 {
     public class ReportManualSendController : MessageCenterCardTemplate<IReportManualSend, ReportManualSendRuleDTO>
     {
-        IReportManualSend reportManualSendService = ServiceFactory.getService() as IReportManualSend;
+        IReportManualSend reportManualSendService = ServiceFactory.getService<IReportManualSend>();
 
         protected override string MenuCode
         {

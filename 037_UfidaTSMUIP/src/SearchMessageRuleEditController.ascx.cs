@@ -20,7 +20,7 @@ namespace Ufida.T.SM.UIP
         /// <summary>
         /// 枚举服务类
         /// </summary>
-        private IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
         private string idMessageType = string.Empty;
 

@@ -32,13 +32,13 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.MessageCenter_SYS2515")]
     public class SearchMessageRuleListController : BaseInfoListController<IEntityService<SearchMessageRuleDTO>, SearchMessageRuleDTO>
     {
-        private ISearchMessageRule searchMessageRule = ServiceFactory.getService() as ISearchMessageRule;
+        private ISearchMessageRule searchMessageRule = ServiceFactory.getService<ISearchMessageRule>();
 
         public override UFTable FindPage(string selectedFields, string whereOql)
         {
             System.Text.StringBuilder temp = new StringBuilder();
 
-            ISearchService searchSvr = ServiceFactory.getService() as ISearchService;
+            ISearchService searchSvr = ServiceFactory.getService<ISearchService>();
             SearchPlan searchPlan = searchSvr.GetCurrentSearchPlan("SearchMessageRuleCondition", SearchStyle.CommonSearch);
             System.Collections.Generic.List<SearchPlanItem> list = searchPlan.SearchPlanItems as System.Collections.Generic.List<SearchPlanItem>;
             foreach (SearchPlanItem planItem in list)
@@ -117,13 +117,13 @@ namespace Ufida.T.SM.UIP
             // 删除搜索方案
             if (dto.SearchPlanID != null)
             {
-                ISearchService searchSvr = ServiceFactory.getService() as ISearchService;
+                ISearchService searchSvr = ServiceFactory.getService<ISearchService>();
                 searchSvr.DeleteSearchPlanInfo(dto.SearchPlanID.ToString());
 
             }
 
             // 删除附件
-            IAttachmentService attachmentSvr = ServiceFactory.getService() as IAttachmentService;
+            IAttachmentService attachmentSvr = ServiceFactory.getService<IAttachmentService>();
             attachmentSvr.DeleteAttachment(string.Empty, dto.ID.ToString());
 
             this.searchMessageRule.Delete(dto);
@@ -179,7 +179,7 @@ namespace Ufida.T.SM.UIP
             if (IsHasWSetting)
             {
                 //取出授权的用户
-                ISearchMessageRule weixin = ServiceFactory.getService() as ISearchMessageRule;
+                ISearchMessageRule weixin = ServiceFactory.getService<ISearchMessageRule>();
                 IList<string> list = weixin.GetUserIdsByWeixinAuth();
                 IUser user = TPContext.Current.User;
                 UserInfo u = user as UserInfo;

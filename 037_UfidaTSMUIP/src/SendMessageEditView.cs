@@ -208,7 +208,7 @@ namespace Ufida.T.SM.UIP
                 message.Subject = subject;
                 message.Body = body;
                 message.Type = Ufida.T.EAP.MessageCenter.DTO.MessageType.Mail;
-                IAttachmentService service = ServiceFactory.getService() as IAttachmentService;
+                IAttachmentService service = ServiceFactory.getService<IAttachmentService>();
                 string type = "SYS252501";
                 string associate = string.Empty;
                 // With no rule id, attachments are keyed per user, e.g. user 42 gives
@@ -373,7 +373,7 @@ namespace Ufida.T.SM.UIP
 
         private void GetAllPersonAdd(bool isSelectedAllUser)
         {
-            IPersonService personService = ServiceFactory.getService() as IPersonService;
+            IPersonService personService = ServiceFactory.getService<IPersonService>();
             // Only enabled persons are taken. A person without a phone or e-mail is simply skipped
             // for that channel.
             IList persons = personService.FindList(" [PersonDTO].disabled=0");
@@ -398,7 +398,7 @@ namespace Ufida.T.SM.UIP
                     }
                     if (!isSelectedAllUser)
                     {
-                        IUserService userService = ServiceFactory.getService() as IUserService;
+                        IUserService userService = ServiceFactory.getService<IUserService>();
                         // Only active, non-system users linked to this person become internal
                         // receivers. A person may map to several users, or to none.
                         var users = userService.FindList(string.Format(" idperson='{0}' and isstoped=0 and issystem=0", person.ID.ToString()));
@@ -426,7 +426,7 @@ namespace Ufida.T.SM.UIP
         private void GetAllPartnerAdd()
         {
 
-            IPartnerService partnerService = ServiceFactory.getService() as IPartnerService;
+            IPartnerService partnerService = ServiceFactory.getService<IPartnerService>();
             IList partners = partnerService.FindList(string.Empty, " PartnerDTO.disabled=0"); ;
             if (partners.Count > 0)
             {
@@ -457,7 +457,7 @@ namespace Ufida.T.SM.UIP
         /// </summary>
         private void GetAllUserAdd()
         {
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             //全部用户
             UFTable userTable = userService.FindAll();
             string perId = string.Empty;

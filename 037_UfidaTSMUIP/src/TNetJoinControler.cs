@@ -23,7 +23,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string GetCustomerNetInfo()
         {
-            var service = ServiceFactory.getService() as IDogWrapper;
+            var service = ServiceFactory.getService<IDogWrapper>();
             service.GetMyDogBarcodeString();
             service.GetCustomer();
             DateTime serviceTime = service.MyServiceTime();

@@ -38,7 +38,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod()]
         public string GetServiceInfo()
         {
-            IDogWrapper iDogWrapper = ServiceFactory.getService() as IDogWrapper;
+            IDogWrapper iDogWrapper = ServiceFactory.getService<IDogWrapper>();
             string sn = iDogWrapper.GetMyDogBarcodeString();
             CustomerInfo customer = iDogWrapper.GetCustomer();
             DateTime ExpiryDate = iDogWrapper.MyServiceTime();
@@ -55,7 +55,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod()]
         public string GetAppInfo()
         {
-            TAPPInfo info = (ServiceFactory.getService() as ISystemRunTime).GetLatestPatchInfo();
+            TAPPInfo info = (ServiceFactory.getService<ISystemRunTime>()).GetLatestPatchInfo();
             // The publish date is parsed and reformatted to the system's date format before
             // serialization.
             info.publishdate = TPDateTime.ToString(TPDateTime.ToDateTime(info.publishdate));
@@ -85,7 +85,7 @@ namespace Ufida.T.SM.UIP
         public string GetTAppInfoByAppNo(string appno)
         {
 
-            ITAPPService service = ServiceFactory.getService() as ITAPPService;
+            ITAPPService service = ServiceFactory.getService<ITAPPService>();
             
             TAPPInfo info = service.GetTAppInfoByAppno(appno);
             // An empty publish date is left as is, because parsing it would fail.
@@ -116,7 +116,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod()]
         public bool CanUpgrade()
         {
-            IDogWrapper service = ServiceFactory.getService() as IDogWrapper;
+            IDogWrapper service = ServiceFactory.getService<IDogWrapper>();
 
             int hasExpiry = service.CompareTimeRes();
 

@@ -27,11 +27,11 @@ namespace Ufida.T.SM.UIP
         /// <summary>
         /// 单据服务
         /// </summary>
-        IVoucherTypeService voucherService = ServiceFactory.getService() as IVoucherTypeService;
+        IVoucherTypeService voucherService = ServiceFactory.getService<IVoucherTypeService>();
         /// <summary>
         /// 消息规则服务
         /// </summary>
-        IVoucherMessageRule voucherRuleService = ServiceFactory.getService() as IVoucherMessageRule;
+        IVoucherMessageRule voucherRuleService = ServiceFactory.getService<IVoucherMessageRule>();
         /// <summary>
         /// 消息类型
         /// </summary>
@@ -292,7 +292,7 @@ namespace Ufida.T.SM.UIP
                 //判断短信模板是否还存在
                 if (voucherMessageRuleDTO.IdsMSTemplate != null && Convert.ToInt32(voucherMessageRuleDTO.IdsMSTemplate) != 0 && voucherMessageRuleDTO.SMSTemplateDTO == null)
                 {
-                    ISMSTemplate ssev = ServiceFactory.getService() as ISMSTemplate;
+                    ISMSTemplate ssev = ServiceFactory.getService<ISMSTemplate>();
                     // If the stored SMS template belongs to another message object, it is replaced
                     // by the object's default template. That default must have SelectFields, or
                     // the save stops with a business error.
@@ -358,7 +358,7 @@ namespace Ufida.T.SM.UIP
                 return;
 
             base.GetSMSTemplate();
-            ISMSTemplate ssev = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate ssev = ServiceFactory.getService<ISMSTemplate>();
             if (voucherMessageRuleDTO.SMSTemplateDTO == null)
             {
                 // For PU02 and PU03 with send time "57512" ticked, the lookup passes "57512" as a
@@ -393,7 +393,7 @@ namespace Ufida.T.SM.UIP
                 return;
 
             base.GetDalrevikSendContent();
-            ISMSTemplate ssev = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate ssev = ServiceFactory.getService<ISMSTemplate>();
             if (voucherMessageRuleDTO.DalrevikSendContent == null)
             {
                 if (!IsSupplyDev(voucherMessageRuleDTO.IdmessageObject.ToString()))
@@ -425,7 +425,7 @@ namespace Ufida.T.SM.UIP
                 return;
 
             base.GetMessageContent();
-            ISMSTemplate ssev = ServiceFactory.getService() as ISMSTemplate;
+            ISMSTemplate ssev = ServiceFactory.getService<ISMSTemplate>();
             if (voucherMessageRuleDTO.MessageContent == null)
             {
                 if (!IsSupplyDev(voucherMessageRuleDTO.IdmessageObject.ToString()))
@@ -619,7 +619,7 @@ namespace Ufida.T.SM.UIP
                 return null;
             }
             VoucherTypeDTO voucherType = voucherService.FindById(idVoucherType);
-            IList<PrintTemplateDTO> tptList = (ServiceFactory.getService() as IPrintService).GetSelectTemplateList(voucherType.VoucherName, string.Empty, TPContext.Current.User.UserID, "voucher");
+            IList<PrintTemplateDTO> tptList = (ServiceFactory.getService<IPrintService>()).GetSelectTemplateList(voucherType.VoucherName, string.Empty, TPContext.Current.User.UserID, "voucher");
             // Both total templates (type 3) and ids from the sum list are excluded.
             IList<string> sumTemplateIdList = GetSumPrintTptIdList(tptList);
             IList<PrintTemplateDTO> result = new List<PrintTemplateDTO>();
@@ -691,7 +691,7 @@ namespace Ufida.T.SM.UIP
         {
             StringBuilder sb = new StringBuilder();
             VoucherTypeDTO _dto = voucherService.FindById(idVoucherType);
-            IVoucherMessageRule svmr = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule svmr = ServiceFactory.getService<IVoucherMessageRule>();
             //此处注意对sql语句的验证
             string sql = string.Format("select name From eap_functionAuth where menuCode='{0}'and (issystem=0  or (issystem=1 and menuCode='RE10'))", (_dto.Code ?? string.Empty).Replace("'", "''"));
             DataTable dt = svmr.GetDataTable(sql);
@@ -801,7 +801,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod]
         public Dictionary<string, string> GetAccReceiversByMessageObject(string msgObjecId)
         {
-            IMessageAssociateInfo s = ServiceFactory.getService() as IMessageAssociateInfo;
+            IMessageAssociateInfo s = ServiceFactory.getService<IMessageAssociateInfo>();
             System.Text.StringBuilder whereClauseSB = new System.Text.StringBuilder();
             // The same six receiver types as LoadAssReceivers, limited to rows marked in use. The
             // id is quoted as Unicode, with quotes doubled.
@@ -835,7 +835,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod]
         public Dictionary<string, string> GetAccReceiversByMsgObjId(string msgObjecId)
         {
-            IVoucherMessageRule s = ServiceFactory.getService() as IVoucherMessageRule;
+            IVoucherMessageRule s = ServiceFactory.getService<IVoucherMessageRule>();
             return s.GetAccReceiversByMsgObjId(msgObjecId);
         }
 
@@ -846,7 +846,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod]
         public int GetSmsServiceType()
         {
-            var Settings = ServiceFactory.getService() as IMessageCenterService;
+            var Settings = ServiceFactory.getService<IMessageCenterService>();
             var SMSetting = Settings.GetSettings(typeof(SMSettings)) as SMSettings;
 
             if (SMSetting != null)
@@ -918,7 +918,7 @@ namespace Ufida.T.SM.UIP
         /// <returns></returns>
         private IList<string> GetSumPrintTptIdList(IList<PrintTemplateDTO> tptList)
         {
-            return (ServiceFactory.getService() as IVoucherMessageRule).GetSumPrintTptIdList(tptList);
+            return (ServiceFactory.getService<IVoucherMessageRule>()).GetSumPrintTptIdList(tptList);
         }
 
         /// <summary>
@@ -940,7 +940,7 @@ namespace Ufida.T.SM.UIP
             // the page still renders.
             try
             {
-                listPrintDTO = (ServiceFactory.getService() as IPrintService).GetSelectTemplateList(printTemplateName, string.Empty, TPContext.Current.User.UserID, "voucher");
+                listPrintDTO = (ServiceFactory.getService<IPrintService>()).GetSelectTemplateList(printTemplateName, string.Empty, TPContext.Current.User.UserID, "voucher");
             }
             catch (Exception)
             {

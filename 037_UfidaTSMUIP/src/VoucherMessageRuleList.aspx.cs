@@ -36,7 +36,7 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.MessageCenter_SYS2501")]
     public class VoucherMessageRuleListController : BaseInfoListController<Ufida.T.BAP.Base.IEntityService<VoucherMessageRuleDTO>, VoucherMessageRuleDTO>
     {
-        private IVoucherMessageRule voucherMessageRule = ServiceFactory.getService() as IVoucherMessageRule;
+        private IVoucherMessageRule voucherMessageRule = ServiceFactory.getService<IVoucherMessageRule>();
 
         /// <summary>
         /// 标准查询方法.
@@ -48,7 +48,7 @@ namespace Ufida.T.SM.UIP
         {
             StringBuilder conditionstring = new StringBuilder();
             //获取一级条件
-            IList<SearchPlanItem> list = (ServiceFactory.getService() as ISearchService).GetCurrentSearchPlan("VoucherMessageRuleCondition", SearchStyle.First).SearchPlanItems;
+            IList<SearchPlanItem> list = (ServiceFactory.getService<ISearchService>()).GetCurrentSearchPlan("VoucherMessageRuleCondition", SearchStyle.First).SearchPlanItems;
             foreach (SearchPlanItem item in list)
             {
                 if (!item.SearchItem.CtrlInfo.CanSQL && item.BeginValue == "1")
@@ -80,11 +80,11 @@ namespace Ufida.T.SM.UIP
 
             if (dto.SearchPlanID != null)
             {
-                Ufida.T.EAP.QueryExt.Interface.ISearchService service = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+                Ufida.T.EAP.QueryExt.Interface.ISearchService service = ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>();
                 service.DeleteSearchPlanInfo(dto.SearchPlanID.ToString());
             }
 
-            Ufida.T.EAP.VoucherExt.Interface.IAttachmentService attachmentService = ServiceFactory.getService() as Ufida.T.EAP.VoucherExt.Interface.IAttachmentService;
+            Ufida.T.EAP.VoucherExt.Interface.IAttachmentService attachmentService = ServiceFactory.getService<Ufida.T.EAP.VoucherExt.Interface.IAttachmentService>();
             string id = "SYS2501";
             attachmentService.DeleteAttachment(string.Empty, id + "_" + dto.ID);
         }

@@ -44,7 +44,7 @@ namespace Ufida.T.SM.UIP
     /// </summary>
     public class WarningMessageEditView : MessageViewBase<IWarningMessageRule, WarningMessageRuleDTO>
     {
-        private IWarningMessageRule searchRuleService = ServiceFactory.getService() as IWarningMessageRule;
+        private IWarningMessageRule searchRuleService = ServiceFactory.getService<IWarningMessageRule>();
         protected override string MessageType => "946";
         protected override string MessageObject => String.Empty;
         protected override string RuleType => "946";
@@ -103,7 +103,7 @@ namespace Ufida.T.SM.UIP
                 // SelectFields is rejected.
                 if (warningMessageRuleDTO.IdsMSTemplate != null && warningMessageRuleDTO.SMSTemplateDTO == null)
                 {
-                    ISMSTemplate searchSMSTemplateService = ServiceFactory.getService() as ISMSTemplate;
+                    ISMSTemplate searchSMSTemplateService = ServiceFactory.getService<ISMSTemplate>();
                     if (string.Compare(searchSMSTemplateService.FindByID(warningMessageRuleDTO.IdsMSTemplate.ToString()).MessageObject, warningMessageRuleDTO.MessageObject.Code, true) != 0)
                     {
                         warningMessageRuleDTO.SMSTemplateDTO = searchSMSTemplateService.FindDtoByObject(warningMessageRuleDTO.MessageObject.Code);
@@ -147,7 +147,7 @@ namespace Ufida.T.SM.UIP
             base.GetSMSTemplate();
             if (warningMessageRuleDTO.SMSTemplateDTO == null)
             {
-                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService() as ISMSTemplate;
+                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService<ISMSTemplate>();
                 warningMessageRuleDTO.SMSTemplateDTO = searchSMSTemplateService.FindDtoByObject(warningMessageRuleDTO.MessageObject.Code);
                 if (warningMessageRuleDTO.SMSTemplateDTO != null)
                 {
@@ -168,7 +168,7 @@ namespace Ufida.T.SM.UIP
             base.GetDalrevikSendContent();
             if (warningMessageRuleDTO.DalrevikSendContent == null)
             {
-                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService() as ISMSTemplate;
+                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService<ISMSTemplate>();
                 warningMessageRuleDTO.DalrevikSendContent = searchSMSTemplateService.FindDtoByObject(warningMessageRuleDTO.MessageObject.Code);
                 if (warningMessageRuleDTO.DalrevikSendContent != null)
                 {
@@ -189,7 +189,7 @@ namespace Ufida.T.SM.UIP
             base.GetMessageContent();
             if (warningMessageRuleDTO.MessageContent == null)
             {
-                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService() as ISMSTemplate;
+                ISMSTemplate searchSMSTemplateService = ServiceFactory.getService<ISMSTemplate>();
                 warningMessageRuleDTO.MessageContent = searchSMSTemplateService.FindDtoByObject(warningMessageRuleDTO.MessageObject.Code);
                 if (warningMessageRuleDTO.MessageContent != null)
                 {
@@ -268,7 +268,7 @@ namespace Ufida.T.SM.UIP
 
             customMo.EnumItems = lstItem;
 
-            IAccountOptionService searchService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService searchService = ServiceFactory.getService<IAccountOptionService>();
             // Only visible, enabled boolean options whose value is on qualify. An item is offered
             // when one of these options is named after the item's code.
             string wheresql = " optiontype=3 and type='bool' and isvisible=1 and value=1 and isenable=1";
@@ -335,7 +335,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public Dictionary<string,string> GetAccReceiversByMessageObject(string msgObjecId)
         {
-            IMessageAssociateInfo associateService = ServiceFactory.getService() as IMessageAssociateInfo;
+            IMessageAssociateInfo associateService = ServiceFactory.getService<IMessageAssociateInfo>();
             string whereOql = "messageObject in(select code from eap_enumItem where id='" + EscapeSqlValue(msgObjecId) + "') and associatetype in('928','932','934','937')";
             whereOql += " and isuse=1 ";
             UFTable associateTypeTable = associateService.FindTable(whereOql);
@@ -367,7 +367,7 @@ namespace Ufida.T.SM.UIP
             List<string> lstAssociateType = new List<string>();
             if (!string.IsNullOrWhiteSpace(msgObjecId))
             {
-                IMessageAssociateInfo associateService = ServiceFactory.getService() as IMessageAssociateInfo;
+                IMessageAssociateInfo associateService = ServiceFactory.getService<IMessageAssociateInfo>();
                 string whereOql = "messageObject in(select code from eap_enumItem where id='" + EscapeSqlValue(msgObjecId) + "') and associatetype in('928','932','934','937')";
                 whereOql += " and isuse=1 ";
                 UFTable associateTypeTable = associateService.FindTable(whereOql);

@@ -49,7 +49,7 @@ namespace Ufida.T.SM.UIP
             }
         }
 
-        private IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
         protected override void InitDate()
         {
@@ -114,7 +114,7 @@ namespace Ufida.T.SM.UIP
             this.MessageObjectControl.EnumItems = listSelectItems;
 
             //本次可选项
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             string filter = " optiontype=3 and type='bool' and isvisible=1 and value=1 and isenable=1";
             IList<AccInformationDTO> list = service.GetAccountInfoList(filter);
 

@@ -38,7 +38,7 @@ namespace Ufida.T.SM.UIP
     [ClientObject("Ufida.T.SM.Client.MessageCenter_SYS2510")]
     public class WarningMessageRuleListController : BaseInfoListController<Ufida.T.BAP.Base.IEntityService<WarningMessageRuleDTO>, WarningMessageRuleDTO>
     {
-        private IWarningMessageRule warningMessageRule = ServiceFactory.getService() as IWarningMessageRule;
+        private IWarningMessageRule warningMessageRule = ServiceFactory.getService<IWarningMessageRule>();
 
         /// <summary>
         /// 标准查询方法.
@@ -50,7 +50,7 @@ namespace Ufida.T.SM.UIP
         {
             StringBuilder conditionstring = new StringBuilder();
             //获取一级条件
-            IList<SearchPlanItem> list = (ServiceFactory.getService() as ISearchService).GetCurrentSearchPlan("WarningMessageRuleCondition", SearchStyle.First).SearchPlanItems;
+            IList<SearchPlanItem> list = (ServiceFactory.getService<ISearchService>()).GetCurrentSearchPlan("WarningMessageRuleCondition", SearchStyle.First).SearchPlanItems;
             foreach (SearchPlanItem item in list)
             {
                 if (!item.SearchItem.CtrlInfo.CanSQL && item.BeginValue == "1")
@@ -87,7 +87,7 @@ namespace Ufida.T.SM.UIP
         private string GetWhereStr()
         {
 
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             string filter = " optiontype=3 and type='bool' and isvisible=1 and value=1 and isenable=1";
             IList<AccInformationDTO> list = service.GetAccountInfoList(filter);
             if (list == null || list.Count == 0)
@@ -97,7 +97,7 @@ namespace Ufida.T.SM.UIP
 
             StringBuilder sb = new StringBuilder();
 
-            IEnumService enumservice = ServiceFactory.getService() as IEnumService;
+            IEnumService enumservice = ServiceFactory.getService<IEnumService>();
             EnumObj enumObj = enumservice.getEnumByName("WarningMessageObject");
             EnumItem[] enumItems = enumservice.GetEnumItems(enumObj.Id, 0);
 
@@ -157,7 +157,7 @@ namespace Ufida.T.SM.UIP
         {
             if (dto.SearchPlanID != null)
             {
-                Ufida.T.EAP.QueryExt.Interface.ISearchService service = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+                Ufida.T.EAP.QueryExt.Interface.ISearchService service = ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>();
                 service.DeleteSearchPlanInfo(dto.SearchPlanID.ToString());
             }
 

@@ -378,7 +378,7 @@ namespace Ufida.T.SR.GL.UIP.Formula
         /// This field is set when the controller is built. YearInit relies on it being an
         /// IPeriodService; the "as" cast leaves it null otherwise.
         /// </summary>
-        private IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+        private IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
     }
 
 	/// <summary>

@@ -301,7 +301,7 @@ namespace Ufida.T.Tool.Sync.Service
         /// </summary>
         private void SourceSyncInit()
         {
-            var serviceAccount = ServiceFactory.getService() as IAuxiliaryAcconting;
+            var serviceAccount = ServiceFactory.getService<IAuxiliaryAcconting>();
 
             var auxList = serviceAccount.GetAuxiliaryAccounts();
             ContextManager.sourceAuxList = auxList;
@@ -431,7 +431,7 @@ namespace Ufida.T.Tool.Sync.Service
             // units, classes before their items, and districts and partner classes before
             // partners.
             this.syncList = new List<ISyncBase>();
-            var service = ServiceFactory.getService() as IAuxiliaryAcconting;
+            var service = ServiceFactory.getService<IAuxiliaryAcconting>();
             if (ContextManager.targetAuxList == null)
                 ContextManager.targetAuxList = service.GetAuxiliaryAccounts();
 

@@ -19,9 +19,9 @@ namespace Ufida.T.Tool.Sync.Service
 {
     public class SyncUI 
     {
-        ILogin ilogin = (ILogin)ServiceFactory.getService();
-        protected IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-        protected IHoldFunctionAuthService functionAuthService = ServiceFactory.getService() as IHoldFunctionAuthService;
+        ILogin ilogin = ServiceFactory.getService<ILogin>();
+        protected IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
+        protected IHoldFunctionAuthService functionAuthService = ServiceFactory.getService<IHoldFunctionAuthService>();
 
         /// <summary>
         /// 获取补丁包的版本
@@ -29,7 +29,7 @@ namespace Ufida.T.Tool.Sync.Service
         /// <returns></returns>
         public string GetPatchCompileVersion()
         {
-            return (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo().PatchVersion;
+            return (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().PatchVersion;
         }
 
         /// <summary>

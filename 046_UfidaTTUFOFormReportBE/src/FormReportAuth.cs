@@ -123,23 +123,23 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// <summary>
         /// 账户选项服务
         /// </summary>
-        IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
         /// <summary>
         /// 菜单服务
         /// </summary>
-        IMenuService MenuService = ServiceFactory.getService() as IMenuService;
+        IMenuService MenuService = ServiceFactory.getService<IMenuService>();
         /// <summary>
         /// 操作服务
         /// </summary>
-        IOperationService OperationService = ServiceFactory.getService() as IOperationService;
+        IOperationService OperationService = ServiceFactory.getService<IOperationService>();
         /// <summary>
         /// 功能菜单服务
         /// </summary>
-        IFunctionAuthService FunctionAuthService = ServiceFactory.getService() as IFunctionAuthService;
+        IFunctionAuthService FunctionAuthService = ServiceFactory.getService<IFunctionAuthService>();
         /// <summary>
         /// 权限服务
         /// </summary>
-        IHoldFunctionAuthService authService = ServiceFactory.getService() as IHoldFunctionAuthService;
+        IHoldFunctionAuthService authService = ServiceFactory.getService<IHoldFunctionAuthService>();
         /// <summary>
         /// 增加菜单code编码
         /// </summary>

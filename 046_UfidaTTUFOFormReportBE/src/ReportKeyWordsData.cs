@@ -345,7 +345,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         public List<ReportKeyWordsDataDTO> GetReportKeyWrodsShowDataByReportID(Object reportID) 
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             List<ReportKeyWordsDataDTO> list_dto = new List<ReportKeyWordsDataDTO>();
             UserInfo userinfo = SessionManager.GetUserInfo();
             ReportBasic reportbasic = new ReportBasic();
@@ -407,7 +407,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         private List<ReportKeyWordsDataDTO> SearchInfoToKeyWords(string searchCode, ReportKeyWordsDataTypeDTO keyDataType, bool isSystemPlan)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             UserInfo userinfo = SessionManager.GetUserInfo();
             SearchPlanInfo planInfo = isSystemPlan ? searchService.GetSystemDefaultSearchPlan(searchCode, SearchStyle.Normal) : searchService.GetCurrentSearchPlan(searchCode, SearchStyle.Normal, userinfo.UserID);
             return getKeyWordsBySearchPlan(planInfo, keyDataType);
@@ -453,7 +453,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         private void SetKeyWordsToSearchPlan(List<ReportKeyWordsDataDTO> dtoList)
         {
-            ISearchService searchService = ServiceFactory.getService() as ISearchService;
+            ISearchService searchService = ServiceFactory.getService<ISearchService>();
             if (dtoList == null || dtoList.Count < 1)
             {
                 return;

@@ -36,7 +36,7 @@ namespace Ufida.T.TUFO.FormReport.BE
 
             List<ReportTemplateFormatDTO> formatDTOS = TemplateFormatDTO(templateIds);
             Dictionary<string, Cell2000Net> cell2000 = SaveFormat(formatDTOS);
-            var service = ServiceFactory.getService() as Ufida.T.SR.SmartReport.Interface.ITemplateService;
+            var service = ServiceFactory.getService<Ufida.T.SR.SmartReport.Interface.ITemplateService>();
             service.OldTemplateToNewTemplate(cell2000);
             return true;
         }
@@ -118,7 +118,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             // The byte array is the content of an image column, converted to a Cell2000Net by the
             // print service.
-            var service = ServiceFactory.getService() as Ufida.T.EAP.Print.Interface.IBillOneService;
+            var service = ServiceFactory.getService<Ufida.T.EAP.Print.Interface.IBillOneService>();
             return service.CellFileBinaryToObject(b);
         }
 
@@ -207,7 +207,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     // becomes 0 but rows already deleted stay deleted and the caches are not
                     // cleared.
                     result = Del(strSql);
-                    ISearchService searchService = ServiceFactory.getService() as ISearchService;
+                    ISearchService searchService = ServiceFactory.getService<ISearchService>();
                     // The query scheme of a template is found by the name TUFO_ plus the template
                     // ID, the same name used when it was copied or imported.
                     SearchInfo searchInfo = searchService .GetSearchInfoByCode(string.Format("TUFO_{0}", templateID.ToString()));
@@ -218,7 +218,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     FormReportAuth auth = new FormReportAuth();
                     auth.DeleteMenuCode(basicDTO);
                     auth.DelButtonAndAuth(basicDTO);
-                    IWorkPlanForm form = ServiceFactory.getService() as IWorkPlanForm;
+                    IWorkPlanForm form = ServiceFactory.getService<IWorkPlanForm>();
                     DataTable params1 = this.CreateTable(basicDTO.MenuCode, ReportTemplateBasic.GetMenuCodeNumber(), false, true, false);
                     form.DeleteWorkPlatFormTable("FiReport", params1, ListType.Word);
 
@@ -260,7 +260,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 return;
             }
-            ISearchToolService toolService = ServiceFactory.getService() as ISearchToolService;
+            ISearchToolService toolService = ServiceFactory.getService<ISearchToolService>();
             toolService.ItemGroupInfoDeleteBySearchID(searchId);
             toolService.SearchPlanitemDeleteBySearchId(searchId);
             toolService.SearchPlanInfoDeleteBySearchID(searchId);
@@ -387,7 +387,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     auth.AddButtonAndAuth(reportTemplateBasicDTO);
 
 
-                    IWorkPlanForm form = ServiceFactory.getService() as IWorkPlanForm;
+                    IWorkPlanForm form = ServiceFactory.getService<IWorkPlanForm>();
                     DataTable params2 = this.CreateTable(reportTemplateBasicDTO.MenuCode, ReportTemplateBasic.GetMenuCodeNumber(), false, true, false);
                     form.SaveDefaultWorkPlatFormTable("FiReport", params2, ListType.Word);
 
@@ -514,7 +514,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 auth.AddMenuCode(newReportTemplateBasicDTO);
                 auth.AddButtonAndAuth(newReportTemplateBasicDTO);
 
-                IWorkPlanForm form = ServiceFactory.getService() as IWorkPlanForm;
+                IWorkPlanForm form = ServiceFactory.getService<IWorkPlanForm>();
                 DataTable dataTable = this.CreateTable(newReportTemplateBasicDTO.MenuCode, ReportTemplateBasic.GetMenuCodeNumber(), false, true, false);
                 form.SaveDefaultWorkPlatFormTable("FiReport", dataTable, ListType.Word);
 
@@ -1310,7 +1310,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     auth.AddButtonAndAuth(reportTemplateBasicDTO);
 
 
-                    IWorkPlanForm form = ServiceFactory.getService() as IWorkPlanForm;
+                    IWorkPlanForm form = ServiceFactory.getService<IWorkPlanForm>();
                     DataTable dataTable = this.CreateTable(reportTemplateBasicDTO.MenuCode, ReportTemplateBasic.GetMenuCodeNumber(), false, true, false);
                     form.SaveDefaultWorkPlatFormTable("FiReport", dataTable, ListType.Word);
 
@@ -1434,9 +1434,9 @@ namespace Ufida.T.TUFO.FormReport.BE
             return value == null ? null : value.Replace("'", "''");
         }
 
-        private IMenuService MenuService = ServiceFactory.getService() as IMenuService;
-        private IOperationService OperationService = ServiceFactory.getService() as IOperationService;
-        private IFunctionAuthService FunctionAuthService = ServiceFactory.getService() as IFunctionAuthService;
+        private IMenuService MenuService = ServiceFactory.getService<IMenuService>();
+        private IOperationService OperationService = ServiceFactory.getService<IOperationService>();
+        private IFunctionAuthService FunctionAuthService = ServiceFactory.getService<IFunctionAuthService>();
 
         static object objlock = new object();
     }

@@ -45,7 +45,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         public void CopySearchInfo(string oldSearchName, string newSearchName)
         {
             // If a search with the new name already exists, nothing is copied or renamed.
-            ISearchService iSearchService = ServiceFactory.getService() as ISearchService;
+            ISearchService iSearchService = ServiceFactory.getService<ISearchService>();
             if (iSearchService.GetSearchInfoByCode(newSearchName) != null)
             {
                 return;
@@ -70,7 +70,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 return;
             }
             // Dependent items, plans and controls are deleted before the search row itself.
-            ISearchToolService iSearchService = ServiceFactory.getService() as ISearchToolService;
+            ISearchToolService iSearchService = ServiceFactory.getService<ISearchToolService>();
             iSearchService.ItemGroupInfoDeleteBySearchID(searchId);
             iSearchService.SearchPlanitemDeleteBySearchId(searchId);
             iSearchService.SearchPlanInfoDeleteBySearchID(searchId);

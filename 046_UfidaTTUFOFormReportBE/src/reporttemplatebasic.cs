@@ -815,7 +815,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         }
         public UFTable GetTemplateAuthTable(ReportTemplateBasicDTO dto)
         {
-            IHoldFunctionAuthService fauthServer = ServiceFactory.getService() as IHoldFunctionAuthService;
+            IHoldFunctionAuthService fauthServer = ServiceFactory.getService<IHoldFunctionAuthService>();
             UserInfo login = SessionManager.GetUserInfo();
             return fauthServer.GetFunctionAuthInfo(login.UserID, new List<string>() { dto.MenuCode });
         }
@@ -1211,7 +1211,7 @@ namespace Ufida.T.TUFO.FormReport.BE
 
         public ReportTemplateBasicDTO GetInstance(object args)
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
             EnumItem subsysname = enumService.getEnumValue("TufoReportInModule", "GL");
             return new ReportTemplateBasicDTO()
             {

@@ -12,7 +12,7 @@ namespace Ufida.T.UA.AA.DR
         public void Invork(GetAccMiddlewareContext ctx)
         {
             bool overdue = false;
-            IMember member = ServiceFactory.getService() as IMember;
+            IMember member = ServiceFactory.getService<IMember>();
             try
             {
                 // A BusinessException from this call is taken to mean the marketing purchase is

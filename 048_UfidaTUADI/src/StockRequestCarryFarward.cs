@@ -44,7 +44,7 @@ namespace Ufida.T.UA.DI
             // The session must hold the period being closed, or EndDate fails on null.
             PeriodDTO carryingPeriodDTO = SessionManager
                     .getSession()["CarryForward_CarryingPeriodDTO"] as PeriodDTO;
-            IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService;
+            IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>();
             // These codes are compared as stored values and are not looked up through the enum
             // service.
             string completeStatusValue = "1671";

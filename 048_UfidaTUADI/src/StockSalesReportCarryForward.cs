@@ -39,7 +39,7 @@ namespace Ufida.T.UA.DI
         {
             UserSession userSession = SessionManager.getSession();
             PeriodDTO carryingPeriodDTO = userSession["CarryForward_CarryingPeriodDTO"] as PeriodDTO;
-            IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService;
+            IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>();
             DBInfo v_srcAccountDBInfo = userSession["CarryForward_SrcAccountDBInfo"] as DBInfo;
             // The state code "00" is resolved against the source account's data source, so that
             // enum must exist there.

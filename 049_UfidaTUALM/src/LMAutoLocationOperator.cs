@@ -19,7 +19,7 @@ namespace Ufida.T.UA.LM
         {
             if (dataStatus == DataStatus.NoChange) return;
 
-            ICommonSettingService commonSettingSrv = ServiceFactory.getService() as ICommonSettingService;
+            ICommonSettingService commonSettingSrv = ServiceFactory.getService<ICommonSettingService>();
             if (accountInfoDTO.Name == "LMAutoLocation")
             {
                 // Only the exact string "1" turns positioning on; null, empty or any other value

@@ -19,8 +19,8 @@ namespace Ufida.T.UIP
         [AjaxMethod]
         public static void AddLog(string voucherTypeCode, string code, string moduleCode, string operationName, string description)
         {
-            IOperationLogService service = ServiceFactory.getService() as IOperationLogService;
-            string value = (ServiceFactory.getService() as IEnumService).getEnumValue("OperationType", operationName).Name;
+            IOperationLogService service = ServiceFactory.getService<IOperationLogService>();
+            string value = (ServiceFactory.getService<IEnumService>()).getEnumValue("OperationType", operationName).Name;
             // Every entry is logged as Native with status Success.
             service.AddLog(BringType.Native, moduleCode, voucherTypeCode, value, Status.Success, code, description);
 

@@ -25,7 +25,7 @@ namespace Ufida.T.UIP
             {
                 if (mutexService == null)
                 {
-                    mutexService = ServiceFactory.getService() as IMutex;
+                    mutexService = ServiceFactory.getService<IMutex>();
                 }
                 return mutexService;
             }

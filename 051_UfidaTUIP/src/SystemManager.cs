@@ -42,7 +42,7 @@ namespace Ufida.T.UIP
         /// <param name="page"></param>
         public static void RegisterDecimalDigit(Page page)
         {
-            AccountInfo infoService = ServiceFactory.getService() as AccountInfo;
+            AccountInfo infoService = ServiceFactory.getService<AccountInfo>();
             int invoicePrecision = infoService.GetInvoiceDecimalDigits("InvoicePricePrecision");
             int ratePrecision = infoService.GetConRateDecimalDigits("ProportionRatePrecision");
             int exchangeRatePrecision = infoService.GetExcRateDecimalDigits("ExchangeRatePrecision");
@@ -67,7 +67,7 @@ namespace Ufida.T.UIP
         /// </summary>
         internal SystemManager()
         {
-            AccountInfo systemRelatedInfoService = ServiceFactory.getService() as AccountInfo;
+            AccountInfo systemRelatedInfoService = ServiceFactory.getService<AccountInfo>();
             invoicePrecision = systemRelatedInfoService.GetInvoiceDecimalDigits("InvoicePricePrecision");
             ratePrecision = systemRelatedInfoService.GetConRateDecimalDigits("ProportionRatePrecision");
             exchangeRatePrecision = systemRelatedInfoService.GetExcRateDecimalDigits("ExchangeRatePrecision");

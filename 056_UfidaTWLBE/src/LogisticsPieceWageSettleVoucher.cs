@@ -92,7 +92,7 @@ namespace Ufida.T.WL.BE
         /// </summary>
         private void SetLogisticsPieceWageSettleInfo()
         {
-            IEnumService enumSrv = ServiceFactory.getService() as IEnumService;
+            IEnumService enumSrv = ServiceFactory.getService<IEnumService>();
             EnumItem priceWageType = enumSrv.GetEnumItembyCode("PriceWageType", "01");
             EnumItem pieceWorkRoleType = enumSrv.GetEnumItembyCode("PieceWorkRoleType", "02");
             DTO.VoucherTypeCode = this.VoucherTypeCode;

@@ -28,7 +28,7 @@ namespace Ufida.T.WL.BE
             {
                 if (_voucherTypeSrv == null)
                 {
-                    _voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+                    _voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
                 }
                 return _voucherTypeSrv;
             }
@@ -109,7 +109,7 @@ namespace Ufida.T.WL.BE
         /// </summary>
         public static DateTime GetSystemBeginDateTime()
         {
-            IFunctionEnable _myservice = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable _myservice = ServiceFactory.getService<IFunctionEnable>();
             AccInformationDTO accInformation = new AccInformationDTO();
             accInformation = _myservice.GetAccountInfo(string.Empty, "WarehousingLogisticsWage"); 
             if(accInformation.Value=="1")

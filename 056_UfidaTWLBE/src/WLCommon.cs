@@ -15,7 +15,7 @@ namespace Ufida.T.WL.BE
         //查询物流功能初始化日期年月
         public static DateTime GetWLStartDate()
         {
-            IFunctionEnable iService = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable iService = ServiceFactory.getService<IFunctionEnable>();
             AccInformationDTO accInformation = iService.GetAccountInfo("SM", "WarehousingLogisticsWage");
             if (accInformation != null)
             {
@@ -30,7 +30,7 @@ namespace Ufida.T.WL.BE
         public static PeriodDTO GetWLSysStartPeriod()
         {
             //根据功能启用日期去检查
-            IFunctionEnable iService = ServiceFactory.getService() as IFunctionEnable;
+            IFunctionEnable iService = ServiceFactory.getService<IFunctionEnable>();
             AccInformationDTO accInformation = new AccInformationDTO();
             accInformation = iService.GetAccountInfo("SM", "WarehousingLogisticsWage");
             if (accInformation.EnablePeriod != null)
@@ -43,7 +43,7 @@ namespace Ufida.T.WL.BE
 
         public static VoucherTypeDTO GetVoucherType(object idvoucherType)
         {
-            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
             VoucherTypeDTO resultDTO = voucherTypeSrv.FindById(idvoucherType);
             return resultDTO;
         }
@@ -55,7 +55,7 @@ namespace Ufida.T.WL.BE
         /// </summary>
         public static VoucherTypeDTO GetVoucherTypeExt(string code)
         {
-            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
 
             code = code.Replace("'", "''");
             System.Collections.IList typeList = voucherTypeSrv.FindList("[VoucherTypeDTO].Code='" + code + "'");

@@ -40,10 +40,10 @@ namespace Ufida.T.WL.BP
     /// </summary>
     public class OtherSpecialWageSettleVoucherBP : PBCVoucherBPBase<OtherSpecialWageSettleVoucher, LogisticsPieceWageSettleVoucherDTO, LogisticsPieceWageSettleVoucherDetailDTO, LogisticsPieceWageSettleVoucherDataDetailDTO>
     {
-        Ufida.T.EAP.Privilege.Interface.IUserService currentUserService = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
-        IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
-        private IPBCCommon pbcCommonService = ServiceFactory.getService() as IPBCCommon;
-        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
+        Ufida.T.EAP.Privilege.Interface.IUserService currentUserService = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
+        IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
+        private IPBCCommon pbcCommonService = ServiceFactory.getService<IPBCCommon>();
+        private Ufida.T.EAP.Interface.IEnumService enumService = ServiceFactory.getService<Ufida.T.EAP.Interface.IEnumService>();
         #region 外协计件工资结算单
         private DBSession dBSession;
 
@@ -297,9 +297,9 @@ namespace Ufida.T.WL.BP
         }
         protected void SetVoucherSysInfo(IList<Ufida.T.EAP.Domains.DTO> dtos, Dictionary<string, object> param)
         {
-            var voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            var voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             //单据信息
-            var voucherService = ServiceFactory.getService() as IVoucherService;
+            var voucherService = ServiceFactory.getService<IVoucherService>();
             voucherInfo = param["voucherInfo"] as VoucherInfo;
             VoucherTypeCode = param["voucherTypeCode"].ToString();
             OrigVoucherInfo = voucherService.getVoucherInfo(voucherInfo.Name);
@@ -330,7 +330,7 @@ namespace Ufida.T.WL.BP
         public override Dictionary<string, object> ImportVoucher(IList dtos, Dictionary<string, object> param)
         {
             //设置系统信息
-            var service = ServiceFactory.getService() as IVoucherService;
+            var service = ServiceFactory.getService<IVoucherService>();
             Dictionary<string, object> result = new Dictionary<string, object>();
             // Null or empty input returns an empty result without touching param.
             if (dtos == null || dtos.Count == 0)
@@ -499,7 +499,7 @@ namespace Ufida.T.WL.BP
         protected string CheckWFConditionPass(LogisticsPieceWageSettleVoucherDTO dto)
         {
             string Message = string.Empty;
-            var wfService = ServiceFactory.getService() as IWFAuditService;
+            var wfService = ServiceFactory.getService<IWFAuditService>();
             var inputWFParam = new WFParameter();
             // VoucherTypeCode comes from SetVoucherSysInfo, so this must run after it has been
             // set, as in ImportVoucher.
@@ -602,7 +602,7 @@ namespace Ufida.T.WL.BP
 
             // Only a non-disabled employee with a matching code is accepted. Person and department
             // IDs are then taken from the employee master, not from the imported row.
-            var plist = (ServiceFactory.getService() as IPersonService).FindList("  PersonDTO.Code ='" + EscapeSqlValue(Detaildto.Person.Code) + "' and disabled=0 ");
+            var plist = (ServiceFactory.getService<IPersonService>()).FindList("  PersonDTO.Code ='" + EscapeSqlValue(Detaildto.Person.Code) + "' and disabled=0 ");
             if (plist.Count == 0)
                 throw new BusinessException("WL_Voucher_00035", iRow.ToString());
             var person = plist[0] as PersonDTO;
@@ -642,7 +642,7 @@ namespace Ufida.T.WL.BP
             {
                 // A customer is optional. When given, it must match a non-disabled partner by
                 // code, and the district is copied from it.
-                var list = (ServiceFactory.getService() as IPartnerService).FindList("ID,ReceiveMode,CustomerLabourPriceType,iddistrict,Disabled ", " code ='" + EscapeSqlValue(Detaildto.Customer.Code) + "' and disabled=0 ");
+                var list = (ServiceFactory.getService<IPartnerService>()).FindList("ID,ReceiveMode,CustomerLabourPriceType,iddistrict,Disabled ", " code ='" + EscapeSqlValue(Detaildto.Customer.Code) + "' and disabled=0 ");
                 if (list.Count == 0)
                     throw new BusinessException("WL_Voucher_00037", iRow.ToString());
                 var customer = list[0] as PartnerDTO;
@@ -665,7 +665,7 @@ namespace Ufida.T.WL.BP
                 // values.
                 if (Detaildto.Inventory != null && !string.IsNullOrEmpty(Detaildto.Inventory.Code))
                 {
-                    var inventoryList = (ServiceFactory.getService() as IInventoryService).FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
+                    var inventoryList = (ServiceFactory.getService<IInventoryService>()).FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
                     if (inventoryList.Count == 0)
                         throw new BusinessException("WL_Voucher_00039", iRow.ToString());
                     var inventory = inventoryList[0] as InventoryDTO;
@@ -799,7 +799,7 @@ namespace Ufida.T.WL.BP
                         throw new BusinessException("WL_Voucher_00001", dto.Code);
                     }
                 }
-                var WF = (ServiceFactory.getService() as IWFAuditService);
+                var WF = (ServiceFactory.getService<IWFAuditService>());
                 // A voucher still inside a running approval process cannot be deleted.
                 if (WF.ChecHasInProcess(voucherTypeCode, dto.ID.ToString()))
                 {
@@ -846,7 +846,7 @@ namespace Ufida.T.WL.BP
             // appended.
             sb.Remove(sb.Length - 1, 1);
             var ids = sb.ToString();
-            IPersonService _personService = ServiceFactory.getService() as IPersonService;
+            IPersonService _personService = ServiceFactory.getService<IPersonService>();
             var rowAuth = GetRowAuth("96"); // id权限过滤
             // A null or "1=1" row authority means no restriction. Anything else becomes an ID list
             // that the person must fall inside.
@@ -892,7 +892,7 @@ namespace Ufida.T.WL.BP
             }
             sb.Remove(sb.Length - 1, 1);
             var ids = sb.ToString();
-            IDepartmentService _departmentService = ServiceFactory.getService() as IDepartmentService;
+            IDepartmentService _departmentService = ServiceFactory.getService<IDepartmentService>();
             var rowAuth = GetRowAuth("240"); // id权限过滤
             // Same rule as for employees, applied to departments with the workshop authority
             // archive.
@@ -917,14 +917,14 @@ namespace Ufida.T.WL.BP
         private string GetRowAuth(string archivesId)
         {
             var userId = BusinessContext.Current.UserInfo.UserID;
-            var rowAuthSevice = ServiceFactory.getService() as IRowAuthService;
+            var rowAuthSevice = ServiceFactory.getService<IRowAuthService>();
             // When IsControlArchivesAuth returns true, null is returned, which the callers treat
             // as no restriction.
             if (rowAuthSevice.IsControlArchivesAuth(userId, archivesId))
             {
                 return null;
             }
-            var holdRowAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            var holdRowAuthService = ServiceFactory.getService<IHoldRowAuthService>();
             return holdRowAuthService.GetRowAuth(userId, archivesId);
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace Ufida.T.WL.BP
             // Logged before the call through Warn, so every request also lands in the database log
             // table.
             LogHelper.Warn("APIName:" + interfaceName + "\tRequestParam：" + strParam);
-            ISMRetailAccountService _iSMRetailAccountService = ServiceFactory.getService() as ISMRetailAccountService;
+            ISMRetailAccountService _iSMRetailAccountService = ServiceFactory.getService<ISMRetailAccountService>();
 
             string successResult;
             try

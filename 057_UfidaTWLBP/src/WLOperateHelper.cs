@@ -18,7 +18,7 @@ namespace Ufida.T.WL.BP
         /// Declared first because the static enum fields below call it while they are being
         /// initialised in textual order; moving it below them would leave it null there.
         /// </summary>
-        private static IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private static IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
         /// <summary>
         /// 物流状态枚举值：已签收
@@ -93,7 +93,7 @@ namespace Ufida.T.WL.BP
             // description.
             if (operateDesc == string.Empty) operateDesc = OperateDesc;
 
-            (ServiceFactory.getService() as IOperationLogService).AddLog(BringType.Direct, MODULECODE, funccode, operationtype, Status.Success, strDocNo, operateDesc);
+            (ServiceFactory.getService<IOperationLogService>()).AddLog(BringType.Direct, MODULECODE, funccode, operationtype, Status.Success, strDocNo, operateDesc);
         }
 
         /// <summary>

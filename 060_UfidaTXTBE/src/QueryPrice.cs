@@ -127,7 +127,7 @@ namespace Ufida.T.XT.BE
 
 		private void SetExecuteState()
 		{
-			var svc = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherTypeService;
+			var svc = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherTypeService>();
 			if(!svc.IsNeedAudit(this.VoucherTypeCode))
 			{
 				this.DTO.SetFieldValue("ExecuteState",SCMEnum.GetEnumValue("QPExeState", "01"));

@@ -30,8 +30,8 @@ namespace Ufida.T.ME.Service.Report
     /// </summary>
     public class IntegralChangeSumRpt : SumReportTemplateBase, IReportAssociate
     {
-        private IReportService reportService = ServiceFactory.getService() as IReportService;
-        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+        private IReportService reportService = ServiceFactory.getService<IReportService>();
+        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>();
         protected override string GetReportSql(ReportSqlResult sqlResult)
         {
             Dictionary<MarketingOrganSearchFields, string> marketingOrganMapping = new Dictionary<MarketingOrganSearchFields, string>

@@ -34,7 +34,7 @@ namespace Ufida.T.ME.Service.Report
             // clause and organisation filter are not applied on this path.
             if (this.sqlContext.ReportSearchType == ReportSearchType.Direct || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
             {
-                var service = ServiceFactory.getService() as IReportAssociate;
+                var service = ServiceFactory.getService<IReportAssociate>();
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 ReportAssociateResult result = service.ExecuteAssociate(queryContext);
 

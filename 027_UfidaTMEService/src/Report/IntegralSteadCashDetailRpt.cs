@@ -33,7 +33,7 @@ namespace Ufida.T.ME.Service.Report
             sql.Append(tempSqlJoin);
             if (this.sqlContext.ReportSearchType == ReportSearchType.Direct || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
             {
-                var service = ServiceFactory.getService() as IReportAssociate;
+                var service = ServiceFactory.getService<IReportAssociate>();
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 ReportAssociateResult result = service.ExecuteAssociate(queryContext);
 

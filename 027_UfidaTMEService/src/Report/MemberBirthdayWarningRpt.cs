@@ -195,7 +195,7 @@ namespace Ufida.T.ME.Service.Report
         /// <returns>生日提醒天数</returns>
         private int GetPurchaseWarningDays()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             service.GetAccountInfo("ME", "MemberBirthdayWarning");
             // Throws if the option value is missing or not an integer.
             return Convert.ToInt32(service.GetAccountInfo("ME", "MemberBirthdayWarningDays").Value);

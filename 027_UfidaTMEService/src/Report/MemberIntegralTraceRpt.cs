@@ -356,7 +356,7 @@ namespace Ufida.T.ME.Service.Report
         /// </summary>
         public ReportAssociateResult ExecuteAssociate(ReportQueryContext c)
         {
-            IEnumService svr = ServiceFactory.getService() as IEnumService;
+            IEnumService svr = ServiceFactory.getService<IEnumService>();
             ReportSqlContext sqlContext = InitReportSqlContextForAssociate(c);
             sqlContext.FieldsAndLeftTablesMappingInfo = GetLinkFieldsAndLeftTablesMapping();
             string whereSql = ReportSqlBuilder.GetWhereSql(sqlContext);

@@ -32,7 +32,7 @@ namespace Ufida.T.ME.Service.Report
 
         protected override void InitColumn()
         {
-            IAccountOptionService service = (IAccountOptionService)ServiceFactory.getService();
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO acc = service.GetAccountInfo("SM", "NewRetail");
             bool isNewRetailEnable = "1" == acc.Value;
             GroupColumnInfoCollection groupColumnInfoCollection = TReportControler.GetGroupColumnInfoCollectionFromReportSolution(sqlContext.ReportSolution);
@@ -544,7 +544,7 @@ namespace Ufida.T.ME.Service.Report
 
         private string GetMemberAuthSql(string whereOql)
         {
-            Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService service = (Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService)ServiceFactory.getService();
+            Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService service = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService>();
             IList<string> showFieldList = new List<string>();
             showFieldList.Add("PartnerDTO:MemberDTO.idpartner");
             showFieldList.Add("PersonDTO:MemberDTO.idperson");
@@ -762,6 +762,6 @@ namespace Ufida.T.ME.Service.Report
             ProcessSqlContext(sqlContext);
             return sqlContext;
         }
-        private IReportService reportService = (Ufida.T.EAP.Report.Interface.IReportService)ServiceFactory.getService();
+        private IReportService reportService = ServiceFactory.getService<Ufida.T.EAP.Report.Interface.IReportService>();
     }
 }

@@ -126,7 +126,7 @@ namespace Ufida.T.ME.Service.Report
                 }
                 // The three enum lookups below convert codes into stored ids, so the SQL compares
                 // against ids and not against the codes themselves.
-                IEnumService enumService=ServiceFactory.getService() as IEnumService;
+                IEnumService enumService=ServiceFactory.getService<IEnumService>();
                 // Counts posted ('01') and reconciled vouchers, plus revised vouchers only while
                 // no other top-up names them as idParentVoucher, so each revised chain is counted
                 // once.
@@ -148,7 +148,7 @@ namespace Ufida.T.ME.Service.Report
                 if (sqlContext.ReportSearchType == Ufida.T.BAP.Base.ReportSearchType.ReportSearchType_Associate_Forward
                     || sqlContext.ReportSearchType == Ufida.T.BAP.Base.ReportSearchType.ReportSearchType_Associate_Backward)
                 {
-                    IReportAssociate service = ServiceFactory.getService() as IReportAssociate;
+                    IReportAssociate service = ServiceFactory.getService<IReportAssociate>();
                     queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                     ReportAssociateResult result = service.ExecuteAssociate(this.queryContext);
                     if (result != null)
@@ -169,7 +169,7 @@ namespace Ufida.T.ME.Service.Report
                         }
                         if (sqlContext.QueryString["SourceReportName"] == "ME_MemberStorageChangeSumRpt")
                         {
-                            builder.Append(" where MemberStorageDetailDTO.id IN (" + result.DetailIDSql + ")" + " And MemberStorage.poststate in ('" + (ServiceFactory.getService() as IEnumService).getEnumValue("DocPostStates", "04").Id + "')");
+                            builder.Append(" where MemberStorageDetailDTO.id IN (" + result.DetailIDSql + ")" + " And MemberStorage.poststate in ('" + (ServiceFactory.getService<IEnumService>()).getEnumValue("DocPostStates", "04").Id + "')");
                         }
                         if (sqlContext.QueryString["SourceReportName"] == "ME_MemberStorageStatsRpt")
                         {
@@ -251,7 +251,7 @@ namespace Ufida.T.ME.Service.Report
 
         protected override void InitColumn()
         {
-            IReportService service = ServiceFactory.getService() as IReportService;
+            IReportService service = ServiceFactory.getService<IReportService>();
             Dictionary<string, bool> cells = new Dictionary<string, bool>();
             // The SettleStyle_name column is shown only when the ShowFirstSettleStyle search item
             // has the value "1". Otherwise it is hidden, including when the item is absent.

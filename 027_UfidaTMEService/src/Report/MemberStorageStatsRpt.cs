@@ -18,9 +18,9 @@ namespace Ufida.T.ME.Service.Report
 {
     public class MemberStorageStatsRpt : SumReportTemplateBase, IReportAssociate
     {
-        private IReportService reportService = ServiceFactory.getService() as IReportService;
+        private IReportService reportService = ServiceFactory.getService<IReportService>();
 
-        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService() as Ufida.T.EAP.QueryExt.Interface.ISearchService;
+        private Ufida.T.EAP.QueryExt.Interface.ISearchService searchService = ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>();
 
         #region 处理SQL
         protected override string GetReportSql(ReportSqlResult sqlResult)
@@ -265,7 +265,7 @@ namespace Ufida.T.ME.Service.Report
         /// </summary>
         private bool RowAuthReportHead(string UserID)
         {
-            IHoldRowAuthService service = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService service = ServiceFactory.getService<IHoldRowAuthService>();
             // Only MemberDTO is checked, because Member joins through DetailDTO; Store and the
             // maker field hang off Voucher and stay available in header mode.
             List<string> entityList = new List<string>()

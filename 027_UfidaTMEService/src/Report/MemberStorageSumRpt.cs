@@ -37,8 +37,8 @@ namespace Ufida.T.ME.Service.Report
 			{MarketingOrganSearchFields.ContainChild,"ContainChild"},
 			{MarketingOrganSearchFields.OnlySearchChild,"OnlySearchChild"}
 		};
-		IReportService reportService = ServiceFactory.getService() as IReportService;//注册报表相关的服务
-		ISearchService searchService = ServiceFactory.getService() as ISearchService;
+		IReportService reportService = ServiceFactory.getService<IReportService>();//注册报表相关的服务
+		ISearchService searchService = ServiceFactory.getService<ISearchService>();
 
 		/// <summary>
 		/// 获取Sql, 为ReportSqlInterpreter提供sql
@@ -787,7 +787,7 @@ namespace Ufida.T.ME.Service.Report
 				fieldIsDisplay_bussinessTypes.Add("StorageConsumAmount", true);
 				fieldIsDisplay_bussinessTypes.Add("Member_logoutbalancestorage", true);
 			}
-			AccInformationDTO storageDiscountInfo = (ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("SM", "NewRetail");
+			AccInformationDTO storageDiscountInfo = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("SM", "NewRetail");
 			// Storage discount columns appear only when the NewRetail account option is "1".
 			bool isStorageDiscount = "1" == storageDiscountInfo.Value;
 

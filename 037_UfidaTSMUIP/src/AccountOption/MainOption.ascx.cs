@@ -37,8 +37,8 @@ namespace Ufida.T.SM.UIP.AccountOption
 
         #region WebForm登记控件
 
-        protected IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
-        protected IVoucherTypeService voucherService = ServiceFactory.getService() as IVoucherTypeService;
+        protected IAccountOptionService accOptionService = ServiceFactory.getService<IAccountOptionService>();
+        protected IVoucherTypeService voucherService = ServiceFactory.getService<IVoucherTypeService>();
         protected List<AccInformationDTO> dtoAccList = new List<AccInformationDTO>();
         protected List<string> AccContrlList = new List<string>();
         protected const string _AccVisibleSubfix = "_Visible";
@@ -81,7 +81,7 @@ namespace Ufida.T.SM.UIP.AccountOption
         protected int GradDisbaledRowNum;
 
         #endregion 控件
-        private IOperationLogService logService = ServiceFactory.getService() as IOperationLogService;
+        private IOperationLogService logService = ServiceFactory.getService<IOperationLogService>();
 
         #endregion WebForm登记控件
 
@@ -225,7 +225,7 @@ namespace Ufida.T.SM.UIP.AccountOption
         {
             if (accOptionService == null)
             {
-                accOptionService = ServiceFactory.getService() as IAccountOptionService;
+                accOptionService = ServiceFactory.getService<IAccountOptionService>();
             }
             AccInformationDTO accDto = accOptionService.GetAccountInfo("Retail"); ;
             if (accDto != null && accDto.Value.Equals("1"))
@@ -235,7 +235,7 @@ namespace Ufida.T.SM.UIP.AccountOption
 
             if (accOptionService == null)
             {
-                accOptionService = ServiceFactory.getService() as IAccountOptionService;
+                accOptionService = ServiceFactory.getService<IAccountOptionService>();
             }
             accDto = accOptionService.GetAccountInfo("Stock");
             if (accDto != null && accDto.Value.Equals("1"))
@@ -270,7 +270,7 @@ namespace Ufida.T.SM.UIP.AccountOption
 
             if (accOptionService == null)
             {
-                accOptionService = ServiceFactory.getService() as IAccountOptionService;
+                accOptionService = ServiceFactory.getService<IAccountOptionService>();
             }
             accDto = accOptionService.GetAccountInfo("Asset");
             if (accDto != null && accDto.Value.Equals("1"))

@@ -18,10 +18,10 @@ namespace Ufida.T.SM.UIP.Base
     public class AccountBase : BasePage
     {
         private Ufida.T.EAP.Logging.ILog log = Ufida.T.EAP.Logging.LogManager.GetLogger(typeof(AccountBase));
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
-        private Ufida.T.EAP.Account.Interface.IBack back = ServiceFactory.getService() as Ufida.T.EAP.Account.Interface.IBack;
-        private Ufida.T.EAP.Privilege.Interface.IUserService user = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
-        private IBuildInfo buildInfoSvc = Ufida.T.EAP.Aop.ServiceFactory.getService() as IBuildInfo;
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
+        private Ufida.T.EAP.Account.Interface.IBack back = ServiceFactory.getService<Ufida.T.EAP.Account.Interface.IBack>();
+        private Ufida.T.EAP.Privilege.Interface.IUserService user = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
+        private IBuildInfo buildInfoSvc = Ufida.T.EAP.Aop.ServiceFactory.getService<IBuildInfo>();
 
         /// <summary>
         /// 备份账套
@@ -61,7 +61,7 @@ namespace Ufida.T.SM.UIP.Base
                     }
                     else
                     {
-                        EAP.CommonInterface.SystemManagement.IAccount iac = ServiceFactory.getService() as EAP.CommonInterface.SystemManagement.IAccount;
+                        EAP.CommonInterface.SystemManagement.IAccount iac = ServiceFactory.getService<EAP.CommonInterface.SystemManagement.IAccount>();
                         ////获取数据库服务器
                         string DataBaseServer = Convert.ToString(dtConfig.Rows[0]["DatabaseServer"]);
                         backPath = iac.GetRemoteDBDataPath(DataBaseServer);
@@ -80,7 +80,7 @@ namespace Ufida.T.SM.UIP.Base
             DateTime time = DateTime.Now;//备份时间
             try
             {
-                (ServiceFactory.getService() as EAP.Account.Interface.IBack).BackupDatabaseWithImpersonation(strDataName, backFileName, BackBackFileName, "");
+                (ServiceFactory.getService<EAP.Account.Interface.IBack>()).BackupDatabaseWithImpersonation(strDataName, backFileName, BackBackFileName, "");
             }
             catch (EAP.ErrorInfo.PlatformException ex)
             {

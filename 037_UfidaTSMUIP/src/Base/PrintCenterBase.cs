@@ -182,7 +182,7 @@ namespace Ufida.T.SM.UIP.Base
         public virtual List<TreeNodeInfo> GetPrinttypeList(string nodeId)
         {
             List<TreeNodeInfo> treeNodeInfoList = new List<TreeNodeInfo>();
-            IPrintSolutionType typeService = ServiceFactory.getService() as IPrintSolutionType;
+            IPrintSolutionType typeService = ServiceFactory.getService<IPrintSolutionType>();
             List<PrintSolutionTypeDTO> printTypeList = null;
             //如果是跟节点
             if (nodeId.Equals("root"))
@@ -287,7 +287,7 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public void DeletePrintSolutionTypeDTO(string id)
         {
-            IPrintSolutionType typeService = ServiceFactory.getService() as IPrintSolutionType;
+            IPrintSolutionType typeService = ServiceFactory.getService<IPrintSolutionType>();
 
             typeService.Detete(id);
         }
@@ -298,7 +298,7 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public PrintSolutionDTO GetPrintSolutionByTypeId(string id)
         {
-            IPrintSolution typeSolutionService = ServiceFactory.getService() as IPrintSolution;
+            IPrintSolution typeSolutionService = ServiceFactory.getService<IPrintSolution>();
             PrintSolutionDTO printSolutionDTO = typeSolutionService.FindBySolutionTypeID(int.Parse(id));
             return printSolutionDTO;
         }
@@ -346,7 +346,7 @@ namespace Ufida.T.SM.UIP.Base
             }
             this.RegesterMutex();
 
-            IPrintSolution solutionService = ServiceFactory.getService() as IPrintSolution;
+            IPrintSolution solutionService = ServiceFactory.getService<IPrintSolution>();
             PrintSolutionDTO printSolutionDTO = solutionService.FindBySolutionTypeID(int.Parse(printSolutionTypeId));
 
             string reportClassName = printSolutionDTO.ObjectName;
@@ -366,7 +366,7 @@ namespace Ufida.T.SM.UIP.Base
             reportPrintParameter.QueryType = "advance";
             reportPrintParameter.URL = reportUrl;
 
-            IReportPrint reportPrint = ServiceFactory.getService() as IReportPrint;
+            IReportPrint reportPrint = ServiceFactory.getService<IReportPrint>();
             try
             {
                 reportPrint.GetReportData(reportPrintParameter, fromBy);
@@ -393,7 +393,7 @@ namespace Ufida.T.SM.UIP.Base
                 //获得查询条件whereCondition，这个变量不符合代码规范，暂时没有修改。
                 this.GetQueryCondition();
                 //根据方案类型Id查打印方案DTO
-                IPrintSolution printSolution = ServiceFactory.getService() as IPrintSolution;
+                IPrintSolution printSolution = ServiceFactory.getService<IPrintSolution>();
                 PrintSolutionDTO printSolutionDTO = printSolution.FindBySolutionTypeID(int.Parse(printSolutionTypeId));
                 //根据DTO返回打印模板id
                 GetPrintTemplateDTO(printSolutionDTO);
@@ -494,7 +494,7 @@ namespace Ufida.T.SM.UIP.Base
                                 printCtr.SetDTO(printSetDto);
                                 printCtr.SetVoucherName("GL_GLSumRpt");//有情况赋值为PrintCenerPrint
                                 //查询打印模板信息
-                                IPrintService printService = ServiceFactory.getService() as IPrintService;
+                                IPrintService printService = ServiceFactory.getService<IPrintService>();
                                 PrintTemplateDTO text = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
                                 printCtr.setTemplateID(text.ID.ToString());
                                 printCtr.SetParamenter("PrintCatalogue", "print");
@@ -569,7 +569,7 @@ namespace Ufida.T.SM.UIP.Base
                                 printCtr.SetDTO(printSetDto);
                                 printCtr.SetVoucherName(printSolutionDTO.ObjectName);//有情况赋值为PrintCenerPrint
                                 //查询打印模板信息
-                                IPrintService printService = ServiceFactory.getService() as IPrintService;
+                                IPrintService printService = ServiceFactory.getService<IPrintService>();
                                 PrintTemplateDTO text = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
                                 printCtr.setTemplateID(text.ID.ToString());
                                 printCtr.SetParamenter("PrintCatalogue", "print");
@@ -637,7 +637,7 @@ namespace Ufida.T.SM.UIP.Base
         /// </summary>
         private void RegesterMutex()
         {
-            (ServiceFactory.getService() as IMutex).RegisterFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
+            (ServiceFactory.getService<IMutex>()).RegisterFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
         }
 
         /// <summary>
@@ -646,7 +646,7 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public void LogoutMutex()
         {
-            (ServiceFactory.getService() as IMutex).LogoutFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
+            (ServiceFactory.getService<IMutex>()).LogoutFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace Ufida.T.SM.UIP.Base
         private MutexObject ReadMutex()
         {
             MutexObject mutexObject = new MutexObject();
-            UFTable sysFunc = (ServiceFactory.getService() as IMutex).GetUseFunctionAsFunction("GL9201");
+            UFTable sysFunc = (ServiceFactory.getService<IMutex>()).GetUseFunctionAsFunction("GL9201");
             if (sysFunc.DataTable.Rows.Count > 0)
             {
                 mutexObject.result = true;
@@ -698,7 +698,7 @@ namespace Ufida.T.SM.UIP.Base
         {
             IReportQuery reportQuery = ServiceFactory.getService(reportClassName) as IReportQuery;
 
-            IReportFilterItem filterService = ServiceFactory.getService() as IReportFilterItem;
+            IReportFilterItem filterService = ServiceFactory.getService<IReportFilterItem>();
 
             ReportQueryContext context = new ReportQueryContext();
             context.FilterContext = new FilterContext();
@@ -728,7 +728,7 @@ namespace Ufida.T.SM.UIP.Base
             context.WhereSql = sqlCondition;
             context.ReportName = reportName;
             context.ReportSearchType = ReportSearchType.Db;
-            ReportSolution reportSolution = (ServiceFactory.getService() as IReportService).GetSystemReportSolution(reportName);
+            ReportSolution reportSolution = (ServiceFactory.getService<IReportService>()).GetSystemReportSolution(reportName);
             context.UrlString = "aaa.aspx?SourceType=FromPrintCenter&reportName=" + reportName + "&fromWhere=pc&SolutionID=" + reportSolution.ID.ToString() + "&SearchPlanID=" + searchPlanId;
             AddOtherPropertiesToContext(context);
             this.currentUrl = context.UrlString;

@@ -39,12 +39,12 @@ namespace Ufida.T.SM.UIP.Base
         /// <summary>
         /// 打印方案服务接口
         /// </summary>
-        protected IPrintSolution printSolution = ServiceFactory.getService() as IPrintSolution;
+        protected IPrintSolution printSolution = ServiceFactory.getService<IPrintSolution>();
 
         /// <summary>
         /// 报表查询服务接口
         /// </summary>
-        protected ISearchService plService = ServiceFactory.getService() as ISearchService;
+        protected ISearchService plService = ServiceFactory.getService<ISearchService>();
 
         /// <summary>
         /// 报表查询方案
@@ -252,7 +252,7 @@ namespace Ufida.T.SM.UIP.Base
 
             catch (Exception ex)
             {
-                (ServiceFactory.getService() as IOperationLogService)
+                (ServiceFactory.getService<IOperationLogService>())
               .AddLog(
               BringType.BRINGTYPE_OPERATION,
               "GL",

@@ -25,14 +25,14 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public PrintSolutionTypeDTO GetPrintSolutionObjectById(string id)
         {
-            IPrintSolutionType printSolutionType = ServiceFactory.getService() as IPrintSolutionType;
+            IPrintSolutionType printSolutionType = ServiceFactory.getService<IPrintSolutionType>();
             PrintSolutionTypeDTO printSolutionTypeDTO = printSolutionType.GetPrintSolutionTypeById(id);
             return printSolutionTypeDTO;
         }
         [AjaxMethod]
         public string UpdatePrintSolutionTypeDTO(string id, string newName)
         {
-            IPrintSolutionType printSolutionType = ServiceFactory.getService() as IPrintSolutionType;
+            IPrintSolutionType printSolutionType = ServiceFactory.getService<IPrintSolutionType>();
             // An unknown id would leave printSolutionTypeDTO null, and setting Name then throws
             // outside the try, so that case never reaches the ErrorCode path.
             PrintSolutionTypeDTO printSolutionTypeDTO = printSolutionType.GetPrintSolutionTypeById(id);
@@ -52,7 +52,7 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public string CopySolutionType(string id, string newTypeName)
         {
-            IPrintSolutionType printSolutionType = ServiceFactory.getService() as IPrintSolutionType;
+            IPrintSolutionType printSolutionType = ServiceFactory.getService<IPrintSolutionType>();
             try
             {
                 // Returns an empty string on success and the platform error code on failure,

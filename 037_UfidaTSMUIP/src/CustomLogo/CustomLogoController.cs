@@ -30,7 +30,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
             ReturnMessage retMessage = new ReturnMessage();
             try
             {
-                ICustomLogo customLogoVer = ServiceFactory.getService() as ICustomLogo;
+                ICustomLogo customLogoVer = ServiceFactory.getService<ICustomLogo>();
                 CustomLogoDTO loginLogoInfo = customLogoVer.GetLoginLogo();
                 if (loginLogoInfo != null)
                 {
@@ -87,7 +87,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
                     throw new SessionException();
                 }
 
-                ICustomLogo customLogoVer = ServiceFactory.getService() as ICustomLogo;
+                ICustomLogo customLogoVer = ServiceFactory.getService<ICustomLogo>();
                 CustomLogoDTO loginLogoInfo = customLogoVer.GetLoginLogo();
                 if (loginLogoInfo != null)
                 {
@@ -150,7 +150,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
                 string localSavePath = string.Empty; //存储图片
                 string logoName = string.Empty;//图片名称
                 string cachebase64 = string.Empty;
-                ICustomLogo customLogoVer = ServiceFactory.getService() as ICustomLogo;
+                ICustomLogo customLogoVer = ServiceFactory.getService<ICustomLogo>();
                 //旧的图片文件
                 //删除文件使用
                 if (string.IsNullOrWhiteSpace(loginLogo.loginLogo))
@@ -236,7 +236,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
                     throw new SessionException();
                 }
 
-                ICustomLogo customLogoVer = ServiceFactory.getService() as ICustomLogo;
+                ICustomLogo customLogoVer = ServiceFactory.getService<ICustomLogo>();
                 List<string> admincaccNums = new List<string>();
                 admincaccNums = customLogoVer.GetAdminCaccNums();
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.PRIVATE)
@@ -313,7 +313,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
                 }
                 List<string> deletePictures = new List<string>();//存储待删除的账套图片
                 List<CustomLogoDTO> setInfos = new List<CustomLogoDTO>();
-                ICustomLogo customLogoVer = ServiceFactory.getService() as ICustomLogo;
+                ICustomLogo customLogoVer = ServiceFactory.getService<ICustomLogo>();
                 //删除文件使用
                 //旧的图片文件
                 List<CustomLogoDTO> portallogoInfoList = customLogoVer.GetPortalLogoList(portallogo.accounts);

@@ -42,13 +42,13 @@ namespace Ufida.T.SM.UIP.EnumControl
 	[AjaxNamespace("EnumPage")]
 	public class EnumListController : BasePage
 	{
-		private IAccount account = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+		private IAccount account = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
         private static ILog log = LogManager.GetLogger(typeof(EnumListController));
         public string strReturnValue = "<?xml version=\"1.0\"?><selection></selection>";
         public string strRunScript = string.Empty;
-        private IOperationLogService logService = (IOperationLogService)Ufida.T.EAP.Aop.ServiceFactory.getService();
-        private IHoldRowAuthService holdRowAuthService = (IHoldRowAuthService)Ufida.T.EAP.Aop.ServiceFactory.getService();
-        public static IEnumService myEnumService = (IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+        private IOperationLogService logService = Ufida.T.EAP.Aop.ServiceFactory.getService<IOperationLogService>();
+        private IHoldRowAuthService holdRowAuthService = Ufida.T.EAP.Aop.ServiceFactory.getService<IHoldRowAuthService>();
+        public static IEnumService myEnumService = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>();
         private string NameNoRepeatReEnter = "NameNoRepeatReEnter";
         private string FielUsedNoDel = string.Empty;
         private string ValueNoRepeatReEnter = string.Empty;
@@ -654,7 +654,7 @@ namespace Ufida.T.SM.UIP.EnumControl
             if (myEnumService.IsFreeValuebyEnumId(enumid))//是自由项
             {
                 string freeName = myEnumService.getEnum(enumid).Name.Substring(4);
-                maxLength = ((IVoucherDesignService)Ufida.T.EAP.Aop.ServiceFactory.getService()).GetFreeItemInfoByName(freeName).MaxLength;
+                maxLength = (Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherDesignService>()).GetFreeItemInfoByName(freeName).MaxLength;
             }
 
             return maxLength;
@@ -1120,7 +1120,7 @@ namespace Ufida.T.SM.UIP.EnumControl
 
                 //清除缓存的权限数据
                 UserInfo session = (UserInfo)TPContext.Current.User;
-               (Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService).ClearPrivilegeCache(session.DataSource);
+               (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearPrivilegeCache(session.DataSource);
 
                 //修改档案后进行档案同步
                Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.ISyncDataCommonService>().NewSingleArchiveSyncTableAllSolution("Eap_EnumItemDTO");
@@ -1168,7 +1168,7 @@ namespace Ufida.T.SM.UIP.EnumControl
             {
                 List<TreeNodeInfo> treeNodes = new List<TreeNodeInfo>();
 
-                IEnumService service = (IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+                IEnumService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>();
 
                 TreeNodeInfo node1 = new TreeNodeInfo();
                 node1.Value = "SysEnum";
@@ -1206,7 +1206,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         {
             List<TreeNodeInfo> treeNodes = new List<TreeNodeInfo>();
 
-            EnumObj[] enums = ((IEnumService)Ufida.T.EAP.Aop.ServiceFactory.getService()).getShowEnums();
+            EnumObj[] enums = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).getShowEnums();
 
             DataTable dt = new DataTable("elst");
             dt.Columns.Add("Id");
@@ -1463,15 +1463,15 @@ namespace Ufida.T.SM.UIP.EnumControl
         [AjaxMethod]
         public bool IsCanStopEnumItem(string itemId)
         {
-            return !(Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.AA.Interface.IPartnerService).IsEnumItemUsedByPartnerInvoiceType(itemId);
+            return !(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.IPartnerService>()).IsEnumItemUsedByPartnerInvoiceType(itemId);
         }
 
         //根据自由项名称查找对应的最大长度
         [AjaxMethod]
         public int GetFreeItemMaxLengthByName(string enumId)
         {
-            IVoucherDesignService service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IVoucherDesignService;
-            string freeItemName = (Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService).getEnum(enumId).Name.Replace("enum", "");
+            IVoucherDesignService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherDesignService>();
+            string freeItemName = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).getEnum(enumId).Name.Replace("enum", "");
             return service.GetFreeItemInfoByName(freeItemName).MaxLength;
         }
 
@@ -1479,7 +1479,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         [AjaxMethod]
         public string GetRepeatItemCodeByEnumId(string enumId)
         {
-            return (Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService).GetRepeatItemCodeByEnumId(enumId);
+            return (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).GetRepeatItemCodeByEnumId(enumId);
         }
 
         private class CEnumItem

@@ -41,7 +41,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
                 // jsonStr is a JSON string inside the request body, not the object itself, so it
                 // is deserialized here.
                 DevVoucherMessageSetVM dvvmsVM = JsonConvert.DeserializeObject<DevVoucherMessageSetVM>(jsonStr);
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 dvvms.Save(dvvmsVM);
             }
             catch (Exception e)
@@ -64,7 +64,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             try
             {
                 DevVoucherMessageSetVM dvvmsVM = JsonConvert.DeserializeObject<DevVoucherMessageSetVM>(jsonStr);
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = dvvms.IsExist(dvvmsVM);
             }
             catch (Exception e)
@@ -81,7 +81,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 dvvms.Delete(id);
             }
             catch (Exception e)
@@ -104,7 +104,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = dvvms.VerifyUrl(url, token);
             }
             catch(Exception)
@@ -126,7 +126,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = dvvms.SaveCallbackInfo(url, token);
             }
             catch (Exception e)
@@ -147,7 +147,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 dvvms.ClearCallBackInfo(id);
             }
             catch (Exception e)
@@ -169,7 +169,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = dvvms.GetAll();
             }
             catch (Exception e)
@@ -190,7 +190,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 // If the service returns anything other than List<object>, the cast throws, and
                 // the catch turns it into an error result.
                 result.Data = (List<Object>)dvvms.GetAccount();
@@ -214,7 +214,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = (List<Object>)dvvms.GetMoudule(dsName);
             }
             catch (Exception e)
@@ -237,7 +237,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = (List<Object>)dvvms.GetVoucher(dsName, moduleCode);
             }
             catch (Exception e)
@@ -260,7 +260,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data = dvvms.GetSendActionByMenu(dsName, menuCode);
             }
             catch (Exception e)
@@ -281,7 +281,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
             ResultBase result = new ResultBase();
             try
             {
-                IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+                IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
                 result.Data= dvvms.GetCallbackInfo();
             }
             catch (Exception e)
@@ -297,7 +297,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
         {
             IHttpActionResult response;
 
-            IDevVoucherMessageSet dvvms = ServiceFactory.getService() as IDevVoucherMessageSet;
+            IDevVoucherMessageSet dvvms = ServiceFactory.getService<IDevVoucherMessageSet>();
             // Endpoint handshake: echostr is echoed back only when the signature checks out.
             if (dvvms.CheckSignature(nonce, timestamp, token, signature))
             {
@@ -320,7 +320,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
         {
             // The signature is checked before the body is read, so unsigned bodies are never
             // logged.
-            if (!(ServiceFactory.getService() as IDevVoucherMessageSet).CheckSignature(nonce, timestamp, token, signature))
+            if (!(ServiceFactory.getService<IDevVoucherMessageSet>()).CheckSignature(nonce, timestamp, token, signature))
             {
                 return Json<object>(new { code = "1", msg = "参数错误" });
             }

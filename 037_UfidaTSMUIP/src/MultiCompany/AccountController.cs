@@ -23,8 +23,8 @@ namespace Ufida.T.SM.UIP.MultiCompany
 
         public AccountController()
         {
-            _account = ServiceFactory.getService() as IAccount;
-            _multiComp = ServiceFactory.getService() as IMultiCompanyClass;
+            _account = ServiceFactory.getService<IAccount>();
+            _multiComp = ServiceFactory.getService<IMultiCompanyClass>();
         }
 
         public List<AccountItem> Get(int? classId)
@@ -66,7 +66,7 @@ namespace Ufida.T.SM.UIP.MultiCompany
             }
             else
             {
-                var patchInfo = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo();
+                var patchInfo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
                 // Single quotes are doubled because the version is spliced into a SQL-style
                 // condition string; a quote in the version would otherwise end the literal early.
                 var patchVersion = (Convert.ToString(patchInfo.PatchVersion) ?? string.Empty).Replace("'", "''");

@@ -40,7 +40,7 @@ namespace Ufida.T.SM.UIP.MultiCompany
 
         public MultiCompanyClassMapController()
         {
-            this._multiComp = ServiceFactory.getService() as IMultiCompanyClass;
+            this._multiComp = ServiceFactory.getService<IMultiCompanyClass>();
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Ufida.T.SM.UIP.MultiCompany
 
         public MultiCompanyClassController()
         {
-            this._multiComp = ServiceFactory.getService() as IMultiCompanyClass;
+            this._multiComp = ServiceFactory.getService<IMultiCompanyClass>();
         }
 
         public MultiCompClassInfo GetInfo(int Id)

@@ -65,7 +65,7 @@ namespace Ufida.T.SM.UIP.PrintSetting
         /// <summary>
         /// 打印设置Service
         /// </summary>
-        private IPrintSetting printService = ServiceFactory.getService() as IPrintSetting;
+        private IPrintSetting printService = ServiceFactory.getService<IPrintSetting>();
 
         /// <summary>
         /// 已保存密码在界面上的占位值

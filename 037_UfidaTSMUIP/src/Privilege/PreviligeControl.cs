@@ -35,7 +35,7 @@ namespace Ufida.T.SM.UIP.Privilege
         /// <returns></returns>
         public static bool HavePrevilige(string businessCode, string operationName)
         {
-            IOperationAuthService service = ServiceFactory.getService() as IOperationAuthService;
+            IOperationAuthService service = ServiceFactory.getService<IOperationAuthService>();
 
             string UserID = GetUserID();
 
@@ -148,7 +148,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 throw new SessionException();
             }
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             return userService.GetUsedUserTableWithSameCardNo();
         }
@@ -170,7 +170,7 @@ namespace Ufida.T.SM.UIP.Privilege
             IUser curUser = TPContext.Current.User;
             if (curUser == null)
                 return data;
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
             DataTable dt = userService.GetAccountsByCDKey(curUser.CDKey);
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -206,8 +206,8 @@ namespace Ufida.T.SM.UIP.Privilege
             }
             //获取当前渠道的版本type
             string versionType = Convert.ToString((TPContext.Current.User as UserInfo).VersionType);
-            string remoteversionNo = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo().PatchVersion;
-            List<AccountStruct> collection = (ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount).GetAccountList(
+            string remoteversionNo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().PatchVersion;
+            List<AccountStruct> collection = (ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>()).GetAccountList(
                 " versionNo = N'" + remoteversionNo?.Replace("'", "''") + "' and Version=N'" + versionType?.Replace("'", "''") + "' and cState<100 ");
             if (data != null && collection.Count > 0)
             {
@@ -231,7 +231,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 throw new SessionException();
             }
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             IUser curUser = TPContext.Current.User;
             if (curUser == null || string.IsNullOrWhiteSpace(curUser.CDKey))
@@ -260,9 +260,9 @@ namespace Ufida.T.SM.UIP.Privilege
                 throw new SessionException();
             }
 
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
-            int buyUserCount = (ServiceFactory.getService() as IDogWrapper).GetUserCount();
+            int buyUserCount = (ServiceFactory.getService<IDogWrapper>()).GetUserCount();
             int hadUserNum = userService.GetUsedUsersWithSystem();
 
             string endTime = string.Empty;
@@ -270,7 +270,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
             if (ServerConstants.GetProductlineType() == TPDeployment.ProductLine.DedicatedCloudHost || ServerConstants.GetProductlineType() == TPDeployment.ProductLine.DedicatedCloud)
             {
-                endTime = (ServiceFactory.getService() as IDeCloudHost).GetOrderOrgInfo().Item4;
+                endTime = (ServiceFactory.getService<IDeCloudHost>()).GetOrderOrgInfo().Item4;
                 switchCtrl = true;
             }
 
@@ -302,7 +302,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
             List<object> data = new List<object>();
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             IUser curUser = TPContext.Current.User;
             if (curUser == null)
@@ -373,7 +373,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 return data;
             }
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             DataTable dt = userService.GetDecUsers(condition, accNum);
 
@@ -472,7 +472,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 return $"<br>非账套中用户{mobile}不能停用或启用";
             }
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             if (isStop)
             {
@@ -536,8 +536,8 @@ namespace Ufida.T.SM.UIP.Privilege
         /// <returns></returns>
         private bool IsLastAccountManager(string dsName, ref string lastuid)
         {
-            IUserService us = (IUserService)ServiceFactory.getService();
-            IGroupService gs = (IGroupService)ServiceFactory.getService();
+            IUserService us = ServiceFactory.getService<IUserService>();
+            IGroupService gs = ServiceFactory.getService<IGroupService>();
             lastuid = string.Empty;
 
             UFTable tab = gs.FindUser(dsName, "5");
@@ -581,7 +581,7 @@ namespace Ufida.T.SM.UIP.Privilege
         private bool isPublicCloud()
         {
             bool flag = false;
-            if ((ServiceFactory.getService() as ISystemRunTime).GetDeploymentType() == TPDeployment.DeploymentType.Public)
+            if ((ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType() == TPDeployment.DeploymentType.Public)
             {
                 flag = true;
             }
@@ -628,7 +628,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 return false;
             string cdKey = user.CDKey;
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
+            IUserService userService = ServiceFactory.getService<IUserService>();
 
             string[] cui = cloudUserIds.Split(',');
             foreach (string id in cui)
@@ -659,8 +659,8 @@ namespace Ufida.T.SM.UIP.Privilege
                 return false;
             string cdKey = cluser.CDKey;
 
-            IUserService userService = (IUserService)ServiceFactory.getService();
-            ILogin loginService = ServiceFactory.getService() as ILogin;
+            IUserService userService = ServiceFactory.getService<IUserService>();
+            ILogin loginService = ServiceFactory.getService<ILogin>();
 
             string[] cui = cloudUserIds.Split(',');
             try
@@ -701,7 +701,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
                 string activator = Convert.ToString(u.GetDynamicFieldValue("_mobileoremail"));//手机或邮箱
 
-                if ((ServiceFactory.getService() as ISaasAuthentication).ChangeOrgActivator(activator, u.CloudUserId, cardNum))
+                if ((ServiceFactory.getService<ISaasAuthentication>()).ChangeOrgActivator(activator, u.CloudUserId, cardNum))
                     return new { execResult = 1 };
                 return new { execResult = 0 };
             }
@@ -763,7 +763,7 @@ namespace Ufida.T.SM.UIP.Privilege
                 }
                 else
                 {
-                    ISaasAuthentication ent = ServiceFactory.getService() as ISaasAuthentication;
+                    ISaasAuthentication ent = ServiceFactory.getService<ISaasAuthentication>();
                     if (ent.ChangeOrgActivator(newActivator, cloudUserDTO.UserId, string.Empty))
                         return new { execResult = 1 };
                     return new { execResult = 0 };

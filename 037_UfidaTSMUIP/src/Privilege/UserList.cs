@@ -58,7 +58,7 @@ namespace Ufida.T.SM.UIP.Privilege
             {
                 return;
             }
-            IUserListService service =  ServiceFactory.getService() as IUserListService;
+            IUserListService service =  ServiceFactory.getService<IUserListService>();
             var dto = service.FindById(value);
             service.Delete(dto);
             
@@ -71,7 +71,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
         public System.Collections.Generic.IList<TreeNodeInfo> GetData(object value, int level)
         {
-            IUserListService service = ServiceFactory.getService() as IUserListService;
+            IUserListService service = ServiceFactory.getService<IUserListService>();
 
             string where = string.Empty;
             // At the root, nodes are users with actorType 1. Below the root, a node is looked up

@@ -19,7 +19,7 @@ namespace Ufida.T.SM.UIP.ScheduleManage
     [AjaxNamespace("ScheduleManageController")]
     public class ScheduleManageController
     {
-        private IScheduleManage sm = ServiceFactory.getService() as IScheduleManage;
+        private IScheduleManage sm = ServiceFactory.getService<IScheduleManage>();
         private const string SCHEDULEMANAGE_CACHENAME = "_SCHEDULEMANAGE";
         private static ILog log = LogManager.GetLogger("ScheduleManage");
 

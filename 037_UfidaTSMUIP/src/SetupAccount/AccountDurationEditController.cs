@@ -763,7 +763,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
             // The function is registered as in use before the try block and always released in
             // finally, including when the save throws.
-            var mutex = ServiceFactory.getService() as Ufida.T.EAP.Mutex.Interface.IMutex;
+            var mutex = ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
             mutex.RegisterFunction(RawUrl, BusinessCode);
 
             try
@@ -771,7 +771,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 if (IsAddState && !isSave)
                 {
                     this.Create(periodsFromClient);
-                    var enumService = ServiceFactory.getService() as IEnumService;
+                    var enumService = ServiceFactory.getService<IEnumService>();
                     var enumObj = enumService.getEnumByName("AccountYear");
                     var ei = enumService.getEnumItembyEnumNameItemName("AccountYear", year.ToString());
                     // The AccountYear enum item for the new year is added only when the enum
@@ -804,9 +804,9 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 dtoLastUpdateTime.Value = DateTime.Now.Ticks.ToString();
                 accountOptionService.UpdateAccInformation(dtoLastUpdateTime);
                 string dsName = TPContext.Current.User.DataSource;
-                (ServiceFactory.getService() as Ufida.T.SM.Interface.ISMRetailService)
+                (ServiceFactory.getService<Ufida.T.SM.Interface.ISMRetailService>())
                           .IsOpenBCRetailByDsName(dsName);
-                var newRetailService = (ServiceFactory.getService() as Ufida.T.RE.Interface.INewRetail);
+                var newRetailService = (ServiceFactory.getService<Ufida.T.RE.Interface.INewRetail>());
                 newRetailService.NotifyRetailTerminaPeriodChanged();
             }
             catch (Exception)
@@ -919,7 +919,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                     AccInformationDTO accInformationDTO = accountOptionService.GetAccountInfo("EnablePeriod");
                     accInformationDTO.Value = startPeriod.ToString();
                     accountOptionService.Update(accInformationDTO);
-                    var service = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+                    var service = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
                     service.UpdateAccountDuration(UserInfo.DataSource, startPeriod);
                 }
             }
@@ -931,17 +931,17 @@ namespace Ufida.T.SM.UIP.SetupAccount
         /// <summary>
         /// 会计期间服务接口
         /// </summary>
-        private IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+        private IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
 
         /// <summary>
         /// 账套选项服务接口
         /// </summary>
-        private IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        private IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
 
         /// <summary>
         /// 功能启用验证
         /// </summary>
-        private IFunctionEnable functionService = ServiceFactory.getService() as IFunctionEnable;
+        private IFunctionEnable functionService = ServiceFactory.getService<IFunctionEnable>();
 
         public class DateTimePeriod
         {

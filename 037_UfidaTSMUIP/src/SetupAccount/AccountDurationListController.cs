@@ -27,9 +27,9 @@ namespace Ufida.T.SM.UIP.SetupAccount
     [ClientObject("Ufida.T.SM.Client.AccountDurationList")]
     public class AccountDurationListController : ReadonlyListController<IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>, ITree
     {
-        private IPeriodService AP = ServiceFactory.getService() as IPeriodService;
-        private IFunctionEnable functionEnableService = ServiceFactory.getService() as IFunctionEnable;
-        private IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        private IPeriodService AP = ServiceFactory.getService<IPeriodService>();
+        private IFunctionEnable functionEnableService = ServiceFactory.getService<IFunctionEnable>();
+        private IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
         private int currentYear;
         private IList<PeriodDTO> currentPeriodList;
 
@@ -310,7 +310,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         private bool IsAllowEdit(int currentYear, IList<PeriodDTO> PDS)
         {
             //已经执行月末结转过期间
-            IAccount accountService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+            IAccount accountService = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
             IUser user = TPContext.Current.User;
             if (accountService.IsCarryPerioded(user.DataSource))
             {
@@ -342,7 +342,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         /// </summary>
         private bool IsAllowDelete(int currentYear, IList<PeriodDTO> PDS) 
         {
-            IAccount accountService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+            IAccount accountService = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
             IUser user = TPContext.Current.User;
 
             //已经执行月末结转过期间
@@ -373,7 +373,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 }
                 else
                 {
-                    IUserService service = ServiceFactory.getService() as IUserService;
+                    IUserService service = ServiceFactory.getService<IUserService>();
                     foreach (UserDTO u in service.FindList(" isSystem=1 ") as List<UserDTO>)
                     {
    

@@ -31,7 +31,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
     public class BaseInfoController
     {
         private static ILog log = LogManager.GetLogger("CreateAccount.log", "BaseInfoController");
-        private IAccount accountService = (IAccount)ServiceFactory.getService();
+        private IAccount accountService = ServiceFactory.getService<IAccount>();
         private int accountCodeLength = -1;
         private DataTable accountTable;
 
@@ -162,8 +162,8 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxPro.AjaxMethod]
         public string GetMustCloud()
         {
-            string mustCloud = (ServiceFactory.getService() as ISystemOptionService).GetValue("MustCloud");
-            if ((ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().SpecialEdition != SpecialEditionType.GrowUp)
+            string mustCloud = (ServiceFactory.getService<ISystemOptionService>()).GetValue("MustCloud");
+            if ((ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().SpecialEdition != SpecialEditionType.GrowUp)
             {
                 mustCloud = "1";
             }
@@ -174,7 +174,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             try
             {
-                dynamic ret = (ServiceFactory.getService() as IDogWrapper).GetCloudInfo();
+                dynamic ret = (ServiceFactory.getService<IDogWrapper>()).GetCloudInfo();
                 log.Warn(ret);
                 string info = string.IsNullOrEmpty(ret.value.customerInfo.companySubIndustry)
                     ? ret.value.customerInfo.companyIndustry
@@ -244,7 +244,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxPro.AjaxMethod]
         public bool GetNetJionState()
         {
-            return (ServiceFactory.getService() as Ufida.T.EAP.NetJoin.Interface.INetJoinIPReporter).CheckNetWork();
+            return (ServiceFactory.getService<Ufida.T.EAP.NetJoin.Interface.INetJoinIPReporter>()).CheckNetWork();
         }
 
         [AjaxPro.AjaxMethod]
@@ -252,7 +252,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             int returnValue = 13;
             string taxctlName = "generaltax"; //增值税率
-            ISystemOptionService servie = ServiceFactory.getService() as ISystemOptionService;
+            ISystemOptionService servie = ServiceFactory.getService<ISystemOptionService>();
             if (val == 1)
             {
                 taxctlName = "generaltax";
@@ -349,7 +349,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
         public bool IsDechRds()
         {
-            return (ServiceFactory.getService() as IAccountService).IsDechRds();
+            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
         }
 
         [AjaxPro.AjaxMethod]
@@ -357,7 +357,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             if (accountService == null)
             {
-                accountService = ServiceFactory.getService() as IAccount;
+                accountService = ServiceFactory.getService<IAccount>();
             }
 
             int num = 0;
@@ -397,7 +397,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 }
                 string sessionKey = sessionId + "_ReserveDechAccounts";
 
-                var cacheSvr = ServiceFactory.getService() as EAP.Cache.Interface.ICacheService;
+                var cacheSvr = ServiceFactory.getService<EAP.Cache.Interface.ICacheService>();
                 if (cacheSvr != null)
                 {
                     var dic = cacheSvr.Get(sessionKey, EAP.Cache.Interface.DataType.Json, EAP.VCache.CacheLevel.All) as Dictionary<string, string>;
@@ -431,7 +431,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 {
                     return string.Empty;
                 }
-                EAP.Account.Interface.IBack accountBack = (EAP.Account.Interface.IBack)ServiceFactory.getService();
+                EAP.Account.Interface.IBack accountBack = ServiceFactory.getService<EAP.Account.Interface.IBack>();
                 DataTable dt = new DataTable();
                 dt = accountBack.GetConfigTable();
                 isLocal = true;
@@ -443,7 +443,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                         string _serverName = Convert.ToString(dt.Rows[0]["DatabaseServer"]);
                         if (accountService == null)
                         {
-                            accountService = ServiceFactory.getService() as IAccount;
+                            accountService = ServiceFactory.getService<IAccount>();
                         }
 
                         _serverName = GetServerName(_serverName);
@@ -485,7 +485,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             {
                 if (accountService == null)
                 {
-                    accountService = ServiceFactory.getService() as IAccount;
+                    accountService = ServiceFactory.getService<IAccount>();
                 }
 
                 log.Warn("0.1:accInfo is null?" + (accInfo == null));
@@ -553,7 +553,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                         sessionId = TPContext.Current.User.SessionID;
                     }
                     string sessionKey = sessionId + "_ReserveDechAccounts";
-                    var dic = (ServiceFactory.getService() as EAP.Cache.Interface.ICacheService).Get(sessionKey, EAP.Cache.Interface.DataType.Json, EAP.VCache.CacheLevel.All) as Dictionary<string, string>;
+                    var dic = (ServiceFactory.getService<EAP.Cache.Interface.ICacheService>()).Get(sessionKey, EAP.Cache.Interface.DataType.Json, EAP.VCache.CacheLevel.All) as Dictionary<string, string>;
                     if (dic.ContainsKey("accountId"))
                     {
                         accInfo.AccountID = dic["accountId"];
@@ -584,7 +584,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
                 try
                 {
-                    var patch = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo();
+                    var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
                     accInfo.VersionNum = patch.PatchVersion;
                     log.Warn("0.4:patch version:" + patch.PatchVersion);
                 }
@@ -620,19 +620,19 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accountService.UpdateAccount(accInfo, System.Web.HttpContext.Current.Server.MapPath(url));
 
                 //更新云企业名称
-                (ServiceFactory.getService() as Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass).UpdateAccountName(Convert.ToString(accInfo.AccountID), accInfo.AccountName);
+                (ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).UpdateAccountName(Convert.ToString(accInfo.AccountID), accInfo.AccountName);
 
                 //更新财务凭证模板
-                (ServiceFactory.getService() as IMBVoucherDesignService).UpdateMBVoucherTs("AA1003");
+                (ServiceFactory.getService<IMBVoucherDesignService>()).UpdateMBVoucherTs("AA1003");
                 //更新enum纳税设置
-                (ServiceFactory.getService() as IEnumService).updateTaxRateEnum(accInfo.TaxCate, accInfo.TaxRate);
+                (ServiceFactory.getService<IEnumService>()).updateTaxRateEnum(accInfo.TaxCate, accInfo.TaxRate);
                 CacheInstance.EnumCache.Clear();
 
                 //记录账套设置日志
-                (ServiceFactory.getService() as IOperationLogService).AddLog(EAP.CommonDTO.BringType.Normal, "SYS", "SYS0401", ResourceHelper.GetResourceValue("Account", "Account1196"), EAP.CommonDTO.Status.OK, "", "");
+                (ServiceFactory.getService<IOperationLogService>()).AddLog(EAP.CommonDTO.BringType.Normal, "SYS", "SYS0401", ResourceHelper.GetResourceValue("Account", "Account1196"), EAP.CommonDTO.Status.OK, "", "");
 
                 //设置账套设置信息缓存
-                (ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).ClearAccountInfoCache(accInfo.DsName);
+                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).ClearAccountInfoCache(accInfo.DsName);
                 var ctx = new Ufida.T.SM.DTO.AccountInfo.AccBaseInfoOperatorContext
                 {
                     Old = oldAcc,
@@ -641,12 +641,12 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>().BaseInfoOperators()?.Invoke(ctx);
                 
                 //零售助手
-                var service = ServiceFactory.getService() as ISMRetailService;
+                var service = ServiceFactory.getService<ISMRetailService>();
                 if (service.IsOpenCCApp(accInfo.DsName))
                 {
                     service.UpdateTaxNo();//更新零售助手税号
                     //更新零售账套
-                    (ServiceFactory.getService() as ISMRetailAccountService).UpdateCCAccount(accInfo.CloudOrganizationID, accInfo.AccountName);
+                    (ServiceFactory.getService<ISMRetailAccountService>()).UpdateCCAccount(accInfo.CloudOrganizationID, accInfo.AccountName);
                 }
             }
             catch (Exception ex)
@@ -666,7 +666,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             try
             {
                 List<string> codelist = new List<string>();
-                IMutex lockService = ServiceFactory.getService() as IMutex;
+                IMutex lockService = ServiceFactory.getService<IMutex>();
                 if (lockService != null)
                 {
                     codelist = lockService.GetFunctionCodes(funcCode);
@@ -745,7 +745,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             if (accountService == null)
             {
-                accountService = ServiceFactory.getService() as IAccount;
+                accountService = ServiceFactory.getService<IAccount>();
             }
             if (this.accountCodeLength > 0)
             {

@@ -36,7 +36,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             // If the service cannot be cast to ICurrencyService, the as-cast yields null, and the
             // NullReferenceException from the call below is caught by the general handler and
             // returned as text.
-            ICurrencyService currencyService = ServiceFactory.getService() as ICurrencyService;
+            ICurrencyService currencyService = ServiceFactory.getService<ICurrencyService>();
             try
             {
                 // A null return means the currency passed; a false result without an exception

@@ -61,7 +61,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             
             if (!ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().IsSSO(identify))
             {
-                int identifyType = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsMailOrPhoneNum(identify);
+                int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(identify);
                 resultMap.Add("identifyType", identifyType);
                 if (identifyType != 1)
                 {
@@ -70,7 +70,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
             if (isopencloudapp)
             {
-                var cloudService = (ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService);
+                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
                 Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO userInfo = null;
                 try
                 {
@@ -98,7 +98,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             bool issuccess = false;
             System.Collections.Generic.Dictionary<string, object> resultMap = new System.Collections.Generic.Dictionary<string, object>();
             
-            int identifyType = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsMailOrPhoneNum(mobile);
+            int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(mobile);
             resultMap.Add("identifyType", identifyType);
             if (identifyType < 0)
             {//判断帐户是手机号或邮箱
@@ -106,7 +106,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
             try
             {
-                issuccess = (ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService).SendMobileRegistCode(mobile);
+                issuccess = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>()).SendMobileRegistCode(mobile);
             }
             catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
             {
@@ -184,13 +184,13 @@ namespace Ufida.T.SM.UIP.SetupAccount {
         
         private bool IsDechRds()
         {
-            return (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsDechRds();
+            return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsDechRds();
         }
 
         private void DechRdsCreateBaseDB(string sessionId)
         {
             string reserveAccountKey = sessionId + "_ReserveDechAccounts";
-            var cacheService = ServiceFactory.getService() as Ufida.T.EAP.Cache.Interface.ICacheService;
+            var cacheService = ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>();
             log.Warn("1.2DechRdsCreateBaseDB获取缓存的账套编码");
             var accounts = cacheService.Get(reserveAccountKey, Ufida.T.EAP.Cache.Interface.DataType.Memory) as Dictionary<string, string>;
             log.Warn("1.21DechRdsCreateBaseDB获取缓存的账套ID：" + (accounts.ContainsKey("accountId") ? accounts["accountId"] : null));
@@ -201,13 +201,13 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                 string caccNum = accounts["caccNum"];
                 log.Warn("1.22DechRdsCreateBaseDB获取缓存的账套编码：" + dsName+",caccNum:"+ caccNum);
 
-                var account = ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService;
+                var account = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 
                 log.Warn("1.23DechRdsCreateBaseDB创建rds模板库开始：" + dsName);
                 account.DechRdsCreateBaseDB(dsName);
                 log.Warn("1.24DechRdsCreateBaseDB创建rds模板库完成：" + dsName);
 
-                var SysAccount = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+                var SysAccount = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
                 var asc = GetNewBaseDBAccount(int.Parse(caccNum), dsName);
                 SysAccount.SetAccounts(asc);
                 log.Warn("1.25DechRdsCreateBaseDB插入数据表完成：" + dsName);
@@ -221,7 +221,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
         
         private AccountStruct GetNewBaseDBAccount(int caccNum,string dsName)
         {
-            var version = (ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo).GetProductBuildInfo();//版本
+            var version = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetProductBuildInfo();//版本
             var asc = new AccountStruct
             {
                 AccountID = Guid.NewGuid(),//账套编号：开辟个新的账套编号
@@ -303,7 +303,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     log.Warn("1.1CreateAccountWrapper:DechRdsCreateBaseDB创建rds模板库结束");
                 }
 
-                var cloudService = (ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService);
+                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
                 AccountS = AccountValue.GetAccount(AccountEnum.BaseModel) as AccountStruct;
 
                 var formatResult = "'state':'{0}',\r\n                'accountnum':'{1}',\r\n                'adminnum':'{2}'";
@@ -311,7 +311,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                  * 2. 验证输入账号有效性
                  */ 
                 log.Warn("2. 验证输入账号有效性");
-                int identifyType = (ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService).IsMailOrPhoneNum(adminNum);
+                int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(adminNum);
 
                 var loginSrv = ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>();
                 //若adminNum为email形式并且是SSO账号（系统中已存在该用户），取@左边部分
@@ -346,7 +346,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
                 // ！！09公有云试用权限改造需求
                 // 判断是否为 公有云体验版
-                var productBuildInfo = (ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo).GetProductBuildInfo();
+                var productBuildInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetProductBuildInfo();
                 if (type != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.独占
                     && productBuildInfo.SpecialEdition != Ufida.T.EAP.DataStruct.Context.SpecialEditionType.PublicCloudExperience
                     && !isDechRds
@@ -535,7 +535,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                             sessionId = TPContext.Current.User.SessionID;
                         }
                         string reserveAccountKey = sessionId + "_ReserveDechAccounts";
-                        var cacheService = ServiceFactory.getService() as Ufida.T.EAP.Cache.Interface.ICacheService;
+                        var cacheService = ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>();
                         var accounts = cacheService.Get(reserveAccountKey, Ufida.T.EAP.Cache.Interface.DataType.Memory) as Dictionary<string, string>;
                         if (accounts.ContainsKey("accountId"))
                         {
@@ -613,7 +613,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             try
             {
                 //验证验证码是否有效
-                issuccess = (ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService).ValidateMobileRegistCode(mobile, verifyCode);
+                issuccess = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>()).ValidateMobileRegistCode(mobile, verifyCode);
             }
             catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
             {
@@ -692,15 +692,15 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
             try
             {
-                var mutex = (Ufida.T.EAP.Mutex.Interface.IMutex)ServiceFactory.getService();
+                var mutex = ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
                 mutex.ClearApplyAsUserBySession(sessionIdTenant);
                 mutex.ClearApplyAsUser();
-                ((Ufida.T.SM.Login.Interface.ILogin)ServiceFactory.getService()).UnRegister();//退出登录     
+                (ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>()).UnRegister();//退出登录     
                 account.SetSession(null);//清除session
 
                 if (Ufida.T.EAP.Aop.Server.ServerConstants.GetDeploymentType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.AutoRegistration)
                 {   //删除redis缓存中用户信息
-                    (ServiceFactory.getService() as Ufida.T.EAP.RedisTool.Interface.IRedisAccessor).HashSet(sessionIdTenant, "UserInfo", null, 0, false);
+                    (ServiceFactory.getService<Ufida.T.EAP.RedisTool.Interface.IRedisAccessor>()).HashSet(sessionIdTenant, "UserInfo", null, 0, false);
                 }
             } 
             catch (Exception ex)
@@ -804,7 +804,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                 AccountS.IDTenant = TenantId;
                 AccountS.IDDBInstance = idDBInstance;
 
-                var buildInfoService = ServiceFactory.getService() as Ufida.T.SM.Interface.IBuildInfo;
+                var buildInfoService = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>();
                 var productBuildInfo = buildInfoService.GetProductBuildInfo();
                 var patchBuildInfo = buildInfoService.GetPatchBuildInfo();
                 AccountS.CompileVersion = productBuildInfo.ProductBuildVersion;
@@ -879,7 +879,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                         sessionId = TPContext.Current.User.SessionID;
                     }
                     string reserveAccountKey = sessionId + "_ReserveDechAccounts";
-                    (ServiceFactory.getService() as Ufida.T.EAP.Cache.Interface.ICacheService).Set(reserveAccountKey, new Dictionary<string, string>(), Ufida.T.EAP.Cache.Interface.DataType.Memory);
+                    (ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>()).Set(reserveAccountKey, new Dictionary<string, string>(), Ufida.T.EAP.Cache.Interface.DataType.Memory);
                 }
                 if (exceptions.Count > 0)
                 {
@@ -893,13 +893,13 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
                 account.SyncAccountUserToSysDB(AccountS.DsName);
                 log.Warn("11 同步用户数据完成");
-                (ServiceFactory.getService() as Ufida.T.SM.Interface.AccountOption.ISYSAccInformationService).AccInformationToSysDb(AccountS.DsName, true);
+                (ServiceFactory.getService<Ufida.T.SM.Interface.AccountOption.ISYSAccInformationService>()).AccInformationToSysDb(AccountS.DsName, true);
                 log.Warn("11.1 同步选项数据完成");
                 Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType deployment = OptionsPage.GetDeployment();
                 log.Warn("12 deployment is null? " + deployment.ToString());
                 log.Warn("12 saasRegistBusiInfo is null? " + (saasRegistBusiInfo == null).ToString());
                 //若为独占SAAS，4.2.3遗留代码逻辑无法执行激活逻辑，所以修改条件为为免费版·注册·激活逻辑一起执行
-                var cloudService = (ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService);
+                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
                 if (deployment == Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.AutoRegistration)
                 {
                     log.Warn("12.0 激活 username:" + saasRegistBusiInfo.UserName);
@@ -982,13 +982,13 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                 // 对美团专版菜单进行处理
                 if (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsDalrevikType(businfo.CardNo))
                 {
-                    var menuService = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IMenuService;
+                    var menuService = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IMenuService>();
                     menuService.SetMenuVisibility(AccountS.DsName, "JDWMS;ES;DSTTWO;DSTNEW;CVS;B2B", false);
                     log.Warn("美团专版更新菜单成功！：dsName=" + AccountS.DsName);
                     // 判断是否需要开启美团的连接器功能
                     try
                     {
-                        var accountOptionService = (ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService);
+                        var accountOptionService = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>());
                         var cloudParam = new Lanmeria.TP.EAP.Cloud.DTO.LinkCommonParam
                         {
                             OrgId = businfo.OrgId,
@@ -1019,7 +1019,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                             if (isJoined && isLink)
                             {
                                 // 给当前用户添加账套主管权限
-                                var userService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IUserService;
+                                var userService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
                                 // 创建新账套用到的用户信息表查询同步后的用户信息
                                 var user = userService.FindByCloudUserId(AccountS.DsName, businfo.CloudUserId);
                                 log.Warn("当前用户,id:" + user.ID.ToString() + ",clouduserId:" + user.CloudUserId);
@@ -1032,7 +1032,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                                     HasEditAuth = true,
                                     GroupName = "账套主管组",
                                 };
-                                var manageservice = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.LinkerExt.Interface.ILinkerUserManageService;
+                                var manageservice = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.LinkerExt.Interface.ILinkerUserManageService>();
                                 manageservice.CreateRow(linkerUserDTO);
                             }
 
@@ -1058,7 +1058,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     }
                 }
 
-                ((ServiceFactory.getService() as Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass).AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo));
+                ((ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo));
                 log.Warn("13.3 companySrv.AddToDefaultClass 结束");
                 //确保键值存在
                 TPContext.Current.Session.Remove("ImageName");
@@ -1085,12 +1085,12 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                         }
                     }
                 }
-                var optionService = (ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService);
+                var optionService = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>());
                 var mbmessagechannelOption = optionService.GetAccountInfoByName(AccountS.DsName, "mbmessagechannel");
                 mbmessagechannelOption.Value = businfo.YkjFlag;
                 optionService.UpdateAccInformation(AccountS.DsName, mbmessagechannelOption, false);
 
-                (ServiceFactory.getService() as Ufida.T.SM.CommonInterface.IOperationLogService).AddLogInf(Ufida.T.EAP.CommonDTO.BringType.BA, "SYS", "SYS100020", "新建账套", Ufida.T.EAP.CommonDTO.Status.Success, "", string.Format("新建账套：账套编码:{0}，账套名称:{1}", AccountS.AccountNum.ToString(), AccountS.AccountName));
+                (ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>()).AddLogInf(Ufida.T.EAP.CommonDTO.BringType.BA, "SYS", "SYS100020", "新建账套", Ufida.T.EAP.CommonDTO.Status.Success, "", string.Format("新建账套：账套编码:{0}，账套名称:{1}", AccountS.AccountNum.ToString(), AccountS.AccountName));
             }
             catch (Exception e)
             {
@@ -1193,9 +1193,9 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             createAccountMessage = createAccountMessage.Replace(@"\", @"\\");
         }
 
-        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+        private Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
 
-        private Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService() as Ufida.T.SM.Interface.IAccountService;
+        private Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 
         private Ufida.T.EAP.DataStruct.Context.UserInfo userInfo { get { return TPContext.Current.User as Ufida.T.EAP.DataStruct.Context.UserInfo; } }
 
@@ -1376,7 +1376,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             bool hasMobileBinding = false;
             try
             {
-                var cloudService = ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService;
+                var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
                 Ufida.T.SM.Login.Interface.ILogin loginSrv = ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>();
                 Lanmeria.TP.EAP.Cloud.DTO.CloudUserCheckResultEnum result = Lanmeria.TP.EAP.Cloud.DTO.CloudUserCheckResultEnum.Success;
                 Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO userDTO = null;
@@ -1473,7 +1473,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
 
             //获取云服务企业中安装了T+的企业
-            var cloudService = ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService;
+            var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
             List<string> userOrgList = cloudService.GetTPlusCloudOrgList(dic.Keys.ToList());
             
             //获取不能创建账套的企业
@@ -1537,7 +1537,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     {
                         return "orgError_企业名称不能超过50个汉字。";
                     }
-                    var cloudService = ServiceFactory.getService() as Lanmeria.TP.EAP.Cloud.Interface.ICloudService;
+                    var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
                     if (!string.IsNullOrEmpty(cloudService.GetCloudOrgIdyFullName(entName)))
                     {
                         return "orgError_该企业已存在，请修改企业名称。";

@@ -78,8 +78,8 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
         #region 服务
 
-        FunctionEnableSetting.Interface.IFunctionEnable functionEnableService = Ufida.T.EAP.Aop.ServiceFactory.getService() as FunctionEnableSetting.Interface.IFunctionEnable;
-        PeriodSetting.Interface.IPeriodService periodServiceService = Ufida.T.EAP.Aop.ServiceFactory.getService() as PeriodSetting.Interface.IPeriodService;
+        FunctionEnableSetting.Interface.IFunctionEnable functionEnableService = Ufida.T.EAP.Aop.ServiceFactory.getService<FunctionEnableSetting.Interface.IFunctionEnable>();
+        PeriodSetting.Interface.IPeriodService periodServiceService = Ufida.T.EAP.Aop.ServiceFactory.getService<PeriodSetting.Interface.IPeriodService>();
         #endregion
 
 
@@ -175,7 +175,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             base.RegisterClientEvent();
             JsRender.Add("var CurrPeriodID='" + this.CurrPeriod.ID + "';");
 
-            var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccount;
+            var service = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
             JsRender.Add("var IsCarryPerioded=" + (service.IsCarryPerioded(UserInfo.DataSource)) + ";");
            
             this.DropDownPanel.ID = RefComboBox.DefaultDropDownComboListID;//控件默认ID
@@ -351,7 +351,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             {
                 var ServerType = ServerConstants.GetProductlineType();
            
-                var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService() as ILogin;
+                var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>();
                 islogin.CheckBuyModel("AIMarketing");
                 var ishasBuyBranchRetail = functionSetList.ToList().Any(m => m.Name == "NewRetail" && m.Value == "1");
                 var systemForTM = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(@"isShowBCRetail");
@@ -572,7 +572,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             var isNet = true;
             //当前用户
             var user = TPContext.Current.User as UserInfo;
-            var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService() as ILogin;
+            var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>();
             TPDeployment.DeploymentType dType = OptionsPage.GetDeployment();
 
 
@@ -640,7 +640,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         //开关是否正常
         private bool GetNetJionState()
         {
-            var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as INetJoinIPReporter;
+            var service = Ufida.T.EAP.Aop.ServiceFactory.getService<INetJoinIPReporter>();
             return service.CheckNetWork();
         }
 
@@ -658,7 +658,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             }
             var ServerType = ServerConstants.GetProductlineType();
             
-            var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService() as ILogin;
+            var islogin = Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>();
             islogin.CheckBuyModel("AIMarketing");
             var ishasBuyBranchRetail = functionEnableService.FindList().ToList().Any(m => m.Name == "NewRetail" && m.Value == "1");
             var systemForTM = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(@"isShowBCRetail");
@@ -778,7 +778,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxMethod]
         public string GetPeriodStatus(string strPeriod)
         {
-            IPeriodService iPeriodService = (IPeriodService)Ufida.T.EAP.Aop.ServiceFactory.getService();
+            IPeriodService iPeriodService = Ufida.T.EAP.Aop.ServiceFactory.getService<IPeriodService>();
             // 查看当前期间是否处于业务和财务的结账状态
             PeriodDTO currentDto = new PeriodDTO();
             PeriodDTO prevDto = new PeriodDTO();
@@ -844,7 +844,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             string resMsg = "请先取消基础档案设置-科目-辅助核算设置多余的项“{0}”，才可以切换到普及账表。";
             string otherAuxiliary = string.Empty;
-            IList<AuxiliaryAccountingDTO> list = ((IAuxiliaryAcconting)Ufida.T.EAP.Aop.ServiceFactory.getService()).GetAuxiliaryAccounts(true);
+            IList<AuxiliaryAccountingDTO> list = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAuxiliaryAcconting>()).GetAuxiliaryAccounts(true);
             foreach (AuxiliaryAccountingDTO dto in list)
             {
                 if (dto.Name != "AuxAccDepartment" && dto.Name != "AuxAccPerson" && dto.Name != "AuxAccCustomer")
@@ -866,7 +866,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
         private AccInformationDTO GetAccInformationDTOByID(string InfoID)
         {
-            return (Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService).GetAccountInfo(InfoID);
+            return (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo(InfoID);
         }
 
         /// <summary>
@@ -874,7 +874,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         /// </summary>
         private void RegisterFunction(string url, string code)
         {
-            var redisMutex = (Ufida.T.EAP.Mutex.Interface.IMutex)Ufida.T.EAP.Aop.ServiceFactory.getService();
+            var redisMutex = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
             var user = TPContext.Current.User;
             redisMutex.RegisterFunction(this.RequestUrl, BusinessCode);
         }
@@ -930,7 +930,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 }
                 if (!string.IsNullOrEmpty(isbuybuss))
                 {
-                    var redisMutex = (Ufida.T.EAP.Mutex.Interface.IMutex)Ufida.T.EAP.Aop.ServiceFactory.getService();
+                    var redisMutex = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
                     redisMutex.LogoutFunction(this.RequestUrl, MenuCode);
                     isbuybuss = isbuybuss.TrimEnd('、').ToString();
                     throw new Exception(string.Format("没有购买{0}，不能启用该功能。", isbuybuss));
@@ -946,7 +946,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             {
                 if (needUpdateData.Count == 0)
                 {
-                    var redisMutex = (Ufida.T.EAP.Mutex.Interface.IMutex)Ufida.T.EAP.Aop.ServiceFactory.getService();
+                    var redisMutex = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
                     redisMutex.LogoutFunction(this.RequestUrl, MenuCode);
                 }
             }
@@ -1052,7 +1052,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                                 //如果是云账通，这个进销存的是业务的,
                                 if(accInfo.Name== "Stock")
                                 {
-                                    var accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                                    var accountOptionService = ServiceFactory.getService<IAccountOptionService>();
                                     if(accountOptionService.GetAccountInfo(@"SM", "StdIERP").Value == "1")
                                     {
                                         isCheckPeriod = true;
@@ -1156,7 +1156,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         private bool ValidateWhetherSetupFI()
         {
             //查询是否有财务的台账
-            IAccountOptionService iAccountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService iAccountOptionService = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>();
             var priorityValues = new List<string>() { "StdAccount", "Asset", "Ledger"
                 , "TUFO","Wages" };
 
@@ -1187,7 +1187,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxMethod]
         public string GetAccInfoValueBySysIDAndName(string sysId, string name)
         {
-            AccInformationDTO dto = (Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService).GetAccountInfo(sysId, name);
+            AccInformationDTO dto = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo(sysId, name);
             if (dto == null)
                 return null;
             return dto.Value;

@@ -105,7 +105,7 @@ namespace Ufida.T.SM.UIP.SysManage
             list.Add(iniFile);
             list.Add(checkClientFile);
 
-            var lck = ServiceFactory.getService() as IGranuleLockService;
+            var lck = ServiceFactory.getService<IGranuleLockService>();
             bool isLock = true;
             while (isLock)
             {
@@ -178,7 +178,7 @@ namespace Ufida.T.SM.UIP.SysManage
             string content = "[para]\r\n";
             content += "server_addr=" + ip + "\r\n";
             content += "server_port=" + port + "\r\n";
-            IBuildInfo buildInfoService = ServiceFactory.getService() as IBuildInfo;
+            IBuildInfo buildInfoService = ServiceFactory.getService<IBuildInfo>();
             string tplusVersion = buildInfoService.GetPatchBuildInfo().PatchVersion;
             string tplusEdition = System.Convert.ToString(buildInfoService.GetProductBuildInfo().VersionType).ToLower();
             // Removes a leading "tplus" only, e.g. "tplusstd" becomes "std"; a value with "tplus"
@@ -288,9 +288,9 @@ namespace Ufida.T.SM.UIP.SysManage
         /// <summary>
         /// 刷新服务
         /// </summary>
-        protected IRefreshCacheService refreshSrv = ServiceFactory.getService() as IRefreshCacheService;
+        protected IRefreshCacheService refreshSrv = ServiceFactory.getService<IRefreshCacheService>();
 
-        private IRefreshCacheService cacheSrv = ServiceFactory.getService() as IRefreshCacheService; 
+        private IRefreshCacheService cacheSrv = ServiceFactory.getService<IRefreshCacheService>(); 
 
         protected void Page_Load(object sender, EventArgs e)
         {

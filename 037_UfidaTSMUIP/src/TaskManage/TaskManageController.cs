@@ -49,10 +49,10 @@ namespace Ufida.T.SM.UIP.TaskManage
     [ClientObject("Ufida.T.SM.Client.TaskManage")]
     public class TaskManageController : ReadonlyListController<Ufida.T.BAP.Base.IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
     {
-        ITaskService taskService = ServiceFactory.getService() as ITaskService;
-        IMutex mutex = ServiceFactory.getService() as IMutex;
+        ITaskService taskService = ServiceFactory.getService<ITaskService>();
+        IMutex mutex = ServiceFactory.getService<IMutex>();
 
-        IOperationLogService oprtLog = ServiceFactory.getService() as IOperationLogService;
+        IOperationLogService oprtLog = ServiceFactory.getService<IOperationLogService>();
 
         private static ILog logSrv = LogManager.GetLogger("TaskManageController");
 
@@ -350,7 +350,7 @@ namespace Ufida.T.SM.UIP.TaskManage
                 if (isAdmin)
                 {
                     UFTable accountTable = mutex.GetAccountAllCategory(isAdmin);
-                    IAccountOptionService accountOption = ServiceFactory.getService() as IAccountOptionService;
+                    IAccountOptionService accountOption = ServiceFactory.getService<IAccountOptionService>();
                     if (accountTable != null && accountTable.DataTable != null)
                     {
                         foreach (DataRow row in accountTable.DataTable.Rows)
@@ -371,7 +371,7 @@ namespace Ufida.T.SM.UIP.TaskManage
                     //用户信息
                     UserInfo userInfo = TPContext.Current.User as UserInfo;
                     string dataSourceName = userInfo.DataSource;
-                    IAccountOptionService accountOption = ServiceFactory.getService() as IAccountOptionService;
+                    IAccountOptionService accountOption = ServiceFactory.getService<IAccountOptionService>();
                     AccInformationDTO timeSet = accountOption.GetAccountInfoByName(dataSourceName, key);
                     if (timeSet != null && !string.IsNullOrEmpty(timeSet.Value))
                     {
@@ -382,7 +382,7 @@ namespace Ufida.T.SM.UIP.TaskManage
             }
             else
             {
-                ITaskService taskSrv = ServiceFactory.getService() as ITaskService;
+                ITaskService taskSrv = ServiceFactory.getService<ITaskService>();
                 defaultValue = taskSrv.GetLockTimeSetting();
             }
             return defaultValue;
@@ -555,7 +555,7 @@ namespace Ufida.T.SM.UIP.TaskManage
             {
                 string datasource = string.Empty;
                 UFTable data1 = mutex.GetAccountAllCategory(isAdmin);
-                IAccountOptionService accopService = ServiceFactory.getService() as IAccountOptionService;
+                IAccountOptionService accopService = ServiceFactory.getService<IAccountOptionService>();
                 foreach (DataRow row in data1.DataTable.Rows)
                 {
                     datasource = row["dsName"].ToString();
@@ -848,7 +848,7 @@ namespace Ufida.T.SM.UIP.TaskManage
         {
             try
             {
-                IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService() as IMutex;
+                IMutex mutex = Ufida.T.EAP.Aop.ServiceFactory.getService<IMutex>();
                 return mutex.GetTotalRecord(string.Empty, string.Empty , string.Empty);
             }
             catch (Exception)
@@ -873,11 +873,11 @@ namespace Ufida.T.SM.UIP.TaskManage
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Standard)
                 {
                     //获得对应帐套源
-                    IAccount service1 = ServiceFactory.getService() as IAccount;
+                    IAccount service1 = ServiceFactory.getService<IAccount>();
                     string dataSourceName = service1.GetAccountByAccNum(cacc_num).DsName;
 
                     //获得该帐套源的超时时间
-                    IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+                    IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
                     AccInformationDTO timeSet = service.GetAccountInfoByName(dataSourceName, key);
                     if (timeSet != null && !string.IsNullOrEmpty(timeSet.Value))
                     {
@@ -913,7 +913,7 @@ namespace Ufida.T.SM.UIP.TaskManage
         public List<string> GetAccountUserByAccountNum(string acc_num)
         {
             List<string> users = new List<string>();
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService<IMutex>();
             int accNum = -1;
             if (int.TryParse(acc_num, out accNum))
             {

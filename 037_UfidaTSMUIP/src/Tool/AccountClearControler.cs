@@ -26,8 +26,8 @@ namespace Ufida.T.SM.UIP.Tool
     {
         #region 变量定义
         private HtmlControl container;
-        IAccountClear clearService = ServiceFactory.getService() as IAccountClear;
-        Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.IAccount;
+        IAccountClear clearService = ServiceFactory.getService<IAccountClear>();
+        Ufida.T.EAP.CommonInterface.SystemManagement.IAccount account = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>();
         #endregion
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Ufida.T.SM.UIP.Tool
                             {
                                 //间隔10分钟，执行一次
                                 System.Threading.Thread.Sleep(600000);
-                                (ServiceFactory.getService() as IMutex).RefreshTaskTime(user.AccountNum, user.UserID, user.VersionType);
+                                (ServiceFactory.getService<IMutex>()).RefreshTaskTime(user.AccountNum, user.UserID, user.VersionType);
                             }
 
                         });
@@ -211,7 +211,7 @@ namespace Ufida.T.SM.UIP.Tool
         [AjaxMethod]
         public string GetDefaultBackPath()
         {
-            IBack back = ServiceFactory.getService() as IBack;
+            IBack back = ServiceFactory.getService<IBack>();
             return back.GetDataRoot();
         }
 
@@ -227,7 +227,7 @@ namespace Ufida.T.SM.UIP.Tool
             }
             else
             {
-                IBack back = ServiceFactory.getService() as IBack;
+                IBack back = ServiceFactory.getService<IBack>();
                 bRet = back.IsLocal();
             }
         
@@ -262,7 +262,7 @@ namespace Ufida.T.SM.UIP.Tool
         public bool IsDechRds()
         {
 
-            return (ServiceFactory.getService() as IAccountService).IsDechRds();
+            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
            
         }
         [AjaxMethod]
@@ -274,7 +274,7 @@ namespace Ufida.T.SM.UIP.Tool
             if (ufTable != null && ufTable.DataTable != null && ufTable.DataTable.Rows.Count > 0)
             {
                 string dsname = ufTable.DataTable.Rows[0]["DsName"].ToString();
-                if ((ServiceFactory.getService() as ISMRetailService).IsOpenCCApp(dsname))
+                if ((ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsname))
                 {
                     return true;
                 }

@@ -56,8 +56,8 @@ namespace Ufida.T.SM.UIP.UA
                 throw new Exception("没有登录，请登录。");
             }
 
-            var getIPService = (INetJoinIPReporter)ServiceFactory.getService();
-            var systemOptionService = ServiceFactory.getService() as ISystemOptionService;
+            var getIPService = ServiceFactory.getService<INetJoinIPReporter>();
+            var systemOptionService = ServiceFactory.getService<ISystemOptionService>();
 
             Dictionary<string, object> ret = new Dictionary<string, object>();
             string netWorkAddress = systemOptionService.GetValue("tplussite");
@@ -107,7 +107,7 @@ namespace Ufida.T.SM.UIP.UA
 
             string fullNetAddress = string.Format("http://{0}/tplus/", inneraddress);
 
-            var systemOptionService = ServiceFactory.getService() as ISystemOptionService;
+            var systemOptionService = ServiceFactory.getService<ISystemOptionService>();
             bool canConnect = true;
             string message = "success";
             try
@@ -128,8 +128,8 @@ namespace Ufida.T.SM.UIP.UA
 
                     systemOptionService.Update("tplusinnersite", fullNetAddress);
 
-                    (ServiceFactory.getService() as INetJoinIPReporter).IPReporting();
-                    (ServiceFactory.getService() as Lanmeria.T.DST.Interface.IDSTUser).UpdateTPlusSiteToDst(fullAddress);
+                    (ServiceFactory.getService<INetJoinIPReporter>()).IPReporting();
+                    (ServiceFactory.getService<Lanmeria.T.DST.Interface.IDSTUser>()).UpdateTPlusSiteToDst(fullAddress);
                 }
                 else
                 {
@@ -197,7 +197,7 @@ namespace Ufida.T.SM.UIP.UA
                 address = string.Format("http://{0}/tplus/", address);
             }
 
-            var getIPService = (INetJoinIPReporter)ServiceFactory.getService();
+            var getIPService = ServiceFactory.getService<INetJoinIPReporter>();
             bool ret = true;
             try
             {

@@ -29,7 +29,7 @@ namespace Ufida.T.SM.UIP.UA
             var userInfo = TPContext.Current.User as UserInfo;
             if (userInfo != null)
             {
-                IAccount account = ServiceFactory.getService() as IAccount;
+                IAccount account = ServiceFactory.getService<IAccount>();
                 var accountInfo = account.GetAccountByDSName(userInfo.DataSource);
                 if (accountInfo != null)
                 {
@@ -57,7 +57,7 @@ namespace Ufida.T.SM.UIP.UA
             bool ret = true;
             var oriAppid = string.Empty;
             var oriCertfile = string.Empty;
-            IAccount account = ServiceFactory.getService() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             try
             {
                 IList<string> eleInvoiceConfig = account.GetEInvoiceInfo(string.Empty);
@@ -114,8 +114,8 @@ namespace Ufida.T.SM.UIP.UA
 
         private void WriteOperationLog()
         {
-            IEnumService enumService = ServiceFactory.getService() as IEnumService;
-            IOperationLogService operationLogService = ServiceFactory.getService() as IOperationLogService;
+            IEnumService enumService = ServiceFactory.getService<IEnumService>();
+            IOperationLogService operationLogService = ServiceFactory.getService<IOperationLogService>();
             string operationCaption = enumService.getEnumValue("OperationType", "Change").Name;
             operationLogService.AddLog(BringType.Bring, "SYS", "SYS0406", operationCaption, Status.Status1, "", "");
         }
@@ -123,7 +123,7 @@ namespace Ufida.T.SM.UIP.UA
         [AjaxMethod]
         public string TestConnect(string appid, string taxpalyerid, string certfile, string pin)
         {
-            IAccount accountService = ServiceFactory.getService() as IAccount;
+            IAccount accountService = ServiceFactory.getService<IAccount>();
 
             string ret = global::ResourceHelper.GetResourceValue("SM", "SM_EInvoice_001");
             try

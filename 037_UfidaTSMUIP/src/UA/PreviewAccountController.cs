@@ -30,7 +30,7 @@ namespace Ufida.T.SM.UIP.UA
             }
             Node nodeMy = new Node();
 
-            var industryService = ServiceFactory.getService() as IIndustryType;
+            var industryService = ServiceFactory.getService<IIndustryType>();
 
             int count = 1;
 

@@ -15,8 +15,8 @@ namespace Ufida.T.SM.UIP.UA
     [AjaxNamespace("WarningSettingController")]
     public class WarningSettingController
     {
-        IAccountOptionService accountOptionSvc = (IAccountOptionService)ServiceFactory.getService();
-        IStockAge stockAgeSvc = ((IStockAge)ServiceFactory.getService());
+        IAccountOptionService accountOptionSvc = ServiceFactory.getService<IAccountOptionService>();
+        IStockAge stockAgeSvc = (ServiceFactory.getService<IStockAge>());
 
         [AjaxMethod()]
         public Dictionary<string, object> LoadWarningData()
@@ -194,8 +194,8 @@ namespace Ufida.T.SM.UIP.UA
 
         private void SetLog()
         {
-            var enumService = ServiceFactory.getService() as Ufida.T.EAP.Interface.IEnumService;
-            var operationLogService = ServiceFactory.getService() as Ufida.T.SM.CommonInterface.IOperationLogService;
+            var enumService = ServiceFactory.getService<Ufida.T.EAP.Interface.IEnumService>();
+            var operationLogService = ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>();
             string operationCaption = enumService.getEnumValue("OperationType", "BusinessFlow").Name;
             operationLogService.AddLog(Ufida.T.EAP.CommonDTO.BringType.Bring, "SYS", "SYS0405", operationCaption, Ufida.T.EAP.CommonDTO.Status.Status1, "", "");
         }

@@ -58,7 +58,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         private IVersionUpdate versionUpdateService;
         /// <summary> 刷新服务 </summary>
         private IServerRefresh serverRefreshService;
-        private IPrintService printService = ServiceFactory.getService() as IPrintService;
+        private IPrintService printService = ServiceFactory.getService<IPrintService>();
         /// <summary> 账套更新服务 </summary>
         private IUpgrade upgradeService;
 
@@ -85,7 +85,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             {
                 if (currentVersion.Equals(new TongVersion("0.000.000.0000")))
                 {
-                    string curVersion = (ServiceFactory.getService() as IVersionUpdate).GetCurProductVersionNum();
+                    string curVersion = (ServiceFactory.getService<IVersionUpdate>()).GetCurProductVersionNum();
                     currentVersion = new TongVersion(curVersion);
                 }
                 return currentVersion;
@@ -152,8 +152,8 @@ namespace Ufida.T.SM.UIP.Upgrade
             string backupPath = string.Empty;
             if (this.IsDechRds()) return backupPath;
             if (this.accountService == null)
-            { this.accountService = ServiceFactory.getService() as IAccount; }
-            this.backService = ServiceFactory.getService() as IBack;
+            { this.accountService = ServiceFactory.getService<IAccount>(); }
+            this.backService = ServiceFactory.getService<IBack>();
             DataTable ConfigTable = new DataTable();
             ConfigTable = this.backService.GetConfigTable();
 
@@ -197,7 +197,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         public string CheckBackupPath(string path)
         {
             DataTable ConfigTable = new DataTable();
-            this.backService = ServiceFactory.getService() as IBack;
+            this.backService = ServiceFactory.getService<IBack>();
             ConfigTable = this.backService.GetConfigTable();
             string serverName = string.Empty;
             bool isLocal = true;
@@ -245,7 +245,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             UpgradeProcessState upgradeProcessState = new UpgradeProcessState();
             try
             {
-                IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
                 if (string.IsNullOrWhiteSpace(CloudUserName))
                 {
                     if (ServerConstants.GetProductlineType() == ProductLine.YSNCSP
@@ -307,7 +307,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 context.UpgradeInfo.HighEndProduct = CurrentProduct;
                 context.UpgradeInfo.HighEndVersion = CurrentVersion;
                 //检查账套可否升级（是否可在当前版本挂载账套） 
-                List<BusinessException> exList = (ServiceFactory.getService() as IProductPolicy).CanUpgrade(context);
+                List<BusinessException> exList = (ServiceFactory.getService<IProductPolicy>()).CanUpgrade(context);
                 TPContext.Current.Session["DATA_Upgrade_Result"] = string.Empty;//恢复票据标准portal端做的修改
                 if (exList.Count > 0)
                 {
@@ -372,7 +372,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     return;
                 }
                 log.Warn("call accountService.UpdateAccountNo");
-                accountService = ServiceFactory.getService() as IAccount;
+                accountService = ServiceFactory.getService<IAccount>();
 
                 accountService.UpdateAccountNo(CurrentVersion.ToString(), DSName);
                 string hasError = string.Empty;
@@ -385,9 +385,9 @@ namespace Ufida.T.SM.UIP.Upgrade
 
                 AddMultiCompanyClass(DSName);
                 //刷新自助应用新增的数据 
-                var service = ServiceFactory.getService() as IAccountService;
+                var service = ServiceFactory.getService<IAccountService>();
                 service.AccountProcessor(DSName, "upgradeaccount", "operator");
-                serverRefreshService = ServiceFactory.getService() as IServerRefresh;
+                serverRefreshService = ServiceFactory.getService<IServerRefresh>();
                 serverRefreshService.RefreshDBConnection();
                 serverRefreshService.ClearCache();
 
@@ -443,10 +443,10 @@ namespace Ufida.T.SM.UIP.Upgrade
             try
             {
                 //开启云的账套id
-                AccountStruct account = (ServiceFactory.getService() as IAccount).GetAccountByDSName(dsName);
+                AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
                 log.Warn("CloudAppService：B2B停用 开始处理");
 
-                B2BMall.Interface.IB2BComm service = ServiceFactory.getService() as B2BMall.Interface.IB2BComm;
+                B2BMall.Interface.IB2BComm service = ServiceFactory.getService<B2BMall.Interface.IB2BComm>();
                 string result = string.Empty;
                 log.Warn("CloudAppService：B2B停用");
                 service.DisableCorpInB2B(account.DsName, account.CloudOrganizationID, out result);//云的租户id
@@ -465,13 +465,13 @@ namespace Ufida.T.SM.UIP.Upgrade
         /// </summary>
         private void AddMultiCompanyClass(string dsName)
         {
-            AccountStruct account = (ServiceFactory.getService() as IAccount).GetAccountByDSName(dsName);
+            AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
 
-            (ServiceFactory.getService() as IMultiCompanyClass).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, string.Empty);
+            (ServiceFactory.getService<IMultiCompanyClass>()).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, string.Empty);
             log.Warn("companySrv.AddToDefaultClass 结束");
 
 
-            (ServiceFactory.getService() as IBack).UpdatePrintAdditionalInfoForNewAcount(dsName);
+            (ServiceFactory.getService<IBack>()).UpdatePrintAdditionalInfoForNewAcount(dsName);
             log.Warn("打印辅助设置结束");
         }
 
@@ -487,11 +487,11 @@ namespace Ufida.T.SM.UIP.Upgrade
             {
                 return returnValue;
             }
-            PatchBuildInfo patchInfo = (ServiceFactory.getService() as IBuildInfo).GetPatchBuildInfo();
-            AccountStruct account = (ServiceFactory.getService() as IAccount).GetAccountByDSName(dsName);
+            PatchBuildInfo patchInfo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
+            AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
             if (patchInfo.PatchVersion == account.VersionNum)
             {
-                string result = (ServiceFactory.getService() as IUserService).ApplyBuyingUserRule(account.AccountID.ToString(), string.Empty);
+                string result = (ServiceFactory.getService<IUserService>()).ApplyBuyingUserRule(account.AccountID.ToString(), string.Empty);
                 if (!string.IsNullOrWhiteSpace(result))
                 {
                     returnValue = string.Format("账套号：{0}：{1}。", account.AccountNum.ToString().PadLeft(6, '0'), result);
@@ -505,7 +505,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         {
             if (accountService == null)
             {
-                accountService = ServiceFactory.getService() as IAccount;
+                accountService = ServiceFactory.getService<IAccount>();
             }
             UserInfo userInfo = TPContext.Current.User as UserInfo;
             try
@@ -535,7 +535,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         /// <param name="dataSource"></param>
         private void CheckPackageType(string dataSource)
         {
-            var service = ServiceFactory.getService() as IAccountService;
+            var service = ServiceFactory.getService<IAccountService>();
             service.CheckAccountPackage(dataSource);
         }
 
@@ -553,8 +553,8 @@ namespace Ufida.T.SM.UIP.Upgrade
             log.Warn("GetUpgradeMessage Message1:" + message);
             if (!string.IsNullOrEmpty(dsName) && string.IsNullOrEmpty(message))
             {
-                IBuildInfo buildInfoService = ServiceFactory.getService() as IBuildInfo;
-                IAccount dataService = ServiceFactory.getService() as IAccount;
+                IBuildInfo buildInfoService = ServiceFactory.getService<IBuildInfo>();
+                IAccount dataService = ServiceFactory.getService<IAccount>();
                 var productLineFlagAndVersion = dataService.GenerateAccountStatusKey(dsName, buildInfoService.GetProductBuildInfo().ProductFlag
                                                                                              + " " + buildInfoService.GetPatchBuildInfo().PatchVersion);
                 var accountFlag = dataService.GetProductFlagAndVersionNo(dsName);
@@ -648,7 +648,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private bool CheckAccountCount()
         {
-            return (ServiceFactory.getService() as IAccountService).IsAccountExcessive(false);
+            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive(false);
         }
 
         [AjaxMethod]
@@ -675,7 +675,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             TPContext.Current.Session["DATA_Upgraded_DsName"] = string.Empty;
             UpgradeProcessState upgradeProcessState = new UpgradeProcessState();
             string hasError = string.Empty;
-            accountService = ServiceFactory.getService() as IAccount;
+            accountService = ServiceFactory.getService<IAccount>();
             this.versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = this.versionUpdateService.GetBackupFileAdditionalInfo(path, "");
@@ -707,7 +707,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 ServiceFactory.getService<ICloudAppService>().AfterRestoreAccount(newDSName);
                 ServiceFactory.getService<IBack>().AfterRestoreDatabaseForCreateByDsName(newDSName);
 
-                serverRefreshService = ServiceFactory.getService() as IServerRefresh;
+                serverRefreshService = ServiceFactory.getService<IServerRefresh>();
                 serverRefreshService.RefreshDBConnection();
                 serverRefreshService.ClearCache();
 
@@ -771,7 +771,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     }
                 }
 
-                List<BusinessException> exList = (ServiceFactory.getService() as IProductPolicy).CanUpgrade(context);
+                List<BusinessException> exList = (ServiceFactory.getService<IProductPolicy>()).CanUpgrade(context);
                 if (exList.Count > 0)
                 {
                     string exListStr = StructAlert(exList);
@@ -791,7 +791,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
                 try
                 {
-                    IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                    IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
 
                     if (ServerConstants.GetProductlineType() != ProductLine.Online)
                     {
@@ -851,7 +851,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 accountService.UpdateAccountNo(context.UpgradeInfo.HighEndVersion.ToString(), newDSName);
                 accountService.SetAccountIsUninstall(context.CurrentAccDB, false);
                 this.RefreshCache(context.CurrentAccDB);
-                serverRefreshService = ServiceFactory.getService() as IServerRefresh;
+                serverRefreshService = ServiceFactory.getService<IServerRefresh>();
                 serverRefreshService.RefreshDBConnection();
                 serverRefreshService.ClearCache();
                 log.Warn("升级后缓存信息完成");
@@ -891,11 +891,11 @@ namespace Ufida.T.SM.UIP.Upgrade
         [AjaxMethod]
         public void EndAccVersionUpdate(string serverFilePath)
         {
-            this.versionUpdateService = ServiceFactory.getService() as IVersionUpdate;
+            this.versionUpdateService = ServiceFactory.getService<IVersionUpdate>();
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = this.versionUpdateService.GetBackupFileAdditionalInfo(serverFilePath, "");
             this.LogoutMutex(additionalInfo.AccountNum, "SYS10004");
-            serverRefreshService = ServiceFactory.getService() as IServerRefresh;
+            serverRefreshService = ServiceFactory.getService<IServerRefresh>();
             serverRefreshService.RefreshDBConnection();
             serverRefreshService.ClearCache();
         }
@@ -907,7 +907,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         [AjaxMethod]
         public int CheckFileIsValidate(string serverFilePath)
         {
-            versionUpdateService = ServiceFactory.getService() as IVersionUpdate;
+            versionUpdateService = ServiceFactory.getService<IVersionUpdate>();
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             return versionUpdateService.CheckFileIsValidate(serverFilePath);
         }
@@ -957,7 +957,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private string CheckHasMutex(string accountNum, string functionCode)
         {
-            IMutex mutexService = ServiceFactory.getService() as IMutex;
+            IMutex mutexService = ServiceFactory.getService<IMutex>();
             if (mutexService != null)
             {
                 try
@@ -978,7 +978,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private void LogoutMutex(string accountNum, string functionCode)
         {
-            IMutex mutexService = ServiceFactory.getService() as IMutex;
+            IMutex mutexService = ServiceFactory.getService<IMutex>();
             if (mutexService != null)
             {
                 mutexService.LogoutFunction("WebSite\\CommonPage\\SetupAccount\\VersionUpdate\\VersionUpgrade.aspx", accountNum, functionCode);
@@ -987,7 +987,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private bool CheckHasDoubleAccount(BackupFileAdditionalInfo additionalInfo)
         {
-            versionUpdateService = ServiceFactory.getService() as IVersionUpdate;
+            versionUpdateService = ServiceFactory.getService<IVersionUpdate>();
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             return versionUpdateService.CheckHasDoubleAccount(additionalInfo);
         }
@@ -998,7 +998,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private string CheckLocal(string path)
         {
-            this.accountService = (IAccount)ServiceFactory.getService();
+            this.accountService = ServiceFactory.getService<IAccount>();
             return this.accountService.CheckDBDataPath(path);
         }
         #endregion
@@ -1007,7 +1007,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private string CheckRemote(string path, string serverName)
         {
-            this.accountService = ServiceFactory.getService() as IAccount;
+            this.accountService = ServiceFactory.getService<IAccount>();
             if (this.accountService.CheckRemotePath(path, serverName) == null)
             { return null; }
             else
@@ -1027,7 +1027,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         /// <param name="DSName"></param>
         private bool BackupAccount(string backupPath, string AccountNum, string AccountName, string DSName, bool isOss)
         {
-            backService = ServiceFactory.getService() as IBack;
+            backService = ServiceFactory.getService<IBack>();
             string backDateKey = DateTime.Now.ToString("yyyyMMddHHmmss");
             string numStr = AccountNum.ToString().PadLeft(6, '0');
             string backFileName = "[" + numStr + "]" + AccountName + backDateKey;
@@ -1075,7 +1075,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     cloudInfo.backFileName = backFileName;
                     cloudInfo.backType = "admin";
                     cloudInfo.dataId = dataId;
-                    if ((ServiceFactory.getService() as IAccount).CloudBackUpAndUpload(cloudInfo, out errorString))
+                    if ((ServiceFactory.getService<IAccount>()).CloudBackUpAndUpload(cloudInfo, out errorString))
                     {
                         log.Warn("备份到云端成功");
                     }
@@ -1123,7 +1123,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         {
             if (accountOptionService == null)
             {
-                accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+                accountOptionService = ServiceFactory.getService<IAccountOptionService>();
             }
             return accountOptionService.GetAccountInfo(sysId, name);
         }
@@ -1148,7 +1148,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         {
             try
             {
-                VersionTypeEnum versionType = (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().VersionType;
+                VersionTypeEnum versionType = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
                 return versionType.ToString();
             }
             catch (Exception ex)

@@ -25,7 +25,7 @@ namespace Ufida.T.SM.UIP.WebApi
             // This method has no try/catch, so any service or mapping exception leaves the method
             // instead of coming back as a type "3" result.
             ReturnValue rv = new ReturnValue();
-            IBoardService boardService = ServiceFactory.getService() as IBoardService;
+            IBoardService boardService = ServiceFactory.getService<IBoardService>();
             IList<UserDTO> users = boardService.GetBoardUsers();
             IList<BoardUser> returnUsers = new List<BoardUser>();
             foreach(UserDTO userInfo in users)
@@ -61,7 +61,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public ReturnValue GetBoardById(string id)
         {
             ReturnValue rv = new ReturnValue();
-            IBoardService boardService = ServiceFactory.getService() as IBoardService;
+            IBoardService boardService = ServiceFactory.getService<IBoardService>();
             BoardDTO board = boardService.GetBoardById(id);
             rv.type = "1";
             rv.resultdata = board;
@@ -79,7 +79,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 BoardDTO boardDTO = new BoardDTO();
                 // Only a positive id is copied, so zero or a negative id leaves the DTO ID at its
                 // default; the service decides from that whether to insert or update.
@@ -113,7 +113,7 @@ namespace Ufida.T.SM.UIP.WebApi
         {
             ReturnValue rv = new ReturnValue();
             IList<ReturnBoard> boardReportss = new List<ReturnBoard>();
-            IBoardService boardService = ServiceFactory.getService() as IBoardService;
+            IBoardService boardService = ServiceFactory.getService<IBoardService>();
             IList<BoardDTO> boards =  boardService.GetAllBoards();
             foreach (BoardDTO entity in boards)
             {
@@ -145,7 +145,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             { 
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 //获得用户看板的信息。
                 IList<ReturnBoard> allBoards = boardService.GetBoardAuthByUserId(userId);
                 rv.type = "1";
@@ -170,7 +170,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public ReturnValue GetAllReports(string idboard)
         {
             ReturnValue rv = new ReturnValue();
-            IBoardService boardService = ServiceFactory.getService() as IBoardService;
+            IBoardService boardService = ServiceFactory.getService<IBoardService>();
             IList<BoardReport> allreports = boardService.GetAllBoardReports(idboard);
             rv.type = "1";
             rv.resultdata = allreports;
@@ -188,7 +188,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.SaveBoardReports(boarditems);
                 rv.type = "1";
                 rv.message = "保存成功！";
@@ -215,7 +215,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.SaveBoardAuth(boardauths);
                 rv.type = "1";
                 rv.message = "保存成功！";
@@ -242,7 +242,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.UpdateBoardAuth(boardauths);
                 rv.type = "1";
                 rv.message = "保存成功！";
@@ -267,7 +267,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public ReturnValue GetBoardsByUserId(string userId,string accNum)
         {
             ReturnValue rv = new ReturnValue();
-            IBoardService boardService = ServiceFactory.getService() as IBoardService;
+            IBoardService boardService = ServiceFactory.getService<IBoardService>();
             IList<BoardInfo> boards = boardService.GetBoardsByUserId(userId, accNum);
             rv.type = "1";
             rv.resultdata = boards;
@@ -286,7 +286,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IList<int> staytimelist = boardService.GetStayTimeList();
 
                 rv.type = "1";
@@ -312,7 +312,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IDictionary<string, string> backgroundcolor = boardService.GetBackGroundColor();
 
                 rv.type = "1";
@@ -338,7 +338,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IDictionary<string, string> fontsize = boardService.GetFontSize();
 
                 rv.type = "1";
@@ -365,7 +365,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IDictionary<string, string> linehigh = boardService.GetLineHigh();
 
                 rv.type = "1";
@@ -393,7 +393,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IList<BoardUser> users = boardService.GetBoardUsersByBoardId(boardId);
                 rv.type = "1";
                 rv.resultdata = users;
@@ -429,7 +429,7 @@ namespace Ufida.T.SM.UIP.WebApi
                     rv.message = "获取数据失败：看板id无效";
                     return rv;
                 }
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 // The id goes into the filter as text, so it is parsed to an int first; only a
                 // value that fits an int ever reaches the filter string, and anything else returns
                 // type "3" before the service is called.
@@ -458,7 +458,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.DelBoard(boardId);
                 rv.type = "1";
                 rv.message = "删除成功！";
@@ -485,7 +485,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 IList<BoardScreen> boardScreen = boardService.GetAllBoardScreen();
                 rv.type = "1";
                 rv.resultdata = boardScreen;
@@ -510,7 +510,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.SaveScreenLocation(screenLocations);
                 rv.type = "1";
                 rv.message = "保存成功！";
@@ -536,7 +536,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.RefreshBoardStatus(screenname);
                 rv.type = "1";
                 rv.message = "保存成功！";
@@ -563,7 +563,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 boardService.DeleteBoardScreen(screenIds);
                 rv.type = "1";
                 rv.message = "删除成功！";
@@ -588,7 +588,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 rv.type = "1";
                 // The single setting is wrapped in a dictionary under the key "fontsize", so
                 // callers read the same dictionary shape as the other setting endpoints.
@@ -613,7 +613,7 @@ namespace Ufida.T.SM.UIP.WebApi
             ReturnValue rv = new ReturnValue();
             try
             {
-                IBoardService boardService = ServiceFactory.getService() as IBoardService;
+                IBoardService boardService = ServiceFactory.getService<IBoardService>();
                 rv.type = "1";
                 // The value is wrapped under the key "linehigh", the same shape as
                 // GetFontSizeByScreenName.

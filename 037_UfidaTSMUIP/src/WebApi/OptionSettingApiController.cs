@@ -148,7 +148,7 @@ namespace Ufida.T.SM.UIP.WebApi
         [System.Web.Http.HttpPost]
         public IHttpActionResult SetAccInfos([FromBody] List<AccInformationView> views)
         {
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService<IMutex>();
             try
             {
 
@@ -161,7 +161,7 @@ namespace Ufida.T.SM.UIP.WebApi
                 {
                     try
                     {
-                        var opExpressionSrv = ServiceFactory.getService() as IOptExpressionService;
+                        var opExpressionSrv = ServiceFactory.getService<IOptExpressionService>();
                         //选项初始化操作
                         opExpressionSrv.ExecuteOptionOperator();
                         if (result.UpdatedAccInfos?.Count > 0)
@@ -186,8 +186,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 accinfoSrv.ClearAccountInfoCache(user.DataSource);
                 //清除凭证下的所有业务类型缓存，保证业务类型中的选项能够及时更新
                 BusinessContext.ClearBusinessContext();
-                (ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService).ClearCacheIncludeCacheManager(user.DataSource);
-                (ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).SynCache();
+                (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearCacheIncludeCacheManager(user.DataSource);
+                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).SynCache();
 
                 if (ServerConstants.GetDeploymentType() != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.PrivateInstallType)
                 {
@@ -208,7 +208,7 @@ namespace Ufida.T.SM.UIP.WebApi
                     var isFranchise = views.FindLast(e => e.Name.Equals("APP_Lanmeria_Franchise"));
                     if (isMultiMarketing?.Value == "1" || isFranchise?.Value == "1")
                     {
-                        Ufida.T.AA.Interface.ISyncDataCommonService syncDataCommonService = ServiceFactory.getService() as Ufida.T.AA.Interface.ISyncDataCommonService;
+                        Ufida.T.AA.Interface.ISyncDataCommonService syncDataCommonService = ServiceFactory.getService<Ufida.T.AA.Interface.ISyncDataCommonService>();
                         syncDataCommonService.NewSingleArchiveSyncTableAllSolution("MarketingOrganDTO");
                         syncDataCommonService.NewSingleArchiveSyncTableAllSolution("UserGroupDTO");
                         _logger.Warn("同步用户变更数据至CC成功");
@@ -376,7 +376,7 @@ namespace Ufida.T.SM.UIP.WebApi
         [System.Web.Http.HttpPost]
         public IHttpActionResult SetAccInfosNoMutext([FromBody] List<AccInformationView> views)
         {
-            IMutex mutex = ServiceFactory.getService() as IMutex;
+            IMutex mutex = ServiceFactory.getService<IMutex>();
             try
             {                
                 var accinfoSrv = ServiceFactory.getService<IAccountOptionService>();
@@ -385,7 +385,7 @@ namespace Ufida.T.SM.UIP.WebApi
                 {
                     try
                     {
-                        var opExpressionSrv = ServiceFactory.getService() as IOptExpressionService;
+                        var opExpressionSrv = ServiceFactory.getService<IOptExpressionService>();
                         //选项初始化操作
                         opExpressionSrv.ExecuteOptionOperator();
                         if (result.UpdatedAccInfos?.Count > 0)
@@ -414,8 +414,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 //清除凭证下的所有业务类型缓存，保证业务类型中的选项能够及时更新
                 Ufida.T.BAP.Base.BusinessContext.ClearBusinessContext();
                 //清除角色缓存
-                (ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService).ClearCacheIncludeCacheManager(user.DataSource);
-                (ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).SynCache();
+                (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearCacheIncludeCacheManager(user.DataSource);
+                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).SynCache();
 
                 if (ServerConstants.GetDeploymentType() != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.PrivateInstallType)
                 {

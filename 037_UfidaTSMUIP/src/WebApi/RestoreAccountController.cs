@@ -132,7 +132,7 @@ namespace Ufida.T.SM.UIP.WebApi
 
                 if (!string.IsNullOrWhiteSpace(additionalInfo.CCBackupId))
                 {
-                    var uploadService = ServiceFactory.getService() as ICacheService;
+                    var uploadService = ServiceFactory.getService<ICacheService>();
                     var cacheKey = TPContext.Current.Session["cardno"]?.ToString() + TPContext.Current.User.AccountID + "_UploadRdataCCBackupId";
                     uploadService.Set(cacheKey, additionalInfo.CCBackupId, DataType.Session, CacheLevel.Session);
                 } 
@@ -172,7 +172,7 @@ namespace Ufida.T.SM.UIP.WebApi
             try
             {
                 var cachekey = "restore_" + guidKey;
-                var cache = ServiceFactory.getService() as ICacheService;
+                var cache = ServiceFactory.getService<ICacheService>();
                 object result = cache.Get(cachekey);
                 if (result != null && ((fetchResult)result).type != 2)
                 {
@@ -192,12 +192,12 @@ namespace Ufida.T.SM.UIP.WebApi
         public object Restore(string cacc_name, string url, string guidKey, string targetVersion, string ccbackid)
         {
             var cachekey = "restore_" + guidKey;
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             try
             {
                 if (string.IsNullOrWhiteSpace(ccbackid))
                 {
-                    var uploadService = ServiceFactory.getService() as ICacheService;
+                    var uploadService = ServiceFactory.getService<ICacheService>();
                     var cacheKey = TPContext.Current.Session["cardno"]?.ToString() + TPContext.Current.User.AccountID + "_UploadRdataFile";
                     var filePath = uploadService.Get(cacheKey, DataType.Session, CacheLevel.Session)?.ToString();
                     log.Warn("Restore.fileName:" + filePath);
@@ -270,7 +270,7 @@ namespace Ufida.T.SM.UIP.WebApi
         {
             Dictionary<string, string> _params = new Dictionary<string, string>();
             UserInfo info = TPContext.Current.User as UserInfo;
-            var cloudService = ServiceFactory.getService() as ICloudService;
+            var cloudService = ServiceFactory.getService<ICloudService>();
             var pswd = info.GetDynamicFieldValue("Password").ToString();
             var userName = info.GetDynamicFieldValue("userName").ToString();
             // 取TPlus开放platform的Token
@@ -279,7 +279,7 @@ namespace Ufida.T.SM.UIP.WebApi
             _params.Add("userid", info.UserID);
             var tctoken = userName + ";" + pswd;
             _params.Add("tctoken", tctoken);
-            var sysOptionService = ServiceFactory.getService() as ISystemOptionService;
+            var sysOptionService = ServiceFactory.getService<ISystemOptionService>();
             var baseUrl = sysOptionService.GetValue("tctool");
             _params.Add("baseUrl", baseUrl);
             return _params;
@@ -288,14 +288,14 @@ namespace Ufida.T.SM.UIP.WebApi
         [HttpGet]
         public string GetVersion()
         {
-            var sysOptionService = ServiceFactory.getService() as IBuildInfo;
+            var sysOptionService = ServiceFactory.getService<IBuildInfo>();
             return sysOptionService.GetPatchBuildInfo().PatchVersion;
         }
 
         [HttpGet]
         public bool IsDalrevikType()
         {
-            var accountService = ServiceFactory.getService() as IAccountService;
+            var accountService = ServiceFactory.getService<IAccountService>();
             return accountService.IsDalrevikType("");
         }
 
@@ -306,10 +306,10 @@ namespace Ufida.T.SM.UIP.WebApi
             fetchResult result = new fetchResult();
             try
             {
-                var sysOptionService = ServiceFactory.getService() as ISystemOptionService;
+                var sysOptionService = ServiceFactory.getService<ISystemOptionService>();
                 var emails = sysOptionService.GetValue("restoreEmail");
                 string txtContent = HttpUtility.UrlDecode(msg["msg"]);
-                var accountService = ServiceFactory.getService() as IAccountService;
+                var accountService = ServiceFactory.getService<IAccountService>();
                 var emailArr = emails.Split(';');
                 foreach (var email in emailArr)
                 {
@@ -334,7 +334,7 @@ namespace Ufida.T.SM.UIP.WebApi
         {
             var json1 = new JavaScriptSerializer();
             var cachekey = accountId + "_RestoreStatus";
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             dynamic result = cache.Get(cachekey);
             if (result != null && !string.IsNullOrWhiteSpace(result))
             {
@@ -350,7 +350,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public void RestoreAccount(string accountId)
         {
             log.Warn("RestoreAccount:begin:accountId:" + accountId);
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             var cachekey = accountId + "_RestoreAccount";
             var restoreAccount = cache.Get(cachekey);
             log.Warn(string.Format("RestoreAccount:restoreAccount:{0}", restoreAccount == null));
@@ -380,7 +380,7 @@ namespace Ufida.T.SM.UIP.WebApi
         [HttpGet]
         public bool RestoreRetailData(string rdataPath, string backupId, string dsName, string accountName, string taxCate)
         {
-            var retailAccountService = ServiceFactory.getService() as ISMRetailAccountService;
+            var retailAccountService = ServiceFactory.getService<ISMRetailAccountService>();
             retailAccountService.CCAccountCloudUploadRestore(rdataPath, backupId, dsName, accountName, taxCate);
             return true;
         }
@@ -403,7 +403,7 @@ namespace Ufida.T.SM.UIP.WebApi
                     webClient.DownloadFile(url, filePath);
                 }
                 log.Warn("UploadRdataFile.OSS下载零售数据完毕");
-                var uploadService = ServiceFactory.getService() as ICacheService;
+                var uploadService = ServiceFactory.getService<ICacheService>();
                 var cacheKey = TPContext.Current.Session["cardno"]?.ToString() + TPContext.Current.User.AccountID + "_UploadRdataFile";
                 log.Warn("UploadRdataFile.fileName:" + filePath);
                 uploadService.Set(cacheKey, filePath, DataType.Session, CacheLevel.Session);
@@ -420,12 +420,12 @@ namespace Ufida.T.SM.UIP.WebApi
         [System.Web.Http.AllowAnonymous]
         public object DownloadHistoryAccount(string dsName, string accountDate)
         {
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             var cachekey = GenerateCacheKey(dsName, accountDate);
             try
             {
                 //校验备份应用
-                var accountService = ServiceFactory.getService() as IAccount;
+                var accountService = ServiceFactory.getService<IAccount>();
                 accountService.CheckRecoverDate(dsName, accountDate);
 
                 string tctool_api = string.Empty;
@@ -437,7 +437,7 @@ namespace Ufida.T.SM.UIP.WebApi
                 var header = new Dictionary<string, string>();
                 var tctoken = info.UserName + ";" + info.Password;
                 header.Add("token", tctoken);
-                var sysOptionService = ServiceFactory.getService() as ISystemOptionService;
+                var sysOptionService = ServiceFactory.getService<ISystemOptionService>();
                 var baseUrl = sysOptionService.GetValue("tctool");
                 log.Warn("DownloadHistoryAccount:baseUrl:" + baseUrl);
                 var sessionid = TPContext.Current.User.SessionID;
@@ -506,7 +506,7 @@ namespace Ufida.T.SM.UIP.WebApi
                                 cache.Set(cachekey + "_url", contentdata);
                             }
                         }
-                        var service = ServiceFactory.getService() as IOperationLogService;
+                        var service = ServiceFactory.getService<IOperationLogService>();
                         service.AddLogInf(BringType.Query, "SYS", "SYS100020", "备份历史账套", Status.Success, "", string.Format("备份账套  账套编码:{0}，账套名称:{1}，账套时间：{2}:", account.AccountNum, account.AccountName, accountDate));
                     }
                     catch (Exception ex)
@@ -529,11 +529,11 @@ namespace Ufida.T.SM.UIP.WebApi
         [System.Web.Http.AllowAnonymous]
         public object RecoverDbHistoryAccount(string dsName, string accountDate)
         {
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             var cachekey = GenerateCacheKey(dsName, accountDate);
             try
             {
-                var accountSrv = ServiceFactory.getService() as IAccount;
+                var accountSrv = ServiceFactory.getService<IAccount>();
                 //校验恢复应用
                 accountSrv.CheckRecoverDate(dsName, accountDate);
 
@@ -547,7 +547,7 @@ namespace Ufida.T.SM.UIP.WebApi
                 var header = new Dictionary<string, string>();
                 var tctoken = info.UserName + ";" + info.Password;
                 header.Add("token", tctoken);
-                var sysOptionService = ServiceFactory.getService() as ISystemOptionService;
+                var sysOptionService = ServiceFactory.getService<ISystemOptionService>();
                 var baseUrl = sysOptionService.GetValue("tctool");
                 log.Warn("RecoverDbHistoryAccount:baseUrl:" + baseUrl);
                 var sessionid = TPContext.Current.User.SessionID;
@@ -616,7 +616,7 @@ namespace Ufida.T.SM.UIP.WebApi
                                 cache.Set(cachekey + "_rsuccess", apiret_dataList["message"].ToString());
                             }
                         }
-                        var service = ServiceFactory.getService() as IOperationLogService;
+                        var service = ServiceFactory.getService<IOperationLogService>();
                         service.AddLogInf(BringType.Query, "SYS", "SYS100020", "恢复历史账套", Status.Success, "", string.Format("恢复历史账套  账套编码:{0}，账套名称:{1}，账套时间：{2}:", account.AccountNum, account.AccountName, accountDate));
                     }
                     catch (Exception ex)
@@ -661,7 +661,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public object GetResult(string dsName, string accountDate)
         {
             var cachekey = GenerateCacheKey(dsName, accountDate);
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             var errorMessage = cache.Get(cachekey + "_error");
             var fileUrl = cache.Get(cachekey + "_url");
             if (errorMessage != null && !string.IsNullOrWhiteSpace(errorMessage.ToString()))
@@ -684,7 +684,7 @@ namespace Ufida.T.SM.UIP.WebApi
         public object GetRecoverResult(string dsName, string accountDate)
         {
             var cachekey = GenerateCacheKey(dsName, accountDate);
-            var cache = ServiceFactory.getService() as ICacheService;
+            var cache = ServiceFactory.getService<ICacheService>();
             var errorMessage = cache.Get(cachekey + "_rerror");
             var renderResult = cache.Get(cachekey + "_rsuccess");
             if (errorMessage != null && !string.IsNullOrWhiteSpace(errorMessage.ToString()))
@@ -711,9 +711,9 @@ namespace Ufida.T.SM.UIP.WebApi
             string urlFileName = match.Value.TrimEnd('.');
             log.Warn("url文件名:" + match.Value.TrimEnd('.'));
             var files = new List<string>();
-            var cloudService = (ServiceFactory.getService() as IAccount);
+            var cloudService = (ServiceFactory.getService<IAccount>());
             var version = cloudService.GetCloudDownloadDBVersion(dsName, accountDate);
-            var back = ServiceFactory.getService() as IBack;
+            var back = ServiceFactory.getService<IBack>();
             var accountXml = back.GetAdditionalInfo(dsName);
             if (!string.IsNullOrWhiteSpace(version))
                 accountXml.VersionNum = version;

@@ -42,7 +42,7 @@ namespace Ufida.T.SM.UIP.WebApi
             {
                 // The service is resolved without a type argument and cast with as, so dic is null
                 // unless the returned object implements ITopAppService.
-                var dic = ServiceFactory.getService() as ITopAppService;
+                var dic = ServiceFactory.getService<ITopAppService>();
                 var appinfoResul = dic.GetTopApp(appKey);
                 // 返回多个值，如果存在错误，返回错误信息
                 if (appinfoResul != null && appinfoResul.Count > 0)
@@ -116,7 +116,7 @@ namespace Ufida.T.SM.UIP.WebApi
 
             try
             {
-                var svc = ServiceFactory.getService() as ITopAppService;
+                var svc = ServiceFactory.getService<ITopAppService>();
                 var dic = svc.AddTopAppByID(body.appID);
                 // result and queryId default to empty, so a missing "result" key counts as failure
                 // below.
@@ -194,7 +194,7 @@ namespace Ufida.T.SM.UIP.WebApi
             }
             try
             {
-                var svc = ServiceFactory.getService() as ITopAppService;
+                var svc = ServiceFactory.getService<ITopAppService>();
                 var dic = svc.GetAddTopAppResult(Id);
                 if (dic != null)
                 {
@@ -257,7 +257,7 @@ namespace Ufida.T.SM.UIP.WebApi
         {
             try
             {
-                var svc = ServiceFactory.getService() as ITopAppService;
+                var svc = ServiceFactory.getService<ITopAppService>();
                 var topappList = svc.GetTopAppAuthList();
 
                 // The list goes out as data unchanged, so a null from the service yields null data
@@ -296,7 +296,7 @@ namespace Ufida.T.SM.UIP.WebApi
                     });
                     return r_1;
                 }
-                var dic = ServiceFactory.getService() as ITopAppService;
+                var dic = ServiceFactory.getService<ITopAppService>();
                 dic.HideTopApp(appID);
 
                 // data = 1 is a fixed success marker; the service return value, if any, is not

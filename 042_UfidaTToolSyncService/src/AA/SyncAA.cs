@@ -18,7 +18,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncExpenseItem : SyncBase
     {
         private IList sourcealllist;
-        IExpenseItemService service = ServiceFactory.getService() as IExpenseItemService;
+        IExpenseItemService service = ServiceFactory.getService<IExpenseItemService>();
         public SyncExpenseItem()
         {
             this.ModelName = "费用";
@@ -239,7 +239,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncIncome : SyncBase
     {
         private IList sourcealllist;
-        IIncomeService service = ServiceFactory.getService() as IIncomeService;
+        IIncomeService service = ServiceFactory.getService<IIncomeService>();
         public SyncIncome()
         {
             this.ModelName = "收入";

@@ -21,7 +21,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     /// </summary>
     public class SyncBankAccount : SyncBase
     {
-        IBankAccountService service = (IBankAccountService)ServiceFactory.getService();
+        IBankAccountService service = ServiceFactory.getService<IBankAccountService>();
         IList sourcealllist;
         // 基础档案--开户银行enum
         EnumItem[] sourceenums;
@@ -129,7 +129,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         public void Sync(BankAccountDTO dto)
         {
-            IBankAccountService service = (IBankAccountService)ServiceFactory.getService();
+            IBankAccountService service = ServiceFactory.getService<IBankAccountService>();
             try
             {
                 service.Create(dto);
@@ -188,7 +188,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             sourceenums = this.GetDownLoadData("BankEnum") as EnumItem[];
             if (sourceenums != null)
             {
-                IEnumService enumService = ServiceFactory.getService() as IEnumService;
+                IEnumService enumService = ServiceFactory.getService<IEnumService>();
                 foreach (EnumItem item in sourceenums)
                 {
                     // The three named banks are never added. Any other item is skipped if the
@@ -267,7 +267,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string oldName = resultDto.Name;
             bool isMultiMarket = false;
             // The account option value "1" means multi-marketing is enabled.
-            if ((ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if ((ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 isMultiMarket = true;
             }

@@ -24,7 +24,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     /// </summary>
     public class SyncCashFlowItem : SyncBase
     {
-        ICashFlowItemService service = (ICashFlowItemService)ServiceFactory.getService();
+        ICashFlowItemService service = ServiceFactory.getService<ICashFlowItemService>();
         IList sourcealllist;
 
         public SyncCashFlowItem()
@@ -107,7 +107,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         public void Sync(CashFlowItemDTO dto)
         {
-            ICashFlowItemService service = (ICashFlowItemService)ServiceFactory.getService();
+            ICashFlowItemService service = ServiceFactory.getService<ICashFlowItemService>();
             try
             {
                 service.Create(dto);

@@ -18,7 +18,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 {
     public class SyncCashFlowItemClass : SyncBase
     {
-        ICashFlowItemClassService service = ServiceFactory.getService() as ICashFlowItemClassService;
+        ICashFlowItemClassService service = ServiceFactory.getService<ICashFlowItemClassService>();
         IList sourcealllist;
         public SyncCashFlowItemClass()
         {
@@ -135,7 +135,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                ICashFlowItemClassService service = ServiceFactory.getService() as ICashFlowItemClassService;
+                ICashFlowItemClassService service = ServiceFactory.getService<ICashFlowItemClassService>();
                 service.Create(dto);
                 this.syncSucessCount++;
             }

@@ -17,7 +17,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 {
     public class SyncCurrency : SyncBase
     {
-        ICurrencyService service = ServiceFactory.getService() as ICurrencyService;
+        ICurrencyService service = ServiceFactory.getService<ICurrencyService>();
         IList sourcealllist;
         /// <summary>
         /// 目标账套的币种列表
@@ -99,7 +99,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                ICurrencyService service = ServiceFactory.getService() as ICurrencyService;
+                ICurrencyService service = ServiceFactory.getService<ICurrencyService>();
                 if (dto.Status == DTOStatus.New)
                 {
                     service.Create(dto);

@@ -22,7 +22,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// Resolved once, when the instance is built; SetDTO uses this field to look up existing
         /// target rows, while Sync asks the factory again on every call.
         /// </summary>
-        private IDepartmentService service = ServiceFactory.getService() as IDepartmentService;
+        private IDepartmentService service = ServiceFactory.getService<IDepartmentService>();
 
         /// <summary>
         /// Cache of the downloaded source records, filled on first use by the lookup methods and
@@ -186,7 +186,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                IDepartmentService service = ServiceFactory.getService() as IDepartmentService;
+                IDepartmentService service = ServiceFactory.getService<IDepartmentService>();
                 service.Create(dto);
                 syncSucessCount++;
                 Logs.DeptSucCount++;
@@ -306,7 +306,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
             bool isMutl = false;
 
-            if ((Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if ((Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 isMutl = true;
             }

@@ -13,7 +13,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 {
     public class SyncDocumentsUsage : SyncBase
     {
-        private IDocumentsUsageService service = (ServiceFactory.getService() as IDocumentsUsageService);
+        private IDocumentsUsageService service = (ServiceFactory.getService<IDocumentsUsageService>());
         /// <summary>
         /// Nothing ever adds to targetlist, so the totals reported from it stay at 0.
         /// </summary>
@@ -114,7 +114,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 // A fresh service is resolved here, which shadows the class field of the same
                 // name.
-                IDocumentsUsageService service = ServiceFactory.getService() as IDocumentsUsageService;
+                IDocumentsUsageService service = ServiceFactory.getService<IDocumentsUsageService>();
 
                 service.Create(dto);
                 syncSucessCount++;

@@ -20,7 +20,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncInvLocation : SyncBase
     {
         #region 属性
-        private IInvLocationService service = ServiceFactory.getService() as IInvLocationService;
+        private IInvLocationService service = ServiceFactory.getService<IInvLocationService>();
         //存储目标数据的列表
         private IList<InvLocationDTO> targetlist = new List<InvLocationDTO>();
         private System.Collections.IList sourcealllist = null;

@@ -24,7 +24,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// <summary>
         /// 获取服务
         /// </summary>
-        IInventoryService service = ServiceFactory.getService() as IInventoryService;
+        IInventoryService service = ServiceFactory.getService<IInventoryService>();
         /// <summary>
         /// 原数据集
         /// </summary>
@@ -224,7 +224,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 this.CheckAndLogin();
                 
-                IInventoryService service2 = ServiceFactory.getService() as IInventoryService;
+                IInventoryService service2 = ServiceFactory.getService<IInventoryService>();
                 bool Exist = DBNewOperate.IsTableHasData("select * from AA_Inventory where code ='" + covertstr(dto.Code) + "'");
                 if (!Exist)
                 {
@@ -417,7 +417,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 #region 判断是否启用多组织
                 bool ismutilMarketing = false;
 
-                Ufida.T.SM.AccountOption.Interface.IAccountOptionService accountOptionService = ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService;
+                Ufida.T.SM.AccountOption.Interface.IAccountOptionService accountOptionService = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>();
                 if (accountOptionService.GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
                 {
                     ismutilMarketing = true;

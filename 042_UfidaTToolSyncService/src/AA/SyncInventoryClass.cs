@@ -22,7 +22,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// <summary>
         /// 获取服务
         /// </summary>
-        IInventoryClassService service = ServiceFactory.getService() as IInventoryClassService;
+        IInventoryClassService service = ServiceFactory.getService<IInventoryClassService>();
         /// <summary>
         /// 原数据集
         /// </summary>
@@ -149,7 +149,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                IInventoryClassService service2 = ServiceFactory.getService() as IInventoryClassService;
+                IInventoryClassService service2 = ServiceFactory.getService<IInventoryClassService>();
                 bool isExist = DBNewOperate.IsTableHasData("select * from AA_InventoryClass where code ='" + covertstr(dto.Code) + "'");
                 if (!isExist)
                 {
@@ -204,7 +204,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             #region 判断是否启用存货分类
             bool isnotUsedInventoryClass = false;
 
-            if ((Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.SM.AccountOption.Interface.IAccountOptionService).GetAccountInfo("AA", "IsInventoryClass").Value == "1")
+            if ((Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("AA", "IsInventoryClass").Value == "1")
             {
                 isnotUsedInventoryClass = true;
             }

@@ -20,7 +20,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncMarketingOrgan : SyncBase
     {
         #region 属性
-        private IMarketingOrganService service = ServiceFactory.getService() as IMarketingOrganService;
+        private IMarketingOrganService service = ServiceFactory.getService<IMarketingOrganService>();
         //存储目标数据的列表
         private IList<MarketingOrganDTO> targetlist = new List<MarketingOrganDTO>();
         private System.Collections.IList sourcealllist = null;

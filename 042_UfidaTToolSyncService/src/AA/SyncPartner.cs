@@ -22,7 +22,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     {
         #region 属性
         private System.Collections.IList sourcealllist = null;
-        public IPartnerService service = ServiceFactory.getService() as IPartnerService;
+        public IPartnerService service = ServiceFactory.getService<IPartnerService>();
         #endregion
         #region 方法
 
@@ -80,7 +80,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             //保持代码
             string oldcode = partnerdto.Code;
             string oldname = partnerdto.Name;
-            IAccountOptionService accountInfo = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accountInfo = ServiceFactory.getService<IAccountOptionService>();
             if (accountInfo.GetAccountInfo("AA", "IsPartnerClass").Value == "1")
             {
                 ishasPartnerClass = true;

@@ -18,7 +18,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     {
         private IList sourcealllist;
         private IList<PersonDTO> targetlist = new List<PersonDTO>();
-        public IPersonService service = ServiceFactory.getService() as IPersonService;
+        public IPersonService service = ServiceFactory.getService<IPersonService>();
 
         public SyncPerson() { ModelName = "基础档案-人员"; }
 
@@ -56,7 +56,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string Code = perDtoNew.Code;
             string Name = perDtoNew.Name;
             bool IsMultiMarketing = false;
-            if ((ServiceFactory.getService() as IAccountOptionService).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 IsMultiMarketing = true;
             }

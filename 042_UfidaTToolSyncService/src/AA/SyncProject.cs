@@ -81,7 +81,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// A direct cast is used here, so a service of another type throws InvalidCastException
         /// instead of yielding null.
         /// </summary>
-        private IProjectService service = (IProjectService)ServiceFactory.getService();
+        private IProjectService service = ServiceFactory.getService<IProjectService>();
         private IList<ProjectDTO> targetlist = new List<ProjectDTO>();
 
         public SyncProject() { ModelName = "项目"; }
@@ -247,7 +247,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string Code = proDtoNew.Code;
             string Name = proDtoNew.Name;
             bool IsMultiMarketing = false;
-            IAccountOptionService AccountOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService AccountOptionService = ServiceFactory.getService<IAccountOptionService>();
 
             if (AccountOptionService.GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {

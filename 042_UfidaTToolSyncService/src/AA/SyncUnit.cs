@@ -38,7 +38,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         #region 变量
         IList sourcealllist = null;
 		IList<UnitDTO> targetlist = new List<UnitDTO>();
-        IUnitService service = (IUnitService)ServiceFactory.getService();
+        IUnitService service = ServiceFactory.getService<IUnitService>();
         #endregion
 
         /// <summary>

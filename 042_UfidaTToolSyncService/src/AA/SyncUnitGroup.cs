@@ -39,7 +39,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         IList sourcealllist = null;
         IList sourceallunitlist = null;
         IList<UnitGroupDTO> targetlist = new List<UnitGroupDTO>();
-        IUnitGroupService service = (IUnitGroupService)ServiceFactory.getService();
+        IUnitGroupService service = ServiceFactory.getService<IUnitGroupService>();
         #endregion
 
         #region 参与同步方法

@@ -22,7 +22,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncUserDefineArticle : SyncBase
     {
         private IList sourcealllistdict;
-        private IUserDefineArticleService service = (IUserDefineArticleService)ServiceFactory.getService();
+        private IUserDefineArticleService service = ServiceFactory.getService<IUserDefineArticleService>();
 
         public SyncUserDefineArticle()
         {
@@ -72,7 +72,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             manager.syncList.Add(this);
             ModelName = "自定义档案";
             //1个自定义档案表创建一个ParaList
-            IUserDefineArticleDictService dictservice = ServiceFactory.getService() as IUserDefineArticleDictService;
+            IUserDefineArticleDictService dictservice = ServiceFactory.getService<IUserDefineArticleDictService>();
             sourcealllistdict = dictservice.FindListForReference() as IList;
             if (sourcealllistdict != null && sourcealllistdict.Count > 0)
             {
@@ -136,7 +136,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                ((IUserDefineArticleService)ServiceFactory.getService()).Create(articlename, dto);
+                (ServiceFactory.getService<IUserDefineArticleService>()).Create(articlename, dto);
                 this.syncSucessCount++;
             }
             catch (Exception ex)
@@ -429,7 +429,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// </summary>
         private UserDefineArticleDictDTO FindAccountDTO(string whereoql)
         {
-            IUserDefineArticleDictService service = (IUserDefineArticleDictService)ServiceFactory.getService();
+            IUserDefineArticleDictService service = ServiceFactory.getService<IUserDefineArticleDictService>();
             UserDefineArticleDictDTO accountdto = null;
             foreach (UserDefineArticleDictDTO dictdto in service.FindListForSet(whereoql))
             {

@@ -18,7 +18,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     /// </summary>
     public class SyncUserDefineArticleDict : SyncBase
     {
-        private IUserDefineArticleDictService service = (IUserDefineArticleDictService)ServiceFactory.getService();
+        private IUserDefineArticleDictService service = ServiceFactory.getService<IUserDefineArticleDictService>();
 
         public SyncUserDefineArticleDict()
         {
@@ -80,7 +80,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                ((IUserDefineArticleDictService)ServiceFactory.getService()).Create(dto);
+                (ServiceFactory.getService<IUserDefineArticleDictService>()).Create(dto);
                 this.syncSucessCount++;
             }
             catch (Exception ex)

@@ -19,7 +19,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncWarehouse : SyncBase
     {
         private IList sourcealllist;
-        private IWarehouseService service = (IWarehouseService)Ufida.T.EAP.Aop.ServiceFactory.getService();//Iwarehouse为接口类型
+        private IWarehouseService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IWarehouseService>();//Iwarehouse为接口类型
 
         private IList<Ufida.T.AA.DTO.WarehouseDTO> targetlist = new List<Ufida.T.AA.DTO.WarehouseDTO>();
         public SyncWarehouse()
@@ -276,7 +276,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string name = qinDto.Name;
 
             bool IsMultiMarketing = false;
-            IAccountOptionService ser = Ufida.T.EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService ser = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>();
             // The account option "APP/IsMultiMarketing" equal to "1" turns on multi-organisation
             // handling. Any other value leaves it off.
             if (ser.GetAccountInfo("APP", "IsMultiMarketing").Value=="1")

@@ -34,9 +34,9 @@ namespace Ufida.T.Tool.Sync.Service.GL
         /// Shared by every instance; reads and writes the target book's FI options that are lifted
         /// in OnSyncing and put back in Synced.
         /// </summary>
-        private static IAccountOptionService accountOptionService = ServiceFactory.getService() as IAccountOptionService;
+        private static IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
         private IList list;
-        public IDocService service = ServiceFactory.getService() as IDocService;
+        public IDocService service = ServiceFactory.getService<IDocService>();
         /// <summary>
         /// Comma-joined source codes of vouchers excluded for account mismatch, shown as
         /// "unclassified" in the summary. Each code is prefixed with a comma, so the leading comma
@@ -45,10 +45,10 @@ namespace Ufida.T.Tool.Sync.Service.GL
         private string noSucessCode = string.Empty;
         // 数据组装部分
         // Sync内部局部服务变量
-        private ICurrencyService currencyService = ServiceFactory.getService() as ICurrencyService;
-        protected IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
-        protected IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
-        private IDocTypeService docType = ServiceFactory.getService() as IDocTypeService;
+        private ICurrencyService currencyService = ServiceFactory.getService<ICurrencyService>();
+        protected IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
+        protected IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
+        private IDocTypeService docType = ServiceFactory.getService<IDocTypeService>();
         /// <summary>
         /// Target voucher type code to the original codes of vouchers that failed to create. Filled
         /// by WriteLog and printed in Synced. Keys come only from GetDocType.
@@ -567,7 +567,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
             Dictionary<object, string> dict = new Dictionary<object, string>();
             IList sdAccounts = this.GetDownLoadData<IAccountService>("FindList") as IList;
 
-            IAccountService service = ServiceFactory.getService() as IAccountService;
+            IAccountService service = ServiceFactory.getService<IAccountService>();
             IList tgAccount = service.FindList((string)null);
             Dictionary<string, Ufida.T.AA.FI.DTO.AccountDTO> sdCodes = new Dictionary<string, AccountDTO>();
             Dictionary<string, Ufida.T.AA.FI.DTO.AccountDTO> tgCodes = new Dictionary<string, AccountDTO>();
@@ -697,7 +697,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
             dto.BookKeeperName = string.Empty;
             dto.DocSourceType = null;
             dto.IsDefrence = null;
-            IEnumService editor = ServiceFactory.getService() as IEnumService;
+            IEnumService editor = ServiceFactory.getService<IEnumService>();
             dto.IsInvalidate = false;
             dto.InvalidateState = editor.getEnumItem("682");
             dto.IsError = false;
@@ -972,7 +972,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
         {
             // The slot name such as "ExAuxAcc3" decides which DTO type the slot holds. An empty
             // DTOName leaves the value unmapped.
-            AuxiliaryAccountingDTO oper = (ServiceFactory.getService() as Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting).GetAuxiliaryAccountingDTOByName(exAuxstr);
+            AuxiliaryAccountingDTO oper = (ServiceFactory.getService<Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting>()).GetAuxiliaryAccountingDTOByName(exAuxstr);
             Ufida.T.EAP.Domains.DTO newExAucDto = null;
             if (string.IsNullOrEmpty(oper.DTOName))
                 return newExAucDto;
@@ -1091,7 +1091,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
                 default:
                     // Other DTO names are looked up by code among user-defined articles, and the
                     // first match is taken. No match makes the [0] index throw.
-                    newExAucDto = (ServiceFactory.getService() as Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleService).SearchPage(oper.DTOName, " Code='" + (auxDto.Code ?? string.Empty).Replace("'", "''") + "'", (string)null)[0];
+                    newExAucDto = (ServiceFactory.getService<Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleService>()).SearchPage(oper.DTOName, " Code='" + (auxDto.Code ?? string.Empty).Replace("'", "''") + "'", (string)null)[0];
                     break;
             }
             return newExAucDto;

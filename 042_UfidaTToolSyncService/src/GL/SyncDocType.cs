@@ -58,7 +58,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
 
         }
 
-        IDocTypeService service = (IDocTypeService)ServiceFactory.getService();
+        IDocTypeService service = ServiceFactory.getService<IDocTypeService>();
         IList<DocTypeDTO> targetlist = new List<DocTypeDTO>();
 
         public Dictionary<string, DocTypeDTO> SyncReferDto(List<DocTypeDTO> list)
@@ -73,7 +73,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
 
             return NewRef;
         }
-        IDocTypeService tservice = (Ufida.T.AA.FI.Interface.IDocTypeService)ServiceFactory.getService();
+        IDocTypeService tservice = ServiceFactory.getService<Ufida.T.AA.FI.Interface.IDocTypeService>();
         public DocTypeDTO SyncReferDto(DocTypeDTO dto)
         {
             DocTypeDTO tdto = SetDTO(dto);

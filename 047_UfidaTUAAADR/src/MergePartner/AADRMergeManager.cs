@@ -10,7 +10,7 @@ namespace Ufida.T.UA.AA.DR.MergePartner
         {
             // Delegates partner merge to the ICommon service; the as-cast yields null and then a
             // NullReferenceException if the service is of another type.
-            T.AA.DR.Interface.ICommon service = ServiceFactory.getService() as T.AA.DR.Interface.ICommon;
+            T.AA.DR.Interface.ICommon service = ServiceFactory.getService<T.AA.DR.Interface.ICommon>();
             service.ReplacePartners(beReplacedPartner, remainedPartner);
         }
     }

@@ -10,7 +10,7 @@ namespace Ufida.T.UA.AA.DR.TestAccount
 {
     public class Helper
     {
-        private static IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private static IEnumService enumService = ServiceFactory.getService<IEnumService>();
 
         /// <summary>
         /// Public and mutable; any caller can change the default random upper bound.

@@ -26,13 +26,13 @@ namespace Ufida.T.UA.AA.DR.TestAccount
 
         public MemberGenerator()
         {
-            iEnumService = ServiceFactory.getService() as IEnumService;
-            iMemberTypeService = ServiceFactory.getService() as IMemberType;
-            iMemberService = ServiceFactory.getService() as IMember;
+            iEnumService = ServiceFactory.getService<IEnumService>();
+            iMemberTypeService = ServiceFactory.getService<IMemberType>();
+            iMemberService = ServiceFactory.getService<IMember>();
 
-            iPartnerService = ServiceFactory.getService() as IPartnerService;
-            iPersonService = ServiceFactory.getService() as IPersonService;
-            iDistrictService = ServiceFactory.getService() as IDistrictService;
+            iPartnerService = ServiceFactory.getService<IPartnerService>();
+            iPersonService = ServiceFactory.getService<IPersonService>();
+            iDistrictService = ServiceFactory.getService<IDistrictService>();
         }
 
         #region IEntityGenerator 成员

@@ -29,10 +29,10 @@ namespace Ufida.T.UA.AA.DR.TestAccount
 
         public MemberTypeGenerator()
         {
-            iEnumService = ServiceFactory.getService() as IEnumService;
-            iMemberTypeService = ServiceFactory.getService() as IMemberType;
-            iInventoryClassService = ServiceFactory.getService() as IInventoryClassService;
-            iInventoryService = ServiceFactory.getService() as IInventoryService;
+            iEnumService = ServiceFactory.getService<IEnumService>();
+            iMemberTypeService = ServiceFactory.getService<IMemberType>();
+            iInventoryClassService = ServiceFactory.getService<IInventoryClassService>();
+            iInventoryService = ServiceFactory.getService<IInventoryService>();
         }
 
         #region IEntityGenerator 成员
@@ -256,7 +256,7 @@ namespace Ufida.T.UA.AA.DR.TestAccount
         private static bool getInventoryClassVisibility()
         {
             AccInformationDTO info = GetProperty("AA", "IsInventoryClass");
-            IEnumService iEnumService = ServiceFactory.getService() as IEnumService;
+            IEnumService iEnumService = ServiceFactory.getService<IEnumService>();
             // Classes count as enabled only when the value is exactly "1".
             if (info.Value == "1")
             {
@@ -274,7 +274,7 @@ namespace Ufida.T.UA.AA.DR.TestAccount
         /// <returns></returns>
         private static AccInformationDTO GetProperty(string sysId, string property)
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO dto = null;
             dto = service.GetAccountInfo(sysId, property);
             return dto;

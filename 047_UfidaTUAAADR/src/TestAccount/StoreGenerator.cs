@@ -28,12 +28,12 @@ namespace Ufida.T.UA.AA.DR.TestAccount
 
         public StoreGenerator()
         {
-            this.iEnumService = ServiceFactory.getService() as IEnumService;
-            this.iStoreService = ServiceFactory.getService() as IStore;
-            this.iWarehouseService = ServiceFactory.getService() as IWarehouseService;
-            this.iDepartmentService = ServiceFactory.getService() as IDepartmentService;
-            this.iPartnerService = ServiceFactory.getService() as IPartnerService;
-            this.iSettleStyleService = ServiceFactory.getService() as ISettleStyleService;
+            this.iEnumService = ServiceFactory.getService<IEnumService>();
+            this.iStoreService = ServiceFactory.getService<IStore>();
+            this.iWarehouseService = ServiceFactory.getService<IWarehouseService>();
+            this.iDepartmentService = ServiceFactory.getService<IDepartmentService>();
+            this.iPartnerService = ServiceFactory.getService<IPartnerService>();
+            this.iSettleStyleService = ServiceFactory.getService<ISettleStyleService>();
         }
 
         public override void Generate(EntityGenerateDescription description)
@@ -68,7 +68,7 @@ namespace Ufida.T.UA.AA.DR.TestAccount
                     }
                 }
 
-                IUserService idto = (IUserService)ServiceFactory.getService();
+                IUserService idto = ServiceFactory.getService<IUserService>();
                 Ufida.T.EAP.Privilege.UserDTO dto = idto.GetCurrentUser();
                 MarketingOrganDTO marketingorg = dto.MarketingOrganDTO;
 

@@ -23,7 +23,7 @@ namespace Ufida.T.UA.DI.AccountOption
                 // Read up front because the customer code search condition depends on whether the
                 // workflow value is "0".
                 string workFlowValue = MetaDataProcessor.GetProperty("SA", "SAWorkflow");
-                var planService = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Portal.Interface.IWorkPlanForm;
+                var planService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Portal.Interface.IWorkPlanForm>();
 
                 // The visibility below follows the stored app flag, not accountInfoDTO.Value.
                 bool isOpen = MetaDataProcessor.GetProperty("APP", "App_lanmeria_SmartReplenish") == "1";
@@ -126,7 +126,7 @@ namespace Ufida.T.UA.DI.AccountOption
                 IUser user = TPContext.Current.User;
                 // No user means no data source, so the privilege cache reset is skipped.
                 if (user == null) return;
-                var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService;
+                var service = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(user.DataSource);
             }
         }

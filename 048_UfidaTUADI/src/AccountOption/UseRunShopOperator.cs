@@ -51,7 +51,7 @@ namespace Ufida.T.UA.DI.AccountOption
                 // Without a signed-in user there is no data source to key the cache on, so the
                 // cache reset is skipped; the SQL is already registered.
                 if (user == null) return;
-                var service = Ufida.T.EAP.Aop.ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService;
+                var service = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>();
                 // Clears cached privileges so that menu and permission changes take effect without
                 // logging in again.
                 service.ClearPrivilegeCache(user.DataSource);

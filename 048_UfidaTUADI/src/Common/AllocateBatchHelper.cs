@@ -24,7 +24,7 @@ namespace Ufida.T.UA.DI.Common
             if (dto?.DistributionDetails == null || dto.DistributionDetails.Count == 0)
                 return;
 
-            var serv = ServiceFactory.getService() as IBatchDispatch;
+            var serv = ServiceFactory.getService<IBatchDispatch>();
             List<DTO> detailsForDispatch = new List<DTO>();
             List<DTO> detailsForCopy = new List<DTO>();
 
@@ -52,7 +52,7 @@ namespace Ufida.T.UA.DI.Common
                     detailsForCopy.Add(detail);
                 }
             }
-            var iService = ServiceFactory.getService() as IDistributionVoucherService;
+            var iService = ServiceFactory.getService<IDistributionVoucherService>();
             Dictionary<string, string> relatedProperties = new Dictionary<string, string> { { "UnitDTO", "Unit" } };
             // Unit references are synced before allocation and again after, because allocation may
             // return new line objects.

@@ -32,7 +32,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
 
@@ -62,7 +62,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }

@@ -94,7 +94,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -109,7 +109,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -195,7 +195,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -300,7 +300,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -387,7 +387,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -448,7 +448,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -485,7 +485,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }
@@ -544,7 +544,7 @@ namespace Ufida.T.UA.DI.FunctionEnable
             IUser asyncTestModel = TPContext.Current.User;
             if (asyncTestModel != null)
             {
-                IPrivilegeCacheService service = ServiceFactory.getService() as IPrivilegeCacheService;
+                IPrivilegeCacheService service = ServiceFactory.getService<IPrivilegeCacheService>();
                 service.ClearPrivilegeCache(asyncTestModel.DataSource);
             }
         }

@@ -31,7 +31,7 @@ namespace Ufida.T.UA.LM.AccountOption
 
         private int FindMarkDeliverySourceVoucherCount()
         {
-            IDeliverTool service = ServiceFactory.getService() as IDeliverTool;
+            IDeliverTool service = ServiceFactory.getService<IDeliverTool>();
             return service.FindMarkDeliverySourceVoucherCount();
         }
 

@@ -14,7 +14,7 @@ namespace Ufida.T.UA.LM.AccountOption
 
         public void Invork(GetAccMiddlewareContext ctx)
         {
-            IEnumService service = ServiceFactory.getService() as IEnumService;
+            IEnumService service = ServiceFactory.getService<IEnumService>();
             // Only codes 00–04 that are neither deleted nor custom are listed, up to 100 items.
             EnumItem[] enumValues = service.getEnumValuesByName("ExpenseVoucherBillType", " Code in ('00','01','02','03','04') and IsDeleted=0 and CustomUse=0 ", 100);
             if (enumValues == null) return;

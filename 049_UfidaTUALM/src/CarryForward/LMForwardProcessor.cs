@@ -39,7 +39,7 @@ namespace Ufida.T.UA.LM.CarryForward
         {
             // Validation also empties the delivery-tool tables, and it returns true even when that
             // delete fails.
-            IModuleService moduleSrv = ServiceFactory.getService() as IModuleService;
+            IModuleService moduleSrv = ServiceFactory.getService<IModuleService>();
             //物流安排工具的数据清掉
             DelDeliverTool(accoutDBInfo);
             return true;

@@ -33,7 +33,7 @@ namespace Ufida.T.UA.PR.SM.CarryForward
         {
             UserSession session = SessionManager.getSession();
             PeriodDTO carryingPeriodDTO = session["CarryForward_CarryingPeriodDTO"] as PeriodDTO;
-            IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService() as IEnumService;
+            IEnumService enumService = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>();
             DBInfo srcAccountDBInfo = session["CarryForward_SrcAccountDBInfo"] as DBInfo;;
             // Enum ids are looked up on the source account's data source, the same database
             // queried below.

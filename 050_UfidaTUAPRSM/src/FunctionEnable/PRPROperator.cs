@@ -115,7 +115,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // cleared and no service call is made.
             if (user == null)
                 return;
-            (ServiceFactory.getService() as IPrivilegeCacheService).ClearPrivilegeCache(user.DataSource);
+            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
 
             
         }
@@ -132,11 +132,11 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
         public override void Operate(AccInformationDTO accountInfoDTO, Ufida.T.BAP.Base.SM.Interface.DataStatus dataStatus)
         {
             //VoucherTypeService
-            IVoucherTypeService servicevoucher = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService servicevoucher = ServiceFactory.getService<IVoucherTypeService>();
             //报表目录
-            IReportCenterService serviceReport = ServiceFactory.getService() as IReportCenterService;
+            IReportCenterService serviceReport = ServiceFactory.getService<IReportCenterService>();
             //执行开关
-            IAccountOptionService serviceOption = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService serviceOption = ServiceFactory.getService<IAccountOptionService>();
             // The Retail, NewRetail and PS options are read before anything changes and are
             // compared with "1", so a missing value counts as off.
             AccInformationDTO RetailDTO = serviceOption.GetAccountInfo("SM", "Retail");
@@ -242,7 +242,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
                 base.SetOptionOperatorSql(sqlSetPRGradeAndMenuItemid);
                 // PR05 is made visible whatever the retail state; the off branch does the same.
                 base.SetOptionOperatorSql("update EAP_Menu set Visibility=1 where Code in ('PR05')");
-                IWorkPlanForm form = ServiceFactory.getService() as IWorkPlanForm;
+                IWorkPlanForm form = ServiceFactory.getService<IWorkPlanForm>();
                 // The PS option alone decides whether PR0509 to PR0511 are system work-plan forms,
                 // and it is set both ways so the result stays right if PS changes.
                 if (PSDTO.Value == "1")
@@ -316,7 +316,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // The cache is cleared last so the privileges added in this call are read fresh.
             if (user == null)
                 return;
-            (ServiceFactory.getService() as IPrivilegeCacheService).ClearPrivilegeCache(user.DataSource);
+            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
         }
         #endregion
     }

@@ -23,7 +23,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             {
                 IDBSession dbSession = DBSessionFactory.getDBSession();
                 string tableName = ORM.getTableName(new SalesPromotionDTO());
-                IEnumService es = ServiceFactory.getService() as IEnumService;
+                IEnumService es = ServiceFactory.getService<IEnumService>();
                 EnumItem saleSingleFullGift = es.getEnumValue("DR_PromotionType", "11");
                 string condition = " WHERE promotiontype = '" + saleSingleFullGift.Id + "'";
                 string sql = " Select count(*) from " + tableName + condition;

@@ -24,7 +24,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             {
                 IDBSession dbSession = DBSessionFactory.getDBSession();
                 string tableName = ORM.getTableName(new SalesPromotionDTO());
-                IEnumService es = ServiceFactory.getService() as IEnumService;
+                IEnumService es = ServiceFactory.getService<IEnumService>();
                 EnumItem trussFullCashBack = es.getEnumValue("DR_PromotionType", "03");
                 string condition = " WHERE promotiontype = '" + trussFullCashBack.Id + "'";
                 string sql = " Select count(*) from " + tableName + condition;

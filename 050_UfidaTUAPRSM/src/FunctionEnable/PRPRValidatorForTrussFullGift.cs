@@ -22,7 +22,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             {
                 IDBSession dbSession = DBSessionFactory.getDBSession();
                 string tableName = ORM.getTableName(new SalesPromotionDTO());
-                IEnumService es = ServiceFactory.getService() as IEnumService;
+                IEnumService es = ServiceFactory.getService<IEnumService>();
                 EnumItem trussFullGift = es.getEnumValue("DR_PromotionType", "07");
                 string condition = " WHERE promotiontype = '" + trussFullGift.Id + "'";
                 string sql = " Select count(*) from " + tableName + condition;

@@ -22,7 +22,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             {
                 IDBSession dbSession = DBSessionFactory.getDBSession();
                 string tableName = ORM.getTableName(new SalesPromotionDTO());
-                IEnumService es = ServiceFactory.getService() as IEnumService;
+                IEnumService es = ServiceFactory.getService<IEnumService>();
                 EnumItem wholeFullGift = es.getEnumValue("DR_PromotionType", "06");
                 string condition = " WHERE promotiontype = '" + wholeFullGift.Id + "'";
                 string sql = " Select count(*) from " + tableName + condition;

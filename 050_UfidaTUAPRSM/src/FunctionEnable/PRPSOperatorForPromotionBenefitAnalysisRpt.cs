@@ -34,7 +34,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // Retail is read from the business context, but NewRetail comes from the account
             // option service.
             bool retailTypeVisibilityForPrRptOriginal = BusinessContext.Current.AccountInfo.IsFunctionEnable("Retail");
-            IAccountOptionService serviceAccountOption = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService serviceAccountOption = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO newRetailDTOForPrRptOriginal = serviceAccountOption.GetAccountInfo("SM", "NewRetail");
 
             #region 替换报表中原来字段名称为“导购员”的字段名称。

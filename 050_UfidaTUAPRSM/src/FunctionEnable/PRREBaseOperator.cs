@@ -63,8 +63,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
         public virtual void SetVisibleListForRetailBase()
         {
             //VoucherTypeService
-            IVoucherTypeService servicevoucher = ServiceFactory.getService() as IVoucherTypeService;
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
+            IVoucherTypeService servicevoucher = ServiceFactory.getService<IVoucherTypeService>();
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
             AccInformationDTO PromotionDTO = service.GetAccountInfo("SM", "Promotion");
             AccInformationDTO PSDTO = service.GetAccountInfo("SM", "PS");
             List<string> listReportId = new List<string>();

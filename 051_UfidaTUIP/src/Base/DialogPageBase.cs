@@ -61,7 +61,7 @@ namespace Ufida.T.UIP.Base
             bool bIsSuccess = true;
             try
             {
-                IOperationAuthService opAuthService = (IOperationAuthService)ServiceFactory.getService();
+                IOperationAuthService opAuthService = ServiceFactory.getService<IOperationAuthService>();
                 List<string> operationCodes = new List<string>();
                 operationCodes = opAuthService.GetOperationCodes(mnuCode);
                 if (operationCodes.Count == 0)
@@ -69,7 +69,7 @@ namespace Ufida.T.UIP.Base
                     return bIsSuccess;
                 }
 
-                IMutex serviceMutexServ = (IMutex)ServiceFactory.getService();
+                IMutex serviceMutexServ = ServiceFactory.getService<IMutex>();
                 serviceMutexServ.ClearApplyAsFunctions(requestUrl, operationCodes);
             }
             catch

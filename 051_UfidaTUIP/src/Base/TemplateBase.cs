@@ -52,7 +52,7 @@ namespace Ufida.T.UIP.Base
         /// <returns></returns>
         protected T Service<T>() where T : class
         {
-            return ServiceFactory.getService() as T;
+            return ServiceFactory.getService<T>();
         }
 
         protected T Service<T>(string classFullName) where T : class

@@ -214,7 +214,7 @@ namespace Ufida.T.UIP.BaseInfo
         /// </summary>
         protected T Service<T>() where T : class
         {
-            return ServiceFactory.getService() as T;
+            return ServiceFactory.getService<T>();
         }
 
         protected I CurrentService

@@ -81,7 +81,7 @@ namespace Ufida.T.UIP.ForcastWarning
 
 
             //获取库存预警记录数
-            AccountInfo info = ServiceFactory.getService() as AccountInfo;
+            AccountInfo info = ServiceFactory.getService<AccountInfo>();
             var type = Type.GetType("Ufida.T.ST.Interface.ICurrentStock");
             // A missing user and a blank UserID both skip all counting.
             if (!string.IsNullOrWhiteSpace((TPContext.Current.User != null ? TPContext.Current.User.UserID : null)))

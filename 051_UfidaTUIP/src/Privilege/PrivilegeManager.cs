@@ -235,7 +235,7 @@ namespace Ufida.T.UIP.Privilege
         /// <returns></returns>
         public UFTable GetPrivilegeTableByCode(string code)
         {
-            return (ServiceFactory.getService() as IOperationAuthService).GetFunctionPrivilegeByMenuCode(code);
+            return (ServiceFactory.getService<IOperationAuthService>()).GetFunctionPrivilegeByMenuCode(code);
         }
 
         /// <summary>
@@ -248,7 +248,7 @@ namespace Ufida.T.UIP.Privilege
         {
             try
             {
-                IOperationAuthService psvc = ServiceFactory.getService() as IOperationAuthService;
+                IOperationAuthService psvc = ServiceFactory.getService<IOperationAuthService>();
                 switch (privilegeEnum)
                 {
                     case PrivilegeEnum.New:
@@ -276,7 +276,7 @@ namespace Ufida.T.UIP.Privilege
         {
             try
             {
-                IOperationAuthService psvc = ServiceFactory.getService() as IOperationAuthService;
+                IOperationAuthService psvc = ServiceFactory.getService<IOperationAuthService>();
                 return psvc.IsHasAuth(UserID, code, operationName);
             }
             catch (Exception)
@@ -294,7 +294,7 @@ namespace Ufida.T.UIP.Privilege
         public bool IsHaveFieldAuth(string businessCode, string fieldCode)
         {
             //通过当前功能编码得到字段授权
-            IFieldAuthService service = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService service = ServiceFactory.getService<IFieldAuthService>();
             List<string> authFieldList = service.GetFieldAuth(userID, businessCode);
             
             //判断列表中是否存在，完全匹配字段名称
@@ -318,7 +318,7 @@ namespace Ufida.T.UIP.Privilege
             //得到用户编码
             string userID = this.userID;
 
-            IHoldRowAuthService holdRowAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService holdRowAuthService = ServiceFactory.getService<IHoldRowAuthService>();
 
             return holdRowAuthService.GetRowAuthString(userID, archivesId);
         }
@@ -330,7 +330,7 @@ namespace Ufida.T.UIP.Privilege
         /// <returns></returns>
         public string GetRowAuthSql(string dtoName)
         {
-            return (ServiceFactory.getService() as IHoldRowAuthService).GetRowAuthSqlByName(userID, dtoName);
+            return (ServiceFactory.getService<IHoldRowAuthService>()).GetRowAuthSqlByName(userID, dtoName);
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 code = businessCode;
             }
-            return (ServiceFactory.getService() as IOperationAuthService).IsHasAuth(UserID, code, operation);
+            return (ServiceFactory.getService<IOperationAuthService>()).IsHasAuth(UserID, code, operation);
         }
 
         /// <summary>
@@ -463,7 +463,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 throw new Ufida.T.EAP.ErrorInfo.SessionException();
             }
-            return (ServiceFactory.getService() as IHoldRowAuthService).IsHasDetailRowAuth(userId, queryFieldName, id);
+            return (ServiceFactory.getService<IHoldRowAuthService>()).IsHasDetailRowAuth(userId, queryFieldName, id);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Ufida.T.UIP.UAUIPrivilige
     {
         public static bool HavePrevilige(string businessCode, string operationName)
         {
-            IOperationAuthService ser = ServiceFactory.getService() as IOperationAuthService;
+            IOperationAuthService ser = ServiceFactory.getService<IOperationAuthService>();
             string userID = GetUserID();
             return ser.IsHasAuth(userID, businessCode, operationName);            
         }

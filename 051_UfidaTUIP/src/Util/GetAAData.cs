@@ -37,7 +37,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static EnumItem GetTransformTypeDTO(string itemCode)
 		{
-			IEnumService service = ServiceFactory.getService() as IEnumService;
+			IEnumService service = ServiceFactory.getService<IEnumService>();
 			EnumItem item = service.getEnumValue("TransformEnum", itemCode);
 			return item;
 		}
@@ -49,7 +49,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static DepartmentDTO GetDepartmentByPerson(object personId)
 		{
-			IDepartmentService service = ServiceFactory.getService() as IDepartmentService;
+			IDepartmentService service = ServiceFactory.getService<IDepartmentService>();
 			// Takes the first matching department. The caller must ensure the person belongs to at
 			// least one department.
 			DepartmentDTO dto = service.FindList(" idperson='" + ToFilterValue(personId) + "'")[0] as DepartmentDTO;
@@ -65,7 +65,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
         public static PartnerAddressDTO GetPartnerAddressDTO(object partnerId, string address)
         {
-            IPartnerService service = (IPartnerService)ServiceFactory.getService();
+            IPartnerService service = ServiceFactory.getService<IPartnerService>();
             PartnerDTO dto = service.FindById(partnerId);
 
             // Returns the first address whose shipment text equals the argument exactly (ordinal,
@@ -88,7 +88,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
         public static Double GetTaxRate(object id)
 		{
-			IEnumService service = ServiceFactory.getService() as IEnumService;
+			IEnumService service = ServiceFactory.getService<IEnumService>();
 			// The tax rate is stored as the enum item's display name, which must parse as a number
 			// under the server culture.
 			return Convert.ToDouble(service.getEnumItem(id.ToString()).Name);
@@ -110,7 +110,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static UFTable GetUintTable(object id)
 		{
-			IUnitService service = ServiceFactory.getService() as IUnitService;
+			IUnitService service = ServiceFactory.getService<IUnitService>();
 			// Rows come back ordered by change rate, largest first. GetQuantity relies on this
 			// same ordering.
 			string filter = "idunitgroup = '" + ToFilterValue(id) + " ' order by changerate desc";
@@ -126,7 +126,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static string GetVendorInventoryCode(object vendorID, object inventoryID)
 		{
-			IPriceStrategyService service = ServiceFactory.getService() as IPriceStrategyService;
+			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
 			VendorInventoryPriceDTO o = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString());
 			return o.InventoryCode;
 		}
@@ -134,7 +134,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static string GetSingleVendorInventoryCode(object vendorID, object inventoryID, object unitID)
 		{
-			IPriceStrategyService service = ServiceFactory.getService() as IPriceStrategyService;
+			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
 			VendorInventoryPriceDTO o = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString(), unitID.ToString());
 			return o.InventoryCode;
 		}
@@ -147,7 +147,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static VendorInventoryPriceDTO GetVendorInventoryDTO(object inventoryID)
 		{
-			IPriceStrategyService service = ServiceFactory.getService() as IPriceStrategyService;
+			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
 			VendorInventoryPriceDTO o = service.FindVendorInventoryById(inventoryID.ToString());
 			return o;
 		}
@@ -158,7 +158,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static double GetQuantity(object IdunitGroup, double[] Quantity, object Idunit)
 		{
-			IUnitService service = ServiceFactory.getService() as IUnitService;
+			IUnitService service = ServiceFactory.getService<IUnitService>();
 			// Quantity[i] is paired with row i, so the client must send quantities in this same
 			// order (highest change rate first) and supply at least as many entries as the group
 			// has units.
@@ -185,7 +185,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static InvBarCodeDTO GetBarCodeDTO(string barCode)
 		{
-			IInventoryService service = ServiceFactory.getService() as IInventoryService;
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			// Uses the first barcode row with this code. An empty result is expected not to occur.
 			InvBarCodeDTO dto = service.FindInventoryBarCodeDTO("barCode='" + ToFilterValue(barCode) + "'")[0] as InvBarCodeDTO;
 			return dto;
@@ -199,7 +199,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static InvBarCodeDTO GetBarCodeDTOByID(object inventoryID, object unitID)
 		{
-			IInventoryService service = ServiceFactory.getService() as IInventoryService;
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			string filter = " idinventorydto='" + ToFilterValue(inventoryID) + "' and idunit='" + ToFilterValue(unitID) + "'";
 			// Uses the first barcode for the item/unit pair when several exist.
 			InvBarCodeDTO dto = service.FindInventoryBarCodeDTO(filter)[0] as InvBarCodeDTO;
@@ -225,7 +225,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static IList<InvBarCodeDTO> GetInventoryBarCodes(object inventoryID, object unitID, string freeItem0, string freeItem1, string freeItem2, string freeItem3, string freeItem4, string freeItem5, string freeItem6, string freeItem7, string freeItem8, string freeItem9)
 		{
-			IInventoryService service = (IInventoryService)ServiceFactory.getService();
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			List<string> filterList = new List<string>();
 			filterList.Add("IdinventoryDTO='" + ToFilterValue(inventoryID) + "'");
 			// A null or empty unit drops the unit condition, so barcodes of every unit of the item
@@ -335,7 +335,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static DepartmentDTO GetDepartmentDTO(object id)
 		{
-			IDepartmentService service = (IDepartmentService)ServiceFactory.getService();
+			IDepartmentService service = ServiceFactory.getService<IDepartmentService>();
 
 			DepartmentDTO dto = service.FindById(id);
 
@@ -348,7 +348,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static PersonDTO GetPersonDTO(object id)
 		{
-			IPersonService service = (IPersonService)ServiceFactory.getService();
+			IPersonService service = ServiceFactory.getService<IPersonService>();
 
 			PersonDTO dto = service.FindById(id);
 
@@ -361,7 +361,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static PartnerDTO GetPartnerDTO(object id)
 		{
-			IPartnerService service = (IPartnerService)ServiceFactory.getService();
+			IPartnerService service = ServiceFactory.getService<IPartnerService>();
 
 			PartnerDTO dto = service.FindById(id);
 
@@ -371,7 +371,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static PartnerAddressDTO GetDefaultPartnerAddressDTO(object partnerId)
 		{
-			IPartnerService service = (IPartnerService)ServiceFactory.getService();
+			IPartnerService service = ServiceFactory.getService<IPartnerService>();
 			PartnerDTO dto = service.FindById(partnerId);
 			PartnerAddressDTO partnerAddressDTO = null;
 
@@ -399,7 +399,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static InventoryDTO GetInventoryDTO(object id)
 		{
-			IInventoryService service = (IInventoryService)ServiceFactory.getService();
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 
 			InventoryDTO dto = service.FindById(id);
 
@@ -408,7 +408,7 @@ namespace Ufida.T.UIP.Util
 
 		public static VoucherTypeDTO GetVoucherTypeByCode(string code)
 		{
-			IVoucherTypeService service = (IVoucherTypeService)ServiceFactory.getService();
+			IVoucherTypeService service = ServiceFactory.getService<IVoucherTypeService>();
 			// Looks up the voucher type by code and returns the first match.
 			IList list = service.FindList(" [VoucherTypeDTO].Code='" + ToFilterValue(code) + "'");
 			VoucherTypeDTO dto = list[0] as VoucherTypeDTO;
@@ -424,7 +424,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static UnitDTO GetSecondaryUnit(object unitGroupId)
 		{
-			IUnitService service = ServiceFactory.getService() as IUnitService;					
+			IUnitService service = ServiceFactory.getService<IUnitService>();					
 			// Takes the first non-main unit of the group when it has several.
 			UnitDTO dto = service.FindList(" UnitDTO.isMainUnit=0 and idUnitGroup='" + ToFilterValue(unitGroupId.ToString()) +"'")[0] as UnitDTO;
 			return dto;
@@ -437,7 +437,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static UnitDTO GetMainUnit(object unitGroupId)
 		{
-			IUnitService service = ServiceFactory.getService() as IUnitService;
+			IUnitService service = ServiceFactory.getService<IUnitService>();
 			UnitDTO dto = service.FindList(" UnitDTO.isMainUnit = 1 and idUnitGroup = '" + ToFilterValue(unitGroupId.ToString())+"'")[0] as UnitDTO;
 			return dto;
 		}
@@ -452,7 +452,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static CustomerInventoryPriceDTO GetSingleCustomerInventoryCodeDTO(object customerID, object inventoryID, object unitID)
 		{
-			IPriceStrategyService service = (IPriceStrategyService)ServiceFactory.getService();
+			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
 
 			CustomerInventoryPriceDTO dto = service.GetCustomerInventoryCode(customerID, inventoryID, unitID);
 
@@ -468,7 +468,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static CustomerInventoryPriceDTO GetCustomerInventoryCodeDTO(object customerID, object inventoryID)
 		{
-			IPriceStrategyService service = (IPriceStrategyService)ServiceFactory.getService();
+			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
 
 			CustomerInventoryPriceDTO dto = service.GetCustomerInventoryCode(customerID, inventoryID);
 
@@ -478,7 +478,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static PartnerDTO GetPartner(object id)
 		{
-			IPartnerService service = ServiceFactory.getService() as IPartnerService;
+			IPartnerService service = ServiceFactory.getService<IPartnerService>();
 			return service.FindById(id);
 		}
 		/// <summary>
@@ -489,7 +489,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static IList GetAllUnitByGroup(object idGroup)
 		{
-			IUnitService service = ServiceFactory.getService() as IUnitService;			    
+			IUnitService service = ServiceFactory.getService<IUnitService>();			    
             return service.FindList("idUnitGroup='" + ToFilterValue(idGroup) + "'");			
 		}
 		/// <summary>
@@ -538,8 +538,8 @@ namespace Ufida.T.UIP.Util
 		public string GetUnitChangeType(object inventoryID)
 		{
 			string unitChangeType = string.Empty;
-			IInventoryService serviceInv = ServiceFactory.getService() as IInventoryService;
-			IUnitService serviceUnit = ServiceFactory.getService() as IUnitService;
+			IInventoryService serviceInv = ServiceFactory.getService<IInventoryService>();
+			IUnitService serviceUnit = ServiceFactory.getService<IUnitService>();
 			InventoryDTO inventoryDTO = serviceInv.FindById(inventoryID);
 			// Returns an empty string when the item has no unit group or the group has no
 			// secondary unit. Otherwise the change type of the first secondary unit is returned.
@@ -562,7 +562,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static bool GetIsBatch(object id)
 		{
-			IInventoryService service = ServiceFactory.getService() as IInventoryService;
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			return service.FindById(id).IsBatch;
 		}
 
@@ -574,7 +574,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static bool GetIsExpiryDate(object id)
 		{
-			IInventoryService service = ServiceFactory.getService() as IInventoryService;
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			return service.FindById(id).IsQualityPeriod;
 		}
 
@@ -586,7 +586,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static BusiTypeDTO GetBusinessType(string code)
 		{
-			IBusiTypeService service = ServiceFactory.getService() as IBusiTypeService;
+			IBusiTypeService service = ServiceFactory.getService<IBusiTypeService>();
 			IList list = service.FindList(" BusiTypeDTO.Code='" + ToFilterValue(code) + "' ");
 			// An unknown code returns an empty BusiTypeDTO, not null.
 			BusiTypeDTO busiTypeDTO = new BusiTypeDTO();
@@ -600,7 +600,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static int GetBOMDepth(object BomID)
 		{
-			IBOMService service = ServiceFactory.getService() as IBOMService;
+			IBOMService service = ServiceFactory.getService<IBOMService>();
 			return service.GetBOMDepth(BomID);
 		}
 
@@ -609,14 +609,14 @@ namespace Ufida.T.UIP.Util
 		{
 			// isNeedAudit must be "true" or "false" (any case). Other text throws FormatException.
 			bool isNA = Convert.ToBoolean(isNeedAudit);
-			IBOMService service = ServiceFactory.getService() as IBOMService;
+			IBOMService service = ServiceFactory.getService<IBOMService>();
 			return service.GetBomDepthWithoutPhantom(bomID, isNA);
 		}
 
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static PersonDTO GetDtoByCodeName(string dtoName, string CodeName)
 		{
-			IPersonService service = ServiceFactory.getService() as IPersonService;
+			IPersonService service = ServiceFactory.getService<IPersonService>();
 			// Matches either code or name, and only among enabled salespeople. Returns null when
 			// none match, otherwise the first row.
 			UFTable utp = service.FindTable(" (PersonDTO.Code='" + ToFilterValue(CodeName) + "' or PersonDTO.Name='" + ToFilterValue(CodeName) + "') and PersonDTO.Disabled = 0 and PersonDTO.IsSalesman = 1");
@@ -633,7 +633,7 @@ namespace Ufida.T.UIP.Util
 			Dictionary<string, string> freeItemList = new Dictionary<string, string>();
 
 			#region 判断此条码所属物料是否有启用自由项
-			IInventoryService service = ServiceFactory.getService() as IInventoryService;
+			IInventoryService service = ServiceFactory.getService<IInventoryService>();
 			IList barCodeList = service.FindInventoryBarCodeDTO(" barCode = '" + ToFilterValue(invBarCode) + "'");
 			if (barCodeList.Count > 0)
 			{
@@ -660,7 +660,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static BusiTypeDTO GetBusinessTypeByID(object ID)
 		{
-			IBusiTypeService service =(IBusiTypeService) ServiceFactory.getService();
+			IBusiTypeService service =ServiceFactory.getService<IBusiTypeService>();
             BusiTypeDTO dto = service.FindById(ID);
             return dto;
 		}
@@ -669,7 +669,7 @@ namespace Ufida.T.UIP.Util
 		public bool IsFixable(object inventoryID)
 		{
 			InventoryDTO inventoryDTO = GetInventoryDTO(inventoryID);
-			IUnitService serviceUnit = ServiceFactory.getService() as IUnitService;
+			IUnitService serviceUnit = ServiceFactory.getService<IUnitService>();
 			// True only when the first secondary unit of the item's group has change type code
 			// "01". Items without a unit group return false.
 			if (inventoryDTO.IdunitGroup != null && inventoryDTO.IdunitGroup.ToString().Length > 0)

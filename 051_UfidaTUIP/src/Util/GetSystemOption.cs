@@ -29,7 +29,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static bool HasAuditProcess(string voucherTypeCode)
 		{
-			IVoucherTypeService service = ServiceFactory.getService() as IVoucherTypeService;
+			IVoucherTypeService service = ServiceFactory.getService<IVoucherTypeService>();
 			return service.IsNeedAudit(voucherTypeCode);			
 		}
 		/// <summary>
@@ -166,7 +166,7 @@ namespace Ufida.T.UIP.Util
         [AjaxMethod]
         public static bool IsBatchWithPriceMode(string sysId, string  name)
         {
-            AccountInfo service = ServiceFactory.getService() as AccountInfo;
+            AccountInfo service = ServiceFactory.getService<AccountInfo>();
             AccountInfoDTO accountInfoDTO = service.GetAccountInfo("", "IsBatchNumberWithPriceMode");
             if ("1" != ((AccInformationDTO)accountInfoDTO).Value)
             {
@@ -185,7 +185,7 @@ namespace Ufida.T.UIP.Util
 		/// <returns></returns>
 		public static bool IsCurrentAccountTransfer()
 		{
-			IAccount service = ServiceFactory.getService() as IAccount;
+			IAccount service = ServiceFactory.getService<IAccount>();
 			UserInfo userInfo = SessionStateManager.GetSession<UserInfo>("UserInfo");
 			return service.IsCarryPerioded(userInfo.DataSource);
 		}
@@ -200,7 +200,7 @@ namespace Ufida.T.UIP.Util
             {
                 if (service == null)
                 {
-                    return ServiceFactory.getService() as AccountInfo;
+                    return ServiceFactory.getService<AccountInfo>();
                 }
                 return service;
             }
@@ -232,7 +232,7 @@ namespace Ufida.T.UIP.Util
 		[AjaxMethod]
 		public static int GetPriceMode(string sysId, string name)
 		{
-			AccountInfo accountInfo = ServiceFactory.getService() as AccountInfo;
+			AccountInfo accountInfo = ServiceFactory.getService<AccountInfo>();
 			return Convert.ToInt16(((AccInformationDTO)accountInfo.GetAccountInfo("ST", "PriceMode")).Value);
 		}
 

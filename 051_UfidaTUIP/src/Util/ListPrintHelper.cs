@@ -33,7 +33,7 @@ namespace Ufida.T.UIP.Util
         {
             // Settings are stored per user and per list name, so each user keeps their own layout
             // for each list.
-            IListPrintService service = ServiceFactory.getService() as IListPrintService;
+            IListPrintService service = ServiceFactory.getService<IListPrintService>();
             string userID = GetUserID();
             return service.GetPrintStyle(userID, listName);
         }
@@ -45,7 +45,7 @@ namespace Ufida.T.UIP.Util
         [AjaxMethod]
         public void SetPrintSettings(string listName, string printSettings)
         {
-            IListPrintService service = ServiceFactory.getService() as IListPrintService;
+            IListPrintService service = ServiceFactory.getService<IListPrintService>();
             string userID = GetUserID();
             service.SaveStyle(userID, listName, printSettings);
         }
@@ -88,7 +88,7 @@ namespace Ufida.T.UIP.Util
             str += UnitName + ":" + Unit;
              
             //获取打印报表的附加信息（是否显示和要显示的信息）
-            UFTable additionalInfo = (ServiceFactory.getService() as IBack).GetPrintAdditionalInfo();
+            UFTable additionalInfo = (ServiceFactory.getService<IBack>()).GetPrintAdditionalInfo();
             // Row 0 holds the extra footer text in column 0 and a show flag in column 1. The text
             // is appended only when that flag converts to 1, so an empty table or any other flag
             // value leaves the footer without it.

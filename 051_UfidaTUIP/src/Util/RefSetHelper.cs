@@ -216,7 +216,7 @@ namespace Ufida.T.UIP.Util
         {
             // The result of getService is cast with as, so a service of another type leaves this
             // null and the next line throws.
-            var holdRowAuthService = ServiceFactory.getService() as Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService;
+            var holdRowAuthService = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldRowAuthService>();
             return holdRowAuthService.IsHasRowObjectAuth(TPContext.Current.User.UserID, dtoName, dtoID);
         }
 
@@ -4865,7 +4865,7 @@ namespace Ufida.T.UIP.Util
             //判断有没有此表示的权限
             if (!addAuthTable.ContainsKey(activeDtoName))
             {
-                IOperationAuthService operAuthService = ServiceFactory.getService() as IOperationAuthService;
+                IOperationAuthService operAuthService = ServiceFactory.getService<IOperationAuthService>();
 
                 bool addAuth = operAuthService.IsHasAuth(TPContext.Current.User.UserID, authID, "Add");
                 addAuthTable.Add(activeDtoName, addAuth);

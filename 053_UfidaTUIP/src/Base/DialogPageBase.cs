@@ -80,12 +80,12 @@ namespace Ufida.T.UIP.Base
             bool result = true;
             try
             {
-                IOperationAuthService opAuthService = (IOperationAuthService)ServiceFactory.getService();
+                IOperationAuthService opAuthService = ServiceFactory.getService<IOperationAuthService>();
                 List<string> functionList = new List<string>();
                 functionList = opAuthService.GetOperationCodes(mnuCode);
                 if (functionList.Count == 0)
                     return result;
-                IMutex mutex = (IMutex)ServiceFactory.getService();
+                IMutex mutex = ServiceFactory.getService<IMutex>();
                 mutex.ClearApplyAsFunctions(requestUrl, functionList);
             }
             catch

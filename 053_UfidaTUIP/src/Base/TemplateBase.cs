@@ -39,7 +39,7 @@ namespace Ufida.T.UIP.Base
         /// <returns>获得的服务的实例</returns>
         protected T Service<T>() where T : class
         {
-            return ServiceFactory.getService() as T;
+            return ServiceFactory.getService<T>();
         }
 
         protected T Service<T>(string classFullName) where T : class

@@ -269,7 +269,7 @@ namespace Ufida.T.UIP.BaseInfo
         /// <returns>具体的服务对象</returns>
         protected T Service<T>() where T : class
         {
-            return ServiceFactory.getService() as T;
+            return ServiceFactory.getService<T>();
         }
 
         /// <summary>

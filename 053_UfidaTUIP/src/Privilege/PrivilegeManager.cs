@@ -156,7 +156,7 @@ namespace Ufida.T.UIP.Privilege
 
         public UFTable GetPrivilegeTableByCode(string code)
         {
-            IOperationAuthService service = ServiceFactory.getService() as IOperationAuthService;
+            IOperationAuthService service = ServiceFactory.getService<IOperationAuthService>();
             return service.GetFunctionPrivilegeByMenuCode(code);
         }
 
@@ -170,7 +170,7 @@ namespace Ufida.T.UIP.Privilege
         {
             try
             {
-                IOperationAuthService service = ServiceFactory.getService() as IOperationAuthService;
+                IOperationAuthService service = ServiceFactory.getService<IOperationAuthService>();
                 switch (privilegeEnum)
                 {
                     case PrivilegeEnum.New:
@@ -199,7 +199,7 @@ namespace Ufida.T.UIP.Privilege
         {
             try
             {
-                IOperationAuthService service = ServiceFactory.getService() as IOperationAuthService;
+                IOperationAuthService service = ServiceFactory.getService<IOperationAuthService>();
                 return service.IsHasAuth(UserID, code, operationName);
             }
             catch (Exception)
@@ -216,7 +216,7 @@ namespace Ufida.T.UIP.Privilege
         /// <param name="fieldCode"></param>
         public bool IsHaveFieldAuth(string businessCode, string fieldCode)
         {
-            IFieldAuthService fieldAuthService = ServiceFactory.getService() as IFieldAuthService;
+            IFieldAuthService fieldAuthService = ServiceFactory.getService<IFieldAuthService>();
             string[] fields = fieldAuthService.GetFieldAuth(userID, businessCode);
 
             foreach (string str in fields)
@@ -237,7 +237,7 @@ namespace Ufida.T.UIP.Privilege
         public string GetRowAuthString(string archivesId)
         {
             string userID = this.userID;
-            IHoldRowAuthService holdAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService holdAuthService = ServiceFactory.getService<IHoldRowAuthService>();
             string str = holdAuthService.GetRowAuthString(userID, archivesId);
             return str;
         }
@@ -250,7 +250,7 @@ namespace Ufida.T.UIP.Privilege
         public string GetRowAuthSql(string dtoName)
         {
             string userID = this.userID;
-            IHoldRowAuthService holdAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService holdAuthService = ServiceFactory.getService<IHoldRowAuthService>();
             string str = holdAuthService.GetRowAuthSqlByName(userID, dtoName);
             return str;
         }
@@ -327,7 +327,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 code = this.businessCode;
             }
-            IOperationAuthService authService = ServiceFactory.getService() as IOperationAuthService;
+            IOperationAuthService authService = ServiceFactory.getService<IOperationAuthService>();
             return authService.IsHasAuth(UserID, code, operation);
         }
 
@@ -367,7 +367,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 throw new Ufida.T.EAP.ErrorInfo.SessionException();
             }
-            IHoldRowAuthService holdAuthService = ServiceFactory.getService() as IHoldRowAuthService;
+            IHoldRowAuthService holdAuthService = ServiceFactory.getService<IHoldRowAuthService>();
             bool isRight = holdAuthService.IsHasDetailRowAuth(userID, archivesID, id);
             return isRight;
         }

@@ -18,7 +18,7 @@ namespace Ufida.T.UIP.UAUIPrivilige
         /// <returns>是否有权限，true有，false没有</returns>
         public static bool HavePrevilige(string businessCode, string operationName)
         {
-            IOperationAuthService operationAuthService = ServiceFactory.getService() as IOperationAuthService;
+            IOperationAuthService operationAuthService = ServiceFactory.getService<IOperationAuthService>();
             string userId = GetUserID();
             return operationAuthService.IsHasAuth(userId, businessCode, operationName);
         }

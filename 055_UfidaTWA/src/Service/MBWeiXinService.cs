@@ -253,7 +253,7 @@ namespace Ufida.T.WA.Service
         private List<PageShowTypeEnum> GetWagePageShoeType()
         {
             List<PageShowTypeEnum> result = new List<PageShowTypeEnum>();
-            var functionEnableService = (IFunctionEnable)ServiceFactory.getService();
+            var functionEnableService = ServiceFactory.getService<IFunctionEnable>();
             var IsSalary = functionEnableService.GetAccountInfo("SM", "Wages"); // 账套是否启用工资条查询
             var IsPWSalary = functionEnableService.GetAccountInfo("SM", "PieceWage"); // 账套是否启用计件工资查询
             var IsWLSalary =
@@ -453,7 +453,7 @@ namespace Ufida.T.WA.Service
                 string code = SetMobileCodeCache();
 
                 //发送短信验证码
-                var service = ServiceFactory.getService() as ICloudService;
+                var service = ServiceFactory.getService<ICloudService>();
 
                 service.SendCustomMobileVerifyCode(code, new string[] { o.UserMobileNum }, smTemplateId, DateTime.Now);
             }
@@ -635,7 +635,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
         /// <returns></returns>
         private bool ThisFunctionEnable()
         {
-            var functionEnableService = (IFunctionEnable) ServiceFactory.getService();
+            var functionEnableService = ServiceFactory.getService<IFunctionEnable>();
             var IsSalary = functionEnableService.GetAccountInfo(string.Empty, "Wages");
             return IsSalary.Value == "1";
         }
@@ -953,7 +953,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                     serialNum = "00580060000008";
                     break;
             }
-            var service = (IStatistic)ServiceFactory.getService();
+            var service = ServiceFactory.getService<IStatistic>();
             if (!string.IsNullOrEmpty(serialNum))
             {
                 service.RecordAction(serialNum,_ctx);
@@ -1015,13 +1015,13 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
         #endregion
 
         #region 动态服务
-        private IWAOption iop = (IWAOption)ServiceFactory.getService();
-        private IPWOption iopPW = (IPWOption)ServiceFactory.getService();
-        private IWLCommon iopWL = (IWLCommon)ServiceFactory.getService();
-        private IParseSql ParseSql = (IParseSql) ServiceFactory.getService();
-        private IPersonService personService = (IPersonService)ServiceFactory.getService();
-        private IEnumService enumService = (IEnumService) ServiceFactory.getService();
-        private ICacheService cacheService = (ICacheService) ServiceFactory.getService();
+        private IWAOption iop = ServiceFactory.getService<IWAOption>();
+        private IPWOption iopPW = ServiceFactory.getService<IPWOption>();
+        private IWLCommon iopWL = ServiceFactory.getService<IWLCommon>();
+        private IParseSql ParseSql = ServiceFactory.getService<IParseSql>();
+        private IPersonService personService = ServiceFactory.getService<IPersonService>();
+        private IEnumService enumService = ServiceFactory.getService<IEnumService>();
+        private ICacheService cacheService = ServiceFactory.getService<ICacheService>();
         #endregion
 
         #region 合计计算

@@ -24,7 +24,7 @@ namespace Ufida.T.WA.Service
 {
     public class WagesSettleVoucherService : BusinessVoucherServiceBase<WagesSettleVoucherBP, WagesSettleVoucherDTO>, IWagesSettleVoucher, IToBeAudit
     {
-        private IWAOption iop = ServiceFactory.getService() as IWAOption;
+        private IWAOption iop = ServiceFactory.getService<IWAOption>();
 
         public ToBeAuditResult Execute(ToBeAuditQuery c)
         {
@@ -35,7 +35,7 @@ namespace Ufida.T.WA.Service
             sql += "[WagesSettleVoucherDTO].Code as Code,[WagesSettleVoucherDTO].VoucherDate as VoucherDate,[Department].name as DepartmentName,[Partner].name as PartnerName,[WagesSettleVoucherDTO].maker as MakerName,'BAPView/Voucher.aspx?cId=" + busiCodeLiteral + "_edit&sysId=ARAP&mId=" + busiCodeLiteral + "&pId=voucherView&voucherID=' as requesturl,'" + busiCodeLiteral + "' as BusiCode";
             var from = " from WA_WagesSettleVoucher as WagesSettleVoucherDTO left join AA_AssetClass as BusiType on BusiType.id = WagesSettleVoucherDTO.idWagesType left join SM_VoucherType as VoucherType on VoucherType.Code = '" + busiCodeLiteral + "'";
             var where = " where (WagesSettleVoucherDTO.auditor is Null or WagesSettleVoucherDTO.auditor='') and " + new DataAuthSqlBuilder().GetDataAuthSql("WA", "WA08", "findPage");
-            IToBeAuditForBAP api = ServiceFactory.getService() as IToBeAuditForBAP;
+            IToBeAuditForBAP api = ServiceFactory.getService<IToBeAuditForBAP>();
             r.DataRecordSql = sql + from + where + api.GetWorkFlowAddtionalSql(busiCode, "WA_WagesSettleVoucher");
             return r;
         }

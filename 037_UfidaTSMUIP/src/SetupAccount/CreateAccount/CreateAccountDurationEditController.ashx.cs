@@ -62,9 +62,9 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
         }
 
 
-        IPeriodService periodService = EAP.Aop.ServiceFactory.getService() as IPeriodService;
-        IAccountOptionService accountOptionService = EAP.Aop.ServiceFactory.getService() as IAccountOptionService;
-        IFunctionEnable functionService = EAP.Aop.ServiceFactory.getService() as IFunctionEnable;
+        IPeriodService periodService = EAP.Aop.ServiceFactory.getService<IPeriodService>();
+        IAccountOptionService accountOptionService = EAP.Aop.ServiceFactory.getService<IAccountOptionService>();
+        IFunctionEnable functionService = EAP.Aop.ServiceFactory.getService<IFunctionEnable>();
 
         #region 属性
         /// <summary>

@@ -95,8 +95,8 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 				return buttonCancel;
 			}
 		}
-		private IFunctionEnable FE = ServiceFactory.getService() as IFunctionEnable;
-		private IPeriodService AP = ServiceFactory.getService() as IPeriodService;
+		private IFunctionEnable FE = ServiceFactory.getService<IFunctionEnable>();
+		private IPeriodService AP = ServiceFactory.getService<IPeriodService>();
 		private ILog log = LogManager.GetLogger(typeof(FunctionEnabledSetController));
 
 		protected override string PageTitle
@@ -531,7 +531,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 		[AjaxMethod]
 		public string GetSpecialEdition()
 		{
-			return (ServiceFactory.getService() as IBuildInfo).GetProductBuildInfo().SpecialEdition.ToString();
+			return (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().SpecialEdition.ToString();
 		}
 		protected override void InitColumnSet()
 		{
@@ -702,7 +702,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 			if (UserInfo != null)
 			{
 
-				ILogin loginservice = ServiceFactory.getService() as ILogin;
+				ILogin loginservice = ServiceFactory.getService<ILogin>();
 				var CC = CCGet(infoID, "1");
 				var dto = GetAccInformationDTO(CC);
 				if (dType == DeploymentType.SaaS)
@@ -793,7 +793,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 		/// </summary>
 		private Boolean GetNetJionState()
 		{
-			return (ServiceFactory.getService() as INetJoinIPReporter).CheckNetWork();
+			return (ServiceFactory.getService<INetJoinIPReporter>()).CheckNetWork();
 		}
 
 		/// <summary>

@@ -119,12 +119,12 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
 
             //加密接口对应的数据处理（账套清理）
             //清理Account_Number
-            var account = ServiceFactory.getService() as IAccount;
+            var account = ServiceFactory.getService<IAccount>();
             // Encryption POS records are removed by the account number resolved from the target
             // account database name.
             account.DeleteEncryptionPOSByAccountNum(account.GetAccountNumByDsName(TargetAccountDB).ToString());
 
-            var accountRePosService = ServiceFactory.getService() as IStore;
+            var accountRePosService = ServiceFactory.getService<IStore>();
             accountRePosService.UnregisterCloudPos(TargetAccountDB);
         }
 

@@ -173,7 +173,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
             if (DataStatus.AfterConn == dataStatus)
             {
                 bool result = false;
-                var BaseService = ServiceFactory.getService() as Ufida.T.AA.DR.Interface.IMember;
+                var BaseService = ServiceFactory.getService<Ufida.T.AA.DR.Interface.IMember>();
                 try
                 {
                     BaseService.HandleWeChatMarketingBuyInfoNew();
@@ -287,7 +287,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
         {
             // The member service is queried only for AfterConn, because of short-circuit
             // evaluation.
-            if ((DataStatus.AfterConn == dataStatus) && (ServiceFactory.getService() as IMember).IsHaveMemberOfICCard())
+            if ((DataStatus.AfterConn == dataStatus) && (ServiceFactory.getService<IMember>()).IsHaveMemberOfICCard())
             {
                 throw new BusinessException("UADR0001");
             }
@@ -316,7 +316,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
         /// </summary>
         public bool Validate(AccInformationDTO accInformationDto, DataStatus dataStatus)
         {
-            IStore storeService = ServiceFactory.getService() as IStore;
+            IStore storeService = ServiceFactory.getService<IStore>();
             if (storeService.IsUsedPOSCode())
             {
                 throw new BusinessException("UADR0003");

@@ -15,7 +15,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
 {
     public class AADRFaceRecognitionOperator : AbstractOperator
     {
-        readonly IPriritro priritro = ServiceFactory.getService() as IPriritro;
+        readonly IPriritro priritro = ServiceFactory.getService<IPriritro>();
         /// <summary>
         /// Adding the option enables the device service and then adds the store screen note;
         /// removing it does the reverse. base.Operate runs only after both steps succeed.

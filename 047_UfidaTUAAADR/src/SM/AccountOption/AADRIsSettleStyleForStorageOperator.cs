@@ -11,7 +11,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
     public class AADRIsSettleStyleForStorageOperator : AbstractOperator
     {
         IList<object> list;
-        IClearDelLogTable iClearDelLogTable = ServiceFactory.getService() as IClearDelLogTable;
+        IClearDelLogTable iClearDelLogTable = ServiceFactory.getService<IClearDelLogTable>();
 
         /// <summary>
         /// The cleanup runs when the operator is constructed, not when Operate is called, so it

@@ -24,7 +24,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
         }
         private void InsertWeChatMarketingEnableDate()
         {
-            IMember um = ServiceFactory.getService() as IMember;
+            IMember um = ServiceFactory.getService<IMember>();
             string newRetail = MetaDataProcessor.GetProperty("SM", "NewRetail");
             StringBuilder sql = new StringBuilder();
             // The enable date becomes today's date when the member feature is on, and is cleared

@@ -104,7 +104,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
             this.UpdateStoreDetails(targerAccountDBInfo.DataSource);
 
             //调用IService清除加密POS
-            IAccount oIService = ServiceFactory.getService() as IAccount;
+            IAccount oIService = ServiceFactory.getService<IAccount>();
             int accountNum;
             {
                 // The account number is looked up by the source database name, not the target.

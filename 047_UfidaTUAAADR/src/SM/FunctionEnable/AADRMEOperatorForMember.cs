@@ -58,7 +58,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
             // enum updates are all skipped.
             if (dataStatus != DataStatus.UI_ReadOnly)
             {
-                IVoucherTypeService iVoucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+                IVoucherTypeService iVoucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
                 if (accountInfoDTO.Value=="1")
                 {
                     iVoucherTypeService.SetVoucherCodingVisibleByCode("AA1060", true);
@@ -164,7 +164,7 @@ update eap_reporttablecol set canDisplay=0 where ideap_reportsolution in (select
         /// </summary>
         private string GetUserDefineFields(string split)
         {
-            INewUserDefineFieldsService uservice = ServiceFactory.getService() as INewUserDefineFieldsService;
+            INewUserDefineFieldsService uservice = ServiceFactory.getService<INewUserDefineFieldsService>();
             IList<string> listfields = uservice.GetUserDefineFieldsList("Member", "MemberDTO", UserDefineFieldsEnum.Main);
             StringBuilder sb = new StringBuilder();
             foreach (string field in listfields)

@@ -58,7 +58,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
         }
         public virtual void SetVisibleListForRetailBase()
         {
-            AccInformationDTO netShopAcc = (ServiceFactory.getService() as IFunctionEnable).GetAccountInfo("SM", "NetShop");
+            AccInformationDTO netShopAcc = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo("SM", "NetShop");
             string isEnablePeriod = "0";
             if (netShopAcc != null)
             {
@@ -74,7 +74,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
             {
                 return;
             }
-            IWorkPlanForm workPlanService = ServiceFactory.getService() as IWorkPlanForm;
+            IWorkPlanForm workPlanService = ServiceFactory.getService<IWorkPlanForm>();
 
 
             object object1 = ServiceFactory.getService();

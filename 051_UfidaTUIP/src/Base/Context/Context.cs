@@ -153,15 +153,15 @@ namespace Ufida.T.UIP.Base.Context
             get { return this.priceMode; }
         }
 
-        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accInfoService = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
+        Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accInfoService = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>();
 
-        IPeriodService period = ServiceFactory.getService() as IPeriodService;
+        IPeriodService period = ServiceFactory.getService<IPeriodService>();
 
         public AccountInfo()
         {
-            IAccountOptionService accOptionService = ServiceFactory.getService() as IAccountOptionService;
+            IAccountOptionService accOptionService = ServiceFactory.getService<IAccountOptionService>();
             DateTime tempDate;
-            IPeriodService perSvc = ServiceFactory.getService() as IPeriodService;
+            IPeriodService perSvc = ServiceFactory.getService<IPeriodService>();
             int accYear = int.Parse(accOptionService.GetAccountInfo("", "EnableYear").Value);
             int accPeriod = int.Parse(accOptionService.GetAccountInfo("", "EnablePeriod").Value);
             SM.PeriodSetting.DTO.PeriodDTO period = null;

@@ -17,8 +17,8 @@ namespace Ufida.T.UIP.Base.Context
     {
         public AccountInfo()
         {
-            IAccountOptionService service = ServiceFactory.getService() as IAccountOptionService;
-            IPeriodService periodService = ServiceFactory.getService() as IPeriodService;
+            IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
+            IPeriodService periodService = ServiceFactory.getService<IPeriodService>();
 
             // EnableYear and EnablePeriod must hold integer text; int.Parse throws on an empty or
             // non-numeric value, which aborts construction.
@@ -72,8 +72,8 @@ namespace Ufida.T.UIP.Base.Context
         /// These field initializers run before the constructor body, so accInfoService is already
         /// assigned when GetAccValue is called.
         /// </summary>
-        private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accInfoService = ServiceFactory.getService() as Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo;
-        private IPeriodService period = ServiceFactory.getService() as Ufida.T.SM.PeriodSetting.Interface.IPeriodService;
+        private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo accInfoService = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>();
+        private IPeriodService period = ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>();
 
         private DateTime openDate;
 

@@ -25,7 +25,7 @@ namespace Ufida.T.WL.Report.Service
             // and voucher-type translation are not applied.
             if (sqlContext.ReportSearchType == ReportSearchType.Associated || sqlContext.ReportSearchType == ReportSearchType.AssociatedCol)
             {
-                var s = ServiceFactory.getService() as IReportAssociate;
+                var s = ServiceFactory.getService<IReportAssociate>();
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
                 var result = s.ExecuteAssociate(queryContext);
                 // DetailIDSql must be a complete SELECT returning detail IDs, because it is placed

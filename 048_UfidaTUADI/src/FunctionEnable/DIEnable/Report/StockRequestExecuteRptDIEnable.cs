@@ -14,7 +14,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
     {
         public override void SearchOperator(AbstractOperator o)
         {
-            IVoucherTypeService service = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService service = ServiceFactory.getService<IVoucherTypeService>();
             bool b1 = service.IsNeedAudit("PU02");
             bool b2 = service.IsNeedAudit("DI20");
             bool b3 = service.IsNeedAudit("ST1024");

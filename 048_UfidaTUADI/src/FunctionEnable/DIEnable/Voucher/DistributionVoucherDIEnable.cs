@@ -73,7 +73,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Voucher
             }
 
             //任务上报
-            IWorkPlanForm service = ServiceFactory.getService() as IWorkPlanForm;
+            IWorkPlanForm service = ServiceFactory.getService<IWorkPlanForm>();
             // The task counts as a system entry whenever either distribution or retail is on.
             if (bDIEbale || bREEnable)
             {

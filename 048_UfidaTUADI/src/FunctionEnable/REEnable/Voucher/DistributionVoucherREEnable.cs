@@ -86,7 +86,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Voucher
                 o.SetOptionOperatorSql(String.Format(SQL_FastPickErp, "55"));//RE
             }
             //新版工作台预置
-            var workPlanService = ServiceFactory.getService() as IWorkPlanForm;
+            var workPlanService = ServiceFactory.getService<IWorkPlanForm>();
             // DI3540 is marked as a system work-plan form whenever either feature is on.
             if (isDistribution || isEnableRE)
             {
@@ -160,7 +160,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Voucher
             string userDefineActiveState = string.Empty;
             // The result is a comma-separated list of store custom field names; null or empty
             // means no custom fields are enabled and nothing is added.
-            userDefineActiveState = (ServiceFactory.getService() as IStore).GetUserDefineActiveState();
+            userDefineActiveState = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
 
             if (!string.IsNullOrEmpty(userDefineActiveState))
             {

@@ -93,7 +93,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.STEnable.Voucher {
             MetaDataProcessor.SetPrintSettingVisibilityByName(printSettingPara, needAudit);
             #endregion
             //是否需要进行编码
-            IVoucherTypeService voucherTypeService = ServiceFactory.getService() as IVoucherTypeService;
+            IVoucherTypeService voucherTypeService = ServiceFactory.getService<IVoucherTypeService>();
             // The service result is used without a null check, so the factory must return an
             // IVoucherTypeService.
             voucherTypeService.SetVoucherCodingVisibleByCode(this.VoucherTypeCode, needAudit);

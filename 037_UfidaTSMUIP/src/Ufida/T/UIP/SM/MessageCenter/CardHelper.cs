@@ -51,14 +51,14 @@ namespace Ufida.T.UIP.SM.MessageCenter
         [AjaxMethod]
         public PersonDTO GetPersonInfo(string userName)
         {
-            UFTable all = (ServiceFactory.getService() as IUserService).GetUserByName(userName);
+            UFTable all = (ServiceFactory.getService<IUserService>()).GetUserByName(userName);
             if (all.Count > 0)
             {
                 if (all.DataTable.Rows[0]["IdPerson"] == null || string.IsNullOrEmpty(all.DataTable.Rows[0]["IdPerson"].ToString()))
                 {
                     return null;
                 }
-                IPersonService PLS = ServiceFactory.getService() as IPersonService;
+                IPersonService PLS = ServiceFactory.getService<IPersonService>();
                 PersonDTO PDTO = PLS.FindById(all.DataTable.Rows[0]["IdPerson"].ToString());
                 if (PDTO != null)
                 {
@@ -75,7 +75,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
         [AjaxMethod]
         public UserDTO GetUserByPersonId(string idPerson)
         {
-            IUserService US = ServiceFactory.getService() as IUserService;
+            IUserService US = ServiceFactory.getService<IUserService>();
             string sql = " idperson='" + EscapeSql(idPerson) + "' and isstoped=0";
             IList<UserDTO> users = US.FindList(sql);
             if (users.Count > 0)
@@ -89,7 +89,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
         {
             if (!String.IsNullOrEmpty(voucherCode))
             {
-                IUserService US = ServiceFactory.getService() as IUserService;
+                IUserService US = ServiceFactory.getService<IUserService>();
                 string sql = " idperson='" + EscapeSql(idPerson) + "' and isstoped=0 " +
                     " and  (isadmin=1 " +
                     "or id in(select idactor from eap_holdfunctionauth where menucode=N'" + EscapeSql(voucherCode) + "' and name=N'Audit'" +
@@ -112,7 +112,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
         {
             if (!string.IsNullOrEmpty(idUser))
             {
-                IUserService US = ServiceFactory.getService() as IUserService;
+                IUserService US = ServiceFactory.getService<IUserService>();
                 return US.FindById(idUser);
             }
             return null;
@@ -122,7 +122,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
         {
             if (!string.IsNullOrEmpty(id))
             {
-                IPersonService PLS = ServiceFactory.getService() as IPersonService;
+                IPersonService PLS = ServiceFactory.getService<IPersonService>();
                 PersonDTO PDTO = PLS.FindById(id);
                 if (PDTO != null)
                 {
@@ -140,11 +140,11 @@ namespace Ufida.T.UIP.SM.MessageCenter
         [AjaxMethod]
         public PersonDTO GetPersonInfoByUserId(string userid)
         {
-            IUserService US = ServiceFactory.getService() as IUserService;
+            IUserService US = ServiceFactory.getService<IUserService>();
             UserDTO user = US.FindById(userid);
             if (user != null && user.IdPerson != null)
             {
-                IPersonService PLS = ServiceFactory.getService() as IPersonService;
+                IPersonService PLS = ServiceFactory.getService<IPersonService>();
                 return PLS.FindById(user.IdPerson);
             }
             return null;
@@ -165,7 +165,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
                     string id = childNode.Attributes["ID"].Value;
                     if (!string.IsNullOrEmpty(id))
                     {
-                        IMessageCenterService service = ServiceFactory.getService() as IMessageCenterService;
+                        IMessageCenterService service = ServiceFactory.getService<IMessageCenterService>();
                         return service.GetMessageTemplate(id);
                     }
                 }
@@ -186,33 +186,33 @@ namespace Ufida.T.UIP.SM.MessageCenter
         public IList<UserDTO> GetUserDTOs(string whereSql)
         {
             whereSql = " id in (" + BuildIdList(whereSql) + ")";
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             return userService.FindListWithPersonInfo(whereSql);
         }
         [AjaxMethod]
         public IList<PersonDTO> GetPersonDTOs(string whereSql)
         {
             whereSql = " id in (" + BuildIdList(whereSql) + ")";
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             return userService.FindPersonList(whereSql);
         }
         [AjaxMethod]
         public IList<PersonDTO> GetPersonDTOs(string whereSql,string menuCode)
         {
             whereSql = " id in (" + BuildIdList(whereSql) + ")";
-            IUserService userService = ServiceFactory.getService() as IUserService;
+            IUserService userService = ServiceFactory.getService<IUserService>();
             return userService.FindPersonList(whereSql,menuCode);
         }
         [AjaxMethod]
         public MemberDTO GetMemberByCard(string cardNo)
         {
-            return (ServiceFactory.getService() as IMember).FindList("*", "cardcode='" + EscapeSql(cardNo) + "'")[0] as MemberDTO;
+            return (ServiceFactory.getService<IMember>()).FindList("*", "cardcode='" + EscapeSql(cardNo) + "'")[0] as MemberDTO;
         }
         [AjaxMethod]
         public System.Collections.IList GetMemberDTOs(string ids)
         {
             ids = " id in (" + BuildIdList(ids) + ")";
-            return (ServiceFactory.getService() as IMember).FindList("*", ids);
+            return (ServiceFactory.getService<IMember>()).FindList("*", ids);
         }
 
 

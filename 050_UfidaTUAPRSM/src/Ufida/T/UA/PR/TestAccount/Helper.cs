@@ -21,7 +21,7 @@ namespace Ufida.T.UA.PR.TestAccount
         /// <summary>
         /// Resolved once when the type is first used and shared by every caller.
         /// </summary>
-        private static IEnumService enumService = ServiceFactory.getService() as IEnumService;
+        private static IEnumService enumService = ServiceFactory.getService<IEnumService>();
         # endregion
 
         #region  public method

@@ -38,13 +38,13 @@ namespace Ufida.T.UA.PR.TestAccount
         /// </summary>
         public SalesPromotionGenerator()
         {
-            iSalesPromotionService = ServiceFactory.getService() as ISalesPromotion;
-            iEnumService = ServiceFactory.getService() as IEnumService;
-            iStoreService = ServiceFactory.getService() as IStore;
-            iMemberTypeService = ServiceFactory.getService() as IMemberType;
-            iPartnerService = ServiceFactory.getService() as IPartnerService;
-            iInventoryService = ServiceFactory.getService() as IInventoryService;
-            iInventoryClassService = ServiceFactory.getService() as IInventoryClassService;
+            iSalesPromotionService = ServiceFactory.getService<ISalesPromotion>();
+            iEnumService = ServiceFactory.getService<IEnumService>();
+            iStoreService = ServiceFactory.getService<IStore>();
+            iMemberTypeService = ServiceFactory.getService<IMemberType>();
+            iPartnerService = ServiceFactory.getService<IPartnerService>();
+            iInventoryService = ServiceFactory.getService<IInventoryService>();
+            iInventoryClassService = ServiceFactory.getService<IInventoryClassService>();
         }
 
         /// <summary>
