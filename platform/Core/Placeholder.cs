@@ -1,0 +1,1 @@
+namespace Ufida.T.EAP.Aop { public static class Placeholder {} }
