@@ -1,1 +1,0 @@
-namespace Ufida.T.EAP.Aop { public static class Placeholder {} }

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Ufida.T.EAP.Logging;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.EAP.Aop
+{
+    /// <summary>
+    /// The service registry: returns the class in the program's loaded assemblies that implements the
+    /// service interface. A platform service that no class implements is answered by the stand-in.
+    /// </summary>
+    public static class ServiceFactory
+    {
+        private static readonly ConcurrentDictionary<Type, Type> Implementations = new ConcurrentDictionary<Type, Type>();
+        private static readonly ConcurrentDictionary<Type, object> Registered = new ConcurrentDictionary<Type, object>();
+        private static readonly ILog Log = LogManager.GetLogger("ServiceFactory");
+        private static bool binLoaded;
+
+        static ServiceFactory()
+        {
+            ServiceStandIn.Log = s => Log.Info(s);
+        }
+
+        public static T getService<T>()
+        {
+            return (T)getService(typeof(T));
+        }
+
+        /// <summary>The host:port form: services of the task service's host are published in this process too.</summary>
+        public static T getService<T>(CallParas paras)
+        {
+            return getService<T>();
+        }
+
+        public static object getService(Type serviceType)
+        {
+            object instance;
+            if (Registered.TryGetValue(serviceType, out instance)) return instance;
+            Type impl = Implementations.GetOrAdd(serviceType, FindImplementation);
+            if (impl != null) return Activator.CreateInstance(impl);
+            return serviceType.IsInterface ? ServiceStandIn.Create(serviceType) : null;
+        }
+
+        /// <summary>By name: the full name of a service interface or class.</summary>
+        public static object getService(string serviceName)
+        {
+            Type type = FindType(serviceName);
+            return type == null ? null : getService(type);
+        }
+
+        /// <summary>Lets a host or a test name the instance that answers a service.</summary>
+        public static void Register(Type serviceType, object instance)
+        {
+            if (instance == null) { object old; Registered.TryRemove(serviceType, out old); }
+            else Registered[serviceType] = instance;
+        }
+
+        /// <summary>The program's assemblies: those loaded, and every assembly of its bin folder.</summary>
+        public static IEnumerable<Assembly> ProgramAssemblies()
+        {
+            if (!binLoaded)
+            {
+                binLoaded = true;
+                string bin = AppDomain.CurrentDomain.RelativeSearchPath;
+                if (string.IsNullOrEmpty(bin)) bin = AppDomain.CurrentDomain.BaseDirectory;
+                foreach (string path in bin.Split(';').Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "Ufida.T.*.dll")))
+                {
+                    try { Assembly.Load(AssemblyName.GetAssemblyName(path)); }
+                    catch (Exception e) { Log.Warn("cannot load " + path, e); }
+                }
+            }
+            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic);
+        }
+
+        public static IEnumerable<Type> ProgramTypes()
+        {
+            foreach (Assembly assembly in ProgramAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); }
+                catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                foreach (Type t in types) yield return t;
+            }
+        }
+
+        public static Type FindType(string fullName)
+        {
+            return Type.GetType(fullName, false) ?? ProgramTypes().FirstOrDefault(t => t.FullName == fullName);
+        }
+
+        private static Type FindImplementation(Type serviceType)
+        {
+            if (!serviceType.IsInterface && !serviceType.IsAbstract) return serviceType;
+            return ProgramTypes()
+                .Where(t => t.IsClass && !t.IsAbstract && !t.ContainsGenericParameters && serviceType.IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                .OrderBy(t => t.Assembly.FullName).ThenBy(t => t.FullName)
+                .FirstOrDefault();
+        }
+    }
+
+    /// <summary>Where a service runs: host and port of another process of the program.</summary>
+    public class CallParas
+    {
+        public CallParas() { }
+        public CallParas(string host, int port) { Host = host; Port = port; }
+        public CallParas(string hostWithPort)
+        {
+            string[] parts = (hostWithPort ?? "").Split(':');
+            Host = parts[0];
+            if (parts.Length > 1) { int port; int.TryParse(parts[1], out port); Port = port; }
+        }
+        public string Host { get; set; }
+        public int Port { get; set; }
+    }
+}

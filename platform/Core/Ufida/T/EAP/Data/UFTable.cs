@@ -1,0 +1,35 @@
+using System;
+using System.Data;
+
+namespace Ufida.T.EAP.Data
+{
+    /// <summary>The platform's table: a DataTable with the name of the DTO it holds.</summary>
+    [Serializable]
+    public class UFTable
+    {
+        public UFTable() : this(new DataTable()) { }
+
+        public UFTable(DataTable table)
+        {
+            DataTable = table ?? new DataTable();
+        }
+
+        public DataTable DataTable { get; set; }
+
+        public string Name { get { return DataTable.TableName; } set { DataTable.TableName = value; } }
+
+        public string DtoName { get; set; }
+
+        public int Count { get { return DataTable.Rows.Count; } }
+
+        public DataRowCollection Rows { get { return DataTable.Rows; } }
+
+        public DataColumnCollection Columns { get { return DataTable.Columns; } }
+
+        public DataRow NewRow() { return DataTable.NewRow(); }
+
+        public void Clear() { DataTable.Clear(); }
+
+        public UFTable Clone() { return new UFTable(DataTable.Copy()) { DtoName = DtoName }; }
+    }
+}

@@ -1,0 +1,32 @@
+namespace Ufida.T.EAP.DataStruct.Context
+{
+    /// <summary>How the program is deployed and which product line it is (settings DeploymentType, ProductLine).</summary>
+    public class TPDeployment
+    {
+        public enum DeploymentType
+        {
+            Standard, MultiCompany, Cloud, Saas, SaaS, SWS, AutoRegistration, CLOUD_NODE, Client, DeploymentCentrealized,
+            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占
+        }
+
+        public enum ProductLine
+        {
+            Enterprise, NET, Cloud, Saas, CCPlus, CDP, CloySing, Dazh, Dec, DedicatedCloud, DedicatedCloudHost, GalvoRio,
+            GalvoRioCloud, ICloud, KSserver, Retail, SF
+        }
+    }
+
+    /// <summary>Special editions of the product (setting EditionType).</summary>
+    public enum SpecialEditionType
+    {
+        Standard, DigtalEdition, GalvorioActive, GrowUp, Logistics, PublicCloudExperience, SN, T3, T3Plus, UFIDAT6PLUS
+    }
+
+    /// <summary>The editions an account can be of.</summary>
+    public enum VersionTypeEnum
+    {
+        UFIDA_T_PLUS, UFIDA_T_PLUS_FLOW, UFIDA_T_MINI, UFIDA_T_ONLINE, A定制版, B标准版, CST中小型测试专业版, CST中小型测试大众版, CWT专业版,
+        CWT大众版, FlagShip, Free, GMT专业版, GMT预热版, JDE_05或9标准版, T10专业版, T1分析版, T3_6版, T3专业版, T3分析版, T6分析版,
+        TYHYC, U8CTP_150, VersionTypeEntGroupReal, VersionTypeEntReal
+    }
+}

@@ -1,0 +1,107 @@
+// Stand-in for SQL Server: runs the code's T-SQL on SQLite (Mono.Data.Sqlite), one database file
+// per data source name in a folder that a setting names. It rewrites only the T-SQL forms the jobs
+// hit and takes the SqlParameters the code builds, by name and value. Each new database file gets
+// the tables of the platform's schema files.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SqlClient;
+using System.IO;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace Ufida.T.Stubs
+{
+    public static class SqlStandIn
+    {
+        /// <summary>Folder of the database files.</summary>
+        public static string DataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+
+        /// <summary>The schema scripts applied to a new database file.</summary>
+        public static Func<IEnumerable<string>> Schema = () => new string[0];
+
+        private static readonly object Sync = new object();
+        private static readonly HashSet<string> Ready = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        public static string FileOf(string dsName)
+        {
+            return Path.Combine(DataFolder, dsName + ".db");
+        }
+
+        /// <summary>Opens the database of a data source, creating it with the schema when new.</summary>
+        public static DbConnection Open(string dsName)
+        {
+            string file = FileOf(dsName);
+            lock (Sync)
+            {
+                if (!Ready.Contains(file))
+                {
+                    Directory.CreateDirectory(DataFolder);
+                    using (SqliteConnection init = Connect(file))
+                    {
+                        foreach (string script in Schema())
+                        {
+                            using (SqliteCommand cmd = init.CreateCommand())
+                            {
+                                cmd.CommandText = script;
+                                cmd.ExecuteNonQuery();
+                            }
+                        }
+                    }
+                    Ready.Add(file);
+                }
+            }
+            return Connect(file);
+        }
+
+        private static SqliteConnection Connect(string file)
+        {
+            SqliteConnection cn = new SqliteConnection("Data Source=" + file + ";Version=3;BinaryGUID=False;Default Timeout=30");
+            cn.Open();
+            return cn;
+        }
+
+        /// <summary>Forgets which files are ready, e.g. after a test removed the folder.</summary>
+        public static void Reset()
+        {
+            lock (Sync) Ready.Clear();
+        }
+
+        private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
+        private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+
+        /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
+        public static string Translate(string sql)
+        {
+            string s = NoLock.Replace(sql, "");
+            s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            Match top = Top.Match(s);
+            if (top.Success)
+            {
+                s = top.Groups[1].Value + s.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[2].Value;
+            }
+            return s;
+        }
+
+        /// <summary>Hands the SqlParameters (or any IDataParameter) on to the SQLite command.</summary>
+        public static void AddParameters(DbCommand command, IEnumerable<IDataParameter> parameters)
+        {
+            if (parameters == null) return;
+            foreach (IDataParameter p in parameters)
+            {
+                if (p == null) continue;
+                string name = p.ParameterName.StartsWith("@") || p.ParameterName.StartsWith(":") ? p.ParameterName : "@" + p.ParameterName;
+                object value = p.Value ?? DBNull.Value;
+                if (value is Guid) value = value.ToString().ToUpperInvariant();
+                command.Parameters.Add(new SqliteParameter(name, value));
+            }
+        }
+    }
+}
