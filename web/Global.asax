@@ -1,5 +1,6 @@
 <%@ Application Language="C#" %>
 <%@ Import Namespace="System.Web.Http" %>
+<%@ Import Namespace="System.Web.Http.WebHost" %>
 <%@ Import Namespace="System.Web.Routing" %>
 <%@ Import Namespace="System.Web.SessionState" %>
 <script runat="server">
@@ -7,13 +8,18 @@
     void Application_Start(object sender, EventArgs e)
     {
         RouteTable.Routes.Ignore("api/v1/{*path}");
-        GlobalConfiguration.Configure(config => config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}"));
+        RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}").RouteHandler = new SessionRouteHandler();
+        GlobalConfiguration.Configuration.EnsureInitialized();
     }
 
-    // The controllers read the user's session (TPContext, SessionManager).
-    void Application_PostAuthorizeRequest(object sender, EventArgs e)
+    // The controllers read the user's session (TPContext, SessionManager): their handler asks for it.
+    class SessionRouteHandler : HttpControllerRouteHandler
     {
-        if (Request.AppRelativeCurrentExecutionFilePath.StartsWith("~/api/", StringComparison.OrdinalIgnoreCase))
-            Context.SetSessionStateBehavior(SessionStateBehavior.Required);
+        protected override IHttpHandler GetHttpHandler(RequestContext requestContext) { return new SessionControllerHandler(requestContext.RouteData); }
+    }
+
+    class SessionControllerHandler : HttpControllerHandler, IRequiresSessionState
+    {
+        public SessionControllerHandler(RouteData routeData) : base(routeData) { }
     }
 </script>

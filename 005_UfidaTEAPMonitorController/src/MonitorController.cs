@@ -235,7 +235,7 @@ namespace Ufida.T.EAP.Monitor.Controller
             catch(LoginedException e){
                 try
                 {
-                    new Portal().UnRegisterPage();
+                    new Portal.UIP.Portal().UnRegisterPage();
                     return new { Result = (bool)lm.CheckPassword(accNum, uer, ppp, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "browser", ""), Error = new { Code = 0, Msg = "OK" } } as object;
                 }
                 catch(Exception ex)
@@ -255,7 +255,7 @@ namespace Ufida.T.EAP.Monitor.Controller
             }
         }
         private object Invoke(string assemblyName,string className) {
-            string path = System.AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + "\\" + assemblyName;
+            string path = System.AppDomain.CurrentDomain.SetupInformation.PrivateBinPath + System.IO.Path.DirectorySeparatorChar + assemblyName;
             try
             {
                 Assembly ass = Assembly.LoadFrom(path);
