@@ -1,5 +1,7 @@
 <%@ Application Language="C#" %>
 <%@ Import Namespace="System.Web.Http" %>
+<%@ Import Namespace="System.Web.Http.Dispatcher" %>
+<%@ Import Namespace="Lanmeria.TP.Web.Http" %>
 <%@ Import Namespace="System.Web.Http.WebHost" %>
 <%@ Import Namespace="System.Web.Routing" %>
 <%@ Import Namespace="System.Web.SessionState" %>
@@ -9,6 +11,7 @@
     {
         RouteTable.Routes.Ignore("api/v1/{*path}");
         RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}").RouteHandler = new SessionRouteHandler();
+        GlobalConfiguration.Configuration.Services.Replace(typeof(IHttpControllerSelector), new TApiControllerSelector(GlobalConfiguration.Configuration));
         GlobalConfiguration.Configuration.EnsureInitialized();
     }
 

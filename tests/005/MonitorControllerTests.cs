@@ -4,6 +4,8 @@ using System.IO;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
+using Lanmeria.TP.Web.Http;
 using System.Web.SessionState;
 using Newtonsoft.Json.Linq;
 using Ufida.T.EAP.Aop;
@@ -56,6 +58,7 @@ namespace Ufida.T.EAP.Monitor.Tests
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpConfiguration config = new HttpConfiguration();
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
+            config.Services.Replace(typeof(IHttpControllerSelector), new TApiControllerSelector(config));
             try
             {
                 using (HttpClient client = new HttpClient(new HttpServer(config)))
