@@ -1,0 +1,16 @@
+using System;
+using System.Text;
+
+namespace Ufida.T.EAP.Aop.Encrypt
+{
+    public static class EncryptUtils
+    {
+        /// <summary>
+        /// Base64 解码为 UTF-8 文本
+        /// </summary>
+        public static string DecodeBase64(string text)
+        {
+            return Encoding.UTF8.GetString(Convert.FromBase64String(text));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ufida.T.SM.Interface
+{
+    public interface IAccountService
+    {
+        bool IsMultiOrgan();
+    }
+}
