@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
-using Ufida.T.EAP.CommonAttribute;
 using Ufida.T.EAP.CommonInterface.SystemManagement;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
@@ -591,7 +590,7 @@ namespace Ufida.T.EAP.Mutex.BE
                 //查看账套实体，账套中包含所有的账套id
                 if (!IsAdmin || ServerConstants.GetDeploymentType() != TPDeployment.DeploymentType.DeploymentCentrealized)
                 {
-                    List<String> list = UseFunctionLogCacheManager.GetFieldValue("acaa_Num", strWhere);
+                    IList<String> list = UseFunctionLogCacheManager.GetFieldValue("acaa_Num", strWhere);
                     foreach (string accNum in list)
                     {
                         if (accNum != "0")

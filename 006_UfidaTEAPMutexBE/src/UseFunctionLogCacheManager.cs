@@ -8,10 +8,9 @@ namespace Ufida.T.EAP.Mutex.BE
 
     using Aop;
     using Aop.Server;
-    using Aop.Util;
     using CommonInterface.SystemManagement;
     using DataStruct.Context;
-    using Ufida.T.EAP.DataStruct.Context.TPDeployment;
+    using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 
     using Ufida.T.SM.Interface;
     using Ufida.T.EAP.Cache.Interface;

@@ -11,8 +11,6 @@ using Ufida.T.EAP.Mutex.Interface;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.Util;
-using Ufida.T.EAP.Log;
 using Ufida.T.EAP.Mutex.DTO;
 
 using Ufida.T.EAP.Mutex.BE;

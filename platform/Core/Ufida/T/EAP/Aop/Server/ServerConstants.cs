@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.Platform;
 
@@ -24,6 +25,12 @@ namespace Ufida.T.EAP.Aop.Server
         public static TPDeployment.ProductLine GetProductlineType()
         {
             return (TPDeployment.ProductLine)Enum.Parse(typeof(TPDeployment.ProductLine), Settings.Get("ProductLine", "Enterprise"));
+        }
+
+        /// <summary>Whether a value carries SQL that could break out of the text it is put in.</summary>
+        public static bool BadWords(string value)
+        {
+            return value != null && Regex.IsMatch(value, @"'|;|--|/\*|\b(exec|execute|insert|delete|update|drop|truncate|declare)\b", RegexOptions.IgnoreCase);
         }
 
         public static SpecialEditionType GetEditionType()

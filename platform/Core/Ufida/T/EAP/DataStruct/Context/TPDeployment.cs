@@ -12,7 +12,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public enum ProductLine
         {
             Enterprise, NET, Cloud, Saas, CCPlus, CDP, CloySing, Dazh, Dec, DedicatedCloud, DedicatedCloudHost, GalvoRio,
-            GalvoRioCloud, ICloud, KSserver, Retail, SF
+            GalvoRioCloud, ICloud, KSserver, Retail, SF, YTSaas, BePlus
         }
     }
 

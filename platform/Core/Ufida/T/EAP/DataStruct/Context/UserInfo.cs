@@ -4,7 +4,7 @@ namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>The logged-in user and the account (data source) the user works in.</summary>
     [Serializable]
-    public class UserInfo
+    public class UserInfo : IUser
     {
         public UserInfo() { }
 
@@ -54,5 +54,6 @@ namespace Ufida.T.EAP.DataStruct.Context
         public int AccEnableYear { get; set; }
         public int AccEnablePeriod { get; set; }
         public VersionTypeEnum VersionType { get; set; }
+        public MarketOrg CurrentMarketOrg { get; set; }
     }
 }

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+
+namespace Ufida.T.EAP.CommonInterface.SystemManagement
+{
+    /// <summary>
+    /// 账套服务（plainest form）: the accounts are the rows of EAP_Account in the system data source;
+    /// this install serves one card, so every account is on the user's card.
+    /// </summary>
+    public class AccountManager : IAccount
+    {
+        private static DataTable Find(string where, params SqlParameter[] paras)
+        {
+            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName from EAP_Account" + where + " order by cAcc_Num", paras);
+            }
+            finally
+            {
+                session.close();
+            }
+        }
+
+        private static AccountStruct First(string where, object value)
+        {
+            DataTable dt = Find(where, new SqlParameter("@v", value));
+            if (dt.Rows.Count == 0)
+            {
+                return null;
+            }
+            DataRow dr = dt.Rows[0];
+            return new AccountStruct { AccountNum = Convert.ToString(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
+        }
+
+        public AccountStruct GetAccountByAccNum(string accNum)
+        {
+            return First(" where cAcc_Num=@v", accNum);
+        }
+
+        public AccountStruct GetAccountByDSName(string dsName)
+        {
+            return First(" where DsName=@v", dsName);
+        }
+
+        public string GetDsName(int accNum)
+        {
+            AccountStruct acc = First(" where cAcc_Num=@v", accNum);
+            return acc == null ? string.Empty : acc.DsName;
+        }
+
+        public List<Dictionary<string, object>> GetAccountsByCardNo(string cardNo, string cdKey)
+        {
+            List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();
+            foreach (DataRow dr in Find(string.Empty).Rows)
+            {
+                list.Add(new Dictionary<string, object> { { "cacc_num", dr["cAcc_Num"] }, { "dsname", dr["DsName"] } });
+            }
+            return list;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Ufida.T.EAP.DataStruct.Context;
+
+namespace Ufida.T.EAP.CommonInterface.SystemManagement
+{
+    /// <summary>
+    /// 账套服务；实现 AccountManager 读系统数据源的 EAP_Account
+    /// </summary>
+    public interface IAccount
+    {
+        AccountStruct GetAccountByAccNum(string accNum);
+        AccountStruct GetAccountByDSName(string dsName);
+        string GetDsName(int accNum);
+        List<Dictionary<string, object>> GetAccountsByCardNo(string cardNo, string cdKey);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ufida.T.EAP.DataStruct.Context
+{
+    /// <summary>账套：编号、名称、数据源</summary>
+    public class AccountStruct
+    {
+        public string AccountNum { get; set; }
+        public string AccountName { get; set; }
+        public string DsName { get; set; }
+    }
+}
