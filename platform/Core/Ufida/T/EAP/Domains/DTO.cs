@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
@@ -13,7 +14,8 @@ namespace Ufida.T.EAP.Domains
     public class DTO
     {
         private readonly HashSet<string> changedProperties = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, object> dynamicFields = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private ArrayList dynamicPropertyKeys = new ArrayList();
+        private ArrayList dynamicPropertyValues = new ArrayList();
 
         public DTOStatus DTOStatus { get; set; }
 
@@ -26,15 +28,23 @@ namespace Ufida.T.EAP.Domains
             if (DTOStatus == DTOStatus.Unchanged) DTOStatus = DTOStatus.Modified;
         }
 
+        /// <summary>Names of the user-defined (dynamic) fields; their values stand at the same index.</summary>
+        public ArrayList DynamicPropertyKeys { get { return dynamicPropertyKeys; } set { dynamicPropertyKeys = value; } }
+
+        public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
+
         public object GetDynamicFieldValue(string name)
         {
-            object value;
-            return dynamicFields.TryGetValue(name, out value) ? value : null;
+            int i = dynamicPropertyKeys.IndexOf(name);
+            return i < 0 ? null : dynamicPropertyValues[i];
         }
 
         public void SetDynamicFieldValue(string name, object value)
         {
-            dynamicFields[name] = value;
+            int i = dynamicPropertyKeys.IndexOf(name);
+            if (i >= 0) { dynamicPropertyValues[i] = value; return; }
+            dynamicPropertyKeys.Add(name);
+            dynamicPropertyValues.Add(value);
         }
     }
 
