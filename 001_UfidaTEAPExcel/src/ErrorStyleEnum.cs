@@ -16,6 +16,7 @@ namespace Ufida.T.EAP.Excel
         /// <summary>
         /// 信息，提示
         /// </summary>
-        Info
+        Info,
+        Undefined
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
+using Ufida.T.EAP.ErrorInfo;
 namespace Ufida.T.EAP.Excel
 {
     public class ExcelLibrary
@@ -822,7 +823,7 @@ namespace Ufida.T.EAP.Excel
                     if (dc.DataType == typeof(DateTime))
                     {
                         //判断空
-                        if (dr[dc] != null)
+                        if (dr[dc] != DBNull.Value)
                             ws.Cells[j, i].PutValue(Convert.ToDateTime(dr[dc]).ToString());
                     }
                     else

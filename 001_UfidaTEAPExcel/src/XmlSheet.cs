@@ -1068,9 +1068,7 @@ namespace Ufida.T.EAP.Excel
         {
             switch (type)
             {
-                // Only the exact spelling "TextLenth" maps to TextLength. Any other spelling falls
-                // through to the List default below.
-                case "TextLenth":
+                case "TextLength":
                     return ValidationType.TextLength;
                 case "List":
                     return ValidationType.List;
