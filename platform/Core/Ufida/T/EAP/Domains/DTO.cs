@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
@@ -12,29 +13,60 @@ namespace Ufida.T.EAP.Domains
     [Serializable]
     public class DTO
     {
-        private readonly HashSet<string> changedProperties = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, object> dynamicFields = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> changedProperties = new List<string>();
+        private object id;
+        private string name, code, ts;
 
         public DTOStatus DTOStatus { get; set; }
 
         public ICollection<string> ChangedProperties { get { return changedProperties; } }
 
+        /// <summary>The same list of changed properties, as the DTOs' Clone copies it.</summary>
+        public List<string> ChangedProperty { get { return changedProperties; } }
+
+        /// <summary>While false, ToChanged records nothing (Clone fills a copy this way).</summary>
+        public bool RecordChange { get; set; } = true;
+
+        public object ID { get { return id; } set { ToChanged("ID", id, value); id = value; } }
+        public string Name { get { return name; } set { ToChanged("Name", name, value); name = value; } }
+        public string Code { get { return code; } set { ToChanged("Code", code, value); code = value; } }
+        public string Ts { get { return ts; } set { ToChanged("Ts", ts, value); ts = value; } }
+
+        /// <summary>Dynamic fields: names and values at the same index.</summary>
+        public ArrayList DynamicPropertyKeys { get; } = new ArrayList();
+        public ArrayList DynamicPropertyValues { get; } = new ArrayList();
+
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {
-            if (Equals(oldValue, newValue)) return;
-            changedProperties.Add(propertyName);
+            if (!RecordChange || Equals(oldValue, newValue)) return;
+            if (!changedProperties.Exists(p => string.Equals(p, propertyName, StringComparison.OrdinalIgnoreCase)))
+                changedProperties.Add(propertyName);
             if (DTOStatus == DTOStatus.Unchanged) DTOStatus = DTOStatus.Modified;
+        }
+
+        public virtual object Clone()
+        {
+            return MemberwiseClone();
+        }
+
+        private int dynamicIndex(string name)
+        {
+            for (int i = 0; i < DynamicPropertyKeys.Count; i++)
+                if (string.Equals(DynamicPropertyKeys[i] as string, name, StringComparison.OrdinalIgnoreCase)) return i;
+            return -1;
         }
 
         public object GetDynamicFieldValue(string name)
         {
-            object value;
-            return dynamicFields.TryGetValue(name, out value) ? value : null;
+            int i = dynamicIndex(name);
+            return i < 0 ? null : DynamicPropertyValues[i];
         }
 
         public void SetDynamicFieldValue(string name, object value)
         {
-            dynamicFields[name] = value;
+            int i = dynamicIndex(name);
+            if (i < 0) { DynamicPropertyKeys.Add(name); DynamicPropertyValues.Add(value); }
+            else DynamicPropertyValues[i] = value;
         }
     }
 
