@@ -16,6 +16,8 @@ namespace Ufida.T.EAP.Domains
         private readonly List<string> changedProperties = new List<string>();
         private object id;
         private string name, code, ts;
+        private ArrayList dynamicPropertyKeys = new ArrayList();
+        private ArrayList dynamicPropertyValues = new ArrayList();
 
         public DTOStatus DTOStatus { get; set; }
 
@@ -32,10 +34,6 @@ namespace Ufida.T.EAP.Domains
         public string Code { get { return code; } set { ToChanged("Code", code, value); code = value; } }
         public string Ts { get { return ts; } set { ToChanged("Ts", ts, value); ts = value; } }
 
-        /// <summary>Dynamic fields: names and values at the same index.</summary>
-        public ArrayList DynamicPropertyKeys { get; } = new ArrayList();
-        public ArrayList DynamicPropertyValues { get; } = new ArrayList();
-
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {
             if (!RecordChange || Equals(oldValue, newValue)) return;
@@ -49,24 +47,23 @@ namespace Ufida.T.EAP.Domains
             return MemberwiseClone();
         }
 
-        private int dynamicIndex(string name)
-        {
-            for (int i = 0; i < DynamicPropertyKeys.Count; i++)
-                if (string.Equals(DynamicPropertyKeys[i] as string, name, StringComparison.OrdinalIgnoreCase)) return i;
-            return -1;
-        }
+        /// <summary>Names of the user-defined (dynamic) fields; their values stand at the same index.</summary>
+        public ArrayList DynamicPropertyKeys { get { return dynamicPropertyKeys; } set { dynamicPropertyKeys = value; } }
+
+        public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
 
         public object GetDynamicFieldValue(string name)
         {
-            int i = dynamicIndex(name);
-            return i < 0 ? null : DynamicPropertyValues[i];
+            int i = dynamicPropertyKeys.IndexOf(name);
+            return i < 0 ? null : dynamicPropertyValues[i];
         }
 
         public void SetDynamicFieldValue(string name, object value)
         {
-            int i = dynamicIndex(name);
-            if (i < 0) { DynamicPropertyKeys.Add(name); DynamicPropertyValues.Add(value); }
-            else DynamicPropertyValues[i] = value;
+            int i = dynamicPropertyKeys.IndexOf(name);
+            if (i >= 0) { dynamicPropertyValues[i] = value; return; }
+            dynamicPropertyKeys.Add(name);
+            dynamicPropertyValues.Add(value);
         }
     }
 
