@@ -13,7 +13,9 @@ namespace Ufida.T.EAP.Domains
     [Serializable]
     public class DTO
     {
-        private readonly HashSet<string> changedProperties = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> changedProperties = new List<string>();
+        private object id;
+        private string name, code, ts;
         private ArrayList dynamicPropertyKeys = new ArrayList();
         private ArrayList dynamicPropertyValues = new ArrayList();
 
@@ -21,11 +23,28 @@ namespace Ufida.T.EAP.Domains
 
         public ICollection<string> ChangedProperties { get { return changedProperties; } }
 
+        /// <summary>The same list of changed properties, as the DTOs' Clone copies it.</summary>
+        public List<string> ChangedProperty { get { return changedProperties; } }
+
+        /// <summary>While false, ToChanged records nothing (Clone fills a copy this way).</summary>
+        public bool RecordChange { get; set; } = true;
+
+        public object ID { get { return id; } set { ToChanged("ID", id, value); id = value; } }
+        public string Name { get { return name; } set { ToChanged("Name", name, value); name = value; } }
+        public string Code { get { return code; } set { ToChanged("Code", code, value); code = value; } }
+        public string Ts { get { return ts; } set { ToChanged("Ts", ts, value); ts = value; } }
+
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {
-            if (Equals(oldValue, newValue)) return;
-            changedProperties.Add(propertyName);
+            if (!RecordChange || Equals(oldValue, newValue)) return;
+            if (!changedProperties.Exists(p => string.Equals(p, propertyName, StringComparison.OrdinalIgnoreCase)))
+                changedProperties.Add(propertyName);
             if (DTOStatus == DTOStatus.Unchanged) DTOStatus = DTOStatus.Modified;
+        }
+
+        public virtual object Clone()
+        {
+            return MemberwiseClone();
         }
 
         /// <summary>Names of the user-defined (dynamic) fields; their values stand at the same index.</summary>
