@@ -1,0 +1,30 @@
+using System;
+using System.Reflection;
+
+namespace Ufida.T.EAP.Aop.Util
+{
+    /// <summary>
+    /// 服务信息：服务接口名称及实现类
+    /// </summary>
+    public class ServiceInfo
+    {
+        /// <summary>
+        /// 服务接口名称(Type.GetInterface可用)
+        /// </summary>
+        public string Name { get; set; }
+
+        public Type ServiceClassType { get; set; }
+    }
+
+    /// <summary>
+    /// 定位出的服务接口、实现类及方法
+    /// </summary>
+    public class ServiceReflectionInfo
+    {
+        public Type InterfaceType { get; set; }
+
+        public Type ServiceClassType { get; set; }
+
+        public MethodInfo MethodInfo { get; set; }
+    }
+}
