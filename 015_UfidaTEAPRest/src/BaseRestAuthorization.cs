@@ -8,7 +8,6 @@ namespace Ufida.T.EAP.Rest
     using System.Runtime.Remoting.Messaging;
     using System.Web;
     using Ufida.T.EAP.DataStruct;
-    using Ufida.T.EAP.Dog.Interface;
     using Ufida.T.EAP.ErrorInfo;
     using Ufida.T.EAP.Rest;
     using Ufida.T.SM.Login.DTO;

@@ -64,7 +64,7 @@ namespace Ufida.T.EAP.Rest
             }
             JToken token = JToken.Parse(api);
             this.RestContext.RestRender.IsMultil = token is JArray;
-            foreach (JObject call in token is JArray ? token.Children<JObject>() : new[] { (JObject)token })
+            foreach (JObject call in token is JArray ? token.Children<JObject>().ToArray() : new[] { (JObject)token })
             {
                 string method = (string)(call.GetValue("MethodName", StringComparison.OrdinalIgnoreCase) ?? call.GetValue("method", StringComparison.OrdinalIgnoreCase));
                 int index = method.LastIndexOf('.');

@@ -13,7 +13,7 @@ namespace Ufida.T.Platform
         public static string Get(string name, string defaultValue)
         {
             string value = null;
-            try { value = ConfigurationManager.AppSettings[name]; } catch (ConfigurationErrorsException) { }
+            try { value = ConfigurationManager.AppSettings[name]; } catch (Exception) { }
             if (string.IsNullOrEmpty(value)) value = Environment.GetEnvironmentVariable("TPLUS_" + name);
             return string.IsNullOrEmpty(value) ? defaultValue : value;
         }

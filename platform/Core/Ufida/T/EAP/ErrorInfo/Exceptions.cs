@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.ErrorInfo
 
         public string ErrorCode { get; set; }
 
-        public object OperatingValue { get; set; }
+        public string OperatingValue { get; set; }
 
         public string DetailMessage { get; set; }
     }
@@ -31,10 +31,10 @@ namespace Ufida.T.EAP.ErrorInfo
         public BusinessException(string errorCode, params object[] variables)
             : base(Text(errorCode, variables), errorCode, null)
         {
-            Variables = variables;
+            Variables = variables == null ? null : variables.Select(v => Convert.ToString(v)).ToList();
         }
 
-        public object[] Variables { get; set; }
+        public System.Collections.Generic.List<string> Variables { get; set; }
 
         private static string Text(string errorCode, object[] variables)
         {
@@ -71,6 +71,8 @@ namespace Ufida.T.EAP.ErrorInfo
         }
 
         public MutexMsgInfo MutexMessage { get; set; }
+
+        public MutexMsgInfo MutexMsg { get { return MutexMessage; } }
     }
 
     /// <summary>Who holds the function that excludes the one asked for.</summary>

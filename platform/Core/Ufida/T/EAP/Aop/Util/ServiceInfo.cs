@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 
 namespace Ufida.T.EAP.Aop.Util
 {
@@ -14,17 +13,5 @@ namespace Ufida.T.EAP.Aop.Util
         public string Name { get; set; }
 
         public Type ServiceClassType { get; set; }
-    }
-
-    /// <summary>
-    /// 定位出的服务接口、实现类及方法
-    /// </summary>
-    public class ServiceReflectionInfo
-    {
-        public Type InterfaceType { get; set; }
-
-        public Type ServiceClassType { get; set; }
-
-        public MethodInfo MethodInfo { get; set; }
     }
 }

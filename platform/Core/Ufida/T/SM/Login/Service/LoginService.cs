@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Concurrent;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.CommonInterface.SystemManagement;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.Login.DTO;
+using Ufida.T.SM.Login.Interface;
+
+namespace Ufida.T.SM.Login.Service
+{
+    /// <summary>
+    /// 登录服务（plain stand-in）：登录系统数据源eap_user中的用户，密码与表中所存的相同即可；
+    /// 已登录的令牌存于内存，令牌即会话号，登录时设置该会话的TPContext用户。
+    /// 同一用户同一账套已在别的令牌登录时抛LoginedException，ReLogin以新令牌顶掉旧的
+    /// </summary>
+    public class LoginService : ILogin
+    {
+        private static readonly ConcurrentDictionary<string, UserInfo> Logined = new ConcurrentDictionary<string, UserInfo>();
+        private static readonly ConcurrentDictionary<string, UserInfo> Pending = new ConcurrentDictionary<string, UserInfo>();
+
+        public bool IsLogined(string userName, string password, string accNum, string clientType, string token)
+        {
+            return token != null && Logined.ContainsKey(token);
+        }
+
+        public UserInfo SimulationLoginByAccNum(string userName, string password, string accNum, string clientType, string token, DateTime loginDate)
+        {
+            DBSession session = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource);
+            DataTable dt;
+            try
+            {
+                dt = session.findDataTable("select id,password from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
+            }
+            finally
+            {
+                session.close();
+            }
+            if (dt.Rows.Count == 0) throw new LoginException(LoginErrorType.UserNotExist, "用户不存在");
+            if (Convert.ToString(dt.Rows[0]["password"]) != (password ?? "")) throw new LoginException(LoginErrorType.PasswordError, "密码错误");
+            AccountStruct account = ServiceFactory.getService<IAccount>().GetAccountByAccNum(accNum);
+            UserInfo info = new UserInfo(userName, password, account == null ? DBSessionFactory.SystemDataSource : account.DsName, loginDate, accNum, loginDate.Year, loginDate.Month)
+            {
+                UserID = Convert.ToString(dt.Rows[0]["id"]),
+                ClientType = clientType,
+                SessionID = token
+            };
+            if (Logined.Values.Any(u => u.UserName == userName && u.AccountNum == accNum && u.SessionID != token))
+            {
+                Pending[token] = info;
+                throw new LoginedException("用户已在别处登录");
+            }
+            Register(info);
+            return info;
+        }
+
+        public void ReLogin(string accNum, string userName, string token)
+        {
+            UserInfo info;
+            if (!Pending.TryRemove(token ?? "", out info)) throw new LoginException(LoginErrorType.UserNotExist, "没有待重新登录的用户");
+            foreach (UserInfo old in Logined.Values.Where(u => u.UserName == info.UserName && u.AccountNum == info.AccountNum).ToList())
+            {
+                UnRegister(old.SessionID, old.ClientType);
+            }
+            Register(info);
+        }
+
+        public void UnRegister(string token, string clientType)
+        {
+            UserInfo old;
+            Logined.TryRemove(token ?? "", out old);
+            SessionManager.ClearSessionByID(token);
+        }
+
+        private static void Register(UserInfo info)
+        {
+            Logined[info.SessionID] = info;
+            CallContext.SetData(SessionManager.SessionSlot, info.SessionID);
+            TPContext.Current.SetUser(info);
+        }
+    }
+}
