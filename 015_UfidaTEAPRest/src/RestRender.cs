@@ -3,14 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
+using Newtonsoft.Json.Linq;
 using Ufida.T.EAP.ErrorInfo;
 
 namespace Ufida.T.EAP.Rest
 {
     /// <summary>
-    /// 缺省(非v1)结果展现：成功为{"Value":结果}，失败以状态码999返回{"Error":{Code,Message,Detail,exDetail}}，
-    /// 复合结果为{"Ret":[...]}；有callback参数时以JSONP输出
+    /// 缺省(非v1)结果展现：成功为{"Value":结果}，失败以状态码999返回{"Error":{Code,Message,Detail,exDetail,Data}}，
+    /// 复合结果为{"Ret":[...]}；callback参数为合法函数名时以JSONP输出
     /// </summary>
     public class RestRender : IRestRender
     {
@@ -49,7 +51,7 @@ namespace Ufida.T.EAP.Rest
                 }
                 content = RestSerializer.Serialize(this.IsMultil ? new { Ret = _contents } : _contents[0]);
                 string callback = context.Request["callback"];
-                if (!string.IsNullOrEmpty(callback))
+                if (callback != null && Regex.IsMatch(callback, @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*$"))
                 {
                     content = string.Format("{0}({1})", callback, content);
                 }
@@ -97,7 +99,10 @@ namespace Ufida.T.EAP.Rest
             }
             _hasError = true;
             this.StatusCode = 999;
-            _contents.Add(new Dictionary<string, object> { { "Error", restEx.GetRenderContent() } });
+            // RestCaller读取Error.Code及Error.Data(如EXSM0004的令牌)
+            JObject error = JObject.FromObject(restEx.GetRenderContent());
+            error["Data"] = error["Detail"];
+            _contents.Add(new Dictionary<string, object> { { "Error", error } });
             LogHelper.Error(ex);
         }
     }

@@ -1,17 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Ufida.T.EAP.DataStruct.Context;
 
 namespace Ufida.T.EAP.Rest
 {
     /// <summary>
     /// 缺省请求解析器：表单/查询参数Api为调用JSON {"MethodName":"lanmeria.EAP.Xxx.Method","Args":{...}}（或method），
     /// 数组为批量调用；无Api为连通性测试；lanmeria.Authorization.GetToken/Logout/ReLogin为授权调用。
-    /// 授权头：Authorization: basic base64(用户:密码:账套号:登录日期) 或 token 令牌
+    /// 授权头：Authorization: basic base64(用户:密码:账套号:登录日期) 或 token 令牌；无授权头而页面会话已登录为本地会话调用
     /// </summary>
     public class RestRequestParser : IRestRequestParser
     {
@@ -29,6 +31,8 @@ namespace Ufida.T.EAP.Rest
         public void Parse()
         {
             HttpRequest request = this.Context.Request;
+            // 会话号不能沿用本线程上一个请求的
+            CallContext.FreeNamedDataSlot("c_u_i_d");
             this.RestContext = new RestContext();
             this.RestContext.RestRender = CreateRender();
             this.RestContext.BaseInfo = new RestContextBaseInfo
@@ -37,7 +41,7 @@ namespace Ufida.T.EAP.Rest
                 IsDebug = request["IsDebug"] == "1",
                 Format = "json",
                 FromIP = request.UserHostAddress ?? "",
-                IsLocalSessionCall = IsLocalSession()
+                IsLocalSessionCall = string.IsNullOrEmpty(request.Headers["Authorization"]) && TPContext.Current.User != null
             };
             this.RestContext.AuthorizationInfo = ParseAuthorization(request.Headers["Authorization"]);
             this.RestContext.CallInfos = ParseCallInfos();
@@ -46,11 +50,6 @@ namespace Ufida.T.EAP.Rest
         protected virtual IRestRender CreateRender()
         {
             return new RestRender();
-        }
-
-        protected virtual bool IsLocalSession()
-        {
-            return false;
         }
 
         protected virtual List<RestContextCallInfo> ParseCallInfos()
