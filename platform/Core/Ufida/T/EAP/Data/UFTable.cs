@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Data;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Data
 {
@@ -31,5 +33,11 @@ namespace Ufida.T.EAP.Data
         public void Clear() { DataTable.Clear(); }
 
         public UFTable Clone() { return new UFTable(DataTable.Copy()) { DtoName = DtoName }; }
+
+        /// <summary>The rows as DTOs of the type of dto, with their details down to level.</summary>
+        public IList getDTOs(DTO dto, int level = 0)
+        {
+            return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
+        }
     }
 }

@@ -1,0 +1,412 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.EAP.Domains
+{
+    /// <summary>
+    /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
+    /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
+    /// table, whose column "id"+parent DTO name holds the parent's ID. In OQL the DTO name is the alias
+    /// of its table and each reference on a path a left join: "InventoryDTO.Unit.Name" →
+    /// "InventoryDTO_Unit.Name". Runs on the given session, else on getDBSession() of each call.
+    /// </summary>
+    public class DTOPersister : IDisposable
+    {
+        private static readonly Regex PathRx = new Regex(@"'(?:[^']|'')*'|(?<![\w.\]@#])\[?[A-Za-z_]\w*\]?(?:\.\[?[A-Za-z_]\w*\]?)+");
+        private readonly DBSession session;
+
+        public DTOPersister() { }
+
+        public DTOPersister(DBSession session)
+        {
+            this.session = session;
+        }
+
+        protected DBSession Session { get { return session ?? DBSessionFactory.getDBSession(); } }
+
+        public static int GetCount(DTO dto, string whereOql)
+        {
+            return new NewDTOPersister().GetCount(dto, whereOql);
+        }
+
+        public void Dispose() { }
+
+        #region 查询
+        public string GetSearchSql(DTO dto, OqlCommand cmd)
+        {
+            Type type = dto.GetType();
+            List<string> joins = new List<string>();
+            string select = cmd.SelectOql;
+            if (string.IsNullOrWhiteSpace(select))
+                select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type.Name, cmd.OPathStr);
+            if (cmd.NeedParseSelectOql) select = Parse(type, select, joins);
+            string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql, joins) : cmd.WhereOql;
+            cmd.ParsedSelectSql = "select " + (cmd.Distinct ? "distinct " : "") + select;
+            cmd.ParsedFromSql = " from " + TableAttribute.Of(type) + " as " + type.Name + string.Concat(joins);
+            cmd.ParsedWhereSql = string.IsNullOrWhiteSpace(where) ? "" : (Regex.IsMatch(where, @"^\s*order\s+by\b", RegexOptions.IgnoreCase) ? " " : " where ") + where;
+            return cmd.ParsedSelectSql + cmd.ParsedFromSql + cmd.ParsedWhereSql;
+        }
+
+        public UFTable SearchTable(DTO dto, OqlCommand cmd)
+        {
+            return new UFTable(Session.findDataTable(GetSearchSql(dto, cmd))) { DtoName = dto.GetType().Name };
+        }
+
+        /// <summary>Page currentPage (from 0) of pageSize rows; totalCount rows in totalPage pages.</summary>
+        public UFTable SearchTablePage(out int totalCount, out int totalPage, int currentPage, int pageSize, DTO dto, OqlCommand cmd)
+        {
+            string sql = GetSearchSql(dto, cmd);
+            DBSession db = Session;
+            totalCount = Convert.ToInt32(db.findValue("select count(*) from (" + sql + ") as t"));
+            totalPage = pageSize > 0 ? (totalCount + pageSize - 1) / pageSize : 1;
+            if (pageSize > 0) sql += " limit " + pageSize + " offset " + Math.Max(currentPage, 0) * pageSize;
+            return new UFTable(db.findDataTable(sql)) { DtoName = dto.GetType().Name };
+        }
+
+        public IList Search(DTO dto, OqlCommand cmd)
+        {
+            return ToDTOs(SearchTable(dto, cmd).DataTable, dto, cmd.StandardLevel, cmd);
+        }
+
+        public IList SearchPage(out int totalCount, out int totalPage, int currentPage, int pageSize, DTO dto, OqlCommand cmd)
+        {
+            return ToDTOs(SearchTablePage(out totalCount, out totalPage, currentPage, pageSize, dto, cmd).DataTable, dto, cmd.StandardLevel, cmd);
+        }
+
+        public DTO GetFirst(out int count, DTO dto, OqlCommand cmd)
+        {
+            IList list = Search(dto, cmd);
+            count = list.Count;
+            return count > 0 ? (DTO)list[0] : null;
+        }
+
+        public DTO SearchByID(DTO dto, object id)
+        {
+            return SearchByID(dto, id, new OqlCommand());
+        }
+
+        public DTO SearchByID(DTO dto, object id, OqlCommand cmd)
+        {
+            return SearchBy(dto, "ID", id, cmd);
+        }
+
+        public DTO SearchByCode(DTO dto, string code)
+        {
+            return SearchBy(dto, "Code", code, new OqlCommand());
+        }
+
+        private DTO SearchBy(DTO dto, string column, object value, OqlCommand cmd)
+        {
+            OqlCommand by = new OqlCommand(cmd.SelectOql, dto.GetType().Name + "." + column + "=@value") { OPathStr = cmd.OPathStr };
+            DataTable table = Session.findDataTable(GetSearchSql(dto, by), new SqlParameter("@value", value));
+            IList list = ToDTOs(table, dto, cmd.StandardLevel, cmd);
+            return list.Count > 0 ? (DTO)list[0] : null;
+        }
+
+        protected int Count(DTO dto, string whereOql)
+        {
+            OqlCommand cmd = new OqlCommand(null, whereOql);
+            GetSearchSql(dto, cmd);
+            return Convert.ToInt32(Session.findValue("select count(*)" + cmd.ParsedFromSql + cmd.ParsedWhereSql));
+        }
+
+        /// <summary>Whether another stored DTO has the values of the fields OPathStr lists.</summary>
+        public bool CheckUnqueForCreate(DTO dto, OqlCommand cmd)
+        {
+            return Unique(dto, cmd, false);
+        }
+
+        public bool CheckUnqueForUpdate(DTO dto, OqlCommand cmd)
+        {
+            return Unique(dto, cmd, true);
+        }
+
+        private bool Unique(DTO dto, OqlCommand cmd, bool update)
+        {
+            Type type = dto.GetType();
+            List<SqlParameter> ps = new List<SqlParameter>();
+            string where = update ? type.Name + ".id<>@id" : "1=1";
+            if (update) ps.Add(new SqlParameter("@id", dto.ID));
+            foreach (string field in cmd.OPathStr.Split(','))
+            {
+                string name = field.Trim();
+                PropertyInfo p = Property(type, name);
+                PropertyInfo r = p == null && name.StartsWith("id", StringComparison.OrdinalIgnoreCase) ? Property(type, name.Substring(2)) : null;
+                object value = p != null ? p.GetValue(dto, null) : r != null && r.GetValue(dto, null) != null ? ((DTO)r.GetValue(dto, null)).ID : null;
+                ps.Add(new SqlParameter("@p" + ps.Count, value ?? DBNull.Value));
+                where += " and " + type.Name + "." + name + (value == null ? " is null" : "=@p" + (ps.Count - 1));
+            }
+            OqlCommand by = new OqlCommand(null, where);
+            GetSearchSql(dto, by);
+            return Convert.ToInt32(Session.findValue("select count(*)" + by.ParsedFromSql + by.ParsedWhereSql, ps.ToArray())) > 0;
+        }
+
+        /// <summary>Whether the stored DTO's ts differs from ts (it was changed since ts was read).</summary>
+        public bool IsChangeTest(DTO dto, string ts)
+        {
+            object stored = Session.findValue("select ts from " + TableAttribute.Of(dto.GetType()) + " where id=@id", new SqlParameter("@id", dto.ID));
+            return !string.Equals(Convert.ToString(stored, CultureInfo.InvariantCulture), ts);
+        }
+        #endregion
+
+        #region 保存
+        public void SaveDto(DTO dto)
+        {
+            Save(dto, null, null, false, false);
+        }
+
+        public void SaveMultilayer(DTO dto)
+        {
+            Save(dto, null, null, true, false);
+        }
+
+        public void SaveMultilayer(DTO dto, OqlCommand cmd)
+        {
+            Save(dto, null, null, true, cmd.CheckExist);
+        }
+
+        public void Create(DTO dto)
+        {
+            dto.DTOStatus = DTOStatus.New;
+            Save(dto, null, null, false, false);
+        }
+
+        public void Update(DTO dto)
+        {
+            dto.DTOStatus = DTOStatus.Modified;
+            Save(dto, null, null, false, false);
+        }
+
+        /// <summary>Deletes the DTO and the rows of its details.</summary>
+        public void Delete(DTO dto)
+        {
+            Type type = dto.GetType();
+            DBSession db = Session;
+            foreach (PropertyInfo p in Properties(type))
+            {
+                Type item = DetailType(p);
+                if (item != null && Columns(db, TableAttribute.Of(item)).Contains("id" + type.Name))
+                    db.executeNonQuery("delete from " + TableAttribute.Of(item) + " where id" + type.Name + "=@id", new SqlParameter("@id", dto.ID));
+            }
+            db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
+        }
+
+        private void Save(DTO dto, string link, object parentId, bool deep, bool checkExist)
+        {
+            Type type = dto.GetType();
+            string table = TableAttribute.Of(type);
+            DBSession db = Session;
+            DTOStatus status = dto.DTOStatus;
+            if (status == DTOStatus.Deleted)
+            {
+                Delete(dto);
+                return;
+            }
+            if (checkExist && status == DTOStatus.New && dto.ID != null
+                && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0)
+                status = DTOStatus.Modified;
+            if (status == DTOStatus.New && dto.ID == null)
+                dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
+            HashSet<string> columns = Columns(db, table);
+            Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            foreach (PropertyInfo p in Properties(type))
+            {
+                string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : null;
+                if (column == null || !columns.Contains(column)) continue;
+                object value = p.GetValue(dto, null);
+                if (value is DTO) value = ((DTO)value).ID;
+                if (value != null || !values.ContainsKey(column)) values[column] = value;
+            }
+            if (link != null && columns.Contains(link)) values[link] = parentId;
+            List<SqlParameter> ps = values.Select((v, i) => new SqlParameter("@p" + i, v.Value ?? DBNull.Value)).ToList();
+            List<string> names = values.Keys.ToList();
+            if (status == DTOStatus.New)
+                db.executeNonQuery("insert into " + table + " ([" + string.Join("],[", names) + "]) values (" + string.Join(",", ps.Select(p => p.ParameterName)) + ")", ps.ToArray());
+            else if (status == DTOStatus.Modified)
+            {
+                ps.Add(new SqlParameter("@id", dto.ID));
+                db.executeNonQuery("update " + table + " set " + string.Join(",", names.Select((n, i) => "[" + n + "]=@p" + i).Where((s, i) => !names[i].Equals("id", StringComparison.OrdinalIgnoreCase))) + " where id=@id", ps.ToArray());
+            }
+            dto.DTOStatus = DTOStatus.Unchanged;
+            dto.ChangedProperties.Clear();
+            if (!deep) return;
+            foreach (PropertyInfo p in Properties(type))
+            {
+                IList details = DetailType(p) != null ? p.GetValue(dto, null) as IList : null;
+                if (details == null) continue;
+                foreach (DTO detail in details.Cast<DTO>().ToList())
+                    Save(detail, "id" + type.Name, dto.ID, true, checkExist);
+            }
+        }
+        #endregion
+
+        #region OQL 与 DTO
+        /// <summary>"ID,Unit.{Code,Name}" → "Root.ID,Root.Unit.Code as Unit_Code,Root.Unit.Name as Unit_Name".</summary>
+        private static string OPaths(string root, string paths)
+        {
+            List<string> list = new List<string>();
+            foreach (Match m in Regex.Matches(paths, @"([^,{}]*)\{([^}]*)\}|[^,{}]+"))
+            {
+                IEnumerable<string> parts = m.Groups[2].Success ? m.Groups[2].Value.Split(',').Select(s => m.Groups[1].Value + s.Trim()) : new[] { m.Value.Trim() };
+                foreach (string part in parts.Where(s => s.Length > 0))
+                {
+                    string path = part.StartsWith(root + ".", StringComparison.OrdinalIgnoreCase) ? part.Substring(root.Length + 1) : part;
+                    list.Add(root + "." + path + (path.Contains('.') ? " as " + path.Replace('.', '_') : ""));
+                }
+            }
+            return string.Join(",", list);
+        }
+
+        /// <summary>Turns the property paths of the OQL into columns of the DTO's table and its joins.</summary>
+        private static string Parse(Type root, string oql, List<string> joins)
+        {
+            if (string.IsNullOrEmpty(oql)) return oql;
+            return PathRx.Replace(oql, m =>
+            {
+                if (m.Value[0] == '\'') return m.Value;
+                string[] segments = m.Value.Replace("[", "").Replace("]", "").Split('.');
+                string alias = root.Name;
+                Type type = root;
+                for (int i = segments[0].Equals(root.Name, StringComparison.OrdinalIgnoreCase) ? 1 : 0; i < segments.Length - 1; i++)
+                {
+                    PropertyInfo p = Property(type, segments[i]);
+                    if (p == null || !IsReference(p)) return m.Value;
+                    string next = alias + "_" + p.Name;
+                    string join = " left join " + TableAttribute.Of(p.PropertyType) + " as " + next + " on " + next + ".id=" + alias + ".id" + p.Name;
+                    if (!joins.Contains(join)) joins.Add(join);
+                    alias = next;
+                    type = p.PropertyType;
+                }
+                return alias + "." + segments[segments.Length - 1];
+            });
+        }
+
+        /// <summary>The rows as DTOs of the type of dto; down to level they bring their details (and references).</summary>
+        internal IList ToDTOs(DataTable table, DTO dto, int level, OqlCommand cmd)
+        {
+            ArrayList list = new ArrayList();
+            foreach (DataRow row in table.Rows) list.Add(Fill(row, dto.GetType(), level, cmd));
+            return list;
+        }
+
+        private DTO Fill(DataRow row, Type type, int level, OqlCommand cmd)
+        {
+            DTO dto = (DTO)Activator.CreateInstance(type);
+            foreach (PropertyInfo p in Properties(type).Where(p => p.CanWrite && IsScalar(p.PropertyType)))
+            {
+                object value = Value(row, p.Name);
+                if (value != null) p.SetValue(dto, ToType(value, p.PropertyType), null);
+            }
+            foreach (PropertyInfo p in Properties(type).Where(p => p.CanWrite && !IsScalar(p.PropertyType)))
+            {
+                if (IsReference(p))
+                {
+                    object id = Value(row, "id" + p.Name) ?? Value(row, p.Name + "_ID");
+                    if (id == null) continue;
+                    DTO reference = cmd.IncludeAssociation && level > 0 ? SearchByID((DTO)Activator.CreateInstance(p.PropertyType), id, new OqlCommand { StandardLevel = level - 1, IncludeAssociation = true }) : null;
+                    if (reference == null)
+                    {
+                        reference = (DTO)Activator.CreateInstance(p.PropertyType);
+                        reference.ID = id;
+                        foreach (DataColumn c in row.Table.Columns)
+                        {
+                            PropertyInfo rp = c.ColumnName.StartsWith(p.Name + "_", StringComparison.OrdinalIgnoreCase) ? Property(p.PropertyType, c.ColumnName.Substring(p.Name.Length + 1)) : null;
+                            if (rp != null && rp.CanWrite && IsScalar(rp.PropertyType) && row[c] != DBNull.Value) rp.SetValue(reference, ToType(row[c], rp.PropertyType), null);
+                        }
+                        reference.DTOStatus = DTOStatus.Unchanged;
+                        reference.ChangedProperties.Clear();
+                    }
+                    p.SetValue(dto, reference, null);
+                }
+                else if (level > 0 && cmd.IncludeDetail && cmd.WithDetailData && DetailType(p) != null && dto.ID != null)
+                {
+                    Type item = DetailType(p);
+                    if (!Columns(Session, TableAttribute.Of(item)).Contains("id" + type.Name)) continue;
+                    OqlCommand sub = new OqlCommand(null, item.Name + ".id" + type.Name + "=@id") { StandardLevel = level - 1, IncludeAssociation = cmd.IncludeAssociation };
+                    DTO sample = (DTO)Activator.CreateInstance(item);
+                    IList details = ToDTOs(Session.findDataTable(GetSearchSql(sample, sub), new SqlParameter("@id", dto.ID)), sample, level - 1, sub);
+                    IList target = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+                    if (!p.PropertyType.IsAssignableFrom(target.GetType())) target = p.GetValue(dto, null) as IList;
+                    if (target == null) continue;
+                    foreach (object d in details) target.Add(d);
+                    if (target != p.GetValue(dto, null)) p.SetValue(dto, target, null);
+                }
+            }
+            dto.DTOStatus = DTOStatus.Unchanged;
+            dto.ChangedProperties.Clear();
+            return dto;
+        }
+
+        private static object Value(DataRow row, string column)
+        {
+            return row.Table.Columns.Contains(column) && row[column] != DBNull.Value ? row[column] : null;
+        }
+
+        private static object ToType(object value, Type type)
+        {
+            Type t = Nullable.GetUnderlyingType(type) ?? type;
+            if (t.IsInstanceOfType(value)) return value;
+            if (t.IsEnum) return Enum.ToObject(t, Convert.ToInt64(value));
+            if (t == typeof(Guid)) return new Guid(value.ToString());
+            return Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
+        }
+
+        private static HashSet<string> Columns(DBSession db, string table)
+        {
+            HashSet<string> set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                foreach (DataColumn c in db.findDataTable("select * from " + table + " where 1=0").Columns) set.Add(c.ColumnName);
+            }
+            catch (Exception)
+            {
+                // 没有这张表：没有列
+            }
+            return set;
+        }
+
+        /// <summary>The public properties, the one of the most derived class where a name is declared twice.</summary>
+        private static IEnumerable<PropertyInfo> Properties(Type type)
+        {
+            HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
+                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    if (p.GetIndexParameters().Length == 0 && p.CanRead && seen.Add(p.Name)) yield return p;
+        }
+
+        private static PropertyInfo Property(Type type, string name)
+        {
+            return Properties(type).FirstOrDefault(p => p.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        private static bool IsReference(PropertyInfo p)
+        {
+            return typeof(DTO).IsAssignableFrom(p.PropertyType);
+        }
+
+        private static bool IsScalar(Type type)
+        {
+            Type t = Nullable.GetUnderlyingType(type) ?? type;
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(Guid) || t == typeof(object);
+        }
+
+        /// <summary>The DTO type of a list of details (IList&lt;T&gt;, List&lt;T&gt;), else null.</summary>
+        private static Type DetailType(PropertyInfo p)
+        {
+            Type list = p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(IList<>) ? p.PropertyType
+                : p.PropertyType.GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IList<>));
+            Type item = list != null ? list.GetGenericArguments()[0] : null;
+            return item != null && typeof(DTO).IsAssignableFrom(item) ? item : null;
+        }
+        #endregion
+    }
+}

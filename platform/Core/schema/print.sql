@@ -1,0 +1,7 @@
+-- 打印 (folder 009): directories, options, templates, settings, per-user settings, print log.
+CREATE TABLE IF NOT EXISTS eap_printdir (id INTEGER PRIMARY KEY, code TEXT, name TEXT, SolutionType INTEGER);
+CREATE TABLE IF NOT EXISTS eap_printoption (id INTEGER PRIMARY KEY, code TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS eap_printtemplate (id INTEGER PRIMARY KEY, code TEXT, name TEXT, title TEXT, IdPrintDir INTEGER, templateType TEXT);
+CREATE TABLE IF NOT EXISTS eap_printsetting (id INTEGER PRIMARY KEY, code TEXT, name TEXT, PrintAllPage INTEGER, PrintPageRange TEXT, PageCopies INTEGER, PageVouchers INTEGER, PrintSeparator INTEGER, CopiesSpacing INTEGER, Collated INTEGER, DynPropertyString TEXT);
+CREATE TABLE IF NOT EXISTS eap_printbussetting (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, UserId TEXT, TemplateId TEXT, PrintDirName TEXT, ClientName TEXT, PrinterName TEXT, PrintPageRange TEXT, Printpaper TEXT, Margin TEXT, BarcodeType TEXT, LabelSpacings TEXT, SetUrl TEXT, PrintCfgJson TEXT, PrintClass TEXT, DynPropertyString TEXT, PageCopies INTEGER, PrintAllPage INTEGER, PrintType INTEGER, PrintDirection INTEGER, CopiesSpacing INTEGER, PrintSeparator INTEGER, Collated INTEGER, PrintNum INTEGER, PageVouchers INTEGER, RowsAdaptive INTEGER, FillBlankRows INTEGER, FixRows INTEGER, PerRows INTEGER, NumRows INTEGER, AutoRows INTEGER);
+CREATE TABLE IF NOT EXISTS eap_printLog (id INTEGER PRIMARY KEY, voucherId TEXT);
