@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum DTOStatus { New, Unchanged, Modified, Deleted }
+    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -20,6 +20,9 @@ namespace Ufida.T.EAP.Domains
         private ArrayList dynamicPropertyValues = new ArrayList();
 
         public DTOStatus DTOStatus { get; set; }
+
+        /// <summary>The same status, by the name the BE/BP code sets it before saving.</summary>
+        public DTOStatus Status { get { return DTOStatus; } set { DTOStatus = value; } }
 
         public ICollection<string> ChangedProperties { get { return changedProperties; } }
 

@@ -16,12 +16,14 @@ namespace Ufida.T.EAP.Domains
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
     /// table, whose column "id"+parent DTO name holds the parent's ID. In OQL the DTO name is the alias
-    /// of its table and each reference on a path a left join: "InventoryDTO.Unit.Name" →
-    /// "InventoryDTO_Unit.Name". Runs on the given session, else on getDBSession() of each call.
+    /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
+    /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)". Runs on the given session, else on
+    /// getDBSession() of each call.
     /// </summary>
     public class DTOPersister : IDisposable
     {
         private static readonly Regex PathRx = new Regex(@"'(?:[^']|'')*'|(?<![\w.\]@#])\[?[A-Za-z_]\w*\]?(?:\.\[?[A-Za-z_]\w*\]?)+");
+        private static readonly string[] BaseColumns = { "ID", "Code", "Name", "Ts" };
         private readonly DBSession session;
 
         public DTOPersister() { }
@@ -44,14 +46,13 @@ namespace Ufida.T.EAP.Domains
         public string GetSearchSql(DTO dto, OqlCommand cmd)
         {
             Type type = dto.GetType();
-            List<string> joins = new List<string>();
             string select = cmd.SelectOql;
             if (string.IsNullOrWhiteSpace(select))
                 select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type.Name, cmd.OPathStr);
-            if (cmd.NeedParseSelectOql) select = Parse(type, select, joins);
-            string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql, joins) : cmd.WhereOql;
+            if (cmd.NeedParseSelectOql) select = Parse(type, select);
+            string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql) : cmd.WhereOql;
             cmd.ParsedSelectSql = "select " + (cmd.Distinct ? "distinct " : "") + select;
-            cmd.ParsedFromSql = " from " + TableAttribute.Of(type) + " as " + type.Name + string.Concat(joins);
+            cmd.ParsedFromSql = " from " + TableAttribute.Of(type) + " as " + type.Name;
             cmd.ParsedWhereSql = string.IsNullOrWhiteSpace(where) ? "" : (Regex.IsMatch(where, @"^\s*order\s+by\b", RegexOptions.IgnoreCase) ? " " : " where ") + where;
             return cmd.ParsedSelectSql + cmd.ParsedFromSql + cmd.ParsedWhereSql;
         }
@@ -154,7 +155,7 @@ namespace Ufida.T.EAP.Domains
         public bool IsChangeTest(DTO dto, string ts)
         {
             object stored = Session.findValue("select ts from " + TableAttribute.Of(dto.GetType()) + " where id=@id", new SqlParameter("@id", dto.ID));
-            return !string.Equals(Convert.ToString(stored, CultureInfo.InvariantCulture), ts);
+            return Convert.ToString(stored, CultureInfo.InvariantCulture) != (ts ?? "");
         }
         #endregion
 
@@ -266,27 +267,25 @@ namespace Ufida.T.EAP.Domains
             return string.Join(",", list);
         }
 
-        /// <summary>Turns the property paths of the OQL into columns of the DTO's table and its joins.</summary>
-        private static string Parse(Type root, string oql, List<string> joins)
+        /// <summary>Turns the property paths of the OQL into columns of the DTO's table (a reference's column: a subquery on its table).</summary>
+        private static string Parse(Type root, string oql)
         {
             if (string.IsNullOrEmpty(oql)) return oql;
             return PathRx.Replace(oql, m =>
             {
                 if (m.Value[0] == '\'') return m.Value;
                 string[] segments = m.Value.Replace("[", "").Replace("]", "").Split('.');
-                string alias = root.Name;
+                string id = null;
                 Type type = root;
                 for (int i = segments[0].Equals(root.Name, StringComparison.OrdinalIgnoreCase) ? 1 : 0; i < segments.Length - 1; i++)
                 {
                     PropertyInfo p = Property(type, segments[i]);
                     if (p == null || !IsReference(p)) return m.Value;
-                    string next = alias + "_" + p.Name;
-                    string join = " left join " + TableAttribute.Of(p.PropertyType) + " as " + next + " on " + next + ".id=" + alias + ".id" + p.Name;
-                    if (!joins.Contains(join)) joins.Add(join);
-                    alias = next;
+                    id = id == null ? root.Name + ".id" + p.Name : "(select id" + p.Name + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
                     type = p.PropertyType;
                 }
-                return alias + "." + segments[segments.Length - 1];
+                string column = segments[segments.Length - 1];
+                return id == null ? root.Name + "." + column : "(select " + column + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
             });
         }
 
@@ -311,8 +310,8 @@ namespace Ufida.T.EAP.Domains
                 if (IsReference(p))
                 {
                     object id = Value(row, "id" + p.Name) ?? Value(row, p.Name + "_ID");
-                    if (id == null) continue;
-                    DTO reference = cmd.IncludeAssociation && level > 0 ? SearchByID((DTO)Activator.CreateInstance(p.PropertyType), id, new OqlCommand { StandardLevel = level - 1, IncludeAssociation = true }) : null;
+                    if (id == null && !row.Table.Columns.Cast<DataColumn>().Any(c => c.ColumnName.StartsWith(p.Name + "_", StringComparison.OrdinalIgnoreCase))) continue;
+                    DTO reference = cmd.IncludeAssociation && level > 0 && id != null ? SearchByID((DTO)Activator.CreateInstance(p.PropertyType), id, new OqlCommand { StandardLevel = level - 1, IncludeAssociation = true }) : null;
                     if (reference == null)
                     {
                         reference = (DTO)Activator.CreateInstance(p.PropertyType);
@@ -374,13 +373,13 @@ namespace Ufida.T.EAP.Domains
             return set;
         }
 
-        /// <summary>The public properties, the one of the most derived class where a name is declared twice.</summary>
+        /// <summary>The public properties (of the DTO base only the columns), the one of the most derived class where a name is declared twice.</summary>
         private static IEnumerable<PropertyInfo> Properties(Type type)
         {
             HashSet<string> seen = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-                    if (p.GetIndexParameters().Length == 0 && p.CanRead && seen.Add(p.Name)) yield return p;
+                    if (p.GetIndexParameters().Length == 0 && p.CanRead && (t != typeof(DTO) || BaseColumns.Contains(p.Name)) && seen.Add(p.Name)) yield return p;
         }
 
         private static PropertyInfo Property(Type type, string name)

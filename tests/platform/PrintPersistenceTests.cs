@@ -5,11 +5,11 @@ using Ufida.T.EAP.Print.BE;
 using Ufida.T.EAP.Print.DTO;
 using Xunit;
 
-namespace Ufida.T.Tests.EAP.Print.BE
+namespace Ufida.T.Tests.Platform
 {
-    public class PrintBETests
+    public class PrintPersistenceTests
     {
-        public PrintBETests()
+        public PrintPersistenceTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-009-" + Guid.NewGuid().ToString("N")));
         }
