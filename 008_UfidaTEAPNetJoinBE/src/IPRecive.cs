@@ -8,7 +8,6 @@ using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.NetJoin.DTO;
 using Ufida.T.EAP.NetJoin.Utility;
 using System.Data.SqlClient;
-using Ufida.T.EAP.DBLayer;
 
 namespace Ufida.T.EAP.NetJoin.BE
 {

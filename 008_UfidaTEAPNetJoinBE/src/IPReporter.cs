@@ -9,7 +9,7 @@ using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.NetJoin.DTO;
 using Ufida.T.EAP.NetJoin.Utility;
-using Ufida.T.EAP.DataStruct.Context.TPDeployment;
+using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 using Ufida.T.EAP.CommonInterface.SystemManagement;
 using Ufida.T.EAP.CommonInterface.Tenant;
 namespace Ufida.T.EAP.NetJoin.BE

@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.VCache
         void Delete(object key);
         void Remove(object key);
         bool Contains(object key);
-        object this[object key] { get; set; }
+        dynamic this[object key] { get; set; }
         ICollection Keys { get; }
     }
 
@@ -87,7 +87,7 @@ namespace Ufida.T.EAP.VCache
             public void Delete(object key) { items.Remove(key); }
             public void Remove(object key) { items.Remove(key); }
             public bool Contains(object key) { return items.ContainsKey(key); }
-            public object this[object key] { get { return items[key]; } set { items[key] = value; } }
+            public dynamic this[object key] { get { return items[key]; } set { items[key] = value; } }
             public ICollection Keys { get { return new ArrayList(items.Keys); } }
         }
     }

@@ -27,6 +27,14 @@ namespace Ufida.T.EAP.Aop.Server
             return (TPDeployment.ProductLine)Enum.Parse(typeof(TPDeployment.ProductLine), Settings.Get("ProductLine", "Enterprise"));
         }
 
+        /// <summary>The product line's environment: versionFlag, the prefix of version numbers (setting VersionFlag).</summary>
+        public static dynamic GetProductlineEnvContext()
+        {
+            dynamic context = new System.Dynamic.ExpandoObject();
+            context.versionFlag = Settings.Get("VersionFlag", string.Empty);
+            return context;
+        }
+
         /// <summary>Whether a value carries SQL that could break out of the text it is put in.</summary>
         public static bool BadWords(string value)
         {

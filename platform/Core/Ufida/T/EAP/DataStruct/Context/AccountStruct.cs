@@ -6,5 +6,6 @@ namespace Ufida.T.EAP.DataStruct.Context
         public string AccountNum { get; set; }
         public string AccountName { get; set; }
         public string DsName { get; set; }
+        public string RegionDomain { get; set; }
     }
 }

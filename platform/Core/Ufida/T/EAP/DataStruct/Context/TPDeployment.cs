@@ -6,7 +6,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public enum DeploymentType
         {
             Standard, MultiCompany, Cloud, Saas, SaaS, SWS, AutoRegistration, CLOUD_NODE, Client, DeploymentCentrealized,
-            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占
+            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占, Market
         }
 
         public enum ProductLine

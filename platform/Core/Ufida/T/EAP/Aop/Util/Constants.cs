@@ -1,0 +1,16 @@
+using System;
+using System.IO;
+using System.Web;
+
+namespace Ufida.T.EAP.Aop.Util
+{
+    public static class Constants
+    {
+        /// <summary>站点下的路径：站点目录取设置 SitePath，否则为 Web 应用的目录，或程序所在 bin 的上一级</summary>
+        public static string getAbsolutePath(string path)
+        {
+            string site = Ufida.T.Platform.Settings.Get("SitePath", HttpRuntime.AppDomainAppPath ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+            return Path.GetFullPath(Path.Combine(site, path.Replace('\\', '/').TrimStart('/')));
+        }
+    }
+}
