@@ -69,6 +69,7 @@ namespace Ufida.T.Stubs
         }
 
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
+        private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
@@ -82,6 +83,14 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            // if not exists(q) begin insert ... values(...) end else begin update ... where w end
+            Match ifNot = IfNotExists.Match(s);
+            if (ifNot.Success)
+            {
+                string q = ifNot.Groups["q"].Value;
+                return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
+                    + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
+            }
             Match top = Top.Match(s);
             if (top.Success)
             {
