@@ -70,11 +70,14 @@ namespace Ufida.T.Stubs
 
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
         private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex BeginExec = new Regex(@"^\s*begin\s+exec\s*\(\s*'(?<s>(?:[^']|'')*)'\s*\)\s*;?\s*end\s*$", RegexOptions.IgnoreCase);
         private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
+            Match exec = BeginExec.Match(sql);
+            if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = NoLock.Replace(sql, "");
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
