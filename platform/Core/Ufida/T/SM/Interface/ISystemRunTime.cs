@@ -11,22 +11,4 @@ namespace Ufida.T.SM.Interface
         Dictionary<string, string> GetHostInfo();
         string GetCustomerKey();
     }
-
-    /// <summary>产品的编译信息</summary>
-    public interface IBuildInfo
-    {
-        Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetPatchBuildInfo();
-    }
-
-    /// <summary>域名注册信息（lanmeriaUser、lanmeriaUserId、accessToken、domainAll）</summary>
-    public interface IDomainManager
-    {
-        Dictionary<string, string> GetDomainInfor();
-    }
-
-    /// <summary>系统选项</summary>
-    public interface ISystemOptionService
-    {
-        string GetValue(string name);
-    }
 }
