@@ -2,4 +2,3 @@
 CREATE TABLE IF NOT EXISTS EAP_AppUserAssociation (ID TEXT, UserID TEXT, AppID TEXT, AppUserID TEXT, AppUserName TEXT,
   AccessToken TEXT, RefreshToken TEXT, ExpiredTime TEXT, BindState TEXT, IsAdmin TEXT, LastUpdateTime TEXT);
 CREATE TABLE IF NOT EXISTS eap_accinformation (name TEXT, value TEXT);
-CREATE TABLE IF NOT EXISTS eap_user (id TEXT, name TEXT, password TEXT);
