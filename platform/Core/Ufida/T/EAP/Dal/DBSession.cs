@@ -28,6 +28,9 @@ namespace Ufida.T.EAP.Dal
 
         public string DsName { get; private set; }
 
+        /// <summary>The open connection of the session's transaction (a new one outside it): the stand-in's, not a SqlConnection.</summary>
+        public DbConnection Conn { get { return connection ?? SqlStandIn.Open(DsName); } }
+
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
 

@@ -28,6 +28,8 @@ namespace Ufida.T.EAP.Data
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
 
+        public System.Collections.IEnumerator GetEnumerator() { return DataTable.Rows.GetEnumerator(); }
+
         public DataRow NewRow() { return DataTable.NewRow(); }
 
         public void Clear() { DataTable.Clear(); }

@@ -26,6 +26,11 @@ namespace Ufida.T.EAP.ErrorInfo
     [Serializable]
     public class BusinessException : PlatformException
     {
+        public BusinessException() { }
+
+        /// <summary>The icon the client shows with the message.</summary>
+        public ErrorIcon ErrorIcon { get; set; }
+
         public BusinessException(string errorCode) : this(errorCode, new object[0]) { }
 
         public BusinessException(string errorCode, params object[] variables)
@@ -43,6 +48,8 @@ namespace Ufida.T.EAP.ErrorInfo
             return text.Contains("{0}") ? string.Format(text, variables) : text + ": " + string.Join(", ", variables.Select(v => Convert.ToString(v)));
         }
     }
+
+    public enum ErrorIcon { Error, Warning, Information, Question }
 
     /// <summary>The session has no logged-in user, or it timed out.</summary>
     [Serializable]

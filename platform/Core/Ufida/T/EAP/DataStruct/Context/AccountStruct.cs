@@ -7,5 +7,6 @@ namespace Ufida.T.EAP.DataStruct.Context
         public string AccountName { get; set; }
         public string DsName { get; set; }
         public string RegionDomain { get; set; }
+        public int QuantityPrecision { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.Login.Interface;
 
 namespace Ufida.T.SM.Login.UIP
@@ -19,6 +20,15 @@ namespace Ufida.T.SM.Login.UIP
             string token = context != null && context.Session != null ? context.Session.SessionID : Guid.NewGuid().ToString();
             ServiceFactory.getService<ILogin>().SimulationLoginByAccNum(userName, password, accNum, args.Length > 7 ? args[7] : "", token, new DateTime(year, month, day));
             return true;
+        }
+
+        /// <summary>
+        /// 当前用户的令牌(会话)是否仍在线
+        /// </summary>
+        public bool CheckUserOnline()
+        {
+            UserInfo user = TPContext.Current.User;
+            return ServiceFactory.getService<ILogin>().IsLogined(user.UserName, user.Password, user.AccountNum, user.ClientType, user.SessionID);
         }
 
         public void UnRegister(string token, string clientType)

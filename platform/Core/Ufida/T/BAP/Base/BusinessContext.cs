@@ -1,0 +1,25 @@
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.AccountOption.Interface;
+
+namespace Ufida.T.BAP.Base
+{
+    /// <summary>The business context of the call: the current user.</summary>
+    public class BusinessContext
+    {
+        public static BusinessContext Current { get { return new BusinessContext(); } }
+
+        public UserInfo UserInfo { get { return TPContext.Current.User; } }
+
+        /// <summary>The account's settings the BPs read: the quantity precision (option UA QuantityPrecision).</summary>
+        public AccountStruct AccountInfo
+        {
+            get
+            {
+                int precision;
+                int.TryParse(ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision").Value, out precision);
+                return new AccountStruct { QuantityPrecision = precision };
+            }
+        }
+    }
+}

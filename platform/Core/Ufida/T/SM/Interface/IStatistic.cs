@@ -1,0 +1,10 @@
+namespace Ufida.T.SM.Interface
+{
+    /// <summary>
+    /// 功能使用统计
+    /// </summary>
+    public interface IStatistic
+    {
+        void RecordAction(string funcID, string userName, string accNum);
+    }
+}
