@@ -40,7 +40,7 @@ namespace Ufida.T.RCHK.UIP
             }
 
             IRCHKReportService service = ServiceFactory.getService<IRCHKReportService>();
-            int userId = BusinessContext.Current.UserInfo.UserID;
+            string userId = BusinessContext.Current.UserInfo.UserID;
             // Only the first department id is used. -1 is passed when none is given.
             int deptId = -1;
             if (paras.DepartmentIds != null && paras.DepartmentIds.Length > 0)

@@ -71,6 +71,7 @@ namespace Ufida.T.Stubs
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
         private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex BeginExec = new Regex(@"^\s*begin\s+exec\s*\(\s*'(?<s>(?:[^']|'')*)'\s*\)\s*;?\s*end\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex UpdateFrom = new Regex(@"^\s*update\s+(?<a>\w+)\s+set\s+(?<s>.*?)\s+from\s+(?<t>\w+)\s+\k<a>\b(?<r>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
@@ -93,6 +94,14 @@ namespace Ufida.T.Stubs
                 string q = ifNot.Groups["q"].Value;
                 return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
                     + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
+            }
+            // update a set a.c=v from t a join ... where w
+            Match upd = UpdateFrom.Match(s);
+            if (upd.Success)
+            {
+                string a = upd.Groups["a"].Value;
+                return "update " + upd.Groups["t"].Value + " set " + Regex.Replace(upd.Groups["s"].Value, @"\b" + a + @"\.", "") + " where rowid in (select " + a + ".rowid from "
+                    + upd.Groups["t"].Value + " " + a + upd.Groups["r"].Value + ")";
             }
             Match top = Top.Match(s);
             if (top.Success)

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object }
+    public enum DataType { STRING, Object, DATASET }
 
-    public enum CacheLevel { LOCAL_Thread, Global }
+    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
