@@ -67,7 +67,7 @@ namespace Ufida.T.EAP.Sync.BE
                     // The first item of the result is the table's newest stamp, and the rest are
                     // file paths. Every table is queried with the starting stamp, not a running
                     // maximum.
-                    List<string> result = TableQueryFactory.CreateQueryProxy(tbInfo.Name)(
+                    List<string> result = TableQueryFactory.CreateQueryProxy(tbInfo.Name).Invoke(
                     premaxTs, tbInfo, null, DataType.JSON);
                     if (result.Count > 0)
                     {

@@ -143,7 +143,7 @@ namespace Ufida.T.EAP.Dal
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>
-        public IDataReader getReader(string sql, params IDataParameter[] parameters)
+        public DbDataReader getReader(string sql, params IDataParameter[] parameters)
         {
             return findDataTable(sql, parameters).CreateDataReader();
         }
