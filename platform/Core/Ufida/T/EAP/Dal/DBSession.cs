@@ -132,6 +132,19 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
+        /// <summary>The first column of the first row.</summary>
+        public object executeScalar(string sql, params IDataParameter[] parameters)
+        {
+            return findValue(sql, parameters);
+        }
+
+        public object executeScalar(string sql, IDictionary<string, object> parameters)
+        {
+            List<IDataParameter> ps = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) ps.Add(new SqlParameter(p.Key, p.Value ?? DBNull.Value));
+            return findValue(sql, ps.ToArray());
+        }
+
         public int executeScalar(string sql, bool isProcedure)
         {
             return executeNonQuery(sql);

@@ -1,0 +1,11 @@
+// 020 imports these namespaces but calls no member of them (its persister and OQL command are those of
+// Ufida.T.EAP.Domains); each holds one empty marker class so that the namespace exists.
+namespace Ufida.T.EAP.DBLayer { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.DBLayer.Common { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.DTOPersister { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.Dal.DbHelper { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.DataStruct.QueryAssistant { internal static class NamespaceMarker { } }
