@@ -66,7 +66,7 @@ namespace Ufida.T.EAP.WF.DTO
         public object UserID { get; set; }
         public int AuditorType { get; set; }
         public int? DepartmentId { get; set; }
-        public WFTaskStatus TaskStatus { get; set; }
+        public TaskStatus TaskStatus { get; set; }
         public object AuditLogID { get; set; }
         public int? AbandonStatus { get; set; }
         public DateTime CreateTime { get; set; }
@@ -195,4 +195,57 @@ namespace Ufida.T.EAP.WF.DTO
     public enum WFNodeType { Start = 0, Audit = 1, End = 2 }
 
     public enum WFProcessStatus { RunningNotCompleted, Completed }
+}
+
+namespace Ufida.T.EAP.WF.DTO
+{
+    /// <summary>待办任务的状态（eap_wftask.TaskStatus）</summary>
+    public enum TaskStatus { UnHandled = 0, Agree = 1, DisAgree = 2, Completed = 3 }
+
+    /// <summary>一次审批动作的参数</summary>
+    [Serializable]
+    public class WFParameter
+    {
+        public WFAuditAction Action { get; set; }
+        public string BizCode { get; set; }
+        public Ufida.T.EAP.Domains.DTO Entity { get; set; }
+        public string Opinion { get; set; }
+        public string SelNextNodeID { get; set; }
+        public bool AutoLock { get; set; }
+        public string ControlCode { get; set; }
+    }
+
+    /// <summary>审批界面交来的审批信息</summary>
+    [Serializable]
+    public class WFAuditItemInfo
+    {
+        public WFAuditAction Action { get; set; }
+        public string Opinion { get; set; }
+        public object SelNextNodeID { get; set; }
+    }
+
+    /// <summary>可选的下一节点与其审批人</summary>
+    [Serializable]
+    public class WFUserSelNodeInfo
+    {
+        public string nodeID { get; set; }
+        public string nodeTitle { get; set; }
+        public string nodeType { get; set; }
+        public string nodeCondition { get; set; }
+        public List<string> AuditUserNames { get; set; }
+    }
+
+    [Serializable]
+    public class WFOtherAuditor
+    {
+        public string Name { get; set; }
+        public string Sql { get; set; }
+    }
+
+    [Serializable]
+    public class WFNextNodeListEntity
+    {
+        public string NodeId { get; set; }
+        public string NodeTitle { get; set; }
+    }
 }
