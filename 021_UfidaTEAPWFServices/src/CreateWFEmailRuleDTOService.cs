@@ -55,7 +55,7 @@ namespace Ufida.T.EAP.WF.Services
                     oriDto = WFRelativeStaticService.GetVoucherMessageRuleDTOWithNoDetail(Convert.ToString(node.MsgRuleID));
                 }
 
-                if (oriDto != null && !string.IsNullOrEmpty(dto.Template))
+                if (oriDto != null && !string.IsNullOrEmpty(oriDto.Template))
                 {
                     dto.Template =oriDto.Template;
                 }

@@ -9,7 +9,3 @@ namespace Ufida.T.BAP.Base.AuditProcess.Interface
     /// <summary>单据类型审核设置的数据状态</summary>
     public enum DataStatus { UnSubmit, auditted }
 }
-
-namespace Ufida.T.BAP.Base.MessageCenter
-{
-}

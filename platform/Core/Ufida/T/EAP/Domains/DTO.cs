@@ -52,6 +52,13 @@ namespace Ufida.T.EAP.Domains
 
         public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
 
+        /// <summary>The value of the property of that name (any case), else of the dynamic field.</summary>
+        public object GetFieldValue(string name)
+        {
+            System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
+        }
+
         public object GetDynamicFieldValue(string name)
         {
             int i = dynamicPropertyKeys.IndexOf(name);

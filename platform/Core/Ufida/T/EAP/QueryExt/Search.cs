@@ -14,7 +14,13 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class SearchPlanItem
     {
-        public string FieldName { get; set; }
+        public SearchItem SearchItem { get; set; }
+    }
+
+    [Serializable]
+    public class SearchItem
+    {
+        public object FieldName { get; set; }
     }
 }
 

@@ -14,8 +14,8 @@ namespace Ufida.T.EAP.WF.DTO
         public DateTime CreateTime { get; set; }
         public string UpdatedBy { get; set; }
         public DateTime Updated { get; set; }
-        public List<WFNode> Nodes { get; set; } = new List<WFNode>();
-        public List<WFRoute> Routes { get; set; } = new List<WFRoute>();
+        public List<WFNode> WFNodes { get; set; } = new List<WFNode>();
+        public List<WFRoute> WFRoutes { get; set; } = new List<WFRoute>();
     }
 
     /// <summary>审批节点（NodeType：0 开始，1 审批，2 结束）与其审批人</summary>
@@ -70,6 +70,7 @@ namespace Ufida.T.EAP.WF.DTO
         public object AuditLogID { get; set; }
         public int? AbandonStatus { get; set; }
         public DateTime CreateTime { get; set; }
+        public string UserName { get; set; }
     }
 
     /// <summary>审批日志：提交、同意、不同意……</summary>
@@ -107,6 +108,8 @@ namespace Ufida.T.EAP.WF.DTO
         public string AuditDate { get; set; }
         public string Opinion { get; set; }
         public int UserId { get; set; }
+        public string Action { get; set; }
+        public string Status { get; set; }
     }
 
     /// <summary>审批人：用户，或部门下的岗位</summary>
@@ -181,6 +184,8 @@ namespace Ufida.T.EAP.WF.DTO
     public enum WFPerformerType { User = 0, DepartmentJob = 2 }
 
     public enum AuditorTypes { User = 0, Position = 2 }
+
+    public enum AuditorType { User = 0, Position = 2 }
 }
 
 namespace Ufida.T.EAP.WF.DTO

@@ -77,7 +77,7 @@ namespace Ufida.T.EAP.WF.BP
                     if (first.NodeType == (int)WFNodeType.End) { IsEnd = true; return; }
                     if (!inProcessBp.CheckHasInProcess(param.BizCode, EntityID))
                         inProcessBp.AddWFInProcess(new WFInProcess { BizCode = param.BizCode, EntityID = EntityID, EntityCode = param.Entity.Code });
-                    AddTasks(first, Solution.Nodes.First(n => n.NodeType == (int)WFNodeType.Start).ID, log);
+                    AddTasks(first, Solution.WFNodes.First(n => n.NodeType == (int)WFNodeType.Start).ID, log);
                     break;
                 case WFAuditAction.Agree:
                 case WFAuditAction.ReSave:
@@ -152,15 +152,15 @@ namespace Ufida.T.EAP.WF.BP
         public IList<WFNode> GetSuitableNextNodes()
         {
             object current;
-            if (param.Action == WFAuditAction.Submit) current = Solution.Nodes.First(n => n.NodeType == (int)WFNodeType.Start).ID;
+            if (param.Action == WFAuditAction.Submit) current = Solution.WFNodes.First(n => n.NodeType == (int)WFNodeType.Start).ID;
             else
             {
                 WFTask task = new WFTaskBP().GetUnHandledWFTask(param.BizCode, EntityID, UserID);
                 if (task == null) return new List<WFNode>();
                 current = task.NodeID;
             }
-            List<WFNode> nodes = Solution.Routes.Where(r => Equals(Convert.ToString(r.FromNodeID), Convert.ToString(current)))
-                .Select(r => Solution.Nodes.FirstOrDefault(n => Convert.ToString(n.ID) == Convert.ToString(r.ToNodeID))).Where(n => n != null).ToList();
+            List<WFNode> nodes = Solution.WFRoutes.Where(r => Equals(Convert.ToString(r.FromNodeID), Convert.ToString(current)))
+                .Select(r => Solution.WFNodes.FirstOrDefault(n => Convert.ToString(n.ID) == Convert.ToString(r.ToNodeID))).Where(n => n != null).ToList();
             foreach (WFNode node in nodes) node.SetDynamicFieldValue("AuditorIDs", Auditors(node));
             return nodes;
         }

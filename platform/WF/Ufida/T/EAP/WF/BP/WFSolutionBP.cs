@@ -18,17 +18,17 @@ namespace Ufida.T.EAP.WF.BP
         {
             WFSolution solution = base.GetWFSolutionByBizCode(bizCode);
             if (solution == null) return null;
-            solution.Nodes = new WFNodeBE().GetWFNodes(solution.ID).ToList();
-            foreach (WFNode node in solution.Nodes) node.Performers = new WFPerformerBE().GetWFPerformers(node.ID).ToList();
-            solution.Routes = new WFRouteBE().GetWFRoutes(solution.ID).ToList();
+            solution.WFNodes = new WFNodeBE().GetWFNodes(solution.ID).ToList();
+            foreach (WFNode node in solution.WFNodes) node.Performers = new WFPerformerBE().GetWFPerformers(node.ID).ToList();
+            solution.WFRoutes = new WFRouteBE().GetWFRoutes(solution.ID).ToList();
             return solution;
         }
 
-        public new string AddWFSolution(WFSolution solution)
+        public new bool AddWFSolution(WFSolution solution)
         {
             if (solution.ID == null) solution.ID = Guid.NewGuid().ToString();
             base.AddWFSolution(solution);
-            foreach (WFNode node in solution.Nodes)
+            foreach (WFNode node in solution.WFNodes)
             {
                 node.SolutionID = solution.ID;
                 new WFNodeBE().AddWFNode(node);
@@ -38,12 +38,12 @@ namespace Ufida.T.EAP.WF.BP
                     new WFPerformerBE().AddWFPerformer(performer);
                 }
             }
-            foreach (WFRoute route in solution.Routes)
+            foreach (WFRoute route in solution.WFRoutes)
             {
                 route.SolutionID = solution.ID;
                 new WFRouteBE().AddWFRoute(route);
             }
-            return solution.ID.ToString();
+            return true;
         }
 
         /// <summary>更新方案：节点、审批人、路线按新方案重建</summary>
@@ -99,9 +99,9 @@ namespace Ufida.T.EAP.WF.BP
         public static string Serialize(WFSolution s)
         {
             return new XElement("WFSolution", new XAttribute("BizCode", s.BizCode ?? ""), new XAttribute("Title", s.Title ?? ""),
-                s.Nodes.Select(n => new XElement("Node", new XAttribute("ID", n.ID), new XAttribute("Title", n.Title ?? ""), new XAttribute("NodeType", n.NodeType),
+                s.WFNodes.Select(n => new XElement("Node", new XAttribute("ID", n.ID), new XAttribute("Title", n.Title ?? ""), new XAttribute("NodeType", n.NodeType),
                     n.Performers.Select(p => new XElement("Performer", new XAttribute("PerformerType", p.PerformerType), new XAttribute("PerformerValue", p.PerformerValue ?? ""), new XAttribute("DepartmentId", p.DepartmentId.ToString()))))),
-                s.Routes.Select(r => new XElement("Route", new XAttribute("ID", r.ID), new XAttribute("FromNodeID", r.FromNodeID), new XAttribute("ToNodeID", r.ToNodeID), new XAttribute("ConditionID", r.ConditionID ?? "")))).ToString();
+                s.WFRoutes.Select(r => new XElement("Route", new XAttribute("ID", r.ID), new XAttribute("FromNodeID", r.FromNodeID), new XAttribute("ToNodeID", r.ToNodeID), new XAttribute("ConditionID", r.ConditionID ?? "")))).ToString();
         }
 
         public static object DeSerialize(string xml)
@@ -111,7 +111,7 @@ namespace Ufida.T.EAP.WF.BP
             {
                 BizCode = (string)e.Attribute("BizCode"),
                 Title = (string)e.Attribute("Title"),
-                Nodes = e.Elements("Node").Select(n => new WFNode
+                WFNodes = e.Elements("Node").Select(n => new WFNode
                 {
                     ID = (string)n.Attribute("ID"), Title = (string)n.Attribute("Title"), NodeType = (int)n.Attribute("NodeType"),
                     Performers = n.Elements("Performer").Select(p => new WFPerformer
@@ -120,7 +120,7 @@ namespace Ufida.T.EAP.WF.BP
                         DepartmentId = string.IsNullOrEmpty((string)p.Attribute("DepartmentId")) ? (int?)null : (int)p.Attribute("DepartmentId")
                     }).ToList()
                 }).ToList(),
-                Routes = e.Elements("Route").Select(r => new WFRoute
+                WFRoutes = e.Elements("Route").Select(r => new WFRoute
                 {
                     ID = (string)r.Attribute("ID"), FromNodeID = (string)r.Attribute("FromNodeID"), ToNodeID = (string)r.Attribute("ToNodeID"),
                     ConditionID = string.IsNullOrEmpty((string)r.Attribute("ConditionID")) ? null : (string)r.Attribute("ConditionID")
@@ -134,8 +134,8 @@ namespace Ufida.T.EAP.WF.BP
             return Serialize(new WFSolution
             {
                 BizCode = bizCode,
-                Nodes = new List<WFNode> { new WFNode { ID = "start", Title = "开始", NodeType = (int)WFNodeType.Start }, new WFNode { ID = "end", Title = "结束", NodeType = (int)WFNodeType.End } },
-                Routes = new List<WFRoute> { new WFRoute { ID = "route1", FromNodeID = "start", ToNodeID = "end" } }
+                WFNodes = new List<WFNode> { new WFNode { ID = "start", Title = "开始", NodeType = (int)WFNodeType.Start }, new WFNode { ID = "end", Title = "结束", NodeType = (int)WFNodeType.End } },
+                WFRoutes = new List<WFRoute> { new WFRoute { ID = "route1", FromNodeID = "start", ToNodeID = "end" } }
             });
         }
 

@@ -1,0 +1,23 @@
+using System;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.AA.DTO
+{
+    /// <summary>人员（AA_Person）</summary>
+    [Serializable]
+    public class PersonDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public EnumItem Position { get; set; }
+        public object Iddepartment { get; set; }
+        public string MobilePhoneNo { get; set; }
+        public string EmailAddr { get; set; }
+    }
+}
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IPersonService
+    {
+        Ufida.T.AA.DTO.PersonDTO FindById(object id);
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ufida.T.EAP.Aop;
+
+namespace Ufida.T.BAP.BusinessApplication.Runtime
+{
+    /// <summary>插件：程序里派生自（或实现）T、有无参构造的类，各一个实例</summary>
+    public static class Plugins
+    {
+        public static List<T> Of<T>()
+        {
+            return ServiceFactory.ProgramTypes()
+                .Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                .OrderBy(t => t.FullName).Select(t => (T)Activator.CreateInstance(t)).ToList();
+        }
+    }
+}

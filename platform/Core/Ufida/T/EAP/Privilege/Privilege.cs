@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Privilege.DTO
+{
+    /// <summary>用户（EAP_User）</summary>
+    [Serializable]
+    public class UserDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string CloudUserId { get; set; }
+        public string PersonName { get; set; }
+        public string PersionName { get; set; }
+        public string Mobile { get; set; }
+        public string Email { get; set; }
+        public object IdPerson { get; set; }
+        public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+    }
+}
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    using Ufida.T.EAP.Privilege.DTO;
+
+    public interface IUserService
+    {
+        UserDTO FindById(object id);
+        IList<UserDTO> FindList(string where);
+        IList<UserDTO> FindListWithPersonInfo(string where);
+    }
+
+    public interface IMenuService { }
+
+    public interface IHoldRowAuthService
+    {
+        bool IsHasDocUnAuditByMaker(string userId);
+        bool IsHasVoucherUnAuditByMaker(string userId);
+    }
+}

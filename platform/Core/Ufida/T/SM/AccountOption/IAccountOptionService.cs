@@ -1,0 +1,10 @@
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.SM.AccountOption.Interface
+{
+    /// <summary>账套选项</summary>
+    public interface IAccountOptionService
+    {
+        AccInformationDTO GetAccountInfo(string name);
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.SM.VoucherSetting.DTO
+{
+    /// <summary>单据类型（SM_VoucherType）</summary>
+    [Serializable, Table("SM_VoucherType")]
+    public class VoucherTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string ModuleName { get; set; }
+        public bool IsNeedWorkFlow { get; set; }
+        public bool IsEnableWFEmail { get; set; }
+    }
+}
+
+namespace Ufida.T.SM.VoucherSetting.Interface
+{
+    using Ufida.T.SM.VoucherSetting.DTO;
+
+    public interface IVoucherTypeService
+    {
+        VoucherTypeDTO FindByCode(string code);
+        VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
+        bool IsNeedWorkFlow(string code);
+        bool IsCreditControl(string code);
+        void SetIsCreditControl(string code, bool value);
+    }
+}
