@@ -82,6 +82,19 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
+            s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
+            // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
+            s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
+                "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            s = Regex.Replace(s, @"\bif\s+not\s+exists\s*\((select\b[^()]*)\)\s*insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
+                "insert into $2 ($3) select $4 where not exists ($1);", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            // declare @t table (...): a temporary table
+            foreach (Match m in Regex.Matches(s, @"\bdeclare\s+@(\w+)\s+table\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, "@" + m.Groups[1].Value + @"\b", "temp_" + m.Groups[1].Value);
+            s = Regex.Replace(s, @"\bdeclare\s+(temp_\w+)\s+table\s*(\([^()]*\))\s*;?", "create temp table if not exists $1 $2; delete from $1;", RegexOptions.IgnoreCase);
             Match top = Top.Match(s);
             if (top.Success)
             {
