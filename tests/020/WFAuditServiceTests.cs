@@ -24,3 +24,111 @@ namespace Ufida.T.Tests.WF
         }
     }
 }
+
+namespace Ufida.T.Tests.WF
+{
+    using System;
+    using System.Data;
+    using Ufida.T.EAP.Aop;
+    using Ufida.T.EAP.MessageCenter.DTO;
+    using Ufida.T.EAP.WF.BE;
+    using Ufida.T.EAP.WF.Interface;
+    using Ufida.T.BAP.Base.MessageCenter;
+
+    public class WFAuditRulesTests : WFTestBase
+    {
+        // J044: 不是待办人的用户审批被拒绝；没有方案时不能提交
+        [Fact]
+        public void OnlyTheAuditorMayAuditAndSubmitNeedsASolution()
+        {
+            Assert.Equal("WF_NoWFSolution", Assert.Throws<BusinessException>(() => Audit.Submit(Biz, 7, null)).ErrorCode);
+            Design();
+            Audit.Submit(Biz, 7, null);
+            Assert.Equal("WF_NoAuditAuthority", Assert.Throws<BusinessException>(() => Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree })).ErrorCode);
+        }
+
+        // J044: 节点没有审批人时，提交报 NodeHasNoAuditor
+        [Fact]
+        public void ANodeWithoutAuditorRefusesTheSubmit()
+        {
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml(""));
+            Assert.Equal("NodeHasNoAuditor", Assert.Throws<PlatformException>(() => Audit.Submit(Biz, 7, null)).Message);
+        }
+
+        // J045: 启用审批流、单据在审、在审单据的查询语句
+        [Fact]
+        public void TellsWhetherWorkflowIsOnAndTheVoucherInApproval()
+        {
+            Design();
+            Assert.True(Audit.IsEnableWF(Biz));
+            Assert.False(Audit.ChecHasInProcess(Biz, "7"));
+            Audit.Submit(Biz, 7, null);
+            Assert.True(Audit.ChecHasInProcess(Biz, "7"));
+            Assert.False(Audit.ChecHasInProcess(Biz, "x7"));
+            Assert.Equal("7", Value(Audit.GetInprocessVoucher(Biz)));
+        }
+
+        // J046: 待办、审批进度、单据的审批状态
+        [Fact]
+        public void ShowsTasksProgressAndVoucherAuditInfo()
+        {
+            Design();
+            Audit.Submit(Biz, 7, null);
+            DataTable progress = ServiceFactory.getService<IWFDataService>().GetAuditProgressData(Biz, "7");
+            Assert.Equal(2, progress.Rows.Count);
+            var info = ServiceFactory.getService<IWFVoucherQueryService>().GetVoucherAuditInfo(new Dictionary<string, List<string>> { { Biz, new List<string> { "7" } } });
+            Assert.Equal(3, info[Biz]["7"].Count);
+        }
+
+        // J049: 删除岗位、人员、部门前，列出以其为审批人的单据类型
+        [Fact]
+        public void OrgChangesNameTheVoucherTypesThatUseTheApprover()
+        {
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='0' PerformerValue='2' /><Performer PerformerType='2' PerformerValue='POS1' DepartmentId='5' />"));
+            Assert.Equal("测试单", Audit.DeletePosition("POS1"));
+            Assert.Equal("", Audit.DeletePosition("POS2"));
+            Assert.Equal("测试单", Audit.DeletePerson(12));
+            Assert.Equal("测试单", Audit.DeleteOrStopUser("2"));
+            Assert.Equal(new[] { "测试单" }, new WFPerformerBE().OnDeleteDepartment(5));
+        }
+
+        // J050: 删除单据的待办与日志；清除已删除单据的审批记录
+        [Fact]
+        public void DeletesTasksAndLogsAndRowsOfDeletedVouchers()
+        {
+            Design();
+            Audit.Submit(Biz, 7, null);
+            Assert.True(Audit.DeleteTaskAndAuditLogs(Biz, 7));
+            Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
+            Assert.Empty(Audit.GetWFAuditLogs_All(Biz, 7));
+            Audit.Submit(Biz, 7, null);
+            Sql("insert into eap_dto values ('StVoucherDTO', 'ST_Voucher'); update eap_WFTask set EntityCode='V007'; delete from ST_Voucher");
+            Assert.True(Audit.WFForwardProcessor("acc1"));
+            Assert.Equal(0L, Value("select count(*) from eap_WFTask"));
+            Assert.Equal(0L, Value("select count(*) from eap_WFInProcess"));
+        }
+
+        // J050: 按任务、日志 ID 清除提交记录
+        [Fact]
+        public void ClearsTheGivenTasksAndSubmitLogs()
+        {
+            Design();
+            Audit.Submit(Biz, 7, null);
+            Audit.ClearVoucherTaskAndSubmitLogs(Biz, new Dictionary<string, List<string>> { { "taskIds", new List<string> { "1" } }, { "auditLogIds", new List<string> { "1" } } });
+            Assert.Equal(0L, Value("select count(*) from eap_WFTask"));
+            Assert.Equal(0L, Value("select count(*) from eap_WFAuditLog"));
+        }
+
+        // J052: 提交后，审批通知的收件人是下一节点的审批人
+        [Fact]
+        public void TheNoticeGoesToTheNextAuditors()
+        {
+            Design();
+            Audit.Submit(Biz, 7, null);
+            Dictionary<SendType, MessageAddressCollection> to = ((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "7", Biz, "");
+            Assert.Equal("2", to[SendType.SendByMessageCenter].Single().UserId);
+            Assert.Equal("2@127.0.0.1", to[SendType.SendByEmail].Single().Address);
+            Assert.Null(((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "8", Biz, ""));
+        }
+    }
+}

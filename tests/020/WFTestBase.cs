@@ -44,7 +44,7 @@ namespace Ufida.T.Tests.WF
         public static string SolutionXml(string performers = "<Performer PerformerType='0' PerformerValue='2' />")
         {
             return "<WFSolution BizCode='ST01' Title='t'><Node ID='s' Title='开始' NodeType='0' /><Node ID='n1' Title='主管' NodeType='1'>" + performers +
-                "</Node><Node ID='e' Title='结束' NodeType='2' /><Route ID='r1' FromNodeID='s' ToNodeID='n1' /><Route ID='r2' FromNodeID='n1' ToNodeID='e' /></WFSolution>";
+                "</Node><Node ID='e' Title='结束' NodeType='2' /><Route ID='r1' CurNodeID='s' NextNodeID='n1' /><Route ID='r2' CurNodeID='n1' NextNodeID='e' /></WFSolution>";
         }
 
         protected static void LogIn(string userId)

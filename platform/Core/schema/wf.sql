@@ -1,7 +1,7 @@
 -- 审批流 (folders 020, 021): the design, tasks, logs, in-process markers and options, and the tables they join.
 CREATE TABLE IF NOT EXISTS eap_WFSolution (id TEXT, BizCode TEXT, Title TEXT, CreateUserID TEXT, CreateTime TEXT, UpdatedBy TEXT, Updated TEXT);
-CREATE TABLE IF NOT EXISTS eap_WFNode (id TEXT, SolutionID TEXT, Title TEXT, NodeType INTEGER, MsgRuleID TEXT, MailRuleID TEXT, CreditControl INTEGER, HighestPriceControl INTEGER, LowestPriceControl INTEGER, OutSourcePriceControl INTEGER);
-CREATE TABLE IF NOT EXISTS eap_WFRoute (id TEXT, SolutionID TEXT, FromNodeID TEXT, ToNodeID TEXT, ConditionID TEXT);
+CREATE TABLE IF NOT EXISTS eap_WFNode (id TEXT, SolutionID TEXT, Title TEXT, NodeType INTEGER, CanFinal INTEGER, MsgRuleID TEXT, MailRuleID TEXT, CreditControl INTEGER, HighestPriceControl INTEGER, LowestPriceControl INTEGER, OutSourcePriceControl INTEGER);
+CREATE TABLE IF NOT EXISTS eap_WFRoute (id TEXT, SolutionID TEXT, CurNodeID TEXT, NextNodeID TEXT, ConditionPlanID TEXT);
 CREATE TABLE IF NOT EXISTS eap_WFPerformer (id INTEGER, NodeID TEXT, PerformerType INTEGER, PerformerValue TEXT, DepartmentId INTEGER);
 CREATE TABLE IF NOT EXISTS eap_WFTask (id INTEGER, BizCode TEXT, EntityID TEXT, EntityCode TEXT, NodeID TEXT, PreNodeID TEXT, UserID TEXT, AuditorType INTEGER, DepartmentId INTEGER, TaskStatus INTEGER, AuditLogID INTEGER, AbandonStatus INTEGER, CreateTime TEXT);
 CREATE TABLE IF NOT EXISTS eap_WFAuditLog (id INTEGER, ts INTEGER, updatedBy TEXT, updated TEXT, SolutionID TEXT, BizCode TEXT, EntityID TEXT, EntityCode TEXT, Opinion TEXT, AuditAction INTEGER, AuditorID TEXT, AuditorName TEXT, AuditTime TEXT, IsCurrent INTEGER);

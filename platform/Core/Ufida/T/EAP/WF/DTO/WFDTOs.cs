@@ -27,6 +27,7 @@ namespace Ufida.T.EAP.WF.DTO
         public int NodeType { get; set; }
         public object MsgRuleID { get; set; }
         public object MailRuleID { get; set; }
+        public bool CanFinal { get; set; }
         public bool CreditControl { get; set; }
         public bool HighestPriceControl { get; set; }
         public bool LowestPriceControl { get; set; }
@@ -34,14 +35,14 @@ namespace Ufida.T.EAP.WF.DTO
         public List<WFPerformer> Performers { get; set; } = new List<WFPerformer>();
     }
 
-    /// <summary>节点间的路线（ConditionID：路线条件的查询方案）</summary>
+    /// <summary>节点间的路线（ConditionPlanID：路线条件的查询方案）</summary>
     [Serializable, Table("eap_WFRoute")]
     public class WFRoute : Ufida.T.EAP.Domains.DTO
     {
         public object SolutionID { get; set; }
-        public object FromNodeID { get; set; }
-        public object ToNodeID { get; set; }
-        public object ConditionID { get; set; }
+        public object CurNodeID { get; set; }
+        public object NextNodeID { get; set; }
+        public object ConditionPlanID { get; set; }
     }
 
     /// <summary>节点的审批人：PerformerType 0 用户（PerformerValue 为用户 ID），2 部门岗位（岗位 ID）</summary>

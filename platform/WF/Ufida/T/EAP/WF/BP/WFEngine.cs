@@ -159,8 +159,8 @@ namespace Ufida.T.EAP.WF.BP
                 if (task == null) return new List<WFNode>();
                 current = task.NodeID;
             }
-            List<WFNode> nodes = Solution.WFRoutes.Where(r => Equals(Convert.ToString(r.FromNodeID), Convert.ToString(current)))
-                .Select(r => Solution.WFNodes.FirstOrDefault(n => Convert.ToString(n.ID) == Convert.ToString(r.ToNodeID))).Where(n => n != null).ToList();
+            List<WFNode> nodes = Solution.WFRoutes.Where(r => Equals(Convert.ToString(r.CurNodeID), Convert.ToString(current)))
+                .Select(r => Solution.WFNodes.FirstOrDefault(n => Convert.ToString(n.ID) == Convert.ToString(r.NextNodeID))).Where(n => n != null).ToList();
             foreach (WFNode node in nodes) node.SetDynamicFieldValue("AuditorIDs", Auditors(node));
             return nodes;
         }

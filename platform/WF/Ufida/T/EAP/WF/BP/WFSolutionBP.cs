@@ -99,9 +99,9 @@ namespace Ufida.T.EAP.WF.BP
         public static string Serialize(WFSolution s)
         {
             return new XElement("WFSolution", new XAttribute("BizCode", s.BizCode ?? ""), new XAttribute("Title", s.Title ?? ""),
-                s.WFNodes.Select(n => new XElement("Node", new XAttribute("ID", n.ID), new XAttribute("Title", n.Title ?? ""), new XAttribute("NodeType", n.NodeType),
+                s.WFNodes.Select(n => new XElement("Node", new XAttribute("ID", n.ID), new XAttribute("Title", n.Title ?? ""), new XAttribute("NodeType", n.NodeType), new XAttribute("MsgRuleID", n.MsgRuleID ?? ""), new XAttribute("MailRuleID", n.MailRuleID ?? ""),
                     n.Performers.Select(p => new XElement("Performer", new XAttribute("PerformerType", p.PerformerType), new XAttribute("PerformerValue", p.PerformerValue ?? ""), new XAttribute("DepartmentId", p.DepartmentId.ToString()))))),
-                s.WFRoutes.Select(r => new XElement("Route", new XAttribute("ID", r.ID), new XAttribute("FromNodeID", r.FromNodeID), new XAttribute("ToNodeID", r.ToNodeID), new XAttribute("ConditionID", r.ConditionID ?? "")))).ToString();
+                s.WFRoutes.Select(r => new XElement("Route", new XAttribute("ID", r.ID), new XAttribute("CurNodeID", r.CurNodeID), new XAttribute("NextNodeID", r.NextNodeID), new XAttribute("ConditionPlanID", r.ConditionPlanID ?? "")))).ToString();
         }
 
         public static object DeSerialize(string xml)
@@ -113,7 +113,7 @@ namespace Ufida.T.EAP.WF.BP
                 Title = (string)e.Attribute("Title"),
                 WFNodes = e.Elements("Node").Select(n => new WFNode
                 {
-                    ID = (string)n.Attribute("ID"), Title = (string)n.Attribute("Title"), NodeType = (int)n.Attribute("NodeType"),
+                    ID = (string)n.Attribute("ID"), Title = (string)n.Attribute("Title"), NodeType = (int)n.Attribute("NodeType"), MsgRuleID = (string)n.Attribute("MsgRuleID"), MailRuleID = (string)n.Attribute("MailRuleID"),
                     Performers = n.Elements("Performer").Select(p => new WFPerformer
                     {
                         PerformerType = (int)p.Attribute("PerformerType"), PerformerValue = (string)p.Attribute("PerformerValue"),
@@ -122,8 +122,8 @@ namespace Ufida.T.EAP.WF.BP
                 }).ToList(),
                 WFRoutes = e.Elements("Route").Select(r => new WFRoute
                 {
-                    ID = (string)r.Attribute("ID"), FromNodeID = (string)r.Attribute("FromNodeID"), ToNodeID = (string)r.Attribute("ToNodeID"),
-                    ConditionID = string.IsNullOrEmpty((string)r.Attribute("ConditionID")) ? null : (string)r.Attribute("ConditionID")
+                    ID = (string)r.Attribute("ID"), CurNodeID = (string)r.Attribute("CurNodeID"), NextNodeID = (string)r.Attribute("NextNodeID"),
+                    ConditionPlanID = string.IsNullOrEmpty((string)r.Attribute("ConditionPlanID")) ? null : (string)r.Attribute("ConditionPlanID")
                 }).ToList()
             };
         }
@@ -135,7 +135,7 @@ namespace Ufida.T.EAP.WF.BP
             {
                 BizCode = bizCode,
                 WFNodes = new List<WFNode> { new WFNode { ID = "start", Title = "开始", NodeType = (int)WFNodeType.Start }, new WFNode { ID = "end", Title = "结束", NodeType = (int)WFNodeType.End } },
-                WFRoutes = new List<WFRoute> { new WFRoute { ID = "route1", FromNodeID = "start", ToNodeID = "end" } }
+                WFRoutes = new List<WFRoute> { new WFRoute { ID = "route1", CurNodeID = "start", NextNodeID = "end" } }
             });
         }
 
