@@ -410,7 +410,7 @@ namespace Ufida.T.EAP.Sync.BE
             }
             // Only accounts whose cState is 1 or 2 are matched. With no row, neither dictionary
             // gets the key.
-            UFTable table = session.findTable("SELECT * FROM Eap_account where  cAcc_num=N"+cAcc_num.ToString()+" and cState in (1,2) ");
+            UFTable table = session.findTable("SELECT * FROM Eap_account where  cAcc_num="+cAcc_num.ToString()+" and cState in (1,2) ");
             // The session is closed before the rows are read; the returned table is still used
             // after close.
             session.close();

@@ -4,7 +4,7 @@ using ICSharpCode.SharpZipLib.Zip;
 
 namespace Ufida.T.SM.DBServerOperator.Util
 {
-    /// <summary>把 FileNamesToZIP 的文件（只取文件名）压缩成 FileNameZipped；密码为空时不加密</summary>
+    /// <summary>把 FileNamesToZIP 的文件（只取文件名，"/" 与 "\" 都作分隔符）压缩成 FileNameZipped；密码为空时不加密</summary>
     public class ZipUtility
     {
         public ArrayList FileNamesToZIP { get; set; }
@@ -17,7 +17,7 @@ namespace Ufida.T.SM.DBServerOperator.Util
                 if (!string.IsNullOrEmpty(password)) s.Password = password;
                 foreach (string file in FileNamesToZIP)
                 {
-                    s.PutNextEntry(new ZipEntry(Path.GetFileName(file)));
+                    s.PutNextEntry(new ZipEntry(file.Substring(file.LastIndexOfAny(new[] { '/', '\\' }) + 1)));
                     using (FileStream fs = File.OpenRead(file)) fs.CopyTo(s);
                 }
             }

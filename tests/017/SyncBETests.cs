@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Sync.BE;
+using Ufida.T.EAP.Sync.DTO;
+using Xunit;
+
+namespace Ufida.T.Tests.Sync
+{
+    /// <summary>同步表查询的插件：表 AA_Mark 交出一个固定的时间戳与文件</summary>
+    [QueryAttribute("AA_Mark")]
+    public class MarkQuery : TableQueryBase
+    {
+        public override List<string> Invoke(string mints, SyncTableInfo tbinfo, System.Data.SQLite.SQLiteConnection SQLiteCon, DataType type = DataType.SQLite)
+        {
+            return new List<string> { "0000000000000009", "mark-file" };
+        }
+    }
+
+    /// <summary>
+    /// 网站目录 R/web（BaseFilePath），同步配置在 R/Appserver/config，插件程序集在 R/web/server；账套数据源 acc1 有表 AA_Item。
+    /// 同步的文件名带反斜杠（代码按 Windows 路径拼写），在 R 里作为文件名生成：测试期间当前目录为 R。
+    /// </summary>
+    public class SyncBETests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-017-" + Guid.NewGuid().ToString("N"));
+        private readonly string cwd = Directory.GetCurrentDirectory();
+        private static readonly SyncTableInfo Item = new SyncTableInfo { Name = "AA_Item", Fields = "id,name,ts", Synctype = SyncConst.SYNCTYPE_PERIOD };
+
+        public SyncBETests()
+        {
+            string config = Path.Combine(root, "Appserver", "config");
+            Directory.CreateDirectory(Path.Combine(config, "SyncConfig"));
+            Directory.CreateDirectory(Path.Combine(root, "web", "server"));
+            File.Copy(typeof(MarkQuery).Assembly.Location, Path.Combine(root, "web", "server", "ufida.t.tests.dll"));
+            File.WriteAllText(Path.Combine(config, "SyncConfig.xml"), "<c><BusiTyp><t clientType='0' name='POS' filePath='config/SyncConfig/pos.xml'/></BusiTyp></c>");
+            File.WriteAllText(Path.Combine(config, "SyncConfig", "pos.xml"), "<s><checkReceivedDB>1</checkReceivedDB><DBFileCreateTime>2</DBFileCreateTime><SyncPeriodBaseInfo>3</SyncPeriodBaseInfo>" +
+                "<SyncPeriodBusiInfo>4</SyncPeriodBusiInfo><MaxDBSize>10</MaxDBSize><Config><f filePath='tables.xml'/></Config></s>");
+            File.WriteAllText(Path.Combine(config, "SyncConfig", "tables.xml"), "<t><tables><table QueryClassName='Ufida.T.Tests.Sync.MarkQuery' LoadFrom='Ufida.T.Tests.dll'>" +
+                "<name>AA_Mark</name><fields>id</fields><synctype>02</synctype></table><table><name>AA_Item</name><fields>id,name,ts</fields><synctype>07</synctype></table></tables></t>");
+            Environment.SetEnvironmentVariable("TPLUS_BaseFilePath", Path.Combine(root, "web") + "/");
+            DBSessionFactory.UseDataFolder(Path.Combine(root, "data"));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "u1", DataSource = "acc1", AccountNum = "1", ClientType = "0" });
+            DBSessionFactory.getDBSession().executeNonQuery("create table AA_Item (id INTEGER, name TEXT, ts BLOB); insert into AA_Item values (1, 'a', x'0000000000000003'), (2, 'b''c', x'0000000000000005')");
+            Directory.SetCurrentDirectory(root);
+        }
+
+        public void Dispose()
+        {
+            Directory.SetCurrentDirectory(cwd);
+            Environment.SetEnvironmentVariable("TPLUS_BaseFilePath", null);
+        }
+
+        // J038: 按客户端类型读同步配置，登记配置里的查询插件
+        [Fact]
+        public void LoadsTheClientTypesConfigAndItsPlugIns()
+        {
+            SyncConfig config = SyncConfigFactory.GetInstance().Config;
+            Assert.Equal(10, config.MaxDBSize);
+            Assert.Equal(new[] { "AA_Mark" }, config.GetSyncForPeriodTables().Select(t => t.Name));
+            Assert.Equal(new[] { "AA_Mark", "AA_Item" }, config.GetSyncForInitTables().Select(t => t.Name));
+            List<string> data = new JsonDataHelper().GenerateData("0000000000000000", "", config.GetSyncForPeriodTables(), new List<SyncTableInfo>(), 1, "dev1", root + "/json/x");
+            Assert.Equal(new[] { "0000000000000009", "0000000000000000", "mark-file" }, data);
+        }
+
+        // J038: 没有这种客户端类型的配置文件时报 Sync_0010
+        [Fact]
+        public void AMissingConfigIsAPlatformError()
+        {
+            File.Delete(Path.Combine(root, "Appserver", "config", "SyncConfig", "pos.xml"));
+            Assert.Equal("Sync_0010", Assert.Throws<PlatformException>(() => SyncConfigFactory.GetInstance()).ErrorCode);
+        }
+
+        // J039: 设备的增量数据：JSON 数据文件，登记在 Eap_syncfileinfo 的数据库文件
+        [Fact]
+        public void BuildsIncrementalDataFilesForADevice()
+        {
+            List<string> data = new JsonDataHelper().GenerateData("0000000000000000", "0000000000000004", new List<SyncTableInfo>(), new List<SyncTableInfo> { Item }, 1, "dev1", root + "/json/x");
+            Assert.Equal("0000000000000005", data[1]);
+            Assert.StartsWith("{\"AA_Item\":[{\"id\":\"2\",\"name\":\"b'c\"", File.ReadAllText(data[2], Encoding.Default));
+            string db;
+            Assert.Equal("0000000000000005", new SqlListBE().CreatSQLiteDB("0000000000000004", new List<SyncTableInfo> { Item }, 1, "dev1", "02", Path.Combine(root, "pos") + "/", out db));
+            Assert.True(File.Exists(db));
+            Assert.Equal("0000000000000004", DBSessionFactory.getUserCtrlTranSession().findValue("select posmaxts from Eap_syncfileinfo where reqpos='dev1'"));
+        }
+
+        // J039: 上传的压缩 SQLite 库拆回各表
+        [Fact]
+        public void UnpacksAnUploadedZippedDatabase()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("id", typeof(int));
+            table.Columns.Add("name", typeof(string));
+            table.Rows.Add(1, "a");
+            table.Rows.Add(2, "b'c");
+            byte[] zip = new SqlListBE().CreateSqLiteDB(1, "dev1", "up", new Dictionary<string, UFTable> { { "AA_Item", new UFTable(table) } }, Path.Combine(root, "pos") + "/");
+            Dictionary<string, DataTable> tables = new SqlListBE().GenerateTable(zip);
+            Assert.Equal(new[] { "a", "b'c" }, tables["aa_item"].Rows.Cast<DataRow>().Select(r => r["name"]));
+        }
+
+        // J040: 以账套管理员的身份：另开会话，结束后回到原来的会话
+        [Fact]
+        public void ActsForAnAccountInItsOwnSession()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into Eap_account (cAcc_num, cAcc_Name, DsName, cState) values (901, 'acc', 'acc1', 1)");
+            string before = SessionManager.CurrentSessionId;
+            using (ContextManager cm = new ContextManager(901, false, false))
+            {
+                Assert.NotEqual(before, SessionManager.CurrentSessionId);
+                Assert.Equal(true, SessionManager.getSession()["MockContext"]);
+                Assert.Equal("acc1", ContextManager.DicDsInfo[901]);
+                cm.commitTrans();
+            }
+            Assert.Equal(before, SessionManager.CurrentSessionId);
+            Assert.Equal("u1", TPContext.Current.User.Name);
+            Assert.Throws<DatabaseException>(() => new ContextManager(901, false, true));
+        }
+
+        // J041: 分批执行语句，失败的一批整批回滚并报告；按标记分隔时语句里的分号不拆开
+        [Fact]
+        public void RunsStatementsInBatchesAndReportsTheFailures()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("create table T (v TEXT)");
+            List<string> errors = ExecuteBatchSql.ExecuteSql(new StringBuilder(), new Dictionary<string, int> { { "insert into T values ('a')", 0 }, { "insert into Nope values ('b')", 1 } });
+            Assert.Contains("Nope", errors.Single());
+            Assert.Equal(0L, DBSessionFactory.getDBSession().findValue("select count(*) from T"));
+            Assert.Empty(ExecuteBatchSql.ExecuteSqlForOperator(new StringBuilder(), new Dictionary<string, int> { { "insert into T values ('a;b')", 0 } }));
+            Assert.Equal("a;b", DBSessionFactory.getDBSession().findValue("select v from T"));
+        }
+    }
+}
