@@ -27,7 +27,7 @@ namespace Ufida.T.Tests.Sync
 
     /// <summary>
     /// 网站目录 R/web（BaseFilePath），同步配置在 R/Appserver/config，插件程序集在 R/web/server；账套数据源 acc1 有表 AA_Item。
-    /// 同步的文件名带反斜杠（代码按 Windows 路径拼写），在 R 里作为文件名生成：测试期间当前目录为 R。
+    /// 同步的路径按 Windows 拼写（反斜杠，MONO_IOMAP 下即目录；否则是当前目录里的文件名）：测试期间当前目录为 R，数据包目录 R/DBServer/Data/POSData 已在。
     /// </summary>
     public class SyncBETests : IDisposable
     {
@@ -40,6 +40,7 @@ namespace Ufida.T.Tests.Sync
             string config = Path.Combine(root, "Appserver", "config");
             Directory.CreateDirectory(Path.Combine(config, "SyncConfig"));
             Directory.CreateDirectory(Path.Combine(root, "web", "server"));
+            Directory.CreateDirectory(Path.Combine(root, "DBServer", "Data", "POSData", "POS", "1"));
             File.Copy(typeof(MarkQuery).Assembly.Location, Path.Combine(root, "web", "server", "ufida.t.tests.dll"));
             File.WriteAllText(Path.Combine(config, "SyncConfig.xml"), "<c><BusiTyp><t clientType='0' name='POS' filePath='config/SyncConfig/pos.xml'/></BusiTyp></c>");
             File.WriteAllText(Path.Combine(config, "SyncConfig", "pos.xml"), "<s><checkReceivedDB>1</checkReceivedDB><DBFileCreateTime>2</DBFileCreateTime><SyncPeriodBaseInfo>3</SyncPeriodBaseInfo>" +

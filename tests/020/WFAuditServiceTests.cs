@@ -47,6 +47,21 @@ namespace Ufida.T.Tests.WF
             Assert.Equal("WF_NoAuditAuthority", Assert.Throws<BusinessException>(() => Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree })).ErrorCode);
         }
 
+        // J044: 审批人退回给制单人：待办关闭，单据不再在审，审批未结束
+        [Fact]
+        public void BackToMakerClosesTheTasksAndTheProcess()
+        {
+            Design();
+            Audit.Submit(Biz, 7, null);
+            LogIn("2");
+            bool isEnd;
+            Audit.WFAudit(new WFParameter { Action = WFAuditAction.BackToMaker, BizCode = Biz, Entity = new StVoucherDTO { ID = 7, Code = "V007" }, Opinion = "不行" }, out isEnd);
+            Assert.False(isEnd);
+            Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
+            Assert.False(Audit.ChecHasInProcess(Biz, "7"));
+            Assert.Equal(2L, Value("select TaskStatus from eap_WFTask"));
+        }
+
         // J044: 节点没有审批人时，提交报 NodeHasNoAuditor
         [Fact]
         public void ANodeWithoutAuditorRefusesTheSubmit()
