@@ -26,7 +26,7 @@ namespace Ufida.T.Tests.Sync
     }
 
     /// <summary>
-    /// 网站目录 R/web（BaseFilePath），同步配置在 R/Appserver/config，插件程序集在 R/web/server；账套数据源 acc1 有表 AA_Item。
+    /// 网站目录 R/web（设置 SitePath），同步配置在 R/Appserver/config，插件程序集在 R/web/server；账套数据源 acc1 有表 AA_Item。
     /// 同步的路径按 Windows 拼写（反斜杠，MONO_IOMAP 下即目录；否则是当前目录里的文件名）：测试期间当前目录为 R，数据包目录 R/DBServer/Data/POSData 已在。
     /// </summary>
     public class SyncBETests : IDisposable
@@ -47,7 +47,7 @@ namespace Ufida.T.Tests.Sync
                 "<SyncPeriodBusiInfo>4</SyncPeriodBusiInfo><MaxDBSize>10</MaxDBSize><Config><f filePath='tables.xml'/></Config></s>");
             File.WriteAllText(Path.Combine(config, "SyncConfig", "tables.xml"), "<t><tables><table QueryClassName='Ufida.T.Tests.Sync.MarkQuery' LoadFrom='Ufida.T.Tests.dll'>" +
                 "<name>AA_Mark</name><fields>id</fields><synctype>02</synctype></table><table><name>AA_Item</name><fields>id,name,ts</fields><synctype>07</synctype></table></tables></t>");
-            Environment.SetEnvironmentVariable("TPLUS_BaseFilePath", Path.Combine(root, "web") + "/");
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", Path.Combine(root, "web"));
             DBSessionFactory.UseDataFolder(Path.Combine(root, "data"));
             TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "u1", DataSource = "acc1", AccountNum = "1", ClientType = "0" });
             DBSessionFactory.getDBSession().executeNonQuery("create table AA_Item (id INTEGER, name TEXT, ts BLOB); insert into AA_Item values (1, 'a', x'0000000000000003'), (2, 'b''c', x'0000000000000005')");
@@ -57,7 +57,7 @@ namespace Ufida.T.Tests.Sync
         public void Dispose()
         {
             Directory.SetCurrentDirectory(cwd);
-            Environment.SetEnvironmentVariable("TPLUS_BaseFilePath", null);
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", null);
         }
 
         // J038: 按客户端类型读同步配置，登记配置里的查询插件

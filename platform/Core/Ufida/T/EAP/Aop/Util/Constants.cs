@@ -1,25 +1,22 @@
 using System;
 using System.IO;
+using System.Web;
 
 namespace Ufida.T.EAP.Aop.Util
 {
-    /// <summary>程序的目录：BaseFilePath 为网站目录（设置 BaseFilePath），其余路径相对于它</summary>
     public static class Constants
     {
+        /// <summary>站点目录，以 "/" 结尾</summary>
         public static string BaseFilePath
         {
-            get
-            {
-                string path = Ufida.T.Platform.Settings.Get("BaseFilePath", AppDomain.CurrentDomain.BaseDirectory);
-                return path.EndsWith("/") || path.EndsWith("\\") ? path : path + "/";
-            }
+            get { return getAbsolutePath(".").TrimEnd('/') + "/"; }
         }
 
-        /// <summary>相对于网站目录的路径（开头的 "/" 也相对），保留结尾的分隔符</summary>
-        public static string getAbsolutePath(string relativePath)
+        /// <summary>站点下的路径：站点目录取设置 SitePath，否则为 Web 应用的目录，或程序所在 bin 的上一级</summary>
+        public static string getAbsolutePath(string path)
         {
-            string path = Path.GetFullPath(Path.Combine(BaseFilePath, relativePath.TrimStart('/', '\\')));
-            return relativePath.EndsWith("/") || relativePath.EndsWith("\\") ? path.TrimEnd('/') + "/" : path;
+            string site = Ufida.T.Platform.Settings.Get("SitePath", HttpRuntime.AppDomainAppPath ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+            return Path.GetFullPath(Path.Combine(site, path.Replace('\\', '/').TrimStart('/')));
         }
     }
 }

@@ -4,7 +4,7 @@ namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>The logged-in user and the account (data source) the user works in.</summary>
     [Serializable]
-    public class UserInfo
+    public class UserInfo : IUser
     {
         public UserInfo() { }
 
@@ -58,5 +58,6 @@ namespace Ufida.T.EAP.DataStruct.Context
         public int AccountType { get; set; }
         public bool IsPeriodOver { get; set; }
         public bool IsPeriodOverAccount { get; set; }
+        public MarketOrg CurrentMarketOrg { get; set; }
     }
 }
