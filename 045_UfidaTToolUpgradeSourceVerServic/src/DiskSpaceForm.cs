@@ -277,7 +277,7 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
 		/// <summary>
 		/// 从扩展存储过程xp_fixeddrives得到系统磁盘空间。
 		/// </summary>
-		private void getDiskSize()
+		private void getDiskSize(bool registered = false)
 		{
 			SqlCommand cmd = DataDbConnection.CreateCommand();
 			try
@@ -294,9 +294,10 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
 			}
 			catch (Exception)
 			{
-				cmd.CommandText="EXEC master..sp_addextendedproc xp_fileexist ,@dllname ='xpstar.dll'";
+				if (registered) throw;
+				cmd.CommandText="EXEC master..sp_addextendedproc xp_fixeddrives ,@dllname ='xpstar.dll'";
 				cmd.ExecuteNonQuery();
-				this.getDiskSize();
+				this.getDiskSize(true);
 			}
 		}
 	}
