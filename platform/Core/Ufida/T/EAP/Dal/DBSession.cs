@@ -135,6 +135,19 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
+        /// <summary>The first column of the first row.</summary>
+        public object executeScalar(string sql, params IDataParameter[] parameters)
+        {
+            return findValue(sql, parameters);
+        }
+
+        public object executeScalar(string sql, IDictionary<string, object> parameters)
+        {
+            List<IDataParameter> ps = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) ps.Add(new SqlParameter(p.Key, p.Value ?? DBNull.Value));
+            return findValue(sql, ps.ToArray());
+        }
+
         public int executeScalar(string sql, bool isProcedure)
         {
             return executeNonQuery(sql);
@@ -146,7 +159,7 @@ namespace Ufida.T.EAP.Dal
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>
-        public IDataReader getReader(string sql, params IDataParameter[] parameters)
+        public DbDataReader getReader(string sql, params IDataParameter[] parameters)
         {
             return findDataTable(sql, parameters).CreateDataReader();
         }

@@ -9,6 +9,8 @@ namespace Ufida.T.SM.AccountOption
     /// <summary>Reads an account option from eap_accInformation of the current account (Value null when it is not set).</summary>
     public class AccountOptionService : IAccountOptionService, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
     {
+        public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfo(null, name); }
+
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
             object value = DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));

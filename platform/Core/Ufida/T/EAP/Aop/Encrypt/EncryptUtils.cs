@@ -15,6 +15,17 @@ namespace Ufida.T.EAP.Aop.Encrypt
             return Encoding.UTF8.GetString(Convert.FromBase64String(text));
         }
 
+        public static string EncodeBase64(byte[] data)
+        {
+            return Convert.ToBase64String(data);
+        }
+
+        /// <summary>UTF-8 文本的 MD5 摘要</summary>
+        public static byte[] MD5(string text)
+        {
+            using (MD5 md5 = System.Security.Cryptography.MD5.Create()) return md5.ComputeHash(Encoding.UTF8.GetBytes(text));
+        }
+
         public string Encrypto(string text)
         {
             using (Aes aes = getAes())

@@ -53,6 +53,12 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             return acc == null ? string.Empty : acc.DsName;
         }
 
+        /// <summary>账套的到期状态是授权检查，在此答“过期”(0)</summary>
+        public int GetAccountCurrentState(string dsName)
+        {
+            return 0;
+        }
+
         public List<Dictionary<string, object>> GetAccountsByCardNo(string cardNo, string cdKey)
         {
             List<Dictionary<string, object>> list = new List<Dictionary<string, object>>();

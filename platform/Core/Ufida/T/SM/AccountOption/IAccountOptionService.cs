@@ -2,8 +2,10 @@ using Ufida.T.SM.AccountInfo.DTO;
 
 namespace Ufida.T.SM.AccountOption.Interface
 {
+    /// <summary>账套选项</summary>
     public interface IAccountOptionService
     {
+        AccInformationDTO GetAccountInfo(string name);
         AccInformationDTO GetAccountInfo(string sysId, string name);
         void Update(AccInformationDTO dto);
     }
