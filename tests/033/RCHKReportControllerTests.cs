@@ -35,7 +35,7 @@ namespace Ufida.T.RCHK.Tests
         public RCHKReportControllerTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-033-" + Guid.NewGuid().ToString("N")));
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user values ('1','u1','pw'); insert into EAP_Account values (7956,'demo','DS033')");
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values ('1','u1','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values (7956,'demo','DS033')");
             DBSessionFactory.getDBSession("DS033").executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/033/rchk.sql")));
             CallContextLogin();
             typeof(RCHKReportController).Assembly.GetName(); // Web API finds controllers in the loaded assemblies

@@ -9,7 +9,7 @@ insert into RCHK_Detail_Dimension values (1,1,1,1);
 insert into RCHK_AnalysisModel(reportName,showIndex,content,showType,color) values ('AccountBalance',1,'<Date>垫资比高于预警线[warnLine]','51861','red');
 insert into RCHK_AnalysisModel(reportName,showIndex,content,showType,dimensionCode,linkUrl) values ('AccountBalance',2,'{acc_SAAmount}','51866','Dept','/sa/list');
 insert into RCHK_Info values ('warnLine','预警线','0.8','rate','AccountBalance');
-insert into eap_accInformation values ('RCHK_LastViewTime','2026-01-01 00:00:00');
+insert into eap_accInformation(name,value) values ('RCHK_LastViewTime','2026-01-01 00:00:00');
 create table if not exists RCHK_FundAnalysis (VoucherDate TEXT, Department INTEGER, Dept INTEGER, Dept_Name TEXT, acc_SAAmount NUMERIC);
 delete from RCHK_FundAnalysis;
 insert into RCHK_FundAnalysis values ('2026-12-05',1,1,'销售部',1200.5),('2026-12-09',1,1,'销售部',300),('2026-12-07',2,2,'门店',800),('2026-11-30',2,2,'门店',999);
