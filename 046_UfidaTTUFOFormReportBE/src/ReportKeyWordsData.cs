@@ -20,6 +20,7 @@ namespace Ufida.T.TUFO.FormReport.BE
     [Serializable]
     public class ReportKeyWordsData : ReportBusinessEntity
     {
+        public const string cacheKey = "TUFO_ReportKeyWordsData";
         #region 私有方法
         /// <summary>
         /// 构建SQL

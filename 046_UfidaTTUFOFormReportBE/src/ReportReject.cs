@@ -3,7 +3,6 @@ using Ufida.T.TUFO.FormReport.DTO;
 using System;
 using System.Text;
 using System.Web;
-using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.Data;
 
 namespace Ufida.T.TUFO.FormReport.BE
@@ -11,6 +10,8 @@ namespace Ufida.T.TUFO.FormReport.BE
 	[Serializable]
 	public class ReportReject : ReportBusinessEntity
 	{
+		public const string cacheKey = "TUFO_ReportReject";
+		public const string cacheKey_ReportID = "ReportID";
 		#region 构造函数
 		/// <summary>
 		/// Parameterless constructor; the type is marked Serializable.

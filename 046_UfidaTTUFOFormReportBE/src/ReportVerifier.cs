@@ -1,5 +1,4 @@
 using Ufida.T.EAP.DataStruct;
-using Ufida.T.EAP.DBLayer;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.TUFO.FormReport.DTO;
 

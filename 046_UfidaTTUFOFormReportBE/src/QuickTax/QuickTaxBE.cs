@@ -70,7 +70,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             SM.IndustryType.DTO.IndustryTypeDTO industryType = this.GetIndustryTypeDTOByCode();
             this.getTaxSetting();
             TaxCheckInfo tcinfo = this.CheckBeforeTax(calcDate, this.getDefaultPeriodTypes(industryType.AutoID.ToString()));
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"
                     with tmp1 as (
                         select e.name as taxState,b.id as reportId,b.TemplateId,ttm.periodType,d.KeyYear,d.KeyMonth from TUFO_ReportBasic  b 
                         left join  v_TUFO_ReportKeyWordsData_ByRow  d  on b.id=d.reportid
@@ -118,7 +118,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             }
             (ServiceFactory.getService<IEnumService>()).getEnumValue("TufoTaxState", "20");
 
-            return this.ReportBusinessEntity.GetData(string.Format(@"select distinct taxPeriod,'{0}' as  taxNo, taxState from TUFO_ReportBasic a
+            return ReportBusinessEntity.GetData(string.Format(@"select distinct taxPeriod,'{0}' as  taxNo, taxState from TUFO_ReportBasic a
                         left  join eap_EnumItem b on a.taxState=b.id 
                         where isnull(a.taxPeriod,'')!='' and  b.code!='20'", this.currentTaxDataBase["nsrsbh"]));
         }
@@ -126,7 +126,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
         public ReportBasicDTO GetReportIDByTemplateID(DateTime calcDate, string templateid)
         {
             TaxCheckInfo tcinfo = this.CheckBeforeTax(calcDate, "1,2,3");
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select top 1 a.id,a.SubSysId,a.ReportCode,a.ReportName from TUFO_ReportBasic a
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select top 1 a.id,a.SubSysId,a.ReportCode,a.ReportName from TUFO_ReportBasic a
             left join v_TUFO_ReportKeyWordsData_ByRow  b on a.id=b.reportid
 			left join v_tufo_taxAreaMap ttm on ttm.TemplateId=a.TemplateId
             where  a.TemplateId='{0}' and b.KeyDeptName='{3}' and (
@@ -667,7 +667,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             this.getCompanyInfo();
             if (this.currentTaxDataBase.ContainsKey("TaxAreaCode") && !string.IsNullOrEmpty(this.currentTaxDataBase["TaxAreaCode"]))
             {
-                UFTable datas = this.ReportBusinessEntity.GetData(string.Format("select code,name,taxArea,[robotDownloadUrl],[periodType],[robotCheckType],ratifyType from tufo_taxSetting where code='{0}'", this.currentTaxDataBase["TaxAreaCode"]));
+                UFTable datas = ReportBusinessEntity.GetData(string.Format("select code,name,taxArea,[robotDownloadUrl],[periodType],[robotCheckType],ratifyType from tufo_taxSetting where code='{0}'", this.currentTaxDataBase["TaxAreaCode"]));
                 if (datas.DataTable != null)
                 {
                     if (!this.currentTaxDataBase.ContainsKey("robotDownloadUrl"))
@@ -699,7 +699,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                 if (this.currentTaxDataBase.ContainsKey("TaxAreaName") && !string.IsNullOrEmpty(this.currentTaxDataBase["TaxAreaName"])&&!this.currentTaxDataBase.ContainsKey("periodTypeNums"))
                 //无periodTypeNums  ：‘月报,年报’ 则获取范围内的符合行业类型的模板（不含auxiliarytemplate）的情形（季度，年度，均有则报税类型否则有则没有）；重置报税期间，和sql查询字符串
                 {
-                    datas = this.ReportBusinessEntity.GetData(string.Format(@"select distinct periodType from v_tufo_taxAreaMap 
+                    datas = ReportBusinessEntity.GetData(string.Format(@"select distinct periodType from v_tufo_taxAreaMap 
                             where TaxArea='{0}' and IDIndustryType={1} and abs(TaxCatelog)!=2", this.currentTaxDataBase["TaxAreaName"], this.currentTaxDataBase["idIndustryType"]));
                     if (datas != null && datas.DataTable != null)
                     {
@@ -787,7 +787,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             }
             if (this.currentTaxDataBase != null && (!this.currentTaxDataBase.ContainsKey("nsrmc") || !this.currentTaxDataBase.ContainsKey("nsrsbh") || !this.currentTaxDataBase.ContainsKey("CompanyTaxCatelog") || !this.currentTaxDataBase.ContainsKey("TaxAreaCode")))
             {
-                UFTable eaccount = this.ReportBusinessEntity.GetData(string.Format("select CompanyName,CompanyTax,CompanyTaxCatelog,TaxArea,cAcc_Num,cAcc_Name from EAP_Account where DsName='{0}'", (base.UserInfo.DataSource)), "CALVERIXSystem");
+                UFTable eaccount = ReportBusinessEntity.GetData(string.Format("select CompanyName,CompanyTax,CompanyTaxCatelog,TaxArea,cAcc_Num,cAcc_Name from EAP_Account where DsName='{0}'", (base.UserInfo.DataSource)), "CALVERIXSystem");
                 if (eaccount.DataTable != null)
                 {
                     if (!this.currentTaxDataBase.ContainsKey("nsrmc"))
@@ -882,7 +882,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             string KeyYear, string KeyMonth, TaxSubmitInfo tsinfo)
         {
             Dictionary<string, string> dict = new Dictionary<string, string>();
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select top 1 a.ReportData,b.ID from  TUFO_ReportData  a 
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select top 1 a.ReportData,b.ID from  TUFO_ReportData  a 
                         left join TUFO_ReportBasic b  on a.ReportID=b.id
                         left join v_tufo_taxAreaMap c on a.TemplateId=c.TemplateId
                         left join v_TUFO_ReportKeyWordsData_ByRow  d on   b.id=d.reportid
@@ -925,7 +925,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             IList<TaxTemplateMapDTO> result = new List<TaxTemplateMapDTO>();
             if (!string.IsNullOrEmpty(taxArea))
             {
-                UFTable datas = this.ReportBusinessEntity.GetData(string.Format("select id from v_tufo_taxAreaMap where taxArea='{0}' and idIndustryType='{1}' and periodType='{2}' and (taxCatelog='{3}' or TaxCatelog='-1') and abs(TaxCatelog)!=2 order by showindex", this.escapeSqlValue(taxArea), this.escapeSqlValue(idIndustryType), this.escapeSqlValue(periodType), this.escapeSqlValue(taxCatelog)));
+                UFTable datas = ReportBusinessEntity.GetData(string.Format("select id from v_tufo_taxAreaMap where taxArea='{0}' and idIndustryType='{1}' and periodType='{2}' and (taxCatelog='{3}' or TaxCatelog='-1') and abs(TaxCatelog)!=2 order by showindex", this.escapeSqlValue(taxArea), this.escapeSqlValue(idIndustryType), this.escapeSqlValue(periodType), this.escapeSqlValue(taxCatelog)));
                 if (datas != null && datas.DataTable != null)
                 {
                     foreach (System.Data.DataRow dr in datas.DataTable.Rows)
@@ -993,7 +993,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
 
         private string getToUpdateIDS(string idIndustryType, string taxArea, string taxCatelog)
         {
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select a.TemplateID from v_tufo_taxAreaMap a 
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select a.TemplateID from v_tufo_taxAreaMap a 
 						   left join TUFO_ReportTemplateBasic b on a.TemplateId=b.TemplateID  
 						   where  isnull(a.toUpdate,0)=1 and b.TemplateID is not null
                            and a.taxArea='{0}' and a.idIndustryType='{1}' and (a.TaxCatelog='{2}' or a.TaxCatelog='-1') and a.TaxCatelog!=2", this.escapeSqlValue(taxArea), this.escapeSqlValue(idIndustryType), this.escapeSqlValue(taxCatelog)));
@@ -1024,7 +1024,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
 
         public bool CheckHasTaxTemplate(string taxArea, string idIndustryType, string taxCatelog)
         {
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select distinct b.TaxArea from TUFO_ReportTemplateBasic a 
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select distinct b.TaxArea from TUFO_ReportTemplateBasic a 
             left join v_tufo_taxAreaMap b 
             on a.TemplateID=b.TemplateId 
             where b.TemplateId is not null and b.IDIndustryType='{0}' and b.taxArea='{1}' and (b.taxCatelog='{2}' or b.TaxCatelog='-1') and abs(b.TaxCatelog)!=2"
@@ -1037,7 +1037,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
         }
         public string CheckNoExitsTaxTufoTemplate(string taxArea, string idIndustryType, string taxCatelog)
         {
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select b.name,a.TemplateId from v_tufo_taxAreaMap b  
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select b.name,a.TemplateId from v_tufo_taxAreaMap b  
             left join TUFO_ReportTemplateBasic a 
             on a.TemplateID=b.TemplateId 
             where a.TemplateId is not null and b.IDIndustryType='{0}' and b.taxArea='{1}' and (b.taxCatelog='{2}' or b.TaxCatelog='-1') and abs(b.TaxCatelog)!=2",
@@ -1172,7 +1172,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                 result.taxPeriod = this.currentTaxDataBase["KeyMonth"];
             }
 
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select id from v_tufo_taxAreaMap a where   a.IDIndustryType='{0}'  ",ididStr));
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select id from v_tufo_taxAreaMap a where   a.IDIndustryType='{0}'  ",ididStr));
             if (datas == null ||datas.DataTable == null || datas.DataTable.Rows.Count<1)
             {//所选择的企业行业类型没有模板
                 result.result = false;
@@ -1181,7 +1181,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
 
             if (result.result && !string.IsNullOrEmpty(periodTypeInSql))
             {
-                datas = this.ReportBusinessEntity.GetData(string.Format(@"select b.TemplateName,a.TemplateId from v_tufo_taxAreaMap a 
+                datas = ReportBusinessEntity.GetData(string.Format(@"select b.TemplateName,a.TemplateId from v_tufo_taxAreaMap a 
                     left join TUFO_SYSReportTemplateBasic b on a.TemplateId=b.TemplateId   
                     where a.periodType in ({2}) and a.IDIndustryType='{0}' and a.taxArea='{1}' and (a.taxCatelog='{3}' or a.TaxCatelog='-1') and abs(a.TaxCatelog)!=2", ididStr, result.taxArea, periodTypeInSql,result.TaxPayerType));
                 if (datas != null && datas.DataTable != null)
@@ -1214,7 +1214,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             {
                 if (!string.IsNullOrEmpty(periodTypeInSql))
                 {
-                    datas = this.ReportBusinessEntity.GetData(string.Format(@"select aa.TemplateId from 
+                    datas = ReportBusinessEntity.GetData(string.Format(@"select aa.TemplateId from 
 						(
 						    select c.TemplateId,e.TemplateName from  v_tufo_taxAreaMap c 
 						    left join TUFO_SYSReportTemplateBasic e on c.TemplateId=e.TemplateId
@@ -1308,7 +1308,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             this.createBaseData(DateTime.Now);
             this.getTaxSetting();
            
-            UFTable datas = this.ReportBusinessEntity.GetData(string.Format(@"select a.[name] as reportName,a.periodType,a.TemplateId  
+            UFTable datas = ReportBusinessEntity.GetData(string.Format(@"select a.[name] as reportName,a.periodType,a.TemplateId  
                         ,Selected=case when   (a.periodType='{2}' or  a.periodType='{3}') and a.TaxCatelog!=-2 then 1 else 0 end
                         from v_tufo_taxAreaMap   a   
                         where a.TaxArea='{0}'  and a.IDIndustryType='{1}' and a.TaxCatelog!=2

@@ -28,6 +28,9 @@ namespace Ufida.T.EAP.Dal
 
         public string DsName { get; private set; }
 
+        /// <summary>The connection a transaction holds; null outside one.</summary>
+        public DbConnection Conn { get { return connection; } }
+
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
 
@@ -117,6 +120,14 @@ namespace Ufida.T.EAP.Dal
             return ds;
         }
 
+        /// <summary>One page of the rows; pageIndex counts from 0.</summary>
+        public UFTable findTableBatch(string sql, int pageIndex, int pageSize)
+        {
+            DataTable all = findDataTable(sql), page = all.Clone();
+            for (int i = pageIndex * pageSize; i < all.Rows.Count && i < (pageIndex + 1) * pageSize; i++) page.ImportRow(all.Rows[i]);
+            return new UFTable(page);
+        }
+
         public object findValue(string sql, params IDataParameter[] parameters)
         {
             return Run(sql, parameters, cmd => cmd.ExecuteScalar());
@@ -143,7 +154,7 @@ namespace Ufida.T.EAP.Dal
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>
-        public IDataReader getReader(string sql, params IDataParameter[] parameters)
+        public DbDataReader getReader(string sql, params IDataParameter[] parameters)
         {
             return findDataTable(sql, parameters).CreateDataReader();
         }

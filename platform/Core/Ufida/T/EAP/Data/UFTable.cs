@@ -28,6 +28,10 @@ namespace Ufida.T.EAP.Data
 
         public DataRow NewRow() { return DataTable.NewRow(); }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        public static implicit operator DataTable(UFTable table) { return table == null ? null : table.DataTable; }
+
         public void Clear() { DataTable.Clear(); }
 
         public UFTable Clone() { return new UFTable(DataTable.Copy()) { DtoName = DtoName }; }

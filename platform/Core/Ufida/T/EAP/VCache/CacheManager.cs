@@ -17,6 +17,7 @@ namespace Ufida.T.EAP.VCache
         void Delete(object key);
         void Remove(object key);
         bool Contains(object key);
+        dynamic this[object key] { get; set; }
     }
 
     /// <summary>The program's caches, in memory (one node runs here: the distributed switch is off).</summary>
@@ -85,6 +86,7 @@ namespace Ufida.T.EAP.VCache
             public void Delete(object key) { items.Remove(key); }
             public void Remove(object key) { items.Remove(key); }
             public bool Contains(object key) { return items.ContainsKey(key); }
+            public dynamic this[object key] { get { return items[key]; } set { items[key] = value; } }
         }
     }
 }

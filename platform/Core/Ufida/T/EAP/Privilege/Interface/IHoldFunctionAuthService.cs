@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    /// <summary>已授权限服务。</summary>
+    public interface IHoldFunctionAuthService
+    {
+        void DelAuthByCode(string menuCode);
+        UFTable GetFunctionAuthInfo(string userId, List<string> menuCodes);
+    }
+}

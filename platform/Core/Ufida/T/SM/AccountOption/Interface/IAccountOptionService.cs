@@ -1,0 +1,11 @@
+using Ufida.T.SM.AccountInfo.DTO;
+
+namespace Ufida.T.SM.AccountOption.Interface
+{
+    /// <summary>账套选项服务。</summary>
+    public interface IAccountOptionService
+    {
+        object GetAccValue(string dsName, string name);
+        AccInformationDTO GetAccountInfoByName(string dsName, string name);
+    }
+}
