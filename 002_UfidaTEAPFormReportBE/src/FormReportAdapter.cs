@@ -1,14 +1,39 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.EAP.Data;
 using Ufida.T.EAP.FormReport.DTO;
 
 namespace Ufida.T.EAP.FormReport.BE
 {
     /// <summary>
-    /// Type argument must derive from ReportAbstractDTO; declares no members beyond construction.
+    /// 表到实体的适配：每行一个 T，按列名填入同名属性。Type argument must derive from ReportAbstractDTO.
     /// </summary>
     public class FormReportAdapter<T> where T : ReportAbstractDTO
     {
         public FormReportAdapter()
         {
+        }
+
+        public static List<T> AdaptToList(UFTable table)
+        {
+            return AdaptToList(table == null ? null : table.DataTable);
+        }
+
+        public static List<T> AdaptToList(DataTable table)
+        {
+            List<T> list = new List<T>();
+            if (table == null)
+            {
+                return list;
+            }
+            foreach (DataRow row in table.Rows)
+            {
+                T dto = Activator.CreateInstance<T>();
+                dto.ToSetDataRow(row);
+                list.Add(dto);
+            }
+            return list;
         }
     }
 }

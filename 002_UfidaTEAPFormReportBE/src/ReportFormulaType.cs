@@ -29,7 +29,7 @@ namespace Ufida.T.EAP.FormReport.BE
             string TempXml = CreateXml();
             if (TempXml.Length > 0)
             {
-                return Ufida.T.EAP.FormReport.Config.ConfigManager.GetInstance().Write(ConfigItem.ReportConfigItem.EAP_ReportFormulaType, TempXml);
+                return Ufida.T.EAP.FormReport.Config.ConfigManager.GetInstance().Write(Config.ConfigItem.ReportConfigItem.EAP_ReportFormulaType, TempXml);
             }
             return false;
         }

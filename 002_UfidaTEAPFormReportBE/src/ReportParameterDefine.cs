@@ -24,7 +24,7 @@ namespace Ufida.T.EAP.FormReport.BE
             //序列化完整文件
             string xml = CreateXml();
             //保存文件
-            return ConfigManager.GetInstance().Write(ConfigItem.ReportConfigItem.ReportParaXml, xml);
+            return ConfigManager.GetInstance().Write(Config.ConfigItem.ReportConfigItem.ReportParaXml, xml);
         }
         
         /// <summary>

@@ -225,7 +225,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportTypeDTO : ReportAbstractDTO
     {
-        public enum ReportTypeState { Create, Enabled }
+        public enum ReportTypeState { Create = 0, Enabled = 0 }
 
         public string TypeID { get; set; }
         public string ParentID { get; set; }

@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Web;
+using System.Xml;
+using Ufida.T.EAP.FormReport.DTO;
+
+namespace Ufida.T.EAP.FormReport.BE
+{
+	/// <summary>
+	/// 分析Xml的工厂类的解析部分：读 ReportXmlCreateFactory 写出的 Root 下各元素，每个元素一个实体
+	/// </summary>
+	public sealed partial class ReportXmlAnalyseFactory<T> where T : ReportAbstractDTO
+	{
+		private List<T> ReportFormulaTypeFormXml(string xmlstr)
+		{
+			return AnalyseElements(xmlstr);
+		}
+
+		private List<T> GetReportKeyWordsFromXml(string xmlstr)
+		{
+			return AnalyseElements(xmlstr);
+		}
+
+		private List<T> GetReportTypeFromXml(string xmlstr)
+		{
+			return AnalyseElements(xmlstr, "ID", "TypeID", "IDParent", "ParentID", "Name", "TypeName", "Code", "TypeCode", "TypeState", "State");
+		}
+
+		/// <summary>
+		/// 属性名按 names 成对改为列名（旧名, 新名...）；Name、Code 写入时先 HtmlEncode 后 UrlEncode，这里反过来解
+		/// </summary>
+		private static List<T> AnalyseElements(string xmlstr, params string[] names)
+		{
+			DataTable table = new DataTable();
+			if (!string.IsNullOrEmpty(xmlstr))
+			{
+				XmlDocument doc = new XmlDocument();
+				doc.LoadXml(xmlstr);
+				foreach (XmlNode node in doc.DocumentElement.ChildNodes)
+				{
+					if (node.NodeType != XmlNodeType.Element) continue;
+					DataRow row = table.NewRow();
+					foreach (XmlAttribute attr in node.Attributes)
+					{
+						int i = Array.IndexOf(names, attr.Name);
+						string column = i >= 0 && i % 2 == 0 ? names[i + 1] : attr.Name;
+						if (!table.Columns.Contains(column)) table.Columns.Add(column);
+						row[column] = attr.Name == "Name" || attr.Name == "Code" ? HttpUtility.HtmlDecode(HttpUtility.UrlDecode(attr.Value)) : attr.Value;
+					}
+					table.Rows.Add(row);
+				}
+			}
+			return FormReportAdapter<T>.AdaptToList(table);
+		}
+	}
+}
