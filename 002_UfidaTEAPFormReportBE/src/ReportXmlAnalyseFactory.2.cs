@@ -24,13 +24,13 @@ namespace Ufida.T.EAP.FormReport.BE
 
 		private List<T> GetReportTypeFromXml(string xmlstr)
 		{
-			return AnalyseElements(xmlstr, "ID", "TypeID", "IDParent", "ParentID", "Name", "TypeName", "Code", "TypeCode", "TypeState", "State");
+			return AnalyseElements(xmlstr);
 		}
 
 		/// <summary>
-		/// 属性名按 names 成对改为列名（旧名, 新名...）；Name、Code 写入时先 HtmlEncode 后 UrlEncode，这里反过来解
+		/// 属性名即列名（实体按列名取值）；Name、Code 写入时先 HtmlEncode 后 UrlEncode，这里反过来解
 		/// </summary>
-		private static List<T> AnalyseElements(string xmlstr, params string[] names)
+		private static List<T> AnalyseElements(string xmlstr)
 		{
 			DataTable table = new DataTable();
 			if (!string.IsNullOrEmpty(xmlstr))
@@ -43,10 +43,8 @@ namespace Ufida.T.EAP.FormReport.BE
 					DataRow row = table.NewRow();
 					foreach (XmlAttribute attr in node.Attributes)
 					{
-						int i = Array.IndexOf(names, attr.Name);
-						string column = i >= 0 && i % 2 == 0 ? names[i + 1] : attr.Name;
-						if (!table.Columns.Contains(column)) table.Columns.Add(column);
-						row[column] = attr.Name == "Name" || attr.Name == "Code" ? HttpUtility.HtmlDecode(HttpUtility.UrlDecode(attr.Value)) : attr.Value;
+						if (!table.Columns.Contains(attr.Name)) table.Columns.Add(attr.Name);
+						row[attr.Name] = attr.Name == "Name" || attr.Name == "Code" ? HttpUtility.HtmlDecode(HttpUtility.UrlDecode(attr.Value)) : attr.Value;
 					}
 					table.Rows.Add(row);
 				}

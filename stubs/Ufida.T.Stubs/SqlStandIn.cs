@@ -69,12 +69,68 @@ namespace Ufida.T.Stubs
         }
 
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
-        private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex NoLock = new Regex(@"(\s*with)?\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex IfExists = new Regex(@"\bif\s+(not\s+)?exists\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Then = new Regex(@"\G\s*begin\s(.*?)\bend\b", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex SelectElse = new Regex(@"\G\s*(select\b.*?)\s+else\s+(select\b.*?)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Else = new Regex(@"\G\s*else\s+(?:begin\s(.*?)\bend\b|return\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex InsertValues = new Regex(@"^\s*(insert\s+into\s+[^(]+\([^)]*\))\s*values\s*\((.*)\)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Where = new Regex(@"\bwhere\b", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// IF [NOT] EXISTS(q) SELECT a ELSE SELECT b: one select of a CASE.
+        /// IF [NOT] EXISTS(q) BEGIN a END [ELSE BEGIN b END | ELSE RETURN]: each statement of a branch gets the
+        /// branch's condition (INSERT ... VALUES becomes INSERT ... SELECT ... WHERE, UPDATE and DELETE get it in
+        /// their WHERE); the ELSE branch runs first so that the THEN branch's insert does not change its condition.
+        /// </summary>
+        private static string Conditional(string s)
+        {
+            Match m;
+            while ((m = IfExists.Match(s)).Success)
+            {
+                int open = m.Index + m.Length - 1, depth = 0, close = open;
+                for (bool quoted = false; close < s.Length; close++)
+                {
+                    if (s[close] == '\'') quoted = !quoted;
+                    else if (!quoted && s[close] == '(') depth++;
+                    else if (!quoted && s[close] == ')' && --depth == 0) break;
+                }
+                string exists = "exists" + s.Substring(open, close - open + 1);
+                Match pick = SelectElse.Match(s, close + 1);
+                if (pick.Success)
+                {
+                    s = s.Substring(0, m.Index) + "select case when " + (m.Groups[1].Success ? "not " : "") + exists + " then (" + pick.Groups[1].Value + ") else (" + pick.Groups[2].Value + ") end";
+                    continue;
+                }
+                Match then = Then.Match(s, close + 1), other = then.Success ? Else.Match(s, then.Index + then.Length) : Match.Empty;
+                if (!then.Success) break;
+                string yes = m.Groups[1].Success ? "not " + exists : exists, no = m.Groups[1].Success ? exists : "not " + exists;
+                string body = (other.Success && other.Groups[1].Success ? Guard(other.Groups[1].Value, no) + ";" : "") + Guard(then.Groups[1].Value, yes);
+                int end = other.Success ? other.Index + other.Length : then.Index + then.Length;
+                s = s.Substring(0, m.Index) + body + ";" + s.Substring(end);
+            }
+            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=insert\s+into\b)", ";$1", RegexOptions.IgnoreCase);
+        }
+
+        private static string Guard(string statements, string condition)
+        {
+            List<string> result = new List<string>();
+            foreach (string st in statements.Split(';'))
+            {
+                if (st.Trim().Length == 0) continue;
+                Match insert = InsertValues.Match(st);
+                if (insert.Success) result.Add(insert.Groups[1].Value + " select " + insert.Groups[2].Value + " where " + condition);
+                else if (Where.IsMatch(st)) result.Add(Where.Replace(st, "where (", 1) + ") and " + condition);
+                else result.Add(st + " where " + condition);
+            }
+            return string.Join(";", result);
+        }
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
-            string s = NoLock.Replace(sql, "");
+            string s = Conditional(NoLock.Replace(sql, ""));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);

@@ -17,6 +17,8 @@ namespace Ufida.T.EAP.Dal
     public class DBSession : IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
+        /// <summary>The session holding a transaction on each data source, per thread: other sessions there join it (SQL Server lets them write beside it, SQLite would wait).</summary>
+        [ThreadStatic] private static Dictionary<string, DBSession> inTransaction;
         private DbConnection connection;
         private DbTransaction transaction;
 
@@ -36,9 +38,11 @@ namespace Ufida.T.EAP.Dal
 
         public void beginTransaction()
         {
-            if (transaction != null) return;
+            if (inTransaction == null) inTransaction = new Dictionary<string, DBSession>(StringComparer.OrdinalIgnoreCase);
+            if (transaction != null || inTransaction.ContainsKey(DsName)) return;
             connection = SqlStandIn.Open(DsName);
             transaction = connection.BeginTransaction();
+            inTransaction[DsName] = this;
         }
 
         public void commit()
@@ -66,6 +70,8 @@ namespace Ufida.T.EAP.Dal
 
         private void End()
         {
+            DBSession holder;
+            if (inTransaction != null && inTransaction.TryGetValue(DsName, out holder) && holder == this) inTransaction.Remove(DsName);
             transaction = null;
             if (connection != null) connection.Dispose();
             connection = null;
@@ -73,12 +79,14 @@ namespace Ufida.T.EAP.Dal
 
         private T Run<T>(string sql, IDataParameter[] parameters, Func<DbCommand, T> action)
         {
-            DbConnection cn = connection ?? SqlStandIn.Open(DsName);
+            DBSession holder;
+            if (connection != null || inTransaction == null || !inTransaction.TryGetValue(DsName, out holder)) holder = this;
+            DbConnection cn = holder.connection ?? SqlStandIn.Open(DsName);
             try
             {
                 using (DbCommand cmd = cn.CreateCommand())
                 {
-                    cmd.Transaction = transaction;
+                    cmd.Transaction = holder.transaction;
                     cmd.CommandText = SqlStandIn.Translate(sql);
                     List<IDataParameter> all = new List<IDataParameter>();
                     foreach (IDataParameter p in Command.Parameters) all.Add(p);
@@ -94,7 +102,7 @@ namespace Ufida.T.EAP.Dal
             }
             finally
             {
-                if (cn != connection) cn.Dispose();
+                if (cn != holder.connection) cn.Dispose();
             }
         }
 
@@ -133,8 +141,10 @@ namespace Ufida.T.EAP.Dal
             return Run(sql, parameters, cmd => cmd.ExecuteScalar());
         }
 
+        /// <summary>An empty batch does nothing, as on SQL Server.</summary>
         public int executeNonQuery(string sql, params IDataParameter[] parameters)
         {
+            if (string.IsNullOrWhiteSpace(sql)) return 0;
             return Run(sql, parameters, cmd => cmd.ExecuteNonQuery());
         }
 
@@ -143,14 +153,15 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
-        public int executeScalar(string sql, bool isProcedure)
+        /// <summary>The first column of the first row (e.g. the id an insert batch selects at its end).</summary>
+        public object executeScalar(string sql, bool isProcedure)
         {
-            return executeNonQuery(sql);
+            return findValue(sql);
         }
 
-        public int executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
+        public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
-            return executeNonQuery(sql, parameters);
+            return findValue(sql, parameters);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using Ufida.T.EAP.Domains;
@@ -6,19 +7,32 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.TUFO.FormReport.DTO
 {
     /// <summary>
-    /// 报表实体基类：ToSetDataRow 按列名（不分大小写）把一行的值填入同名的可写属性。
+    /// 报表实体基类：文本属性初始为空串；ToSetDataRow 按列名（不分大小写）把一行的值填入同名的可写属性。
     /// </summary>
     [Serializable]
     public abstract class ReportAbstractDTO : Ufida.T.EAP.Domains.DTO
     {
+        protected ReportAbstractDTO()
+        {
+            foreach (PropertyInfo p in GetType().GetProperties())
+            {
+                if (p.CanWrite && p.PropertyType == typeof(string)) p.SetValue(this, string.Empty, null);
+            }
+        }
+
         public void ToSetDataRow(DataRow row)
         {
+            // 子类以 new 另写的同名属性（其库自己的枚举）优先，基类的同名属性不再填
+            HashSet<string> done = new HashSet<string>();
             for (Type t = GetType(); t != typeof(ReportAbstractDTO); t = t.BaseType)
             {
-                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly | BindingFlags.IgnoreCase))
+                foreach (PropertyInfo p in t.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
                 {
-                    if (!p.CanWrite || !row.Table.Columns.Contains(p.Name) || row[p.Name] == DBNull.Value) continue;
-                    p.SetValue(this, ToType(row[p.Name], p.PropertyType), null);
+                    if (!done.Add(p.Name)) continue;
+                    ReportColumnAttribute other = (ReportColumnAttribute)Attribute.GetCustomAttribute(p, typeof(ReportColumnAttribute));
+                    string column = row.Table.Columns.Contains(p.Name) || other == null ? p.Name : other.Name;
+                    if (!p.CanWrite || !row.Table.Columns.Contains(column) || row[column] == DBNull.Value) continue;
+                    p.SetValue(this, ToType(row[column], p.PropertyType), null);
                 }
             }
         }
@@ -28,7 +42,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
             ToSetDataRow(row);
         }
 
-        internal static object ToType(object value, Type type)
+        private static object ToType(object value, Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             if ("".Equals(value) && type.IsValueType) return Activator.CreateInstance(type);
@@ -38,5 +52,14 @@ namespace Ufida.T.TUFO.FormReport.DTO
             if (type == typeof(object) || type.IsInstanceOfType(value)) return value;
             return Convert.ChangeType(value, type);
         }
+    }
+
+    /// <summary>The column a property reads when the row has no column of its own name (e.g. TypeID from ID).</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class ReportColumnAttribute : Attribute
+    {
+        public ReportColumnAttribute(string name) { Name = name; }
+
+        public string Name { get; private set; }
     }
 }

@@ -14,7 +14,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportBasicDTO : ReportAbstractDTO
     {
-        public string ReportID { get; set; }
+        [ReportColumn("ID")] public string ReportID { get; set; }
         public string ReportCode { get; set; }
         public string ReportName { get; set; }
         public string SubSysId { get; set; }
@@ -90,7 +90,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportFormulaTypeDTO : ReportAbstractDTO
     {
-        public string TypeID { get; set; }
+        [ReportColumn("ID")] public string TypeID { get; set; }
         public string TypeName { get; set; }
         public string Assembly { get; set; }
         public string ClassName { get; set; }
@@ -117,7 +117,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportKeyWordsDataDTO : ReportAbstractDTO
     {
-        public string ID { get; set; }
+        [ReportColumn("ReportID")] public string ID { get; set; }
         public string KeyName { get; set; }
         public string KeyValue { get; set; }
         public ReportKeyWordsDataTypeDTO KeyDataType { get; set; }
@@ -227,17 +227,17 @@ namespace Ufida.T.TUFO.FormReport.DTO
     {
         public enum ReportTypeState { Create = 0, Enabled = 0 }
 
-        public string TypeID { get; set; }
-        public string ParentID { get; set; }
-        public string TypeCode { get; set; }
-        public string TypeName { get; set; }
+        [ReportColumn("ID")] public string TypeID { get; set; }
+        [ReportColumn("IDParent")] public string ParentID { get; set; }
+        [ReportColumn("Code")] public string TypeCode { get; set; }
+        [ReportColumn("Name")] public string TypeName { get; set; }
         public string SubSysId { get; set; }
         public int TypeLevel { get; set; }
         public int HasChild { get; set; }
         public int IsSystem { get; set; }
         public int NumbID { get; set; }
         public string InId { get; set; }
-        public ReportTypeState State { get; set; }
+        [ReportColumn("TypeState")] public ReportTypeState State { get; set; }
         public DateTime CreateDate { get; set; }
     }
 

@@ -1,0 +1,28 @@
+-- Report designer (002 EAP_Report*, 046 TUFO_Report*): the tables and columns their jobs use.
+CREATE TABLE IF NOT EXISTS EAP_ReportTemplateBasic (ID text, TemplateID text, TypeID text, TemplateName text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, SubSysId text, MenuCode text, ParentMenuCode text);
+CREATE TABLE IF NOT EXISTS EAP_SYSReportTemplateBasic (ID text, TemplateID text, TypeID text, TemplateName text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, SubSysId text, IDIndustryType text);
+CREATE TABLE IF NOT EXISTS EAP_ReportTemplateModel (TemplateID text, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
+CREATE TABLE IF NOT EXISTS EAP_SYSReportTemplateModel (TemplateID text, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
+CREATE TABLE IF NOT EXISTS EAP_ReportTemplateFormat (TemplateID text, TemplateData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS EAP_SYSReportTemplateFormat (TemplateID text, TemplateData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS EAP_ReportTemplateFormulas (TemplateID text, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
+CREATE TABLE IF NOT EXISTS EAP_SYSReportTemplateFormulas (TemplateID text, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
+CREATE TABLE IF NOT EXISTS EAP_ReportKeyWordsData (ID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
+CREATE TABLE IF NOT EXISTS EAP_SYSReportKeyWordsData (ID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
+CREATE TABLE IF NOT EXISTS EAP_ReportFormulaCheck (ID text, TemplateID text, Formulas text, CheckName text, CheckType int, ErrDescript text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateBasic (ID integer primary key, TemplateID int, TypeID text, Name text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, isSysTemplate int, SubSysId text, MenuCode text, ParentMenuCode text, TS text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateBasic (ID integer primary key, TemplateID int, TypeID text, Name text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, isSysTemplate int, SubSysId text, MenuCode text, ParentMenuCode text, IDIndustryType text, TaxArea text, TaxCatelog text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateModel (TemplateID int, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateModel (TemplateID int, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateFormat (TemplateID int, TemplateData blob, TemplateBilloneData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormat (TemplateID int, TemplateData blob, TemplateBilloneData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
+CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int);
+CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateID, t.Name, t.MenuCode, m.ShowIndex FROM TUFO_ReportTemplateBasic t LEFT JOIN eap_menu m ON m.Code = t.MenuCode;
+CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID int, TypeState int, InId text, IsEndNode int);
+CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
+CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int);
