@@ -35,6 +35,13 @@ namespace Ufida.T.Examples
             ServiceFactory.Register(typeof(IAccountOptionService), new AccountOptions());
         }
 
+        /// <summary>Prints what a step returned, or the exception it ended with.</summary>
+        public static void Show(string step, Func<object> run)
+        {
+            try { Console.WriteLine(step + ": " + run()); }
+            catch (Exception e) { Console.WriteLine(step + ": " + e.GetType().Name + " " + e.Message); }
+        }
+
         public static ReportTemplateBasicDTO NewTemplate(string name)
         {
             string id = Guid.NewGuid().ToString();

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Ufida.T.EAP.Aop;
+using System.Data;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.TUFO.FormReport.BE;
+using Ufida.T.TUFO.FormReport.BE.QuickTax;
 using Ufida.T.TUFO.FormReport.DTO;
 
 namespace Ufida.T.Examples
 {
     /// <summary>
     /// 046 TUFO 报表实体：`046 template|export|report|formula|extend|tax [name]` runs J160..J165 on the account "Demo".
+    /// The extend job loads this program itself as the add-on assembly (class Example046+Extend).
     /// </summary>
     public static class Example046
     {
@@ -19,13 +20,18 @@ namespace Ufida.T.Examples
             string name = input.Length > 1 ? input[1] : "利润表";
             Example002.Login();
             if (job == "template") Template(name);
+            else if (job == "export") Console.WriteLine("ExportNewTUFO: " + new ReportTemplateEntity().ExportNewTUFO(CreateTemplate(name).TemplateID));
+            else if (job == "report") Report(name);
+            else if (job == "formula") Formula(name);
+            else if (job == "extend") ExtendJob(name);
+            else if (job == "tax") Tax(name);
             else Console.WriteLine("jobs: template, export, report, formula, extend, tax");
         }
 
         /// <summary>A report category (root when parentId is "").</summary>
-        public static ReportTypeDTO CreateType(string name, string parentId)
+        public static ReportTypeDTO CreateType(string name, string code, string parentId)
         {
-            ReportTypeDTO type = new ReportTypeDTO { TypeName = name, TypeCode = name, ParentID = parentId, SubSysId = "GL", TypeLevel = parentId == "" ? 1 : 2, CreateDate = DateTime.Now };
+            ReportTypeDTO type = new ReportTypeDTO { TypeName = name, TypeCode = code, ParentID = parentId, SubSysId = "GL", TypeLevel = parentId == "" ? 1 : 2, CreateDate = DateTime.Now };
             Console.WriteLine("ReportType.Create " + name + ": " + new ReportType().Create(type) + ", id " + type.TypeID);
             return type;
         }
@@ -33,9 +39,9 @@ namespace Ufida.T.Examples
         public static ReportTemplateBasicDTO CreateTemplate(string name)
         {
             string id = new ReportTemplateBasic().GetTemplateId().ToString();
-            ReportTemplateBasicDTO basic = new ReportTemplateBasicDTO { TemplateID = id, Name = name, Code = "T" + id, TypeID = CreateType("财务报表", "").TypeID, SubSysId = "GL", InSubSys = 1, Creator = "demo", CreateTime = DateTime.Now, UpdateDate = DateTime.Now };
-            List<ReportTemplateModelDTO> models = new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { Sheet = 0, SheetName = "Sheet1", Rows = 20, Cols = 6 } };
-            bool ok = new ReportTemplateEntity().CreateTemplate(basic, models, new ReportTemplateFormatDTO { UpdateID = id });
+            ReportTemplateBasicDTO basic = new ReportTemplateBasicDTO { TemplateID = id, Name = name, Code = "T" + id, TypeID = CreateType("财务报表" + id, "GL000" + id, "").TypeID, SubSysId = "GL", InSubSys = 1, Creator = "demo", CreateTime = DateTime.Now, UpdateDate = DateTime.Now };
+            List<ReportTemplateModelDTO> models = new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { Sheet = 0, SheetName = "Sheet1", Rows = 3, Cols = 3 } };
+            bool ok = new ReportTemplateEntity().CreateTemplate(basic, models, new ReportTemplateFormatDTO { UpdateID = id, TemplateData = new byte[] { 1, 2, 3 } });
             Console.WriteLine("CreateTemplate " + name + ": " + ok + ", id " + id + ", menu " + basic.MenuCode);
             return basic;
         }
@@ -43,7 +49,107 @@ namespace Ufida.T.Examples
         private static void Template(string name)
         {
             CreateTemplate(name);
-            Console.WriteLine("templates now: " + DBSessionFactory.getDBSession().findValue("select count(*) from TUFO_ReportTemplateBasic"));
+            CreateType("系统报表", "GL0002", "");
+            DBSession db = DBSessionFactory.getDBSession();
+            db.executeNonQuery("insert into TUFO_SYSReportTemplateBasic (TemplateID, TypeID, TemplateName, Code, SubSysId, IDIndustryType, TaxArea, TaxCatelog, TemplateFlag, InSubSys, IsVisible) values (900, @type, @name, 'S900', 'GL', '1', '', '', 0, 1, 1)",
+                new System.Data.SqlClient.SqlParameter("@type", new ReportTemplateBasic().GetTemplateBasicByTemplateID("1").TypeID), new System.Data.SqlClient.SqlParameter("@name", name + "(系统)"));
+            db.executeNonQuery("insert into TUFO_SYSReportTemplateModel (TemplateID, Sheet, SheetName, Rows, Cols) values (900, 0, 'Sheet1', 3, 3)");
+            db.executeNonQuery("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, SheetName, FormulaText) values (900, 0, 'Sheet1', '<formulas/>')");
+            Example002.Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
+            Console.WriteLine("templates now: " + db.findValue("select group_concat(Name || '/' || MenuCode, ', ') from TUFO_ReportTemplateBasic"));
+        }
+
+        /// <summary>A report of the template with the cells a1..c2 (row 0 and column 0 hold the titles).</summary>
+        public static ReportBasicDTO CreateReport(ReportTemplateBasicDTO template, string a1, string b1, string c1)
+        {
+            string id = new ReportEntity().GetReportId().ToString();
+            string cells = "<cells><cell row='0' col='0' cell_text=''/><cell row='0' col='1' cell_text='a'/><cell row='0' col='2' cell_text='b'/><cell row='0' col='3' cell_text='c'/>"
+                + "<cell row='1' col='0' cell_text='1'/><cell row='1' col='1' cell_text='" + a1 + "'/><cell row='1' col='2' cell_text='" + b1 + "'/><cell row='1' col='3' cell_text='" + c1 + "'/></cells>";
+            ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = template.TemplateID, ReportName = template.Name, TypeID = template.TypeID, SubSysId = "GL", ReportFlag = ReportFlagDTO.Report, CreateDate = DateTime.Now, UpdateDate = DateTime.Now, Createor = "demo" };
+            List<ReportDataDTO> data = new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = template.TemplateID, ReportData = cells, Sheet = 0, SheetName = "Sheet1", Rows = 1, Cols = 3 } };
+            List<ReportKeyWordsDataDTO> keys = new List<ReportKeyWordsDataDTO> { new ReportKeyWordsDataDTO { ID = id, KeyName = "KeyYear", KeyValue = "2026", KeyDataType = ReportKeyWordsDataTypeDTO.ReportKeyWordsData } };
+            bool ok = new ReportEntity().CreateReport(basic, new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, data, keys);
+            Console.WriteLine("CreateReport " + basic.ReportName + ": " + ok + ", id " + id + ", code " + basic.ReportCode);
+            return basic;
+        }
+
+        private static void Report(string name)
+        {
+            ReportTemplateBasicDTO template = CreateTemplate(name);
+            new ReportFormulaCheck().CreateBaseFormulaCheck(new ReportFormulaCheckDTO { ID = Guid.NewGuid().ToString(), TemplateID = template.TemplateID, CheckName = "a1+b1=c1", Formulas = "a1+b1=c1", ErrDescript = "a1+b1 不等于 c1", CheckType = FormulaCheckTypeDTO.Base });
+            ReportBasicDTO good = CreateReport(template, "100", "200", "300"), bad = CreateReport(template, "1", "2", "4");
+            foreach (KeyValuePair<int, DataTable> sheet in new ReportData().SumReportData(new[] { good.ReportID, bad.ReportID }))
+                foreach (DataRow row in sheet.Value.Rows) Console.WriteLine("SumReportData sheet " + sheet.Key + ": " + string.Join(" ", row.ItemArray));
+            Console.WriteLine("CheckReportData " + good.ReportID + ": [" + string.Join("; ", new ReportData().CheckReportData(good.ReportID)) + "]");
+            Console.WriteLine("CheckReportData " + bad.ReportID + ": [" + string.Join("; ", new ReportData().CheckReportData(bad.ReportID)) + "]");
+        }
+
+        private static void Formula(string name)
+        {
+            ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString("N"), TypeName = "账务函数", SubSysId = ReportSubSysDTO.GL, IsVisible = true };
+            Console.WriteLine("ReportFormulaType.Create: " + new ReportFormulaType().Create(type, FormulaTypeFlag.BusinessTemp));
+            ReportFormulaDTO formula = new ReportFormulaDTO { FormulaId = Guid.NewGuid().ToString(), FormulaCode = "QM", FormulaName = name, FormulaTitle = name, TypeID = type.TypeID, ShowIndex = 1 };
+            Console.WriteLine("ReportFormula.Create " + name + ": " + new ReportFormula().Create(formula));
+            Example002.Show("ReportFormula.Create again", () => new ReportFormula().Create(formula));
+            formula = new ReportFormula().GetFormulaByName(name);
+            Console.WriteLine("ReportFormula.GetFormulaByName: " + formula.FormulaCode + " " + formula.FormulaId);
+            formula.FormulaTitle = name + "（期末）";
+            Example002.Show("ReportFormula.Update", () => new ReportFormula().Update(formula));
+            Console.WriteLine("ReportFormula.Delete: " + new ReportFormula().Delete(formula.FormulaId));
+            ReportTypeDTO parent = CreateType("资产类", "01", ""), child = CreateType("流动资产", "0101", parent.TypeID);
+            foreach (ReportTypeDTO t in new ReportType().GetReportTypeByParentID(parent.TypeID)) Console.WriteLine("ReportType child of " + parent.TypeName + ": " + t.TypeName + " level " + t.TypeLevel + " inid " + t.InId);
+            Console.WriteLine("ReportKeyWords.Create KeyYear: " + new ReportKeyWords().Create(new ReportKeyWordsDTO { ID = "1", KeyName = "KeyYear", KeyText = "年", KeyType = "1", SubSysId = "GL" }));
+            foreach (ReportKeyWordsDTO k in new ReportKeyWords().GetAllReportKeyWords()) Console.WriteLine("ReportKeyWords: " + k.KeyName + " " + k.KeyText);
+        }
+
+        private static void ExtendJob(string name)
+        {
+            ReportServiceExtend extend = new ReportServiceExtend();
+            Console.WriteLine("ReportServiceExtend.Create: " + extend.Create(new ReportServiceExtendDTO { ExtendId = "0", SubSysId = "GL", Assembly = "Ufida.T.Examples.exe" }));
+            RegisterExtend("EAP_ReportServiceExtend", typeof(Extend), 2, 3);
+            bool filtered = false;
+            List<ReportTemplateModelDTO> models = extend.ProcessTemplateModel(ReportSubSysDTO.GL, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { Sheet = 0, SheetName = "Sheet1" }, new ReportTemplateModelDTO { Sheet = 1, SheetName = "Hidden" } }, ref filtered);
+            Console.WriteLine("ProcessTemplateModel: filtered " + filtered + ", sheets " + string.Join(",", models.ConvertAll(m => m.SheetName)));
+            List<ReportDataDTO> data = extend.ProcessReportModel(ReportSubSysDTO.GL, new List<ReportDataDTO> { new ReportDataDTO { ReportID = "1", ReportData = "<cells/>" } }, ref filtered);
+            Console.WriteLine("ProcessReportModel: filtered " + filtered + ", data " + string.Join(",", data.ConvertAll(d => d.ReportData)));
+            Console.WriteLine("Report_ClientExtend.Create: " + new Report_ClientExtend().Create(new Report_ClientExtendDTO { ExtendId = "1", SubSysId = "GL", ScriptPath = "ext.js" }));
+            Console.WriteLine("Report_ClientExtend.GetClientExtendByModel: " + new Report_ClientExtend().GetClientExtendByModel(ReportSubSysDTO.GL).Count);
+        }
+
+        /// <summary>Registers the add-on (this program) for the sub-system GL, one row per extend type (the install does it: the BE's Create refuses).</summary>
+        public static void RegisterExtend(string table, Type addOn, params int[] extendTypes)
+        {
+            foreach (int t in extendTypes)
+                DBSessionFactory.getDBSession().executeNonQuery("insert into " + table + " (ExtendId, SubSysId, ServiceName, Assembly, ClassName, ExtendType) values (@id, @sys, 'demo', 'Ufida.T.Examples.exe', @cls, @t)",
+                    new System.Data.SqlClient.SqlParameter("@id", Guid.NewGuid().ToString()), new System.Data.SqlClient.SqlParameter("@sys", addOn == typeof(Extend) ? "GL" : "EAP_Report"), new System.Data.SqlClient.SqlParameter("@cls", addOn.FullName), new System.Data.SqlClient.SqlParameter("@t", t));
+        }
+
+        /// <summary>The add-on this program is to the report extend service: it hides sheets named Hidden and stamps the report data.</summary>
+        public class Extend
+        {
+            public List<ReportTemplateModelDTO> ProcessTemplateModel(ReportSubSysDTO subSys, List<ReportTemplateModelDTO> models, bool isHasFilter)
+            {
+                return models.FindAll(m => m.SheetName != "Hidden");
+            }
+
+            public List<ReportDataDTO> ProcessReportModel(ReportSubSysDTO subSys, List<ReportDataDTO> data, bool isHasFilter)
+            {
+                data.ForEach(d => d.ReportData = "<cells checked='1'/>");
+                return data;
+            }
+        }
+
+        private static void Tax(string name)
+        {
+            QuickTaxBE tax = new QuickTaxBE();
+            Example002.Show("QuickTaxBE.CheckBeforeTax", () => Describe(tax.CheckBeforeTax("1")));
+            Example002.Show("QuickTaxBE.CreateLastMonthTaxData", () => Describe(tax.CreateLastMonthTaxData()));
+            Example002.Show("QuickTaxBE.UpdateTaxStatus", () => { tax.UpdateTaxStatus("2026-11", "20"); return DBSessionFactory.getDBSession().findValue("select group_concat(ReportName || ':' || ifnull(taxState, ''), ', ') from TUFO_ReportBasic"); });
+        }
+
+        private static string Describe(object info)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(info);
         }
     }
 }

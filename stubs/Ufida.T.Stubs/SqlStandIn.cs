@@ -136,7 +136,9 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             Match top = Top.Match(s);
             if (top.Success)

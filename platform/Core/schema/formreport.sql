@@ -11,7 +11,7 @@ CREATE TABLE IF NOT EXISTS EAP_ReportKeyWordsData (ID text, KeyDataType int, Key
 CREATE TABLE IF NOT EXISTS EAP_SYSReportKeyWordsData (ID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormulaCheck (ID text, TemplateID text, Formulas text, CheckName text, CheckType int, ErrDescript text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateBasic (ID integer primary key, TemplateID int, TypeID text, Name text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, isSysTemplate int, SubSysId text, MenuCode text, ParentMenuCode text, TS text);
-CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateBasic (ID integer primary key, TemplateID int, TypeID text, Name text, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, isSysTemplate int, SubSysId text, MenuCode text, ParentMenuCode text, IDIndustryType text, TaxArea text, TaxCatelog text);
+CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateBasic (ID integer primary key, TemplateID int, TypeID text, TemplateName text, ShowIndex int, Code text, Memo text, Creator text, CreateTime text, Updater text, UpdateDate text, TemplateFlag int, InSubSys int, CopyFrom text, IsVisible int, isSysTemplate int, SubSysId text, MenuCode text, ParentMenuCode text, IDIndustryType text, TaxArea text, TaxCatelog text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateModel (TemplateID int, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateModel (TemplateID int, TemplateStyle text, Sheet int, Rows int, Cols int, UpdateID text, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateFormat (TemplateID int, TemplateData blob, TemplateBilloneData blob, UpdateID text);
@@ -26,3 +26,16 @@ CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateI
 CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID int, TypeState int, InId text, IsEndNode int);
 CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
 CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int);
+CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportData (ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text default (lower(hex(randomblob(16)))), TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
+CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
+CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
+CREATE TABLE IF NOT EXISTS EAP_Report_ClientExtend (ExtendId text, PointId text, SubSysId text, ScriptPath text, OrderNumb int, ExtendType int);
+CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (id text, name text);
+CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (id text, SearchId text, FieldName text);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (id text, SearchName text, PlanName text);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (id text, SearchItemId text);

@@ -4,10 +4,12 @@ namespace Ufida.T.EAP.QueryExt.DTO
 {
     public enum SearchStyle { Normal, Advanced }
 
-    /// <summary>查询。</summary>
+    /// <summary>查询（ID 为空串即没有）。</summary>
     public class SearchInfo
     {
-        public string ID { get; set; }
+        private string id = string.Empty;
+
+        public string ID { get { return id; } set { id = value; } }
     }
 
     /// <summary>查询方案及其条件项。</summary>

@@ -54,7 +54,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportFormulaDTO : ReportAbstractDTO
     {
-        public string FormulaId { get; set; }
+        [ReportColumn("Id")] public string FormulaId { get; set; }
         public string FormulaCode { get; set; }
         public string FormulaName { get; set; }
         public string FormulaTitle { get; set; }
