@@ -7,6 +7,8 @@ using Ufida.T.EAP.FormReport.BE;
 using Ufida.T.EAP.FormReport.DTO;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
 
 namespace Ufida.T.Examples
 {
@@ -33,6 +35,7 @@ namespace Ufida.T.Examples
         {
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", PersonName = "demo", DataSource = "Demo", LoginDate = DateTime.Today });
             ServiceFactory.Register(typeof(IAccountOptionService), new AccountOptions());
+            ServiceFactory.Register(typeof(IEnumService), new Enums());
         }
 
         /// <summary>Prints what a step returned, or the exception it ended with.</summary>
@@ -75,11 +78,18 @@ namespace Ufida.T.Examples
         {
         }
 
-        /// <summary>The account's options: StdAccount is off.</summary>
+        /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1.</summary>
         public class AccountOptions : IAccountOptionService
         {
             public object GetAccValue(string dsName, string name) { return false; }
-            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Name = name, Value = "" }; }
+            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Name = name, Value = name == "TradeKind" ? "1" : "" }; }
+        }
+
+        /// <summary>The enumerations the report jobs read: tax area 11 is 北京, any other item is named by its code.</summary>
+        public class Enums : IEnumService
+        {
+            public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
+            public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
         }
     }
 }

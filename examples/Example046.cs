@@ -141,10 +141,16 @@ namespace Ufida.T.Examples
 
         private static void Tax(string name)
         {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account (DsName, CompanyName, CompanyTax, CompanyTaxCatelog, TaxArea, cAcc_Num, cAcc_Name) values ('Demo', @name, '911100000000000000', '1', '11', '001', @name)", new System.Data.SqlClient.SqlParameter("@name", name));
+            DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, StepLength, IndexOrder, Description, Disabled) values ('1', '小企业会计准则', '4', 1, '', 0)");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into tufo_taxSetting (code, name, taxArea, robotDownloadUrl, periodType, robotCheckType, ratifyType) values ('11', '北京', '11', '', '月报', '', '月报')");
             QuickTaxBE tax = new QuickTaxBE();
             Example002.Show("QuickTaxBE.CheckBeforeTax", () => Describe(tax.CheckBeforeTax("1")));
             Example002.Show("QuickTaxBE.CreateLastMonthTaxData", () => Describe(tax.CreateLastMonthTaxData()));
-            Example002.Show("QuickTaxBE.UpdateTaxStatus", () => { tax.UpdateTaxStatus("2026-11", "20"); return DBSessionFactory.getDBSession().findValue("select group_concat(ReportName || ':' || ifnull(taxState, ''), ', ') from TUFO_ReportBasic"); });
+            ReportBasicDTO report = CreateReport(CreateTemplate(name), "1", "2", "3");
+            tax.UpdateTaxInfo(new List<int> { int.Parse(report.ReportID) }, "10", "202611");
+            tax.UpdateTaxStatus("202611", "20");
+            Console.WriteLine("UpdateTaxInfo, UpdateTaxStatus: " + DBSessionFactory.getDBSession().findValue("select group_concat(ReportName || ' ' || taxPeriod || ' ' || taxState, ', ') from TUFO_ReportBasic"));
         }
 
         private static string Describe(object info)

@@ -110,7 +110,8 @@ namespace Ufida.T.Stubs
                 int end = other.Success ? other.Index + other.Length : then.Index + then.Length;
                 s = s.Substring(0, m.Index) + body + ";" + s.Substring(end);
             }
-            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=insert\s+into\b)", ";$1", RegexOptions.IgnoreCase);
+            // T-SQL needs no ";" between statements, SQLite does.
+            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
         }
 
         private static string Guard(string statements, string condition)
@@ -137,6 +138,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
