@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -57,25 +58,85 @@ namespace Ufida.T.Examples
             return new ReportTemplateEntity().CreateTemplate(basic, models, new ReportTemplateFormatDTO { TemplateID = basic.TemplateID, UpdateID = basic.TemplateID });
         }
 
+        /// <summary>A template row as the designer leaves it (the report jobs need one; 002's CreateTemplate stops at the menus, see Template).</summary>
+        public static ReportTemplateBasicDTO SeedTemplate(string name)
+        {
+            ReportTemplateBasicDTO basic = NewTemplate(name);
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_ReportTemplateBasic (ID, TemplateID, TypeID, TemplateName, Code, SubSysId, Creator, TemplateFlag, InSubSys, IsVisible) values (@id, @id, @type, @name, @code, 'GL', 'demo', 0, 1, 1)",
+                new SqlParameter("@id", basic.TemplateID), new SqlParameter("@type", basic.TypeID), new SqlParameter("@name", name), new SqlParameter("@code", basic.Code));
+            return basic;
+        }
+
         private static void Template(string name)
         {
             ReportTemplateBasicDTO basic = NewTemplate(name);
-            Console.WriteLine("CreateTemplate " + name + ": " + CreateTemplate(basic) + ", menu " + basic.MenuCode);
-            ReportTemplateBasicDTO copy = NewTemplate(name + "(2)");
-            Console.WriteLine("CopyTemplate: " + new ReportTemplateEntity().CopyTemplate(copy, new Guid(basic.TemplateID)) + ", menu " + copy.MenuCode);
-            Console.WriteLine("templates now: " + DBSessionFactory.getDBSession().findValue("select count(*) from EAP_ReportTemplateBasic"));
+            Show("CreateTemplate " + name, () => CreateTemplate(basic) + ", menu " + basic.MenuCode);
+            ReportTemplateBasicDTO old = SeedTemplate(name + "(原)");
+            Show("CopyTemplate", () => new ReportTemplateEntity().CopyTemplate(NewTemplate(name + "(2)"), new Guid(old.TemplateID)));
+            Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("1", ReportSubSysDTO.GL));
+            Console.WriteLine("templates now: " + DBSessionFactory.getDBSession().findValue("select group_concat(TemplateName, ', ') from EAP_ReportTemplateBasic"));
         }
 
         private static void Report(string name)
         {
+            ReportTemplateBasicDTO template = SeedTemplate(name);
+            string id = Guid.NewGuid().ToString();
+            ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = template.TemplateID, ReportName = name, TypeID = template.TypeID, SubSysId = "GL", ReportFlag = ReportFlagDTO.Approved, Createor = "demo", CreateDate = DateTime.Now, UpdateDate = DateTime.Now };
+            List<ReportDataDTO> data = new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = template.TemplateID, ReportData = "<cells><cell row='1' col='1' cell_text='100'/></cells>", Sheet = 0, SheetName = "Sheet1", Rows = 1, Cols = 1 } };
+            List<ReportKeyWordsDataDTO> keys = new List<ReportKeyWordsDataDTO> { new ReportKeyWordsDataDTO { ID = id, KeyName = "KeyYear", KeyValue = "2026", KeyDataType = ReportKeyWordsDataTypeDTO.Report } };
+            ReportFormatDTO format = new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 }, UpdateID = id };
+            Show("CreateReport " + name, () => new ReportEntity().CreateReport(basic, format, data, keys) + ", code " + basic.ReportCode + ", name " + basic.ReportName);
+            data[0].ReportData = "<cells><cell row='1' col='1' cell_text='150'/></cells>";
+            Show("UpdateReport", () => new ReportEntity().UpdateReport(basic, format, data, keys));
+            Console.WriteLine("report data now: " + DBSessionFactory.getDBSession().findValue("select group_concat(ReportData, ' ') from TUFO_ReportData"));
+            Show("DeleteBySubSysId GL", () => new ReportEntity().DeleteBySubSysId("GL") + ", reports left " + DBSessionFactory.getDBSession().findValue("select count(*) from EAP_ReportBasic"));
         }
 
         private static void Formula(string name)
         {
+            ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "账务函数", SubSysId = ReportSubSysDTO.EAP_Report, Assembly = "", ClassName = "", IsVisible = true };
+            Show("ReportFormulaType.Create", () => new ReportFormulaType().Create(type, FormulaTypeFlag.所有系统中使用));
+            ReportFormulaDTO formula = new ReportFormulaDTO { FormulaId = Guid.NewGuid().ToString(), FormulaCode = "QM", FormulaName = name, FormulaTitle = name, TypeID = type.TypeID, ShowIndex = 1 };
+            Show("ReportFormula.Create " + name, () => new ReportFormula().Create(formula));
+            formula.FormulaTitle = name + "（期末）";
+            Show("ReportFormula.Update", () => new ReportFormula().Update(formula));
+            Show("ReportFormula.GetFormulaByName", () => new ReportFormula().GetFormulaByName(name).FormulaTitle);
+            Dictionary<string, string[]> cells = new Dictionary<string, string[]> { { "B2", new[] { "1001", name, "" } } };
+            foreach (KeyValuePair<ReportFormulaTypeDTO, Dictionary<string, string[]>> group in new FormulaExpert().CreateBusiFormulaList(cells))
+                Console.WriteLine("FormulaExpert.CreateBusiFormulaList: " + group.Key.TypeName + " <- " + string.Join(",", group.Value.Keys));
+            Show("ReportFormula.Delete", () => new ReportFormula().Delete(new Guid(formula.FormulaId)));
+            ReportTypeDTO parent = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "资产类", TypeCode = "01", SubSysId = "EAP_Report", TypeLevel = 1, CreateDate = DateTime.Now };
+            ReportTypeDTO child = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "流动资产", TypeCode = "0101", ParentID = parent.TypeID, SubSysId = "EAP_Report", TypeLevel = 2, CreateDate = DateTime.Now };
+            Show("ReportType.Create " + parent.TypeName, () => new ReportType().Create(parent));
+            Show("ReportType.Create " + child.TypeName, () => new ReportType().Create(child));
+            foreach (ReportTypeDTO t in new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID))) Console.WriteLine("ReportType child of " + parent.TypeName + ": " + t.TypeName + " inid " + t.InId);
         }
 
         private static void ExtendJob()
         {
+            Example046.RegisterExtend("EAP_ReportServiceExtend", typeof(Extend), 1, 2, 3);
+            ReportServiceExtend extend = new ReportServiceExtend();
+            bool filtered = false;
+            List<string> ids = extend.GetTemplateId(ReportSubSysDTO.EAP_Report, new ReportTypeDTO(), ref filtered);
+            Console.WriteLine("GetTemplateId: filtered " + filtered + ", ids " + string.Join(",", ids));
+            List<ReportTemplateModelDTO> models = extend.ProcessTemplateModel(ReportSubSysDTO.EAP_Report, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { SheetName = "Sheet1" }, new ReportTemplateModelDTO { SheetName = "Hidden" } }, ref filtered);
+            Console.WriteLine("ProcessTemplateModel: filtered " + filtered + ", sheets " + string.Join(",", models.ConvertAll(m => m.SheetName)));
+            List<ReportDataDTO> data = extend.ProcessReportModel(ReportSubSysDTO.EAP_Report, new List<ReportDataDTO> { new ReportDataDTO { ReportID = "1" } }, ref filtered);
+            Console.WriteLine("ProcessReportModel: filtered " + filtered + ", data " + string.Join(",", data.ConvertAll(d => d.ReportData)));
+        }
+
+        /// <summary>The add-on this program is to 002's extend service: it lets one template through, hides sheets named Hidden and stamps the data.</summary>
+        public class Extend
+        {
+            public List<string> GetTemplateId(ReportSubSysDTO subSys, ReportTypeDTO type, bool isHasFilter) { return new List<string> { "T1" }; }
+
+            public List<ReportTemplateModelDTO> ProcessTemplateModel(ReportSubSysDTO subSys, List<ReportTemplateModelDTO> models, bool isHasFilter) { return models.FindAll(m => m.SheetName != "Hidden"); }
+
+            public List<ReportDataDTO> ProcessReportModel(ReportSubSysDTO subSys, List<ReportDataDTO> data, bool isHasFilter)
+            {
+                data.ForEach(d => d.ReportData = "<cells checked='1'/>");
+                return data;
+            }
         }
 
         /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1.</summary>

@@ -47,3 +47,11 @@ CREATE TABLE IF NOT EXISTS tufo_taxSetting (code text, name text, taxArea text, 
 CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (TemplateId int, periodType text, toUpdate int);
 CREATE TABLE IF NOT EXISTS tufo_taxAreaMap (id integer primary key, name text, taxArea text, IDIndustryType text, TaxCatelog text, TemplateId int);
 CREATE VIEW IF NOT EXISTS v_tufo_taxAreaMap AS SELECT a.*, b.periodType, b.toUpdate FROM tufo_taxAreaMap a LEFT JOIN tufo_taxTemplateMap b ON a.TemplateId = b.TemplateId;
+CREATE TABLE IF NOT EXISTS EAP_ReportBasic (ReportID text, ReportCode text, TypeID text, TemplateId text, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text);
+CREATE TABLE IF NOT EXISTS EAP_ReportFormat (ReportID text, FormatData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS EAP_ReportData (ReportID text, TemplateId text, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
+CREATE TABLE IF NOT EXISTS EAP_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
+CREATE TABLE IF NOT EXISTS EAP_ReportParameter (ReportID text, ParamterName text, ParameterText text, Value text);
+CREATE TABLE IF NOT EXISTS EAP_ReportFormula (FormulaId text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
+CREATE TABLE IF NOT EXISTS EAP_ReportFormulaType (TypeID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
+CREATE TABLE IF NOT EXISTS EAP_ReportType (ID text, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID integer primary key, TypeState int, InId text, isEndNode int);

@@ -75,7 +75,7 @@ namespace Ufida.T.EAP.FormReport.DTO
     [Serializable]
     public class ReportServiceExtendDTO : Tufo.ReportServiceExtendDTO, ReportAbstractDTO
     {
-        public new enum ReportServiceExtendType { FctType_TemplateId, FctType_ReportId, FctType_TemplateModel, FctType_ReportModel, FctType_ReportExtend }
+        public new enum ReportServiceExtendType { FctType_ReportExtend = 1, FctType_TemplateModel, FctType_ReportModel }
 
         public new ReportServiceExtendType ExtendType { get; set; }
     }

@@ -156,7 +156,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportServiceExtendDTO : ReportAbstractDTO
     {
-        public enum ReportServiceExtendType { GetTemplateId, GetReportId, ProcessTemplateModel, ProcessReportModel }
+        public enum ReportServiceExtendType { GetTemplateId = 1, ProcessTemplateModel, ProcessReportModel }
 
         public string ExtendId { get; set; }
         public string SubSysId { get; set; }
