@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using Ufida.T.EAP.FormReport.BE;
+using Ufida.T.EAP.FormReport.DTO;
+using Ufida.T.Tests.TufoFormReport;
+using Xunit;
+
+namespace Ufida.T.Tests.EapFormReport
+{
+    public class EapReportTests
+    {
+        public EapReportTests() { ReportWorld.Open(); }
+
+        private static ReportTemplateBasicDTO NewTemplate(string name)
+        {
+            string id = Guid.NewGuid().ToString();
+            return new ReportTemplateBasicDTO { TemplateID = id, TemplateName = name, Code = "T" + id.Substring(0, 4), TypeID = Guid.NewGuid().ToString(), SubSysId = "GL", Creator = "demo" };
+        }
+
+        /// <summary>A template row as the designer leaves it.</summary>
+        private static ReportTemplateBasicDTO SeedTemplate(string name)
+        {
+            ReportTemplateBasicDTO t = NewTemplate(name);
+            ReportWorld.Run("insert into EAP_ReportTemplateBasic (ID, TemplateID, TypeID, TemplateName, Code, SubSysId, Creator) values (@id, @id, @type, @name, @code, 'GL', 'demo')",
+                new SqlParameter("@id", t.TemplateID), new SqlParameter("@type", t.TypeID), new SqlParameter("@name", name), new SqlParameter("@code", t.Code));
+            return t;
+        }
+
+        [Fact] // J004: the menus come from 046's FormReportAuth, which numbers them by a numeric template id
+        public void CreateTemplateRollsBackWhenItsMenuCannotBeMade()
+        {
+            ReportTemplateBasicDTO t = NewTemplate("资产负债表");
+            Assert.False(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { TemplateID = t.TemplateID, SheetName = "Sheet1" } }, new ReportTemplateFormatDTO { TemplateID = t.TemplateID }));
+            Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportTemplateBasic"));
+        }
+
+        [Fact] // J005
+        public void ReportsAreCreatedUpdatedAndDeletedBySubSystem()
+        {
+            ReportTemplateBasicDTO t = SeedTemplate("资产负债表");
+            string id = Guid.NewGuid().ToString();
+            ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = t.TemplateID, ReportName = "资产负债表", SubSysId = "GL", ReportFlag = ReportFlagDTO.Approved, Createor = "demo" };
+            ReportFormatDTO format = new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } };
+            List<ReportDataDTO> data = new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, ReportData = "<cells/>" } };
+            Assert.True(new ReportEntity().CreateReport(basic, format, data, new List<ReportKeyWordsDataDTO>()));
+            Assert.StartsWith(t.Code + "-", basic.ReportCode);
+            Assert.True(new ReportEntity().UpdateReport(basic, format, data, new List<ReportKeyWordsDataDTO>()));
+            Assert.True(new ReportEntity().DeleteBySubSysId("GL"));
+            Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportBasic"));
+        }
+
+        [Fact] // J006
+        public void FormulasAndTypeTreesAreKept()
+        {
+            ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "账务函数", SubSysId = ReportSubSysDTO.EAP_Report, IsVisible = true };
+            Assert.True(new ReportFormulaType().Create(type, FormulaTypeFlag.所有系统中使用));
+            ReportFormulaDTO f = new ReportFormulaDTO { FormulaId = Guid.NewGuid().ToString(), FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID };
+            Assert.True(new ReportFormula().Create(f));
+            f.FormulaTitle = "期末余额";
+            Assert.True(new ReportFormula().Update(f));
+            Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>> busi = new FormulaExpert().CreateBusiFormulaList(new Dictionary<string, string[]> { { "B2", new[] { "1001", "期末", "" } } });
+            Assert.Equal("账务函数", Assert.Single(busi).Key.TypeName);
+            ReportTypeDTO parent = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "资产类", TypeCode = "01", SubSysId = "EAP_Report", TypeLevel = 1 };
+            ReportTypeDTO child = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "流动资产", TypeCode = "0101", ParentID = parent.TypeID, SubSysId = "EAP_Report", TypeLevel = 2 };
+            Assert.True(new ReportType().Create(parent) && new ReportType().Create(child));
+            Assert.Equal(parent.TypeID + "_" + child.TypeID, Assert.Single(new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID))).InId);
+        }
+
+        public class AddOn
+        {
+            public List<string> GetTemplateId(ReportSubSysDTO s, ReportTypeDTO t, bool f) { return new List<string> { "T1" }; }
+            public List<ReportTemplateModelDTO> ProcessTemplateModel(ReportSubSysDTO s, List<ReportTemplateModelDTO> models, bool f) { return models.FindAll(m => m.SheetName != "Hidden"); }
+        }
+
+        [Fact] // J007
+        public void AnAddOnPicksTheTemplatesAndSheets()
+        {
+            ReportWorld.RegisterExtend(typeof(AddOn), "EAP_Report", 1, 2);
+            bool filtered = false;
+            Assert.Equal(new[] { "T1" }, new ReportServiceExtend().GetTemplateId(ReportSubSysDTO.EAP_Report, new ReportTypeDTO(), ref filtered));
+            List<ReportTemplateModelDTO> models = new ReportServiceExtend().ProcessTemplateModel(ReportSubSysDTO.EAP_Report, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { SheetName = "A" }, new ReportTemplateModelDTO { SheetName = "Hidden" } }, ref filtered);
+            Assert.Equal("A", Assert.Single(models).SheetName);
+        }
+
+        [Fact]
+        public void WithoutAnAddOnNothingIsFiltered()
+        {
+            bool filtered = true;
+            Assert.Empty(new ReportServiceExtend().ProcessTemplateModel(ReportSubSysDTO.EAP_Report, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO() }, ref filtered));
+            Assert.False(filtered);
+        }
+    }
+}

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Print.DTO;
+using Ufida.T.SR.SmartReport.Interface;
+using Ufida.T.TUFO.FormReport.BE;
+using Ufida.T.TUFO.FormReport.BE.QuickTax;
+using Ufida.T.TUFO.FormReport.DTO;
+using Ufida.T.TUFO.FormReport.DTO.QuickTax;
+using Xunit;
+
+namespace Ufida.T.Tests.TufoFormReport
+{
+    public class TufoReportTests : IDisposable
+    {
+        public TufoReportTests() { ReportWorld.Open(); }
+
+        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); }
+
+        private static ReportTemplateBasicDTO Template(string name)
+        {
+            ReportTypeDTO type = new ReportTypeDTO { TypeName = "T" + name, TypeCode = "C" + name, SubSysId = "GL", TypeLevel = 1 };
+            Assert.True(new ReportType().Create(type));
+            string id = new ReportTemplateBasic().GetTemplateId().ToString();
+            ReportTemplateBasicDTO t = new ReportTemplateBasicDTO { TemplateID = id, Name = name, Code = "T" + id, TypeID = type.TypeID, SubSysId = "GL", InSubSys = 1, Creator = "demo", CreateTime = DateTime.Now, UpdateDate = DateTime.Now };
+            Assert.True(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { Sheet = 0, SheetName = "Sheet1", Rows = 1, Cols = 3 } }, new ReportTemplateFormatDTO { TemplateData = new byte[] { 1 } }));
+            return t;
+        }
+
+        private static string Report(ReportTemplateBasicDTO t, int a1, int b1, int c1)
+        {
+            string id = new ReportEntity().GetReportId().ToString();
+            string cells = "<cells><cell row='0' col='0' cell_text=''/><cell row='0' col='1' cell_text='a'/><cell row='0' col='2' cell_text='b'/><cell row='0' col='3' cell_text='c'/>"
+                + "<cell row='1' col='0' cell_text='1'/><cell row='1' col='1' cell_text='" + a1 + "'/><cell row='1' col='2' cell_text='" + b1 + "'/><cell row='1' col='3' cell_text='" + c1 + "'/></cells>";
+            Assert.True(new ReportEntity().CreateReport(new ReportBasicDTO { ReportID = id, TemplateId = t.TemplateID, ReportName = t.Name, SubSysId = "GL", ReportFlag = ReportFlagDTO.Report },
+                new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, ReportData = cells, Rows = 1, Cols = 3 } }, new List<ReportKeyWordsDataDTO>()));
+            return id;
+        }
+
+        [Fact] // J160
+        public void CreateTemplateGivesItAMenuUnderTheReports()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            Assert.Equal("GLFIR00001", t.MenuCode);
+            Assert.Equal("利润表", ReportWorld.Value("select Name from TUFO_ReportTemplateBasic where MenuCode='GLFIR00001'"));
+        }
+
+        private class Converter : ITemplateService
+        {
+            public Dictionary<string, Cell2000Net> Converted;
+            public void OldTemplateToNewTemplate(Dictionary<string, Cell2000Net> templates) { Converted = templates; }
+        }
+
+        [Fact] // J161
+        public void ExportNewTufoHandsTheOldTemplatesToTheSmartReport()
+        {
+            Converter converter = new Converter();
+            ServiceFactory.Register(typeof(ITemplateService), converter);
+            Assert.True(new ReportTemplateEntity().ExportNewTUFO(Template("利润表").TemplateID));
+            Assert.Single(converter.Converted);
+        }
+
+        [Fact] // J162
+        public void ReportDataIsSummedAndChecked()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            Assert.True(new ReportFormulaCheck().CreateBaseFormulaCheck(new ReportFormulaCheckDTO { ID = "1", TemplateID = t.TemplateID, CheckName = "c", Formulas = "a1+b1=c1", ErrDescript = "a1+b1<>c1", CheckType = FormulaCheckTypeDTO.Base }));
+            string good = Report(t, 100, 200, 300), bad = Report(t, 1, 2, 4);
+            DataTable sum = new ReportData().SumReportData(new[] { good, bad })[0];
+            Assert.Equal("304", sum.Select("row=1 and col=3")[0][2].ToString());
+            Assert.Empty(new ReportData().CheckReportData(good));
+            Assert.Equal(new[] { "a1+b1<>c1" }, new ReportData().CheckReportData(bad));
+        }
+
+        [Fact] // J163
+        public void FormulasTypesAndKeywordsAreKept()
+        {
+            ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString("N"), TypeName = "账务函数", SubSysId = ReportSubSysDTO.GL, IsVisible = true };
+            Assert.True(new ReportFormulaType().Create(type, FormulaTypeFlag.BusinessTemp));
+            Assert.True(new ReportFormula().Create(new ReportFormulaDTO { FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID }));
+            Assert.Equal("QM", new ReportFormula().GetFormulaByName("期末").FormulaCode);
+            ReportTypeDTO parent = new ReportTypeDTO { TypeName = "资产类", TypeCode = "01", SubSysId = "GL", TypeLevel = 1 };
+            Assert.True(new ReportType().Create(parent));
+            Assert.True(new ReportType().Create(new ReportTypeDTO { TypeName = "流动资产", TypeCode = "0101", ParentID = parent.TypeID, SubSysId = "GL", TypeLevel = 2 }));
+            Assert.Equal(parent.TypeID + "_2", new ReportType().GetReportTypeByParentID(parent.TypeID)[0].InId);
+            Assert.True(new ReportKeyWords().Create(new ReportKeyWordsDTO { ID = "1", KeyName = "KeyYear", KeyText = "年", KeyType = "1", SubSysId = "GL" }));
+            Assert.Equal("年", new ReportKeyWords().GetAllReportKeyWords()[0].KeyText);
+        }
+
+        [Fact]
+        public void AFormulaNameIsTakenOnce()
+        {
+            ReportFormulaDTO f = new ReportFormulaDTO { FormulaCode = "QM", FormulaName = "期末", TypeID = "1" };
+            Assert.True(new ReportFormula().Create(f));
+            Assert.Equal("FP0004", Assert.Throws<BusinessException>(() => new ReportFormula().Create(f)).Message);
+        }
+
+        public class AddOn
+        {
+            public List<ReportTemplateModelDTO> ProcessTemplateModel(ReportSubSysDTO s, List<ReportTemplateModelDTO> models, bool f) { return models.FindAll(m => m.SheetName != "Hidden"); }
+        }
+
+        [Fact] // J164
+        public void AnAddOnFiltersTheTemplateSheets()
+        {
+            ReportWorld.RegisterExtend(typeof(AddOn), "GL", 2);
+            bool filtered = false;
+            List<ReportTemplateModelDTO> models = new ReportServiceExtend().ProcessTemplateModel(ReportSubSysDTO.GL, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { SheetName = "A" }, new ReportTemplateModelDTO { SheetName = "Hidden" } }, ref filtered);
+            Assert.True(filtered);
+            Assert.Equal("A", Assert.Single(models).SheetName);
+            Assert.False(new Report_ClientExtend().Create(new Report_ClientExtendDTO { ExtendId = "1", SubSysId = "GL" }));
+        }
+
+        [Fact] // J165
+        public void QuickTaxNeedsTheAreasTaxTemplatesAndMarksReportsFiled()
+        {
+            ReportWorld.Run("insert into tufo_taxSetting (code, taxArea, periodType, ratifyType) values ('11', '11', '月报', '月报')");
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account (DsName, CompanyName, CompanyTax, CompanyTaxCatelog, TaxArea) values ('Demo', 'Demo Co', '9111', '1', '11')");
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, IndexOrder, Disabled) values ('1', 'SME', 1, 0)");
+            TaxSubmitInfo info = new QuickTaxBE().CreateLastMonthTaxData();
+            Assert.False(info.result);
+            Assert.Equal("Tax_CheckTemplate_NoTaxTemplate", info.errorCode);
+            string id = Report(Template("利润表"), 1, 2, 3);
+            new QuickTaxBE().UpdateTaxInfo(new List<int> { int.Parse(id) }, "10", "202611");
+            new QuickTaxBE().UpdateTaxStatus("202611", "20");
+            Assert.Equal("TufoTaxState20", ReportWorld.Value("select taxState from TUFO_ReportBasic where ID=@id", new SqlParameter("@id", id)));
+        }
+    }
+}
