@@ -142,8 +142,9 @@ namespace Ufida.T.Examples
         /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1.</summary>
         public class AccountOptions : IAccountOptionService
         {
+            public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfoByName(null, name); }
             public object GetAccValue(string dsName, string name) { return false; }
-            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Name = name, Value = name == "TradeKind" ? "1" : "" }; }
+            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
         }
 
         /// <summary>The enumerations the report jobs read: tax area 11 is 北京, any other item is named by its code.</summary>
@@ -151,6 +152,7 @@ namespace Ufida.T.Examples
         {
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
+            public EnumItem getEnumItem(string id) { return null; }
         }
     }
 }

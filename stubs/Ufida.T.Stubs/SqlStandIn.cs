@@ -69,6 +69,8 @@ namespace Ufida.T.Stubs
         }
 
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
+        private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex BeginExec = new Regex(@"^\s*begin\s+exec\s*\(\s*'(?<s>(?:[^']|'')*)'\s*\)\s*;?\s*end\s*$", RegexOptions.IgnoreCase);
         private static readonly Regex NoLock = new Regex(@"(\s*with)?\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
 
         private static readonly Regex IfExists = new Regex(@"\bif\s+(not\s+)?exists\s*\(", RegexOptions.IgnoreCase);
@@ -110,8 +112,7 @@ namespace Ufida.T.Stubs
                 int end = other.Success ? other.Index + other.Length : then.Index + then.Length;
                 s = s.Substring(0, m.Index) + body + ";" + s.Substring(end);
             }
-            // T-SQL needs no ";" between statements, SQLite does.
-            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
+            return s;
         }
 
         private static string Guard(string statements, string condition)
@@ -131,6 +132,8 @@ namespace Ufida.T.Stubs
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
+            Match exec = BeginExec.Match(sql);
+            if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = Conditional(NoLock.Replace(sql, ""));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
@@ -138,10 +141,33 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
+            s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
+            // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
+            s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
+                "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            s = Regex.Replace(s, @"\bif\s+not\s+exists\s*\((select\b[^()]*)\)\s*insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
+                "insert into $2 ($3) select $4 where not exists ($1);", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            // declare @t table (...): a temporary table
+            foreach (Match m in Regex.Matches(s, @"\bdeclare\s+@(\w+)\s+table\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, "@" + m.Groups[1].Value + @"\b", "temp_" + m.Groups[1].Value);
+            s = Regex.Replace(s, @"\bdeclare\s+(temp_\w+)\s+table\s*(\([^()]*\))\s*;?", "create temp table if not exists $1 $2; delete from $1;", RegexOptions.IgnoreCase);
+            // if not exists(q) begin insert ... values(...) end else begin update ... where w end
+            Match ifNot = IfNotExists.Match(s);
+            if (ifNot.Success)
+            {
+                string q = ifNot.Groups["q"].Value;
+                return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
+                    + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
+            }
+            // T-SQL needs no ";" between statements, SQLite does.
+            s = Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
             Match top = Top.Match(s);
             if (top.Success)
             {

@@ -47,14 +47,16 @@ namespace Ufida.T.Tests.TufoFormReport
 
         private class Options : IAccountOptionService
         {
+            public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfoByName(null, name); }
             public object GetAccValue(string dsName, string name) { return false; }
-            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Name = name, Value = name == "TradeKind" ? "1" : "" }; }
+            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
         }
 
         private class Enums : IEnumService
         {
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
+            public EnumItem getEnumItem(string id) { return null; }
         }
     }
 }

@@ -153,6 +153,19 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
+        /// <summary>The first column of the first row.</summary>
+        public object executeScalar(string sql, params IDataParameter[] parameters)
+        {
+            return findValue(sql, parameters);
+        }
+
+        public object executeScalar(string sql, IDictionary<string, object> parameters)
+        {
+            List<IDataParameter> ps = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) ps.Add(new SqlParameter(p.Key, p.Value ?? DBNull.Value));
+            return findValue(sql, ps.ToArray());
+        }
+
         /// <summary>The first column of the first row (e.g. the id an insert batch selects at its end).</summary>
         public object executeScalar(string sql, bool isProcedure)
         {

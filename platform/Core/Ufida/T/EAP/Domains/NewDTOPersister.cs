@@ -1,11 +1,18 @@
+using Ufida.T.EAP.Dal;
+
 namespace Ufida.T.EAP.Domains
 {
-    /// <summary>Plain stand-in for the DTO persister (the persistence piece brings the real one): finds nothing.</summary>
-    public class NewDTOPersister
+    /// <summary>The persister the code creates: DTOPersister on the current data source or on a given session.</summary>
+    public class NewDTOPersister : DTOPersister
     {
-        public object SearchByID(DTO dto, object id, OqlCommand command)
+        public NewDTOPersister() { }
+
+        public NewDTOPersister(DBSession session) : base(session) { }
+
+        /// <summary>The number of stored DTOs the where OQL selects.</summary>
+        public new int GetCount(DTO dto, string whereOql)
         {
-            return null;
+            return Count(dto, whereOql);
         }
     }
 }

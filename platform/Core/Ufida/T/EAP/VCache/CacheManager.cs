@@ -18,6 +18,7 @@ namespace Ufida.T.EAP.VCache
         void Remove(object key);
         bool Contains(object key);
         dynamic this[object key] { get; set; }
+        ICollection Keys { get; }
     }
 
     /// <summary>The program's caches, in memory (one node runs here: the distributed switch is off).</summary>
@@ -87,6 +88,7 @@ namespace Ufida.T.EAP.VCache
             public void Remove(object key) { items.Remove(key); }
             public bool Contains(object key) { return items.ContainsKey(key); }
             public dynamic this[object key] { get { return items[key]; } set { items[key] = value; } }
+            public ICollection Keys { get { return new ArrayList(items.Keys); } }
         }
     }
 }

@@ -1,14 +1,9 @@
 namespace Ufida.T.SM.Interface
 {
-    /// <summary>产品版本信息。</summary>
+    /// <summary>产品的编译信息</summary>
     public interface IBuildInfo
     {
-        ProductBuildInfo GetProductBuildInfo();
-    }
-
-    /// <summary>产品版本。</summary>
-    public class ProductBuildInfo
-    {
-        public string ProductVersion { get; set; }
+        Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetPatchBuildInfo();
+        Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetProductBuildInfo();
     }
 }

@@ -1,10 +1,11 @@
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.BAP.BusinessApplication.Voucher
 {
-    /// <summary>Plain stand-in for the voucher BE base (the persistence piece brings the real one): it gives the login user.</summary>
-    public class BusinessVoucherTemplate<T>
+    /// <summary>The base of a voucher's BE over its DTO (only what its callers use: the login user).</summary>
+    public class BusinessVoucherTemplate<T> where T : DTO
     {
-        protected UserInfo UserInfo { get { return TPContext.Current.User as UserInfo; } }
+        protected UserInfo UserInfo { get { return TPContext.Current.User; } }
     }
 }

@@ -1,15 +1,22 @@
 using System;
 using System.IO;
+using System.Web;
 
 namespace Ufida.T.EAP.Aop.Util
 {
-    /// <summary>程序的路径。</summary>
     public static class Constants
     {
-        /// <summary>程序根目录下的路径（"/resource/x.resx" 之类）。</summary>
+        /// <summary>站点目录，以 "/" 结尾</summary>
+        public static string BaseFilePath
+        {
+            get { return getAbsolutePath(".").TrimEnd('/') + "/"; }
+        }
+
+        /// <summary>站点下的路径：站点目录取设置 SitePath，否则为 Web 应用的目录，或程序所在 bin 的上一级</summary>
         public static string getAbsolutePath(string path)
         {
-            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path.TrimStart('/', '\\'));
+            string site = Ufida.T.Platform.Settings.Get("SitePath", HttpRuntime.AppDomainAppPath ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
+            return Path.GetFullPath(Path.Combine(site, path.Replace('\\', '/').TrimStart('/')));
         }
     }
 }

@@ -6,13 +6,13 @@ namespace Ufida.T.EAP.DataStruct.Context
         public enum DeploymentType
         {
             Standard, MultiCompany, Cloud, Saas, SaaS, SWS, AutoRegistration, CLOUD_NODE, Client, DeploymentCentrealized,
-            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占
+            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占, Market
         }
 
         public enum ProductLine
         {
             Enterprise, NET, Cloud, Saas, CCPlus, CDP, CloySing, Dazh, Dec, DedicatedCloud, DedicatedCloudHost, GalvoRio,
-            GalvoRioCloud, ICloud, KSserver, Retail, SF
+            GalvoRioCloud, ICloud, KSserver, Retail, SF, YTSaas, BePlus
         }
     }
 

@@ -1,9 +1,11 @@
+using System;
+
 namespace Ufida.T.SM.AccountInfo.DTO
 {
-    /// <summary>账套的一个选项（名与值）。</summary>
-    public class AccInformationDTO
+    /// <summary>一项账套选项（eap_accinformation）：名称与值</summary>
+    [Serializable]
+    public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string Name { get; set; }
         public string Value { get; set; }
     }
 }
