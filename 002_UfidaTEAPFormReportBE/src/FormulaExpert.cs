@@ -3,6 +3,7 @@ namespace Ufida.T.EAP.FormReport.BE
     using System;
     using System.Collections.Generic;
     using Ufida.T.EAP.FormReport.DTO;
+    using Ufida.T.EAP.FormReport.FormulaEngine;
 
     public class FormulaExpert : ReportBusinessEntity
     {

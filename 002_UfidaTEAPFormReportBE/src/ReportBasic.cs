@@ -9,6 +9,7 @@ using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.FormReport.BE;
 using Ufida.T.EAP.FormReport.DTO;
+using Ufida.T.EAP.FormReport.FormulaEngine;
 using Ufida.T.EAP.Portal.Interface;
 using Ufida.T.SM.Interface;
 

@@ -10,6 +10,7 @@ namespace Ufida.T.EAP.FormReport.BE
     using Ufida.T.EAP.Dal;
     using Ufida.T.EAP.DataStruct;
     using Ufida.T.EAP.DataStruct.Context;
+    using Ufida.T.EAP.DBLayer;
     using Ufida.T.EAP.ErrorInfo;
     using Ufida.T.EAP.Logging;
     using Ufida.T.EAP.VCache;

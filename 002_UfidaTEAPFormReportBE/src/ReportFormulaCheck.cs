@@ -5,6 +5,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.FormReport.DTO;
 using Ufida.T.EAP.FormReport.Config;
+using Ufida.T.EAP.FormReport.FormulaEngine;
 
 namespace Ufida.T.EAP.FormReport.BE
 {

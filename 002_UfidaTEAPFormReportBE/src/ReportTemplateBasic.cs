@@ -8,12 +8,15 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.FormReport.DTO;
 using Ufida.T.EAP.Aop;
+using System.Log;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Privilege.DTO;
 using System.Web.UI;
 using System.Web;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.SMTemplate;
+using Ufida.T.CodeBehind;
 
 namespace Ufida.T.EAP.FormReport.BE
 {

@@ -8,6 +8,7 @@ using Ufida.T.EAP.FormReport;
 using Ufida.T.EAP.FormReport.DTO;
 using System.Collections.Generic;
 using System.Text;
+using Ufida.T.EAP.FormReport.FormulaEngine;
 
 namespace Ufida.T.EAP.FormReport.BE
 {

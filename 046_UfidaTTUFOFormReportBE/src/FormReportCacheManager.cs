@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.TUFO.FormReport.DTO;
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.EAP.VCache;
 
 

@@ -5,12 +5,16 @@ using System.Data;
 using System.Text;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.SM.Interface;
 using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.DTO;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
+using Ufida.T.EAP.DTO.Persistence;
+using Ufida.T.EAP.Portal.DTO;
 using Ufida.T.TUFO.FormReport.DTO;
 using System.Linq;
 

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Web;
+using Ufida.T.EAP.Query.Interface;
 namespace Ufida.T.TUFO.FormReport.BE
 {
 	/// <summary>

@@ -3,6 +3,7 @@ using Ufida.T.TUFO.FormReport.DTO;
 using System;
 using System.Text;
 using System.Web;
+using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.Data;
 
 namespace Ufida.T.TUFO.FormReport.BE

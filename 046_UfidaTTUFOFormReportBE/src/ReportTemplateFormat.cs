@@ -7,12 +7,14 @@ using System.Data.SqlClient;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.TUFO.FormReport.DTO;
 using Ufida.T.TUFO.FormReport.Config;
 using Ufida.T.TUFO.FormReport.FormulaEngine;
 using Ufida.T.TUFO.FormReport.Upgrade;
 using System.Data;
+using Ufida.T.EAP.AopBase;
 namespace Ufida.T.TUFO.FormReport.BE
 {
 	[Serializable]

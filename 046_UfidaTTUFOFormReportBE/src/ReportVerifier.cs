@@ -1,4 +1,5 @@
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.TUFO.FormReport.DTO;
 

@@ -1,3 +1,4 @@
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.TUFO.FormReport.DTO;
 using Ufida.T.EAP.DataStruct;
 using System.Collections.Generic;

@@ -4,6 +4,8 @@ using System.Text;
 using Ufida.T.TUFO.FormReport.DTO;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.EAP.DBLayer;
+using Ufida.T.SM.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.TUFO.FormReport.FormulaEngine;
 
