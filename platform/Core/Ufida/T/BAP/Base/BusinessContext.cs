@@ -7,6 +7,6 @@ namespace Ufida.T.BAP.Base
     {
         public static BusinessContext Current { get { return new BusinessContext(); } }
 
-        public UserInfo UserInfo { get { return TPContext.Current.User as UserInfo; } }
+        public UserInfo UserInfo { get { return TPContext.Current.User; } }
     }
 }

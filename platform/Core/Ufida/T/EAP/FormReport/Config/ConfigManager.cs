@@ -64,7 +64,7 @@ namespace Ufida.T.EAP.FormReport.Config
 
         private static string FilePath(string area, string name)
         {
-            UserInfo user = TPContext.Current.User as UserInfo;
+            UserInfo user = TPContext.Current.User;
             string ds = user == null || string.IsNullOrEmpty(user.DataSource) ? "default" : user.DataSource;
             return Path.Combine(Settings.DataFolder, "formreport", ds, area + "_" + name + ".xml");
         }

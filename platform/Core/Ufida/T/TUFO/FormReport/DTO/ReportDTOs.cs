@@ -225,6 +225,7 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportTypeDTO : ReportAbstractDTO
     {
+        /// <summary>分类的状态：在用的分类为 0（046 称 Create，002 称 Enabled）。</summary>
         public enum ReportTypeState { Create = 0, Enabled = 0 }
 
         [ReportColumn("ID")] public string TypeID { get; set; }

@@ -1,9 +1,8 @@
 namespace Ufida.T.TUFO.FormReport.Upgrade
 {
-    /// <summary>旧格式模板升级的工具。</summary>
+    /// <summary>Plain stand-in for the old-template upgrade tool: the formula text is taken as already in the new form.</summary>
     public static class TUFOCommonUtil
     {
-        /// <summary>公式文本升级到新格式；这里的格式已是新的，原样返回。</summary>
         public static string GetNewXML(string formulaText)
         {
             return formulaText;
