@@ -115,6 +115,43 @@ namespace Ufida.T.Stubs
             return s;
         }
 
+        private static readonly Regex Word = new Regex(@"\b(begin|case|end)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex SelectAssign = new Regex(@"\bselect\s+(@\w+)\s*=\s*(.+?)\s+(from\b[^\r\n]*)", RegexOptions.IgnoreCase);
+        private static readonly Regex IfCondition = new Regex(@"\bif\s+(?!(?:not\s+)?exists\b)(.+?)\s+begin\s", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>
+        /// DECLARE @v type, ...; SELECT @v = x FROM ...: each later @v becomes that select.
+        /// IF condition BEGIN ... END: each statement of the block gets the condition.
+        /// </summary>
+        private static string Variables(string s)
+        {
+            if (!Regex.IsMatch(s, @"\bdeclare\s+@\w+\s+(?!table\b)\w", RegexOptions.IgnoreCase)) return s;
+            s = Regex.Replace(s, @"\bdeclare\s+@\w+\s+\w+(\(\d+\))?(\s*,\s*@\w+\s+\w+(\(\d+\))?)*", "", RegexOptions.IgnoreCase);
+            Match m;
+            while ((m = SelectAssign.Match(s)).Success)
+            {
+                string value = "(select " + m.Groups[2].Value + " " + m.Groups[3].Value + ")";
+                s = s.Substring(0, m.Index) + Regex.Replace(s.Substring(m.Index + m.Length), Regex.Escape(m.Groups[1].Value) + @"\b", value);
+            }
+            while ((m = IfCondition.Match(s)).Success)
+            {
+                int depth = 1, end = m.Index + m.Length;
+                for (Match w = Word.Match(s, end); w.Success && depth > 0; w = w.NextMatch())
+                {
+                    depth += w.Value.ToLower() == "end" ? -1 : 1;
+                    end = depth == 0 ? w.Index : w.Index + w.Length;
+                }
+                s = s.Substring(0, m.Index) + Guard(Separate(s.Substring(m.Index + m.Length, end - m.Index - m.Length)), "(" + m.Groups[1].Value + ")") + ";" + s.Substring(Math.Min(s.Length, end + 3));
+            }
+            return s;
+        }
+
+        /// <summary>T-SQL needs no ";" between statements, SQLite does.</summary>
+        private static string Separate(string s)
+        {
+            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
+        }
+
         private static string Guard(string statements, string condition)
         {
             List<string> result = new List<string>();
@@ -123,8 +160,13 @@ namespace Ufida.T.Stubs
                 if (st.Trim().Length == 0) continue;
                 Match insert = InsertValues.Match(st);
                 if (insert.Success) result.Add(insert.Groups[1].Value + " select " + insert.Groups[2].Value + " where " + condition);
-                else if (Where.IsMatch(st)) result.Add(Where.Replace(st, "where (", 1) + ") and " + condition);
-                else result.Add(st + " where " + condition);
+                else
+                {
+                    // the statement's own WHERE is the one outside any parentheses
+                    Match where = Where.Match(st);
+                    while (where.Success && st.Substring(0, where.Index).Split('(').Length != st.Substring(0, where.Index).Split(')').Length) where = where.NextMatch();
+                    result.Add(where.Success ? st.Substring(0, where.Index) + "where (" + st.Substring(where.Index + 5) + ") and " + condition : st + " where " + condition);
+                }
             }
             return string.Join(";", result);
         }
@@ -134,7 +176,7 @@ namespace Ufida.T.Stubs
         {
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
-            string s = Conditional(NoLock.Replace(sql, ""));
+            string s = Variables(Conditional(NoLock.Replace(sql, "")));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
@@ -166,8 +208,7 @@ namespace Ufida.T.Stubs
                 return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
                     + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
             }
-            // T-SQL needs no ";" between statements, SQLite does.
-            s = Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
+            s = Separate(s);
             Match top = Top.Match(s);
             if (top.Success)
             {

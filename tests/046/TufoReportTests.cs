@@ -46,6 +46,11 @@ namespace Ufida.T.Tests.TufoFormReport
             ReportTemplateBasicDTO t = Template("利润表");
             Assert.Equal("GLFIR00001", t.MenuCode);
             Assert.Equal("利润表", ReportWorld.Value("select Name from TUFO_ReportTemplateBasic where MenuCode='GLFIR00001'"));
+            Assert.True(new ReportType().Create(new ReportTypeDTO { TypeName = "系统报表", TypeCode = "GL0002", SubSysId = "GL", TypeLevel = 1 }));
+            ReportWorld.Run("insert into TUFO_SYSReportTemplateBasic (TemplateID, TemplateName, Code, SubSysId, IDIndustryType, InSubSys) values (900, '资产负债表', 'S900', 'GL', '1', 1)");
+            ReportWorld.Run("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, '<formulas/>')");
+            Assert.True(new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
+            Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
         }
 
         private class Converter : ITemplateService
@@ -120,6 +125,7 @@ namespace Ufida.T.Tests.TufoFormReport
             ReportWorld.Run("insert into tufo_taxSetting (code, taxArea, periodType, ratifyType) values ('11', '11', '月报', '月报')");
             Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account (DsName, CompanyName, CompanyTax, CompanyTaxCatelog, TaxArea) values ('Demo', 'Demo Co', '9111', '1', '11')");
             Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, IndexOrder, Disabled) values ('1', 'SME', 1, 0)");
+            Assert.Equal("Tax_NotSuport_IndustryType", new QuickTaxBE().CheckBeforeTax("1").errorCode);
             TaxSubmitInfo info = new QuickTaxBE().CreateLastMonthTaxData();
             Assert.False(info.result);
             Assert.Equal("Tax_CheckTemplate_NoTaxTemplate", info.errorCode);

@@ -53,3 +53,4 @@ CREATE TABLE IF NOT EXISTS EAP_ReportParameter (ReportID text, ParamterName text
 CREATE TABLE IF NOT EXISTS EAP_ReportFormula (FormulaId text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormulaType (TypeID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS EAP_ReportType (ID text, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID integer primary key, TypeState int, InId text, isEndNode int);
+CREATE TABLE IF NOT EXISTS Eap_MenuTree (id integer primary key, title text, inid text);
