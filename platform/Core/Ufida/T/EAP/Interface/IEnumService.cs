@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
@@ -5,5 +6,7 @@ namespace Ufida.T.EAP.Interface
     public interface IEnumService
     {
         EnumItem getEnumItem(string id);
+        EnumItem getEnumValue(string enumName, string code);
+        List<EnumItem> getEnumValuesByName(string enumName);
     }
 }

@@ -28,8 +28,6 @@ namespace Ufida.T.EAP.Privilege.Interface
         IList<UserDTO> FindListWithPersonInfo(string where);
     }
 
-    public interface IMenuService { }
-
     public interface IHoldRowAuthService
     {
         bool IsHasDocUnAuditByMaker(string userId);

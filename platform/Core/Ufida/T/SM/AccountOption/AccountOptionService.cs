@@ -17,6 +17,17 @@ namespace Ufida.T.SM.AccountOption
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
+        public AccInformationDTO GetAccountInfoByName(string dsName, string name)
+        {
+            object value = GetAccValue(dsName, name);
+            return new AccInformationDTO { Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
+        }
+
+        public object GetAccValue(string dsName, string name)
+        {
+            return DBSessionFactory.getDBSession(dsName).findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
+        }
+
         public void Update(AccInformationDTO dto)
         {
             DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", dto.Value), new SqlParameter("@name", dto.Name));

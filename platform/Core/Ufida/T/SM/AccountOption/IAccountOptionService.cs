@@ -8,5 +8,7 @@ namespace Ufida.T.SM.AccountOption.Interface
         AccInformationDTO GetAccountInfo(string name);
         AccInformationDTO GetAccountInfo(string sysId, string name);
         void Update(AccInformationDTO dto);
+        object GetAccValue(string dsName, string name);
+        AccInformationDTO GetAccountInfoByName(string dsName, string name);
     }
 }
