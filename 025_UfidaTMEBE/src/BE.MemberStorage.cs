@@ -1,8 +1,6 @@
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.DBLayer;
 using Ufida.T.ME.DTO;
-using Ufida.T.SM.DTO;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 
 namespace Ufida.T.ME.BE

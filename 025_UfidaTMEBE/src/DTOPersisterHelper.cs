@@ -1,5 +1,4 @@
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DTOPersister2;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Data;
 

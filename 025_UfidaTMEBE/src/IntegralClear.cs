@@ -5,8 +5,6 @@ using Ufida.T.BAP.BusinessApplication.Voucher;
 using Ufida.T.AA.DR.DTO;
 using System.Data;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DTOPersister;
-using Ufida.T.DR.Base.BillCode;
 using Ufida.T.EAP.Domains;
 using Ufida.T.ME.DTO;
 using Ufida.T.AA.Interface;

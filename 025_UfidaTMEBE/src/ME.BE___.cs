@@ -7,7 +7,6 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Domains;
 using Ufida.T.ME.DTO;
 using Ufida.T.AA.DTO;
-using Ufida.T.AA.DTO.PriceStrategy;
 using Ufida.T.AA.Interface;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.SM.Interface;
@@ -18,7 +17,6 @@ using Ufida.T.EAP.DataStruct.Context;
 using System.Data;
 using Ufida.T.EAP.Dal;
 using System.Data.SqlClient;
-using Ufida.T.EAP.DTOPersister;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.SCM.Base;
 

@@ -2,8 +2,6 @@ using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.AccountOption.Interface;
-using Ufida.T.SM.OptionRepeat.Interface;
-using Ufida.T.EAP.BusinessParameter.AF;
 
 namespace Ufida.T.ME.BE
 {

@@ -3,7 +3,6 @@ using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.DTO;
 using Ufida.T.BAP.BusinessApplication.Util.SyncReference;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.BE;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Interface;
 using Ufida.T.ME.DTO;
@@ -13,6 +12,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.ME.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// 用于同步余额与余额明细表的信息。
     /// </summary>

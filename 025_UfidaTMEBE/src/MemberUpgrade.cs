@@ -7,7 +7,6 @@ namespace Ufida.T.ME.BE
     using Ufida.T.EAP.Data;
     using Ufida.T.EAP.DataStruct;
     using Ufida.T.ME.DTO;
-    using Ufida.T.PRT.Interface;
     using Ufida.T.SM.AccountOption.Interface;
     using System;
     using System.Collections;
@@ -33,7 +32,7 @@ namespace Ufida.T.ME.BE
         }
         protected override void Create()
         {
-            byte[] tsByte = Util.ConvertHexToBytes(base.DTO.MemberTs);
+            byte[] tsByte = Util.Util.ConvertHexToBytes(base.DTO.MemberTs);
             DBSession session = DBSessionFactory.getDBSession();
             String sql = "Insert INTO ME_MemberUpgrade (newcardcode,newcode,idmember,idnewmembertype,idhandperson,handperson,code,upgradetype,memberts) values ("
                             + (base.DTO.NewCardCode == null ? "NULL" : "'" + base.DTO.NewCardCode.Replace("'", "''") + "'") + ","
@@ -69,10 +68,10 @@ namespace Ufida.T.ME.BE
         {
             if (base.DTO.Idmember == null && base.DTO.IdnewMemberType == null)
             {
-                ((BusinessEntityTemplate<MemberUpgradeDTO>)this).Delete();
+                Delete();
                 return;
             }
-            byte[] tsByte = Util.ConvertHexToBytes(base.DTO.MemberTs);
+            byte[] tsByte = Util.Util.ConvertHexToBytes(base.DTO.MemberTs);
             DBSession session = DBSessionFactory.getDBSession();
             string cmdText = "UPDATE ME_MemberUpgrade SET idmember=" + (base.DTO.Idmember == null ? "NULL" : "'" + base.DTO.Idmember.ToString() + "'") + ",idnewmembertype=" + (base.DTO.IdnewMemberType == null ? "NULL" : "'" + base.DTO.IdnewMemberType.ToString() + "'") +
                                 ",idhandperson='" + base.UserInfo.UserID + "',handperson='" + EscapeSql(base.UserInfo.PersonName) + "'" + ",newcardcode='" + EscapeSql(base.DTO.NewCardCode) + "'" + ",newcode='" + EscapeSql(base.DTO.NewCode) + "'" + ",upgradetype='1663',memberts=@memberts WHERE code='" + EscapeSql(base.DTO.Code) + "'";
@@ -84,7 +83,7 @@ namespace Ufida.T.ME.BE
                 session.Command.Parameters.Add(param);
                 if (session.Command.ExecuteNonQuery() == 0)
                 {
-                    ((BusinessEntityTemplate<MemberUpgradeDTO>)this).Create();
+                    Create();
                 }
             }
             catch (Exception ex)

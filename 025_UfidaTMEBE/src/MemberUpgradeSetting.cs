@@ -1,25 +1,16 @@
 using Ufida.T.AA.DR.DTO;
-using Ufida.T.BAP.BusinessApplication.Action;
-using Ufida.T.BAP.BusinessApplication.DataAccess;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.ErrorHandler;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.XMLjar.Interface;
-using Ufida.T.SCM.DTO.Action;
-using Ufida.T.SCM.DTO.Data;
 using System;
-using Ufida.T.EAP.DataStruct.ProgramDefine;
 using Ufida.T.EAP.Aop;
-using Ufida.T.SM.DTO.Action;
-using Ufida.T.SM.DTO;
-using Ufida.T.AA.BE.Utils;
 using Ufida.T.EAP.Dal;
 using Ufida.T.AA.DTO;
 using Ufida.T.ME.DTO;
 
 namespace Ufida.T.ME.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     public class MemberUpgradeRecord: BusinessVoucherTemplate<MemberUpgradeRecordDTO>
     {
     }

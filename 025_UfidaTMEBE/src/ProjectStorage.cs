@@ -1,23 +1,14 @@
-using Ufida.T.AA.BE.Utils;
 using Ufida.T.AA.DR.DTO;
-using Ufida.T.BAP.BusinessApplication.Action;
 using Ufida.T.BAP.BusinessApplication.Voucher;
-using Ufida.T.EAP.DataStruct.ProgramDefine;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.Rest;
-using Ufida.T.SCM.DTO.Action;
-using Ufida.T.SCM.DTO.Data;
-using Ufida.T.SM.DTO.Action;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using Ufida.T.EAP.Dal;
 using Ufida.T.ME.DTO;
-using Ufida.T.SM.DTO;
 using Ufida.T.EAP.Aop;
-using Ufida.T.ME.DTO.MemberMBDTO;
 using Ufida.T.DR.Base;
 
 namespace Ufida.T.ME.BE

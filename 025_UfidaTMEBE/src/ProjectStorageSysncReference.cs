@@ -1,4 +1,3 @@
-using Ufida.T.AA.BE.Utils;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.DTO;
@@ -8,13 +7,13 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Interface;
 using Ufida.T.ME.DTO;
-using Ufida.T.SM.DTO;
 using System;
 using System.Collections.Generic;
 using Ufida.T.EAP.DataStruct.Context;
 
 namespace Ufida.T.ME.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// 创建时带出数据获取
     /// </summary>

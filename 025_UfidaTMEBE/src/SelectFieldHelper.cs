@@ -1,8 +1,5 @@
 using Ufida.T.BAP.BusinessApplication.Util.SelectFields;
-using Ufida.T.EAP.BusinessParameter.AF;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.OQL;
-using Ufida.T.EAP.DTOPersister2;
 
 namespace Ufida.T.ME.BE
 {

@@ -4,10 +4,8 @@ using Ufida.T.BAP.BusinessApplication.Util.SyncReference;
 using Ufida.T.ME.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.DataStruct;
-using Ufida.T.EAP.DBLayer.Common;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DTOPersister2;
 
 namespace Ufida.T.ME.BE
 {

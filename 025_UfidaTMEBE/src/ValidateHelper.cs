@@ -1,27 +1,18 @@
 using System;
 using System.Collections.Generic;
-using Ufida.T.EAP.BusinessParameter.AF;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.DTOPersister2;
-using Ufida.T.EAP.OQL;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.DataStruct;
-using Ufida.T.BAP.BusinessApplication.Aop;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.Interface;
-using Ufida.T.SM.Logic;
-using Ufida.T.SM.Log;
 using Ufida.T.SM.PeriodSetting.Interface;
 using Ufida.T.SM.PeriodSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
-using Ufida.T.SM.VoucherSetting.DTO;
-using Ufida.T.SM.BusinessBoardSetting.AF;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.AccountInfo.DTO;
 using System.Data;
 using Ufida.T.SM.AccountOption.Interface;
-using Ufida.T.SM.FunctionEnableSetting.DTO;
 using Ufida.T.SM.FunctionEnableSetting.Interface;
 
 namespace Ufida.T.ME.BE

@@ -1,14 +1,10 @@
 using System;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.Interface;
-using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.ME.DTO;
 using Ufida.T.BAP.BusinessApplication.Entity;
-using Ufida.T.EAP.DTOPersister2;
-using Ufida.T.BAP.BusinessApplication.Process;
-using Ufida.T.BAP.Mapping;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.DataStruct;
 

@@ -25,6 +25,9 @@ namespace Ufida.T.EAP.Aop
             ServiceStandIn.Log = s => Log.Info(s);
         }
 
+        /// <summary>The bare call the BEs make as an AOP hook (its type argument is lost): nothing to return.</summary>
+        public static object getService() { return null; }
+
         public static T getService<T>()
         {
             return (T)getService(typeof(T));

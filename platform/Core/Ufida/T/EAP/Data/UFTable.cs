@@ -28,6 +28,8 @@ namespace Ufida.T.EAP.Data
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
         public DataRow NewRow() { return DataTable.NewRow(); }
 
         public void Clear() { DataTable.Clear(); }

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted }
+    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -54,6 +55,13 @@ namespace Ufida.T.EAP.Domains
         public ArrayList DynamicPropertyKeys { get { return dynamicPropertyKeys; } set { dynamicPropertyKeys = value; } }
 
         public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
+
+        /// <summary>The value of the property of that name, else of the dynamic field.</summary>
+        public object GetFieldValue(string name)
+        {
+            System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            return p != null ? p.GetValue(this, null) : GetDynamicFieldValue(name);
+        }
 
         public object GetDynamicFieldValue(string name)
         {

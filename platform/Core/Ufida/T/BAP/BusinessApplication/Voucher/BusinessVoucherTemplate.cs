@@ -1,9 +1,69 @@
+using System.Collections;
+using Ufida.T.BAP.BusinessApplication.Entity;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.BAP.BusinessApplication.Voucher
 {
-    /// <summary>The base of a voucher's BE over its DTO (only what its callers use: none of its members yet).</summary>
-    public class BusinessVoucherTemplate<T> where T : DTO
+    /// <summary>
+    /// The base of a voucher's BE over its DTO: an entity with a voucher type, audit and the
+    /// first/last/next/previous navigation over the vouchers in code order.
+    /// </summary>
+    public class BusinessVoucherTemplate<T> : BusinessEntityTemplate<T> where T : DTO, new()
     {
+        public virtual string VoucherTypeCode { get { return null; } }
+
+        public virtual string Module { get { return null; } }
+
+        public virtual void Audit(T dto) { Persister.Update(dto); }
+
+        public virtual void Unaudit(T dto) { Persister.Update(dto); }
+
+        public virtual T FindFirst(out int totalCount, T dto, string whereOql, int standandLevel)
+        {
+            return At(out totalCount, whereOql, standandLevel, c => 0);
+        }
+
+        public virtual T FindLast(out int totalCount, T dto, string whereOql, int standandLevel)
+        {
+            return At(out totalCount, whereOql, standandLevel, c => c - 1);
+        }
+
+        public virtual T FindNext(out int totalCount, T dto, out int currentIndex, string whereOql, int standandLevel)
+        {
+            int i = IndexOf(dto, whereOql) + 1;
+            T next = At(out totalCount, whereOql, standandLevel, c => i);
+            currentIndex = next == null ? -1 : i;
+            return next;
+        }
+
+        public virtual T FindPrevious(out int totalCount, T dto, out int currentIndex, string whereOql, int standandLevel)
+        {
+            int i = IndexOf(dto, whereOql) - 1;
+            T previous = At(out totalCount, whereOql, standandLevel, c => i);
+            currentIndex = previous == null ? -1 : i;
+            return previous;
+        }
+
+        private IList Ordered(string whereOql, int level)
+        {
+            string name = typeof(T).Name;
+            return Persister.Search(new T(), new OqlCommand(null, (string.IsNullOrWhiteSpace(whereOql) ? "" : whereOql + " ") + "order by " + name + ".code") { StandardLevel = level });
+        }
+
+        private T At(out int totalCount, string whereOql, int level, System.Func<int, int> index)
+        {
+            IList list = Ordered(whereOql, level);
+            totalCount = list.Count;
+            int i = index(totalCount);
+            return i >= 0 && i < totalCount ? (T)list[i] : null;
+        }
+
+        private int IndexOf(T dto, string whereOql)
+        {
+            IList list = Ordered(whereOql, 0);
+            for (int i = 0; i < list.Count; i++)
+                if (Equals(((DTO)list[i]).ID?.ToString(), dto?.ID?.ToString())) return i;
+            return -1;
+        }
     }
 }

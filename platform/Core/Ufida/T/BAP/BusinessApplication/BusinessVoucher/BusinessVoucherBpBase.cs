@@ -1,0 +1,61 @@
+using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.BAP.BusinessApplication.Voucher;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
+{
+    /// <summary>What a service asks of a voucher's BP.</summary>
+    public interface IBusinessVoucherBp<T> : IBusinessEntityBp<T> where T : DTO
+    {
+        void Audit(T dto);
+        void Unaudit(T dto);
+    }
+
+    /// <summary>The base of a voucher's business process: an entity's, with audit and copy.</summary>
+    public class BusinessVoucherBpBase<BE, T> : BusinessEntityBpBase<BE, T>, IBusinessVoucherBp<T> where BE : BusinessVoucherTemplate<T>, new() where T : DTO, new()
+    {
+        /// <summary>Whether the voucher goes through an approval flow (none is set up here).</summary>
+        protected bool HasAuditProcess { get { return false; } }
+
+        public virtual void CheckBeforeAudit(T dto) { }
+
+        public virtual void Audit(T dto)
+        {
+            CheckBeforeAudit(dto);
+            Be.Audit(dto);
+        }
+
+        public virtual void Unaudit(T dto) { Be.Unaudit(dto); }
+
+        /// <summary>A copy of the voucher as a new one (no ID, no ts).</summary>
+        public virtual T Copy(T dto)
+        {
+            T copy = (T)dto.Clone();
+            copy.ID = null;
+            copy.Ts = null;
+            copy.DTOStatus = DTOStatus.New;
+            return copy;
+        }
+
+        public virtual UFTable FindDetailPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
+        {
+            return FindPage(out totalCount, out totalPage, whereOql, currentPage, pageSize, selectedFields, aggregateFields);
+        }
+    }
+
+    /// <summary>The base of a voucher's service: an entity's, with audit.</summary>
+    public class BusinessVoucherServiceBase<BP, T> : BusinessEntityServiceBase<BP, T> where BP : IBusinessVoucherBp<T>, new() where T : DTO
+    {
+        public virtual void Audit(T dto) { Bp.Audit(dto); }
+
+        public virtual void Unaudit(T dto) { Bp.Unaudit(dto); }
+    }
+
+    /// <summary>The calls of a voucher's service interface.</summary>
+    public interface IBusinessVoucherService<T> : IBusinessEntityService<T> where T : DTO
+    {
+        void Audit(T dto);
+        void Unaudit(T dto);
+    }
+}

@@ -1,0 +1,76 @@
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.BAP.BusinessApplication.Entity
+{
+    /// <summary>What a service asks of an entity's BP.</summary>
+    public interface IBusinessEntityBp<T> where T : DTO
+    {
+        T GetInstance(object args);
+        void Create(T dto);
+        void Update(T dto);
+        void Delete(T dto);
+        T FindById(object id);
+        UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields);
+    }
+
+    /// <summary>The base of an entity's business process: hands each step to its BE.</summary>
+    public class BusinessEntityBpBase<BE, T> : IBusinessEntityBp<T> where BE : BusinessEntityTemplate<T>, new() where T : DTO, new()
+    {
+        private BE be;
+
+        protected BE Be { get { return be ?? (be = new BE()); } }
+
+        /// <summary>A new DTO (status New) for the card.</summary>
+        public virtual T GetInstance(object args)
+        {
+            return new T { DTOStatus = DTOStatus.New };
+        }
+
+        public virtual void Create(T dto) { Be.Create(dto); }
+
+        public virtual void Update(T dto) { Be.Update(dto); }
+
+        public virtual void Delete(T dto) { Be.Delete(dto); }
+
+        public virtual T FindById(object id) { return Be.FindById(id); }
+
+        public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
+        {
+            return Be.FindPage(out totalCount, out totalPage, whereOql, currentPage, pageSize, selectedFields, aggregateFields);
+        }
+    }
+
+    /// <summary>The base of an entity's service: hands each call to its BP.</summary>
+    public class BusinessEntityServiceBase<BP, T> where BP : IBusinessEntityBp<T>, new() where T : DTO
+    {
+        private BP bp;
+
+        protected BP Bp { get { return bp == null ? (bp = new BP()) : bp; } }
+
+        public virtual T GetInstance(object args) { return Bp.GetInstance(args); }
+
+        public virtual void Create(T dto) { Bp.Create(dto); }
+
+        public virtual void Update(T dto) { Bp.Update(dto); }
+
+        public virtual void Delete(T dto) { Bp.Delete(dto); }
+
+        public virtual T FindById(object id) { return Bp.FindById(id); }
+
+        public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
+        {
+            return Bp.FindPage(out totalCount, out totalPage, whereOql, currentPage, pageSize, selectedFields, aggregateFields);
+        }
+    }
+
+    /// <summary>The calls of an entity's service interface (the ME.Interface ones derive from it).</summary>
+    public interface IBusinessEntityService<T> where T : DTO
+    {
+        T GetInstance(object args);
+        void Create(T dto);
+        void Update(T dto);
+        void Delete(T dto);
+        T FindById(object id);
+    }
+}

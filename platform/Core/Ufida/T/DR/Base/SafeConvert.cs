@@ -1,0 +1,39 @@
+using System;
+
+namespace Ufida.T.DR.Base
+{
+    /// <summary>Converts a database or text value, giving the default where it is null, empty or not of the type.</summary>
+    public static class SafeConvert
+    {
+        public static decimal? SafeDecimal(object value, decimal? defaultValue = 0M)
+        {
+            decimal d;
+            return value != null && decimal.TryParse(value.ToString(), out d) ? d : defaultValue;
+        }
+
+        public static int? SafeInt(object value, int? defaultValue = 0)
+        {
+            int i;
+            return value != null && int.TryParse(value.ToString(), out i) ? i : defaultValue;
+        }
+
+        public static bool SafeBool(object value, bool defaultValue = false)
+        {
+            string s = value == null ? "" : value.ToString().Trim();
+            bool b;
+            if (bool.TryParse(s, out b)) return b;
+            return s == "1" ? true : s == "0" ? false : defaultValue;
+        }
+
+        public static string SafeString(object value, string defaultValue = "")
+        {
+            return value == null || value is DBNull ? defaultValue : value.ToString();
+        }
+
+        public static DateTime? SafeDateTime(object value, DateTime? defaultValue = null)
+        {
+            DateTime d;
+            return value != null && DateTime.TryParse(value.ToString(), out d) ? d : defaultValue;
+        }
+    }
+}

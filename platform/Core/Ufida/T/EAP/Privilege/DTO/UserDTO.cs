@@ -1,0 +1,9 @@
+using System;
+
+namespace Ufida.T.EAP.Privilege.DTO
+{
+    [Serializable]
+    public class UserDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.ME.DTO
+{
+    [Serializable]
+    public class IntegralClearDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+}

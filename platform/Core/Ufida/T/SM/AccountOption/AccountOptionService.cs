@@ -1,0 +1,21 @@
+using System;
+using System.Data.SqlClient;
+using Ufida.T.EAP.CommonInterface.SystemManagement;
+using Ufida.T.EAP.Dal;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.AccountOption.Interface;
+
+namespace Ufida.T.SM.AccountOption
+{
+    /// <summary>Reads an account option from eap_accInformation of the current account (Value null when it is not set).</summary>
+    public class AccountOptionService : IAccountOptionService, AccountInfo
+    {
+        public AccInformationDTO GetAccountInfo(string sysId, string name)
+        {
+            object value = DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
+            return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
+        }
+
+        object AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ufida.T.SM.FunctionEnableSetting.Interface
+{
+    public interface IFunctionEnable
+    {
+        object GetAccountInfo(string sysId, string functionCode);
+    }
+}
