@@ -24,6 +24,7 @@ using Ufida.T.SM.FunctionEnableSetting.Interface;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
+using Ufida.T.EAP.Rest;
 namespace Ufida.T.ME.BE
 {
     using DTO = Ufida.T.EAP.Domains.DTO;

@@ -2,6 +2,7 @@ using Ufida.T.AA.DR.DTO;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Rest;
 using System;
 using System.Collections;
 using System.Collections.Generic;

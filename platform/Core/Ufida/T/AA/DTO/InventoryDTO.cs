@@ -1,10 +1,24 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public ProductInfoDTO ProductInfo { get; set; }
+        public IList<InventoryPriceDTO> InventoryPriceDTOs { get; set; }
+        public string Specification { get; set; }
+        public string Shorthand { get; set; }
+        public InventoryClassDTO InventoryClass { get; set; }
+        public decimal? InvSCost { get; set; }
+        public PartnerDTO Partner { get; set; }
+        public WarehouseDTO Warehouse { get; set; }
+        public MarketingOrganDTO MarketingOrgan { get; set; }
+        public decimal? Expired { get; set; }
+        public DateTime MadeRecordDate { get; set; }
     }
 }

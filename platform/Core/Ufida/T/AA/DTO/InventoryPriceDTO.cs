@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
     [Serializable]
     public class InventoryPriceDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idinventory { get; set; }
     }
 }

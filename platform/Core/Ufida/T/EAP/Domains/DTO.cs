@@ -63,6 +63,21 @@ namespace Ufida.T.EAP.Domains
             return p != null ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
+        /// <summary>Sets the property of that name, else the dynamic field.</summary>
+        public void SetFieldValue(string name, object value)
+        {
+            System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            if (p != null) p.SetValue(this, value, null); else SetDynamicFieldValue(name, value);
+        }
+
+        public void RemoveDynamicFieldValue(string name)
+        {
+            int i = dynamicPropertyKeys.IndexOf(name);
+            if (i < 0) return;
+            dynamicPropertyKeys.RemoveAt(i);
+            dynamicPropertyValues.RemoveAt(i);
+        }
+
         public object GetDynamicFieldValue(string name)
         {
             int i = dynamicPropertyKeys.IndexOf(name);

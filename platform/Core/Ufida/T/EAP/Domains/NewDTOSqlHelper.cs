@@ -4,6 +4,9 @@ namespace Ufida.T.EAP.Domains
     public static class NewDTOSqlHelper
     {
         /// <summary>Fills cmd.ParsedSelectSql, ParsedFromSql and ParsedWhereSql and returns them joined.</summary>
+        /// <summary>The select fields as the persister reads them (already in that form here).</summary>
+        public static string GetStandSelectFieldOqlString(string selectedFields) { return selectedFields; }
+
         public static string getDeepSearchSql(DTO dto, OqlCommand cmd, bool includeDetail)
         {
             return new NewDTOPersister().GetSearchSql(dto, cmd);

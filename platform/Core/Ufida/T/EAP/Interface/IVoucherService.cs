@@ -5,5 +5,6 @@ namespace Ufida.T.EAP.Interface
 {
     public interface IVoucherService
     {
+        string GetSelectFields(string voucherName, string propertyName, string selectFieldsDefault);
     }
 }

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
     [Serializable]
     public class MemberStorageDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MemberDTO Member { get; set; }
     }
 }

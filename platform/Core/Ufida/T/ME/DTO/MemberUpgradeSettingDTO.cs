@@ -1,10 +1,15 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
     [Serializable]
     public class MemberUpgradeSettingDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdafterMemType { get; set; }
+        public object IdbeforeMemType { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using Ufida.T.EAP.CommonInterface.SystemManagement;
 using Ufida.T.EAP.Dal;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.AccountOption.Interface;
@@ -8,7 +7,7 @@ using Ufida.T.SM.AccountOption.Interface;
 namespace Ufida.T.SM.AccountOption
 {
     /// <summary>Reads an account option from eap_accInformation of the current account (Value null when it is not set).</summary>
-    public class AccountOptionService : IAccountOptionService, AccountInfo
+    public class AccountOptionService : IAccountOptionService, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
     {
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
@@ -16,6 +15,6 @@ namespace Ufida.T.SM.AccountOption
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
-        object AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+        object Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
     }
 }

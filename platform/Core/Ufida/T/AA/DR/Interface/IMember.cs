@@ -5,5 +5,6 @@ namespace Ufida.T.AA.DR.Interface
 {
     public interface IMember
     {
+        string DecryptString(string value);
     }
 }

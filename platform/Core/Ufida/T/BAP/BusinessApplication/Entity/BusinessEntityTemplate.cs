@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
@@ -77,21 +76,6 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         }
 
         protected object FindValue(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
-
-        /// <summary>The ids as quoted, comma-joined lists of at most count ids each (for "in (...)").</summary>
-        protected IList<string> GetIdSqlList(IList ids, int count)
-        {
-            List<string> lists = new List<string>();
-            List<string> part = new List<string>();
-            foreach (object id in ids)
-            {
-                if (id == null) continue;
-                part.Add("'" + id.ToString().Replace("'", "''") + "'");
-                if (part.Count == count) { lists.Add(string.Join(",", part)); part.Clear(); }
-            }
-            if (part.Count > 0) lists.Add(string.Join(",", part));
-            return lists;
-        }
 
         /// <summary>Page currentPage (from 1) of the DTO's rows with the selected fields.</summary>
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)

@@ -1,9 +1,8 @@
-using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Privilege.Interface
 {
     public interface IUserService
     {
-        DTO GetCurrentUser();
+        Ufida.T.EAP.Domains.DTO GetCurrentUser();
     }
 }

@@ -6,6 +6,8 @@ namespace Ufida.T.SM.AccountInfo.DTO
     [Serializable]
     public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object idEnablePeriod { get; set; }
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
         public string SysId { get; set; }
         public string Value { get; set; }
     }

@@ -6,5 +6,6 @@ namespace Ufida.T.SM.PeriodSetting.DTO
     public class PeriodDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsBizTerminalClosing { get; set; }
+        public DateTime BeginDate { get; set; }
     }
 }

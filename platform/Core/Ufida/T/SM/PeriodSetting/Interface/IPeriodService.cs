@@ -5,6 +5,7 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 {
     public interface IPeriodService
     {
+        PeriodDTO GetPeriodInfo(DateTime date);
         int GetPeriodInfo(DateTime date, ref PeriodDTO period);
     }
 }
