@@ -1,0 +1,8 @@
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    public interface IUserService
+    {
+        Ufida.T.EAP.Domains.DTO GetCurrentUser();
+    }
+}

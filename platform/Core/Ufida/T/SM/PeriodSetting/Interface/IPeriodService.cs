@@ -1,0 +1,11 @@
+using System;
+using Ufida.T.SM.PeriodSetting.DTO;
+
+namespace Ufida.T.SM.PeriodSetting.Interface
+{
+    public interface IPeriodService
+    {
+        PeriodDTO GetPeriodInfo(DateTime date);
+        int GetPeriodInfo(DateTime date, ref PeriodDTO period);
+    }
+}
