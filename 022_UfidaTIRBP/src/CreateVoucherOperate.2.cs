@@ -10,6 +10,7 @@ using Ufida.T.IR.DTO;
 
 namespace Ufida.T.IR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// 生成单据的接口定义
     /// </summary>

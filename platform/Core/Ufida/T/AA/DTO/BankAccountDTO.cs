@@ -9,5 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
     }
 }

@@ -38,6 +38,12 @@ namespace Ufida.T.EAP.Dal
             transaction = connection.BeginTransaction();
         }
 
+        /// <summary>Opens the session's connection (the stand-in's); Command stays a SqlCommand of its own.</summary>
+        public void openConn()
+        {
+            if (connection == null) connection = SqlStandIn.Open(DsName);
+        }
+
         public void commit()
         {
             if (transaction != null) transaction.Commit();

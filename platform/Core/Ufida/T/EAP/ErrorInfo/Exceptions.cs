@@ -26,6 +26,8 @@ namespace Ufida.T.EAP.ErrorInfo
     [Serializable]
     public class BusinessException : PlatformException
     {
+        public BusinessException() : this(string.Empty) { }
+
         public BusinessException(string errorCode) : this(errorCode, new object[0]) { }
 
         public BusinessException(string errorCode, params object[] variables)

@@ -21,6 +21,9 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected BE Be { get { return be ?? (be = new BE()); } }
 
+        /// <summary>The business context of the call (the current user).</summary>
+        protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
+
         /// <summary>A new DTO (status New) for the card.</summary>
         public virtual T GetInstance(object args)
         {
@@ -34,6 +37,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual void Delete(T dto) { Be.Delete(dto); }
 
         public virtual T FindById(object id) { return Be.FindById(id); }
+
+        public virtual System.Collections.IList FindList(string selectedFields, string whereOql) { return Be.FindList(selectedFields, whereOql); }
 
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {

@@ -5,5 +5,6 @@ namespace Ufida.T.EAP.Privilege.DTO
     [Serializable]
     public class UserDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string PersonName { get; set; }
     }
 }

@@ -1,0 +1,15 @@
+using Lanmeria.TP.EAP.Translate.DTO;
+
+// The data-translation engine's services (not in the repo): answered by the service stand-in.
+namespace Lanmeria.TP.EAP.Translate.Interface
+{
+    public interface IDataTranslateEngine
+    {
+        void TranslateVoucher(string translateCode, Ufida.T.EAP.Domains.DTO fromDTO, Ufida.T.EAP.Domains.DTO toDTO);
+    }
+
+    public interface IDataTranslateService
+    {
+        void SaveProcessInfo(ProcessInfo processInfo);
+    }
+}

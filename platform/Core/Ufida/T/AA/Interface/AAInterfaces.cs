@@ -1,0 +1,15 @@
+using System.Collections;
+
+// Basic-archive services (not in the repo) that 022 calls: answered by the service stand-in.
+namespace Ufida.T.AA.Interface
+{
+    public interface IPartnerService
+    {
+        IList FindList(string whereOql);
+    }
+
+    public interface ISettleStyleService
+    {
+        Ufida.T.AA.DTO.SettleStyleDTO FindById(object id);
+    }
+}

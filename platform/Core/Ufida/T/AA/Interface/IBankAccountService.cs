@@ -1,0 +1,11 @@
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IBankAccountService
+    {
+        BankAccountDTO FindById(object id);
+        UFTable FindTable(string whereOql);
+    }
+}

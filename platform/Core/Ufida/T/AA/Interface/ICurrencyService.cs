@@ -1,0 +1,9 @@
+using Ufida.T.AA.DTO;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface ICurrencyService
+    {
+        CurrencyDTO GetNative();
+    }
+}

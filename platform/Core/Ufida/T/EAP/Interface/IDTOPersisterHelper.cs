@@ -1,0 +1,9 @@
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.Interface
+{
+    public interface IDTOPersisterHelper
+    {
+        void SyncDocDto(DTO dto);
+    }
+}

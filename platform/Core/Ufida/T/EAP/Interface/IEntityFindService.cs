@@ -1,0 +1,7 @@
+namespace Ufida.T.EAP.Interface
+{
+    public interface IEntityFindService<T> where T : Ufida.T.EAP.Domains.DTO
+    {
+        T FindById(object id);
+    }
+}

@@ -1,0 +1,13 @@
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.Interface
+{
+    public interface IEnumService
+    {
+        EnumItem getEnumItem(string id);
+
+        EnumItem getEnumValue(string enumName, string code);
+
+        EnumItem GetEnumItembyCode(string enumName, string code);
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Aop;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.SM.VoucherSetting.Interface;
+
+namespace Ufida.T.FI
+{
+    /// <summary>Finance helpers: exchange rates (AA_ExchangeRate), amounts in the native currency, voucher types.</summary>
+    public static class FIUtils
+    {
+        /// <summary>The currency's latest rate on or before the date; null when it has none.</summary>
+        public static decimal? GetExchangeRateByIdAndDate(object idCurrency, DateTime date)
+        {
+            object v = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select top 1 ExchangeRate from AA_ExchangeRate where idCurrency=@id and AdjustDate<=@d order by AdjustDate desc",
+                new System.Data.SqlClient.SqlParameter("@id", idCurrency ?? DBNull.Value), new System.Data.SqlClient.SqlParameter("@d", date));
+            return v == null || v is DBNull ? (decimal?)null : Convert.ToDecimal(v);
+        }
+
+        public static decimal? FromOriginalityToNative(decimal? amount, CurrencyDTO currency, decimal? exchangeRate)
+        {
+            return amount.HasValue && exchangeRate.HasValue ? Math.Round(amount.Value * exchangeRate.Value, 2) : amount;
+        }
+
+        public static VoucherTypeDTO GetVoucherTypeExt(string code)
+        {
+            int count;
+            return ServiceFactory.getService<IVoucherTypeService>().FindFirst(out count, new VoucherTypeDTO(), "VoucherTypeDTO.Code = '" + code.Replace("'", "''") + "'", 0);
+        }
+    }
+}

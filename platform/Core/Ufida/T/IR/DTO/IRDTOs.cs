@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+// The IR module's DTOs (the IR DTO assembly is not in the repo): the members 022-024 use, tables as their SQL names them.
+namespace Ufida.T.IR.DTO
+{
+    [Serializable, Table("IR_Reconciliation_Scheme")]
+    public class IRReconciliationSchemeDTO : EAP.Domains.DTO
+    {
+        public List<IRCreateVoucherRuleDTO> CreateVoucherRuleDetails { get; set; }
+        public List<IRDefaultValueDTO> DefaultValueDetails { get; set; }
+        public string FromVoucher { get; set; }
+        public List<IRReconciliationRuleDTO> ReconciliationRuleDetails { get; set; }
+        public EnumItem SuccessCreateFlag { get; set; }
+        public string TCVoucher { get; set; }
+        public string ToVoucher { get; set; }
+        public string TranslateCode { get; set; }
+        public object TranslateID { get; set; }
+    }
+
+    [Serializable]
+    public class IRCreateVoucherRuleDTO : EAP.Domains.DTO
+    {
+        public string FromField { get; set; }
+        public string FromName { get; set; }
+        public bool IsFormula { get; set; }
+        public string TCField { get; set; }
+        public string TCName { get; set; }
+    }
+
+    [Serializable]
+    public class IRReconciliationRuleDTO : EAP.Domains.DTO
+    {
+        public bool IsChecked { get; set; }
+        public string FromField { get; set; }
+        public string TCField { get; set; }
+    }
+
+    [Serializable]
+    public class IRDefaultValueDTO : EAP.Domains.DTO
+    {
+        public string TCField { get; set; }
+        public string TCValue { get; set; }
+    }
+
+    [Serializable, Table("IR_SettlementInfoSetting")]
+    public class IRInteReconciliationSettlementInfoSettingDTO : EAP.Domains.DTO
+    {
+        public BankAccountDTO BankAccount { get; set; }
+        public DateTime CreatedTime { get; set; }
+        public object IdBankAccount { get; set; }
+        public object IdSettleStyle { get; set; }
+        public bool IsFirst { get; set; }
+        public int SchemeID { get; set; }
+        public SettleStyleDTO SettleStyle { get; set; }
+        public DateTime Updated { get; set; }
+        public string UpdatedBy { get; set; }
+        public int UserId { get; set; }
+    }
+
+    [Serializable]
+    public class IRBankFlowOppVoucherDTO : EAP.Domains.DTO
+    {
+    }
+
+    [Serializable]
+    public class IRRecPayAccountVoucherDTO : EAP.Domains.DTO
+    {
+    }
+
+    [Serializable]
+    public class CPMExpenseApportionePlanDTO : EAP.Domains.DTO
+    {
+        public object CycleDay { get; set; }
+        public object CycleTime { get; set; }
+        public EnumItem CycleTypeId { get; set; }
+        public EnumItem IsAutoRun { get; set; }
+    }
+
+    [Serializable, Table("CPM_ExpenseApportionePlanRunResult")]
+    public class CPMExpenseApportionePlanResultDTO : EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>A field of a voucher (head control or table column) as the translation rule sees it.</summary>
+    public class VoucherDetailsInfo
+    {
+        public string EnumName { get; set; }
+        public string FieldName { get; set; }
+        public string FieldType { get; set; }
+        public string FieldValue { get; set; }
+        public bool IsHead { get; set; }
+        public string Name { get; set; }
+        public string RefDTOName { get; set; }
+        public string Source { get; set; }
+        public string TableInfoName { get; set; }
+        public string Title { get; set; }
+    }
+}
