@@ -21,6 +21,7 @@ using Ufida.T.BAP.Base;
 
 namespace Ufida.T.IR.Service
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
 	public class CardModel1 : CardModelBase
     {
 

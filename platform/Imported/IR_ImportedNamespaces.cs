@@ -44,3 +44,15 @@ namespace Ufida.T.BAP.BusinessApplication { internal static class NamespaceMarke
 
 
 
+
+
+
+namespace Ufida.T.EAP.DataStruct.Interface { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.DataStruct.TreeParameter { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.Domains.General { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.Domains.Interface { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.OQL { internal static class NamespaceMarker { } }

@@ -11,5 +11,6 @@ namespace Ufida.T.AA.Interface
     public interface ISettleStyleService
     {
         Ufida.T.AA.DTO.SettleStyleDTO FindById(object id);
+        IList FindList(string whereOql);
     }
 }

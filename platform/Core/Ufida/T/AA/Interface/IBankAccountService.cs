@@ -7,5 +7,6 @@ namespace Ufida.T.AA.Interface
     {
         BankAccountDTO FindById(object id);
         UFTable FindTable(string whereOql);
+        System.Collections.IList FindList(string whereOql);
     }
 }

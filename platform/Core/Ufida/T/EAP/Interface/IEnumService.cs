@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
@@ -9,5 +10,14 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumValue(string enumName, string code);
 
         EnumItem GetEnumItembyCode(string enumName, string code);
+
+        EnumInfo getEnumByName(string enumName);
+    }
+
+    /// <summary>An enum and its items.</summary>
+    public class EnumInfo
+    {
+        public string Name { get; set; }
+        public List<EnumItem> Items { get; set; } = new List<EnumItem>();
     }
 }

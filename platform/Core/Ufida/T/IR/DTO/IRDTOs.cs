@@ -9,6 +9,18 @@ namespace Ufida.T.IR.DTO
     [Serializable, Table("IR_Reconciliation_Scheme")]
     public class IRReconciliationSchemeDTO : EAP.Domains.DTO
     {
+        public DateTime? AuditDate { get; set; }
+        public string Auditor { get; set; }
+        public object AuditorId { get; set; }
+        public DateTime CreatedTime { get; set; }
+        public int IsDefault { get; set; }
+        public string IsStop { get; set; }
+        public string Maker { get; set; }
+        public object MakerId { get; set; }
+        public string Memo { get; set; }
+        public int ReconciliatioinType { get; set; }
+        public EnumItem ReconciliationDimension { get; set; }
+        public EnumItem VoucherState { get; set; }
         public List<IRCreateVoucherRuleDTO> CreateVoucherRuleDetails { get; set; }
         public List<IRDefaultValueDTO> DefaultValueDetails { get; set; }
         public string FromVoucher { get; set; }
@@ -23,6 +35,13 @@ namespace Ufida.T.IR.DTO
     [Serializable]
     public class IRCreateVoucherRuleDTO : EAP.Domains.DTO
     {
+        public string Formula { get; set; }
+        public string FormulaEditing { get; set; }
+        public string FromNewName { get; set; }
+        public bool IsAmount { get; set; }
+        public bool IsChecked { get; set; }
+        public object SchemeID { get; set; }
+        public string TCNewName { get; set; }
         public string FromField { get; set; }
         public string FromName { get; set; }
         public bool IsFormula { get; set; }
@@ -33,6 +52,19 @@ namespace Ufida.T.IR.DTO
     [Serializable]
     public class IRReconciliationRuleDTO : EAP.Domains.DTO
     {
+        public bool Direction { get; set; }
+        public string Formula { get; set; }
+        public string FormulaEditing { get; set; }
+        public string FromName { get; set; }
+        public string FromNewName { get; set; }
+        public bool IsAmount { get; set; }
+        public bool IsFormula { get; set; }
+        public object SchemeID { get; set; }
+        public string TCFormula { get; set; }
+        public string TCFormulaEditing { get; set; }
+        public bool TCIsFormula { get; set; }
+        public string TCName { get; set; }
+        public string TCNewName { get; set; }
         public bool IsChecked { get; set; }
         public string FromField { get; set; }
         public string TCField { get; set; }
@@ -41,6 +73,8 @@ namespace Ufida.T.IR.DTO
     [Serializable]
     public class IRDefaultValueDTO : EAP.Domains.DTO
     {
+        public bool IsAmount { get; set; }
+        public object SchemeID { get; set; }
         public string TCField { get; set; }
         public string TCValue { get; set; }
     }

@@ -16,5 +16,25 @@ namespace Ufida.T.IR.Interface
     public interface IIRReconciliationSchemeService
     {
         IRReconciliationSchemeDTO FindByCode(string schemeCode);
+        IRReconciliationSchemeDTO FindById(object id);
+        void Create(IRReconciliationSchemeDTO dto);
+        void Update(IRReconciliationSchemeDTO dto);
+        void Delete(IRReconciliationSchemeDTO dto);
+    }
+}
+
+namespace Ufida.T.IR.Interface
+{
+    /// <summary>A tree-card page's service.</summary>
+    public interface ITreeCard
+    {
+    }
+
+    /// <summary>The reconciliation-scheme tree-card service (023's PlanService).</summary>
+    public interface IPlanService : ITreeCard
+    {
+        void Start(TreeCardRequestContext ctx);
+        void Stop(TreeCardRequestContext ctx);
+        System.Collections.Generic.List<string> ManualExec(TreeCardRequestContext ctx);
     }
 }

@@ -4,5 +4,7 @@ namespace Ufida.T.SM.Interface
     public interface IBuildInfo
     {
         Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetPatchBuildInfo();
+
+        Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetProductBuildInfo();
     }
 }

@@ -31,6 +31,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public string Name { get; set; }
         public string Password { get; set; }
         public string PersonName { get; set; }
+        public string PersonId { get; set; }
         public string DataSource { get; set; }
         public string AccountNum { get; set; }
         public string Account { get; set; }
