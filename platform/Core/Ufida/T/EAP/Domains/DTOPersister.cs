@@ -221,10 +221,11 @@ namespace Ufida.T.EAP.Domains
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (PropertyInfo p in Properties(type))
             {
-                string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : null;
+                string column = IsReference(p) || p.PropertyType == typeof(EnumItem) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : null;
                 if (column == null || !columns.Contains(column)) continue;
                 object value = p.GetValue(dto, null);
                 if (value is DTO) value = ((DTO)value).ID;
+                if (value is EnumItem) value = ((EnumItem)value).Id;
                 if (value != null || !values.ContainsKey(column)) values[column] = value;
             }
             if (link != null && columns.Contains(link)) values[link] = parentId;
@@ -307,7 +308,13 @@ namespace Ufida.T.EAP.Domains
             }
             foreach (PropertyInfo p in Properties(type).Where(p => p.CanWrite && !IsScalar(p.PropertyType)))
             {
-                if (IsReference(p))
+                if (p.PropertyType == typeof(EnumItem))
+                {
+                    // An enum item is stored as its id in column id<Name>.
+                    object id = Value(row, "id" + p.Name);
+                    if (id != null) p.SetValue(dto, new EnumItem { Id = id.ToString() }, null);
+                }
+                else if (IsReference(p))
                 {
                     object id = Value(row, "id" + p.Name) ?? Value(row, p.Name + "_ID");
                     if (id == null && !row.Table.Columns.Cast<DataColumn>().Any(c => c.ColumnName.StartsWith(p.Name + "_", StringComparison.OrdinalIgnoreCase))) continue;

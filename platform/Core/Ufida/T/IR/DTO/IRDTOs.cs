@@ -104,7 +104,7 @@ namespace Ufida.T.IR.DTO
     {
     }
 
-    [Serializable]
+    [Serializable, Table("CPM_ExpenseApportionePlan")]
     public class CPMExpenseApportionePlanDTO : EAP.Domains.DTO
     {
         public object CycleDay { get; set; }

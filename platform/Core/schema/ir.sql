@@ -1,0 +1,3 @@
+-- IR (022-024): expense-apportionment plans and their runs; reconciliation schemes, match groups, settlement defaults, write-back rows.
+CREATE TABLE IF NOT EXISTS CPM_ExpenseApportionePlan (id INTEGER, code TEXT, name TEXT, ts TEXT, disabled INTEGER DEFAULT 0, voucherstate INTEGER, idIsAutoRun TEXT, idCycleTypeId TEXT, CycleTime TEXT, CycleDay TEXT);
+CREATE TABLE IF NOT EXISTS CPM_ExpenseApportionePlanRunResult (id INTEGER PRIMARY KEY AUTOINCREMENT, idPlan INTEGER, RunningTime TEXT, BeginTime TEXT, RunningResult TEXT, FailureReason TEXT, Runner TEXT, idRunner TEXT, idSaleExpenseAllocationDTOs TEXT, createdtime TEXT, IsManual INTEGER);
