@@ -56,11 +56,11 @@ namespace Ufida.T.EAP.Domains
 
         public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
 
-        /// <summary>The value of the property of that name, else of the dynamic field.</summary>
+        /// <summary>The value of the property of that name (any case), else of the dynamic field.</summary>
         public object GetFieldValue(string name)
         {
             System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
-            return p != null ? p.GetValue(this, null) : GetDynamicFieldValue(name);
+            return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
         /// <summary>Sets the property of that name, else the dynamic field.</summary>

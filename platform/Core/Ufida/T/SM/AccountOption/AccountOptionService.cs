@@ -15,6 +15,8 @@ namespace Ufida.T.SM.AccountOption
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
+        public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfo(null, name); }
+
         object Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
     }
 }

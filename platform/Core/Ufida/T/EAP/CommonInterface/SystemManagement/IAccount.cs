@@ -12,5 +12,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         AccountStruct GetAccountByDSName(string dsName);
         string GetDsName(int accNum);
         List<Dictionary<string, object>> GetAccountsByCardNo(string cardNo, string cdKey);
+
+        /// <summary>账套状态：0 过期，2 试用到期</summary>
+        int GetAccountCurrentState(string dsName);
     }
 }

@@ -9,6 +9,7 @@ namespace Ufida.T.EAP.QueryExt.Interface
         SearchInfo GetSearchInfoByCode(string searchCode);
         SearchPlanInfo GetCurrentSearchPlan(string searchCode, SearchStyle style, string userId);
         SearchPlanDTO GetCurrentSearchPlan(string searchCode, SearchStyle style);
+        SearchPlanInfo GetSearchPlanInfoByID(string planID);
         SearchPlanInfo GetSystemDefaultSearchPlan(string searchCode, SearchStyle style);
     }
 }
