@@ -21,10 +21,10 @@ namespace Ufida.T.IR.DTO
         public int ReconciliatioinType { get; set; }
         public EnumItem ReconciliationDimension { get; set; }
         public EnumItem VoucherState { get; set; }
-        public List<IRCreateVoucherRuleDTO> CreateVoucherRuleDetails { get; set; }
-        public List<IRDefaultValueDTO> DefaultValueDetails { get; set; }
+        public List<IRCreateVoucherRuleDTO> CreateVoucherRuleDetails { get; set; } = new List<IRCreateVoucherRuleDTO>();
+        public List<IRDefaultValueDTO> DefaultValueDetails { get; set; } = new List<IRDefaultValueDTO>();
         public string FromVoucher { get; set; }
-        public List<IRReconciliationRuleDTO> ReconciliationRuleDetails { get; set; }
+        public List<IRReconciliationRuleDTO> ReconciliationRuleDetails { get; set; } = new List<IRReconciliationRuleDTO>();
         public EnumItem SuccessCreateFlag { get; set; }
         public string TCVoucher { get; set; }
         public string ToVoucher { get; set; }
@@ -32,7 +32,7 @@ namespace Ufida.T.IR.DTO
         public object TranslateID { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("IR_Reconciliation_CreateVoucherRule")]
     public class IRCreateVoucherRuleDTO : EAP.Domains.DTO
     {
         public string Formula { get; set; }
@@ -49,7 +49,7 @@ namespace Ufida.T.IR.DTO
         public string TCName { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("IR_Reconciliation_Rule")]
     public class IRReconciliationRuleDTO : EAP.Domains.DTO
     {
         public bool Direction { get; set; }
@@ -70,7 +70,7 @@ namespace Ufida.T.IR.DTO
         public string TCField { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("IR_Reconciliation_DefaultValue")]
     public class IRDefaultValueDTO : EAP.Domains.DTO
     {
         public bool IsAmount { get; set; }

@@ -38,3 +38,36 @@ namespace Ufida.T.IR.Interface
         System.Collections.Generic.List<string> ManualExec(TreeCardRequestContext ctx);
     }
 }
+
+namespace Ufida.T.IR.Interface
+{
+    using System.Collections.Generic;
+    using Ufida.T.EAP.Data;
+    using DTO = Ufida.T.EAP.Domains.DTO;
+
+    /// <summary>智能对账服务</summary>
+    public interface IIRInteReconciliationService
+    {
+        void FindCheckAccountTable(out UFTable oppVoucher, out UFTable tcVoucher);
+        void FindRecoVoucherDtos(out List<DTO> oppVoucherDtos, out List<DTO> tcVoucherDtos);
+        void AutoTick();
+        void HandTick(string oppVoucherIDs, string tcVoucherIDs);
+        void UnTick(string schemeCode, string oppVoucherIDs, string tcVoucherIDs);
+        Dictionary<string, int> BatchGenVoucher(string schemeCode, Dictionary<int, int> dicSettleStyle);
+        Dictionary<string, int> testReconciliationDocument(List<DTO> dtoList, IRReconciliationSchemeDTO schemeDTO);
+        string GetViewSetCodeFromSchemeCode(string schemeCode);
+        string GetGridTitleByGridName(string oppGridName, string tcGridName, string oppOrTc);
+        string GetVoucherAmountFieldByGridNames(string oppGridName, string tcGridName, string oppOrTc);
+        string GetToVoucherTitleFromSchemeCode(string schemeCode);
+        string GetCreateRuleFromSchemeCode(string schemeCode);
+        string GetCreatedOppVoucherIDs(string schemeCode);
+    }
+
+    /// <summary>智能对账生单的结算信息设置服务</summary>
+    public interface IIRInteReconciliationSettlementInfoSettingService
+    {
+        IRInteReconciliationSettlementInfoSettingDTO FindByCode(string voucherCode);
+        IRInteReconciliationSettlementInfoSettingDTO FindSettleInfo(string schemeID, string userID);
+        IRInteReconciliationSettlementInfoSettingDTO Save(IRInteReconciliationSettlementInfoSettingDTO dto, string schemeCode);
+    }
+}

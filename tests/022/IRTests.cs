@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.IR.BP;
+using Ufida.T.IR.DTO;
+using Ufida.T.IR.Interface;
+using Ufida.T.IR.Service;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+using Xunit;
+
+namespace Ufida.T.Tests.IR
+{
+    /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
+    public class IRTests
+    {
+        private readonly DBSession db;
+
+        public IRTests()
+        {
+            // the voucher-type service is the platform's stand-in here (not a test fake of another folder's tests)
+            ServiceFactory.Register(typeof(IVoucherTypeService), ServiceStandIn.Create(typeof(IVoucherTypeService)));
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "ir-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1" });
+            db = DBSessionFactory.getDBSession();
+        }
+
+        private static DataTable Card(string code)
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in "id,ts,Code,Name,Memo,SuccessCreateFlag,FromVoucher,TCVoucher,ToVoucher,ReconciliationDimension,ExpenseItem,BillType,TaxRate,SettleStyle,BankAccount,BusiType".Split(',')) dt.Columns.Add(c);
+            dt.Rows.Add("0", "", code, "银行对账生收款", "", "57674", "BankAccountStatement", "ArapReceiveVoucher", "ArapReceiveVoucher", "", "", "", "", "3", "", "15");
+            return dt;
+        }
+
+        private static TreeCardRequestContext Grids()
+        {
+            TreeCardRequestContext ctx = new TreeCardRequestContext();
+            ctx.ListTableDic["FromVoucherDetails"] = new ListTable();
+            ctx.ListTableDic["ToVoucherDetails"] = new ListTable();
+            return ctx;
+        }
+
+        [Fact]
+        public void J059_SchemeSavedWithTranslationRuleThenStoppedAndStarted()
+        {
+            PlanService plan = (PlanService)ServiceFactory.getService<IPlanService>();
+            TreeCardRequestContext ctx = Grids();
+            plan.save("card1", ctx, Card("S01"));
+            IRReconciliationSchemeDTO saved = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01");
+            Assert.Equal("0", saved.IsStop);
+            Assert.Equal("S01", saved.TranslateCode);
+            Assert.Equal("3", saved.DefaultValueDetails.Find(d => d.TCField == "SettleStyle").TCValue);
+            ctx.oprateModels = new List<DataModel> { new DataModel { modelKey = "card1", id = saved.ID, ts = saved.Ts } };
+            plan.Stop(ctx);
+            Assert.Equal("失败", plan.ManualExec(ctx)[0]);
+            plan.Start(ctx);
+            Assert.Equal("0", ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01").IsStop);
+        }
+
+        [Fact]
+        public void J059_SaveWithoutRuleGridsIsRefused()
+        {
+            Exception ex = Assert.ThrowsAny<Exception>(() => ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", new TreeCardRequestContext(), Card("S02")));
+            Assert.Contains("对账规则", ex.Message);
+        }
+
+        [Fact]
+        public void J058_SettlementDefaultsReplacedPerUserAndScheme()
+        {
+            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S03"));
+            IIRInteReconciliationSettlementInfoSettingService svc = ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>();
+            svc.Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "9" }, "S03");
+            svc.Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "4", IdBankAccount = "9" }, "S03");
+            Assert.Equal(1, Convert.ToInt32(db.findValue("select count(*) from IR_SettlementInfoSetting where UserId=7")));
+            IRInteReconciliationSettlementInfoSettingDTO found = svc.FindSettleInfo(ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S03").ID.ToString(), "7");
+            Assert.Equal("4", found.IdSettleStyle.ToString());
+            Assert.Null(svc.Save(new IRInteReconciliationSettlementInfoSettingDTO(), "NONE"));
+        }
+
+        [Fact]
+        public void J060_WriteBackOnAuditUnauditDelete()
+        {
+            db.executeNonQuery("insert into IR_Reconciliation_Callback(SchemeID,FromVoucher,FromVoucherID,ToVoucher,ToVoucherID,produceState) values(1,'BankAccountStatement','11','ArapReceiveVoucher','21',57346)");
+            ReconciliationSchemeCallbackBP bp = new ReconciliationSchemeCallbackBP();
+            bp.CallbackForAudit("ArapReceiveVoucher", "21");
+            Assert.Equal("57079|u7", db.findValue("select confirmStatus || '|' || Confirmer from IR_Reconciliation_Callback"));
+            bp.CallbackForUnAudit("ArapReceiveVoucher", "21");
+            Assert.Equal(DBNull.Value, db.findDataTable("select confirmStatus from IR_Reconciliation_Callback").Rows[0][0]);
+            bp.CallbackForDelete("ArapReceiveVoucher", "21");
+            Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from IR_Reconciliation_Callback")));
+        }
+
+        [Fact]
+        public void J061_ScheduledRunReachesTheStoredProcedureAndRecordsTheFailure()
+        {
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(2,'P2','manual only',0,189,'141','56738','00:00')");
+            new SchedulingAutoCalcelService().run();
+            DataTable rows = db.findDataTable("select idPlan,RunningResult,FailureReason,IsManual from CPM_ExpenseApportionePlanRunResult");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal("失败", rows.Rows[0]["RunningResult"]);
+            Assert.Contains("Connection", rows.Rows[0]["FailureReason"].ToString());
+            Assert.Equal("u7", TPContext.Current.User.UserName);
+        }
+
+        [Fact]
+        public void J061_CopartnerOffSkipsTheRun()
+        {
+            db.executeNonQuery("insert into eap_accInformation(name,value) values('Copartner','0')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
+            new ExpenseApportionePlanBP().RunPlan(DateTime.Now);
+            Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from CPM_ExpenseApportionePlanRunResult")));
+        }
+    }
+}
