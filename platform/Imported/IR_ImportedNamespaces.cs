@@ -56,3 +56,7 @@ namespace Ufida.T.EAP.Domains.General { internal static class NamespaceMarker { 
 namespace Ufida.T.EAP.Domains.Interface { internal static class NamespaceMarker { } }
 
 namespace Ufida.T.EAP.OQL { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.BAP.Web.Base.TongGrid { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.Voucher.WebController { internal static class NamespaceMarker { } }

@@ -42,6 +42,11 @@ namespace Ufida.T.EAP.Data
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
 
+        public enum DataFormat { UFTable, DataTable }
+
+        /// <summary>The rows as DTOs of the type of dto (the format names the source's shape: here always a table).</summary>
+        public IList getDTOs(DTO dto, DataFormat format) { return getDTOs(dto); }
+
         /// <summary>Row index as a DTO of the type of dto (null past the end).</summary>
         public DTO getDTO(DTO dto, int index)
         {

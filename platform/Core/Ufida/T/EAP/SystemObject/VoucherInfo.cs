@@ -6,22 +6,23 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.EAP.SystemObject
 {
     [Serializable]
-    public class VoucherInfo
+    public class VoucherInfo : Ufida.T.EAP.Domains.DTO
     {
         public string DtoName { get; set; }
         public string Title { get; set; }
         public List<LabelControlInfo> LabelControls { get; set; } = new List<LabelControlInfo>();
         public List<TableInfo> Tables { get; set; } = new List<TableInfo>();
+
+        public LabelControlInfo FindLabelControl(string name) { return LabelControls.Find(c => c.Name == name); }
     }
 
     [Serializable]
-    public class LabelControlInfo
+    public class LabelControlInfo : Ufida.T.EAP.Domains.DTO
     {
         public string DefaultValue { get; set; }
         public string EnumName { get; set; }
         public string FieldName { get; set; }
         public string FieldType { get; set; }
-        public string Name { get; set; }
         public string RefDTOName { get; set; }
         public string Title { get; set; }
     }

@@ -22,6 +22,7 @@ namespace Ufida.T.IR.DTO
     [Serializable]
     public class TreeCardResponseContext
     {
+        public Dictionary<string, object> DynamicParameters { get; } = new Dictionary<string, object>();
     }
 
     /// <summary>A model acted on: its key, the record's id and ts.</summary>
@@ -207,9 +208,26 @@ namespace Ufida.T.IR.DTO
         public virtual void Init(TreeCardRequestContext ctx) { Context = ctx; }
     }
 
+    /// <summary>A tree-list page's request (by menu code).</summary>
+    [Serializable]
+    public class CpmGoalRequestContext
+    {
+        public string menuCode { get; set; }
+    }
+
+    /// <summary>A tree-list page's target.</summary>
+    public abstract class TreeListTargetBase
+    {
+    }
+
     /// <summary>A button's action on a tree-card page.</summary>
     public abstract class TreeCardActionBase
     {
+        /// <summary>The message shown after the action.</summary>
+        public string Message { get; private set; }
+
+        protected void SetMessage(string message) { Message = message; }
+
         protected abstract void MyExcute(TreeCardRequestContext paras, TreeCardResponseContext rpsctx);
 
         public TreeCardResponseContext Excute(TreeCardRequestContext paras)

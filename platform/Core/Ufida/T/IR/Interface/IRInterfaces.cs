@@ -36,6 +36,7 @@ namespace Ufida.T.IR.Interface
         void Start(TreeCardRequestContext ctx);
         void Stop(TreeCardRequestContext ctx);
         System.Collections.Generic.List<string> ManualExec(TreeCardRequestContext ctx);
+        string GetQueryUrl(TreeCardRequestContext ctx);
     }
 }
 

@@ -8,7 +8,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
 {
     public enum SearchType { ListType, ReportType, ReferenceType }
 
-    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, EXTEND_CAT, QueryDefault }
+    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, EXTEND_CAT, QueryDefault, Voucher }
 
     public enum ExternalType { PC, Mobile }
 
