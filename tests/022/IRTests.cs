@@ -10,6 +10,10 @@ using Ufida.T.IR.BP;
 using Ufida.T.IR.DTO;
 using Ufida.T.IR.Interface;
 using Ufida.T.IR.Service;
+using Ufida.T.IR.UIP;
+using Ufida.T.BEI.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.Stubs;
 using Xunit;
@@ -59,7 +63,7 @@ namespace Ufida.T.Tests.IR
             ctx.oprateModels = new List<DataModel> { new DataModel { modelKey = "card1", id = saved.ID, ts = saved.Ts } };
             plan.Stop(ctx);
             Assert.Equal("失败", plan.ManualExec(ctx)[0]);
-            plan.Start(ctx);
+            new StartAction().Excute(ctx);
             Assert.Equal("0", ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01").IsStop);
         }
 
@@ -118,5 +122,62 @@ namespace Ufida.T.Tests.IR
             new ExpenseApportionePlanBP().RunPlan(DateTime.Now);
             Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from CPM_ExpenseApportionePlanRunResult")));
         }
+        private IRInteReconciliationDoubleListController Page(string scheme)
+        {
+            SearchPlanDTO plan = new SearchPlanDTO();
+            plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
+            ServiceFactory.Register(typeof(ISearchService), new PlanSearch { Plan = plan });
+            return new IRInteReconciliationDoubleListController();
+        }
+
+        [Fact]
+        public void J054_J055_J056_ListsAndTicksStopAtTheVoucherMetadata()
+        {
+            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S05"));
+            IRInteReconciliationDoubleListController page = Page("S05");
+            foreach (Action call in new Action[] { () => page.RefreshGetDtoDoubleList(), () => page.AutoTick("", ""), () => page.HandTick("1_NoDetail", "2_NoDetail"), () => page.UnTick("S05", "1_NoDetail", "2_NoDetail") })
+                Assert.Contains("InitOppParaments", Assert.ThrowsAny<ArgumentNullException>(call).StackTrace);
+            Assert.Equal("AR", GetHidden(page));
+        }
+
+        private static string GetHidden(IRInteReconciliationDoubleListController page)
+        {
+            typeof(IRInteReconciliationDoubleListController).GetMethod("LayoutControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
+            return page.hiddenGenVoucherVoucherTypeFlag;
+        }
+
+        [Fact]
+        public void J057_GenerationLoadsTheOperationFromTheServerFolderAndCountsEachDocument()
+        {
+            string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(server);
+            File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
+            Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
+            IRReconciliationSchemeDTO scheme = new IRReconciliationSchemeDTO { ID = 1, Code = "S06", FromVoucher = "BankAccountStatement", ToVoucher = "ArapReceiveVoucher", TranslateCode = "S06" };
+            scheme.DefaultValueDetails.Add(new IRDefaultValueDTO { TCField = "BusiType", TCValue = "15" });
+            BEIBankAccountStatementDTO statement = new BEIBankAccountStatementDTO { ID = 11, CpAccountNo = "6222" };
+            statement.SetFieldValue("BankAccount", "1");
+            Dictionary<string, int> result = new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO> { statement, new BEIBankAccountStatementDTO { ID = 12 } }, scheme);
+            Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
+            Assert.Equal(0, result["Success"]);
+            Assert.Equal(2, result["Fail"]);
+            string log = File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log"));
+            Assert.Contains("BEI_CreateVoucher_00003", log);
+            Assert.Contains("IR_CreateVoucher_00007", log);
+            scheme.TranslateCode = null;
+            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO>(), scheme)).ErrorCode);
+        }
+    }
+
+    /// <summary>The page's current search plan (the search service is not in the repo).</summary>
+    public class PlanSearch : ISearchService
+    {
+        public SearchPlanDTO Plan;
+        public void CopySearchInfo(string a, string b) { }
+        public SearchInfo GetSearchInfoByCode(string c) { return null; }
+        public SearchPlanInfo GetCurrentSearchPlan(string c, SearchStyle s, string u) { return Plan; }
+        public SearchPlanDTO GetCurrentSearchPlan(string c, SearchStyle s) { return Plan; }
+        public SearchPlanInfo GetSystemDefaultSearchPlan(string c, SearchStyle s) { return Plan; }
+        public SearchPlanInfo GetSearchPlanInfoByID(string id) { return Plan; }
     }
 }

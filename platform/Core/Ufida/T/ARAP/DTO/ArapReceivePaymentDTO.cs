@@ -10,7 +10,7 @@ namespace Ufida.T.ARAP.DTO
     public class ArapReceivePaymentDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? Amount { get; set; }
-        public List<ArapMultiSettleDetailDTO> ArapMultiSettleDetails { get; set; }
+        public List<ArapMultiSettleDetailDTO> ArapMultiSettleDetails { get; set; } = new List<ArapMultiSettleDetailDTO>();
         public DateTime? BeiCheckTime { get; set; }
         public string BeiChecker { get; set; }
         public object BeiCheckerId { get; set; }

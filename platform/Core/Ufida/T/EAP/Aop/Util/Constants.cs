@@ -15,6 +15,8 @@ namespace Ufida.T.EAP.Aop.Util
         /// <summary>站点下的路径：站点目录取设置 SitePath，否则为 Web 应用的目录，或程序所在 bin 的上一级</summary>
         public static string getAbsolutePath(string path)
         {
+            // The install's "Server" folder (its server assemblies) is the app's bin folder here, or the setting ServerPath.
+            if (path == "Server") return Ufida.T.Platform.Settings.Get("ServerPath", Path.GetFullPath((AppDomain.CurrentDomain.RelativeSearchPath ?? AppDomain.CurrentDomain.BaseDirectory).Split(';')[0]).TrimEnd('/'));
             string site = Ufida.T.Platform.Settings.Get("SitePath", HttpRuntime.AppDomainAppPath ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ".."));
             return Path.GetFullPath(Path.Combine(site, path.Replace('\\', '/').TrimStart('/')));
         }
