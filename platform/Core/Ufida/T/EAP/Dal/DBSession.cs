@@ -132,14 +132,21 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
-        public int executeScalar(string sql, bool isProcedure)
+        /// <summary>The first column of the first row (e.g. the new Id of "insert ...;select @@identity").</summary>
+        public object executeScalar(string sql, bool isProcedure)
         {
-            return executeNonQuery(sql);
+            return findValue(sql);
         }
 
-        public int executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
+        public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
-            return executeNonQuery(sql, parameters);
+            return findValue(sql, parameters);
+        }
+
+        /// <summary>Adds a parameter for the next statements (until Command.Parameters is cleared).</summary>
+        public void addParamenter(IDataParameter parameter)
+        {
+            Command.Parameters.Add(parameter);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.QueryExt.DTO
+{
+    /// <summary>查询方案 (EAP_SearchPlanInfo_Ext)</summary>
+    [Serializable]
+    public class SearchPlanInfo : Domains.DTO
+    {
+        public string PlanName { get; set; }
+        public string SearchName { get; set; }
+        public SearchInfo SearchInfo { get; set; }
+        public SearchStyle SearchStyle { get; set; }
+        public bool IsDefault { get; set; }
+        public bool IsSystem { get; set; }
+        public string UserID { get; set; }
+        public int MaxItemCount { get; set; }
+        public bool IsDirectSearch { get; set; }
+        public bool IsPublicPlan { get; set; }
+        public ItemLayoutStyle LayoutStyle { get; set; }
+        public int LayoutColumnCount { get; set; }
+        public string NoDelete { get; set; }
+        public bool IsPublish { get; set; }
+        public bool IsMenu { get; set; }
+        public bool IsDisplay { get; set; }
+        public bool IsMobilePlan { get; set; }
+        public bool IsMBPublish { get; set; }
+        public ExternalType PlanExternalType { get; set; }
+        public bool IsExternalPublish { get; set; }
+        public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
+        public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
+        public GroupItemInfoCollection GroupItemInfos { get; set; } = new GroupItemInfoCollection();
+    }
+
+    /// <summary>查询方案项 (EAP_SearchPlanItem_Ext)</summary>
+    [Serializable]
+    public class SearchPlanItem : Domains.DTO
+    {
+        public string PlanID { get; set; }
+        public SearchItem SearchItem { get; set; }
+        public int OrderNum { get; set; }
+        public string BeginValue { get; set; }
+        public string EndValue { get; set; }
+        public string BeginText { get; set; }
+        public string EndText { get; set; }
+        public bool IsControlDataPermission { get; set; }
+        public bool IsControlFieldPermission { get; set; }
+        public bool Selected { get; set; }
+        public string CompareSign { get; set; }
+        public string ItemType { get; set; }
+        public string MatchMode { get; set; }
+        public bool IsSimpleSearchItem { get; set; }
+    }
+
+    [Serializable]
+    public class SearchPlanItemCollection : DTOCollection<SearchPlanItem>
+    {
+    }
+}
