@@ -416,10 +416,8 @@ namespace Ufida.T.EAP.QueryExt.BP
 			// A null XmlResolver stops the document from resolving external resources while
 			// loading.
 			xmldoc.XmlResolver = null;
-			// The base directory is lower-cased before the replace, so "website\" matches whatever
-			// its casing on disk. Example: "d:\t\website\" becomes
-			// "d:\t\Appserver\config\Eap_AfterSearchDelPland.XML".
-			string configFile = AppDomain.CurrentDomain.BaseDirectory.ToLower().Replace("website\\", "Appserver\\config\\Eap_AfterSearchDelPland.XML");
+			// The file lies in the site's Appserver\config folder.
+			string configFile = Constants.getAbsolutePath("Appserver\\config\\Eap_AfterSearchDelPland.XML");
 			xmldoc.Load(configFile);
 			XmlNodeList nl = xmldoc.SelectSingleNode("/operators").ChildNodes;
 			if (nl == null)

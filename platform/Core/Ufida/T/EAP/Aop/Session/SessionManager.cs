@@ -82,7 +82,18 @@ namespace Ufida.T.EAP.Aop.Session
             set { attributes[name] = value; }
         }
 
+        /// <summary>The same attribute, found by a key taken from Keys.</summary>
+        public object this[object name]
+        {
+            get { return attributes[name]; }
+        }
+
+        /// <summary>The attributes' names, copied so that the session may change while they are walked.</summary>
+        public ICollection Keys { get { return new ArrayList(attributes.Keys); } }
+
         public object getAttribute(string name) { return attributes[name]; }
+
+        public void removeAttribute(string name) { attributes.Remove(name); }
 
         public void setAttribute(string name, object value) { attributes[name] = value; }
 

@@ -1,0 +1,7 @@
+namespace Ufida.T.EAP.ErrorInfo.Util
+{
+    /// <summary>Stand-in: the repo's files import this namespace; 012 calls none of its types.</summary>
+    public static class EAPErrorInfoUtilNamespace
+    {
+    }
+}

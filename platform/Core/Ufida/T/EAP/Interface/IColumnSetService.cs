@@ -1,0 +1,8 @@
+namespace Ufida.T.EAP.Interface
+{
+    /// <summary>Users' column sets of lists; no class of the repo implements it.</summary>
+    public interface IColumnSetService
+    {
+        void DeleteColSetSolBySearchPlanId(string searchPlanId);
+    }
+}

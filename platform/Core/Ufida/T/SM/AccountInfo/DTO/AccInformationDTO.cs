@@ -1,0 +1,13 @@
+using System;
+using Ufida.T.SM.PeriodSetting.DTO;
+
+namespace Ufida.T.SM.AccountInfo.DTO
+{
+    /// <summary>An account option (eap_accInformation) and, for the enable date, its period.</summary>
+    [Serializable]
+    public class AccInformationDTO : EAP.Domains.DTO
+    {
+        public string Value { get; set; }
+        public PeriodDTO EnablePeriod { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Ufida.T.SM.PeriodSetting.DTO
+{
+    /// <summary>An accounting period.</summary>
+    [Serializable]
+    public class PeriodDTO : EAP.Domains.DTO
+    {
+        public int CurrentYear { get; set; }
+        public int CurrentPeriod { get; set; }
+        public DateTime DBegin { get; set; }
+        public DateTime DEnd { get; set; }
+        public DateTime BeginDate { get { return DBegin; } set { DBegin = value; } }
+    }
+}

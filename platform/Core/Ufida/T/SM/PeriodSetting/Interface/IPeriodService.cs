@@ -1,0 +1,25 @@
+using System;
+using Ufida.T.EAP.Data;
+using Ufida.T.SM.PeriodSetting.DTO;
+
+namespace Ufida.T.SM.PeriodSetting.Interface
+{
+    /// <summary>Accounting periods; no class of the repo implements it.</summary>
+    public interface IPeriodService
+    {
+        PeriodDTO GetPeriodInfo(DateTime date);
+
+        void GetPeriodInfo(DateTime date, ref PeriodDTO period);
+
+        PeriodDTO GetFirstPeriodInfo(int year);
+
+        DateTime GetYearMaxDate(int year);
+
+        PeriodDTO GetFirstNoTerminalProcessedPeriod();
+
+        PeriodDTO GetLatestTerminalProcessedPeriod();
+
+        /// <summary>The account's years (column Year).</summary>
+        UFTable GetYears();
+    }
+}
