@@ -85,7 +85,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public ItemLayoutStyle GroupLayoutStyle { get; set; }
         public string RefShowField { get; set; }
         public string RefSortField { get; set; }
-        public string RefCategoryTree { get; set; }
+        public bool RefCategoryTree { get; set; }
         public bool FilterReadOnly { get; set; }
     }
 
