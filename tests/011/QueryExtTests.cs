@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Interface;
+using Ufida.T.EAP.QueryExt.BE;
+using Ufida.T.EAP.QueryExt.BP;
+using Ufida.T.EAP.QueryExt.DTO;
+using Xunit;
+
+namespace Ufida.T.Tests.QueryExt
+{
+    /// <summary>J022-J025, J139: search definitions and plans of account acc1, user 1, with the site's config in a folder of the test.</summary>
+    public class QueryExtTests : IColumnSetService, IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "query-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> deleted = new List<string>();
+        private readonly SearchInfo search;
+        private readonly SearchPlanInfo plan;
+
+        public QueryExtTests()
+        {
+            DBSessionFactory.UseDataFolder(dir);
+            CallContext.SetData(SessionManager.SessionSlot, "s-" + dir);
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc1", LoginDate = new DateTime(2026, 3, 18), AccountantYear = 2026, AccountantMonth = 3 });
+            Directory.CreateDirectory(Path.Combine(dir, "Appserver", "config"));
+            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_AfterSearchDelPland.XML"), "<operators><operator loadFrom='Ufida.T.Platform.Core' interfaceName='Ufida.T.EAP.Interface.IColumnSetService' methodName='DeleteColSetSolBySearchPlanId' /></operators>");
+            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_SearchExtCfg.xml"), "<extenders><extender searchName='GL_FormulaQC' type='Ufida.T.SR.GL.UIP.Formula.FormulaQCController, Ufida.T.SR.GL.UIP.Formula' /></extenders>");
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", dir);
+            ServiceFactory.Register(typeof(IColumnSetService), this);
+
+            search = new SearchInfo { Code = "QC", Name = "GL_FormulaQC", Title = "期初", SearchType = SearchType.ReportType };
+            SearchInfoBE.SearchInsert(search);
+            plan = new SearchPlanInfo { PlanName = "系统", SearchInfo = search, SearchStyle = SearchStyle.Report, IsSystem = true };
+            SearchPlanInfoBE.SearchPlanInfoInsert(plan);
+            foreach (string field in new[] { "AccountCode", "DCDirection" })
+            {
+                SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, FieldTitle = field, BeginDefault = "", EndDefault = "", IsSystem = field == "AccountCode" };
+                SearchItemBE.SearchItemInsert(item);
+                item.CtrlInfo.ItemID = item.ID.ToString();
+                SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(item.CtrlInfo);
+                SearchPlanItem planItem = new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = item, BeginValue = "1001" };
+                SearchPlanItemBE.SearchPlanItemInsert(planItem);
+                GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = item.ID.ToString(), FieldName = field, IsGroup = true });
+            }
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", null);
+        }
+
+        public void DeleteColSetSolBySearchPlanId(string searchPlanId)
+        {
+            deleted.Add(searchPlanId);
+        }
+
+        [Fact]
+        public void J022_CopySearchInfo_copies_items_plans_and_groups_SetGroupFieldVisibility_hides_them()
+        {
+            SearchInfoBE.CopySearchInfo("GL_FormulaQC", "GL_FormulaQC2");
+            SearchInfo copy = SearchInfoBE.GetSearchInfoByName("GL_FormulaQC2");
+            SearchPlanInfo copied = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(copy.ID.ToString()).Single();
+            SearchPlanItemCollection items = SearchPlanItemBE.GetSearchPlanItems(copied.ID.ToString(), true, SearchStyle.Report);
+            Assert.Equal(new[] { "AccountCode", "DCDirection" }, items.Select(i => i.SearchItem.FieldName));
+            Assert.All(items, i => Assert.Equal(copy.ID.ToString(), i.SearchItem.SearchId.ToString()));
+            Assert.Equal(2, GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(copied.ID.ToString()).Count);
+            GroupItemInfoBE.SetGroupFieldVisibility("GL_FormulaQC", new[] { "DCDirection" }, false);
+            Assert.Equal("AccountCode", GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(plan.ID.ToString()).Single().FieldName);
+        }
+
+        [Fact]
+        public void J023_J139_SaveUserPlan_ByName_copies_the_plan_and_runs_the_extender_DeleteSearchPlan_runs_the_configured_operator()
+        {
+            SearchPlanInfo mine = SearchPlanInfoBE.GetSearchPlanInfoByID(plan.ID.ToString(), true);
+            mine.PlanName = "我的";
+            mine.SearchPlanItems.RemoveAt(0); // a system condition: the copy keeps it
+            mine.SearchPlanItems[0].BeginValue = "00";
+            SearchPlanInfo saved = new SearchPlanSaver().SaveUserPlan_ByName(mine, "GL_FormulaQC", "1");
+            Assert.NotEqual(plan.ID.ToString(), saved.ID.ToString());
+            SearchItem direction = saved.SearchPlanItems.Single().SearchItem;
+            Assert.Equal(new[] { "借方", "贷方", "自借", "自贷", "" }, direction.CtrlInfo.EnumItems.Select(e => e.Name));
+            SearchPlanInfo stored = SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的", "1", "GL_FormulaQC", false, ExternalType.PC);
+            Assert.Equal(new[] { "AccountCode:1001", "DCDirection:00" }, stored.SearchPlanItems.Select(i => i.SearchItem.FieldName + ":" + i.BeginValue));
+            Assert.Equal(stored.ID.ToString(), SearchPlanInfoBE.IsExistUserPlan("我的", "GL_FormulaQC", "1", false, ExternalType.PC));
+
+            new SearchPlanSaver().DeleteSearchPlan(stored);
+            Assert.Null(SearchPlanInfoBE.GetSearchPlanInfoByID(stored.ID.ToString(), true));
+            Assert.Equal(new[] { stored.ID.ToString() }, deleted);
+        }
+
+        [Fact]
+        public void J024_FormatSearchItem_turns_relative_dates_into_dates()
+        {
+            SearchItem item = new SearchItem { FieldTitle = "日期", BeginDefault = "$CurrentMonthFirstDay", EndDefault = "$LoginDate" };
+            new SearchPlanSaver().FormatSearchItem(item);
+            Assert.Equal("2026-03-01|2026-03-18", item.BeginDefault + "|" + item.EndDefault);
+            item = new SearchItem { FieldTitle = "日期", BeginDefault = "bad", EndDefault = "" };
+            new SearchPlanSaver().FormatSearchItem(item);
+            Assert.Equal("", item.BeginDefault);
+        }
+
+        [Fact]
+        public void J025_current_plan_is_kept_per_list_and_user_in_the_session()
+        {
+            SearchContext.SetCurrentPlan("GL_FormulaQC", SearchStyle.Report, plan, "1");
+            Assert.Same(plan, SearchContext.GetCurrentPlan("GL_FormulaQC", SearchStyle.Report, "1"));
+            Assert.Null(SearchContext.GetCurrentPlan("GL_FormulaQC", SearchStyle.Report, "2"));
+            SearchContext.ClearCurrentPlan("GL_FormulaQC", SearchStyle.Report, "1");
+            Assert.Null(SearchContext.GetCurrentPlan("GL_FormulaQC", SearchStyle.Report, "1"));
+        }
+    }
+}
