@@ -317,7 +317,6 @@ namespace Ufida.T.EAP.BE
             if (dinfo.Name.Equals("MultiCompanyClassMapDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
             }
             else
@@ -1163,7 +1162,6 @@ namespace Ufida.T.EAP.BE
             if (dinfo.Name.Equals("MultiCompanyClassMapDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
             }
             else
@@ -2228,7 +2226,6 @@ namespace Ufida.T.EAP.BE
             if (strRefDataSourceKey.Equals("RefMultiCompanyClassMapDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
@@ -2411,7 +2408,6 @@ namespace Ufida.T.EAP.BE
             if (dataSourceKey.Equals("RefMultiCompanyClassMapDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
@@ -2695,7 +2691,6 @@ namespace Ufida.T.EAP.BE
             if (strRefDataSourceKey.Equals("RefMultiCompanyClassMapDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
@@ -3070,7 +3065,6 @@ namespace Ufida.T.EAP.BE
             if (strDataSourceKey.Equals("EapMultiCompanyClassArchDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
@@ -3358,7 +3352,6 @@ namespace Ufida.T.EAP.BE
             if (strDataSourceKey.Equals("EapMultiCompanyClassArchDTO", StringComparison.OrdinalIgnoreCase))
             {
                 DBSession sessionUftcenter = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
-                sessionUftcenter.close();
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {

@@ -110,6 +110,22 @@ namespace Ufida.T.EAP.Dal
             return new UFTable(findDataTable(sql, parameters));
         }
 
+        public UFTable findTable(string sql, Dictionary<string, object> parameters)
+        {
+            List<IDataParameter> list = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) list.Add(new SqlParameter(p.Key, p.Value));
+            return findTable(sql, list.ToArray());
+        }
+
+        /// <summary>One page (from 1) of the rows, with the count of all rows in PagePara.</summary>
+        public UFTable findTableBatch(string sql, int currentPage, int pageSize)
+        {
+            UFTable all = findTable(sql);
+            UFTable page = new UFTable(all.DataTable.Clone()) { PagePara = new PagePara { TotalCount = all.Count } };
+            for (int i = Math.Max(currentPage - 1, 0) * pageSize; i < all.Count && (pageSize <= 0 || i < Math.Max(currentPage, 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
+            return page;
+        }
+
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();

@@ -24,6 +24,11 @@ namespace Ufida.T.EAP.Data
 
         public int Count { get { return DataTable.Rows.Count; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
+        public PagePara PagePara { get; set; }
+
         public DataRowCollection Rows { get { return DataTable.Rows; } }
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
@@ -39,5 +44,10 @@ namespace Ufida.T.EAP.Data
         {
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
+    }
+
+    public class PagePara
+    {
+        public int TotalCount { get; set; }
     }
 }

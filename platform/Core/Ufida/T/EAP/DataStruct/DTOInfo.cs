@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.DataStruct
+{
+    public enum FieldType { String, Int, Decimal, DateTime, Boolean, Enum, Reference, MultiLanguage }
+
+    /// <summary>A DTO's description: its name, title, table, code and name fields and properties.</summary>
+    [Serializable]
+    public class DTOInfo
+    {
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public string TableName { get; set; }
+        public string CodeField { get; set; }
+        public string NameField { get; set; }
+        public List<DTOPropertyInfo> Properties { get; set; } = new List<DTOPropertyInfo>();
+
+        /// <summary>The same properties.</summary>
+        public List<DTOPropertyInfo> propertyList { get { return Properties; } }
+    }
+
+    [Serializable]
+    public class DTOPropertyInfo
+    {
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public FieldType Type { get; set; }
+    }
+
+    /// <summary>DTOs by their class name.</summary>
+    public static class DTOObjectPool
+    {
+        /// <summary>A new DTO of the program's DTO class of that name.</summary>
+        public static DTO getDTOByName(string name)
+        {
+            Type type = ServiceFactory.ProgramTypes().First(t => t.Name == name && typeof(DTO).IsAssignableFrom(t) && !t.IsAbstract);
+            return (DTO)Activator.CreateInstance(type);
+        }
+    }
+
+    /// <summary>The lookup picker's request: data source, page, filters and display mode.</summary>
+    [Serializable]
+    public class DataParas
+    {
+        public string DataSourceKey { get; set; }
+        public string DBAccount { get; set; }
+        public string UserId { get; set; }
+        public string Mode { get; set; }
+        public string Where { get; set; }
+        public string Filter { get; set; }
+        public string Search { get; set; }
+        public string CustomDefined { get; set; }
+        public string ColumnKey { get; set; }
+        public string MustShowField { get; set; }
+        public string BussCode { get; set; }
+        public string RefControlText { get; set; }
+        public string CodeFilterValue { get; set; }
+        public string EndCodeValues { get; set; }
+        public string FinalBooleanFilter { get; set; }
+        public string CategoryTree { get; set; }
+        public bool IsSelectGrid { get; set; }
+        public bool IsLoadAll { get; set; }
+        public bool IsFirst { get; set; }
+        public bool OnlyDisplayEndNode { get; set; }
+        public bool MidNodeAsOpe { get; set; }
+        public bool IncludeDisabled { get; set; }
+        public int PageSize { get; set; }
+        public int CurrentPage { get; set; }
+        public DTOInfo dinLeftTree { get; set; }
+        public DTOInfo dinRightTree { get; set; }
+    }
+}
