@@ -1,0 +1,9 @@
+using System;
+
+namespace Ufida.T.EAP.Report.DTO
+{
+    [Serializable]
+    public class ReportSolution : EAP.Domains.DTO
+    {
+    }
+}

@@ -1,0 +1,94 @@
+// Stand-in for the Lanmeria web UI base types: System.Web.UI's Page, writer and state persisters under the Lanmeria names.
+using System;
+using System.IO;
+using SW = System.Web.UI;
+
+namespace Lanmeria.EAP.TSystem.Web.UI
+{
+    /// <summary>System.Web's HtmlTextWriter; Of wraps the writer System.Web hands to a control.</summary>
+    public class HtmlTextWriter : SW.HtmlTextWriter
+    {
+        public HtmlTextWriter(TextWriter writer) : base(writer) { }
+
+        public static HtmlTextWriter Of(SW.HtmlTextWriter writer)
+        {
+            return writer as HtmlTextWriter ?? new HtmlTextWriter(writer);
+        }
+    }
+
+    public class Control : SW.Control
+    {
+    }
+
+    /// <summary>The page; its state persister is a Lanmeria one.</summary>
+    public class Page : PageBase
+    {
+        protected new virtual PageStatePersister PageStatePersister
+        {
+            get { return new HiddenFieldPageStatePersister(this); }
+        }
+
+        internal override SW.PageStatePersister LanmeriaPersister
+        {
+            get { return PageStatePersister; }
+        }
+
+        protected sealed override void Render(SW.HtmlTextWriter writer) { Render(HtmlTextWriter.Of(writer)); }
+        protected virtual void Render(HtmlTextWriter writer) { base.Render(writer); }
+    }
+
+    public abstract class PageBase : SW.Page
+    {
+        internal abstract SW.PageStatePersister LanmeriaPersister { get; }
+
+        protected override SW.PageStatePersister PageStatePersister
+        {
+            get { return LanmeriaPersister; }
+        }
+    }
+
+    public abstract class PageStatePersister : SW.PageStatePersister
+    {
+        protected PageStatePersister(Page page) : base(page) { }
+
+        protected new Page Page { get { return (Page)base.Page; } }
+    }
+
+    /// <summary>Keeps the state in the page's hidden field, as System.Web's HiddenFieldPageStatePersister does.</summary>
+    public class HiddenFieldPageStatePersister : PageStatePersister
+    {
+        private readonly SW.HiddenFieldPageStatePersister inner;
+
+        public HiddenFieldPageStatePersister(Page page) : base(page)
+        {
+            inner = new SW.HiddenFieldPageStatePersister(page);
+        }
+
+        public override void Load()
+        {
+            inner.Load();
+            ControlState = inner.ControlState;
+            ViewState = inner.ViewState;
+        }
+
+        public override void Save()
+        {
+            inner.ControlState = ControlState;
+            inner.ViewState = ViewState;
+            inner.Save();
+        }
+    }
+
+    /// <summary>Marks a container whose children's view state is kept by their IDs.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ViewStateModeByIdAttribute : Attribute
+    {
+    }
+}
+
+namespace Lanmeria.EAP.TSystem.Web.UI.HtmlControls
+{
+    public class HtmlLink : SW.HtmlControls.HtmlLink
+    {
+    }
+}
