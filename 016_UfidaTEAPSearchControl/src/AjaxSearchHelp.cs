@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using Lanmeria.EAP.TSystem.Web.UI;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.ColumnSet.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
@@ -37,7 +38,7 @@ public class AjaxSearchHelp : Page
     [AjaxMethod]
     public static void Update(string strID, string BeginText, string EndText, string BeginValue, string EndValue)
     {
-        ServiceFactory.getService();
+        ServiceFactory.getService<ISearchService>();
     }
 
     [AjaxMethod]

@@ -16,8 +16,14 @@ namespace Lanmeria.EAP.TSystem.Web.UI
         }
     }
 
+    /// <summary>System.Web's Control; its rendering takes the Lanmeria writer.</summary>
     public class Control : SW.Control
     {
+        protected sealed override void Render(SW.HtmlTextWriter writer) { Render(HtmlTextWriter.Of(writer)); }
+        protected virtual void Render(HtmlTextWriter writer) { base.Render(writer); }
+
+        /// <summary>The Lanmeria page that holds the control (null on another page).</summary>
+        public new Page Page { get { return base.Page as Page; } }
     }
 
     /// <summary>The page; its state persister is a Lanmeria one.</summary>

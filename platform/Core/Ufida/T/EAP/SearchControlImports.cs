@@ -6,9 +6,6 @@ namespace U8MobileCommon { public static class U8MobileCommonNamespace { } }
 namespace Ufida.T.EAP.BusinessAdpter.Interface { public static class BusinessAdpterInterfaceNamespace { } }
 namespace Ufida.T.EAP.ColumnSet { public static class ColumnSetNamespace { } }
 namespace Ufida.T.EAP.ColumnSet.Interface { public static class ColumnSetInterfaceNamespace { } }
-namespace Ufida.T.EAP.DataStruct.DataCache { public static class DataCacheNamespace { } }
-namespace Ufida.T.EAP.DataStruct.RefSet.RefSetAuth { public static class RefSetAuthNamespace { } }
-namespace Ufida.T.EAP.DataStruct.SystemVo { public static class SystemVoNamespace { } }
 namespace Ufida.T.EAP.DataStruct.guid { public static class GuidNamespace { } }
 namespace Ufida.T.EAP.DataUtil { public static class DataUtilNamespace { } }
 namespace Ufida.T.EAP.Exceptions { public static class ExceptionsNamespace { } }
@@ -17,13 +14,11 @@ namespace Ufida.T.EAP.Query.Interface.BaseInfo.BizMdAgentService { public static
 namespace Ufida.T.EAP.QueryExt.Core { public static class QueryExtCoreNamespace { } }
 namespace Ufida.T.EAP.QueryExt.DTO.DropDownList { public static class DropDownListNamespace { } }
 namespace Ufida.T.EAP.SearchControl.Interface { public static class SearchControlInterfaceNamespace { } }
-namespace Ufida.T.EAP.Service.Query { public static class ServiceQueryNamespace { } }
 namespace Ufida.T.EAP.UFModel { public static class UFModelNamespace { } }
 namespace Ufida.T.EAP.UFModel.Sql { public static class UFModelSqlNamespace { } }
 namespace Ufida.T.EAP.Voucher.BusinessEntity { public static class VoucherBusinessEntityNamespace { } }
 namespace Ufida.T.EAP.Voucher.MetaModel { public static class VoucherMetaModelNamespace { } }
 namespace Ufida.T.EAP.Voucher.Utility { public static class VoucherUtilityNamespace { } }
-namespace Ufida.T.EAP.Voucher.WebComponent { public static class VoucherWebComponentNamespace { } }
 namespace Ufida.T.EAP.WebComponent { public static class WebComponentNamespace { } }
 namespace Ufida.T.EAP.WebComponent.Tools { public static class WebComponentToolsNamespace { } }
 namespace Ufida.T.SM.UIP.Interface { public static class UIPInterfaceNamespace { } }

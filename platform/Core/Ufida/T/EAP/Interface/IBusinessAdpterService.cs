@@ -5,5 +5,7 @@ namespace Ufida.T.EAP.Interface
     {
         /// <summary>Comma-separated field names the user may not see on a menu.</summary>
         string GetNotAuthFieldString(string userId, string menuCode, int authType);
+
+        string GetNotAuthFieldString(string userId, string menuCode);
     }
 }

@@ -4,5 +4,13 @@ namespace Ufida.T.EAP.Interface
     public interface IColumnSetService
     {
         void DeleteColSetSolBySearchPlanId(string searchPlanId);
+
+        string GetSearchFields(string columnSetKey);
+
+        string GetDisplayFields(string columnSetKey);
+
+        System.Collections.Generic.Dictionary<string, string> GetDropDownGridAllColumns();
+
+        System.Collections.Generic.Dictionary<string, string> GetAllDropDownGridColumnSort();
     }
 }

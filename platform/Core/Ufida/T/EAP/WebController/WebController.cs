@@ -1,16 +1,57 @@
-using System;
+using System.Collections.Generic;
+using System.IO;
+using Lanmeria.EAP.TSystem.Web.UI;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.WebController
 {
+    /// <summary>Renders a control into a buffer (FileWriter) and then onto the page (PageWriter).</summary>
     public class HtmlFileRender
     {
+        private readonly StringWriter buffer = new StringWriter();
+
+        public HtmlFileRender(System.Web.UI.HtmlTextWriter pageWriter)
+        {
+            PageWriter = HtmlTextWriter.Of(pageWriter);
+            FileWriter = new HtmlTextWriter(buffer);
+        }
+
+        public HtmlTextWriter FileWriter { get; private set; }
+        public HtmlTextWriter PageWriter { get; private set; }
+
+        public void RenderToFile(string name, System.Web.UI.Page page)
+        {
+            FileWriter.Flush();
+            PageWriter.Write(buffer.ToString());
+        }
     }
 
+    /// <summary>An enumeration and its items.</summary>
+    public class EnumObj
+    {
+        public string Name { get; set; }
+        public IList<EnumItem> Items { get; set; } = new List<EnumItem>();
+    }
+
+    /// <summary>Plain stand-in for the enumerations' metadata (not here): an enumeration has no items, an item is its name.</summary>
     public static class AjaxEnumService
     {
+        public static EnumObj getEnum(string enumName)
+        {
+            return new EnumObj { Name = enumName };
+        }
+
+        public static EnumItem getEnumItem(string name)
+        {
+            return new EnumItem { Id = name, Code = name, Name = name };
+        }
     }
 
+    /// <summary>Registers the page's AjaxPro helpers: the AjaxPro handler finds them from the URL.</summary>
     public static class AjaxHelper
     {
+        public static void Register()
+        {
+        }
     }
 }

@@ -38,6 +38,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public string RefDTOProp { get; set; }
         public GroupedFieldType GrpFieldType { get; set; }
         public DateFieldGroupStyle DateFieldGrpStyle { get; set; }
+        public string DateFieldGrpStyleText { get; set; }
         public bool IsFixed { get; set; }
         public string ExpressionName { get; set; }
         public bool IsHeaderItem { get; set; }

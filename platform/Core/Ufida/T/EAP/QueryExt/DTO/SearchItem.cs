@@ -75,8 +75,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public ControlType ControlType { get; set; }
         public string DropDownWhere { get; set; }
         public string RefDataSource { get; set; }
-        public int Precision { get; set; }
-        public int MaxLength { get; set; }
+        public int? Precision { get; set; }
+        public int? MaxLength { get; set; }
         public int MultiSelect { get; set; }
         public bool PropTitleCanChange { get; set; }
         public List<SelectButtonItem> SelectButtonItems { get; set; }
@@ -87,6 +87,15 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public string RefSortField { get; set; }
         public bool RefCategoryTree { get; set; }
         public bool FilterReadOnly { get; set; }
+        public bool AllowAdd { get; set; }
+        public bool HideIncludeStop { get; set; }
+        public bool Percent { get; set; }
+        public bool PrefixCheckCtrlDefaultValue { get; set; }
+        public bool RefContinuumSelect { get; set; }
+        public bool RefMultiMode { get; set; }
+        public bool ShowComboButton { get; set; }
+        public bool ShowEmptyRow { get; set; }
+        public bool ShowRefButton { get; set; }
     }
 
     /// <summary>A button beside a condition, stored as "text,value;text,value".</summary>
@@ -95,6 +104,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
     {
         public string Text { get; set; }
         public string Value { get; set; }
+        public string DisplayText { get { return Text; } set { Text = value; } }
+        public bool IsSelected { get; set; }
 
         public static List<SelectButtonItem> SerializaStr(string str)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.QueryExt.DTO
@@ -31,6 +32,17 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
         public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
         public GroupItemInfoCollection GroupItemInfos { get; set; } = new GroupItemInfoCollection();
+        public string Expression { get; set; }
+        public bool IsShowExpression { get; set; }
+        public bool IsSimpleSearch { get; set; }
+
+        /// <summary>The plan and its items' values as XML.</summary>
+        public string GetXmlData()
+        {
+            return new System.Xml.Linq.XElement("SearchPlan", new System.Xml.Linq.XAttribute("ID", ID ?? string.Empty), new System.Xml.Linq.XAttribute("PlanName", PlanName ?? string.Empty),
+                SearchPlanItems.Select(i => new System.Xml.Linq.XElement("Item", new System.Xml.Linq.XAttribute("FieldName", i.SearchItem == null ? string.Empty : i.SearchItem.FieldName ?? string.Empty),
+                    new System.Xml.Linq.XAttribute("BeginValue", i.BeginValue ?? string.Empty), new System.Xml.Linq.XAttribute("EndValue", i.EndValue ?? string.Empty)))).ToString();
+        }
     }
 
     /// <summary>查询方案项 (EAP_SearchPlanItem_Ext)</summary>
@@ -51,6 +63,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public string ItemType { get; set; }
         public string MatchMode { get; set; }
         public bool IsSimpleSearchItem { get; set; }
+        public string RealValue { get; set; }
+        public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
     }
 
     [Serializable]

@@ -1,7 +1,13 @@
+using System.Collections.Generic;
+using Ufida.T.EAP.Report.DTO;
+
 namespace Ufida.T.EAP.Report.Interface
 {
     /// <summary>A report's filter items; no class of the repo implements it.</summary>
     public interface IReportFilterItem
     {
+        System.Data.DataTable GetReportFilterItems(string planId);
+        void UpdateReportFilterItems(string planId, System.Data.DataTable items, string reportName, string userId);
+        List<string> GetCanMatrixFieldNameList(string searchName, string userId);
     }
 }

@@ -1,7 +1,16 @@
+using System.Collections.Generic;
+using Ufida.T.EAP.Report.DTO;
+
 namespace Ufida.T.EAP.Report.Interface
 {
     /// <summary>The report service; no class of the repo implements it.</summary>
     public interface IReportService
     {
+        ReportSolution GetReportSolutionAndColumnsByName(string reportName, string solutionId, bool isAll, string userId);
+        void DeleteReportSolution(object solutionId);
+        int GetDisplayStyle(string reportName, object planId);
+        void UpdateDisplayStyle(string reportName, object planId, int displayStyle);
+        bool GetIsDirectSearch(string reportName);
+        void UpdateIsDirectSearch(string reportName, bool isDirectSearch);
     }
 }

@@ -1,27 +1,127 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Web;
+using Lanmeria.EAP.TSystem.Web.UI;
 using Lanmeria.EAP.TSystem.Web.UI.WebControls;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SystemObject.TongGrid;
 
 namespace Ufida.T.EAP.WebControls.Grid
 {
-    /// <summary>The platform's editable grid: a table of rows (DataSource) with its columns.</summary>
+    /// <summary>
+    /// The platform's editable grid: a table of the DTOs set by SetDtoList, one column per TongColumn (the
+    /// DTO property FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
+    /// </summary>
     public class TongGrid : WebControl
     {
+        private IList dtos = new ArrayList();
+
+        public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { }
+
+        public List<TongColumn> Columns { get; } = new List<TongColumn>();
+        public List<TongColumn> TongColumns { get { return Columns; } }
+        public TableInfo TableInfo { get; set; }
+        public object DataSource { get; set; }
+        public Color ActiveCellColor { get; set; }
+        public string AfterLoadGrid { get; set; }
+        public string OnEnterRow { get; set; }
+        public string OnRowClicked { get; set; }
+        public string OnValueChange { get; set; }
+        public string FrozenAlternatingCellStyleName { get; set; }
+        public string FrozenAlternatingRowStyleName { get; set; }
+        public string FrozenCellStyleName { get; set; }
+        public string FrozenRowStyleName { get; set; }
+        public bool AllowAdd { get; set; }
+        public bool AllowDelete { get; set; }
+        public bool AutoKeepDtoState { get; set; }
+        public bool FillMargins { get; set; }
+        public bool IsRenderDefaultRow { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool RowHeaderVisible { get; set; }
+        public bool ShowPopToolBar { get; set; }
+        public bool StatusBarVisible { get; set; }
+        public bool TotalRowVisible { get; set; }
+        public int CurrentRowIndex { get; set; }
+        public int EmptyRowCount { get; set; }
+
+        public void LoadTableInfo(TableInfo tableInfo)
+        {
+            TableInfo = tableInfo;
+        }
+
+        public void SetDtoList(IList list)
+        {
+            dtos = list;
+        }
+
+        public void GetDtoList(IList list, object filter)
+        {
+            foreach (object dto in dtos) list.Add(dto);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.Write("<tr>");
+            foreach (TongColumn c in Columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
+            writer.Write("</tr>");
+            foreach (object dto in dtos)
+            {
+                writer.Write("<tr>");
+                foreach (TongColumn c in Columns)
+                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
+                writer.Write("</tr>");
+            }
+        }
     }
 
     public class TongColumn
     {
+        public TongColumn() { Visible = true; }
+
+        public TongColumn(string fieldName, string headerText) : this()
+        {
+            FieldName = ColumnName = fieldName;
+            HeaderText = headerText;
+        }
+
+        public string FieldName { get; set; }
+        public string ColumnName { get; set; }
+        public string HeaderText { get; set; }
+        public bool Visible { get; set; }
+        public bool ReadOnly { get; set; }
+        public Unit Width { get; set; }
     }
 
     public class TextBoxColumn : TongColumn
     {
+        public TextBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
+
+        public string DataType { get; set; }
+        public int MLength { get; set; }
+        public System.Web.UI.WebControls.HorizontalAlign HorizontalAlign { get; set; }
     }
 
     public class CheckBoxColumn : TongColumn
     {
+        public CheckBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
     }
 
     public class RefComboColumn : TongColumn
     {
+        public RefComboColumn() { }
+
+        public RefComboColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
+
+        public bool AllowInput { get; set; }
+        public bool AutoLoadData { get; set; }
+        public string DropDownPanelID { get; set; }
+        public EnumDropDownStyle DropDownStyle { get; set; }
+        public IList<EnumItem> EnumItems { get; set; }
+        public string EnumName { get; set; }
+        public string IDColumn { get; set; }
+        public string OnRefCboClick { get; set; }
+        public string RefShowField { get; set; }
     }
 }

@@ -8,6 +8,8 @@ namespace Ufida.T.SM.PeriodSetting.DTO
     {
         public int CurrentYear { get; set; }
         public int CurrentPeriod { get; set; }
+        public int ICurrentYear { get { return CurrentYear; } set { CurrentYear = value; } }
+        public int IID { get { return CurrentPeriod; } set { CurrentPeriod = value; } }
         public DateTime DBegin { get; set; }
         public DateTime DEnd { get; set; }
         public DateTime BeginDate { get { return DBegin; } set { DBegin = value; } }
