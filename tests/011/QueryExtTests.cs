@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
-using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.QueryExt.BE;
 using Ufida.T.EAP.QueryExt.BP;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -15,11 +13,26 @@ using Xunit;
 
 namespace Ufida.T.Tests.QueryExt
 {
+    /// <summary>An after-delete operator of the test's own, configured in Eap_AfterSearchDelPland.XML.</summary>
+    public interface IPlanDeleted
+    {
+        void Deleted(string planId);
+    }
+
+    public class PlanDeleted : IPlanDeleted
+    {
+        public static readonly List<string> Ids = new List<string>();
+
+        public void Deleted(string planId)
+        {
+            Ids.Add(planId);
+        }
+    }
+
     /// <summary>J022-J025, J139: search definitions and plans of account acc1, user 1, with the site's config in a folder of the test.</summary>
-    public class QueryExtTests : IColumnSetService, IDisposable
+    public class QueryExtTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "query-" + Guid.NewGuid().ToString("N"));
-        private readonly List<string> deleted = new List<string>();
         private readonly SearchInfo search;
         private readonly SearchPlanInfo plan;
 
@@ -29,10 +42,10 @@ namespace Ufida.T.Tests.QueryExt
             CallContext.SetData(SessionManager.SessionSlot, "s-" + dir);
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc1", LoginDate = new DateTime(2026, 3, 18), AccountantYear = 2026, AccountantMonth = 3 });
             Directory.CreateDirectory(Path.Combine(dir, "Appserver", "config"));
-            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_AfterSearchDelPland.XML"), "<operators><operator loadFrom='Ufida.T.Platform.Core' interfaceName='Ufida.T.EAP.Interface.IColumnSetService' methodName='DeleteColSetSolBySearchPlanId' /></operators>");
+            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_AfterSearchDelPland.XML"), "<operators><operator loadFrom='Ufida.T.Tests' interfaceName='Ufida.T.Tests.QueryExt.IPlanDeleted' methodName='Deleted' /></operators>");
             File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_SearchExtCfg.xml"), "<extenders><extender searchName='GL_FormulaQC' type='Ufida.T.SR.GL.UIP.Formula.FormulaQCController, Ufida.T.SR.GL.UIP.Formula' /></extenders>");
             Environment.SetEnvironmentVariable("TPLUS_SitePath", dir);
-            ServiceFactory.Register(typeof(IColumnSetService), this);
+            PlanDeleted.Ids.Clear();
 
             search = new SearchInfo { Code = "QC", Name = "GL_FormulaQC", Title = "期初", SearchType = SearchType.ReportType };
             SearchInfoBE.SearchInsert(search);
@@ -53,11 +66,6 @@ namespace Ufida.T.Tests.QueryExt
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("TPLUS_SitePath", null);
-        }
-
-        public void DeleteColSetSolBySearchPlanId(string searchPlanId)
-        {
-            deleted.Add(searchPlanId);
         }
 
         [Fact]
@@ -91,7 +99,7 @@ namespace Ufida.T.Tests.QueryExt
 
             new SearchPlanSaver().DeleteSearchPlan(stored);
             Assert.Null(SearchPlanInfoBE.GetSearchPlanInfoByID(stored.ID.ToString(), true));
-            Assert.Equal(new[] { stored.ID.ToString() }, deleted);
+            Assert.Equal(new[] { stored.ID.ToString() }, PlanDeleted.Ids);
         }
 
         [Fact]
