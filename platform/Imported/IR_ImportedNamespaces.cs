@@ -60,3 +60,7 @@ namespace Ufida.T.EAP.OQL { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.Web.Base.TongGrid { internal static class NamespaceMarker { } }
 
 namespace Ufida.T.EAP.Voucher.WebController { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.EAP.OutData { internal static class NamespaceMarker { } }
+
+namespace Ufida.T.BAP.Web.Base.NewControls { internal static class NamespaceMarker { } }

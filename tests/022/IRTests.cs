@@ -124,10 +124,13 @@ namespace Ufida.T.Tests.IR
         }
         private IRInteReconciliationDoubleListController Page(string scheme)
         {
-            SearchPlanDTO plan = new SearchPlanDTO();
-            plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
-            ServiceFactory.Register(typeof(ISearchService), new PlanSearch { Plan = plan });
-            return new IRInteReconciliationDoubleListController();
+            foreach (SearchStyle style in new[] { SearchStyle.QueryDefault, SearchStyle.Voucher })
+            {
+                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = "IR_InteRecoDoubleList" }, SearchStyle = style };
+                plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
+                ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(plan);
+            }
+            return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
         }
 
         [Fact]
@@ -167,17 +170,5 @@ namespace Ufida.T.Tests.IR
             scheme.TranslateCode = null;
             Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO>(), scheme)).ErrorCode);
         }
-    }
-
-    /// <summary>The page's current search plan (the search service is not in the repo).</summary>
-    public class PlanSearch : ISearchService
-    {
-        public SearchPlanDTO Plan;
-        public void CopySearchInfo(string a, string b) { }
-        public SearchInfo GetSearchInfoByCode(string c) { return null; }
-        public SearchPlanInfo GetCurrentSearchPlan(string c, SearchStyle s, string u) { return Plan; }
-        public SearchPlanDTO GetCurrentSearchPlan(string c, SearchStyle s) { return Plan; }
-        public SearchPlanInfo GetSystemDefaultSearchPlan(string c, SearchStyle s) { return Plan; }
-        public SearchPlanInfo GetSearchPlanInfoByID(string id) { return Plan; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.VoucherSetting.DTO;
@@ -26,6 +27,13 @@ namespace Ufida.T.FI
         {
             int count;
             return ServiceFactory.getService<IVoucherTypeService>().FindFirst(out count, new VoucherTypeDTO(), "VoucherTypeDTO.Code = '" + code.Replace("'", "''") + "'", 0);
+        }
+
+        /// <summary>The ID of the current user's marketing organ ("" without one).</summary>
+        public static string GetMarketingOrganId()
+        {
+            UserInfo user = TPContext.Current.User;
+            return user != null && user.CurrentMarketOrg != null ? user.CurrentMarketOrg.ID : string.Empty;
         }
     }
 }

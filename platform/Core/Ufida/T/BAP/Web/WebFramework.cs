@@ -142,38 +142,6 @@ namespace Ufida.T.BAP.Web.Base
     }
 }
 
-namespace Ufida.T.EAP.SystemObject.TongGrid
-{
-    /// <summary>A grid of a page: its settings and columns.</summary>
-    [Serializable]
-    public class TableInfo : Ufida.T.EAP.Domains.DTO
-    {
-        public bool EnableSeparate { get; set; }
-        public int ProviderType { get; set; }
-        public bool QuickSum { get; set; }
-        public bool ShowRowCheckBox { get; set; }
-        public bool AllowAdd { get; set; }
-        public bool AllowCopy { get; set; }
-        public bool AllowCopyNew { get; set; }
-        public bool AllowDelete { get; set; }
-        public bool AllowInsert { get; set; }
-        public bool ShowAssistToolBar { get; set; }
-        public int EmptyRowCount { get; set; }
-        public bool AllowSorting { get; set; }
-        public string OnRowSelect { get; set; }
-        public string OnToolbarShow { get; set; }
-        public List<TableColumnInfo> Columns { get; set; } = new List<TableColumnInfo>();
-    }
-
-    [Serializable]
-    public class TableColumnInfo : Ufida.T.EAP.Domains.DTO
-    {
-        public bool AllowSorting { get; set; }
-        public bool Visible { get; set; }
-        public string Title { get; set; }
-    }
-}
-
 namespace Ufida.T.BAP.Web.Base
 {
     using Ufida.T.EAP.SystemObject.TongGrid;
@@ -215,15 +183,7 @@ namespace Ufida.T.EAP.Voucher.WebComponent
 {
     using Ufida.T.EAP.SystemObject;
 
-    public delegate void EnumEventHandler(IList<EnumObj> enumList, string enumName);
-
-    /// <summary>An enum and its items as a voucher control lists them.</summary>
-    [Serializable]
-    public class EnumObj
-    {
-        public string Name { get; set; }
-        public List<Ufida.T.EAP.Domains.EnumItem> Items { get; set; } = new List<Ufida.T.EAP.Domains.EnumItem>();
-    }
+    public delegate void EnumEventHandler(IList<Ufida.T.EAP.WebController.EnumObj> enumList, string enumName);
 
     /// <summary>A voucher form: its template and the DTO it shows.</summary>
     public class WebVoucher : Control
@@ -237,20 +197,6 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         public void LoadVoucher(VoucherInfo voucherInfo) { VoucherInfo = voucherInfo; }
 
         public void SetDTO(Ufida.T.EAP.Domains.DTO dto) { DTO = dto; }
-    }
-}
-
-namespace Ufida.T.EAP.WebController
-{
-    using Ufida.T.EAP.Voucher.WebComponent;
-
-    public static class AjaxEnumService
-    {
-        public static EnumObj getEnum(string enumName)
-        {
-            Ufida.T.EAP.Interface.EnumInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Interface.IEnumService>().getEnumByName(enumName);
-            return new EnumObj { Name = enumName, Items = info == null ? new List<Ufida.T.EAP.Domains.EnumItem>() : info.Items };
-        }
     }
 }
 

@@ -24,11 +24,15 @@ namespace Ufida.T.EAP.Data
 
         public int Count { get { return DataTable.Rows.Count; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
+        public PagePara PagePara { get; set; }
+
         public DataRowCollection Rows { get { return DataTable.Rows; } }
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
 
-        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
         public DataRow NewRow() { return DataTable.NewRow(); }
 
@@ -53,5 +57,10 @@ namespace Ufida.T.EAP.Data
             IList list = getDTOs(dto);
             return index < list.Count ? (DTO)list[index] : null;
         }
+    }
+
+    public class PagePara
+    {
+        public int TotalCount { get; set; }
     }
 }

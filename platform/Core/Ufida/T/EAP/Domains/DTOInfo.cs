@@ -3,15 +3,21 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum FieldType { String, Int, Decimal, DateTime, Boolean, Enum, DTO, DTOArray }
+    public enum FieldType { String, Int, Decimal, DateTime, Boolean, Enum, Reference, MultiLanguage, DTO, DTOArray }
 
-    /// <summary>A DTO's description: its name, table and properties.</summary>
+    /// <summary>A DTO's description: its name, title, table, code and name fields and properties.</summary>
     [Serializable]
     public class DTOInfo
     {
         public string Name { get; set; }
+        public string Title { get; set; }
         public string TableName { get; set; }
-        public IList<DTOPropertyInfo> Properties { get; set; } = new List<DTOPropertyInfo>();
+        public string CodeField { get; set; }
+        public string NameField { get; set; }
+        public List<DTOPropertyInfo> Properties { get; set; } = new List<DTOPropertyInfo>();
+
+        /// <summary>The same properties.</summary>
+        public List<DTOPropertyInfo> propertyList { get { return Properties; } }
     }
 
     [Serializable]
@@ -19,6 +25,7 @@ namespace Ufida.T.EAP.Domains
     {
         public string Id { get; set; }
         public string Name { get; set; }
+        public string Title { get; set; }
         public FieldType Type { get; set; }
     }
 
