@@ -59,6 +59,8 @@ namespace Ufida.T.Tests.TufoFormReport
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
             public EnumItem getEnumItem(string id) { return null; }
+            public EnumItem GetEnumItembyCode(string enumName, string code) { return getEnumValue(enumName, code); }
+            public EnumInfo getEnumByName(string enumName) { return new EnumInfo { Name = enumName }; }
         }
     }
 }

@@ -24,6 +24,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IUserService
     {
         UserDTO FindById(object id);
+        Ufida.T.EAP.Domains.DTO GetCurrentUser();
         IList<UserDTO> FindList(string where);
         IList<UserDTO> FindListWithPersonInfo(string where);
     }
@@ -32,5 +33,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);
+        IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
+        string GetRowAuthSqlByName(string userID, string archivesName);
     }
 }
