@@ -49,7 +49,43 @@ namespace Lanmeria.EAP.TSystem.Web.UI
 
         protected override SW.PageStatePersister PageStatePersister
         {
-            get { return LanmeriaPersister; }
+            get { return new ControlStateByPosition(this, LanmeriaPersister); }
+        }
+
+        /// <summary>
+        /// The code writes control state as .NET's System.Web keeps it, by the control's UniqueID (a Pair of the state
+        /// and its adapter's); Mono's System.Web keeps it by the position at which each control asked for it. The
+        /// state read is turned into Mono's form (a Pair of the states in that order and their adapters') for the controls registered so far.
+        /// </summary>
+        private class ControlStateByPosition : SW.PageStatePersister
+        {
+            private readonly SW.PageStatePersister inner;
+
+            public ControlStateByPosition(SW.Page page, SW.PageStatePersister inner) : base(page) { this.inner = inner; }
+
+            public override void Load()
+            {
+                inner.Load();
+                ViewState = inner.ViewState;
+                ControlState = inner.ControlState;
+                System.Collections.IDictionary byId = ControlState as System.Collections.IDictionary;
+                System.Collections.IList controls = typeof(SW.Page).GetField("requireStateControls", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(Page) as System.Collections.IList;
+                if (byId == null || controls == null) return;
+                object[] states = new object[controls.Count];
+                for (int i = 0; i < states.Length; i++)
+                {
+                    object state = byId[((SW.Control)controls[i]).UniqueID];
+                    states[i] = state is SW.Pair ? ((SW.Pair)state).First : state;
+                }
+                ControlState = new SW.Pair(states, new object[states.Length]);
+            }
+
+            public override void Save()
+            {
+                inner.ViewState = ViewState;
+                inner.ControlState = ControlState;
+                inner.Save();
+            }
         }
     }
 

@@ -17,13 +17,14 @@ namespace Ufida.T.Tests.SearchControl
     /// <summary>J033-J037: the search controls and their AjaxPro helpers on the plans of search GL_List (account acc1, user 1).</summary>
     public class SearchControlTests
     {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "search-" + Guid.NewGuid().ToString("N"));
         private readonly SearchPlanInfo plan;
         private readonly SearchItem code, date;
 
         public SearchControlTests()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "search-" + Guid.NewGuid().ToString("N"));
             DBSessionFactory.UseDataFolder(dir);
+            Environment.SetEnvironmentVariable("TPLUS_DataFolder", dir);
             CallContext.SetData(SessionManager.SessionSlot, "s-" + dir);
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc1", LoginDate = new DateTime(2026, 3, 18) });
             SearchInfo search = new SearchInfo { Code = "GL01", Name = "GL_List", Title = "凭证", SearchType = SearchType.ListType };
@@ -31,18 +32,30 @@ namespace Ufida.T.Tests.SearchControl
             plan = new SearchPlanInfo { PlanName = "系统", SearchInfo = search, SearchStyle = SearchStyle.Condition, IsSystem = true };
             SearchPlanInfoBE.SearchPlanInfoInsert(plan);
             code = Item(search, "Code", "编码", ControlType.TextBox, false);
-            date = Item(search, "VoucherDate", "日期", ControlType.DateDropDown, true);
+            date = Item(search, "VoucherDate", "日期", ControlType.DateTextBox, true);
         }
 
         private SearchItem Item(SearchInfo search, string field, string title, ControlType type, bool between)
         {
-            SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, ColumnName = "v." + field, FieldTitle = title, BeginDefault = "", EndDefault = "", IsBetween = between, CompareSign = "=" };
+            SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, ColumnName = "v." + field, FieldTitle = title, BeginDefault = between ? "" : "01", EndDefault = "", IsBetween = between, CompareSign = "=", CanFilterSearch = true };
             item.CtrlInfo.ControlType = type;
             SearchItemBE.SearchItemInsert(item);
             item.CtrlInfo.ItemID = item.ID.ToString();
             SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(item.CtrlInfo);
             SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = item, OrderNum = 1 });
             return item;
+        }
+
+        [Fact]
+        public void J033_J037_the_filter_panel_shows_the_plan_and_the_handler_answers_its_WHERE()
+        {
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            Assert.Contains("编码", html);
+            string stateKey = System.Text.RegularExpressions.Regex.Match(html, "StateKey:'(\\w+)'").Groups[1].Value;
+            Assert.NotEqual("", stateKey);
+            string where = site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc");
+            Assert.Equal("v.Code=N'01'", where);
         }
 
         [Fact]
