@@ -59,6 +59,19 @@ namespace Ufida.T.Tests.SearchControl
         }
 
         [Fact]
+        public void J035_SearchPlanManager_saves_the_shown_plan_as_the_users_default_plan()
+        {
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            string state = System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition", "__VIEWSTATE=" + Uri.EscapeDataString(state)
+                + "&__EVENTTARGET=spm&__EVENTARGUMENT=SaveAs&spm%24planName=" + Uri.EscapeDataString("我的") + "&spm%24chkIsDefault=on");
+            SearchPlanInfo mine = SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的", "1", "GL_List", false, ExternalType.PC);
+            Assert.True(mine.IsDefault && !mine.IsSystem);
+            Assert.Equal(new[] { "Code=01", "VoucherDate=" }, mine.SearchPlanItems.Select(i => i.SearchItem.FieldName + "=" + i.BeginValue).OrderBy(x => x));
+        }
+
+        [Fact]
         public void J036_GetSqlWhere_keeps_the_WHERE_under_a_key_LoadPlanTreeNodes_lists_the_plans()
         {
             string key = AjaxSearchHelp.GetSqlWhere(new SearchClientData { PlanId = plan.ID.ToString(), SearchItemValues = new List<SearchItemValue> {
