@@ -72,6 +72,19 @@ namespace Ufida.T.Tests.SearchControl
         }
 
         [Fact]
+        public void J034_ReportSearchControl_shows_the_report_query_dialog()
+        {
+            plan.SearchStyle = SearchStyle.Report;
+            plan.PlanName = "报表";
+            SearchPlanInfoBE.SearchPlanInfoInsert(plan);
+            SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = code, OrderNum = 1 });
+            GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = code.ID.ToString(), FieldName = "Code", GroupTitle = "编码分组", IsGroup = true });
+            string html = SiteHost.Start(Path.Combine(dir, "site")).Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
+            Assert.Contains("PlanId:'" + plan.ID + "'", html);
+            Assert.Contains("编码分组", html);
+        }
+
+        [Fact]
         public void J036_GetSqlWhere_keeps_the_WHERE_under_a_key_LoadPlanTreeNodes_lists_the_plans()
         {
             string key = AjaxSearchHelp.GetSqlWhere(new SearchClientData { PlanId = plan.ID.ToString(), SearchItemValues = new List<SearchItemValue> {
