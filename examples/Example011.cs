@@ -42,7 +42,8 @@ namespace Ufida.T.Examples
             SearchPlanInfoBE.SearchPlanInfoInsert(plan);
             foreach (string field in fields)
             {
-                SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, FieldTitle = field, BeginDefault = "", EndDefault = "" };
+                SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, ColumnName = field, FieldTitle = field, BeginDefault = "", EndDefault = "", CanFilterSearch = true };
+                item.CtrlInfo.ControlType = ControlType.TextBox;
                 SearchItemBE.SearchItemInsert(item);
                 item.CtrlInfo.ItemID = item.ID.ToString();
                 SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(item.CtrlInfo);

@@ -15,7 +15,7 @@ using Xunit;
 namespace Ufida.T.Tests.SearchControl
 {
     /// <summary>J033-J037: the search controls and their AjaxPro helpers on the plans of search GL_List (account acc1, user 1).</summary>
-    public class SearchControlTests
+    public class SearchControlTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "search-" + Guid.NewGuid().ToString("N"));
         private readonly SearchPlanInfo plan;
@@ -33,6 +33,11 @@ namespace Ufida.T.Tests.SearchControl
             SearchPlanInfoBE.SearchPlanInfoInsert(plan);
             code = Item(search, "Code", "编码", ControlType.TextBox, false);
             date = Item(search, "VoucherDate", "日期", ControlType.DateTextBox, true);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_DataFolder", null);
         }
 
         private SearchItem Item(SearchInfo search, string field, string title, ControlType type, bool between)
