@@ -11,6 +11,8 @@ namespace Ufida.T.TUFO.FormReport.BE
 	[Serializable]
 	public class ReportReject : ReportBusinessEntity
 	{
+		public const string cacheKey = "TUFO_ReportReject";
+		public const string cacheKey_ReportID = "ReportID";
 		#region 构造函数
 		/// <summary>
 		/// Parameterless constructor; the type is marked Serializable.

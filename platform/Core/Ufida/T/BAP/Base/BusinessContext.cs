@@ -1,3 +1,4 @@
+<<<<<<< HEAD
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.PeriodSetting.DTO;
 
@@ -23,5 +24,30 @@ namespace Ufida.T.BAP.Base
     {
         /// <summary>The period of the login date.</summary>
         public PeriodDTO LoginPeriod { get; set; }
+=======
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.AccountOption.Interface;
+
+namespace Ufida.T.BAP.Base
+{
+    /// <summary>The business context of the call: the current user.</summary>
+    public class BusinessContext
+    {
+        public static BusinessContext Current { get { return new BusinessContext(); } }
+
+        public UserInfo UserInfo { get { return TPContext.Current.User; } }
+
+        /// <summary>The account's settings the BPs read: the quantity precision (option UA QuantityPrecision).</summary>
+        public AccountStruct AccountInfo
+        {
+            get
+            {
+                int precision;
+                int.TryParse(ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision").Value, out precision);
+                return new AccountStruct { QuantityPrecision = precision };
+            }
+        }
+>>>>>>> main
     }
 }

@@ -1,3 +1,4 @@
+<<<<<<< HEAD
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -48,5 +49,17 @@ namespace Ufida.T.EAP.QueryExt.DTO
             Title = dr["Title"].ToString();
             SearchType = (SearchType)Convert.ToInt32(dr["SearchType"]);
         }
+=======
+namespace Ufida.T.EAP.QueryExt.DTO
+{
+    public enum SearchStyle { Normal, Advanced }
+
+    /// <summary>查询（ID 为空串即没有）。</summary>
+    public class SearchInfo
+    {
+        private string id = string.Empty;
+
+        public string ID { get { return id; } set { id = value; } }
+>>>>>>> main
     }
 }

@@ -1,4 +1,5 @@
 using System;
+<<<<<<< HEAD
 using Ufida.T.SM.PeriodSetting.DTO;
 
 namespace Ufida.T.SM.AccountInfo.DTO
@@ -9,5 +10,18 @@ namespace Ufida.T.SM.AccountInfo.DTO
     {
         public string Value { get; set; }
         public PeriodDTO EnablePeriod { get; set; }
+=======
+
+namespace Ufida.T.SM.AccountInfo.DTO
+{
+    /// <summary>One account option (a row of eap_accInformation).</summary>
+    [Serializable]
+    public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object idEnablePeriod { get; set; }
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
+        public string SysId { get; set; }
+        public string Value { get; set; }
+>>>>>>> main
     }
 }

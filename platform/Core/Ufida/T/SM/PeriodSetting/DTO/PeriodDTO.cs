@@ -4,8 +4,9 @@ namespace Ufida.T.SM.PeriodSetting.DTO
 {
     /// <summary>An accounting period.</summary>
     [Serializable]
-    public class PeriodDTO : EAP.Domains.DTO
+    public class PeriodDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool IsBizTerminalClosing { get; set; }
         public int CurrentYear { get; set; }
         public int CurrentPeriod { get; set; }
         public int ICurrentYear { get { return CurrentYear; } set { CurrentYear = value; } }
