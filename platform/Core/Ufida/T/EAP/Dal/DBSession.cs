@@ -128,15 +128,6 @@ namespace Ufida.T.EAP.Dal
             return findTable(sql, list.ToArray());
         }
 
-        /// <summary>One page (from 1) of the rows, with the count of all rows in PagePara.</summary>
-        public UFTable findTableBatch(string sql, int currentPage, int pageSize)
-        {
-            UFTable all = findTable(sql);
-            UFTable page = new UFTable(all.DataTable.Clone()) { PagePara = new PagePara { TotalCount = all.Count } };
-            for (int i = Math.Max(currentPage - 1, 0) * pageSize; i < all.Count && (pageSize <= 0 || i < Math.Max(currentPage, 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
-            return page;
-        }
-
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();
@@ -149,7 +140,7 @@ namespace Ufida.T.EAP.Dal
         {
             DataTable all = findDataTable(sql), page = all.Clone();
             for (int i = pageIndex * pageSize; i < all.Rows.Count && i < (pageIndex + 1) * pageSize; i++) page.ImportRow(all.Rows[i]);
-            return new UFTable(page);
+            return new UFTable(page) { PagePara = new PagePara { TotalCount = all.Rows.Count } };
         }
 
         public object findValue(string sql, params IDataParameter[] parameters)
@@ -169,23 +160,6 @@ namespace Ufida.T.EAP.Dal
             return executeNonQuery(sql, parameters);
         }
 
-<<<<<<< HEAD
-        /// <summary>The first column of the first row (e.g. the new Id of "insert ...;select @@identity").</summary>
-        public object executeScalar(string sql, bool isProcedure)
-        {
-            return findValue(sql);
-        }
-
-        public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
-        {
-            return findValue(sql, parameters);
-        }
-
-        /// <summary>Adds a parameter for the next statements (until Command.Parameters is cleared).</summary>
-        public void addParamenter(IDataParameter parameter)
-        {
-            Command.Parameters.Add(parameter);
-=======
         /// <summary>The first column of the first row.</summary>
         public object executeScalar(string sql, params IDataParameter[] parameters)
         {
@@ -208,7 +182,12 @@ namespace Ufida.T.EAP.Dal
         public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
             return findValue(sql, parameters);
->>>>>>> main
+        }
+
+        /// <summary>Adds a parameter for the next statements (until Command.Parameters is cleared).</summary>
+        public void addParamenter(IDataParameter parameter)
+        {
+            Command.Parameters.Add(parameter);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

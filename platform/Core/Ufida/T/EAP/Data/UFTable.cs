@@ -24,7 +24,6 @@ namespace Ufida.T.EAP.Data
 
         public int Count { get { return DataTable.Rows.Count; } }
 
-        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
         /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
         public PagePara PagePara { get; set; }

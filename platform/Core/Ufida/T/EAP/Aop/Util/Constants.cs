@@ -6,17 +6,10 @@ namespace Ufida.T.EAP.Aop.Util
 {
     public static class Constants
     {
-<<<<<<< HEAD
-        /// <summary>Folder of the program's assemblies (the site's bin, or the program's own folder).</summary>
-        public static string BaseFilePath
-        {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.RelativeSearchPath ?? string.Empty); }
-=======
         /// <summary>站点目录，以 "/" 结尾</summary>
         public static string BaseFilePath
         {
             get { return getAbsolutePath(".").TrimEnd('/') + "/"; }
->>>>>>> main
         }
 
         /// <summary>站点下的路径：站点目录取设置 SitePath，否则为 Web 应用的目录，或程序所在 bin 的上一级</summary>

@@ -8,5 +8,6 @@ namespace Ufida.T.EAP.DataStruct.Context
         public string DsName { get; set; }
         public string RegionDomain { get; set; }
         public int QuantityPrecision { get; set; }
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO LoginPeriod { get; set; }
     }
 }

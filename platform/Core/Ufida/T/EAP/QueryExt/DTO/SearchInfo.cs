@@ -1,4 +1,3 @@
-<<<<<<< HEAD
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +8,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
 {
     public enum SearchType { ListType, ReportType, ReferenceType }
 
-    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow }
+    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, Normal }
 
     public enum ExternalType { PC, Mobile }
 
@@ -49,17 +48,5 @@ namespace Ufida.T.EAP.QueryExt.DTO
             Title = dr["Title"].ToString();
             SearchType = (SearchType)Convert.ToInt32(dr["SearchType"]);
         }
-=======
-namespace Ufida.T.EAP.QueryExt.DTO
-{
-    public enum SearchStyle { Normal, Advanced }
-
-    /// <summary>查询（ID 为空串即没有）。</summary>
-    public class SearchInfo
-    {
-        private string id = string.Empty;
-
-        public string ID { get { return id; } set { id = value; } }
->>>>>>> main
     }
 }

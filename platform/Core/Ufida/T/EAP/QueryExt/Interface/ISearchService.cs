@@ -23,6 +23,9 @@ namespace Ufida.T.EAP.QueryExt.Interface
         SearchPlanInfo GetDefaultSearchPlan(string searchName, SearchStyle searchStyle);
         SearchPlanInfo GetDefaultSearchPlanByMenuCode(string searchName, SearchStyle searchStyle, string menuCode);
         SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle, string menuCode);
+        SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle);
+        SearchInfo GetSearchInfoByCode(string searchCode);
+        void CopySearchInfo(string oldSearchName, string newSearchName);
         SearchPlanInfo GetSearchPlanWithSimpleValue(SearchPlanInfo planInfo);
         SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle);
         SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle, string userId);

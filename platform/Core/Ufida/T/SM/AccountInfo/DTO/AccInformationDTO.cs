@@ -1,16 +1,4 @@
 using System;
-<<<<<<< HEAD
-using Ufida.T.SM.PeriodSetting.DTO;
-
-namespace Ufida.T.SM.AccountInfo.DTO
-{
-    /// <summary>An account option (eap_accInformation) and, for the enable date, its period.</summary>
-    [Serializable]
-    public class AccInformationDTO : EAP.Domains.DTO
-    {
-        public string Value { get; set; }
-        public PeriodDTO EnablePeriod { get; set; }
-=======
 
 namespace Ufida.T.SM.AccountInfo.DTO
 {
@@ -22,6 +10,5 @@ namespace Ufida.T.SM.AccountInfo.DTO
         public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
         public string SysId { get; set; }
         public string Value { get; set; }
->>>>>>> main
     }
 }

@@ -84,6 +84,10 @@ namespace Ufida.T.EAP.QueryExt.Service
             return plan == null ? null : GetSearchPlanInfoByID(plan.ID.ToString());
         }
 
+        public SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle) { return GetSystemDefaultSearchPlan(searchName, searchStyle, null); }
+        public SearchInfo GetSearchInfoByCode(string searchCode) { return SearchInfoBE.GetSearchInfoByCode(searchCode); }
+        public void CopySearchInfo(string oldSearchName, string newSearchName) { SearchInfoBE.CopySearchInfo(oldSearchName, newSearchName); }
+
         public SearchPlanInfo GetSearchPlanWithSimpleValue(SearchPlanInfo planInfo) { return planInfo; }
         public SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle) { return GetCurrentSearchPlan(searchName, searchStyle, UserId); }
         public SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle, string userId) { return SearchContext.GetCurrentPlan(searchName, searchStyle, userId) ?? GetDefaultSearchPlan(searchName, searchStyle); }
