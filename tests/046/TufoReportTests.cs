@@ -49,6 +49,7 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.True(new ReportType().Create(new ReportTypeDTO { TypeName = "系统报表", TypeCode = "GL0002", SubSysId = "GL", TypeLevel = 1 }));
             ReportWorld.Run("insert into TUFO_SYSReportTemplateBasic (TemplateID, TemplateName, Code, SubSysId, IDIndustryType, InSubSys) values (900, '资产负债表', 'S900', 'GL', '1', 1)");
             ReportWorld.Run("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, '<formulas/>')");
+            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the search the templates' searches copy
             Assert.True(new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
             Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
         }

@@ -36,10 +36,10 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSy
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
 CREATE TABLE IF NOT EXISTS EAP_Report_ClientExtend (ExtendId text, PointId text, SubSysId text, ScriptPath text, OrderNumb int, ExtendType int);
-CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (id text, name text);
-CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (id text, SearchId text, FieldName text);
-CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (id text, SearchName text, PlanName text);
-CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (id text, SearchItemId text);
+CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (Id int, Code nvarchar, Name nvarchar, Title nvarchar, SearchType int);
+CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (Id int, SearchId int, FieldName nvarchar, ColumnName nvarchar, FieldTitle nvarchar, FieldTitle2 nvarchar, FieldType nvarchar, IsBetween bit, LinkSign nvarchar, CompareSign nvarchar, CanGroupSum bit, BeginDefault nvarchar, EndDefault nvarchar, BeginDefaultText nvarchar, EndDefaultText nvarchar, OrderNum int, CanFilterSearch bit, IsSystem bit, RepelGroup nvarchar, WhereOrder int, whereName nvarchar, RepelItems nvarchar, isNotNullValue bit, DependItems nvarchar, DTOProp nvarchar, RefDtoProp nvarchar, ExpressionName nvarchar, FormatString nvarchar, SupportItemType nvarchar, SupportMatchMode nvarchar, SingleSql nvarchar, MultiSql nvarchar, RangeSql nvarchar, AttachmentType nvarchar);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (Id int, SearchId int, SearchName nvarchar, PlanName nvarchar, SearchStyle int, IsDefault bit, IsSystem bit, UserId int, MaxItemCount int, IsDirectSearch bit, IsPublicPlan bit, LayoutStyle int, LayoutColumnCount int, NoDelete nvarchar, IsPublish bit, IsMenu bit, IsDisplay bit, IsMobilePlan bit, IsMBPublish bit, PlanExternalType int, IsExternalPublish bit);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (Id int, PlanId int, SearchItemId int, OrderNum int, BeginValue nvarchar, EndValue nvarchar, BeginText nvarchar, EndText nvarchar, IsControlPermission bit, IsControlFieldPermission bit, Selected bit, CompareSign nvarchar, ItemType nvarchar, MatchMode nvarchar, IsSimpleSearchItem bit);
 CREATE TABLE IF NOT EXISTS Eap_IndustryType (Code text, Name text, StepLength text, IndexOrder int, Description text, Disabled int);
 CREATE TABLE IF NOT EXISTS tufo_taxSetting (code text, name text, taxArea text, robotDownloadUrl text, periodType text, robotCheckType text, ratifyType text);
 CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (TemplateId int, periodType text, toUpdate int);
