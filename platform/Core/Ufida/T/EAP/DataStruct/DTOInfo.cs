@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.DataStruct
 {
@@ -34,7 +32,7 @@ namespace Ufida.T.EAP.DataStruct
         public bool IncludeDisabled { get; set; }
         public int PageSize { get; set; }
         public int CurrentPage { get; set; }
-        public DTOInfo dinLeftTree { get; set; }
-        public DTOInfo dinRightTree { get; set; }
+        public Domains.DTOInfo dinLeftTree { get; set; }
+        public Domains.DTOInfo dinRightTree { get; set; }
     }
 }
