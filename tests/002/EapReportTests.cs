@@ -8,9 +8,11 @@ using Xunit;
 
 namespace Ufida.T.Tests.EapFormReport
 {
-    public class EapReportTests
+    public class EapReportTests : IDisposable
     {
         public EapReportTests() { ReportWorld.Open(); }
+
+        public void Dispose() { ReportWorld.Close(); }
 
         private static ReportTemplateBasicDTO NewTemplate(string name)
         {

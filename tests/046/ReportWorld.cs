@@ -27,6 +27,13 @@ namespace Ufida.T.Tests.TufoFormReport
             ServiceFactory.Register(typeof(IEnumService), new Enums());
         }
 
+        /// <summary>Hands the account options and enumerations back to the program's own services.</summary>
+        public static void Close()
+        {
+            ServiceFactory.Register(typeof(IAccountOptionService), null);
+            ServiceFactory.Register(typeof(IEnumService), null);
+        }
+
         public static object Value(string sql, params SqlParameter[] ps)
         {
             return DBSessionFactory.getDBSession().findValue(sql, ps);

@@ -18,7 +18,7 @@ namespace Ufida.T.Tests.TufoFormReport
     {
         public TufoReportTests() { ReportWorld.Open(); }
 
-        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); }
+        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); ReportWorld.Close(); }
 
         private static ReportTemplateBasicDTO Template(string name)
         {
