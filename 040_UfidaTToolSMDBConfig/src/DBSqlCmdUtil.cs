@@ -30,9 +30,10 @@ namespace Ufida.T.Tool.SM.DBConfig
 
         private string tpluDBUserName = "TPlusDBAdmin";
         //用户创建的TPlusDBAdmin登录用户密码，或者重置用户登录密码
-        public static string tplusDBUserPwd = EncryptUtils.DecodeBase64("PLACEHOLDER_PASSWORD_BASE64");
+        // The shipped values are placeholders, not base64: they stand as the passwords themselves.
+        public static string tplusDBUserPwd = "PLACEHOLDER_PASSWORD_BASE64";
 
-        public string tplusDBUserOldPwd = EncryptUtils.DecodeBase64("PLACEHOLDER_OLD_PASSWORD_BASE64");
+        public string tplusDBUserOldPwd = "PLACEHOLDER_OLD_PASSWORD_BASE64";
 
 
         public string TPlusDBUserName

@@ -26,6 +26,22 @@ namespace Ufida.T.EAP.Dal
             Command = new SqlCommand();
         }
 
+        /// <summary>A session on the SQL Server that the connection string names (not on the stand-in).</summary>
+        public DBSession(string dsName, string connectionString) : this(dsName)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public string ConnectionString { get; private set; }
+
+        private DbConnection Open()
+        {
+            if (ConnectionString == null) return SqlStandIn.Open(DsName);
+            SqlConnection cn = new SqlConnection(ConnectionString);
+            cn.Open();
+            return cn;
+        }
+
         public string DsName { get; private set; }
 
         /// <summary>Parameters set here go with the next statement.</summary>
@@ -34,7 +50,7 @@ namespace Ufida.T.EAP.Dal
         public void beginTransaction()
         {
             if (transaction != null) return;
-            connection = SqlStandIn.Open(DsName);
+            connection = Open();
             transaction = connection.BeginTransaction();
         }
 
@@ -70,13 +86,13 @@ namespace Ufida.T.EAP.Dal
 
         private T Run<T>(string sql, IDataParameter[] parameters, Func<DbCommand, T> action)
         {
-            DbConnection cn = connection ?? SqlStandIn.Open(DsName);
+            DbConnection cn = connection ?? Open();
             try
             {
                 using (DbCommand cmd = cn.CreateCommand())
                 {
                     cmd.Transaction = transaction;
-                    cmd.CommandText = SqlStandIn.Translate(sql);
+                    cmd.CommandText = ConnectionString == null ? SqlStandIn.Translate(sql) : sql;
                     List<IDataParameter> all = new List<IDataParameter>();
                     foreach (IDataParameter p in Command.Parameters) all.Add(p);
                     if (parameters != null) all.AddRange(parameters);
@@ -146,6 +162,25 @@ namespace Ufida.T.EAP.Dal
         public IDataReader getReader(string sql, params IDataParameter[] parameters)
         {
             return findDataTable(sql, parameters).CreateDataReader();
+        }
+
+        public RenneTiaTable search(string sql)
+        {
+            return new RenneTiaTable(findDataTable(sql));
+        }
+
+        public RenneTiaTable search(SqlBranch sql)
+        {
+            return search(sql.SqlServerSql);
+        }
+
+        /// <summary>The table's columns, one row each (column "columnname").</summary>
+        public DataTable TableFieldInfo(string tableName)
+        {
+            DataTable fields = new DataTable();
+            fields.Columns.Add("columnname");
+            foreach (DataColumn column in findDataTable("select top 0 * from " + tableName).Columns) fields.Rows.Add(column.ColumnName);
+            return fields;
         }
 
         public int getCount(string tableName, string where, params IDataParameter[] parameters)

@@ -35,6 +35,12 @@ namespace Ufida.T.EAP.Dal
             return new DBSession(string.IsNullOrEmpty(dsName) ? SystemDataSource : dsName);
         }
 
+        /// <summary>A session on the database of a SQL Server named by its address and login.</summary>
+        public static DBSession getDBSession(Ufida.T.EAP.Dict.DBType dtype, string server, string dbName, string user, string password)
+        {
+            return new DBSession(dbName, DBConnectionFactory.getConnectionString(dtype.ToString(), server, dbName, user, password));
+        }
+
         /// <summary>A session on the control database.</summary>
         public static DBSession getUserCtrlTranSession()
         {

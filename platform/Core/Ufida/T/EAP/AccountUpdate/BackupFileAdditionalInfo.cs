@@ -1,0 +1,36 @@
+using System;
+
+namespace Ufida.T.EAP.AccountUpdate
+{
+    /// <summary>The account a backup file holds (its AdditionalXml.xml): company, administrator, account and version.</summary>
+    [Serializable]
+    public class BackupFileAdditionalInfo
+    {
+        public Guid AccountId { get; set; }
+        public Guid AccountAdminId { get; set; }
+        public string AccountAdminName { get; set; }
+        public string CompanyName { get; set; }
+        public string CompanyAbbre { get; set; }
+        public string CompanyAddress { get; set; }
+        public string CompanyZip { get; set; }
+        public string CompanyLawPresent { get; set; }
+        public string Bank { get; set; }
+        public string TaxNum { get; set; }
+        public string Tel { get; set; }
+        public string Fax { get; set; }
+        public bool TaxCate { get; set; }
+        public double TaxRate { get; set; }
+        public byte[] CompanyImage { get; set; }
+        public string Memo { get; set; }
+        public int State { get; set; }
+        public int Duration { get; set; }
+        public int Year { get; set; }
+        public int AccountType { get; set; }
+        public string Version { get; set; }
+        public int AccountNum { get; set; }
+        public string AccountName { get; set; }
+        public string DsName { get; set; }
+        public string AccountPath { get; set; }
+        public string VersionNum { get; set; }
+    }
+}

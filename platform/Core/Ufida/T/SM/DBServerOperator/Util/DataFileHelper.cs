@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Ufida.T.Platform;
+
+namespace Ufida.T.SM.DBServerOperator.Util
+{
+    /// <summary>
+    /// Files of the DB server agent. A backup package is a zip holding the database's backup (entry named
+    /// after the database) and AdditionalXml.xml; the agent's folder is the setting DBServerFolder
+    /// (default: the program's folder).
+    /// </summary>
+    public class DataFileHelper
+    {
+        public static string GetAbsolutePath(string name)
+        {
+            return Path.Combine(Settings.Get("DBServerFolder", AppDomain.CurrentDomain.BaseDirectory), name);
+        }
+
+        public bool CheckHasEnoughSpace(string directory, long bytes)
+        {
+            return new DriveInfo(Path.GetPathRoot(Path.GetFullPath(directory))).AvailableFreeSpace >= bytes;
+        }
+
+        public string GetDbBackFileNameFromZip(string zipFile)
+        {
+            using (ZipArchive zip = ZipFile.OpenRead(zipFile))
+            {
+                return zip.Entries.First(e => e.FullName != "AdditionalXml.xml").FullName;
+            }
+        }
+
+        public bool DecompressionWithoutDel(string zipFile, string directory)
+        {
+            return new UnZipUtility { ToDeCompressFile = zipFile, DeCompressPath = directory }.UnZipFile(string.Empty);
+        }
+
+        public bool DeCompressFile(string zipFile, string directory, string fileName)
+        {
+            return new UnZipUtility { ToDeCompressFile = zipFile, DeCompressPath = directory }.UnZipFile(fileName);
+        }
+
+        /// <summary>Packs filePath\databaseName and the additional information into the zip filePath\backFileName.</summary>
+        public bool CreateDataBakFile(string filePath, string backFileName, string additionInfoString, string databaseName, ref string errString)
+        {
+            try
+            {
+                using (ZipArchive zip = new ZipArchive(File.Create(filePath + "\\" + backFileName), ZipArchiveMode.Create))
+                {
+                    zip.CreateEntryFromFile(filePath + "\\" + databaseName, databaseName);
+                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("AdditionalXml.xml").Open(), Encoding.UTF8))
+                    {
+                        writer.Write(additionInfoString);
+                    }
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                errString = e.Message;
+                return false;
+            }
+        }
+
+        public bool FileExists(string fileName)
+        {
+            return File.Exists(fileName);
+        }
+
+        /// <summary>Keeps what a machine sends about its environment in the file &lt;machine&gt;.txt.</summary>
+        public bool CreateFile(string machineName, string enverioment)
+        {
+            File.WriteAllText(GetAbsolutePath(machineName + ".txt"), enverioment);
+            return true;
+        }
+    }
+}

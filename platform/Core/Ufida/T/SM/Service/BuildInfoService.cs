@@ -1,0 +1,14 @@
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.Platform;
+
+namespace Ufida.T.SM.Service
+{
+    /// <summary>The product's build: patch version from the setting PatchVersion (default empty).</summary>
+    public class BuildInfoService
+    {
+        public PatchBuildInfo GetPatchBuildInfo()
+        {
+            return new PatchBuildInfo { PatchVersion = Settings.Get("PatchVersion", ""), CurrentProduct = new ProductInfo() };
+        }
+    }
+}
