@@ -13,7 +13,7 @@ namespace Ufida.T.Tool.SM.DBConfig
         private Hashtable Uninstalls = new Hashtable();
         #endregion
 
-        private Hashtable VersionCode;
+        private Hashtable VersionCode = new Hashtable();
 
         #region 账套重取账套号
 

@@ -25,7 +25,7 @@ namespace Ufida.T.Tool.SM.DBConfig
         public DataBaseRegister()
         {
             Text = "数据库配置";
-            ClientSize = new Size(420, 300);
+            ClientSize = new Size(420, 380);
             Button btnOK = new Button { Text = "确定" }, btnCancel = new Button { Text = "取消" };
             btnOK.Click += delegate { Register(); };
             btnCancel.Click += delegate { arg.SetupState = 0; Close(); };
@@ -40,9 +40,10 @@ namespace Ufida.T.Tool.SM.DBConfig
         {
             base.OnLoad(e);
             new Constants();
-            txtServer.Text = arg.IsRunByInstallation ? arg.ServerAddress : Constants.dbInfo.DbServer;
-            txtUser.Text = arg.IsRunByInstallation ? arg.LoginUser : Constants.dbInfo.User;
-            txtPassword.Text = arg.IsRunByInstallation ? arg.LoginPassword : Constants.dbInfo.Password;
+            bool fromArg = arg.IsRunByInstallation && !uninstall;
+            txtServer.Text = fromArg ? arg.ServerAddress : Constants.dbInfo.DbServer;
+            txtUser.Text = fromArg ? arg.LoginUser : Constants.dbInfo.User;
+            txtPassword.Text = fromArg ? arg.LoginPassword : Constants.dbInfo.Password;
             try
             {
                 lblInfo.Text = string.Format("CPU {0} 核，内存 {1} GB，IP {2}", Util.GetLogicCPUCore(), Util.GetTotalPhysicalMemory(), Util.GetLocalIP(null));

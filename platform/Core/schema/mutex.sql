@@ -4,4 +4,4 @@ CREATE TABLE IF NOT EXISTS EAP_FunctionList (ID TEXT, FunctionCode TEXT, MenuCod
 CREATE TABLE IF NOT EXISTS EAP_MutexContent (ID TEXT, FunctionTag TEXT, MutexFunction TEXT, MutexType INTEGER, State INTEGER);
 CREATE TABLE IF NOT EXISTS Eap_TaskSetting (Locktime INTEGER);
 CREATE TABLE IF NOT EXISTS eap_accInformation (name TEXT, value TEXT);
-CREATE TABLE IF NOT EXISTS EAP_Account (cAcc_Num INTEGER, cAcc_Name TEXT, DsName TEXT);
+CREATE TABLE IF NOT EXISTS EAP_Account (cAcc_Num INTEGER, cAcc_Name TEXT, DsName TEXT, Version TEXT, VersionNo TEXT, IsUninstall INTEGER);
