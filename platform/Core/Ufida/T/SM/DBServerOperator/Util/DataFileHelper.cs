@@ -1,8 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using Ufida.T.Platform;
 
 namespace Ufida.T.SM.DBServerOperator.Util
@@ -26,19 +25,18 @@ namespace Ufida.T.SM.DBServerOperator.Util
 
         public string GetDbBackFileNameFromZip(string zipFile)
         {
-            using (ZipArchive zip = ZipFile.OpenRead(zipFile))
-            {
-                return zip.Entries.First(e => e.FullName != "AdditionalXml.xml").FullName;
-            }
+            return new UnZipUtility { ToDeCompressFile = zipFile }.GetFileNameList(null).Cast<string>().First(n => n != "AdditionalXml.xml");
         }
 
         public bool DecompressionWithoutDel(string zipFile, string directory)
         {
+            Directory.CreateDirectory(directory);
             return new UnZipUtility { ToDeCompressFile = zipFile, DeCompressPath = directory }.UnZipFile(string.Empty);
         }
 
         public bool DeCompressFile(string zipFile, string directory, string fileName)
         {
+            Directory.CreateDirectory(directory);
             return new UnZipUtility { ToDeCompressFile = zipFile, DeCompressPath = directory }.UnZipFile(fileName);
         }
 
@@ -47,14 +45,9 @@ namespace Ufida.T.SM.DBServerOperator.Util
         {
             try
             {
-                using (ZipArchive zip = new ZipArchive(File.Create(filePath + "\\" + backFileName), ZipArchiveMode.Create))
-                {
-                    zip.CreateEntryFromFile(filePath + "\\" + databaseName, databaseName);
-                    using (StreamWriter writer = new StreamWriter(zip.CreateEntry("AdditionalXml.xml").Open(), Encoding.UTF8))
-                    {
-                        writer.Write(additionInfoString);
-                    }
-                }
+                string additional = filePath + "\\AdditionalXml.xml";
+                File.WriteAllText(additional, additionInfoString);
+                new ZipUtility { FileNamesToZIP = new ArrayList { filePath + "\\" + databaseName, additional }, FileNameZipped = filePath + "\\" + backFileName }.ZipFiles(null);
                 return true;
             }
             catch (Exception e)
