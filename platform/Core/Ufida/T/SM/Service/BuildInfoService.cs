@@ -3,7 +3,7 @@ using Ufida.T.Platform;
 
 namespace Ufida.T.SM.Service
 {
-    /// <summary>The product's build: patch version from the setting PatchVersion (default empty).</summary>
+    /// <summary>Stand-in: the product's build, with the patch version from the setting PatchVersion (default empty).</summary>
     public class BuildInfoService
     {
         public PatchBuildInfo GetPatchBuildInfo()
