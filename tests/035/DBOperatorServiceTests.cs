@@ -47,17 +47,17 @@ namespace Ufida.T.Tests.DBServerOperator
             Assert.False(service.CreateAccDataBase(Zip("Acc001", "bak"), "Acc001", "", "pc"));
             Assert.False(service.CreateSysDataBase(Zip("CALVERIXSystem", "bak"), "pc"));
             string data = DBServerOperatorHelper.GetDataDirectory();
-            Assert.Equal(new[] { "Acc001", "CALVERIXSystem" }, Directory.GetFiles(data).Select(Path.GetFileName).OrderBy(n => n));
+            Assert.True(File.Exists(data + "\\Acc001") && File.Exists(data + "\\CALVERIXSystem"));
         }
 
         [Fact]
         public void J093_BackUpDataBase_stops_at_SQL_Server_CreateDataBakFile_packs_what_GetBackUpFileAdditionalInfo_reads()
         {
             Assert.False(service.BackUpDataBase("Acc001", "Acc001", folder, "pc"));
-            File.WriteAllText(folder + "/Acc001", "bak");
+            File.WriteAllText(folder + "\\Acc001", "bak");
             string err = null;
             Assert.True(service.CreateDataBakFile(folder, "Acc001.zip", "<info/>", "Acc001", ref err, "pc"));
-            Assert.Equal("<info/>", service.GetBackUpFileAdditionalInfo(folder + "/Acc001.zip", folder + "/unpack/", "pc"));
+            Assert.Equal("<info/>", service.GetBackUpFileAdditionalInfo(folder + "\\Acc001.zip", folder + "\\unpack\\", "pc"));
         }
 
         [Fact]

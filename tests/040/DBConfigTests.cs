@@ -18,14 +18,15 @@ namespace Ufida.T.Tests.DBConfig
     public class DBConfigTests
     {
         private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dbconfig-" + Guid.NewGuid().ToString("N"))).FullName;
-        private readonly string log = Path.Combine(Application.StartupPath, "..", "logs", "DBConfigLog.log");
+        private readonly string log = Application.StartupPath + "\\..\\logs\\DBConfigLog.log";
         private readonly DBInfo info = new DBInfo { DbType = DBType.MSSQL, DbServer = "127.0.0.1", DbInstance = "CALVERIXSystem", User = "sa", Password = "x" };
 
         public DBConfigTests()
         {
-            // The tool reads its .resx beside the running exe and logs to ..\logs: here the test host's folder.
-            Directory.CreateDirectory(Path.GetDirectoryName(log));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "040_UfidaTToolSMDBConfig", "SetupToolResource.resx"), Path.Combine(Application.StartupPath, "SetupToolResource.resx"), true);
+            // The tool reads its .resx beside the running exe and logs to ..\logs (here the test host's folder), by
+            // paths with "\" that name these files on Linux (or, with MONO_IOMAP=all, files in folders).
+            Directory.CreateDirectory(Path.Combine(Application.StartupPath, "..", "logs"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "040_UfidaTToolSMDBConfig", "SetupToolResource.resx"), Application.StartupPath + "\\SetupToolResource.resx", true);
             Constants.configFile = Path.Combine(folder, "DataBaseConfig.xml");
             DBSessionFactory.UseDataFolder(folder);
             Environment.SetEnvironmentVariable("TPLUS_DBServerFolder", folder);
