@@ -14,13 +14,18 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class SearchPlanItem
     {
+        public object ID { get; set; }
         public SearchItem SearchItem { get; set; }
+        public string BeginValue { get; set; }
+        public string BeginText { get; set; }
+        public int OrderNum { get; set; }
+        public object Ts { get; set; }
     }
 
     [Serializable]
     public class SearchItem
     {
-        public object FieldName { get; set; }
+        public string FieldName { get; set; }
     }
 }
 
@@ -32,5 +37,9 @@ namespace Ufida.T.EAP.QueryExt.Interface
     public interface ISearchService
     {
         SearchPlanInfo GetSearchPlanInfoByID(string planID);
+        void CopySearchInfo(string oldSearchName, string newSearchName);
+        SearchInfo GetSearchInfoByCode(string searchCode);
+        SearchPlanInfo GetCurrentSearchPlan(string searchCode, SearchStyle style, string userId);
+        SearchPlanInfo GetSystemDefaultSearchPlan(string searchCode, SearchStyle style);
     }
 }

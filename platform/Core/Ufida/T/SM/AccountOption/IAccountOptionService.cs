@@ -6,5 +6,9 @@ namespace Ufida.T.SM.AccountOption.Interface
     public interface IAccountOptionService
     {
         AccInformationDTO GetAccountInfo(string name);
+        AccInformationDTO GetAccountInfo(string sysId, string name);
+        void Update(AccInformationDTO dto);
+        object GetAccValue(string dsName, string name);
+        AccInformationDTO GetAccountInfoByName(string dsName, string name);
     }
 }
