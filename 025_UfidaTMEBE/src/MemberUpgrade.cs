@@ -7,6 +7,7 @@ namespace Ufida.T.ME.BE
     using Ufida.T.EAP.Data;
     using Ufida.T.EAP.DataStruct;
     using Ufida.T.ME.DTO;
+    using Ufida.T.PRT.Interface;
     using Ufida.T.SM.AccountOption.Interface;
     using System;
     using System.Collections;

@@ -10,6 +10,7 @@ using System.Data;
 using Ufida.T.EAP.Dal;
 using Ufida.T.ME.DTO;
 using Ufida.T.EAP.Aop;
+using Ufida.T.ME.DTO.MemberMBDTO;
 using Ufida.T.DR.Base;
 
 namespace Ufida.T.ME.BE

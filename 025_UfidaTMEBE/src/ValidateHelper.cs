@@ -8,6 +8,7 @@ using Ufida.T.SM.Interface;
 using Ufida.T.SM.PeriodSetting.Interface;
 using Ufida.T.SM.PeriodSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.AccountInfo.DTO;

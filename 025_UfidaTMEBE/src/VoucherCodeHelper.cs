@@ -1,6 +1,7 @@
 using System;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.Interface;
+using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.ME.DTO;

@@ -14,13 +14,10 @@ using Ufida.T.ME.DTO;
 using Ufida.T.BAP.BusinessApplication.Entity;
 using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
-using Ufida.T.EAP.Domains.Expression;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.BAP.Base;
-using Ufida.T.RE.Interface;
 using Newtonsoft.Json;
 
 namespace Ufida.T.ME.BP

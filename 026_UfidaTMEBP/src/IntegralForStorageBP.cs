@@ -6,8 +6,6 @@ using Ufida.T.ME.DTO;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.Interface;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Query.Interface;
-using Ufida.T.EAP.DBLayer.Base;
 using Ufida.T.EAP.Privilege.Interface;
 
 using Ufida.T.EAP.ErrorInfo;
@@ -18,7 +16,6 @@ using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.DR.Base;
 using Ufida.T.EAP.DataStruct;
 using System.Collections;
-using Ufida.T.BAP.BusinessApplication.DataAuth;
 
 using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
 using Ufida.T.EAP.Data;

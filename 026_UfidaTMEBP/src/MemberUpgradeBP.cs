@@ -2,12 +2,7 @@ using System;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.DTO;
-using Ufida.T.BAP.BusinessApplication.BusinessLog;
 using Ufida.T.BAP.BusinessApplication.Entity;
-using Ufida.T.BAP.BusinessApplication.File;
-using Ufida.T.BAP.BusinessApplication.Export;
-using Ufida.T.BAP.BusinessApplication.ExportVoucher;
-using Ufida.T.BAP.BusinessApplication.Import;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Data;
@@ -17,22 +12,15 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Privilege.Interface;
-using Ufida.T.EAP.Privilege.Security;
-using Ufida.T.EAP.Privilege.Spec;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
-using Ufida.T.ST.DTO.TSStart;
-using Ufida.T.ST.DTO.TSSwitch;
-using Ufida.T.ST.Interface;
 using Ufida.T.PRT.Interface;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using Ufida.T.SM.MessageCenter.DTO;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.QueryExt.DTO;
-using Ufida.T.EAP.QueryExt.Interface;
 
 namespace Ufida.T.ME.BP
 {

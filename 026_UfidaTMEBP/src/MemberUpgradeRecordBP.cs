@@ -2,7 +2,6 @@ using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.DTO;
 using Ufida.T.AA.DR.DTO;
-using Ufida.T.BAP.BusinessApplication.BusinessLog;
 
 namespace Ufida.T.ME.BP
 {

@@ -9,7 +9,9 @@ using Newtonsoft.Json;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
+using Ufida.T.PRT.Interface;
 using Ufida.T.DR.Base;
+using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Util;
 using Ufida.T.EAP.Data;
@@ -24,14 +26,10 @@ using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
-using Ufida.T.DR.Base;
-using Ufida.T.EAP.QueryExt.DTO;
-using Ufida.T.EAP.QueryExt.Interface;
-using WxPayAPI;
 using Ufida.T.ME.Interface;
+using Ufida.T.DR.Base;
 
 using Ufida.T.AA.Interface;
-using Ufida.T.PRT.Interface;
 
 namespace Ufida.T.ME.BP
 {

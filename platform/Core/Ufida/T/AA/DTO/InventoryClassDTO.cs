@@ -6,5 +6,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryClassDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idparent { get; set; }
     }
 }

@@ -9,6 +9,9 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool IsLaborCost { get; set; }
+        public object IdinventoryClass { get; set; }
+        public bool IsNew { get; set; }
         public ProductInfoDTO ProductInfo { get; set; }
         public IList<InventoryPriceDTO> InventoryPriceDTOs { get; set; }
         public string Specification { get; set; }

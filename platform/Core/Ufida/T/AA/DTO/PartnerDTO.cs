@@ -9,5 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? TaxRate { get; set; }
     }
 }

@@ -6,5 +6,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class ProductInfoDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Id { get; set; }
     }
 }

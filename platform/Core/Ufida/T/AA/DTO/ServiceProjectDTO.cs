@@ -9,5 +9,7 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class ServiceProjectDTO : Ufida.T.EAP.Domains.DTO
     {
+        public InventoryDTO Inventory { get; set; }
+        public decimal? IsIntegral { get; set; }
     }
 }

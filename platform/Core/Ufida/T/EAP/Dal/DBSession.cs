@@ -16,6 +16,7 @@ namespace Ufida.T.EAP.Dal
     /// </summary>
     public class DBSession : IDisposable
     {
+        public string Conn { get; set; }
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
         private DbConnection connection;
         private DbTransaction transaction;

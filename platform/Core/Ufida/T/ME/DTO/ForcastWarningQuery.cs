@@ -9,6 +9,9 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class ForcastWarningQuery : Ufida.T.EAP.Domains.DTO
     {
+        public string SearchPlanInfoForMessage { get; set; }
+        public string OnlyGetRecordCount { get; set; }
+        public string RecordEntity { get; set; }
         public string OrderByFields { get; set; }
     }
 }

@@ -9,5 +9,11 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class IntegralAdjustDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal AdjustIntegral { get; set; }
+        public string AdjustReason { get; set; }
+        public DateTime? AdjustDate { get; set; }
+        public MemberDTO Member { get; set; }
+        public object Idmember { get; set; }
+        public string AdjustReasonID { get; set; }
     }
 }

@@ -9,6 +9,19 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class IntegralForGiftDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool AutoOutStock { get; set; }
+        public EnumItem OutStockState { get; set; }
+        public EnumItem VoucherState { get; set; }
+        public MemberDTO Member { get; set; }
+        public object Idmember { get; set; }
+        public DateTime VoucherDate { get; set; }
+        public string Maker { get; set; }
+        public WarehouseDTO Warehouse { get; set; }
+        public object Idwarehouse { get; set; }
+        public object IdmemberType { get; set; }
+        public StoreDTO Store { get; set; }
+        public int PrintCount { get; set; }
+        public object Idstore { get; set; }
         public decimal? IntegralBalance { get; set; }
         public decimal? MemberIntegral { get; set; }
         public decimal? ThisTotalIntegral { get; set; }

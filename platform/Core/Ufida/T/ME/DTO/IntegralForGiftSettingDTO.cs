@@ -9,6 +9,11 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class IntegralForGiftSettingDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string MemberType { get; set; }
+        public string UpdatedBy { get; set; }
+        public IList<IntegralForGiftSettingMemberTypeDTO> MemberTypes { get; set; }
+        public DateTime ExchangeEndDate { get; set; }
+        public DateTime ExchangeBeginDate { get; set; }
         public object Idinventory { get; set; }
         public InventoryDTO Inventory { get; set; }
     }

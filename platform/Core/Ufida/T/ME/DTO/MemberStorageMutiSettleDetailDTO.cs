@@ -9,5 +9,16 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class MemberStorageMutiSettleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdbankAccount { get; set; }
+        public object IdsettleStyle { get; set; }
+        public decimal? StorageAmount { get; set; }
+        public object IdmemberStorageDTO { get; set; }
+        public SettleStyleDTO SettleStyle { get; set; }
+        public BankAccountDTO BankAccount { get; set; }
+        public EnumItem DataSource { get; set; }
+        public MemberStorageDTO MemberStorage { get; set; }
+        public string OutRequestNo { get; set; }
+        public string TradeNo { get; set; }
+        public string PaymentCode { get; set; }
     }
 }

@@ -9,6 +9,7 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class MemberUpgradeDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MemberTypeDTO NewMemberType { get; set; }
         public string HandPerson { get; set; }
         public object IdHandPerson { get; set; }
         public MemberDTO Member { get; set; }

@@ -9,5 +9,18 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class ProjectStorageVoucherProjectDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? Amount { get; set; }
+        public decimal? Quantity { get; set; }
+        public decimal? RetailPrice { get; set; }
+        public decimal? UnitPrice { get; set; }
+        public decimal? Discount { get; set; }
+        public object IdPerson { get; set; }
+        public string Percentage { get; set; }
+        public decimal? CommissionAmount { get; set; }
+        public object IdProjectStorageVoucherDTO { get; set; }
+        public object IdServiceProject { get; set; }
+        public string ServiceProject { get; set; }
+        public PersonDTO Person { get; set; }
+        public bool IsPresent { get; set; }
     }
 }

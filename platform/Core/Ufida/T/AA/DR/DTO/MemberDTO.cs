@@ -9,6 +9,15 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class MemberDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string Mobilephone { get; set; }
+        public string MemberType { get; set; }
+        public string Uid { get; set; }
+        public decimal BalanceStorageDecimal { get; set; }
+        public decimal? BalanceInteForStorage { get; set; }
+        public object IdmemberType { get; set; }
+        public DateTime? BirthDate { get; set; }
+        public decimal? BalanceTotalStorage { get; set; }
+        public decimal? TotalStorage { get; set; }
         public string CardCode { get; set; }
         public string BalanceStorage { get; set; }
         public decimal? OpenIntegral { get; set; }

@@ -9,5 +9,10 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdmarketingOrgan { get; set; }
+        public PartnerDTO Customer { get; set; }
+        public WarehouseDTO Warehouse { get; set; }
+        public List<Ufida.T.EAP.Domains.DTO> StorageSettleStyleDetails { get; set; }
+        public string Disabled { get; set; }
     }
 }

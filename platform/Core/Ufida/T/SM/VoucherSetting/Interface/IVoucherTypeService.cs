@@ -1,9 +1,8 @@
-using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.SM.VoucherSetting.Interface
 {
     public interface IVoucherTypeService
     {
-        string GetNewAutoCode(string voucherTypeCode, DTO voucherDto);
+        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
     }
 }

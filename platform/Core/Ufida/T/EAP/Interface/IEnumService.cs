@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Interface
+{
+    public interface IEnumService
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.ME.DTO
+{
+    [Serializable]
+    public class IntegralForGiftSettingMemberTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdmemberType { get; set; }
+        public object IdintegralForGiftSettingDTO { get; set; }
+        public string UpdatedBy { get; set; }
+        public string SequenceNumber { get; set; }
+    }
+}

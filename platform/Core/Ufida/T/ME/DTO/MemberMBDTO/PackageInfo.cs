@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.ME.DTO.MemberMBDTO
+{
+    [Serializable]
+    public class PackageInfo : Ufida.T.EAP.Domains.DTO
+    {
+        public string ProjectInfo { get; set; }
+        public string PackageName { get; set; }
+        public string PackageCode { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.PRT.Interface
+{
+    public class ToBeAuditResult
+    {
+        public string DataRecordSql { get; set; }
+    }
+}

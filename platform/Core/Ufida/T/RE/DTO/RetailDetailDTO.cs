@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.RE.DTO
+{
+    [Serializable]
+    public class RetailDetailDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public decimal? Price { get; set; }
+        public decimal? TaxAmount { get; set; }
+        public decimal? TaxRate { get; set; }
+        public decimal? Quantity { get; set; }
+        public decimal? RetailAmount { get; set; }
+        public decimal? DiscountRate { get; set; }
+        public decimal? Tax { get; set; }
+        public decimal? Amount { get; set; }
+        public object Idperson { get; set; }
+        public string MCServiceFee { get; set; }
+        public string Percentage { get; set; }
+        public decimal? CommissionAmount { get; set; }
+        public object Idinventory { get; set; }
+        public bool IsPresent { get; set; }
+        public object Idunit { get; set; }
+        public decimal? BookingQuantity { get; set; }
+        public decimal? RetailPrice { get; set; }
+        public decimal? MemberPrice { get; set; }
+        public decimal? MemberDiscountRate { get; set; }
+        public decimal? TaxPrice { get; set; }
+        public decimal? BookingAmount { get; set; }
+        public decimal? AccountAmount { get; set; }
+    }
+}

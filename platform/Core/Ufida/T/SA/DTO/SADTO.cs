@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.SA.DTO
+{
+    [Serializable]
+    public class SADTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdMember { get; set; }
+        public MemberDTO Member { get; set; }
+        public DateTime VoucherDate { get; set; }
+    }
+}
