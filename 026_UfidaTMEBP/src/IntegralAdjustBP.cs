@@ -13,6 +13,7 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Interface;
 using Ufida.T.BAP.Base;
+using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.ME.DTO;
 using Ufida.T.DR.Base;

@@ -14,10 +14,12 @@ using Ufida.T.ME.DTO;
 using Ufida.T.BAP.BusinessApplication.Entity;
 using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.BAP.Base;
+using Ufida.T.RE.Interface;
 using Newtonsoft.Json;
 
 namespace Ufida.T.ME.BP

@@ -13,6 +13,8 @@ using Ufida.T.ME.Interface;
 using Ufida.T.PRT.Interface;
 using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.ST.DTO;
+using Ufida.T.ST.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
@@ -29,6 +31,7 @@ using Ufida.T.RE.DTO;
 using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.Dal;
 using Ufida.T.BAP.BusinessApplication.Voucher;
+using Ufida.T.BAP.BusinessApplication.DataAuth;
 
 namespace Ufida.T.ME.BP
 {

@@ -11,6 +11,7 @@ using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.DataStruct.Context;
 
 using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.BAP.Base.Util;
 
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.BE;

@@ -16,6 +16,7 @@ using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.DR.Base;
 using Ufida.T.EAP.DataStruct;
 using System.Collections;
+using Ufida.T.BAP.BusinessApplication.DataAuth;
 
 using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
 using Ufida.T.EAP.Data;

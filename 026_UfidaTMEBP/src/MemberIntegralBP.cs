@@ -12,11 +12,14 @@ using Ufida.T.BAP.Base;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.SM.AccountOption.Interface;
+using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.AA.DR;
 using Ufida.T.DR.Base;
+using Ufida.T.PR.DTO;
+using Ufida.T.PR.Interface;
 using Ufida.T.SA.DTO;
 
 namespace Ufida.T.ME.BP

@@ -18,6 +18,7 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Entity;
 using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
+using Ufida.T.BAP.BusinessApplication.DataAuth;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Data;
@@ -30,9 +31,12 @@ using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.SM.MessageCenter.DTO;
+using Ufida.T.SM.MessageCenter.Interface;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SCM.Base;
+using Ufida.T.ARAP.Interface;
 using UserDTO = Ufida.T.EAP.Privilege.DTO.UserDTO;
 
 namespace Ufida.T.ME.BP

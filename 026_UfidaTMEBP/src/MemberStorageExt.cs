@@ -9,6 +9,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.ME.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// 普通储值业务逻辑
     /// </summary>

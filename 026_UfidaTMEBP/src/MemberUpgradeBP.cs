@@ -15,12 +15,15 @@ using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
+using Ufida.T.ST.Interface;
 using Ufida.T.PRT.Interface;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using Ufida.T.SM.MessageCenter.DTO;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
 
 namespace Ufida.T.ME.BP
 {
@@ -97,7 +100,7 @@ namespace Ufida.T.ME.BP
                 throw new BusinessException("ME_MemberUpgrade_Error_00005");
             }
             Be.UPMemberUpgrade();
-            IList<MemberUpgradeDTO> memberUpgradeDTOlist = Be.UPGetSpecialMemberUpgradeList();
+            IList<MemberUpgradeDTO> memberUpgradeDTOlist = (IList<MemberUpgradeDTO>)Be.UPGetSpecialMemberUpgradeList();
             foreach (MemberUpgradeDTO mdupdto in memberUpgradeDTOlist)
             {
                 if ((!string.IsNullOrEmpty(mdupdto.NewCardCode) && !mdupdto.NewCardCode.Equals(mdupdto.Member.CardCode)) || (!string.IsNullOrEmpty(mdupdto.NewCode) && !mdupdto.NewCode.Equals(mdupdto.Member.Code)))

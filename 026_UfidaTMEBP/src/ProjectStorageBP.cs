@@ -8,6 +8,7 @@ using Ufida.T.ME.DTO;
 using Ufida.T.ME.BE;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.BAP.BusinessApplication.DataAuth;
 using Ufida.T.AA.DTO;
 using System.Text.RegularExpressions;
 using Ufida.T.ME.DTO.MemberMBDTO;
@@ -17,25 +18,31 @@ using Ufida.T.DR.Base;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.Interface;
 using Ufida.T.ME.Interface;
+using Ufida.T.AA.DR.Util;
 using Ufida.T.AA.DR.DTO;
 using System.Diagnostics;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.RE.Interface;
 using Ufida.T.RE.DTO;
 using Ufida.T.SCM.Base;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.AccountOption.Interface;
+using WxPayAPI;
 using System.Security.Cryptography;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Privilege;
+using Ufida.T.PR.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Util;
+using Ufida.T.ARAP.Interface;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.EAP.Interface;
 
 namespace Ufida.T.ME.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
 	public class ProjectStorageBP:BusinessVoucherBpBase<ProjectStorage, ProjectStorageVoucherDTO>
 	{
          IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();

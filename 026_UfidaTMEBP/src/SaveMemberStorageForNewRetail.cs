@@ -12,6 +12,8 @@ using Ufida.T.AA.Interface;
 using Ufida.T.PRT.Interface;
 using Ufida.T.DR.Base;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
+using WxPayAPI;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Util;
 using Ufida.T.EAP.Data;

@@ -9,8 +9,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string BankNoType { get; set; }
-        public string Currency { get; set; }
-        public string Disabled { get; set; }
+        public EnumItem BankNoType { get; set; }
+        public Ufida.T.EAP.Domains.DTO Currency { get; set; }
+        public bool Disabled { get; set; }
     }
 }

@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
     [Serializable]
     public class InventoryClassDTO : Ufida.T.EAP.Domains.DTO
     {
+        public int Depth { get; set; }
         public object Idparent { get; set; }
     }
 }

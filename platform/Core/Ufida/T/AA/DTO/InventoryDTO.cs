@@ -9,10 +9,12 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idunit { get; set; }
+        public decimal? TaxRate { get; set; }
         public bool IsLaborCost { get; set; }
         public object IdinventoryClass { get; set; }
         public bool IsNew { get; set; }
-        public ProductInfoDTO ProductInfo { get; set; }
+        public EnumItem ProductInfo { get; set; }
         public IList<InventoryPriceDTO> InventoryPriceDTOs { get; set; }
         public string Specification { get; set; }
         public string Shorthand { get; set; }

@@ -9,6 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
-        public decimal? TaxRate { get; set; }
+        public EnumItem TaxRate { get; set; }
     }
 }

@@ -9,7 +9,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class ServiceProjectDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdInventory { get; set; }
         public InventoryDTO Inventory { get; set; }
-        public decimal? IsIntegral { get; set; }
+        public bool IsIntegral { get; set; }
     }
 }

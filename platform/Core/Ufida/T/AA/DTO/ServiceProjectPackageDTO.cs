@@ -9,5 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class ServiceProjectPackageDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool IsLimit { get; set; }
     }
 }

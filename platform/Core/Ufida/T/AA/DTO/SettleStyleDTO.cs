@@ -9,6 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class SettleStyleDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string Disabled { get; set; }
+        public bool Disabled { get; set; }
     }
 }

@@ -1,9 +1,9 @@
-using System;
-using System.Collections.Generic;
+using Ufida.T.AA.DTO;
 
 namespace Ufida.T.AA.Interface
 {
     public interface IInventoryClassService
     {
+        InventoryClassDTO FindById(object id);
     }
 }

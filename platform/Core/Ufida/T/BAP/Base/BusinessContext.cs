@@ -5,9 +5,16 @@ namespace Ufida.T.BAP.Base
     /// <summary>The business context of the call: the current user.</summary>
     public class BusinessContext
     {
-        public string AuditProcessTable { get; set; }
         public static BusinessContext Current { get { return new BusinessContext(); } }
 
+        /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
+        public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
+
         public UserInfo UserInfo { get { return TPContext.Current.User; } }
+    }
+
+    public class AuditProcessFlags
+    {
+        public bool this[string voucherTypeCode] { get { return false; } }
     }
 }

@@ -5,13 +5,30 @@ namespace Ufida.T.DR.Base
     /// <summary>Converts a database or text value, giving the default where it is null, empty or not of the type.</summary>
     public static class SafeConvert
     {
-        public static decimal? SafeDecimal(object value, decimal? defaultValue = 0M)
+        public static decimal SafeDecimal(this object value)
+        {
+            return SafeDecimal(value, 0M);
+        }
+
+        public static decimal SafeDecimal(object value, decimal defaultValue)
         {
             decimal d;
             return value != null && decimal.TryParse(value.ToString(), out d) ? d : defaultValue;
         }
 
-        public static int? SafeInt(object value, int? defaultValue = 0)
+        public static decimal? SafeDecimal(object value, decimal? defaultValue)
+        {
+            decimal d;
+            return value != null && decimal.TryParse(value.ToString(), out d) ? d : defaultValue;
+        }
+
+        public static int SafeInt(object value, int defaultValue)
+        {
+            int i;
+            return value != null && int.TryParse(value.ToString(), out i) ? i : defaultValue;
+        }
+
+        public static int? SafeInt(object value, int? defaultValue)
         {
             int i;
             return value != null && int.TryParse(value.ToString(), out i) ? i : defaultValue;
@@ -30,7 +47,13 @@ namespace Ufida.T.DR.Base
             return value == null || value is DBNull ? defaultValue : value.ToString();
         }
 
-        public static DateTime? SafeDateTime(object value, DateTime? defaultValue = null)
+        public static DateTime SafeDateTime(object value, DateTime defaultValue)
+        {
+            DateTime d;
+            return value != null && DateTime.TryParse(value.ToString(), out d) ? d : defaultValue;
+        }
+
+        public static DateTime? SafeDateTime(object value, DateTime? defaultValue)
         {
             DateTime d;
             return value != null && DateTime.TryParse(value.ToString(), out d) ? d : defaultValue;

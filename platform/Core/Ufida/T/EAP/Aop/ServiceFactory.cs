@@ -26,7 +26,13 @@ namespace Ufida.T.EAP.Aop
         }
 
         /// <summary>The bare call the BEs make as an AOP hook (its type argument is lost): nothing to return.</summary>
-        public static object getService() { return null; }
+        public static IServiceObject getService() { return null; }
+
+        /// <summary>Runs the action on a pool thread (the caller's context goes with it).</summary>
+        public static void Async(Action action)
+        {
+            System.Threading.Tasks.Task.Run(action);
+        }
 
         public static T getService<T>()
         {

@@ -16,7 +16,6 @@ namespace Ufida.T.EAP.Dal
     /// </summary>
     public class DBSession : IDisposable
     {
-        public string Conn { get; set; }
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
         private DbConnection connection;
         private DbTransaction transaction;
@@ -28,6 +27,9 @@ namespace Ufida.T.EAP.Dal
         }
 
         public string DsName { get; private set; }
+
+        /// <summary>The session's connection (its statements run on it until the session ends).</summary>
+        public DbConnection Conn { get { return connection ?? (connection = SqlStandIn.Open(DsName)); } }
 
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
@@ -131,6 +133,11 @@ namespace Ufida.T.EAP.Dal
         public int execute(string sql, params IDataParameter[] parameters)
         {
             return executeNonQuery(sql, parameters);
+        }
+
+        public object executeScalar(string sql)
+        {
+            return findValue(sql);
         }
 
         public int executeScalar(string sql, bool isProcedure)

@@ -41,5 +41,12 @@ namespace Ufida.T.EAP.Data
         {
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
+
+        /// <summary>Row index as a DTO of the type of dto (null past the last row).</summary>
+        public DTO getDTO(DTO dto, int index)
+        {
+            IList list = getDTOs(dto);
+            return index < list.Count ? (DTO)list[index] : null;
+        }
     }
 }

@@ -36,6 +36,9 @@ namespace Ufida.T.EAP.ErrorInfo
 
         public System.Collections.Generic.List<string> Variables { get; set; }
 
+        /// <summary>The message of the error code, filled with its variables.</summary>
+        public string GetResourceValue() { return Message; }
+
         private static string Text(string errorCode, object[] variables)
         {
             string text = ResourceHelper.GetResourceValue("ErrorInfo", errorCode);

@@ -1,9 +1,11 @@
-using System;
-using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
 {
     public interface IEnumService
     {
+        EnumItem getEnumItem(string id);
+        EnumItem getEnumValue(string enumType, string code);
+        EnumItem GetEnumItembyCode(string enumType, string code);
     }
 }

@@ -10,8 +10,8 @@ namespace Ufida.T.ME.DTO
     public class ForcastWarningQuery : Ufida.T.EAP.Domains.DTO
     {
         public string SearchPlanInfoForMessage { get; set; }
-        public string OnlyGetRecordCount { get; set; }
-        public string RecordEntity { get; set; }
+        public bool OnlyGetRecordCount { get; set; }
+        public DataRecordEntity RecordEntity { get; set; }
         public string OrderByFields { get; set; }
     }
 }

@@ -9,6 +9,6 @@ namespace Ufida.T.ME.DTO
         public bool HasRecord { get; set; }
         public int RecordCount { get; set; }
         public Ufida.T.EAP.Data.UFTable RecordData { get; set; }
-        public string RecordEntity { get; set; }
+        public DataRecordEntity RecordEntity { get; set; }
     }
 }

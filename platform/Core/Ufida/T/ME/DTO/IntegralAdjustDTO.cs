@@ -14,6 +14,6 @@ namespace Ufida.T.ME.DTO
         public DateTime? AdjustDate { get; set; }
         public MemberDTO Member { get; set; }
         public object Idmember { get; set; }
-        public string AdjustReasonID { get; set; }
+        public Ufida.T.EAP.Domains.DTO AdjustReasonID { get; set; }
     }
 }

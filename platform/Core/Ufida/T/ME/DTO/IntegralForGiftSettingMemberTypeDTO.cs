@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {

@@ -10,12 +10,12 @@ namespace Ufida.T.ME.DTO
     public class IntegralForStorageDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal BalanceIntegralBefore { get; set; }
-        public string BalanceStorageBefore { get; set; }
+        public decimal BalanceStorageBefore { get; set; }
         public decimal BalanceInteForStorageBefore { get; set; }
         public decimal? ForStorageIntegral { get; set; }
         public decimal? ForStorageAmount { get; set; }
         public decimal? BalanceIntegralAfter { get; set; }
-        public string BalanceStorageAfter { get; set; }
+        public decimal? BalanceStorageAfter { get; set; }
         public decimal? BalanceInteForStorageAfter { get; set; }
         public MemberDTO Member { get; set; }
         public object Idmember { get; set; }

@@ -29,12 +29,12 @@ namespace Ufida.T.ME.DTO
         public string AuditedTime { get; set; }
         public object IdIntegralMember { get; set; }
         public object Idmember { get; set; }
-        public string MakerId { get; set; }
+        public object MakerId { get; set; }
         public StoreDTO Store { get; set; }
         public string CardCode { get; set; }
         public MemberDTO Member { get; set; }
-        public List<MemberStorageDetailDTO> StorageDetails { get; set; }
-        public List<MemberStorageMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; }
+        public IList<MemberStorageDetailDTO> StorageDetails { get; set; }
+        public IList<MemberStorageMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; }
         public MemberDTO IntegralMember { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public object IdmarketingOrgan { get; set; }

@@ -23,7 +23,7 @@ namespace Ufida.T.ME.DTO
         public object IdmemberTypeBefore { get; set; }
         public MemberTypeDTO MemberTypeBefore { get; set; }
         public object IdmemberStorageDTO { get; set; }
-        public string MemberType { get; set; }
+        public MemberTypeDTO MemberType { get; set; }
         public MemberDTO Member { get; set; }
     }
 }

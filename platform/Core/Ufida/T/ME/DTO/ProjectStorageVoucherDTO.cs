@@ -16,12 +16,12 @@ namespace Ufida.T.ME.DTO
         public object IdStore { get; set; }
         public StoreDTO Store { get; set; }
         public decimal? StorageAmount { get; set; }
-        public string ServiceClass { get; set; }
+        public ServiceProjectPackageDTO ServiceClass { get; set; }
         public object IdServiceClass { get; set; }
-        public DateTime? ExpirationDate { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public DateTime? EffectiveDate { get; set; }
         public object IdMember { get; set; }
-        public string MakerId { get; set; }
+        public object MakerId { get; set; }
         public string Maker { get; set; }
         public string DayVoucherCode { get; set; }
         public object Idcustomer { get; set; }
@@ -33,7 +33,7 @@ namespace Ufida.T.ME.DTO
         public DateTime VoucherDate { get; set; }
         public decimal? Points { get; set; }
         public DateTime? AuditedDate { get; set; }
-        public List<ProjectStorageVoucherMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; }
+        public IList<ProjectStorageVoucherMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public object IdMarketingOrgan { get; set; }
         public List<ProjectStorageVoucherProjectDetailDTO> Details { get; set; }

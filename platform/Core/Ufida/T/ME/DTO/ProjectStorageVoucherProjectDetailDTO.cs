@@ -19,7 +19,7 @@ namespace Ufida.T.ME.DTO
         public decimal? CommissionAmount { get; set; }
         public object IdProjectStorageVoucherDTO { get; set; }
         public object IdServiceProject { get; set; }
-        public string ServiceProject { get; set; }
+        public ServiceProjectDTO ServiceProject { get; set; }
         public PersonDTO Person { get; set; }
         public bool IsPresent { get; set; }
     }

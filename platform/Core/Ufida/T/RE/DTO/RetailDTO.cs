@@ -9,7 +9,7 @@ namespace Ufida.T.RE.DTO
     [Serializable]
     public class RetailDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string UserId { get; set; }
+        public object UserId { get; set; }
         public string UserName { get; set; }
         public List<RetailDetailDTO> RetailDetails { get; set; }
         public object Idstore { get; set; }
@@ -17,19 +17,19 @@ namespace Ufida.T.RE.DTO
         public string POSCode { get; set; }
         public string POSName { get; set; }
         public object IdmarketingOrgan { get; set; }
-        public string DistributionMode { get; set; }
+        public EnumItem DistributionMode { get; set; }
         public EnumItem DataSource { get; set; }
-        public string DeliveryStatus { get; set; }
+        public EnumItem DeliveryStatus { get; set; }
         public DateTime? DeliveryDate { get; set; }
-        public string ReceiveStatus { get; set; }
+        public EnumItem ReceiveStatus { get; set; }
         public object IdbusiType { get; set; }
         public DateTime VoucherDate { get; set; }
         public string UserCode { get; set; }
-        public string Shift { get; set; }
+        public EnumItem Shift { get; set; }
         public string AuditedTime { get; set; }
         public object Idmember { get; set; }
         public MemberDTO Member { get; set; }
-        public string IDMemberType { get; set; }
+        public object IDMemberType { get; set; }
         public string IsNotlimited { get; set; }
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.RE.DTO
 {
@@ -16,7 +19,7 @@ namespace Ufida.T.RE.DTO
         public decimal? Amount { get; set; }
         public object Idperson { get; set; }
         public string MCServiceFee { get; set; }
-        public string Percentage { get; set; }
+        public decimal? Percentage { get; set; }
         public decimal? CommissionAmount { get; set; }
         public object Idinventory { get; set; }
         public bool IsPresent { get; set; }

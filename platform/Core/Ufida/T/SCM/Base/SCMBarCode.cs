@@ -23,6 +23,8 @@ namespace Ufida.T.SCM.Base
     /// <summary>The user-defined fields of a voucher or the inventory, as select-field text: none are defined here.</summary>
     public static class SCMUserDefineField
     {
+        public static string GetUserDefineFields(string voucherName, string dtoName, string alias, string separator, UserDefineFieldsEnum kind, bool withFreeItem, bool withUserDefine) { return ""; }
+
         public static string GetInventoryUserDefineFields(string alias, string separator, bool withFreeItem, bool withUserDefine) { return ""; }
     }
 }

@@ -9,10 +9,11 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class MemberDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? BalanceStorageDiscount { get; set; }
         public string Mobilephone { get; set; }
-        public string MemberType { get; set; }
-        public string Uid { get; set; }
-        public decimal BalanceStorageDecimal { get; set; }
+        public MemberTypeDTO MemberType { get; set; }
+        public int Uid { get; set; }
+        public decimal? BalanceStorageDecimal { get; set; }
         public decimal? BalanceInteForStorage { get; set; }
         public object IdmemberType { get; set; }
         public DateTime? BirthDate { get; set; }

@@ -19,7 +19,7 @@ namespace Ufida.T.AA.DR.DTO
         public object IdmarketingOrgan { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public string IntegralChangeReason { get; set; }
-        public string AdjustReasonID { get; set; }
+        public Ufida.T.EAP.Domains.DTO AdjustReasonID { get; set; }
         public string VoucherCode { get; set; }
     }
 }

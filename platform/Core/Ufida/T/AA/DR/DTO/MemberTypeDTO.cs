@@ -9,17 +9,18 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class MemberTypeDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? BottomAmount { get; set; }
         public string Length { get; set; }
         public IList<Ufida.T.ME.DTO.IntegralForStorageRuleDTO> IntegralForStorageRuleDetails { get; set; }
         public decimal? GeneraIIntegral { get; set; }
         public decimal? GeneralAmount { get; set; }
         public decimal? NewproIntegral { get; set; }
         public decimal? NewproAmount { get; set; }
-        public decimal? IsIntegral { get; set; }
-        public decimal? OnlyInitPriceIntegral { get; set; }
-        public string IntegralDetails { get; set; }
+        public bool IsIntegral { get; set; }
+        public bool OnlyInitPriceIntegral { get; set; }
+        public List<IntegralDTO> IntegralDetails { get; set; }
         public EnumItem IntegralType { get; set; }
-        public string WeekDayInteMulti { get; set; }
+        public decimal? WeekDayInteMulti { get; set; }
         public bool IsMonday { get; set; }
         public bool IsTuesday { get; set; }
         public bool IsWednesday { get; set; }
@@ -27,10 +28,10 @@ namespace Ufida.T.AA.DR.DTO
         public bool IsFriday { get; set; }
         public bool IsSaturday { get; set; }
         public bool IsSunday { get; set; }
-        public string MemberBirthdayInteMulti { get; set; }
+        public decimal? MemberBirthdayInteMulti { get; set; }
         public EnumItem MemberBirthdayType { get; set; }
-        public List<Ufida.T.EAP.Domains.DTO> IntegralDoubleDetails { get; set; }
-        public List<Ufida.T.EAP.Domains.DTO> StorageRuleDetails { get; set; }
-        public decimal? IsStorage { get; set; }
+        public List<IntegralDoubleDetailDTO> IntegralDoubleDetails { get; set; }
+        public List<StorageRuleDetailDTO> StorageRuleDetails { get; set; }
+        public bool IsStorage { get; set; }
     }
 }

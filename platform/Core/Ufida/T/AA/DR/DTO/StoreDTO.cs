@@ -12,7 +12,7 @@ namespace Ufida.T.AA.DR.DTO
         public object IdmarketingOrgan { get; set; }
         public PartnerDTO Customer { get; set; }
         public WarehouseDTO Warehouse { get; set; }
-        public List<Ufida.T.EAP.Domains.DTO> StorageSettleStyleDetails { get; set; }
-        public string Disabled { get; set; }
+        public List<StorageSettleStyleDetailDTO> StorageSettleStyleDetails { get; set; }
+        public bool Disabled { get; set; }
     }
 }

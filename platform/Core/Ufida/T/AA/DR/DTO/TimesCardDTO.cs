@@ -1,17 +1,20 @@
 using System;
 using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
     [Serializable]
     public class TimesCardDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string BalanceTimes { get; set; }
-        public DateTime? ExpirationDate { get; set; }
+        public decimal? BalanceTimes { get; set; }
+        public DateTime ExpirationDate { get; set; }
         public decimal? BalanceAmount { get; set; }
         public decimal? ProjectAmount { get; set; }
-        public string BuyTimes { get; set; }
-        public string UsedTimes { get; set; }
+        public decimal? BuyTimes { get; set; }
+        public decimal? UsedTimes { get; set; }
         public decimal? UsedAmount { get; set; }
     }
 }

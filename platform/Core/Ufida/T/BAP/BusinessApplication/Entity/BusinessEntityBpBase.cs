@@ -1,4 +1,5 @@
 using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.BAP.BusinessApplication.Entity
@@ -21,6 +22,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected BE Be { get { return be ?? (be = new BE()); } }
 
+        protected UserInfo UserInfo { get { return TPContext.Current.User; } }
+
         /// <summary>A new DTO (status New) for the card.</summary>
         public virtual T GetInstance(object args)
         {
@@ -34,6 +37,11 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual void Delete(T dto) { Be.Delete(dto); }
 
         public virtual T FindById(object id) { return Be.FindById(id); }
+
+        public virtual T FindByIdNoAuth(object id) { return Be.FindByIdNoAuth(id); }
+
+        /// <summary>Whether the user may see the row (no data permission is set up here: yes).</summary>
+        protected bool IsAuthById(object id) { return true; }
 
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
@@ -72,7 +73,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual IList FindList(string selectedFields, string whereOql)
         {
-            return Persister.Search(new T(), new OqlCommand(selectedFields, whereOql) { StandardLevel = 2 });
+            return Persister.Search(new T(), new OqlCommand(selectedFields, whereOql) { StandardLevel = 2 }).Cast<T>().ToList();
         }
 
         protected object FindValue(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }

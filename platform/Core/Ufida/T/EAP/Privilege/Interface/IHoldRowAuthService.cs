@@ -6,5 +6,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
         string GetRowAuthSqlByName(string userID, string archivesName);
+        string GetRowAuth(string userID, string archivesID);
+        string GetDataAuth(string userID, string fields);
     }
 }

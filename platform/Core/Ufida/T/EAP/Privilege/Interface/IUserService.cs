@@ -3,6 +3,6 @@ namespace Ufida.T.EAP.Privilege.Interface
 {
     public interface IUserService
     {
-        Ufida.T.EAP.Domains.DTO GetCurrentUser();
+        Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 }

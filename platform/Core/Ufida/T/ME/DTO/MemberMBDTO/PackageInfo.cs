@@ -9,7 +9,8 @@ namespace Ufida.T.ME.DTO.MemberMBDTO
     [Serializable]
     public class PackageInfo : Ufida.T.EAP.Domains.DTO
     {
-        public string ProjectInfo { get; set; }
+        public bool PackageIsLimit { get; set; }
+        public List<ProjectInfo> ProjectInfo { get; set; }
         public string PackageName { get; set; }
         public string PackageCode { get; set; }
     }

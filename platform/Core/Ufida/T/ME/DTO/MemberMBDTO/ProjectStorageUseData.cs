@@ -10,7 +10,7 @@ namespace Ufida.T.ME.DTO.MemberMBDTO
     public class ProjectStorageUseData : Ufida.T.EAP.Domains.DTO
     {
         public object IdMember { get; set; }
-        public string PackageInfo { get; set; }
+        public List<PackageInfo> PackageInfo { get; set; }
         public object IdStore { get; set; }
         public string PosCode { get; set; }
     }

@@ -4,11 +4,10 @@ namespace Ufida.T.SM.AccountInfo.DTO
 {
     /// <summary>One account option (a row of eap_accInformation).</summary>
     [Serializable]
-    public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
+    public class AccInformationDTO : Ufida.T.SM.DTO.AccountOptionDTO
     {
         public object idEnablePeriod { get; set; }
         public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
         public string SysId { get; set; }
-        public string Value { get; set; }
     }
 }

@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Aop
+{
+    public interface IServiceObject
+    {
+    }
+}

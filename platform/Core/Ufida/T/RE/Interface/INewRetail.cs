@@ -1,0 +1,9 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.RE.Interface
+{
+    public interface INewRetail
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace Ufida.T.SM.MessageCenter.DTO
+{
+    public enum SendState { Add, Pass, Additive }
+}
