@@ -7,6 +7,6 @@ namespace Ufida.T.EAP.QueryExt.DTO
     {
         public List<SearchPlanItem> Items { get; } = new List<SearchPlanItem>();
         
-        public SearchPlanItem this[string name] { get { return Items.Find(i => i.Name == name); } }
+        public SearchPlanItem this[string name] { get { return Items.Find(i => i.SearchItem != null && Equals(i.SearchItem.FieldName, name)); } }
     }
 }

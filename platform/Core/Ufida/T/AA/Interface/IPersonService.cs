@@ -1,9 +1,0 @@
-using System;
-using System.Collections.Generic;
-
-namespace Ufida.T.AA.Interface
-{
-    public interface IPersonService
-    {
-    }
-}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Privilege.DTO
+{
+    /// <summary>用户（EAP_User）</summary>
+    [Serializable]
+    public class UserDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string CloudUserId { get; set; }
+        public string PersonName { get; set; }
+        public string PersionName { get; set; }
+        public string Mobile { get; set; }
+        public string Email { get; set; }
+        public object IdPerson { get; set; }
+        public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
+    }
+}
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    using Ufida.T.EAP.Privilege.DTO;
+
+    public interface IUserService
+    {
+        UserDTO FindById(object id);
+        IList<UserDTO> FindList(string where);
+        IList<UserDTO> FindListWithPersonInfo(string where);
+        Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
+    }
+
+    public interface IMenuService { }
+
+    public interface IHoldRowAuthService
+    {
+        bool IsHasDocUnAuditByMaker(string userId);
+        bool IsHasVoucherUnAuditByMaker(string userId);
+        IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
+        string GetRowAuthSqlByName(string userID, string archivesName);
+        string GetRowAuth(string userID, string archivesID);
+        string GetDataAuth(string userID, string fields);
+    }
+}
