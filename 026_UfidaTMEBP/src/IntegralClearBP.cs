@@ -16,7 +16,6 @@ using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
-using Ufida.T.EAP.Domains.Expression;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.BAP.Base;

@@ -28,6 +28,9 @@ namespace Ufida.T.EAP.Dal
 
         public string DsName { get; private set; }
 
+        /// <summary>The session's connection (its statements run on it until the session ends).</summary>
+        public DbConnection Conn { get { return connection ?? (connection = SqlStandIn.Open(DsName)); } }
+
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
 

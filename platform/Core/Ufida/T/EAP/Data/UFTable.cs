@@ -28,6 +28,8 @@ namespace Ufida.T.EAP.Data
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
         public DataRow NewRow() { return DataTable.NewRow(); }
 
         public void Clear() { DataTable.Clear(); }
@@ -38,6 +40,13 @@ namespace Ufida.T.EAP.Data
         public IList getDTOs(DTO dto, int level = 0)
         {
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
+        }
+
+        /// <summary>Row index as a DTO of the type of dto (null past the last row).</summary>
+        public DTO getDTO(DTO dto, int index)
+        {
+            IList list = getDTOs(dto);
+            return index < list.Count ? (DTO)list[index] : null;
         }
     }
 }

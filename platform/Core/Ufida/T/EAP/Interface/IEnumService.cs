@@ -5,5 +5,7 @@ namespace Ufida.T.EAP.Interface
     public interface IEnumService
     {
         EnumItem getEnumItem(string id);
+        EnumItem getEnumValue(string enumType, string code);
+        EnumItem GetEnumItembyCode(string enumType, string code);
     }
 }

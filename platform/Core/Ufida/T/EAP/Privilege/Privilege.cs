@@ -14,6 +14,8 @@ namespace Ufida.T.EAP.Privilege.DTO
         public string Email { get; set; }
         public object IdPerson { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
     }
 }
 
@@ -26,6 +28,7 @@ namespace Ufida.T.EAP.Privilege.Interface
         UserDTO FindById(object id);
         IList<UserDTO> FindList(string where);
         IList<UserDTO> FindListWithPersonInfo(string where);
+        Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 
     public interface IMenuService { }
@@ -34,5 +37,9 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);
+        IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
+        string GetRowAuthSqlByName(string userID, string archivesName);
+        string GetRowAuth(string userID, string archivesID);
+        string GetDataAuth(string userID, string fields);
     }
 }

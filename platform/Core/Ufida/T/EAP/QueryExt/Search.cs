@@ -15,6 +15,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchPlanItem
     {
         public SearchItem SearchItem { get; set; }
+        public string BeginValue { get; set; }
+        public string EndValue { get; set; }
     }
 
     [Serializable]
@@ -32,5 +34,8 @@ namespace Ufida.T.EAP.QueryExt.Interface
     public interface ISearchService
     {
         SearchPlanInfo GetSearchPlanInfoByID(string planID);
+        string GetCurrentSearchPlanSQLWhere(string planName, SearchStyle style);
+        SearchPlanDTO GetCurrentSearchPlan(string planName, SearchStyle style);
+        string GetSearchPlanSQLWhere(object searchPlan);
     }
 }

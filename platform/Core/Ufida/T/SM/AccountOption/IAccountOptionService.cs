@@ -6,5 +6,6 @@ namespace Ufida.T.SM.AccountOption.Interface
     public interface IAccountOptionService
     {
         AccInformationDTO GetAccountInfo(string name);
+        AccInformationDTO GetAccountInfo(string sysId, string name);
     }
 }

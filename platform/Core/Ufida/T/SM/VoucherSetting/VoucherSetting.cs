@@ -25,5 +25,9 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         bool IsNeedWorkFlow(string code);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
+        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        VoucherTypeDTO GetCodeRule(string voucherTypeCode);
     }
 }
