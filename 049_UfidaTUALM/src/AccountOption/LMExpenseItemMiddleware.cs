@@ -1,4 +1,4 @@
-using Ufida.T.BAP.Base.AccountOption;
+﻿using Ufida.T.BAP.Base.AccountOption;
 using Ufida.T.SM.DTO;
 using Ufida.T.AA.FI.DTO;
 using Ufida.T.AA.FI.Interface;
@@ -16,6 +16,10 @@ namespace Ufida.T.UA.LM.AccountOption
         /// constructor.
         /// </summary>
         public LMExpenseItemMiddleware()
+        {
+        }
+
+        public void Invork(GetAccMiddlewareContext ctx)
         {
         }
     }

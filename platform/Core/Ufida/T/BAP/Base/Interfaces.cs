@@ -1,7 +1,7 @@
 namespace Ufida.T.BAP.Base.SM.Interface
 {
     /// <summary>账套选项（功能启用）的数据状态</summary>
-    public enum DataStatus { EnableFunction, NoChange, Modify }
+    public enum DataStatus { EnableFunction, NoChange, Modify, AccountEnabled, Add, Added, AfterConn, BeforeModify, Close, DataInDB, Del, Deleted, Edit, Inner, InsertOrUpdateOrDeleteNormal, MigrationData, Modified, NoSet, NoUse, Notcustom, Remove, UI_ReadOnly, UnSetAble, Validate }
 }
 
 namespace Ufida.T.BAP.Base.AuditProcess.Interface

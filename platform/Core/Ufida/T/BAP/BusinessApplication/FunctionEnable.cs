@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Ufida.T.BAP.Base.SM.Interface;
-using Ufida.T.BAP.BusinessApplication.Runtime;
-using Ufida.T.EAP.Dal;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
 using Ufida.T.SM.AccountInfo.DTO;
 
 namespace Ufida.T.BAP.BusinessApplication.FunctionEnable
@@ -19,28 +18,13 @@ namespace Ufida.T.BAP.BusinessApplication.FunctionEnable
         }
     }
 
-    /// <summary>启用或停用一项功能：每个功能启用操作 Operate，再把它们交来的语句在当前账套库的一个事务里执行</summary>
+    /// <summary>启用或停用一项功能：先校验，再由绑定到这项功能（按名）的操作处理（见 AccountOptionDispatcher）</summary>
     public static class FunctionEnableDispatcher
     {
         public static void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
         {
-            List<string> sqls = new List<string>();
-            foreach (AbstractFunctionEnableOperator o in Plugins.Of<AbstractFunctionEnableOperator>())
-            {
-                o.Operate(accountInfoDTO, dataStatus);
-                sqls.AddRange(o.OptionOperatorSqls);
-            }
-            DBSession session = DBSessionFactory.getDBSession();
-            session.beginTransaction();
-            try
-            {
-                foreach (string sql in sqls) session.executeNonQuery(sql);
-                session.commit();
-            }
-            finally
-            {
-                session.close();
-            }
+            AccountOptionDispatcher.Validate(accountInfoDTO, dataStatus);
+            AccountOptionDispatcher.Operate(accountInfoDTO, dataStatus);
         }
     }
 }

@@ -24,6 +24,16 @@ namespace Ufida.T.EAP.Interface
             return getEnumValue(enumType, code);
         }
 
+        public EnumItem[] getEnumValuesByName(string enumType) { return getEnumValuesByName(enumType, null, 0); }
+
+        public EnumItem[] getEnumValuesByName(string enumType, string where, int top)
+        {
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where enumType=@p0" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new SqlParameter("@p0", enumType));
+            EnumItem[] items = new EnumItem[table.Rows.Count];
+            for (int i = 0; i < items.Length; i++) items[i] = new EnumItem { Id = Convert.ToString(table.Rows[i]["id"]), Code = Convert.ToString(table.Rows[i]["code"]), Name = Convert.ToString(table.Rows[i]["name"]) };
+            return items;
+        }
+
         private static EnumItem Find(string where, params string[] values)
         {
             SqlParameter[] ps = new SqlParameter[values.Length];

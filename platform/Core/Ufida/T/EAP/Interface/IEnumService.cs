@@ -7,5 +7,7 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumItem(string id);
         EnumItem getEnumValue(string enumType, string code);
         EnumItem GetEnumItembyCode(string enumType, string code);
+        EnumItem[] getEnumValuesByName(string enumType);
+        EnumItem[] getEnumValuesByName(string enumType, string where, int top);
     }
 }

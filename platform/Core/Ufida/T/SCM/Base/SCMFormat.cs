@@ -30,6 +30,9 @@ namespace Ufida.T.SCM.Base
             string value = GetAccValue(sysId, name);
             return value == "1" || "true".Equals(value, StringComparison.OrdinalIgnoreCase);
         }
+
+        public static bool IsMarkDeliveryInUse { get { return GetBoolAccValue("LM", "IsMarkDeliveryInUse"); } }
+        public static bool IsUseTransportDistribution { get { return GetBoolAccValue("LM", "UseTransportDistribution"); } }
     }
 
     public enum UserDefineFieldsEnum { Insert, Select }

@@ -1,13 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Ufida.T.BAP.Base.AccountOption;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.BusinessApplication.Runtime;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.AccountOption.Interface;
+using Ufida.T.SM.DTO;
+using Ufida.T.SM.FunctionEnableSetting.Interface;
 
 namespace Ufida.T.SM.AccountOption
 {
-    /// <summary>Reads an account option from eap_accInformation of the current account (Value null when it is not set).</summary>
-    public class AccountOptionService : IAccountOptionService, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
+    /// <summary>
+    /// Account options of the current account (eap_accInformation; Value null when not set). A change runs the validators bound to the
+    /// option (BeforeModify; a refusal throws), writes the value, then runs its operators (Modify): see AccountOptionDispatcher.
+    /// </summary>
+    public class AccountOptionService : IAccountOptionService, IFunctionEnable, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
     {
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
@@ -18,5 +31,42 @@ namespace Ufida.T.SM.AccountOption
         public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfo(null, name); }
 
         object Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+
+        public bool Update(AccInformationDTO accInfo)
+        {
+            AccountOptionDispatcher.Validate(accInfo, DataStatus.BeforeModify);
+            DBSession session = DBSessionFactory.getDBSession();
+            if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name)) == 0)
+                session.executeNonQuery("insert into eap_accInformation(name,value) values(@name,@value)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name));
+            AccountOptionDispatcher.Operate(accInfo, DataStatus.Modify);
+            return true;
+        }
+
+        /// <summary>选项页保存：值改变了的选项逐项 Update</summary>
+        public AccInformationUpdateResult Update(List<AccInformationView> views)
+        {
+            var result = new AccInformationUpdateResult();
+            foreach (AccInformationView view in views.Where(v => GetAccountInfo(v.Name).Value != v.Value))
+            {
+                var accInfo = new AccInformationDTO { Name = view.Name, Value = view.Value };
+                Update(accInfo);
+                result.UpdatedAccInfos.Add(accInfo);
+            }
+            result.Success = true;
+            return result;
+        }
+
+        /// <summary>选项页的中间件：类名为 [模块前缀（大写）] + 选项名 [+ HasRecord] [+ Middleware] 的 IGetAccMiddleware</summary>
+        public Action<GetAccMiddlewareContext> GetMiddlewareInvork(string name)
+        {
+            IGetAccMiddleware m = Plugins.Of<IGetAccMiddleware>().FirstOrDefault(p => Regex.IsMatch(p.GetType().Name, "^[A-Z]*" + Regex.Escape(name) + "(HasRecord)?(Middleware)?$"));
+            return m == null ? null : (Action<GetAccMiddlewareContext>)m.Invork;
+        }
+    }
+
+    public class AccInformationUpdateResult
+    {
+        public bool Success { get; set; }
+        public List<AccInformationDTO> UpdatedAccInfos { get; set; } = new List<AccInformationDTO>();
     }
 }

@@ -7,5 +7,8 @@ namespace Ufida.T.SM.AccountOption.Interface
     {
         AccInformationDTO GetAccountInfo(string name);
         AccInformationDTO GetAccountInfo(string sysId, string name);
+        bool Update(AccInformationDTO accInfo);
+        AccInformationUpdateResult Update(System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> views);
+        System.Action<Ufida.T.SM.DTO.GetAccMiddlewareContext> GetMiddlewareInvork(string name);
     }
 }

@@ -2,6 +2,6 @@ namespace Ufida.T.SM.FunctionEnableSetting.Interface
 {
     public interface IFunctionEnable
     {
-        object GetAccountInfo(string sysId, string functionCode);
+        Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string sysId, string functionCode);
     }
 }

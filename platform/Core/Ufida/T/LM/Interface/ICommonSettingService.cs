@@ -1,0 +1,8 @@
+namespace Ufida.T.LM.Interface
+{
+    public interface ICommonSettingService
+    {
+        void LMAutoPosition(bool autoPosition);
+        void SyncDriverSet();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Ufida.T.LM.Interface
+{
+    public interface IDeliverTool
+    {
+        int FindMarkDeliverySourceVoucherCount();
+    }
+}

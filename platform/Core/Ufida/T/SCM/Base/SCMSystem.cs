@@ -1,0 +1,33 @@
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
+using Ufida.T.EAP.Logging;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.SM.VoucherSetting.Interface;
+
+namespace Ufida.T.SCM.Base
+{
+    /// <summary>Stand-in: the edition/demo questions of the supply chain. The demo of transport distribution counts as over (not bought) unless a test sets DemoOver.</summary>
+    public static class SCMSystem
+    {
+        public static bool DemoOver = true;
+
+        public static bool CheckIsDemoOverForTransportDistribution() { return DemoOver; }
+    }
+
+    /// <summary>Stand-in: function rights of the current user; none is granted here (refused).</summary>
+    public static class SCMAuth
+    {
+        public static bool HaveFucAuth(string code, string operation) { return false; }
+    }
+
+    public static class SCMLog
+    {
+        public static void WriteLog(string name, bool isError, string message) { LogManager.GetLogger("SCM").Info(name + ": " + message); }
+    }
+
+    public static class SCMVoucherType
+    {
+        public static VoucherTypeDTO GetVoucherType(string code) { return ServiceFactory.getService<IVoucherTypeService>().FindByCode(code); }
+    }
+}
