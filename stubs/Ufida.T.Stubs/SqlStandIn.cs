@@ -90,6 +90,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
