@@ -1,14 +1,16 @@
 using Ufida.T.BAP.Base.AuditProcess.Interface;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
 using Ufida.T.BAP.BusinessApplication.Runtime;
 using Ufida.T.SM.VoucherSetting.DTO;
 
 namespace Ufida.T.BAP.BusinessApplication.AuditProcess
 {
-    /// <summary>单据类型审核设置改变后的处理</summary>
-    public abstract class AbstractAuditProcessor
+    /// <summary>单据类型审核设置改变后的处理：登记的元数据按是否需要审核应用</summary>
+    public abstract class AbstractAuditProcessor : BaseOperator
     {
         public virtual void Operate(VoucherTypeDTO voucherTypeDto, DataStatus dataStatus)
         {
+            Apply(voucherTypeDto != null && voucherTypeDto.IsNeedAudit);
         }
 
         public virtual bool Validate(VoucherTypeDTO voucherTypeDto, DataStatus dataStatus)

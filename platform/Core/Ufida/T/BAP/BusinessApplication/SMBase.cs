@@ -11,9 +11,19 @@ namespace Ufida.T.BAP.BusinessApplication.SMBase
         /// <summary>被清空的账套的数据源</summary>
         public string TargetAccountDB { get; set; }
 
-        public virtual bool AfterClearOperator(List<EnumItem> enumItemList)
+        public virtual bool PreClearOperator()
         {
             return true;
+        }
+
+        public virtual bool AfterClearOperator()
+        {
+            return true;
+        }
+
+        public virtual bool AfterClearOperator(List<EnumItem> enumItemList)
+        {
+            return AfterClearOperator();
         }
     }
 

@@ -40,7 +40,8 @@ namespace Ufida.T.BAP.BusinessApplication.CarryForward
         }
 
         protected virtual IList<string> GetNonCarryForwardIdsBySelf() { return new List<string>(); }
-        protected abstract void SetNonCarryForwardState(IList<string> nonCarryForwardIds);
+        protected virtual IList<string> GetNonCarryForwardIdsByUp(IList<string> upVoucherIds, int idSourceVoucherType) { return new List<string>(); }
+        protected virtual void SetNonCarryForwardState(IList<string> nonCarryForwardIds) { }
 
         public virtual void SetState()
         {
