@@ -18,6 +18,9 @@ namespace Ufida.T.Stubs
         /// <summary>Where the calls are written; the platform points it at its log.</summary>
         public static Action<string> Log = s => System.Diagnostics.Trace.WriteLine(s);
 
+        /// <summary>The platform's "refused" error: a void purchase check (Handle...BuyInfo...) throws it (not bought).</summary>
+        public static Func<string, Exception> Refused;
+
         // A bool question whose name says "expired / over the limit" answers true; every other
         // licence question (bought, can create, authorised...) answers the empty value: false, 0, null.
         private static readonly string[] RefusedWhenTrue = { "Excessive", "Exprise", "Expire", "Overdue", "OverLimit", "Exceed" };
@@ -47,6 +50,8 @@ namespace Ufida.T.Stubs
             }
             Log(string.Format("stand-in {0}.{1}({2})", serviceType.FullName, method.Name,
                 string.Join(", ", (call.Args ?? new object[0]).Select(a => a == null ? "null" : a.ToString()))));
+            if (method.ReturnType == typeof(void) && method.Name.Contains("BuyInfo") && Refused != null)
+                return new ReturnMessage(Refused(method.Name), call);
             ParameterInfo[] ps = method.GetParameters();
             object[] outArgs = new object[ps.Length];
             for (int i = 0; i < ps.Length; i++)

@@ -68,6 +68,8 @@ namespace Ufida.T.Tests.WF
         public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 1; return FindByCode(Biz); }
         public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
         public bool IsCreditControl(string code) { return false; }
+        bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
+        void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
         public void SetIsCreditControl(string code, bool value) { }
         string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
         void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }

@@ -12,7 +12,7 @@ namespace Ufida.T.UA.AA.DR.SM
         /// <param name="common"></param>
         /// <param name="para"></param>
         /// <returns></returns>
-        public static IList<object> SMUtil(string common, object para){
+        public static IList<object> SMUtil(string common, object para = null){
 
             IList<object> list = new List<object>();
 

@@ -6,6 +6,7 @@ using Ufida.T.SM.PeriodSetting.DTO;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
 using Ufida.T.BAP.BusinessApplication.CarryForward;
 using System.Data;
 namespace Ufida.T.UA.AA.DR.SM.CarryForward

@@ -24,6 +24,7 @@ namespace Ufida.T.AA.DTO
         public WarehouseDTO Warehouse { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public decimal? Expired { get; set; }
+        public UnitDTO UnitByRetail { get; set; }
         public DateTime MadeRecordDate { get; set; }
     }
 }

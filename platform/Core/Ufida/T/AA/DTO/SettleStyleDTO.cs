@@ -9,6 +9,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class SettleStyleDTO : Ufida.T.EAP.Domains.DTO
     {
+        public BankAccountDTO BankAccount { get; set; }
+        public object IdbankAccount { get; set; }
         public bool Disabled { get; set; }
     }
 }

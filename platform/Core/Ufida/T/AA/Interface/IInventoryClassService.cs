@@ -5,5 +5,6 @@ namespace Ufida.T.AA.Interface
     public interface IInventoryClassService
     {
         InventoryClassDTO FindById(object id);
+        System.Collections.IList FindList(string whereOql);
     }
 }

@@ -5,5 +5,6 @@ namespace Ufida.T.AA.Interface
     public interface IInventoryService
     {
         InventoryDTO FindById(object id);
+        System.Collections.IList FindList(string whereOql);
     }
 }

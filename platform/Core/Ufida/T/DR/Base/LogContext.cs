@@ -7,6 +7,7 @@ namespace Ufida.T.DR.Base
     public static class LogContext
     {
         public static ILog MemberLog { get { return LogManager.GetLogger("Member"); } }
+        public static ILog RetailLog { get { return LogManager.GetLogger("Retail"); } }
 
         public static ILog NewPOSLog { get { return LogManager.GetLogger("NewPOS"); } }
     }

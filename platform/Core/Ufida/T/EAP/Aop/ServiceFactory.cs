@@ -23,6 +23,7 @@ namespace Ufida.T.EAP.Aop
         static ServiceFactory()
         {
             ServiceStandIn.Log = s => Log.Info(s);
+            ServiceStandIn.Refused = m => new Ufida.T.EAP.ErrorInfo.BusinessException(m + ": not bought");
         }
 
         /// <summary>The bare call the BEs make as an AOP hook (its type argument is lost): nothing to return.</summary>

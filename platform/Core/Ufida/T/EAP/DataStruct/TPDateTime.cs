@@ -61,7 +61,7 @@ namespace Ufida.T.EAP.DataStruct
         }
 
         /// <summary>The date as a quoted SQL literal.</summary>
-        public static string ToSQL(DateTime date)
+        public static string ToSQL(this DateTime date)
         {
             return ToSQL(date, ToSQLStyle.DateTime);
         }

@@ -105,3 +105,18 @@ namespace Ufida.T.EAP.Domains
         public override string ToString() { return Name; }
     }
 }
+
+namespace Ufida.T.EAP.Domains
+{
+    using System.Collections.Generic;
+
+    /// <summary>一个枚举（eap_enum 的一种 enumType）与它的项</summary>
+    public class EnumObj
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public List<EnumItem> Items { get; set; } = new List<EnumItem>();
+
+        public EnumItem this[int index] { get { return Items[index]; } }
+    }
+}

@@ -26,6 +26,20 @@ namespace Ufida.T.EAP.Interface
 
         public EnumItem[] getEnumValuesByName(string enumType) { return getEnumValuesByName(enumType, null, 0); }
 
+        public EnumItem[] getEnumValues(string enumId) { return getEnumValuesByName(enumId); }
+
+        public EnumItem[] GetEnumItems(string enumId, int top) { return getEnumValuesByName(enumId, null, top); }
+
+        public EnumObj getEnumByName(string name) { return new EnumObj { Id = name, Name = name, Items = new System.Collections.Generic.List<EnumItem>(getEnumValuesByName(name)) }; }
+
+        public EnumObj[] getEnums()
+        {
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select distinct enumType from eap_enum");
+            EnumObj[] enums = new EnumObj[table.Rows.Count];
+            for (int i = 0; i < enums.Length; i++) enums[i] = new EnumObj { Id = Convert.ToString(table.Rows[i][0]), Name = Convert.ToString(table.Rows[i][0]) };
+            return enums;
+        }
+
         public EnumItem[] getEnumValuesByName(string enumType, string where, int top)
         {
             DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where enumType=@p0" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new SqlParameter("@p0", enumType));

@@ -8,6 +8,10 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumValue(string enumType, string code);
         EnumItem GetEnumItembyCode(string enumType, string code);
         EnumItem[] getEnumValuesByName(string enumType);
+        EnumItem[] getEnumValues(string enumId);
+        EnumItem[] GetEnumItems(string enumId, int top);
+        EnumObj getEnumByName(string name);
+        EnumObj[] getEnums();
         EnumItem[] getEnumValuesByName(string enumType, string where, int top);
     }
 }

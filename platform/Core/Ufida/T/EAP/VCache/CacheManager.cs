@@ -92,3 +92,15 @@ namespace Ufida.T.EAP.VCache
         }
     }
 }
+
+namespace Ufida.T.EAP.VCache
+{
+    /// <summary>DTO 的缓存：本机一个节点，缓存按需读取，重置只记日志</summary>
+    public static class DTOCacheManager
+    {
+        public static void ResetCache(string dsName, string dtoName, bool clearLocal, bool notify)
+        {
+            Ufida.T.EAP.Logging.LogManager.GetLogger("DTOCache").Info("ResetCache " + dsName + " " + dtoName);
+        }
+    }
+}

@@ -24,6 +24,8 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         VoucherTypeDTO FindByCode(string code);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
+        bool IsNeedAudit(string code);
+        void SetVoucherCodingVisibleByCode(string code, bool visible);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);

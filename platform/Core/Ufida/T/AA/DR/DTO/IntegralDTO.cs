@@ -13,6 +13,8 @@ namespace Ufida.T.AA.DR.DTO
         public decimal Amount { get; set; }
         public decimal Integral { get; set; }
         public InventoryClassDTO InventoryClass { get; set; }
+        public Ufida.T.AA.DTO.InventoryDTO Inventory { get; set; }
+        public object IdinventoryClass { get; set; }
         public EnumItem Brand { get; set; }
     }
 }

@@ -25,6 +25,12 @@ namespace Ufida.T.AA.DR.DTO
         public DateTime? CardPrintDate { get; set; }
         public decimal? BalanceIntegral { get; set; }
         public EnumItem MemberState { get; set; }
+        public string Password { get; set; }
+        public DateTime? EffectiveDate { get; set; }
+        public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object Idperson { get; set; }
+        public Ufida.T.AA.DTO.DistrictDTO District { get; set; }
+        public object Iddistrict { get; set; }
         public decimal? TotalIntegral { get; set; }
     }
 }

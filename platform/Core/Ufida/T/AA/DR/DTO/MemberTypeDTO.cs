@@ -18,7 +18,7 @@ namespace Ufida.T.AA.DR.DTO
         public decimal? NewproAmount { get; set; }
         public bool IsIntegral { get; set; }
         public bool OnlyInitPriceIntegral { get; set; }
-        public List<IntegralDTO> IntegralDetails { get; set; }
+        public List<IntegralDTO> IntegralDetails { get; set; } = new List<IntegralDTO>();
         public EnumItem IntegralType { get; set; }
         public decimal? WeekDayInteMulti { get; set; }
         public bool IsMonday { get; set; }
@@ -30,8 +30,19 @@ namespace Ufida.T.AA.DR.DTO
         public bool IsSunday { get; set; }
         public decimal? MemberBirthdayInteMulti { get; set; }
         public EnumItem MemberBirthdayType { get; set; }
-        public List<IntegralDoubleDetailDTO> IntegralDoubleDetails { get; set; }
+        public List<IntegralDoubleDetailDTO> IntegralDoubleDetails { get; set; } = new List<IntegralDoubleDetailDTO>();
         public List<StorageRuleDetailDTO> StorageRuleDetails { get; set; }
+        public bool IsDiscount { get; set; }
+        public bool IsNeedPwd { get; set; }
+        public string InitPassword { get; set; }
+        public int? ValidityPeriod { get; set; }
+        public int IsSystem { get; set; }
+        public decimal? InitIntegral { get; set; }
+        public decimal? GeneralDiscountRate { get; set; }
+        public decimal? NewproDiscountRate { get; set; }
+        public EnumItem DiscountType { get; set; }
+        public string WeekDayDesc { get; set; }
+        public List<MemberTypeDiscountDTO> DiscountDetails { get; set; } = new List<MemberTypeDiscountDTO>();
         public bool IsStorage { get; set; }
     }
 }

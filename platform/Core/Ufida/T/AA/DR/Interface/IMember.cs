@@ -11,6 +11,10 @@ namespace Ufida.T.AA.DR.Interface
     {
         string DecryptString(string value);
         MemberDTO FindById(object id);
+        void Create(MemberDTO dto);
+        bool IsHaveMemberOfICCard();
+        void HandleWeChatMarketingBuyInfo();
+        void HandleWeChatMarketingBuyInfoNew();
         MemberDTO FindById(string selectedFields, object id);
         MemberDTO FindByIdNoAuth(object id);
         MemberDTO FindByCode(string code);

@@ -37,6 +37,18 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             return new AccountStruct { AccountNum = Convert.ToString(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
         }
 
+        public int GetAccountNumByDsName(string dsName)
+        {
+            AccountStruct acc = GetAccountByDSName(dsName);
+            return acc == null ? 0 : Convert.ToInt32(acc.AccountNum);
+        }
+
+        /// <summary>加密 POS 的授权记录归授权服务：这里只记日志</summary>
+        public void DeleteEncryptionPOSByAccountNum(string accNum)
+        {
+            Ufida.T.EAP.Logging.LogManager.GetLogger("Account").Info("DeleteEncryptionPOSByAccountNum " + accNum);
+        }
+
         public AccountStruct GetAccountByAccNum(string accNum)
         {
             return First(" where cAcc_Num=@v", accNum);

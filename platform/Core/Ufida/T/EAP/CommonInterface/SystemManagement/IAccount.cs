@@ -15,5 +15,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
 
         /// <summary>账套状态：0 过期，2 试用到期</summary>
         int GetAccountCurrentState(string dsName);
+        int GetAccountNumByDsName(string dsName);
+        void DeleteEncryptionPOSByAccountNum(string accNum);
     }
 }

@@ -4,7 +4,7 @@ using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Domains;
 
-namespace Ufida.T.ME.DTO
+namespace Ufida.T.AA.DR.DTO
 {
     [Serializable]
     public class MemberUpgradeRecordDTO : Ufida.T.EAP.Domains.DTO

@@ -1,0 +1,16 @@
+using System;
+
+namespace Ufida.T.AA.DTO
+{
+    /// <summary>地区</summary>
+    [Serializable]
+    public class DistrictDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>账户类型（枚举项 id）</summary>
+    public static class AccountType
+    {
+        public const string Cash = "Cash";
+    }
+}
