@@ -16,7 +16,7 @@ namespace Ufida.T.UA.DI
         {
             List<string> codes = new List<string>();
             codes.Add("DI_StockRequest");
-            codes.Add("DI_Distrbution");
+            codes.Add("DI_Distribution");
             codes.Add("DI_StockSalesReport");
             string dtBegin = TPDateTime.ToSQL(accountingPeriodDTO.BeginDate);
             string dtEnd = TPDateTime.ToSQL(accountingPeriodDTO.EndDate);

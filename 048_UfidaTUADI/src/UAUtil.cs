@@ -92,7 +92,7 @@ namespace Ufida.T.UA.DI
                     //订销单操作类
                     new AccountOption.Operator.Voucher.DistributionVoucherOperator(),
                     //补货单操作类
-                    new AccountOption.Operator.Voucher.RRAOperator(),
+                    new AccountOption.Operator.RRAOperator(),
                     //订销明细表操作类
                     new AccountOption.Operator.Report.DistributionDetailRpt(),
                     //订销汇总表操作类

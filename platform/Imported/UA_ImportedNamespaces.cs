@@ -23,7 +23,6 @@ namespace Ufida.T.BAP.BusinessApplication.BdData { internal static class Namespa
 namespace Ufida.T.BAP.BusinessApplication.Biz.Inventory.InventorySub { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.BusinessApplication.CarryForward { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.BusinessApplication.CarryForward.DataAccess { internal static class NamespaceMarker { } }
-namespace Ufida.T.BAP.BusinessApplication.CarryForward.MetaData { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.BusinessApplication.DAC.SM.Dto { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.BusinessApplication.OperateTable { internal static class NamespaceMarker { } }
 namespace Ufida.T.BAP.BusinessApplication.OrgBal { internal static class NamespaceMarker { } }

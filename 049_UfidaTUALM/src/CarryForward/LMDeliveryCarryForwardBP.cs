@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Ufida.T.BAP.BusinessApplication.CarryForward;
 using Ufida.T.BAP.BusinessApplication.CarryForward.DataAccess;
-using Ufida.T.BAP.BusinessApplication.CarryForward.MetaData;
+using static Ufida.T.BAP.BusinessApplication.CarryForward.MetaData;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.QueryParam;

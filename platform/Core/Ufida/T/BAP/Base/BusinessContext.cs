@@ -11,6 +11,17 @@ namespace Ufida.T.BAP.Base
         public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
 
         public UserInfo UserInfo { get { return TPContext.Current.User; } }
+
+        public BusinessAccountInfo AccountInfo { get; } = new BusinessAccountInfo();
+    }
+
+    /// <summary>当前账套：功能（模块）是否启用（eap_accInformation 的值为 1）</summary>
+    public class BusinessAccountInfo
+    {
+        public bool IsFunctionEnable(string name) { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("SM", name); }
+
+        /// <summary>销售流程合并（选项 SAProcessMerge）</summary>
+        public bool HasSAProcessMerge { get { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("SA", "SAProcessMerge"); } }
     }
 
     public class AuditProcessFlags

@@ -19,6 +19,13 @@ namespace Ufida.T.EAP.Interface
             return Find("enumType=@p0 and code=@p1", enumType, code);
         }
 
+        /// <summary>数据源 dsName 的枚举项</summary>
+        public EnumItem getEnumValue(string dsName, string enumType, string code)
+        {
+            DataTable table = DBSessionFactory.getDBSession(dsName).findDataTable("select id,code,name from eap_enum where enumType=@p0 and code=@p1", new SqlParameter("@p0", enumType), new SqlParameter("@p1", code));
+            return table.Rows.Count == 0 ? null : new EnumItem { Id = Convert.ToString(table.Rows[0]["id"]), Code = Convert.ToString(table.Rows[0]["code"]), Name = Convert.ToString(table.Rows[0]["name"]) };
+        }
+
         public EnumItem GetEnumItembyCode(string enumType, string code)
         {
             return getEnumValue(enumType, code);

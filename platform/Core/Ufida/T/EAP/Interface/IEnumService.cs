@@ -6,6 +6,7 @@ namespace Ufida.T.EAP.Interface
     {
         EnumItem getEnumItem(string id);
         EnumItem getEnumValue(string enumType, string code);
+        EnumItem getEnumValue(string dsName, string enumType, string code);
         EnumItem GetEnumItembyCode(string enumType, string code);
         EnumItem[] getEnumValuesByName(string enumType);
         EnumItem[] getEnumValues(string enumId);

@@ -95,6 +95,12 @@ namespace Ufida.T.EAP.VCache
 
 namespace Ufida.T.EAP.VCache
 {
+    /// <summary>表的缓存：同 DTOCacheManager</summary>
+    public static class TableCacheManager
+    {
+        public static void ResetCache(string dsName, string tableName, bool clearLocal, bool notify) { DTOCacheManager.ResetCache(dsName, tableName, clearLocal, notify); }
+    }
+
     /// <summary>DTO 的缓存：本机一个节点，缓存按需读取，重置只记日志</summary>
     public static class DTOCacheManager
     {

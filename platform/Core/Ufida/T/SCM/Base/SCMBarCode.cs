@@ -1,3 +1,4 @@
+using Ufida.T.EAP.Interface;
 using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
 

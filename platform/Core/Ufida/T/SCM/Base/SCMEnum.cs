@@ -9,6 +9,8 @@ namespace Ufida.T.SCM.Base
     {
         static EnumItem Item(string id) { return new EnumItem { Id = id, Code = id }; }
 
+        public const string DynamicPrimaryCode = "DynamicPrimaryCode", DynamicSecondaryCode = "DynamicSecondaryCode";
+
         public static EnumItem GetEnumValue(string id) { return ServiceFactory.getService<IEnumService>().getEnumItem(id); }
 
         public static class DivideStatus { public static readonly EnumItem UnDivided = Item("UnDivided"); }

@@ -31,9 +31,12 @@ namespace Ufida.T.SCM.Base
             return value == "1" || "true".Equals(value, StringComparison.OrdinalIgnoreCase);
         }
 
+        public static bool IsOpenBCRetailStatus() { return GetBoolAccValue("SM", "OpenBCRetailStatus"); }
+        public static bool IsFunctionEnableREorNewRE() { return GetBoolAccValue("SM", "Retail") || GetBoolAccValue("SM", "NewRetail"); }
+        public static bool DalreVik { get { return GetBoolAccValue("SM", "DalreVik"); } }
+        public static string AutoConfirmBatchNumberMode { get { return GetAccValue("ST", "AutoConfirmBatchNumberMode"); } }
         public static bool IsMarkDeliveryInUse { get { return GetBoolAccValue("LM", "IsMarkDeliveryInUse"); } }
         public static bool IsUseTransportDistribution { get { return GetBoolAccValue("LM", "UseTransportDistribution"); } }
     }
 
-    public enum UserDefineFieldsEnum { Insert, Select }
 }

@@ -10,6 +10,13 @@ namespace Ufida.T.BAP.Base.CarryForward
         void CarryForward(DBInfo srcAccoutDBInfo, PeriodDTO carryingPeriodDTO, DBInfo targerAccountDBInfo, PeriodDTO comingPeriodDTO, out string state);
     }
 
+    /// <summary>一种单据的结转</summary>
+    public interface IVoucherCarryForward
+    {
+        void SetState();
+        void CarryForward();
+    }
+
     /// <summary>结转之后的调整</summary>
     public interface IRegulateAfterCarryForward
     {
@@ -29,7 +36,7 @@ namespace Ufida.T.BAP.Base.CarryForward
         public static System.Collections.Generic.List<string> Run(DBInfo src, PeriodDTO carryingPeriod, DBInfo target, PeriodDTO comingPeriod)
         {
             UserSession session = SessionManager.getSession();
-            session["CarryForward_SrcAccountDBInfo"] = src; session["CarryForward_TargetAccountDBInfo"] = target; session["CarryForward_CarryingPeriodDTO"] = carryingPeriod;
+            session["CarryForward_SrcAccountDBInfo"] = src; session["CarryForward_TargerAccountDBInfo"] = target; session["CarryForward_CarryingPeriodDTO"] = carryingPeriod;
             var all = Plugins.Of<IBizCarryForward>();
             foreach (IBizCarryForward p in all)
                 if (!p.Validate(src, carryingPeriod)) throw new Ufida.T.EAP.ErrorInfo.BusinessException(p.GetType().Name);

@@ -38,10 +38,36 @@ namespace Ufida.T.BAP.BusinessApplication.CarryForward
             return ids.Select((id, i) => new { id, i }).GroupBy(x => x.i / 1000).Select(g => (IList<string>)g.Select(x => x.id).ToList()).ToList();
         }
 
+        /// <summary>按表头 id（每组至多 1000 个）查明细的 outputFields：明细以 id + 表头 DTO 名引用表头</summary>
+        public static IList<string> GenerateFindDetailByHearderIds(System.Type headerDTOType, System.Type detailDTOType, IList<string> headerIds, string[] outputFields)
+        {
+            return GetIdsGroup(headerIds).Select(g => "select " + string.Join(",", outputFields) + " from " + MetaData.GetTableName(detailDTOType)
+                + " where id" + headerDTOType.Name + InStringFromArray(g)).ToList();
+        }
+
         /// <summary>" in ('a','b')"</summary>
         public static string InStringFromArray(IList<string> ids)
         {
             return " in (" + string.Join(",", ids.Select(id => "'" + id.Replace("'", "''") + "'")) + ")";
+        }
+    }
+}
+
+namespace Ufida.T.BAP.BusinessApplication.CarryForward
+{
+    using System;
+    using System.Reflection;
+    using Ufida.T.EAP.Domains;
+
+    /// <summary>DTO 的元数据：表名与（标量属性的）列名</summary>
+    public static class MetaData
+    {
+        public static string GetTableName(Type dtoType) { return TableAttribute.Of(dtoType); }
+
+        public static string GetDtoPropertyStrings(Type dtoType)
+        {
+            return string.Join(",", dtoType.GetProperties(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(p => p.PropertyType.IsValueType || p.PropertyType == typeof(string)).Select(p => p.Name));
         }
     }
 }

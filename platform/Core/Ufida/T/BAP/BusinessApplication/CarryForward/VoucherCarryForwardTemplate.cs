@@ -11,16 +11,9 @@ using Ufida.T.SM.PeriodSetting.DTO;
 
 namespace Ufida.T.BAP.BusinessApplication.CarryForward
 {
-    /// <summary>一种单据的结转</summary>
-    public interface IVoucherCarryForward
-    {
-        void SetState();
-        void CarryForward();
-    }
-
     /// <summary>
     /// 单据结转的模板：SetState 标出不结转的单据；CarryForward 把单据复制到新年度账套——复制是平台的工作，这里是记日志的替身。
-    /// 源/目标账套取自会话（CarryForward_SrcAccountDBInfo / CarryForward_TargetAccountDBInfo），缺时为当前账套。
+    /// 源/目标账套取自会话（CarryForward_SrcAccountDBInfo / CarryForward_TargerAccountDBInfo），缺时为当前账套。
     /// </summary>
     public abstract class VoucherCarryForwardTemplate : IVoucherCarryForward
     {
@@ -41,6 +34,15 @@ namespace Ufida.T.BAP.BusinessApplication.CarryForward
 
         protected virtual IList<string> GetNonCarryForwardIdsBySelf() { return new List<string>(); }
         protected virtual IList<string> GetNonCarryForwardIdsByUp(IList<string> upVoucherIds, int idSourceVoucherType) { return new List<string>(); }
+
+        /// <summary>上游单据 upVoucherIds 未结转时，引用它们的本环节单据（明细的来源单据）的 id</summary>
+        protected IList<string> GetNonCarryForwardIdsByUp(IList<string> upVoucherIds, Type detailDTOType, int idSourceVoucherType)
+        {
+            if (upVoucherIds == null || upVoucherIds.Count == 0) return new List<string>();
+            DataTable dt = OldDBSession.findDataTable("select distinct id" + voucherDTOType.Name + " from " + MetaData.GetTableName(detailDTOType) + " where idsourcevouchertype=" + idSourceVoucherType
+                + " and sourceVoucherId" + CarryForwardSqlGenerator.InStringFromArray(upVoucherIds));
+            return dt.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+        }
         protected virtual void SetNonCarryForwardState(IList<string> nonCarryForwardIds) { }
 
         public virtual void SetState()
@@ -70,7 +72,7 @@ namespace Ufida.T.BAP.BusinessApplication.CarryForward
         }
 
         public DBSession OldDBSession { get { return Of("CarryForward_SrcAccountDBInfo"); } }
-        public DBSession NewDBSession { get { return Of("CarryForward_TargetAccountDBInfo"); } }
+        public DBSession NewDBSession { get { return Of("CarryForward_TargerAccountDBInfo"); } }
 
         public DataTable ExecuteTable(DBSession session, IList<string> sqlList)
         {

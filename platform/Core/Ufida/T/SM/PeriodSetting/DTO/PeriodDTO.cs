@@ -7,5 +7,7 @@ namespace Ufida.T.SM.PeriodSetting.DTO
     {
         public bool IsBizTerminalClosing { get; set; }
         public DateTime BeginDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public DateTime DEnd { get { return EndDate; } }
     }
 }

@@ -1,0 +1,8 @@
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    /// <summary>权限缓存</summary>
+    public interface IPrivilegeCacheService
+    {
+        void ClearPrivilegeCache(string dsName);
+    }
+}
