@@ -70,6 +70,7 @@ namespace Ufida.T.Tests.WF
         public bool IsCreditControl(string code) { return false; }
         bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
         void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
+        void IVoucherTypeService.SetVoucherAudingVisibleByCode(string code, bool visible) { }
         public void SetIsCreditControl(string code, bool value) { }
         string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
         void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }

@@ -25,6 +25,7 @@ namespace Ufida.T.AA.DTO
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public decimal? Expired { get; set; }
         public UnitDTO UnitByRetail { get; set; }
+        public object IdUnitBySale { get; set; }
         public DateTime MadeRecordDate { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace Ufida.T.BAP.BusinessApplication.AuditProcess
     {
         public virtual void Operate(VoucherTypeDTO voucherTypeDto, DataStatus dataStatus)
         {
-            Apply(voucherTypeDto != null && voucherTypeDto.IsNeedAudit);
+            if (voucherTypeDto != null) Apply(voucherTypeDto.IsNeedAudit, voucherTypeDto.Code);
         }
 
         public virtual bool Validate(VoucherTypeDTO voucherTypeDto, DataStatus dataStatus)

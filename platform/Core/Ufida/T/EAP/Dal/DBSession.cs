@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.Dal
     /// a transaction each call opens and closes its own connection; beginTransaction holds one until
     /// commit, rollback or close.
     /// </summary>
-    public class DBSession : IDisposable
+    public class DBSession : IDisposable, IDBSession
     {
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
         private DbConnection connection;
@@ -106,6 +106,11 @@ namespace Ufida.T.EAP.Dal
                 using (DbDataReader reader = cmd.ExecuteReader()) table.Load(reader);
                 return table;
             });
+        }
+
+        public UFTable find(string sql)
+        {
+            return findTable(sql);
         }
 
         public UFTable findTable(string sql, params IDataParameter[] parameters)

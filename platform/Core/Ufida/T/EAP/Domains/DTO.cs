@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Domains
 {
     public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
-        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious }
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which

@@ -26,6 +26,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         bool IsNeedWorkFlow(string code);
         bool IsNeedAudit(string code);
         void SetVoucherCodingVisibleByCode(string code, bool visible);
+        void SetVoucherAudingVisibleByCode(string code, bool visible);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);

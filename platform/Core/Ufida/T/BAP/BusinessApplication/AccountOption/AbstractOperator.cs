@@ -36,13 +36,13 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             OptionOperatorSqls.Add(sql);
         }
 
-        /// <summary>把登记的元数据按是否可见（启用）交给 MetaDataProcessor</summary>
-        protected void Apply(bool visible)
+        /// <summary>把登记的元数据按是否可见（启用）交给 MetaDataProcessor；给了单据编码时只交以“编码:”开头的项</summary>
+        protected void Apply(bool visible, string voucherCode = null)
         {
             foreach (var f in typeof(BaseOperator).GetFields())
             {
-                var list = f.GetValue(this) as System.Collections.IList;
-                if (list != null && list.Count > 0) MetaDataProcessor.Apply(f.Name, list, visible);
+                var list = ((System.Collections.IEnumerable)f.GetValue(this)).Cast<object>().Where(i => voucherCode == null || !(i is string) || ((string)i).StartsWith(voucherCode + ":")).ToList();
+                if (list.Count > 0) MetaDataProcessor.Apply(f.Name, list, visible);
             }
         }
     }
@@ -50,6 +50,15 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
     /// <summary>账套选项（功能启用）的操作：选项改变后调用；派生类登记元数据，base.Operate 按选项值应用</summary>
     public abstract class AbstractOperator : BaseOperator
     {
+        protected AbstractOperator()
+        {
+        }
+
+        /// <summary>*For* 子类：把元数据登记到父操作 o 上</summary>
+        protected AbstractOperator(AbstractOperator o)
+        {
+        }
+
         public virtual void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
         {
             Apply(accountInfoDTO != null && accountInfoDTO.Value == "1");

@@ -11,6 +11,23 @@ namespace Ufida.T.BAP.Test.TestAccount
         public bool Selected { get; set; } = true;
     }
 
+    /// <summary>生成测试账套的选项：单据日期从 MinDate 起</summary>
+    public static class GenerateTestDataManager
+    {
+        public static class GenerateOption
+        {
+            public static System.DateTime MinDate = System.DateTime.Today.AddDays(-60);
+        }
+    }
+
+    public static class GenerateHelper
+    {
+        static readonly System.Random random = new System.Random();
+
+        /// <summary>0 到 max（不含）的随机数</summary>
+        public static int RandomCount(int max) { return random.Next(max); }
+    }
+
     /// <summary>生成测试账套的日志</summary>
     public static class Loger
     {

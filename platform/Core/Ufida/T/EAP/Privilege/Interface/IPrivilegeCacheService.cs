@@ -4,5 +4,12 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IPrivilegeCacheService
     {
         void ClearPrivilegeCache(string dsName);
+        void ClearPrivilegeCache();
+    }
+
+    /// <summary>功能权限</summary>
+    public interface IFunctionAuthService
+    {
+        void ResetOperationCache();
     }
 }
