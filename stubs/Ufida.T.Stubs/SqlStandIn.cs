@@ -100,6 +100,9 @@ namespace Ufida.T.Stubs
             foreach (Match m in Regex.Matches(s, @"\bdeclare\s+@(\w+)\s+table\b", RegexOptions.IgnoreCase))
                 s = Regex.Replace(s, "@" + m.Groups[1].Value + @"\b", "temp_" + m.Groups[1].Value);
             s = Regex.Replace(s, @"\bdeclare\s+(temp_\w+)\s+table\s*(\([^()]*\))\s*;?", "create temp table if not exists $1 $2; delete from $1;", RegexOptions.IgnoreCase);
+            // statements run together without ";" (... update x set ..., ... insert into ...), where no IF block is around
+            if (!Regex.IsMatch(s, @"\bif\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, @"(?<=[\w')\]])\s+(?=(update\s+[\w.\[\]]+\s+set|insert\s+into)\b)", "; ", RegexOptions.IgnoreCase);
             // if not exists(q) begin insert ... values(...) end else begin update ... where w end
             Match ifNot = IfNotExists.Match(s);
             if (ifNot.Success)

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Ufida.T.BAP.BusinessApplication.PagePreCondition;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
@@ -15,17 +13,8 @@ using Xunit;
 
 namespace Ufida.T.Tests.UA
 {
-    public class LMPluginTests
+    public class LMPluginTests : UATestBase
     {
-        public LMPluginTests()
-        {
-            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-ua-" + Guid.NewGuid().ToString("N")));
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "u1", DataSource = "acc1" });
-        }
-
-        static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
-        static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
-
         // J180: 运输配送开关经账套选项服务改变：只运行绑定到该选项的操作（按仓储物流工资选项设 TruckSource/TruckType 的 Custom）
         [Fact]
         public void OptionChangeRunsTheOperatorsOfThatOption()

@@ -1,4 +1,4 @@
 -- 003: users bound to cloud-app users; account options (name/value) of the control database
 CREATE TABLE IF NOT EXISTS EAP_AppUserAssociation (ID TEXT, UserID TEXT, AppID TEXT, AppUserID TEXT, AppUserName TEXT,
   AccessToken TEXT, RefreshToken TEXT, ExpiredTime TEXT, BindState TEXT, IsAdmin TEXT, LastUpdateTime TEXT);
-CREATE TABLE IF NOT EXISTS eap_accinformation (name TEXT, value TEXT);
+CREATE TABLE IF NOT EXISTS eap_accinformation (name TEXT, value TEXT, SysID TEXT);

@@ -5,13 +5,13 @@ using Ufida.T.EAP.Aop;
 
 namespace Ufida.T.BAP.BusinessApplication.Runtime
 {
-    /// <summary>插件：程序里派生自（或实现）T、有无参构造的类，各一个实例</summary>
+    /// <summary>插件：程序里派生自（或实现）T、有无参构造（且合 where）的类，各一个实例</summary>
     public static class Plugins
     {
-        public static List<T> Of<T>()
+        public static List<T> Of<T>(Func<Type, bool> where = null)
         {
             return ServiceFactory.ProgramTypes()
-                .Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
+                .Where(t => t.IsClass && !t.IsAbstract && typeof(T).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null && (where == null || where(t)))
                 .OrderBy(t => t.FullName).Select(t => (T)Activator.CreateInstance(t)).ToList();
         }
     }

@@ -56,10 +56,10 @@ namespace Ufida.T.SM.AccountOption
             return result;
         }
 
-        /// <summary>选项页的中间件：类名为 [模块前缀（大写）] + 选项名 [+ HasRecord] [+ Middleware] 的 IGetAccMiddleware</summary>
+        /// <summary>选项页的中间件：类名为 [模块前缀 AADR、PR、LM] + 选项名 [+ HasRecord] [+ Middleware] 的 IGetAccMiddleware</summary>
         public Action<GetAccMiddlewareContext> GetMiddlewareInvork(string name)
         {
-            IGetAccMiddleware m = Plugins.Of<IGetAccMiddleware>().FirstOrDefault(p => Regex.IsMatch(p.GetType().Name, "^[A-Z]*" + Regex.Escape(name) + "(HasRecord)?(Middleware)?$"));
+            IGetAccMiddleware m = Plugins.Of<IGetAccMiddleware>().FirstOrDefault(p => Regex.IsMatch(p.GetType().Name, "^(AADR|PR|LM)?" + Regex.Escape(name) + "(HasRecord)?(Middleware)?$"));
             return m == null ? null : (Action<GetAccMiddlewareContext>)m.Invork;
         }
     }

@@ -66,8 +66,8 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
     }
 
     /// <summary>
-    /// 选项改变的分派：程序里按类名约定绑定到选项的操作与校验——类名为 [模块前缀（大写）或 Concrete] + 选项名（或模块编码、去掉 Is 的名）
-    /// + Operator/Oprator/Operato/Control/FuncEnable/Validator/Vaildate（功能启用类可带 Enable）。带参数构造的 *For* 子类由父类经 UaUtil 创建。
+    /// 选项改变的分派：程序里按类名约定绑定到选项的操作与校验——类名为 [模块前缀 AADR、PR、LM 或 Concrete] + 选项名（或模块编码、去掉 Is 的名）
+    /// [+ Operator/Oprator/Operato/Control/FuncEnable/Validator/Vaildate]（功能启用类可带 Enable/FunctionEnable）。带参数构造的 *For* 子类由父类经 UaUtil 创建。
     /// </summary>
     public static class AccountOptionDispatcher
     {
@@ -80,13 +80,13 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             var keys = new List<string> { option };
             if (Modules.TryGetValue(option, out code)) keys.Add(code);
             if (option.StartsWith("Is") && option.Length > 2) keys.Add(option.Substring(2));
-            return keys.Any(k => Regex.IsMatch(t.Name, "^([A-Z]*|Concrete)" + Regex.Escape(k) + "(Enable)?(Operator|Oprator|Operato|Control|FuncEnable|Validator|Vaildate)$"));
+            return keys.Any(k => Regex.IsMatch(t.Name, "^(AADR|PR|LM|Concrete)?" + Regex.Escape(k) + "(FunctionEnable|Enable)?(Operator|Oprator|Operato|Control|FuncEnable|Validator|Vaildate)?$"));
         }
 
         /// <summary>校验：绑定到该选项的校验有一个不通过就拒绝（BusinessException）</summary>
         public static void Validate(AccInformationDTO accInfo, DataStatus dataStatus)
         {
-            foreach (IOptionValidator v in Plugins.Of<IOptionValidator>().Where(v => Binds(v.GetType(), accInfo.Name)))
+            foreach (IOptionValidator v in Plugins.Of<IOptionValidator>(t => Binds(t, accInfo.Name)))
                 if (!v.Validate(accInfo, dataStatus))
                     throw new BusinessException(accInfo.Name + ": " + v.GetType().Name);
         }
@@ -95,12 +95,12 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
         public static void Operate(AccInformationDTO accInfo, DataStatus dataStatus)
         {
             List<string> sqls = new List<string>();
-            foreach (AbstractOperator o in Plugins.Of<AbstractOperator>().Where(o => Binds(o.GetType(), accInfo.Name)))
+            foreach (AbstractOperator o in Plugins.Of<AbstractOperator>(t => Binds(t, accInfo.Name)))
             {
                 o.Operate(accInfo, dataStatus);
                 sqls.AddRange(o.OptionOperatorSqls);
             }
-            foreach (AbstractFunctionEnableOperator o in Plugins.Of<AbstractFunctionEnableOperator>().Where(o => Binds(o.GetType(), accInfo.Name)))
+            foreach (AbstractFunctionEnableOperator o in Plugins.Of<AbstractFunctionEnableOperator>(t => Binds(t, accInfo.Name)))
             {
                 o.Operate(accInfo, dataStatus);
                 sqls.AddRange(o.OptionOperatorSqls);

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using Ufida.T.BAP.BusinessApplication.SM.AlterMetaData;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.AccountOption.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+
+namespace Ufida.T.Tests.UA
+{
+    /// <summary>一个账套（数据源 acc1）、用户 1：047-050 的插件经平台的分派运行</summary>
+    public abstract class UATestBase
+    {
+        protected UATestBase()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-ua-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "u1", DataSource = "acc1" });
+            MetaDataProcessor.Applied.Clear();
+            // the WF tests' classes answer IVoucherTypeService (and move the data folder): here the platform's stand-in does
+            ServiceFactory.Register(typeof(IVoucherTypeService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(IVoucherTypeService)));
+        }
+
+        protected static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+
+        protected static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
+
+        protected static void Option(string name, string value) { Sql("insert into eap_accInformation(name,value) values ('" + name + "','" + value + "')"); }
+
+        protected static IAccountOptionService Options { get { return ServiceFactory.getService<IAccountOptionService>(); } }
+
+        protected static bool Applied(string text) { return string.Join("\n", MetaDataProcessor.Applied.ToArray()).Contains(text); }
+    }
+}
