@@ -1,6 +1,15 @@
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DocService;
 using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
 using Ufida.T.BAP.BusinessApplication.FunctionEnable;
+using Ufida.T.BAP.BusinessApplication.PagePreCondition;
+using Ufida.T.BAP.BusinessApplication.SMBase;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.DTO;
+using Ufida.T.UA.AA.DR;
 using Xunit;
 
 namespace Ufida.T.Tests.UA
@@ -17,6 +26,69 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(3L, Value("select count(*) from eap_VoucherTable where Visible=1"));
             Assert.Equal(1L, Value("select Display from RE_POSSearchDesign_Retail"));
             Assert.True(Applied("MenuCode([ME05|ME01], True)"));
+        }
+
+        // J167: 关掉多档口、储值结算方式两个选项删掉档口与储值结算方式；停用人脸识别删掉门店单上的说明
+        [Fact]
+        public void SwitchingOptionsOffDeletesStallsSettleStylesAndTheFaceMemo()
+        {
+            Sql("insert into AA_DR_Store(id,IsEnabledMultiKichenManage) values (1,1); insert into AA_DR_Store_Stall values (1); insert into AA_DR_Store_StorageSettleStyle values (1);" +
+                "insert into eap_Voucher values (9,'Store'); insert into eap_VoucherWebControls(Name,VoucherID) values ('TabFoot1_Label3',9)");
+            Options.Update(new AccInformationDTO { Name = "IsEnabledMultiKichenManage", Value = "0" });
+            Options.Update(new AccInformationDTO { Name = "IsSettleStyleForStorage", Value = "0" });
+            AccountOptionDispatcher.Operate(new AccInformationDTO { Name = "FaceRecognition", Value = "0" }, DataStatus.Remove);
+            Assert.Equal(0L, Value("select (select count(*) from AA_DR_Store_Stall) + (select count(*) from AA_DR_Store_StorageSettleStyle) + (select count(*) from eap_VoucherWebControls)"));
+            Assert.Equal(0L, Value("select IsEnabledMultiKichenManage from AA_DR_Store"));
+        }
+
+        // J168: 人脸识别设备未购买：拒绝启用，选项不变
+        [Fact]
+        public void FaceRecognitionIsRefusedWhenNotBought()
+        {
+            var e = Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "FaceRecognition", Value = "1" }));
+            Assert.Equal("UADR0005", e.ErrorCode);
+            Assert.Null(Options.GetAccountInfo("FaceRecognition").Value);
+        }
+
+        // J168: 已开微信营销时不能改 U 会员；选项页：微信营销未购买（过期），已有商城令牌
+        [Fact]
+        public void UMemberValidatorRefusesAndTheOptionPageShowsOverdue()
+        {
+            Option("IsOpenWeChatMarketing", "1");
+            Assert.Equal("UADR0008", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "UMember", Value = "1" })).ErrorCode);
+            Sql("insert into DR_Token values (1,'51807')");
+            var ctx = new GetAccMiddlewareContext { ViewModel = new AccInformationView { Name = "UMember" } };
+            Options.GetMiddlewareInvork("UMember")(ctx);
+            Assert.True(ctx.ViewModel.Tag.overdue);
+            Assert.True(ctx.ViewModel.Tag.HasRecodes);
+        }
+
+        // J169: 清空账套（含基础信息 1742）：订单同步设置恢复默认，收银机未用、加密记录删掉
+        [Fact]
+        public void AccountClearResetsStoreData()
+        {
+            Sql("insert into AA_DR_Store(id,cashshieldnum) values (1,3); insert into AA_DR_Store_Pos(id,isused) values (1,1); insert into AA_DR_Store_PosEncryption values (1); insert into RE_OrderSyncSetting(OrderSource) values ('x')");
+            Assert.True(AccountClearDispatcher.AfterClear("acc1", new List<EnumItem> { new EnumItem { Id = "1742" } }));
+            Assert.Equal("55935", Value("select OrderSource from RE_OrderSyncSetting"));
+            Assert.Equal(0L, Value("select cashshieldnum from AA_DR_Store"));
+            Assert.Equal(0L, Value("select count(*) from AA_DR_Store_PosEncryption"));
+        }
+
+        // J170: 门店页的前置检查（ME05 按 AA1060 查）
+        [Fact]
+        public void StorePageIsCheckedAsMemberArchive()
+        {
+            PreConditionDispatcher.Validate("u", "ME05", new string[0]);
+        }
+
+        // J171: 会员的关联单据：会员零售
+        [Fact]
+        public void FindsTheRetailVouchersOfAMember()
+        {
+            Sql("insert into Member values ('m1','M01','张'); insert into AA_DR_MemberRetail values ('r1','R01','m1','2026-01-02','1'), ('r2','R02','m2','2026-01-03','1')");
+            var table = AbstractFindMemberByRelation.Create("AA1060_2").FindByRelation("m1", "AA1060_2", "MemberRetailDTO.Code", null);
+            Assert.Equal("R01", table.DataTable.Rows[0]["Code"]);
+            Assert.Single(table.DataTable.Rows);
         }
     }
 }

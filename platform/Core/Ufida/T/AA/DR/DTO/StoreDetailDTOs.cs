@@ -55,9 +55,12 @@ namespace Ufida.T.AA.DR.DTO
     }
 
     /// <summary>会员零售（AA_DR_MemberRetail）</summary>
-    [Serializable]
+    [Serializable, Table("AA_DR_MemberRetail")]
     public class MemberRetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MemberDTO Member { get; set; }
+        public DateTime? VoucherDate { get; set; }
+        public string ConsumeType { get; set; }
     }
 
     /// <summary>会员储值明细</summary>

@@ -17,4 +17,13 @@ namespace Ufida.T.BAP.Base.SMInterface
     {
         void Operate(IList<UserDefineItemInfo> list);
     }
+
+    /// <summary>自定义项改变之后：每个自定义项操作 Operate</summary>
+    public static class UDIModifyingDispatcher
+    {
+        public static void Operate(IList<UserDefineItemInfo> list)
+        {
+            foreach (IAfterUDIModifyingOperator o in Ufida.T.BAP.BusinessApplication.Runtime.Plugins.Of<IAfterUDIModifyingOperator>()) o.Operate(list);
+        }
+    }
 }

@@ -7,4 +7,15 @@ namespace Ufida.T.BAP.Base.PeriodSetting.Interface
     {
         bool Validate(PeriodDTO accountingPeriodDTO);
     }
+
+    /// <summary>期间设置：每个期间校验都通过时为 true</summary>
+    public static class PeriodValidatorDispatcher
+    {
+        public static bool Validate(PeriodDTO accountingPeriodDTO)
+        {
+            foreach (IPeriodValidator v in Ufida.T.BAP.BusinessApplication.Runtime.Plugins.Of<IPeriodValidator>())
+                if (!v.Validate(accountingPeriodDTO)) return false;
+            return true;
+        }
+    }
 }
