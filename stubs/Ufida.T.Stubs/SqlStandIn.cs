@@ -85,6 +85,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);

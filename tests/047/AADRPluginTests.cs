@@ -25,7 +25,7 @@ namespace Ufida.T.Tests.UA
             FunctionEnableDispatcher.Operate(new AccInformationDTO { Name = "Member", Value = "1" }, DataStatus.EnableFunction);
             Assert.Equal(3L, Value("select count(*) from eap_VoucherTable where Visible=1"));
             Assert.Equal(1L, Value("select Display from RE_POSSearchDesign_Retail"));
-            Assert.True(Applied("MenuCode([ME05|ME01], True)"));
+            Assert.True(Applied("MenuCode([ME05|ME01], 1)"));
         }
 
         // J167: 关掉多档口、储值结算方式两个选项删掉档口与储值结算方式；停用人脸识别删掉门店单上的说明

@@ -1,6 +1,7 @@
 -- UA plug-ins (047-050): the tables the option, carry-forward and middleware jobs hit.
 CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0);
-CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER);
+CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER);
+CREATE TABLE IF NOT EXISTS LM_Delivery (id INTEGER, code TEXT, idcustomer INTEGER);
 CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER);
 CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER);
 CREATE TABLE IF NOT EXISTS EAP_Template (IsSystem INTEGER, groupname TEXT, voucherInfoname TEXT);
@@ -17,3 +18,13 @@ CREATE TABLE IF NOT EXISTS eap_VoucherWebControls (Name TEXT, Text TEXT, "Left" 
 CREATE TABLE IF NOT EXISTS DR_Token (id INTEGER, MallType TEXT);
 CREATE TABLE IF NOT EXISTS Member (id TEXT, code TEXT, name TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail (id TEXT, code TEXT, idMember TEXT, VoucherDate TEXT, ConsumeType TEXT);
+CREATE TABLE IF NOT EXISTS DI_Distribution (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
+CREATE TABLE IF NOT EXISTS DI_StockRequest (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
+CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
+CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Customer (id INTEGER, CustomerReplenishmentRule TEXT);
+CREATE TABLE IF NOT EXISTS eap_VoucherControls (voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
+CREATE TABLE IF NOT EXISTS EAP_Menu (Code TEXT, SupMenuID TEXT, inID TEXT, Visibility TEXT, SupMenuID2 TEXT);
+CREATE TABLE IF NOT EXISTS eap_menutreerelation (TreeID TEXT, MenuCode TEXT, Category TEXT);
+CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);

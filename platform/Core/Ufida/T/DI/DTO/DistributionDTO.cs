@@ -4,6 +4,7 @@ using Ufida.T.AA.DTO;
 namespace Ufida.T.DI.DTO
 {
     /// <summary>门店配送单</summary>
+    [Ufida.T.EAP.Domains.Table("DI_Distribution")]
     public class DistributionDTO : Ufida.T.EAP.Domains.DTO
     {
         public List<DistributionDetailDTO> DistributionDetails { get; set; } = new List<DistributionDetailDTO>();
@@ -21,8 +22,10 @@ namespace Ufida.T.DI.DTO
     }
 
     /// <summary>要货单</summary>
+    [Ufida.T.EAP.Domains.Table("DI_StockRequest")]
     public class StockRequestDTO : Ufida.T.EAP.Domains.DTO { }
 
     /// <summary>门店销售日报</summary>
+    [Ufida.T.EAP.Domains.Table("DI_StockSalesReport")]
     public class StockSalesReportDTO : Ufida.T.EAP.Domains.DTO { }
 }

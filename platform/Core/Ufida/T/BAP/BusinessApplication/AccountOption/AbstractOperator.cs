@@ -36,13 +36,13 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             OptionOperatorSqls.Add(sql);
         }
 
-        /// <summary>把登记的元数据按是否可见（启用）交给 MetaDataProcessor；给了单据编码时只交以“编码:”开头的项</summary>
-        protected void Apply(bool visible, string voucherCode = null)
+        /// <summary>把登记的元数据连同设置（选项值、是否审核）交给 MetaDataProcessor；给了单据编码时只交以“编码:”开头的项</summary>
+        protected void Apply(object setting, string voucherCode = null)
         {
             foreach (var f in typeof(BaseOperator).GetFields())
             {
                 var list = ((System.Collections.IEnumerable)f.GetValue(this)).Cast<object>().Where(i => voucherCode == null || !(i is string) || ((string)i).StartsWith(voucherCode + ":")).ToList();
-                if (list.Count > 0) MetaDataProcessor.Apply(f.Name, list, visible);
+                if (list.Count > 0) MetaDataProcessor.Apply(f.Name, list, setting);
             }
         }
     }
@@ -61,7 +61,7 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
 
         public virtual void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
         {
-            Apply(accountInfoDTO != null && accountInfoDTO.Value == "1");
+            Apply(accountInfoDTO == null ? null : accountInfoDTO.Value);
         }
     }
 
@@ -109,7 +109,7 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             session.beginTransaction();
             try
             {
-                foreach (string sql in sqls) session.executeNonQuery(sql);
+                foreach (string sql in sqls.Where(s => !string.IsNullOrWhiteSpace(s))) session.executeNonQuery(sql);
                 session.commit();
             }
             finally

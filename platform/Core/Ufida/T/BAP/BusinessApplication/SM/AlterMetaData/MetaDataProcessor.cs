@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Linq;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Logging;
 using Ufida.T.SM.AccountOption.Interface;
 
@@ -10,7 +9,7 @@ namespace Ufida.T.BAP.BusinessApplication.SM.AlterMetaData
     /// <summary>
     /// Stand-in: changes the metadata (menus, voucher/list/filter/report fields, toolbar buttons, rights, print settings) that
     /// an option, function-enable or audit operator asks for. Applying it is the platform's work: each call is written to the log.
-    /// Options are read from eap_accInformation (GetProperty/GetAccVisible); SetOptionOperatorSql runs its SQL on the account.
+    /// Options are read from eap_accInformation (GetProperty/GetAccVisible); the metadata SQL of SetOptionOperatorSql is logged too.
     /// </summary>
     public static class MetaDataProcessor
     {
@@ -26,7 +25,7 @@ namespace Ufida.T.BAP.BusinessApplication.SM.AlterMetaData
 
         public static string GetProperty(string sysId, string name) { return ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(sysId, name).Value; }
         public static bool GetAccVisible(string sysId, string name) { return GetProperty(sysId, name) == "1"; }
-        public static void SetOptionOperatorSql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+        public static void SetOptionOperatorSql(string sql) { Apply("SetOptionOperatorSql", sql); }
 
         public static void AddMarketingOrganCodeToCodeRule(params object[] a) { Apply("AddMarketingOrganCodeToCodeRule", a); }
         public static void ControlMenuTreeVisibilityByID(params object[] a) { Apply("ControlMenuTreeVisibilityByID", a); }

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.BAP.Base.PeriodSetting.Interface;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.Base.SMInterface;
+using Ufida.T.BAP.BusinessApplication.AuditProcess;
+using Ufida.T.BAP.BusinessApplication.FunctionEnable;
+using Ufida.T.BAP.BusinessApplication.PagePreCondition;
+using Ufida.T.DI.DTO;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.PeriodSetting.DTO;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.UA.DI.Common;
+using Xunit;
+
+namespace Ufida.T.Tests.UA
+{
+    public class DIPluginTests : UATestBase
+    {
+        // J172: 数量精度、币种改变：配送单据和报表的精度与显隐（只运行这两个选项的操作）
+        [Fact]
+        public void PrecisionAndCurrencyOptionsRegisterTheirFields()
+        {
+            Options.Update(new AccInformationDTO { Name = "QuantityPrecision", Value = "3" });
+            Assert.True(Applied("VoucherDetailsDecimalByPrecision([") && Applied("DI_RRASelectHeader:Quantity"));
+            Assert.False(Applied("MenuCode("));
+            Options.Update(new AccInformationDTO { Name = "Currency", Value = "1" });
+            Assert.True(Applied("], 1)"));
+        }
+
+        // J173: 启用分销：有门店销售日报时拒绝（DI25）；没有时显示分销菜单
+        [Fact]
+        public void DistributionEnableIsRefusedWhenDataExists()
+        {
+            var info = new AccInformationDTO { Name = "Distribution", Value = "1" };
+            FunctionEnableDispatcher.Operate(info, DataStatus.Added);
+            Assert.True(Applied("MenuCode([DI;"));
+            Sql("insert into DI_StockSalesReport(id) values (1)");
+            Assert.Equal("DI25", Assert.Throws<BusinessException>(() => FunctionEnableDispatcher.Operate(info, DataStatus.Added)).ErrorCode);
+        }
+
+        // J174: 智能补货未购买（APP 标志）：补货菜单、按钮仍隐藏
+        [Fact]
+        public void SmartReplenishStaysHiddenWithoutTheApp()
+        {
+            Options.Update(new AccInformationDTO { Name = "SmartReplenish", Value = "1" });
+            Assert.True(Applied("SetMenuVisibility([DIM], False)"));
+        }
+
+        // J175: 配送单审核：开审核时登记审核字段；有待审单据时不能关审核
+        [Fact]
+        public void DistributionAuditSettingFollowsVoucherState()
+        {
+            AuditProcessDispatcher.Operate(new VoucherTypeDTO { Code = "DI20", Name = "配送单", IsNeedAudit = true }, Ufida.T.BAP.Base.AuditProcess.Interface.DataStatus.auditted);
+            Assert.True(Applied("VouchersAndPropertyByVisibility([DI20:DistributionVoucher:Auditor;AuditedDate;AuditedTime;], True)"));
+            Sql("insert into DI_Distribution(id,VoucherState) values (1,'181')");
+            Assert.Equal("DR_UA_00006", Assert.Throws<BusinessException>(() => AuditProcessDispatcher.Operate(new VoucherTypeDTO { Code = "DI20" }, 0)).ErrorCode);
+        }
+
+        // J176: 期间里有配送单时不能改期间
+        [Fact]
+        public void PeriodWithDistributionVouchersIsRefused()
+        {
+            var period = new PeriodDTO { BeginDate = new DateTime(2026, 1, 1), EndDate = new DateTime(2026, 1, 31) };
+            Assert.True(PeriodValidatorDispatcher.Validate(period));
+            Sql("insert into DI_Distribution(id,VoucherDate) values (1,'2026-01-15 00:00:00')");
+            Assert.False(PeriodValidatorDispatcher.Validate(period));
+        }
+
+        // J177: 备货请求页按要货单检查；未用的自定义项不改列；往来单位合并交给配送服务
+        [Fact]
+        public void PreConditionUdiAndPartnerMergeReachTheDIPlugins()
+        {
+            PreConditionDispatcher.Validate("u", "ST1030", new string[0]);
+            UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1" } });
+            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
+        }
+
+        // J178: 批号自动分配（选项打开时）：已有批号的行保留，按行号排
+        [Fact]
+        public void AutoAllocateBatchKeepsLinesWithBatch()
+        {
+            var dto = new DistributionDTO();
+            dto.DistributionDetails.Add(new DistributionDetailDTO { Code = "2", Batch = "B2" });
+            dto.DistributionDetails.Add(new DistributionDetailDTO { Code = "1", Batch = "B1" });
+            AllocateBatchHelper.AutoAllocateBatchForDistribution(dto);
+            Assert.Equal("2", dto.DistributionDetails[0].Code);
+            Option("AutoConfirmBatchNumberMode", "1");
+            AllocateBatchHelper.AutoAllocateBatchForDistribution(dto);
+            Assert.Equal("1", dto.DistributionDetails[0].Code);
+        }
+    }
+}
