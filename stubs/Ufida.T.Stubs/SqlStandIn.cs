@@ -103,7 +103,12 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bdeclare\s+(temp_\w+)\s+table\s*(\([^()]*\))\s*;?", "create temp table if not exists $1 $2; delete from $1;", RegexOptions.IgnoreCase);
             // statements run together without ";" (... update x set ..., ... insert into ...), where no IF block is around
             if (!Regex.IsMatch(s, @"\bif\b", RegexOptions.IgnoreCase))
-                s = Regex.Replace(s, @"(?<=[\w')\]])\s+(?=(update\s+[\w.\[\]]+\s+set|insert\s+into)\b)", "; ", RegexOptions.IgnoreCase);
+                s = Regex.Replace(s, @"(?<=[\w')\]])\s+(?=(update(\s+|(?=\[))[\w.\[\]]+\s+set|insert\s+into|delete\s+from)\b)", "; ", RegexOptions.IgnoreCase);
+            // update a set a.x = v from t [as] a join ... where ...: the rows of t that the join finds
+            Match upd = Regex.Match(s, @"^\s*update\s+(\w+)\s+set\s+(.*?)\s+from\s+(\w+)\s+(?:as\s+)?\1\b(.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (upd.Success)
+                s = "update " + upd.Groups[3].Value + " set " + Regex.Replace(upd.Groups[2].Value, @"\b" + upd.Groups[1].Value + @"\.", "") + " where rowid in (select "
+                    + upd.Groups[1].Value + ".rowid from " + upd.Groups[3].Value + " as " + upd.Groups[1].Value + " " + upd.Groups[4].Value + ")";
             // if not exists(q) begin insert ... values(...) end else begin update ... where w end
             Match ifNot = IfNotExists.Match(s);
             if (ifNot.Success)

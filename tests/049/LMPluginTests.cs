@@ -1,13 +1,16 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Reflection;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.BAP.Base.SMInterface;
 using Ufida.T.BAP.BusinessApplication.PagePreCondition;
-using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.SCM.Base;
+using Ufida.T.LM.DTO;
 using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SM.DTO;
 using Ufida.T.SM.PeriodSetting.DTO;
+using Ufida.T.UA.LM;
 using Ufida.T.UA.LM.CarryForward;
 using Xunit;
 
@@ -15,14 +18,27 @@ namespace Ufida.T.Tests.UA
 {
     public class LMPluginTests : UATestBase
     {
+        // J179: 物流已启用，发货来源改为销售订单：清掉别的来源的发货工具行，清电子面单备注，标记发货枚举项按选项隐藏
+        [Fact]
+        public void DeliverySourceChangeCleansDeliverTool()
+        {
+            Option("LM", "1");
+            Sql("insert into LM_DeliverTool(id,IdSourceVoucherType) values (1,43),(2,104); insert into LM_ElecOrderTempletCainiao values (1,'m','1');" +
+                "insert into eap_enum(id,name) values ('5','LogisticsStatus'); insert into eap_EnumItem(id,idEnum,code,IsDeleted) values ('51',5,'04',0)");
+            Options.Update(new AccInformationDTO { Name = "LMDeliverFromSaleOrder", Value = "1" });
+            Assert.Equal("43", Value("select group_concat(IdSourceVoucherType) from LM_DeliverTool"));
+            Assert.Equal(1L, Value("select count(*) from LM_ElecOrderTempletCainiao where sellermemo is null"));
+            Assert.Equal(1L, Value("select IsDeleted from eap_EnumItem"));
+        }
+
         // J180: 运输配送开关经账套选项服务改变：只运行绑定到该选项的操作（按仓储物流工资选项设 TruckSource/TruckType 的 Custom）
         [Fact]
         public void OptionChangeRunsTheOperatorsOfThatOption()
         {
-            Sql("insert into eap_accInformation(name,value) values ('WarehousingLogisticsWage','1'), ('UseTransportDistribution','0');" +
-                "insert into eap_enum(id,name,enumType,Custom) values ('1','TruckSource','TruckSource',0), ('2','LMAutoLocation','x',0)");
-            ServiceFactory.getService<IAccountOptionService>().Update(new AccInformationDTO { Name = "UseTransportDistribution", Value = "1" });
-            Assert.Equal("1", ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UseTransportDistribution").Value);
+            Option("WarehousingLogisticsWage", "1");
+            Sql("insert into eap_enum(id,name,enumType,Custom) values ('1','TruckSource','TruckSource',0), ('2','LMAutoLocation','x',0)");
+            Options.Update(new AccInformationDTO { Name = "UseTransportDistribution", Value = "1" });
+            Assert.Equal("1", Options.GetAccountInfo("UseTransportDistribution").Value);
             Assert.Equal(1L, Value("select Custom from eap_enum where name='TruckSource'"));
             Assert.Equal(0L, Value("select Custom from eap_enum where name='LMAutoLocation'"));
         }
@@ -33,7 +49,7 @@ namespace Ufida.T.Tests.UA
         {
             Sql("insert into eap_enum(id,enumType,code,name) values ('7','ExpenseVoucherBillType','01','费用单')");
             var ctx = new GetAccMiddlewareContext { ViewModel = new AccInformationView { Name = "LMBillType" } };
-            ServiceFactory.getService<IAccountOptionService>().GetMiddlewareInvork("LMBillType")(ctx);
+            Options.GetMiddlewareInvork("LMBillType")(ctx);
             Assert.Single(ctx.ViewModel.DataSources);
         }
 
@@ -51,7 +67,46 @@ namespace Ufida.T.Tests.UA
         public void WorkbenchIsRefusedWhenTheDemoIsOver()
         {
             var e = Assert.Throws<BusinessException>(() => PreConditionDispatcher.Validate("u", "CCMENUDISPATCHCAR-WORKBENCH", new string[0]));
-            Assert.Contains("SysManage_DemoEdition_NoBuy", e.Message + e.ErrorCode);
+            Assert.Equal("SysManage_DemoEdition_NoBuy", e.ErrorCode);
+        }
+
+        // J183: 公共自定义项用于销售订单：物流的自定义项信息启用并改名；往来单位合并改配送单与发货工具的客户
+        [Fact]
+        public void UdiAndPartnerMergeUpdateLogistics()
+        {
+            Sql("insert into eap_Voucher values (3,'SaleOrder'); insert into LM_LMUserDefineMessage values ('SaleOrder','priuserdef1','x',1);" +
+                "insert into LM_Delivery(id,idcustomer) values (1,7); insert into LM_DeliverTool(id,idcustomer) values (1,7)");
+            UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1", Title = "颜色", IsPublic = true, beUsed = true, VoucherIDs = "3" } });
+            Assert.Equal("颜色", Value("select name from LM_LMUserDefineMessage where issystem=0"));
+            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 });
+            Assert.Equal(16L, Value("select (select idcustomer from LM_Delivery) + (select idcustomer from LM_DeliverTool)"));
+        }
+
+        // J184: 发货工具的行转成配送单：表头、明细的属性与来源单据列表
+        [Fact]
+        public void ConvertsDeliverToolRowsIntoADelivery()
+        {
+            var convert = new FromDeliverToolToLMDelivery();
+            DataRow head = Row(convert, "ConvertHeadProperties"), detail = Row(convert, "ConvertDetailProperties");
+            foreach (DataColumn c in head.Table.Columns) head[c] = c.ColumnName == "IsMarkDelivery" ? (object)true : c.ColumnName;
+            head["TransDocNo"] = detail["TransDocNo"] = "T1";
+            detail["SourceVoucherId"] = "s1"; detail["SourceVoucherCode"] = "SO1"; detail["id"] = "d1";
+            var delivery = new DeliveryDTO();
+            convert.ConvertDeliveryFromDeliverTool(head, new List<DataRow> { detail }, delivery);
+            Assert.Single(delivery.DeliveryDetailDTOs);
+            Assert.Equal("T1", delivery.DeliveryDetailDTOs[0].TransDocNo);
+            Assert.Equal(new List<string> { "SO1" }, delivery.GetDynamicFieldValue("ListSourceVoucherCode"));
+        }
+
+        // 发货工具行：转换要读的列（取自转换类自己的属性表）加上 id、来源
+        static DataRow Row(FromDeliverToolToLMDelivery convert, string properties)
+        {
+            var table = new DataTable();
+            foreach (string c in (List<string>)typeof(FromDeliverToolToLMDelivery).GetProperty(properties, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(convert, null))
+                if (!table.Columns.Contains(c)) table.Columns.Add(c, typeof(object));
+            foreach (string c in new[] { "id", "SourceVoucherId", "SourceVoucherCode" })
+                if (!table.Columns.Contains(c)) table.Columns.Add(c, typeof(object));
+            return table.Rows.Add();
         }
     }
 }

@@ -1,8 +1,8 @@
 -- UA plug-ins (047-050): the tables the option, carry-forward and middleware jobs hit.
 CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0);
-CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER);
+CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS LM_Delivery (id INTEGER, code TEXT, idcustomer INTEGER);
-CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER);
+CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER);
 CREATE TABLE IF NOT EXISTS EAP_Template (IsSystem INTEGER, groupname TEXT, voucherInfoname TEXT);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_Retail (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
@@ -28,3 +28,9 @@ CREATE TABLE IF NOT EXISTS eap_menutreerelation (TreeID TEXT, MenuCode TEXT, Cat
 CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
+CREATE TABLE IF NOT EXISTS LM_ElecOrderTempletCainiao (id INTEGER, sellermemo TEXT, sellermemoids TEXT);
+CREATE TABLE IF NOT EXISTS LM_LMUserDefineMessage (voucher TEXT, code TEXT, name TEXT, issystem INTEGER);
+CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (id INTEGER, name TEXT, code TEXT);
+CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (id INTEGER, SearchId INTEGER, FieldName TEXT, ColumnName TEXT, IsSystem INTEGER);
+CREATE TABLE IF NOT EXISTS eap_searchitemctrlinfo_ext (ItemId INTEGER, RefWhere TEXT, DropDownWhere TEXT, DtoName TEXT, RefDataSource TEXT);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (id INTEGER, SearchItemId INTEGER, BeginText TEXT, BeginValue TEXT);

@@ -11,4 +11,4 @@ CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, Mod
 CREATE TABLE IF NOT EXISTS eap_dto (Name TEXT, TableName TEXT);
 CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT);
-CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER);

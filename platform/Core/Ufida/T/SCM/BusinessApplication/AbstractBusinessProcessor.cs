@@ -36,7 +36,7 @@ namespace Ufida.T.SCM.BusinessApplication
         public static OptionParam InitializeOptionParam() { return new OptionParam(); }
     }
 
-    /// <summary>选项改变后的一个业务处理：SpecificExecute 按改变的选项处理</summary>
+    /// <summary>选项改变后的一个业务处理：模块已启用（basicIsShow）或这次改变涉及它（basicNeedSet）时 SpecificExecute</summary>
     public abstract class AbstractBusinessProcessor
     {
         protected OptionParam optionParam;
@@ -50,7 +50,7 @@ namespace Ufida.T.SCM.BusinessApplication
 
         public void Execute()
         {
-            SpecificExecute();
+            if (businessParam.basicIsShow || businessParam.basicNeedSet) SpecificExecute();
         }
     }
 
