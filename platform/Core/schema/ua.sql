@@ -23,7 +23,7 @@ CREATE TABLE IF NOT EXISTS DI_StockRequest (id INTEGER, code TEXT, VoucherDate T
 CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Customer (id INTEGER, CustomerReplenishmentRule TEXT);
 CREATE TABLE IF NOT EXISTS eap_VoucherControls (voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
-CREATE TABLE IF NOT EXISTS EAP_Menu (Code TEXT, SupMenuID TEXT, inID TEXT, Visibility TEXT, SupMenuID2 TEXT);
+CREATE TABLE IF NOT EXISTS EAP_Menu (Code TEXT, SupMenuID TEXT, inID TEXT, Visibility TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
 CREATE TABLE IF NOT EXISTS eap_menutreerelation (TreeID TEXT, MenuCode TEXT, Category TEXT);
 CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
@@ -34,3 +34,5 @@ CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (id INTEGER, name TEXT, code TEXT)
 CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (id INTEGER, SearchId INTEGER, FieldName TEXT, ColumnName TEXT, IsSystem INTEGER);
 CREATE TABLE IF NOT EXISTS eap_searchitemctrlinfo_ext (ItemId INTEGER, RefWhere TEXT, DropDownWhere TEXT, DtoName TEXT, RefDataSource TEXT);
 CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (id INTEGER, SearchItemId INTEGER, BeginText TEXT, BeginValue TEXT);
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER, code TEXT, PromotionType TEXT, VoucherDate TEXT, endDate TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER);
+CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id INTEGER PRIMARY KEY AUTOINCREMENT, menucode TEXT, name TEXT, isusergroup TEXT, idfunctionauth INTEGER, idactor TEXT, Tag TEXT);

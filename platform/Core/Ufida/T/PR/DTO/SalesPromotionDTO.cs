@@ -7,7 +7,7 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.PR.DTO
 {
     /// <summary>促销单（PR_SalesPromotion）：只有调用方用到的成员</summary>
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion")]
     public class SalesPromotionDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsMemberIntegral { get; set; }

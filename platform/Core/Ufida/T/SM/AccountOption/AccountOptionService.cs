@@ -24,7 +24,9 @@ namespace Ufida.T.SM.AccountOption
     {
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
-            object value = DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
+            // a purchased-app flag (SysID APP) is read from an APP row only; other options from the row of the name (of that SysID or none)
+            object value = DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name and (@sys is null or SysID=@sys or (SysID is null and @sys<>'APP'))",
+                new SqlParameter("@name", name), new SqlParameter("@sys", string.IsNullOrEmpty(sysId) ? null : sysId));
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
@@ -37,7 +39,7 @@ namespace Ufida.T.SM.AccountOption
             AccountOptionDispatcher.Validate(accInfo, DataStatus.BeforeModify);
             DBSession session = DBSessionFactory.getDBSession();
             if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name)) == 0)
-                session.executeNonQuery("insert into eap_accInformation(name,value) values(@name,@value)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name));
+                session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
             AccountOptionDispatcher.Operate(accInfo, DataStatus.Modify);
             return true;
         }

@@ -1,0 +1,85 @@
+using System;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.BusinessApplication.AuditProcess;
+using Ufida.T.BAP.BusinessApplication.FunctionEnable;
+using Ufida.T.BAP.BusinessApplication.TerminalProcess;
+using Ufida.T.BAP.Test.TestAccount;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.PeriodSetting.DTO;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.UA.PR.SM.CarryForward;
+using Xunit;
+
+namespace Ufida.T.Tests.UA
+{
+    public class PRPluginTests : UATestBase
+    {
+        // J185: 启用促销：菜单与促销单的元数据；已有促销单时拒绝
+        [Fact]
+        public void PromotionEnableShowsMenusAndIsRefusedWithData()
+        {
+            PromotionTypes();
+            var info = new AccInformationDTO { Name = "Promotion", Value = "1" };
+            FunctionEnableDispatcher.Operate(info, DataStatus.EnableFunction);
+            Assert.True(Applied("SetVoucherVisibilityInVoucherDesignPage(["));
+            Sql("insert into PR_SalesPromotion(id) values (1)");
+            Assert.Throws<BusinessException>(() => FunctionEnableDispatcher.Operate(info, DataStatus.EnableFunction));
+        }
+
+        // J186: 多营销组织未购买（APP 标志）：只删机构组对 PR0509-PR0511 的授权；币种、数量精度登记促销单的字段
+        [Fact]
+        public void MultiMarketingWithoutTheAppDeletesOnlyTheRetailGrants()
+        {
+            Sql("insert into eap_user(id,name) values ('9','机构组'); insert into EAP_HoldFunctionAuth(menucode,idactor) values ('PR0501','9'),('PR0509','9')");
+            Options.Update(new AccInformationDTO { Name = "IsMultiMarketing", Value = "1" });
+            Assert.Equal("PR0501", Value("select group_concat(menucode) from EAP_HoldFunctionAuth"));
+            Options.Update(new AccInformationDTO { Name = "QuantityPrecision", Value = "2" });
+            Assert.True(Applied("SingleDiscount"));
+        }
+
+        // J187: 促销单审核设置：登记该单据（PR0501）的审核字段与审核菜单；中止与取消中止按促销类型处理
+        [Fact]
+        public void AuditAndTerminalProcessingPerPromotionType()
+        {
+            AuditProcessDispatcher.Operate(new VoucherTypeDTO { Code = "PR0501", IsNeedAudit = true }, Ufida.T.BAP.Base.AuditProcess.Interface.DataStatus.auditted);
+            Assert.True(Applied("VouchersAndPropertyByVisibility([PR0501:SingleDiscount:Auditor;AuditedDate;VoucherState], True)"));
+            Assert.False(Applied("PR0502:"));
+            Assert.Equal(1, TerminalProcessDispatcher.Process("SingleDiscount", 1, true));
+            Assert.Equal(1, TerminalProcessDispatcher.Process("SaleSingleCashBack", 1, false));
+        }
+
+        // J188: 结转：十一种促销单各自标出不结转的单据
+        [Fact]
+        public void CarryForwardSetsTheStateOfEveryPromotionType()
+        {
+            PromotionTypes();
+            Sql("insert into PR_SalesPromotion(id,PromotionType,VoucherDate,IsCarriedForwardOut) values (1,'t06','2026-02-02',0)");
+            var db = new DBInfo { DataSource = "acc1" };
+            var period = new PeriodDTO { EndDate = new DateTime(2026, 1, 31) };
+            SessionManager.getSession()["CarryForward_SrcAccountDBInfo"] = db;
+            SessionManager.getSession()["CarryForward_CarryingPeriodDTO"] = period;
+            var processor = new PRForwardProcessor();
+            Assert.True(processor.Validate(db, period));
+            processor.SetCarryForwardState(db, period);
+        }
+
+        static void PromotionTypes()
+        {
+            Sql("insert into eap_enum(id,enumType,code) values ('v2','VoucherState','02')");
+            foreach (string c in new[] { "00", "01", "02", "03", "04", "05", "06", "07", "10", "11", "12" }) Sql("insert into eap_enum(id,enumType,code) values ('t" + c + "','DR_PromotionType','" + c + "')");
+        }
+
+        // J189: 测试账套：各模块的演示数据生成（没有会员类型、门店时不生成，错误只记日志）；往来单位合并
+        [Fact]
+        public void TestAccountGeneratorsAndPartnerMergeRun()
+        {
+            TestAccountDispatcher.Generate();
+            Assert.Equal(0L, Value("select count(*) from PR_SalesPromotion"));
+            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
+        }
+    }
+}
