@@ -1,4 +1,4 @@
-﻿using Ufida.T.BAP.Base.AccountOption;
+using Ufida.T.BAP.Base.AccountOption;
 using Ufida.T.SM.DTO;
 using Ufida.T.AA.FI.DTO;
 using Ufida.T.AA.FI.Interface;
@@ -12,8 +12,7 @@ namespace Ufida.T.UA.LM.AccountOption
     public class LMExpenseItemMiddleware : IGetAccMiddleware, IGetOrSetAccMiddleware<GetAccMiddlewareContext>
     {
         /// <summary>
-        /// Holds no state and does no work when constructed; the class body carries only this empty
-        /// constructor.
+        /// Holds no state and does no work when constructed.
         /// </summary>
         public LMExpenseItemMiddleware()
         {
