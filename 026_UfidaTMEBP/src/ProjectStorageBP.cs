@@ -20,41 +20,29 @@ using Ufida.T.AA.Interface;
 using Ufida.T.ME.Interface;
 using Ufida.T.AA.DR.Util;
 using Ufida.T.AA.DR.DTO;
-using Ufida.T.EAP.DBLayer;
 using System.Diagnostics;
-using Ufida.T.EAP.Query.Impl;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.RE.Interface;
 using Ufida.T.RE.DTO;
 using Ufida.T.SCM.Base;
-using Ufida.T.EAP.SystemObject;
 using Ufida.T.EAP.Data;
-using Ufida.T.DR.Base.BlockChain;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.AccountOption.Interface;
-using Ufida.T.UA.ME.InnerDocking.ME_ServiceGatherBP;
 using WxPayAPI;
-using Ufida.T.PRT.Base;
 using System.Security.Cryptography;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Privilege;
 using Ufida.T.PR.Interface;
-using Ufida.T.UA.ME.InnerDocking.ME_MemberRegisterBP;
-using Ufida.T.EAP.Interface.Impl.Service.DataService;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Util;
-using Ufida.T.EAP.WebEntry.NetCommand.Impl.HandlerExecutor;
-using Ufida.T.EAP.Aop.Exception;
 using Ufida.T.ARAP.Interface;
-using Ufida.T.ARAP.DTO;
 using Ufida.T.EAP.Privilege.Interface;
-using Ufida.T.EAP.Interface.Impl;
 using Ufida.T.EAP.Interface;
-using Ufida.T.EAP.DataBase.KeyGenerator;
 
 namespace Ufida.T.ME.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
 	public class ProjectStorageBP:BusinessVoucherBpBase<ProjectStorage, ProjectStorageVoucherDTO>
 	{
          IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();

@@ -30,6 +30,7 @@ namespace Ufida.T.RCHK.Tests
             public void DelAuthByCode(string menuCode) { }
             public EAP.Data.UFTable GetFunctionAuthInfo(string userId, System.Collections.Generic.List<string> menuCodes) { return null; }
             public bool IsHasAuth(string userId, string functionCode, string authType) { return functionCode == "RCHK1003"; }
+            public bool IsHasHoldFunctionAuth(string userID, string functionCode, string authName) { return false; }
         }
 
         public RCHKReportControllerTests()

@@ -12,10 +12,13 @@ namespace Ufida.T.UA.LM.AccountOption
     public class LMExpenseItemMiddleware : IGetAccMiddleware, IGetOrSetAccMiddleware<GetAccMiddlewareContext>
     {
         /// <summary>
-        /// Holds no state and does no work when constructed; the class body carries only this empty
-        /// constructor.
+        /// Holds no state and does no work when constructed.
         /// </summary>
         public LMExpenseItemMiddleware()
+        {
+        }
+
+        public void Invork(GetAccMiddlewareContext ctx)
         {
         }
     }

@@ -21,12 +21,12 @@ CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, Formu
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
-CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int);
-CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int);
+CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
+CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int, Category TEXT);
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateID, t.Name, t.MenuCode, m.ShowIndex FROM TUFO_ReportTemplateBasic t LEFT JOIN eap_menu m ON m.Code = t.MenuCode;
 CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID int, TypeState int, InId text, IsEndNode int);
 CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
-CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int);
+CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int, name TEXT, isusergroup TEXT, idactor TEXT, Tag TEXT);
 CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportData (ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);

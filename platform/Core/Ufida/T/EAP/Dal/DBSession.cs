@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.Dal
     /// a transaction each call opens and closes its own connection; beginTransaction holds one until
     /// commit, rollback or close.
     /// </summary>
-    public class DBSession : IDisposable
+    public class DBSession : IDisposable, IDBSession
     {
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
         /// <summary>The session holding a transaction on each data source, per thread: other sessions there join it (SQL Server lets them write beside it, SQLite would wait).</summary>
@@ -46,8 +46,8 @@ namespace Ufida.T.EAP.Dal
 
         public string DsName { get; private set; }
 
-        /// <summary>The open connection of the session's transaction (a new one outside it): the stand-in's, not a SqlConnection.</summary>
-        public DbConnection Conn { get { return connection ?? SqlStandIn.Open(DsName); } }
+        /// <summary>The session's connection (its statements run on it until the session ends).</summary>
+        public DbConnection Conn { get { return connection ?? (connection = SqlStandIn.Open(DsName)); } }
 
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
@@ -136,6 +136,11 @@ namespace Ufida.T.EAP.Dal
                 using (DbDataReader reader = cmd.ExecuteReader()) table.Load(reader);
                 return table;
             });
+        }
+
+        public UFTable find(string sql)
+        {
+            return findTable(sql);
         }
 
         public UFTable findTable(string sql, params IDataParameter[] parameters)

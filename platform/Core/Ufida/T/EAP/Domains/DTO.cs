@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Domains
 {
     public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
-        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious }
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -63,10 +63,12 @@ namespace Ufida.T.EAP.Domains
             return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
-        /// <summary>Sets the property of that name, else the dynamic field.</summary>
+        /// <summary>Sets the property of that name (a text value converted to a value-type property), else the dynamic field.</summary>
         public void SetFieldValue(string name, object value)
         {
             System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            System.Type type = p == null ? null : System.Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
+            if (value is string && type != null && type.IsValueType) value = System.Convert.ChangeType(value, type);
             if (p != null) p.SetValue(this, value, null); else SetDynamicFieldValue(name, value);
         }
 
@@ -103,5 +105,20 @@ namespace Ufida.T.EAP.Domains
         public int Position { get; set; }
 
         public override string ToString() { return Name; }
+    }
+}
+
+namespace Ufida.T.EAP.Domains
+{
+    using System.Collections.Generic;
+
+    /// <summary>一个枚举（eap_enum 的一种 enumType）与它的项</summary>
+    public class EnumObj
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        public List<EnumItem> Items { get; set; } = new List<EnumItem>();
+
+        public EnumItem this[int index] { get { return Items[index]; } }
     }
 }

@@ -14,6 +14,8 @@ namespace Ufida.T.EAP.Privilege.DTO
         public string Email { get; set; }
         public object IdPerson { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
     }
 }
 
@@ -24,9 +26,9 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IUserService
     {
         UserDTO FindById(object id);
-        Ufida.T.EAP.Domains.DTO GetCurrentUser();
         IList<UserDTO> FindList(string where);
         IList<UserDTO> FindListWithPersonInfo(string where);
+        Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 
     public interface IHoldRowAuthService
@@ -35,5 +37,7 @@ namespace Ufida.T.EAP.Privilege.Interface
         bool IsHasVoucherUnAuditByMaker(string userId);
         IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
         string GetRowAuthSqlByName(string userID, string archivesName);
+        string GetRowAuth(string userID, string archivesID);
+        string GetDataAuth(string userID, string fields);
     }
 }

@@ -7,8 +7,10 @@ namespace Ufida.T.SM.AccountOption.Interface
     {
         AccInformationDTO GetAccountInfo(string name);
         AccInformationDTO GetAccountInfo(string sysId, string name);
-        void Update(AccInformationDTO dto);
         object GetAccValue(string dsName, string name);
         AccInformationDTO GetAccountInfoByName(string dsName, string name);
+        bool Update(AccInformationDTO accInfo);
+        AccInformationUpdateResult Update(System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> views);
+        System.Action<Ufida.T.SM.DTO.GetAccMiddlewareContext> GetMiddlewareInvork(string name);
     }
 }

@@ -8,6 +8,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         void DelAuthByCode(string menuCode);
         bool IsHasAuth(string userId, string functionCode, string authType);
+        bool IsHasHoldFunctionAuth(string userID, string functionCode, string authName);
         UFTable GetFunctionAuthInfo(string userId, List<string> menuCodes);
     }
 }

@@ -13,6 +13,7 @@ namespace Ufida.T.SM.PeriodSetting.DTO
         public int IID { get { return CurrentPeriod; } set { CurrentPeriod = value; } }
         public DateTime DBegin { get; set; }
         public DateTime DEnd { get; set; }
+        public DateTime EndDate { get { return DEnd; } set { DEnd = value; } }
         public DateTime BeginDate { get { return DBegin; } set { DBegin = value; } }
     }
 }
