@@ -6,17 +6,17 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
 {
-    /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name); an item not there is null.</summary>
+    /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name); an item not there is an empty item with the id or code asked for.</summary>
     public class EnumService : IEnumService
     {
         public EnumItem getEnumItem(string id)
         {
-            return Find("id=@p0", id);
+            return Find("id=@p0", id) ?? new EnumItem { Id = id };
         }
 
         public EnumItem getEnumValue(string enumType, string code)
         {
-            return Find("enumType=@p0 and code=@p1", enumType, code);
+            return Find("enumType=@p0 and code=@p1", enumType, code) ?? new EnumItem { Code = code };
         }
 
         public EnumItem GetEnumItembyCode(string enumType, string code)
