@@ -18,7 +18,7 @@ namespace Ufida.T.ME.BE
         /// </summary>
         /// <param name="newDTO">单据新的dto</param>
         /// <param name="oldDTO">原单据dto</param>
-        public static void SyncReferenceProperty(DTO newDTO, DTO oldDTO)
+        public static void SyncReferenceProperty(DTO newDTO, DTO oldDTO = null)
         {
             // A null newDTO is ignored, but oldDTO may be null and is passed on as it is.
             if (newDTO == null)

@@ -10,7 +10,7 @@ namespace Ufida.T.AA.DTO
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idunit { get; set; }
-        public decimal? TaxRate { get; set; }
+        public EnumItem TaxRate { get; set; }
         public bool IsLaborCost { get; set; }
         public object IdinventoryClass { get; set; }
         public bool IsNew { get; set; }

@@ -22,6 +22,11 @@ namespace Ufida.T.DR.Base
             return value != null && decimal.TryParse(value.ToString(), out d) ? d : defaultValue;
         }
 
+        public static int SafeInt(object value)
+        {
+            return SafeInt(value, 0);
+        }
+
         public static int SafeInt(object value, int defaultValue)
         {
             int i;

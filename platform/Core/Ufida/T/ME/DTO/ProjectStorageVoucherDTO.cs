@@ -19,7 +19,7 @@ namespace Ufida.T.ME.DTO
         public ServiceProjectPackageDTO ServiceClass { get; set; }
         public object IdServiceClass { get; set; }
         public DateTime ExpirationDate { get; set; }
-        public DateTime? EffectiveDate { get; set; }
+        public DateTime EffectiveDate { get; set; }
         public object IdMember { get; set; }
         public object MakerId { get; set; }
         public string Maker { get; set; }

@@ -15,7 +15,7 @@ namespace Ufida.T.ME.DTO
         public decimal? UnitPrice { get; set; }
         public decimal? Discount { get; set; }
         public object IdPerson { get; set; }
-        public string Percentage { get; set; }
+        public decimal? Percentage { get; set; }
         public decimal? CommissionAmount { get; set; }
         public object IdProjectStorageVoucherDTO { get; set; }
         public object IdServiceProject { get; set; }

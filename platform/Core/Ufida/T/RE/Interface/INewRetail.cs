@@ -5,5 +5,6 @@ namespace Ufida.T.RE.Interface
 {
     public interface INewRetail
     {
+        Ufida.T.RE.DTO.RetailDTO CreateRetailForProjectConsume(Ufida.T.RE.DTO.RetailDTO retail);
     }
 }

@@ -11,6 +11,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public string ModuleName { get; set; }
         public bool IsNeedWorkFlow { get; set; }
         public bool IsEnableWFEmail { get; set; }
+        public bool IsAutoCreate { get; set; }
     }
 }
 

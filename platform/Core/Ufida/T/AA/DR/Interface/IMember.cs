@@ -22,7 +22,7 @@ namespace Ufida.T.AA.DR.Interface
         void AddMemberIntegralDetail(MemberIntegralDetailsDTO detail);
         void DeducteIntegralDetailsDTOs(List<MemberIntegralDetailsDTO> details, bool isDeduct);
         void UpLoadIntegralDetailsDTOs(List<MemberIntegralDetailsDTO> details);
-        void DeleteMemberIntergralDetail(string itemType, string code);
+        void DeleteMemberIntergralDetail(Ufida.T.EAP.Domains.EnumItem itemType, string code);
         void UpdateMemberForMemberRelate<T>(ParameterDTOByMember parameter, T dto);
         void DeleteMemberForMemberRelate(ParameterDTOByMember parameter);
         void DownLoadMemberDTO(string key, string value, string operation);
