@@ -1441,6 +1441,20 @@ namespace Ufida.T.ME.BP
             }
             return lstLog;
         }
+
+        /// <summary>
+        /// 按外部单号查询储值单（OpenAPI）：编码、日期、储值金额、单据状态，JSON；missing from the class, written from its caller MemberStorageService.
+        /// </summary>
+        public string QueryMemberStorage(Dictionary<string, object> param)
+        {
+            if (!param.ContainsKey("ExternalCode"))
+            {
+                throw new Exception("传入条件异常") { Data = { { "error", "请输入储值单ExternalCode进行查询" } } };
+            }
+            var dt = DBSessionFactory.getDBSession().findDataTable("select code, voucherdate, storageamount, voucherstate from ME_MemberStorage where ExternalCode=@code",
+                new System.Data.SqlClient.SqlParameter("@code", Convert.ToString(param["ExternalCode"])));
+            return JsonConvert.SerializeObject(dt);
+        }
         #endregion
         #region 会员储值单定时服务
         /// <summary>

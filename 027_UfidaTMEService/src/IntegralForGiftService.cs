@@ -10,7 +10,6 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.PRT.Interface;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.Data;
-using Ufida.T.EAP.DataStruct.CAP;
 using Ufida.T.BAP.BusinessApplication;
 
 namespace Ufida.T.ME.Service

@@ -14,6 +14,7 @@ using Ufida.T.EAP.Data;
 using System.Data;
 using Ufida.T.ME.BE;
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.EAP.ErrorInfo;
 
 namespace Ufida.T.ME.Service
 {
@@ -26,7 +27,7 @@ namespace Ufida.T.ME.Service
         /// 本月新入会会员数明细数据
         /// </summary>
         /// <returns>明细数据</returns>
-        public MemberMBDTO.ReturnDetailsEntity MonthNewMemberList()
+        public DTO.MemberMBDTO.ReturnDetailsEntity MonthNewMemberList()
         {
             string strSelect = @"select m.cardcode,m.name as cardname,t.name as typename, m.effectivedate as cardprintdate,m.expirationdate from AA_DR_Member  m
                         left join AA_DR_MemberType t on t.id=m.idmembertype
@@ -43,7 +44,7 @@ namespace Ufida.T.ME.Service
                 tmpList.Add(com.FormatTime(TPDateTime.DBToDateTime(row["expirationdate"])));                
                 values.Add(tmpList);
             }
-            MemberMBDTO.ReturnDetailsEntity returnEntity = new MemberMBDTO.ReturnDetailsEntity();
+            DTO.MemberMBDTO.ReturnDetailsEntity returnEntity = new DTO.MemberMBDTO.ReturnDetailsEntity();
             returnEntity.Data = values;
             returnEntity.Columns = new List<object>();
             (returnEntity.Columns as List<object>).Add(ResourceHelper.GetResourceValue("ME", "ME_MB_0001"));

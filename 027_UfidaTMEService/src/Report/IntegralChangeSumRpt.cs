@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ufida.T.EAP.DataStruct;
-using Ufida.T.EAP.DataStruct.Exceptions;
-using Ufida.T.BusinessApplication;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
@@ -13,15 +10,11 @@ using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Report.Interface;
 using Ufida.T.EAP.ReportModel;
-using Ufida.T.EAP.Report.DTO;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.Service.Session;
 using Ufida.T.DR.Base;
 using Ufida.T.ME.DTO;
-using Ufida.T.EAP.DBLayer;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.EAP.Aop;
-using Ufida.T.BAP.BusinessApplication.Print;
 
 namespace Ufida.T.ME.Service.Report
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ufida.T.BAP.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report.Util;

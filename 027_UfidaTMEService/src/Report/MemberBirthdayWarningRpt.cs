@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using Ufida.T.EAP.Report.Model;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.AccountOption.Interface;
-using Ufida.T.SM.AccountOption.DTO;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.EAP.Privilege.DTO;
 using Ufida.T.BAP.Base;

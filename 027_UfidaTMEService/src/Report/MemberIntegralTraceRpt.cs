@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Ufida.T.BAP.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.BAP.BusinessApplication.Report.Util;

@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.EAP.QueryExt.DTO;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 

@@ -6,7 +6,6 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.Base;
 
 namespace Ufida.T.ME.Service.Report

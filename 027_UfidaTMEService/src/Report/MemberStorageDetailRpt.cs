@@ -6,7 +6,6 @@ using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.BAP.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Report.Interface;
 using Ufida.T.EAP.DataStruct;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.BAP.BusinessApplication.Report;

@@ -1,6 +1,5 @@
 using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.Report.Interface;
-using Ufida.T.EAP.Report.DTO;
 using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
@@ -13,11 +12,9 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.BAP.Base;
-using Ufida.T.EAP.DBLayer;
 using System.Web;
 using System.Text.RegularExpressions;
 using Ufida.T.SCM.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SM.AccountInfo.DTO;
 

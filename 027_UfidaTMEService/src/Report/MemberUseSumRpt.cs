@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Ufida.T.EAP.DBLayer;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
-using Ufida.T.BAP.Privilege;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Report.Interface;
 using Ufida.T.EAP.Aop;

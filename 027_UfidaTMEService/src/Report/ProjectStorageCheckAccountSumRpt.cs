@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ufida.T.BAP.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
 using Ufida.T.BAP.BusinessApplication.Report.Util;

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Globalization;
-using Ufida.T.EAP.Query.Interface.Model;
-using Ufida.T.EAP.Report.Model;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
-using Ufida.T.BAP.Base.Report;
 
 namespace Ufida.T.ME.Service.Report
 {

@@ -1,5 +1,4 @@
 using System.Text;
-using Ufida.T.EAP.Report.Model;
 using Ufida.T.EAP.ReportModel;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report;

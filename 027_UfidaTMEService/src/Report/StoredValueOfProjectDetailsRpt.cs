@@ -4,7 +4,6 @@ using Ufida.T.DR.Base;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ufida.T.BAP.Base;
-using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report.Util;

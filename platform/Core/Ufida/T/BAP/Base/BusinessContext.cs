@@ -10,7 +10,15 @@ namespace Ufida.T.BAP.Base
         /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
         public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
 
+        /// <summary>The account's settings (precisions).</summary>
+        public AccountInfo AccountInfo { get { return new AccountInfo(); } }
+
         public UserInfo UserInfo { get { return TPContext.Current.User; } }
+    }
+
+    public class AccountInfo
+    {
+        public int QuantityPrecision { get; set; } = 2;
     }
 
     public class AuditProcessFlags

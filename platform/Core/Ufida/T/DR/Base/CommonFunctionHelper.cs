@@ -9,6 +9,21 @@ namespace Ufida.T.DR.Base
         /// <summary>The SQL filter on the archive rows of the given kind the user may see ("" for all).</summary>
         public static string GetRowAuth(string archivesID) { return ""; }
 
+        /// <summary>The join that limits a field to the archive rows the user may see ("" for all).</summary>
+        public static string GetArchivesAuth(string field, string archivesID) { return ""; }
+
+        /// <summary>The accounts a scheduled member job runs for (all accounts in use here: the module classes are not kept per account).</summary>
+        public static Ufida.T.EAP.Data.UFTable GetDRScheduleAccount(System.Collections.Generic.List<string> classIdentList)
+        {
+            return Ufida.T.EAP.Dal.DBSessionFactory.getDBSession(Ufida.T.EAP.Dal.DBSessionFactory.SystemDataSource).findTable("select cAcc_Num from EAP_Account where cState in (1,2)");
+        }
+
+        /// <summary>The id of the settle style of that code.</summary>
+        public static string GetSettleIDByCode(string code)
+        {
+            return System.Convert.ToString(Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select id from AA_SettleStyle where code=@code", new System.Data.SqlClient.SqlParameter("@code", code)));
+        }
+
         /// <summary>Joins two OQL conditions with "and" (an empty one drops out).</summary>
         public static string JoinOql(string oql1, string oql2)
         {

@@ -45,9 +45,16 @@ namespace Ufida.T.DR.Base
             SessionManager.getSession(id).setAttribute("UserInfo", dicUserInfo[cAcc_num]);
         }
 
+        /// <summary>Each statement commits on its own here, so the job's transaction has nothing left to end.</summary>
+        public void commitTrans() { }
+
+        public void rollBackTrans() { }
+
+        public void FreeNamedDataSlot() { Dispose(); }
+
         public void Dispose()
         {
-            if (id == null) return;
+            if (id == null || SessionManager.CurrentSessionId != id) return;
             SessionManager.ClearSessionByID(id);
             if (oldId != null) CallContext.SetData(SessionManager.SessionSlot, oldId); else CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
         }

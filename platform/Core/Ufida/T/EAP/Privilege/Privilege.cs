@@ -15,6 +15,9 @@ namespace Ufida.T.EAP.Privilege.DTO
         public object IdPerson { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
         public object IdMarketingOrgan { get; set; }
+        public string Password { get; set; }
+        public bool IsAdmin { get; set; }
+        public Guid PersionId { get; set; }
         public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
     }
 }
@@ -40,6 +43,6 @@ namespace Ufida.T.EAP.Privilege.Interface
         IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
         string GetRowAuthSqlByName(string userID, string archivesName);
         string GetRowAuth(string userID, string archivesID);
-        string GetDataAuth(string userID, string fields);
+        string GetDataAuth(string userID, IList<string> fields);
     }
 }

@@ -8,12 +8,15 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchPlanInfo
     {
         public string Name { get; set; }
-        public List<SearchPlanItem> SearchPlanItems { get; set; } = new List<SearchPlanItem>();
+        public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
+        public GroupItemInfoCollection GroupItemInfos { get; set; } = new GroupItemInfoCollection();
     }
 
     [Serializable]
     public class SearchPlanItem
     {
+        public string BeginText { get; set; }
+        public string RealValue { get; set; }
         public SearchItem SearchItem { get; set; }
         public string BeginValue { get; set; }
         public string EndValue { get; set; }
@@ -22,7 +25,15 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class SearchItem
     {
-        public object FieldName { get; set; }
+        public string ColumnName { get; set; }
+        public string FieldName { get; set; }
+        public SearchCtrlInfo CtrlInfo { get; set; } = new SearchCtrlInfo();
+    }
+
+    [Serializable]
+    public class SearchCtrlInfo
+    {
+        public bool CanSQL { get; set; }
     }
 }
 
@@ -36,6 +47,7 @@ namespace Ufida.T.EAP.QueryExt.Interface
         SearchPlanInfo GetSearchPlanInfoByID(string planID);
         string GetCurrentSearchPlanSQLWhere(string planName, SearchStyle style);
         SearchPlanDTO GetCurrentSearchPlan(string planName, SearchStyle style);
+        SearchPlanInfo GetCurrentSearchPlan(string planName, SearchStyle style, string userID);
         string GetSearchPlanSQLWhere(object searchPlan);
     }
 }

@@ -9,5 +9,7 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class IntegralSteadCashSettingDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdmemberType { get; set; }
+        public MemberTypeDTO MemberType { get; set; }
     }
 }

@@ -1,10 +1,24 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
+using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.DTO.MemberMBDTO;
+using Ufida.T.SA.DTO;
 
 namespace Ufida.T.ME.Interface
 {
-    public interface IIntegralForGiftSetting
+    public interface IIntegralForGiftSetting : IBusinessEntityService<IntegralForGiftSettingDTO>
     {
-        System.Collections.IList FindList(string selectedFields, string whereOql);
+        void SyncDetailRefernceProperties(IList<Ufida.T.EAP.Domains.DTO> dtoList);
+        Ufida.T.EAP.Data.UFTable[] FindForSelection(string bodyFields, string whereOql, string bodyOrderFields);
+        void executeNonQuery(string sql);
+        void CheckIntegralForGiftSettingMemberType(IList<IntegralForGiftSettingDTO> list);
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
@@ -12,6 +13,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         void Update(T dto);
         void Delete(T dto);
         T FindById(object id);
+        IList FindList(string selectedFields, string whereOql);
         UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields);
     }
 
@@ -40,6 +42,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual T FindByIdNoAuth(object id) { return Be.FindByIdNoAuth(id); }
 
+        public virtual IList FindList(string selectedFields, string whereOql) { return Be.FindList(selectedFields, whereOql); }
+
         /// <summary>Whether the user may see the row (no data permission is set up here: yes).</summary>
         protected bool IsAuthById(object id) { return true; }
 
@@ -66,6 +70,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual T FindById(object id) { return Bp.FindById(id); }
 
+        public virtual IList FindList(string selectedFields, string whereOql) { return Bp.FindList(selectedFields, whereOql); }
+
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {
             return Bp.FindPage(out totalCount, out totalPage, whereOql, currentPage, pageSize, selectedFields, aggregateFields);
@@ -80,5 +86,6 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         void Update(T dto);
         void Delete(T dto);
         T FindById(object id);
+        IList FindList(string selectedFields, string whereOql);
     }
 }

@@ -1,0 +1,50 @@
+using System.Data;
+using Ufida.T.EAP.Dal;
+
+namespace Ufida.T.BAP.BusinessApplication.Report
+{
+    /// <summary>
+    /// The base of a report: Execute builds the report's SQL context from the query, lets the report set its
+    /// columns, asks it for its SQL over the SQL parts the query's report definition gives (ReportQueryContext.SqlResult)
+    /// and runs that SQL on the account.
+    /// </summary>
+    public abstract class ReportTemplateBase<C> where C : ReportSqlContext, new()
+    {
+        protected C sqlContext;
+
+        protected ReportQueryContext queryContext;
+
+        public ReportQueryResult Execute(ReportQueryContext queryContext)
+        {
+            this.queryContext = queryContext;
+            sqlContext = InitReportSqlContext(queryContext);
+            InitColumn();
+            string sql = GetReportSql(queryContext.SqlResult ?? new ReportSqlResult());
+            DataTable data = DBSessionFactory.getDBSession().findDataTable(sql);
+            return new ReportQueryResult { ReportName = queryContext.ReportName, Sql = sql, Data = data };
+        }
+
+        protected abstract string GetReportSql(ReportSqlResult sqlResult);
+
+        /// <summary>The SQL context of the query: its report name, query string and search plan.</summary>
+        protected virtual C InitReportSqlContext(ReportQueryContext queryContext)
+        {
+            if (sqlContext == null) sqlContext = new C();
+            sqlContext.ReportName = queryContext.ReportName;
+            sqlContext.QueryString = queryContext.QueryString;
+            sqlContext.SearchPlanInfo = queryContext.SearchPlanInfo;
+            sqlContext.SqlResult = queryContext.SqlResult;
+            return sqlContext;
+        }
+
+        /// <summary>The SQL context of a drill-through from another report.</summary>
+        protected C InitReportSqlContextForAssociate(ReportQueryContext queryContext)
+        {
+            return InitReportSqlContext(queryContext);
+        }
+
+        protected virtual void InitColumn() { }
+
+        protected virtual bool ReportSolutionChange { get; set; }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.MB.Interface
+{
+    /// <summary>Runs a board's SQL on the current account.</summary>
+    public interface IParseSql
+    {
+        UFTable GetExecuteDataBySql(string sql, string userId);
+    }
+
+    /// <summary>Shared helpers of the mobile boards.</summary>
+    public interface ITxBusCommon
+    {
+        string FormatTime(DateTime time);
+    }
+
+    public class ParseSql : IParseSql
+    {
+        public UFTable GetExecuteDataBySql(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
+    }
+
+    public class TxBusCommon : ITxBusCommon
+    {
+        /// <summary>The date as the boards show it ("" for none).</summary>
+        public string FormatTime(DateTime time) { return time == DateTime.MinValue ? "" : time.ToString("yyyy-MM-dd"); }
+    }
+}

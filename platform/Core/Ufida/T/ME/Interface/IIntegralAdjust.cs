@@ -1,0 +1,26 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
+using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.DTO.MemberMBDTO;
+using Ufida.T.SA.DTO;
+
+namespace Ufida.T.ME.Interface
+{
+    public interface IIntegralAdjust : IBusinessEntityService<IntegralAdjustDTO>
+    {
+        bool IntegralAdjust(string[] ids, IntegralAdjustDTO dto);
+        bool IntegralAdjustAllQuery(IntegralAdjustDTO dto, SearchStyle searchStyle);
+        bool Create(IList<MemberDTO> memberDTOList, Dictionary<string, object> param);
+        IList Query(IList<MemberDTO> memberDTOList);
+        MemberOpenAPIModel QueryPage(IList<MemberDTO> memberDTOList, int pageNum, int pageSize);
+        bool IsExistAdjustReason(string name);
+    }
+}

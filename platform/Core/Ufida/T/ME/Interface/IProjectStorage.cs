@@ -1,0 +1,27 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
+using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.DTO.MemberMBDTO;
+using Ufida.T.SA.DTO;
+
+namespace Ufida.T.ME.Interface
+{
+    public interface IProjectStorage : IBusinessVoucherService<ProjectStorageVoucherDTO>
+    {
+        MbSubCardEntity GetServiceProjectPackageAndDetail(DataRangeEnum DataSource, string Condition = null, string IdStore = "");
+        MbSubCardEntity GetServiceProject(DataRangeEnum DataSource, string Condition = null, string IdStore = "");
+        MbSubCardEntity SaveByPost(ProjectStorageVoucherDTO dto,bool isCheckDate=false);
+        MbSubCardEntity SaveByPost(ProjectStorageVoucherDTO dto);
+        MbSubCardEntity CheckExpirationDate(DateTime ExpirationDate);
+        MbSubCardEntity ConsumeByPost(ProjectStorageUseData dto);
+        MbSubCardEntity ServiceProjectInventoryAvailableQuantityCheck(ProjectStorageUseData dto);
+    }
+}
