@@ -157,7 +157,7 @@ namespace Ufida.T.ME.BP
                     Create(data);
                 }
 
-                if (data.Status == DTOStatus.UnChanged)
+                if (data.Status == DTOStatus.Modified)
                 {
                     Update(data);
                 }

@@ -9,7 +9,7 @@ namespace Ufida.T.ME.BP
     {
 
         /// <summary>
-        /// Create and Update leave Status as it is; New, UnChanged and Delete are handled, and any
+        /// Create and Update leave Status as it is; New, Modified and Delete are handled, and any
         /// other status is ignored.
         /// </summary>
         public void UpdateList(IList<MemberUpgradeSettingDTO> dtoList)
@@ -20,7 +20,7 @@ namespace Ufida.T.ME.BP
                 {
                     Create(dto);
                 }
-                if (dto.Status == Ufida.T.EAP.Domains.DTOStatus.UnChanged)
+                if (dto.Status == Ufida.T.EAP.Domains.DTOStatus.Modified)
                 {
                     Update(dto);
                 }

@@ -82,6 +82,11 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
+            // datediff(MONTH|DAY, a, b): whole months / days from a to b
+            s = Regex.Replace(s, @"\bdatediff\s*\(\s*MONTH\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*\)",
+                "((CAST(strftime('%Y',$2) AS INTEGER)-CAST(strftime('%Y',$1) AS INTEGER))*12+CAST(strftime('%m',$2) AS INTEGER)-CAST(strftime('%m',$1) AS INTEGER))", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdatediff\s*\(\s*DAY\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*\)",
+                "CAST(julianday(date($2))-julianday(date($1)) AS INTEGER)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);

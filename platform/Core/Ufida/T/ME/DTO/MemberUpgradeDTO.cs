@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_MemberUpgrade")]
     public class MemberUpgradeDTO : Ufida.T.EAP.Domains.DTO
     {
         public MemberTypeDTO NewMemberType { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_MemberUpgradeSetting")]
     public class MemberUpgradeSettingDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdafterMemType { get; set; }

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.Interface;
+using Xunit;
+
+namespace Ufida.T.Tests.ME
+{
+    /// <summary>账套 acc1：会员类别 1 普通、2 银卡（积分），会员 1（普通，积分 120，累计消费 800）、2（银卡）；升级规则 1→2 积分满 100。</summary>
+    public class MemberTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-027-" + Guid.NewGuid().ToString("N"));
+
+        public MemberTests()
+        {
+            DBSessionFactory.UseDataFolder(root);
+            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
+            Sql("insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
+                "insert into AA_DR_Member (id,code,name,cardcode,idmembertype,memberstate,balanceintegral,totalintegral,totalamount,effectivedate,ts) values " +
+                "(1,'M1','王一','C1',1,'1636',120,120,800,date('now'),'t1'),(2,'M2','李二','C2',2,'1636',10,10,50,'2020-01-05','t1');" +
+                "insert into ME_MemberUpgradeSetting (id,code,idbeforeMemType,idafterMemType,upgradecondition,LowestTotalConsumAmount,LowestStorageAmount) values (1,'01',1,2,100,0,0)");
+        }
+
+        public void Dispose()
+        {
+            TPContext.Current.SetUser(null);
+        }
+
+        private static object Sql(string sql) { DBSession db = DBSessionFactory.getDBSession(); db.executeNonQuery(sql); return null; }
+
+        private static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
+
+        [Fact]
+        public void J069_SettingsAreCreatedChangedAndAnySqlRuns()
+        {
+            IMemberUpgradeSetting settings = ServiceFactory.getService<IMemberUpgradeSetting>();
+            MemberUpgradeSettingDTO dto = new MemberUpgradeSettingDTO { Code = "02", IdbeforeMemType = 2, IdafterMemType = 1, DTOStatus = DTOStatus.New };
+            settings.UpdateList(new List<MemberUpgradeSettingDTO> { dto });
+            dto.IdafterMemType = 3;
+            dto.DTOStatus = DTOStatus.Modified;
+            settings.UpdateList(new List<MemberUpgradeSettingDTO> { dto });
+            Assert.Equal(3, Convert.ToInt32(Value("select idafterMemType from ME_MemberUpgradeSetting where code='02'")));
+            ServiceFactory.getService<IIntegralForGiftSetting>().executeNonQuery("update ME_MemberUpgradeSetting set upgradecondition=150 where code='01'");
+            Assert.Equal(150, Convert.ToInt32(Value("select upgradecondition from ME_MemberUpgradeSetting where code='01'")));
+        }
+
+        [Fact]
+        public void J069_PointsToCashSettingsTakeEachMemberTypeOnce()
+        {
+            var list = new List<IntegralSteadCashSettingDTO> { new IntegralSteadCashSettingDTO { IdmemberType = 1 }, new IntegralSteadCashSettingDTO { IdmemberType = 1 } };
+            Assert.Throws<BusinessException>(() => ServiceFactory.getService<IIntegralSteadCashSetting>().CheckMemberType(list));
+        }
+
+        [Fact]
+        public void J072_UpgradeWarningReportListsMembersNearTheirRule()
+        {
+            ReportQueryContext query = new ReportQueryContext
+            {
+                ReportName = "ME_MemberUpgradeWarningRpt",
+                SqlResult = new ReportSqlResult
+                {
+                    SelectSql = "MemberDTO.code AS Member_Code, NewMemberType.name AS NewMemberType_Name",
+                    JoinSql = " FROM AA_DR_Member MemberDTO JOIN ME_MemberUpgradeSetting MemberUpgradeSettingDTO ON MemberUpgradeSettingDTO.idbeforeMemType=MemberDTO.idmembertype" +
+                        " AND MemberDTO.balanceintegral>=MemberUpgradeSettingDTO.upgradecondition JOIN AA_DR_MemberType NewMemberType ON NewMemberType.id=MemberUpgradeSettingDTO.idafterMemType",
+                    WhereSql = "where 1=1",
+                    OrderBySql = " ORDER BY MemberDTO.code"
+                }
+            };
+            ReportQueryResult result = ReportEngine.Execute(query);
+            Assert.Equal(1, result.Data.Rows.Count);
+            Assert.Equal("M1", result.Data.Rows[0]["Member_Code"]);
+            query.ReportName = "ME_NoSuchRpt";
+            Assert.Throws<BusinessException>(() => ReportEngine.Execute(query));
+        }
+
+        [Fact]
+        public void J076_PointsPrecisionFollowsTheAccountOption()
+        {
+            IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
+            Assert.Equal(0, integral.GetIntegralPrecision());
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_accInformation (name,value) values ('MEIntegralKeepDecimal','1'),('MEIntegralKeepDecimalPrecision','2')");
+            Assert.Equal(2, integral.GetIntegralPrecision());
+        }
+
+        [Fact]
+        public void J077_BoardListsThisMonthsNewMembers()
+        {
+            var entity = ServiceFactory.getService<IMemberMB>().MonthNewMemberList();
+            var rows = (List<List<object>>)entity.Data;
+            Assert.Single(rows);
+            Assert.Equal("C1", rows[0][0]);
+            Assert.Equal("普通", rows[0][2]);
+        }
+    }
+}
