@@ -15,7 +15,7 @@ namespace Ufida.T.EAP.Domains
     /// <summary>
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
-    /// table, whose column "id"+parent DTO name holds the parent's ID. In OQL the DTO name is the alias
+    /// table, whose column "id"+parent DTO name holds the parent's ID; an enumeration item (EnumItem) by its id in the column of its name. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)". Runs on the given session, else on
     /// getDBSession() of each call.
@@ -221,10 +221,11 @@ namespace Ufida.T.EAP.Domains
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (PropertyInfo p in Properties(type))
             {
-                string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : null;
+                string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) || p.PropertyType == typeof(EnumItem) ? p.Name : null;
                 if (column == null || !columns.Contains(column)) continue;
                 object value = p.GetValue(dto, null);
                 if (value is DTO) value = ((DTO)value).ID;
+                if (value is EnumItem) value = ((EnumItem)value).Id;
                 if (value != null || !values.ContainsKey(column)) values[column] = value;
             }
             if (link != null && columns.Contains(link)) values[link] = parentId;
@@ -325,6 +326,11 @@ namespace Ufida.T.EAP.Domains
                         reference.ChangedProperties.Clear();
                     }
                     p.SetValue(dto, reference, null);
+                }
+                else if (p.PropertyType == typeof(EnumItem))
+                {
+                    object value = Value(row, p.Name);
+                    if (value != null) p.SetValue(dto, new EnumItem { Id = value.ToString() }, null);
                 }
                 else if (level > 0 && cmd.IncludeDetail && cmd.WithDetailData && DetailType(p) != null && dto.ID != null)
                 {

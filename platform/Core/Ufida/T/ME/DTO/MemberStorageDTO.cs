@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_MemberStorage")]
     public class MemberStorageDTO : Ufida.T.EAP.Domains.DTO
     {
         public EnumItem PostState { get; set; }

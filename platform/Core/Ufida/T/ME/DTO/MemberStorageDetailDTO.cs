@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_MemberStorageDetail_b")]
     public class MemberStorageDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? ThisStorageAmount { get; set; }

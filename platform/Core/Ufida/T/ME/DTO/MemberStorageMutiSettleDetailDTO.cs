@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_MemberStorage_MutiSettle")]
     public class MemberStorageMutiSettleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdbankAccount { get; set; }

@@ -56,7 +56,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual T FindById(object id)
         {
-            return (T)Persister.SearchByID(new T(), id, new OqlCommand { StandardLevel = 2 });
+            return (T)Persister.SearchByID(new T(), id, new OqlCommand { StandardLevel = 2, IncludeAssociation = true, IncludeDetail = true, WithDetailData = true });
         }
 
         public virtual T FindByIdNoAuth(object id) { return FindById(id); }
