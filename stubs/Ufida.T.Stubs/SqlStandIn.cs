@@ -76,6 +76,9 @@ namespace Ufida.T.Stubs
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
+            // IF EXISTS (a stored procedure in sysobjects) ...: SQLite has no stored procedures, so the block does nothing
+            if (Regex.IsMatch(sql, @"^\s*IF\s+EXISTS\s*\(\s*select\s+1\s+from\s+sysobjects\s+where\s+id\s*=\s*object_id\([^)]*\)\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsProcedure'\s*\)\s*=\s*1\s*\)", RegexOptions.IgnoreCase))
+                return "select 0";
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = NoLock.Replace(sql, "");
