@@ -98,6 +98,15 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
+            // statements on their own lines (no IF/BEGIN block): each insert/update/delete line starts a statement
+            if (!Regex.IsMatch(s, @"\b(if|begin)\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, @"(\r?\n)\s*(?=(insert|update|delete)\b)", ";$1", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(\w+)", "delete from $1", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\binsert\s+(?!into\b)(\w+)", "insert into $1", RegexOptions.IgnoreCase);
+            // update A set A.c=U.c from T A inner join T2 U on cond: SQLite's update ... from
+            s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+(\w+)\s+\1\s+inner\s+join\s+(\w+)\s+(\w+)\s+on\s+([^;]*)", m =>
+                "update " + m.Groups[3].Value + " as " + m.Groups[1].Value + " set " + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=")
+                + " from " + m.Groups[4].Value + " as " + m.Groups[5].Value + " where " + m.Groups[6].Value, RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);

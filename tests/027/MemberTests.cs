@@ -23,8 +23,8 @@ namespace Ufida.T.Tests.ME
             DBSessionFactory.UseDataFolder(root);
             TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
             Sql("insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
-                "insert into AA_DR_Member (id,code,name,cardcode,idmembertype,memberstate,balanceintegral,totalintegral,totalamount,effectivedate,ts) values " +
-                "(1,'M1','王一','C1',1,'1636',120,120,800,date('now'),'t1'),(2,'M2','李二','C2',2,'1636',10,10,50,'2020-01-05','t1');" +
+                "insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,totalamount,effectivedate,ts) values (1,'M1','王一','C1',1,'1636',800,date('now'),'t1'),(2,'M2','李二','C2',2,'1636',50,'2020-01-05','t1');" +
+                "insert into AA_DR_Member_Integral values (1,120,120,0),(2,10,10,0);" +
                 "insert into ME_MemberUpgradeSetting (id,code,idbeforeMemType,idafterMemType,upgradecondition,LowestTotalConsumAmount,LowestStorageAmount) values (1,'01',1,2,100,0,0)");
         }
 
@@ -56,6 +56,16 @@ namespace Ufida.T.Tests.ME
         {
             var list = new List<IntegralSteadCashSettingDTO> { new IntegralSteadCashSettingDTO { IdmemberType = 1 }, new IntegralSteadCashSettingDTO { IdmemberType = 1 } };
             Assert.Throws<BusinessException>(() => ServiceFactory.getService<IIntegralSteadCashSetting>().CheckMemberType(list));
+        }
+
+        [Fact]
+        public void J070_MembersReachingTheirRuleAreUpgraded()
+        {
+            IMemberUpgrade upgrade = ServiceFactory.getService<IMemberUpgrade>();
+            Assert.Equal(1, upgrade.FindMemberUpgrade("", false));
+            upgrade.MemberUpgrade();
+            Assert.Equal(2, Convert.ToInt32(Value("select idmembertype from AA_DR_Member where id=1")));
+            Assert.Equal("C1", Value("select newcardcode from AA_DR_MemberUpgradeRecord where idmember=1 and idoldmembertype=1 and idnewmembertype=2"));
         }
 
         [Fact]

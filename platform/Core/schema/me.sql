@@ -1,6 +1,12 @@
 -- ME (member module, 025-027): enumerations, account options, members, points, stored value, upgrades
 CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT);
-CREATE TABLE IF NOT EXISTS AA_DR_Member (id INTEGER, code TEXT, name TEXT, cardcode TEXT, idmembertype INTEGER, memberstate TEXT, balanceintegral NUMERIC, totalintegral NUMERIC, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberNew (id INTEGER, code TEXT, name TEXT, cardcode TEXT, idmembertype INTEGER, memberstate TEXT, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_Member_Integral (idmember INTEGER, balanceintegral NUMERIC, totalintegral NUMERIC, openintegral NUMERIC);
+-- the member as the code reads it: the archive with its points
+CREATE VIEW IF NOT EXISTS AA_DR_Member AS SELECT m.*, i.balanceintegral, i.totalintegral, i.openintegral FROM AA_DR_MemberNew m LEFT JOIN AA_DR_Member_Integral i ON i.idmember = m.id;
+CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idmember INTEGER, idnewmembertype INTEGER, idhandperson TEXT, handperson TEXT, upgradetype TEXT, memberts TEXT, newcardcode TEXT, newcode TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
+CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType (id INTEGER, code TEXT, name TEXT, isintegral INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberUpgradeSetting (id INTEGER, code TEXT, name TEXT, idbeforeMemType INTEGER, idafterMemType INTEGER, upgradecondition NUMERIC, LowestTotalConsumAmount NUMERIC, LowestStorageAmount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idmarketingOrgan INTEGER, storageamount NUMERIC, poststate TEXT, voucherstate TEXT, reconciliationstatus TEXT, datasource TEXT, externalcode TEXT, maker TEXT, makerid TEXT, ts TEXT);

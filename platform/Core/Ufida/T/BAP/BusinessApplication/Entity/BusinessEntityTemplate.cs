@@ -68,12 +68,13 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual UFTable FindTable(string selectedFields, string whereOql)
         {
-            return Persister.SearchTable(new T(), new OqlCommand(selectedFields, whereOql));
+            return Persister.SearchTable(new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
 
+        /// <summary>The DTOs with the selected fields (property paths, "Member.{ID,Code}") where the OQL holds.</summary>
         public virtual IList FindList(string selectedFields, string whereOql)
         {
-            return Persister.Search(new T(), new OqlCommand(selectedFields, whereOql) { StandardLevel = 2 }).Cast<T>().ToList();
+            return Persister.Search(new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields, StandardLevel = 2 }).Cast<T>().ToList();
         }
 
         protected object FindValue(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
@@ -81,7 +82,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         /// <summary>Page currentPage (from 1) of the DTO's rows with the selected fields.</summary>
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {
-            return Persister.SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new T(), new OqlCommand(selectedFields, whereOql));
+            return Persister.SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
     }
 }
