@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
@@ -9,6 +10,10 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.SM.MessageCenter.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
 using Xunit;
 
 namespace Ufida.T.Tests.ME
@@ -18,8 +23,12 @@ namespace Ufida.T.Tests.ME
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-027-" + Guid.NewGuid().ToString("N"));
 
+        // platform services that other tests' classes answer are answered by the stand-in here
+        private static readonly Type[] StandIns = { typeof(IUserService), typeof(IVoucherTypeService), typeof(IVoucherMessageRule) };
+
         public MemberTests()
         {
+            foreach (Type t in StandIns) ServiceFactory.Register(t, ServiceStandIn.Create(t));
             DBSessionFactory.UseDataFolder(root);
             TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
             Sql("insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
@@ -31,6 +40,7 @@ namespace Ufida.T.Tests.ME
         public void Dispose()
         {
             TPContext.Current.SetUser(null);
+            foreach (Type t in StandIns) ServiceFactory.Register(t, null);
         }
 
         private static object Sql(string sql) { DBSession db = DBSessionFactory.getDBSession(); db.executeNonQuery(sql); return null; }
@@ -66,6 +76,18 @@ namespace Ufida.T.Tests.ME
             upgrade.MemberUpgrade();
             Assert.Equal(2, Convert.ToInt32(Value("select idmembertype from AA_DR_Member where id=1")));
             Assert.Equal("C1", Value("select newcardcode from AA_DR_MemberUpgradeRecord where idmember=1 and idoldmembertype=1 and idnewmembertype=2"));
+        }
+
+        [Fact]
+        public void J065_AdjustingPointsChangesBalanceAndTotalAndKeepsADetail()
+        {
+            Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,memberstate,ts) values (3,'M3','赵三','C3','1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");
+            Assert.True(ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "3" }, new IntegralAdjustDTO { AdjustIntegral = -15, AdjustReason = "补录" }));
+            Assert.Equal("25|45", Value("select cast(balanceintegral as int)||'|'||cast(totalintegral as int) from AA_DR_Member where id=3"));
+            Assert.Equal(-15, Convert.ToInt32(Value("select integral from AA_DR_MemberIntegralDetails where idmember=3 and integralchangereason='补录'")));
+            Sql("insert into AA_DR_MemberNew (id,code,cardcode,memberstate,ts) values (4,'M4','C4','1637','t1')");
+            Exception disabled = Assert.Throws<Exception>(() => ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "4" }, new IntegralAdjustDTO { AdjustIntegral = 5 }));
+            Assert.Contains("没有启用", string.Concat(disabled.Data.Values.Cast<object>()));
         }
 
         [Fact]

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralAdjust")]
     public class IntegralAdjustDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal AdjustIntegral { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_MemberIntegralDetails")]
     public class MemberIntegralDetailsDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idmember { get; set; }
