@@ -1,0 +1,1 @@
+insert into EAP_Account (cAcc_Num,cAcc_Name,DsName,cState) values (1,'demo','acc1',1);
