@@ -79,6 +79,17 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J063_TopUpIsRefusedWithoutTheFunctionRight()
+        {
+            MemberStorageDTO dto = new MemberStorageDTO { ExternalCode = "POS-1", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13),
+                StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } };
+            Exception refused = Assert.Throws<Exception>(() => ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>()));
+            Assert.Equal("当前操作员没有会员储值单新增权限", refused.Message);
+            Assert.Null(Value("select id from ME_MemberStorage where externalcode='POS-1'"));
+            Assert.Equal("会员储值单参数异常", DBSessionFactory.getUserCtrlTranSession().findValue("select logtiming from ME_MemberStorage_Logs where details='当前操作员没有会员储值单新增权限'"));
+        }
+
+        [Fact]
         public void J065_AdjustingPointsChangesBalanceAndTotalAndKeepsADetail()
         {
             Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,memberstate,ts) values (3,'M3','赵三','C3','1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");

@@ -15,3 +15,4 @@ CREATE TABLE IF NOT EXISTS ME_MemberStorage_MutiSettle (id INTEGER, idMemberStor
 CREATE TABLE IF NOT EXISTS ME_Integral_Lock (id INTEGER, code TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralAdjust (id INTEGER, code TEXT, idmember INTEGER, adjustintegral NUMERIC, adjustreason TEXT, adjustdate TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberIntegralDetails (id INTEGER, idmember INTEGER, integral NUMERIC, integraltype TEXT, integralchangereason TEXT, maker TEXT, makerid TEXT, createdate TEXT, vouchercode TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_MemberStorage_Logs (ExternalCode TEXT, logtiming TEXT, recorddate TEXT, storageamount NUMERIC, integralmember TEXT, integral NUMERIC, maker TEXT, details TEXT);
