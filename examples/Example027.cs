@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Scheduling;
 
 namespace Ufida.T.Examples
@@ -14,6 +16,8 @@ namespace Ufida.T.Examples
     {
         public static void Run(string[] input)
         {
+            // the account's enumerations (eap_enum), not another example's
+            ServiceFactory.Register(typeof(IEnumService), new EnumService());
             if (input.Length > 1) DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).executeNonQuery(File.ReadAllText(input[1]));
             if (input.Length > 2) DBSessionFactory.getDBSession("acc1").executeNonQuery(File.ReadAllText(input[2]));
             SchedulingUnit unit = (SchedulingUnit)Activator.CreateInstance(Type.GetType("Ufida.T.ME.Service." + input[0] + ", Ufida.T.ME.Service", true));

@@ -1,4 +1,6 @@
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.AccountOption.Interface;
 
 namespace Ufida.T.BAP.Base
 {
@@ -10,15 +12,17 @@ namespace Ufida.T.BAP.Base
         /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
         public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
 
-        /// <summary>The account's settings (precisions).</summary>
-        public AccountInfo AccountInfo { get { return new AccountInfo(); } }
+        public AccountStruct AccountInfo
+        {
+            get
+            {
+                int precision;
+                int.TryParse(ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision").Value, out precision);
+                return new AccountStruct { QuantityPrecision = precision };
+            }
+        }
 
         public UserInfo UserInfo { get { return TPContext.Current.User; } }
-    }
-
-    public class AccountInfo
-    {
-        public int QuantityPrecision { get; set; } = 2;
     }
 
     public class AuditProcessFlags

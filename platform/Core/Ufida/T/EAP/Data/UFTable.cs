@@ -28,9 +28,13 @@ namespace Ufida.T.EAP.Data
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
 
-        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+        public System.Collections.IEnumerator GetEnumerator() { return DataTable.Rows.GetEnumerator(); }
 
         public DataRow NewRow() { return DataTable.NewRow(); }
+
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        public static implicit operator DataTable(UFTable table) { return table == null ? null : table.DataTable; }
 
         public void Clear() { DataTable.Clear(); }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using Ufida.T.EAP.Dal;
@@ -22,6 +23,14 @@ namespace Ufida.T.EAP.Interface
         public EnumItem GetEnumItembyCode(string enumType, string code)
         {
             return getEnumValue(enumType, code);
+        }
+
+        public List<EnumItem> getEnumValuesByName(string enumName)
+        {
+            List<EnumItem> items = new List<EnumItem>();
+            foreach (DataRow row in DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where enumType=@p0", new SqlParameter("@p0", enumName)).Rows)
+                items.Add(new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]) });
+            return items;
         }
 
         private static EnumItem Find(string where, params string[] values)

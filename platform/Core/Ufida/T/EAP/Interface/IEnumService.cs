@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
@@ -5,7 +6,8 @@ namespace Ufida.T.EAP.Interface
     public interface IEnumService
     {
         EnumItem getEnumItem(string id);
-        EnumItem getEnumValue(string enumType, string code);
+        EnumItem getEnumValue(string enumName, string code);
         EnumItem GetEnumItembyCode(string enumType, string code);
+        List<EnumItem> getEnumValuesByName(string enumName);
     }
 }

@@ -34,8 +34,6 @@ namespace Ufida.T.EAP.Privilege.Interface
         Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 
-    public interface IMenuService { }
-
     public interface IHoldRowAuthService
     {
         bool IsHasDocUnAuditByMaker(string userId);

@@ -20,6 +20,9 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public SearchItem SearchItem { get; set; }
         public string BeginValue { get; set; }
         public string EndValue { get; set; }
+        public object ID { get; set; }
+        public int OrderNum { get; set; }
+        public object Ts { get; set; }
     }
 
     [Serializable]
@@ -49,5 +52,8 @@ namespace Ufida.T.EAP.QueryExt.Interface
         SearchPlanDTO GetCurrentSearchPlan(string planName, SearchStyle style);
         SearchPlanInfo GetCurrentSearchPlan(string planName, SearchStyle style, string userID);
         string GetSearchPlanSQLWhere(object searchPlan);
+        void CopySearchInfo(string oldSearchName, string newSearchName);
+        SearchInfo GetSearchInfoByCode(string searchCode);
+        SearchPlanInfo GetSystemDefaultSearchPlan(string searchCode, SearchStyle style);
     }
 }

@@ -26,6 +26,9 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected UserInfo UserInfo { get { return TPContext.Current.User; } }
 
+        /// <summary>The business context of the call (the current user).</summary>
+        protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
+
         /// <summary>A new DTO (status New) for the card.</summary>
         public virtual T GetInstance(object args)
         {

@@ -1,7 +1,10 @@
+using Ufida.T.SM.AccountInfo.DTO;
+
 namespace Ufida.T.SM.FunctionEnableSetting.Interface
 {
+    /// <summary>功能启用服务。</summary>
     public interface IFunctionEnable
     {
-        object GetAccountInfo(string sysId, string functionCode);
+        AccInformationDTO GetAccountInfo(string dsName, string name);
     }
 }

@@ -5,6 +5,8 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 {
     public interface IPeriodService
     {
+        int GetYear(DateTime date);
+        int GetPeriod(DateTime date);
         PeriodDTO GetPeriodInfo(DateTime date);
         int GetPeriodInfo(DateTime date, ref PeriodDTO period);
     }
