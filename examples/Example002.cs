@@ -155,7 +155,8 @@ namespace Ufida.T.Examples
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
             public EnumItem getEnumItem(string id) { return null; }
-            public EnumItem GetEnumItembyCode(string enumType, string code) { return getEnumValue(enumType, code); }
+            public EnumItem GetEnumItembyCode(string enumName, string code) { return getEnumValue(enumName, code); }
+            public EnumInfo getEnumByName(string enumName) { return new EnumInfo { Name = enumName }; }
         }
     }
 }

@@ -200,6 +200,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
             // statements on their own lines (no IF/BEGIN block): each insert/update/delete line starts a statement
             if (!Regex.IsMatch(s, @"\b(if|begin)\b", RegexOptions.IgnoreCase))
                 s = Regex.Replace(s, @"(\r?\n)\s*(?=(insert|update|delete)\b)", ";$1", RegexOptions.IgnoreCase);

@@ -1,10 +1,12 @@
-using System;
-using System.Collections.Generic;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Data;
 
 namespace Ufida.T.AA.Interface
 {
     public interface IBankAccountService
     {
-        Ufida.T.AA.DTO.BankAccountDTO FindById(object id);
+        BankAccountDTO FindById(object id);
+        UFTable FindTable(string whereOql);
+        System.Collections.IList FindList(string whereOql);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Logging;
 
 namespace Ufida.T.DR.Base

@@ -24,6 +24,11 @@ namespace Ufida.T.EAP.Data
 
         public int Count { get { return DataTable.Rows.Count; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
+        public PagePara PagePara { get; set; }
+
         public DataRowCollection Rows { get { return DataTable.Rows; } }
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
@@ -32,7 +37,6 @@ namespace Ufida.T.EAP.Data
 
         public DataRow NewRow() { return DataTable.NewRow(); }
 
-        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
         public static implicit operator DataTable(UFTable table) { return table == null ? null : table.DataTable; }
 
@@ -46,11 +50,21 @@ namespace Ufida.T.EAP.Data
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
 
-        /// <summary>Row index as a DTO of the type of dto (null past the last row).</summary>
+        public enum DataFormat { UFTable, DataTable }
+
+        /// <summary>The rows as DTOs of the type of dto (the format names the source's shape: here always a table).</summary>
+        public IList getDTOs(DTO dto, DataFormat format) { return getDTOs(dto); }
+
+        /// <summary>Row index as a DTO of the type of dto (null past the end).</summary>
         public DTO getDTO(DTO dto, int index)
         {
             IList list = getDTOs(dto);
             return index < list.Count ? (DTO)list[index] : null;
         }
+    }
+
+    public class PagePara
+    {
+        public int TotalCount { get; set; }
     }
 }

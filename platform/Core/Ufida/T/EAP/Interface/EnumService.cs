@@ -33,6 +33,11 @@ namespace Ufida.T.EAP.Interface
             return items;
         }
 
+        public EnumInfo getEnumByName(string enumName)
+        {
+            return new EnumInfo { Name = enumName, Items = getEnumValuesByName(enumName) };
+        }
+
         private static EnumItem Find(string where, params string[] values)
         {
             SqlParameter[] ps = new SqlParameter[values.Length];

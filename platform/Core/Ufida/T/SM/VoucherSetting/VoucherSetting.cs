@@ -22,11 +22,11 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     public interface IVoucherTypeService
     {
         VoucherTypeDTO FindByCode(string code);
+        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
-        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO GetCodeRule(string voucherTypeCode);

@@ -1,8 +1,8 @@
 namespace Ufida.T.EAP.Aop.Util
 {
     /// <summary>
-    /// Ends the user-controlled transaction of the current account's service call. Each DBSession statement
-    /// commits on its own here (no transaction spans a service call), so there is nothing left to end.
+    /// The service method's user-controlled transaction. Sessions here run each statement in its own
+    /// commit (none holds an open transaction between calls), so there is nothing left to commit or undo.
     /// </summary>
     public static class ServiceMethodResvol
     {

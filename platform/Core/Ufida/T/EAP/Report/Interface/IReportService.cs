@@ -1,11 +1,18 @@
-using Ufida.T.BAP.BusinessApplication.Report;
+using System.Collections.Generic;
+using Ufida.T.EAP.Report.DTO;
 
 namespace Ufida.T.EAP.Report.Interface
 {
-    /// <summary>Shows or hides columns of a report solution.</summary>
+    /// <summary>The report service; no class of the repo implements it.</summary>
     public interface IReportService
     {
-        void SetDisplayForTableCol(ReportSolution solution, object fieldNames);
-        void SetCanDisplayForTableCol(ReportSolution solution, object fieldNames);
+        ReportSolution GetReportSolutionAndColumnsByName(string reportName, string solutionId, bool isAll, string userId);
+        void DeleteReportSolution(object solutionId);
+        int GetDisplayStyle(string reportName, object planId);
+        void UpdateDisplayStyle(string reportName, object planId, int displayStyle);
+        bool GetIsDirectSearch(string reportName);
+        void UpdateIsDirectSearch(string reportName, bool isDirectSearch);
+        void SetDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
+        void SetCanDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
     }
 }

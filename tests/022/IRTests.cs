@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.IR.BP;
+using Ufida.T.IR.DTO;
+using Ufida.T.IR.Interface;
+using Ufida.T.IR.Service;
+using Ufida.T.IR.UIP;
+using Ufida.T.BEI.DTO;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+using Xunit;
+
+namespace Ufida.T.Tests.IR
+{
+    /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
+    public class IRTests
+    {
+        private readonly DBSession db;
+
+        public IRTests()
+        {
+            // the voucher-type service is the platform's stand-in here (not a test fake of another folder's tests)
+            ServiceFactory.Register(typeof(IVoucherTypeService), ServiceStandIn.Create(typeof(IVoucherTypeService)));
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "ir-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1" });
+            db = DBSessionFactory.getDBSession();
+        }
+
+        private static DataTable Card(string code)
+        {
+            DataTable dt = new DataTable();
+            foreach (string c in "id,ts,Code,Name,Memo,SuccessCreateFlag,FromVoucher,TCVoucher,ToVoucher,ReconciliationDimension,ExpenseItem,BillType,TaxRate,SettleStyle,BankAccount,BusiType".Split(',')) dt.Columns.Add(c);
+            dt.Rows.Add("0", "", code, "银行对账生收款", "", "57674", "BankAccountStatement", "ArapReceiveVoucher", "ArapReceiveVoucher", "", "", "", "", "3", "", "15");
+            return dt;
+        }
+
+        private static TreeCardRequestContext Grids()
+        {
+            TreeCardRequestContext ctx = new TreeCardRequestContext();
+            ctx.ListTableDic["FromVoucherDetails"] = new ListTable();
+            ctx.ListTableDic["ToVoucherDetails"] = new ListTable();
+            return ctx;
+        }
+
+        [Fact]
+        public void J059_SchemeSavedWithTranslationRuleThenStoppedAndStarted()
+        {
+            PlanService plan = (PlanService)ServiceFactory.getService<IPlanService>();
+            TreeCardRequestContext ctx = Grids();
+            plan.save("card1", ctx, Card("S01"));
+            IRReconciliationSchemeDTO saved = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01");
+            Assert.Equal("0", saved.IsStop);
+            Assert.Equal("S01", saved.TranslateCode);
+            Assert.Equal("3", saved.DefaultValueDetails.Find(d => d.TCField == "SettleStyle").TCValue);
+            ctx.oprateModels = new List<DataModel> { new DataModel { modelKey = "card1", id = saved.ID, ts = saved.Ts } };
+            plan.Stop(ctx);
+            Assert.Equal("失败", plan.ManualExec(ctx)[0]);
+            new StartAction().Excute(ctx);
+            Assert.Equal("0", ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01").IsStop);
+        }
+
+        [Fact]
+        public void J059_SaveWithoutRuleGridsIsRefused()
+        {
+            Exception ex = Assert.ThrowsAny<Exception>(() => ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", new TreeCardRequestContext(), Card("S02")));
+            Assert.Contains("对账规则", ex.Message);
+        }
+
+        [Fact]
+        public void J058_SettlementDefaultsReplacedPerUserAndScheme()
+        {
+            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S03"));
+            IIRInteReconciliationSettlementInfoSettingService svc = ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>();
+            svc.Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "9" }, "S03");
+            svc.Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "4", IdBankAccount = "9" }, "S03");
+            Assert.Equal(1, Convert.ToInt32(db.findValue("select count(*) from IR_SettlementInfoSetting where UserId=7")));
+            IRInteReconciliationSettlementInfoSettingDTO found = svc.FindSettleInfo(ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S03").ID.ToString(), "7");
+            Assert.Equal("4", found.IdSettleStyle.ToString());
+            Assert.Null(svc.Save(new IRInteReconciliationSettlementInfoSettingDTO(), "NONE"));
+        }
+
+        [Fact]
+        public void J060_WriteBackOnAuditUnauditDelete()
+        {
+            db.executeNonQuery("insert into IR_Reconciliation_Callback(SchemeID,FromVoucher,FromVoucherID,ToVoucher,ToVoucherID,produceState) values(1,'BankAccountStatement','11','ArapReceiveVoucher','21',57346)");
+            ReconciliationSchemeCallbackBP bp = new ReconciliationSchemeCallbackBP();
+            bp.CallbackForAudit("ArapReceiveVoucher", "21");
+            Assert.Equal("57079|u7", db.findValue("select confirmStatus || '|' || Confirmer from IR_Reconciliation_Callback"));
+            bp.CallbackForUnAudit("ArapReceiveVoucher", "21");
+            Assert.Equal(DBNull.Value, db.findDataTable("select confirmStatus from IR_Reconciliation_Callback").Rows[0][0]);
+            bp.CallbackForDelete("ArapReceiveVoucher", "21");
+            Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from IR_Reconciliation_Callback")));
+        }
+
+        [Fact]
+        public void J061_ScheduledRunReachesTheStoredProcedureAndRecordsTheFailure()
+        {
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(2,'P2','manual only',0,189,'141','56738','00:00')");
+            new SchedulingAutoCalcelService().run();
+            DataTable rows = db.findDataTable("select idPlan,RunningResult,FailureReason,IsManual from CPM_ExpenseApportionePlanRunResult");
+            Assert.Equal(1, rows.Rows.Count);
+            Assert.Equal("失败", rows.Rows[0]["RunningResult"]);
+            Assert.Contains("Connection", rows.Rows[0]["FailureReason"].ToString());
+            Assert.Equal("u7", TPContext.Current.User.UserName);
+        }
+
+        [Fact]
+        public void J061_CopartnerOffSkipsTheRun()
+        {
+            db.executeNonQuery("insert into eap_accInformation(name,value) values('Copartner','0')");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
+            new ExpenseApportionePlanBP().RunPlan(DateTime.Now);
+            Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from CPM_ExpenseApportionePlanRunResult")));
+        }
+        private IRInteReconciliationDoubleListController Page(string scheme)
+        {
+            foreach (SearchStyle style in new[] { SearchStyle.QueryDefault, SearchStyle.Voucher })
+            {
+                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = "IR_InteRecoDoubleList" }, SearchStyle = style };
+                plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
+                ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(plan);
+            }
+            return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
+        }
+
+        [Fact]
+        public void J054_J055_J056_ListsAndTicksStopAtTheVoucherMetadata()
+        {
+            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S05"));
+            IRInteReconciliationDoubleListController page = Page("S05");
+            foreach (Action call in new Action[] { () => page.RefreshGetDtoDoubleList(), () => page.AutoTick("", ""), () => page.HandTick("1_NoDetail", "2_NoDetail"), () => page.UnTick("S05", "1_NoDetail", "2_NoDetail") })
+                Assert.Contains("InitOppParaments", Assert.ThrowsAny<ArgumentNullException>(call).StackTrace);
+            Assert.Equal("AR", GetHidden(page));
+        }
+
+        private static string GetHidden(IRInteReconciliationDoubleListController page)
+        {
+            typeof(IRInteReconciliationDoubleListController).GetMethod("LayoutControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
+            return page.hiddenGenVoucherVoucherTypeFlag;
+        }
+
+        [Fact]
+        public void J057_GenerationLoadsTheOperationFromTheServerFolderAndCountsEachDocument()
+        {
+            string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(server);
+            File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
+            Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
+            IRReconciliationSchemeDTO scheme = new IRReconciliationSchemeDTO { ID = 1, Code = "S06", FromVoucher = "BankAccountStatement", ToVoucher = "ArapReceiveVoucher", TranslateCode = "S06" };
+            scheme.DefaultValueDetails.Add(new IRDefaultValueDTO { TCField = "BusiType", TCValue = "15" });
+            BEIBankAccountStatementDTO statement = new BEIBankAccountStatementDTO { ID = 11, CpAccountNo = "6222" };
+            statement.SetFieldValue("BankAccount", "1");
+            Dictionary<string, int> result = new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO> { statement, new BEIBankAccountStatementDTO { ID = 12 } }, scheme);
+            Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
+            Assert.Equal(0, result["Success"]);
+            Assert.Equal(2, result["Fail"]);
+            string log = File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log"));
+            Assert.Contains("BEI_CreateVoucher_00003", log);
+            Assert.Contains("IR_CreateVoucher_00007", log);
+            scheme.TranslateCode = null;
+            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO>(), scheme)).ErrorCode);
+        }
+    }
+}
