@@ -26,6 +26,7 @@ namespace Ufida.T.EAP.Data
 
         public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
+
         /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
         public PagePara PagePara { get; set; }
 
