@@ -90,6 +90,17 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J073_PosShiftGetsItsTopUpsBySettleStyle()
+        {
+            Sql("insert into eap_enum values ('1203','DocPostStates','03','已审核');" +
+                "insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','1203','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','1203','POS2','SH1');" +
+                "insert into ME_MemberStorage_MutiSettle (id,idMemberStorageDTO,idsettleStyle,storageamount) values (1,1,7,100),(2,2,7,50),(3,2,8,20),(4,3,7,999)");
+            string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
+            Assert.Equal(new[] { "7|150", "8|20" }, info.TrimEnd(',').Split(',').OrderBy(x => x));
+            Assert.Equal("", ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "", ""));
+        }
+
+        [Fact]
         public void J065_AdjustingPointsChangesBalanceAndTotalAndKeepsADetail()
         {
             Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,memberstate,ts) values (3,'M3','赵三','C3','1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");

@@ -9,7 +9,7 @@ CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, ha
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType (id INTEGER, code TEXT, name TEXT, isintegral INTEGER, isdiscount INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberUpgradeSetting (id INTEGER, code TEXT, name TEXT, idbeforeMemType INTEGER, idafterMemType INTEGER, upgradecondition NUMERIC, LowestTotalConsumAmount NUMERIC, LowestStorageAmount NUMERIC, ts TEXT);
-CREATE TABLE IF NOT EXISTS ME_MemberStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idmarketingOrgan INTEGER, storageamount NUMERIC, poststate TEXT, voucherstate TEXT, reconciliationstatus TEXT, datasource TEXT, externalcode TEXT, maker TEXT, makerid TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_MemberStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idmarketingOrgan INTEGER, storageamount NUMERIC, poststate TEXT, voucherstate TEXT, reconciliationstatus TEXT, datasource TEXT, externalcode TEXT, maker TEXT, makerid TEXT, poscode TEXT, shiftvouchercode TEXT, dayvouchercode TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberStorageDetail_b (id INTEGER, idMemberStorageDTO INTEGER, idmember INTEGER, thisstorageamount NUMERIC, thispresentamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberStorage_MutiSettle (id INTEGER, idMemberStorageDTO INTEGER, idsettleStyle INTEGER, idbankAccount INTEGER, storageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_Integral_Lock (id INTEGER, code TEXT);
