@@ -144,6 +144,17 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J076_APurchaseEarnsPointsByItemThenNewThenGeneralRule()
+        {
+            var type = new Ufida.T.AA.DR.DTO.MemberTypeDTO { GeneralAmount = 10, GeneraIIntegral = 1, NewproAmount = 5, NewproIntegral = 2, IntegralType = new EnumItem { Id = "1607" },
+                IntegralDetails = new List<Ufida.T.AA.DR.DTO.IntegralDTO> { new Ufida.T.AA.DR.DTO.IntegralDTO { Idinventory = 9, Amount = 2, Integral = 1 } } };
+            IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
+            Assert.Equal(50m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 9, IsNew = true }, 100));
+            Assert.Equal(40m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 8, IsNew = true }, 100));
+            Assert.Equal(10m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 8 }, 100));
+        }
+
+        [Fact]
         public void J077_BoardListsThisMonthsNewMembers()
         {
             var entity = ServiceFactory.getService<IMemberMB>().MonthNewMemberList();
