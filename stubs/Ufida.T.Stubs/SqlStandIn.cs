@@ -174,12 +174,20 @@ namespace Ufida.T.Stubs
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
+            // IF EXISTS (a stored procedure in sysobjects) ...: SQLite has no stored procedures, so the block does nothing
+            if (Regex.IsMatch(sql, @"^\s*IF\s+EXISTS\s*\(\s*select\s+1\s+from\s+sysobjects\s+where\s+id\s*=\s*object_id\([^)]*\)\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsProcedure'\s*\)\s*=\s*1\s*\)", RegexOptions.IgnoreCase))
+                return "select 0";
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = Variables(Conditional(NoLock.Replace(sql, "")));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
+            // datediff(MONTH|DAY, a, b): whole months / days from a to b
+            s = Regex.Replace(s, @"\bdatediff\s*\(\s*MONTH\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*\)",
+                "((CAST(strftime('%Y',$2) AS INTEGER)-CAST(strftime('%Y',$1) AS INTEGER))*12+CAST(strftime('%m',$2) AS INTEGER)-CAST(strftime('%m',$1) AS INTEGER))", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdatediff\s*\(\s*DAY\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*,\s*((?:[^(),]|\([^()]*\))+?)\s*\)",
+                "CAST(julianday(date($2))-julianday(date($1)) AS INTEGER)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
@@ -192,7 +200,16 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
+            // statements on their own lines (no IF/BEGIN block): each insert/update/delete line starts a statement
+            if (!Regex.IsMatch(s, @"\b(if|begin)\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, @"(\r?\n)\s*(?=(insert|update|delete)\b)", ";$1", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(\w+)", "delete from $1", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\binsert\s+(?!into\b)(\w+)", "insert into $1", RegexOptions.IgnoreCase);
+            // update A set A.c=U.c from T A inner join T2 U on cond: SQLite's update ... from
+            s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+(\w+)\s+\1\s+inner\s+join\s+(\w+)\s+(\w+)\s+on\s+([^;]*)", m =>
+                "update " + m.Groups[3].Value + " as " + m.Groups[1].Value + " set " + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=")
+                + " from " + m.Groups[4].Value + " as " + m.Groups[5].Value + " where " + m.Groups[6].Value, RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);

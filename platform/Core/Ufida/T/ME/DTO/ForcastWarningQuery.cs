@@ -9,7 +9,7 @@ namespace Ufida.T.ME.DTO
     [Serializable]
     public class ForcastWarningQuery : Ufida.T.EAP.Domains.DTO
     {
-        public string SearchPlanInfoForMessage { get; set; }
+        public Ufida.T.EAP.QueryExt.DTO.SearchPlanInfo SearchPlanInfoForMessage { get; set; }
         public bool OnlyGetRecordCount { get; set; }
         public DataRecordEntity RecordEntity { get; set; }
         public string OrderByFields { get; set; }

@@ -12,6 +12,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public bool IsNeedWorkFlow { get; set; }
         public bool IsEnableWFEmail { get; set; }
         public bool IsNeedAudit { get; set; }
+        public bool IsAutoCreate { get; set; }
     }
 }
 

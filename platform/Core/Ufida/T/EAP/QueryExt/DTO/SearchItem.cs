@@ -61,6 +61,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchItemCtrlInfo : Domains.DTO
     {
         public string ItemID { get; set; }
+        public bool CanSQL { get; set; }
         public string DtoName { get; set; }
         public string RefPage { get; set; }
         public string RefAddPage { get; set; }

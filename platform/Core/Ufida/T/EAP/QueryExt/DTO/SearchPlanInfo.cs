@@ -71,6 +71,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchPlanItemCollection : DTOCollection<SearchPlanItem>
     {
         /// <summary>The item of that field (null when the plan has none).</summary>
+        public SearchPlanItem FindByFieldName(string fieldName) { return this[fieldName]; }
+
         public SearchPlanItem this[string fieldName] { get { return Find(i => i.SearchItem != null && i.SearchItem.FieldName == fieldName); } }
     }
 

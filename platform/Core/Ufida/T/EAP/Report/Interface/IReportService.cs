@@ -12,5 +12,7 @@ namespace Ufida.T.EAP.Report.Interface
         void UpdateDisplayStyle(string reportName, object planId, int displayStyle);
         bool GetIsDirectSearch(string reportName);
         void UpdateIsDirectSearch(string reportName, bool isDirectSearch);
+        void SetDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
+        void SetCanDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
     }
 }
