@@ -154,6 +154,7 @@ namespace Ufida.T.Examples
         {
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
+            public EnumItem GetEnumItembyCode(string enumType, string code) { return getEnumValue(enumType, code); }
             public EnumItem getEnumItem(string id) { return null; }
         }
     }

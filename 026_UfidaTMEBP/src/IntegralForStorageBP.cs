@@ -6,8 +6,6 @@ using Ufida.T.ME.DTO;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.Interface;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Query.Interface;
-using Ufida.T.EAP.DBLayer.Base;
 using Ufida.T.EAP.Privilege.Interface;
 
 using Ufida.T.EAP.ErrorInfo;

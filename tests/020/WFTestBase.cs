@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -69,6 +69,12 @@ namespace Ufida.T.Tests.WF
         public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
         public bool IsCreditControl(string code) { return false; }
         public void SetIsCreditControl(string code, bool value) { }
+        string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
+        void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }
+        void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }
+        VoucherTypeDTO IVoucherTypeService.GetCodeRule(string code) { return null; }
+        void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
+        Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return Rules; }
         public void Create(VoucherMessageRuleDTO dto) { dto.ID = "rule" + Rules.Count; Rules.Add(dto); }

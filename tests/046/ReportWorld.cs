@@ -59,6 +59,7 @@ namespace Ufida.T.Tests.TufoFormReport
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
             public EnumItem getEnumItem(string id) { return null; }
+            public EnumItem GetEnumItembyCode(string enumType, string code) { return getEnumValue(enumType, code); }
         }
     }
 }

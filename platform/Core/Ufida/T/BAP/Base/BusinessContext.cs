@@ -21,5 +21,13 @@ namespace Ufida.T.BAP.Base
                 return new AccountStruct { QuantityPrecision = precision };
             }
         }
+
+        /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
+        public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
+    }
+
+    public class AuditProcessFlags
+    {
+        public bool this[string voucherTypeCode] { get { return false; } }
     }
 }

@@ -8,5 +8,6 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumItem(string id);
         EnumItem getEnumValue(string enumName, string code);
         List<EnumItem> getEnumValuesByName(string enumName);
+        EnumItem GetEnumItembyCode(string enumType, string code);
     }
 }

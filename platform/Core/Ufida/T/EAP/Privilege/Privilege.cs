@@ -14,6 +14,11 @@ namespace Ufida.T.EAP.Privilege.DTO
         public string Email { get; set; }
         public object IdPerson { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public string Password { get; set; }
+        public bool IsAdmin { get; set; }
+        public Guid PersionId { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrganDTO { get; set; }
     }
 }
 
@@ -26,11 +31,16 @@ namespace Ufida.T.EAP.Privilege.Interface
         UserDTO FindById(object id);
         IList<UserDTO> FindList(string where);
         IList<UserDTO> FindListWithPersonInfo(string where);
+        Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 
     public interface IHoldRowAuthService
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);
+        IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
+        string GetRowAuthSqlByName(string userID, string archivesName);
+        string GetRowAuth(string userID, string archivesID);
+        string GetDataAuth(string userID, IList<string> fields);
     }
 }

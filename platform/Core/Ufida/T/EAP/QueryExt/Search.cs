@@ -8,7 +8,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
     public class SearchPlanInfo
     {
         public string Name { get; set; }
-        public List<SearchPlanItem> SearchPlanItems { get; set; } = new List<SearchPlanItem>();
+        public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
+        public GroupItemInfoCollection GroupItemInfos { get; set; } = new GroupItemInfoCollection();
     }
 
     [Serializable]
@@ -20,12 +21,22 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public string BeginText { get; set; }
         public int OrderNum { get; set; }
         public object Ts { get; set; }
+        public string RealValue { get; set; }
+        public string EndValue { get; set; }
     }
 
     [Serializable]
     public class SearchItem
     {
+        public string ColumnName { get; set; }
         public string FieldName { get; set; }
+        public SearchCtrlInfo CtrlInfo { get; set; } = new SearchCtrlInfo();
+    }
+
+    [Serializable]
+    public class SearchCtrlInfo
+    {
+        public bool CanSQL { get; set; }
     }
 }
 
@@ -41,5 +52,8 @@ namespace Ufida.T.EAP.QueryExt.Interface
         SearchInfo GetSearchInfoByCode(string searchCode);
         SearchPlanInfo GetCurrentSearchPlan(string searchCode, SearchStyle style, string userId);
         SearchPlanInfo GetSystemDefaultSearchPlan(string searchCode, SearchStyle style);
+        string GetCurrentSearchPlanSQLWhere(string planName, SearchStyle style);
+        SearchPlanDTO GetCurrentSearchPlan(string planName, SearchStyle style);
+        string GetSearchPlanSQLWhere(object searchPlan);
     }
 }

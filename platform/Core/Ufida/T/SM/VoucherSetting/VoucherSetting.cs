@@ -11,6 +11,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public string ModuleName { get; set; }
         public bool IsNeedWorkFlow { get; set; }
         public bool IsEnableWFEmail { get; set; }
+        public bool IsAutoCreate { get; set; }
     }
 }
 
@@ -25,5 +26,9 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         bool IsNeedWorkFlow(string code);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
+        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        VoucherTypeDTO GetCodeRule(string voucherTypeCode);
     }
 }

@@ -9,5 +9,6 @@ namespace Ufida.T.EAP.Privilege.Interface
         void DelAuthByCode(string menuCode);
         bool IsHasAuth(string userId, string functionCode, string authType);
         UFTable GetFunctionAuthInfo(string userId, List<string> menuCodes);
+        bool IsHasHoldFunctionAuth(string userID, string functionCode, string authName);
     }
 }

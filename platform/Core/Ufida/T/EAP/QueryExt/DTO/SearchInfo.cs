@@ -1,6 +1,6 @@
 namespace Ufida.T.EAP.QueryExt.DTO
 {
-    public enum SearchStyle { Normal, Advanced }
+    public enum SearchStyle { Normal, Advanced, Simple }
 
     /// <summary>查询（ID 为空串即没有）。</summary>
     public class SearchInfo

@@ -1,4 +1,5 @@
 using System;
+using Ufida.T.SM.PeriodSetting.DTO;
 
 namespace Ufida.T.SM.PeriodSetting.Interface
 {
@@ -7,5 +8,7 @@ namespace Ufida.T.SM.PeriodSetting.Interface
     {
         int GetYear(DateTime date);
         int GetPeriod(DateTime date);
+        PeriodDTO GetPeriodInfo(DateTime date);
+        int GetPeriodInfo(DateTime date, ref PeriodDTO period);
     }
 }

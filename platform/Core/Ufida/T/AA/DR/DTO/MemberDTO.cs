@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.AA.DR.DTO
+{
+    [Serializable]
+    public class MemberDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public decimal? BalanceStorageDiscount { get; set; }
+        public string Mobilephone { get; set; }
+        public MemberTypeDTO MemberType { get; set; }
+        public int Uid { get; set; }
+        public decimal? BalanceStorageDecimal { get; set; }
+        public decimal? BalanceInteForStorage { get; set; }
+        public object IdmemberType { get; set; }
+        public DateTime? BirthDate { get; set; }
+        public decimal? BalanceTotalStorage { get; set; }
+        public decimal? TotalStorage { get; set; }
+        public string CardCode { get; set; }
+        public string BalanceStorage { get; set; }
+        public decimal? OpenIntegral { get; set; }
+        public DateTime? CardPrintDate { get; set; }
+        public decimal? BalanceIntegral { get; set; }
+        public EnumItem MemberState { get; set; }
+        public decimal? TotalIntegral { get; set; }
+    }
+}

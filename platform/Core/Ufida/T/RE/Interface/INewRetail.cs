@@ -1,0 +1,10 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.RE.Interface
+{
+    public interface INewRetail
+    {
+        Ufida.T.RE.DTO.RetailDTO CreateRetailForProjectConsume(Ufida.T.RE.DTO.RetailDTO retail);
+    }
+}
