@@ -10,7 +10,7 @@ namespace Ufida.T.PW.DTO
     /// 计件工资报表
     /// </summary>
     [Serializable]
-    public class SplitPrintPWSumReportDTO : DTO
+    public class SplitPrintPWSumReportDTO : EAP.Domains.DTO
     {
         /// <summary>
         /// 计件工资报表明细
@@ -72,10 +72,12 @@ namespace Ufida.T.PW.DTO
             return dto;
         }
     }
+#if false // 与 PwEntity.cs 的 ValueTypeEnum 重名（无调用者），那一份编译
     public enum ValueTypeEnum
     {
         Decimal = 51526,
         Int = 51527,
         String = 51528
     }
+#endif
 }

@@ -9,7 +9,7 @@ namespace Ufida.T.PW.DTO
     /// 计件工资结算单
     /// </summary>
     [Serializable]
-    public class SplitPrintPieceWageSettleVoucherDTO : DTO
+    public class SplitPrintPieceWageSettleVoucherDTO : EAP.Domains.DTO
     {
         /// <summary>
         /// 单据日期

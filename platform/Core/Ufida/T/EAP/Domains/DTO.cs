@@ -38,6 +38,13 @@ namespace Ufida.T.EAP.Domains
         public string Code { get { return code; } set { ToChanged("Code", code, value); code = value; } }
         public string Ts { get { return ts; } set { ToChanged("Ts", ts, value); ts = value; } }
 
+        /// <summary>When and by whom the row was last changed.</summary>
+        public DateTime? Updated { get; set; }
+        public string UpdatedBy { get; set; }
+
+        /// <summary>Whether a dynamic field set to null is kept (as a null value).</summary>
+        public bool RecordDynamicNullValue { get; set; }
+
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {
             if (!RecordChange || Equals(oldValue, newValue)) return;

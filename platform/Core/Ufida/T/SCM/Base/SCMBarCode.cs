@@ -3,6 +3,8 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.SCM.Base
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
+
     /// <summary>Adds a DTO's user-defined and free-item fields to a bar-code detail dictionary (each dynamic field under its name).</summary>
     public static class SCMBarCode
     {
