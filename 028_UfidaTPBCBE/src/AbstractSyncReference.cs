@@ -9,18 +9,14 @@ using Ufida.T.EAP.Dal;
 using System.Data;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Aop;
-using Ufida.T.AA.BaseInfo.BE;
-using Ufida.T.SM.VoucherSetting.BE.Common;
 using Ufida.T.SM.Interface;
-using Ufida.T.EAP.QueryEngine.Intf;
-using XAspect;
 using System.Reflection;
 using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.AA.Interface;
 using Ufida.T.BAP.BusinessApplication.Util;
+using Ufida.T.BAP.BusinessApplication.Util.SelectFields;
 using Ufida.T.SCM.Base;
-using Ufida.T.AA.MetaData;
 using System.Data.OleDb;
 
 public class AbstractSyncReference : ISyncReference

@@ -39,7 +39,7 @@ namespace Ufida.T.PBC.BE
         /// <param name="dto"></param>
         /// <param name="DetailsFieldName"></param>
         /// <returns></returns>
-        public static T GetDetailsList<T>(DTO dto, string DetailsFieldName)
+        public static T GetDetailsList<T>(EAP.Domains.DTO dto, string DetailsFieldName)
         {
             // The cast throws InvalidCastException when the field holds another type; a null field
             // gives null only for reference types of T.

@@ -7,7 +7,7 @@ namespace Ufida.T.PBC.BE
     /// <summary>
     /// 价格评分依据设置
     /// </summary>
-    public class PriceSetting<M> : ScoreMatchingRuleSetting<M> where M : DTO, new()
+    public class PriceSetting<M> : ScoreMatchingRuleSetting<M> where M : EAP.Domains.DTO, new()
     {
     }
    

@@ -5,7 +5,6 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Aop;
 using Ufida.T.SM.DTO;
 using Ufida.T.EAP.Interface;
-using Ufida.T.SM.VoucherSetting.BE.Common;
 using Ufida.T.SM.Interface;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 
@@ -15,7 +14,7 @@ namespace Ufida.T.PBC.BE
     /// Base for the score rule settings; it adds nothing of its own to the business voucher
     /// template.
     /// </summary>
-    public class ScoreMatchingRuleSetting<M> : BusinessVoucherTemplate<M> where M : DTO, new()
+    public class ScoreMatchingRuleSetting<M> : BusinessVoucherTemplate<M> where M : EAP.Domains.DTO, new()
     {
     }
 }

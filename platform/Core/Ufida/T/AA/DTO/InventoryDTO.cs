@@ -25,5 +25,6 @@ namespace Ufida.T.AA.DTO
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public decimal? Expired { get; set; }
         public DateTime MadeRecordDate { get; set; }
+        public IList<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; }
     }
 }

@@ -11,3 +11,24 @@ namespace Ufida.T.AA.DTO
     [Serializable] public class EquipmentDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class WorkCenterDTO : Ufida.T.EAP.Domains.DTO { }
 }
+
+namespace Ufida.T.AA.DTO
+{
+    [Serializable] public class InvLocationDTO : Ufida.T.EAP.Domains.DTO { }
+    [Serializable] public class CurrencyDTO : Ufida.T.EAP.Domains.DTO { }
+    [Serializable] public class BOMDTO : Ufida.T.EAP.Domains.DTO { }
+
+    /// <summary>存货条码（AA_InvBarCode）。</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_InvBarCode")]
+    public class InvBarCodeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public string BarCode { get; set; }
+    }
+
+    /// <summary>存货计量单位价格（AA_InventoryUnitPrice）。</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_InventoryUnitPrice")]
+    public class InvUnitPriceDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object Idinventory { get; set; }
+    }
+}

@@ -22,6 +22,9 @@ namespace Ufida.T.EAP.Data
 
         public string DtoName { get; set; }
 
+        /// <summary>The paging of a page read (rows and pages in all).</summary>
+        public PagePara PagePara { get; set; }
+
         public int Count { get { return DataTable.Rows.Count; } }
 
         public DataRowCollection Rows { get { return DataTable.Rows; } }
@@ -52,5 +55,11 @@ namespace Ufida.T.EAP.Data
             IList list = getDTOs(dto);
             return index < list.Count ? (DTO)list[index] : null;
         }
+    }
+
+    public class PagePara
+    {
+        public int TotalCount { get; set; }
+        public int TotalPageNum { get; set; }
     }
 }

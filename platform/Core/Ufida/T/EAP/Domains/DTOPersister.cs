@@ -70,7 +70,7 @@ namespace Ufida.T.EAP.Domains
             totalCount = Convert.ToInt32(db.findValue("select count(*) from (" + sql + ") as t"));
             totalPage = pageSize > 0 ? (totalCount + pageSize - 1) / pageSize : 1;
             if (pageSize > 0) sql += " limit " + pageSize + " offset " + Math.Max(currentPage, 0) * pageSize;
-            return new UFTable(db.findDataTable(sql)) { DtoName = dto.GetType().Name };
+            return new UFTable(db.findDataTable(sql)) { DtoName = dto.GetType().Name, PagePara = new PagePara { TotalCount = totalCount, TotalPageNum = totalPage } };
         }
 
         public IList Search(DTO dto, OqlCommand cmd)

@@ -19,9 +19,18 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected NewDTOPersister Persister { get { return new NewDTOPersister(); } }
 
+        /// <summary>A new DTO (status New) with the BE's defaults.</summary>
+        public virtual T GetInstance(object args)
+        {
+            DTO = new T { DTOStatus = DTOStatus.New };
+            OnSetDefaultValue();
+            return DTO;
+        }
+
         public virtual T Create(T dto)
         {
             DTO = dto;
+            OnCreating();
             Create();
             OnCreated();
             return dto;
@@ -30,6 +39,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual T Update(T dto)
         {
             DTO = dto;
+            OnUpdating();
             Update();
             OnUpdated();
             return dto;
@@ -38,7 +48,9 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual void Delete(T dto)
         {
             DTO = dto;
+            OnDeleting();
             Delete();
+            OnDeleted();
         }
 
         protected virtual void Create() { Persister.SaveMultilayer(DTO); }
@@ -50,9 +62,19 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         /// <summary>The checks before a save (a BE's Create/Update step calls it).</summary>
         protected virtual void Validate() { }
 
+        protected virtual void OnSetDefaultValue() { }
+
+        protected virtual void OnCreating() { }
+
         protected virtual void OnCreated() { }
 
+        protected virtual void OnUpdating() { }
+
         protected virtual void OnUpdated() { }
+
+        protected virtual void OnDeleting() { }
+
+        protected virtual void OnDeleted() { }
 
         public virtual T FindById(object id)
         {

@@ -10,13 +10,39 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
     /// </summary>
     public class BusinessVoucherTemplate<T> : BusinessEntityTemplate<T> where T : DTO, new()
     {
-        public virtual string VoucherTypeCode { get { return null; } }
+        public virtual string VoucherTypeCode { get { return null; } set { } }
 
         public virtual string Module { get { return null; } }
 
-        public virtual void Audit(T dto) { Persister.Update(dto); }
+        public virtual void Audit(T dto)
+        {
+            DTO = dto;
+            OnAuditting();
+            Persister.Update(dto);
+        }
 
-        public virtual void Unaudit(T dto) { Persister.Update(dto); }
+        public virtual void Unaudit(T dto)
+        {
+            DTO = dto;
+            OnUnauditting();
+            Persister.Update(dto);
+        }
+
+        protected virtual void OnAuditting() { }
+
+        protected virtual void OnUnauditting() { }
+
+        /// <summary>Adds one to the voucher's print count (no count is kept here).</summary>
+        public virtual void AddPrintCount(T dto) { }
+
+        public virtual int FindTotalCount(T dto, string whereOql) { return Ordered(whereOql, 0).Count; }
+
+        /// <summary>The voucher's index among the vouchers in code order.</summary>
+        public virtual int FindCurrentIndex(T dto, string whereOql, out int totalCount)
+        {
+            totalCount = Ordered(whereOql, 0).Count;
+            return IndexOf(dto, whereOql);
+        }
 
         public virtual T FindFirst(out int totalCount, T dto, string whereOql, int standandLevel)
         {

@@ -10,5 +10,6 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         int GetPeriod(DateTime date);
         PeriodDTO GetPeriodInfo(DateTime date);
         int GetPeriodInfo(DateTime date, ref PeriodDTO period);
+        void GetPeriodInfo(int year, int month, out PeriodDTO period);
     }
 }

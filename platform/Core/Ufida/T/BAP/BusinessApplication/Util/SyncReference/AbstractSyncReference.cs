@@ -32,20 +32,7 @@ namespace Ufida.T.BAP.BusinessApplication.Util.SyncReference
             }
         }
 
-        /// <summary>The ids as quoted, comma-joined lists of at most count ids each (for "in (...)").</summary>
-        protected IList<string> GetIdSqlList(System.Collections.IList ids, int count)
-        {
-            List<string> lists = new List<string>();
-            List<string> part = new List<string>();
-            foreach (object id in ids)
-            {
-                if (id == null) continue;
-                part.Add("'" + id.ToString().Replace("'", "''") + "'");
-                if (part.Count == count) { lists.Add(string.Join(",", part)); part.Clear(); }
-            }
-            if (part.Count > 0) lists.Add(string.Join(",", part));
-            return lists;
-        }
+        protected IList<string> GetIdSqlList(System.Collections.IList ids, int count) { return Util.SyncReferenceHelper.GetIdSqlList(ids, count); }
 
         private static PropertyInfo Find(DTO dto, string name)
         {
