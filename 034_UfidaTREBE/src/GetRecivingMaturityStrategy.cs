@@ -16,7 +16,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="dto"></param>
         /// <returns></returns>
-        public DateTime GetRecivingMaturity(DTO dto)
+        public DateTime GetRecivingMaturity(EAP.Domains.DTO dto)
         {
             // MinValue is returned when the DTO is not a retail settle, when there is no receive
             // type, when the type is unmatched, or when credit days are missing.

@@ -14,7 +14,7 @@ namespace Ufida.T.RE.BE
         /// 引用属性同步
         /// </summary>
         /// <param name="dtoList"></param>
-        public override void SyncReferenceProperty(IList<DTO> dtoList)
+        public override void SyncReferenceProperty(IList<EAP.Domains.DTO> dtoList)
         {               
             string strField = "BankAccount";
             // The trailing comma is part of the select string passed through.
@@ -23,7 +23,7 @@ namespace Ufida.T.RE.BE
             base.SyncReferenceProperty(dtoList, new BankAccountDTO(), "idbankaccount", strField, str);
 
             // Only rows with a bank account ID take part in the currency sync.
-            IList<DTO> l = new List<DTO>();
+            IList<EAP.Domains.DTO> l = new List<EAP.Domains.DTO>();
             foreach (var dto in dtoList)
             {
                 var dto2 = (ReceiveDetailDTO)dto;

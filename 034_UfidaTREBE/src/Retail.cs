@@ -1,23 +1,14 @@
 using System;
-using Ufida.T.Business.EAccountBook.JS;
 using Ufida.T.EAP.Domains;
-using Ufida.T.CodingRuleEngine;
 using Ufida.T.BAP.BusinessApplication;
-using Ufida.T.DBManager.DataCenter;
-using Ufida.T.Kernel;
 using Ufida.T.SM.VoucherSetting.DTO;
-using Ufida.T.Business.Interface;
-using Ufida.T.EAP.SystemObject;
-using Ufida.T.USTP.Service;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.RE.DTO;
 using Ufida.T.RE.Interface;
-using Ufida.T.DM.DTO;
 using Ufida.T.BAP.BusinessApplication.Voucher;
-using Ufida.T.EAP.Domains.Exceptions;
 using Ufida.T.EAP.Aop;
 using Ufida.T.DR.Base;
 

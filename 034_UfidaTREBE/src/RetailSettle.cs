@@ -7,9 +7,7 @@ using Ufida.T.BAP.BusinessApplication.Util.SyncReference;
 using Ufida.T.RE.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.DBLayer.SQLSorting;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.DBLayer.Querying;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.AA.DTO;
@@ -109,7 +107,7 @@ namespace Ufida.T.RE.BE
 
             RetailSettleDTO retailSettle = DTO;
 
-            DTO detail = new RetailDTO();
+            EAP.Domains.DTO detail = new RetailDTO();
             // Store type 1613 keeps its source rows at detail level.
             if (retailSettle.Store != null && retailSettle.Store.StoreType.Id == "1613")
             {

@@ -10,6 +10,7 @@ using Ufida.T.SM.VoucherSetting.DTO;
 
 namespace Ufida.T.RE.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     public class RetailSettleSysncReference : AbstractSyncReference
     {
         private IVoucherService srv = ServiceFactory.getService<IVoucherService>();

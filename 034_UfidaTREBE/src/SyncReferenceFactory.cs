@@ -14,7 +14,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="dto"></param>
         /// <returns></returns>
-        public static ISyncReference GetInstance(DTO dto)
+        public static ISyncReference GetInstance(EAP.Domains.DTO dto)
         {
             // Dispatch is on the runtime type's short name, so a subclass with another name falls
             // to the default case and throws.

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.RE.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// DTO根据引用相关属性同步到子属性
     /// </summary>

@@ -3,7 +3,6 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.BAP.BusinessApplication;
 using Ufida.T.RE.DTO;
-using Ufida.T.Kernel;
 
 
 namespace Ufida.T.RE.BE

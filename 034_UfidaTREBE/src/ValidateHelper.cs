@@ -5,7 +5,6 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.RE.DTO;
 using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.SM.AccountInfo.Enum;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SM.DTO;
 using Ufida.T.SM.FunctionEnableSetting.Interface;
@@ -24,7 +23,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="dto"></param>
         /// <param name="bussinessDate"></param>
-        public static void CheckVoucherDate(DTO dto, DateTime bussinessDate)
+        public static void CheckVoucherDate(EAP.Domains.DTO dto, DateTime bussinessDate)
         {
             #region 验证营业终结
             //调用期间的接口
@@ -75,7 +74,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="dto"></param>
         /// <returns></returns>
-        public static bool IsCheckBizTerminalClosing(DTO dto)
+        public static bool IsCheckBizTerminalClosing(EAP.Domains.DTO dto)
         {
             string dtoName = dto.GetType().Name;
             bool bl = false;
@@ -135,7 +134,7 @@ namespace Ufida.T.RE.BE
         /// 检查单据日期是否符合启用期间日期
         /// </summary>
         /// <param name="dto"></param>
-        public static void CheckVoucherDate(DTO dto)
+        public static void CheckVoucherDate(EAP.Domains.DTO dto)
         {
             //调用期间的接口
             var periodSer = ServiceFactory.getService<IPeriodService>();

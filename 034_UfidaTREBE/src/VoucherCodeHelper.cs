@@ -46,7 +46,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="voucherCode">单据编号</param>
         /// <param name="dto">单据实例项</param>
-        public static void SetVoucherCode(string voucherCode, DTO dto)
+        public static void SetVoucherCode(string voucherCode, EAP.Domains.DTO dto)
         {
             // Stays int.MinValue when the ID is not an integer, and id is not used afterward.
             int id = int.MinValue;
@@ -82,7 +82,7 @@ namespace Ufida.T.RE.BE
         /// </summary>
         /// <param name="voucherCode"></param>
         /// <param name="dto"></param>
-        public static void DoBreakNumberCode(string voucherCode, DTO dto)
+        public static void DoBreakNumberCode(string voucherCode, EAP.Domains.DTO dto)
         {
             Help.voucherTypeSrv.DoBreakNumberCode(voucherCode, dto);
         }

@@ -9,5 +9,6 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class MarketingOrganDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool? IsHeaderQuaters { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace Ufida.T.AA.DTO
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
         public EnumItem TaxRate { get; set; }
+        public int? SaleCreditDays { get; set; }
+        public DateTime SaleStartDate { get; set; }
+        public int SaleSpaceMonth { get; set; }
+        public int? SaleCheckMonth { get; set; }
+        public int SaleCheckDate { get; set; }
     }
 }

@@ -32,3 +32,9 @@ namespace Ufida.T.AA.DTO
         public object Idinventory { get; set; }
     }
 }
+
+namespace Ufida.T.AA.DTO
+{
+    [Serializable] public class DistrictDTO : Ufida.T.EAP.Domains.DTO { }
+    [Serializable] public class CPMCopartnerDTO : Ufida.T.EAP.Domains.DTO { }
+}

@@ -23,7 +23,9 @@ namespace Ufida.T.BAP.Base
         }
 
         /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
-        public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
+        public AuditProcessFlags AuditProcessTable { get { return flags; } }
+
+        private static readonly AuditProcessFlags flags = new AuditProcessFlags();
     }
 
     public class AuditProcessFlags

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
+    public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Changed = Modified, Delete = Deleted, UnChanged = Unchanged,
         Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious }
 
     /// <summary>
@@ -40,6 +40,7 @@ namespace Ufida.T.EAP.Domains
 
         /// <summary>When and by whom the row was last changed.</summary>
         public string DtoClassName { get { return GetType().Name; } }
+        public string AliName { get { return GetType().Name; } }
 
         public DateTime? Updated { get; set; }
         public string UpdatedBy { get; set; }

@@ -7,6 +7,7 @@ namespace Ufida.T.EAP.Privilege.DTO
     [Serializable]
     public class UserDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
         public string CloudUserId { get; set; }
         public string PersonName { get; set; }
         public string PersionName { get; set; }

@@ -12,6 +12,9 @@ namespace Ufida.T.RE.DTO
         public object UserId { get; set; }
         public string UserName { get; set; }
         public List<RetailDetailDTO> RetailDetails { get; set; }
+        public List<RetailStorageDetailDTO> RetailStorageDetails { get; set; }
+        public List<RetailPaymentDetailDTO> RetailPaymentDetails { get; set; }
+        public List<NortaRixuponDetailsDTO> NortaRixuponDetails { get; set; }
         public object Idstore { get; set; }
         public StoreDTO Store { get; set; }
         public string POSCode { get; set; }

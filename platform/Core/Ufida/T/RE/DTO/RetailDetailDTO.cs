@@ -22,6 +22,7 @@ namespace Ufida.T.RE.DTO
         public decimal? Percentage { get; set; }
         public decimal? CommissionAmount { get; set; }
         public object Idinventory { get; set; }
+        public InventoryDTO Inventory { get; set; }
         public bool IsPresent { get; set; }
         public object Idunit { get; set; }
         public decimal? BookingQuantity { get; set; }

@@ -27,6 +27,10 @@ namespace Ufida.T.SCM.Base
     {
         public static string GetUserDefineFields(string voucherName, string dtoName, string alias, string separator, UserDefineFieldsEnum kind, bool withFreeItem, bool withUserDefine) { return ""; }
 
+        public static string GetUserDefineFields(string voucherName, string dtoName, string alias, string separator) { return ""; }
+
+        public static string GetPartnerUserDefineFields(string alias, string separator) { return ""; }
+
         public static string GetInventoryUserDefineFields(string alias, string separator, bool withFreeItem, bool withUserDefine) { return ""; }
     }
 }

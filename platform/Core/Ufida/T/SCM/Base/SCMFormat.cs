@@ -11,7 +11,7 @@ namespace Ufida.T.SCM.Base
 
         public static string FormatDecimal(decimal? value) { return value.HasValue ? value.Value.ToString("0.##") : ""; }
 
-        public static string FormatDecimal(decimal? value, int digits) { return value.HasValue ? Math.Round(value.Value, digits).ToString() : ""; }
+        public static decimal? FormatDecimal(decimal? value, int digits) { return value.HasValue ? Math.Round(value.Value, digits) : value; }
 
         /// <summary>Doubles the single quotes of a value put into SQL text.</summary>
         public static string RelaceSpecialChar(string value) { return value == null ? null : value.Replace("'", "''"); }

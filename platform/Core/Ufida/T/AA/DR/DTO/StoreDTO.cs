@@ -10,6 +10,7 @@ namespace Ufida.T.AA.DR.DTO
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdmarketingOrgan { get; set; }
+        public EnumItem StoreType { get; set; }
         public PartnerDTO Customer { get; set; }
         public WarehouseDTO Warehouse { get; set; }
         public List<StorageSettleStyleDetailDTO> StorageSettleStyleDetails { get; set; }

@@ -17,6 +17,9 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected UserInfo UserInfo { get { return TPContext.Current.User; } }
 
+        /// <summary>The business context of the call (the current user).</summary>
+        protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
+
         protected NewDTOPersister Persister { get { return new NewDTOPersister(); } }
 
         /// <summary>A new DTO (status New) with the BE's defaults.</summary>
