@@ -14,6 +14,7 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 namespace Ufida.T.PR.BE
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Static helpers that fill linked records on promotion rows; every method changes the passed
     /// DTOs in place and returns nothing.

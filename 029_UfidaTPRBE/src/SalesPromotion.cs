@@ -3,8 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using Ufida.T.PR.DTO;
 using Ufida.T.BAP.BusinessApplication.Entity;
-using Ufida.T.BAP.A4Bill.CommonDTO;
-using Ufida.T.BAP.A4Bill.BE;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.ErrorInfo;
@@ -14,8 +12,6 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.CommonDTO;
 using Ufida.T.SM.CommonInterface;
-using Ufida.T.EAP.Permission;
-using Ufida.T.SM.ResourceInterface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.AA.Interface;
 using Ufida.T.AA.DTO;
@@ -2420,7 +2416,7 @@ namespace Ufida.T.PR.BE
                 IncludeAssociation = includeAssociation,
                 StandardLevel = 2,
             };
-            DTO dto = dtoPersister.SearchByID(new SalesPromotionDTO(), id, oql);
+            EAP.Domains.DTO dto = dtoPersister.SearchByID(new SalesPromotionDTO(), id, oql);
             return dto as SalesPromotionDTO;
         }
 

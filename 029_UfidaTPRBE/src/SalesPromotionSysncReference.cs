@@ -4,11 +4,8 @@ using Ufida.T.BAP.BusinessApplication.Util.SyncReference;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Interface;
 using Ufida.T.PR.DTO;
-using Ufida.T.SCM.FA.DTO;
 using Ufida.T.AA.DTO;
 using Ufida.T.BAP.BusinessApplication.Util.SelectFields;
-using Ufida.T.BAP.SelectFields;
-using Ufida.T.SCM.IA.DTO;
 using Ufida.T.EAP.ErrorInfo;
 
 namespace Ufida.T.PR.BE

@@ -16,7 +16,7 @@ namespace Ufida.T.PR.BE
         /// </summary>
         /// <param name="newDTO"></param>
         /// <param name="oldDTO"></param>
-        public static void SyncReferenceProperty(DTO newDTO, DTO oldDTO)
+        public static void SyncReferenceProperty(EAP.Domains.DTO newDTO, EAP.Domains.DTO oldDTO)
         {
             if (newDTO == null)
             {
@@ -31,7 +31,7 @@ namespace Ufida.T.PR.BE
         /// </summary>
         /// <param name="dtoList"></param>
         /// <param name="fieldsInfo">形式为：DTO别名,选择的属性1,选择的属性2,...,选择的属性n，多个拼成一个字符串，用冒号区分</param>
-        public static void SyncReferenceProperty(IList<DTO> dtoList, Dictionary<string, string> fieldsInfo, ISyncReference syncReference)
+        public static void SyncReferenceProperty(IList<EAP.Domains.DTO> dtoList, Dictionary<string, string> fieldsInfo, ISyncReference syncReference)
         {
             syncReference.SyncReferenceProperty(dtoList, fieldsInfo);
         }
@@ -50,10 +50,10 @@ namespace Ufida.T.PR.BE
             }
             //1.根据具体的dto实例化刷新引用属性接口
             ISyncReference sr = SyncReferenceFactory.GetInstance(detailList[0]);
-            IList<Ufida.T.EAP.Domains.DTO> tempList = new List<DTO>();
+            IList<Ufida.T.EAP.Domains.DTO> tempList = new List<EAP.Domains.DTO>();
             foreach (T dto in detailList)
             {
-                tempList.Add(dto as DTO);
+                tempList.Add(dto as EAP.Domains.DTO);
             }
             sr.SyncReferenceProperty(tempList);
         }

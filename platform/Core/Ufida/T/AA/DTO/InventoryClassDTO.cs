@@ -10,6 +10,7 @@ namespace Ufida.T.AA.DTO
     public class InventoryClassDTO : Ufida.T.EAP.Domains.DTO
     {
         public int Depth { get; set; }
+        public string InId { get; set; }
         public object Idparent { get; set; }
     }
 }

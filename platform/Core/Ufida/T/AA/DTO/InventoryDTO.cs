@@ -26,5 +26,7 @@ namespace Ufida.T.AA.DTO
         public decimal? Expired { get; set; }
         public DateTime MadeRecordDate { get; set; }
         public IList<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; }
+        public decimal? AvagCost { get; set; }
+        public decimal? LatestCost { get; set; }
     }
 }

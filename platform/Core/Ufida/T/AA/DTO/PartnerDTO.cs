@@ -10,6 +10,9 @@ namespace Ufida.T.AA.DTO
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
         public EnumItem TaxRate { get; set; }
+        public string Contact { get; set; }
+        public string MobilePhone { get; set; }
+        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; }
         public int? SaleCreditDays { get; set; }
         public DateTime SaleStartDate { get; set; }
         public int SaleSpaceMonth { get; set; }

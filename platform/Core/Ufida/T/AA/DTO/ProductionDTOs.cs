@@ -38,3 +38,17 @@ namespace Ufida.T.AA.DTO
     [Serializable] public class DistrictDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class CPMCopartnerDTO : Ufida.T.EAP.Domains.DTO { }
 }
+
+namespace Ufida.T.AA.DTO
+{
+    [Serializable] public class PartnerClassDTO : Ufida.T.EAP.Domains.DTO { }
+
+    /// <summary>往来单位地址（AA_PartnerAddress）。</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_PartnerAddress")]
+    public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object Idpartner { get; set; }
+        public string Contact { get; set; }
+        public string MobilePhone { get; set; }
+    }
+}

@@ -3,9 +3,9 @@ using System;
 namespace Ufida.T.EAP.CommonDTO
 {
     /// <summary>操作日志的来源与结果</summary>
-    public enum BringType { Normal, Direct }
+    public enum BringType { Normal, Direct, SelfInf }
 
-    public enum Status { Success, Failure }
+    public enum Status { Success, Failure, SUCCESS = Success }
 }
 
 namespace Ufida.T.SM.CommonInterface
@@ -15,5 +15,6 @@ namespace Ufida.T.SM.CommonInterface
     public interface IOperationLogService
     {
         void AddLogInf(BringType bringType, string moduleName, string funcCode, string operationType, Status status, string docNo, string description, DateTime time);
+        void AddLogInf(BringType bringType, string moduleName, string funcCode, string operationType, Status status, string docNo, string description);
     }
 }

@@ -6,9 +6,137 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.PR.DTO
 {
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion")]
     public class SalesPromotionDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EnumItem PromotionType { get; set; }
+        public EnumItem PromotionObject { get; set; }
+        public EnumItem VoucherState { get; set; }
+        public DateTime VoucherDate { get; set; }
+        public DateTime BeginDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public string BeginTime { get; set; }
+        public string EndTime { get; set; }
+        public bool IsMonday { get; set; }
+        public bool IsTuesday { get; set; }
+        public bool IsWednesday { get; set; }
+        public bool IsThursday { get; set; }
+        public bool IsFriday { get; set; }
+        public bool IsSaturday { get; set; }
+        public bool IsSunday { get; set; }
+        public string Week { get; set; }
+        public EnumItem CashBackWay { get; set; }
+        public EnumItem DiscountWay { get; set; }
+        public EnumItem MeetCondition { get; set; }
+        public EnumItem TrussCondition { get; set; }
+        public bool IsMeetCondition { get; set; }
+        public bool IsMemberDiscount { get; set; }
+        public bool IsMultipleGift { get; set; }
+        public bool IsUseIntegralAndCash { get; set; }
+        public bool IsUseStorage { get; set; }
+        public decimal? AboveDiscountEffect { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? OverallDiscountRate { get; set; }
+        public decimal? GiftItem { get; set; }
+        public object IdmarketingOrgan { get; set; }
+        public MarketingOrganDTO MarketingOrgan { get; set; }
+        public string MemberType { get; set; }
+        public string PromotionDesc { get; set; }
+        public string PromotionDetails { get; set; }
+        public string PromotionTitle { get; set; }
+        public List<SalesPromotionDetailDTO> Details { get; set; }
+        public List<SalesPromotionCustomerDTO> Customers { get; set; }
+        public List<SalesPromotionMemberTypeDTO> MemberTypes { get; set; }
+        public List<SalesPromotionStoreDTO> Stores { get; set; }
+        public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; }
         public bool IsMemberIntegral { get; set; }
+    }
+
+    [Serializable, Table("PR_SalesPromotion_b")]
+    public class SalesPromotionDetailDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdsalesPromotionDTO { get; set; }
+        public object Idinventory { get; set; }
+        public InventoryDTO Inventory { get; set; }
+        public InventoryClassDTO InventoryClass { get; set; }
+        public string Inid { get; set; }
+        public Ufida.T.EAP.Domains.DTO CorpBrand { get; set; }
+        public UnitDTO Unit { get; set; }
+        public string Batch { get; set; }
+        public DateTime? DueDate { get; set; }
+        public int? DueDays { get; set; }
+        public decimal? DueDaysRate { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? PieceMeet { get; set; }
+        public decimal? TrussQuantity { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountPrice { get; set; }
+        public decimal? DiscountRate { get; set; }
+        public decimal? GiftItem { get; set; }
+        public decimal? LimitedSaleQuantity { get; set; }
+        public decimal? DayLimitedSaleQuantity { get; set; }
+        public string PromotionDesc { get; set; }
+        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionParameterDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public InventoryDTO Inventory { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionCustomerDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdCustomer { get; set; }
+        public PartnerDTO Customer { get; set; }
+        public PartnerClassDTO CustomerClass { get; set; }
+        public DepartmentDTO Department { get; set; }
+        public DistrictDTO District { get; set; }
+        public PersonDTO Person { get; set; }
+        public DateTime? Createdtime { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionSubsDetailDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public InventoryDTO Inventory { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? PieceMeet { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountRate { get; set; }
+        public string PromotionDesc { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionMultDetailDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdsalesPromotionDTO { get; set; }
+        public InventoryDTO Inventory { get; set; }
+        public InventoryClassDTO InventoryClass { get; set; }
+        public string Inid { get; set; }
+        public Ufida.T.EAP.Domains.DTO CorpBrand { get; set; }
+        public decimal? AdditionalPrice { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountRate { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionMemberTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public MemberTypeDTO MemberType { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionStoreDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public StoreDTO Store { get; set; }
+        public EnumItem StoreType { get; set; }
+        public DepartmentDTO Department { get; set; }
+        public DistrictDTO District { get; set; }
+        public DateTime? CreatedTime { get; set; }
     }
 }

@@ -22,6 +22,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     public interface IVoucherTypeService
     {
         VoucherTypeDTO FindByCode(string code);
+        System.Collections.IList FindList(string whereOql);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsCreditControl(string code);

@@ -7,6 +7,7 @@ namespace Ufida.T.EAP.DataStruct.Context
     public class UserInfo : IUser
     {
         public string ID { get; set; }
+        public string DuduPhone { get; set; }
         public UserInfo() { }
 
         public UserInfo(string userName, string password, string dataSource, DateTime loginDate, string accountNum, int year, int period)

@@ -10,6 +10,8 @@ namespace Ufida.T.BAP.BusinessApplication.Util.SelectFields
     {
         public virtual string GetSelectField() { return "*"; }
 
+        public virtual string GetSelectField(string dtoName) { return "*"; }
+
         /// <summary>Where a module's own sync takes the field list as text.</summary>
         public static implicit operator string(DefaultSelectField field) { return field.GetSelectField(); }
     }

@@ -6,5 +6,11 @@ namespace Ufida.T.BAP.BusinessApplication.Util.SelectFields
         public static SelectFieldFactory GetInstance(string key) { return new SelectFieldFactory(); }
 
         public string GetSelectField() { return "*"; }
+
+        public string GetSelectField(string dtoName) { return "*"; }
+
+        public string GetSelectField(string voucherName, string detailsName) { return "*"; }
+
+        public string GetSelectFieldEx(string dtoName, string propertyName) { return "*"; }
     }
 }

@@ -12,6 +12,18 @@ namespace Ufida.T.BAP.BusinessApplication.Util.SyncReference
 
         public virtual void SyncReferenceProperty(IList<DTO> dtoList) { }
 
+        /// <summary>The listed properties (values of fieldsInfo, comma lists) of the DTOs filled by their Id fields.</summary>
+        public virtual void SyncReferenceProperty(IList<DTO> dtoList, Dictionary<string, string> fieldsInfo)
+        {
+            if (dtoList == null || dtoList.Count == 0) return;
+            foreach (string props in fieldsInfo.Values)
+                foreach (string prop in props.Split(','))
+                {
+                    PropertyInfo p = Find(dtoList[0], prop);
+                    if (p != null && typeof(DTO).IsAssignableFrom(p.PropertyType)) SyncReferenceProperty(dtoList, (DTO)Activator.CreateInstance(p.PropertyType), "Id" + prop, prop, null);
+                }
+        }
+
         protected bool NeedSyncReference(DTO newDTO)
         {
             object fromBatch = newDTO == null ? null : newDTO.GetDynamicFieldValue("FromBatch");

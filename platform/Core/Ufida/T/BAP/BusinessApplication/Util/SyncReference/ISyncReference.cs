@@ -8,5 +8,6 @@ namespace Ufida.T.BAP.BusinessApplication.Util.SyncReference
     {
         void SyncReferenceProperty(DTO newDTO, DTO oldDTO, bool withDetail);
         void SyncReferenceProperty(IList<DTO> dtoList);
+        void SyncReferenceProperty(IList<DTO> dtoList, Dictionary<string, string> fieldsInfo);
     }
 }
