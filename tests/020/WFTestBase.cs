@@ -72,6 +72,7 @@ namespace Ufida.T.Tests.WF
         string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
         void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }
         void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }
+        System.Collections.IList IVoucherTypeService.FindList(string whereOql) { return new List<VoucherTypeDTO> { FindByCode(Biz) }; }
         VoucherTypeDTO IVoucherTypeService.GetCodeRule(string code) { return null; }
         void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
         Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
