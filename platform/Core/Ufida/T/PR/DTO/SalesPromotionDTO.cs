@@ -45,11 +45,11 @@ namespace Ufida.T.PR.DTO
         public string PromotionDesc { get; set; }
         public string PromotionDetails { get; set; }
         public string PromotionTitle { get; set; }
-        public List<SalesPromotionDetailDTO> Details { get; set; }
-        public List<SalesPromotionCustomerDTO> Customers { get; set; }
-        public List<SalesPromotionMemberTypeDTO> MemberTypes { get; set; }
-        public List<SalesPromotionStoreDTO> Stores { get; set; }
-        public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; }
+        public List<SalesPromotionDetailDTO> Details { get; set; } = new List<SalesPromotionDetailDTO>();
+        public List<SalesPromotionCustomerDTO> Customers { get; set; } = new List<SalesPromotionCustomerDTO>();
+        public List<SalesPromotionMemberTypeDTO> MemberTypes { get; set; } = new List<SalesPromotionMemberTypeDTO>();
+        public List<SalesPromotionStoreDTO> Stores { get; set; } = new List<SalesPromotionStoreDTO>();
+        public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; } = new List<SalesPromotionSubsDetailDTO>();
         public bool IsMemberIntegral { get; set; }
     }
 
@@ -78,7 +78,7 @@ namespace Ufida.T.PR.DTO
         public decimal? LimitedSaleQuantity { get; set; }
         public decimal? DayLimitedSaleQuantity { get; set; }
         public string PromotionDesc { get; set; }
-        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; }
+        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; } = new List<SalesPromotionMultDetailDTO>();
     }
 
     [Serializable]

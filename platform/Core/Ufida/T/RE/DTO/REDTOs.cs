@@ -17,18 +17,18 @@ namespace Ufida.T.RE.DTO
         public object Idstore { get; set; }
         public StoreDTO Store { get; set; }
         public EnumItem DataSource { get; set; }
-        public List<RetailDetailMergeDTO> MergeReails { get; set; }
+        public List<RetailDetailMergeDTO> MergeReails { get; set; } = new List<RetailDetailMergeDTO>();
         public DateTime ReceivingMaturity { get; set; }
         public decimal? WipeChange { get; set; }
-        public List<RetailSettleDetailDTO> Details { get; set; }
+        public List<RetailSettleDetailDTO> Details { get; set; } = new List<RetailSettleDetailDTO>();
         public decimal? DeductionRate { get; set; }
         public decimal? TotalSettleAmount { get; set; }
         public decimal? TotalAmount { get; set; }
         public decimal? TotalTaxAmount { get; set; }
         public decimal? TotalSettleTax { get; set; }
         public decimal? TotalSettleTaxAmount { get; set; }
-        public List<RetailMutiSettleDetailDTO> MutiSettleDetails { get; set; }
-        public List<RetailSettlePreReceiveDTO> RetailSettlePreReceives { get; set; }
+        public List<RetailMutiSettleDetailDTO> MutiSettleDetails { get; set; } = new List<RetailMutiSettleDetailDTO>();
+        public List<RetailSettlePreReceiveDTO> RetailSettlePreReceives { get; set; } = new List<RetailSettlePreReceiveDTO>();
         public decimal? UseStorageAmount { get; set; }
         public bool? IsAuto { get; set; }
         public EnumItem IsCancle { get; set; }

@@ -6,15 +6,15 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.RE.DTO
 {
-    [Serializable]
+    [Serializable, Table("RE_Retail")]
     public class RetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public object UserId { get; set; }
         public string UserName { get; set; }
-        public List<RetailDetailDTO> RetailDetails { get; set; }
-        public List<RetailStorageDetailDTO> RetailStorageDetails { get; set; }
-        public List<RetailPaymentDetailDTO> RetailPaymentDetails { get; set; }
-        public List<NortaRixuponDetailsDTO> NortaRixuponDetails { get; set; }
+        public List<RetailDetailDTO> RetailDetails { get; set; } = new List<RetailDetailDTO>();
+        public List<RetailStorageDetailDTO> RetailStorageDetails { get; set; } = new List<RetailStorageDetailDTO>();
+        public List<RetailPaymentDetailDTO> RetailPaymentDetails { get; set; } = new List<RetailPaymentDetailDTO>();
+        public List<NortaRixuponDetailsDTO> NortaRixuponDetails { get; set; } = new List<NortaRixuponDetailsDTO>();
         public object Idstore { get; set; }
         public StoreDTO Store { get; set; }
         public string POSCode { get; set; }
