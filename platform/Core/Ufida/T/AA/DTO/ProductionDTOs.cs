@@ -3,7 +3,7 @@ using System;
 namespace Ufida.T.AA.DTO
 {
     /// <summary>Archive DTOs the piece-wage DTOs refer to (by ID; no member is read here).</summary>
-    [Serializable] public class DepartmentDTO : Ufida.T.EAP.Domains.DTO { }
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_Department")] public class DepartmentDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class RoutingDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessTeamDTO : Ufida.T.EAP.Domains.DTO { }
