@@ -3,7 +3,6 @@ using System;
 namespace Ufida.T.AA.DTO
 {
     /// <summary>Archive DTOs the piece-wage DTOs refer to (by ID; no member is read here).</summary>
-    [Serializable, Ufida.T.EAP.Domains.Table("AA_Department")] public class DepartmentDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class RoutingDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessTeamDTO : Ufida.T.EAP.Domains.DTO { }
@@ -35,7 +34,6 @@ namespace Ufida.T.AA.DTO
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable] public class DistrictDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class CPMCopartnerDTO : Ufida.T.EAP.Domains.DTO { }
 }
 
