@@ -92,7 +92,7 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J073_PosShiftGetsItsTopUpsBySettleStyle()
         {
-            Sql("insert into eap_enum values ('1203','DocPostStates','03','已审核');" +
+            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核');" +
                 "insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','1203','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','1203','POS2','SH1');" +
                 "insert into ME_MemberStorage_MutiSettle (id,idMemberStorageDTO,idsettleStyle,storageamount) values (1,1,7,100),(2,2,7,50),(3,2,8,20),(4,3,7,999)");
             string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");

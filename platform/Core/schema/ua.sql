@@ -27,4 +27,3 @@ CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQua
 CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
 CREATE TABLE IF NOT EXISTS LM_ElecOrderTempletCainiao (id INTEGER, sellermemo TEXT, sellermemoids TEXT);
 CREATE TABLE IF NOT EXISTS LM_LMUserDefineMessage (voucher TEXT, code TEXT, name TEXT, issystem INTEGER);
-CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER, code TEXT, PromotionType TEXT, VoucherDate TEXT, endDate TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER);

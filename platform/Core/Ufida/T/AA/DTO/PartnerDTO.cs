@@ -11,5 +11,13 @@ namespace Ufida.T.AA.DTO
     {
         public EnumItem PartnerType { get; set; }
         public EnumItem TaxRate { get; set; }
+        public string Contact { get; set; }
+        public string MobilePhone { get; set; }
+        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; }
+        public int? SaleCreditDays { get; set; }
+        public DateTime SaleStartDate { get; set; }
+        public int SaleSpaceMonth { get; set; }
+        public int? SaleCheckMonth { get; set; }
+        public int SaleCheckDate { get; set; }
     }
 }

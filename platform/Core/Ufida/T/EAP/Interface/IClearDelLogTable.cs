@@ -1,8 +1,9 @@
 namespace Ufida.T.EAP.Interface
 {
-    /// <summary>删除日志：清除某表数据前记下</summary>
+    /// <summary>删除日志（供同步删除用）。</summary>
     public interface IClearDelLogTable
     {
+        void AddObjectDeleteLog(Ufida.T.EAP.Domains.DTO dto);
         void AddObjectDeleteLog(string tableName, string where);
     }
 }

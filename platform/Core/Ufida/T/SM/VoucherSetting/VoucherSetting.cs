@@ -24,6 +24,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     {
         VoucherTypeDTO FindByCode(string code);
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        System.Collections.IList FindList(string whereOql);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsNeedAudit(string code);

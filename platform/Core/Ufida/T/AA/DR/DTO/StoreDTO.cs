@@ -10,12 +10,12 @@ namespace Ufida.T.AA.DR.DTO
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdmarketingOrgan { get; set; }
+        public EnumItem StoreType { get; set; }
         public PartnerDTO Customer { get; set; }
         public WarehouseDTO Warehouse { get; set; }
         public List<StorageSettleStyleDetailDTO> StorageSettleStyleDetails { get; set; }
         public string Abbreviation { get; set; }
         public string Shorthand { get; set; }
-        public EnumItem StoreType { get; set; }
         public string Address { get; set; }
         public object Idwarehouse { get; set; }
         public DepartmentDTO Department { get; set; }

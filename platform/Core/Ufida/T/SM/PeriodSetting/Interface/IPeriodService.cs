@@ -23,5 +23,6 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 
         /// <summary>The account's years (column currentyear).</summary>
         UFTable GetYears();
+        void GetPeriodInfo(int year, int month, out PeriodDTO period);
     }
 }
