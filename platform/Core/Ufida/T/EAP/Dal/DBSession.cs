@@ -121,19 +121,27 @@ namespace Ufida.T.EAP.Dal
             return new UFTable(findDataTable(sql, parameters));
         }
 
+        public UFTable findTable(string sql, Dictionary<string, object> parameters)
+        {
+            List<IDataParameter> list = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) list.Add(new SqlParameter(p.Key, p.Value));
+            return findTable(sql, list.ToArray());
+        }
+
+        /// <summary>One page (from 1) of the rows, with the count of all rows in PagePara.</summary>
+        public UFTable findTableBatch(string sql, int currentPage, int pageSize)
+        {
+            UFTable all = findTable(sql);
+            UFTable page = new UFTable(all.DataTable.Clone()) { PagePara = new PagePara { TotalCount = all.Count } };
+            for (int i = Math.Max(currentPage - 1, 0) * pageSize; i < all.Count && (pageSize <= 0 || i < Math.Max(currentPage, 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
+            return page;
+        }
+
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();
             ds.Tables.Add(findDataTable(sql, parameters));
             return ds;
-        }
-
-        /// <summary>One page of the rows; pageIndex counts from 0.</summary>
-        public UFTable findTableBatch(string sql, int pageIndex, int pageSize)
-        {
-            DataTable all = findDataTable(sql), page = all.Clone();
-            for (int i = pageIndex * pageSize; i < all.Rows.Count && i < (pageIndex + 1) * pageSize; i++) page.ImportRow(all.Rows[i]);
-            return new UFTable(page);
         }
 
         public object findValue(string sql, params IDataParameter[] parameters)
@@ -175,6 +183,12 @@ namespace Ufida.T.EAP.Dal
         public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
             return findValue(sql, parameters);
+        }
+
+        /// <summary>Adds a parameter for the next statements (until Command.Parameters is cleared).</summary>
+        public void addParamenter(IDataParameter parameter)
+        {
+            Command.Parameters.Add(parameter);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

@@ -24,6 +24,11 @@ namespace Ufida.T.EAP.Data
 
         public int Count { get { return DataTable.Rows.Count; } }
 
+        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
+
+        /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
+        public PagePara PagePara { get; set; }
+
         public DataRowCollection Rows { get { return DataTable.Rows; } }
 
         public DataColumnCollection Columns { get { return DataTable.Columns; } }
@@ -31,8 +36,6 @@ namespace Ufida.T.EAP.Data
         public System.Collections.IEnumerator GetEnumerator() { return DataTable.Rows.GetEnumerator(); }
 
         public DataRow NewRow() { return DataTable.NewRow(); }
-
-        public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
         public static implicit operator DataTable(UFTable table) { return table == null ? null : table.DataTable; }
 
@@ -45,5 +48,10 @@ namespace Ufida.T.EAP.Data
         {
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
+    }
+
+    public class PagePara
+    {
+        public int TotalCount { get; set; }
     }
 }

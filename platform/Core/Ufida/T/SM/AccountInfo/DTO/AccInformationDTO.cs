@@ -1,14 +1,15 @@
 using System;
+using Ufida.T.SM.PeriodSetting.DTO;
 
 namespace Ufida.T.SM.AccountInfo.DTO
 {
-    /// <summary>One account option (a row of eap_accInformation).</summary>
+    /// <summary>An account option (eap_accInformation) and, for the enable date, its period.</summary>
     [Serializable]
-    public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
+    public class AccInformationDTO : EAP.Domains.DTO
     {
         public object idEnablePeriod { get; set; }
-        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
         public string SysId { get; set; }
         public string Value { get; set; }
+        public PeriodDTO EnablePeriod { get; set; }
     }
 }
