@@ -24,3 +24,13 @@ namespace AjaxPro
         public AjaxNamespaceAttribute(string clientNamespace) { }
     }
 }
+
+namespace AjaxPro
+{
+    /// <summary>Marks a method whose string arguments the handler checks for script injection; the handler here passes them on as they are.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public class AjaxPreventInjectionAttribute : Attribute
+    {
+        public AjaxPreventInjectionAttribute(bool prevent) { }
+    }
+}

@@ -8,6 +8,7 @@ using Ufida.T.EAP.DataStruct.PIM;
 using Ufida.T.BAP.PIM.Persistent;
 using Ufida.T.UIP.Interface;
 using Ufida.T.UIP.ViewManager;
+using View = Ufida.T.UIP.ViewManager.View;
 using AjaxPro;
 using System.Xml;
 using Ufida.T.BAP.Util;

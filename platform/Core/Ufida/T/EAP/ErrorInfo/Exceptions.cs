@@ -68,6 +68,27 @@ namespace Ufida.T.EAP.ErrorInfo
         public ServiceException(string message, Exception inner) : base(message, inner) { }
     }
 
+    /// <summary>The record was changed by another user since it was read.</summary>
+    [Serializable]
+    public class IntercurrentException : PlatformException
+    {
+        public IntercurrentException(string message) : base(message) { }
+    }
+
+    /// <summary>The user lacks the right for the operation.</summary>
+    [Serializable]
+    public class PermissionException : PlatformException
+    {
+        public PermissionException(string message) : base(message) { }
+    }
+
+    /// <summary>The server's free memory is below the limit.</summary>
+    [Serializable]
+    public class MemoryCheckException : PlatformException
+    {
+        public MemoryCheckException(string message) : base(message) { }
+    }
+
     /// <summary>A function is in use and excludes the one asked for.</summary>
     [Serializable]
     public class MutexException : PlatformException

@@ -26,8 +26,23 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         }
     }
 
-    /// <summary>The assembly of the voucher's web resources.</summary>
-    public class WebVoucher
+    /// <summary>
+    /// The voucher (card) control: a div of the card's fields; the DTO shown is set and read through its events
+    /// (the browser's voucher script is not here). Its assembly holds the voucher's web resources.
+    /// </summary>
+    public class WebVoucher : System.Web.UI.WebControls.WebControl
     {
+        public WebVoucher() : base(HtmlTextWriterTag.Div) { }
+
+        public event VoucherDtoEventHandler BeforeSetDto;
+        public event VoucherDtoEventHandler AfterSetDto;
+        public event VoucherDtoEventHandler AfterGetDto;
+    }
+
+    public delegate void VoucherDtoEventHandler(object sender, VoucherDtoEventArgs e);
+
+    public class VoucherDtoEventArgs : System.EventArgs
+    {
+        public Ufida.T.EAP.Domains.DTO Dto { get; set; }
     }
 }

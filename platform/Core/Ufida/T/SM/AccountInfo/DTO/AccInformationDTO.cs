@@ -5,7 +5,7 @@ namespace Ufida.T.SM.AccountInfo.DTO
 {
     /// <summary>An account option (eap_accInformation) and, for the enable date, its period.</summary>
     [Serializable]
-    public class AccInformationDTO : EAP.Domains.DTO
+    public class AccInformationDTO : AccountInfoDTO
     {
         public object idEnablePeriod { get; set; }
         public string SysId { get; set; }

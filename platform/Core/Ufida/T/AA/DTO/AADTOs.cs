@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.AA.DTO
+{
+    /// <summary>部门（AA_Department）</summary>
+    [Serializable]
+    public class DepartmentDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>往来单位（AA_Partner）</summary>
+    [Serializable]
+    public class PartnerDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; } = new List<PartnerAddressDTO>();
+    }
+
+    /// <summary>往来单位地址</summary>
+    [Serializable]
+    public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>计量单位（AA_Unit）</summary>
+    [Serializable]
+    public class UnitDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>存货（AA_Inventory）</summary>
+    [Serializable]
+    public class InventoryDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>存货条码</summary>
+    [Serializable]
+    public class InvBarCodeDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>业务类型</summary>
+    [Serializable]
+    public class BusiTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+}
+
+namespace Ufida.T.AA.DTO.PriceStrategy
+{
+    /// <summary>客户存货价格</summary>
+    [Serializable]
+    public class CustomerInventoryPriceDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    /// <summary>供应商存货价格</summary>
+    [Serializable]
+    public class VendorInventoryPriceDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+}
