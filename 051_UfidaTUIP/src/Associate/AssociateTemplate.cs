@@ -62,7 +62,7 @@ namespace Ufida.T.UIP.Associate
                 throw new Exception("来源单据类型ID为空");
             }
           
-            object impl = ServiceFactory.getService();
+            object impl = ServiceFactory.getService(Assembly.Load(interfaceName).GetType(parentInterface));
             Type type = Assembly.Load(interfaceName).GetType(parentInterface);
             string selectField = ColumnSetHelp.GetSelectFieldsByColumnSet(voucherDTOName, columnSetID, parentBussinessCode);
 

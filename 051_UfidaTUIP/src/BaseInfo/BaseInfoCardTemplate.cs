@@ -875,7 +875,7 @@ namespace Ufida.T.UIP.BaseInfo
         internal object InvokeMethod(String name, Object[] param)
         {            
             MethodInfo method = interfaceType.GetMethod(name);
-            object obj = ServiceFactory.getService();
+            object obj = ServiceFactory.getService<I>();
             return method.Invoke(obj, param);
         }
 

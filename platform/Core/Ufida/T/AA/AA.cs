@@ -19,5 +19,6 @@ namespace Ufida.T.AA.Interface
     public interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
+        Ufida.T.EAP.Data.UFTable FindTable(string where);
     }
 }

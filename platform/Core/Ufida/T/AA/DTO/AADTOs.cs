@@ -21,24 +21,33 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool IsDefaultAddress { get; set; }
+        public string ShipmentAddress { get; set; }
     }
 
     /// <summary>计量单位（AA_Unit）</summary>
     [Serializable]
     public class UnitDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EnumItem ChangeType { get; set; }
+        public decimal ChangeRate { get; set; }
     }
 
     /// <summary>存货（AA_Inventory）</summary>
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdunitGroup { get; set; }
+        public bool IsSingleUnit { get; set; }
+        public bool IsBatch { get; set; }
+        public bool IsQualityPeriod { get; set; }
     }
 
     /// <summary>存货条码</summary>
     [Serializable]
     public class InvBarCodeDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdinventoryDTO { get; set; }
     }
 
     /// <summary>业务类型</summary>
@@ -60,5 +69,6 @@ namespace Ufida.T.AA.DTO.PriceStrategy
     [Serializable]
     public class VendorInventoryPriceDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string InventoryCode { get; set; }
     }
 }

@@ -3,7 +3,7 @@ using System;
 namespace Ufida.T.EAP.CommonDTO
 {
     /// <summary>操作日志的来源与结果</summary>
-    public enum BringType { Normal, Direct }
+    public enum BringType { Normal, Direct, Native }
 
     public enum Status { Success, Failure }
 }
@@ -14,6 +14,7 @@ namespace Ufida.T.SM.CommonInterface
 
     public interface IOperationLogService
     {
+        void AddLog(BringType bringType, string moduleName, string funcCode, string operationType, Status status, string docNo, string description);
         void AddLogInf(BringType bringType, string moduleName, string funcCode, string operationType, Status status, string docNo, string description, DateTime time);
     }
 }

@@ -48,6 +48,14 @@ namespace Ufida.T.EAP.Data
         {
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
+
+        /// <summary>The row at index as a DTO of the type of dto.</summary>
+        public DTO getDTO(DTO dto, int index)
+        {
+            UFTable one = new UFTable(DataTable.Clone()) { DtoName = DtoName };
+            one.DataTable.ImportRow(DataTable.Rows[index]);
+            return (DTO)one.getDTOs(dto)[0];
+        }
     }
 
     public class PagePara

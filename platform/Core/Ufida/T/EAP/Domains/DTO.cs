@@ -62,6 +62,14 @@ namespace Ufida.T.EAP.Domains
             return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
+        /// <summary>Sets the property of that name (any case), else the dynamic field.</summary>
+        public void SetFieldValue(string name, object value)
+        {
+            System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
+            if (p != null && p.CanWrite && p.GetIndexParameters().Length == 0) p.SetValue(this, value, null);
+            else SetDynamicFieldValue(name, value);
+        }
+
         public object GetDynamicFieldValue(string name)
         {
             int i = dynamicPropertyKeys.IndexOf(name);

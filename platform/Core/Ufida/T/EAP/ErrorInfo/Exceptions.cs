@@ -20,6 +20,15 @@ namespace Ufida.T.EAP.ErrorInfo
         public string OperatingValue { get; set; }
 
         public string DetailMessage { get; set; }
+
+        /// <summary>The values shown in the code's text ({0}, {1} ...).</summary>
+        public System.Collections.Generic.List<string> Variables { get; set; }
+
+        /// <summary>The field the error is about (the page marks it).</summary>
+        public string UserFieldName { get; set; }
+
+        /// <summary>The icon the client shows with the message.</summary>
+        public ErrorIcon ErrorIcon { get; set; }
     }
 
     /// <summary>A business rule refused the operation; the code names a resource text that the variables fill.</summary>
@@ -28,8 +37,8 @@ namespace Ufida.T.EAP.ErrorInfo
     {
         public BusinessException() { }
 
-        /// <summary>The icon the client shows with the message.</summary>
-        public ErrorIcon ErrorIcon { get; set; }
+        /// <summary>The errors gathered in one check (each shown on its own line).</summary>
+        public System.Collections.Generic.List<BusinessException> BusinessExceptions { get; set; }
 
         public BusinessException(string errorCode) : this(errorCode, new object[0]) { }
 
@@ -38,8 +47,6 @@ namespace Ufida.T.EAP.ErrorInfo
         {
             Variables = variables == null ? null : variables.Select(v => Convert.ToString(v)).ToList();
         }
-
-        public System.Collections.Generic.List<string> Variables { get; set; }
 
         private static string Text(string errorCode, object[] variables)
         {
@@ -107,6 +114,9 @@ namespace Ufida.T.EAP.ErrorInfo
     [Serializable]
     public class MutexMsgInfo
     {
+        /// <summary>The message shown: its description.</summary>
+        public static implicit operator string(MutexMsgInfo info) { return info == null ? null : info.Description; }
+
         public int MutexType { get; set; }
         public string FunctionTag { get; set; }
         public string FunctionName { get; set; }

@@ -1,10 +1,8 @@
 namespace Ufida.T.EAP.Privilege
 {
     /// <summary>菜单。</summary>
-    public class MenuDTO
+    public class MenuDTO : Ufida.T.EAP.Domains.DTO
     {
-        public string Code { get; set; }
-        public string Name { get; set; }
         public string SupMenuID { get; set; }
         public string RequestUrl { get; set; }
         public int Grade { get; set; }

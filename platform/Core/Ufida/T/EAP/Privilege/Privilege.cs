@@ -32,5 +32,23 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);
+        string GetRowAuthString(string userId, string archivesId);
+        string GetRowAuthSqlByName(string userId, string dtoName);
+        bool IsHasRowObjectAuth(string userId, string dtoName, object dtoId);
+        bool IsHasDetailRowAuth(string userId, string queryFieldName, object id);
+    }
+
+    /// <summary>功能权限</summary>
+    public interface IOperationAuthService
+    {
+        bool IsHasAuth(string userId, string businessCode, string operationName);
+        Ufida.T.EAP.Data.UFTable GetFunctionPrivilegeByMenuCode(string menuCode);
+        List<string> GetOperationCodes(string menuCode);
+    }
+
+    /// <summary>字段权限</summary>
+    public interface IFieldAuthService
+    {
+        List<string> GetFieldAuth(string userId, string businessCode);
     }
 }

@@ -77,6 +77,7 @@ namespace Ufida.T.EAP.WebControls
         public bool RefCategoryTreeVisible { get; set; }
         public bool RefAddButtonVisible { get; set; }
         public bool RefContinuumSelectButtonVisible { get; set; }
+        public string RefBussCode { get; set; }
     }
 
     /// <summary>A lookup box of several values (their IDs).</summary>
@@ -100,6 +101,7 @@ namespace Ufida.T.EAP.WebControls
         public bool ShowComboButton { get; set; }
         public bool ShowEmptyRow { get; set; }
         public bool ShowRefButton { get; set; }
+        public bool AllowInput { get; set; }
 
         public void AddItem(string value, string text)
         {

@@ -33,6 +33,26 @@ namespace Ufida.T.SM.AccountOption
             DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", dto.Value), new SqlParameter("@name", dto.Name));
         }
 
-        object Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+        AccountInfoDTO Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+
+        /// <summary>The first period of the login year (the period service's).</summary>
+        public object GetFirstPeriodInfo()
+        {
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>().GetFirstPeriodInfo(Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.AccountantYear);
+        }
+
+        /// <summary>A precision option: the option's value as a number of decimal places (0 when not set).</summary>
+        public int GetQuantityDecimalDigits(string name) { return GetDigits(name); }
+        public int GetPriceDecimalDigits(string name) { return GetDigits(name); }
+        public int GetInvoiceDecimalDigits(string name) { return GetDigits(name); }
+        public int GetExcRateDecimalDigits(string name) { return GetDigits(name); }
+        public int GetConRateDecimalDigits(string name) { return GetDigits(name); }
+
+        private int GetDigits(string name)
+        {
+            int digits;
+            int.TryParse(GetAccountInfo(null, name).Value, out digits);
+            return digits;
+        }
     }
 }

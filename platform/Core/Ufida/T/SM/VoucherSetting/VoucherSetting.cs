@@ -23,6 +23,8 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         VoucherTypeDTO FindByCode(string code);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
+        bool IsNeedAudit(string code);
+        System.Collections.IList FindList(string where);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
     }

@@ -68,5 +68,11 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             }
             return list;
         }
+
+        /// <summary>No account's year is carried forward here.</summary>
+        public bool IsCarryPerioded(string dsName)
+        {
+            return false;
+        }
     }
 }

@@ -15,5 +15,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
 
         /// <summary>账套状态：0 过期，2 试用到期</summary>
         int GetAccountCurrentState(string dsName);
+
+        /// <summary>账套是否已结转</summary>
+        bool IsCarryPerioded(string dsName);
     }
 }

@@ -46,6 +46,14 @@ namespace Ufida.T.EAP.WebControls.Grid
         public int CurrentRowIndex { get; set; }
         public int EmptyRowCount { get; set; }
 
+        /// <summary>The grid's buttons (add row, delete row ...).</summary>
+        public List<System.Web.UI.HtmlControls.HtmlInputButton> Buttons { get; } = new List<System.Web.UI.HtmlControls.HtmlInputButton>();
+
+        public TongColumn ColumnFromName(string name)
+        {
+            return Columns.Find(c => c.ColumnName == name || c.FieldName == name);
+        }
+
         public void LoadTableInfo(TableInfo tableInfo)
         {
             TableInfo = tableInfo;
@@ -108,7 +116,29 @@ namespace Ufida.T.EAP.WebControls.Grid
         public CheckBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
     }
 
-    public class RefComboColumn : TongColumn
+    /// <summary>A lookup column: its cells are edited by its ControlEditor, a lookup combo box of the same settings.</summary>
+    public class RefColumn : TongColumn
+    {
+        public RefColumn() { }
+
+        public RefColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
+
+        public System.Web.UI.Control ControlEditor { get; } = new RefComboBox();
+        public string RefDtoName { get; set; }
+        public string RefWhere { get; set; }
+        public string DropDownWhere { get; set; }
+        public string RefAddPage { get; set; }
+        public string RefBussCode { get; set; }
+        public bool AllowAdd { get; set; }
+        public bool AllowEdit { get; set; }
+        public bool ShowRefButton { get; set; }
+        public bool ShowComboButton { get; set; }
+        public bool RefCategoryTreeVisible { get; set; }
+        public bool RefAddButtonVisible { get; set; }
+        public bool RefContinuumSelectButtonVisible { get; set; }
+    }
+
+    public class RefComboColumn : RefColumn
     {
         public RefComboColumn() { }
 

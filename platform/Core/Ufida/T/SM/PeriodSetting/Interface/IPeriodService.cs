@@ -11,6 +11,8 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 
         void GetPeriodInfo(DateTime date, ref PeriodDTO period);
 
+        void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
+
         PeriodDTO GetFirstPeriodInfo(int year);
 
         DateTime GetYearMaxDate(int year);

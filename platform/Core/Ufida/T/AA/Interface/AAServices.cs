@@ -1,0 +1,59 @@
+using System.Collections;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IDepartmentService
+    {
+        DepartmentDTO FindById(object id);
+        IList FindList(string where);
+    }
+
+    public interface IPartnerService
+    {
+        PartnerDTO FindById(object id);
+    }
+
+    public interface IUnitService
+    {
+        UnitDTO FindById(object id);
+        IList FindList(string where);
+        UFTable FindTable(string where);
+    }
+
+    public interface IInventoryService
+    {
+        InventoryDTO FindById(object id);
+        IList FindInventoryBarCodeDTO(string where);
+    }
+
+    public interface IBusiTypeService
+    {
+        BusiTypeDTO FindById(object id);
+        IList FindList(string where);
+    }
+}
+
+namespace Ufida.T.AA.Interface.BOM
+{
+    public interface IBOMService
+    {
+        int GetBOMDepth(object bomId);
+        int GetBomDepthWithoutPhantom(object bomId, bool isNeedAudit);
+    }
+}
+
+namespace Ufida.T.AA.Interface.PriceStrategy
+{
+    using Ufida.T.AA.DTO.PriceStrategy;
+
+    public interface IPriceStrategyService
+    {
+        VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId);
+        VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId, string unitId);
+        VendorInventoryPriceDTO FindVendorInventoryById(string id);
+        CustomerInventoryPriceDTO GetCustomerInventoryCode(object customerId, object inventoryId);
+        CustomerInventoryPriceDTO GetCustomerInventoryCode(object customerId, object inventoryId, object unitId);
+    }
+}

@@ -1,0 +1,74 @@
+using System;
+using System.Collections;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.UIP.BaseInfo
+{
+    /// <summary>
+    /// The card template's other half: reads the archive's records through its service I (FindById, and
+    /// FindList on DefaultWhereSql for paging: the records in the service's order), keeping totalCount and
+    /// currentIndex.
+    /// </summary>
+    public abstract partial class BaseInfoCardTemplate<I, M>
+    {
+        protected virtual M GetDTOByID(object id)
+        {
+            return InvokeMethod("FindById", new object[] { id }) as M;
+        }
+
+        private IList FindAll()
+        {
+            IList list = InvokeMethod("FindList", new object[] { DefaultWhereSql }) as IList ?? new ArrayList();
+            totalCount = list.Count;
+            return list;
+        }
+
+        /// <summary>The last record (null when there is none); dto gives only its type.</summary>
+        protected virtual M GetLastDTO(M dto)
+        {
+            IList list = FindAll();
+            currentIndex = list.Count - 1;
+            return list.Count == 0 ? null : list[currentIndex] as M;
+        }
+
+        protected virtual M GetNextDTO(M dto)
+        {
+            return GetNeighbour(dto, 1);
+        }
+
+        protected virtual M GetPrevDTO(M dto)
+        {
+            return GetNeighbour(dto, -1);
+        }
+
+        private M GetNeighbour(M dto, int step)
+        {
+            IList list = FindAll();
+            int i = 0;
+            while (i < list.Count && !Equals(Convert.ToString(((DTO)list[i]).ID), Convert.ToString(dto == null ? null : dto.ID))) i++;
+            if (i == list.Count) return null;
+            currentIndex = i + step;
+            return currentIndex < 0 || currentIndex >= list.Count ? null : list[currentIndex] as M;
+        }
+
+        /// <summary>The record the card shows (with the values entered).</summary>
+        protected virtual M GetDTO()
+        {
+            return voucherHelper.GetDTO() as M;
+        }
+
+        protected virtual M GetInstance()
+        {
+            return new M();
+        }
+
+        /// <summary>A copy to save as a new record: no ID, no time stamp.</summary>
+        protected virtual M Copy(M dto)
+        {
+            M md = (M)dto.Clone();
+            md.ID = null;
+            md.Ts = null;
+            return md;
+        }
+    }
+}
