@@ -67,6 +67,8 @@ namespace Ufida.T.Tests.WF
 
         public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 1; return FindByCode(Biz); }
         public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
+        public bool IsNeedAudit(string code) { return false; }
+        System.Collections.IList IVoucherTypeService.FindList(string where) { return null; }
         public bool IsCreditControl(string code) { return false; }
         public void SetIsCreditControl(string code, bool value) { }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }

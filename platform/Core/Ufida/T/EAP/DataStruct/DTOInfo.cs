@@ -31,17 +31,6 @@ namespace Ufida.T.EAP.DataStruct
         public FieldType Type { get; set; }
     }
 
-    /// <summary>DTOs by their class name.</summary>
-    public static class DTOObjectPool
-    {
-        /// <summary>A new DTO of the program's DTO class of that name.</summary>
-        public static DTO getDTOByName(string name)
-        {
-            Type type = ServiceFactory.ProgramTypes().First(t => t.Name == name && typeof(DTO).IsAssignableFrom(t) && !t.IsAbstract);
-            return (DTO)Activator.CreateInstance(type);
-        }
-    }
-
     /// <summary>The lookup picker's request: data source, page, filters and display mode.</summary>
     [Serializable]
     public class DataParas
