@@ -36,10 +36,6 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSy
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
 CREATE TABLE IF NOT EXISTS EAP_Report_ClientExtend (ExtendId text, PointId text, SubSysId text, ScriptPath text, OrderNumb int, ExtendType int);
-CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (id text, name text);
-CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (id text, SearchId text, FieldName text);
-CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (id text, SearchName text, PlanName text);
-CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (id text, SearchItemId text);
 CREATE TABLE IF NOT EXISTS Eap_IndustryType (Code text, Name text, StepLength text, IndexOrder int, Description text, Disabled int);
 CREATE TABLE IF NOT EXISTS tufo_taxSetting (code text, name text, taxArea text, robotDownloadUrl text, periodType text, robotCheckType text, ratifyType text);
 CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (TemplateId int, periodType text, toUpdate int);
