@@ -33,7 +33,7 @@ namespace Ufida.T.UIP.ForcastWarning
                 // The argument array must match the configured method's parameter list (two
                 // values). Otherwise Invoke throws.
                 object[] objArray1 = new object[] { "", orderByClause };
-                object obj2 = method.Invoke(service, objArray1);
+                object obj2 = method.Invoke(ServiceFactory.getService(method.DeclaringType), objArray1);
                 if (obj2 is UFTable)
                 {
                     return (UFTable)obj2;
@@ -105,11 +105,11 @@ namespace Ufida.T.UIP.ForcastWarning
                             // Methods are found by name on the interface type and invoked on the
                             // factory service object. A rename in that interface fails here at run
                             // time, not at compile time.
-                            count = (int)type.GetMethod("GetTopStockControlCount").Invoke(service, null);
+                            count = (int)type.GetMethod("GetTopStockControlCount").Invoke(ServiceFactory.getService(type), null);
                         }
                         if( UAUIPriviligeControl.HavePrevilige("PRT1010", "UseShortOfStockWarning"))
                         {
-                            count += (int)type.GetMethod("GetLowStockControlCount").Invoke(service, null);
+                            count += (int)type.GetMethod("GetLowStockControlCount").Invoke(ServiceFactory.getService(type), null);
                         }
                     }
                     //获取批次保质期提醒
@@ -118,7 +118,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     if (((AccInformationDTO)warrantyPeriodInfo).Value == "1" && haveWarrantySettingPrivilege)
                     {
                         var curType = Type.GetType("Ufida.T.ST.Interface.ICurrentBatch");
-                        count += (int)curType.GetMethod("GetWarrantyPeriodWarningCount").Invoke(service, null);
+                        count += (int)curType.GetMethod("GetWarrantyPeriodWarningCount").Invoke(ServiceFactory.getService(curType), null);
                     }
                 }
                 else
@@ -130,11 +130,11 @@ namespace Ufida.T.UIP.ForcastWarning
                         // the branch.
                         if (UAUIPriviligeControl.HavePrevilige("PRT1011", "UseOutOfStockWarning"))
                         {
-                            count = (int)type.GetMethod("GetTopStockControlCount").Invoke(service, null);
+                            count = (int)type.GetMethod("GetTopStockControlCount").Invoke(ServiceFactory.getService(type), null);
                         }
                         if (UAUIPriviligeControl.HavePrevilige("PRT1010", "UseShortOfStockWarning"))
                         {
-                            count += (int)type.GetMethod("GetLowStockControlCount").Invoke(service, null);
+                            count += (int)type.GetMethod("GetLowStockControlCount").Invoke(ServiceFactory.getService(type), null);
                         }
                     }
 
@@ -145,7 +145,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     if (((AccInformationDTO)receiveWarningInfo).Value == "1" && haveReceiveWarningPrivilege)
                     {
                         //应收预警
-                        count += (int)ARTtype.GetMethod("FindWarningOfCountAr").Invoke(service, null);
+                        count += (int)ARTtype.GetMethod("FindWarningOfCountAr").Invoke(ServiceFactory.getService(ARTtype), null);
                     }
 
                     var paymentInfo = info.GetAccountInfo(string.Empty, "UsePaymentWarning");
@@ -153,7 +153,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     if (((AccInformationDTO)paymentInfo).Value == "1" && havePaymentPrivilege)
                     {
                         //获取应付预警记录数
-                        count += (int)ARTtype.GetMethod("FindWarningOfCountAp").Invoke(service, null);
+                        count += (int)ARTtype.GetMethod("FindWarningOfCountAp").Invoke(ServiceFactory.getService(ARTtype), null);
                     }
 
                     //获取批次保质期提醒
@@ -162,7 +162,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     if (((AccInformationDTO)warrantyPeriodInfo).Value == "1" && haveWarrantySettingPrivilege)
                     {
                         var curType = Type.GetType("Ufida.T.ST.Interface.ICurrentBatch");
-                        count += (int)curType.GetMethod("GetWarrantyPeriodWarningCount").Invoke(service, null);
+                        count += (int)curType.GetMethod("GetWarrantyPeriodWarningCount").Invoke(ServiceFactory.getService(curType), null);
                     }
                     //获取销售出库发货预警
                     var SARtype = Type.GetType("Ufida.T.SA.Interface.ISaleOrderService");
@@ -170,7 +170,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     var haveShipPrivilege = UAUIPriviligeControl.HavePrevilige("PRT1030", "UseDeliveryWarning");
                     if (((AccInformationDTO)deliveryInfo).Value == "1" && haveShipPrivilege)
                     {
-                        count += (int)SARtype.GetMethod("GetSaleEarlyWarningCount").Invoke(service, null);
+                        count += (int)SARtype.GetMethod("GetSaleEarlyWarningCount").Invoke(ServiceFactory.getService(SARtype), null);
                     }
                     //获取采购到货预警
                     var purchaseInfo = info.GetAccountInfo(string.Empty, "UsePurchaseWarning");
@@ -178,7 +178,7 @@ namespace Ufida.T.UIP.ForcastWarning
                     if (((AccInformationDTO)purchaseInfo).Value == "1" && usePurchasePrivilige)
                     {
                         var purchaseType = Type.GetType("Ufida.T.Purchase.Interface.IPurchaseOrder");
-                        count += (int)purchaseType.GetMethod("FindWarningOfCount").Invoke(service, null);
+                        count += (int)purchaseType.GetMethod("FindWarningOfCount").Invoke(ServiceFactory.getService(purchaseType), null);
                     }
                 }
             }
@@ -345,7 +345,7 @@ namespace Ufida.T.UIP.ForcastWarning
             {
                 return 0;
             }
-            object service = ServiceFactory.getService();
+            object service = ServiceFactory.getService(serviceType);
             // The count method is called with no arguments and must return an int, or the cast
             // throws.
             return (int)method.Invoke(service, new object[] {});
