@@ -1,0 +1,242 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Web.UI.HtmlControls;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.EAP.Rest;
+using Ufida.T.EAP.Voucher.WebComponent;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.UIP;
+using Ufida.T.UIP.Base.ExceptionHandler;
+using Ufida.T.UIP.BaseInfo;
+using Ufida.T.UIP.Util;
+using Xunit;
+
+namespace Ufida.T.Tests.UIP
+{
+    public interface IRelationService
+    {
+        UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition);
+        int CountSales();
+    }
+
+    public class CardDTO : DTO { }
+
+    public interface ICardService
+    {
+        CardDTO FindById(object id);
+        IList FindList(string where);
+        void Update(CardDTO dto);
+    }
+
+    /// <summary>A base-archive card page of CardDTO (the module pages are not here).</summary>
+    public class Card : BaseInfoCardTemplate<ICardService, CardDTO>, IGetCardControl
+    {
+        public WebVoucher CurrentVoucher { get; } = new WebVoucher();
+        protected override void OnInit(EventArgs e) { base.OnInit(e); Form.Controls.Add(CurrentVoucher); }
+        protected override void SetCard() { }
+        protected override void SetCardControl() { }
+        protected override void SetToolbar() { }
+        protected override string CardName { get { return "Card"; } }
+        protected override string BusinessCode { get { return "AA1001"; } }
+    }
+
+    /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
+    public class UIPTests : IRelationService, ICardService, IVoucherTypeService, IHoldRowAuthService, IOperationAuthService
+    {
+        private static readonly string Site = Path.Combine(Path.GetTempPath(), "uip-site-" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> calls = new List<string>();
+        private readonly List<CardDTO> cards = new List<CardDTO> { new CardDTO { ID = "1", Code = "01", Name = "销售部" }, new CardDTO { ID = "2", Code = "02", Name = "采购部" } };
+
+        static UIPTests()
+        {
+            Directory.CreateDirectory(Site);
+            File.WriteAllText(Path.Combine(Site, "THelp.xml"), "<THelp version='1'><SubSystem name='T'><Module pageUrl='Relation.aspx' helpPath='T/Relation.htm'/></SubSystem></THelp>");
+            File.WriteAllText(Path.Combine(Site, "TUIP.xml"), "<Tong version='1'><SubSystem name='T' interface='Ufida.T.Tests' dto='Ufida.T.Tests'>" +
+                "<Module name='Sale' code='SA0201' interface='Ufida.T.Tests.UIP.IRelationService' dto='x'><Relation name='R' dtoName='SaDTO' columnSet='cs' redirectPath='SA/Sale.aspx' returnKey='ID'><Method name='FindByRelation'/></Relation></Module>" +
+                "<Module name='SaleWarning' businessType='Warning' code='PRT1030' interface='Ufida.T.Tests.UIP.IRelationService' dto='x' methodName='FindByRelation' getCountMethodName='CountSales'/></SubSystem></Tong>");
+            AppDomain.CurrentDomain.SetData(".appVPath", "/tplus");
+            AppDomain.CurrentDomain.SetData(".appPath", Site + "/");
+            // web.config's resource provider (globalization resourceProviderFactoryType): the test process reads no site config
+            typeof(HttpContext).GetField("provider_factory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new GlobalResourceProviderFactory());
+        }
+
+        public UIPTests()
+        {
+            string run = Guid.NewGuid().ToString("N");
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "uip-" + run));
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            CallContext.SetData(SessionManager.SessionSlot, run);
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, ClientType = "0", MachineName = "pc" });
+            foreach (Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(IVoucherTypeService), typeof(IHoldRowAuthService), typeof(IOperationAuthService) }) ServiceFactory.Register(t, this);
+        }
+
+        private class Request : SimpleWorkerRequest
+        {
+            public Request(string page, string query, TextWriter output) : base("/tplus", Site, page, query, output) { }
+
+            public override string MapPath(string path) { return Path.Combine(Site, path.Replace("/tplus/", "").TrimStart('~', '/')); }
+        }
+
+        /// <summary>Runs the handler (a page, or the REST handler) on a GET of path?query; returns the output.</summary>
+        private static string Get(IHttpHandler handler, string path, string query)
+        {
+            return Get(c => handler, path, query);
+        }
+
+        private static string Get(Func<HttpContext, IHttpHandler> handlerOf, string path, string query)
+        {
+            StringWriter output = new StringWriter();
+            HttpContext context = new HttpContext(new Request(path, query, output));
+            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            HttpContext.Current = context;
+            IHttpHandler handler = handlerOf(context);
+            System.Web.UI.Page page = handler as System.Web.UI.Page;
+            if (page != null) page.PreInit += (s, e) => { page.Controls.Add(new HtmlHead()); page.Controls.Add(new HtmlForm()); };
+            handler.ProcessRequest(context);
+            context.Response.Flush();
+            HttpContext.Current = null;
+            return output.ToString();
+        }
+
+        private static string Relation(string name)
+        {
+            return Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=" + name + "&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
+        }
+
+        [Fact]
+        public void J190_Relation_page_with_help_link_decimal_places()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('QuantityPrecision','3')");
+            Ufida.T.UIP.ViewManager.View view = new Ufida.T.UIP.ViewManager.View();
+            view.Load += (s, e) => { SystemManager.RegisterDecimalDigit(view); HelpControl.PutContainer(view.Form, view.Request.Url.ToString()); };
+            string html = Get(view, "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
+            Assert.Contains("var RelationObj = {Title:'',Code:'SA0201',ReturnKeys:'ID',Path:'SA/Sale.aspx'};", html);
+            Assert.Contains("var QuantityDecimalDigits=3;", html);
+            Assert.Contains("/tplus/WebHelp/T3Help.htm#navigate=T/Relation.htm", html);
+        }
+
+        [Fact]
+        public void J191_related_vouchers_come_from_the_configured_service_GridColumnResized_keeps_the_width()
+        {
+            Assert.DoesNotContain("NoData", Relation("R"));
+            Assert.Equal("FindByRelation 7 SA01 * 1", calls.Single());
+            new Ufida.T.UIP.Associate.AssociateTemplate().GridColumnResized("demo", "cs", "Code", "120");
+            Assert.Equal(120L, DBSessionFactory.getDBSession().findValue("select Width from eap_ColumnSetWidth where UserId='demo' and ColumnName='Code'"));
+        }
+
+        [Fact]
+        public void J192_card_page_loads_the_record_and_copies_it_as_new()
+        {
+            string html = Get(new Card(), "Card.aspx", "Action=edit&ID=2");
+            Assert.Contains("<span id=\"Name\">采购部</span>", html);
+            html = Get(new Card(), "Card.aspx", "Action=copy&ID=1");
+            Assert.Contains("<span id=\"Code\">01</span>", html);
+            Assert.Contains("var isSave='';", html);
+        }
+
+        [Fact]
+        public void J193_browser_lookups_read_the_account_options_and_archives()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('IsMultiCurrency','1')");
+            Assert.True(GetSystemOption.HasMultiCurrency());
+            Assert.False(GetSystemOption.HasShelfLifeManage());
+            Assert.Equal("SA01", GetAAData.GetVoucherTypeByCode("SA01").Code);
+        }
+
+        [Fact]
+        public void J194_reference_pickers_get_the_users_row_filter()
+        {
+            Assert.Equal(" PersonDTO.ID in (select id from PersonDTO)", RefSetHelper.GetAuthString("Person"));
+            Assert.Equal("", RefSetHelper.GetAuthString("Nothing"));
+            Assert.True(RefSetHelper.IsHaveAuth("DepartmentDTO", "1"));
+        }
+
+        [Fact]
+        public void J195_function_and_row_privileges()
+        {
+            Assert.True(Ufida.T.UIP.UAUIPrivilige.UAUIPriviligeControl.HavePrevilige("SYS0405", "Operation"));
+            Assert.False(Ufida.T.UIP.UAUIPrivilige.UAUIPriviligeControl.HavePrevilige("SYS0405", "Delete"));
+            Assert.True(Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Department", "1"));
+            Assert.False(Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Inventory", "1"));
+        }
+
+        [Fact]
+        public void J196_page_holds_its_function_lock_until_closed()
+        {
+            MutextManager.RegisterMutex("GL/Voucher.aspx?taskId=t1", "GL0101");
+            Func<int> locks = () => DBSessionFactory.getUserCtrlTranSession().findDataTable("select * from eap_mutex").Rows.Count;
+            Assert.Equal(1, locks());
+            Assert.True(new Ufida.T.UIP.Base.DialogPageBase().ClearMutexAsClose("GL0101", "GL/Voucher.aspx?taskId=t1"));
+            Assert.Equal(0, locks());
+        }
+
+        [Fact]
+        public void J197_warning_counts_through_REST()
+        {
+            string api = "{\"MethodName\":\"lanmeria.UIP.ForcastWarning.ForcastWarning.GetWarningConfigInfos\",\"Args\":{}}";
+            string result = Get(c => new RestHandlerFactory().GetHandler(c, "GET", "/tplus/api/rest", null), "api/rest", "IsFree=1&Api=" + Uri.EscapeDataString(api));
+            Assert.Contains("\"WarningParameterName\":\"SaleWarning\"", result);
+            Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
+            Assert.Equal(5, warnings.GetWarningRecordCount(warnings.GetWarningConfigInfos()[0]));
+            Assert.Equal(0, warnings.GetWarningRecordCount());
+        }
+
+        [Fact]
+        public void J198_unknown_errors_are_shown_and_logged_business_and_session_errors_shown()
+        {
+            Assert.Contains("来源单据类型ID为空", Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&RelationPosition=1"));
+            Assert.Contains("来源单据类型ID为空", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "UIPLog.log")));
+            Assert.Contains("AA001", ExceptionHandlerFactory.GetExceptionHandler(new BusinessException("AA001")).GetMessage());
+            Assert.Equal("UASessionException", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
+        }
+
+        public UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition)
+        {
+            calls.Add(string.Join(" ", "FindByRelation", sourceVoucherID, voucherType.Code, selectFields, relationPosition));
+            DataTable t = new DataTable();
+            t.Columns.Add("ID");
+            t.Rows.Add("8");
+            return new UFTable(t);
+        }
+
+        public int CountSales() { return 5; }
+        public CardDTO FindById(object id) { return cards.Find(c => c.ID.ToString() == id.ToString()); }
+        public IList FindList(string where) { return where.Contains("VoucherTypeDTO") ? (IList)new[] { new VoucherTypeDTO { Code = "SA01" } } : cards; }
+        public void Update(CardDTO dto) { }
+        public VoucherTypeDTO FindByCode(string code) { return null; }
+        public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 0; return null; }
+        public bool IsNeedWorkFlow(string code) { return false; }
+        public bool IsCreditControl(string code) { return false; }
+        public void SetIsCreditControl(string code, bool value) { }
+        public bool IsNeedAudit(string code) { return false; }
+        public bool IsHasDocUnAuditByMaker(string userId) { return false; }
+        public bool IsHasVoucherUnAuditByMaker(string userId) { return false; }
+        public string GetRowAuthString(string userId, string archivesId) { return ""; }
+        public string GetRowAuthSqlByName(string userId, string dtoName) { return "select id from " + dtoName; }
+        public bool IsHasRowObjectAuth(string userId, string dtoName, object dtoId) { return dtoName == "DepartmentDTO"; }
+        public bool IsHasDetailRowAuth(string userId, string queryFieldName, object id) { return queryFieldName == AuthArchivesEnum.DepartmentArchiveID; }
+        public bool IsHasAuth(string userId, string businessCode, string operationName) { return operationName != "Delete"; }
+        public UFTable GetFunctionPrivilegeByMenuCode(string menuCode) { return null; }
+        public List<string> GetOperationCodes(string menuCode) { return new List<string> { menuCode }; }
+    }
+}
