@@ -207,7 +207,7 @@ namespace Ufida.T.Tests.UIP
             Assert.Contains("来源单据类型ID为空", Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&RelationPosition=1"));
             Assert.Contains("来源单据类型ID为空", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "UIPLog.log")));
             Assert.Contains("AA001", ExceptionHandlerFactory.GetExceptionHandler(new BusinessException("AA001")).GetMessage());
-            Assert.Equal("UASessionException", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
+            Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
         public UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition)
