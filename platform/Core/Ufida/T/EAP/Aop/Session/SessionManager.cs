@@ -66,11 +66,11 @@ namespace Ufida.T.EAP.Aop.Session
         }
     }
 
-    /// <summary>One user's server-side session: named attributes.</summary>
+    /// <summary>One user's server-side session: named attributes (names in any case, as ASP.NET's session state).</summary>
     [Serializable]
     public class UserSession
     {
-        private readonly Hashtable attributes = Hashtable.Synchronized(new Hashtable());
+        private readonly Hashtable attributes = Hashtable.Synchronized(new Hashtable(StringComparer.OrdinalIgnoreCase));
 
         public UserSession(string sessionId) { SessionID = sessionId; }
 
