@@ -66,6 +66,7 @@ namespace Ufida.T.Tests.WF
         }
 
         public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 1; return FindByCode(Biz); }
+        public string GetNewAutoCode(string voucherTypeCode, DTO voucherDto) { return null; }
         public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
         public bool IsNeedAudit(string code) { return false; }
         System.Collections.IList IVoucherTypeService.FindList(string where) { return null; }
@@ -76,6 +77,7 @@ namespace Ufida.T.Tests.WF
         public void Create(VoucherMessageRuleDTO dto) { dto.ID = "rule" + Rules.Count; Rules.Add(dto); }
         public void Delete(VoucherMessageRuleDTO dto) { Rules.Remove(dto); }
         public UserDTO FindById(object id) { return FindListWithPersonInfo("1=1").FirstOrDefault(u => Equals(u.ID, id)); }
+        public DTO GetCurrentUser() { return null; }
         IList<UserDTO> IUserService.FindList(string where) { return FindListWithPersonInfo(where); }
         public IList<UserDTO> FindListWithPersonInfo(string where)
         {

@@ -27,6 +27,13 @@ namespace Ufida.T.Tests.TufoFormReport
             ServiceFactory.Register(typeof(IEnumService), new Enums());
         }
 
+        /// <summary>Hands the account options and enumerations back to the program's own services.</summary>
+        public static void Close()
+        {
+            ServiceFactory.Register(typeof(IAccountOptionService), null);
+            ServiceFactory.Register(typeof(IEnumService), null);
+        }
+
         public static object Value(string sql, params SqlParameter[] ps)
         {
             return DBSessionFactory.getDBSession().findValue(sql, ps);
@@ -59,6 +66,8 @@ namespace Ufida.T.Tests.TufoFormReport
             public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
             public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
             public EnumItem getEnumItem(string id) { return null; }
+            public EnumItem GetEnumItembyCode(string enumName, string code) { return getEnumValue(enumName, code); }
+            public EnumInfo getEnumByName(string enumName) { return new EnumInfo { Name = enumName }; }
         }
     }
 }

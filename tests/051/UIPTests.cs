@@ -229,6 +229,8 @@ namespace Ufida.T.Tests.UIP
         public bool IsCreditControl(string code) { return false; }
         public void SetIsCreditControl(string code, bool value) { }
         public bool IsNeedAudit(string code) { return false; }
+        public string GetNewAutoCode(string code, DTO dto) { return null; }
+        public IList<string> GetArchivesIsAllAuth(string[] archivesIDs) { return null; }
         public bool IsHasDocUnAuditByMaker(string userId) { return false; }
         public bool IsHasVoucherUnAuditByMaker(string userId) { return false; }
         public string GetRowAuthString(string userId, string archivesId) { return ""; }

@@ -10,37 +10,12 @@ namespace Ufida.T.AA.DTO
     {
     }
 
-    /// <summary>往来单位（AA_Partner）</summary>
-    [Serializable]
-    public class PartnerDTO : Ufida.T.EAP.Domains.DTO
-    {
-        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; } = new List<PartnerAddressDTO>();
-    }
-
     /// <summary>往来单位地址</summary>
     [Serializable]
     public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsDefaultAddress { get; set; }
         public string ShipmentAddress { get; set; }
-    }
-
-    /// <summary>计量单位（AA_Unit）</summary>
-    [Serializable]
-    public class UnitDTO : Ufida.T.EAP.Domains.DTO
-    {
-        public EnumItem ChangeType { get; set; }
-        public decimal ChangeRate { get; set; }
-    }
-
-    /// <summary>存货（AA_Inventory）</summary>
-    [Serializable]
-    public class InventoryDTO : Ufida.T.EAP.Domains.DTO
-    {
-        public object IdunitGroup { get; set; }
-        public bool IsSingleUnit { get; set; }
-        public bool IsBatch { get; set; }
-        public bool IsQualityPeriod { get; set; }
     }
 
     /// <summary>存货条码</summary>

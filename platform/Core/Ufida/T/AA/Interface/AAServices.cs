@@ -10,11 +10,6 @@ namespace Ufida.T.AA.Interface
         IList FindList(string where);
     }
 
-    public interface IPartnerService
-    {
-        PartnerDTO FindById(object id);
-    }
-
     public interface IUnitService
     {
         UnitDTO FindById(object id);

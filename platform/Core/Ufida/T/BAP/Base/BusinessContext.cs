@@ -19,7 +19,11 @@ namespace Ufida.T.BAP.Base
             {
                 int precision;
                 int.TryParse(ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision").Value, out precision);
-                return new AccountStruct { QuantityPrecision = precision, LoginPeriod = new PeriodDTO { CurrentYear = UserInfo.AccountantYear, CurrentPeriod = UserInfo.AccountantMonth } };
+                return new AccountStruct
+                {
+                    QuantityPrecision = precision,
+                    LoginPeriod = new PeriodDTO { CurrentYear = UserInfo.AccountantYear, CurrentPeriod = UserInfo.AccountantMonth }
+                };
             }
         }
     }

@@ -2,6 +2,7 @@ using System.Data;
 using System.IO;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.BE
 {

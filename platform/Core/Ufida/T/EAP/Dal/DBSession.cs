@@ -45,6 +45,12 @@ namespace Ufida.T.EAP.Dal
             inTransaction[DsName] = this;
         }
 
+        /// <summary>Opens the session's connection (the stand-in's); Command stays a SqlCommand of its own.</summary>
+        public void openConn()
+        {
+            if (connection == null) connection = SqlStandIn.Open(DsName);
+        }
+
         public void commit()
         {
             if (transaction != null) transaction.Commit();
@@ -128,12 +134,12 @@ namespace Ufida.T.EAP.Dal
             return findTable(sql, list.ToArray());
         }
 
-        /// <summary>One page (from 1) of the rows, with the count of all rows in PagePara.</summary>
+        /// <summary>One page (from 0) of the rows, with the count of all rows in PagePara.</summary>
         public UFTable findTableBatch(string sql, int currentPage, int pageSize)
         {
             UFTable all = findTable(sql);
             UFTable page = new UFTable(all.DataTable.Clone()) { PagePara = new PagePara { TotalCount = all.Count } };
-            for (int i = Math.Max(currentPage - 1, 0) * pageSize; i < all.Count && (pageSize <= 0 || i < Math.Max(currentPage, 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
+            for (int i = currentPage * pageSize; i < all.Count && (pageSize <= 0 || i < (currentPage + 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
             return page;
         }
 
@@ -144,6 +150,7 @@ namespace Ufida.T.EAP.Dal
             return ds;
         }
 
+        /// <summary>One page of the rows; pageIndex counts from 0.</summary>
         public object findValue(string sql, params IDataParameter[] parameters)
         {
             return Run(sql, parameters, cmd => cmd.ExecuteScalar());

@@ -26,6 +26,7 @@ namespace Ufida.T.EAP.Data
 
         public DataRow this[int index] { get { return DataTable.Rows[index]; } }
 
+
         /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
         public PagePara PagePara { get; set; }
 
@@ -36,6 +37,7 @@ namespace Ufida.T.EAP.Data
         public System.Collections.IEnumerator GetEnumerator() { return DataTable.Rows.GetEnumerator(); }
 
         public DataRow NewRow() { return DataTable.NewRow(); }
+
 
         public static implicit operator DataTable(UFTable table) { return table == null ? null : table.DataTable; }
 
@@ -49,12 +51,16 @@ namespace Ufida.T.EAP.Data
             return new NewDTOPersister().ToDTOs(DataTable, dto, level, new OqlCommand { StandardLevel = level });
         }
 
-        /// <summary>The row at index as a DTO of the type of dto.</summary>
+        public enum DataFormat { UFTable, DataTable }
+
+        /// <summary>The rows as DTOs of the type of dto (the format names the source's shape: here always a table).</summary>
+        public IList getDTOs(DTO dto, DataFormat format) { return getDTOs(dto); }
+
+        /// <summary>Row index as a DTO of the type of dto (null past the end).</summary>
         public DTO getDTO(DTO dto, int index)
         {
-            UFTable one = new UFTable(DataTable.Clone()) { DtoName = DtoName };
-            one.DataTable.ImportRow(DataTable.Rows[index]);
-            return (DTO)one.getDTOs(dto)[0];
+            IList list = getDTOs(dto);
+            return index < list.Count ? (DTO)list[index] : null;
         }
     }
 

@@ -1,36 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.DataStruct
 {
-    public enum FieldType { String, Int, Decimal, DateTime, Boolean, Enum, Reference, MultiLanguage }
-
-    /// <summary>A DTO's description: its name, title, table, code and name fields and properties.</summary>
-    [Serializable]
-    public class DTOInfo
-    {
-        public string Name { get; set; }
-        public string Title { get; set; }
-        public string TableName { get; set; }
-        public string CodeField { get; set; }
-        public string NameField { get; set; }
-        public List<DTOPropertyInfo> Properties { get; set; } = new List<DTOPropertyInfo>();
-
-        /// <summary>The same properties.</summary>
-        public List<DTOPropertyInfo> propertyList { get { return Properties; } }
-    }
-
-    [Serializable]
-    public class DTOPropertyInfo
-    {
-        public string Name { get; set; }
-        public string Title { get; set; }
-        public FieldType Type { get; set; }
-    }
-
     /// <summary>The lookup picker's request: data source, page, filters and display mode.</summary>
     [Serializable]
     public class DataParas
@@ -59,7 +32,7 @@ namespace Ufida.T.EAP.DataStruct
         public bool IncludeDisabled { get; set; }
         public int PageSize { get; set; }
         public int CurrentPage { get; set; }
-        public DTOInfo dinLeftTree { get; set; }
-        public DTOInfo dinRightTree { get; set; }
+        public Domains.DTOInfo dinLeftTree { get; set; }
+        public Domains.DTOInfo dinRightTree { get; set; }
     }
 }

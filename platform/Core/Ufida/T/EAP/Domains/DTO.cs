@@ -4,7 +4,8 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted }
+    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -62,12 +63,19 @@ namespace Ufida.T.EAP.Domains
             return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
-        /// <summary>Sets the property of that name (any case), else the dynamic field.</summary>
+        /// <summary>Sets the property of that name, else the dynamic field.</summary>
         public void SetFieldValue(string name, object value)
         {
             System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
-            if (p != null && p.CanWrite && p.GetIndexParameters().Length == 0) p.SetValue(this, value, null);
-            else SetDynamicFieldValue(name, value);
+            if (p != null) p.SetValue(this, value, null); else SetDynamicFieldValue(name, value);
+        }
+
+        public void RemoveDynamicFieldValue(string name)
+        {
+            int i = dynamicPropertyKeys.IndexOf(name);
+            if (i < 0) return;
+            dynamicPropertyKeys.RemoveAt(i);
+            dynamicPropertyValues.RemoveAt(i);
         }
 
         public object GetDynamicFieldValue(string name)

@@ -24,6 +24,7 @@ namespace Ufida.T.EAP.Privilege.Interface
     public interface IUserService
     {
         UserDTO FindById(object id);
+        Ufida.T.EAP.Domains.DTO GetCurrentUser();
         IList<UserDTO> FindList(string where);
         IList<UserDTO> FindListWithPersonInfo(string where);
     }
@@ -32,8 +33,9 @@ namespace Ufida.T.EAP.Privilege.Interface
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);
+        IList<string> GetArchivesIsAllAuth(string[] archivesIDs);
+        string GetRowAuthSqlByName(string userID, string archivesName);
         string GetRowAuthString(string userId, string archivesId);
-        string GetRowAuthSqlByName(string userId, string dtoName);
         bool IsHasRowObjectAuth(string userId, string dtoName, object dtoId);
         bool IsHasDetailRowAuth(string userId, string queryFieldName, object id);
     }

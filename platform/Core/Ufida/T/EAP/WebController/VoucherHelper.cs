@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
+using Ufida.T.EAP.SystemObject;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Voucher.WebComponent;
 
 namespace Ufida.T.EAP.WebController
 {
-    /// <summary>Loads a card's voucher control and sets and reads the DTO it shows.</summary>
+    /// <summary>Loads a card's voucher control and sets and reads the DTO it shows; a template's values by control.</summary>
     public class VoucherHelper
     {
         public VoucherHelper(WebVoucher voucher, Type modelType)
@@ -28,13 +30,21 @@ namespace Ufida.T.EAP.WebController
 
         public void SetDTO(DTO dto)
         {
-            WebVoucher.SetDto(dto);
+            WebVoucher.SetDTO(dto);
             OldDTO = dto;
         }
 
         public DTO GetDTO()
         {
             return WebVoucher.GetDto();
+        }
+
+        /// <summary>The DTO's values by the names of the template's controls.</summary>
+        public static Dictionary<string, object> getDictionayDTOByVoucherInfo(VoucherInfo voucherInfo, DTO dto)
+        {
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            foreach (LabelControlInfo c in voucherInfo.LabelControls) values[c.Name] = dto.GetFieldValue(c.FieldName ?? c.Name);
+            return values;
         }
     }
 }

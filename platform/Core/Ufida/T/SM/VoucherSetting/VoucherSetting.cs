@@ -21,6 +21,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     public interface IVoucherTypeService
     {
         VoucherTypeDTO FindByCode(string code);
+        string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsNeedAudit(string code);

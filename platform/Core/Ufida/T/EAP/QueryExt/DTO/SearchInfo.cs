@@ -8,7 +8,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
 {
     public enum SearchType { ListType, ReportType, ReferenceType }
 
-    public enum SearchStyle { None, Normal, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow }
+    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, EXTEND_CAT, QueryDefault, Voucher, QuickQuery, Normal }
 
     public enum ExternalType { PC, Mobile }
 

@@ -70,5 +70,16 @@ namespace Ufida.T.EAP.QueryExt.DTO
     [Serializable]
     public class SearchPlanItemCollection : DTOCollection<SearchPlanItem>
     {
+        /// <summary>The item of that field (null when the plan has none).</summary>
+        public SearchPlanItem this[string fieldName] { get { return Find(i => i.SearchItem != null && i.SearchItem.FieldName == fieldName); } }
+    }
+
+    /// <summary>查询方案 as some pages read it: the items of a SearchPlanInfo.</summary>
+    [Serializable]
+    public class SearchPlanDTO
+    {
+        public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
+
+        public static implicit operator SearchPlanDTO(SearchPlanInfo plan) { return plan == null ? null : new SearchPlanDTO { SearchPlanItems = plan.SearchPlanItems }; }
     }
 }

@@ -5,8 +5,19 @@ namespace Ufida.T.EAP.SystemObject.TongGrid
 {
     /// <summary>The grid's table: its columns and how it shows.</summary>
     [Serializable]
-    public class TableInfo
+    public class TableInfo : Ufida.T.EAP.Domains.DTO
     {
+        public bool EnableSeparate { get; set; }
+        public int ProviderType { get; set; }
+        public bool QuickSum { get; set; }
+        public bool ShowRowCheckBox { get; set; }
+        public bool AllowAdd { get; set; }
+        public bool AllowCopy { get; set; }
+        public bool AllowCopyNew { get; set; }
+        public bool AllowInsert { get; set; }
+        public bool AllowSorting { get; set; }
+        public string OnRowSelect { get; set; }
+        public string OnToolbarShow { get; set; }
         public string ID { get; set; }
         public string Name { get; set; }
         public bool ShowAssistToolBar { get; set; }
@@ -32,7 +43,7 @@ namespace Ufida.T.EAP.SystemObject.TongGrid
     }
 
     [Serializable]
-    public class TableColumnInfo
+    public class TableColumnInfo : Ufida.T.EAP.Domains.DTO
     {
         public string ID { get; set; }
         public string Name { get; set; }

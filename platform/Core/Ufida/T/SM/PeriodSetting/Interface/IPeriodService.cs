@@ -4,12 +4,14 @@ using Ufida.T.SM.PeriodSetting.DTO;
 
 namespace Ufida.T.SM.PeriodSetting.Interface
 {
-    /// <summary>Accounting periods; no class of the repo implements it.</summary>
+    /// <summary>会计期间服务 (no class of the repo implements it).</summary>
     public interface IPeriodService
     {
+        int GetYear(DateTime date);
+        int GetPeriod(DateTime date);
         PeriodDTO GetPeriodInfo(DateTime date);
 
-        void GetPeriodInfo(DateTime date, ref PeriodDTO period);
+        int GetPeriodInfo(DateTime date, ref PeriodDTO period);
 
         void GetPeriodInfo(int year, int period, ref PeriodDTO periodDTO);
 
@@ -21,10 +23,7 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 
         PeriodDTO GetLatestTerminalProcessedPeriod();
 
-        /// <summary>The account's years (column Year).</summary>
+        /// <summary>The account's years (column currentyear).</summary>
         UFTable GetYears();
-
-        int GetYear(DateTime date);
-        int GetPeriod(DateTime date);
     }
 }

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.AA.DTO
+{
+    [Serializable]
+    public class PartnerDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; } = new List<PartnerAddressDTO>();
+        public EnumItem PartnerType { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using Ufida.T.AA.DR.DTO;
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.AA.DTO
+{
+    [Serializable]
+    public class UnitDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public EnumItem ChangeType { get; set; }
+        public decimal ChangeRate { get; set; }
+    }
+}

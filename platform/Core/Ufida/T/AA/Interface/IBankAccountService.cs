@@ -1,0 +1,12 @@
+using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IBankAccountService
+    {
+        BankAccountDTO FindById(object id);
+        UFTable FindTable(string whereOql);
+        System.Collections.IList FindList(string whereOql);
+    }
+}
