@@ -30,6 +30,12 @@ using Ufida.T.UIP.BaseInfo;
 using Ufida.T.UIP.Util;
 using Xunit;
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace Ufida.T.Tests.UIP
 {
     public interface IRelationService
@@ -66,6 +72,15 @@ namespace Ufida.T.Tests.UIP
         private readonly List<string> calls = new List<string>();
         private readonly List<CardDTO> cards = new List<CardDTO> { new CardDTO { ID = "1", Code = "01", Name = "销售部" }, new CardDTO { ID = "2", Code = "02", Name = "采购部" } };
 
+        /// <summary>The test site's paths, set when the test assembly loads, before any test reads the web configuration.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void SetSite()
+        {
+            if (AppDomain.CurrentDomain.GetData(".appPath") != null) return; // an ASP.NET host's domain (tests/016)
+            AppDomain.CurrentDomain.SetData(".appVPath", "/tplus");
+            AppDomain.CurrentDomain.SetData(".appPath", Site + "/");
+        }
+
         static UIPTests()
         {
             Directory.CreateDirectory(Site);
@@ -73,8 +88,6 @@ namespace Ufida.T.Tests.UIP
             File.WriteAllText(Path.Combine(Site, "TUIP.xml"), "<Tong version='1'><SubSystem name='T' interface='Ufida.T.Tests' dto='Ufida.T.Tests'>" +
                 "<Module name='Sale' code='SA0201' interface='Ufida.T.Tests.UIP.IRelationService' dto='x'><Relation name='R' dtoName='SaDTO' columnSet='cs' redirectPath='SA/Sale.aspx' returnKey='ID'><Method name='FindByRelation'/></Relation></Module>" +
                 "<Module name='SaleWarning' businessType='Warning' code='PRT1030' interface='Ufida.T.Tests.UIP.IRelationService' dto='x' methodName='FindByRelation' getCountMethodName='CountSales'/></SubSystem></Tong>");
-            AppDomain.CurrentDomain.SetData(".appVPath", "/tplus");
-            AppDomain.CurrentDomain.SetData(".appPath", Site + "/");
             // web.config's resource provider (globalization resourceProviderFactoryType): the test process reads no site config
             typeof(HttpContext).GetField("provider_factory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new GlobalResourceProviderFactory());
         }
