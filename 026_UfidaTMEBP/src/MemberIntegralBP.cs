@@ -15,7 +15,6 @@ using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.DataStruct.ComponentModel;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.AA.DR;
 using Ufida.T.DR.Base;

@@ -22,7 +22,7 @@ namespace Ufida.T.Tests.SearchControl
             Directory.CreateDirectory(Path.Combine(folder, "CommonPage", "SearchFilter"));
             Directory.CreateDirectory(bin);
             foreach (string f in Directory.GetFiles(Path.Combine(web, "CommonPage", "SearchFilter"))) File.Copy(f, Path.Combine(folder, "CommonPage", "SearchFilter", Path.GetFileName(f)), true);
-            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll").Where(f => !Path.GetFileName(f).StartsWith("xunit"))) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)), true);
+            foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.*").Where(f => (f.EndsWith(".dll") || f.EndsWith(".exe")) && !Path.GetFileName(f).StartsWith("xunit"))) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)), true);
             return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/tplus", folder);
         }
 

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -71,7 +71,16 @@ namespace Ufida.T.Tests.WF
         public bool IsNeedAudit(string code) { return false; }
         System.Collections.IList IVoucherTypeService.FindList(string where) { return null; }
         public bool IsCreditControl(string code) { return false; }
+        bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
+        void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
+        void IVoucherTypeService.SetVoucherAudingVisibleByCode(string code, bool visible) { }
         public void SetIsCreditControl(string code, bool value) { }
+        string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
+        void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }
+        void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }
+        VoucherTypeDTO IVoucherTypeService.GetCodeRule(string code) { return null; }
+        void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
+        Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return Rules; }
         public void Create(VoucherMessageRuleDTO dto) { dto.ID = "rule" + Rules.Count; Rules.Add(dto); }

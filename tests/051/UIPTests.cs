@@ -66,7 +66,7 @@ namespace Ufida.T.Tests.UIP
     }
 
     /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
-    public class UIPTests : IRelationService, ICardService, IVoucherTypeService, IHoldRowAuthService, IOperationAuthService
+    public class UIPTests : IRelationService, ICardService
     {
         private static readonly string Site = Path.Combine(Path.GetTempPath(), "uip-site-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> calls = new List<string>();
@@ -99,7 +99,12 @@ namespace Ufida.T.Tests.UIP
             DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
             CallContext.SetData(SessionManager.SessionSlot, run);
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, ClientType = "0", MachineName = "pc" });
-            foreach (Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(IVoucherTypeService), typeof(IHoldRowAuthService), typeof(IOperationAuthService) }) ServiceFactory.Register(t, this);
+            ServiceFactory.Register(typeof(IRelationService), this);
+            ServiceFactory.Register(typeof(ICardService), this);
+            ServiceFactory.Register(typeof(IVoucherTypeService), Fake.Of<IVoucherTypeService>((m, a) => m == "FindList" ? new[] { new VoucherTypeDTO { Code = "SA01" } } : null));
+            ServiceFactory.Register(typeof(IHoldRowAuthService), Fake.Of<IHoldRowAuthService>((m, a) => m == "GetRowAuthSqlByName" ? "select id from " + a[1] :
+                m == "IsHasRowObjectAuth" ? a[1].Equals("DepartmentDTO") : m == "IsHasDetailRowAuth" ? (object)a[1].Equals(AuthArchivesEnum.DepartmentArchiveID) : null));
+            ServiceFactory.Register(typeof(IOperationAuthService), Fake.Of<IOperationAuthService>((m, a) => m == "IsHasAuth" ? !a[2].Equals("Delete") : m == "GetOperationCodes" ? (object)new List<string> { (string)a[0] } : null));
         }
 
         private class Request : SimpleWorkerRequest
@@ -234,24 +239,25 @@ namespace Ufida.T.Tests.UIP
 
         public int CountSales() { return 5; }
         public CardDTO FindById(object id) { return cards.Find(c => c.ID.ToString() == id.ToString()); }
-        public IList FindList(string where) { return where.Contains("VoucherTypeDTO") ? (IList)new[] { new VoucherTypeDTO { Code = "SA01" } } : cards; }
+        public IList FindList(string where) { return cards; }
         public void Update(CardDTO dto) { }
-        public VoucherTypeDTO FindByCode(string code) { return null; }
-        public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 0; return null; }
-        public bool IsNeedWorkFlow(string code) { return false; }
-        public bool IsCreditControl(string code) { return false; }
-        public void SetIsCreditControl(string code, bool value) { }
-        public bool IsNeedAudit(string code) { return false; }
-        public string GetNewAutoCode(string code, DTO dto) { return null; }
-        public IList<string> GetArchivesIsAllAuth(string[] archivesIDs) { return null; }
-        public bool IsHasDocUnAuditByMaker(string userId) { return false; }
-        public bool IsHasVoucherUnAuditByMaker(string userId) { return false; }
-        public string GetRowAuthString(string userId, string archivesId) { return ""; }
-        public string GetRowAuthSqlByName(string userId, string dtoName) { return "select id from " + dtoName; }
-        public bool IsHasRowObjectAuth(string userId, string dtoName, object dtoId) { return dtoName == "DepartmentDTO"; }
-        public bool IsHasDetailRowAuth(string userId, string queryFieldName, object id) { return queryFieldName == AuthArchivesEnum.DepartmentArchiveID; }
-        public bool IsHasAuth(string userId, string businessCode, string operationName) { return operationName != "Delete"; }
-        public UFTable GetFunctionPrivilegeByMenuCode(string menuCode) { return null; }
-        public List<string> GetOperationCodes(string menuCode) { return new List<string> { menuCode }; }
+    }
+
+    /// <summary>A service of the platform answered by the test: f(method name, arguments), else the empty value.</summary>
+    public class Fake : System.Runtime.Remoting.Proxies.RealProxy
+    {
+        private readonly Func<string, object[], object> f;
+
+        private Fake(Type type, Func<string, object[], object> f) : base(type) { this.f = f; }
+
+        public static T Of<T>(Func<string, object[], object> f) { return (T)new Fake(typeof(T), f).GetTransparentProxy(); }
+
+        public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+        {
+            System.Runtime.Remoting.Messaging.IMethodCallMessage call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+            Type type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+            object result = f(call.MethodName, call.Args) ?? (type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
+            return new System.Runtime.Remoting.Messaging.ReturnMessage(result, null, 0, null, call);
+        }
     }
 }

@@ -20,5 +20,6 @@ namespace Ufida.T.AA.Interface
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
         Ufida.T.EAP.Data.UFTable FindTable(string where);
+        System.Collections.IList FindList(string selectedFields, string whereOql);
     }
 }

@@ -4,12 +4,6 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    /// <summary>部门（AA_Department）</summary>
-    [Serializable]
-    public class DepartmentDTO : Ufida.T.EAP.Domains.DTO
-    {
-    }
-
     /// <summary>往来单位地址</summary>
     [Serializable]
     public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO

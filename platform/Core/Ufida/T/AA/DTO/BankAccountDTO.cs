@@ -9,6 +9,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EnumItem BankNoType { get; set; }
+        public Ufida.T.EAP.Domains.DTO Currency { get; set; }
         public bool Disabled { get; set; }
     }
 }

@@ -11,5 +11,6 @@ namespace Ufida.T.AA.DTO
     {
         public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; } = new List<PartnerAddressDTO>();
         public EnumItem PartnerType { get; set; }
+        public EnumItem TaxRate { get; set; }
     }
 }

@@ -7,6 +7,8 @@ namespace Ufida.T.AA.Interface
     {
         IList FindList(string whereOql);
         Ufida.T.AA.DTO.PartnerDTO FindById(object id);
+        IList FindList(string selectFields, string where);
+        string GetUserDefineActiveState();
     }
 
     public interface ISettleStyleService

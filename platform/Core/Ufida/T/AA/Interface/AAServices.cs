@@ -4,23 +4,11 @@ using Ufida.T.EAP.Data;
 
 namespace Ufida.T.AA.Interface
 {
-    public interface IDepartmentService
-    {
-        DepartmentDTO FindById(object id);
-        IList FindList(string where);
-    }
-
     public interface IUnitService
     {
         UnitDTO FindById(object id);
         IList FindList(string where);
         UFTable FindTable(string where);
-    }
-
-    public interface IInventoryService
-    {
-        InventoryDTO FindById(object id);
-        IList FindInventoryBarCodeDTO(string where);
     }
 
     public interface IBusiTypeService

@@ -48,6 +48,9 @@ namespace Ufida.T.EAP.ErrorInfo
             Variables = variables == null ? null : variables.Select(v => Convert.ToString(v)).ToList();
         }
 
+        /// <summary>The message of the error code, filled with its variables.</summary>
+        public string GetResourceValue() { return Message; }
+
         private static string Text(string errorCode, object[] variables)
         {
             string text = ResourceHelper.GetResourceValue("ErrorInfo", errorCode);

@@ -6,18 +6,14 @@ namespace Ufida.T.EAP.Interface
     public interface IEnumService
     {
         EnumItem getEnumItem(string id);
-        EnumItem getEnumValue(string enumName, string code);
-        List<EnumItem> getEnumValuesByName(string enumName);
-
-        EnumItem GetEnumItembyCode(string enumName, string code);
-
-        EnumInfo getEnumByName(string enumName);
-    }
-
-    /// <summary>An enum and its items.</summary>
-    public class EnumInfo
-    {
-        public string Name { get; set; }
-        public List<EnumItem> Items { get; set; } = new List<EnumItem>();
+        EnumItem getEnumValue(string enumType, string code);
+        EnumItem getEnumValue(string dsName, string enumType, string code);
+        EnumItem GetEnumItembyCode(string enumType, string code);
+        EnumItem[] getEnumValuesByName(string enumType);
+        EnumItem[] getEnumValues(string enumId);
+        EnumItem[] GetEnumItems(string enumId, int top);
+        EnumObj getEnumByName(string name);
+        EnumObj[] getEnums();
+        EnumItem[] getEnumValuesByName(string enumType, string where, int top);
     }
 }

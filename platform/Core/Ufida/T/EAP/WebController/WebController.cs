@@ -27,12 +27,6 @@ namespace Ufida.T.EAP.WebController
     }
 
     /// <summary>An enumeration and its items.</summary>
-    public class EnumObj
-    {
-        public string Name { get; set; }
-        public IList<EnumItem> Items { get; set; } = new List<EnumItem>();
-    }
-
     /// <summary>Plain stand-in for the enumerations' metadata (not here): an enumeration has no items, an item is its name.</summary>
     public static class AjaxEnumService
     {

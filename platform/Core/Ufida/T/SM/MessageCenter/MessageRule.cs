@@ -39,5 +39,6 @@ namespace Ufida.T.SM.MessageCenter.Interface
         IList<VoucherMessageRuleDTO> FindList(string whereOql);
         void Create(VoucherMessageRuleDTO dto);
         void Delete(VoucherMessageRuleDTO dto);
+        void SendMessage(string voucherTypeCode, SendState state, Ufida.T.EAP.Domains.DTO dto);
     }
 }

@@ -1,4 +1,5 @@
 using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.BAP.BusinessApplication.Entity
@@ -41,6 +42,10 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual T FindById(object id) { return Be.FindById(id); }
 
         public virtual System.Collections.IList FindList(string selectedFields, string whereOql) { return Be.FindList(selectedFields, whereOql); }
+        public virtual T FindByIdNoAuth(object id) { return Be.FindByIdNoAuth(id); }
+
+        /// <summary>Whether the user may see the row (no data permission is set up here: yes).</summary>
+        protected bool IsAuthById(object id) { return true; }
 
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {

@@ -1,0 +1,10 @@
+using Ufida.T.AA.DTO;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IInventoryClassService
+    {
+        InventoryClassDTO FindById(object id);
+        System.Collections.IList FindList(string whereOql);
+    }
+}
