@@ -23,8 +23,10 @@ namespace Ufida.T.Tests.WF
     /// 一个账套（数据源 acc1）：单据类型 ST01（表 ST_Voucher，单据 7 = V007），用户 1 制单、2 审批；
     /// 方案：开始 → 审批（用户 2）→ 结束。单据类型、消息规则、用户三项平台服务由测试自己的类回答。
     /// </summary>
-    public abstract class WFTestBase : IVoucherTypeService, IVoucherMessageRule, IUserService
+    public abstract class WFTestBase : IVoucherTypeService, IVoucherMessageRule, IUserService, System.IDisposable
     {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService), typeof(IVoucherMessageRule), typeof(IUserService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
         public const string Biz = "ST01";
         public readonly List<VoucherMessageRuleDTO> Rules = new List<VoucherMessageRuleDTO>();
 
@@ -68,6 +70,7 @@ namespace Ufida.T.Tests.WF
         public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 1; return FindByCode(Biz); }
         public string GetNewAutoCode(string voucherTypeCode, DTO voucherDto) { return null; }
         public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
+        public bool IsNeedAudit(string code) { return false; }
         public bool IsCreditControl(string code) { return false; }
         bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
         void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }

@@ -21,8 +21,10 @@ using Xunit;
 namespace Ufida.T.Tests.IR
 {
     /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
-    public class IRTests
+    public class IRTests : System.IDisposable
     {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
         private readonly DBSession db;
 
         public IRTests()

@@ -12,8 +12,10 @@ using Xunit;
 namespace Ufida.T.Tests.PR
 {
     /// <summary>J079 (entity part): a promotion voucher made, its texts built and saved.</summary>
-    public class SalesPromotionTests
+    public class SalesPromotionTests : System.IDisposable
     {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IUserService), typeof(Ufida.T.EAP.Interface.IEnumService), typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
         private class Users : IUserService
         {
             public Ufida.T.EAP.Privilege.DTO.UserDTO FindById(object id) { return null; }

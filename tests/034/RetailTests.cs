@@ -18,8 +18,10 @@ using Xunit;
 namespace Ufida.T.Tests.RE
 {
     /// <summary>J088-J091: retail receipts, settlements, partner merge and the POS port.</summary>
-    public class RetailTests
+    public class RetailTests : System.IDisposable
     {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IPeriodService), typeof(IFunctionEnable) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
         private readonly DBSession db;
 
         public RetailTests()

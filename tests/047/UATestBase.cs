@@ -10,8 +10,10 @@ using Ufida.T.SM.VoucherSetting.Interface;
 namespace Ufida.T.Tests.UA
 {
     /// <summary>一个账套（数据源 acc1）、用户 1：047-050 的插件经平台的分派运行</summary>
-    public abstract class UATestBase
+    public abstract class UATestBase : System.IDisposable
     {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
         protected UATestBase()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-ua-" + Guid.NewGuid().ToString("N")));

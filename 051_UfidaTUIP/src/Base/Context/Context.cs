@@ -165,7 +165,7 @@ namespace Ufida.T.UIP.Base.Context
             int accYear = int.Parse(accOptionService.GetAccountInfo("", "EnableYear").Value);
             int accPeriod = int.Parse(accOptionService.GetAccountInfo("", "EnablePeriod").Value);
             SM.PeriodSetting.DTO.PeriodDTO period = null;
-            perSvc.GetPeriodInfo(accYear, accPeriod, ref period);
+            perSvc.GetPeriodInfo(accYear, accPeriod, out period);
             if (period != null)
             {
                 tempDate = period.BeginDate;

@@ -19,6 +19,7 @@ namespace Ufida.T.AA.Interface
     public interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
+        Ufida.T.EAP.Data.UFTable FindTable(string where);
         System.Collections.IList FindList(string selectedFields, string whereOql);
     }
 }

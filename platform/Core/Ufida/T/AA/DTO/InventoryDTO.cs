@@ -9,6 +9,10 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdunitGroup { get; set; }
+        public bool IsSingleUnit { get; set; }
+        public bool IsBatch { get; set; }
+        public bool IsQualityPeriod { get; set; }
         public object Idunit { get; set; }
         public EnumItem TaxRate { get; set; }
         public bool IsLaborCost { get; set; }

@@ -9,11 +9,11 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
+        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; } = new List<PartnerAddressDTO>();
         public EnumItem PartnerType { get; set; }
         public EnumItem TaxRate { get; set; }
         public string Contact { get; set; }
         public string MobilePhone { get; set; }
-        public List<PartnerAddressDTO> PartnerAddresDTOs { get; set; }
         public int? SaleCreditDays { get; set; }
         public DateTime SaleStartDate { get; set; }
         public int SaleSpaceMonth { get; set; }

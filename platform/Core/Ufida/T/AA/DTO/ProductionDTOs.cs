@@ -21,6 +21,7 @@ namespace Ufida.T.AA.DTO
     public class InvBarCodeDTO : Ufida.T.EAP.Domains.DTO
     {
         public string BarCode { get; set; }
+        public object IdinventoryDTO { get; set; }
     }
 
     /// <summary>存货计量单位价格（AA_InventoryUnitPrice）。</summary>
@@ -47,5 +48,7 @@ namespace Ufida.T.AA.DTO
         public object Idpartner { get; set; }
         public string Contact { get; set; }
         public string MobilePhone { get; set; }
+        public bool IsDefaultAddress { get; set; }
+        public string ShipmentAddress { get; set; }
     }
 }

@@ -9,5 +9,7 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class UnitDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EnumItem ChangeType { get; set; }
+        public decimal ChangeRate { get; set; }
     }
 }

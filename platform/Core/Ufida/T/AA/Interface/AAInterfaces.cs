@@ -6,6 +6,7 @@ namespace Ufida.T.AA.Interface
     public interface IPartnerService
     {
         IList FindList(string whereOql);
+        Ufida.T.AA.DTO.PartnerDTO FindById(object id);
         IList FindList(string selectFields, string where);
         string GetUserDefineActiveState();
     }

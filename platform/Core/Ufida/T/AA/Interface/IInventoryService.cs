@@ -6,5 +6,6 @@ namespace Ufida.T.AA.Interface
     {
         InventoryDTO FindById(object id);
         System.Collections.IList FindList(string whereOql);
+        System.Collections.IList FindInventoryBarCodeDTO(string where);
     }
 }

@@ -185,9 +185,14 @@ namespace Ufida.T.EAP.Voucher.WebComponent
 
     public delegate void EnumEventHandler(IList<Ufida.T.EAP.Domains.EnumObj> enumList, string enumName);
 
-    /// <summary>A voucher form: its template and the DTO it shows.</summary>
-    public class WebVoucher : Control
+    /// <summary>
+    /// A voucher form (card): its template, a div of its fields and the DTO it shows, set and read through its
+    /// events (the browser's voucher script is not here). Its assembly holds the voucher's web resources.
+    /// </summary>
+    public class WebVoucher : System.Web.UI.WebControls.WebControl
     {
+        public WebVoucher() : base(HtmlTextWriterTag.Div) { }
+
         public string OnValueChange { get; set; }
         public string OnRefChanged { get; set; }
         public event EnumEventHandler EnumServerRequest;
@@ -196,7 +201,54 @@ namespace Ufida.T.EAP.Voucher.WebComponent
 
         public void LoadVoucher(VoucherInfo voucherInfo) { VoucherInfo = voucherInfo; }
 
-        public void SetDTO(Ufida.T.EAP.Domains.DTO dto) { DTO = dto; }
+        public enum EnumAlignment { Left, Up }
+
+        public event VoucherDtoEventHandler BeforeSetDto;
+        public event VoucherDtoEventHandler AfterSetDto;
+        public event VoucherDtoEventHandler AfterGetDto;
+
+        public System.Collections.Generic.List<Ufida.T.EAP.WebControls.Grid.TongGrid> Grids { get; } = new System.Collections.Generic.List<Ufida.T.EAP.WebControls.Grid.TongGrid>();
+        public System.Collections.Generic.List<LabelControl> LabelControls { get; } = new System.Collections.Generic.List<LabelControl>();
+        public EnumEditState EditState { get; set; }
+        public EnumAlignment LabelAlignment { get; set; }
+        public PromptLayer PromptLayer { get; } = new PromptLayer();
+        public bool DataChanged { get; set; }
+        public bool ShowFoot { get; set; }
+        public string OnControlDataCheck { get; set; }
+        public string ErrorMessage { get; set; }
+
+        public LabelControl getLabelControl(string id)
+        {
+            return LabelControls.Find(c => c.ID == id);
+        }
+
+        /// <summary>Shows the DTO: each label control's field takes the DTO's value.</summary>
+        public void SetDTO(Ufida.T.EAP.Domains.DTO value)
+        {
+            if (BeforeSetDto != null) BeforeSetDto(this, value);
+            DTO = value;
+            foreach (LabelControl c in LabelControls) c.Value = value == null ? null : value.GetFieldValue(c.FieldName);
+            if (AfterSetDto != null) AfterSetDto(this, value);
+        }
+
+        /// <summary>The DTO shown, with the label controls' values.</summary>
+        public Ufida.T.EAP.Domains.DTO GetDto()
+        {
+            foreach (LabelControl c in LabelControls)
+            {
+                System.Reflection.PropertyInfo p = DTO == null ? null : DTO.GetType().GetProperty(c.FieldName);
+                if (p != null && p.CanWrite && c.Value != null) p.SetValue(DTO, System.Convert.ChangeType(c.Value, System.Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType), null);
+            }
+            if (AfterGetDto != null) AfterGetDto(this, DTO);
+            return DTO;
+        }
+
+        protected override void RenderContents(System.Web.UI.HtmlTextWriter writer)
+        {
+            if (!string.IsNullOrEmpty(ErrorMessage)) writer.Write("<div class=\"error\">" + System.Web.HttpUtility.HtmlEncode(ErrorMessage) + "</div>");
+            foreach (LabelControl c in LabelControls) c.RenderControl(writer);
+            foreach (Ufida.T.EAP.WebControls.Grid.TongGrid g in Grids) g.RenderControl(writer);
+        }
     }
 }
 
@@ -204,14 +256,6 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherView
 {
     using Ufida.T.EAP.SystemObject;
 
-    public static class VoucherHelper
-    {
-        /// <summary>The DTO's values by the names of the template's controls.</summary>
-        public static Dictionary<string, object> getDictionayDTOByVoucherInfo(VoucherInfo voucherInfo, Ufida.T.EAP.Domains.DTO dto)
-        {
-            Dictionary<string, object> values = new Dictionary<string, object>();
-            foreach (LabelControlInfo c in voucherInfo.LabelControls) values[c.Name] = dto.GetFieldValue(c.FieldName ?? c.Name);
-            return values;
-        }
-    }
+    /// <summary>The voucher helper is one class: Ufida.T.EAP.WebController.VoucherHelper.</summary>
+    public static class VoucherViewNamespace { }
 }

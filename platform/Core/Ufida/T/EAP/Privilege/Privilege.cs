@@ -43,5 +43,22 @@ namespace Ufida.T.EAP.Privilege.Interface
         string GetRowAuthSqlByName(string userID, string archivesName);
         string GetRowAuth(string userID, string archivesID);
         string GetDataAuth(string userID, IList<string> fields);
+        string GetRowAuthString(string userId, string archivesId);
+        bool IsHasRowObjectAuth(string userId, string dtoName, object dtoId);
+        bool IsHasDetailRowAuth(string userId, string queryFieldName, object id);
+    }
+
+    /// <summary>功能权限</summary>
+    public interface IOperationAuthService
+    {
+        bool IsHasAuth(string userId, string businessCode, string operationName);
+        Ufida.T.EAP.Data.UFTable GetFunctionPrivilegeByMenuCode(string menuCode);
+        List<string> GetOperationCodes(string menuCode);
+    }
+
+    /// <summary>字段权限</summary>
+    public interface IFieldAuthService
+    {
+        List<string> GetFieldAuth(string userId, string businessCode);
     }
 }

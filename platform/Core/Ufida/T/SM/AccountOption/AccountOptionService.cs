@@ -32,6 +32,14 @@ namespace Ufida.T.SM.AccountOption
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
+        /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "".</summary>
+        AccInformationDTO IFunctionEnable.GetAccountInfo(string sysId, string functionCode)
+        {
+            AccInformationDTO dto = GetAccountInfo(sysId, functionCode);
+            dto.idEnablePeriod = dto.Value == null || dto.Value == "0" ? string.Empty : dto.Value;
+            return dto;
+        }
+
         public AccInformationDTO GetAccountInfoByName(string dsName, string name)
         {
             object value = GetAccValue(dsName, name);
@@ -43,8 +51,6 @@ namespace Ufida.T.SM.AccountOption
             return DBSessionFactory.getDBSession(dsName).findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
         }
 
-        object Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
-
         public bool Update(AccInformationDTO accInfo)
         {
             AccountOptionDispatcher.Validate(accInfo, DataStatus.BeforeModify);
@@ -53,6 +59,28 @@ namespace Ufida.T.SM.AccountOption
                 session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
             AccountOptionDispatcher.Operate(accInfo, DataStatus.Modify);
             return true;
+        }
+
+        AccountInfoDTO Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo.GetAccountInfo(string sysId, string name) { return GetAccountInfo(sysId, name); }
+
+        /// <summary>The first period of the login year (the period service's).</summary>
+        public object GetFirstPeriodInfo()
+        {
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>().GetFirstPeriodInfo(Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.AccountantYear);
+        }
+
+        /// <summary>A precision option: the option's value as a number of decimal places (0 when not set).</summary>
+        public int GetQuantityDecimalDigits(string name) { return GetDigits(name); }
+        public int GetPriceDecimalDigits(string name) { return GetDigits(name); }
+        public int GetInvoiceDecimalDigits(string name) { return GetDigits(name); }
+        public int GetExcRateDecimalDigits(string name) { return GetDigits(name); }
+        public int GetConRateDecimalDigits(string name) { return GetDigits(name); }
+
+        private int GetDigits(string name)
+        {
+            int digits;
+            int.TryParse(GetAccountInfo(null, name).Value, out digits);
+            return digits;
         }
 
         /// <summary>选项页保存：值改变了的选项逐项 Update</summary>

@@ -4,7 +4,7 @@ namespace Ufida.T.SM.DTO
 {
     /// <summary>An account option's value.</summary>
     [Serializable]
-    public class AccountOptionDTO : Ufida.T.EAP.Domains.DTO
+    public class AccountOptionDTO : Ufida.T.SM.AccountInfo.DTO.AccountInfoDTO
     {
         public string Value { get; set; }
     }

@@ -17,5 +17,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         int GetAccountCurrentState(string dsName);
         int GetAccountNumByDsName(string dsName);
         void DeleteEncryptionPOSByAccountNum(string accNum);
+
+        /// <summary>账套是否已结转</summary>
+        bool IsCarryPerioded(string dsName);
     }
 }

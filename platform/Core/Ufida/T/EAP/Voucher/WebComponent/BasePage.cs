@@ -26,5 +26,29 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         }
     }
 
-    /// <summary>The assembly of the voucher's web resources.</summary>
+    public enum EnumEditState { Read, Add, Edit }
+
+    public delegate void VoucherDtoEventHandler(WebVoucher voucher, Ufida.T.EAP.Domains.DTO dto);
+
+    public class PromptLayer
+    {
+        public string PromptWidth { get; set; }
+    }
+
+    /// <summary>A voucher field: its label and value (span id = the field name).</summary>
+    public class LabelControl : System.Web.UI.WebControls.WebControl
+    {
+        public LabelControl() : base(HtmlTextWriterTag.Div) { }
+
+        public string FieldName { get; set; }
+        public string Title { get; set; }
+        public object Value { get; set; }
+        public bool AddReadOnly { get; set; }
+        public bool EditReadOnly { get; set; }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.Write(System.Web.HttpUtility.HtmlEncode(Title) + ": <span id=\"" + FieldName + "\">" + System.Web.HttpUtility.HtmlEncode(System.Convert.ToString(Value)) + "</span>");
+        }
+    }
 }

@@ -13,6 +13,7 @@ namespace Ufida.T.SM.PeriodSetting.Interface
 
         int GetPeriodInfo(DateTime date, ref PeriodDTO period);
 
+
         PeriodDTO GetFirstPeriodInfo(int year);
 
         DateTime GetYearMaxDate(int year);
