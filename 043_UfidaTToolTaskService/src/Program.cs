@@ -30,9 +30,7 @@ namespace Ufida.T.Tool.TaskService
 
                 //使用当前服务程序所在的目录设为当前目录
                 string _servicePath = typeof(TaskService).Assembly.Location;
-                // A path with no backslash gives -1 and Substring throws; the catch below then
-                // leaves the current directory unchanged.
-                int _index = _servicePath.LastIndexOf("\\");
+                int _index = _servicePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
                 System.IO.Directory.SetCurrentDirectory(_servicePath.Substring(0, _index));
             }
             catch (Exception ex)

@@ -30,10 +30,11 @@ namespace Ufida.T.EAP.Aop
             return (T)getService(typeof(T));
         }
 
-        /// <summary>The host:port form: services of the task service's host are published in this process too.</summary>
+        /// <summary>The host:port form: the service as the host at that port publishes it (Server.ServerHost, .NET Remoting over TCP); without a port, this process's.</summary>
         public static T getService<T>(CallParas paras)
         {
-            return getService<T>();
+            if (paras == null || paras.Port <= 0) return getService<T>();
+            return (T)new Server.RemoteService(typeof(T), paras.Host, paras.Port).GetTransparentProxy();
         }
 
         public static object getService(Type serviceType)

@@ -6,6 +6,9 @@ namespace Ufida.T.EAP.Aop.Util
 {
     public static class Constants
     {
+        /// <summary>The program that runs the schedules of the system database (the task service sets itself).</summary>
+        public static Ufida.T.EAP.Scheduling.ScheduleRunInApp ScheduleServiceFromSysDBAppType;
+
         /// <summary>站点目录，以 "/" 结尾</summary>
         public static string BaseFilePath
         {

@@ -1,0 +1,132 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Server;
+using Ufida.T.EAP.Scheduling;
+using Ufida.T.SM.Interface;
+using TaskSvc = Ufida.T.Tool.TaskService.TaskService;
+using Xunit;
+
+namespace Ufida.T.Tests.TaskHost
+{
+    public class CountingUnit : SchedulingUnit
+    {
+        public static int Runs;
+        public override void run() { Interlocked.Increment(ref Runs); }
+    }
+
+    public class FailingUnit : SchedulingUnit
+    {
+        public override void run() { throw new InvalidOperationException("unit failed"); }
+    }
+
+    /// <summary>J153, J154: the task service (043) and its host; the host:port form of the registry.</summary>
+    public class TaskServiceTests
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "tplus-043-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>Writes config/services_ScheduleSingleProcess.xml: "c" counts (timeStr given), "f" fails (ended in 2000).</summary>
+        private string Config(string timeStr)
+        {
+            Directory.CreateDirectory(Path.Combine(dir, "config"));
+            string file = Path.Combine(dir, "config", "services_ScheduleSingleProcess.xml");
+            File.WriteAllText(file, "<schedules><schedule id='1' name='c' type='" + typeof(CountingUnit).FullName + "' timeStr='" + timeStr +
+                "'/><schedule id='2' name='f' type='" + typeof(FailingUnit).FullName + "' timeStr='2|00:00||2000-01-01'/></schedules>");
+            return file;
+        }
+
+        private static int FreePort()
+        {
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static IScheduleManage Remote(int port)
+        {
+            return ServiceFactory.getService<IScheduleManage>(new CallParas("127.0.0.1:" + port));
+        }
+
+        [Fact]
+        public void J154_the_service_runs_a_unit_when_due()
+        {
+            Config("2|" + DateTime.Now.AddSeconds(1).ToString("HH:mm:ss") + "||");
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
+            ServerConstants.TaskPort = FreePort();
+            TaskSvc service = new TaskSvc();
+            GC.SuppressFinalize(service); // its Dispose ends the process
+            MethodInfo start = typeof(TaskSvc).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance);
+            int runs = CountingUnit.Runs;
+            try
+            {
+                start.Invoke(service, new object[] { new[] { "/r" } });
+                for (int i = 0; i < 50 && CountingUnit.Runs == runs; i++) Thread.Sleep(200);
+                Assert.Equal(runs + 1, CountingUnit.Runs);
+                DataRow c = Remote(ServerConstants.TaskPort).GetSchedules(true).Select("name = 'c'")[0];
+                Assert.Equal(DateTime.Today.AddDays(1), ((DateTime)c["nextTime"]).Date);
+            }
+            finally
+            {
+                typeof(TaskSvc).GetMethod("OnStop", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, null);
+                Directory.SetCurrentDirectory(cwd);
+            }
+        }
+
+        [Fact]
+        public void J153_install_and_uninstall_run_the_installer()
+        {
+            StringWriter output = new StringWriter();
+            TextWriter old = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                typeof(TaskSvc).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "/i" } });
+                typeof(TaskSvc).Assembly.EntryPoint.Invoke(null, new object[] { new[] { "/u" } });
+            }
+            finally { Console.SetOut(old); }
+            // Mono's TransactedInstaller does not call the assembly's installers: nothing is registered and nothing fails
+            Assert.Equal("", output.ToString());
+        }
+
+        [Fact]
+        public void Run_now_through_the_host_port_form_and_the_run_log()
+        {
+            int port = FreePort();
+            ServerHost host = new ServerHost("t", port, Config("2|00:00||"));
+            host.Start(new string[0]);
+            try
+            {
+                int runs = CountingUnit.Runs;
+                IScheduleManage sm = Remote(port);
+                sm.ExecSchedule("c");
+                sm.ExecSchedule("f");
+                Assert.Equal(runs + 1, CountingUnit.Runs);
+                Assert.Equal("OK", sm.GetScheduleLog("c").Rows[0]["result"]);
+                Assert.Equal("unit failed", sm.GetScheduleLog("f").Rows[0]["result"]);
+                Assert.Equal(2, sm.GetScheduleLog(null).Rows.Count);
+                // past its to-date a schedule is never due
+                Assert.Equal(DBNull.Value, sm.GetSchedules(true).Select("name = 'f'")[0]["nextTime"]);
+            }
+            finally { host.Stop(); }
+            Assert.ThrowsAny<Exception>(() => Remote(port).GetSchedules(true));
+        }
+
+        [Fact]
+        public void A_schedule_runs_daily_from_its_from_date()
+        {
+            DateTime now = new DateTime(2026, 3, 1, 12, 0, 0);
+            Assert.Equal(new DateTime(2026, 3, 2, 8, 0, 0), ServerHost.NextTime("2|08:00||", now));
+            Assert.Equal(new DateTime(2026, 3, 1, 13, 0, 0), ServerHost.NextTime("2|13:00||", now));
+            Assert.Equal(new DateTime(2026, 4, 1, 8, 0, 0), ServerHost.NextTime("2|08:00|2026-04-01|", now));
+            Assert.Equal(DBNull.Value, ServerHost.NextTime("2|13:00||2026-02-28", now));
+        }
+    }
+}
