@@ -69,7 +69,7 @@ namespace Ufida.T.Tests.Rest
         }
 
         /// <summary>Runs one request; returns "status body".</summary>
-        private static string Call(string url, string verb = "GET", string body = null, string auth = null, string contentType = "application/x-www-form-urlencoded", string session = null)
+        internal static string Call(string url, string verb = "GET", string body = null, string auth = null, string contentType = "application/x-www-form-urlencoded", string session = null)
         {
             StringWriter output = new StringWriter();
             HttpContext context = new HttpContext(new Request(url, verb, body, auth, contentType, output));

@@ -1,14 +1,13 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Scheduling;
 using Ufida.T.SM.Interface;
+using Ufida.T.Tests.Rest;
 using TaskSvc = Ufida.T.Tool.TaskService.TaskService;
 using Xunit;
 
@@ -40,15 +39,6 @@ namespace Ufida.T.Tests.TaskHost
             return file;
         }
 
-        private static int FreePort()
-        {
-            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         private static IScheduleManage Remote(int port)
         {
             return ServiceFactory.getService<IScheduleManage>(new CallParas("127.0.0.1:" + port));
@@ -60,7 +50,7 @@ namespace Ufida.T.Tests.TaskHost
             Config("2|" + DateTime.Now.AddSeconds(1).ToString("HH:mm:ss") + "||");
             string cwd = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(dir);
-            ServerConstants.TaskPort = FreePort();
+            ServerConstants.TaskPort = RestCallerTests.FreePort();
             TaskSvc service = new TaskSvc();
             GC.SuppressFinalize(service); // its Dispose ends the process
             MethodInfo start = typeof(TaskSvc).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -99,7 +89,7 @@ namespace Ufida.T.Tests.TaskHost
         [Fact]
         public void Run_now_through_the_host_port_form_and_the_run_log()
         {
-            int port = FreePort();
+            int port = RestCallerTests.FreePort();
             ServerHost host = new ServerHost("t", port, Config("2|00:00||"));
             host.Start(new string[0]);
             try
