@@ -71,24 +71,126 @@ namespace Ufida.T.Stubs
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
         private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex BeginExec = new Regex(@"^\s*begin\s+exec\s*\(\s*'(?<s>(?:[^']|'')*)'\s*\)\s*;?\s*end\s*$", RegexOptions.IgnoreCase);
-        private static readonly Regex NoLock = new Regex(@"\s*with\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex UpdateFrom = new Regex(@"^\s*update\s+(?<a>\w+)\s+set\s+(?<s>.*?)\s+from\s+(?<t>\w+)\s+\k<a>\b(?<r>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex NoLock = new Regex(@"(\s*with)?\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
+
+        private static readonly Regex IfExists = new Regex(@"\bif\s+(not\s+)?exists\s*\(", RegexOptions.IgnoreCase);
+        private static readonly Regex Then = new Regex(@"\G\s*begin\s(.*?)\bend\b", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex SelectElse = new Regex(@"\G\s*(select\b.*?)\s+else\s+(select\b.*?)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Else = new Regex(@"\G\s*else\s+(?:begin\s(.*?)\bend\b|return\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex InsertValues = new Regex(@"^\s*(insert\s+into\s+[^(]+\([^)]*\))\s*values\s*\((.*)\)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex Where = new Regex(@"\bwhere\b", RegexOptions.IgnoreCase);
+
+        /// <summary>
+        /// IF [NOT] EXISTS(q) SELECT a ELSE SELECT b: one select of a CASE.
+        /// IF [NOT] EXISTS(q) BEGIN a END [ELSE BEGIN b END | ELSE RETURN]: each statement of a branch gets the
+        /// branch's condition (INSERT ... VALUES becomes INSERT ... SELECT ... WHERE, UPDATE and DELETE get it in
+        /// their WHERE); the ELSE branch runs first so that the THEN branch's insert does not change its condition.
+        /// </summary>
+        private static string Conditional(string s)
+        {
+            Match m;
+            while ((m = IfExists.Match(s)).Success)
+            {
+                int open = m.Index + m.Length - 1, depth = 0, close = open;
+                for (bool quoted = false; close < s.Length; close++)
+                {
+                    if (s[close] == '\'') quoted = !quoted;
+                    else if (!quoted && s[close] == '(') depth++;
+                    else if (!quoted && s[close] == ')' && --depth == 0) break;
+                }
+                string exists = "exists" + s.Substring(open, close - open + 1);
+                Match pick = SelectElse.Match(s, close + 1);
+                if (pick.Success)
+                {
+                    s = s.Substring(0, m.Index) + "select case when " + (m.Groups[1].Success ? "not " : "") + exists + " then (" + pick.Groups[1].Value + ") else (" + pick.Groups[2].Value + ") end";
+                    continue;
+                }
+                Match then = Then.Match(s, close + 1), other = then.Success ? Else.Match(s, then.Index + then.Length) : Match.Empty;
+                if (!then.Success) break;
+                string yes = m.Groups[1].Success ? "not " + exists : exists, no = m.Groups[1].Success ? exists : "not " + exists;
+                string body = (other.Success && other.Groups[1].Success ? Guard(other.Groups[1].Value, no) + ";" : "") + Guard(then.Groups[1].Value, yes);
+                int end = other.Success ? other.Index + other.Length : then.Index + then.Length;
+                s = s.Substring(0, m.Index) + body + ";" + s.Substring(end);
+            }
+            return s;
+        }
+
+        private static readonly Regex Word = new Regex(@"\b(begin|case|end)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex SelectAssign = new Regex(@"\bselect\s+(@\w+)\s*=\s*(.+?)\s+(from\b[^\r\n]*)", RegexOptions.IgnoreCase);
+        private static readonly Regex IfCondition = new Regex(@"\bif\s+(?!(?:not\s+)?exists\b)(.+?)\s+begin\s", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        /// <summary>
+        /// DECLARE @v type, ...; SELECT @v = x FROM ...: each later @v becomes that select.
+        /// IF condition BEGIN ... END: each statement of the block gets the condition.
+        /// </summary>
+        private static string Variables(string s)
+        {
+            if (!Regex.IsMatch(s, @"\bdeclare\s+@\w+\s+(?!table\b)\w", RegexOptions.IgnoreCase)) return s;
+            s = Regex.Replace(s, @"\bdeclare\s+@\w+\s+\w+(\(\d+\))?(\s*,\s*@\w+\s+\w+(\(\d+\))?)*", "", RegexOptions.IgnoreCase);
+            Match m;
+            while ((m = SelectAssign.Match(s)).Success)
+            {
+                string value = "(select " + m.Groups[2].Value + " " + m.Groups[3].Value + ")";
+                s = s.Substring(0, m.Index) + Regex.Replace(s.Substring(m.Index + m.Length), Regex.Escape(m.Groups[1].Value) + @"\b", value);
+            }
+            while ((m = IfCondition.Match(s)).Success)
+            {
+                int depth = 1, end = m.Index + m.Length;
+                for (Match w = Word.Match(s, end); w.Success && depth > 0; w = w.NextMatch())
+                {
+                    depth += w.Value.ToLower() == "end" ? -1 : 1;
+                    end = depth == 0 ? w.Index : w.Index + w.Length;
+                }
+                s = s.Substring(0, m.Index) + Guard(Separate(s.Substring(m.Index + m.Length, end - m.Index - m.Length)), "(" + m.Groups[1].Value + ")") + ";" + s.Substring(Math.Min(s.Length, end + 3));
+            }
+            return s;
+        }
+
+        /// <summary>T-SQL needs no ";" between statements, SQLite does.</summary>
+        private static string Separate(string s)
+        {
+            return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
+        }
+
+        private static string Guard(string statements, string condition)
+        {
+            List<string> result = new List<string>();
+            foreach (string st in statements.Split(';'))
+            {
+                if (st.Trim().Length == 0) continue;
+                Match insert = InsertValues.Match(st);
+                if (insert.Success) result.Add(insert.Groups[1].Value + " select " + insert.Groups[2].Value + " where " + condition);
+                else
+                {
+                    // the statement's own WHERE is the one outside any parentheses
+                    Match where = Where.Match(st);
+                    while (where.Success && st.Substring(0, where.Index).Split('(').Length != st.Substring(0, where.Index).Split(')').Length) where = where.NextMatch();
+                    result.Add(where.Success ? st.Substring(0, where.Index) + "where (" + st.Substring(where.Index + 5) + ") and " + condition : st + " where " + condition);
+                }
+            }
+            return string.Join(";", result);
+        }
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
-            string s = NoLock.Replace(sql, "");
+            string s = Variables(Conditional(NoLock.Replace(sql, "")));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bdbo\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
@@ -107,6 +209,15 @@ namespace Ufida.T.Stubs
                 return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
                     + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
             }
+            // update a set a.c=v from t a join ... where w
+            Match upd = UpdateFrom.Match(s);
+            if (upd.Success)
+            {
+                string a = upd.Groups["a"].Value;
+                return "update " + upd.Groups["t"].Value + " set " + Regex.Replace(upd.Groups["s"].Value, @"\b" + a + @"\.", "") + " where rowid in (select " + a + ".rowid from "
+                    + upd.Groups["t"].Value + " " + a + upd.Groups["r"].Value + ")";
+            }
+            s = Separate(s);
             Match top = Top.Match(s);
             if (top.Success)
             {

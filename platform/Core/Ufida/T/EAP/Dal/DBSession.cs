@@ -17,6 +17,8 @@ namespace Ufida.T.EAP.Dal
     public class DBSession : IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
+        /// <summary>The session holding a transaction on each data source, per thread: other sessions there join it (SQL Server lets them write beside it, SQLite would wait).</summary>
+        [ThreadStatic] private static Dictionary<string, DBSession> inTransaction;
         private DbConnection connection;
         private DbTransaction transaction;
 
@@ -28,14 +30,19 @@ namespace Ufida.T.EAP.Dal
 
         public string DsName { get; private set; }
 
+        /// <summary>The open connection of the session's transaction (a new one outside it): the stand-in's, not a SqlConnection.</summary>
+        public DbConnection Conn { get { return connection ?? SqlStandIn.Open(DsName); } }
+
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
 
         public void beginTransaction()
         {
-            if (transaction != null) return;
+            if (inTransaction == null) inTransaction = new Dictionary<string, DBSession>(StringComparer.OrdinalIgnoreCase);
+            if (transaction != null || inTransaction.ContainsKey(DsName)) return;
             connection = SqlStandIn.Open(DsName);
             transaction = connection.BeginTransaction();
+            inTransaction[DsName] = this;
         }
 
         public void commit()
@@ -63,6 +70,8 @@ namespace Ufida.T.EAP.Dal
 
         private void End()
         {
+            DBSession holder;
+            if (inTransaction != null && inTransaction.TryGetValue(DsName, out holder) && holder == this) inTransaction.Remove(DsName);
             transaction = null;
             if (connection != null) connection.Dispose();
             connection = null;
@@ -70,12 +79,14 @@ namespace Ufida.T.EAP.Dal
 
         private T Run<T>(string sql, IDataParameter[] parameters, Func<DbCommand, T> action)
         {
-            DbConnection cn = connection ?? SqlStandIn.Open(DsName);
+            DBSession holder;
+            if (connection != null || inTransaction == null || !inTransaction.TryGetValue(DsName, out holder)) holder = this;
+            DbConnection cn = holder.connection ?? SqlStandIn.Open(DsName);
             try
             {
                 using (DbCommand cmd = cn.CreateCommand())
                 {
-                    cmd.Transaction = transaction;
+                    cmd.Transaction = holder.transaction;
                     cmd.CommandText = SqlStandIn.Translate(sql);
                     List<IDataParameter> all = new List<IDataParameter>();
                     foreach (IDataParameter p in Command.Parameters) all.Add(p);
@@ -91,7 +102,7 @@ namespace Ufida.T.EAP.Dal
             }
             finally
             {
-                if (cn != connection) cn.Dispose();
+                if (cn != holder.connection) cn.Dispose();
             }
         }
 
@@ -117,13 +128,23 @@ namespace Ufida.T.EAP.Dal
             return ds;
         }
 
+        /// <summary>One page of the rows; pageIndex counts from 0.</summary>
+        public UFTable findTableBatch(string sql, int pageIndex, int pageSize)
+        {
+            DataTable all = findDataTable(sql), page = all.Clone();
+            for (int i = pageIndex * pageSize; i < all.Rows.Count && i < (pageIndex + 1) * pageSize; i++) page.ImportRow(all.Rows[i]);
+            return new UFTable(page);
+        }
+
         public object findValue(string sql, params IDataParameter[] parameters)
         {
             return Run(sql, parameters, cmd => cmd.ExecuteScalar());
         }
 
+        /// <summary>An empty batch does nothing, as on SQL Server.</summary>
         public int executeNonQuery(string sql, params IDataParameter[] parameters)
         {
+            if (string.IsNullOrWhiteSpace(sql)) return 0;
             return Run(sql, parameters, cmd => cmd.ExecuteNonQuery());
         }
 
@@ -145,14 +166,15 @@ namespace Ufida.T.EAP.Dal
             return findValue(sql, ps.ToArray());
         }
 
-        public int executeScalar(string sql, bool isProcedure)
+        /// <summary>The first column of the first row (e.g. the id an insert batch selects at its end).</summary>
+        public object executeScalar(string sql, bool isProcedure)
         {
-            return executeNonQuery(sql);
+            return findValue(sql);
         }
 
-        public int executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
+        public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
-            return executeNonQuery(sql, parameters);
+            return findValue(sql, parameters);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

@@ -2,10 +2,13 @@ using System;
 
 namespace Ufida.T.SM.AccountInfo.DTO
 {
-    /// <summary>一项账套选项（eap_accinformation）：名称与值</summary>
+    /// <summary>One account option (a row of eap_accInformation).</summary>
     [Serializable]
     public class AccInformationDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object idEnablePeriod { get; set; }
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
+        public string SysId { get; set; }
         public string Value { get; set; }
     }
 }
