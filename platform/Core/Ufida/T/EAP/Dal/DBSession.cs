@@ -45,6 +45,12 @@ namespace Ufida.T.EAP.Dal
             inTransaction[DsName] = this;
         }
 
+        /// <summary>Opens the session's connection (the stand-in's); Command stays a SqlCommand of its own.</summary>
+        public void openConn()
+        {
+            if (connection == null) connection = SqlStandIn.Open(DsName);
+        }
+
         public void commit()
         {
             if (transaction != null) transaction.Commit();
@@ -121,6 +127,22 @@ namespace Ufida.T.EAP.Dal
             return new UFTable(findDataTable(sql, parameters));
         }
 
+        public UFTable findTable(string sql, Dictionary<string, object> parameters)
+        {
+            List<IDataParameter> list = new List<IDataParameter>();
+            foreach (KeyValuePair<string, object> p in parameters) list.Add(new SqlParameter(p.Key, p.Value));
+            return findTable(sql, list.ToArray());
+        }
+
+        /// <summary>One page (from 0) of the rows, with the count of all rows in PagePara.</summary>
+        public UFTable findTableBatch(string sql, int currentPage, int pageSize)
+        {
+            UFTable all = findTable(sql);
+            UFTable page = new UFTable(all.DataTable.Clone()) { PagePara = new PagePara { TotalCount = all.Count } };
+            for (int i = currentPage * pageSize; i < all.Count && (pageSize <= 0 || i < (currentPage + 1) * pageSize); i++) page.DataTable.ImportRow(all[i]);
+            return page;
+        }
+
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();
@@ -129,13 +151,6 @@ namespace Ufida.T.EAP.Dal
         }
 
         /// <summary>One page of the rows; pageIndex counts from 0.</summary>
-        public UFTable findTableBatch(string sql, int pageIndex, int pageSize)
-        {
-            DataTable all = findDataTable(sql), page = all.Clone();
-            for (int i = pageIndex * pageSize; i < all.Rows.Count && i < (pageIndex + 1) * pageSize; i++) page.ImportRow(all.Rows[i]);
-            return new UFTable(page);
-        }
-
         public object findValue(string sql, params IDataParameter[] parameters)
         {
             return Run(sql, parameters, cmd => cmd.ExecuteScalar());
@@ -175,6 +190,12 @@ namespace Ufida.T.EAP.Dal
         public object executeScalar(string sql, IDataParameter[] parameters, bool isProcedure)
         {
             return findValue(sql, parameters);
+        }
+
+        /// <summary>Adds a parameter for the next statements (until Command.Parameters is cleared).</summary>
+        public void addParamenter(IDataParameter parameter)
+        {
+            Command.Parameters.Add(parameter);
         }
 
         /// <summary>A reader over the rows, read at once so that no connection stays open.</summary>

@@ -8,5 +8,16 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumItem(string id);
         EnumItem getEnumValue(string enumName, string code);
         List<EnumItem> getEnumValuesByName(string enumName);
+
+        EnumItem GetEnumItembyCode(string enumName, string code);
+
+        EnumInfo getEnumByName(string enumName);
+    }
+
+    /// <summary>An enum and its items.</summary>
+    public class EnumInfo
+    {
+        public string Name { get; set; }
+        public List<EnumItem> Items { get; set; } = new List<EnumItem>();
     }
 }

@@ -8,5 +8,8 @@ namespace Ufida.T.EAP.DataStruct.Context
         public string DsName { get; set; }
         public string RegionDomain { get; set; }
         public int QuantityPrecision { get; set; }
+
+        /// <summary>The period of the login date.</summary>
+        public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO LoginPeriod { get; set; }
     }
 }
