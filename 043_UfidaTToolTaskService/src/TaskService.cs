@@ -67,8 +67,8 @@ namespace Ufida.T.Tool.TaskService
             {
                 base.Dispose(disposing);
                 // Exit ends the whole process with code 0 right after the base disposal, so
-                // nothing in Main after disposal runs.
-                System.Environment.Exit(0);
+                // nothing in Main after disposal runs (not from the finalizer of the /r instance).
+                if (disposing) System.Environment.Exit(0);
             }
             catch (System.Exception exception)
             {

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Scheduling;
 using Ufida.T.SM.Interface;
 using Ufida.T.Tests.Rest;
@@ -47,12 +48,11 @@ namespace Ufida.T.Tests.TaskHost
         [Fact]
         public void J154_the_service_runs_a_unit_when_due()
         {
-            Config("2|" + DateTime.Now.AddSeconds(1).ToString("HH:mm:ss") + "||");
-            string cwd = Directory.GetCurrentDirectory();
-            Directory.SetCurrentDirectory(dir);
             ServerConstants.TaskPort = RestCallerTests.FreePort();
             TaskSvc service = new TaskSvc();
-            GC.SuppressFinalize(service); // its Dispose ends the process
+            Config("2|" + DateTime.Now.AddSeconds(2).ToString("HH:mm:ss") + "||");
+            string cwd = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(dir);
             MethodInfo start = typeof(TaskSvc).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance);
             int runs = CountingUnit.Runs;
             try
@@ -107,6 +107,29 @@ namespace Ufida.T.Tests.TaskHost
             }
             finally { host.Stop(); }
             Assert.ThrowsAny<Exception>(() => Remote(port).GetSchedules(true));
+        }
+
+        /// <summary>Runs a schedule of the shipped config now, through a host on a free port.</summary>
+        private static void RunShipped(string name)
+        {
+            int port = RestCallerTests.FreePort();
+            ServerHost host = new ServerHost("t", port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "services_ScheduleSingleProcess.xml"));
+            host.Start(new string[0]);
+            try { Remote(port).ExecSchedule(name); }
+            finally { host.Stop(); }
+            Assert.Equal("OK", host.Logs.Rows[0]["result"]);
+        }
+
+        [Fact]
+        public void J061_the_apportionment_plans_run_for_every_account()
+        {
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            DBSession db = DBSessionFactory.getDBSession("acc1");
+            db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
+            RunShipped("费用分摊方案");
+            // the plan reaches the stored procedure, which needs SQL Server: the run is recorded as failed
+            Assert.Equal("失败", db.findValue("select RunningResult from CPM_ExpenseApportionePlanRunResult where idPlan=1"));
         }
 
         [Fact]
