@@ -140,23 +140,18 @@ namespace Ufida.T.Examples
         }
 
         /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1.</summary>
-        public class AccountOptions : IAccountOptionService
+        public class AccountOptions : Ufida.T.SM.AccountOption.AccountOptionService, IAccountOptionService
         {
-            public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfoByName(null, name); }
-            public AccInformationDTO GetAccountInfo(string sysId, string name) { return GetAccountInfoByName(null, name); }
-            public void Update(AccInformationDTO dto) { }
-            public object GetAccValue(string dsName, string name) { return false; }
-            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
+            AccInformationDTO IAccountOptionService.GetAccountInfo(string name) { return Info(name); }
+            AccInformationDTO IAccountOptionService.GetAccountInfo(string sysId, string name) { return Info(name); }
+            object IAccountOptionService.GetAccValue(string dsName, string name) { return false; }
+            AccInformationDTO IAccountOptionService.GetAccountInfoByName(string dsName, string name) { return Info(name); }
+            private static AccInformationDTO Info(string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
         }
 
-        /// <summary>The enumerations the report jobs read: tax area 11 is 北京, any other item is named by its code.</summary>
-        public class Enums : IEnumService
+        public class Enums : EnumService, IEnumService
         {
-            public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
-            public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
-            public EnumItem getEnumItem(string id) { return null; }
-            public EnumItem GetEnumItembyCode(string enumName, string code) { return getEnumValue(enumName, code); }
-            public EnumInfo getEnumByName(string enumName) { return new EnumInfo { Name = enumName }; }
+            EnumItem IEnumService.getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
         }
     }
 }

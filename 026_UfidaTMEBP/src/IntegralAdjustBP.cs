@@ -18,7 +18,6 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.ME.DTO;
 using Ufida.T.DR.Base;
 using Ufida.T.AA.DR.Interface;
-using Ufida.T.BAP.Interface;
 using Ufida.T.EAP.ErrorInfo;
 
 namespace Ufida.T.ME.BP

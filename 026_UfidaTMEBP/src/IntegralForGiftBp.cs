@@ -32,7 +32,6 @@ using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.Dal;
 using Ufida.T.BAP.BusinessApplication.Voucher;
 using Ufida.T.BAP.BusinessApplication.DataAuth;
-using Ufida.T.UA.ME;
 
 namespace Ufida.T.ME.BP
 {

@@ -2,12 +2,7 @@ using System;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.AA.DTO;
-using Ufida.T.BAP.BusinessApplication.BusinessLog;
 using Ufida.T.BAP.BusinessApplication.Entity;
-using Ufida.T.BAP.BusinessApplication.File;
-using Ufida.T.BAP.BusinessApplication.Export;
-using Ufida.T.BAP.BusinessApplication.ExportVoucher;
-using Ufida.T.BAP.BusinessApplication.Import;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Data;
@@ -17,13 +12,9 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Privilege.Interface;
-using Ufida.T.EAP.Privilege.Security;
-using Ufida.T.EAP.Privilege.Spec;
 using Ufida.T.ME.BE;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
-using Ufida.T.ST.DTO.TSStart;
-using Ufida.T.ST.DTO.TSSwitch;
 using Ufida.T.ST.Interface;
 using Ufida.T.PRT.Interface;
 using System.Collections.Generic;
@@ -109,7 +100,7 @@ namespace Ufida.T.ME.BP
                 throw new BusinessException("ME_MemberUpgrade_Error_00005");
             }
             Be.UPMemberUpgrade();
-            IList<MemberUpgradeDTO> memberUpgradeDTOlist = Be.UPGetSpecialMemberUpgradeList();
+            IList<MemberUpgradeDTO> memberUpgradeDTOlist = (IList<MemberUpgradeDTO>)Be.UPGetSpecialMemberUpgradeList();
             foreach (MemberUpgradeDTO mdupdto in memberUpgradeDTOlist)
             {
                 if ((!string.IsNullOrEmpty(mdupdto.NewCardCode) && !mdupdto.NewCardCode.Equals(mdupdto.Member.CardCode)) || (!string.IsNullOrEmpty(mdupdto.NewCode) && !mdupdto.NewCode.Equals(mdupdto.Member.Code)))

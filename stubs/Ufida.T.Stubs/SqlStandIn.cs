@@ -71,7 +71,6 @@ namespace Ufida.T.Stubs
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
         private static readonly Regex IfNotExists = new Regex(@"^\s*if\s+not\s+exists\s*\((?<q>.*?)\)\s*begin\s+insert\s+into\s+(?<t>.*?)\bvalues\s*\((?<v>.*)\)\s*;?\s*end\s+else\s+begin\s+(?<u>update\s.*?)\bwhere\b(?<w>.*?);?\s*end\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex BeginExec = new Regex(@"^\s*begin\s+exec\s*\(\s*'(?<s>(?:[^']|'')*)'\s*\)\s*;?\s*end\s*$", RegexOptions.IgnoreCase);
-        private static readonly Regex UpdateFrom = new Regex(@"^\s*update\s+(?<a>\w+)\s+set\s+(?<s>.*?)\s+from\s+(?<t>\w+)\s+\k<a>\b(?<r>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         private static readonly Regex NoLock = new Regex(@"(\s*with)?\s*\(\s*nolock\s*\)", RegexOptions.IgnoreCase);
 
         private static readonly Regex IfExists = new Regex(@"\bif\s+(not\s+)?exists\s*\(", RegexOptions.IgnoreCase);
@@ -186,13 +185,14 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -202,6 +202,14 @@ namespace Ufida.T.Stubs
             foreach (Match m in Regex.Matches(s, @"\bdeclare\s+@(\w+)\s+table\b", RegexOptions.IgnoreCase))
                 s = Regex.Replace(s, "@" + m.Groups[1].Value + @"\b", "temp_" + m.Groups[1].Value);
             s = Regex.Replace(s, @"\bdeclare\s+(temp_\w+)\s+table\s*(\([^()]*\))\s*;?", "create temp table if not exists $1 $2; delete from $1;", RegexOptions.IgnoreCase);
+            // statements run together without ";" (... update x set ..., ... insert into ...), where no IF block is around
+            if (!Regex.IsMatch(s, @"\bif\b", RegexOptions.IgnoreCase))
+                s = Regex.Replace(s, @"(?<=[\w')\]])\s+(?=(update(\s+|(?=\[))[\w.\[\]]+\s+set|insert\s+into|delete\s+from)\b)", "; ", RegexOptions.IgnoreCase);
+            // update a set a.x = v from t [as] a join ... where ...: the rows of t that the join finds
+            Match upd = Regex.Match(s, @"^\s*update\s+(\w+)\s+set\s+(.*?)\s+from\s+(\w+)\s+(?:as\s+)?\1\b(.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            if (upd.Success)
+                s = "update " + upd.Groups[3].Value + " set " + Regex.Replace(upd.Groups[2].Value, @"\b" + upd.Groups[1].Value + @"\.", "") + " where rowid in (select "
+                    + upd.Groups[1].Value + ".rowid from " + upd.Groups[3].Value + " as " + upd.Groups[1].Value + " " + upd.Groups[4].Value + ")";
             // if not exists(q) begin insert ... values(...) end else begin update ... where w end
             Match ifNot = IfNotExists.Match(s);
             if (ifNot.Success)
@@ -209,14 +217,6 @@ namespace Ufida.T.Stubs
                 string q = ifNot.Groups["q"].Value;
                 return ifNot.Groups["u"].Value + " where (" + ifNot.Groups["w"].Value + ") and exists(" + q + "); insert into " + ifNot.Groups["t"].Value
                     + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
-            }
-            // update a set a.c=v from t a join ... where w
-            Match upd = UpdateFrom.Match(s);
-            if (upd.Success)
-            {
-                string a = upd.Groups["a"].Value;
-                return "update " + upd.Groups["t"].Value + " set " + Regex.Replace(upd.Groups["s"].Value, @"\b" + a + @"\.", "") + " where rowid in (select " + a + ".rowid from "
-                    + upd.Groups["t"].Value + " " + a + upd.Groups["r"].Value + ")";
             }
             s = Separate(s);
             Match top = Top.Match(s);

@@ -27,6 +27,13 @@ namespace Ufida.T.Tests.TufoFormReport
             ServiceFactory.Register(typeof(IEnumService), new Enums());
         }
 
+        /// <summary>Hands the account options and enumerations back to the program's own services.</summary>
+        public static void Close()
+        {
+            ServiceFactory.Register(typeof(IAccountOptionService), null);
+            ServiceFactory.Register(typeof(IEnumService), null);
+        }
+
         public static object Value(string sql, params SqlParameter[] ps)
         {
             return DBSessionFactory.getDBSession().findValue(sql, ps);
@@ -45,22 +52,18 @@ namespace Ufida.T.Tests.TufoFormReport
                     new SqlParameter("@sys", subSys), new SqlParameter("@dll", Path.GetFileName(addOn.Assembly.Location)), new SqlParameter("@cls", addOn.FullName), new SqlParameter("@t", t));
         }
 
-        private class Options : IAccountOptionService
+        private class Options : Ufida.T.SM.AccountOption.AccountOptionService, IAccountOptionService
         {
-            public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfoByName(null, name); }
-            public AccInformationDTO GetAccountInfo(string sysId, string name) { return GetAccountInfoByName(null, name); }
-            public void Update(AccInformationDTO dto) { }
-            public object GetAccValue(string dsName, string name) { return false; }
-            public AccInformationDTO GetAccountInfoByName(string dsName, string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
+            AccInformationDTO IAccountOptionService.GetAccountInfo(string name) { return Info(name); }
+            AccInformationDTO IAccountOptionService.GetAccountInfo(string sysId, string name) { return Info(name); }
+            object IAccountOptionService.GetAccValue(string dsName, string name) { return false; }
+            AccInformationDTO IAccountOptionService.GetAccountInfoByName(string dsName, string name) { return Info(name); }
+            private static AccInformationDTO Info(string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
         }
 
-        private class Enums : IEnumService
+        private class Enums : EnumService, IEnumService
         {
-            public EnumItem getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
-            public List<EnumItem> getEnumValuesByName(string enumName) { return new List<EnumItem>(); }
-            public EnumItem getEnumItem(string id) { return null; }
-            public EnumItem GetEnumItembyCode(string enumName, string code) { return getEnumValue(enumName, code); }
-            public EnumInfo getEnumByName(string enumName) { return new EnumInfo { Name = enumName }; }
+            EnumItem IEnumService.getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
         }
     }
 }

@@ -21,12 +21,12 @@ CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, Formu
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
-CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int);
-CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int);
+CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
+CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int, Category TEXT);
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateID, t.Name, t.MenuCode, m.ShowIndex FROM TUFO_ReportTemplateBasic t LEFT JOIN eap_menu m ON m.Code = t.MenuCode;
 CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID int, TypeState int, InId text, IsEndNode int);
 CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
-CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int);
+CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int, name TEXT, isusergroup TEXT, idactor TEXT, Tag TEXT);
 CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportData (ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);
@@ -36,6 +36,10 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSy
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
 CREATE TABLE IF NOT EXISTS EAP_Report_ClientExtend (ExtendId text, PointId text, SubSysId text, ScriptPath text, OrderNumb int, ExtendType int);
+CREATE TABLE IF NOT EXISTS EAP_SearchInfo_Ext (Id int, Code nvarchar, Name nvarchar, Title nvarchar, SearchType int);
+CREATE TABLE IF NOT EXISTS EAP_SearchItem_Ext (Id int, SearchId int, FieldName nvarchar, ColumnName nvarchar, FieldTitle nvarchar, FieldTitle2 nvarchar, FieldType nvarchar, IsBetween bit, LinkSign nvarchar, CompareSign nvarchar, CanGroupSum bit, BeginDefault nvarchar, EndDefault nvarchar, BeginDefaultText nvarchar, EndDefaultText nvarchar, OrderNum int, CanFilterSearch bit, IsSystem bit, RepelGroup nvarchar, WhereOrder int, whereName nvarchar, RepelItems nvarchar, isNotNullValue bit, DependItems nvarchar, DTOProp nvarchar, RefDtoProp nvarchar, ExpressionName nvarchar, FormatString nvarchar, SupportItemType nvarchar, SupportMatchMode nvarchar, SingleSql nvarchar, MultiSql nvarchar, RangeSql nvarchar, AttachmentType nvarchar);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (Id int, SearchId int, SearchName nvarchar, PlanName nvarchar, SearchStyle int, IsDefault bit, IsSystem bit, UserId int, MaxItemCount int, IsDirectSearch bit, IsPublicPlan bit, LayoutStyle int, LayoutColumnCount int, NoDelete nvarchar, IsPublish bit, IsMenu bit, IsDisplay bit, IsMobilePlan bit, IsMBPublish bit, PlanExternalType int, IsExternalPublish bit);
+CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (Id int, PlanId int, SearchItemId int, OrderNum int, BeginValue nvarchar, EndValue nvarchar, BeginText nvarchar, EndText nvarchar, IsControlPermission bit, IsControlFieldPermission bit, Selected bit, CompareSign nvarchar, ItemType nvarchar, MatchMode nvarchar, IsSimpleSearchItem bit);
 CREATE TABLE IF NOT EXISTS Eap_IndustryType (Code text, Name text, StepLength text, IndexOrder int, Description text, Disabled int);
 CREATE TABLE IF NOT EXISTS tufo_taxSetting (code text, name text, taxArea text, robotDownloadUrl text, periodType text, robotCheckType text, ratifyType text);
 CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (TemplateId int, periodType text, toUpdate int);

@@ -9,7 +9,12 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
-        public ProductInfoDTO ProductInfo { get; set; }
+        public object Idunit { get; set; }
+        public decimal? TaxRate { get; set; }
+        public bool IsLaborCost { get; set; }
+        public object IdinventoryClass { get; set; }
+        public bool IsNew { get; set; }
+        public EnumItem ProductInfo { get; set; }
         public IList<InventoryPriceDTO> InventoryPriceDTOs { get; set; }
         public string Specification { get; set; }
         public string Shorthand { get; set; }
@@ -19,6 +24,8 @@ namespace Ufida.T.AA.DTO
         public WarehouseDTO Warehouse { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public decimal? Expired { get; set; }
+        public UnitDTO UnitByRetail { get; set; }
+        public object IdUnitBySale { get; set; }
         public DateTime MadeRecordDate { get; set; }
     }
 }

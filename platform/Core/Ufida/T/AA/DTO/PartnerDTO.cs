@@ -10,5 +10,6 @@ namespace Ufida.T.AA.DTO
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
         public EnumItem PartnerType { get; set; }
+        public EnumItem TaxRate { get; set; }
     }
 }

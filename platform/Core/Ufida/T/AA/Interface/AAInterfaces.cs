@@ -6,6 +6,8 @@ namespace Ufida.T.AA.Interface
     public interface IPartnerService
     {
         IList FindList(string whereOql);
+        IList FindList(string selectFields, string where);
+        string GetUserDefineActiveState();
     }
 
     public interface ISettleStyleService

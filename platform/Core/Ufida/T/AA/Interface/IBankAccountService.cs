@@ -1,5 +1,7 @@
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Data;
+using System;
+using System.Collections.Generic;
 
 namespace Ufida.T.AA.Interface
 {

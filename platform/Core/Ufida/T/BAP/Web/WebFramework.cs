@@ -183,7 +183,7 @@ namespace Ufida.T.EAP.Voucher.WebComponent
 {
     using Ufida.T.EAP.SystemObject;
 
-    public delegate void EnumEventHandler(IList<Ufida.T.EAP.WebController.EnumObj> enumList, string enumName);
+    public delegate void EnumEventHandler(IList<Ufida.T.EAP.Domains.EnumObj> enumList, string enumName);
 
     /// <summary>A voucher form: its template and the DTO it shows.</summary>
     public class WebVoucher : Control

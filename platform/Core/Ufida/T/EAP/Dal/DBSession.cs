@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.Dal
     /// a transaction each call opens and closes its own connection; beginTransaction holds one until
     /// commit, rollback or close.
     /// </summary>
-    public class DBSession : IDisposable
+    public class DBSession : IDisposable, IDBSession
     {
         private static readonly ILog Log = LogManager.GetLogger("DBSession");
         /// <summary>The session holding a transaction on each data source, per thread: other sessions there join it (SQL Server lets them write beside it, SQLite would wait).</summary>
@@ -28,10 +28,26 @@ namespace Ufida.T.EAP.Dal
             Command = new SqlCommand();
         }
 
+        /// <summary>A session on the SQL Server that the connection string names (not on the stand-in).</summary>
+        public DBSession(string dsName, string connectionString) : this(dsName)
+        {
+            ConnectionString = connectionString;
+        }
+
+        public string ConnectionString { get; private set; }
+
+        private DbConnection Open()
+        {
+            if (ConnectionString == null) return SqlStandIn.Open(DsName);
+            SqlConnection cn = new SqlConnection(ConnectionString);
+            cn.Open();
+            return cn;
+        }
+
         public string DsName { get; private set; }
 
-        /// <summary>The open connection of the session's transaction (a new one outside it): the stand-in's, not a SqlConnection.</summary>
-        public DbConnection Conn { get { return connection ?? SqlStandIn.Open(DsName); } }
+        /// <summary>The session's connection (its statements run on it until the session ends).</summary>
+        public DbConnection Conn { get { return connection ?? (connection = SqlStandIn.Open(DsName)); } }
 
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
@@ -40,7 +56,7 @@ namespace Ufida.T.EAP.Dal
         {
             if (inTransaction == null) inTransaction = new Dictionary<string, DBSession>(StringComparer.OrdinalIgnoreCase);
             if (transaction != null || inTransaction.ContainsKey(DsName)) return;
-            connection = SqlStandIn.Open(DsName);
+            connection = Open();
             transaction = connection.BeginTransaction();
             inTransaction[DsName] = this;
         }
@@ -87,13 +103,13 @@ namespace Ufida.T.EAP.Dal
         {
             DBSession holder;
             if (connection != null || inTransaction == null || !inTransaction.TryGetValue(DsName, out holder)) holder = this;
-            DbConnection cn = holder.connection ?? SqlStandIn.Open(DsName);
+            DbConnection cn = holder.connection ?? Open();
             try
             {
                 using (DbCommand cmd = cn.CreateCommand())
                 {
                     cmd.Transaction = holder.transaction;
-                    cmd.CommandText = SqlStandIn.Translate(sql);
+                    cmd.CommandText = ConnectionString == null ? SqlStandIn.Translate(sql) : sql;
                     List<IDataParameter> all = new List<IDataParameter>();
                     foreach (IDataParameter p in Command.Parameters) all.Add(p);
                     if (parameters != null) all.AddRange(parameters);
@@ -120,6 +136,11 @@ namespace Ufida.T.EAP.Dal
                 using (DbDataReader reader = cmd.ExecuteReader()) table.Load(reader);
                 return table;
             });
+        }
+
+        public UFTable find(string sql)
+        {
+            return findTable(sql);
         }
 
         public UFTable findTable(string sql, params IDataParameter[] parameters)
@@ -202,6 +223,25 @@ namespace Ufida.T.EAP.Dal
         public DbDataReader getReader(string sql, params IDataParameter[] parameters)
         {
             return findDataTable(sql, parameters).CreateDataReader();
+        }
+
+        public RenneTiaTable search(string sql)
+        {
+            return new RenneTiaTable(findDataTable(sql));
+        }
+
+        public RenneTiaTable search(SqlBranch sql)
+        {
+            return search(sql.SqlServerSql);
+        }
+
+        /// <summary>The table's columns, one row each (column "columnname").</summary>
+        public DataTable TableFieldInfo(string tableName)
+        {
+            DataTable fields = new DataTable();
+            fields.Columns.Add("columnname");
+            foreach (DataColumn column in findDataTable("select top 0 * from " + tableName).Columns) fields.Rows.Add(column.ColumnName);
+            return fields;
         }
 
         public int getCount(string tableName, string where, params IDataParameter[] parameters)

@@ -1,7 +1,11 @@
+using System.Collections;
+
 namespace Ufida.T.EAP.Interface
 {
-    public interface IEntityFindService<T> where T : Ufida.T.EAP.Domains.DTO
+    /// <summary>档案服务的查找：按 ID，列表（所选列 + 条件）</summary>
+    public interface IEntityFindService<T>
     {
         T FindById(object id);
+        IList FindList(string selectFields, string where);
     }
 }

@@ -47,17 +47,4 @@ namespace Ufida.T.EAP.SystemObject
         public string RefDtoName { get; set; }
         public string Title { get; set; }
     }
-
-    /// <summary>DTO metadata: a DTO's table as TableAttribute declares it.</summary>
-    public static class ORM
-    {
-        public static DTOInfo getDTOInfoByName(string dtoName, bool includeDetail = false)
-        {
-            return new DTOInfo { Name = dtoName, TableName = TableAttribute.Tables.TryGetValue(dtoName, out string t) ? t : null };
-        }
-
-        public static DTOInfo getDTOInfo(string id) { return getDTOInfoByName(id); }
-
-        public static DTOPropertyInfo getDTOPropertyInfo(DTOInfo dtoInfo, string fieldName) { return new DTOPropertyInfo { Id = "0", Name = fieldName }; }
-    }
 }

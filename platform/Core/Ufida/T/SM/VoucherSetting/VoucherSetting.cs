@@ -11,6 +11,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public string ModuleName { get; set; }
         public bool IsNeedWorkFlow { get; set; }
         public bool IsEnableWFEmail { get; set; }
+        public bool IsNeedAudit { get; set; }
     }
 }
 
@@ -24,7 +25,13 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
+        bool IsNeedAudit(string code);
+        void SetVoucherCodingVisibleByCode(string code, bool visible);
+        void SetVoucherAudingVisibleByCode(string code, bool visible);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
+        void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        VoucherTypeDTO GetCodeRule(string voucherTypeCode);
     }
 }

@@ -11,5 +11,6 @@ namespace Ufida.T.EAP.DataStruct.Context
     public class ProductInfo
     {
         public string ProductFlag { get; set; }
+        public VersionTypeEnum VersionType { get; set; }
     }
 }

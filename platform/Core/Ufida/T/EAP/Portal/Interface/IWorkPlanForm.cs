@@ -8,5 +8,6 @@ namespace Ufida.T.EAP.Portal.Interface
     {
         void SaveDefaultWorkPlatFormTable(string moduleName, DataTable table, ListType listType);
         void DeleteWorkPlatFormTable(string moduleName, DataTable table, ListType listType);
+        void SetIsSystem(string code, bool isSystem);
     }
 }

@@ -22,7 +22,10 @@ namespace Ufida.T.EAP.QueryExt.Interface
         IList<SearchPlanInfo> GetSearchPlanInfoListLevel0(string searchName, SearchStyle searchStyle, string userId);
         SearchPlanInfo GetDefaultSearchPlan(string searchName, SearchStyle searchStyle);
         SearchPlanInfo GetDefaultSearchPlanByMenuCode(string searchName, SearchStyle searchStyle, string menuCode);
-        SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle, string menuCode = null);
+        SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle, string menuCode);
+        SearchPlanInfo GetSystemDefaultSearchPlan(string searchName, SearchStyle searchStyle);
+        SearchInfo GetSearchInfoByCode(string searchCode);
+        void CopySearchInfo(string oldSearchName, string newSearchName);
         SearchPlanInfo GetSearchPlanWithSimpleValue(SearchPlanInfo planInfo);
         SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle);
         SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle, string userId);
@@ -39,7 +42,5 @@ namespace Ufida.T.EAP.QueryExt.Interface
         GroupItemInfo GetGroupItemInfoByFieldName(string planId, string fieldName);
         GroupItemInfo GetGroupInfoByID(string groupInfoId);
         string GetRefDropDownFields(string dtoName);
-        SearchInfo GetSearchInfoByCode(string searchCode);
-        void CopySearchInfo(string oldSearchName, string newSearchName);
     }
 }

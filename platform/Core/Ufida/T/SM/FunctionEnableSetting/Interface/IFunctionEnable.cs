@@ -5,6 +5,6 @@ namespace Ufida.T.SM.FunctionEnableSetting.Interface
     /// <summary>功能启用服务。</summary>
     public interface IFunctionEnable
     {
-        AccInformationDTO GetAccountInfo(string dsName, string name);
+        Ufida.T.SM.AccountInfo.DTO.AccInformationDTO GetAccountInfo(string sysId, string functionCode);
     }
 }

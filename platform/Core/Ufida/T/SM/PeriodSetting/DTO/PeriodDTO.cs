@@ -4,7 +4,7 @@ namespace Ufida.T.SM.PeriodSetting.DTO
 {
     /// <summary>An accounting period.</summary>
     [Serializable]
-    public class PeriodDTO : EAP.Domains.DTO
+    public class PeriodDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsBizTerminalClosing { get; set; }
         public int CurrentYear { get; set; }
@@ -13,6 +13,7 @@ namespace Ufida.T.SM.PeriodSetting.DTO
         public int IID { get { return CurrentPeriod; } set { CurrentPeriod = value; } }
         public DateTime DBegin { get; set; }
         public DateTime DEnd { get; set; }
+        public DateTime EndDate { get { return DEnd; } set { DEnd = value; } }
         public DateTime BeginDate { get { return DBegin; } set { DBegin = value; } }
     }
 }

@@ -4,10 +4,11 @@ using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Domains;
 
-namespace Ufida.T.ME.DTO
+namespace Ufida.T.SA.DTO
 {
     [Serializable]
-    public class MemberUpgradeRecordDTO : Ufida.T.EAP.Domains.DTO
+    public class SaleInvoiceDTO : SADTO
     {
+        public List<SaleInvoiceDetailDTO> SaleInvoiceDetails { get; set; }
     }
 }

@@ -1,0 +1,10 @@
+using Ufida.T.AA.DTO;
+
+namespace Ufida.T.AA.Interface
+{
+    public interface IInventoryService
+    {
+        InventoryDTO FindById(object id);
+        System.Collections.IList FindList(string whereOql);
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.Interface
+{
+    /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name); an item not there is null.</summary>
+    public class EnumService : IEnumService
+    {
+        public EnumItem getEnumItem(string id)
+        {
+            return Find("id=@p0", id);
+        }
+
+        public EnumItem getEnumValue(string enumType, string code)
+        {
+            return Find("enumType=@p0 and code=@p1", enumType, code);
+        }
+
+        /// <summary>数据源 dsName 的枚举项</summary>
+        public EnumItem getEnumValue(string dsName, string enumType, string code)
+        {
+            DataTable table = DBSessionFactory.getDBSession(dsName).findDataTable("select id,code,name from eap_enum where enumType=@p0 and code=@p1", new SqlParameter("@p0", enumType), new SqlParameter("@p1", code));
+            return table.Rows.Count == 0 ? null : new EnumItem { Id = Convert.ToString(table.Rows[0]["id"]), Code = Convert.ToString(table.Rows[0]["code"]), Name = Convert.ToString(table.Rows[0]["name"]) };
+        }
+
+        public EnumItem GetEnumItembyCode(string enumType, string code)
+        {
+            return getEnumValue(enumType, code);
+        }
+
+        public EnumItem[] getEnumValuesByName(string enumType) { return getEnumValuesByName(enumType, null, 0); }
+
+        public EnumItem[] getEnumValues(string enumId) { return getEnumValuesByName(enumId); }
+
+        public EnumItem[] GetEnumItems(string enumId, int top) { return getEnumValuesByName(enumId, null, top); }
+
+        public EnumObj getEnumByName(string name) { return new EnumObj { Id = name, Name = name, Items = new System.Collections.Generic.List<EnumItem>(getEnumValuesByName(name)) }; }
+
+        public EnumObj[] getEnums()
+        {
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select distinct enumType from eap_enum");
+            EnumObj[] enums = new EnumObj[table.Rows.Count];
+            for (int i = 0; i < enums.Length; i++) enums[i] = new EnumObj { Id = Convert.ToString(table.Rows[i][0]), Name = Convert.ToString(table.Rows[i][0]) };
+            return enums;
+        }
+
+        public EnumItem[] getEnumValuesByName(string enumType, string where, int top)
+        {
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where enumType=@p0" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new SqlParameter("@p0", enumType));
+            EnumItem[] items = new EnumItem[table.Rows.Count];
+            for (int i = 0; i < items.Length; i++) items[i] = new EnumItem { Id = Convert.ToString(table.Rows[i]["id"]), Code = Convert.ToString(table.Rows[i]["code"]), Name = Convert.ToString(table.Rows[i]["name"]) };
+            return items;
+        }
+
+        private static EnumItem Find(string where, params string[] values)
+        {
+            SqlParameter[] ps = new SqlParameter[values.Length];
+            for (int i = 0; i < values.Length; i++) ps[i] = new SqlParameter("@p" + i, values[i]);
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where " + where, ps);
+            if (table.Rows.Count == 0) return null;
+            DataRow row = table.Rows[0];
+            return new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]) };
+        }
+    }
+}
