@@ -106,7 +106,8 @@ namespace Ufida.T.Tests.TaskHost
                 Assert.Equal(DBNull.Value, sm.GetSchedules(true).Select("name = 'f'")[0]["nextTime"]);
             }
             finally { host.Stop(); }
-            Assert.ThrowsAny<Exception>(() => Remote(port).GetSchedules(true));
+            // no task service at the port
+            Assert.ThrowsAny<Exception>(() => Remote(RestCallerTests.FreePort()).GetSchedules(true));
         }
 
         /// <summary>Runs a schedule of the shipped config now, through a host on a free port.</summary>
