@@ -1,5 +1,4 @@
 -- UA plug-ins (047-050): the tables the option, carry-forward and middleware jobs hit.
-CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS LM_Delivery (id INTEGER, code TEXT, idcustomer INTEGER);
 CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER, IdSourceVoucherType INTEGER);
@@ -28,4 +27,3 @@ CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQua
 CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
 CREATE TABLE IF NOT EXISTS LM_ElecOrderTempletCainiao (id INTEGER, sellermemo TEXT, sellermemoids TEXT);
 CREATE TABLE IF NOT EXISTS LM_LMUserDefineMessage (voucher TEXT, code TEXT, name TEXT, issystem INTEGER);
-CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER, code TEXT, PromotionType TEXT, VoucherDate TEXT, endDate TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER);

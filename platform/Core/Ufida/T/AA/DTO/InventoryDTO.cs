@@ -10,7 +10,7 @@ namespace Ufida.T.AA.DTO
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idunit { get; set; }
-        public decimal? TaxRate { get; set; }
+        public EnumItem TaxRate { get; set; }
         public bool IsLaborCost { get; set; }
         public object IdinventoryClass { get; set; }
         public bool IsNew { get; set; }
@@ -27,5 +27,8 @@ namespace Ufida.T.AA.DTO
         public UnitDTO UnitByRetail { get; set; }
         public object IdUnitBySale { get; set; }
         public DateTime MadeRecordDate { get; set; }
+        public IList<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; }
+        public decimal? AvagCost { get; set; }
+        public decimal? LatestCost { get; set; }
     }
 }

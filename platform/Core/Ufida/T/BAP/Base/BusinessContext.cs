@@ -11,7 +11,9 @@ namespace Ufida.T.BAP.Base
         public static BusinessContext Current { get { return new BusinessContext(); } }
 
         /// <summary>Whether a voucher type goes through an approval flow: none is set up here.</summary>
-        public static AuditProcessFlags AuditProcessTable { get; } = new AuditProcessFlags();
+        private static readonly AuditProcessFlags flags = new AuditProcessFlags();
+
+        public AuditProcessFlags AuditProcessTable { get { return flags; } }
 
         public UserInfo UserInfo { get { return TPContext.Current.User; } }
 

@@ -22,13 +22,12 @@ namespace Ufida.T.EAP.Data
 
         public string DtoName { get; set; }
 
+        /// <summary>The paging of a page read (rows and pages in all).</summary>
+        public PagePara PagePara { get; set; }
+
         public int Count { get { return DataTable.Rows.Count; } }
 
         public DataRow this[int index] { get { return DataTable.Rows[index]; } }
-
-
-        /// <summary>The paging of a page read (findTableBatch): the rows of all pages.</summary>
-        public PagePara PagePara { get; set; }
 
         public DataRowCollection Rows { get { return DataTable.Rows; } }
 
@@ -67,5 +66,6 @@ namespace Ufida.T.EAP.Data
     public class PagePara
     {
         public int TotalCount { get; set; }
+        public int TotalPageNum { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Domains
 {
-    public enum DTOStatus { New, Unchanged, Modified, Deleted, Updated = Modified, Delete = Deleted, UnChanged = Unchanged,
+    public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Changed = Modified, Delete = Deleted, UnChanged = Unchanged,
         Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
 
     /// <summary>
@@ -37,6 +37,16 @@ namespace Ufida.T.EAP.Domains
         public string Name { get { return name; } set { ToChanged("Name", name, value); name = value; } }
         public string Code { get { return code; } set { ToChanged("Code", code, value); code = value; } }
         public string Ts { get { return ts; } set { ToChanged("Ts", ts, value); ts = value; } }
+
+        /// <summary>When and by whom the row was last changed.</summary>
+        public string DtoClassName { get { return GetType().Name; } }
+        public string AliName { get { return GetType().Name; } }
+
+        public DateTime? Updated { get; set; }
+        public string UpdatedBy { get; set; }
+
+        /// <summary>Whether a dynamic field set to null is kept (as a null value).</summary>
+        public bool RecordDynamicNullValue { get; set; }
 
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {

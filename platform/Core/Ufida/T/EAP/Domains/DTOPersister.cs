@@ -70,7 +70,7 @@ namespace Ufida.T.EAP.Domains
             totalCount = Convert.ToInt32(db.findValue("select count(*) from (" + sql + ") as t"));
             totalPage = pageSize > 0 ? (totalCount + pageSize - 1) / pageSize : 1;
             if (pageSize > 0) sql += " limit " + pageSize + " offset " + Math.Max(currentPage, 0) * pageSize;
-            return new UFTable(db.findDataTable(sql)) { DtoName = dto.GetType().Name };
+            return new UFTable(db.findDataTable(sql)) { DtoName = dto.GetType().Name, PagePara = new PagePara { TotalCount = totalCount, TotalPageNum = totalPage } };
         }
 
         public IList Search(DTO dto, OqlCommand cmd)
@@ -221,7 +221,7 @@ namespace Ufida.T.EAP.Domains
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (PropertyInfo p in Properties(type))
             {
-                string column = IsReference(p) || p.PropertyType == typeof(EnumItem) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : null;
+                string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : p.PropertyType == typeof(EnumItem) ? (columns.Contains("id" + p.Name) ? "id" + p.Name : p.Name) : null;
                 if (column == null || !columns.Contains(column)) continue;
                 object value = p.GetValue(dto, null);
                 if (value is DTO) value = ((DTO)value).ID;
@@ -310,8 +310,8 @@ namespace Ufida.T.EAP.Domains
             {
                 if (p.PropertyType == typeof(EnumItem))
                 {
-                    // An enum item is stored as its id in column id<Name>.
-                    object id = Value(row, "id" + p.Name);
+                    // An enum item is stored as its id in column id<Name> (or, where the table has no such column, <Name>).
+                    object id = Value(row, "id" + p.Name) ?? Value(row, p.Name);
                     if (id != null) p.SetValue(dto, new EnumItem { Id = id.ToString() }, null);
                 }
                 else if (IsReference(p))

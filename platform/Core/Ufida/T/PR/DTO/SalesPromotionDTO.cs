@@ -6,13 +6,20 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.PR.DTO
 {
-    /// <summary>促销单（PR_SalesPromotion）：只有调用方用到的成员</summary>
     [Serializable, Table("PR_SalesPromotion")]
     public class SalesPromotionDTO : Ufida.T.EAP.Domains.DTO
     {
-        public bool IsMemberIntegral { get; set; }
-        public bool IsMemberDiscount { get; set; }
         public bool IsOriginalPrice { get; set; }
+        public DateTime? CreatedTime { get; set; }
+        public decimal? UseQuantity { get; set; }
+        public EnumItem PromotionType { get; set; }
+        public EnumItem PromotionObject { get; set; }
+        public EnumItem VoucherState { get; set; }
+        public DateTime VoucherDate { get; set; }
+        public DateTime BeginDate { get; set; }
+        public DateTime EndDate { get; set; }
+        public string BeginTime { get; set; }
+        public string EndTime { get; set; }
         public bool IsMonday { get; set; }
         public bool IsTuesday { get; set; }
         public bool IsWednesday { get; set; }
@@ -20,64 +27,125 @@ namespace Ufida.T.PR.DTO
         public bool IsFriday { get; set; }
         public bool IsSaturday { get; set; }
         public bool IsSunday { get; set; }
-        public EnumItem PromotionType { get; set; }
-        public EnumItem PromotionObject { get; set; }
-        public EnumItem MeetCondition { get; set; }
+        public string Week { get; set; }
         public EnumItem CashBackWay { get; set; }
         public EnumItem DiscountWay { get; set; }
-        public string MemberType { get; set; }
-        public DateTime VoucherDate { get; set; }
-        public DateTime BeginDate { get; set; }
-        public DateTime EndDate { get; set; }
-        public string BeginTime { get; set; }
-        public string EndTime { get; set; }
-        public DateTime? CreatedTime { get; set; }
-        public DateTime? Updated { get; set; }
-        public decimal? UseQuantity { get; set; }
-        public decimal? OverallDiscountRate { get; set; }
+        public EnumItem MeetCondition { get; set; }
+        public EnumItem TrussCondition { get; set; }
+        public bool IsMeetCondition { get; set; }
+        public bool IsMemberDiscount { get; set; }
+        public bool IsMultipleGift { get; set; }
+        public bool IsUseIntegralAndCash { get; set; }
+        public bool IsUseStorage { get; set; }
+        public decimal? AboveDiscountEffect { get; set; }
         public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? OverallDiscountRate { get; set; }
         public decimal? GiftItem { get; set; }
+        public object IdmarketingOrgan { get; set; }
+        public MarketingOrganDTO MarketingOrgan { get; set; }
+        public string MemberType { get; set; }
+        public string PromotionDesc { get; set; }
+        public string PromotionDetails { get; set; }
+        public string PromotionTitle { get; set; }
         public List<SalesPromotionDetailDTO> Details { get; set; } = new List<SalesPromotionDetailDTO>();
-        public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; } = new List<SalesPromotionSubsDetailDTO>();
-        public List<SalesPromotionStoreDTO> Stores { get; set; } = new List<SalesPromotionStoreDTO>();
+        public List<SalesPromotionCustomerDTO> Customers { get; set; } = new List<SalesPromotionCustomerDTO>();
         public List<SalesPromotionMemberTypeDTO> MemberTypes { get; set; } = new List<SalesPromotionMemberTypeDTO>();
+        public List<SalesPromotionStoreDTO> Stores { get; set; } = new List<SalesPromotionStoreDTO>();
+        public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; } = new List<SalesPromotionSubsDetailDTO>();
+        public bool IsMemberIntegral { get; set; }
     }
 
-    /// <summary>促销单的存货（分类、品牌）行</summary>
+    [Serializable, Table("PR_SalesPromotion_b")]
+    public class SalesPromotionDetailDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdsalesPromotionDetailDTO { get; set; }
+        public object IdinventoryClass { get; set; }
+        public object Idunit { get; set; }
+        public object Idstore { get; set; }
+        public decimal? AdditionalPrice { get; set; }
+        public object IdsalesPromotionDTO { get; set; }
+        public object Idinventory { get; set; }
+        public InventoryDTO Inventory { get; set; }
+        public InventoryClassDTO InventoryClass { get; set; }
+        public string Inid { get; set; }
+        public EnumItem CorpBrand { get; set; }
+        public UnitDTO Unit { get; set; }
+        public string Batch { get; set; }
+        public DateTime? DueDate { get; set; }
+        public int? DueDays { get; set; }
+        public decimal? DueDaysRate { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? PieceMeet { get; set; }
+        public decimal? TrussQuantity { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountPrice { get; set; }
+        public decimal? DiscountRate { get; set; }
+        public decimal? GiftItem { get; set; }
+        public decimal? LimitedSaleQuantity { get; set; }
+        public decimal? DayLimitedSaleQuantity { get; set; }
+        public string PromotionDesc { get; set; }
+        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; } = new List<SalesPromotionMultDetailDTO>();
+    }
+
     [Serializable]
-    public class SalesPromotionLineDTO : Ufida.T.EAP.Domains.DTO
+    public class SalesPromotionParameterDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public InventoryDTO Inventory { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionCustomerDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdCustomer { get; set; }
+        public PartnerDTO Customer { get; set; }
+        public PartnerClassDTO CustomerClass { get; set; }
+        public DepartmentDTO Department { get; set; }
+        public DistrictDTO District { get; set; }
+        public PersonDTO Person { get; set; }
+        public DateTime? Createdtime { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionSubsDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdsalesPromotionDTO { get; set; }
         public object IdsalesPromotionDetailDTO { get; set; }
         public object Idinventory { get; set; }
         public object IdinventoryClass { get; set; }
         public object Idunit { get; set; }
-        public EnumItem CorpBrand { get; set; }
-        public decimal? AmountMeet { get; set; }
-        public decimal? QuantityMeet { get; set; }
-        public decimal? DiscountAmount { get; set; }
-        public decimal? DiscountRate { get; set; }
+        public object Idstore { get; set; }
         public decimal? AdditionalPrice { get; set; }
         public decimal? GiftItem { get; set; }
+        public InventoryDTO Inventory { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? PieceMeet { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountRate { get; set; }
+        public string PromotionDesc { get; set; }
     }
 
     [Serializable]
-    public class SalesPromotionDetailDTO : SalesPromotionLineDTO
+    public class SalesPromotionMultDetailDTO : Ufida.T.EAP.Domains.DTO
     {
-        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; } = new List<SalesPromotionMultDetailDTO>();
-    }
-
-    [Serializable]
-    public class SalesPromotionMultDetailDTO : SalesPromotionLineDTO { }
-
-    [Serializable]
-    public class SalesPromotionSubsDetailDTO : SalesPromotionLineDTO { }
-
-    [Serializable]
-    public class SalesPromotionStoreDTO : Ufida.T.EAP.Domains.DTO
-    {
-        public object IdsalesPromotionDTO { get; set; }
+        public object IdsalesPromotionDetailDTO { get; set; }
+        public object Idinventory { get; set; }
+        public object IdinventoryClass { get; set; }
+        public object Idunit { get; set; }
         public object Idstore { get; set; }
+        public decimal? AmountMeet { get; set; }
+        public decimal? QuantityMeet { get; set; }
+        public decimal? GiftItem { get; set; }
+        public object IdsalesPromotionDTO { get; set; }
+        public InventoryDTO Inventory { get; set; }
+        public InventoryClassDTO InventoryClass { get; set; }
+        public string Inid { get; set; }
+        public EnumItem CorpBrand { get; set; }
+        public decimal? AdditionalPrice { get; set; }
+        public decimal? DiscountAmount { get; set; }
+        public decimal? DiscountRate { get; set; }
     }
 
     [Serializable]
@@ -85,5 +153,18 @@ namespace Ufida.T.PR.DTO
     {
         public object IdsalesPromotionDTO { get; set; }
         public object IdmemberType { get; set; }
+        public MemberTypeDTO MemberType { get; set; }
+    }
+
+    [Serializable]
+    public class SalesPromotionStoreDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdsalesPromotionDTO { get; set; }
+        public object Idstore { get; set; }
+        public StoreDTO Store { get; set; }
+        public EnumItem StoreType { get; set; }
+        public DepartmentDTO Department { get; set; }
+        public DistrictDTO District { get; set; }
+        public DateTime? CreatedTime { get; set; }
     }
 }

@@ -4,6 +4,8 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.SCM.Base
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
+
     /// <summary>Adds a DTO's user-defined and free-item fields to a bar-code detail dictionary (each dynamic field under its name).</summary>
     public static class SCMBarCode
     {
@@ -25,6 +27,10 @@ namespace Ufida.T.SCM.Base
     public static class SCMUserDefineField
     {
         public static string GetUserDefineFields(string voucherName, string dtoName, string alias, string separator, UserDefineFieldsEnum kind, bool withFreeItem, bool withUserDefine) { return ""; }
+
+        public static string GetUserDefineFields(string voucherName, string dtoName, string alias, string separator) { return ""; }
+
+        public static string GetPartnerUserDefineFields(string alias, string separator) { return ""; }
 
         public static string GetInventoryUserDefineFields(string alias, string separator, bool withFreeItem, bool withUserDefine) { return ""; }
     }

@@ -12,6 +12,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
         public bool IsNeedWorkFlow { get; set; }
         public bool IsEnableWFEmail { get; set; }
         public bool IsNeedAudit { get; set; }
+        public bool IsAutoCreate { get; set; }
     }
 }
 
@@ -23,6 +24,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
     {
         VoucherTypeDTO FindByCode(string code);
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
+        System.Collections.IList FindList(string whereOql);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsNeedAudit(string code);

@@ -17,11 +17,23 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected UserInfo UserInfo { get { return TPContext.Current.User; } }
 
+        /// <summary>The business context of the call (the current user).</summary>
+        protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
+
         protected NewDTOPersister Persister { get { return new NewDTOPersister(); } }
+
+        /// <summary>A new DTO (status New) with the BE's defaults.</summary>
+        public virtual T GetInstance(object args)
+        {
+            DTO = new T { DTOStatus = DTOStatus.New };
+            OnSetDefaultValue();
+            return DTO;
+        }
 
         public virtual T Create(T dto)
         {
             DTO = dto;
+            OnCreating();
             Create();
             OnCreated();
             return dto;
@@ -30,6 +42,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual T Update(T dto)
         {
             DTO = dto;
+            OnUpdating();
             Update();
             OnUpdated();
             return dto;
@@ -38,7 +51,9 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual void Delete(T dto)
         {
             DTO = dto;
+            OnDeleting();
             Delete();
+            OnDeleted();
         }
 
         protected virtual void Create() { Persister.SaveMultilayer(DTO); }
@@ -50,13 +65,23 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         /// <summary>The checks before a save (a BE's Create/Update step calls it).</summary>
         protected virtual void Validate() { }
 
+        protected virtual void OnSetDefaultValue() { }
+
+        protected virtual void OnCreating() { }
+
         protected virtual void OnCreated() { }
+
+        protected virtual void OnUpdating() { }
 
         protected virtual void OnUpdated() { }
 
+        protected virtual void OnDeleting() { }
+
+        protected virtual void OnDeleted() { }
+
         public virtual T FindById(object id)
         {
-            return (T)Persister.SearchByID(new T(), id, new OqlCommand { StandardLevel = 2 });
+            return (T)Persister.SearchByID(new T(), id, new OqlCommand { StandardLevel = 2, IncludeAssociation = true, IncludeDetail = true, WithDetailData = true });
         }
 
         public virtual T FindByIdNoAuth(object id) { return FindById(id); }
@@ -68,12 +93,13 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual UFTable FindTable(string selectedFields, string whereOql)
         {
-            return Persister.SearchTable(new T(), new OqlCommand(selectedFields, whereOql));
+            return Persister.SearchTable(new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
 
+        /// <summary>The DTOs with the selected fields (property paths, "Member.{ID,Code}") where the OQL holds.</summary>
         public virtual IList FindList(string selectedFields, string whereOql)
         {
-            return Persister.Search(new T(), new OqlCommand(selectedFields, whereOql) { StandardLevel = 2 }).Cast<T>().ToList();
+            return Persister.Search(new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields, StandardLevel = 2 }).Cast<T>().ToList();
         }
 
         protected object FindValue(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
@@ -81,7 +107,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         /// <summary>Page currentPage (from 1) of the DTO's rows with the selected fields.</summary>
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {
-            return Persister.SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new T(), new OqlCommand(selectedFields, whereOql));
+            return Persister.SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
     }
 }

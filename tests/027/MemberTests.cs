@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.Interface;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.SM.MessageCenter.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+using Xunit;
+
+namespace Ufida.T.Tests.ME
+{
+    /// <summary>账套 acc1：会员类别 1 普通、2 银卡（积分），会员 1（普通，积分 120，累计消费 800）、2（银卡）；升级规则 1→2 积分满 100。</summary>
+    public class MemberTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-027-" + Guid.NewGuid().ToString("N"));
+
+        // platform services that other tests' classes answer are answered by the stand-in here
+        private static readonly Type[] StandIns = { typeof(IUserService), typeof(IVoucherTypeService), typeof(IVoucherMessageRule) };
+
+        public MemberTests()
+        {
+            foreach (Type t in StandIns) ServiceFactory.Register(t, ServiceStandIn.Create(t));
+            DBSessionFactory.UseDataFolder(root);
+            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
+            Sql("insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
+                "insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,totalamount,effectivedate,ts) values (1,'M1','王一','C1',1,'1636',800,date('now'),'t1'),(2,'M2','李二','C2',2,'1636',50,'2020-01-05','t1');" +
+                "insert into AA_DR_Member_Integral values (1,120,120,0),(2,10,10,0);" +
+                "insert into ME_MemberUpgradeSetting (id,code,idbeforeMemType,idafterMemType,upgradecondition,LowestTotalConsumAmount,LowestStorageAmount) values (1,'01',1,2,100,0,0)");
+        }
+
+        public void Dispose()
+        {
+            TPContext.Current.SetUser(null);
+            foreach (Type t in StandIns) ServiceFactory.Register(t, null);
+        }
+
+        private static object Sql(string sql) { DBSession db = DBSessionFactory.getDBSession(); db.executeNonQuery(sql); return null; }
+
+        private static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
+
+        [Fact]
+        public void J069_SettingsAreCreatedChangedAndAnySqlRuns()
+        {
+            IMemberUpgradeSetting settings = ServiceFactory.getService<IMemberUpgradeSetting>();
+            MemberUpgradeSettingDTO dto = new MemberUpgradeSettingDTO { Code = "02", IdbeforeMemType = 2, IdafterMemType = 1, DTOStatus = DTOStatus.New };
+            settings.UpdateList(new List<MemberUpgradeSettingDTO> { dto });
+            dto.IdafterMemType = 3;
+            dto.DTOStatus = DTOStatus.Modified;
+            settings.UpdateList(new List<MemberUpgradeSettingDTO> { dto });
+            Assert.Equal(3, Convert.ToInt32(Value("select idafterMemType from ME_MemberUpgradeSetting where code='02'")));
+            ServiceFactory.getService<IIntegralForGiftSetting>().executeNonQuery("update ME_MemberUpgradeSetting set upgradecondition=150 where code='01'");
+            Assert.Equal(150, Convert.ToInt32(Value("select upgradecondition from ME_MemberUpgradeSetting where code='01'")));
+        }
+
+        [Fact]
+        public void J069_PointsToCashSettingsTakeEachMemberTypeOnce()
+        {
+            var list = new List<IntegralSteadCashSettingDTO> { new IntegralSteadCashSettingDTO { IdmemberType = 1 }, new IntegralSteadCashSettingDTO { IdmemberType = 1 } };
+            Assert.Throws<BusinessException>(() => ServiceFactory.getService<IIntegralSteadCashSetting>().CheckMemberType(list));
+        }
+
+        [Fact]
+        public void J070_MembersReachingTheirRuleAreUpgraded()
+        {
+            IMemberUpgrade upgrade = ServiceFactory.getService<IMemberUpgrade>();
+            Assert.Equal(1, upgrade.FindMemberUpgrade("", false));
+            upgrade.MemberUpgrade();
+            Assert.Equal(2, Convert.ToInt32(Value("select idmembertype from AA_DR_Member where id=1")));
+            Assert.Equal("C1", Value("select newcardcode from AA_DR_MemberUpgradeRecord where idmember=1 and idoldmembertype=1 and idnewmembertype=2"));
+        }
+
+        [Fact]
+        public void J063_TopUpIsRefusedWithoutTheFunctionRight()
+        {
+            MemberStorageDTO dto = new MemberStorageDTO { ExternalCode = "POS-1", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13),
+                StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } };
+            Exception refused = Assert.Throws<Exception>(() => ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>()));
+            Assert.Equal("当前操作员没有会员储值单新增权限", refused.Message);
+            Assert.Null(Value("select id from ME_MemberStorage where externalcode='POS-1'"));
+            Assert.Equal("会员储值单参数异常", DBSessionFactory.getUserCtrlTranSession().findValue("select logtiming from ME_MemberStorage_Logs where details='当前操作员没有会员储值单新增权限'"));
+        }
+
+        [Fact]
+        public void J073_PosShiftGetsItsTopUpsBySettleStyle()
+        {
+            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核');" +
+                "insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','1203','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','1203','POS2','SH1');" +
+                "insert into ME_MemberStorage_MutiSettle (id,idMemberStorageDTO,idsettleStyle,storageamount) values (1,1,7,100),(2,2,7,50),(3,2,8,20),(4,3,7,999)");
+            string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
+            Assert.Equal(new[] { "7|150", "8|20" }, info.TrimEnd(',').Split(',').OrderBy(x => x));
+            Assert.Equal("", ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "", ""));
+        }
+
+        [Fact]
+        public void J065_AdjustingPointsChangesBalanceAndTotalAndKeepsADetail()
+        {
+            Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,memberstate,ts) values (3,'M3','赵三','C3','1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");
+            Assert.True(ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "3" }, new IntegralAdjustDTO { AdjustIntegral = -15, AdjustReason = "补录" }));
+            Assert.Equal("25|45", Value("select cast(balanceintegral as int)||'|'||cast(totalintegral as int) from AA_DR_Member where id=3"));
+            Assert.Equal(-15, Convert.ToInt32(Value("select integral from AA_DR_MemberIntegralDetails where idmember=3 and integralchangereason='补录'")));
+            Sql("insert into AA_DR_MemberNew (id,code,cardcode,memberstate,ts) values (4,'M4','C4','1637','t1')");
+            Exception disabled = Assert.Throws<Exception>(() => ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "4" }, new IntegralAdjustDTO { AdjustIntegral = 5 }));
+            Assert.Contains("没有启用", string.Concat(disabled.Data.Values.Cast<object>()));
+        }
+
+        [Fact]
+        public void J072_UpgradeWarningReportListsMembersNearTheirRule()
+        {
+            ReportQueryContext query = new ReportQueryContext
+            {
+                ReportName = "ME_MemberUpgradeWarningRpt",
+                SqlResult = new ReportSqlResult
+                {
+                    SelectSql = "MemberDTO.code AS Member_Code, NewMemberType.name AS NewMemberType_Name",
+                    JoinSql = " FROM AA_DR_Member MemberDTO JOIN ME_MemberUpgradeSetting MemberUpgradeSettingDTO ON MemberUpgradeSettingDTO.idbeforeMemType=MemberDTO.idmembertype" +
+                        " AND MemberDTO.balanceintegral>=MemberUpgradeSettingDTO.upgradecondition JOIN AA_DR_MemberType NewMemberType ON NewMemberType.id=MemberUpgradeSettingDTO.idafterMemType",
+                    WhereSql = "where 1=1",
+                    OrderBySql = " ORDER BY MemberDTO.code"
+                }
+            };
+            ReportQueryResult result = ReportEngine.Execute(query);
+            Assert.Equal(1, result.Data.Rows.Count);
+            Assert.Equal("M1", result.Data.Rows[0]["Member_Code"]);
+            query.ReportName = "ME_NoSuchRpt";
+            Assert.Throws<BusinessException>(() => ReportEngine.Execute(query));
+        }
+
+        [Fact]
+        public void J076_PointsPrecisionFollowsTheAccountOption()
+        {
+            IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
+            Assert.Equal(0, integral.GetIntegralPrecision());
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_accInformation (name,value) values ('MEIntegralKeepDecimal','1'),('MEIntegralKeepDecimalPrecision','2')");
+            Assert.Equal(2, integral.GetIntegralPrecision());
+        }
+
+        [Fact]
+        public void J076_APurchaseEarnsPointsByItemThenNewThenGeneralRule()
+        {
+            var type = new Ufida.T.AA.DR.DTO.MemberTypeDTO { GeneralAmount = 10, GeneraIIntegral = 1, NewproAmount = 5, NewproIntegral = 2, IntegralType = new EnumItem { Id = "1607" },
+                IntegralDetails = new List<Ufida.T.AA.DR.DTO.IntegralDTO> { new Ufida.T.AA.DR.DTO.IntegralDTO { Idinventory = 9, Amount = 2, Integral = 1 } } };
+            IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
+            Assert.Equal(50m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 9, IsNew = true }, 100));
+            Assert.Equal(40m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 8, IsNew = true }, 100));
+            Assert.Equal(10m, integral.CalculatePerDetailIntegral(type, new Ufida.T.AA.DTO.InventoryDTO { ID = 8 }, 100));
+        }
+
+        [Fact]
+        public void J077_BoardListsThisMonthsNewMembers()
+        {
+            var entity = ServiceFactory.getService<IMemberMB>().MonthNewMemberList();
+            var rows = (List<List<object>>)entity.Data;
+            Assert.Single(rows);
+            Assert.Equal("C1", rows[0][0]);
+            Assert.Equal("普通", rows[0][2]);
+        }
+    }
+}
