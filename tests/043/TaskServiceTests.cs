@@ -6,8 +6,10 @@ using System.Threading;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.Scheduling;
 using Ufida.T.SM.Interface;
+using Ufida.T.Tests.ME;
 using Ufida.T.Tests.Rest;
 using TaskSvc = Ufida.T.Tool.TaskService.TaskService;
 using Xunit;
@@ -23,6 +25,12 @@ namespace Ufida.T.Tests.TaskHost
     public class FailingUnit : SchedulingUnit
     {
         public override void run() { throw new InvalidOperationException("unit failed"); }
+    }
+
+    public class ResetCalls : IDTODataService
+    {
+        public string Called;
+        public void ResetCache(string DsName, string TableName, string ResetParamCache, string ResetMetaDataCache) { Called = DsName + " " + TableName; }
     }
 
     /// <summary>J153, J154: the task service (043) and its host; the host:port form of the registry.</summary>
@@ -131,6 +139,50 @@ namespace Ufida.T.Tests.TaskHost
             RunShipped("费用分摊方案");
             // the plan reaches the stored procedure, which needs SQL Server: the run is recorded as failed
             Assert.Equal("失败", db.findValue("select RunningResult from CPM_ExpenseApportionePlanRunResult where idPlan=1"));
+        }
+
+        /// <summary>Runs a member unit for account 1 (acc1) on 027's test members.</summary>
+        private static void RunMember(string name, string sql)
+        {
+            using (new MemberTests())
+            {
+                ServiceFactory.Register(typeof(IEnumService), new EnumService()); // the account's eap_enum, not another test's
+                DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(1,'demo','acc1',1)");
+                DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账');" + sql);
+                RunShipped(name);
+                ServiceFactory.Register(typeof(IEnumService), null);
+            }
+        }
+
+        private static object Acc1(string sql) { return DBSessionFactory.getDBSession("acc1").findValue(sql); }
+
+        [Fact]
+        public void J071_the_upgrade_resets_the_web_apps_member_cache()
+        {
+            int webPort = ServerConstants.WebPort;
+            ServerConstants.WebPort = RestCallerTests.FreePort();
+            RestCallerTests.Serve(ServerConstants.WebPort);
+            ResetCalls reset = new ResetCalls();
+            ServiceFactory.Register(typeof(IDTODataService), reset);
+            // the upgrade itself is the stored procedure ME_SP_MemberAtuoUpgrade, which SQLite has not: no member changes
+            try { RunMember("会员自动升级服务", ""); }
+            finally { ServiceFactory.Register(typeof(IDTODataService), null); ServerConstants.WebPort = webPort; }
+            Assert.Equal("acc1 AA_DR_Member", reset.Called);
+        }
+
+        [Fact]
+        public void J074_audited_top_ups_are_posted()
+        {
+            RunMember("会员储值单记账服务", "insert into ME_MemberStorage (id,code,voucherdate,idmember,storageamount,poststate,voucherstate,ts) values (1,'ME26-001','2026-12-01',1,500,'1203','189','t');" +
+                "insert into ME_MemberStorageDetail_b values (1,1,1,500,50,'t')");
+            Assert.Equal("1201", Acc1("select poststate from ME_MemberStorage where id=1"));
+        }
+
+        [Fact]
+        public void J075_the_cloud_pull_moves_the_last_sync_time()
+        {
+            RunMember("批量拉取会员储值单调度", "insert into eap_accInformation(name,value) values('MemberStorageLastSyncTime','2026-01-01 00:00:00')");
+            Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), (string)Acc1("select value from eap_accInformation where name='MemberStorageLastSyncTime'"));
         }
 
         [Fact]
