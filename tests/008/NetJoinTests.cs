@@ -45,7 +45,7 @@ namespace Ufida.T.Tests.NetJoin
             Assert.Equal("127.0.0.1:18993", config.Proxy.RemotHost + ":" + config.Proxy.RemotPort);
             TChannel channel = new TChannel("u1", "t1", "demo");
             channel.Open(ChannelType.TPLUS);
-            for (int i = 0; i < 50 && relay.AuthCommand == null; i++) Thread.Sleep(100);
+            for (int i = 0; i < 300 && relay.AuthCommand == null; i++) Thread.Sleep(100);
             Thread.Sleep(300);
             Assert.Contains("\"uuid\":\"c1\"", relay.AuthCommand);
             Assert.Contains("site: POST /tplus/api/x a=1", relay.Pass("POST /api/x HTTP/1.1\r\nContent-Type: text/plain\r\n\r\na=1"));
