@@ -12,7 +12,7 @@ namespace Ufida.T.WA.DTO
     /// InitialWageHeadDTO.
     /// </summary>
     [Serializable]
-    public class InitialWageDTO : DTO
+    public class InitialWageDTO : Ufida.T.EAP.Domains.DTO
     {
         private DateTime createdTime;
         private string period;

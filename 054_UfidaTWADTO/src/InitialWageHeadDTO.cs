@@ -10,7 +10,7 @@ namespace Ufida.T.WA.DTO
     /// rows and flags whether the period was carried forward in or out.
     /// </summary>
     [Serializable]
-    public class InitialWageHeadDTO : DTO
+    public class InitialWageHeadDTO : Ufida.T.EAP.Domains.DTO
     {
         public string Reviser
         {

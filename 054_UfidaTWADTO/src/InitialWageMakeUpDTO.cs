@@ -11,7 +11,7 @@ namespace Ufida.T.WA.DTO
     /// carries a current wages period and a new one.
     /// </summary>
     [Serializable]
-    public class InitialWageMakeUpDTO : DTO
+    public class InitialWageMakeUpDTO : Ufida.T.EAP.Domains.DTO
     {
         private DateTime createdTime;
         /// <summary>

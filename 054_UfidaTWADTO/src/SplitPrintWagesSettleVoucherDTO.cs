@@ -12,7 +12,7 @@ namespace Ufida.T.WA.DTO
     /// 按核算项目拆分发放的工资结算单
     /// </summary>
     [Serializable]
-    public class SplitPrintWagesSettleVoucherDTO : DTO
+    public class SplitPrintWagesSettleVoucherDTO : Ufida.T.EAP.Domains.DTO
     {
         #region 字段
         private DateTime voucherDate;    //单据日期

@@ -10,7 +10,7 @@ namespace Ufida.T.WA.DTO
     /// 个人所得税扣除税率表
     /// </summary>
     [Serializable]
-    public class TaxRateDTO : DTO
+    public class TaxRateDTO : Ufida.T.EAP.Domains.DTO
     {
         #region 字段
 

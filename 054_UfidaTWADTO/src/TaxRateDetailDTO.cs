@@ -7,7 +7,7 @@ namespace Ufida.T.WA.DTO
     /// 个人所得税扣除税率表明细项
     /// </summary>
     [Serializable]
-    public class TaxRateDetailDTO : DTO
+    public class TaxRateDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         #region 字段
 

@@ -18,11 +18,37 @@ namespace Ufida.T.PBC.DTO
         public int WagesYear { get; set; }
         public int WagesMonth { get; set; }
         public bool IsReCaculate { get; set; }
+
+        [NonSerialized] private Ufida.T.EAP.Domains.DTO target;
+        public PieceWageSettleDTO() { }
+        /// <summary>把表头基类字段抄到 target 上；Clone() 交回 target。</summary>
+        public PieceWageSettleDTO(PieceWageSettleDTO source, PieceWageSettleDTO target)
+        {
+            this.target = CopyBase(source, target);
+            target.VoucherTypeCode = source.VoucherTypeCode; target.VoucherDate = source.VoucherDate; target.DataSource = source.DataSource;
+            target.VoucherState = source.VoucherState; target.IsGiveOut = source.IsGiveOut; target.PieceType = source.PieceType;
+            target.WagesPeriodNew = source.WagesPeriodNew; target.WagesYear = source.WagesYear; target.WagesMonth = source.WagesMonth; target.IsReCaculate = source.IsReCaculate;
+        }
+        public override object Clone() { return target ?? base.Clone(); }
+
+        internal static Ufida.T.EAP.Domains.DTO CopyBase(Ufida.T.EAP.Domains.DTO source, Ufida.T.EAP.Domains.DTO target)
+        {
+            target.RecordChange = false;
+            target.ID = source.ID; target.Name = source.Name; target.Code = source.Code; target.Ts = source.Ts;
+            target.Updated = source.Updated; target.UpdatedBy = source.UpdatedBy; target.DTOStatus = source.DTOStatus;
+            target.RecordChange = source.RecordChange;
+            return target;
+        }
     }
 
     /// <summary>计件工资结算单明细。</summary>
     [Serializable]
     public class PieceWageSettleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        [NonSerialized] private Ufida.T.EAP.Domains.DTO target;
+        public PieceWageSettleDetailDTO() { }
+        /// <summary>把明细基类字段抄到 target 上；Clone() 交回 target。</summary>
+        public PieceWageSettleDetailDTO(PieceWageSettleDetailDTO source, PieceWageSettleDetailDTO target) { this.target = PieceWageSettleDTO.CopyBase(source, target); }
+        public override object Clone() { return target ?? base.Clone(); }
     }
 }

@@ -13,6 +13,8 @@ namespace Ufida.T.SCM.Base
 
         public static EnumItem GetEnumValue(string id) { return ServiceFactory.getService<IEnumService>().getEnumItem(id); }
 
+        public static EnumItem GetEnumValue(string enumType, string code) { return ServiceFactory.getService<IEnumService>().getEnumValue(enumType, code); }
+
         public static class DivideStatus { public static readonly EnumItem UnDivided = Item("UnDivided"); }
 
         public static class LogisticsStatus { public static readonly EnumItem Marked = Item("Marked"); }

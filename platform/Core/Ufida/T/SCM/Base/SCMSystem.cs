@@ -13,6 +13,26 @@ namespace Ufida.T.SCM.Base
         public static bool DemoOver = true;
 
         public static bool CheckIsDemoOverForTransportDistribution() { return DemoOver; }
+
+        /// <summary>当前营销机构：这里没有设机构（null）。</summary>
+        public static Ufida.T.AA.DTO.MarketingOrganDTO GetCurrentMarketingOrgan() { return null; }
+
+        /// <summary>制单人：当前用户。</summary>
+        public static Ufida.T.EAP.Domains.DTO GetDocumentMaker()
+        {
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
+            return new Ufida.T.EAP.Domains.DTO { ID = user.ID, Name = user.Name ?? user.UserName };
+        }
+    }
+
+    public static class SCMDate
+    {
+        /// <summary>登录日期（没有时取今天）。</summary>
+        public static System.DateTime GetLoginDate()
+        {
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
+            return user == null || user.LoginDate == default(System.DateTime) ? System.DateTime.Today : user.LoginDate;
+        }
     }
 
     /// <summary>Stand-in: function rights of the current user; none is granted here (refused).</summary>

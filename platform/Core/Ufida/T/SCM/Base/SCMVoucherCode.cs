@@ -15,6 +15,11 @@ namespace Ufida.T.SCM.Base
             if (string.IsNullOrEmpty(dto.Code)) dto.Code = ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, dto);
         }
 
+        public static string GetVoucherCodeByDTO(string voucherTypeCode, DTO dto)
+        {
+            return ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, dto);
+        }
+
         public static void SetVoucherCodeForUpdate(string voucherTypeCode, DTO dto)
         {
             ServiceFactory.getService<IVoucherTypeService>().DoCodeConcurrent(voucherTypeCode, dto);

@@ -1,0 +1,8 @@
+-- 询价、报价、中标（060）
+CREATE TABLE IF NOT EXISTS XT_QueryPrice (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, VoucherState TEXT, ExecuteState TEXT, QueryPriceStyle TEXT, CanPartQuotePrice INTEGER, OrigCeilingAmount NUMERIC, OrigTotalAmount NUMERIC, OrigTotalTaxAmount NUMERIC, Maker TEXT, Auditor TEXT);
+CREATE TABLE IF NOT EXISTS XT_QueryPrice_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, idQueryPriceDTO INTEGER, Quantity NUMERIC, OrigCeilingPrice NUMERIC, OrigDiscountAmount NUMERIC, OrigTaxAmount NUMERIC);
+CREATE TABLE IF NOT EXISTS XT_QueryPrice_Vendor (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, idQueryPriceDTO INTEGER, idPartner INTEGER, HasQuotation INTEGER, IsWinBid INTEGER);
+CREATE TABLE IF NOT EXISTS XT_Quotation (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, VoucherState TEXT, ExecuteState TEXT, OrigTotalAmount NUMERIC, OrigTotalTaxAmount NUMERIC, BidWinningOrigTotalAmount NUMERIC, BidWinningOrigTotalTaxAmount NUMERIC, Maker TEXT);
+CREATE TABLE IF NOT EXISTS XT_Quotation_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, idQuotationDTO INTEGER, Quantity NUMERIC, OrigDiscountAmount NUMERIC, OrigTaxAmount NUMERIC, BidWinningOrigDiscountAmount NUMERIC, BidWinningOrigTaxAmount NUMERIC);
+CREATE TABLE IF NOT EXISTS XT_BidWinningOrder (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, VoucherState TEXT, ExecuteState TEXT, OrigTotalAmount NUMERIC, OrigTotalTaxAmount NUMERIC, Maker TEXT);
+CREATE TABLE IF NOT EXISTS XT_BidWinningOrder_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, idBidWinningOrderDTO INTEGER, idPartner INTEGER, Quantity NUMERIC, OrigDiscountAmount NUMERIC, OrigTaxAmount NUMERIC);
