@@ -14,6 +14,7 @@ namespace Ufida.T.AA.DTO
         public EnumItem TaxRate { get; set; }
         public string Contact { get; set; }
         public bool Disabled { get; set; }
+        public object Iddistrict { get; set; }
         public string MobilePhone { get; set; }
         public int? SaleCreditDays { get; set; }
         public DateTime SaleStartDate { get; set; }

@@ -45,6 +45,10 @@ namespace Ufida.T.PBC.DTO
     [Serializable]
     public class PieceWageSettleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
+        public object IdPieceWageSettleDTO { get; set; }
+        public EnumItem PriceWageType { get; set; }
+        public EnumItem PieceWorkRoleType { get; set; }
         [NonSerialized] private Ufida.T.EAP.Domains.DTO target;
         public PieceWageSettleDetailDTO() { }
         /// <summary>把明细基类字段抄到 target 上；Clone() 交回 target。</summary>

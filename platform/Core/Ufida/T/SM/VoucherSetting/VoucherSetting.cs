@@ -20,9 +20,16 @@ namespace Ufida.T.SM.VoucherSetting.Interface
 {
     using Ufida.T.SM.VoucherSetting.DTO;
 
+    /// <summary>单据编号用到的动态字段名。</summary>
+    public static class ConstString
+    {
+        public const string ChangedVoucherField = "ChangedVoucherField";
+    }
+
     public interface IVoucherTypeService
     {
         VoucherTypeDTO FindByCode(string code);
+        VoucherTypeDTO FindById(object id);
         string GetNewAutoCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         System.Collections.IList FindList(string whereOql);
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
