@@ -64,30 +64,37 @@ namespace NetJoinRelay
 
         private void ServeTunnel()
         {
-            byte[] buffer = new byte[65536];
             while (true)
             {
                 TcpClient client;
                 try { client = tunnel.AcceptTcpClient(); } catch (Exception) { return; }
-                NetworkStream stream = client.GetStream();
-                try
-                {
-                    int n;
-                    while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
-                    {
-                        string text = Encoding.UTF8.GetString(buffer, 0, n);
-                        if (text.StartsWith("0001{"))
-                        {
-                            AuthCommand = text;
-                            Write(stream, Frame("AUTH_OK"));
-                            channel = stream;
-                        }
-                        else if (text == Encoding.UTF8.GetString(Frame("PING"))) Write(stream, Frame("PONG"));
-                        else replies.Add(Copy(buffer, 0, n));
-                    }
-                }
-                catch (IOException) { }
+                new Thread(() => ServeChannel(client)) { IsBackground = true }.Start();
             }
+        }
+
+        /// <summary>One channel's connection (each channel on its own thread, so a stale one holds up no other).</summary>
+        private void ServeChannel(TcpClient client)
+        {
+            byte[] buffer = new byte[65536];
+            NetworkStream stream = client.GetStream();
+            try
+            {
+                int n;
+                while ((n = stream.Read(buffer, 0, buffer.Length)) > 0)
+                {
+                    string text = Encoding.UTF8.GetString(buffer, 0, n);
+                    if (text.StartsWith("0001{"))
+                    {
+                        AuthCommand = text;
+                        Write(stream, Frame("AUTH_OK"));
+                        channel = stream;
+                    }
+                    else if (text == Encoding.UTF8.GetString(Frame("PING"))) Write(stream, Frame("PONG"));
+                    else replies.Add(Copy(buffer, 0, n));
+                }
+            }
+            catch (IOException) { }
+            catch (ObjectDisposedException) { }
         }
 
         /// <summary>Passes a raw HTTP request through the channel and returns the raw response it sends back.</summary>
