@@ -36,7 +36,7 @@ namespace Ufida.T.Tool.Sync
             // because the sync step maps those captions to it.
             checkedListBox1.Items.Add("公共数据",false);
             checkedListBox1.Items.Add("基础档案-部门", false);
-            checkedListBox1.Items.Add("基础档案 - 人员",false);
+            checkedListBox1.Items.Add("基础档案-人员",false);
             checkedListBox1.Items.Add("仓库", false);
             checkedListBox1.Items.Add("账号", false);
             checkedListBox1.Items.Add("结算方式", false);

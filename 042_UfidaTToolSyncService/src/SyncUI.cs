@@ -320,7 +320,7 @@ where optiontype = 1  and idEnablePeriod is not null and  ( Name='Ledger'  or Na
         public PeriodDTO GetPeriodInfo(int year,int month)
         {
             PeriodDTO pd = new PeriodDTO();
-            periodService.GetPeriodInfo(year, month, ref pd);
+            periodService.GetPeriodInfo(year, month, out pd);
             return pd;
         }
 

@@ -81,6 +81,7 @@ namespace Ufida.T.Tests.WF
         void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }
         System.Collections.IList IVoucherTypeService.FindList(string whereOql) { return new List<VoucherTypeDTO> { FindByCode(Biz) }; }
         VoucherTypeDTO IVoucherTypeService.GetCodeRule(string code) { return null; }
+        int IVoucherTypeService.GetOrdinalNumberLength(string code) { return 0; }
         void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
         Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }

@@ -42,6 +42,8 @@ namespace Ufida.T.Tests.RE
             public int GetPeriodInfo(DateTime date, ref PeriodDTO period) { period = GetPeriodInfo(date); return date.Year > 2026 ? 1 : 0; }
             public void GetPeriodInfo(int year, int month, out PeriodDTO period) { period = GetPeriodInfo(new DateTime(year, month, 1)); }
             public PeriodDTO GetFirstPeriodInfo(int year) { return GetPeriodInfo(new DateTime(year, 1, 1)); }
+            public System.Collections.Generic.IList<PeriodDTO> GetPeriodInfoList(int year) { return null; }
+            public int GetEnablePeriod(int year) { return 1; }
             public DateTime GetYearMaxDate(int year) { return new DateTime(year, 12, 31); }
             public PeriodDTO GetFirstNoTerminalProcessedPeriod() { return null; }
             public PeriodDTO GetLatestTerminalProcessedPeriod() { return null; }

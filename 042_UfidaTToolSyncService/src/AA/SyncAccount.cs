@@ -233,6 +233,24 @@ namespace Ufida.T.Tool.Sync.Service.AA
             return dto;
         }
 
+        /// <summary>
+        /// 目的账套本年已有同编码科目时取它(Unchanged)，否则为待新建的源科目(New)
+        /// </summary>
+        public AccountDTO SetDTO(AccountDTO acDto)
+        {
+            AccountDTO dto = (AccountDTO)acDto.Clone();
+            dto.Status = DTOStatus.New;
+            foreach (AccountDTO tDto in service.FindList("*", "accountingyear = " + ContextManager.userInfo.AccountantYear) ?? new ArrayList())
+            {
+                if (tDto.Code == acDto.Code)
+                {
+                    dto = (AccountDTO)tDto.Clone();
+                    dto.Status = DTOStatus.Unchanged;
+                }
+            }
+            return dto;
+        }
+
         private void WriteErrLog(AccountDTO dto, string errmsg)
         {
             // Both this instance's counters and the shared counters in Logs are increased, and

@@ -8,6 +8,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     using Ufida.T.EAP.Domains;
     using Ufida.T.EAP.Core;
     using Ufida.T.EAP.Aop;
+    using ContextManager = Ufida.T.Tool.Sync.ContextManager;
     using Ufida.T.EAP.Interface;
     using Ufida.T.AA.Interface;
     using Ufida.T.AA.DTO;
@@ -99,7 +100,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
             StructRemoteServicePara para_1 = new StructRemoteServicePara();
             para_1.Key = "BankEnum";
-            para_1.Caption = "基础档案--开户银行";
+            para_1.Caption = "账号";
             para_1.typeOfInterface = typeof(Ufida.T.EAP.Interface.IEnumService);
             para_1.methodName = "GetEnumItems";
             para_1.methodArgs = new object[] { "103", 0 };
@@ -107,7 +108,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
             StructRemoteServicePara para_2 = new StructRemoteServicePara();
             para_2.Key = "BankAccount";
-            para_2.Caption = "基础档案--账号";
+            para_2.Caption = "账号";
             para_2.typeOfInterface = typeof(Ufida.T.AA.Interface.IBankAccountService);
             para_2.methodName = "FindList";
             // Only accounts for marketing organ '1', or for no organ, are downloaded.

@@ -8,6 +8,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     using Ufida.T.EAP.Domains;
     using Ufida.T.EAP.Core;
     using Ufida.T.EAP.Aop;
+    using ContextManager = Ufida.T.Tool.Sync.ContextManager;
     using Ufida.T.AA.Interface;
     using Ufida.T.AA.DTO;
     using Ufida.T.SM.Interface;

@@ -92,13 +92,13 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 {
                     // Only a record that is missing from the target is created; a record that
                     // already exists is returned as found.
-                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
                         targetDTO = Sync(targetDTO);
                     }
                     if (targetDTO != null)
                     {
-                        targetDTO.Status = DTOStatus.UNCHANGED;
+                        targetDTO.Status = DTOStatus.Unchanged;
 
                         ///判断是否是末级
                         if (!dto.IsEndNode && targetDTO.IsEndNode)
@@ -141,14 +141,14 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 if (targetDTO != null)
                 {
-                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
                         // The result of Sync is dropped here, so a failed create still returns
                         // targetDTO. Callers only see a null when SetDTO returned null.
                         Sync(targetDTO);
                     }
 
-                    targetDTO.Status = DTOStatus.UNCHANGED;
+                    targetDTO.Status = DTOStatus.Unchanged;
                 }
             }
             return targetDTO;
@@ -229,7 +229,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
                     // SetDTO returns null for skipped or failed records; Sync() passes over them
                     // without writing any log of its own.
-                    if (targetDTO != null && targetDTO.Status == DTOStatus.NEW)
+                    if (targetDTO != null && targetDTO.Status == DTOStatus.New)
                     {
                         Sync(targetDTO);
                     }
@@ -372,7 +372,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     dto.IdmarketingOrgan = "1";
                 }
 
-                dto.Status = Ufida.T.EAP.Domains.DTOStatus.NEW;
+                dto.Status = Ufida.T.EAP.Domains.DTOStatus.New;
                 dto.Disabled = false;
             }
             else

@@ -79,7 +79,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 dto.Code = settingcode;
                 dto.Name = settingname;
                 dto.SetFieldValue("inid", string.Empty);
-                dto.Status = Ufida.T.EAP.Domains.DTOStatus.NEW;
+                dto.Status = Ufida.T.EAP.Domains.DTOStatus.New;
                 // The parent is resolved before the child so that Idparent can be set to the
                 // parent's target ID.
                 if (dto.Parent != null)
@@ -137,12 +137,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 if (targetDTO != null)
                 {
-                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
                         Sync(targetDTO);
                     }
 
-                    targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.UNCHANGED;
+                    targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.Unchanged;
                 }
             }
             return targetDTO;
@@ -170,12 +170,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             
 
 
-            if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+            if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
             {
                 Sync(targetDTO);
             }
 
-            targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.UNCHANGED;
+            targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.Unchanged;
             
             return targetDTO;
         }
@@ -194,7 +194,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 foreach (DistrictDTO dto in sourcealllist)
                 {
                     DistrictDTO targetDTO = SetDTO(dto);
-                    if (targetDTO != null && targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                    if (targetDTO != null && targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
                         Sync(targetDTO);
                     }

@@ -67,12 +67,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             DocumentsUsageDTO targetDTO = SetDTO(dto);
             {
 
-                if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                 {
                     Sync(targetDTO);
                 }
 
-                targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.UNCHANGED;
+                targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.Unchanged;
             }
             return targetDTO;
         }
@@ -168,7 +168,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     DocumentsUsageDTO targetDTO = SetDTO(dto);
                     // SetDTO always returns a record, so no null check is needed before reading
                     // Status.
-                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.NEW)
+                    if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
                         Sync(targetDTO);
                     }
@@ -225,7 +225,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 dto.Code = settingcode;
                 dto.Name = settingname;
-                dto.Status = Ufida.T.EAP.Domains.DTOStatus.NEW;
+                dto.Status = Ufida.T.EAP.Domains.DTOStatus.New;
             }
             else
             {

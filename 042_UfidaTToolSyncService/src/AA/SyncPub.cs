@@ -32,7 +32,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             pars.Key = "IAuxiliaryAcconting";
             pars.typeOfInterface = typeof(Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting);
             pars.methodName = "GetAuxiliaryAccounts";
-            pars.Caption = "启用辅助项";
+            pars.Caption = "公共数据";
             // GetAuxiliaryAccounts is called with no arguments.
             pars.methodArgs = new object[0];
             this.syncManager = manager;

@@ -82,7 +82,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     // The download key is the list name, and Sync reads it back with the same
                     // "UserDefineArticle" prefix, so both must stay the same.
                     keyPara.Key = "UserDefineArticle" + dictdto.Name;
-                    keyPara.Caption = "自定义档案" + dictdto.Code;
+                    keyPara.Caption = "自定义档案";
                     keyPara.typeOfInterface = typeof(IUserDefineArticleService);
                     keyPara.methodName = "SearchPage";
                     keyPara.methodArgs = new object[] { dictdto.Name, "1=1", string.Empty };
@@ -105,7 +105,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                                 DTO class_dto = dto.GetFieldValue("class") as DTO;
                                 StructRemoteServicePara keyPara2 = new StructRemoteServicePara();
                                 keyPara2.Key = "UserDefineArticle" + class_dto.AliName;
-                                keyPara2.Caption = "自定义档案" + class_dto.Code;
+                                keyPara2.Caption = "自定义档案";
                                 keyPara2.typeOfInterface = typeof(IUserDefineArticleService);
                                 keyPara2.methodName = "SearchPage";
                                 keyPara2.methodArgs = new object[] { class_dto.AliName, "1=1", string.Empty };

@@ -433,7 +433,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
                 // 3. Anything else makes the split or Convert.ToInt32 throw.
                 yearstr = dr.SDPeriod.Split(new char[] { '.' })[0];
                 PeriodDTO pdto = new PeriodDTO();
-                periodService.GetPeriodInfo(Convert.ToInt32(yearstr), Convert.ToInt32(dr.SDPeriod.Split(new char[] { '.' })[1]), ref pdto);
+                periodService.GetPeriodInfo(Convert.ToInt32(yearstr), Convert.ToInt32(dr.SDPeriod.Split(new char[] { '.' })[1]), out pdto);
                 // When the period is not found in the target, no period filter is applied.
                 if (null != pdto)
                 {
@@ -663,7 +663,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
             PeriodDTO tgpDto = new PeriodDTO();
             // When the source year and period have no target period, the voucher keeps its source
             // period.
-            periodService.GetPeriodInfo(dto.Period.CurrentYear, dto.Period.CurrentPeriod, ref tgpDto);
+            periodService.GetPeriodInfo(dto.Period.CurrentYear, dto.Period.CurrentPeriod, out tgpDto);
             if (null != tgpDto)
             {
                 dto.Period = tgpDto;
@@ -1123,7 +1123,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
             {
                 yearstr = dr.SDPeriod.Split(new char[] { '.' })[0];
                 PeriodDTO pdto = new PeriodDTO();
-                periodService.GetPeriodInfo(Convert.ToInt32(yearstr), Convert.ToInt32(dr.SDPeriod.Split(new char[] { '.' })[1]), ref pdto);
+                periodService.GetPeriodInfo(Convert.ToInt32(yearstr), Convert.ToInt32(dr.SDPeriod.Split(new char[] { '.' })[1]), out pdto);
                 if (null != pdto)
                 {
                     if (strWhere.ToString() == string.Empty)

@@ -7,6 +7,10 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class PersonDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }
+        public bool Disabled { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
         public EnumItem Position { get; set; }
         public object Iddepartment { get; set; }
         public string MobilePhoneNo { get; set; }
@@ -21,5 +25,6 @@ namespace Ufida.T.AA.Interface
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
         Ufida.T.EAP.Data.UFTable FindTable(string where);
         System.Collections.IList FindList(string selectedFields, string whereOql);
+        void Create(Ufida.T.AA.DTO.PersonDTO dto);
     }
 }

@@ -9,8 +9,13 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }
+        public object Idcurrency { get; set; }
+        public object Iddepartment { get; set; }
+        public object IdmarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
         public EnumItem BankNoType { get; set; }
-        public Ufida.T.EAP.Domains.DTO Currency { get; set; }
+        public CurrencyDTO Currency { get; set; }
         public bool Disabled { get; set; }
     }
 }

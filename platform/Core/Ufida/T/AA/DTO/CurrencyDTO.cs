@@ -6,6 +6,9 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class CurrencyDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
+        public System.Collections.Generic.List<Ufida.T.AA.DTO.ExChangeRateDTO> ExChangeRateDTOs { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem ExChangeRateType { get; set; }
         public bool IsNative { get; set; }
     }
 }

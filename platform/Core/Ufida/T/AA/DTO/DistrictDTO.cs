@@ -6,6 +6,9 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class DistrictDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
+        public object Idparent { get; set; }
+        public DistrictDTO Parent { get; set; }
     }
 
     /// <summary>账户类型（枚举项 id）</summary>

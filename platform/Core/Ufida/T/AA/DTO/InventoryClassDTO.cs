@@ -9,6 +9,9 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryClassDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
+        public bool IsEndNode { get; set; }
+        public InventoryClassDTO Parent { get; set; }
         public int Depth { get; set; }
         public string InId { get; set; }
         public object Idparent { get; set; }

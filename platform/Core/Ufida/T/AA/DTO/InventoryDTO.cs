@@ -9,6 +9,23 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.EAP.Domains.DTO BarCodeSolution { get; set; }
+        public bool Disabled { get; set; }
+        public object IdBarCodeSolution { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public object IdUnitByManufacture { get; set; }
+        public object IdUnitByPurchase { get; set; }
+        public object IdUnitByStock { get; set; }
+        public object IdinvLocation { get; set; }
+        public object Idpartner { get; set; }
+        public object Idwarehouse { get; set; }
+        public Ufida.T.AA.DTO.InvLocationDTO InvLocation { get; set; }
+        public Ufida.T.AA.DTO.UnitDTO Unit { get; set; }
+        public Ufida.T.AA.DTO.UnitDTO UnitByManufacture { get; set; }
+        public Ufida.T.AA.DTO.UnitDTO UnitByPurchase { get; set; }
+        public Ufida.T.AA.DTO.UnitDTO UnitBySale { get; set; }
+        public Ufida.T.AA.DTO.UnitDTO UnitByStock { get; set; }
+        public Ufida.T.AA.DTO.UnitGroupDTO UnitGroup { get; set; }
         public object IdunitGroup { get; set; }
         public bool IsSingleUnit { get; set; }
         public bool IsBatch { get; set; }

@@ -9,6 +9,9 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class MarketingOrganDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
+        public object Idparent { get; set; }
+        public MarketingOrganDTO Parent { get; set; }
         public bool? IsHeaderQuaters { get; set; }
     }
 }

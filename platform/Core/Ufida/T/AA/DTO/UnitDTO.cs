@@ -9,6 +9,14 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class UnitDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.EAP.Domains.EnumItem ChangeType1 { get; set; }
+        public bool Disabled { get; set; }
+        public object IdunitGroup { get; set; }
+        public bool IsGroup { get; set; }
+        public bool IsMainUnit { get; set; }
+        public bool IsSingleUnit { get; set; }
+        public string RateDescription { get; set; }
+        public Ufida.T.AA.DTO.UnitGroupDTO UnitGroup { get; set; }
         public EnumItem ChangeType { get; set; }
         public decimal ChangeRate { get; set; }
     }

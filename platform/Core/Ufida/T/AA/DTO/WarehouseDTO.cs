@@ -9,5 +9,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class WarehouseDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool Disabled { get; set; }
+        public object IdmarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
     }
 }

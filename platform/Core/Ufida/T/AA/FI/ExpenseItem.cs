@@ -5,7 +5,12 @@ using System.Collections;
 namespace Ufida.T.AA.FI.DTO
 {
     [Serializable]
-    public class ExpenseItemDTO : Ufida.T.EAP.Domains.DTO { }
+    public class ExpenseItemDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public bool Disabled { get; set; }
+        public object Idparent { get; set; }
+        public ExpenseItemDTO Parent { get; set; }
+    }
 }
 
 namespace Ufida.T.AA.FI.Interface
@@ -13,5 +18,7 @@ namespace Ufida.T.AA.FI.Interface
     public interface IExpenseItemService
     {
         IList FindList(string whereOql);
+        IList FindList(string selectFields, string where);
+        void Create(Ufida.T.AA.FI.DTO.ExpenseItemDTO dto);
     }
 }

@@ -9,11 +9,14 @@ namespace Ufida.T.AA.Interface
         Ufida.T.AA.DTO.PartnerDTO FindById(object id);
         IList FindList(string selectFields, string where);
         string GetUserDefineActiveState();
+        void Create(Ufida.T.AA.DTO.PartnerDTO dto);
     }
 
     public interface ISettleStyleService
     {
         Ufida.T.AA.DTO.SettleStyleDTO FindById(object id);
         IList FindList(string whereOql);
+        IList FindList(string selectFields, string where);
+        void Create(Ufida.T.AA.DTO.SettleStyleDTO dto);
     }
 }

@@ -9,6 +9,8 @@ namespace Ufida.T.AA.Interface
         UnitDTO FindById(object id);
         IList FindList(string where);
         UFTable FindTable(string where);
+        IList FindList(string selectFields, string where);
+        void Create(UnitDTO dto);
     }
 
     public interface IBusiTypeService

@@ -10,5 +10,7 @@ namespace Ufida.T.AA.Interface
         BankAccountDTO FindById(object id);
         UFTable FindTable(string whereOql);
         System.Collections.IList FindList(string whereOql);
+        System.Collections.IList FindList(string selectFields, string where);
+        void Create(BankAccountDTO dto);
     }
 }

@@ -5,5 +5,8 @@ namespace Ufida.T.AA.Interface
     public interface ICurrencyService
     {
         CurrencyDTO GetNative();
+        System.Collections.IList FindList(string selectFields, string where);
+        void Create(CurrencyDTO dto);
+        void Update(CurrencyDTO dto);
     }
 }

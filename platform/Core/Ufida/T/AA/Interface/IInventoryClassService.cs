@@ -6,5 +6,7 @@ namespace Ufida.T.AA.Interface
     {
         InventoryClassDTO FindById(object id);
         System.Collections.IList FindList(string whereOql);
+        System.Collections.IList FindList(string selectFields, string where);
+        void Create(InventoryClassDTO dto);
     }
 }

@@ -7,5 +7,7 @@ namespace Ufida.T.AA.Interface
         InventoryDTO FindById(object id);
         System.Collections.IList FindList(string whereOql);
         System.Collections.IList FindInventoryBarCodeDTO(string where);
+        System.Collections.IList FindList(string selectFields, string where);
+        void Create(InventoryDTO dto);
     }
 }

@@ -164,6 +164,14 @@ namespace Ufida.T.EAP.Dal
             return page;
         }
 
+        /// <summary>查询数据集及其行数</summary>
+        public DataSet GetSomeData(string sql, out int totalRowCount)
+        {
+            DataSet ds = findDataSet(sql);
+            totalRowCount = ds.Tables.Count == 0 ? 0 : ds.Tables[0].Rows.Count;
+            return ds;
+        }
+
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
             DataSet ds = new DataSet();

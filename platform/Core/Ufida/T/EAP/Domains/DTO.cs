@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Domains
 {
     public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Changed = Modified, Delete = Deleted, UnChanged = Unchanged,
-        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, Add = New, Default = Unchanged, Fresh = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -61,6 +61,13 @@ namespace Ufida.T.EAP.Domains
             return MemberwiseClone();
         }
 
+        /// <summary>Copies the dynamic (user-defined) fields of another DTO.</summary>
+        public void CopyDynamicPropsFromDto(DTO dto)
+        {
+            DynamicPropertyKeys = dto.DynamicPropertyKeys == null ? null : new ArrayList(dto.DynamicPropertyKeys);
+            DynamicPropertyValues = dto.DynamicPropertyValues == null ? null : new ArrayList(dto.DynamicPropertyValues);
+        }
+
         /// <summary>Names of the user-defined (dynamic) fields; their values stand at the same index.</summary>
         public ArrayList DynamicPropertyKeys { get { return dynamicPropertyKeys; } set { dynamicPropertyKeys = value; } }
 
@@ -110,6 +117,7 @@ namespace Ufida.T.EAP.Domains
     public class EnumItem
     {
         public string Id { get; set; }
+        public string EnumId { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
         public int Position { get; set; }

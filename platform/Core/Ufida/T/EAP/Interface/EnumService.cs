@@ -27,6 +27,13 @@ namespace Ufida.T.EAP.Interface
             return table.Rows.Count == 0 ? null : new EnumItem { Id = Convert.ToString(table.Rows[0]["id"]), Code = Convert.ToString(table.Rows[0]["code"]), Name = Convert.ToString(table.Rows[0]["name"]) };
         }
 
+        /// <summary>在eap_EnumItem中加一项</summary>
+        public void addEnumValue(string enumId, EnumItem item)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_EnumItem (id,idEnum,code,name,IsDeleted) values (@p0,@p1,@p2,@p3,0)",
+                new SqlParameter("@p0", item.Id), new SqlParameter("@p1", enumId), new SqlParameter("@p2", item.Code), new SqlParameter("@p3", item.Name));
+        }
+
         public EnumItem GetEnumItembyCode(string enumType, string code)
         {
             return getEnumValue(enumType, code);

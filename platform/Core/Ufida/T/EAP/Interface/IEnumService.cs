@@ -15,5 +15,6 @@ namespace Ufida.T.EAP.Interface
         EnumObj getEnumByName(string name);
         EnumObj[] getEnums();
         EnumItem[] getEnumValuesByName(string enumType, string where, int top);
+        void addEnumValue(string enumId, EnumItem item);
     }
 }

@@ -35,5 +35,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO GetCodeRule(string voucherTypeCode);
+        /// <summary>单据编号中流水号的长度</summary>
+        int GetOrdinalNumberLength(string voucherTypeCode);
     }
 }

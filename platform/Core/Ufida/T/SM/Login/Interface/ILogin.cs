@@ -27,5 +27,10 @@ namespace Ufida.T.SM.Login.Interface
         /// 注销令牌
         /// </summary>
         void UnRegister(string token, string clientType);
+
+        /// <summary>
+        /// 用户可登录的账套(列AccountID、AccountName、DsName)；用户名或密码不对时为空表
+        /// </summary>
+        System.Data.DataTable GetAccountsByUser(string userName, string password, string versionNo, bool isAdmin, string clientType, string token);
     }
 }

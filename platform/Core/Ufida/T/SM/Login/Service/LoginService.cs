@@ -59,6 +59,23 @@ namespace Ufida.T.SM.Login.Service
             return info;
         }
 
+        /// <summary>密码为表中所存的，或其MD5(同步工具所送)</summary>
+        public DataTable GetAccountsByUser(string userName, string password, string versionNo, bool isAdmin, string clientType, string token)
+        {
+            DBSession session = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                DataTable user = session.findDataTable("select password from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
+                string pwd = user.Rows.Count == 0 ? null : Convert.ToString(user.Rows[0]["password"]);
+                bool ok = pwd != null && (pwd == (password ?? "") || string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(pwd)).Select(b => b.ToString("x2"))) == password);
+                return session.findDataTable("select cAcc_Num AccountID, cAcc_Name AccountName, DsName from EAP_Account where @ok=1", new SqlParameter("@ok", ok ? 1 : 0));
+            }
+            finally
+            {
+                session.close();
+            }
+        }
+
         public void ReLogin(string accNum, string userName, string token)
         {
             UserInfo info;

@@ -25,5 +25,8 @@ namespace Ufida.T.SM.PeriodSetting.Interface
         /// <summary>The account's years (column currentyear).</summary>
         UFTable GetYears();
         void GetPeriodInfo(int year, int month, out PeriodDTO period);
+        System.Collections.Generic.IList<PeriodDTO> GetPeriodInfoList(int year);
+        /// <summary>该年的启用期间</summary>
+        int GetEnablePeriod(int year);
     }
 }

@@ -1,0 +1,48 @@
+// Written for the tool (not in the repo): the wizard driver its pages call (FormBase.controller).
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Ufida.T.Tool.Sync.Common;
+using Ufida.T.Tool.Sync.DTO;
+
+namespace Ufida.T.Tool.Sync
+{
+    /// <summary>向导：凭证选项、档案选项、同步，一次显示一页</summary>
+    public class SyncController
+    {
+        private readonly List<FormBase> forms = new List<FormBase>();
+        private int current;
+
+        public SyncController(SyncConfigInfo syncConfigInfo, SyncConfig etySyncConfig)
+        {
+            forms.Add(new DocOption(syncConfigInfo, etySyncConfig));
+            forms.Add(new ArchiveOption(syncConfigInfo, etySyncConfig));
+            forms.Add(new SyncProgress(syncConfigInfo, etySyncConfig));
+            forms.ForEach(f => f.controller = this);
+        }
+
+        public bool IsFirstForm { get { return current == 0; } }
+
+        public bool IsLastForm { get { return current == forms.Count - 1; } }
+
+        public FormBase CurrentForm { get { return forms[current]; } }
+
+        public void GoNext() { Show(current + 1); }
+
+        public void GoPrev() { Show(current - 1); }
+
+        public void Show(int index)
+        {
+            FormBase old = forms[current];
+            current = index;
+            forms[current].FormRefresh();
+            forms[current].DisableButtons();
+            forms[current].Show();
+            if (old != forms[current]) old.Hide();
+        }
+
+        public void FinishSync()
+        {
+            Application.Exit();
+        }
+    }
+}

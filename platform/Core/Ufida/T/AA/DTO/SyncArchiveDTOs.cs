@@ -1,0 +1,35 @@
+using System;
+
+// 项目分类、计量单位组、收发类别、汇率
+namespace Ufida.T.AA.DTO
+{
+    [Serializable]
+    public class ProjectClassDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public ProjectClassDTO Parent { get; set; }
+    }
+
+    [Serializable]
+    public class UnitGroupDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public bool Disabled { get; set; }
+        public System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO> UnitDTOs { get; set; }
+    }
+
+    [Serializable]
+    public class RdStyleDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public bool Disabled { get; set; }
+        public object Idparent { get; set; }
+        public RdStyleDTO Parent { get; set; }
+    }
+
+    /// <summary>币种的汇率</summary>
+    [Serializable]
+    public class ExChangeRateDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public decimal? ExchangeRate { get; set; }
+        public string AccountDateRange { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem ExChangeRateStyle { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+// 自定义档案及其字典
+namespace Ufida.T.AA.DTO.UserDefineArticle
+{
+    [Serializable]
+    public class UserDefineArticleDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    [Serializable]
+    public class UserDefineArticleDictDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public Ufida.T.EAP.Domains.EnumItem StructType { get; set; }
+    }
+}
