@@ -71,6 +71,22 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         [Fact]
+        public void J149_source_departments_extracted_into_a_block_the_tool_downloads()
+        {
+            depts.Of["SrcDs"].AddRange(new[] { new DepartmentDTO { ID = "a", Code = "01", Name = "财务部" }, new DepartmentDTO { ID = "b", Code = "02", Name = "销售部" } });
+            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门" } };
+            Assert.True(LocalPubFun.SimulationLogin(src));
+            SimulateLoginHelper.SyncTaskID = "t1";
+            SimulateLoginHelper.SetCallContextCuid();
+            new Ufida.T.Tool.Sync.Service.SyncManager(cfg).AdvanceGetSourceData();
+            var files = (List<SendObjectFileInfomation>)CommonHelper.UnSerializeByteArrytoObject(Wait(src, TaskParameterType.DwonLoadTask).Parameters);
+            Assert.Equal("基础档案-部门", files.Single().Caption);
+            byte[] block = (byte[])Call(src, "DownLoadBlockFile", files[0].objectName);
+            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(block), System.IO.Compression.CompressionMode.Decompress))
+                Assert.Equal(new[] { "01", "02" }, ((IList)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(zip)).Cast<DepartmentDTO>().Select(d => d.Code));
+        }
+
+        [Fact]
         public void J152_screen_queries_answer_without_login_only_where_allowed()
         {
             var accounts = (System.Data.DataTable)CommonHelper.ClientExcuteMethodOfGLSyncService(src.ServerIP, "Ufida.T.Tool.Sync.Service.SyncUI", "GetAccountDataTable", new object[] { "demo", CommonHelper.EncodeMD5("pw"), "" });
