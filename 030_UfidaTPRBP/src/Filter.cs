@@ -5,10 +5,14 @@ using System.Text;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Query;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Core;
 using Ufida.T.PR.DTO;
 using Ufida.T.AA.Interface;
+using Ufida.T.AA.Message;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SMP.Message;
 using System.Data;
+using Ufida.T.PR.Message;
 
 namespace Ufida.T.PR.BP
 {

@@ -12,6 +12,7 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.AA.Interface;
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.EAP.Dal;
 using System.Diagnostics;
 

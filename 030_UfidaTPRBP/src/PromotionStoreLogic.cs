@@ -1,10 +1,20 @@
 using System;
 using System.Collections; using System.Collections.Generic; using System.IO; using System.Linq; using System.Text.RegularExpressions; using Ufida.T.PR.DTO;
 using Ufida.T.EAP.Cache.Interface;
+using Ufida.T.EAP.Core;
+using Ufida.T.EAP.DBLayer;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.DTOPersister;
+using Ufida.T.EAP.DTOUtils;
+using Ufida.T.EAP.Privilege.Util;
+using Ufida.T.EAP.SessionService;
+using Ufida.T.Generator.DataAccessFramework;
 using Ufida.T.EAP.ErrorInfo;
 using System.Data.Common;
+using Ufida.T.EAP.BusinessAop;
 using Ufida.T.EAP.AopBase;
+using Ufida.T.EAP.DataSctructs;
+using Ufida.T.EAP.ServiceFactory;
 using Ufida.T.PR.BE;
 
 

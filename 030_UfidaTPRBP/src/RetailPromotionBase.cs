@@ -10,6 +10,7 @@ using Ufida.T.BAP.BusinessApplication.Enum;
 using Ufida.T.RE.Interface;
 using Ufida.T.EAP.Interface;
 using Ufida.T.RE.DTO;
+using Ufida.T.EAP.Core;
 using System.Threading.Tasks;
 using Ufida.T.DR.Base;
 using Ufida.T.DR.Interface;

@@ -15,6 +15,7 @@ using Ufida.T.AA.DTO;
 using Ufida.T.DR.Base;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.RE.DTO;
+using System.Data.Linq;
 using Ufida.T.EAP.Cache.Interface;
 using Ufida.T.EAP.VCache;
 using Ufida.T.SCM.Base;
@@ -27,6 +28,7 @@ using Ufida.T.DR.Pub;
 using Ufida.T.EAP.ErrorInfo;
 using System.Diagnostics;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Exp;
 using Ufida.T.UA.PR;
 namespace Ufida.T.PR.BP
 {

@@ -75,8 +75,6 @@ namespace Ufida.T.EAP.VCache
             Caches.Clear();
         }
 
-        public static IEnumerable<string> CacheNames { get { return Caches.Keys; } }
-
         private class MemoryCache : ICache
         {
             private readonly Hashtable items = Hashtable.Synchronized(new Hashtable());
