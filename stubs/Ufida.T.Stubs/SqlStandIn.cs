@@ -198,6 +198,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*\((\d+)\)\s*,\s*([^(),]+?)\s*,\s*\d+\s*\)", "substr($2,1,$1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);

@@ -29,10 +29,16 @@ namespace Ufida.T.EAP.Aop
         /// <summary>The bare call the BEs make as an AOP hook (its type argument is lost): nothing to return.</summary>
         public static IServiceObject getService() { return null; }
 
-        /// <summary>Runs the action on a pool thread (the caller's context goes with it).</summary>
+        /// <summary>Runs the action on a pool thread (the caller's user goes with it, in a session of its own).</summary>
         public static void Async(Action action)
         {
-            System.Threading.Tasks.Task.Run(action);
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                System.Runtime.Remoting.Messaging.CallContext.SetData(Session.SessionManager.SessionSlot, Guid.NewGuid().ToString());
+                Ufida.T.EAP.DataStruct.Context.TPContext.Current.SetUser(user);
+                action();
+            });
         }
 
         public static T getService<T>()

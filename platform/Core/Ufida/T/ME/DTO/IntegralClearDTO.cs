@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralClear")]
     public class IntegralClearDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdHandPerson { get; set; }

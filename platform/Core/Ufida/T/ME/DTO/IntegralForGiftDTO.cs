@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForGift")]
     public class IntegralForGiftDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool AutoOutStock { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForGift_b")]
     public class IntegralForGiftDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public InventoryDTO Inventory { get; set; }

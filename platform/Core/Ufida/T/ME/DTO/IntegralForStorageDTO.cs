@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForStorage")]
     public class IntegralForStorageDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idcustomer { get; set; }

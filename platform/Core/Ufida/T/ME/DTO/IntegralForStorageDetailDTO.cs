@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForStorage_b")]
     public class IntegralForStorageDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal BalanceIntegralBefore { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_MemberType_IntegralForStorageRule")]
     public class IntegralForStorageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? FullIntegral { get; set; }

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.ME.DTO;
+using Ufida.T.ME.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+using Xunit;
+
+namespace Ufida.T.Tests.ME
+{
+    /// <summary>账套 acc1 的积分数据见 data/027/points.sql：会员 1 积分 330、储值 20，会员 2 积分 40；普通卡积分转储值规则 100→10、50→4。</summary>
+    public class PointsTests : IDisposable
+    {
+        private static readonly Type[] StandIns = { typeof(IUserService), typeof(IVoucherTypeService) };
+
+        public PointsTests()
+        {
+            foreach (Type t in StandIns) ServiceFactory.Register(t, ServiceStandIn.Create(t));
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-027p-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo("demo", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/points.sql")));
+        }
+
+        public void Dispose()
+        {
+            TPContext.Current.SetUser(null);
+            foreach (Type t in StandIns) ServiceFactory.Register(t, null);
+        }
+
+        private static string Value(string sql) { return Convert.ToString(DBSessionFactory.getDBSession().findValue(sql)); }
+
+        [Fact]
+        public void J066_OneMembersPointsAreClearedAndABulkClearNeedsEnabledMembers()
+        {
+            IIntegralClear clear = ServiceFactory.getService<IIntegralClear>();
+            clear.Create(new IntegralClearDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { ID = 2, BalanceIntegral = 40 }, ClearIntegral = 40, ClearDate = new DateTime(2026, 12, 10), ClearReason = "单个清除" });
+            Assert.Equal("0", Value("select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=2"));
+            Assert.Equal("40", Value("select cast(integral as int) from AA_DR_MemberIntegralDetails where idmember=2 and integraltype='1641'"));
+            Assert.Equal("40", Value("select cast(clearintegral as int) from ME_IntegralClear where idmember=2"));
+            DBSessionFactory.getDBSession().executeNonQuery("update AA_DR_MemberNew set memberstate='1637' where id=1");
+            BusinessException none = Assert.Throws<BusinessException>(() => clear.IntegralClear(new[] { "1" }, new IntegralClearDTO { ClearDate = new DateTime(2026, 12, 10) }));
+            Assert.Contains("需要清理积分的会员为空", none.Message);
+            Assert.Equal("0", Value("select count(*) from RE_TaskLock"));
+        }
+
+        [Fact]
+        public void J067_AuditedGiftRedemptionTakesThePointsAndAsksForAStockDispatch()
+        {
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
+            var calls = new List<string>();
+            Action<string> log = ServiceStandIn.Log;
+            ServiceStandIn.Log = s => { calls.Add(s); log(s); };
+            try
+            {
+                gifts.Audit(new IntegralForGiftDTO { ID = 1, Code = "ME25-001", Idmember = 1, ThisTotalIntegral = 80, VoucherDate = new DateTime(2026, 12, 12), AutoOutStock = true, Ts = "t1",
+                    Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { ID = 1, Idinventory = 5, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5 }, Quantity = 1 } } });
+            }
+            finally { ServiceStandIn.Log = log; }
+            Assert.Equal("80", Value("select cast(integral as int) from AA_DR_MemberIntegralDetails where idmember=1 and integraltype='1642' and vouchercode='ME25-001'"));
+            Assert.Contains(calls, c => c.Contains("IOtherDispatch.AutoGenDispatch(Ufida.T.ME.DTO.IntegralForGiftDTO)"));
+        }
+
+        [Fact]
+        public void J068_PointsTurnIntoStoredValueByTheTypesRulesAndTheVoucherIsPosted()
+        {
+            IIntegralForStorage storage = ServiceFactory.getService<IIntegralForStorage>();
+            IntegralForStorageDetailDTO detail = Assert.Single(storage.MemberChanged(null, "2026-12-13"));
+            Assert.Equal(new decimal?[] { 300, 30, 30, 50 }, new[] { detail.ForStorageIntegral, detail.ForStorageAmount, detail.BalanceIntegralAfter, detail.BalanceStorageAfter });
+            storage.Audit(new IntegralForStorageDTO { ID = 1, Code = "ME28-001", VoucherDate = new DateTime(2026, 12, 13), Ts = "t1" });
+            Assert.Equal("1201", Value("select poststate from ME_IntegralForStorage where id=1"));
+        }
+    }
+}
