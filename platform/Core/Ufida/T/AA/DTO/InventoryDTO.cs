@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_Inventory")]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.EAP.Domains.DTO BarCodeSolution { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_ServiceProject")]
     public class ServiceProjectDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdInventory { get; set; }

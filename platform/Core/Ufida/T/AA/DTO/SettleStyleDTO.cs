@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_SettleStyle")]
     public class SettleStyleDTO : Ufida.T.EAP.Domains.DTO
     {
         public BankAccountDTO BankAccount { get; set; }

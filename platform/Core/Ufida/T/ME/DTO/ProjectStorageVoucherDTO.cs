@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_ProjectStorage")]
     public class ProjectStorageVoucherDTO : Ufida.T.EAP.Domains.DTO
     {
         public EnumItem DataSource { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_ProjectStorage_MutiSettle")]
     public class ProjectStorageVoucherMutiSettleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? StorageAmount { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_ProjectStorage_b")]
     public class ProjectStorageVoucherProjectDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? Amount { get; set; }

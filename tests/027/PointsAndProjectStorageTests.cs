@@ -14,12 +14,13 @@ using Xunit;
 
 namespace Ufida.T.Tests.ME
 {
-    /// <summary>账套 acc1 的积分数据见 data/027/points.sql：会员 1 积分 330、储值 20，会员 2 积分 40；普通卡积分转储值规则 100→10、50→4。</summary>
-    public class PointsTests : IDisposable
+    /// <summary>账套 acc1 的积分数据见 data/027/points.sql：会员 1 积分 330、储值 20，会员 2 积分 40；普通卡积分转储值规则 100→10、50→4。
+    /// 项目储值（data/027/project.sql）：服务项目 1 洗车（存货 5，零售价 35），结算方式 1 现金，零售客户 9。</summary>
+    public class PointsAndProjectStorageTests : IDisposable
     {
         private static readonly Type[] StandIns = { typeof(IUserService), typeof(IVoucherTypeService) };
 
-        public PointsTests()
+        public PointsAndProjectStorageTests()
         {
             foreach (Type t in StandIns) ServiceFactory.Register(t, ServiceStandIn.Create(t));
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-027p-" + Guid.NewGuid().ToString("N")));
@@ -31,6 +32,27 @@ namespace Ufida.T.Tests.ME
         {
             TPContext.Current.SetUser(null);
             foreach (Type t in StandIns) ServiceFactory.Register(t, null);
+        }
+
+        [Fact]
+        public void J064_TimesCardTopUpIsPaidSavedAndAudited()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
+            var calls = new List<string>();
+            Action<string> log = ServiceStandIn.Log;
+            ServiceStandIn.Log = s => { calls.Add(s); log(s); };
+            Ufida.T.ME.DTO.MemberMBDTO.MbSubCardEntity result;
+            try
+            {
+                result = ServiceFactory.getService<IProjectStorage>().SaveByPost(new ProjectStorageVoucherDTO { IdMember = 1, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 300,
+                    Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 10, Amount = 300 } },
+                    StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { IdsettleStyle = 1, SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { ID = 1, Code = "01" }, StorageAmount = 300 } } });
+            }
+            finally { ServiceStandIn.Log = log; }
+            Assert.True(result.IsSucceed, result.ErrorMsg);
+            Assert.Equal("9|300|35", Value("select idcustomer||'|'||cast(storageamount as int)||'|'||(select cast(retailprice as int) from ME_ProjectStorage_b) from ME_ProjectStorage"));
+            Assert.Equal("新增,自动审核", Value("select group_concat(logAction) from ME_ProjectStorage_Logs"));
+            Assert.Contains(calls, c => c.Contains("IPayTool`1") && c.Contains(".ExecutePay("));
         }
 
         private static string Value(string sql) { return Convert.ToString(DBSessionFactory.getDBSession().findValue(sql)); }
