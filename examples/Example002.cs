@@ -49,7 +49,7 @@ namespace Ufida.T.Examples
         public static ReportTemplateBasicDTO NewTemplate(string name)
         {
             string id = Guid.NewGuid().ToString();
-            return new ReportTemplateBasicDTO { TemplateID = id, TemplateName = name, Name = name, Code = "T" + id.Substring(0, 4), TypeID = Guid.NewGuid().ToString(), SubSysId = "GL", Creator = "demo", CreateTime = DateTime.Now, UpdateDate = DateTime.Now };
+            return new ReportTemplateBasicDTO { TemplateID = id, TemplateName = name, Code = "T" + id.Substring(0, 4), TypeID = Guid.NewGuid().ToString(), SubSysId = "GL", Creator = "demo", CreateTime = DateTime.Now, UpdateDate = DateTime.Now };
         }
 
         public static bool CreateTemplate(ReportTemplateBasicDTO basic)
@@ -58,28 +58,22 @@ namespace Ufida.T.Examples
             return new ReportTemplateEntity().CreateTemplate(basic, models, new ReportTemplateFormatDTO { TemplateID = basic.TemplateID, UpdateID = basic.TemplateID });
         }
 
-        /// <summary>A template row as the designer leaves it (the report jobs need one; 002's CreateTemplate stops at the menus, see Template).</summary>
-        public static ReportTemplateBasicDTO SeedTemplate(string name)
-        {
-            ReportTemplateBasicDTO basic = NewTemplate(name);
-            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_ReportTemplateBasic (ID, TemplateID, TypeID, TemplateName, Code, SubSysId, Creator, TemplateFlag, InSubSys, IsVisible) values (@id, @id, @type, @name, @code, 'GL', 'demo', 0, 1, 1)",
-                new SqlParameter("@id", basic.TemplateID), new SqlParameter("@type", basic.TypeID), new SqlParameter("@name", name), new SqlParameter("@code", basic.Code));
-            return basic;
-        }
-
         private static void Template(string name)
         {
             ReportTemplateBasicDTO basic = NewTemplate(name);
             Show("CreateTemplate " + name, () => CreateTemplate(basic) + ", menu " + basic.MenuCode);
-            ReportTemplateBasicDTO old = SeedTemplate(name + "(原)");
-            Show("CopyTemplate", () => new ReportTemplateEntity().CopyTemplate(NewTemplate(name + "(2)"), new Guid(old.TemplateID)));
+            Show("CopyTemplate", () => new ReportTemplateEntity().CopyTemplate(NewTemplate(name + "(2)"), new Guid(basic.TemplateID)));
+            string sys = Guid.NewGuid().ToString();
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_SYSReportTemplateBasic (ID, TemplateID, TemplateName, IDIndustryType) values (@id, @id, @name, '1')", new SqlParameter("@id", sys), new SqlParameter("@name", name + "(系统)"));
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_SYSReportTemplateModel (TemplateID, Sheet, SheetName, Rows, Cols) values (@id, 0, 'Sheet1', 20, 6); insert into EAP_SYSReportTemplateFormulas (TemplateID, Sheet, SheetName, FormulaText) values (@id, 0, 'Sheet1', '<formulas/>')", new SqlParameter("@id", sys));
             Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("1", ReportSubSysDTO.GL));
             Console.WriteLine("templates now: " + DBSessionFactory.getDBSession().findValue("select group_concat(TemplateName, ', ') from EAP_ReportTemplateBasic"));
         }
 
         private static void Report(string name)
         {
-            ReportTemplateBasicDTO template = SeedTemplate(name);
+            ReportTemplateBasicDTO template = NewTemplate(name);
+            CreateTemplate(template);
             string id = Guid.NewGuid().ToString();
             ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = template.TemplateID, ReportName = name, TypeID = template.TypeID, SubSysId = "GL", ReportFlag = ReportFlagDTO.Approved, Createor = "demo", CreateDate = DateTime.Now, UpdateDate = DateTime.Now };
             List<ReportDataDTO> data = new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = template.TemplateID, ReportData = "<cells><cell row='1' col='1' cell_text='100'/></cells>", Sheet = 0, SheetName = "Sheet1", Rows = 1, Cols = 1 } };
@@ -88,7 +82,7 @@ namespace Ufida.T.Examples
             Show("CreateReport " + name, () => new ReportEntity().CreateReport(basic, format, data, keys) + ", code " + basic.ReportCode + ", name " + basic.ReportName);
             data[0].ReportData = "<cells><cell row='1' col='1' cell_text='150'/></cells>";
             Show("UpdateReport", () => new ReportEntity().UpdateReport(basic, format, data, keys));
-            Console.WriteLine("report data now: " + DBSessionFactory.getDBSession().findValue("select group_concat(ReportData, ' ') from TUFO_ReportData"));
+            Console.WriteLine("report data now: " + DBSessionFactory.getDBSession().findValue("select group_concat(ReportData, ' ') from EAP_ReportData"));
             Show("DeleteBySubSysId GL", () => new ReportEntity().DeleteBySubSysId("GL") + ", reports left " + DBSessionFactory.getDBSession().findValue("select count(*) from EAP_ReportBasic"));
         }
 

@@ -192,7 +192,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 Grade = 2,
                 SupMenuID = parentModuleMenuCode[reportTemplateBasicDTO.SubSysId],//子系统对应的菜单编码
                 EndGrade = true,
-                ShowIndex = new ReportTemplateBasic().GetShowIndexInMenu(int.Parse(reportTemplateBasicDTO.TemplateID)),
+                ShowIndex = new ReportTemplateBasic().GetShowIndexInMenu(int.TryParse(reportTemplateBasicDTO.TemplateID, out int templateId) ? templateId : 0), // EAP 报表（002）的模板ID是 GUID，不在 TUFO 模板中：排在最后
                 RequestUrl = "TUFO/FormReport/Select.aspx?infoId="
                 + reportTemplateBasicDTO.TemplateID.ToString() + "&OperatorType=ReportTemplate&reportName=" + reportTemplateBasicDTO.Name,
                 IsItemGroup = false,
@@ -350,11 +350,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                 // hold a boolean. Otherwise the cast throws before the tree node is added.
                 if ((bool)accountOptionService.GetAccValue(null, "StdAccount"))
                 {
-                    success = MenuService.AddAuthMenuTree(typeDTO.TypeID, typeDTO.TypeName, Convert.ToInt32(typeDTO.TypeID), ParentTreeID, true);
+                    success = MenuService.AddAuthMenuTree(typeDTO.TypeID, typeDTO.TypeName, int.TryParse(typeDTO.TypeID, out int numbId) ? numbId : 0, ParentTreeID, true);
                 }
                 else
                 {
-                    success = MenuService.AddAuthMenuTree(typeDTO.TypeID, typeDTO.TypeName, Convert.ToInt32(typeDTO.TypeID), ParentTreeID, false);
+                    success = MenuService.AddAuthMenuTree(typeDTO.TypeID, typeDTO.TypeName, int.TryParse(typeDTO.TypeID, out int numbId) ? numbId : 0, ParentTreeID, false);
                 }
                 // The tree ID is read again by type name after adding, because the new node's ID
                 // is only known once it has been stored. If the add fails, this lookup can still

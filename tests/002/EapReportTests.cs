@@ -29,12 +29,12 @@ namespace Ufida.T.Tests.EapFormReport
             return t;
         }
 
-        [Fact] // J004: the menus come from 046's FormReportAuth, which numbers them by a numeric template id
-        public void CreateTemplateRollsBackWhenItsMenuCannotBeMade()
+        [Fact] // J004: the menus and rights come from 046's FormReportAuth
+        public void CreateTemplateGivesItAMenu()
         {
             ReportTemplateBasicDTO t = NewTemplate("资产负债表");
-            Assert.False(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { TemplateID = t.TemplateID, SheetName = "Sheet1" } }, new ReportTemplateFormatDTO { TemplateID = t.TemplateID }));
-            Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportTemplateBasic"));
+            Assert.True(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { TemplateID = t.TemplateID, SheetName = "Sheet1" } }, new ReportTemplateFormatDTO { TemplateID = t.TemplateID }));
+            Assert.Equal("FIR0600001", ReportWorld.Value("select MenuCode from EAP_ReportTemplateBasic where TemplateName='资产负债表'"));
         }
 
         [Fact] // J005
@@ -48,6 +48,7 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.True(new ReportEntity().CreateReport(basic, format, data, new List<ReportKeyWordsDataDTO>()));
             Assert.StartsWith(t.Code + "-", basic.ReportCode);
             Assert.True(new ReportEntity().UpdateReport(basic, format, data, new List<ReportKeyWordsDataDTO>()));
+            Assert.Equal(1L, ReportWorld.Value("select count(*) from EAP_ReportData"));
             Assert.True(new ReportEntity().DeleteBySubSysId("GL"));
             Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportBasic"));
         }

@@ -83,7 +83,7 @@ namespace Ufida.T.EAP.FormReport.DTO
     [Serializable]
     public class ReportTemplateBasicDTO : Tufo.ReportTemplateBasicDTO, ReportAbstractDTO
     {
-        public string TemplateName { get; set; }
+        public string TemplateName { get { return Name; } set { Name = value; } } // 046 的菜单与权限读 Name
         public new TemplateFlagDTO TemplateFlag { get; set; }
     }
 
