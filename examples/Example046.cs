@@ -5,6 +5,7 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.TUFO.FormReport.BE;
 using Ufida.T.TUFO.FormReport.BE.QuickTax;
 using Ufida.T.TUFO.FormReport.DTO;
+using Ufida.T.TUFO.FormReport.DTO.QuickTax;
 
 namespace Ufida.T.Examples
 {
@@ -55,19 +56,22 @@ namespace Ufida.T.Examples
                 new System.Data.SqlClient.SqlParameter("@type", new ReportTemplateBasic().GetTemplateBasicByTemplateID("1").TypeID), new System.Data.SqlClient.SqlParameter("@name", name + "(系统)"));
             db.executeNonQuery("insert into TUFO_SYSReportTemplateModel (TemplateID, Sheet, SheetName, Rows, Cols) values (900, 0, 'Sheet1', 3, 3)");
             db.executeNonQuery("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, SheetName, FormulaText) values (900, 0, 'Sheet1', '<formulas/>')");
+            db.executeNonQuery("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the public search each imported template's search copies
             Example002.Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
             Console.WriteLine("templates now: " + db.findValue("select group_concat(Name || '/' || MenuCode, ', ') from TUFO_ReportTemplateBasic"));
         }
 
         /// <summary>A report of the template with the cells a1..c2 (row 0 and column 0 hold the titles).</summary>
-        public static ReportBasicDTO CreateReport(ReportTemplateBasicDTO template, string a1, string b1, string c1)
+        public static ReportBasicDTO CreateReport(ReportTemplateBasicDTO template, string a1, string b1, string c1, string dept = "")
         {
             string id = new ReportEntity().GetReportId().ToString();
             string cells = "<cells><cell row='0' col='0' cell_text=''/><cell row='0' col='1' cell_text='a'/><cell row='0' col='2' cell_text='b'/><cell row='0' col='3' cell_text='c'/>"
                 + "<cell row='1' col='0' cell_text='1'/><cell row='1' col='1' cell_text='" + a1 + "'/><cell row='1' col='2' cell_text='" + b1 + "'/><cell row='1' col='3' cell_text='" + c1 + "'/></cells>";
             ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = template.TemplateID, ReportName = template.Name, TypeID = template.TypeID, SubSysId = "GL", ReportFlag = ReportFlagDTO.Report, CreateDate = DateTime.Now, UpdateDate = DateTime.Now, Createor = "demo" };
             List<ReportDataDTO> data = new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = template.TemplateID, ReportData = cells, Sheet = 0, SheetName = "Sheet1", Rows = 1, Cols = 3 } };
-            List<ReportKeyWordsDataDTO> keys = new List<ReportKeyWordsDataDTO> { new ReportKeyWordsDataDTO { ID = id, KeyName = "KeyYear", KeyValue = "2026", KeyDataType = ReportKeyWordsDataTypeDTO.ReportKeyWordsData } };
+            List<ReportKeyWordsDataDTO> keys = new List<ReportKeyWordsDataDTO>();
+            foreach (string[] k in new[] { new[] { "KeyYear", "2026" }, new[] { "KeyMonth", "11" }, new[] { "KeyDeptName", dept } })
+                keys.Add(new ReportKeyWordsDataDTO { ID = id, KeyName = k[0], KeyValue = k[1], KeyDataType = ReportKeyWordsDataTypeDTO.ReportKeyWordsData });
             bool ok = new ReportEntity().CreateReport(basic, new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, data, keys);
             Console.WriteLine("CreateReport " + basic.ReportName + ": " + ok + ", id " + id + ", code " + basic.ReportCode);
             return basic;
@@ -95,7 +99,7 @@ namespace Ufida.T.Examples
             Console.WriteLine("ReportFormula.GetFormulaByName: " + formula.FormulaCode + " " + formula.FormulaId);
             formula.FormulaTitle = name + "（期末）";
             Example002.Show("ReportFormula.Update", () => new ReportFormula().Update(formula));
-            Console.WriteLine("ReportFormula.Delete: " + new ReportFormula().Delete(formula.FormulaId));
+            Console.WriteLine("ReportFormula.Delete: " + new ReportFormula().Delete(formula.FormulaId) + ", formulas left " + DBSessionFactory.getDBSession().findValue("select count(*) from TUFO_ReportFormula"));
             ReportTypeDTO parent = CreateType("资产类", "01", ""), child = CreateType("流动资产", "0101", parent.TypeID);
             foreach (ReportTypeDTO t in new ReportType().GetReportTypeByParentID(parent.TypeID)) Console.WriteLine("ReportType child of " + parent.TypeName + ": " + t.TypeName + " level " + t.TypeLevel + " inid " + t.InId);
             Console.WriteLine("ReportKeyWords.Create KeyYear: " + new ReportKeyWords().Create(new ReportKeyWordsDTO { ID = "1", KeyName = "KeyYear", KeyText = "年", KeyType = "1", SubSysId = "GL" }));
@@ -139,18 +143,33 @@ namespace Ufida.T.Examples
             }
         }
 
+        /// <summary>
+        /// Quick tax filing for November 2026 (as on 1 December): the account's tax area 11 (北京, robot client mode 110000),
+        /// the tax template map of the template (monthly; cells a1..c1 of row 1 to one tax line), then a report with the company's keywords.
+        /// The tax robot's address is only handed back in the result (checkUrl); nothing calls it.
+        /// </summary>
         private static void Tax(string name)
         {
+            DateTime day = new DateTime(2026, 12, 1);
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account (DsName, CompanyName, CompanyTax, CompanyTaxCatelog, TaxArea, cAcc_Num, cAcc_Name) values ('Demo', @name, '911100000000000000', '1', '11', '001', @name)", new System.Data.SqlClient.SqlParameter("@name", name));
             DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, StepLength, IndexOrder, Description, Disabled) values ('1', '小企业会计准则', '4', 1, '', 0)");
-            DBSessionFactory.getDBSession().executeNonQuery("insert into tufo_taxSetting (code, name, taxArea, robotDownloadUrl, periodType, robotCheckType, ratifyType) values ('11', '北京', '11', '', '月报', '', '月报')");
+            DBSession db = DBSessionFactory.getDBSession();
+            db.executeNonQuery("insert into tufo_taxSetting (code, name, taxArea, robotDownloadUrl, periodType, robotCheckType, ratifyType) values ('11', '北京', '11', '', '月报', '110000', '月报')");
+            ReportTemplateBasicDTO template = CreateTemplate("利润表");
+            System.Data.SqlClient.SqlParameter id = new System.Data.SqlClient.SqlParameter("@t", template.TemplateID);
+            db.executeNonQuery("insert into tufo_taxAreaMap (name, taxArea, IDIndustryType, TaxCatelog, TemplateId, showindex) values ('利润表', '北京', '1', '-1', @t, 1)", id);
+            db.executeNonQuery("insert into tufo_taxTemplateMap (id, TemplateId, Name, periodType, toUpdate, YbqyzcfzbVO, NsrxxForm, GridAttr, RowAttr, RowIndexAttr, Nsrsbh, Nsrmc, Skssqq, Skssqz, Zcfzbr, Xmmc1Attr, Je1Attr, Je2Attr)"
+                + " values (1, @t, '利润表', '月报', 0, 'xqyklrb', 'nsrxxForm', 'xqyklrbGrid', 'xqyklrbGridlb', 'ewbhxh', 'nsrsbh', 'nsrmc', 'skssqq', 'skssqz', 'tbrq', 'xmmc', 'bqje', 'bnljje')", id);
+            db.executeNonQuery("insert into tufo_taxTemplateCellMap (idTaxTemplateMapDTO, Rownum, Hxmxh, Xmrow, Xmcol, Je1row, Je1col, Je2row, Je2col) values (1, 1, 1, 1, 1, 1, 2, 1, 3)");
             QuickTaxBE tax = new QuickTaxBE();
-            Example002.Show("QuickTaxBE.CheckBeforeTax", () => Describe(tax.CheckBeforeTax("1")));
-            Example002.Show("QuickTaxBE.CreateLastMonthTaxData", () => Describe(tax.CreateLastMonthTaxData()));
-            ReportBasicDTO report = CreateReport(CreateTemplate(name), "1", "2", "3");
-            tax.UpdateTaxInfo(new List<int> { int.Parse(report.ReportID) }, "10", "202611");
-            tax.UpdateTaxStatus("202611", "20");
-            Console.WriteLine("UpdateTaxInfo, UpdateTaxStatus: " + DBSessionFactory.getDBSession().findValue("select group_concat(ReportName || ' ' || taxPeriod || ' ' || taxState, ', ') from TUFO_ReportBasic"));
+            Example002.Show("QuickTaxBE.CheckBeforeTax (no report yet)", () => Describe(tax.CheckBeforeTax(day, "1")));
+            CreateReport(template, "营业收入", "1200", "13200", name);
+            Example002.Show("QuickTaxBE.CheckBeforeTax", () => Describe(new QuickTaxBE().CheckBeforeTax(day, "1")));
+            TaxSubmitInfo info = new QuickTaxBE().CreateLastMonthTaxData(day, "1");
+            Console.WriteLine("QuickTaxBE.CreateLastMonthTaxData: " + Describe(info));
+            tax.UpdateTaxInfo(info.TaxReportIDS, "10", info.period);
+            tax.UpdateTaxStatus(info.period, "20");
+            Console.WriteLine("UpdateTaxInfo, UpdateTaxStatus: " + db.findValue("select group_concat(ReportName || ' ' || taxPeriod || ' ' || taxState, ', ') from TUFO_ReportBasic"));
         }
 
         private static string Describe(object info)

@@ -325,7 +325,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     _ReportFormulaHelper.Append("Insert Into ");
                     _ReportFormulaHelper.Append(ReportFormula.cacheKey);
                     _ReportFormulaHelper.Append(" ( ");
-                    _ReportFormulaHelper.Append("TypeID");
+                    _ReportFormulaHelper.Append("Id,TypeID");
                     _ReportFormulaHelper.Append(",");
                     _ReportFormulaHelper.Append("FormulaCode");
                     _ReportFormulaHelper.Append(",");
@@ -343,9 +343,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                     _ReportFormulaHelper.Append(",");
                     _ReportFormulaHelper.Append("ReferenceUrl");
                     _ReportFormulaHelper.Append(" ) ");
-                    // Column order in VALUES must match the column list above; Id is not inserted,
-                    // so it is expected to come from the table.
-                    _ReportFormulaHelper.Append(" Values( N'");
+                    // Column order in VALUES must match the column list above; Id is the caller's
+                    // FormulaId, the one the duplicate check, the cache and Delete go by.
+                    _ReportFormulaHelper.Append(" Values( N'" + EscapeSql(_ReportFormulaDTO.FormulaId) + "',N'");
                     _ReportFormulaHelper.Append(EscapeSql(_ReportFormulaDTO.TypeID));
                     _ReportFormulaHelper.Append("',N'");
                     _ReportFormulaHelper.Append(EscapeSql(_ReportFormulaDTO.FormulaCode));

@@ -30,13 +30,14 @@ namespace Ufida.T.Tests.TufoFormReport
             return t;
         }
 
-        private static string Report(ReportTemplateBasicDTO t, int a1, int b1, int c1)
+        private static string Report(ReportTemplateBasicDTO t, int a1, int b1, int c1, params string[] keys)
         {
             string id = new ReportEntity().GetReportId().ToString();
             string cells = "<cells><cell row='0' col='0' cell_text=''/><cell row='0' col='1' cell_text='a'/><cell row='0' col='2' cell_text='b'/><cell row='0' col='3' cell_text='c'/>"
                 + "<cell row='1' col='0' cell_text='1'/><cell row='1' col='1' cell_text='" + a1 + "'/><cell row='1' col='2' cell_text='" + b1 + "'/><cell row='1' col='3' cell_text='" + c1 + "'/></cells>";
             Assert.True(new ReportEntity().CreateReport(new ReportBasicDTO { ReportID = id, TemplateId = t.TemplateID, ReportName = t.Name, SubSysId = "GL", ReportFlag = ReportFlagDTO.Report },
-                new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, ReportData = cells, Rows = 1, Cols = 3 } }, new List<ReportKeyWordsDataDTO>()));
+                new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, ReportData = cells, Rows = 1, Cols = 3 } },
+                new List<string>(keys).ConvertAll(k => new ReportKeyWordsDataDTO { ID = id, KeyName = k.Split('=')[0], KeyValue = k.Split('=')[1], KeyDataType = ReportKeyWordsDataTypeDTO.ReportKeyWordsData })));
             return id;
         }
 
@@ -86,8 +87,9 @@ namespace Ufida.T.Tests.TufoFormReport
         {
             ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString("N"), TypeName = "账务函数", SubSysId = ReportSubSysDTO.GL, IsVisible = true };
             Assert.True(new ReportFormulaType().Create(type, FormulaTypeFlag.BusinessTemp));
-            Assert.True(new ReportFormula().Create(new ReportFormulaDTO { FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID }));
+            Assert.True(new ReportFormula().Create(new ReportFormulaDTO { FormulaId = "F1", FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID }));
             Assert.Equal("QM", new ReportFormula().GetFormulaByName("期末").FormulaCode);
+            Assert.True(new ReportFormula().Delete("F1"));
             ReportTypeDTO parent = new ReportTypeDTO { TypeName = "资产类", TypeCode = "01", SubSysId = "GL", TypeLevel = 1 };
             Assert.True(new ReportType().Create(parent));
             Assert.True(new ReportType().Create(new ReportTypeDTO { TypeName = "流动资产", TypeCode = "0101", ParentID = parent.TypeID, SubSysId = "GL", TypeLevel = 2 }));
@@ -120,18 +122,23 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.False(new Report_ClientExtend().Create(new Report_ClientExtendDTO { ExtendId = "1", SubSysId = "GL" }));
         }
 
-        [Fact] // J165
-        public void QuickTaxNeedsTheAreasTaxTemplatesAndMarksReportsFiled()
+        [Fact] // J165: the tax robot's address is only handed back (checkUrl), never called
+        public void QuickTaxWritesLastMonthsReportAsTaxXml()
         {
-            ReportWorld.Run("insert into tufo_taxSetting (code, taxArea, periodType, ratifyType) values ('11', '11', '月报', '月报')");
+            ReportWorld.Run("insert into tufo_taxSetting (code, taxArea, periodType, robotCheckType, ratifyType) values ('11', '11', '月报', '110000', '月报')");
             Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account (DsName, CompanyName, CompanyTax, CompanyTaxCatelog, TaxArea) values ('Demo', 'Demo Co', '9111', '1', '11')");
             Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, IndexOrder, Disabled) values ('1', 'SME', 1, 0)");
             Assert.Equal("Tax_NotSuport_IndustryType", new QuickTaxBE().CheckBeforeTax("1").errorCode);
-            TaxSubmitInfo info = new QuickTaxBE().CreateLastMonthTaxData();
-            Assert.False(info.result);
-            Assert.Equal("Tax_CheckTemplate_NoTaxTemplate", info.errorCode);
-            string id = Report(Template("利润表"), 1, 2, 3);
-            new QuickTaxBE().UpdateTaxInfo(new List<int> { int.Parse(id) }, "10", "202611");
+            ReportTemplateBasicDTO t = Template("利润表");
+            ReportWorld.Run("insert into tufo_taxAreaMap (taxArea, IDIndustryType, TaxCatelog, TemplateId) values ('北京', '1', '-1', @t)", new SqlParameter("@t", t.TemplateID));
+            ReportWorld.Run("insert into tufo_taxTemplateMap (id, TemplateId, periodType, GridAttr, RowAttr, RowIndexAttr, Je1Attr) values (1, @t, '月报', 'g', 'r', 'i', 'bqje')", new SqlParameter("@t", t.TemplateID));
+            ReportWorld.Run("insert into tufo_taxTemplateCellMap (idTaxTemplateMapDTO, Rownum, Hxmxh, Je1row, Je1col) values (1, 1, 1, 1, 2)");
+            string id = Report(t, 1, 2, 3, "KeyYear=2026", "KeyMonth=11", "KeyDeptName=Demo Co");
+            TaxSubmitInfo info = new QuickTaxBE().CreateLastMonthTaxData(new DateTime(2026, 12, 1), "1");
+            Assert.True(info.result);
+            Assert.Contains("<bqje>2</bqje>", (string)Newtonsoft.Json.Linq.JObject.Parse(info.data)["monthData"]);
+            Assert.Equal("http://127.0.0.1:9998", info.checkUrl);
+            new QuickTaxBE().UpdateTaxInfo(info.TaxReportIDS, "10", info.period);
             new QuickTaxBE().UpdateTaxStatus("202611", "20");
             Assert.Equal("TufoTaxState20", ReportWorld.Value("select taxState from TUFO_ReportBasic where ID=@id", new SqlParameter("@id", id)));
         }

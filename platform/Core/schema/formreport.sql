@@ -19,6 +19,7 @@ CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormat (TemplateID int, Templat
 CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
+CREATE VIEW IF NOT EXISTS v_TUFO_ReportKeyWordsData_ByRow AS SELECT ReportID AS reportid, max(CASE KeyName WHEN 'KeyDeptName' THEN KeyValue END) AS KeyDeptName, max(CASE KeyName WHEN 'KeyYear' THEN KeyValue END) AS KeyYear, max(CASE KeyName WHEN 'KeyMonth' THEN KeyValue END) AS KeyMonth FROM TUFO_ReportKeyWordsData GROUP BY ReportID;
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
 CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
@@ -28,10 +29,10 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, C
 CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
 CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucode text, idFunctionAuth int, name TEXT, isusergroup TEXT, idactor TEXT, Tag TEXT);
 CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
-CREATE TABLE IF NOT EXISTS TUFO_ReportData (ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportData (ID integer primary key, ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
-CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text default (lower(hex(randomblob(16)))), TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
@@ -42,9 +43,10 @@ CREATE TABLE IF NOT EXISTS EAP_SearchPlanInfo_Ext (Id int, SearchId int, SearchN
 CREATE TABLE IF NOT EXISTS EAP_SearchPlanItem_Ext (Id int, PlanId int, SearchItemId int, OrderNum int, BeginValue nvarchar, EndValue nvarchar, BeginText nvarchar, EndText nvarchar, IsControlPermission bit, IsControlFieldPermission bit, Selected bit, CompareSign nvarchar, ItemType nvarchar, MatchMode nvarchar, IsSimpleSearchItem bit);
 CREATE TABLE IF NOT EXISTS Eap_IndustryType (Code text, Name text, StepLength text, IndexOrder int, Description text, Disabled int);
 CREATE TABLE IF NOT EXISTS tufo_taxSetting (code text, name text, taxArea text, robotDownloadUrl text, periodType text, robotCheckType text, ratifyType text);
-CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (TemplateId int, periodType text, toUpdate int);
-CREATE TABLE IF NOT EXISTS tufo_taxAreaMap (id integer primary key, name text, taxArea text, IDIndustryType text, TaxCatelog text, TemplateId int);
-CREATE VIEW IF NOT EXISTS v_tufo_taxAreaMap AS SELECT a.*, b.periodType, b.toUpdate FROM tufo_taxAreaMap a LEFT JOIN tufo_taxTemplateMap b ON a.TemplateId = b.TemplateId;
+CREATE TABLE IF NOT EXISTS tufo_taxTemplateMap (id integer primary key, TemplateId int, Name text, periodType text, toUpdate int, YbqyzcfzbVO text, NsrxxForm text, GridAttr text, RowAttr text, RowIndexAttr text, Nsrsbh text, Nsrmc text, Skssqq text, Skssqz text, Zcfzbr text, Xmmc1Attr text, Xmmc2Attr text, Je1Attr text, Je2Attr text, Je3Attr text, Je4Attr text);
+CREATE TABLE IF NOT EXISTS tufo_taxTemplateCellMap (id integer primary key, idTaxTemplateMapDTO int, Rownum int, Hxmxh int, Xmrow int, Xmcol int, Je1row int, Je1col int, Je2row int, Je2col int);
+CREATE TABLE IF NOT EXISTS tufo_taxAreaMap (id integer primary key, name text, taxArea text, IDIndustryType text, TaxCatelog text, TemplateId int, showindex int);
+CREATE VIEW IF NOT EXISTS v_tufo_taxAreaMap AS SELECT b.id, a.name, a.taxArea, a.IDIndustryType, a.TaxCatelog, a.TemplateId, a.showindex, b.periodType, b.toUpdate FROM tufo_taxAreaMap a LEFT JOIN tufo_taxTemplateMap b ON a.TemplateId = b.TemplateId;
 CREATE TABLE IF NOT EXISTS EAP_ReportBasic (ReportID text, ReportCode text, TypeID text, TemplateId text, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormat (ReportID text, FormatData blob, UpdateID text);
 CREATE TABLE IF NOT EXISTS EAP_ReportData (ReportID text, TemplateId text, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);

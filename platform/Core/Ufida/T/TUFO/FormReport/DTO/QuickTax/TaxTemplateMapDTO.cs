@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Ufida.T.TUFO.FormReport.DTO.QuickTax
 {
     /// <summary>报税模板与报表单元的映射。</summary>
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("tufo_taxTemplateMap")]
     public class TaxTemplateMapDTO : Ufida.T.EAP.Domains.DTO
     {
         public object TemplateId { get; set; }
@@ -29,8 +29,8 @@ namespace Ufida.T.TUFO.FormReport.DTO.QuickTax
         public IList<TaxTemplateCellMapDTO> CellMaps { get; set; }
     }
 
-    /// <summary>一个报表单元到报税项的映射。</summary>
-    [Serializable]
+    /// <summary>一个报表单元到报税项的映射（明细：列 idTaxTemplateMapDTO）。</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("tufo_taxTemplateCellMap")]
     public class TaxTemplateCellMapDTO : Ufida.T.EAP.Domains.DTO
     {
         public int Rownum { get; set; }
