@@ -536,9 +536,15 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// <returns></returns>
         void onUpdating(ReportFormulaDTO _ReportFormulaDTO)
         {
-            // Update reuses the create checks, including the uniqueness query, which also matches
-            // the row being updated by its own Id.
-            onCreating(_ReportFormulaDTO);
+            // Update checks the fields as Create does, and the name against the other formulas only.
+            if (_ReportFormulaDTO == null || _ReportFormulaDTO.FormulaCode.Length < 1 || _ReportFormulaDTO.FormulaName.Length < 1 || _ReportFormulaDTO.TypeID.Length < 1)
+            {
+                throw new BusinessException("FP0005");
+            }
+            if (Command.getCount(cacheKey, "FormulaName=@name and Id<>@id", new System.Data.SqlClient.SqlParameter("@name", _ReportFormulaDTO.FormulaName), new System.Data.SqlClient.SqlParameter("@id", _ReportFormulaDTO.FormulaId)) > 0)
+            {
+                throw new BusinessException("FP0004");
+            }
         }
 
         /// <summary>

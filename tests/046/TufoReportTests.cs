@@ -87,8 +87,11 @@ namespace Ufida.T.Tests.TufoFormReport
         {
             ReportFormulaTypeDTO type = new ReportFormulaTypeDTO { TypeID = Guid.NewGuid().ToString("N"), TypeName = "账务函数", SubSysId = ReportSubSysDTO.GL, IsVisible = true };
             Assert.True(new ReportFormulaType().Create(type, FormulaTypeFlag.BusinessTemp));
-            Assert.True(new ReportFormula().Create(new ReportFormulaDTO { FormulaId = "F1", FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID }));
-            Assert.Equal("QM", new ReportFormula().GetFormulaByName("期末").FormulaCode);
+            ReportFormulaDTO f = new ReportFormulaDTO { FormulaId = "F1", FormulaCode = "QM", FormulaName = "期末", TypeID = type.TypeID };
+            Assert.True(new ReportFormula().Create(f));
+            f.FormulaTitle = "期末余额";
+            Assert.True(new ReportFormula().Update(f));
+            Assert.Equal("期末余额", new ReportFormula().GetFormulaByName("期末").FormulaTitle);
             Assert.True(new ReportFormula().Delete("F1"));
             ReportTypeDTO parent = new ReportTypeDTO { TypeName = "资产类", TypeCode = "01", SubSysId = "GL", TypeLevel = 1 };
             Assert.True(new ReportType().Create(parent));
