@@ -62,11 +62,16 @@ namespace Ufida.T.Examples
         {
             ReportTemplateBasicDTO basic = NewTemplate(name);
             Show("CreateTemplate " + name, () => CreateTemplate(basic) + ", menu " + basic.MenuCode);
-            Show("CopyTemplate", () => new ReportTemplateEntity().CopyTemplate(NewTemplate(name + "(2)"), new Guid(basic.TemplateID)));
+            ReportTemplateBasicDTO copy = NewTemplate(name + "(2)");
+            Show("CopyTemplate", () => new ReportTemplateEntity().CopyTemplate(copy, new Guid(basic.TemplateID)) + ", menu " + copy.MenuCode);
+            basic.TemplateName = name + "(改)";
+            Show("UpdateTemplate", () => new ReportTemplateEntity().UpdateTemplate(basic, new ReportTemplateFormatDTO { TemplateID = basic.TemplateID, UpdateID = basic.TemplateID }, new List<ReportTemplateFormulasDTO>(), new List<ReportTemplateModelDTO>()));
+            Show("DelTemplate " + copy.TemplateName, () => new ReportTemplateEntity().DelTemplate(new Guid(copy.TemplateID)));
             string sys = Guid.NewGuid().ToString();
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_SYSReportTemplateBasic (ID, TemplateID, TemplateName, IDIndustryType) values (@id, @id, @name, '1')", new SqlParameter("@id", sys), new SqlParameter("@name", name + "(系统)"));
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_SYSReportTemplateModel (TemplateID, Sheet, SheetName, Rows, Cols) values (@id, 0, 'Sheet1', 20, 6); insert into EAP_SYSReportTemplateFormulas (TemplateID, Sheet, SheetName, FormulaText) values (@id, 0, 'Sheet1', '<formulas/>')", new SqlParameter("@id", sys));
             Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("1", ReportSubSysDTO.GL));
+            Show("RestoreTemplate " + name + "(系统)", () => new ReportTemplateEntity().RestoreTemplate(sys));
             Console.WriteLine("templates now: " + DBSessionFactory.getDBSession().findValue("select group_concat(TemplateName, ', ') from EAP_ReportTemplateBasic"));
         }
 

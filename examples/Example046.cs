@@ -49,15 +49,18 @@ namespace Ufida.T.Examples
 
         private static void Template(string name)
         {
-            CreateTemplate(name);
-            CreateType("系统报表", "GL0002", "");
             DBSession db = DBSessionFactory.getDBSession();
+            db.executeNonQuery("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the public search each template's search copies
+            ReportTemplateBasicDTO basic = CreateTemplate(name);
+            basic.Name = name + "(改)";
+            Example002.Show("UpdateTemplate", () => new ReportTemplateEntity().UpdateTemplate(basic, new ReportTemplateFormatDTO { TemplateID = basic.TemplateID, UpdateID = basic.TemplateID, TemplateData = new byte[] { 4 } }, new List<ReportTemplateFormulasDTO>(), new List<ReportTemplateModelDTO>()));
+            CreateType("系统报表", "GL0002", "");
             db.executeNonQuery("insert into TUFO_SYSReportTemplateBasic (TemplateID, TypeID, TemplateName, Code, SubSysId, IDIndustryType, TaxArea, TaxCatelog, TemplateFlag, InSubSys, IsVisible) values (900, @type, @name, 'S900', 'GL', '1', '', '', 0, 1, 1)",
                 new System.Data.SqlClient.SqlParameter("@type", new ReportTemplateBasic().GetTemplateBasicByTemplateID("1").TypeID), new System.Data.SqlClient.SqlParameter("@name", name + "(系统)"));
             db.executeNonQuery("insert into TUFO_SYSReportTemplateModel (TemplateID, Sheet, SheetName, Rows, Cols) values (900, 0, 'Sheet1', 3, 3)");
             db.executeNonQuery("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, SheetName, FormulaText) values (900, 0, 'Sheet1', '<formulas/>')");
-            db.executeNonQuery("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the public search each imported template's search copies
             Example002.Show("ImportReportTemplate industry 1", () => new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
+            Example002.Show("RestoreTemplate 900", () => new ReportTemplateEntity().RestoreTemplate("900"));
             Console.WriteLine("templates now: " + db.findValue("select group_concat(Name || '/' || MenuCode, ', ') from TUFO_ReportTemplateBasic"));
         }
 

@@ -210,6 +210,9 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+(\w+)\s+\1\s+inner\s+join\s+(\w+)\s+(\w+)\s+on\s+([^;]*)", m =>
                 "update " + m.Groups[3].Value + " as " + m.Groups[1].Value + " set " + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=")
                 + " from " + m.Groups[4].Value + " as " + m.Groups[5].Value + " where " + m.Groups[6].Value, RegexOptions.IgnoreCase);
+            // update T set T.c = ...: SQLite names the columns set bare
+            s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)(?=\s+(from|where)\b|;|$)", m => "update " + m.Groups[1].Value + " set "
+                + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=", RegexOptions.IgnoreCase), RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
