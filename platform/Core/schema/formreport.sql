@@ -19,7 +19,7 @@ CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormat (TemplateID int, Templat
 CREATE TABLE IF NOT EXISTS TUFO_ReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, FormulaText text, Sheet int, UpdateID text, SheetName text, UpdateFlag text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
-CREATE VIEW IF NOT EXISTS v_TUFO_ReportKeyWordsData_ByRow AS SELECT ReportID AS reportid, max(CASE KeyName WHEN 'KeyDeptName' THEN KeyValue END) AS KeyDeptName, max(CASE KeyName WHEN 'KeyYear' THEN KeyValue END) AS KeyYear, max(CASE KeyName WHEN 'KeyMonth' THEN KeyValue END) AS KeyMonth FROM TUFO_ReportKeyWordsData GROUP BY ReportID;
+CREATE VIEW IF NOT EXISTS v_TUFO_ReportKeyWordsData_ByRow AS SELECT ReportID AS reportid, max(CASE KeyName WHEN 'KeyDeptName' THEN KeyValue END) AS KeyDeptName, max(CASE KeyName WHEN 'KeyYear' THEN KeyValue END) AS KeyYear, max(CASE KeyName WHEN 'KeyMonth' THEN KeyValue END) AS KeyMonth FROM TUFO_ReportKeyWordsData WHERE KeyDataType = 1 GROUP BY ReportID;
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
 CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
