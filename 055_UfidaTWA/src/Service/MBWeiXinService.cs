@@ -48,10 +48,10 @@ namespace Ufida.T.WA.Service
             MBPersonEnableSalaryPassword person_PW = GetUserIsSetqueryWageConfig();
             if (!string.IsNullOrEmpty(WageQueryType))
             {
-                if (WageQueryType.Trim().Equals(((int) MBWageQueryConfig.PasswordUUnCertification).ToString()) ||
-                    WageQueryType.Trim().Equals(((int) MBWageQueryConfig.PasswordChoose).ToString()))
+                if (WageQueryType.Trim().Equals(((int) MBWageQueryConfigEnum.NeedSign).ToString()) ||
+                    WageQueryType.Trim().Equals(((int) MBWageQueryConfigEnum.AutoSign).ToString()))
                 {
-                    if (person_PW == MBPersonEnableSalaryPassword.开启)
+                    if (person_PW == MBPersonEnableSalaryPassword.NeedSign)
                     {
                         isNeed = true;
                     }
@@ -79,7 +79,7 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             List<PageShowTypeEnum> pageShowTypeEnum = GetWagePageShoeType();
-            if (pageShowTypeEnum.Contains(PageShowTypeEnum.NoSelect))
+            if (pageShowTypeEnum.Contains(PageShowTypeEnum.NonPage))
             {
                 result = new MbWinXinResponseEntity()
                 {
@@ -91,14 +91,14 @@ namespace Ufida.T.WA.Service
             string WageQueryType = iop.GetAccInfo("WA", "MBWageQueryConfig");
             if (!string.IsNullOrEmpty(WageQueryType))
             {
-                if (WageQueryType.Trim().Equals(((int) MBWageQueryConfig.PasswordUUnCertification).ToString()))
+                if (WageQueryType.Trim().Equals(((int) MBWageQueryConfigEnum.NeedSign).ToString()))
                 {
-                    if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.开启)
+                    if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.NeedSign)
                     {
                         result = new MbWinXinResponseEntity()
                         {
                             IsSucceed = true,
-                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.Password },
+                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.InputPwdPage },
                             Data = new WagesEntity()
                             {
                                 UserMobile = GetThisUserMobile()
@@ -110,26 +110,26 @@ namespace Ufida.T.WA.Service
                         result = new MbWinXinResponseEntity()
                         {
                             IsSucceed = true,
-                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.MobileVerify }
+                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.SetPwdConfigNoBtnPage }
                         };
                     }
                 }
                
-                else if (WageQueryType.Trim().Equals(((int)MBWageQueryConfig.PasswordChoose).ToString()))
+                else if (WageQueryType.Trim().Equals(((int)MBWageQueryConfigEnum.AutoSign).ToString()))
                 {
-                    if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.开启)
+                    if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.NeedSign)
                     {
                         result = new MbWinXinResponseEntity()
                         {
                             IsSucceed = true,
-                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.Password },
+                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.InputPwdPage },
                             Data = new WagesEntity()
                             {
                                 UserMobile = GetThisUserMobile()
                             }
                         };
                     }
-                    else if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.开启免验证)
+                    else if (GetUserIsSetqueryWageConfig() == MBPersonEnableSalaryPassword.NoSign)
                     {
                         result = new MbWinXinResponseEntity()
                         {
@@ -143,11 +143,11 @@ namespace Ufida.T.WA.Service
                         result = new MbWinXinResponseEntity()
                         {
                             IsSucceed = true,
-                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.Config }
+                            PageShowType = new List<PageShowTypeEnum>() { PageShowTypeEnum.SetPwdConfigHaveBtnPage }
                         };
                     }
                 }
-                else if (WageQueryType.Trim().Equals(((int)MBWageQueryConfig.nonePassword).ToString()))
+                else if (WageQueryType.Trim().Equals(((int)MBWageQueryConfigEnum.NoSign).ToString()))
                 {
                     result = new MbWinXinResponseEntity()
                     {
@@ -260,28 +260,28 @@ namespace Ufida.T.WA.Service
                 functionEnableService.GetAccountInfo("SM", "WarehousingLogisticsWage"); // 账套是否启用仓储物流工资查询
             if (!IsSalary.Value.Equals("1") && !IsPWSalary.Value.Equals("1") && !IsWLSalary.Value.Equals("1"))
             {
-                result.Add(PageShowTypeEnum.NoSelect);
+                result.Add(PageShowTypeEnum.NonPage);
                 return result;
             }
 
             if (IsSalary.Value.Equals("1") && IsPWSalary.Value.Equals("1") && IsWLSalary.Value.Equals("1"))
             {
-                result.Add(PageShowTypeEnum.CommonOrPWOrWLWages);
+                result.Add(PageShowTypeEnum.QueryWagePageOfAll);
                 return result;
             }
             if (IsSalary.Value.Equals("1"))
             {
-                result.Add(PageShowTypeEnum.CommonWages);
+                result.Add(PageShowTypeEnum.QueryWagePageOfWA);
             }
 
             if (IsPWSalary.Value.Equals("1"))
             {
-                result.Add(PageShowTypeEnum.PieceWages);
+                result.Add(PageShowTypeEnum.QueryWagePageOfPW);
             }
 
             if (IsWLSalary.Value.Equals("1"))
             {
-                result.Add(PageShowTypeEnum.WarehousingLogisticsWags);
+                result.Add(PageShowTypeEnum.QueryWagePageOfWL);
             }
             return result;
         }
@@ -696,7 +696,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
         {
             WagesEntity WagesEntity = new WagesEntity();
             var tempdate = new DateTime();
-            if (pageShowTyp.Contains(PageShowTypeEnum.CommonOrPWOrWLWages))
+            if (pageShowTyp.Contains(PageShowTypeEnum.QueryWagePageOfAll))
             {
                 tempdate = iop.GetSystemBeginDateTime();
                 tempdate = tempdate.AddYears(-1); // 页面支持的工资表开始时间是启用年的前一年
@@ -718,7 +718,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 WagesEntity.WLCanEndYaer = tempdate.ToString("yyyy");
             }
 
-            if (pageShowTyp.Contains(PageShowTypeEnum.CommonWages))
+            if (pageShowTyp.Contains(PageShowTypeEnum.QueryWagePageOfWA))
             {
                 tempdate = iop.GetSystemBeginDateTime();
                 tempdate = tempdate.AddYears(-1); // 页面支持的工资表开始时间是启用年的前一年
@@ -728,7 +728,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 WagesEntity.CanEndYaer = tempdate.ToString("yyyy");
             }
 
-            if (pageShowTyp.Contains(PageShowTypeEnum.PieceWages))
+            if (pageShowTyp.Contains(PageShowTypeEnum.QueryWagePageOfPW))
             {
                 tempdate = iopPW.GetSystemBeginDateTime();
                 WagesEntity.PWCanStartYaer = tempdate.ToString("yyyy");
@@ -737,7 +737,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 WagesEntity.PWCanEndYaer = tempdate.ToString("yyyy");
             }
 
-            if (pageShowTyp.Contains(PageShowTypeEnum.WarehousingLogisticsWags))
+            if (pageShowTyp.Contains(PageShowTypeEnum.QueryWagePageOfWL))
             {
                 tempdate = iopWL.GetSystemBeginDateTime();
                 WagesEntity.WLCanStartYaer = tempdate.ToString("yyyy");
@@ -762,11 +762,11 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 {
                     return (MBPersonEnableSalaryPassword)int.Parse(o.ToString());
                 }
-                return MBPersonEnableSalaryPassword.未开启;
+                return MBPersonEnableSalaryPassword.NoSet;
             }
             catch (Exception ex)
             {
-                return MBPersonEnableSalaryPassword.未开启;
+                return MBPersonEnableSalaryPassword.NoSet;
             }
         }
 
@@ -818,12 +818,12 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 if (!string.IsNullOrEmpty(tempValue))
                 {
                     var person = personService.FindByIdNoAuth(_ctx.PersonId);
-                    if (tempValue.Trim().Equals(((int)MBWageQueryConfig.PasswordUUnCertification).ToString()))
+                    if (tempValue.Trim().Equals(((int)MBWageQueryConfigEnum.NeedSign).ToString()))
                     {
                         if (IsSelected)
                         {
                             person.EnableSalaryPassword =
-                                enumService.getEnumItem(((int) MBPersonEnableSalaryPassword.开启).ToString());
+                                enumService.getEnumItem(((int) MBPersonEnableSalaryPassword.NeedSign).ToString());
                             person.SalaryPassword = GetPwdByMd5Base64(WagePwd);
                         }
                         else
@@ -833,18 +833,18 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                             return result;
                         }
                     }
-                    else if (tempValue.Trim().Equals(((int)MBWageQueryConfig.PasswordChoose).ToString()))
+                    else if (tempValue.Trim().Equals(((int)MBWageQueryConfigEnum.AutoSign).ToString()))
                     {
                         person.EnableSalaryPassword = enumService.getEnumItem((IsSelected
-                            ? (int) MBPersonEnableSalaryPassword.开启
-                            : (int) MBPersonEnableSalaryPassword.开启免验证).ToString());
+                            ? (int) MBPersonEnableSalaryPassword.NeedSign
+                            : (int) MBPersonEnableSalaryPassword.NoSign).ToString());
                         person.SalaryPassword =
                             IsSelected ? GetPwdByMd5Base64(WagePwd) : "null";
                     }
-                    else if (tempValue.Trim().Equals(((int)MBWageQueryConfig.nonePassword).ToString()))
+                    else if (tempValue.Trim().Equals(((int)MBWageQueryConfigEnum.NoSign).ToString()))
                     {
                         person.EnableSalaryPassword =
-                            enumService.getEnumItem(((int) MBPersonEnableSalaryPassword.开启免验证).ToString());
+                            enumService.getEnumItem(((int) MBPersonEnableSalaryPassword.NoSign).ToString());
                         person.SalaryPassword = "null";
                     }
                     personService.UpdateForCallback(person);
@@ -1096,7 +1096,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 WageName = sumSalaryItem == null ? string.Empty : sumSalaryItem.MobileTotalItemShowTitle,
                 WageValue = sumSalaryItem == null ? string.Empty : GetSum(sumSalaryItem.Code, sourceData),
                 FieldType =
-                    FieldTypeEnum.Normal,
+                    FieldTypeEnum.Decimal,
                 IsMobileShow = true,
             });
         }

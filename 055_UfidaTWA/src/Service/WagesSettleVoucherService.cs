@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.DTS.DTO;
+using Ufida.T.EAP.Interface;
 
 using Ufida.T.BAP.Base;
 using Ufida.T.WA.DTO;

@@ -15,6 +15,8 @@ namespace Ufida.T.AA.DTO
         public object Iddepartment { get; set; }
         public string MobilePhoneNo { get; set; }
         public string EmailAddr { get; set; }
+        public EnumItem EnableSalaryPassword { get; set; }
+        public string SalaryPassword { get; set; }
     }
 }
 
@@ -26,5 +28,7 @@ namespace Ufida.T.AA.Interface
         Ufida.T.EAP.Data.UFTable FindTable(string where);
         System.Collections.IList FindList(string selectedFields, string whereOql);
         void Create(Ufida.T.AA.DTO.PersonDTO dto);
+        Ufida.T.AA.DTO.PersonDTO FindByIdNoAuth(object id);
+        void UpdateForCallback(Ufida.T.AA.DTO.PersonDTO dto);
     }
 }

@@ -13,6 +13,8 @@ namespace Ufida.T.EAP.Domains
     {
         public static readonly Dictionary<string, string> Tables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
+            { "WagesSettleVoucherDTO", "WA_WagesSettleVoucher" }, { "WagesSettleVoucherDetailDTO", "WA_WagesSettleVoucher_b" },
+            { "InitialWageHeadDTO", "WA_InitialWageHead" }, { "InitialWageDTO", "WA_InitialWage" }, { "TaxRateDTO", "WA_TaxRate" }, { "TaxRateDetailDTO", "WA_TaxRate_b" },
         };
 
         public TableAttribute(string name)

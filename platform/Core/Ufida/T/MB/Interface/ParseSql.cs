@@ -8,6 +8,8 @@ namespace Ufida.T.MB.Interface
     public interface IParseSql
     {
         UFTable GetExecuteDataBySql(string sql, string userId);
+        UFTable GetExecuteDataBySqlForNI(string sql, string userId);
+        object GetExecuteValueBySql2(string sql, string userId);
     }
 
     /// <summary>Shared helpers of the mobile boards.</summary>
@@ -19,6 +21,8 @@ namespace Ufida.T.MB.Interface
     public class ParseSql : IParseSql
     {
         public UFTable GetExecuteDataBySql(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
+        public UFTable GetExecuteDataBySqlForNI(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
+        public object GetExecuteValueBySql2(string sql, string userId) { return DBSessionFactory.getDBSession().findValue(sql); }
     }
 
     public class TxBusCommon : ITxBusCommon

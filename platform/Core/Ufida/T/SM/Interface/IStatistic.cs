@@ -6,5 +6,6 @@ namespace Ufida.T.SM.Interface
     public interface IStatistic
     {
         void RecordAction(string funcID, string userName, string accNum);
+        void RecordAction(string funcID, Ufida.T.EAP.DataStruct.Context.UserInfo user);
     }
 }

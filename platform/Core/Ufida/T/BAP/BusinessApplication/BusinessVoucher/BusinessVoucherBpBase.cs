@@ -10,6 +10,7 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
     {
         void Audit(T dto);
         void Unaudit(T dto);
+        T FindLast(out int totalCount, T dto, string whereOql, int standandLevel);
     }
 
     /// <summary>The base of a voucher's business process: an entity's, with audit and copy.</summary>
@@ -27,6 +28,8 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
         }
 
         public virtual void Unaudit(T dto) { Be.Unaudit(dto); }
+
+        public virtual T FindLast(out int totalCount, T dto, string whereOql, int standandLevel) { return Be.FindLast(out totalCount, dto, whereOql, standandLevel); }
 
         /// <summary>A copy of the voucher as a new one (no ID, no ts).</summary>
         public virtual T Copy(T dto)
@@ -50,6 +53,8 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
         public virtual void Audit(T dto) { Bp.Audit(dto); }
 
         public virtual void Unaudit(T dto) { Bp.Unaudit(dto); }
+
+        public virtual T FindLast(out int totalCount, T dto, string whereOql, int standandLevel) { return Bp.FindLast(out totalCount, dto, whereOql, standandLevel); }
     }
 
     /// <summary>The calls of a voucher's service interface.</summary>

@@ -44,6 +44,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     {
         public ReportTemplate ReportTemplate { get; set; } = new ReportTemplate();
         public GroupColumnInfoCollection GroupColumnInfoCollection { get; set; } = new GroupColumnInfoCollection();
+        public List<Ufida.T.EAP.Report.DTO.ReportTableCol> TableCols { get; set; } = new List<Ufida.T.EAP.Report.DTO.ReportTableCol>();
+        public object IdUser { get; set; }
     }
 
     public class ReportTemplate

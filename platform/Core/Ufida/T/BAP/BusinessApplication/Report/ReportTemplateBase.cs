@@ -45,6 +45,16 @@ namespace Ufida.T.BAP.BusinessApplication.Report
 
         protected virtual void InitColumn() { }
 
+        /// <summary>The report header's search conditions (the header is the report page's: nothing is built here).</summary>
+        protected virtual void BuildReportHeader_Search() { }
+
+        /// <summary>A report's change to a carried header condition.</summary>
+        protected virtual void HandleSpecialSearch(Ufida.T.BAP.Base.Report.CarriedItemInfo item) { }
+
+        protected virtual string GetReportSqlByFilterValue(FilterContext filterContext, ReportSqlResult sqlResult) { return GetReportSql(sqlResult); }
+
+        protected virtual System.Collections.Generic.Dictionary<string, string> GetFilterSqlDic(FilterContext filterContext, ReportSqlResult sqlResult) { return new System.Collections.Generic.Dictionary<string, string>(); }
+
         protected virtual bool ReportSolutionChange { get; set; }
     }
 }

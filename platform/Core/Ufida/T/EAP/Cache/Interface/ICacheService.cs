@@ -13,6 +13,8 @@ namespace Ufida.T.EAP.Cache.Interface
     {
         object Get(string key, DataType dataType, CacheLevel level);
         void Set(string key, object value, DataType dataType, CacheLevel level);
+        void SetObject(string key, object value);
+        T GetObject<T>(string key);
     }
 
     /// <summary>The cache service, in memory.</summary>
@@ -38,5 +40,10 @@ namespace Ufida.T.EAP.Cache.Interface
         {
             Store(level)[key] = dataType == DataType.STRING && value != null ? value.ToString() : value;
         }
+
+        /// <summary>A value for the whole process.</summary>
+        public void SetObject(string key, object value) { Set(key, value, DataType.Object, CacheLevel.Global); }
+
+        public T GetObject<T>(string key) { object value = Get(key, DataType.Object, CacheLevel.Global); return value is T ? (T)value : default(T); }
     }
 }

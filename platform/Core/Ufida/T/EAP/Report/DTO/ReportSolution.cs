@@ -14,6 +14,8 @@ namespace Ufida.T.EAP.Report.DTO
     {
         public string FieldName { get; set; }
         public string Idparent { get; set; }
+        public string Title { get; set; }
+        public int ShowIndex { get; set; }
     }
 
 }

@@ -14,5 +14,12 @@ namespace Ufida.T.EAP.Report.Interface
         void UpdateIsDirectSearch(string reportName, bool isDirectSearch);
         void SetDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
         void SetCanDisplayForTableCol(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object fieldNames);
+        void SetTableColsTotalSumToUser(Ufida.T.BAP.BusinessApplication.Report.ReportSolution solution, object idUser, List<string> fieldNames, bool isSum = true);
+    }
+
+    /// <summary>The report header's carried search conditions; no class of the repo implements it.</summary>
+    public interface IReportCarriedItem
+    {
+        void SetSearchCarriedItemIsSytem(string reportName, string itemName, bool isSystem);
     }
 }

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.PRT.Interface;
+using Ufida.T.WA.DTO;
+using Ufida.T.WA.Interface;
+using Xunit;
+
+namespace Ufida.T.Tests.WA
+{
+    /// <summary>账套 acc1：工资类别 1 含工资项 1 应发合计、2 实发合计、3 基本工资；2026-12 的结算单 1（已审）有人员 7 的一行；手机查询无需密码。</summary>
+    public class PayrollServiceTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-055-" + Guid.NewGuid().ToString("N"));
+
+        public PayrollServiceTests()
+        {
+            DBSessionFactory.UseDataFolder(root);
+            SetUser(7);
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation (name,value,SysID) values ('MBWageQueryConfig','56193','WA'),('WA_MBWageQueryType','01','WA'),('Wages','1','SM'),('PieceWage','0','SM'),('WarehousingLogisticsWage','0','SM');" +
+                "insert into AA_WageClass values (1,'01','工资','01',1,1);" +
+                "insert into AA_SalaryItem values (1,'010150','应发合计',51526,1,'0101',1,1,'应发'),(2,'010195','实发合计',51526,2,'0101',1,2,'实发'),(3,'0102','基本工资',51526,3,'0104',0,null,null);" +
+                "insert into AA_Wage values (1,1,1,1),(2,1,2,1),(3,1,3,1); insert into eap_EnumItem (id,code,name) values ('51526','51526','数值'),('5','2026-12','2026-12');" +
+                "insert into WA_WagesSettleVoucher (id,code,idWagesType,WagesPeriodNew,WagesYear,WagesMonth,VoucherState,auditor) values (1,'2026-12001',1,5,2026,12,189,'u1');" +
+                "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (1,1,7,5000,4500,5000)");
+        }
+
+        public void Dispose() { TPContext.Current.SetUser(null); }
+
+        private static void SetUser(object personId)
+        {
+            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonId = personId });
+        }
+
+        private static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
+
+        [Fact]
+        public void J200_last_voucher_copied_into_a_new_period_given_out_and_listed_to_audit()
+        {
+            IWagesSettleVoucher service = ServiceFactory.getService<IWagesSettleVoucher>();
+            WagesSettleVoucherDTO last = service.FindLastedWagesSettleVoucher("1");
+            Assert.Equal("2026-12001", last.Code);
+            WagesSettleVoucherDTO copy = service.CopyPreviewWagesSettleVoucher("1", "6");
+            Assert.Equal("6001", copy.Code);
+            Assert.Single(copy.Details);
+            service.Create(copy);
+            Assert.Equal("6001", service.DoHaveVoucher("6", "1"));
+            Assert.Equal(7L, Value("select idPerson from WA_WagesSettleVoucher_b where idWagesSettleVoucherDTO=2"));
+            service.GiveOut(last);
+            Assert.Equal(56371L, Value("select IsGiveOut from WA_WagesSettleVoucher where id=1"));
+            Assert.Contains("from WA_WagesSettleVoucher as WagesSettleVoucherDTO", ((IToBeAudit)service).Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+        }
+
+        [Fact]
+        public void J201_downloaded_tax_table_replaces_its_name_and_opening_wages_are_kept()
+        {
+            CloudTaxRateDTO cloud = new CloudTaxRateDTO { Name = "个税", UpdateDate = "2026-01-01", BaseLine = "5000" };
+            cloud.TaxRates.Add(new CloudTaxRateDetailsDTO { Code = "1", Start = "0", End = "3000", RateValue = "3", RateDel = "0" });
+            cloud.TaxRates.Add(new CloudTaxRateDetailsDTO { Code = "2", Start = "3000", End = "", RateValue = "10", RateDel = "210" });
+            ITaxRate taxRate = ServiceFactory.getService<ITaxRate>();
+            taxRate.SetDefaultTaxRate(cloud);
+            taxRate.SetDefaultTaxRate(cloud);
+            cloud.TaxRates[1].End = "9000";
+            taxRate.SetDefaultTaxRate(cloud);
+            Assert.Equal("1|2|3000.0", Value("select (select count(*) from WA_TaxRate)||'|'||count(*)||'|'||max(MaxLine) from WA_TaxRate_b"));
+            IInitialWage initial = ServiceFactory.getService<IInitialWage>();
+            InitialWageHeadDTO head = new InitialWageHeadDTO { Code = "2026", DTOStatus = DTOStatus.New };
+            head.InitialWage.Add(new InitialWageDTO { IdPerson = 7, CumIncidence = 60000 });
+            initial.Save(head);
+            int total, pages;
+            Assert.Equal(60000m, Convert.ToDecimal(initial.GetInitialWage(1, 10, "", "", "", out total, out pages).DataTable.Rows[0]["CumIncidence"]));
+            Assert.True(initial.ExistBackVoucher());
+        }
+
+        [Fact]
+        public void J202_payslip_shows_the_persons_audited_wages_sums_first_and_checks_the_sms_code()
+        {
+            IMBWeiXinService wx = ServiceFactory.getService<IMBWeiXinService>();
+            Assert.Equal(PageShowTypeEnum.QueryWagePageOfWA, Assert.Single(wx.GetWXShowPageType().PageShowType));
+            MbWinXinResponseEntity detail = wx.QueryWageDetail("{\"WageClassID\":\"1\"}");
+            Assert.Equal("应发合计:5000,实发合计:4500,基本工资:5000", string.Join(",", detail.Data.Detail.Single().WageDetails.Select(w => w.WageName + ":" + w.WageValue)));
+            Assert.True(wx.SenMobileCode("{\"UserMobileNum\":\"13800000000\"}").IsSucceed);
+            Assert.Equal(1008, wx.VerifyMobileCode("{\"PwdCode\":\"x\"}").ErrorMsg.Code);
+            SetUser(null);
+            Assert.Equal(1000, ServiceFactory.getService<IMBWeiXinService>().QueryWageDetail("{}").ErrorMsg.Code);
+        }
+
+        [Fact]
+        public void J203_salary_sum_report_runs_through_the_report_dispatch_by_name()
+        {
+            SearchPlanInfo plan = new SearchPlanInfo();
+            plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "WagesSettleVoucher_WagesType.Id" }, RealValue = "1", Selected = true });
+            ReportQueryResult result = ReportEngine.Execute(new ReportQueryContext
+            {
+                ReportName = "WA_SalarySumRpt",
+                SearchPlanInfo = plan,
+                SqlResult = new ReportSqlResult
+                {
+                    SelectSql = "WagesSettleVoucherDetailDTO.idPerson, sum(WagesSettleVoucherDetailDTO.WI_2) as WI_2",
+                    JoinSql = " from WA_WagesSettleVoucher WagesSettleVoucher join WA_WagesSettleVoucher_b WagesSettleVoucherDetailDTO on WagesSettleVoucherDetailDTO.idWagesSettleVoucherDTO=WagesSettleVoucher.id",
+                    WhereSql = " where WagesSettleVoucher.idWagesType=1"
+                }
+            });
+            Assert.Equal(4500.0, result.Data.Rows[0]["WI_2"]);
+            Assert.Throws<Exception>(() => ReportEngine.Execute(new ReportQueryContext { ReportName = "WA_NoSuchRpt" }));
+        }
+    }
+}
