@@ -9,6 +9,6 @@ CREATE TABLE IF NOT EXISTS eap_WFInProcess (id INTEGER, BizCode TEXT, EntityID T
 CREATE TABLE IF NOT EXISTS eap_WFOptionSetting (BizCode TEXT, NodeId TEXT, Name TEXT, Data TEXT);
 CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, ModuleName TEXT, DtoName TEXT, IsNeedWorkFlow INTEGER, IsEnableWFEmail INTEGER, IsCreditControl INTEGER, IsHighestPriceControl INTEGER, IsLowestPriceControl INTEGER, IsOutSourcePriceControl INTEGER, IsNeedAudit INTEGER);
 CREATE TABLE IF NOT EXISTS eap_dto (Name TEXT, TableName TEXT);
-CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER, EnableSalaryPassword INTEGER, SalaryPassword TEXT);
+CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT);
 CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER);
