@@ -74,6 +74,7 @@ namespace Ufida.T.WA.BP
             copy.WagesPeriodNew = new EnumItem { Id = wagesPeriod };
             copy.Code = GetVoucherCodeByWagesPeriod(wagesPeriod, "", null);
             copy.Auditor = null;
+            copy.VoucherState = null;
             copy.IsGiveOut = null;
             return copy;
         }
