@@ -108,7 +108,7 @@ namespace Ufida.T.Tests.WA
                 }
             });
             Assert.Equal(4500.0, result.Data.Rows[0]["WI_2"]);
-            Assert.Throws<Exception>(() => ReportEngine.Execute(new ReportQueryContext { ReportName = "WA_NoSuchRpt" }));
+            Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => ReportEngine.Execute(new ReportQueryContext { ReportName = "WA_NoSuchRpt" }));
         }
     }
 }

@@ -13,5 +13,5 @@ namespace Ufida.T.EAP.ReportModel
         public List<ReportTableColumnInfo> Childs { get; set; } = new List<ReportTableColumnInfo>();
     }
 
-    public enum ReportType { List, SIMPLE, Sum, SumReport, DetailReport, Detail, Summary, SystemReport, CustomReport }
+    public enum ReportType { List, SIMPLE, Sum, Crosstab, SumReport, DetailReport, Detail, Summary, SystemReport, CustomReport }
 }

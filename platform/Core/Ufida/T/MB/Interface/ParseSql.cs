@@ -7,9 +7,9 @@ namespace Ufida.T.MB.Interface
     /// <summary>Runs a board's SQL on the current account.</summary>
     public interface IParseSql
     {
+        object GetExecuteValueBySql2(string sql, string userId);
         UFTable GetExecuteDataBySql(string sql, string userId);
         UFTable GetExecuteDataBySqlForNI(string sql, string userId);
-        object GetExecuteValueBySql2(string sql, string userId);
     }
 
     /// <summary>Shared helpers of the mobile boards.</summary>
@@ -20,9 +20,10 @@ namespace Ufida.T.MB.Interface
 
     public class ParseSql : IParseSql
     {
-        public UFTable GetExecuteDataBySql(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
-        public UFTable GetExecuteDataBySqlForNI(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
         public object GetExecuteValueBySql2(string sql, string userId) { return DBSessionFactory.getDBSession().findValue(sql); }
+        public UFTable GetExecuteDataBySql(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
+
+        public UFTable GetExecuteDataBySqlForNI(string sql, string userId) { return GetExecuteDataBySql(sql, userId); }
     }
 
     public class TxBusCommon : ITxBusCommon

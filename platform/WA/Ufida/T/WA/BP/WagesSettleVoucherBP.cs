@@ -33,8 +33,6 @@ namespace Ufida.T.WA.BP
 
         public WagesSettleVoucherDetailDTO GetInstanceDetail() { return new WagesSettleVoucherDetailDTO { DTOStatus = DTOStatus.New }; }
 
-        public UFTable FindTable(string selectFields, string whereOql) { return Be.FindTable(selectFields, whereOql); }
-
         public UFTable FindVoucherHeadTable(string selectFields, string whereOql) { return Be.FindTable(selectFields, whereOql); }
 
         public UFTable FindDetailTableForDALREVIK(string fields, string whereOql)
