@@ -182,7 +182,7 @@ namespace Ufida.T.PR.BP
         /// </summary>
         private static void GetErrMsg(IEnumerable tmpList, string objsID, string fileName, int flag, string objCode, string errCode)
         {
-            foreach (DTO _dto in tmpList)
+            foreach (EAP.Domains.DTO _dto in tmpList)
             {
                 if (_dto.Status != DTOStatus.Deleted)
                 {

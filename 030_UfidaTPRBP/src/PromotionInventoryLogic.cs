@@ -31,7 +31,7 @@ namespace Ufida.T.PR.BP
         /// <summary>
         /// 校验商品是否重复 跟list中对比,list是真实值
         /// </summary>
-        public void CheckInventoryUnique(DTO dto, IEnumerable list, int type)
+        public void CheckInventoryUnique(EAP.Domains.DTO dto, IEnumerable list, int type)
         {
 
             // Rows without both an inventory and a unit are skipped, since the key below needs
@@ -44,7 +44,7 @@ namespace Ufida.T.PR.BP
                     // separator. For example, inventory "12" with unit "3" gives "123".
                     string sIdinventory = dto.GetFieldValue("Idinventory") + dto.GetFieldValue("Idunit").ToString();
                     int iCount = 0;
-                    foreach (DTO existingDTO in list)
+                    foreach (EAP.Domains.DTO existingDTO in list)
                     {
                         string sExistingIdinventory = string.Empty;
 
@@ -107,7 +107,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">DTO对象</param>
         /// <param name="list">DTO列表</param>
         /// <param name="fileType">DTO属性值类型</param>
-        public void CheckInventoryClassAndCorpBrandUnique(DTO dto, IEnumerable list, string fileName, int fileType, int checkedType, string errMsg)
+        public void CheckInventoryClassAndCorpBrandUnique(EAP.Domains.DTO dto, IEnumerable list, string fileName, int fileType, int checkedType, string errMsg)
         {
             // A null field is treated as an empty string, so rows without this field are not
             // checked.
@@ -117,7 +117,7 @@ namespace Ufida.T.PR.BP
                 // the field is an EnumItem and its Id is compared.
                 string sFileName = (fileType == 1 ? dto.GetFieldValue(fileName).ToString() : ((EnumItem)dto.GetFieldValue(fileName)).Id);
                 int iCount = 0;
-                foreach (DTO existingDTO in list)
+                foreach (EAP.Domains.DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -168,7 +168,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckInventoryAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckInventoryAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // The key is inventory, unit and the threshold value selected by MeetCondition. The
             // same product can therefore appear once for each distinct threshold.
@@ -193,7 +193,7 @@ namespace Ufida.T.PR.BP
 
                     }
                     int iCount = 0;
-                    foreach (DTO existingDTO in list)
+                    foreach (EAP.Domains.DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {
@@ -237,7 +237,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckInventoryClassAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckInventoryClassAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // The same rule as the inventory check, keyed by class id plus the selected threshold,
             // with no unit.
@@ -256,7 +256,7 @@ namespace Ufida.T.PR.BP
                             break;
                     }
                     int iCount = 0;
-                    foreach (DTO existingDTO in list)
+                    foreach (EAP.Domains.DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {
@@ -300,7 +300,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckCorpBrandAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckCorpBrandAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // Brand rows are keyed by the brand EnumItem's Id plus the selected threshold.
             if ((dto.GetFieldValue("CorpBrand") != null) && (dto.GetFieldValue("CorpBrand").ToString() != string.Empty))
@@ -318,7 +318,7 @@ namespace Ufida.T.PR.BP
                             break;
                     }
                     int iCount = 0;
-                    foreach (DTO existingDTO in list)
+                    foreach (EAP.Domains.DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {

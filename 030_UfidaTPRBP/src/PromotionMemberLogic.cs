@@ -52,7 +52,7 @@ namespace Ufida.T.PR.BP
                 };
 
                 // 保存到生成的促销DTO上
-                IList<DTO> list = new List<DTO>();
+                IList<EAP.Domains.DTO> list = new List<EAP.Domains.DTO>();
                 list.Add(memberTypeDTO);
                 // 刷新会员资格DTO属性
                 SalesPromotionSysncReference sysncReference = new SalesPromotionSysncReference();
@@ -85,7 +85,7 @@ namespace Ufida.T.PR.BP
         public static void SetMemberTypeList(SalesPromotionDTO dto)
         {
             IList<SalesPromotionMemberTypeDTO> memberTypeDTOList = new List<SalesPromotionMemberTypeDTO>();
-            IList<DTO> list = new List<DTO>();
+            IList<EAP.Domains.DTO> list = new List<EAP.Domains.DTO>();
 
             string tempCode = string.Empty;
             // MemberType is a text list of entries separated by ";". Within an entry, the fields

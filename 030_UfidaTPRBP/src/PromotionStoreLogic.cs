@@ -41,7 +41,7 @@ namespace Ufida.T.PR.BP
             }
             string sIdinventory = (store.Idstore).ToString();
             int iCount = 0;
-            foreach (DTO existingDTO in list)
+            foreach (EAP.Domains.DTO existingDTO in list)
             {
                 if (existingDTO.Status != DTOStatus.Deleted)
                 {
@@ -79,7 +79,7 @@ namespace Ufida.T.PR.BP
                 // This only matches if EnumItem.ToString returns the name.
                 var sIdinventory = store.StoreType.Name;
                 int iCount = 0;
-                foreach (DTO existingDTO in list)
+                foreach (EAP.Domains.DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -117,7 +117,7 @@ namespace Ufida.T.PR.BP
             {
                 string sIdinventory = (store.IdDepartment).ToString();
                 int iCount = 0;
-                foreach (DTO existingDTO in list)
+                foreach (EAP.Domains.DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -153,7 +153,7 @@ namespace Ufida.T.PR.BP
             {
                 string sIdinventory = (store.IdDistrict).ToString();
                 int iCount = 0;
-                foreach (DTO existingDTO in list)
+                foreach (EAP.Domains.DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {

@@ -45,6 +45,9 @@ using Sale = Ufida.T.PR.DTO.Sale;
 
 namespace Ufida.T.PR.BP
 {
+    using SolutionDTO = Ufida.T.PR.DTO.SolutionDTO;
+    using InventoryInfoDTO = Ufida.T.PR.DTO.InventoryInfoDTO;
+    using GiftsDTO = Ufida.T.PR.DTO.GiftsDTO;
     public partial class SalesPromotionBP : BusinessVoucherBpBase<SalesPromotion, SalesPromotionDTO>
     {
         /// <summary>

@@ -6,6 +6,8 @@ namespace Ufida.T.AA.DTO
     [Serializable, Ufida.T.EAP.Domains.Table("AA_Department")]
     public class DepartmentDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string InId { get; set; }
+        public int Depth { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Director { get; set; }
         public bool Disabled { get; set; }
         public object Iddirector { get; set; }

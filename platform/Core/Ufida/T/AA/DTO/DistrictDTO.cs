@@ -6,6 +6,8 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class DistrictDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string InId { get; set; }
+        public int Depth { get; set; }
         public bool Disabled { get; set; }
         public object Idparent { get; set; }
         public DistrictDTO Parent { get; set; }

@@ -9,6 +9,7 @@ namespace Ufida.T.AA.DTO
     [Serializable]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool UseFreeItem { get; set; }
         public Ufida.T.EAP.Domains.DTO BarCodeSolution { get; set; }
         public bool Disabled { get; set; }
         public object IdBarCodeSolution { get; set; }

@@ -58,6 +58,7 @@ namespace Ufida.T.AA.DTO
 {
     [Serializable] public class PartnerClassDTO : Ufida.T.EAP.Domains.DTO
     {
+        public string InId { get; set; }
         public bool Disabled { get; set; }
         public object IdMarketingOrgan { get; set; }
         public object Idparent { get; set; }

@@ -5,6 +5,7 @@ namespace Ufida.T.AA.Interface
 {
     public interface IPartnerService
     {
+        Ufida.T.EAP.Data.UFTable FindTable(string where);
         IList FindList(string whereOql);
         Ufida.T.AA.DTO.PartnerDTO FindById(object id);
         IList FindList(string selectFields, string where);

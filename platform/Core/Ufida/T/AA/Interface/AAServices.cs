@@ -35,6 +35,7 @@ namespace Ufida.T.AA.Interface.PriceStrategy
 
     public interface IPriceStrategyService
     {
+        decimal? GetInventoryRetailPrice(object idInventory, object idUnit);
         VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId);
         VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId, string unitId);
         VendorInventoryPriceDTO FindVendorInventoryById(string id);

@@ -29,6 +29,7 @@ namespace Ufida.T.AA.Interface
 
     public interface IPartnerClassService
     {
+        PartnerClassDTO FindById(object id);
         IList FindList(string selectFields, string where);
         void Create(PartnerClassDTO dto);
     }

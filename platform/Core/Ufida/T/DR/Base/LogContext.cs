@@ -9,6 +9,8 @@ namespace Ufida.T.DR.Base
         public static ILog MemberLog { get { return LogManager.GetLogger("Member"); } }
         public static ILog RetailLog { get { return LogManager.GetLogger("Retail"); } }
 
+        public static ILog PromotionLog { get { return LogManager.GetLogger("Promotion"); } }
+
         public static ILog NewPOSLog { get { return LogManager.GetLogger("NewPOS"); } }
     }
 

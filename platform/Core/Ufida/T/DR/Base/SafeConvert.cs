@@ -22,12 +22,12 @@ namespace Ufida.T.DR.Base
             return value != null && decimal.TryParse(value.ToString(), out d) ? d : defaultValue;
         }
 
-        public static int SafeInt(object value)
+        public static int SafeInt(this object value)
         {
             return SafeInt(value, 0);
         }
 
-        public static int SafeInt(object value, int defaultValue)
+        public static int SafeInt(this object value, int defaultValue)
         {
             int i;
             return value != null && int.TryParse(value.ToString(), out i) ? i : defaultValue;
@@ -47,7 +47,7 @@ namespace Ufida.T.DR.Base
             return s == "1" ? true : s == "0" ? false : defaultValue;
         }
 
-        public static string SafeString(object value, string defaultValue = "")
+        public static string SafeString(this object value, string defaultValue = "")
         {
             return value == null || value is DBNull ? defaultValue : value.ToString();
         }

@@ -30,9 +30,9 @@ namespace Ufida.T.EAP.Aop
         public static IServiceObject getService() { return null; }
 
         /// <summary>Runs the action on a pool thread (the caller's context goes with it).</summary>
-        public static void Async(Action action)
+        public static System.Threading.Tasks.Task Async(Action action)
         {
-            System.Threading.Tasks.Task.Run(action);
+            return System.Threading.Tasks.Task.Run(action);
         }
 
         public static T getService<T>()

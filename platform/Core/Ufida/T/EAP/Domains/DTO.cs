@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Domains
 {
     public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Changed = Modified, Delete = Deleted, UnChanged = Unchanged,
-        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, Add = New, Default = Unchanged, Fresh = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, Add = New, Default = Unchanged, Fresh = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New, Destroy = Deleted }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which

@@ -9,6 +9,15 @@ namespace Ufida.T.PR.DTO
     [Serializable, Table("PR_SalesPromotion")]
     public class SalesPromotionDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EnumItem PromotionCustomer { get; set; }
+        public EnumItem PromotionStore { get; set; }
+        public bool IsPRBatch { get; set; }
+        public bool IsWholeDiscount { get; set; }
+        public bool IsChanged { get; set; }
+        public string IsNoModify { get; set; }
+        public string EffectDate { get; set; }
+        public string Auditor { get; set; }
+        public DateTime? AuditedDate { get; set; }
         public bool IsOriginalPrice { get; set; }
         public DateTime? CreatedTime { get; set; }
         public decimal? UseQuantity { get; set; }
@@ -50,7 +59,7 @@ namespace Ufida.T.PR.DTO
         public string PromotionTitle { get; set; }
         public List<SalesPromotionDetailDTO> Details { get; set; } = new List<SalesPromotionDetailDTO>();
         public List<SalesPromotionCustomerDTO> Customers { get; set; } = new List<SalesPromotionCustomerDTO>();
-        public List<SalesPromotionMemberTypeDTO> MemberTypes { get; set; } = new List<SalesPromotionMemberTypeDTO>();
+        public IList<SalesPromotionMemberTypeDTO> MemberTypes { get; set; } = new List<SalesPromotionMemberTypeDTO>();
         public List<SalesPromotionStoreDTO> Stores { get; set; } = new List<SalesPromotionStoreDTO>();
         public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; } = new List<SalesPromotionSubsDetailDTO>();
         public bool IsMemberIntegral { get; set; }
@@ -59,6 +68,12 @@ namespace Ufida.T.PR.DTO
     [Serializable, Table("PR_SalesPromotion_b")]
     public class SalesPromotionDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? RetailPrice { get; set; }
+        public decimal? MemberPrice { get; set; }
+        public decimal? RestrictionQuantity { get; set; }
+        public decimal? AvagCost { get; set; }
+        public decimal? LatestCost { get; set; }
+        public decimal? InvSCost { get; set; }
         public object IdsalesPromotionDetailDTO { get; set; }
         public object IdinventoryClass { get; set; }
         public object Idunit { get; set; }
@@ -98,6 +113,11 @@ namespace Ufida.T.PR.DTO
     [Serializable]
     public class SalesPromotionCustomerDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdsalesPromotionDTO { get; set; }
+        public object IdCustomerClass { get; set; }
+        public object IdDepartment { get; set; }
+        public object IdDistrict { get; set; }
+        public object IdPerson { get; set; }
         public object IdCustomer { get; set; }
         public PartnerDTO Customer { get; set; }
         public PartnerClassDTO CustomerClass { get; set; }
@@ -110,6 +130,10 @@ namespace Ufida.T.PR.DTO
     [Serializable]
     public class SalesPromotionSubsDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? RetailPrice { get; set; }
+        public decimal? LimitedGiftQuantity { get; set; }
+        public decimal? DayLimitedGiftQuantity { get; set; }
+        public UnitDTO Unit { get; set; }
         public object IdsalesPromotionDTO { get; set; }
         public object IdsalesPromotionDetailDTO { get; set; }
         public object Idinventory { get; set; }
@@ -130,6 +154,10 @@ namespace Ufida.T.PR.DTO
     [Serializable]
     public class SalesPromotionMultDetailDTO : Ufida.T.EAP.Domains.DTO
     {
+        public decimal? RetailPrice { get; set; }
+        public decimal? LimitedGiftQuantity { get; set; }
+        public decimal? DayLimitedGiftQuantity { get; set; }
+        public UnitDTO Unit { get; set; }
         public object IdsalesPromotionDetailDTO { get; set; }
         public object Idinventory { get; set; }
         public object IdinventoryClass { get; set; }
@@ -159,6 +187,8 @@ namespace Ufida.T.PR.DTO
     [Serializable]
     public class SalesPromotionStoreDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object IdDepartment { get; set; }
+        public object IdDistrict { get; set; }
         public object IdsalesPromotionDTO { get; set; }
         public object Idstore { get; set; }
         public StoreDTO Store { get; set; }

@@ -32,5 +32,19 @@ namespace Ufida.T.RE.DTO
         public decimal? TaxPrice { get; set; }
         public decimal? BookingAmount { get; set; }
         public decimal? AccountAmount { get; set; }
+        public UnitDTO Unit { get; set; }
+        public decimal UnitExchangeRate { get; set; }
+        public decimal? DetailDiscountAmount { get; set; }
+        public decimal? TotalDiscountRate { get; set; }
+        public string PromotionTypeStr { get; set; }
+        public List<RetailDetailPromotionDTO> PromotionDetails { get; set; } = new List<RetailDetailPromotionDTO>();
+    }
+
+    /// <summary>零售明细上记下的一条促销。</summary>
+    [Serializable]
+    public class RetailDetailPromotionDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public object IdSalesPromotionDTO { get; set; }
+        public EnumItem PromotionType { get; set; }
     }
 }

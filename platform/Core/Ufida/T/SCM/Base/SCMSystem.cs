@@ -39,6 +39,9 @@ namespace Ufida.T.SCM.Base
     public static class SCMAuth
     {
         public static bool HaveFucAuth(string code, string operation) { return false; }
+
+        /// <summary>The inventory rows the user may see (no data right is set up here: all).</summary>
+        public static string GetInventoryAuth() { return "1=1"; }
     }
 
     public static class SCMLog

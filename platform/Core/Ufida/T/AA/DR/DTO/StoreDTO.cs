@@ -9,6 +9,7 @@ namespace Ufida.T.AA.DR.DTO
     [Serializable]
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.DistrictDTO District { get; set; }
         public object IdmarketingOrgan { get; set; }
         public EnumItem StoreType { get; set; }
         public PartnerDTO Customer { get; set; }

@@ -28,6 +28,14 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
 
         public virtual void Unaudit(T dto) { Be.Unaudit(dto); }
 
+        /// <summary>Checks before a save; a voucher's BP adds its own.</summary>
+        public virtual void ValidateUpdate(T dto) { }
+
+        /// <summary>Close / reopen: the caller has set the voucher's state; it is saved.</summary>
+        public virtual void Close(T dto) { Be.Update(dto); }
+
+        public virtual void Open(T dto) { Be.Update(dto); }
+
         /// <summary>A copy of the voucher as a new one (no ID, no ts).</summary>
         public virtual T Copy(T dto)
         {

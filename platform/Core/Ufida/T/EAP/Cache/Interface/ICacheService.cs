@@ -4,15 +4,18 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object, DATASET }
+    public enum DataType { STRING, Object, DATASET, String = STRING }
 
-    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION }
+    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, VeryHigh = Global, Account = Global }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
     {
         object Get(string key, DataType dataType, CacheLevel level);
         void Set(string key, object value, DataType dataType, CacheLevel level);
+        T GetCache<T>(string key, DataType dataType, CacheLevel level);
+        void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expire);
+        void RemoveCache(string key, DataType dataType, CacheLevel level);
     }
 
     /// <summary>The cache service, in memory.</summary>
@@ -38,5 +41,12 @@ namespace Ufida.T.EAP.Cache.Interface
         {
             Store(level)[key] = dataType == DataType.STRING && value != null ? value.ToString() : value;
         }
+
+        public T GetCache<T>(string key, DataType dataType, CacheLevel level) { return (T)Get(key, dataType, level); }
+
+        /// <summary>Kept in memory; the expiry is not applied here.</summary>
+        public void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expire) { Set(key, value, dataType, level); }
+
+        public void RemoveCache(string key, DataType dataType, CacheLevel level) { Store(level).Remove(key); }
     }
 }
