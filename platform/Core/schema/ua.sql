@@ -6,7 +6,7 @@ CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER);
 CREATE TABLE IF NOT EXISTS EAP_Template (IsSystem INTEGER, groupname TEXT, voucherInfoname TEXT);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_Retail (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_OrigReturn (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
-CREATE TABLE IF NOT EXISTS AA_DR_Store (id INTEGER, IsEnabledMultiKichenManage INTEGER, cashshieldnum INTEGER);
+CREATE TABLE IF NOT EXISTS AA_DR_Store (id INTEGER, code TEXT, name TEXT, IsEnabledMultiKichenManage INTEGER, cashshieldnum INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Stall (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_StorageSettleStyle (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Pos (id INTEGER, isused INTEGER, encryptionstate TEXT);

@@ -110,7 +110,7 @@ namespace Ufida.T.PR.DTO
         public InventoryDTO Inventory { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion_Customer")]
     public class SalesPromotionCustomerDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdsalesPromotionDTO { get; set; }
@@ -127,7 +127,7 @@ namespace Ufida.T.PR.DTO
         public DateTime? Createdtime { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion_Subs")]
     public class SalesPromotionSubsDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? RetailPrice { get; set; }
@@ -151,7 +151,7 @@ namespace Ufida.T.PR.DTO
         public string PromotionDesc { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion_Mult")]
     public class SalesPromotionMultDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? RetailPrice { get; set; }
@@ -176,7 +176,7 @@ namespace Ufida.T.PR.DTO
         public decimal? DiscountRate { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion_MemberType")]
     public class SalesPromotionMemberTypeDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdsalesPromotionDTO { get; set; }
@@ -184,7 +184,7 @@ namespace Ufida.T.PR.DTO
         public MemberTypeDTO MemberType { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Table("PR_SalesPromotion_Store")]
     public class SalesPromotionStoreDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdDepartment { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_Store")]
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.DistrictDTO District { get; set; }

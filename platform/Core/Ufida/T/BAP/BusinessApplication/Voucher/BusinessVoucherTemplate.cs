@@ -21,6 +21,10 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
         {
             DTO = dto;
             OnAuditting();
+            // 审核：状态 189（已审核），记审核人与审核日期；弃审回到 181（未审核）
+            dto.SetFieldValue("VoucherState", new EnumItem { Id = "189", Code = "01" });
+            dto.SetFieldValue("Auditor", Ufida.T.EAP.DataStruct.Context.TPContext.Current.User?.UserName);
+            dto.SetFieldValue("AuditedDate", System.DateTime.Now);
             Persister.Update(dto);
         }
 
@@ -28,6 +32,9 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
         {
             DTO = dto;
             OnUnauditting();
+            dto.SetFieldValue("VoucherState", new EnumItem { Id = "181", Code = "00" });
+            dto.SetFieldValue("Auditor", null);
+            dto.SetFieldValue("AuditedDate", null);
             Persister.Update(dto);
         }
 
