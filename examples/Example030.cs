@@ -4,6 +4,7 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.PR.BP;
 using Ufida.T.PR.DTO;
+using Ufida.T.PR.DTO.Sale;
 using Ufida.T.SM.FunctionEnableSetting.Interface;
 using Ufida.T.SM.PeriodSetting.Interface;
 
@@ -26,6 +27,23 @@ namespace Ufida.T.Examples
             if (db.getCount("AA_DR_MemberType", "id=1") == 0) db.executeNonQuery("insert into AA_DR_MemberType (id, code, name) values (1, '01', '普通会员')");
             if (db.getCount("AA_DR_Store", "id=1") == 0) db.executeNonQuery("insert into AA_DR_Store (id, code, name) values (1, 'S01', '总店')");
             SalesPromotionBP bp = new SalesPromotionBP();
+            if (input[0] == "gift")
+            {
+                // an audited single-item gift promotion (type 2104) for customer 7: buy 10 of inventory 5, get 1 of inventory 6
+                db.executeNonQuery("delete from eap_EnumItem where id='2104'; insert into eap_EnumItem (id, code, name) values ('2104', '05', '单品赠货');"
+                    + "delete from PR_SalesPromotion where id=10; insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject, PromotionDetails) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'0001', 0, 0, 0, '1625', '买10送1');"
+                    + "delete from PR_SalesPromotion_Customer where id=10; insert into PR_SalesPromotion_Customer (id, idSalesPromotionDTO, idCustomer) values (10, 10, 7);"
+                    + "delete from PR_SalesPromotion_b where id=11; insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, quantitymeet, giftitem) values (11, 10, 5, 1, 10, 1);"
+                    + "delete from PR_SalesPromotion_Mult where id=12; insert into PR_SalesPromotion_Mult (id, idSalesPromotionDetailDTO, idinventory, idunit, retailprice) values (12, 11, 6, 1, 3.5);"
+                    + "delete from AA_Inventory; insert into AA_Inventory (id, code, name) values (5, 'I05', '可乐'); insert into AA_Inventory (id, code, name) values (6, 'I06', '纸杯');");
+                PromotionRequestInfo request = new PromotionRequestInfo { Idcustomer = input[1], VoucherDate = new DateTime(2026, 12, 13) };
+                request.PromotionRequestDetailList.Add(new PromotionRequestDetailInfo { IdInventory = input[2], Idunit = input[3], Quantity = decimal.Parse(input[4]), Amount = decimal.Parse(input[4]) * 2, DiscountRate = 1, InventoryKey = "row1" });
+                PromotionResponseInfo response = bp.GetSaleFullGiftInfos(request);
+                Console.WriteLine("J081 gift promotions: " + response.Details.Count);
+                foreach (Ufida.T.PR.DTO.Sale.SolutionDTO s in response.Details)
+                    Console.WriteLine("J081 " + s.Code + " " + s.PromotionTypeName + " meet " + s.QuantityMeet + " gift " + s.Gifts[0].IdInventory + " x " + s.GiftQuantity + " rows " + string.Join(",", s.RequestInventoryKeyList));
+                return;
+            }
             SalesPromotionDTO dto = bp.GetInstance(input[1]);
             dto.Code = "PR-0001";
             dto.VoucherDate = new DateTime(2026, 12, 13);
@@ -39,7 +57,7 @@ namespace Ufida.T.Examples
             Console.WriteLine("J079 created " + input[1] + " id " + dto.ID + " state " + dto.VoucherState?.Code);
             dto.MemberType = "1,01,普通会员;"; // as the card posts it (id,code,name)
             bp.Audit(dto);
-            Console.WriteLine("J079 audited, state " + dto.VoucherState.Id + ", effective " + dto.EffectDate + ", stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=1"));
+            Console.WriteLine("J079 audited, state " + dto.VoucherState.Id + ", effective " + dto.EffectDate + ", stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
         }
     }
 }

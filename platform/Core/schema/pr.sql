@@ -1,6 +1,19 @@
 -- 促销（029/030）：促销单及其明细
-CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, EffectDate TEXT, Auditor TEXT, AuditedDate TEXT, BeginDate TEXT, EndDate TEXT, Week TEXT, PromotionTitle TEXT, PromotionDetails TEXT, PromotionDesc TEXT, MemberType TEXT, printCount INTEGER, PromotionType TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER);
-CREATE TABLE IF NOT EXISTS PR_SalesPromotion_b (id INTEGER PRIMARY KEY, idSalesPromotionDTO INTEGER, idinventory INTEGER, DiscountRate NUMERIC, PromotionDesc TEXT);
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts BLOB, VoucherDate TEXT, EffectDate TEXT, Auditor TEXT, AuditedDate TEXT, BeginDate TEXT, EndDate TEXT, Week TEXT, PromotionTitle TEXT, PromotionDetails TEXT, PromotionDesc TEXT, MemberType TEXT, printCount INTEGER, PromotionType TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER,
+  PromotionObject TEXT, MeetCondition TEXT, TrussCondition TEXT, CashBackWay TEXT, ismemberintegral INTEGER, AboveDiscountEffect NUMERIC, IsMultipleGift INTEGER, giftitem NUMERIC, amountMeet NUMERIC, quantityMeet NUMERIC);
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion_b (id INTEGER PRIMARY KEY, idSalesPromotionDTO INTEGER, idinventory INTEGER, DiscountRate NUMERIC, PromotionDesc TEXT,
+  idunit INTEGER, TrussQuantity NUMERIC, quantitymeet NUMERIC, IdInventoryClass INTEGER, Corpbrand TEXT, giftitem NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Mult (id INTEGER PRIMARY KEY, idSalesPromotionDetailDTO INTEGER, idinventory INTEGER, idunit INTEGER, retailprice NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Store (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idstore INTEGER, idDepartment INTEGER, idDistrict INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_MemberType (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idmemberType INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Customer (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idCustomer INTEGER, idCustomerClass INTEGER, idDepartment INTEGER, idDistrict INTEGER, idPerson INTEGER);
+-- 促销取数联到的存货、往来单位档案及其上级关系（030）
+CREATE TABLE IF NOT EXISTS AA_Inventory (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idinventoryclass INTEGER, productInfo TEXT, idUnitBySale INTEGER, isbatch INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0,
+  Userfreeitem0 INTEGER DEFAULT 0, Userfreeitem1 INTEGER DEFAULT 0, Userfreeitem2 INTEGER DEFAULT 0, Userfreeitem3 INTEGER DEFAULT 0, Userfreeitem4 INTEGER DEFAULT 0,
+  Userfreeitem5 INTEGER DEFAULT 0, Userfreeitem6 INTEGER DEFAULT 0, Userfreeitem7 INTEGER DEFAULT 0, Userfreeitem8 INTEGER DEFAULT 0, Userfreeitem9 INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS AA_InventoryClass (id INTEGER PRIMARY KEY, code TEXT, name TEXT, inId TEXT);
+CREATE TABLE IF NOT EXISTS AA_Partner (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idpartnerclass INTEGER, idsaledepartment INTEGER, iddistrict INTEGER, idsaleman INTEGER);
+CREATE TABLE IF NOT EXISTS AA_ParentPartnerClass (idparent INTEGER, idSon INTEGER);
+CREATE TABLE IF NOT EXISTS AA_ParentDepartment (idparent INTEGER, idSon INTEGER);
+CREATE TABLE IF NOT EXISTS AA_ParentDistrict (idparent INTEGER, idSon INTEGER);
+CREATE TABLE IF NOT EXISTS AA_ParentInventoryClass (idparent INTEGER, idSon INTEGER);

@@ -102,6 +102,17 @@ namespace Ufida.T.PR.DTO
         public List<QueryPromotionDetailParameterDTO> QueryDetailParameters { get; set; } = new List<QueryPromotionDetailParameterDTO>();
         public IList<InventoryInfoDTO> InventoryGroup { get; set; } = new List<InventoryInfoDTO>();
         public IList<GiftsDTO> Gifts { get; set; } = new List<GiftsDTO>();
+
+        /// <summary>A copy with its own lists (the rows themselves are shared).</summary>
+        public override object Clone()
+        {
+            SolutionDTO copy = (SolutionDTO)base.Clone();
+            copy.QueryDetailKeys = new List<string>(QueryDetailKeys);
+            copy.QueryDetailParameters = new List<QueryPromotionDetailParameterDTO>(QueryDetailParameters);
+            copy.InventoryGroup = new List<InventoryInfoDTO>(InventoryGroup);
+            copy.Gifts = new List<GiftsDTO>(Gifts);
+            return copy;
+        }
     }
 
     [Serializable]
