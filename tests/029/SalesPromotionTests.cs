@@ -16,7 +16,7 @@ namespace Ufida.T.Tests.PR
     {
         public void Dispose() { foreach (System.Type t in new[] { typeof(IUserService), typeof(Ufida.T.EAP.Interface.IEnumService), typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
-        private class Users : IUserService
+        internal class Users : IUserService
         {
             public Ufida.T.EAP.Privilege.DTO.UserDTO FindById(object id) { return null; }
             public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindList(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }

@@ -34,7 +34,7 @@ namespace Ufida.T.Tests.RE
         }
 
         /// <summary>Retail enabled from 2026-01; a date after 2026-12-31 is "later than the system date".</summary>
-        private class Calendar : IPeriodService, IFunctionEnable
+        internal class Calendar : IPeriodService, IFunctionEnable
         {
             public int GetYear(DateTime date) { return date.Year; }
             public int GetPeriod(DateTime date) { return date.Month; }

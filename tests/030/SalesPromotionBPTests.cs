@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.Interface;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.PR.BP;
+using Ufida.T.PR.DTO;
+using Ufida.T.PR.DTO.Sale;
+using Ufida.T.RE.DTO;
+using Ufida.T.SM.FunctionEnableSetting.Interface;
+using Ufida.T.SM.PeriodSetting.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Xunit;
+
+namespace Ufida.T.Tests.PR
+{
+    /// <summary>J079 (process part), J081, J082: promotion vouchers kept, sales-order gifts found, POS gifts given.</summary>
+    public class SalesPromotionBPTests : System.IDisposable
+    {
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IPeriodService), typeof(IFunctionEnable), typeof(IUserService), typeof(IEnumService), typeof(IVoucherTypeService) }) ServiceFactory.Register(t, null); }
+
+        private readonly DBSession db;
+
+        public SalesPromotionBPTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-030-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc030", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
+            ServiceFactory.Register(typeof(IPeriodService), new Ufida.T.Tests.RE.RetailTests.Calendar());
+            ServiceFactory.Register(typeof(IFunctionEnable), new Ufida.T.Tests.RE.RetailTests.Calendar());
+            ServiceFactory.Register(typeof(IUserService), new SalesPromotionTests.Users());
+            ServiceFactory.Register(typeof(IEnumService), new EnumService());
+            ServiceFactory.Register(typeof(IVoucherTypeService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(IVoucherTypeService)));
+            db = DBSessionFactory.getDBSession();
+            db.executeNonQuery("insert into AA_DR_MemberType (id, code, name) values (1, '01', 'M'); insert into AA_DR_Store (id, code, name) values (1, 'S01', 'S');"
+                + "insert into eap_enum (id, enumType, code, name) values ('1615', 'DR_PromotionType', '00', 'D');"
+                + "insert into AA_Inventory (id, code, name) values (5, 'I05', 'A'); insert into AA_Inventory (id, code, name) values (6, 'I06', 'B');");
+        }
+
+        private static SalesPromotionDTO NewDiscount(SalesPromotionBP bp, DateTime begin)
+        {
+            SalesPromotionDTO dto = bp.GetInstance("PR0501");
+            dto.Code = "PR-1";
+            dto.VoucherDate = new DateTime(2026, 12, 13);
+            dto.BeginDate = begin;
+            dto.EndDate = new DateTime(2026, 12, 31);
+            dto.IsMonday = dto.IsTuesday = dto.IsWednesday = dto.IsThursday = dto.IsFriday = dto.IsSaturday = dto.IsSunday = true;
+            dto.OverallDiscountRate = 0.9M;
+            dto.MemberType = "1,01,M;";
+            dto.Stores.Add(new SalesPromotionStoreDTO { Code = "0001", Idstore = 1 });
+            return dto;
+        }
+
+        [Fact]
+        public void J079_whole_order_discount_is_created_and_audited()
+        {
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            bp.Create(dto);
+            dto.MemberType = "1,01,M;";
+            bp.Audit(dto);
+            Assert.Equal("189", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
+            Assert.StartsWith("2026-12-13", dto.EffectDate);
+            Assert.Equal(1, db.getCount("PR_SalesPromotion_Store", "idSalesPromotionDTO=" + dto.ID));
+        }
+
+        [Fact]
+        public void J079_a_promotion_may_not_begin_before_its_voucher_date()
+        {
+            SalesPromotionBP bp = new SalesPromotionBP();
+            BusinessException e = Assert.Throws<BusinessException>(() => bp.Create(NewDiscount(bp, new DateTime(2026, 12, 1))));
+            Assert.Contains("PR_SalesPromotion_00073", e.Message);
+        }
+
+        [Fact]
+        public void J081_a_sales_line_of_12_meets_the_buy_10_get_1_gift_promotion()
+        {
+            db.executeNonQuery("insert into eap_EnumItem (id, code, name) values ('2104', '05', 'G');"
+                + "insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'01', 0, 0, 0, '1625');"
+                + "insert into PR_SalesPromotion_Customer (id, idSalesPromotionDTO, idCustomer) values (10, 10, 7);"
+                + "insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, quantitymeet, giftitem) values (11, 10, 5, 1, 10, 1);"
+                + "insert into PR_SalesPromotion_Mult (id, idSalesPromotionDetailDTO, idinventory, idunit, retailprice) values (12, 11, 6, 1, 3.5);");
+            PromotionRequestInfo request = new PromotionRequestInfo { Idcustomer = "7", VoucherDate = new DateTime(2026, 12, 13) };
+            request.PromotionRequestDetailList.Add(new PromotionRequestDetailInfo { IdInventory = "5", Idunit = "1", Quantity = 12, Amount = 24, DiscountRate = 1, InventoryKey = "row1" });
+            PromotionResponseInfo response = new SalesPromotionBP().GetSaleFullGiftInfos(request);
+            Ufida.T.PR.DTO.Sale.SolutionDTO solution = Assert.Single(response.Details);
+            Assert.Equal("PR-SG1", solution.Code);
+            Assert.Equal("12", solution.QuantityMeet);
+            Assert.Equal(6L, Convert.ToInt64(Assert.Single(solution.Gifts).IdInventory));
+            Assert.Equal("row1", Assert.Single(solution.RequestInventoryKeyList));
+        }
+
+        [Fact]
+        public void J082_a_receipt_of_20_gets_its_cup_free_from_the_whole_receipt_gift()
+        {
+            RetailDTO retail = new RetailDTO { Code = "RE-1", Idstore = 1 };
+            retail.RetailDetails.Add(new RetailDetailDTO { Code = "0001", Idinventory = 5, Idunit = 1, Quantity = 10, TaxPrice = 2, RetailPrice = 2, TaxAmount = 20 });
+            retail.RetailDetails.Add(new RetailDetailDTO { Code = "0002", Idinventory = 6, Idunit = 1, Quantity = 1, TaxPrice = 3.5M, RetailPrice = 3.5M, TaxAmount = 3.5M });
+            SalesPromotionDetailDTO rule = new SalesPromotionDetailDTO { AmountMeet = 20, GiftItem = 1 };
+            rule.MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = 6, Idunit = 1 });
+            RetailPromotionReturnDTO promotion = new RetailPromotionReturnDTO { PromotionId = 20, PromotionCode = "PR-WG", PromotionType = "1621", MeetCondition = "1629" };
+            promotion.Details.Add(rule);
+            promotion.RetailDetails.Add(retail.RetailDetails[0]);
+            Assert.True(new RunGiftPromotionBp().SelfRunGiftRetailDetail(promotion, retail));
+            RetailDetailDTO cup = retail.RetailDetails[1];
+            Assert.True(cup.IsPresent);
+            Assert.Equal(0M, cup.TaxAmount);
+            Assert.Equal(3.5M, cup.DetailDiscountAmount);
+            Assert.False(retail.RetailDetails[0].IsPresent);
+        }
+    }
+}
