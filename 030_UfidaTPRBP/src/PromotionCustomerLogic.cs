@@ -13,6 +13,7 @@ using Ufida.T.EAP.DataStruct;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     public static class PromotionCustomerLogic
     {
         /// <summary>
@@ -182,7 +183,7 @@ namespace Ufida.T.PR.BP
         /// </summary>
         private static void GetErrMsg(IEnumerable tmpList, string objsID, string fileName, int flag, string objCode, string errCode)
         {
-            foreach (EAP.Domains.DTO _dto in tmpList)
+            foreach (DTO _dto in tmpList)
             {
                 if (_dto.Status != DTOStatus.Deleted)
                 {

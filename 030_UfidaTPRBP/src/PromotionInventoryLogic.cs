@@ -21,6 +21,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Duplicate and consistency checks for promotion detail rows. Each check compares one row
     /// against the full list of rows, which is expected to already contain that row, so a count of
@@ -31,7 +32,7 @@ namespace Ufida.T.PR.BP
         /// <summary>
         /// 校验商品是否重复 跟list中对比,list是真实值
         /// </summary>
-        public void CheckInventoryUnique(EAP.Domains.DTO dto, IEnumerable list, int type)
+        public void CheckInventoryUnique(DTO dto, IEnumerable list, int type)
         {
 
             // Rows without both an inventory and a unit are skipped, since the key below needs
@@ -44,7 +45,7 @@ namespace Ufida.T.PR.BP
                     // separator. For example, inventory "12" with unit "3" gives "123".
                     string sIdinventory = dto.GetFieldValue("Idinventory") + dto.GetFieldValue("Idunit").ToString();
                     int iCount = 0;
-                    foreach (EAP.Domains.DTO existingDTO in list)
+                    foreach (DTO existingDTO in list)
                     {
                         string sExistingIdinventory = string.Empty;
 
@@ -107,7 +108,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">DTO对象</param>
         /// <param name="list">DTO列表</param>
         /// <param name="fileType">DTO属性值类型</param>
-        public void CheckInventoryClassAndCorpBrandUnique(EAP.Domains.DTO dto, IEnumerable list, string fileName, int fileType, int checkedType, string errMsg)
+        public void CheckInventoryClassAndCorpBrandUnique(DTO dto, IEnumerable list, string fileName, int fileType, int checkedType, string errMsg)
         {
             // A null field is treated as an empty string, so rows without this field are not
             // checked.
@@ -117,7 +118,7 @@ namespace Ufida.T.PR.BP
                 // the field is an EnumItem and its Id is compared.
                 string sFileName = (fileType == 1 ? dto.GetFieldValue(fileName).ToString() : ((EnumItem)dto.GetFieldValue(fileName)).Id);
                 int iCount = 0;
-                foreach (EAP.Domains.DTO existingDTO in list)
+                foreach (DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -168,7 +169,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckInventoryAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckInventoryAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // The key is inventory, unit and the threshold value selected by MeetCondition. The
             // same product can therefore appear once for each distinct threshold.
@@ -193,7 +194,7 @@ namespace Ufida.T.PR.BP
 
                     }
                     int iCount = 0;
-                    foreach (EAP.Domains.DTO existingDTO in list)
+                    foreach (DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {
@@ -237,7 +238,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckInventoryClassAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckInventoryClassAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // The same rule as the inventory check, keyed by class id plus the selected threshold,
             // with no unit.
@@ -256,7 +257,7 @@ namespace Ufida.T.PR.BP
                             break;
                     }
                     int iCount = 0;
-                    foreach (EAP.Domains.DTO existingDTO in list)
+                    foreach (DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {
@@ -300,7 +301,7 @@ namespace Ufida.T.PR.BP
         /// <param name="dto">促销明细dto</param>
         /// <param name="list">全部促销明细dto</param>
         /// <param name="MeetCondition">满足条件</param>
-        public void CheckCorpBrandAndValueUnique(EAP.Domains.DTO dto, IEnumerable list, EnumItem MeetCondition)
+        public void CheckCorpBrandAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
             // Brand rows are keyed by the brand EnumItem's Id plus the selected threshold.
             if ((dto.GetFieldValue("CorpBrand") != null) && (dto.GetFieldValue("CorpBrand").ToString() != string.Empty))
@@ -318,7 +319,7 @@ namespace Ufida.T.PR.BP
                             break;
                     }
                     int iCount = 0;
-                    foreach (EAP.Domains.DTO existingDTO in list)
+                    foreach (DTO existingDTO in list)
                     {
                         if (existingDTO.Status != DTOStatus.Deleted)
                         {

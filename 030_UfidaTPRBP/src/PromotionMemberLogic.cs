@@ -21,6 +21,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Fills in member eligibility on a promotion before it is saved. Promotion types "10", "11"
     /// and "12" are left unchanged by every method here.
@@ -52,7 +53,7 @@ namespace Ufida.T.PR.BP
                 };
 
                 // 保存到生成的促销DTO上
-                IList<EAP.Domains.DTO> list = new List<EAP.Domains.DTO>();
+                IList<DTO> list = new List<DTO>();
                 list.Add(memberTypeDTO);
                 // 刷新会员资格DTO属性
                 SalesPromotionSysncReference sysncReference = new SalesPromotionSysncReference();
@@ -85,7 +86,7 @@ namespace Ufida.T.PR.BP
         public static void SetMemberTypeList(SalesPromotionDTO dto)
         {
             IList<SalesPromotionMemberTypeDTO> memberTypeDTOList = new List<SalesPromotionMemberTypeDTO>();
-            IList<EAP.Domains.DTO> list = new List<EAP.Domains.DTO>();
+            IList<DTO> list = new List<DTO>();
 
             string tempCode = string.Empty;
             // MemberType is a text list of entries separated by ";". Within an entry, the fields

@@ -20,6 +20,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Uniqueness checks for the stores a promotion applies to. The list is expected to include the
     /// row being checked, so a count above 1 means a duplicate. Rows marked Deleted are ignored.
@@ -41,7 +42,7 @@ namespace Ufida.T.PR.BP
             }
             string sIdinventory = (store.Idstore).ToString();
             int iCount = 0;
-            foreach (EAP.Domains.DTO existingDTO in list)
+            foreach (DTO existingDTO in list)
             {
                 if (existingDTO.Status != DTOStatus.Deleted)
                 {
@@ -79,7 +80,7 @@ namespace Ufida.T.PR.BP
                 // This only matches if EnumItem.ToString returns the name.
                 var sIdinventory = store.StoreType.Name;
                 int iCount = 0;
-                foreach (EAP.Domains.DTO existingDTO in list)
+                foreach (DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -117,7 +118,7 @@ namespace Ufida.T.PR.BP
             {
                 string sIdinventory = (store.IdDepartment).ToString();
                 int iCount = 0;
-                foreach (EAP.Domains.DTO existingDTO in list)
+                foreach (DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
@@ -153,7 +154,7 @@ namespace Ufida.T.PR.BP
             {
                 string sIdinventory = (store.IdDistrict).ToString();
                 int iCount = 0;
-                foreach (EAP.Domains.DTO existingDTO in list)
+                foreach (DTO existingDTO in list)
                 {
                     if (existingDTO.Status != DTOStatus.Deleted)
                     {
