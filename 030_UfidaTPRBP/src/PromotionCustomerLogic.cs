@@ -13,6 +13,7 @@ using Ufida.T.EAP.DataStruct;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     public static class PromotionCustomerLogic
     {
         /// <summary>

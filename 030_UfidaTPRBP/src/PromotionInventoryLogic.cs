@@ -21,6 +21,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Duplicate and consistency checks for promotion detail rows. Each check compares one row
     /// against the full list of rows, which is expected to already contain that row, so a count of

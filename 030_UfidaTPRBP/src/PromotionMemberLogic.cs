@@ -21,6 +21,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Fills in member eligibility on a promotion before it is saved. Promotion types "10", "11"
     /// and "12" are left unchanged by every method here.

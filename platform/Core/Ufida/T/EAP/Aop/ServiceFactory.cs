@@ -30,10 +30,10 @@ namespace Ufida.T.EAP.Aop
         public static IServiceObject getService() { return null; }
 
         /// <summary>Runs the action on a pool thread (the caller's user goes with it, in a session of its own).</summary>
-        public static void Async(Action action)
+        public static System.Threading.Tasks.Task Async(Action action)
         {
             Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
-            System.Threading.Tasks.Task.Run(() =>
+            return System.Threading.Tasks.Task.Run(() =>
             {
                 System.Runtime.Remoting.Messaging.CallContext.SetData(Session.SessionManager.SessionSlot, Guid.NewGuid().ToString());
                 Ufida.T.EAP.DataStruct.Context.TPContext.Current.SetUser(user);

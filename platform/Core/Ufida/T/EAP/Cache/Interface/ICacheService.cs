@@ -4,9 +4,9 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object, DATASET, session }
+    public enum DataType { STRING, Object, DATASET, session, String = STRING }
 
-    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, Sys }
+    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, Sys, VeryHigh = Global, Account = Global }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
@@ -18,6 +18,7 @@ namespace Ufida.T.EAP.Cache.Interface
         void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expiry);
         T GetCache<T>(string key, DataType dataType, CacheLevel level);
         void Delete(string key, DataType dataType, CacheLevel level);
+        void RemoveCache(string key, DataType dataType, CacheLevel level);
     }
 
     /// <summary>The cache service, in memory.</summary>
@@ -55,5 +56,7 @@ namespace Ufida.T.EAP.Cache.Interface
         public T GetCache<T>(string key, DataType dataType, CacheLevel level) { return (T)Get(key, dataType, level); }
 
         public void Delete(string key, DataType dataType, CacheLevel level) { Store(level).Remove(key); }
+
+        public void RemoveCache(string key, DataType dataType, CacheLevel level) { Delete(key, dataType, level); }
     }
 }
