@@ -13,7 +13,7 @@ namespace Ufida.T.PBC.BE
         /// <article>
         /// 按参照项设置默认表头属性<br/>
         /// </article>
-        void SyncReferenceProperty(DTO newDTO, DTO oldDTO, bool witDetail = true);
+        void SyncReferenceProperty(DTO newDTO, DTO oldDTO = null, bool witDetail = true);
         /// <summary>
         /// 获取单据列表时计算参照属性值
         /// </summary>

@@ -111,7 +111,7 @@ namespace Ufida.T.WL.BE {
         /// as entered.
         /// </summary>
         private void SetPriceWageType( ) {
-            IEnumService enumSrv = ServiceFactory.getService( ) as IEnumService;
+            IEnumService enumSrv = ServiceFactory.getService<IEnumService>( );
             EnumItem priceWageType = enumSrv.GetEnumItembyCode( "PriceWageType" , "01" );
             DTO.Details.ForEach( t => {
                 if ( t.Status == DTOStatus.New || t.Status == DTOStatus.Updated ) {

@@ -73,6 +73,7 @@ namespace Ufida.T.Tests.WF
         public bool IsNeedAudit(string code) { return false; }
         public bool IsCreditControl(string code) { return false; }
         bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
+        bool IVoucherTypeService.IsAutoEncoding(string code) { return false; }
         void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
         void IVoucherTypeService.SetVoucherAudingVisibleByCode(string code, bool visible) { }
         public void SetIsCreditControl(string code, bool value) { }

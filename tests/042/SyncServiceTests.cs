@@ -114,6 +114,7 @@ namespace Ufida.T.Tests.ToolSync
             public IList FindList(string selectFields, string where) { return Mine.Where(d => where.Contains("Code") ? where.Contains("'" + d.Code + "'") : true).ToList(); }
             public IList FindList(string where) { return FindList("*", where); }
             public DepartmentDTO FindById(object id) { return Mine.FirstOrDefault(d => Equals(d.ID, id)); }
+            public DepartmentDTO FindByIdNoAuth(object id) { return FindById(id); }
             public void Create(DepartmentDTO dto) { Mine.Add(dto); }
         }
     }

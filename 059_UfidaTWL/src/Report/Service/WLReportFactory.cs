@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using Ufida.T.BAP.Base.Report;
+using Ufida.T.BAP.BusinessApplication.Report;
 
 namespace Ufida.T.WL.Report.Service
 {

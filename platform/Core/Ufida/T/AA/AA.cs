@@ -23,6 +23,8 @@ namespace Ufida.T.AA.Interface
     public interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
+        Ufida.T.AA.DTO.PersonDTO FindByIdNoAuth(object id);
+        System.Collections.IList FindList(string whereOql);
         Ufida.T.EAP.Data.UFTable FindTable(string where);
         System.Collections.IList FindList(string selectedFields, string whereOql);
         void Create(Ufida.T.AA.DTO.PersonDTO dto);

@@ -28,6 +28,8 @@ namespace Ufida.T.AA.DTO
         public Ufida.T.AA.DTO.UnitGroupDTO UnitGroup { get; set; }
         public object IdunitGroup { get; set; }
         public bool IsSingleUnit { get; set; }
+        public bool IsUseSettlePieceWage { get; set; }
+        public EnumItem DriverPieceUnit { get; set; }
         public bool IsBatch { get; set; }
         public bool IsQualityPeriod { get; set; }
         public object Idunit { get; set; }

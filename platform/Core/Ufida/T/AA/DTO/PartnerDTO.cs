@@ -15,6 +15,8 @@ namespace Ufida.T.AA.DTO
         public decimal? AdvPBalance { get; set; }
         public decimal? AdvRBalance { get; set; }
         public bool Disabled { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem ReceiveMode { get; set; }
+        public string CustomerLabourPriceType { get; set; }
         public Ufida.T.AA.DTO.DistrictDTO District { get; set; }
         public object IdPmarketingOrgan { get; set; }
         public object IdSettlementPartner { get; set; }

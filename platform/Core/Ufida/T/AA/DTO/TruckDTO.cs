@@ -6,5 +6,6 @@ namespace Ufida.T.AA.DTO
     [Serializable, Ufida.T.EAP.Domains.Table("AA_Truck")]
     public class TruckDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.EAP.Domains.EnumItem TruckSource { get; set; }
     }
 }

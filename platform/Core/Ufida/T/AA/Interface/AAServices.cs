@@ -42,3 +42,12 @@ namespace Ufida.T.AA.Interface.PriceStrategy
         CustomerInventoryPriceDTO GetCustomerInventoryCode(object customerId, object inventoryId, object unitId);
     }
 }
+
+namespace Ufida.T.AA.Interface
+{
+    /// <summary>车辆档案</summary>
+    public interface ITruckService
+    {
+        TruckDTO FindById(object id);
+    }
+}

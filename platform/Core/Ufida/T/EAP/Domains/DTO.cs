@@ -121,6 +121,7 @@ namespace Ufida.T.EAP.Domains
         public string Code { get; set; }
         public string Name { get; set; }
         public int Position { get; set; }
+        public bool CustomUse { get; set; }
 
         public override string ToString() { return Name; }
     }

@@ -34,6 +34,12 @@ namespace Ufida.T.EAP.Interface
                 new SqlParameter("@p0", item.Id), new SqlParameter("@p1", enumId), new SqlParameter("@p2", item.Code), new SqlParameter("@p3", item.Name));
         }
 
+        /// <summary>名为 name 的枚举项（没有：null）</summary>
+        public EnumItem getEnumItembyEnumNameItemName(string enumType, string name)
+        {
+            return Find("enumType=@p0 and name=@p1", enumType, name);
+        }
+
         public EnumItem GetEnumItembyCode(string enumType, string code)
         {
             return getEnumValue(enumType, code);
@@ -67,10 +73,10 @@ namespace Ufida.T.EAP.Interface
         {
             SqlParameter[] ps = new SqlParameter[values.Length];
             for (int i = 0; i < values.Length; i++) ps[i] = new SqlParameter("@p" + i, values[i]);
-            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where " + where, ps);
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name,CustomUse from eap_enum where " + where, ps);
             if (table.Rows.Count == 0) return null;
             DataRow row = table.Rows[0];
-            return new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]) };
+            return new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]), CustomUse = "1".Equals(Convert.ToString(row["CustomUse"])) };
         }
     }
 }

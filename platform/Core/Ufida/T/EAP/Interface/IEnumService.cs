@@ -9,6 +9,7 @@ namespace Ufida.T.EAP.Interface
         EnumItem getEnumValue(string enumType, string code);
         EnumItem getEnumValue(string dsName, string enumType, string code);
         EnumItem GetEnumItembyCode(string enumType, string code);
+        EnumItem getEnumItembyEnumNameItemName(string enumType, string name);
         EnumItem[] getEnumValuesByName(string enumType);
         EnumItem[] getEnumValues(string enumId);
         EnumItem[] GetEnumItems(string enumId, int top);

@@ -9,5 +9,8 @@ namespace Ufida.T.EAP.Interface
         string GetSelectFields(string voucherName, string propertyName, string selectFieldsDefault);
 
         VoucherInfo getVoucherInfo(string voucherName);
+
+        /// <summary>按单据的公式重算</summary>
+        void Caculate(string voucherName, Ufida.T.EAP.Domains.DTO dto);
     }
 }

@@ -13,5 +13,5 @@ namespace Ufida.T.EAP.ReportModel
         public List<ReportTableColumnInfo> Childs { get; set; } = new List<ReportTableColumnInfo>();
     }
 
-    public enum ReportType { List, SIMPLE, Sum }
+    public enum ReportType { List, SIMPLE, Sum, Crosstab }
 }

@@ -8,6 +8,7 @@ namespace Ufida.T.MB.Interface
     public interface IParseSql
     {
         UFTable GetExecuteDataBySql(string sql, string userId);
+        UFTable GetExecuteDataBySqlForNI(string sql, string userId);
     }
 
     /// <summary>Shared helpers of the mobile boards.</summary>
@@ -19,6 +20,8 @@ namespace Ufida.T.MB.Interface
     public class ParseSql : IParseSql
     {
         public UFTable GetExecuteDataBySql(string sql, string userId) { return DBSessionFactory.getDBSession().findTable(sql); }
+
+        public UFTable GetExecuteDataBySqlForNI(string sql, string userId) { return GetExecuteDataBySql(sql, userId); }
     }
 
     public class TxBusCommon : ITxBusCommon

@@ -18,6 +18,21 @@ namespace Ufida.T.PBC.DTO
         public int WagesYear { get; set; }
         public int WagesMonth { get; set; }
         public bool IsReCaculate { get; set; }
+        public string Maker { get; set; }
+        public object MakerId { get; set; }
+        public string Reviser { get; set; }
+        public object ReviserId { get; set; }
+        public string Auditor { get; set; }
+        public DateTime GiveOutDate { get; set; }
+        public string GiveOuter { get; set; }
+        public object GiveOuterId { get; set; }
+        public bool IsModifiedCode { get; set; }
+        public bool IsCarriedForwardIn { get; set; }
+        public bool IsCarriedForwardOut { get; set; }
+        public int PrintCount { get; set; }
+        public decimal? WageTotal { get; set; }
+        public object IdMarketingOrgan { get; set; }
+        public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
 
         [NonSerialized] private Ufida.T.EAP.Domains.DTO target;
         public PieceWageSettleDTO() { }
@@ -25,9 +40,8 @@ namespace Ufida.T.PBC.DTO
         public PieceWageSettleDTO(PieceWageSettleDTO source, PieceWageSettleDTO target)
         {
             this.target = CopyBase(source, target);
-            target.VoucherTypeCode = source.VoucherTypeCode; target.VoucherDate = source.VoucherDate; target.DataSource = source.DataSource;
-            target.VoucherState = source.VoucherState; target.IsGiveOut = source.IsGiveOut; target.PieceType = source.PieceType;
-            target.WagesPeriodNew = source.WagesPeriodNew; target.WagesYear = source.WagesYear; target.WagesMonth = source.WagesMonth; target.IsReCaculate = source.IsReCaculate;
+            foreach (System.Reflection.PropertyInfo p in typeof(PieceWageSettleDTO).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+                p.SetValue(target, p.GetValue(source, null), null);
         }
         public override object Clone() { return target ?? base.Clone(); }
 
@@ -49,10 +63,23 @@ namespace Ufida.T.PBC.DTO
         public object IdPieceWageSettleDTO { get; set; }
         public EnumItem PriceWageType { get; set; }
         public EnumItem PieceWorkRoleType { get; set; }
+        public object IdPerson { get; set; }
+        public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }
+        public object IdDepartment { get; set; }
+        public DateTime PieceWageDate { get; set; }
+        public decimal? PieceQuantity { get; set; }
+        public decimal? Amount { get; set; }
+        public string WagesSettleVoucherCode { get; set; }
+        public object WagesSettleVoucherId { get; set; }
         [NonSerialized] private Ufida.T.EAP.Domains.DTO target;
         public PieceWageSettleDetailDTO() { }
         /// <summary>把明细基类字段抄到 target 上；Clone() 交回 target。</summary>
-        public PieceWageSettleDetailDTO(PieceWageSettleDetailDTO source, PieceWageSettleDetailDTO target) { this.target = PieceWageSettleDTO.CopyBase(source, target); }
+        public PieceWageSettleDetailDTO(PieceWageSettleDetailDTO source, PieceWageSettleDetailDTO target)
+        {
+            this.target = PieceWageSettleDTO.CopyBase(source, target);
+            foreach (System.Reflection.PropertyInfo p in typeof(PieceWageSettleDetailDTO).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly))
+                p.SetValue(target, p.GetValue(source, null), null);
+        }
         public override object Clone() { return target ?? base.Clone(); }
     }
 }

@@ -32,8 +32,7 @@ namespace Ufida.T.PBC.DTO
 
     /// <summary>工价批量导入维度。</summary>
     [Serializable]
-    public class PriceSettingWeiDuList
+    public class PriceSettingWeiDuList : ScoreMatchingRuleSettingWeiDuList
     {
-        public virtual IList<string> MakeBatchInsertLogStringList() { return new List<string>(); }
     }
 }

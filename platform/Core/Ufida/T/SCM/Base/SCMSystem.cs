@@ -17,6 +17,10 @@ namespace Ufida.T.SCM.Base
         /// <summary>当前营销机构：这里没有设机构（null）。</summary>
         public static Ufida.T.AA.DTO.MarketingOrganDTO GetCurrentMarketingOrgan() { return null; }
 
+        public static string GetUserName() { return Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserName; }
+
+        public static object GetUserID() { return Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserID; }
+
         /// <summary>制单人：当前用户。</summary>
         public static Ufida.T.EAP.Domains.DTO GetDocumentMaker()
         {

@@ -35,6 +35,7 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level);
         bool IsNeedWorkFlow(string code);
         bool IsNeedAudit(string code);
+        bool IsAutoEncoding(string code);
         void SetVoucherCodingVisibleByCode(string code, bool visible);
         void SetVoucherAudingVisibleByCode(string code, bool visible);
         bool IsCreditControl(string code);

@@ -14,6 +14,7 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         void Delete(T dto);
         T FindById(object id);
         IList FindList(string selectedFields, string whereOql);
+        UFTable FindTable(string selectedFields, string whereOql);
         UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields);
     }
 
@@ -47,6 +48,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual IList FindList(string selectedFields, string whereOql) { return Be.FindList(selectedFields, whereOql); }
 
+        public virtual UFTable FindTable(string selectedFields, string whereOql) { return Be.FindTable(selectedFields, whereOql); }
+
         /// <summary>Whether the user may see the row (no data permission is set up here: yes).</summary>
         protected bool IsAuthById(object id) { return true; }
 
@@ -74,6 +77,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         public virtual T FindById(object id) { return Bp.FindById(id); }
 
         public virtual IList FindList(string selectedFields, string whereOql) { return Bp.FindList(selectedFields, whereOql); }
+
+        public virtual UFTable FindTable(string selectedFields, string whereOql) { return Bp.FindTable(selectedFields, whereOql); }
 
         public virtual UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
         {

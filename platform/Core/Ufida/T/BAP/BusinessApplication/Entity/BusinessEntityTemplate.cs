@@ -15,6 +15,8 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
     {
         protected T DTO { get; set; }
 
+        public void SetDTO(T dto) { DTO = dto; }
+
         protected UserInfo UserInfo { get { return TPContext.Current.User; } }
 
         /// <summary>The business context of the call (the current user).</summary>

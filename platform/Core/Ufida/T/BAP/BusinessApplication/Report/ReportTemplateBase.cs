@@ -8,7 +8,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     /// columns, asks it for its SQL over the SQL parts the query's report definition gives (ReportQueryContext.SqlResult)
     /// and runs that SQL on the account.
     /// </summary>
-    public abstract class ReportTemplateBase<C> where C : ReportSqlContext, new()
+    public abstract class ReportTemplateBase<C> : IReportQuery where C : ReportSqlContext, new()
     {
         protected C sqlContext;
 

@@ -13,7 +13,7 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
         public virtual string VoucherTypeCode { get { return null; } set { } }
 
         /// <summary>Whether the voucher goes through an approval flow (none is set up here).</summary>
-        protected bool HasAuditProcess { get { return false; } }
+        public bool HasAuditProcess { get { return false; } }
 
         public virtual string Module { get { return null; } }
 

@@ -4,15 +4,18 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object, DATASET }
+    public enum DataType { STRING, Object, DATASET, session }
 
-    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION }
+    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, Sys }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
     {
         object Get(string key, DataType dataType, CacheLevel level);
         void Set(string key, object value, DataType dataType, CacheLevel level);
+        void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expiry);
+        T GetCache<T>(string key, DataType dataType, CacheLevel level);
+        void Delete(string key, DataType dataType, CacheLevel level);
     }
 
     /// <summary>The cache service, in memory.</summary>
@@ -38,5 +41,12 @@ namespace Ufida.T.EAP.Cache.Interface
         {
             Store(level)[key] = dataType == DataType.STRING && value != null ? value.ToString() : value;
         }
+
+        /// <summary>expiry: no entry expires here (one process, in memory)</summary>
+        public void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expiry) { Set(key, value, dataType, level); }
+
+        public T GetCache<T>(string key, DataType dataType, CacheLevel level) { return (T)Get(key, dataType, level); }
+
+        public void Delete(string key, DataType dataType, CacheLevel level) { Store(level).Remove(key); }
     }
 }

@@ -56,7 +56,7 @@ namespace Ufida.T.EAP.DataStruct.Context
         public int AccEnableYear { get; set; }
         public int AccEnablePeriod { get; set; }
         public VersionTypeEnum VersionType { get; set; }
-        public Guid PersonId { get; set; }
+        public object PersonId { get; set; }
         public int AccountType { get; set; }
         public bool IsPeriodOver { get; set; }
         public bool IsPeriodOverAccount { get; set; }

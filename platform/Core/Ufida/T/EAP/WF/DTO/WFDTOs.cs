@@ -195,7 +195,7 @@ namespace Ufida.T.EAP.WF.DTO
     public enum WFAuditAction
     {
         Submit = 0, Agree = 1, BackToPrevious = 2, BackToMaker = 3, Abandon = 4, ReSave = 5, AbandonOnAuditing = 6, Forward = 7,
-        Audited = 1, Reject = 2, Return = 3, GiveUp = 4
+        Audited = 1, Reject = 2, Return = 3, GiveUp = 4, SUBMIT = 0
     }
 
     public enum WFNodeType { Start = 0, Audit = 1, End = 2 }
@@ -219,6 +219,7 @@ namespace Ufida.T.EAP.WF.DTO
         public string SelNextNodeID { get; set; }
         public bool AutoLock { get; set; }
         public string ControlCode { get; set; }
+        public int ClientFlag { get; set; }
     }
 
     /// <summary>审批界面交来的审批信息</summary>

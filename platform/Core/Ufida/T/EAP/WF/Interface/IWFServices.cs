@@ -10,6 +10,7 @@ namespace Ufida.T.EAP.WF.Interface
         bool Submit(string bizCode, object entityID, object selNextNodeID);
         WFProcessStatus Audit(string bizCode, object entityID, WFAuditItemInfo auditInfo);
         void WFAudit(WFParameter paramObj, out bool isEnd);
+        void WFSubmit(WFParameter paramObj);
         bool IsEnableWF(string bizCode);
         bool ChecHasInProcess(string bizCode, string entityID);
         string GetInprocessVoucher(string bizCode);
