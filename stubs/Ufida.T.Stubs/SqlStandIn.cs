@@ -195,7 +195,9 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
-            s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
+            s = Regex.Replace(s, @"'(?:[^']|'')*'|\b0x([0-9A-Fa-f]+)\b", m => m.Groups[1].Success ? "x'" + m.Groups[1].Value + "'" : m.Value);
+            // convert(decimal(p,s), x): x as a number (not rounded)
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*decimal\s*\(\s*\d+\s*,\s*\d+\s*\)\s*,", "(0.0+", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);

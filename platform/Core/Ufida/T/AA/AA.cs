@@ -4,7 +4,7 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.AA.DTO
 {
     /// <summary>人员（AA_Person）</summary>
-    [Serializable]
+    [Serializable, Table("AA_Person")]
     public class PersonDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }

@@ -13,6 +13,10 @@ namespace Ufida.T.EAP.Domains
     {
         public static readonly Dictionary<string, string> Tables = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
+            { "LogisticsPieceWageSettleVoucherDetailDTO", "PBC_PieceWageSettle_b" },
+            { "LogisticsPieceWageSettleVoucherDataDetailDTO", "WL_LogisticsPieceWageSettle_Data" },
+            { "DriverSalaryAccountingRuleSettingDTO", "WL_DriverSalaryAccountingRuleSetting" },
+            { "WarehousingLogisticsPriceSettingDTO", "WL_WarehousingLogisticsPriceSetting" },
         };
 
         public TableAttribute(string name)

@@ -32,11 +32,13 @@ namespace Ufida.T.SM.AccountOption
             return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
         }
 
-        /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "".</summary>
+        /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "";
+        /// an enabled one's EnablePeriod is the first period of the login year (the period service's).</summary>
         AccInformationDTO IFunctionEnable.GetAccountInfo(string sysId, string functionCode)
         {
             AccInformationDTO dto = GetAccountInfo(sysId, functionCode);
             dto.idEnablePeriod = dto.Value == null || dto.Value == "0" ? string.Empty : dto.Value;
+            if (!dto.idEnablePeriod.Equals(string.Empty)) dto.EnablePeriod = GetFirstPeriodInfo() as Ufida.T.SM.PeriodSetting.DTO.PeriodDTO;
             return dto;
         }
 

@@ -16,7 +16,7 @@ namespace Ufida.T.PBC.Interface
     {
         string GetRowAuth();
         System.Collections.Generic.IList<T> GetPagingData(string Action, int beginIndex, int endIndex, out int totalCount);
-        System.Collections.Generic.Dictionary<string, string> Save(T dto);
+        System.Collections.Generic.Dictionary<string, string> Save(T rddetailDTO);
         void Disable(T dto);
         void Enable(T dto);
         bool BatchInsert(W weiDuList, out System.Collections.Generic.IList<string> outInfo);

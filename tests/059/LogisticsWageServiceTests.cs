@@ -1,0 +1,103 @@
+using System;
+using System.IO;
+using System.Runtime.Remoting.Messaging;
+using Ufida.T.AA.Interface;
+using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Session;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Privilege.Interface;
+using Ufida.T.SM.PeriodSetting.Interface;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+using Ufida.T.Tests.Rest;
+using Xunit;
+
+namespace Ufida.T.Tests.WL
+{
+    /// <summary>J204-J206, J208, J210: the WL services over REST (015's handler, the registry finds them); J211 through the report dispatch.</summary>
+    public class LogisticsWageServiceTests
+    {
+        private readonly DBSession db;
+
+        public LogisticsWageServiceTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-059-" + Guid.NewGuid().ToString("N")));
+            CallContext.SetData(SessionManager.SessionSlot, "wl");
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", DataSource = "acc059", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026, PersonId = 5 });
+            db = DBSessionFactory.getDBSession();
+            // platform services no class of the program implements: the stand-in, not another test's fake or test class
+            foreach (Type t in new[] { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService), typeof(IHoldRowAuthService) })
+                ServiceFactory.Register(t, ServiceStandIn.Create(t));
+        }
+
+        /// <summary>lanmeria.WL.&lt;service&gt;.&lt;method&gt; with its arguments, in the session of the test's user.</summary>
+        private static string Rest(string method, string args)
+        {
+            string result = RestTests.Call("/tplus/api/rest?IsFree=1", "POST", "Api=" + Uri.EscapeDataString("{\"MethodName\":\"lanmeria.WL." + method + "\",\"Args\":" + args + "}"), session: "wl");
+            CallContext.SetData(SessionManager.SessionSlot, "wl");
+            return result;
+        }
+
+        private const string Voucher = "{\"dto\":{\"Code\":\"V1\",\"VoucherDate\":\"2026-12-13\",\"Details\":[{\"Person\":{\"ID\":5},\"IdPerson\":5,\"PieceWageDate\":\"2026-12-13\",\"DataDetails\":[{\"IdPerson\":5,\"PieceQuantity\":3,\"LabourPrice\":2,\"Amount\":6}]}]}}";
+
+        [Fact]
+        public void J204_driver_wage_voucher_is_saved_with_its_rows()
+        {
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
+            Assert.Equal("WL10", db.findValue("select VoucherTypeCode from PBC_PieceWageSettle"));
+            Assert.Equal(6.0, Convert.ToDouble(db.findValue("select d.Amount from WL_LogisticsPieceWageSettle_Data d join PBC_PieceWageSettle_b b on b.id=d.idLogisticsPieceWageSettleVoucherDetailDTO where b.IdPerson=5")));
+        }
+
+        [Fact]
+        public void J205_other_wage_voucher_is_saved_and_an_unaudited_one_cannot_be_unaudited()
+        {
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
+            Assert.Equal("WL20", db.findValue("select VoucherTypeCode from PBC_PieceWageSettle"));
+            Assert.Contains("WL_Voucher_00004", Rest("OtherSpecialWageSettleVoucher.Unaudit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
+        }
+
+        [Fact]
+        public void J206_rules_and_prices_are_kept_a_rule_needs_a_multiplier_free_items_are_checked()
+        {
+            Assert.Contains("WL_DriverSalaryAccountingRuleSetting_00028", Rest("DriverSalaryAccountingRuleSetting.Save", "{\"rddetailDTO\":{\"IdDriver\":5}}"));
+            Assert.StartsWith("200", Rest("DriverSalaryAccountingRuleSetting.Save", "{\"rddetailDTO\":{\"IdDriver\":5,\"SignedQuantityMultiplier\":1.5}}"));
+            Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.Save", "{\"rddetailDTO\":{\"LabourPrice\":2.5}}"));
+            Assert.Equal("1.5 2.5", db.findValue("select (select SignedQuantityMultiplier from WL_DriverSalaryAccountingRuleSetting where IdDriver=5) || ' ' || (select LabourPrice from WL_WarehousingLogisticsPriceSetting)"));
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('e8', 'FreeItem8', '01', 'FreeItem8'); insert into eap_EnumItem (id, idEnum, name) values ('i1', 'e8', '红'); insert into AA_EnumFreeItemsAvailable values ('7', 'i1')");
+            Assert.Equal("200 {\"Value\":true}", Rest("WLCommon.IsFreeItemNameExist", "{\"idInventory\":\"7\",\"freeitemValue\":\"红\",\"freeitemName\":\"FreeItem8\"}"));
+            Assert.Equal("200 {\"Value\":false}", Rest("WLCommon.IsFreeItemNameExist", "{\"idInventory\":\"7\",\"freeitemValue\":\"蓝\",\"freeitemName\":\"FreeItem8\"}"));
+        }
+
+        [Fact]
+        public void J208_TMS_pull_runs_up_to_the_retail_account_service_and_logs_the_request()
+        {
+            Assert.Contains("WL_TMSInfo_00001", Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-9\"}}"));
+            Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogAction='Info' and LogContent like '%getDistributionPieceworkDetail%SA-9%'"));
+            Assert.Equal("Error", db.findValue("select LogAction from WL_Operation_Logs where LogAction='Error'"));
+        }
+
+        [Fact]
+        public void J210_WeChat_month_query_sums_piece_wages_and_penalties()
+        {
+            db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1'), ('WL_MBWageQueryType', '01');"
+                + "insert into PBC_PieceWageSettle (id, WagesYear, WagesMonth, VoucherState) values (1, 2026, 12, 189); insert into PBC_PieceWageSettle_b (id, PieceWageDate) values (1, '2026-12-05');"
+                + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 10, 25, null), (1, 1, 5, 0, -5, 'p')");
+            string answer = Rest("MBWLWeiXin.QueryWLDetail", "{\"Param\":\"{\\\"SearchDate\\\":\\\"2026-12-01\\\"}\"}");
+            Assert.Contains("\"SalaryDate\":\"2026-12-05\"", answer);
+            Assert.Contains("\"ItemName\":\"奖罚类型\",\"ItemValue\":\"迟到\"", answer);
+            Assert.Contains("\"ItemName\":\"工资合计\",\"ItemValue\":\"20", answer);
+        }
+
+        [Fact]
+        public void J211_wage_sum_report_runs_with_voucher_type_names_as_codes()
+        {
+            db.executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'A', 'WL10'), (2, 'B', 'WL20')");
+            ReportQueryResult result = ReportEngine.Execute(new ReportQueryContext { ReportName = "WL_WarehousingLogisticsWageSumRpt", SqlResult = new ReportSqlResult
+                { SelectSql = "PieceWageSettle.code", JoinSql = " from PBC_PieceWageSettle PieceWageSettle", WhereSql = " where PieceWageSettle.VoucherTypeCode in ('司机工资核算单')" } });
+            Assert.Equal("A", result.Data.Rows[0][0]);
+            Assert.Equal(1, result.Data.Rows.Count);
+        }
+    }
+}
