@@ -196,6 +196,8 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
             s = Regex.Replace(s, @"'(?:[^']|'')*'|\b0x([0-9A-Fa-f]+)\b", m => m.Groups[1].Success ? "x'" + m.Groups[1].Value + "'" : m.Value);
+            // a date the code wrote with DateTime.ToString() (MM/dd/yyyy HH:mm:ss): the ISO text that stored dates compare with
+            s = Regex.Replace(s, @"'(\d{2})/(\d{2})/(\d{4}) (\d{2}:\d{2}:\d{2})'", "'$3-$1-$2 $4'");
             // convert(decimal(p,s), x): x as a number (not rounded)
             s = Regex.Replace(s, @"\bconvert\s*\(\s*decimal\s*\(\s*\d+\s*,\s*\d+\s*\)\s*,", "(0.0+", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);

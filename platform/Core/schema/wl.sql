@@ -1,7 +1,9 @@
--- 仓储物流工资（056-059）：物流计件数据、表体、司机工资核算规则、工价设置、操作日志
+-- 仓储物流工资（056-059）：物流计件数据、表体、司机工资核算规则、工价设置、操作日志、存货与计量单位（移动端当日明细）
 CREATE TABLE IF NOT EXISTS WL_LogisticsPieceWageSettle_Data (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, IdCustomer INTEGER, IdDistrict INTEGER, idLogisticsPieceWageSettleVoucherDetailDTO INTEGER, IdPieceWageSettleDTO INTEGER, IdPieceWageSettleDetailDTO INTEGER, IdPerson INTEGER, IdInventory INTEGER, IdUnit INTEGER, PieceQuantity NUMERIC, LabourPrice NUMERIC, Amount NUMERIC, BusinessType TEXT, SourceVoucherId TEXT);
 CREATE TABLE IF NOT EXISTS PBC_PieceWageSettle_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, idLogisticsPieceWageSettleVoucherDTO INTEGER, IdPerson INTEGER, IdDepartment INTEGER, PieceWageDate TEXT, PieceQuantity NUMERIC, Amount NUMERIC, PriceWageType TEXT, PieceWorkRoleType TEXT);
 CREATE TABLE IF NOT EXISTS WL_DriverSalaryAccountingRuleSetting (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, LogisticsStatus TEXT, SignedResason TEXT, IdDriver INTEGER, SignedQuantityMultiplier NUMERIC, AbnormalSignedQuantityMultiplier NUMERIC, BeginDate TEXT, EndDate TEXT, Disabled INTEGER, Maker TEXT);
 CREATE TABLE IF NOT EXISTS WL_WarehousingLogisticsPriceSetting (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, PieceWorkRoleType TEXT, IdInventory INTEGER, IdInventoryClass INTEGER, IdCustomer INTEGER, IdPerson INTEGER, IdUnit INTEGER, LabourPrice NUMERIC, BeginDate TEXT, EndDate TEXT, Disabled INTEGER, Maker TEXT);
 CREATE TABLE IF NOT EXISTS AA_EnumFreeItemsAvailable (idInventory TEXT, idEnumitem TEXT);
 CREATE TABLE IF NOT EXISTS WL_Operation_Logs (OperationId INTEGER, OperationType TEXT, LogAction TEXT, LogDate TEXT, OperationUserID TEXT, OperationUserName TEXT, LogContent TEXT);
+CREATE TABLE IF NOT EXISTS AA_Inventory (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_Unit (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT);

@@ -35,7 +35,7 @@ namespace Ufida.T.SM.Login.Service
             DataTable dt;
             try
             {
-                dt = session.findDataTable("select id,password from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
+                dt = session.findDataTable("select id,password,IdPerson from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
             }
             finally
             {
@@ -47,6 +47,7 @@ namespace Ufida.T.SM.Login.Service
             UserInfo info = new UserInfo(userName, password, account == null ? DBSessionFactory.SystemDataSource : account.DsName, loginDate, accNum, loginDate.Year, loginDate.Month)
             {
                 UserID = Convert.ToString(dt.Rows[0]["id"]),
+                PersonId = dt.Rows[0]["IdPerson"] is DBNull ? null : dt.Rows[0]["IdPerson"],
                 ClientType = clientType,
                 SessionID = token
             };
