@@ -1,5 +1,4 @@
 using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
-using Ufida.T.EAP.Data;
 
 namespace Ufida.T.PBC.Interface
 {
@@ -7,8 +6,6 @@ namespace Ufida.T.PBC.Interface
     public interface IPBCVoucherService<T> : IBusinessVoucherService<T> where T : Ufida.T.EAP.Domains.DTO
     {
         void SyncDtoProperty(Ufida.T.EAP.Domains.DTO dto, Ufida.T.EAP.Domains.DTO oldDto = null, bool withDetail = true);
-        T Copy(T dto);
-        UFTable FindTable(string selectFields, string whereOql);
     }
 
     /// <summary>计分匹配规则设置服务</summary>

@@ -3,7 +3,6 @@ using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.BAP.BusinessApplication.BusinessVoucher;
 using Ufida.T.EAP.Aop;
-using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Logging;
 using Ufida.T.MB.Interface;
@@ -26,8 +25,6 @@ namespace Ufida.T.PBC.Service
         {
             Bp.SyncDtoProperty(dto, oldDto, withDetail);
         }
-
-        public virtual Dto Copy(Dto dto) { return Bp.Copy(dto); }
     }
 
     /// <summary>移动端（微信）计件工资查询的基类：登录用户绑定的员工、账套选项、按用户执行的查询、访问记录</summary>
