@@ -15,6 +15,10 @@ namespace Ufida.T.EAP.Domains
         {
             { "WagesSettleVoucherDTO", "WA_WagesSettleVoucher" }, { "WagesSettleVoucherDetailDTO", "WA_WagesSettleVoucher_b" },
             { "InitialWageHeadDTO", "WA_InitialWageHead" }, { "InitialWageDTO", "WA_InitialWage" }, { "TaxRateDTO", "WA_TaxRate" }, { "TaxRateDetailDTO", "WA_TaxRate_b" },
+            { "LogisticsPieceWageSettleVoucherDetailDTO", "PBC_PieceWageSettle_b" },
+            { "LogisticsPieceWageSettleVoucherDataDetailDTO", "WL_LogisticsPieceWageSettle_Data" },
+            { "DriverSalaryAccountingRuleSettingDTO", "WL_DriverSalaryAccountingRuleSetting" },
+            { "WarehousingLogisticsPriceSettingDTO", "WL_WarehousingLogisticsPriceSetting" },
         };
 
         public TableAttribute(string name)
