@@ -12,15 +12,17 @@ namespace Ufida.T.Tests.UA
     /// <summary>一个账套（数据源 acc1）、用户 1：047-050 的插件经平台的分派运行</summary>
     public abstract class UATestBase : System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in Answered) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+
+        private static readonly System.Type[] Answered = { typeof(IVoucherTypeService), typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService) };
 
         protected UATestBase()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-ua-" + Guid.NewGuid().ToString("N")));
             TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "u1", DataSource = "acc1" });
             MetaDataProcessor.Applied.Clear();
-            // the WF tests' classes answer IVoucherTypeService (and move the data folder): here the platform's stand-in does
-            ServiceFactory.Register(typeof(IVoucherTypeService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(IVoucherTypeService)));
+            // the WF tests' classes answer IVoucherTypeService (and move the data folder), 034's calendar IPeriodService: here the platform's stand-in does
+            foreach (System.Type t in Answered) ServiceFactory.Register(t, Ufida.T.Stubs.ServiceStandIn.Create(t));
         }
 
         protected static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
