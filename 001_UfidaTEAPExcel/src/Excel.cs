@@ -794,6 +794,11 @@ namespace Ufida.T.EAP.Excel
             this.book.Open(fileName);
         }
 
+        public void Open(Stream stream)
+        {
+            this.book.Open(stream);
+        }
+
         public override void Save(string fileName)
         {
             this.book.Save(fileName);

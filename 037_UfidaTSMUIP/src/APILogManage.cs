@@ -19,7 +19,7 @@ using Ufida.T.EAP.DataStruct.Context;
 namespace Ufida.T.SM.UIP
 {
     [ClientObject("Ufida.T.SM.Client.APILogManage")]
-    public class APILogManageController : VoucherListController<IVoucherService<DTO>, DTO>
+    public class APILogManageController : VoucherListController<IVoucherService<Domains.DTO>, Domains.DTO>
     {
 
         private IOpanAPILog logService = ServiceFactory.getService<IOpanAPILog>();

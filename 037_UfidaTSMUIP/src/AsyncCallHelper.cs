@@ -42,7 +42,7 @@ namespace Ufida.T.SM.UIP
         private AsyncCallback asyncCallback;
         private AsyncCallback tmphandle;
 
-        private ILog logger = LogManager.GetLogger();
+        private Ufida.T.EAP.Logging.ILog logger = LogManager.GetLogger();
 
         private AsyncCallHelper(HttpContext context, AsyncCallback asyncCallback)
         {

@@ -230,7 +230,7 @@ namespace Ufida.T.SM.UIP
                             // The upgrade target is the patch version of the running build
                             // together with the edition bought on the card.
                             upgradeContext.UpgradeInfo.HighEndVersion = new Ufida.T.SM.AccountInfo.DTO.TongVersion(patchBuildInfo.PatchVersion);
-                            upgradeContext.UpgradeInfo.HighEndProduct = busiInfo.VersionType.Value;
+                            upgradeContext.UpgradeInfo.HighEndProduct = (Ufida.T.SM.AccountInfo.DTO.Product)busiInfo.VersionType.Value;
                             upgradeSrc.UpgradeOperator(upgradeContext);
                             log.Warn("6.1版本升级后置完成：" + acc2.AccountID.ToString());
 

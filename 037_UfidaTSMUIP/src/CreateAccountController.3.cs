@@ -12,7 +12,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct;
 using Ufida.T.EAP.DataStruct.Config;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.DataStruct.Context.TPDeployment;
+using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 using Ufida.T.EAP.DataStruct.DataCache;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Excel.Export;

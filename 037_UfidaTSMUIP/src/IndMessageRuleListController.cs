@@ -9,7 +9,7 @@ using Ufida.T.BAP.Web.Base;
 using Ufida.T.BAP.Web.Base.Attribute;
 using Ufida.T.BAP.Web.BaseInfo.List;
 using Ufida.T.EAP.Data;
-using Ufida.T.EAP.Excel.ExcelLibrary.DataSource;
+using static Ufida.T.EAP.Excel.ExcelLibrary;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
 using Ufida.T.EAP.VoucherExt.Interface;

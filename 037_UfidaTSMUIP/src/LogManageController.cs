@@ -20,7 +20,7 @@ using Ufida.T.EAP.DataStruct.Context;
 namespace Ufida.T.SM.UIP
 {
     [ClientObject("Ufida.T.SM.Client.LogManage")]
-    public class LogManageController : VoucherListController<IVoucherService<DTO>, DTO>
+    public class LogManageController : VoucherListController<IVoucherService<Domains.DTO>, Domains.DTO>
     {
         private IOperationLogService logService = ServiceFactory.getService<IOperationLogService>();
 
@@ -262,7 +262,7 @@ namespace Ufida.T.SM.UIP
             }
             else
             {
-                whereOql = ((DTO)(TPContext.Current.User as UserInfo))
+                whereOql = ((Domains.DTO)(TPContext.Current.User as UserInfo))
                     .GetDynamicFieldValue("BA016F27-07A9-4441-8602-EFF9FAB997CE").ToString();
                 moduleName = base.GetQueryString("ModuleName");
                 machineName = base.GetQueryString("MachineName");

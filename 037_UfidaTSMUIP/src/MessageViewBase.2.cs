@@ -53,7 +53,7 @@ using Ufida.T.SM.Interface;
 namespace Ufida.T.SM.UIP
 {
     [AjaxNamespace("MessageTemplate")]
-    public abstract class MessageViewBase<I, M> : MessageViewBase where I : class where M : DTO, new()
+    public abstract partial class MessageViewBase<I, M> : MessageViewBase where I : class where M : Domains.DTO, new()
     {
         protected IEnumService enumService = ServiceFactory.getService<IEnumService>();
         protected IAccountOptionService accountOptionService = ServiceFactory.getService<IAccountOptionService>();
@@ -381,7 +381,7 @@ namespace Ufida.T.SM.UIP
         /// 如果是编辑，返回编辑之前的dtoID，用于更新附属附件与单据发送规则的关联
         /// </summary>
         /// <param name="dto"></param>
-        private string GetOldDtoId(DTO dto)
+        private string GetOldDtoId(Domains.DTO dto)
         {
             if (string.Equals(this.curPage.Request.QueryString["Action"].ToString(), "edit", StringComparison.OrdinalIgnoreCase))
             {
@@ -390,7 +390,7 @@ namespace Ufida.T.SM.UIP
             return string.Empty;
         }
 
-        private void UpdateAttachment(string oldDtoId,DTO dto)
+        private void UpdateAttachment(string oldDtoId,Domains.DTO dto)
         {
             if (dto == null)
                 return;
@@ -1311,7 +1311,7 @@ namespace Ufida.T.SM.UIP
         /// <param name="name">方法名</param>
         /// <param name="param">参数列表</param>
         /// <returns>执行结果</returns>
-        internal object InvokeMethod(string name, object[] param)
+        internal object InvokeMethod(string name, params object[] param)
         {
             if (this.interfaceType == null)
             {

@@ -43,7 +43,7 @@ namespace Ufida.T.SM.UIP
 {
     [ClientObject("Ufida.T.SM.Client.MultiCompany")]
     public class MultiCompanyController
-        : ReadonlyListController<IEntityService<DTO>, DTO>
+        : ReadonlyListController<IEntityService<Domains.DTO>, Domains.DTO>
     {
         bool isAdmin = false;
 
@@ -390,7 +390,7 @@ namespace Ufida.T.SM.UIP
         }
         #endregion
 
-        public override IEntityService<DTO> EntityService
+        public override IEntityService<Domains.DTO> EntityService
         {
             get
             {

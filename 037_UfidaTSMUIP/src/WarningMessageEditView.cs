@@ -25,7 +25,7 @@ using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.SM.MessageCenter.Service;
 using Ufida.T.EAP.VoucherExt.Interface;
 using Ufida.T.EAP.VoucherExt.DTO;
-using Ufida.T.EAP.Excel.ExcelLibrary.DataSource;
+using static Ufida.T.EAP.Excel.ExcelLibrary;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.UFWeb.UI;

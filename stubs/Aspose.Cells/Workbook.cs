@@ -35,8 +35,13 @@ namespace Aspose.Cells
         {
             using (FileStream fs = File.OpenRead(fileName))
             {
-                Book = new HSSFWorkbook(fs);
+                Open(fs);
             }
+        }
+
+        public void Open(Stream stream)
+        {
+            Book = new HSSFWorkbook(stream);
             Load();
         }
 

@@ -24,6 +24,18 @@ namespace Lanmeria.EAP.TSystem.Web.UI
 
         /// <summary>The Lanmeria page that holds the control (null on another page).</summary>
         public new Page Page { get { return base.Page as Page; } }
+
+        /// <summary>A page as a control: its controls.</summary>
+        public static implicit operator Control(Page page) { return page == null ? null : new PageControls(page); }
+
+        private class PageControls : Control
+        {
+            private readonly Page page;
+
+            public PageControls(Page page) { this.page = page; }
+
+            public override SW.ControlCollection Controls { get { return page.Controls; } }
+        }
     }
 
     /// <summary>The page; its state persister is a Lanmeria one.</summary>
@@ -41,6 +53,9 @@ namespace Lanmeria.EAP.TSystem.Web.UI
 
         protected sealed override void Render(SW.HtmlTextWriter writer) { Render(HtmlTextWriter.Of(writer)); }
         protected virtual void Render(HtmlTextWriter writer) { base.Render(writer); }
+
+        /// <summary>The Lanmeria control of this id (null for another kind).</summary>
+        public new Control FindControl(string id) { return base.FindControl(id) as Control; }
     }
 
     public abstract class PageBase : SW.Page
@@ -132,5 +147,60 @@ namespace Lanmeria.EAP.TSystem.Web.UI.HtmlControls
 {
     public class HtmlLink : SW.HtmlControls.HtmlLink
     {
+    }
+
+    /// <summary>An HTML element of the page, as System.Web's HtmlControl: its tag and attributes.</summary>
+    public abstract class HtmlControl : Control, SW.IAttributeAccessor
+    {
+        private SW.AttributeCollection attributes;
+
+        protected HtmlControl(string tag) { TagName = tag; }
+
+        public virtual string TagName { get; private set; }
+        public SW.AttributeCollection Attributes { get { return attributes ?? (attributes = new SW.AttributeCollection(new SW.StateBag(true))); } }
+        public SW.CssStyleCollection Style { get { return Attributes.CssStyle; } }
+        public bool Disabled { get { return Attributes["disabled"] != null; } set { if (value) Attributes["disabled"] = "disabled"; else Attributes.Remove("disabled"); } }
+
+        string SW.IAttributeAccessor.GetAttribute(string key) { return Attributes[key]; }
+        void SW.IAttributeAccessor.SetAttribute(string key, string value) { Attributes[key] = value; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            if (ID != null) writer.AddAttribute(SW.HtmlTextWriterAttribute.Id, ClientID);
+            Attributes.AddAttributes(writer);
+            writer.RenderBeginTag(TagName);
+            RenderChildren(writer);
+            writer.RenderEndTag();
+        }
+    }
+
+    /// <summary>An HTML element with content.</summary>
+    public abstract class HtmlContainerControl : HtmlControl
+    {
+        protected HtmlContainerControl(string tag) : base(tag) { }
+
+        public virtual string InnerHtml { get { return Controls.Count == 1 && Controls[0] is SW.LiteralControl ? ((SW.LiteralControl)Controls[0]).Text : string.Empty; } set { Controls.Clear(); Controls.Add(new SW.LiteralControl(value)); } }
+        public virtual string InnerText { get { return System.Web.HttpUtility.HtmlDecode(InnerHtml); } set { InnerHtml = System.Web.HttpUtility.HtmlEncode(value); } }
+    }
+
+    public class HtmlGenericControl : HtmlContainerControl
+    {
+        public HtmlGenericControl() : this("span") { }
+        public HtmlGenericControl(string tag) : base(tag) { }
+    }
+
+    /// <summary>An input element (button, check box) with its value.</summary>
+    public class HtmlInputButton : HtmlControl
+    {
+        public HtmlInputButton() : base("input") { Attributes["type"] = "button"; }
+
+        public string Value { get { return Attributes["value"]; } set { Attributes["value"] = value; } }
+    }
+
+    public class HtmlInputCheckBox : HtmlControl
+    {
+        public HtmlInputCheckBox() : base("input") { Attributes["type"] = "checkbox"; }
+
+        public bool Checked { get { return Attributes["checked"] != null; } set { if (value) Attributes["checked"] = "checked"; else Attributes.Remove("checked"); } }
     }
 }

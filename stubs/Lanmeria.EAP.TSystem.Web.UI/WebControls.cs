@@ -208,6 +208,7 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
         public virtual string Text { get { return Get("Text", string.Empty); } set { ViewState["Text"] = value; } }
         public virtual bool ReadOnly { get { return Get("ReadOnly", false); } set { ViewState["ReadOnly"] = value; } }
         public virtual int MaxLength { get { return Get("MaxLength", 0); } set { ViewState["MaxLength"] = value; } }
+        public virtual TextBoxMode TextMode { get { return Get("TextMode", TextBoxMode.SingleLine); } set { ViewState["TextMode"] = value; } }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
@@ -393,6 +394,7 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
 
         public static Unit Pixel(int n) { return new Unit(SWC.Unit.Pixel(n)); }
         public static Unit Percentage(double n) { return new Unit(SWC.Unit.Percentage(n)); }
+        public static Unit Parse(string s) { return new Unit(SWC.Unit.Parse(s)); }
         public static readonly Unit Empty = new Unit();
 
         public double Value { get { return unit.Value; } }
@@ -403,5 +405,91 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
         public static implicit operator Unit(SWC.Unit u) { return new Unit(u); }
         public static implicit operator Unit(int n) { return new Unit(n); }
         public override string ToString() { return unit.ToString(); }
+    }
+
+    /// <summary>A button: an input element of type button; OnClientClick runs in the browser.</summary>
+    public class Button : WebControl
+    {
+        public Button() : base(SW.HtmlTextWriterTag.Input) { }
+
+        public virtual string Text { get { return Get("Text", string.Empty); } set { ViewState["Text"] = value; } }
+        public virtual string OnClientClick { get { return Get("OnClientClick", string.Empty); } set { ViewState["OnClientClick"] = value; } }
+        public event EventHandler Click;
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Type, "button");
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Value, Text);
+            if (OnClientClick.Length > 0) writer.AddAttribute(SW.HtmlTextWriterAttribute.Onclick, OnClientClick);
+            base.AddAttributesToRender(writer);
+        }
+    }
+
+    /// <summary>A hidden input; the posted value becomes its Value.</summary>
+    public class HiddenField : Control, SW.IPostBackDataHandler
+    {
+        public virtual string Value { get { return (string)ViewState["Value"] ?? string.Empty; } set { ViewState["Value"] = value; } }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Type, "hidden");
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Id, ClientID);
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Name, UniqueID);
+            writer.AddAttribute(SW.HtmlTextWriterAttribute.Value, Value);
+            writer.RenderBeginTag(SW.HtmlTextWriterTag.Input);
+            writer.RenderEndTag();
+        }
+
+        public virtual bool LoadPostData(string postDataKey, NameValueCollection postCollection)
+        {
+            string value = postCollection[postDataKey];
+            if (value == null || value == Value) return false;
+            Value = value;
+            return true;
+        }
+
+        public virtual void RaisePostDataChangedEvent() { }
+    }
+
+    /// <summary>A place for child controls: renders only them.</summary>
+    public class PlaceHolder : Control { }
+
+    /// <summary>Text written as it is.</summary>
+    public class Literal : Control
+    {
+        public virtual string Text { get; set; }
+
+        protected override void Render(HtmlTextWriter writer) { writer.Write(Text); }
+    }
+
+    /// <summary>A list box: a select element of several rows.</summary>
+    public class ListBox : ListControl
+    {
+        public ListBox() : base(SW.HtmlTextWriterTag.Select) { }
+    }
+
+    public enum TextBoxMode { SingleLine, MultiLine, Password }
+    public static class HorizontalAlign
+    {
+        public const SWC.HorizontalAlign NotSet = SWC.HorizontalAlign.NotSet, Left = SWC.HorizontalAlign.Left, Center = SWC.HorizontalAlign.Center, Right = SWC.HorizontalAlign.Right;
+    }
+
+    /// <summary>System.Web's ListItem under the Lanmeria name: wraps it, converts to and from it.</summary>
+    public class ListItem
+    {
+        private readonly SWC.ListItem item;
+
+        public ListItem() : this(new SWC.ListItem()) { }
+        public ListItem(string text, string value) : this(new SWC.ListItem(text, value)) { }
+        private ListItem(SWC.ListItem item) { this.item = item; }
+
+        public string Text { get { return item.Text; } set { item.Text = value; } }
+        public string Value { get { return item.Value; } set { item.Value = value; } }
+        public bool Selected { get { return item.Selected; } set { item.Selected = value; } }
+        public bool Enabled { get { return item.Enabled; } set { item.Enabled = value; } }
+        public SW.AttributeCollection Attributes { get { return item.Attributes; } }
+
+        public static implicit operator SWC.ListItem(ListItem i) { return i == null ? null : i.item; }
+        public static implicit operator ListItem(SWC.ListItem i) { return i == null ? null : new ListItem(i); }
     }
 }

@@ -125,7 +125,7 @@ namespace Ufida.T.RCHK.Tests
                 Assert.Equal("ywy_sale", (string)set["settings"]["ywy_saleSetting"]["key"]);
                 Assert.Equal("没有盈利分析操作权限！", (string)call("YlfxGetSetting", "{\"reportName\":\"lrfx\"}")["Msg"]["Text"]);
                 call("ReportAssociate", "{\"reportName\":\"ywyfx\",\"sessionId\":\"k1\",\"searchKeywords\":[\"张三\"]}");
-                Assert.NotNull(ServiceFactory.getService<EAP.Cache.Interface.ICacheService>().Get("k1", EAP.Cache.Interface.DataType.DATASET, EAP.Cache.Interface.CacheLevel.WEBSESSION));
+                Assert.NotNull(ServiceFactory.getService<EAP.Cache.Interface.ICacheService>().Get("k1", EAP.Cache.Interface.DataType.DATASET, EAP.VCache.CacheLevel.WEBSESSION));
             }
             finally { ServiceFactory.Register(typeof(IHoldFunctionAuthService), null); }
         }

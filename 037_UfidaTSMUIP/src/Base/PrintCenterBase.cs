@@ -30,7 +30,7 @@ using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.DTO.Interface;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.Excel.ExcelLibrary;
+using static Ufida.T.EAP.Excel.ExcelLibrary;
 using Ufida.T.EAP.MessageCenter.Interface;
 using Ufida.T.EAP.Mutex.Interface;
 using Ufida.T.EAP.Net.Authorization;

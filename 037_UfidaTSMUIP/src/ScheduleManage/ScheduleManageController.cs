@@ -92,7 +92,7 @@ namespace Ufida.T.SM.UIP.ScheduleManage
                 }
                 // The job is started on the task server's host and port, not on the default
                 // service the field uses.
-                var task = ServiceFactory.getService(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString())) as IScheduleManage;
+                var task = ServiceFactory.getService<IScheduleManage>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString()));
                 task.ExecSchedule(scheduleName);
             }
             catch (System.Exception ex)

@@ -583,7 +583,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             else
             {//新增
                 int maxYear = 0;
-                IList dataSource = periodService.GetYears();
+                IList dataSource = periodService.GetYears().DataTable.DefaultView;
                 // If no year exists, maxYear stays 0. The next year is generated from maxYear, and
                 // the page then shows maxYear + 1.
                 foreach (System.Data.DataRow row in dataSource)

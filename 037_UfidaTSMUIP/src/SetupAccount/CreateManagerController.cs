@@ -1058,7 +1058,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     }
                 }
 
-                ((ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo));
+                (ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo);
                 log.Warn("13.3 companySrv.AddToDefaultClass 结束");
                 //确保键值存在
                 TPContext.Current.Session.Remove("ImageName");

@@ -144,7 +144,7 @@ namespace Ufida.T.SM.UIP.UA
                 var client = new TRestClientInvoice();
                 ITRestRequest request = new TRestRequest();
                 request.Resource = "invoiceclient-web/api/base/testconnection";
-                string jsonData = JavaScriptSerializer.Serialize(new Dictionary<string, object>() { { "nsrsbh", taxpalyerid } });
+                string jsonData = AjaxPro.JavaScriptSerializer.Serialize(new Dictionary<string, object>() { { "nsrsbh", taxpalyerid } });
                 request.AddParameter("application/json", jsonData, TParameterType.RequestBody);
                 request.AddParameter("appid", appid, TParameterType.QueryString);
                 request.Method = TMethod.POST;

@@ -17,7 +17,7 @@ using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.CommonInterface.SystemManagement;
 using Ufida.T.EAP.DataStruct.Account;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.DataStruct.Context.TPDeployment;
+using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.Mutex.Interface;
@@ -261,7 +261,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 }
 
 
-                upgradeService = (IUpgrade)ServiceFactory.getService(new CallParas(HostWithPort));
+                upgradeService = ServiceFactory.getService<IUpgrade>(new CallParas(HostWithPort));
                 ProductUpgradeInfo upgradeInfo = upgradeService.GetProductInfo(DSName);
                 //12及以前账套升级时提示升级到maintain
                 if (upgradeInfo.LowEndVersion.CompareTo(new TongVersion("12.100.000.0000")) < 0)
@@ -304,7 +304,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 log.Warn("DATA_Upgraded_DsName:" + DSName);
                 //此处给属性赋值 
                 context.UpgradeInfo = upgradeInfo;
-                context.UpgradeInfo.HighEndProduct = CurrentProduct;
+                context.UpgradeInfo.HighEndProduct = (Product)CurrentProduct;
                 context.UpgradeInfo.HighEndVersion = CurrentVersion;
                 //检查账套可否升级（是否可在当前版本挂载账套） 
                 List<BusinessException> exList = (ServiceFactory.getService<IProductPolicy>()).CanUpgrade(context);
@@ -594,7 +594,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         {
             if (!(TPContext.Current.User as UserInfo).IsLogin) { throw new SessionException(); }
 
-            this.versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            this.versionUpdateService = ServiceFactory.getService<IVersionUpdate>(new CallParas(HostWithPort));
 
             BackupFileAdditionalInfo additionalInfo = this.versionUpdateService.GetBackupFileAdditionalInfo(path, "");
 
@@ -632,7 +632,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             ProductUpgradeInfo upgradeInfo = new ProductUpgradeInfo();
             upgradeInfo.LowEndProduct = UpgradeAdvisor.GetProduct(additionalInfo.Version.ToLower());
             upgradeInfo.LowEndVersion = new TongVersion(additionalInfo.VersionNum);
-            upgradeInfo.HighEndProduct = CurrentProduct;
+            upgradeInfo.HighEndProduct = (Product)CurrentProduct;
             upgradeInfo.HighEndVersion = CurrentVersion;
 
             //验证操作合法性时如果账套编码重复也不允许尝试恢复操作，弹出窗口时需要提示一下选中的恢复升级的账套编码 已经存在
@@ -654,7 +654,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         [AjaxMethod]
         public bool CheckOpenCloudAppState(string path)
         {
-            this.versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            this.versionUpdateService = ServiceFactory.getService<IVersionUpdate>(new CallParas(HostWithPort));
 
             BackupFileAdditionalInfo additionalInfo = this.versionUpdateService.GetBackupFileAdditionalInfo(path, "");
 
@@ -676,7 +676,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             UpgradeProcessState upgradeProcessState = new UpgradeProcessState();
             string hasError = string.Empty;
             accountService = ServiceFactory.getService<IAccount>();
-            this.versionUpdateService = (IVersionUpdate)ServiceFactory.getService(new CallParas(HostWithPort));
+            this.versionUpdateService = ServiceFactory.getService<IVersionUpdate>(new CallParas(HostWithPort));
             versionUpdateService.SetUserInfo(CurrentUserInfo);
             BackupFileAdditionalInfo additionalInfo = this.versionUpdateService.GetBackupFileAdditionalInfo(path, "");
 
@@ -734,7 +734,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             try
             {
                 TPContext.Current.Session["DATA_Upgrade_Result"] = string.Empty;
-                upgradeService = (IUpgrade)ServiceFactory.getService(new CallParas(HostWithPort));
+                upgradeService = ServiceFactory.getService<IUpgrade>(new CallParas(HostWithPort));
                 UpgradeContext context = new UpgradeContext();
                 ProductUpgradeInfo upgradeInfo = upgradeService.GetProductInfo(newDSName);
                 //T+12.0及以前版本请使用账套维护工具升级
@@ -759,7 +759,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
                 context.CurrentAccDB = newDSName;
                 context.UpgradeInfo = upgradeInfo;
-                context.UpgradeInfo.HighEndProduct = CurrentProduct;
+                context.UpgradeInfo.HighEndProduct = (Product)CurrentProduct;
                 context.UpgradeInfo.HighEndVersion = CurrentVersion;
                 //此处为标准包升级账套数据库的方式,直接update Ia_Account  ISstandardAct=0
                 if (context.UpgradeInfo.LowEndProduct == context.UpgradeInfo.HighEndProduct)
@@ -1075,7 +1075,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     cloudInfo.backFileName = backFileName;
                     cloudInfo.backType = "admin";
                     cloudInfo.dataId = dataId;
-                    if ((ServiceFactory.getService<IAccount>()).CloudBackUpAndUpload(cloudInfo, out errorString))
+                    if ((ServiceFactory.getService<IAccount>()).CloudBackUpAndUpload(cloudInfo, ref errorString))
                     {
                         log.Warn("备份到云端成功");
                     }

@@ -82,7 +82,7 @@ using Ufida.T.ST.Interface;
 using Ufida.T.ST.Interface.DTO;
 using Ufida.T.EAP.Mutex.Interface;
 using difDateTime = Ufida.T.EAP.DataStruct.TPDateTime;
-using Ufida.T.EAP.Excel.ExcelLibrary;
+using static Ufida.T.EAP.Excel.ExcelLibrary;
 using Aspose.Cells;
 using Ufida.T.EAP.AppBase;
 using Voucher_Service = Ufida.T.EAP.VoucherExt.DTO.Voucher_Service;

@@ -193,8 +193,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 {
                     try
                     {
-                        (ServiceFactory.getService(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.AsyncTaskPort.ToString())) as IAccountOptionService).ClearAccountInfoCache(user.DataSource);
-                        (ServiceFactory.getService(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString())) as IAccountOptionService).ClearAccountInfoCache(user.DataSource);
+                        (ServiceFactory.getService<IAccountOptionService>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.AsyncTaskPort.ToString()))).ClearAccountInfoCache(user.DataSource);
+                        (ServiceFactory.getService<IAccountOptionService>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString()))).ClearAccountInfoCache(user.DataSource);
                     }
                     catch (Exception ex)
                     {
@@ -421,8 +421,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 {
                     try
                     {
-                        (ServiceFactory.getService(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.AsyncTaskPort.ToString())) as IAccountOptionService).ClearAccountInfoCache(user.DataSource);
-                        (ServiceFactory.getService(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString())) as IAccountOptionService).ClearAccountInfoCache(user.DataSource);
+                        (ServiceFactory.getService<IAccountOptionService>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.AsyncTaskPort.ToString()))).ClearAccountInfoCache(user.DataSource);
+                        (ServiceFactory.getService<IAccountOptionService>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort.ToString()))).ClearAccountInfoCache(user.DataSource);
                     }
                     catch (Exception ex)
                     {

@@ -25,7 +25,7 @@ using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Core;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.DataStruct.Context.TPDeployment;
+using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.MessageCenter.DTO;

@@ -20,7 +20,7 @@ namespace Ufida.T.AA.DTO
 
 namespace Ufida.T.AA.Interface
 {
-    public interface IPersonService
+    public partial interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
         Ufida.T.EAP.Data.UFTable FindTable(string where);

@@ -16,7 +16,7 @@ namespace Ufida.T.AA.DR
     /// details written to AA_DR_MemberIntegralDetails. Partly a stand-in: what belongs to the member module proper
     /// (balances changed from a voucher's SQL pieces, the cloud member service U会员) is only logged here.
     /// </summary>
-    public class MemberService : IMember
+    public partial class MemberService : IMember
     {
         private static readonly ILog Log = LogManager.GetLogger("MemberService");
         private static readonly NewDTOPersister Persister = new NewDTOPersister();

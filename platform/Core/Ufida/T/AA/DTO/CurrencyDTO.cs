@@ -4,7 +4,7 @@ namespace Ufida.T.AA.DTO
 {
     /// <summary>币种 (AA_Currency)</summary>
     [Serializable]
-    public class CurrencyDTO : Ufida.T.EAP.Domains.DTO
+    public partial class CurrencyDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }
         public System.Collections.Generic.List<Ufida.T.AA.DTO.ExChangeRateDTO> ExChangeRateDTOs { get; set; }

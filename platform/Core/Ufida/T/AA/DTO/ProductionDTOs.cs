@@ -67,7 +67,7 @@ namespace Ufida.T.AA.DTO
 
     /// <summary>往来单位地址（AA_PartnerAddress）。</summary>
     [Serializable, Ufida.T.EAP.Domains.Table("AA_PartnerAddress")]
-    public class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
+    public partial class PartnerAddressDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idpartner { get; set; }
         public string Contact { get; set; }

@@ -3,7 +3,7 @@ using System.Collections;
 // Basic-archive services (not in the repo) that 022 calls: answered by the service stand-in.
 namespace Ufida.T.AA.Interface
 {
-    public interface IPartnerService
+    public partial interface IPartnerService
     {
         IList FindList(string whereOql);
         Ufida.T.AA.DTO.PartnerDTO FindById(object id);

@@ -2,7 +2,7 @@ using Ufida.T.AA.DTO;
 
 namespace Ufida.T.AA.Interface
 {
-    public interface ICurrencyService
+    public partial interface ICurrencyService
     {
         CurrencyDTO GetNative();
         System.Collections.IList FindList(string selectFields, string where);

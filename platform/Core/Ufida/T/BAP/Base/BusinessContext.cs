@@ -6,7 +6,7 @@ using Ufida.T.SM.PeriodSetting.DTO;
 namespace Ufida.T.BAP.Base
 {
     /// <summary>The business context of the call: the current user and the account's settings.</summary>
-    public class BusinessContext
+    public partial class BusinessContext
     {
         public static BusinessContext Current { get { return new BusinessContext(); } }
 

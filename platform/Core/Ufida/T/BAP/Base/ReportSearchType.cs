@@ -4,6 +4,6 @@ namespace Ufida.T.BAP.Base
     public enum ReportSearchType
     {
         Direct, DrillDown, Associate, fromreport, withcolumnlink, ASSOCIATE_DETAIL, ASSOCIATE_DETAIL_WITH_BLANK,
-        ReportSearchType_Detail, ReportSearchType_Associate_Forward, ReportSearchType_Associate_Backward
+        ReportSearchType_Detail, ReportSearchType_Associate_Forward, ReportSearchType_Associate_Backward, Db
     }
 }

@@ -35,7 +35,7 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
         public AjaxResponseData ResponseData { get; set; } = new AjaxResponseData();
     }
 
-    public class AjaxResponseData
+    public partial class AjaxResponseData
     {
         public object Data { get; set; }
     }
@@ -60,7 +60,7 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
 
 namespace Ufida.T.BAP.Web.Base
 {
-    public enum FunctionState { Show, Hide, Disable }
+    public enum FunctionState { Show, Hide, Disable, Normal, Invisible, Lost, Available }
 
     /// <summary>The page's toolbar functions and their states.</summary>
     public class UiFunction

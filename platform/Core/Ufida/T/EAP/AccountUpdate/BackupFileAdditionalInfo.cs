@@ -4,7 +4,7 @@ namespace Ufida.T.EAP.AccountUpdate
 {
     /// <summary>The account a backup file holds (its AdditionalXml.xml): company, administrator, account and version.</summary>
     [Serializable]
-    public class BackupFileAdditionalInfo
+    public partial class BackupFileAdditionalInfo
     {
         public Guid AccountId { get; set; }
         public Guid AccountAdminId { get; set; }
@@ -27,7 +27,7 @@ namespace Ufida.T.EAP.AccountUpdate
         public int Year { get; set; }
         public int AccountType { get; set; }
         public string Version { get; set; }
-        public int AccountNum { get; set; }
+        public string AccountNum { get; set; }
         public string AccountName { get; set; }
         public string DsName { get; set; }
         public string AccountPath { get; set; }

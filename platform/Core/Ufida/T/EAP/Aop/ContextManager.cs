@@ -23,7 +23,7 @@ namespace Ufida.T.EAP.Aop
 
         public ContextManager(int accNum, bool isUseCurrent, bool isAdmin)
         {
-            UserInfo user = new UserInfo { UserID = "1", UserName = "admin", PersonName = "admin", AccountNum = accNum.ToString(), DataSource = new AccountManager().GetDsName(accNum), IsAdmin = isAdmin, LoginDate = DateTime.Now,
+            UserInfo user = new UserInfo { UserID = "1", UserName = "admin", PersonName = "admin", AccountNum = accNum.ToString(), DataSource = new AccountManage().GetDsName(accNum), IsAdmin = isAdmin, LoginDate = DateTime.Now,
                 AccountantYear = DateTime.Now.Year, AccountantMonth = DateTime.Now.Month, AccEnableYear = DateTime.Now.Year };
             lock (dicDsInfo)
             {

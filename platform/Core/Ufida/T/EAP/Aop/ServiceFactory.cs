@@ -13,7 +13,7 @@ namespace Ufida.T.EAP.Aop
     /// The service registry: returns the class in the program's loaded assemblies that implements the
     /// service interface. A platform service that no class implements is answered by the stand-in.
     /// </summary>
-    public static class ServiceFactory
+    public static partial class ServiceFactory
     {
         private static readonly ConcurrentDictionary<Type, Type> Implementations = new ConcurrentDictionary<Type, Type>();
         private static readonly ConcurrentDictionary<Type, object> Registered = new ConcurrentDictionary<Type, object>();

@@ -34,7 +34,7 @@ namespace Ufida.T.EAP.Cache
         private static string Where(string strWhere, AccountStruct acc, List<SqlParameter> paras)
         {
             string where = " where (" + (string.IsNullOrWhiteSpace(strWhere) ? "1=1" : strWhere) + ")";
-            if (acc != null && !string.IsNullOrEmpty(acc.AccountNum))
+            if (acc != null && acc.AccountNum > 0)
             {
                 where += " and Acaa_Num=@acc";
                 paras.Add(new SqlParameter("@acc", acc.AccountNum));

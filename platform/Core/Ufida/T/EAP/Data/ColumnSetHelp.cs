@@ -5,7 +5,7 @@ using Ufida.T.EAP.Dal;
 namespace Ufida.T.EAP.Data
 {
     /// <summary>A list's column set (the columns a user shows, with their widths): table eap_ColumnSetWidth.</summary>
-    public static class ColumnSetHelp
+    public static partial class ColumnSetHelp
     {
         /// <summary>The fields a list selects: all of them ("*"); no column set narrows them here.</summary>
         public static string GetSelectFieldsByColumnSet(string dtoName, string columnSetId, string businessCode)

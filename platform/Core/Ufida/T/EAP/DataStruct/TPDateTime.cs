@@ -10,7 +10,7 @@ namespace Ufida.T.EAP.DataStruct
         {
             Day, DateStyle, Standard, BeginTimeOfDay, EndTimeOfDay, S0, S5, ShortDate, Short, DateTime, DateTimeMin, DateMin,
             D_NoSlashAndSpaces, DateFormat, DateLongTime, FullDateTime, FullTime, ISO, LongDate, Lunar, OnlyDate, ToDay,
-            YMDHMSFF, YYYYMMDD
+            YMDHMSFF, YYYYMMDD, Default
         }
 
         public enum ToSQLStyle

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Domains
 {
     public enum DTOStatus { New, Added = New, Unchanged, Modified, Deleted, Updated = Modified, Changed = Modified, Delete = Deleted, UnChanged = Unchanged,
-        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, Add = New, Default = Unchanged, Fresh = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New }
+        Update = Modified, Original = Unchanged, OUnchanged = Unchanged, UnModified = Unchanged, Add = New, Default = Unchanged, Fresh = Unchanged, ODeleted = Deleted, PersistentDeleted = Deleted, Fictitious, Valid = New, Modify = Modified }
 
     /// <summary>
     /// The base of the data carriers: each property setter reports its change through ToChanged, which
@@ -114,7 +114,7 @@ namespace Ufida.T.EAP.Domains
 
     /// <summary>One item of an enumeration (its id, code and name).</summary>
     [Serializable]
-    public class EnumItem
+    public partial class EnumItem
     {
         public string Id { get; set; }
         public string EnumId { get; set; }
@@ -131,7 +131,7 @@ namespace Ufida.T.EAP.Domains
     using System.Collections.Generic;
 
     /// <summary>一个枚举（eap_enum 的一种 enumType）与它的项</summary>
-    public class EnumObj
+    public partial class EnumObj
     {
         public string Id { get; set; }
         public string Name { get; set; }

@@ -8,7 +8,7 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.EAP.Interface
 {
     /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name); an item not there is an empty item with the id or code asked for.</summary>
-    public class EnumService : IEnumService
+    public partial class EnumService : IEnumService
     {
         public EnumItem getEnumItem(string id)
         {

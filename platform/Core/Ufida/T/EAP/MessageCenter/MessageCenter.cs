@@ -5,11 +5,11 @@ namespace Ufida.T.EAP.MessageCenter.DTO
 {
     public enum SendType { SendBySms, SendByEmail, SendByMessageCenter, SendByDalrevikMessage }
 
-    public enum MessageType { Notice, Mail }
+    public enum MessageType { Notice, Mail, Email, Internal, SMS }
 
     /// <summary>消息的一个收件地址</summary>
     [Serializable]
-    public class MessageAddress
+    public partial class MessageAddress
     {
         public string UserId { get; set; }
         public string Address { get; set; }

@@ -1,7 +1,7 @@
 namespace Ufida.T.EAP.Privilege
 {
     /// <summary>菜单。</summary>
-    public class MenuDTO : Ufida.T.EAP.Domains.DTO
+    public class MenuDTO : Ufida.T.EAP.Privilege.DTO.MenuDTO
     {
         public string SupMenuID { get; set; }
         public string RequestUrl { get; set; }

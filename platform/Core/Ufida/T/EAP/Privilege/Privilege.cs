@@ -5,7 +5,7 @@ namespace Ufida.T.EAP.Privilege.DTO
 {
     /// <summary>用户（EAP_User）</summary>
     [Serializable]
-    public class UserDTO : Ufida.T.EAP.Domains.DTO
+    public partial class UserDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }
         public string CloudUserId { get; set; }
@@ -35,7 +35,7 @@ namespace Ufida.T.EAP.Privilege.Interface
         Ufida.T.EAP.Privilege.UserDTO GetCurrentUser();
     }
 
-    public interface IHoldRowAuthService
+    public partial interface IHoldRowAuthService
     {
         bool IsHasDocUnAuditByMaker(string userId);
         bool IsHasVoucherUnAuditByMaker(string userId);

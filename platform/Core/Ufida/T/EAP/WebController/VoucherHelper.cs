@@ -7,7 +7,7 @@ using Ufida.T.EAP.Voucher.WebComponent;
 namespace Ufida.T.EAP.WebController
 {
     /// <summary>Loads a card's voucher control and sets and reads the DTO it shows; a template's values by control.</summary>
-    public class VoucherHelper
+    public partial class VoucherHelper
     {
         public VoucherHelper(WebVoucher voucher, Type modelType)
         {

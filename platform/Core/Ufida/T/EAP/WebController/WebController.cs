@@ -28,7 +28,7 @@ namespace Ufida.T.EAP.WebController
 
     /// <summary>An enumeration and its items.</summary>
     /// <summary>Plain stand-in for the enumerations' metadata (not here): an enumeration has no items, an item is its name.</summary>
-    public static class AjaxEnumService
+    public static partial class AjaxEnumService
     {
         public static EnumObj getEnum(string enumName)
         {

@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.WebControls
         bool AllowEdit { get; set; }
     }
 
-    public enum EnumDropDownStyle { DropDownList, DropDownGrid, DropDownTree }
+    public enum EnumDropDownStyle { DropDownList, DropDownGrid, DropDownTree, DropDown }
 
     /// <summary>An input whose posted value is its Value (Text shows it; Code is the value's code).</summary>
     public class ValueBox : WebControl, SW.IPostBackDataHandler
@@ -87,7 +87,7 @@ namespace Ufida.T.EAP.WebControls
     }
 
     /// <summary>A lookup combo box: a lookup box that also lists enumeration items or a drop-down grid.</summary>
-    public class RefComboBox : RefTextBox
+    public partial class RefComboBox : RefTextBox
     {
         public IList<EnumItem> EnumItems { get; set; }
         public string EnumName { get; set; }
@@ -111,7 +111,7 @@ namespace Ufida.T.EAP.WebControls
     }
 
     /// <summary>A date box: Value is the DateTime posted (or the value set).</summary>
-    public class DateDropDown : ValueBox
+    public partial class DateDropDown : ValueBox
     {
         public new object Value { get { return ViewState["Date"]; } set { ViewState["Date"] = value; base.Value = value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value); } }
 
@@ -147,7 +147,7 @@ namespace Ufida.T.EAP.WebControls
     }
 
     /// <summary>The drop-down panels the lookups open.</summary>
-    public class DropDownComboList : WebControl
+    public partial class DropDownComboList : WebControl
     {
         public DropDownComboList() : base(SW.HtmlTextWriterTag.Div) { }
     }

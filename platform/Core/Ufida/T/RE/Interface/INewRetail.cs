@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.RE.Interface
 {
-    public interface INewRetail
+    public partial interface INewRetail
     {
         Ufida.T.RE.DTO.RetailDTO CreateRetailForProjectConsume(Ufida.T.RE.DTO.RetailDTO retail);
     }

@@ -20,7 +20,7 @@ namespace Ufida.T.SM.AccountOption
     /// Account options of the current account (eap_accInformation; Value null when not set). A change runs the validators bound to the
     /// option (BeforeModify; a refusal throws), writes the value, then runs its operators (Modify): see AccountOptionDispatcher.
     /// </summary>
-    public class AccountOptionService : IAccountOptionService, IFunctionEnable, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
+    public partial class AccountOptionService : IAccountOptionService, IFunctionEnable, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
     {
         public AccInformationDTO GetAccountInfo(string name) { return GetAccountInfo(null, name); }
 

@@ -4,7 +4,7 @@ using System.Dynamic;
 namespace Ufida.T.SM.DTO
 {
     /// <summary>选项页的一项选项</summary>
-    public class AccInformationView
+    public partial class AccInformationView
     {
         public string Name { get; set; }
         public string Value { get; set; }

@@ -1,6 +1,6 @@
 namespace Ufida.T.SM.Interface
 {
-    public interface IAccountService
+    public partial interface IAccountService
     {
         bool IsMultiOrgan();
     }

@@ -1,9 +1,9 @@
 namespace Ufida.T.SM.Interface
 {
     /// <summary>产品的编译信息</summary>
-    public interface IBuildInfo
+    public partial interface IBuildInfo
     {
         Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetPatchBuildInfo();
-        Ufida.T.EAP.DataStruct.Context.PatchBuildInfo GetProductBuildInfo();
+        Ufida.T.EAP.DataStruct.Context.ProductBuildInfo GetProductBuildInfo();
     }
 }

@@ -3,7 +3,7 @@ namespace Ufida.T.SM.Interface
     /// <summary>
     /// 功能使用统计
     /// </summary>
-    public interface IStatistic
+    public partial interface IStatistic
     {
         void RecordAction(string funcID, string userName, string accNum);
     }

@@ -1,7 +1,7 @@
 namespace Ufida.T.SM.Interface
 {
     /// <summary>系统选项</summary>
-    public interface ISystemOptionService
+    public partial interface ISystemOptionService
     {
         string GetValue(string name);
     }

@@ -6,7 +6,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
 {
     /// <summary>单据消息规则</summary>
     [Serializable]
-    public class VoucherMessageRuleDTO : Ufida.T.EAP.Domains.DTO
+    public partial class VoucherMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsVisiable { get; set; }
         public bool Mail { get; set; }
@@ -14,7 +14,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public string Template { get; set; }
         public string AssociateReceiver { get; set; }
         public string IdmessageObject { get; set; }
-        public object MessageObject { get; set; }
+        public Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO MessageObject { get; set; }
         public EnumItem MessageType { get; set; }
         public EnumItem Priority { get; set; }
         public EnumItem Category { get; set; }

@@ -9,7 +9,7 @@ namespace Ufida.T.SM.Service
     /// <summary>
     /// 运行环境，取自设置：WebHost（127.0.0.1）、WebPort、WebAppName（tplus）；客户标识取设置 CustomerKey（默认为空）
     /// </summary>
-    public class SystemRunTime : ISystemRunTime
+    public partial class SystemRunTime : ISystemRunTime
     {
         public DeploymentType GetDeploymentType()
         {

@@ -6,7 +6,7 @@ namespace Ufida.T.SM.VoucherSetting.DTO
 {
     /// <summary>单据类型（SM_VoucherType）</summary>
     [Serializable, Table("SM_VoucherType")]
-    public class VoucherTypeDTO : Ufida.T.EAP.Domains.DTO
+    public partial class VoucherTypeDTO : Ufida.T.EAP.Domains.DTO
     {
         public string ModuleName { get; set; }
         public bool IsNeedWorkFlow { get; set; }

@@ -7,7 +7,7 @@ using Ufida.T.ME.DTO;
 namespace Ufida.T.AA.DR.Interface
 {
     /// <summary>The member archive service (the DR module; not in the repo).</summary>
-    public interface IMember
+    public partial interface IMember
     {
         string DecryptString(string value);
         MemberDTO FindById(object id);

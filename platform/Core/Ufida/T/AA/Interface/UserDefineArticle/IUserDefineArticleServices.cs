@@ -10,7 +10,7 @@ namespace Ufida.T.AA.Interface.UserDefineArticle
         void Create(string articleName, Ufida.T.EAP.Domains.DTO dto);
     }
 
-    public interface IUserDefineArticleDictService
+    public partial interface IUserDefineArticleDictService
     {
         IList FindList(string selectFields, string where);
         IList FindListForReference();

@@ -68,7 +68,7 @@ namespace Ufida.T.EAP.Aop.Session
 
     /// <summary>One user's server-side session: named attributes (names in any case, as ASP.NET's session state).</summary>
     [Serializable]
-    public class UserSession
+    public class UserSession : Lanmeria.TP.EAP.Cloud.Interface.ISession
     {
         private readonly Hashtable attributes = Hashtable.Synchronized(new Hashtable(StringComparer.OrdinalIgnoreCase));
 

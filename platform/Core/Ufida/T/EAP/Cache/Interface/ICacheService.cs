@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using Ufida.T.EAP.VCache;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object, DATASET }
-
-    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION }
+    public enum DataType { STRING, Object, DATASET, CloudSys, Domain, Json, Memory, Session, String }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
     {
-        object Get(string key, DataType dataType, CacheLevel level);
-        void Set(string key, object value, DataType dataType, CacheLevel level);
+        object Get(string key, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
+        void Set(string key, object value, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
+        void Delete(string key, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
     }
 
     /// <summary>The cache service, in memory.</summary>
@@ -37,6 +37,11 @@ namespace Ufida.T.EAP.Cache.Interface
         public void Set(string key, object value, DataType dataType, CacheLevel level)
         {
             Store(level)[key] = dataType == DataType.STRING && value != null ? value.ToString() : value;
+        }
+
+        public void Delete(string key, DataType dataType, CacheLevel level)
+        {
+            Store(level).Remove(key);
         }
     }
 }

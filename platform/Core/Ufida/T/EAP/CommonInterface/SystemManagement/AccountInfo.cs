@@ -1,7 +1,7 @@
 namespace Ufida.T.EAP.CommonInterface.SystemManagement
 {
     /// <summary>The account options, as the older callers ask for them.</summary>
-    public interface AccountInfo
+    public partial interface AccountInfo
     {
         Ufida.T.SM.AccountInfo.DTO.AccountInfoDTO GetAccountInfo(string sysId, string name);
         object GetFirstPeriodInfo();

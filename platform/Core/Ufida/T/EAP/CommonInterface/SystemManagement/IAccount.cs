@@ -4,9 +4,9 @@ using Ufida.T.EAP.DataStruct.Context;
 namespace Ufida.T.EAP.CommonInterface.SystemManagement
 {
     /// <summary>
-    /// 账套服务；实现 AccountManager 读系统数据源的 EAP_Account
+    /// 账套服务；实现 AccountManage 读系统数据源的 EAP_Account
     /// </summary>
-    public interface IAccount
+    public partial interface IAccount
     {
         AccountStruct GetAccountByAccNum(string accNum);
         AccountStruct GetAccountByDSName(string dsName);

@@ -1,9 +1,9 @@
 namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>账套：编号、名称、数据源</summary>
-    public class AccountStruct
+    public partial class AccountStruct
     {
-        public string AccountNum { get; set; }
+        public int AccountNum { get; set; }
         public string AccountName { get; set; }
         public string DsName { get; set; }
         public string RegionDomain { get; set; }

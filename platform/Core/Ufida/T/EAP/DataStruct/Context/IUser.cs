@@ -1,7 +1,7 @@
 namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>The logged-in user as services see it (UserInfo).</summary>
-    public interface IUser
+    public partial interface IUser
     {
         string UserID { get; }
         string UserName { get; }

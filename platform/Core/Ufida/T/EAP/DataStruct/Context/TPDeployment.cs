@@ -6,13 +6,13 @@ namespace Ufida.T.EAP.DataStruct.Context
         public enum DeploymentType
         {
             Standard, MultiCompany, Cloud, Saas, SaaS, SWS, AutoRegistration, CLOUD_NODE, Client, DeploymentCentrealized,
-            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占, Market
+            Enterprise, OnPremises, Online, OnlineService, PRIVATE, Private, PrivateInstallType, Public, TPlusMSPSvr, 独占, Market, SaasCommunity
         }
 
         public enum ProductLine
         {
             Enterprise, NET, Cloud, Saas, CCPlus, CDP, CloySing, Dazh, Dec, DedicatedCloud, DedicatedCloudHost, GalvoRio,
-            GalvoRioCloud, ICloud, KSserver, Retail, SF, YTSaas, BePlus
+            GalvoRioCloud, ICloud, KSserver, Retail, SF, YTSaas, BePlus, I6, Online, OverseaCloud, TK, U811, Ufida_U8CLOUD_V2_0, Ufida_U8CLOUD_V3_0, YSNCSP, Yifen, iGSP, iufo
         }
     }
 

@@ -4,7 +4,7 @@ namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>The logged-in user and the account (data source) the user works in.</summary>
     [Serializable]
-    public class UserInfo : IUser
+    public partial class UserInfo : Ufida.T.EAP.Domains.DTO, IUser
     {
         public string ID { get; set; }
         public string DuduPhone { get; set; }

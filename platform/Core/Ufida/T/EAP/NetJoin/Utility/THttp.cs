@@ -32,7 +32,7 @@ namespace Ufida.T.EAP.NetJoin.Utility
     }
 
     /// <summary>HTTP 访问：GET 取文本；Request 把转来的请求报文交给本地 Web 服务器并取回应答报文</summary>
-    public class THttp
+    public partial class THttp
     {
         public enum Method { GET, POST }
 

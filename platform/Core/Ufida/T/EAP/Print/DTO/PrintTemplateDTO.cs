@@ -6,7 +6,7 @@ namespace Ufida.T.EAP.Print.DTO
     /// <summary>打印模板.</summary>
     [Serializable]
     [Table("eap_printtemplate")]
-    public class PrintTemplateDTO : Ufida.T.EAP.Domains.DTO
+    public partial class PrintTemplateDTO : Ufida.T.EAP.Domains.DTO
     {
     }
 }

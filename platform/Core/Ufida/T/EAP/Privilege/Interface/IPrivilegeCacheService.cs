@@ -1,7 +1,7 @@
 namespace Ufida.T.EAP.Privilege.Interface
 {
     /// <summary>权限缓存</summary>
-    public interface IPrivilegeCacheService
+    public partial interface IPrivilegeCacheService
     {
         void ClearPrivilegeCache(string dsName);
         void ClearPrivilegeCache();

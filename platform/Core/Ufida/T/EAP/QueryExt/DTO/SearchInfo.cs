@@ -6,9 +6,9 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.QueryExt.DTO
 {
-    public enum SearchType { ListType, ReportType, ReferenceType }
+    public enum SearchType { ListType, ReportType, ReferenceType, Filter }
 
-    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, EXTEND_CAT, QueryDefault, Voucher, QuickQuery, Normal, Simple }
+    public enum SearchStyle { None, Condition, Report, Advanced, MoreField, MoreFields, MultiPlan, AdvanceSearch, DateNoProject, Workflow, EXTEND_CAT, QueryDefault, Voucher, QuickQuery, Normal, Simple, CommonSearch, First }
 
     public enum ExternalType { PC, Mobile }
 

@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
 {
     /// <summary>查询方案 (EAP_SearchPlanInfo_Ext)</summary>
     [Serializable]
-    public class SearchPlanInfo : Domains.DTO
+    public class SearchPlanInfo : Ufida.T.EAP.VoucherExt.Interface.SearchPlan
     {
         public string PlanName { get; set; }
         public string SearchName { get; set; }

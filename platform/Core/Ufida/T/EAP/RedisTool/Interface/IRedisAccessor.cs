@@ -6,7 +6,7 @@ using System.Linq;
 namespace Ufida.T.EAP.RedisTool.Interface
 {
     /// <summary>The Redis accessor: keys, hashes and expiry in numbered databases.</summary>
-    public interface IRedisAccessor
+    public partial interface IRedisAccessor
     {
         void SwitchToCache();
         bool KeyDelete(string key, int db = 0);
@@ -19,7 +19,7 @@ namespace Ufida.T.EAP.RedisTool.Interface
     }
 
     /// <summary>The Redis accessor in memory: one node runs here, so the process holds the data.</summary>
-    public class MemoryRedisAccessor : IRedisAccessor
+    public partial class MemoryRedisAccessor : IRedisAccessor
     {
         private class Entry
         {

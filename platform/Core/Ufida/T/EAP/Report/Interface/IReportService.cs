@@ -4,7 +4,7 @@ using Ufida.T.EAP.Report.DTO;
 namespace Ufida.T.EAP.Report.Interface
 {
     /// <summary>The report service; no class of the repo implements it.</summary>
-    public interface IReportService
+    public partial interface IReportService
     {
         ReportSolution GetReportSolutionAndColumnsByName(string reportName, string solutionId, bool isAll, string userId);
         void DeleteReportSolution(object solutionId);

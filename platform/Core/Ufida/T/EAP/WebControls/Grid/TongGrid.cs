@@ -14,7 +14,7 @@ namespace Ufida.T.EAP.WebControls.Grid
     /// The platform's editable grid: a table of the DTOs set by SetDtoList, one column per TongColumn (the
     /// DTO property FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
-    public class TongGrid : WebControl
+    public partial class TongGrid : WebControl
     {
         private IList dtos = new ArrayList();
 
@@ -47,7 +47,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         public int EmptyRowCount { get; set; }
 
         /// <summary>The grid's buttons (add row, delete row ...).</summary>
-        public List<System.Web.UI.HtmlControls.HtmlInputButton> Buttons { get; } = new List<System.Web.UI.HtmlControls.HtmlInputButton>();
+        public System.Collections.ArrayList Buttons { get; } = new System.Collections.ArrayList();
 
         public TongColumn ColumnFromName(string name)
         {
@@ -84,7 +84,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
     }
 
-    public class TongColumn
+    public partial class TongColumn
     {
         public TongColumn() { Visible = true; }
 
@@ -102,8 +102,10 @@ namespace Ufida.T.EAP.WebControls.Grid
         public Unit Width { get; set; }
     }
 
-    public class TextBoxColumn : TongColumn
+    public partial class TextBoxColumn : TongColumn
     {
+        public TextBoxColumn() { }
+
         public TextBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
 
         public string DataType { get; set; }
@@ -111,8 +113,10 @@ namespace Ufida.T.EAP.WebControls.Grid
         public System.Web.UI.WebControls.HorizontalAlign HorizontalAlign { get; set; }
     }
 
-    public class CheckBoxColumn : TongColumn
+    public partial class CheckBoxColumn : TongColumn
     {
+        public CheckBoxColumn() { }
+
         public CheckBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
     }
 
@@ -138,7 +142,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         public bool RefContinuumSelectButtonVisible { get; set; }
     }
 
-    public class RefComboColumn : RefColumn
+    public partial class RefComboColumn : RefColumn
     {
         public RefComboColumn() { }
 

@@ -4,7 +4,7 @@ namespace Ufida.T.SM.AccountInfo.DTO
 {
     /// <summary>One account option (a row of eap_accInformation).</summary>
     [Serializable]
-    public class AccInformationDTO : Ufida.T.SM.DTO.AccountOptionDTO
+    public partial class AccInformationDTO : Ufida.T.SM.DTO.AccountOptionDTO
     {
         public object idEnablePeriod { get; set; }
         public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }

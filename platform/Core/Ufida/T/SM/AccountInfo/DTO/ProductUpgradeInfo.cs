@@ -30,7 +30,7 @@ namespace Ufida.T.SM.AccountInfo.DTO
     }
 
     [Serializable]
-    public class UpgradeContext
+    public partial class UpgradeContext
     {
         public string CurrentAccDB { get; set; }
 

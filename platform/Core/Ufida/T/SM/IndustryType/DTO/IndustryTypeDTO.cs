@@ -1,7 +1,7 @@
 namespace Ufida.T.SM.IndustryType.DTO
 {
     /// <summary>行业类型。</summary>
-    public class IndustryTypeDTO
+    public partial class IndustryTypeDTO
     {
         public int ID { get; set; }
         public int AutoID { get; set; }

@@ -1,7 +1,7 @@
 namespace Ufida.T.SM.Login.Interface
 {
     /// <summary>加密狗（licence device）。</summary>
-    public interface IDogWrapper
+    public partial interface IDogWrapper
     {
         string GetMyDogIDString();
     }

@@ -6,7 +6,7 @@ namespace Ufida.T.SM.Login.Interface
     /// <summary>
     /// 登录服务
     /// </summary>
-    public interface ILogin
+    public partial interface ILogin
     {
         /// <summary>
         /// 令牌是否已登录

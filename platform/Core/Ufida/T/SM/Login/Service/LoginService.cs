@@ -19,7 +19,7 @@ namespace Ufida.T.SM.Login.Service
     /// 已登录的令牌存于内存，令牌即会话号，登录时设置该会话的TPContext用户。
     /// 同一用户同一账套已在别的令牌登录时抛LoginedException，ReLogin以新令牌顶掉旧的
     /// </summary>
-    public class LoginService : ILogin
+    public partial class LoginService : ILogin
     {
         private static readonly ConcurrentDictionary<string, UserInfo> Logined = new ConcurrentDictionary<string, UserInfo>();
         private static readonly ConcurrentDictionary<string, UserInfo> Pending = new ConcurrentDictionary<string, UserInfo>();

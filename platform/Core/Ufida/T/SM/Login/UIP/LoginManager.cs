@@ -9,7 +9,7 @@ namespace Ufida.T.SM.Login.UIP
     /// <summary>
     /// 登录管理(页面端)，交给登录服务
     /// </summary>
-    public class LoginManager
+    public partial class LoginManager
     {
         /// <summary>
         /// 校验密码并登录；args的第8项为客户端类型。令牌为页面会话号

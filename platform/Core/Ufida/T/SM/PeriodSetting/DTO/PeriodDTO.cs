@@ -4,7 +4,7 @@ namespace Ufida.T.SM.PeriodSetting.DTO
 {
     /// <summary>An accounting period.</summary>
     [Serializable]
-    public class PeriodDTO : Ufida.T.EAP.Domains.DTO
+    public partial class PeriodDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsBizTerminalClosing { get; set; }
         public int CurrentYear { get; set; }

@@ -11,7 +11,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
     /// 账套服务（plainest form）: the accounts are the rows of EAP_Account in the system data source;
     /// this install serves one card, so every account is on the user's card.
     /// </summary>
-    public class AccountManager : IAccount
+    public partial class AccountManage : IAccount
     {
         private static DataTable Find(string where, params SqlParameter[] paras)
         {
@@ -34,13 +34,13 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
                 return null;
             }
             DataRow dr = dt.Rows[0];
-            return new AccountStruct { AccountNum = Convert.ToString(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
+            return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
         }
 
         public int GetAccountNumByDsName(string dsName)
         {
             AccountStruct acc = GetAccountByDSName(dsName);
-            return acc == null ? 0 : Convert.ToInt32(acc.AccountNum);
+            return acc == null ? 0 : acc.AccountNum;
         }
 
         /// <summary>加密 POS 的授权记录归授权服务：这里只记日志</summary>

@@ -1,0 +1,11 @@
+// Stand-in (037): platform types of Lanmeria.EAP.TSystem.SystemFunctionTool.Common that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Lanmeria.EAP.TSystem.SystemFunctionTool.Common
+{
+    public static class ExceptionHandlerEngine
+    {
+        public static dynamic GetMessage(params object[] args) { return null; }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in (037): platform types of Lanmeria.EAP.TSystem.Web.Menu that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Lanmeria.EAP.TSystem.Web.Menu
+{
+    public class FilterContext
+    {
+    }
+}

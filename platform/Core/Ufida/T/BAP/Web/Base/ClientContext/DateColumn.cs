@@ -1,0 +1,19 @@
+// Stand-in (037): platform types of Ufida.T.BAP.Web.Base.ClientContext that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.BAP.Web.Base.ClientContext
+{
+    public class DateColumn : Ufida.T.EAP.WebControls.Grid.TongColumn
+    {
+        public dynamic ReadOnly { get; set; }
+        public dynamic ColumnType { get; set; }
+        public dynamic DataType { get; set; }
+        public DateColumn() { }
+        public DateColumn(params object[] args) { }
+    }
+
+    public class NonClientContext : Ufida.T.BAP.Base.ClientContext
+    {
+    }
+}

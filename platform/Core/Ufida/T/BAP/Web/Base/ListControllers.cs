@@ -1,0 +1,254 @@
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.SessionState;
+using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.WebControls.Grid;
+using LControl = Lanmeria.EAP.TSystem.Web.UI.Control;
+
+// The BAP template controllers of list and card pages, plainest form: the page's grid, toolbar and paging; an Ajax
+// action names a method marked [AjaxAction] of the controller, which gets the request data and sets the response.
+namespace Ufida.T.BAP.Base
+{
+    /// <summary>The service of a template page's entity.</summary>
+    public interface IEntityService<T>
+    {
+    }
+}
+
+namespace Ufida.T.BAP.Web.Base.AjaxAction
+{
+    /// <summary>Marks a controller method that answers the page's Ajax action of its name.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public class AjaxActionAttribute : System.Attribute
+    {
+    }
+
+    /// <summary>The answer of an Ajax action.</summary>
+    public partial class ResponseData : AjaxResponseData
+    {
+    }
+}
+
+namespace Ufida.T.BAP.Web.Base.Attribute
+{
+    /// <summary>A controller field filled from the page's query string.</summary>
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class QueryStringAttribute : System.Attribute
+    {
+        public QueryStringAttribute(string name) { Name = name; }
+
+        public string Name { get; private set; }
+    }
+}
+
+namespace Ufida.T.BAP.Web.Base
+{
+    /// <summary>The request a controller runs in.</summary>
+    public class ControllerContext
+    {
+        public string Name { get; set; }
+        public UserInfo User { get { return TPContext.Current.User; } }
+    }
+
+    /// <summary>A node of a page's tree.</summary>
+    public partial class TreeNodeInfo
+    {
+        public string ID { get; set; }
+        public string Name { get; set; }
+        public string Code { get; set; }
+        public string ParentID { get; set; }
+        public string Value { get; set; }
+        public string Text { get; set; }
+        public bool IsLeaf { get; set; }
+        public bool HasChild { get; set; }
+        public int Level { get; set; }
+        public object Tag { get; set; }
+    }
+
+    /// <summary>A page with a tree beside its grid.</summary>
+    public interface ITree
+    {
+        IList<TreeNodeInfo> GetData(object value, int level);
+    }
+
+    /// <summary>A toolbar button of a page with its own toolbar.</summary>
+    public partial class ToolbarItemInfo
+    {
+        public string Id { get; set; }
+        public string Text { get; set; }
+        public string ShortKey { get; set; }
+        public bool Enable { get; set; }
+        public bool Visible { get; set; }
+        public bool HasEvent { get; set; }
+    }
+
+    /// <summary>The base of the template pages: the page's request, user, session and Ajax actions.</summary>
+    public abstract class TemplateControllerBase<TService, TDTO> : ControllerBase
+    {
+        protected TemplateControllerBase() { Init(new ControllerContext { Name = GetType().Name }); }
+
+        public virtual TService EntityService { get { return Ufida.T.EAP.Aop.ServiceFactory.getService<TService>(); } }
+
+        public UiFunction UiFunction { get; set; } = new UiFunction();
+
+        public Ufida.T.BAP.Base.ClientContext ClientContext { get; set; }
+
+        public string ColumnSetName { get; set; }
+
+        public bool HasHelpLink { get; set; }
+
+        public bool IsKeepExecuting { get; set; } = true;
+
+        public string MenuCode { get; set; }
+
+        public string BusinessCode { get; set; }
+
+        protected virtual string PageTitle { get { return null; } }
+
+        public virtual string MenuTitle { get { return PageTitle; } }
+
+        protected UserInfo UserInfo { get { return TPContext.Current.User; } }
+
+        protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
+
+        /// <summary>The account's options (as the older callers ask for them).</summary>
+        protected Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo AccountInfo { get { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>(); } }
+
+        protected HttpSessionState Session { get { return HttpContext.Current == null ? null : HttpContext.Current.Session; } }
+
+        protected HttpResponse Response { get { return HttpContext.Current.Response; } }
+
+        protected string RawUrl { get { return HttpContext.Current == null ? "" : HttpContext.Current.Request.RawUrl; } }
+
+        protected string RequestUrl { get { return RawUrl; } }
+
+        protected string GetQueryString(string name) { return HttpContext.Current == null ? null : HttpContext.Current.Request.QueryString[name]; }
+
+        protected virtual void Init(ControllerContext context) { }
+
+        protected virtual void CollectControls(Dictionary<string, LControl> viewControls) { }
+
+        protected virtual void InitAjaxProcess(Dictionary<string, object> data) { }
+
+        protected virtual void SetRegisterClientObjectParam(Dictionary<string, string> param) { }
+
+        protected virtual void RegisterEvent() { }
+
+        protected virtual void BeforeProcessEnd() { }
+
+        /// <summary>Runs the [AjaxAction] method the action names, else the controller's own action.</summary>
+        protected override void ExecuteAjaxAction(AjaxActionContext ctx)
+        {
+            InitAjaxProcess(ctx.RequestData);
+            System.Reflection.MethodInfo m = GetType().GetMethod(Action ?? "");
+            if (m != null && m.IsDefined(typeof(AjaxActionAttribute), true)) m.Invoke(this, new object[] { ctx });
+            else
+            {
+                ResponseData data = ExecuteAjaxActionInternal(Action, ctx.RequestData);
+                if (data != null) ctx.ResponseData.Data = data.Data;
+                else base.ExecuteAjaxAction(ctx);
+            }
+            BeforeProcessEnd();
+        }
+
+        public virtual ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data) { return null; }
+    }
+
+    /// <summary>A list page: a grid of the rows FindPage gives, a page at a time.</summary>
+    public abstract partial class ReadonlyListController<TService, TDTO> : TemplateControllerBase<TService, TDTO>
+    {
+        public TongGrid Grid { get; set; } = new TongGrid();
+
+        public int PageIndex;
+
+        public int PageSize = 20;
+
+        public int TotalCount;
+
+        public int TotalPage;
+
+        public string SearchName { get; set; }
+
+        public string WhereCondition { get; set; }
+
+        public string SearchSql { get; set; }
+
+        public string DefaultWhereSql { get; set; }
+
+        public Ufida.T.BAP.Web.Manager.SearchControlManager SearchManager { get; set; }
+
+        public object SearchControl { get; set; }
+
+        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Button SearchButton { get; set; }
+
+        protected void AddStyleFile(string file) { }
+
+        /// <summary>A line of the page's head (a title and its value above the grid).</summary>
+        protected void AddHeader(string title, string value) { }
+
+        protected virtual Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit GridHeight { get { return Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit.Empty; } }
+
+        protected virtual int TreeSideWidth { get { return 200; } }
+
+        public virtual UFTable FindPage(string selectedFields, string whereOql) { return new UFTable(); }
+
+        protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }
+
+        protected virtual UFTable GetExportData(string selectFields, string whereOql) { return FindPage(selectFields, whereOql); }
+
+        protected virtual void InitGrid() { }
+
+        protected virtual void InitColumnSet() { }
+
+        protected virtual void InitSearchSql() { }
+
+        protected virtual void RenderPagingControl() { }
+
+        public virtual void SetPageSize() { }
+
+        public virtual void UpdatePageSize() { }
+
+        public virtual void ProcessPeriodCarry() { }
+
+        protected override void InitControl() { InitGrid(); InitColumnSet(); }
+    }
+
+    /// <summary>A page built on one entity (card and list pieces), as the list pages.</summary>
+    public abstract class GenericTemplateControllerBase<TService, TDTO> : ReadonlyListController<TService, TDTO>
+    {
+    }
+}
+
+namespace Ufida.T.BAP.Web
+{
+    /// <summary>A toolbar made of the items a controller adds.</summary>
+    public partial class CustomItemUiFunction : Ufida.T.BAP.Web.Base.UiFunction
+    {
+        public List<Ufida.T.BAP.Web.Base.ToolbarItemInfo> Items { get; } = new List<Ufida.T.BAP.Web.Base.ToolbarItemInfo>();
+
+        public void AddItem(Ufida.T.BAP.Web.Base.ToolbarItemInfo item) { Items.Add(item); }
+    }
+}
+
+namespace Ufida.T.BAP.Web.BaseInfo.List
+{
+    /// <summary>A list of base archives: the list page with delete and find-by-id.</summary>
+    public abstract class BaseInfoListController<TService, TDTO> : Ufida.T.BAP.Web.Base.ReadonlyListController<TService, TDTO>
+    {
+        public virtual TDTO FindById(object id) { return default(TDTO); }
+
+        public virtual void Delete(TDTO dto) { }
+    }
+}
+
+namespace Ufida.T.BAP.Web.Voucher.VoucherList
+{
+    /// <summary>A list of vouchers, as the list pages.</summary>
+    public abstract class VoucherListController<TService, TDTO> : Ufida.T.BAP.Web.Base.ReadonlyListController<TService, TDTO>
+    {
+    }
+}

@@ -1,0 +1,164 @@
+// Stand-in (037): platform types of Ufida.T.EAP.Aop that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.Aop
+{
+    public enum AccountState
+    {
+        NormalUsage, AccountNormal
+    }
+    public class Backup2OssAccDetaiSet
+    {
+        public dynamic CAcc_DispName { get; set; }
+        public dynamic Timer { get; set; }
+        public dynamic DsName { get; set; }
+    }
+
+    public class Backup2OssAccInfo
+    {
+        public dynamic Id { get; set; }
+        public dynamic DspName { get; set; }
+        public dynamic BackupTimer { get; set; }
+        public dynamic LastBackupTime { get; set; }
+        public dynamic OssPath { get; set; }
+        public dynamic BackupState { get; set; }
+    }
+
+    public class Backup2OssSetInfo
+    {
+        public dynamic AccDetailSetList { get; set; }
+    }
+
+    public class BoardDTO
+    {
+        public dynamic ID { get; set; }
+        public dynamic name { get; set; }
+        public dynamic GetDynamicFieldValue(params object[] args) { return null; }
+        public dynamic remark { get; set; }
+        public dynamic timer { get; set; }
+        public dynamic bgcolor { get; set; }
+    }
+
+    public class BoardInfo
+    {
+    }
+
+    public class BoardReport
+    {
+    }
+
+    public class BoardScreen
+    {
+    }
+
+    public class BoardUser
+    {
+        public dynamic userId { get; set; }
+        public dynamic userName { get; set; }
+        public dynamic name { get; set; }
+        public dynamic mobile { get; set; }
+        public dynamic email { get; set; }
+        public dynamic userGroup { get; set; }
+        public dynamic userBoards { get; set; }
+    }
+
+    public enum ClientType
+    {
+        Web, DALREVIK
+    }
+    public interface IBoardService
+    {
+        dynamic GetAllBoards(params object[] args);
+        dynamic GetBoardAuthByUserId(params object[] args);
+        dynamic GetAllBoardReports(params object[] args);
+        dynamic SaveBoardReports(params object[] args);
+        dynamic SaveBoardAuth(params object[] args);
+        dynamic UpdateBoardAuth(params object[] args);
+        dynamic GetBoardsByUserId(params object[] args);
+        dynamic GetBoardUsers(params object[] args);
+        dynamic GetStayTimeList(params object[] args);
+        dynamic GetBackGroundColor(params object[] args);
+        dynamic GetFontSize(params object[] args);
+        dynamic GetLineHigh(params object[] args);
+        dynamic GetBoardUsersByBoardId(params object[] args);
+        dynamic GetBoardAuth(params object[] args);
+        dynamic DelBoard(params object[] args);
+        dynamic GetAllBoardScreen(params object[] args);
+        dynamic SaveScreenLocation(params object[] args);
+        dynamic RefreshBoardStatus(params object[] args);
+        dynamic DeleteBoardScreen(params object[] args);
+        dynamic GetFontSizeByScreenName(params object[] args);
+        dynamic GetLineHighByScreenName(params object[] args);
+        dynamic GetBoardById(params object[] args);
+        dynamic SaveBoard(params object[] args);
+    }
+
+    public interface IPrintSolutionType
+    {
+        dynamic FindList(params object[] args);
+        dynamic FindSubList(params object[] args);
+        dynamic Detete(params object[] args);
+        dynamic GetPrintSolutionTypeById(params object[] args);
+        dynamic Update(params object[] args);
+        dynamic CopySolutionType(params object[] args);
+    }
+
+    public interface ISMRetailAccountService
+    {
+        dynamic CCAccountCloudUploadRestore(params object[] args);
+        dynamic DeleteCCAccount(params object[] args);
+        dynamic UpdateCCAccount(params object[] args);
+    }
+
+    public interface ISMSTemplate
+    {
+        dynamic Delete(params object[] args);
+        dynamic FindByID(params object[] args);
+        dynamic FindDtoByObject(params object[] args);
+        dynamic FindDtoByObjectForDalrevik(params object[] args);
+    }
+
+    public interface ITopAppService
+    {
+        dynamic AddTopAppByID(params object[] args);
+        dynamic GetAddTopAppResult(params object[] args);
+        dynamic GetTopAppAuthList(params object[] args);
+        dynamic HideTopApp(params object[] args);
+        dynamic GetTopApp(params object[] args);
+    }
+
+    public enum MsgType
+    {
+        ERROR, ErrorMsg
+    }
+    public enum OpenCloudAppState
+    {
+        Open
+    }
+    public enum ResultCode
+    {
+        FAIL, Error
+    }
+    public class ReturnBoard
+    {
+        public dynamic id { get; set; }
+        public dynamic name { get; set; }
+        public dynamic itemName { get; set; }
+        public dynamic authUserNum { get; set; }
+    }
+
+    public class SMRetailResult
+    {
+        public dynamic code { get; set; }
+        public dynamic data { get; set; }
+        public dynamic message { get; set; }
+    }
+
+    public static class UserOnlineStatusHelp
+    {
+        public static dynamic DeleteUserOnlineInfBySessionId(params object[] args) { return null; }
+        public static dynamic GetAllUserOnlineInf(params object[] args) { return null; }
+        public static dynamic GetCurrentOnlineUser(params object[] args) { return null; }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in (037): the members of ServiceFactory that 037 calls (the registry's stand-in answers a service's).
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System;
+using Ufida.T.EAP.Logging;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.EAP.Aop
+{
+    public static partial class ServiceFactory
+    {
+        public static dynamic getAyncService(params object[] args) { return null; }
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-in (037): platform types of Ufida.T.EAP.CloudAuthentication.Interface that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.CloudAuthentication.Interface
+{
+    public class ComboColumn : Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn
+    {
+        public dynamic Enable { get; set; }
+        public dynamic Items { get; set; }
+        public dynamic OnComboClick { get; set; }
+    }
+
+    public interface IAuthentication
+    {
+        dynamic CheckActiveProduct(params object[] args);
+        dynamic FindOrgSubAppDetailInfoList(params object[] args);
+    }
+
+    public interface ISaasAuthentication
+    {
+        dynamic GetSaasAuthenticationInfo(params object[] args);
+        dynamic GetOrderOrgIdByCardNo(params object[] args);
+        dynamic GetSaasAuthenticationInfoByCDKey(params object[] args);
+        dynamic UnBindBuyInfoByCardNo(params object[] args);
+        dynamic BindBuyInfoByCardNo(params object[] args);
+        dynamic IsDemoCard(params object[] args);
+        dynamic ChangeOrgActivator(params object[] args);
+        dynamic GetVersionType(string cardNo, string cdKey, out string message);
+    }
+
+    public interface ITAPPService
+    {
+        dynamic GetTAppInfoByAppno(params object[] args);
+    }
+}

@@ -1,0 +1,81 @@
+// Stand-in (037): the members of AccountManage that 037 calls (the registry's stand-in answers a service's).
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Data;
+using System;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+
+namespace Ufida.T.EAP.CommonInterface.SystemManagement
+{
+    public partial class AccountManage
+    {
+        public dynamic AutoSignCapacity(params object[] args) { return null; }
+        public dynamic BuildAccountNumb(params object[] args) { return null; }
+        public dynamic CheckDBDataPath(params object[] args) { return null; }
+        public dynamic CheckIfExistAccount(params object[] args) { return null; }
+        public dynamic CheckPartnerByOrgId(params object[] args) { return null; }
+        public dynamic CheckRecoverDate(params object[] args) { return null; }
+        public dynamic CheckRemotePath(params object[] args) { return null; }
+        public dynamic CreateDsName(params object[] args) { return null; }
+        public dynamic GenerateAccountStatusKey(params object[] args) { return null; }
+        public dynamic GetAccount(params object[] args) { return null; }
+        public dynamic GetAccountById(params object[] args) { return null; }
+        public dynamic GetAccountCapacity(params object[] args) { return null; }
+        public dynamic GetAccountCodeLength(params object[] args) { return null; }
+        public dynamic GetAccountDBPath(params object[] args) { return null; }
+        public dynamic GetAccountIdListByCardNo(params object[] args) { return null; }
+        public dynamic GetAccountList(params object[] args) { return null; }
+        public dynamic GetAllMultiCompany(params object[] args) { return null; }
+        public dynamic GetBuyCapacityInfo(params object[] args) { return null; }
+        public dynamic GetCardNoByUniqId(params object[] args) { return null; }
+        public dynamic GetCloudAccountsByCardNo(params object[] args) { return null; }
+        public dynamic GetCloudDownloadDBVersion(params object[] args) { return null; }
+        public dynamic GetCloudProductVersionNoByMainVersion(params object[] args) { return null; }
+        public dynamic GetCurrentAccount(params object[] args) { return null; }
+        public dynamic GetDBInstanceAccount(params object[] args) { return null; }
+        public dynamic GetDBServerVersion(params object[] args) { return null; }
+        public dynamic GetDefaultBackUpPath(params object[] args) { return null; }
+        public dynamic GetEInvoiceInfo(params object[] args) { return null; }
+        public dynamic GetMinReserveDechAccounts(params object[] args) { return null; }
+        public dynamic GetModifyAccount(params object[] args) { return null; }
+        public dynamic GetMultiCompanyList(params object[] args) { return null; }
+        public dynamic GetProductFlagAndVersionNo(params object[] args) { return null; }
+        public dynamic GetRegionByDbinstance(params object[] args) { return null; }
+        public dynamic GetRegionCodeByCard(params object[] args) { return null; }
+        public dynamic GetRemoteDBDataPath(params object[] args) { return null; }
+        public dynamic GetTenantVersionAllAccount(params object[] args) { return null; }
+        public dynamic GetTenantVersionAllAccountPage(params object[] args) { return null; }
+        public dynamic GetUpgradeLowVersion(params object[] args) { return null; }
+        public dynamic GetVersionAllAccount(params object[] args) { return null; }
+        public dynamic GetVersionNoAndSIDByCardNo(params object[] args) { return null; }
+        public dynamic IsExistCloudOrganizationID(params object[] args) { return null; }
+        public dynamic IsMaster(params object[] args) { return null; }
+        public dynamic IsOpenVipServer(params object[] args) { return null; }
+        public dynamic NeedCapacity(params object[] args) { return null; }
+        public dynamic SendValidCode(params object[] args) { return null; }
+        public dynamic SetAccountCapacity(params object[] args) { return null; }
+        public void SetAccountIsUninstall(string dsName, bool isuninstall) { }
+        public dynamic SetAccounts(params object[] args) { return null; }
+        public dynamic SetContext(params object[] args) { return null; }
+        public dynamic SetSearchAccount(params object[] args) { return null; }
+        public dynamic SetSession(params object[] args) { return null; }
+        public dynamic SyncAccountUserToSysDB(params object[] args) { return null; }
+        public dynamic UpdateAccount(params object[] args) { return null; }
+        public dynamic UpdateAccountDuration(params object[] args) { return null; }
+        public dynamic UpdateAccountEnterpriseUniqId(params object[] args) { return null; }
+        public dynamic UpdateAccountManager(params object[] args) { return null; }
+        public dynamic UpdateAccountNo(params object[] args) { return null; }
+        public dynamic UpdateAccountState(params object[] args) { return null; }
+        public dynamic UpdateEInvoiceInfo(params object[] args) { return null; }
+        public dynamic UpdateMultiCompany(params object[] args) { return null; }
+        public dynamic UpdateProductLine(params object[] args) { return null; }
+        public void EncryptPass(ref string password) { }
+        public AccountStruct GetMinReserveRegionAccount(int versionType, string versionNo, string cardNo, out string regionId) { regionId = null; return null; }
+        public dynamic ValidDeleteCode(string code, string backupId, string userName, out string message) { message = null; return false; }
+        public dynamic ValidDownloadCode(string code, string backupId, string userName, out string message) { message = null; return false; }
+        public dynamic GetBuyOrgId(ref string userName) { return null; }
+        public bool CloudBackUpAndUpload(object backUpInfo, ref string result) { return false; }
+        public dynamic GetFreeSpaceTips(object zip, out string result) { result = null; return null; }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in (037): the members of UserInfo that 037 calls (the registry's stand-in answers a service's).
+using System.Collections.Generic;
+using System;
+
+namespace Ufida.T.EAP.DataStruct.Context
+{
+    public partial class UserInfo
+    {
+        public dynamic UserType { get; set; }
+        public dynamic SetFieldValue(params object[] args) { return null; }
+        public dynamic OpenCloudAppState { get; set; }
+        public dynamic SetDynamicFieldValue(params object[] args) { return null; }
+        public dynamic VersionNo { get; set; }
+        public dynamic OrgId { get; set; }
+        public dynamic Domain { get; set; }
+        public dynamic GetDynamicFieldValue(params object[] args) { return null; }
+        public dynamic GetFieldValue(params object[] args) { return null; }
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in (037): platform types of Ufida.T.EAP.MessageCenter.Interface that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.EAP.MessageCenter.Interface
+{
+    public interface ICSPSyncService
+    {
+        dynamic CheckCSPConnection(params object[] args);
+    }
+
+    public interface IMessage
+    {
+        dynamic GetMessageTypeByGroup(params object[] args);
+    }
+
+    public interface IMessageCenterService
+    {
+        dynamic SendMessage(params object[] args);
+        dynamic FindById(params object[] args);
+        dynamic SetMessageState(params object[] args);
+        dynamic DeleteMessageFromMessageBox(params object[] args);
+        dynamic CheckSettings(params object[] args);
+        dynamic GetMessageTemplate(params object[] args);
+        dynamic GetSettings(params object[] args);
+        Ufida.T.EAP.Data.UFTable FindFieldPageWithDirection(ref int totalCount, ref int totalPage, string whereOql, string sortSql, int pageIndex, int pageSize, object direction);
+    }
+
+    public interface IMessageRuleService
+    {
+        dynamic FireMesssageRule(params object[] args);
+    }
+
+    public interface IOssBase
+    {
+        dynamic GetObjByUri(params object[] args);
+    }
+
+    public enum MessagePriority
+    {
+        Fake, Normal, Urgence, Immediate, Low, Hight
+    }
+    public class MessageTemplate
+    {
+    }
+
+    public class SMSettings
+    {
+        public dynamic ServiceType { get; set; }
+    }
+
+    public class UFMessage
+    {
+        public dynamic Subject { get; set; }
+        public dynamic Body { get; set; }
+        public dynamic IsBodyHtml { get; set; }
+        public dynamic From { get; set; }
+        public dynamic To { get; set; }
+        public dynamic Type { get; set; }
+        public dynamic Attachments { get; set; }
+        public dynamic Priority { get; set; }
+        public dynamic Category { get; set; }
+    }
+}

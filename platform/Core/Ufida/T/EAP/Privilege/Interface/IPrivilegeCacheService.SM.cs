@@ -1,0 +1,11 @@
+// Stand-in (037): the members of IPrivilegeCacheService that 037 calls (the registry's stand-in answers a service's).
+using System.Collections.Generic;
+using System;
+
+namespace Ufida.T.EAP.Privilege.Interface
+{
+    public partial interface IPrivilegeCacheService
+    {
+        dynamic ClearCacheIncludeCacheManager(params object[] args);
+    }
+}

@@ -1,0 +1,4 @@
+namespace Ufida.T.EAP.VCache
+{
+    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, Redis, Session, All }
+}

@@ -1,0 +1,19 @@
+// Stand-in (037): the members of RefComboBox that 037 calls (the registry's stand-in answers a service's).
+using Lanmeria.EAP.TSystem.Web.UI.WebControls;
+using Lanmeria.EAP.TSystem.Web.UI;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Collections;
+using System.Web;
+using System;
+using Ufida.T.EAP.Domains;
+
+namespace Ufida.T.EAP.WebControls
+{
+    public partial class RefComboBox
+    {
+        public dynamic DropDownWidth { get; set; }
+        public static dynamic DefaultDropDownComboListID { get; set; }
+        public dynamic OnComboClick { get; set; }
+    }
+}

@@ -1,0 +1,61 @@
+// Stand-in (037): the members of AccountOptionService that 037 calls (the registry's stand-in answers a service's).
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System;
+using Ufida.T.BAP.Base.AccountOption;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.BAP.BusinessApplication.AccountOption;
+using Ufida.T.BAP.BusinessApplication.Runtime;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.AccountOption.Interface;
+using Ufida.T.SM.DTO;
+using Ufida.T.SM.FunctionEnableSetting.Interface;
+
+namespace Ufida.T.SM.AccountOption
+{
+    public partial class AccountOptionService
+    {
+        public dynamic AccValidat(params object[] args) { return null; }
+        public dynamic ClearAccountInfoCache(params object[] args) { return null; }
+        public dynamic FindRowForAdmin(params object[] args) { return null; }
+        public dynamic GetAccInfoJsExpressions(params object[] args) { return null; }
+        public dynamic GetEnterpriseDbUniqueId(params object[] args) { return null; }
+        public dynamic GetEnterpriseUniqueId(params object[] args) { return null; }
+        public dynamic GetMaxEnablePeriod(params object[] args) { return null; }
+        public dynamic GetMinEnablePeriod(params object[] args) { return null; }
+        public dynamic GetSetName(params object[] args) { return null; }
+        public dynamic GetWarningInfoList(params object[] args) { return null; }
+        public dynamic IsShowSenderUseMobileReceive(params object[] args) { return null; }
+        public dynamic SynCache(params object[] args) { return null; }
+        public dynamic UpdateAccInformation(params object[] args) { return null; }
+        public dynamic UpdateForCreateAccount(params object[] args) { return null; }
+        public dynamic UpdateOption(params object[] args) { return null; }
+        public dynamic CanAllFunctionEnableChange(params object[] args) { return null; }
+        public dynamic ExcuteOptionsOperatorByFunction(params object[] args) { return null; }
+        public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }
+        public dynamic FindFunctionSetList(params object[] args) { return null; }
+        public dynamic FindListForCreateAccount(params object[] args) { return null; }
+        public dynamic FunctionValidator(params object[] args) { return null; }
+        public dynamic GetDataStatus(params object[] args) { return null; }
+        public dynamic GetStdIERPPreFunction(params object[] args) { return null; }
+        public dynamic HasFunctionRef(params object[] args) { return null; }
+        public dynamic IsEnable(params object[] args) { return null; }
+        public dynamic UpdateFunctions(params object[] args) { return null; }
+        public dynamic BaseInfoOperators(params object[] args) { return null; }
+        public bool HasInventoryClassified { get { return "1".Equals(Convert.ToString(DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", "HasInventoryClassified")))); } }
+        /// <summary>The account options the condition (the caller's SQL) selects.</summary>
+        public IList<AccInformationDTO> GetAccountInfoList(string where)
+        {
+            List<AccInformationDTO> list = new List<AccInformationDTO>();
+            foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select name,value,SysID from eap_accInformation where " + where).Rows)
+                list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]) });
+            return list;
+        }
+        /// <summary>The function-enable items: the account options.</summary>
+        public IList<AccInformationDTO> FindList() { return GetAccountInfoList("1=1"); }
+    }
+}

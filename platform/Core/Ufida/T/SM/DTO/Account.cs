@@ -1,0 +1,105 @@
+// Stand-in (037): platform types of Ufida.T.SM.DTO that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.SM.DTO
+{
+    public class Account
+    {
+        public static dynamic AccountConstant { get; set; }
+    }
+
+    public class ActivateContext
+    {
+        public dynamic dsName { get; set; }
+        public dynamic busiInfo { get; set; }
+        public dynamic VersionType { get; set; }
+        public dynamic md5Password { get; set; }
+        public dynamic isLogin { get; set; }
+    }
+
+    public class Backup2OssRecord
+    {
+        public dynamic BackupMsg { get; set; }
+        public dynamic DsName { get; set; }
+        public dynamic BackupTime { get; set; }
+        public dynamic BackupPath { get; set; }
+    }
+
+    public class BoardAuth
+    {
+    }
+
+    public class BoardAuthInfo
+    {
+    }
+
+    public class BoardReportItem
+    {
+    }
+
+    public class BoardValue
+    {
+        public dynamic id { get; set; }
+        public dynamic name { get; set; }
+        public dynamic remark { get; set; }
+        public dynamic timer { get; set; }
+        public dynamic bgcolor { get; set; }
+    }
+
+    public class BusinessInfo
+    {
+        public dynamic BuyInfos { get; set; }
+        public Ufida.T.EAP.DataStruct.Context.VersionTypeEnum? VersionType { get; set; }
+        public string CDKey { get; set; }
+        public string CardNo { get; set; }
+        public string UserName { get; set; }
+        public object AccountId { get; set; }
+        public string CloudUserId { get; set; }
+        public string Password { get; set; }
+        public string Regionid { get; set; }
+        public string MainOrgId { get; set; }
+        public string DsName { get; set; }
+        public int Users { get; set; }
+        public string OrgId { get; set; }
+        public dynamic YkjFlag { get; set; }
+        public string YKJMobile { get; set; }
+        public string ProductName { get; set; }
+        public string OrgName { get; set; }
+        public string RegistCode { get; set; }
+        public dynamic isMobile { get; set; }
+    }
+
+    public class PrintSolutionDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic ObjectName { get; set; }
+        public dynamic IdQuerySolution { get; set; }
+        public dynamic PrintSolutionType { get; set; }
+    }
+
+    public class PrintSolutionTypeDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic IsLeaf { get; set; }
+        public dynamic IsSystem { get; set; }
+        public dynamic Visible { get; set; }
+        public dynamic IdParent { get; set; }
+        public dynamic IsEnable { get; set; }
+        public dynamic InId { get; set; }
+    }
+
+    public class ReturnValue
+    {
+        public dynamic type { get; set; }
+        public dynamic errorcode { get; set; }
+        public dynamic message { get; set; }
+        public dynamic resultdata { get; set; }
+    }
+
+    public class ScreenLocation
+    {
+    }
+
+    public class TraceContext
+    {
+    }
+}

@@ -1,0 +1,86 @@
+// Stand-in (037): platform types of Ufida.T.SM.MessageCenter.DTO that 037 calls; only the members it calls (services answer through the registry's stand-in).
+using System;
+using System.Collections.Generic;
+
+namespace Ufida.T.SM.MessageCenter.DTO
+{
+    public class IndMessageRuleDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic MessageObject { get; set; }
+        public dynamic Subject { get; set; }
+        public dynamic Body { get; set; }
+        public dynamic SendTimeRuleDTO { get; set; }
+        public dynamic ReceiversAttachmentId { get; set; }
+        public dynamic ReceiversAttachment { get; set; }
+        public dynamic AssociateReceiver { get; set; }
+        public dynamic InternalMessage { get; set; }
+        public dynamic MessageType { get; set; }
+        public dynamic Priority { get; set; }
+        public dynamic IdsendTimeRule { get; set; }
+    }
+
+    public class MessageReceiversDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic PersonDTO { get; set; }
+        public dynamic Email { get; set; }
+        public dynamic Phone { get; set; }
+        public dynamic UserDTO { get; set; }
+        public dynamic IdpersonDTO { get; set; }
+        public dynamic PersonCode { get; set; }
+        public dynamic PersonName { get; set; }
+        public dynamic Department { get; set; }
+        public dynamic IduserDTO { get; set; }
+        public dynamic UserAccount { get; set; }
+        public dynamic UserName { get; set; }
+        public dynamic IdmessageRule { get; set; }
+        public dynamic MessageType { get; set; }
+        public dynamic MemberDTO { get; set; }
+        public dynamic IdMember { get; set; }
+    }
+
+    public class ReportManualSendRuleDTO : Ufida.T.EAP.Domains.DTO
+    {
+    }
+
+    public class ResultBase
+    {
+        public dynamic Data { get; set; }
+        public dynamic SetCodeType(params object[] args) { return null; }
+    }
+
+    public class SearchMessageRuleDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic IdsMSTemplate { get; set; }
+        public dynamic SMSTemplateDTO { get; set; }
+        public dynamic MessageObject { get; set; }
+        public dynamic Dalrevik { get; set; }
+        public dynamic SendTimeRuleDTO { get; set; }
+        public dynamic MessageType { get; set; }
+        public dynamic Priority { get; set; }
+        public dynamic IdsendTimeRule { get; set; }
+        public dynamic SearchPlanID { get; set; }
+    }
+
+    public class SendTimeRuleDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic SendTimeType { get; set; }
+        public dynamic TimeFormat { get; set; }
+        public dynamic SendTime { get; set; }
+        public dynamic PerXDays { get; set; }
+    }
+
+    public class WarningMessageRuleDTO : Ufida.T.EAP.Domains.DTO
+    {
+        public dynamic IdsMSTemplate { get; set; }
+        public dynamic IdDalrevikSendContent { get; set; }
+        public dynamic SMSTemplateDTO { get; set; }
+        public dynamic DalrevikSendContent { get; set; }
+        public dynamic MessageObject { get; set; }
+        public dynamic MessageContent { get; set; }
+        public dynamic AssociateReceiver { get; set; }
+        public dynamic InternalMessage { get; set; }
+        public dynamic Priority { get; set; }
+        public dynamic IdsendTimeRule { get; set; }
+        public dynamic SearchPlanID { get; set; }
+    }
+}
