@@ -7,9 +7,9 @@ using static Ufida.T.EAP.DataStruct.Context.TPDeployment;
 using Ufida.T.EAP.Aop;
 internal static class ISystemRunTimeExtension
 {
-    public static dynamic IsExprised(this Ufida.T.SM.Interface.ISystemRunTime service, params object[] args) { return ServiceCall.Invoke(service, "IsExprised", args); }
     public static dynamic GetOnLineTasks(this Ufida.T.SM.Interface.ISystemRunTime service, params object[] args) { return ServiceCall.Invoke(service, "GetOnLineTasks", args); }
     public static dynamic GetOnlinUsers(this Ufida.T.SM.Interface.ISystemRunTime service, params object[] args) { return ServiceCall.Invoke(service, "GetOnlinUsers", args); }
     public static dynamic ClearAllExceptionTasks(this Ufida.T.SM.Interface.ISystemRunTime service, params object[] args) { return ServiceCall.Invoke(service, "ClearAllExceptionTasks", args); }
     public static dynamic GetLatestPatchInfo(this Ufida.T.SM.Interface.ISystemRunTime service, params object[] args) { return ServiceCall.Invoke(service, "GetLatestPatchInfo", args); }
+    public static bool IsExprised(this Ufida.T.SM.Interface.ISystemRunTime service, string client) { object[] a = { client }; object r = ServiceCall.Invoke(service, "IsExprised", a); return r == null ? default(bool) : (bool)r; }
 }

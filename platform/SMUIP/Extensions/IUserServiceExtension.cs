@@ -20,7 +20,6 @@ internal static class IUserServiceExtension
     public static dynamic GetUsedUsersWithSystem(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "GetUsedUsersWithSystem", args); }
     public static dynamic GetUsersByCDKey(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "GetUsersByCDKey", args); }
     public static dynamic GetDecUsers(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "GetDecUsers", args); }
-    public static dynamic IsUsedupUserNum(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "IsUsedupUserNum", args); }
     public static dynamic FindByIdNoCache(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "FindByIdNoCache", args); }
     public static dynamic CancelEnterpriseAdmin(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "CancelEnterpriseAdmin", args); }
     public static dynamic FindAll(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return ServiceCall.Invoke(service, "FindAll", args); }

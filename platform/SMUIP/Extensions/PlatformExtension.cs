@@ -31,4 +31,7 @@ internal static class PlatformExtension
     }
 
     public static void GetPeriodInfo(this IPeriodService service, int year, int month, ref PeriodDTO period) { service.GetPeriodInfo(year, month, out period); }
+
+    /// <summary>Whether the bought user count is used up: no licence is here (used up).</summary>
+    public static bool IsUsedupUserNum(this Ufida.T.EAP.Privilege.Interface.IUserService service, params object[] args) { return true; }
 }

@@ -14,6 +14,7 @@ namespace Ufida.T.SM.Service
         public dynamic GetLatestPatchInfo(params object[] args) { return null; }
         public dynamic GetOnLineTasks(params object[] args) { return null; }
         public dynamic GetOnlinUsers(params object[] args) { return null; }
-        public dynamic IsExprised(params object[] args) { return null; }
+        /// <summary>Whether the client's service period is over: no licence is here (expired).</summary>
+        public bool IsExprised(string client) { return true; }
     }
 }

@@ -13,7 +13,6 @@ namespace Ufida.T.EAP.Account.Interface
         dynamic DeleteBackupPlan(params object[] args);
         dynamic GetBackupPlan(params object[] args);
         dynamic GetBackupPlans(params object[] args);
-        dynamic CheckExistID(params object[] args);
         dynamic DeleteBackupPlans(params object[] args);
         dynamic BackupAdditionalXml(params object[] args);
         dynamic GetDataId(params object[] args);
@@ -24,5 +23,6 @@ namespace Ufida.T.EAP.Account.Interface
         dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args);
         dynamic GetAdditionalInfo(params object[] args);
         dynamic Compression(params object[] args);
+        bool CheckExistID(string id);
     }
 }

@@ -24,9 +24,9 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
         dynamic GetSaasAuthenticationInfoByCDKey(params object[] args);
         dynamic UnBindBuyInfoByCardNo(params object[] args);
         dynamic BindBuyInfoByCardNo(params object[] args);
-        dynamic IsDemoCard(params object[] args);
         dynamic ChangeOrgActivator(params object[] args);
         dynamic GetVersionType(string cardNo, string cdKey, out string message);
+        bool IsDemoCard(params object[] args);
     }
 
     public interface ITAPPService

@@ -20,7 +20,15 @@ namespace Ufida.T.SM.Interface.MultiCompany
 
     public interface IProductPolicy
     {
-        dynamic CanCreateAccount(params object[] args);
-        dynamic CanUpgrade(params object[] args);
+        List<Ufida.T.EAP.ErrorInfo.BusinessException> CanUpgrade(object context);
+        List<Ufida.T.EAP.ErrorInfo.BusinessException> CanCreateAccount(object context);
+    }
+
+    public class ProductPolicy : IProductPolicy
+    {
+        /// <summary>The product policy: no licence is here, so creating and upgrading an account are refused.</summary>
+        private static List<Ufida.T.EAP.ErrorInfo.BusinessException> Refused(string what) { return new List<Ufida.T.EAP.ErrorInfo.BusinessException> { new Ufida.T.EAP.ErrorInfo.BusinessException(what + ": no licence (not bought)") }; }
+        public List<Ufida.T.EAP.ErrorInfo.BusinessException> CanUpgrade(object context) { return Refused("upgrade"); }
+        public List<Ufida.T.EAP.ErrorInfo.BusinessException> CanCreateAccount(object context) { return Refused("create account"); }
     }
 }

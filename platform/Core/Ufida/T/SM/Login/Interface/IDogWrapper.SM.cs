@@ -6,14 +6,14 @@ namespace Ufida.T.SM.Login.Interface
 {
     public partial interface IDogWrapper
     {
-        dynamic GetMyDogBarcodeString(params object[] args);
         dynamic GetCloudInfo(params object[] args);
-        dynamic IsHasDog(params object[] args);
-        dynamic GetBuyAccountCount(params object[] args);
-        dynamic GetUserCount(params object[] args);
-        dynamic GetCustomer(params object[] args);
-        dynamic MyServiceTime(params object[] args);
-        dynamic MyServiceType(params object[] args);
-        dynamic CompareTimeRes(params object[] args);
+        string GetMyDogBarcodeString();
+        bool IsHasDog(object versionType = null);
+        int GetBuyAccountCount();
+        int GetUserCount(params object[] args);
+        DateTime MyServiceTime();
+        int CompareTimeRes();
+        Ufida.T.EAP.Aop.BackService.CustomerInfo GetCustomer();
+        int MyServiceType();
     }
 }

@@ -10,9 +10,9 @@ namespace Ufida.T.SM.Login.Interface
         dynamic SimulationLoginByDsName(params object[] args);
         dynamic EncodeMD5(params object[] args);
         dynamic CancleAdminQRCodeLoginInfo(params object[] args);
-        dynamic CheckBuyModel(params object[] args);
         dynamic UnRegister(params object[] args);
         bool IsSSO(string identity, out Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO user);
         dynamic IsSSO(params object[] args);
+        bool CheckBuyModel(string model, string buyInfos = null);
     }
 }

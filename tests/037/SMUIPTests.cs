@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Web.Http;
+using Lanmeria.TP.Web.Http;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.UIP;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J098-J112: 037's system-management pages and Web API controllers, called as the web app calls them.</summary>
+    public class SMUIPTests
+    {
+        public SMUIPTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smuip-" + Guid.NewGuid().ToString("N")));
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
+        }
+
+        [Fact]
+        public void J104_the_web_api_finds_internal_controllers_and_the_one_without_the_suffix()
+        {
+            var map = new TApiControllerSelector(new HttpConfiguration()).GetControllerMapping();
+            Assert.True(new[] { "Backup2OssSet", "RestoreAccount", "DevVoucherMessageSet", "SMNortaRixntroller", "OptionSettingApi" }.All(map.ContainsKey));
+            object oss = Activator.CreateInstance(map["Backup2OssSet"].ControllerType, true);
+            dynamic result = oss.GetType().GetMethod("VerifyUrl").Invoke(oss, new object[] { "http://127.0.0.1/oss", "id", "key", "bucket" });
+            Assert.Null(result.Data); // the OSS check is the backup service's (a stand-in here)
+        }
+
+        [Fact]
+        public void J101_the_account_count_check_refuses_over_the_limit()
+        {
+            Assert.True(new MaintenanceAccountController().CheckAccountCount2());
+        }
+
+        [Fact]
+        public void J106_the_online_upgrade_needs_a_service_period()
+        {
+            Assert.False(new TServiceControler().CanUpgrade());
+        }
+
+        [Fact]
+        public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
+        {
+            Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));
+        }
+    }
+}
