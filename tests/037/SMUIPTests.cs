@@ -44,6 +44,20 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J107_clearing_an_account_by_its_data_source_runs_the_clear_operators()
+        {
+            Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false));
+        }
+
+        [Fact]
+        public void J110_on_premises_an_unbought_module_is_not_enabled()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_DeploymentType", "OnPremises");
+            try { Assert.Contains("\"IsSync\":false", Newtonsoft.Json.JsonConvert.SerializeObject(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckBuyModel("GL"))); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_DeploymentType", null); }
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));

@@ -6,7 +6,7 @@ namespace Ufida.T.SM.Interface
 {
     public interface IAccountClear
     {
-        dynamic ClearAccount(params object[] args);
+        string ClearAccount(List<Ufida.T.EAP.Domains.EnumItem> itemList, string dsName);
     }
 
     public interface IBackup2OssSet
