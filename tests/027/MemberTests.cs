@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System;
 using System.IO;
 using System.Linq;

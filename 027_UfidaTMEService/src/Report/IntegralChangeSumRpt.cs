@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Ufida.T.EAP.DataStruct;
+using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;

@@ -6,6 +6,7 @@ using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.QueryExt.DTO;
 using System.Text;
 using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Report.Interface;
 using Ufida.T.BAP.BusinessApplication.Report;

@@ -15,6 +15,7 @@ using Ufida.T.BAP.Base;
 using System.Web;
 using System.Text.RegularExpressions;
 using Ufida.T.SCM.Base;
+using Ufida.T.BAP.Base.Report;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.SM.AccountInfo.DTO;
 

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using Ufida.T.EAP.Aop.Imp;
 using Ufida.T.BAP.Base;
+using Ufida.T.BAP.Base.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.BAP.BusinessApplication;
 using System.Collections.Generic;

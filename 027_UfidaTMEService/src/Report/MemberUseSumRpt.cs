@@ -4,6 +4,7 @@ using System.Text;
 using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Sum;
+using Ufida.T.BAP.Base.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.Report.Interface;

@@ -7,6 +7,7 @@ using Ufida.T.BAP.Base;
 using Ufida.T.BAP.BusinessApplication.Report.Detail;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.BAP.BusinessApplication.Report.Util;
+using Ufida.T.BAP.Base.Report;
 
 namespace Ufida.T.ME.Service.Report
 {

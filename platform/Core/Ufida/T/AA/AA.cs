@@ -22,7 +22,7 @@ namespace Ufida.T.AA.DTO
 
 namespace Ufida.T.AA.Interface
 {
-    public interface IPersonService
+    public partial interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
         Ufida.T.AA.DTO.PersonDTO FindByIdNoAuth(object id);

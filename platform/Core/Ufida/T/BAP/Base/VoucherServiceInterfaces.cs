@@ -4,10 +4,6 @@ using Ufida.T.EAP.Data;
 namespace Ufida.T.BAP.Base
 {
     // 单据服务声明实现的平台接口：平台按它们找服务（打印次数、单据查找、实体服务）；所调成员都在各自的服务接口上。
-    public interface IEntityService<T> { }
-
-    public interface IVoucherService<T> { }
-
     public interface IPrintCount<T> { }
 
     public interface IVoucherFindService<T> { }

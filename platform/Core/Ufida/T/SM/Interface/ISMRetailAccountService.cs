@@ -5,5 +5,8 @@ namespace Ufida.T.SM.Interface
     {
         /// <summary>以 JSON 参数请求云端接口 interfaceName，交回答复 JSON</summary>
         string CCRequest(string interfaceName, string param);
+        dynamic CCAccountCloudUploadRestore(params object[] args);
+        dynamic DeleteCCAccount(params object[] args);
+        dynamic UpdateCCAccount(params object[] args);
     }
 }

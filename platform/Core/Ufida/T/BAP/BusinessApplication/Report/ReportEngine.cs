@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System;
 using Ufida.T.BAP.BusinessApplication.Runtime;
 using Ufida.T.EAP.ErrorInfo;

@@ -1,8 +1,9 @@
 using System.Collections.Specialized;
 using System.Data;
+using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.EAP.QueryExt.DTO;
 
-namespace Ufida.T.BAP.BusinessApplication.Report
+namespace Ufida.T.BAP.Base.Report
 {
     /// <summary>A report query: the report's name, the SQL parts of its definition, the query string and search plan.</summary>
     public class ReportQueryContext
@@ -10,6 +11,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public FilterContext FilterContext { get; set; }
         public string UrlString { get; set; }
         public string ReportName { get; set; }
+        public string WhereSql { get; set; }
+        public ReportSearchType ReportSearchType { get; set; }
         public ReportSqlResult SqlResult { get; set; }
         public NameValueCollection QueryString { get; set; } = new NameValueCollection();
         public SearchPlanInfo SearchPlanInfo { get; set; }
@@ -19,6 +22,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     public class FilterContext
     {
         public bool IsFilterSearch { get; set; }
+        public bool IsFirstFilter { get; set; }
+        public FilterInfo FilterInfo { get; set; }
     }
 
     /// <summary>A report's rows and the SQL that read them.</summary>
@@ -27,8 +32,18 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public string ReportName { get; set; }
         public string Sql { get; set; }
         public DataTable Data { get; set; }
+        public System.Collections.Generic.Dictionary<string, DataTable> FilterResult { get; set; }
     }
 
+    /// <summary>A report engine's report source (a factory answers the report names it knows; another name: NotImplementedException).</summary>
+    public interface IReportQuery
+    {
+        ReportQueryResult Execute(ReportQueryContext queryContext);
+    }
+}
+
+namespace Ufida.T.BAP.BusinessApplication.Report
+{
     /// <summary>The SQL parts of a report: select list, joins (from clause), filter, grouping and order.</summary>
     public class ReportSqlResult
     {
@@ -39,11 +54,5 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public string WhereSql { get; set; }
         public string GroupBySql { get; set; }
         public string OrderBySql { get; set; }
-    }
-
-    /// <summary>A report engine's report source (a factory answers the report names it knows; another name: NotImplementedException).</summary>
-    public interface IReportQuery
-    {
-        ReportQueryResult Execute(ReportQueryContext queryContext);
     }
 }

@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using Ufida.T.BAP.Base;

@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System.Data;
 using Ufida.T.EAP.Dal;
 

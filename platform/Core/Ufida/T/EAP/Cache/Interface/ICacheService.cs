@@ -1,23 +1,22 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using Ufida.T.EAP.VCache;
 
 namespace Ufida.T.EAP.Cache.Interface
 {
-    public enum DataType { STRING, Object, DATASET, session, String = STRING }
-
-    public enum CacheLevel { LOCAL_Thread, Global, WEBSESSION, Sys, VeryHigh = Global, Account = Global }
+    public enum DataType { STRING, Object, DATASET, session, CloudSys, Domain, Json, Memory, String = STRING, Session = session }
 
     /// <summary>Values cached at a level: per thread, or for the whole process.</summary>
     public interface ICacheService
     {
         void SetObject(string key, object value);
         T GetObject<T>(string key);
-        object Get(string key, DataType dataType, CacheLevel level);
-        void Set(string key, object value, DataType dataType, CacheLevel level);
+        object Get(string key, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
+        void Set(string key, object value, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
         void SetCache(string key, object value, CacheLevel level, DataType dataType, DateTime expiry);
         T GetCache<T>(string key, DataType dataType, CacheLevel level);
-        void Delete(string key, DataType dataType, CacheLevel level);
+        void Delete(string key, DataType dataType = DataType.Object, CacheLevel level = CacheLevel.Global);
         void RemoveCache(string key, DataType dataType, CacheLevel level);
     }
 

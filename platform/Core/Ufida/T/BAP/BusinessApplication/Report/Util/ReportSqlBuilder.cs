@@ -1,3 +1,4 @@
+using Ufida.T.BAP.Base.Report;
 using System.Collections.Generic;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.QueryExt.DTO;
