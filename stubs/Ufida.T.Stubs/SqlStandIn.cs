@@ -195,6 +195,8 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            // a number run together with the next join ("= 92inner join"): SQL Server ends the number there
+            s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b)", "$1 ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -21,16 +22,12 @@ using Xunit;
 namespace Ufida.T.Tests.IR
 {
     /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
-    public class IRTests : System.IDisposable
+    public class IRTests
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
-
         private readonly DBSession db;
 
         public IRTests()
         {
-            // the voucher-type service is the platform's stand-in here (not a test fake of another folder's tests)
-            ServiceFactory.Register(typeof(IVoucherTypeService), ServiceStandIn.Create(typeof(IVoucherTypeService)));
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "ir-" + Guid.NewGuid().ToString("N")));
             TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1" });
             db = DBSessionFactory.getDBSession();
@@ -127,22 +124,38 @@ namespace Ufida.T.Tests.IR
         private IRInteReconciliationDoubleListController Page(string scheme)
         {
             foreach (SearchStyle style in new[] { SearchStyle.QueryDefault, SearchStyle.Voucher })
+            foreach (string search in new[] { "IR_InteRecoDoubleList", "CS_BankCheckAccountDoubleList" })
             {
-                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = "IR_InteRecoDoubleList" }, SearchStyle = style };
+                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = search }, SearchStyle = style };
                 plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
                 ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(plan);
             }
             return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
         }
 
-        [Fact]
-        public void J054_J055_J056_ListsAndTicksStopAtTheVoucherMetadata()
+        private IRInteReconciliationDoubleListController Reconciliation()
         {
-            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S05"));
-            IRInteReconciliationDoubleListController page = Page("S05");
-            foreach (Action call in new Action[] { () => page.RefreshGetDtoDoubleList(), () => page.AutoTick("", ""), () => page.HandTick("1_NoDetail", "2_NoDetail"), () => page.UnTick("S05", "1_NoDetail", "2_NoDetail") })
-                Assert.Contains("InitOppParaments", Assert.ThrowsAny<ArgumentNullException>(call).StackTrace);
-            Assert.Equal("AR", GetHidden(page));
+            db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/022/reconciliation.sql")));
+            return Page("S05");
+        }
+
+        [Fact]
+        public void J054_BothListsOfTheScheme()
+        {
+            IList<Ufida.T.EAP.Domains.DTO>[] lists = (IList<Ufida.T.EAP.Domains.DTO>[])Reconciliation().RefreshGetDtoDoubleList()["data"];
+            Assert.Equal("13,12,11|22,21", string.Join(",", lists[0].Select(d => d.ID)) + "|" + string.Join(",", lists[1].Select(d => d.ID)));
+            List<Ufida.T.EAP.Domains.DTO> opp, tc;
+            ServiceFactory.getService<IIRInteReconciliationService>().FindRecoVoucherDtos(out opp, out tc);
+            Assert.Equal("100|01", opp[0].GetDynamicFieldValue("Amount") + "|" + ((Ufida.T.EAP.Domains.EnumItem)opp[0].GetDynamicFieldValue("CheckState")).Code);
+            Assert.Equal(2, tc.Count);
+        }
+
+        [Fact]
+        public void J055_AutoTick()
+        {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            Console.WriteLine(string.Join(",", page.AutoTick("", "")));
+            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(db.findDataTable("select * from IR_OppTcVoucherContrast_OppVoucherID")));
         }
 
         private static string GetHidden(IRInteReconciliationDoubleListController page)

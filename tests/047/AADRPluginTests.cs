@@ -21,7 +21,7 @@ namespace Ufida.T.Tests.UA
         public void EnablingMemberShowsMemberVouchersAndFields()
         {
             Option("Retail", "1");
-            Sql("insert into eap_VoucherTable values ('304',0),('305',0),('245',0); insert into RE_POSSearchDesign_Retail values ('membername',0,0,0)");
+            Sql("insert into eap_VoucherTable(ID,Visible) values ('304',0),('305',0),('245',0); insert into RE_POSSearchDesign_Retail values ('membername',0,0,0)");
             FunctionEnableDispatcher.Operate(new AccInformationDTO { Name = "Member", Value = "1" }, DataStatus.EnableFunction);
             Assert.Equal(3L, Value("select count(*) from eap_VoucherTable where Visible=1"));
             Assert.Equal(1L, Value("select Display from RE_POSSearchDesign_Retail"));
@@ -33,7 +33,7 @@ namespace Ufida.T.Tests.UA
         public void SwitchingOptionsOffDeletesStallsSettleStylesAndTheFaceMemo()
         {
             Sql("insert into AA_DR_Store(id,IsEnabledMultiKichenManage) values (1,1); insert into AA_DR_Store_Stall values (1); insert into AA_DR_Store_StorageSettleStyle values (1);" +
-                "insert into eap_Voucher values (9,'Store'); insert into eap_VoucherWebControls(Name,VoucherID) values ('TabFoot1_Label3',9)");
+                "insert into eap_Voucher(id,name) values (9,'Store'); insert into eap_VoucherWebControls(Name,VoucherID) values ('TabFoot1_Label3',9)");
             Options.Update(new AccInformationDTO { Name = "IsEnabledMultiKichenManage", Value = "0" });
             Options.Update(new AccInformationDTO { Name = "IsSettleStyleForStorage", Value = "0" });
             AccountOptionDispatcher.Operate(new AccInformationDTO { Name = "FaceRecognition", Value = "0" }, DataStatus.Remove);

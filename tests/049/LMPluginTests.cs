@@ -74,7 +74,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void UdiAndPartnerMergeUpdateLogistics()
         {
-            Sql("insert into eap_Voucher values (3,'SaleOrder'); insert into LM_LMUserDefineMessage values ('SaleOrder','priuserdef1','x',1);" +
+            Sql("insert into eap_Voucher(id,name) values (3,'SaleOrder'); insert into LM_LMUserDefineMessage values ('SaleOrder','priuserdef1','x',1);" +
                 "insert into LM_Delivery(id,idcustomer) values (1,7); insert into LM_DeliverTool(id,idcustomer) values (1,7)");
             UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1", Title = "颜色", IsPublic = true, beUsed = true, VoucherIDs = "3" } });
             Assert.Equal("颜色", Value("select name from LM_LMUserDefineMessage where issystem=0"));

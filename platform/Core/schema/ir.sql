@@ -7,7 +7,18 @@ CREATE TABLE IF NOT EXISTS IR_Reconciliation_CreateVoucherRule (id INTEGER, code
 CREATE TABLE IF NOT EXISTS IR_Reconciliation_DefaultValue (id INTEGER, code TEXT, name TEXT, ts TEXT, idIRReconciliationSchemeDTO INTEGER, SchemeID INTEGER, TCField TEXT, TCValue TEXT, IsAmount INTEGER);
 CREATE TABLE IF NOT EXISTS IR_Reconciliation_Callback (id INTEGER PRIMARY KEY AUTOINCREMENT, SchemeID INTEGER, FromVoucher TEXT, FromVoucherID TEXT, ToVoucher TEXT, ToVoucherID TEXT, produceState INTEGER, produceTime TEXT, producerId TEXT, producer TEXT, confirmStatus INTEGER, ConfirmerId TEXT, Confirmer TEXT, ConfirmTime TEXT);
 CREATE TABLE IF NOT EXISTS IR_SettlementInfoSetting (id INTEGER, code TEXT, name TEXT, ts TEXT, SchemeID INTEGER, UserId INTEGER, idSettleStyle TEXT, idBankAccount TEXT, IsFirst INTEGER, UpdatedBy TEXT, Updated TEXT, CreatedTime TEXT);
-CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast (id INTEGER, SchemeID INTEGER, CheckTime TEXT, CheckerId TEXT, Checker TEXT, CheckAccountBatchNum TEXT);
-CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast_OppVoucherID (id INTEGER PRIMARY KEY AUTOINCREMENT, idOppTcVoucherContrast INTEGER, OppVoucherID INTEGER, OppVoucherDetailID INTEGER, idOppVoucherType INTEGER);
-CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast_TCVoucherID (id INTEGER PRIMARY KEY AUTOINCREMENT, idOppTcVoucherContrast INTEGER, TCVoucherID INTEGER, TCVoucherDetailID INTEGER, idTCVoucherType INTEGER);
+CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast (id INTEGER PRIMARY KEY AUTOINCREMENT, CreatedTime TEXT, SchemeID INTEGER, CheckTime TEXT, CheckerId TEXT, Checker TEXT, CheckAccountBatchNum TEXT);
+CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast_OppVoucherID (id INTEGER PRIMARY KEY AUTOINCREMENT, CreatedTime TEXT, idOppTcVoucherContrast INTEGER, OppVoucherID INTEGER, OppVoucherDetailID INTEGER, idOppVoucherType INTEGER);
+CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrast_TCVoucherID (id INTEGER PRIMARY KEY AUTOINCREMENT, CreatedTime TEXT, idOppTcVoucherContrast INTEGER, TCVoucherID INTEGER, TCVoucherDetailID INTEGER, idTCVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS EAP_TranslateProcess (id INTEGER PRIMARY KEY AUTOINCREMENT, Code TEXT, Name TEXT, SourceVoucher TEXT, TargetVoucher TEXT, RuleCount INTEGER);
+-- the two sides of a bank reconciliation (bank statements, receipts/payments), the archives they show, the double list's views
+CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrastViewSetCode (id INTEGER, SchemeID TEXT, OppVoucher TEXT, TcVoucher TEXT, OppVoucherTableName TEXT, TcVoucherTableName TEXT, OppVoucherDtoName TEXT, TcVoucherDtoName TEXT, ViewSetCode TEXT);
+CREATE TABLE IF NOT EXISTS IR_Reconciliation_DefaultDetail (VoucherName TEXT, DetailsName TEXT, VoucherTitle TEXT, Name TEXT);
+CREATE TABLE IF NOT EXISTS BEI_BankAccountStatement (id INTEGER, code TEXT, name TEXT, ts TEXT, AccountSerialNumber TEXT, CreatedTime TEXT, idBankAccount INTEGER, cpAccountNo TEXT, cpAccountName TEXT, cpBankName TEXT, Comments TEXT, amount REAL, serviceChargeAmount REAL, DealTime TEXT, balance REAL, dealSerialNumber TEXT, checkerId TEXT, checker TEXT, produceTime TEXT, producerId TEXT, producer TEXT, idDealDirection INTEGER, idCheckState INTEGER, idProduceState INTEGER);
+CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast (id INTEGER, CheckAccountBatchNum TEXT);
+CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast_OppVoucherID (idOppTcVoucherContrast INTEGER, OppVoucherID INTEGER, idOppVoucherType INTEGER);
+CREATE TABLE IF NOT EXISTS ARAP_ReceivePayment (id INTEGER, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, idpartner INTEGER, origAmount REAL, amount REAL, beiCheckerId TEXT, beiChecker TEXT, beiCheckTime TEXT, beiVoucherID INTEGER, voucherstate INTEGER, isReceiveFlag INTEGER, idcurrency INTEGER);
+CREATE TABLE IF NOT EXISTS AA_Partner (id INTEGER, code TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS AA_PartnerBankInfo (id INTEGER, idPartner INTEGER, PartnerBankAccount TEXT);
+CREATE TABLE IF NOT EXISTS AA_BankAccount (id INTEGER, code TEXT, name TEXT, BankNo TEXT, BankName INTEGER);
+CREATE TABLE IF NOT EXISTS AA_Currency (id INTEGER, code TEXT, name TEXT, IsNative INTEGER, Disabled INTEGER);

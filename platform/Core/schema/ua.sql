@@ -2,7 +2,7 @@
 CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS LM_Delivery (id INTEGER, code TEXT, idcustomer INTEGER);
 CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER, IdSourceVoucherType INTEGER);
-CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER);
+CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER, VoucherID INTEGER, Name TEXT, DtoName TEXT, ParentFieldName TEXT, TableType TEXT);
 CREATE TABLE IF NOT EXISTS EAP_Template (IsSystem INTEGER, groupname TEXT, voucherInfoname TEXT);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_Retail (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_OrigReturn (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
@@ -12,7 +12,8 @@ CREATE TABLE IF NOT EXISTS AA_DR_Store_StorageSettleStyle (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Pos (id INTEGER, isused INTEGER, encryptionstate TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_PosEncryption (id INTEGER);
 CREATE TABLE IF NOT EXISTS RE_OrderSyncSetting (OrderSource TEXT, Interval INTEGER, OrderStatus INTEGER, RefundOrderStatus INTEGER, IdWarehouse INTEGER, createdtime TEXT);
-CREATE TABLE IF NOT EXISTS eap_Voucher (id INTEGER, name TEXT);
+CREATE TABLE IF NOT EXISTS eap_Voucher (id INTEGER, name TEXT, DtoName TEXT, Title TEXT);
+CREATE TABLE IF NOT EXISTS eap_VoucherTableColumn (id INTEGER, VoucherID INTEGER, TableID TEXT, Name TEXT, Title TEXT, FieldName TEXT, FieldType TEXT, DefaultValue TEXT, EnumName TEXT, RefDtoName TEXT);
 CREATE TABLE IF NOT EXISTS eap_VoucherWebControls (Name TEXT, Text TEXT, "Left" INTEGER, "Top" INTEGER, Width INTEGER, Height INTEGER, ControlType TEXT, Parent TEXT, DynPropertyString TEXT, VoucherID INTEGER);
 CREATE TABLE IF NOT EXISTS DR_Token (id INTEGER, MallType TEXT);
 CREATE TABLE IF NOT EXISTS Member (id TEXT, code TEXT, name TEXT);
@@ -21,7 +22,7 @@ CREATE TABLE IF NOT EXISTS DI_Distribution (id INTEGER, code TEXT, VoucherDate T
 CREATE TABLE IF NOT EXISTS DI_StockRequest (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Customer (id INTEGER, CustomerReplenishmentRule TEXT);
-CREATE TABLE IF NOT EXISTS eap_VoucherControls (voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
+CREATE TABLE IF NOT EXISTS eap_VoucherControls (id INTEGER, Name TEXT, voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
 CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);

@@ -3,7 +3,7 @@ using System;
 namespace Ufida.T.AA.DTO
 {
     /// <summary>币种 (AA_Currency)</summary>
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_Currency")]
     public class CurrencyDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }

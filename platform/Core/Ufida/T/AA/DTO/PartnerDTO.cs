@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_Partner")]
     public class PartnerDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? APBalance { get; set; }

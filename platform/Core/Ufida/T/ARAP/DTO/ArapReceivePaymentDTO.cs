@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 // The receipt/payment voucher's DTOs (the ARAP assemblies are not in the repo): the members 022 sets.
 namespace Ufida.T.ARAP.DTO
 {
-    [Serializable]
+    [Serializable, Table("ARAP_ReceivePayment")]
     public class ArapReceivePaymentDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? Amount { get; set; }

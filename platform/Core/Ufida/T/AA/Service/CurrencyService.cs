@@ -1,0 +1,24 @@
+using System.Collections;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Domains;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.AA.Service
+{
+    /// <summary>币种：本位币读 AA_Currency（IsNative=1）；没有本位币，以及其余的问题，由服务替身回答。</summary>
+    public class CurrencyService : ICurrencyService
+    {
+        private readonly ICurrencyService standIn = (ICurrencyService)ServiceStandIn.Create(typeof(ICurrencyService));
+
+        public CurrencyDTO GetNative()
+        {
+            int count;
+            return (CurrencyDTO)new NewDTOPersister().GetFirst(out count, new CurrencyDTO(), new OqlCommand(null, "CurrencyDTO.IsNative = 1")) ?? standIn.GetNative();
+        }
+
+        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
+        public void Create(CurrencyDTO dto) { standIn.Create(dto); }
+        public void Update(CurrencyDTO dto) { standIn.Update(dto); }
+    }
+}

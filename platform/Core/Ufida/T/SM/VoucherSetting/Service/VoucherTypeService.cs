@@ -1,0 +1,36 @@
+using Ufida.T.EAP.Domains;
+using Ufida.T.SM.VoucherSetting.DTO;
+using Ufida.T.SM.VoucherSetting.Interface;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.SM.VoucherSetting.Service
+{
+    /// <summary>
+    /// 单据类型：FindFirst 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型）；没有这样的行，
+    /// 以及其余的问题（编码规则、审核与信用控制设置，此处都没有），由服务替身回答。
+    /// </summary>
+    public class VoucherTypeService : IVoucherTypeService
+    {
+        private readonly IVoucherTypeService standIn = (IVoucherTypeService)ServiceStandIn.Create(typeof(IVoucherTypeService));
+
+        public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level)
+        {
+            return (VoucherTypeDTO)new NewDTOPersister().GetFirst(out totalCount, dto, new OqlCommand(null, whereOql)) ?? standIn.FindFirst(out totalCount, dto, whereOql, level);
+        }
+
+        public VoucherTypeDTO FindByCode(string code) { return standIn.FindByCode(code); }
+        public VoucherTypeDTO FindById(object id) { return standIn.FindById(id); }
+        public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { return standIn.GetNewAutoCode(voucherTypeCode, voucherDto); }
+        public System.Collections.IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public bool IsNeedWorkFlow(string code) { return standIn.IsNeedWorkFlow(code); }
+        public bool IsNeedAudit(string code) { return standIn.IsNeedAudit(code); }
+        public void SetVoucherCodingVisibleByCode(string code, bool visible) { standIn.SetVoucherCodingVisibleByCode(code, visible); }
+        public void SetVoucherAudingVisibleByCode(string code, bool visible) { standIn.SetVoucherAudingVisibleByCode(code, visible); }
+        public bool IsCreditControl(string code) { return standIn.IsCreditControl(code); }
+        public void SetIsCreditControl(string code, bool value) { standIn.SetIsCreditControl(code, value); }
+        public void DoCodeConcurrent(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoCodeConcurrent(voucherTypeCode, voucherDto); }
+        public void DoBreakNumberCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoBreakNumberCode(voucherTypeCode, voucherDto); }
+        public VoucherTypeDTO GetCodeRule(string voucherTypeCode) { return standIn.GetCodeRule(voucherTypeCode); }
+        public int GetOrdinalNumberLength(string voucherTypeCode) { return standIn.GetOrdinalNumberLength(voucherTypeCode); }
+    }
+}
