@@ -171,6 +171,27 @@ namespace Ufida.T.Stubs
             return string.Join(";", result);
         }
 
+        /// <summary>
+        /// A variable set once by SELECT @v = expr (no FROM), or a list built up by SELECT @v = @v + ',' + x FROM ...: a temporary
+        /// table of its value(s), each later @v reads it; SET @sql = '...' + @v + '...' EXECUTE(@sql): the statements of the text.
+        /// IF EXISTS (sys.tables named t) DROP TABLE t; SELECT ... INTO t FROM ...; a join's ON right after another's ON.
+        /// </summary>
+        private static string Batch(string s)
+        {
+            s = Regex.Replace(s, @"\bdeclare\s+@(\w+)\s+n?varchar\(max\);\s*set\s+@\1\s*=\s*'([^']*)';\s*select\s+@\1\s*=\s*@\1\s*\+\s*','\s*\+\s*cast\((\w+) as \w+(?:\(\d+\))?\)\s+(from\b.*?)(?=\bdeclare\b|$)",
+                "create temp table if not exists temp_$1 (v INTEGER); delete from temp_$1; insert into temp_$1 values ('$2'); insert into temp_$1 select $3 $4;", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            s = Regex.Replace(s, @"\bdeclare\s+@(\w+)\s+n?varchar\(max\);\s*set\s+@\1\s*=\s*'(.*?)'\s*execute\s*\(\s*@\1\s*\);?", m =>
+                Regex.Replace(m.Groups[2].Value, @"'\s*\+\s*@(\w+)\s*\+\s*'", "select v from temp_$1"), RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            Match one = Regex.Match(s, @"\bdeclare\s+@(\w+)\s+n?varchar\(\d+\);\s*select\s+@\1\s*=\s*([^\r\n]+)", RegexOptions.IgnoreCase);
+            if (one.Success)
+                s = s.Substring(0, one.Index) + "create temp table if not exists temp_" + one.Groups[1].Value + " (v); delete from temp_" + one.Groups[1].Value + "; insert into temp_"
+                    + one.Groups[1].Value + " select " + one.Groups[2].Value + ";" + Regex.Replace(s.Substring(one.Index + one.Length), "@" + one.Groups[1].Value + @"\b", "(select v from temp_" + one.Groups[1].Value + ")");
+            s = Regex.Replace(s, @"\bif\s+exists\s*\(\s*select\s+1\s+from\s+sys\.tables\s+where\s+name\s*=\s*'(\w+)'\s*\)\s*drop\s+table\s+\1\b", "drop table if exists $1;", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bselect\b((?:(?!\b(?:into|from|select)\b).)*?)\binto\s+(\w+)\s+(?=from\b)", "create table $2 as select$1 ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            s = Regex.Replace(s, @"(\bon\s+(?:(?!\b(?:join|on|where|select|from)\b)[^()])*?)\s+on\s", "$1 and ", RegexOptions.IgnoreCase);
+            return s;
+        }
+
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
@@ -179,7 +200,7 @@ namespace Ufida.T.Stubs
                 return "select 0";
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
-            string s = Variables(Conditional(NoLock.Replace(sql, "")));
+            string s = Variables(Conditional(Batch(NoLock.Replace(sql, ""))));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
@@ -195,9 +216,11 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<![\w'])N'", "'");
+            s = Regex.Replace(s, @"(?<='\s*)\+(?!\+)|(?<!\+)\+(?=\s*')", "||");
             // a number run together with the next join ("= 92inner join"): SQL Server ends the number there
             s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b)", "$1 ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\b0x([0-9A-Fa-f]+)\b", "x'$1'");
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar(?:\(\d+\))?\s*,\s*(datetime\('now','localtime'\))\s*,\s*121\s*\)", "strftime('%Y-%m-%d %H:%M:%f',$1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);

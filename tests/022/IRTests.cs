@@ -150,12 +150,30 @@ namespace Ufida.T.Tests.IR
             Assert.Equal(2, tc.Count);
         }
 
+        private string Pairs()
+        {
+            return db.findValue("select group_concat(p) from (select o.OppVoucherID || '-' || t.TCVoucherID as p from IR_OppTcVoucherContrast_OppVoucherID o join IR_OppTcVoucherContrast_TCVoucherID t on o.idOppTcVoucherContrast = t.idOppTcVoucherContrast order by p)").ToString();
+        }
+
         [Fact]
-        public void J055_AutoTick()
+        public void J055_AutoTickPairsEqualAmountsHandTickKeepsTheRule()
         {
             IRInteReconciliationDoubleListController page = Reconciliation();
-            Console.WriteLine(string.Join(",", page.AutoTick("", "")));
-            Console.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(db.findDataTable("select * from IR_OppTcVoucherContrast_OppVoucherID")));
+            Assert.Equal("0", page.AutoTick("", "")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
+            Assert.Equal("0", page.HandTick("13_NoDetail", "22_NoDetail")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
+        }
+
+        [Fact]
+        public void J056_UnTickRemovesTheSelectedMatch()
+        {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            page.AutoTick("", "");
+            Assert.Equal("0", page.UnTick("S05", "11_NoDetail", "")[0]);
+            Assert.Equal("12-22", Pairs());
+            Assert.Equal("0", page.HandTick("11_NoDetail", "21_NoDetail")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
         }
 
         private static string GetHidden(IRInteReconciliationDoubleListController page)
