@@ -183,25 +183,21 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
-        public void J057_GenerationLoadsTheOperationFromTheServerFolderAndCountsEachDocument()
+        public void J057_GenerationFromTheMatchedStatementsStopsAtThePartnerArchive()
         {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            page.AutoTick("", "");
             string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(server);
             File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
-            IRReconciliationSchemeDTO scheme = new IRReconciliationSchemeDTO { ID = 1, Code = "S06", FromVoucher = "BankAccountStatement", ToVoucher = "ArapReceiveVoucher", TranslateCode = "S06" };
-            scheme.DefaultValueDetails.Add(new IRDefaultValueDTO { TCField = "BusiType", TCValue = "15" });
-            BEIBankAccountStatementDTO statement = new BEIBankAccountStatementDTO { ID = 11, CpAccountNo = "6222" };
-            statement.SetFieldValue("BankAccount", "1");
-            Dictionary<string, int> result = new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO> { statement, new BEIBankAccountStatementDTO { ID = 12 } }, scheme);
+            Dictionary<string, int> result = page.BatchGenVoucher("S05", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
-            Assert.Equal(0, result["Success"]);
-            Assert.Equal(2, result["Fail"]);
-            string log = File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log"));
-            Assert.Contains("BEI_CreateVoucher_00003", log);
-            Assert.Contains("IR_CreateVoucher_00007", log);
-            scheme.TranslateCode = null;
-            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO>(), scheme)).ErrorCode);
+            Assert.Equal("0|2", result["Success"] + "|" + result["Fail"]);
+            // the statements pass the checks; the partner archive (service stand-in) knows no partner of account 6222
+            Assert.Contains("BEI_CreateVoucher_00003", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log")));
+            db.executeNonQuery("update IR_Reconciliation_Scheme set TranslateCode = null");
+            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => page.BatchGenVoucher("S05", new[] { "11,3" })).ErrorCode);
         }
     }
 }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_BankAccount")]
     public class BankAccountDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }

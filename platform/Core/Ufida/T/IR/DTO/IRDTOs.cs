@@ -109,6 +109,7 @@ namespace Ufida.T.IR.DTO
     public class IRBankAccountStatementDTO : BEI.DTO.BEIBankAccountStatementDTO
     {
         public decimal? Amount { get; set; }
+        public BankAccountDTO BankAccount { get; set; }
     }
 
     [Serializable, Table("CPM_ExpenseApportionePlan")]
