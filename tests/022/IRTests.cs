@@ -123,22 +123,10 @@ namespace Ufida.T.Tests.IR
             new ExpenseApportionePlanBP().RunPlan(DateTime.Now);
             Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from CPM_ExpenseApportionePlanRunResult")));
         }
-        private IRInteReconciliationDoubleListController Page(string scheme)
-        {
-            foreach (SearchStyle style in new[] { SearchStyle.QueryDefault, SearchStyle.Voucher })
-            foreach (string search in new[] { "IR_InteRecoDoubleList", "CS_BankCheckAccountDoubleList" })
-            {
-                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = search }, SearchStyle = style };
-                plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
-                ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(plan);
-            }
-            return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
-        }
-
         private IRInteReconciliationDoubleListController Reconciliation()
         {
             db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/022/reconciliation.sql")));
-            return Page("S05");
+            return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
         }
 
         [Fact]
@@ -176,12 +164,6 @@ namespace Ufida.T.Tests.IR
             Assert.Equal("12-22", Pairs());
             Assert.Equal("0", page.HandTick("11_NoDetail", "21_NoDetail")[0]);
             Assert.Equal("11-21,12-22", Pairs());
-        }
-
-        private static string GetHidden(IRInteReconciliationDoubleListController page)
-        {
-            typeof(IRInteReconciliationDoubleListController).GetMethod("LayoutControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
-            return page.hiddenGenVoucherVoucherTypeFlag;
         }
 
         [Fact]

@@ -15,3 +15,8 @@ insert into AA_Currency(id,code,name,IsNative) values (1,'RMB','人民币',1);
 insert into AA_BankAccount(id,code,name,BankNo) values (1,'BA1','基本户','6000');
 insert into BEI_BankAccountStatement(id,code,idBankAccount,amount,cpAccountNo,cpAccountName,DealTime,idDealDirection) values (11,'B11',1,100,'6222','客户一','2026-12-01',871),(12,'B12',1,50,'6222','客户一','2026-12-02',871),(13,'B13',1,30,'6222','客户一','2026-12-03',871);
 insert into ARAP_ReceivePayment(id,code,VoucherDate,idpartner,origAmount,amount,voucherstate,isReceiveFlag) values (21,'SK-21','2026-12-01',1,100,100,189,1),(22,'SK-22','2026-12-02',1,50,50,189,1);
+-- the double list's searches: the system plans pick scheme S05
+insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values (1,'IR01','IR_InteRecoDoubleList','智能对账生单',0),(2,'CS01','CS_BankCheckAccountDoubleList','银行对账',0);
+insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values (1,1,'IRReconciliationSchemeDTO.Code','IRReconciliationSchemeDTO.Code','对账方案',0,'=',1);
+insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (1,1,'IR_InteRecoDoubleList','系统',11,0,1),(2,1,'IR_InteRecoDoubleList','系统',12,0,1),(3,2,'CS_BankCheckAccountDoubleList','系统',12,0,1);
+insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values (1,1,1,1,'S05'),(2,2,1,1,'S05');
