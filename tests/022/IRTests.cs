@@ -15,8 +15,6 @@ using Ufida.T.IR.UIP;
 using Ufida.T.BEI.DTO;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
-using Ufida.T.EAP.SearchControl;
-using Ufida.T.EAP.WebControls;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.Stubs;
 using Xunit;
@@ -185,33 +183,20 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
-        public void J062_UnTickSearchTakesTheStatementDatesForTradeAndTickDates()
+        public void J062_UnTickSearchPageTakesTheStatementDatesForTradeAndTickDates()
         {
-            SearchPlanInfo quick = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = "IR_InteRecoDoubleList" }, SearchStyle = SearchStyle.QuickQuery };
-            quick.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "BEIBankAccountStatementDTO.VoucherDate" }, BeginValue = "2026-12-01", EndValue = "2026-12-31" });
-            ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(quick);
-            SearchPlanInfo filter = new SearchPlanInfo { ID = 1, SearchInfo = new SearchInfo { Name = "IR_UnTick" }, SearchStyle = SearchStyle.Condition };
-            foreach (string field in new[] { "tradeDate", "tickDate" })
-            {
-                SearchItem item = new SearchItem { FieldName = field, FieldTitle = field, IsBetween = true, CanFilterSearch = true };
-                item.CtrlInfo.ControlType = ControlType.DateTextBox;
-                filter.SearchPlanItems.Add(new SearchPlanItem { SearchItem = item });
-            }
-            IRUnTickSearchController search = new IRUnTickSearchController();
-            search.SearchManager.SearchControl.SearchPlan = filter;
-            search.Process(null, new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext());
-            var view = new Lanmeria.EAP.TSystem.Web.UI.Page { AppRelativeVirtualPath = "~/IR.aspx" };
-            view.PreInit += (s, e) => { var form = new System.Web.UI.HtmlControls.HtmlForm(); view.Controls.Add(new System.Web.UI.HtmlControls.HtmlHead()); view.Controls.Add(form); form.Controls.Add(search.SearchManager.SearchControl); };
-            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(new StringWriter()));
-            view.ProcessRequest(System.Web.HttpContext.Current);
+            Reconciliation();
+            StringWriter html = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(html, "controller=Ufida.T.IR.UIP.IRUnTickSearchController,Ufida.T.IR.UIP&SearchName=IR_UnTick"));
+            new Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchView { AppRelativeVirtualPath = "~/BAPView/VoucherSearch.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
+            System.Web.HttpContext.Current.Response.Flush();
             System.Web.HttpContext.Current = null;
-            FilterControl tick = search.SearchManager.SearchControl.FilterControls["tickDate"], trade = search.SearchManager.SearchControl.FilterControls["tradeDate"];
-            Assert.Equal("2026-12-01|2026-12-31", ((DateDropDown)trade.SearcherControl1).Value + "|" + ((DateDropDown)tick.SearcherControl2).Value);
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(html.ToString(), "value=\"2026-12-(01|31)\"").Count);
         }
 
         private class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
         {
-            public SiteRequest(TextWriter output) : base("/tplus", Path.GetTempPath(), "IR.aspx", "", output) { }
+            public SiteRequest(TextWriter output, string query) : base("/tplus", Path.GetTempPath(), "BAPView/VoucherSearch.aspx", query, output) { }
 
             public override string MapPath(string path) { return Path.GetTempPath(); }
         }

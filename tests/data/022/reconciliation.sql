@@ -20,3 +20,9 @@ insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values (1,'IR01','
 insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values (1,1,'IRReconciliationSchemeDTO.Code','IRReconciliationSchemeDTO.Code','对账方案',0,'=',1);
 insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (1,1,'IR_InteRecoDoubleList','系统',11,0,1),(2,1,'IR_InteRecoDoubleList','系统',12,0,1),(3,2,'CS_BankCheckAccountDoubleList','系统',12,0,1);
 insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values (1,1,1,1,'S05'),(2,2,1,1,'S05');
+-- the untick panel's search (trade and tick dates) and the double list's quick query (statement dates December 2026)
+insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values (3,'IR02','IR_UnTick','未勾对',0);
+insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values (2,3,'tradeDate','tradeDate','交易日期',1,'=',1),(3,3,'tickDate','tickDate','勾对日期',1,'=',1),(4,1,'BEIBankAccountStatementDTO.VoucherDate','DealTime','日期',1,'=',1);
+insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (1,2,'DateTextBox',0,'Horizion'),(2,3,'DateTextBox',0,'Horizion');
+insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (4,3,'IR_UnTick','系统',1,0,1),(5,1,'IR_InteRecoDoubleList','快速',13,0,1);
+insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue,EndValue) values (3,4,2,1,'',''),(4,4,3,2,'',''),(5,5,4,1,'2026-12-01','2026-12-31');
