@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using Ufida.T.EAP.Aop;
@@ -12,16 +11,13 @@ using Ufida.T.IR.DTO;
 using Ufida.T.IR.Interface;
 using Ufida.T.IR.Service;
 using Ufida.T.IR.UIP;
-using Ufida.T.BEI.DTO;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
-using Ufida.T.SM.VoucherSetting.Interface;
-using Ufida.T.Stubs;
 using Xunit;
 
 namespace Ufida.T.Tests.IR
 {
-    /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
+    /// <summary>022-024: the reconciliation double list (lists, ticks, generation, searches; data tests/data/022), schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
     public class IRTests
     {
         private readonly DBSession db;

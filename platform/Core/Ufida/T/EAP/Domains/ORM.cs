@@ -7,7 +7,7 @@ using Ufida.T.EAP.Aop;
 
 namespace Ufida.T.EAP.Domains
 {
-    /// <summary>The table a DTO is stored in (by the DTO, or by the DTO class name).</summary>
+    /// <summary>The table a DTO is stored in (by the DTO, or by the DTO class name); a DTO's metadata (eap_DTO, eap_DTOProperty).</summary>
     public static class ORM
     {
         public static string getTableName(DTO dto) { return TableAttribute.Of(dto.GetType()); }
