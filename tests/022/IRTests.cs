@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -11,26 +11,19 @@ using Ufida.T.IR.DTO;
 using Ufida.T.IR.Interface;
 using Ufida.T.IR.Service;
 using Ufida.T.IR.UIP;
-using Ufida.T.BEI.DTO;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.QueryExt.Interface;
-using Ufida.T.SM.VoucherSetting.Interface;
-using Ufida.T.Stubs;
 using Xunit;
 
 namespace Ufida.T.Tests.IR
 {
-    /// <summary>022-024: reconciliation schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
-    public class IRTests : System.IDisposable
+    /// <summary>022-024: the reconciliation double list (lists, ticks, generation, searches; data tests/data/022), schemes, settlement defaults, write-back, scheduled expense apportionment, on account data source acc1.</summary>
+    public class IRTests
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
-
         private readonly DBSession db;
 
         public IRTests()
         {
-            // the voucher-type service is the platform's stand-in here (not a test fake of another folder's tests)
-            ServiceFactory.Register(typeof(IVoucherTypeService), ServiceStandIn.Create(typeof(IVoucherTypeService)));
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "ir-" + Guid.NewGuid().ToString("N")));
             TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1" });
             db = DBSessionFactory.getDBSession();
@@ -124,53 +117,84 @@ namespace Ufida.T.Tests.IR
             new ExpenseApportionePlanBP().RunPlan(DateTime.Now);
             Assert.Equal(0, Convert.ToInt32(db.findValue("select count(*) from CPM_ExpenseApportionePlanRunResult")));
         }
-        private IRInteReconciliationDoubleListController Page(string scheme)
+        private IRInteReconciliationDoubleListController Reconciliation()
         {
-            foreach (SearchStyle style in new[] { SearchStyle.QueryDefault, SearchStyle.Voucher })
-            {
-                SearchPlanInfo plan = new SearchPlanInfo { SearchInfo = new SearchInfo { Name = "IR_InteRecoDoubleList" }, SearchStyle = style };
-                plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "IRReconciliationSchemeDTO.Code" }, BeginValue = scheme });
-                ServiceFactory.getService<ISearchService>().SetCurrentSearchPlan(plan);
-            }
+            db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/022/reconciliation.sql")));
             return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
         }
 
         [Fact]
-        public void J054_J055_J056_ListsAndTicksStopAtTheVoucherMetadata()
+        public void J054_BothListsOfTheScheme()
         {
-            ((PlanService)ServiceFactory.getService<IPlanService>()).save("card1", Grids(), Card("S05"));
-            IRInteReconciliationDoubleListController page = Page("S05");
-            foreach (Action call in new Action[] { () => page.RefreshGetDtoDoubleList(), () => page.AutoTick("", ""), () => page.HandTick("1_NoDetail", "2_NoDetail"), () => page.UnTick("S05", "1_NoDetail", "2_NoDetail") })
-                Assert.Contains("InitOppParaments", Assert.ThrowsAny<ArgumentNullException>(call).StackTrace);
-            Assert.Equal("AR", GetHidden(page));
+            IList<Ufida.T.EAP.Domains.DTO>[] lists = (IList<Ufida.T.EAP.Domains.DTO>[])Reconciliation().RefreshGetDtoDoubleList()["data"];
+            Assert.Equal("13,12,11|22,21", string.Join(",", lists[0].Select(d => d.ID)) + "|" + string.Join(",", lists[1].Select(d => d.ID)));
+            List<Ufida.T.EAP.Domains.DTO> opp, tc;
+            ServiceFactory.getService<IIRInteReconciliationService>().FindRecoVoucherDtos(out opp, out tc);
+            Assert.Equal("100|01", opp[0].GetDynamicFieldValue("Amount") + "|" + ((Ufida.T.EAP.Domains.EnumItem)opp[0].GetDynamicFieldValue("CheckState")).Code);
+            Assert.Equal(2, tc.Count);
         }
 
-        private static string GetHidden(IRInteReconciliationDoubleListController page)
+        private string Pairs()
         {
-            typeof(IRInteReconciliationDoubleListController).GetMethod("LayoutControl", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(page, null);
-            return page.hiddenGenVoucherVoucherTypeFlag;
+            return db.findValue("select group_concat(p) from (select o.OppVoucherID || '-' || t.TCVoucherID as p from IR_OppTcVoucherContrast_OppVoucherID o join IR_OppTcVoucherContrast_TCVoucherID t on o.idOppTcVoucherContrast = t.idOppTcVoucherContrast order by p)").ToString();
         }
 
         [Fact]
-        public void J057_GenerationLoadsTheOperationFromTheServerFolderAndCountsEachDocument()
+        public void J055_AutoTickPairsEqualAmountsHandTickKeepsTheRule()
         {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            Assert.Equal("0", page.AutoTick("", "")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
+            Assert.Equal("0", page.HandTick("13_NoDetail", "22_NoDetail")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
+        }
+
+        [Fact]
+        public void J056_UnTickRemovesTheSelectedMatch()
+        {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            page.AutoTick("", "");
+            Assert.Equal("0", page.UnTick("S05", "11_NoDetail", "")[0]);
+            Assert.Equal("12-22", Pairs());
+            Assert.Equal("0", page.HandTick("11_NoDetail", "21_NoDetail")[0]);
+            Assert.Equal("11-21,12-22", Pairs());
+        }
+
+        [Fact]
+        public void J057_GenerationFromTheMatchedStatementsStopsAtThePartnerArchive()
+        {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            page.AutoTick("", "");
             string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(server);
             File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
-            IRReconciliationSchemeDTO scheme = new IRReconciliationSchemeDTO { ID = 1, Code = "S06", FromVoucher = "BankAccountStatement", ToVoucher = "ArapReceiveVoucher", TranslateCode = "S06" };
-            scheme.DefaultValueDetails.Add(new IRDefaultValueDTO { TCField = "BusiType", TCValue = "15" });
-            BEIBankAccountStatementDTO statement = new BEIBankAccountStatementDTO { ID = 11, CpAccountNo = "6222" };
-            statement.SetFieldValue("BankAccount", "1");
-            Dictionary<string, int> result = new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO> { statement, new BEIBankAccountStatementDTO { ID = 12 } }, scheme);
+            Dictionary<string, int> result = page.BatchGenVoucher("S05", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
-            Assert.Equal(0, result["Success"]);
-            Assert.Equal(2, result["Fail"]);
-            string log = File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log"));
-            Assert.Contains("BEI_CreateVoucher_00003", log);
-            Assert.Contains("IR_CreateVoucher_00007", log);
-            scheme.TranslateCode = null;
-            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => new CreateVoucherBase().ReconciliationDocument(new List<Ufida.T.EAP.Domains.DTO>(), scheme)).ErrorCode);
+            Assert.Equal("0|2", result["Success"] + "|" + result["Fail"]);
+            // the statements pass the checks; the partner archive (service stand-in) knows no partner of account 6222
+            Assert.Contains("BEI_CreateVoucher_00003", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log")));
+            db.executeNonQuery("update IR_Reconciliation_Scheme set TranslateCode = null");
+            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => page.BatchGenVoucher("S05", new[] { "11,3" })).ErrorCode);
+        }
+
+        [Fact]
+        public void J062_UnTickSearchPageTakesTheStatementDatesForTradeAndTickDates()
+        {
+            Reconciliation();
+            StringWriter html = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(html, "controller=Ufida.T.IR.UIP.IRUnTickSearchController,Ufida.T.IR.UIP&SearchName=IR_UnTick"));
+            new Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchView { AppRelativeVirtualPath = "~/BAPView/VoucherSearch.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
+            System.Web.HttpContext.Current.Response.Flush();
+            System.Web.HttpContext.Current = null;
+            Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(html.ToString(), "value=\"2026-12-(01|31)\"").Count);
+        }
+
+        private class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            public SiteRequest(TextWriter output, string query) : base("/tplus", Path.GetTempPath(), "BAPView/VoucherSearch.aspx", query, output) { }
+
+            public override string MapPath(string path) { return Path.GetTempPath(); }
         }
     }
 }
