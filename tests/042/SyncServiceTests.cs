@@ -1,15 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using Ufida.T.AA.DTO;
-using Ufida.T.AA.Interface;
-using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.Tests.Rest;
 using Ufida.T.Tool.Sync.Common;
 using Ufida.T.Tool.Sync.DTO;
@@ -19,13 +15,12 @@ namespace Ufida.T.Tests.ToolSync
 {
     /// <summary>
     /// 042 through the tool's own path: 015's REST handler served on 127.0.0.1 (ISimulateLogin, ISyncServiceHelper.ExcuteMethodOfGLSyncService);
-    /// two accounts (src, dst) of one server; departments answered per data source by a test double.
+    /// two accounts (src, dst) of one server, departments in their AA_Department.
     /// </summary>
     public class SyncServiceTests : IDisposable
     {
         private const string Helper = "Ufida.T.Tool.Sync.Service.SyncServiceHelper";
         private static int port;
-        private readonly Departments depts = new Departments();
         private readonly AccInfo src, dst;
 
         public SyncServiceTests()
@@ -34,7 +29,6 @@ namespace Ufida.T.Tests.ToolSync
             DBSession sys = DBSessionFactory.getDBSession("CALVERIXSystem");
             sys.executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw')");
             sys.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'src','SrcDs'),(2,'dst','DstDs')");
-            ServiceFactory.Register(typeof(IDepartmentService), depts);
             if (port == 0) RestCallerTests.Serve(port = RestCallerTests.FreePort());
             LocalPubFun.OnTool = true;
             src = Acc("[1]src");
@@ -43,9 +37,21 @@ namespace Ufida.T.Tests.ToolSync
 
         public void Dispose()
         {
-            ServiceFactory.Register(typeof(IDepartmentService), null);
             LocalPubFun.OnTool = false;
             new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask();
+        }
+
+        private static void Sql(string ds, string sql)
+        {
+            DBSessionFactory.getDBSession(ds).executeNonQuery(sql);
+        }
+
+        /// <summary>The source server extracts the selected archives (J149) and names the blocks to download.</summary>
+        private List<SendObjectFileInfomation> Extract(SyncConfigInfo cfg)
+        {
+            Assert.True(LocalPubFun.SimulationLogin(src));
+            Assert.True((bool)Call(src, "StartAdvanceGetSourceDataThread", CommonHelper.SerializeObjectToByte(cfg)));
+            return (List<SendObjectFileInfomation>)CommonHelper.UnSerializeByteArrytoObject(Wait(src, TaskParameterType.DwonLoadTask).Parameters);
         }
 
         private AccInfo Acc(string acc)
@@ -73,17 +79,28 @@ namespace Ufida.T.Tests.ToolSync
         [Fact]
         public void J149_source_departments_extracted_into_a_block_the_tool_downloads()
         {
-            depts.Of["SrcDs"].AddRange(new[] { new DepartmentDTO { ID = "a", Code = "01", Name = "财务部" }, new DepartmentDTO { ID = "b", Code = "02", Name = "销售部" } });
-            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门" } };
-            Assert.True(LocalPubFun.SimulationLogin(src));
-            SimulateLoginHelper.SyncTaskID = "t1";
-            SimulateLoginHelper.SetCallContextCuid();
-            new Ufida.T.Tool.Sync.Service.SyncManager(cfg).AdvanceGetSourceData();
-            var files = (List<SendObjectFileInfomation>)CommonHelper.UnSerializeByteArrytoObject(Wait(src, TaskParameterType.DwonLoadTask).Parameters);
+            Sql("SrcDs", "insert into AA_Department(id,code,name,isEndNode) values(1,'01','财务部',1),(2,'02','销售部',1)");
+            var files = Extract(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门" } });
             Assert.Equal("基础档案-部门", files.Single().Caption);
             byte[] block = (byte[])Call(src, "DownLoadBlockFile", files[0].objectName);
             using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(block), System.IO.Compression.CompressionMode.Decompress))
                 Assert.Equal(new[] { "01", "02" }, ((IList)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(zip)).Cast<DepartmentDTO>().Select(d => d.Code));
+        }
+
+        [Fact]
+        public void J150_uploaded_departments_are_created_in_the_target_under_their_parents_and_existing_codes_kept()
+        {
+            Sql("SrcDs", "insert into AA_Department(id,code,name,idparent,isEndNode) values(1,'01','总部',null,0),(2,'0101','财务部',1,1),(3,'02','销售部',null,1)");
+            Sql("DstDs", "insert into AA_Department(id,code,name,isEndNode) values(7,'02','销售部',1)");
+            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门" } };
+            var files = Extract(cfg);
+            while ((ThreadState)Call(src, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100); // one server: its one sync thread ends first
+            Assert.True(LocalPubFun.SimulationLogin(dst));
+            Assert.True((bool)Call(dst, "UploadBlockFile", Call(src, "DownLoadBlockFile", files[0].objectName), files[0].objectName, "2", "demo", "pw"));
+            Call(dst, "StartSyncAccData", CommonHelper.SerializeObjectToByte(cfg), CommonHelper.SerializeObjectToByte(files));
+            Wait(dst, TaskParameterType.Caption, "同步完成");
+            var rows = DBSessionFactory.getDBSession("DstDs").findDataTable("select d.code, p.code from AA_Department d left join AA_Department p on p.id=d.idparent order by d.id").Rows.Cast<System.Data.DataRow>();
+            Assert.Equal(new[] { "02|", "01|", "0101|01" }, rows.Select(r => r[0] + "|" + r[1]));
         }
 
         [Fact]
@@ -104,17 +121,6 @@ namespace Ufida.T.Tests.ToolSync
         {
             src.UserPwd = "bad";
             Assert.False(LocalPubFun.SimulationLogin(src));
-        }
-
-        /// <summary>Departments of each account's data source (the current user's).</summary>
-        private class Departments : IDepartmentService
-        {
-            public readonly Dictionary<string, List<DepartmentDTO>> Of = new Dictionary<string, List<DepartmentDTO>> { { "SrcDs", new List<DepartmentDTO>() }, { "DstDs", new List<DepartmentDTO>() } };
-            private List<DepartmentDTO> Mine { get { return Of[TPContext.Current.User.DataSource]; } }
-            public IList FindList(string selectFields, string where) { return Mine.Where(d => where.Contains("Code") ? where.Contains("'" + d.Code + "'") : true).ToList(); }
-            public IList FindList(string where) { return FindList("*", where); }
-            public DepartmentDTO FindById(object id) { return Mine.FirstOrDefault(d => Equals(d.ID, id)); }
-            public void Create(DepartmentDTO dto) { Mine.Add(dto); }
         }
     }
 }

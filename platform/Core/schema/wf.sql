@@ -10,5 +10,5 @@ CREATE TABLE IF NOT EXISTS eap_WFOptionSetting (BizCode TEXT, NodeId TEXT, Name 
 CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, ModuleName TEXT, DtoName TEXT, IsNeedWorkFlow INTEGER, IsEnableWFEmail INTEGER, IsCreditControl INTEGER, IsHighestPriceControl INTEGER, IsLowestPriceControl INTEGER, IsOutSourcePriceControl INTEGER, IsNeedAudit INTEGER);
 CREATE TABLE IF NOT EXISTS eap_dto (Name TEXT, TableName TEXT);
 CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER);
-CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT, idparent INTEGER, isEndNode INTEGER, disabled INTEGER, idMarketingOrgan INTEGER, iddirector INTEGER);
 CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER);

@@ -242,11 +242,10 @@ namespace Ufida.T.Tool.Sync.Common
             SetCallContextCuid(SyncTaskID);
         }
 
-        /// <summary>令牌作会话号；逻辑调用上下文中的值随后开的同步线程带过去</summary>
+        /// <summary>令牌作会话号；逻辑调用上下文中的值随后开的同步线程带过去(SetData会清掉它)</summary>
         public static void SetCallContextCuid(string token)
         {
             CallContext.LogicalSetData(SessionManager.SessionSlot, token);
-            CallContext.SetData(SessionManager.SessionSlot, token);
         }
 
         public static string GetCallContextCuid()
@@ -259,7 +258,6 @@ namespace Ufida.T.Tool.Sync.Common
             try
             {
                 if (SyncTaskID == null) SyncTaskID = Guid.NewGuid().ToString();
-                SetCallContextCuid();
                 ILogin login = ServiceFactory.getService<ILogin>();
                 try
                 {
@@ -270,6 +268,7 @@ namespace Ufida.T.Tool.Sync.Common
                     // 同一用户已以别的令牌登录该账套：以本令牌顶掉
                     login.ReLogin(CommonHelper.GetMidString(acc, '[', ']'), userName, SyncTaskID);
                 }
+                SetCallContextCuid(); // 登录把令牌只放在本线程(SetData)：再放入逻辑调用上下文
                 return true;
             }
             catch (Exception ex)
