@@ -369,8 +369,11 @@ namespace Ufida.T.Tool.Sync
             base.StartSync();
         }
 
+        private bool closing;
         protected override void OnClosing(CancelEventArgs e)
         {
+            if (closing) return; // Mono's Application.Exit closes this form again from within: once is enough
+            closing = true;
             // Cancel in the prompt below only skips the forced stop. Closing still goes on and
             // Application.Exit ends the process, also when an unattended run closes itself.
             if (myDownLoadTasks != null)//下载任务

@@ -174,9 +174,14 @@ namespace Ufida.T.EAP.Dal
 
         public DataSet findDataSet(string sql, params IDataParameter[] parameters)
         {
-            DataSet ds = new DataSet();
-            ds.Tables.Add(findDataTable(sql, parameters));
-            return ds;
+            // 一条语句一张表
+            return Run(sql, parameters, cmd =>
+            {
+                DataSet ds = new DataSet();
+                using (DbDataReader reader = cmd.ExecuteReader())
+                    do ds.Tables.Add().Load(reader); while (!reader.IsClosed);
+                return ds;
+            });
         }
 
         /// <summary>One page of the rows; pageIndex counts from 0.</summary>

@@ -27,7 +27,7 @@ namespace Ufida.T.Tool.Sync.Common
         public static IList<PeriodDTO> GetPeriodList(AccInfo acc, int year) { return (IList<PeriodDTO>)Run(acc, UI, "GetPeriodListByYear", year); }
         public static bool CheckDocCanRead(AccInfo acc) { return (bool)Run(acc, UI, "CheckUserCanReadDoc", acc.UserName); }
         public static bool CheckDocCanAdd(AccInfo acc) { return (bool)Run(acc, UI, "CheckUserCanAddDoc", acc.UserName); }
-        public static DataSet GetAccountInfo(AccInfo acc, int year) { return (DataSet)Run(acc, UI, "GetAccountSystemInfo", year.ToString()); }
+        public static DataSet GetAccountInfo(AccInfo acc, int year) { return (DataSet)Run(acc, UI, "GetDocConfigInfoByNext", year); }
         public static DataTable GetDocType(AccInfo acc, string accID) { return (DataTable)Run(acc, UI, "GetDocType", accID); }
         public static object GetSyncThreadState(AccInfo acc) { return Run(acc, CommonHelper.HelperClass, "GetThreadState"); }
         public static void ExitSyncThread(AccInfo acc) { Run(acc, CommonHelper.HelperClass, "AbortTask"); }
