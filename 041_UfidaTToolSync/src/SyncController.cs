@@ -1,5 +1,7 @@
 // Written for the tool (not in the repo): the wizard driver its pages call (FormBase.controller).
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using Ufida.T.Tool.Sync.Common;
 using Ufida.T.Tool.Sync.DTO;
@@ -14,6 +16,10 @@ namespace Ufida.T.Tool.Sync
 
         public SyncController(SyncConfigInfo syncConfigInfo, SyncConfig etySyncConfig)
         {
+            // Mono's DateTimePicker takes a Text only in its own pattern (the long date): the tool's dates are yyyy-MM-dd
+            CultureInfo culture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+            culture.DateTimeFormat.LongDatePattern = "yyyy-MM-dd";
+            Thread.CurrentThread.CurrentCulture = culture;
             forms.Add(new DocOption(syncConfigInfo, etySyncConfig));
             forms.Add(new ArchiveOption(syncConfigInfo, etySyncConfig));
             forms.Add(new SyncProgress(syncConfigInfo, etySyncConfig));

@@ -152,6 +152,20 @@ namespace Ufida.T.Stubs
             return Regex.Replace(s, @"(?<=[^;\s(])(\s+)(?=(insert\s+into|update\s+\S+\s+set|delete\s+from)\s)", ";$1", RegexOptions.IgnoreCase);
         }
 
+        /// <summary>Selects one after another (a batch that fills a DataSet): a select that starts a line outside parentheses, after a select, starts a statement.</summary>
+        private static string SeparateSelects(string s)
+        {
+            MatchCollection lines = Regex.Matches(s, @"\n[ \t]*(?=select\b)", RegexOptions.IgnoreCase);
+            for (int i = lines.Count - 1; i >= 0; i--)
+            {
+                string before = Regex.Replace(s.Substring(0, lines[i].Index), @"'[^']*'|--[^\n]*", "");
+                string last = before.Substring(before.LastIndexOf(';') + 1).Trim();
+                if (before.Split('(').Length == before.Split(')').Length && Regex.IsMatch(last, @"^select\b(?!.*\b(union|all|except|intersect)$)", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+                    s = s.Insert(lines[i].Index + lines[i].Length, ";");
+            }
+            return s;
+        }
+
         private static string Guard(string statements, string condition)
         {
             List<string> result = new List<string>();
@@ -191,6 +205,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\b\w+\.\.(?=\w)", ""); // database..table: a data source is its own file
             s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bEAP_FN_ToDateTime\s*\(", "(", RegexOptions.IgnoreCase);
@@ -203,7 +218,10 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);
             // statements on their own lines (no IF/BEGIN block): each insert/update/delete line starts a statement
             if (!Regex.IsMatch(s, @"\b(if|begin)\b", RegexOptions.IgnoreCase))
+            {
                 s = Regex.Replace(s, @"(\r?\n)\s*(?=(insert|update|delete)\b)", ";$1", RegexOptions.IgnoreCase);
+                s = SeparateSelects(s);
+            }
             s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(\w+)", "delete from $1", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\binsert\s+(?!into\b)(\w+)", "insert into $1", RegexOptions.IgnoreCase);
             // update A set A.c=U.c from T A inner join T2 U on cond: SQLite's update ... from
