@@ -40,9 +40,9 @@ namespace Ufida.T.Tool.Sync
         {
             FormBase old = forms[current];
             current = index;
+            forms[current].Show(); // shown first: on Mono a grid makes a data source's columns only once it is shown
             forms[current].FormRefresh();
             forms[current].DisableButtons();
-            forms[current].Show();
             if (old != forms[current]) old.Hide();
         }
 

@@ -25,14 +25,22 @@ namespace Ufida.T.Tests.ToolSync
 
         public SyncServiceTests()
         {
+            AccInfo[] accs = Open();
+            src = accs[0];
+            dst = accs[1];
+        }
+
+        /// <summary>A new data folder: the user demo/pw, accounts [1]src (SrcDs) and [2]dst (DstDs); the REST server; the tool's side on.</summary>
+        internal static AccInfo[] Open()
+        {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "sync-" + Guid.NewGuid().ToString("N")));
             DBSession sys = DBSessionFactory.getDBSession("CALVERIXSystem");
             sys.executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw')");
             sys.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'src','SrcDs'),(2,'dst','DstDs')");
             if (port == 0) RestCallerTests.Serve(port = RestCallerTests.FreePort());
             LocalPubFun.OnTool = true;
-            src = Acc("[1]src");
-            dst = Acc("[2]dst");
+            SimulateLoginHelper.SyncTaskID = null; // a new token: nothing logged in
+            return new[] { Acc("[1]src"), Acc("[2]dst") };
         }
 
         public void Dispose()
@@ -41,31 +49,31 @@ namespace Ufida.T.Tests.ToolSync
             new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask();
         }
 
-        private static void Sql(string ds, string sql)
+        internal static void Sql(string ds, string sql)
         {
             DBSessionFactory.getDBSession(ds).executeNonQuery(sql);
         }
 
         /// <summary>The source server extracts the selected archives (J149) and names the blocks to download.</summary>
-        private List<SendObjectFileInfomation> Extract(SyncConfigInfo cfg)
+        internal static List<SendObjectFileInfomation> Extract(SyncConfigInfo cfg)
         {
-            Assert.True(LocalPubFun.SimulationLogin(src));
-            Assert.True((bool)Call(src, "StartAdvanceGetSourceDataThread", CommonHelper.SerializeObjectToByte(cfg)));
-            return (List<SendObjectFileInfomation>)CommonHelper.UnSerializeByteArrytoObject(Wait(src, TaskParameterType.DwonLoadTask).Parameters);
+            Assert.True(LocalPubFun.SimulationLogin(cfg.SourceAcc));
+            Assert.True((bool)Call(cfg.SourceAcc, "StartAdvanceGetSourceDataThread", CommonHelper.SerializeObjectToByte(cfg)));
+            return (List<SendObjectFileInfomation>)CommonHelper.UnSerializeByteArrytoObject(Wait(cfg.SourceAcc, TaskParameterType.DwonLoadTask).Parameters);
         }
 
-        private AccInfo Acc(string acc)
+        private static AccInfo Acc(string acc)
         {
             return new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = acc, UserName = "demo", UserPwd = "pw", LoginTime = "2026-05-01", SyncTaskID = "t1" };
         }
 
-        private static object Call(AccInfo acc, string method, params object[] args)
+        internal static object Call(AccInfo acc, string method, params object[] args)
         {
             return CommonHelper.ClientExcuteMethodOfGLSyncService(acc.ServerIP, Helper, method, args);
         }
 
         /// <summary>Long-polls the account's server until a task of that type comes.</summary>
-        private static TaskParameter Wait(AccInfo acc, TaskParameterType type, string text = "")
+        internal static TaskParameter Wait(AccInfo acc, TaskParameterType type, string text = "")
         {
             for (int i = 0; i < 60; i++)
             {

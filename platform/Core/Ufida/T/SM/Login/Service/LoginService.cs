@@ -42,7 +42,7 @@ namespace Ufida.T.SM.Login.Service
                 session.close();
             }
             if (dt.Rows.Count == 0) throw new LoginException(LoginErrorType.UserNotExist, "用户不存在");
-            if (Convert.ToString(dt.Rows[0]["password"]) != (password ?? "")) throw new LoginException(LoginErrorType.PasswordError, "密码错误");
+            if (!IsPassword(Convert.ToString(dt.Rows[0]["password"]), password)) throw new LoginException(LoginErrorType.PasswordError, "密码错误");
             AccountStruct account = ServiceFactory.getService<IAccount>().GetAccountByAccNum(accNum);
             UserInfo info = new UserInfo(userName, password, account == null ? DBSessionFactory.SystemDataSource : account.DsName, loginDate, accNum, loginDate.Year, loginDate.Month)
             {
@@ -59,7 +59,12 @@ namespace Ufida.T.SM.Login.Service
             return info;
         }
 
-        /// <summary>密码为表中所存的，或其MD5(同步工具所送)</summary>
+        /// <summary>密码为表中所存的，或其MD5(同步工具的离线导入所送)</summary>
+        private static bool IsPassword(string stored, string password)
+        {
+            return stored == (password ?? "") || string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(stored)).Select(b => b.ToString("x2"))) == password;
+        }
+
         public DataTable GetAccountsByUser(string userName, string password, string versionNo, bool isAdmin, string clientType, string token)
         {
             DBSession session = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource);
@@ -67,7 +72,7 @@ namespace Ufida.T.SM.Login.Service
             {
                 DataTable user = session.findDataTable("select password from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
                 string pwd = user.Rows.Count == 0 ? null : Convert.ToString(user.Rows[0]["password"]);
-                bool ok = pwd != null && (pwd == (password ?? "") || string.Concat(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(pwd)).Select(b => b.ToString("x2"))) == password);
+                bool ok = pwd != null && IsPassword(pwd, password);
                 return session.findDataTable("select cAcc_Num AccountID, cAcc_Name AccountName, DsName from EAP_Account where @ok=1", new SqlParameter("@ok", ok ? 1 : 0));
             }
             finally

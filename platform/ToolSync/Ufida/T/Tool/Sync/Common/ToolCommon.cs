@@ -184,13 +184,14 @@ namespace Ufida.T.Tool.Sync.Common
         }
     }
 
-    /// <summary>把本机的块文件上传到目的服务器(UploadBlockFile)</summary>
+    /// <summary>把本机的块文件上传到目的服务器(UploadBlockFile)；目的服务器的同步线程停下(它才接StartSyncAccData；同一服务器上是源的预处理线程)才算传完</summary>
     public class UpLoadTasks : BlockTasks
     {
         protected override void Transfer(SendObjectFileInfomation info)
         {
             CommonHelper.ClientExcuteMethodOfGLSyncService(CurrentAcc.ServerIP, CommonHelper.HelperClass, "UploadBlockFile",
                 new object[] { File.ReadAllBytes(LocalFile(info.objectName)), info.objectName, CommonHelper.GetMidString(CurrentAcc.Acc, '[', ']'), CurrentAcc.UserName, CurrentAcc.UserPwd });
+            while (!Equals(LoginControl.GetSyncThreadState(CurrentAcc), ThreadState.Stopped)) Thread.Sleep(200);
         }
     }
 }
