@@ -40,9 +40,10 @@ namespace Ufida.T.Tests.SyncTool
         {
             if (Environment.GetEnvironmentVariable("DISPLAY") == null)
             {
-                Process x = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 1280x1024x24") { UseShellExecute = false, RedirectStandardOutput = true });
+                // it prints its display's number and ends when this process has ended
+                string watch = "Xvfb -displayfd 1 -screen 0 1280x1024x24 & while kill -0 " + Process.GetCurrentProcess().Id + " 2>/dev/null; do sleep 1; done; kill $!";
+                Process x = Process.Start(new ProcessStartInfo("sh", "-c \"" + watch + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
                 Environment.SetEnvironmentVariable("DISPLAY", ":" + x.StandardOutput.ReadLine());
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => x.Kill();
             }
             HashSet<Form> seen = new HashSet<Form>();
             answer = new System.Threading.Timer(_ =>
