@@ -20,6 +20,7 @@ using Ufida.T.PR.BE;
 
 namespace Ufida.T.PR.BP
 {
+    using DTO = Ufida.T.EAP.Domains.DTO;
     /// <summary>
     /// Uniqueness checks for the stores a promotion applies to. The list is expected to include the
     /// row being checked, so a count above 1 means a duplicate. Rows marked Deleted are ignored.

@@ -4,7 +4,7 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.AA.DTO
 {
     /// <summary>人员（AA_Person）</summary>
-    [Serializable]
+    [Serializable, Table("AA_Person")]
     public class PersonDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.DepartmentDTO Department { get; set; }
@@ -15,6 +15,8 @@ namespace Ufida.T.AA.DTO
         public object Iddepartment { get; set; }
         public string MobilePhoneNo { get; set; }
         public string EmailAddr { get; set; }
+        public EnumItem EnableSalaryPassword { get; set; }
+        public string SalaryPassword { get; set; }
     }
 }
 
@@ -23,8 +25,11 @@ namespace Ufida.T.AA.Interface
     public interface IPersonService
     {
         Ufida.T.AA.DTO.PersonDTO FindById(object id);
+        Ufida.T.AA.DTO.PersonDTO FindByIdNoAuth(object id);
+        System.Collections.IList FindList(string whereOql);
         Ufida.T.EAP.Data.UFTable FindTable(string where);
         System.Collections.IList FindList(string selectedFields, string whereOql);
         void Create(Ufida.T.AA.DTO.PersonDTO dto);
+        void UpdateForCallback(Ufida.T.AA.DTO.PersonDTO dto);
     }
 }

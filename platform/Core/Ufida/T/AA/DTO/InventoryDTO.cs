@@ -6,9 +6,10 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_Inventory")]
     public class InventoryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public bool UseFreeItem { get; set; }
         public Ufida.T.EAP.Domains.DTO BarCodeSolution { get; set; }
         public bool Disabled { get; set; }
         public object IdBarCodeSolution { get; set; }
@@ -28,6 +29,8 @@ namespace Ufida.T.AA.DTO
         public Ufida.T.AA.DTO.UnitGroupDTO UnitGroup { get; set; }
         public object IdunitGroup { get; set; }
         public bool IsSingleUnit { get; set; }
+        public bool IsUseSettlePieceWage { get; set; }
+        public EnumItem DriverPieceUnit { get; set; }
         public bool IsBatch { get; set; }
         public bool IsQualityPeriod { get; set; }
         public object Idunit { get; set; }

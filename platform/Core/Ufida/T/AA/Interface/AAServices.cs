@@ -35,10 +35,20 @@ namespace Ufida.T.AA.Interface.PriceStrategy
 
     public interface IPriceStrategyService
     {
+        decimal? GetInventoryRetailPrice(object idInventory, object idUnit);
         VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId);
         VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId, string unitId);
         VendorInventoryPriceDTO FindVendorInventoryById(string id);
         CustomerInventoryPriceDTO GetCustomerInventoryCode(object customerId, object inventoryId);
         CustomerInventoryPriceDTO GetCustomerInventoryCode(object customerId, object inventoryId, object unitId);
+    }
+}
+
+namespace Ufida.T.AA.Interface
+{
+    /// <summary>车辆档案</summary>
+    public interface ITruckService
+    {
+        TruckDTO FindById(object id);
     }
 }

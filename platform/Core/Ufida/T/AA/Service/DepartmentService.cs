@@ -23,6 +23,11 @@ namespace Ufida.T.AA.Service
             return (DepartmentDTO)new DTOPersister().SearchByID(new DepartmentDTO(), id);
         }
 
+        public DepartmentDTO FindByIdNoAuth(object id)
+        {
+            return FindById(id);
+        }
+
         public void Create(DepartmentDTO dto)
         {
             dto.ID = null;

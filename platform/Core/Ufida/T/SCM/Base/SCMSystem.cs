@@ -17,6 +17,10 @@ namespace Ufida.T.SCM.Base
         /// <summary>当前营销机构：这里没有设机构（null）。</summary>
         public static Ufida.T.AA.DTO.MarketingOrganDTO GetCurrentMarketingOrgan() { return null; }
 
+        public static string GetUserName() { return Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserName; }
+
+        public static object GetUserID() { return Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserID; }
+
         /// <summary>制单人：当前用户。</summary>
         public static Ufida.T.EAP.Domains.DTO GetDocumentMaker()
         {
@@ -39,6 +43,9 @@ namespace Ufida.T.SCM.Base
     public static class SCMAuth
     {
         public static bool HaveFucAuth(string code, string operation) { return false; }
+
+        /// <summary>The inventory rows the user may see (no data right is set up here: all).</summary>
+        public static string GetInventoryAuth() { return "1=1"; }
     }
 
     public static class SCMLog

@@ -6,9 +6,10 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_Store")]
     public class StoreDTO : Ufida.T.EAP.Domains.DTO
     {
+        public Ufida.T.AA.DTO.DistrictDTO District { get; set; }
         public object IdmarketingOrgan { get; set; }
         public EnumItem StoreType { get; set; }
         public PartnerDTO Customer { get; set; }

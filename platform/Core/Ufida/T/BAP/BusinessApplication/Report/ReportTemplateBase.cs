@@ -8,7 +8,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
     /// columns, asks it for its SQL over the SQL parts the query's report definition gives (ReportQueryContext.SqlResult)
     /// and runs that SQL on the account.
     /// </summary>
-    public abstract class ReportTemplateBase<C> where C : ReportSqlContext, new()
+    public abstract class ReportTemplateBase<C> : IReportQuery where C : ReportSqlContext, new()
     {
         protected C sqlContext;
 
@@ -44,6 +44,16 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         }
 
         protected virtual void InitColumn() { }
+
+        /// <summary>The report header's search conditions (the header is the report page's: nothing is built here).</summary>
+        protected virtual void BuildReportHeader_Search() { }
+
+        /// <summary>A report's change to a carried header condition.</summary>
+        protected virtual void HandleSpecialSearch(Ufida.T.BAP.Base.Report.CarriedItemInfo item) { }
+
+        protected virtual string GetReportSqlByFilterValue(FilterContext filterContext, ReportSqlResult sqlResult) { return GetReportSql(sqlResult); }
+
+        protected virtual System.Collections.Generic.Dictionary<string, string> GetFilterSqlDic(FilterContext filterContext, ReportSqlResult sqlResult) { return new System.Collections.Generic.Dictionary<string, string>(); }
 
         protected virtual bool ReportSolutionChange { get; set; }
     }
