@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.Tests.Rest;
 using Ufida.T.Tool.Sync.Common;
@@ -40,6 +42,7 @@ namespace Ufida.T.Tests.ToolSync
             if (port == 0) RestCallerTests.Serve(port = RestCallerTests.FreePort());
             LocalPubFun.OnTool = true;
             SimulateLoginHelper.SyncTaskID = null; // a new token: nothing logged in
+            ServiceFactory.Register(typeof(IDepartmentService), null); // the program's department service, not a stand-in another test left
             return new[] { Acc("[1]src"), Acc("[2]dst") };
         }
 
