@@ -27,7 +27,7 @@ namespace Ufida.T.Tool.Sync.Common
         public static IList<PeriodDTO> GetPeriodList(AccInfo acc, int year) { return (IList<PeriodDTO>)Run(acc, UI, "GetPeriodListByYear", year); }
         public static bool CheckDocCanRead(AccInfo acc) { return (bool)Run(acc, UI, "CheckUserCanReadDoc", acc.UserName); }
         public static bool CheckDocCanAdd(AccInfo acc) { return (bool)Run(acc, UI, "CheckUserCanAddDoc", acc.UserName); }
-        public static DataSet GetAccountInfo(AccInfo acc, int year) { return (DataSet)Run(acc, UI, "GetAccountSystemInfo", year.ToString()); }
+        public static DataSet GetAccountInfo(AccInfo acc, int year) { return (DataSet)Run(acc, UI, "GetDocConfigInfoByNext", year); }
         public static DataTable GetDocType(AccInfo acc, string accID) { return (DataTable)Run(acc, UI, "GetDocType", accID); }
         public static object GetSyncThreadState(AccInfo acc) { return Run(acc, CommonHelper.HelperClass, "GetThreadState"); }
         public static void ExitSyncThread(AccInfo acc) { Run(acc, CommonHelper.HelperClass, "AbortTask"); }
@@ -184,13 +184,14 @@ namespace Ufida.T.Tool.Sync.Common
         }
     }
 
-    /// <summary>把本机的块文件上传到目的服务器(UploadBlockFile)</summary>
+    /// <summary>把本机的块文件上传到目的服务器(UploadBlockFile)；目的服务器的同步线程停下(它才接StartSyncAccData；同一服务器上是源的预处理线程)才算传完</summary>
     public class UpLoadTasks : BlockTasks
     {
         protected override void Transfer(SendObjectFileInfomation info)
         {
             CommonHelper.ClientExcuteMethodOfGLSyncService(CurrentAcc.ServerIP, CommonHelper.HelperClass, "UploadBlockFile",
                 new object[] { File.ReadAllBytes(LocalFile(info.objectName)), info.objectName, CommonHelper.GetMidString(CurrentAcc.Acc, '[', ']'), CurrentAcc.UserName, CurrentAcc.UserPwd });
+            while (!Equals(LoginControl.GetSyncThreadState(CurrentAcc), ThreadState.Stopped)) Thread.Sleep(200);
         }
     }
 }
