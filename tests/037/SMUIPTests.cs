@@ -58,6 +58,16 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J111_account_options_are_saved_through_the_option_service()
+        {
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            var views = new System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "IsMultiCurrency", Value = "1" } };
+            Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));

@@ -13,7 +13,8 @@ namespace Ufida.T.EAP.Aop
         public static object Invoke(object service, string name, object[] args)
         {
             MethodInfo method = service == null ? null : service.GetType().GetMethods()
-                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
+                    && m.GetParameters().Select((q, i) => args[i] == null || q.ParameterType.IsInstanceOfType(args[i])).All(ok => ok));
             return method == null ? null : method.Invoke(service, args);
         }
     }
