@@ -68,6 +68,20 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J112_a_posted_company_class_is_saved_through_the_multi_company_service()
+        {
+            Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO saved = null;
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), Ufida.T.Tests.UIP.Fake.Of<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>((m, a) => { saved = (Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO)((object[])a[0])[0]; return "7"; }));
+            try
+            {
+                dynamic result = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassController().Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "华东", ShowIndex = 1 });
+                Assert.Equal("01", saved.Code);
+                Assert.Contains("\"Data\":\"7\"", Newtonsoft.Json.JsonConvert.SerializeObject(result));
+            }
+            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), null); }
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));
