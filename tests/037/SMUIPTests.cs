@@ -82,6 +82,21 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J109_the_periods_of_a_year_are_saved_and_the_page_told_so()
+        {
+            var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext();
+            ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\",\"2,2026-02-01,2026-02-28,true\"]";
+            ctx.RequestData["Year"] = "2026";
+            // the period service of the platform (a stand-in: no test's fake calendar)
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService)));
+            new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx);
+            Assert.Equal(true, ctx.ResponseData.Infomation["IsSave"]);
+            ctx.RequestData["StartPeriod"] = "3"; // a start after the account's enable period (1) is refused
+            Assert.Contains("不小于1", Assert.ThrowsAny<Exception>(() => new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx)).Message);
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), null);
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));

@@ -16,8 +16,8 @@ internal static class IAccountOptionServiceExtension
     public static dynamic ClearAccountInfoCache(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "ClearAccountInfoCache", args); }
     public static dynamic SynCache(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "SynCache", args); }
     public static dynamic FindRowForAdmin(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "FindRowForAdmin", args); }
-    public static dynamic GetMinEnablePeriod(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "GetMinEnablePeriod", args); }
-    public static dynamic GetMaxEnablePeriod(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "GetMaxEnablePeriod", args); }
+    public static int GetMinEnablePeriod(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service) { object[] a = {  }; object r = ServiceCall.Invoke(service, "GetMinEnablePeriod", a); return r == null ? default(int) : (int)r; }
+    public static int GetMaxEnablePeriod(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service) { object[] a = {  }; object r = ServiceCall.Invoke(service, "GetMaxEnablePeriod", a); return r == null ? default(int) : (int)r; }
     public static dynamic UpdateForCreateAccount(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "UpdateForCreateAccount", args); }
     public static dynamic UpdateOption(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "UpdateOption", args); }
     public static dynamic GetWarningInfoList(this Ufida.T.SM.AccountOption.Interface.IAccountOptionService service, params object[] args) { return ServiceCall.Invoke(service, "GetWarningInfoList", args); }

@@ -25,8 +25,9 @@ namespace Ufida.T.SM.AccountOption
         public dynamic GetAccInfoJsExpressions(params object[] args) { return null; }
         public dynamic GetEnterpriseDbUniqueId(params object[] args) { return null; }
         public dynamic GetEnterpriseUniqueId(params object[] args) { return null; }
-        public dynamic GetMaxEnablePeriod(params object[] args) { return null; }
-        public dynamic GetMinEnablePeriod(params object[] args) { return null; }
+        public int GetMaxEnablePeriod() { return GetMinEnablePeriod(); }
+        /// <summary>The first and last period the account's functions are enabled in: the account's enable period (option EnablePeriod, else 1).</summary>
+        public int GetMinEnablePeriod() { object v = GetAccValue(DBSessionFactory.getDBSession().DsName, "EnablePeriod"); return v == null || v is DBNull ? 1 : Convert.ToInt32(v); }
         public dynamic GetSetName(params object[] args) { return null; }
         public dynamic GetWarningInfoList(params object[] args) { return null; }
         public dynamic IsShowSenderUseMobileReceive(params object[] args) { return null; }
