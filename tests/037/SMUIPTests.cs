@@ -97,6 +97,14 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J100_unbinding_buy_info_from_a_card_is_refused_without_a_purchase()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Saas");
+            try { Assert.Contains("not bought", Newtonsoft.Json.JsonConvert.SerializeObject(new CreateAccountController().UnBindBuyInfo("C001", "K001", "u1", "100", "pw"))); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));

@@ -6,7 +6,7 @@ namespace Ufida.T.EAP.Utils
 {
     public class TDataType
     {
-        public static dynamic IsEmail(params object[] args) { return null; }
-        public static dynamic IsNumericData(params object[] args) { return null; }
+        public static bool IsEmail(string value) { return value != null && System.Text.RegularExpressions.Regex.IsMatch(value, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"); }
+        public static bool IsNumericData(string value) { return !string.IsNullOrEmpty(value) && System.Text.RegularExpressions.Regex.IsMatch(value, @"^\d+$"); }
     }
 }

@@ -82,7 +82,7 @@ namespace Lanmeria.TP.EAP.Cloud.DTO
 
     public class CloudUserTokenDTO
     {
-        public dynamic AccessToken { get; set; }
+        public string AccessToken { get; set; }
         public dynamic CloudUserId { get; set; }
     }
 
@@ -152,13 +152,15 @@ namespace Lanmeria.TP.EAP.Cloud.DTO
 
     public static class RequestInterceptor
     {
-        public static dynamic CheckCommonData(params object[] args) { return null; }
+        /// <summary>Whether a request value holds only name characters (letters, digits, _ - @ .).</summary>
+        public static bool CheckCommonData(string value) { return !string.IsNullOrEmpty(value) && System.Text.RegularExpressions.Regex.IsMatch(value, @"^[\w\-@.]+$"); }
     }
 
     public static class ResponseUtils
     {
-        public static dynamic Success(params object[] args) { return null; }
-        public static dynamic Error<T0>(params object[] args) { return null; }
+        /// <summary>The answer of a page call: success with its data, or the error message.</summary>
+        public static object Success<T>(T data) { return new { success = true, data = data }; }
+        public static object Error<T>(string message) { return new { success = false, message = message }; }
     }
 
     public class SmartGrid : Ufida.T.EAP.WebControls.Grid.TongGrid

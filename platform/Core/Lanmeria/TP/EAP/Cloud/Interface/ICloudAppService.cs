@@ -22,7 +22,7 @@ namespace Lanmeria.TP.EAP.Cloud.Interface
         dynamic GetCloudUserInfoByPassword(params object[] args);
         dynamic GetOrgCDKeyInfoList(params object[] args);
         dynamic GetContainsTKOrgCDKeyInfoList(params object[] args);
-        dynamic GetTokenByPassword(params object[] args);
+        Lanmeria.TP.EAP.Cloud.DTO.CloudUserTokenDTO GetTokenByPassword(string userName, string password, bool refresh);
         dynamic GetOrgExternal(params object[] args);
         dynamic GetCloudAdminUserToken(params object[] args);
         dynamic SetOrgExternal(params object[] args);

@@ -22,8 +22,8 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
         dynamic GetSaasAuthenticationInfo(params object[] args);
         dynamic GetOrderOrgIdByCardNo(params object[] args);
         dynamic GetSaasAuthenticationInfoByCDKey(params object[] args);
-        dynamic UnBindBuyInfoByCardNo(params object[] args);
-        dynamic BindBuyInfoByCardNo(params object[] args);
+        void UnBindBuyInfoByCardNo(Dictionary<string, object> info);
+        void BindBuyInfoByCardNo(Dictionary<string, object> info);
         dynamic ChangeOrgActivator(params object[] args);
         dynamic GetVersionType(string cardNo, string cdKey, out string message);
         bool IsDemoCard(params object[] args);
