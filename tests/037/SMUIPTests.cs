@@ -58,6 +58,53 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J111_account_options_are_saved_through_the_option_service()
+        {
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            var views = new System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "IsMultiCurrency", Value = "1" } };
+            Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
+        }
+
+        [Fact]
+        public void J112_a_posted_company_class_is_saved_through_the_multi_company_service()
+        {
+            Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO saved = null;
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), Ufida.T.Tests.UIP.Fake.Of<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>((m, a) => { saved = (Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO)((object[])a[0])[0]; return "7"; }));
+            try
+            {
+                dynamic result = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassController().Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "华东", ShowIndex = 1 });
+                Assert.Equal("01", saved.Code);
+                Assert.Contains("\"Data\":\"7\"", Newtonsoft.Json.JsonConvert.SerializeObject(result));
+            }
+            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), null); }
+        }
+
+        [Fact]
+        public void J109_the_periods_of_a_year_are_saved_and_the_page_told_so()
+        {
+            var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext();
+            ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\",\"2,2026-02-01,2026-02-28,true\"]";
+            ctx.RequestData["Year"] = "2026";
+            // the period service of the platform (a stand-in: no test's fake calendar)
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService)));
+            new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx);
+            Assert.Equal(true, ctx.ResponseData.Infomation["IsSave"]);
+            ctx.RequestData["StartPeriod"] = "3"; // a start after the account's enable period (1) is refused
+            Assert.Contains("不小于1", Assert.ThrowsAny<Exception>(() => new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx)).Message);
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), null);
+        }
+
+        [Fact]
+        public void J100_unbinding_buy_info_from_a_card_is_refused_without_a_purchase()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Saas");
+            try { Assert.Contains("not bought", Newtonsoft.Json.JsonConvert.SerializeObject(new CreateAccountController().UnBindBuyInfo("C001", "K001", "u1", "100", "pw"))); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
+        }
+
+        [Fact]
         public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
         {
             Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));

@@ -18,9 +18,13 @@ using Xunit;
 namespace Ufida.T.Tests.WL
 {
     /// <summary>J204-J206, J208, J210: the WL services over REST (015's handler, the registry finds them); J211 through the report dispatch.</summary>
-    public class LogisticsWageServiceTests
+    public class LogisticsWageServiceTests : IDisposable
     {
         private readonly DBSession db;
+
+        private static readonly Type[] Answered = { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService), typeof(IHoldRowAuthService) };
+
+        public void Dispose() { foreach (Type t in Answered) ServiceFactory.Register(t, null); }
 
         public LogisticsWageServiceTests()
         {
@@ -29,7 +33,7 @@ namespace Ufida.T.Tests.WL
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", DataSource = "acc059", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026, PersonId = 5 });
             db = DBSessionFactory.getDBSession();
             // platform services no class of the program implements: the stand-in, not another test's fake or test class
-            foreach (Type t in new[] { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService), typeof(IHoldRowAuthService) })
+            foreach (Type t in Answered)
                 ServiceFactory.Register(t, ServiceStandIn.Create(t));
         }
 
