@@ -73,7 +73,7 @@ namespace Ufida.T.EAP.Aop
         dynamic GetBoardAuthByUserId(params object[] args);
         dynamic GetAllBoardReports(params object[] args);
         dynamic SaveBoardReports(params object[] args);
-        dynamic SaveBoardAuth(params object[] args);
+        void SaveBoardAuth(IList<Ufida.T.SM.DTO.BoardAuth> boardauths);
         dynamic UpdateBoardAuth(params object[] args);
         dynamic GetBoardsByUserId(params object[] args);
         dynamic GetBoardUsers(params object[] args);
@@ -85,13 +85,13 @@ namespace Ufida.T.EAP.Aop
         dynamic GetBoardAuth(params object[] args);
         dynamic DelBoard(params object[] args);
         dynamic GetAllBoardScreen(params object[] args);
-        dynamic SaveScreenLocation(params object[] args);
+        void SaveScreenLocation(IList<Ufida.T.SM.DTO.ScreenLocation> screenLocations);
         dynamic RefreshBoardStatus(params object[] args);
         dynamic DeleteBoardScreen(params object[] args);
         dynamic GetFontSizeByScreenName(params object[] args);
         dynamic GetLineHighByScreenName(params object[] args);
         dynamic GetBoardById(params object[] args);
-        dynamic SaveBoard(params object[] args);
+        void SaveBoard(BoardDTO board);
     }
 
     public interface IPrintSolutionType
@@ -114,10 +114,10 @@ namespace Ufida.T.EAP.Aop
 
     public interface ITopAppService
     {
-        dynamic AddTopAppByID(params object[] args);
+        Dictionary<string, string> AddTopAppByID(string appID);
         dynamic GetAddTopAppResult(params object[] args);
-        dynamic GetTopAppAuthList(params object[] args);
-        dynamic HideTopApp(params object[] args);
+        List<Dictionary<string, object>> GetTopAppAuthList();
+        void HideTopApp(string appID);
         dynamic GetTopApp(params object[] args);
     }
 

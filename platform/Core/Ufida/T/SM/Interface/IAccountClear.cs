@@ -31,9 +31,9 @@ namespace Ufida.T.SM.Interface
         dynamic BatchSyncPrinter(params object[] args);
         dynamic IsOpenBCRetailByDsName(params object[] args);
         dynamic UpdateTaxNo(params object[] args);
-        dynamic GetOpenUser(params object[] args);
+        string GetOpenUser();
         dynamic GetChangeUsers(params object[] args);
-        dynamic ChangeOpenUser(params object[] args);
+        bool ChangeOpenUser(string userName);
     }
 
     public interface ITraceService

@@ -6,6 +6,6 @@ namespace Ufida.T.SM.Interface
 {
     public partial interface ISystemOptionService
     {
-        dynamic Update(params object[] args);
+        void Update(string name, string value);
     }
 }

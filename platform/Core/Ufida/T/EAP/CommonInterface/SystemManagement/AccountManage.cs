@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
             try
             {
-                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName from EAP_Account" + where + " order by cAcc_Num", paras);
+                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,CloudOrganizationID from EAP_Account" + where + " order by cAcc_Num", paras);
             }
             finally
             {
@@ -34,7 +34,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
                 return null;
             }
             DataRow dr = dt.Rows[0];
-            return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
+            return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]),
+                TaxNum = Convert.ToString(dr["CompanyTax"]), OpenCloudAppState = dr["OpenCloudAppState"] == DBNull.Value ? 0 : Convert.ToInt32(dr["OpenCloudAppState"]), CloudOrganizationID = Convert.ToString(dr["CloudOrganizationID"]) };
         }
 
         public int GetAccountNumByDsName(string dsName)

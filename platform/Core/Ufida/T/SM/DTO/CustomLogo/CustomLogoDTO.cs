@@ -1,4 +1,4 @@
-// Stand-in (037): platform types of Ufida.T.SM.DTO.CustomLogo that 037 calls; only the members it calls (services answer through the registry's stand-in).
+// Platform types of Ufida.T.SM.DTO.CustomLogo that 037 calls; only the members it calls.
 using System;
 using System.Collections.Generic;
 
@@ -6,58 +6,58 @@ namespace Ufida.T.SM.DTO.CustomLogo
 {
     public class CustomLogoDTO
     {
-        public dynamic id { get; set; }
-        public dynamic browserTitle { get; set; }
-        public dynamic logo { get; set; }
-        public dynamic imgUrl { get; set; }
-        public dynamic logoLink { get; set; }
-        public dynamic isCustom { get; set; }
-        public dynamic cAcc_Num { get; set; }
-        public dynamic cAcc_Name { get; set; }
+        public int id { get; set; }
+        public string browserTitle { get; set; }
+        public string logo { get; set; }
+        public string imgUrl { get; set; }
+        public string logoLink { get; set; }
+        public bool isCustom { get; set; }
+        public string cAcc_Num { get; set; }
+        public string cAcc_Name { get; set; }
     }
 
     public class LoginLogoValue
     {
-        public dynamic Data { get; set; }
-        public dynamic Code { get; set; }
-        public dynamic Msg { get; set; }
+        public loginLogoInfor Data { get; set; }
+        public int Code { get; set; }
+        public Ufida.T.SM.ReturnMessage Msg { get; set; }
     }
 
     public class PortalLogoInfor
     {
-        public dynamic cAcc_Num { get; set; }
-        public dynamic cAcc_Name { get; set; }
-        public dynamic browserTitle { get; set; }
-        public dynamic portalLogo { get; set; }
-        public dynamic imgUrl { get; set; }
-        public dynamic portalLogoLink { get; set; }
-        public dynamic isCustomLogo { get; set; }
+        public string cAcc_Num { get; set; }
+        public string cAcc_Name { get; set; }
+        public string browserTitle { get; set; }
+        public string portalLogo { get; set; }
+        public string imgUrl { get; set; }
+        public string portalLogoLink { get; set; }
+        public bool isCustomLogo { get; set; }
     }
 
     public class PortalLogoInforRet
     {
-        public dynamic accounts { get; set; }
-        public dynamic portalLogo { get; set; }
-        public dynamic imgUrl { get; set; }
-        public dynamic browserTitle { get; set; }
-        public dynamic portalLogoLink { get; set; }
-        public dynamic isCustomLogo { get; set; }
+        public List<string> accounts { get; set; }
+        public string portalLogo { get; set; }
+        public string imgUrl { get; set; }
+        public string browserTitle { get; set; }
+        public string portalLogoLink { get; set; }
+        public bool isCustomLogo { get; set; }
     }
 
     public class PortalLogoValue
     {
-        public dynamic Code { get; set; }
-        public dynamic Msg { get; set; }
-        public dynamic Data { get; set; }
+        public int Code { get; set; }
+        public Ufida.T.SM.ReturnMessage Msg { get; set; }
+        public List<PortalLogoInfor> Data { get; set; }
     }
 
     public class loginLogoInfor
     {
-        public dynamic id { get; set; }
-        public dynamic browserTitle { get; set; }
-        public dynamic loginLogo { get; set; }
-        public dynamic imgUrl { get; set; }
-        public dynamic loginLogoLink { get; set; }
-        public dynamic isCustomLogo { get; set; }
+        public int id { get; set; }
+        public string browserTitle { get; set; }
+        public string loginLogo { get; set; }
+        public string imgUrl { get; set; }
+        public string loginLogoLink { get; set; }
+        public bool isCustomLogo { get; set; }
     }
 }

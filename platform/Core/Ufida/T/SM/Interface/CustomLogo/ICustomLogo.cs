@@ -1,18 +1,19 @@
-// Stand-in (037): platform types of Ufida.T.SM.Interface.CustomLogo that 037 calls; only the members it calls (services answer through the registry's stand-in).
+// Platform types of Ufida.T.SM.Interface.CustomLogo that 037 calls; only the members it calls.
 using System;
 using System.Collections.Generic;
+using Ufida.T.SM.DTO.CustomLogo;
 
 namespace Ufida.T.SM.Interface.CustomLogo
 {
     public interface ICustomLogo
     {
-        dynamic GetLoginLogo(params object[] args);
-        dynamic DecImgBase64(params object[] args);
-        dynamic SaveLoginLogo(params object[] args);
-        dynamic GetAdminCaccNums(params object[] args);
-        dynamic GetPortalLogoList(params object[] args);
-        dynamic GetLogoImg(params object[] args);
-        dynamic savePortalLogoList(params object[] args);
-        dynamic GetLoginLogoImg(params object[] args);
+        CustomLogoDTO GetLoginLogo();
+        Dictionary<string, string> DecImgBase64(string imgBase64);
+        void SaveLoginLogo(CustomLogoDTO dto);
+        List<string> GetAdminCaccNums();
+        List<CustomLogoDTO> GetPortalLogoList(List<string> accNums);
+        string GetLogoImg(string accNum);
+        void savePortalLogoList(List<CustomLogoDTO> dtos);
+        string GetLoginLogoImg();
     }
 }

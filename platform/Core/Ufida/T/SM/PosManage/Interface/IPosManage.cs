@@ -6,9 +6,9 @@ namespace Ufida.T.SM.PosManage.Interface
 {
     public interface IPosManage
     {
-        dynamic GetAccounts(params object[] args);
-        dynamic GetStores(params object[] args);
-        dynamic GetPoss(params object[] args);
-        dynamic Logoff(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetAccounts();
+        Ufida.T.EAP.Data.UFTable GetStores(string account);
+        Ufida.T.EAP.Data.UFTable GetPoss(string account, string store, string status);
+        void Logoff(string ids);
     }
 }
