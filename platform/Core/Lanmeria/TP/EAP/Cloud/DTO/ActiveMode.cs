@@ -125,7 +125,7 @@ namespace Lanmeria.TP.EAP.Cloud.DTO
         public dynamic Function { get; set; }
         public dynamic Module { get; set; }
         public dynamic Priority { get; set; }
-        public static dynamic LogPriority { get; set; }
+        public enum LogPriority { High }
         public dynamic Product { get; set; }
     }
 

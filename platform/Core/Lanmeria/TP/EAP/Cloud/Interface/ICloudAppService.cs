@@ -25,9 +25,9 @@ namespace Lanmeria.TP.EAP.Cloud.Interface
         dynamic GetOrgCDKeyInfoList(params object[] args);
         dynamic GetContainsTKOrgCDKeyInfoList(params object[] args);
         dynamic GetTokenByPassword(params object[] args);
-        dynamic GetOrgExternal(params object[] args);
-        dynamic GetCloudAdminUserToken(params object[] args);
-        dynamic SetOrgExternal(params object[] args);
+        string GetOrgExternal(string orgId);
+        Lanmeria.TP.EAP.Cloud.DTO.CloudUserTokenDTO GetCloudAdminUserToken();
+        void SetOrgExternal(string orgId, string accessToken, string accountTrueID);
         dynamic GetRestFunctions(params object[] args);
         dynamic SaveISVAuth(params object[] args);
         dynamic GetISVAuthedInfos(params object[] args);

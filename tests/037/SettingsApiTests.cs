@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.Http;
+using Newtonsoft.Json;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.TPTask.BE;
+using Ufida.T.EAP.TPTask.DTO;
+using Ufida.T.SM.DTO;
+using Ufida.T.SM.DTO.CustomLogo;
+using Ufida.T.SM.Service;
+using Ufida.T.SM.UIP;
+using Ufida.T.SM.UIP.UA;
+using Ufida.T.SM.UIP.WebApi;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J128-J136: 037's settings, logos, boards, TOP apps, chart preview, retail user, POS, finance and task pages, called as the web app calls them.</summary>
+    public class SettingsApiTests
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "smset-" + Guid.NewGuid().ToString("N"));
+
+        public SettingsApiTests()
+        {
+            DBSessionFactory.UseDataFolder(folder);
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,CloudOrganizationID) values(1,'演示账套','acc001','91110000X',1,'org-1')");
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "admin", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true });
+            Directory.CreateDirectory(Path.Combine(folder, "UserImages"));
+            Directory.CreateDirectory(Path.Combine(folder, "UserFiles"));
+        }
+
+        /// <summary>A site on 127.0.0.1 answering each request with answer(request).</summary>
+        private static HttpListener Serve(string prefix, Func<HttpListenerRequest, string> answer)
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext ctx = listener.GetContext();
+                    byte[] body = Encoding.UTF8.GetBytes(answer(ctx.Request));
+                    ctx.Response.OutputStream.Write(body, 0, body.Length);
+                    ctx.Response.Close();
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>Runs a call as a request of the site in the test's folder (the calls map ~/ paths).</summary>
+        private T InSite<T>(Func<T> call)
+        {
+            HttpContext.Current = new HttpContext(new Site(folder));
+            try { return call(); }
+            finally { HttpContext.Current = null; }
+        }
+
+        private class Site : SimpleWorkerRequest
+        {
+            private readonly string folder;
+
+            public Site(string folder) : base("/tplus", folder, "x.aspx", "", TextWriter.Null) { this.folder = folder; }
+
+            public override string MapPath(string path) { return Path.Combine(folder, path.Replace("/tplus", "").TrimStart('~', '/')); }
+        }
+
+        private static string Body(object result)
+        {
+            return JsonConvert.SerializeObject(result.GetType().GetProperty("Content") == null ? result : result.GetType().GetProperty("Content").GetValue(result));
+        }
+
+        [Fact]
+        public void J128_the_site_address_is_saved_and_tested_and_the_e_invoice_server_answers_a_signed_test()
+        {
+            using (Serve("http://+:18128/", r => r.Url.AbsolutePath == "/invoiceclient-web/api/base/testconnection" && r.Headers["sign"] != null && r.QueryString["appid"] == "app1" ? "{\"code\":\"0000\",\"msg\":\"ok\"}" : "site"))
+            {
+                AddressSettingController address = new AddressSettingController();
+                Assert.Contains("\"result\":true", Body(address.Save("localhost:18128", "127.0.0.1:18128", false, false)));
+                Assert.Equal("http://localhost:18128/tplus/", new SystemOptionService().GetValue("tplussite"));
+                Assert.Contains("\"result\":true", Body(address.TestConnnect("localhost:18128")));
+                Assert.Contains("localiperror", Body(address.TestConnnect("127.0.0.1:18128")));
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "tests", "data", "037", "einvoice.pfx"), Path.Combine(folder, "UserFiles", "app1_cert.pfx"));
+                Environment.SetEnvironmentVariable("TPLUS_EInvoiceServer", "http://localhost:18128/");
+                try { Assert.Equal("SM_EInvoice_002", InSite(() => new EInvoiceSettingController().TestConnect("app1", "", "cert.pfx", "pin1"))); }
+                finally { Environment.SetEnvironmentVariable("TPLUS_EInvoiceServer", null); }
+            }
+        }
+
+        [Fact]
+        public void J129_custom_logos_are_saved_as_image_files_and_read_back()
+        {
+            var controller = new Ufida.T.SM.UIP.CustomLogo.CustomLogoController();
+            string png = "data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
+            Assert.Equal(0, InSite(() => controller.saveLoginLogo(new loginLogoInfor { browserTitle = "我的T+", imgUrl = png, isCustomLogo = true })).Code);
+            Assert.Equal(0, InSite(() => controller.savePortalLogoList(new PortalLogoInforRet { accounts = new List<string> { "000001" }, imgUrl = png, browserTitle = "账套" })).Code);
+            loginLogoInfor logo = InSite(() => controller.getLogo()).Data;
+            Assert.Equal("我的T+", logo.browserTitle);
+            Assert.True(File.Exists(Path.Combine(folder, "UserImages", logo.loginLogo)));
+        }
+
+        [Fact]
+        public void J130_boards_their_authorisations_and_screens_are_handed_to_the_board_service()
+        {
+            BoardController board = new BoardController();
+            Assert.Equal("1", board.SaveBoard(new BoardValue { id = 0, name = "销售看板", timer = 30 }).type);
+            Assert.Equal("1", board.SaveBoardAuth(new List<BoardAuth> { new BoardAuth() }).type);
+            Assert.Equal("1", board.SaveBoardScreen(new List<ScreenLocation> { new ScreenLocation() }).type);
+        }
+
+        [Fact]
+        public void J131_a_top_app_needs_an_id_and_the_app_service_decides()
+        {
+            TopAppController top = new TopAppController();
+            Assert.Contains("应用ID不能为空", Body(top.AddTopApp(new TopAppController.Body())));
+            Assert.Contains("\"code\":\"500\"", Body(top.AddTopApp(new TopAppController.Body { appID = "app-1" })));
+            Assert.Contains("\"code\":\"200\"", Body(top.GetTopAppInfos()));
+            Assert.Contains("\"data\":1", Body(top.HideTopApp("app-1")));
+        }
+
+        [Fact]
+        public void J132_the_chart_preview_refuses_bad_words()
+        {
+            Assert.Empty(new PreviewAccountController().Get("1' or '1'='1"));
+            Assert.Equal("1", new PreviewAccountController().Get("industry01")[0].key);
+        }
+
+        [Fact]
+        public void J133_the_open_user_is_read_and_changed_through_the_retail_service()
+        {
+            SMNortaRixntroller retail = new SMNortaRixntroller();
+            Assert.Contains("\"code\":\"0\"", Body(retail.GetOpenUser()));
+            Assert.Contains("\"data\":false", Body(retail.ChangeOpenUser("u2")));
+        }
+
+        [Fact]
+        public void J134_pos_terminals_are_listed_and_logged_off()
+        {
+            HttpContext.Current = null;
+            var pos = new Ufida.T.SM.UIP.PosManage.PosManageController();
+            AjaxActionContext ctx = new AjaxActionContext();
+            pos.LoadAction(ctx);
+            Assert.NotNull(ctx.ResponseData.Data);
+            ctx = new AjaxActionContext { RequestData = new Dictionary<string, object> { { "Ids", "1,2" }, { "Account", "1" } } };
+            pos.LogoffAction(ctx);
+            Assert.NotNull(ctx.ResponseData.Data);
+        }
+
+        [Fact]
+        public void J135_a_loan_application_without_a_dongle_is_refused()
+        {
+            using (Serve("http://127.0.0.1:18135/", r => "site"))
+            {
+                Environment.SetEnvironmentVariable("TPLUS_NetCheckUrl", "http://127.0.0.1:18135/tplus/");
+                try
+                {
+                                        string ret = Body(new FinanceController().GetParameters());
+                    Assert.Contains("\"isNetWork\":true", ret);
+                    Assert.Contains("\"isFinanceSupervisor\":\"false\",\"message\":\"请先购买T+,只有正式账套才能申请贷款！\"", ret);
+                }
+                finally { Environment.SetEnvironmentVariable("TPLUS_NetCheckUrl", null); }
+            }
+            Assert.True(new FinanceController().BuryingPoint("00580029900122"));
+        }
+
+        [Fact]
+        public void J136_an_async_task_and_its_latest_progress_are_reported()
+        {
+            TaskInfo task = new TaskInfo { TaskId = Guid.NewGuid(), RequestId = "req-1", FunctionCode = "GL0101", Status = TPTaskStatus.Running, CreatedTime = DateTime.Now, TraceId = "t", SId = "s" };
+            TaskInfoBE.Add(task);
+            TaskProcessInfoBE.Add(new TaskProcessInfo { TaskId = task.TaskId, Percent = "10", Text = "begun", Tag = "a" });
+            TaskProcessInfoBE.Add(new TaskProcessInfo { TaskId = task.TaskId, Percent = "60", Text = "halfway", Tag = "b" });
+            TaskApiController api = new TaskApiController();
+            Assert.Contains(task.TaskId.ToString(), Body(api.GetTask("req-1")));
+            Assert.Contains("\"Data\":\"-1\"", Body(api.GetTask("req-2")));
+            Assert.Contains("\"Percent\":\"60\"", Body(api.GetProgress(task.TaskId)));
+        }
+    }
+}
