@@ -82,15 +82,15 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J128_the_site_address_is_saved_and_tested_and_the_e_invoice_server_answers_a_signed_test()
         {
-            using (Serve("http://+:18128/", r => r.Url.AbsolutePath == "/invoiceclient-web/api/base/testconnection" && r.Headers["sign"] != null && r.QueryString["appid"] == "app1" ? "{\"code\":\"0000\",\"msg\":\"ok\"}" : "site"))
+            using (Serve("http://+:18228/", r => r.Url.AbsolutePath == "/invoiceclient-web/api/base/testconnection" && r.Headers["sign"] != null && r.QueryString["appid"] == "app1" ? "{\"code\":\"0000\",\"msg\":\"ok\"}" : "site"))
             {
                 AddressSettingController address = new AddressSettingController();
-                Assert.Contains("\"result\":true", Body(address.Save("localhost:18128", "127.0.0.1:18128", false, false)));
-                Assert.Equal("http://localhost:18128/tplus/", new SystemOptionService().GetValue("tplussite"));
-                Assert.Contains("\"result\":true", Body(address.TestConnnect("localhost:18128")));
-                Assert.Contains("localiperror", Body(address.TestConnnect("127.0.0.1:18128")));
+                Assert.Contains("\"result\":true", Body(address.Save("localhost:18228", "127.0.0.1:18228", false, false)));
+                Assert.Equal("http://localhost:18228/tplus/", new SystemOptionService().GetValue("tplussite"));
+                Assert.Contains("\"result\":true", Body(address.TestConnnect("localhost:18228")));
+                Assert.Contains("localiperror", Body(address.TestConnnect("127.0.0.1:18228")));
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "tests", "data", "037", "einvoice.pfx"), Path.Combine(folder, "UserFiles", "app1_cert.pfx"));
-                Environment.SetEnvironmentVariable("TPLUS_EInvoiceServer", "http://localhost:18128/");
+                Environment.SetEnvironmentVariable("TPLUS_EInvoiceServer", "http://localhost:18228/");
                 try { Assert.Equal("SM_EInvoice_002", InSite(() => new EInvoiceSettingController().TestConnect("app1", "", "cert.pfx", "pin1"))); }
                 finally { Environment.SetEnvironmentVariable("TPLUS_EInvoiceServer", null); }
             }
@@ -128,10 +128,16 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J132_the_chart_preview_refuses_bad_words()
+        public void J132_an_industry_chart_of_accounts_is_previewed_as_a_sorted_tree()
         {
+            DBSession center = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
+            center.executeNonQuery("insert into Eap_IndustryType(Code,Name,Disabled) values('01','工业企业',0)");
+            center.executeNonQuery("insert into Eap_IndustrySubjectClass values('01','1','资产')");
+            center.executeNonQuery("insert into Eap_IndustrySubject values('01','1','1002','银行存款'),('01','1','1001','库存现金')");
+            Node root = new PreviewAccountController().Get("01")[0];
+            Assert.Equal("工业企业", root.title);
+            Assert.Equal("1001 库存现金", root.children[0].children[0].title);
             Assert.Empty(new PreviewAccountController().Get("1' or '1'='1"));
-            Assert.Equal("1", new PreviewAccountController().Get("industry01")[0].key);
         }
 
         [Fact]
