@@ -11,6 +11,6 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
 {
     public partial class AjaxResponseData
     {
-        public dynamic Infomation { get; set; }
+        public Dictionary<string, object> Infomation { get; set; } = new Dictionary<string, object>();
     }
 }

@@ -139,6 +139,15 @@ namespace Ufida.T.BAP.Web.Base
             SaveStateToView();
             return ctx;
         }
+
+        /// <summary>An Ajax post of the page: its controls come from the page's layout (not here), so only the template info and the action run.</summary>
+        public AjaxActionContext RunAjaxAction(string action, AjaxActionContext ctx)
+        {
+            Action = action;
+            InitTemplateInfo();
+            ExecuteAjaxAction(ctx);
+            return ctx;
+        }
     }
 }
 

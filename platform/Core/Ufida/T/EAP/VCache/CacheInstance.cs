@@ -6,6 +6,7 @@ namespace Ufida.T.EAP.VCache
 {
     public class CacheInstance
     {
-        public static dynamic EnumCache { get; set; }
+        /// <summary>The enumerations cached in memory.</summary>
+        public static System.Collections.Hashtable EnumCache { get; set; } = new System.Collections.Hashtable();
     }
 }

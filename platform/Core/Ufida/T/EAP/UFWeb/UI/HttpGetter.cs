@@ -6,7 +6,8 @@ namespace Ufida.T.EAP.UFWeb.UI
 {
     public static class HttpGetter
     {
-        public static dynamic GetString(params object[] args) { return null; }
-        public static dynamic GetInt(params object[] args) { return null; }
+        /// <summary>The request's value of name ("" when absent).</summary>
+        public static string GetString(string name) { return System.Web.HttpContext.Current.Request[name] ?? string.Empty; }
+        public static int GetInt(string name) { int i; int.TryParse(GetString(name), out i); return i; }
     }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.UIP.EnumControl;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J119-J121: users within the seats, ISV authorisation, custom enumerations, called as the web app calls them.</summary>
+    public class PrivilegeTests
+    {
+        public PrivilegeTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smpriv-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, CDKey = "K1" });
+        }
+
+        [Fact]
+        public void J119_a_user_is_not_enabled_over_the_bought_seats()
+        {
+            Assert.Equal("达到最大用户数，不能再启用用户！", new Ufida.T.SM.UIP.Privilege.PreviligeControl().StopOrStartAccountUser("acc001|2|001|13800000000", false));
+        }
+
+        [Fact]
+        public void J120_isv_authorisation_needs_the_users_cloud_organisation()
+        {
+            var isv = new Ufida.T.SM.UIP.ISV.ISVAuthController();
+            Assert.Contains("success = 0", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
+            TPContext.Current.User.OrgId = "org1";
+            Assert.Contains("success = 1", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
+        }
+
+        [Fact]
+        public void J121_a_custom_enumeration_is_added_then_deleted()
+        {
+            var page = new EnumListController();
+            Assert.Equal("CommonSaveSuccess", page.SaveEnum("", "", "颜色", 1));
+            Assert.NotEqual("CommonSaveSuccess", page.SaveEnum("", "", "颜色", 1)); // the title is taken
+            string id = Convert.ToString(DBSessionFactory.getDBSession().findValue("select id from eap_enumdef where title=N'颜色'"));
+            Assert.Equal("CommonDelSuccess", page.DelEnum(id, "颜色", ""));
+            Assert.Null(page.IsExistedWF("9")); // an item of another enumeration: 021's DeletePosition is asked only for positions (47)
+        }
+    }
+}

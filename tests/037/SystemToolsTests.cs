@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.UIP;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J122-J127: 037's task, schedule, log, maintenance and tool pages, called as the web app calls them.</summary>
+    public class SystemToolsTests
+    {
+        public SystemToolsTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smtools-" + Guid.NewGuid().ToString("N")));
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
+        }
+
+        private static AjaxActionContext Run(Ufida.T.BAP.Web.Base.ControllerBase c, string action, Dictionary<string, object> data = null)
+        {
+            return c.RunAjaxAction(action, new AjaxActionContext { RequestData = data ?? new Dictionary<string, object>() });
+        }
+
+        [Fact]
+        public void J122_task_manage_lists_the_locks_of_the_mutex_service()
+        {
+            var ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "LoadAction", new Dictionary<string, object> { { "Account", "all" } });
+            Assert.IsType<Ufida.T.EAP.Data.UFTable>(ctx.ResponseData.Data); // 007's MutexService.GetTasks
+            Assert.Equal(true, ctx.ResponseData.Infomation["isAdmin"]);
+        }
+
+        [Fact]
+        public void J125_the_operation_log_is_searched()
+        {
+            var ctx = Run(new APILogManageController(), "APILogManageSimpleSearchAction", new Dictionary<string, object> { { "MethodName", "GetToken" } });
+            Assert.Null(ctx.ResponseData.Data); // the Open-API log service is a stand-in: no log here
+        }
+
+        [Fact]
+        public void J123_a_schedule_runs_now_on_the_task_server_and_shows_in_its_log()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(file, "<schedules><schedule id='1' name='s' type='NoSuchUnit' timeStr='2|00:00||'/></schedules>");
+            int port = Ufida.T.Tests.Rest.RestCallerTests.FreePort(), old = Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort;
+            var host = new Ufida.T.EAP.Aop.Server.ServerHost("t", port, file);
+            Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = port;
+            host.Start(new string[0]);
+            try
+            {
+                var sm = new Ufida.T.SM.UIP.ScheduleManage.ScheduleManageController();
+                sm.ExecSchedule("s");
+                Assert.Contains("NoSuchUnit", sm.GetScheduleLogList("s"));
+            }
+            finally { host.Stop(); Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = old; }
+        }
+
+        [Fact]
+        public void J124_the_expiry_link_answers_expired()
+        {
+            var w = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/LinkTplus.aspx", "method=isexprised:browser"), new System.Web.HttpResponse(w));
+            try { typeof(LinkTplus).GetMethod("Page_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new LinkTplus(), new object[] { null, EventArgs.Empty }); }
+            finally { System.Web.HttpContext.Current = null; }
+            Assert.Equal("True", w.ToString());
+        }
+
+        [Fact]
+        public void J126_an_app_server_is_registered_through_the_server_service()
+        {
+            dynamic r = new MaintenanceServerController().Create(new Lanmeria.TP.SM.Cluster.DTO.ServerDTO { ID = "s1" });
+            Assert.Equal("s1", (string)r.GetType().GetProperty("ID").GetValue(r));
+        }
+
+        [Fact]
+        public void J127_no_dongle_no_upgrade()
+        {
+            Assert.False(new TServiceControler().CanUpgrade());
+            Assert.Contains("\"serviceType\": 0", new TServiceControler().GetServiceInfo());
+        }
+    }
+}
