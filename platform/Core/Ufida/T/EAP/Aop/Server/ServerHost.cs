@@ -117,20 +117,20 @@ namespace Ufida.T.EAP.Aop.Server
         }
     }
 
-    /// <summary>The host's schedules, as 037 reads and runs them (through ServiceFactory's host:port form).</summary>
+    /// <summary>The host's schedules, as 037 reads and runs them (through ServiceFactory's host:port form); outside the task service, the task service's.</summary>
     public class ScheduleManage : IScheduleManage
     {
         public DataTable GetSchedules(bool isAll)
         {
             ServerHost host = ServerHost.Current;
-            if (host == null) return new DataTable("Schedules");
+            if (host == null) return TaskServer().GetSchedules(isAll);
             lock (host.Schedules) return host.Schedules.Copy();
         }
 
         public DataTable GetScheduleLog(string scheduleName)
         {
             ServerHost host = ServerHost.Current;
-            if (host == null) return new DataTable("ScheduleLogs");
+            if (host == null) return TaskServer().GetScheduleLog(scheduleName);
             lock (host.Logs)
             {
                 DataTable dt = host.Logs.Clone();
@@ -142,8 +142,12 @@ namespace Ufida.T.EAP.Aop.Server
 
         public void ExecSchedule(string scheduleName)
         {
-            ServerHost.Current.Exec(scheduleName);
+            if (ServerHost.Current == null) TaskServer().ExecSchedule(scheduleName);
+            else ServerHost.Current.Exec(scheduleName);
         }
+
+        /// <summary>A process that hosts no schedules (the web app) asks the task service's.</summary>
+        private static IScheduleManage TaskServer() { return ServiceFactory.getService<IScheduleManage>(new CallParas(ServerConstants.taskServer + ":" + ServerConstants.TaskPort)); }
     }
 
     /// <summary>What the host publishes: calls onto the services of its process (the registry's classes).</summary>
