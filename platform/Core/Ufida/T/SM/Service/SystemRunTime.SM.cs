@@ -10,10 +10,12 @@ namespace Ufida.T.SM.Service
 {
     public partial class SystemRunTime
     {
-        public dynamic ClearAllExceptionTasks(params object[] args) { return null; }
+        /// <summary>Clears the failed tasks' locks (007's mutex service).</summary>
+        public bool ClearAllExceptionTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().ClearAllException(); }
         public dynamic GetLatestPatchInfo(params object[] args) { return null; }
-        public dynamic GetOnLineTasks(params object[] args) { return null; }
-        public dynamic GetOnlinUsers(params object[] args) { return null; }
+        /// <summary>The running tasks and the online users: counted by 007's mutex service.</summary>
+        public int GetOnLineTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetTotalRecord(string.Empty, string.Empty, string.Empty); }
+        public int GetOnlinUsers() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetOnlineUser().Rows.Count; }
         /// <summary>Whether the client's service period is over: no licence is here (expired).</summary>
         public bool IsExprised(string client) { return true; }
     }

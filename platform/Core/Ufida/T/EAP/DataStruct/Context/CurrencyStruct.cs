@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.DataStruct.Context
 
     public class ProductBuildInfo : PatchBuildInfo
     {
-        public dynamic VersionType { get; set; }
+        public VersionTypeEnum VersionType { get; set; }
         public dynamic ProductFlag { get; set; }
         public dynamic SpecialEdition { get; set; }
     }
