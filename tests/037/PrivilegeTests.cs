@@ -39,7 +39,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.NotEqual("CommonSaveSuccess", page.SaveEnum("", "", "颜色", 1)); // the title is taken
             string id = Convert.ToString(DBSessionFactory.getDBSession().findValue("select id from eap_enumdef where title=N'颜色'"));
             Assert.Equal("CommonDelSuccess", page.DelEnum(id, "颜色", ""));
-            Assert.Null(page.IsExistedWF("9")); // an item of another enumeration: 021's DeletePosition is asked only for positions (47)
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enum(id,enumType,code,name) values('p1','47','01','经理'),('c1','9','01','红');insert into eap_WFPerformer(id,NodeID,PerformerType,PerformerValue) values(1,'n1',2,'p1');" +
+                "insert into eap_WFNode(id,SolutionID) values('n1','s1');insert into eap_WFSolution(id,BizCode) values('s1','SA01');insert into SM_VoucherType(id,code,name) values(1,'SA01','销货单')");
+            Assert.Contains("【销货单】", page.IsExistedWF("p1")); // a position an approver list uses: 021's WFAuditService.DeletePosition names its voucher type
+            Assert.Null(page.IsExistedWF("c1"));
         }
     }
 }

@@ -31,7 +31,6 @@ namespace Ufida.T.EAP.Interface
         public dynamic getEnum(params object[] args) { return null; }
         public dynamic getEnumItembyEnumNameItemName(params object[] args) { return null; }
         public dynamic getShowEnums(params object[] args) { return null; }
-        public dynamic updateEnum(params object[] args) { return null; }
         public dynamic updateEnumValue(params object[] args) { return null; }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
         public dynamic GetEnumItems(params object[] args) { return null; }
@@ -48,6 +47,12 @@ namespace Ufida.T.EAP.Interface
             eObj.Id = Guid.NewGuid().ToString("N");
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enumdef (id,name,title,custom,customUser) values (@p0,@p1,@p2,@p3,@p4)", new SqlParameter("@p0", eObj.Id),
                 new SqlParameter("@p1", (string)eObj.Name ?? ""), new SqlParameter("@p2", (string)eObj.Title), new SqlParameter("@p3", eObj.Custom == true ? 1 : 0), new SqlParameter("@p4", (int)(eObj.CustomUser ?? 0)));
+        }
+
+        /// <summary>改档案的标题与名称</summary>
+        public void updateEnum(EnumObj eObj)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_enumdef set title=@p1,name=@p2 where id=@p0", new SqlParameter("@p0", eObj.Id), new SqlParameter("@p1", (string)eObj.Title), new SqlParameter("@p2", (string)eObj.Name ?? ""));
         }
 
         /// <summary>标为用户新建的档案</summary>

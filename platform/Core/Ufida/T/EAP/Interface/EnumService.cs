@@ -73,10 +73,10 @@ namespace Ufida.T.EAP.Interface
         {
             SqlParameter[] ps = new SqlParameter[values.Length];
             for (int i = 0; i < values.Length; i++) ps[i] = new SqlParameter("@p" + i, values[i]);
-            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name,CustomUse from eap_enum where " + where, ps);
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name,CustomUse,enumType from eap_enum where " + where, ps);
             if (table.Rows.Count == 0) return null;
             DataRow row = table.Rows[0];
-            return new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]), CustomUse = "1".Equals(Convert.ToString(row["CustomUse"])) };
+            return new EnumItem { Id = Convert.ToString(row["id"]), Code = Convert.ToString(row["code"]), Name = Convert.ToString(row["name"]), CustomUse = "1".Equals(Convert.ToString(row["CustomUse"])), EnumId = Convert.ToString(row["enumType"]) };
         }
     }
 }
