@@ -25,11 +25,14 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J122_task_manage_lists_the_locks_of_the_mutex_service()
+        public void J122_task_manage_lists_and_unlocks_the_locks_of_the_mutex_service()
         {
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,BeginTime) values('u1','1','demo','凭证',0,1,'GL0101','t1','2026-12-13 10:00:00')");
             var ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "LoadAction", new Dictionary<string, object> { { "Account", "all" } });
-            Assert.IsType<Ufida.T.EAP.Data.UFTable>(ctx.ResponseData.Data); // 007's MutexService.GetTasks
+            Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count); // 007's MutexService lists the lock
             Assert.Equal(true, ctx.ResponseData.Infomation["isAdmin"]);
+            ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "UnlockAction", new Dictionary<string, object> { { "Account", "all" }, { "UseLogID", "1;u1" } });
+            Assert.Equal(0, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
         }
 
         [Fact]
