@@ -22,5 +22,16 @@ namespace Ufida.T.EAP.AppBase
 
     public interface IAppHandler
     {
+        void AppEventHandler(object sender, AppEventArgs e);
+    }
+
+    /// <summary>应用事件：交给程序里每个 IAppHandler（如删除打印模板前的检查），由它们在 e.Data 里写回结果</summary>
+    public static class AppEventBus
+    {
+        public static AppEventArgs Raise(object sender, AppEventArgs e)
+        {
+            foreach (IAppHandler h in Ufida.T.BAP.BusinessApplication.Runtime.Plugins.Of<IAppHandler>()) h.AppEventHandler(sender, e);
+            return e;
+        }
     }
 }

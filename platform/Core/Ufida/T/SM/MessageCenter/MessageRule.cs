@@ -5,7 +5,7 @@ using Ufida.T.EAP.Domains;
 namespace Ufida.T.SM.MessageCenter.DTO
 {
     /// <summary>单据消息规则</summary>
-    [Serializable]
+    [Serializable, Table("SM_VoucherMessageRule")]
     public partial class VoucherMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsVisiable { get; set; }

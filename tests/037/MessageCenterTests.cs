@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Ufida.T.EAP.AppBase;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J113-J118: 037's message centre and print centre, called as the web app and the platform call them.</summary>
+    public class MessageCenterTests : IDisposable
+    {
+        public MessageCenterTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smmsg-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
+        }
+
+        public void Dispose() { TPContext.Current.SetUser(null); }
+
+        private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+
+        [Fact]
+        public void J118_a_print_template_that_a_message_rule_sends_may_not_be_deleted()
+        {
+            Sql("insert into SM_VoucherMessageRule(id,code,name,template) values('1','01','销货单审核','tpl-1')");
+            Func<string, object> allow = id => AppEventBus.Raise(this, new AppEventArgs { Data = new Dictionary<string, object> { { "PrintTemplateID", id }, { "AllowDelete", true } } }).Data["AllowDelete"];
+            Assert.Equal(false, allow("tpl-1"));
+            Assert.Equal(true, allow("tpl-2"));
+        }
+    }
+}
