@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Ufida.T.EAP.AppBase;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.MessageCenter.DTO;
+using Ufida.T.EAP.MessageCenter.Interface;
+using Ufida.T.SM.UIP;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Xunit;
@@ -20,6 +24,22 @@ namespace Ufida.T.Tests.SMUIP
         public void Dispose() { TPContext.Current.SetUser(null); }
 
         private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+
+        [Fact]
+        public void J116_an_internal_message_is_read_then_deleted_from_the_inbox()
+        {
+            var msg = new UFMessage { Subject = "盘点", Body = "<b>明天</b>盘点", Category = "系统消息", Type = MessageType.Internal, Priority = MessagePriority.Low, From = new MessageAddress { UserId = "2" } };
+            msg.To.Add(new MessageAddress { UserId = "1" });
+            ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
+            var list = new InternalMessageListController { BusinessCode = "SYS2525" };
+            var box = list.FindPage("*", "isunread=1").DataTable;
+            Assert.Equal("明天盘点", box.Rows[0]["Body"]);
+            string id = (string)box.Rows[0]["idInBox"];
+            list.ReadMessage(id);
+            Assert.Equal(0, list.FindPage("*", "isunread=1").Count);
+            list.Delete(id, (string)box.Rows[0]["MessageId"], 1);
+            Assert.Equal(0, list.FindPage("*", "").Count);
+        }
 
         [Fact]
         public void J118_a_print_template_that_a_message_rule_sends_may_not_be_deleted()

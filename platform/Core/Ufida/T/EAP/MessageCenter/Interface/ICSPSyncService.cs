@@ -16,11 +16,12 @@ namespace Ufida.T.EAP.MessageCenter.Interface
 
     public interface IMessageCenterService
     {
-        dynamic SendMessage(params object[] args);
-        dynamic FindById(params object[] args);
-        dynamic SetMessageState(params object[] args);
-        dynamic DeleteMessageFromMessageBox(params object[] args);
-        dynamic CheckSettings(params object[] args);
+        void SendMessage(UFMessage message);
+        UFMessage FindById(object id);
+        void SetMessageState(string idInBox, bool isUnread, string userId);
+        void SetMessageState(IList<string> idInBoxs, bool isUnread, string userId);
+        void DeleteMessageFromMessageBox(string idInBox, string messageId, int direction);
+        bool CheckSettings(Ufida.T.EAP.MessageCenter.DTO.MessageType type);
         dynamic GetMessageTemplate(params object[] args);
         dynamic GetSettings(params object[] args);
         Ufida.T.EAP.Data.UFTable FindFieldPageWithDirection(ref int totalCount, ref int totalPage, string whereOql, string sortSql, int pageIndex, int pageSize, object direction);
@@ -55,9 +56,9 @@ namespace Ufida.T.EAP.MessageCenter.Interface
         public dynamic Body { get; set; }
         public dynamic IsBodyHtml { get; set; }
         public dynamic From { get; set; }
-        public dynamic To { get; set; }
+        public Ufida.T.EAP.MessageCenter.DTO.MessageAddressCollection To { get; set; } = new Ufida.T.EAP.MessageCenter.DTO.MessageAddressCollection();
         public dynamic Type { get; set; }
-        public dynamic Attachments { get; set; }
+        public List<Ufida.T.EAP.AppBase.Attachment> Attachments { get; set; } = new List<Ufida.T.EAP.AppBase.Attachment>();
         public dynamic Priority { get; set; }
         public dynamic Category { get; set; }
     }
