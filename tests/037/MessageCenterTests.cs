@@ -6,6 +6,9 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.MessageCenter.DTO;
 using Ufida.T.EAP.MessageCenter.Interface;
 using Ufida.T.SM.UIP;
+using Ufida.T.SM.DTO.MessageCenter;
+using Ufida.T.SM.MessageCenter.DTO;
+using Newtonsoft.Json;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Xunit;
@@ -24,6 +27,20 @@ namespace Ufida.T.Tests.SMUIP
         public void Dispose() { TPContext.Current.SetUser(null); }
 
         private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+
+        [Fact]
+        public void J115_a_subscription_is_saved_and_a_push_is_taken_only_with_its_signature()
+        {
+            var c = (System.Web.Http.ApiController)Activator.CreateInstance(typeof(MessageViewFactory).Assembly.GetType("Ufida.T.SM.UIP.MessageCenter.DevVoucherMessageSetController"), true);
+            Func<string, object[], object> call = (m, a) => c.GetType().GetMethod(m).Invoke(c, a);
+            string sub = "{\"DsName\":\"acc001\",\"MenuCode\":\"SA0101\",\"SendAction\":\"Audit\"}";
+            call("Save", new object[] { sub });
+            Assert.Equal(true, ((ResultBase)call("IsExist", new object[] { sub })).Data);
+            c.Request = new System.Net.Http.HttpRequestMessage { Content = new System.Net.Http.StringContent("{\"VoucherCode\":\"SA-0001\"}") };
+            Func<string, string> post = sig => JsonConvert.SerializeObject(((dynamic)call("Post", new object[] { "n1", "1765600000", "tk", sig })).Content);
+            Assert.Contains("\"code\":\"1\"", post("bad"));
+            Assert.Contains("\"code\":\"0\"", post(DevVoucherMessageSet.Sign("n1", "1765600000", "tk")));
+        }
 
         [Fact]
         public void J116_an_internal_message_is_read_then_deleted_from_the_inbox()
