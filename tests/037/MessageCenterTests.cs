@@ -59,6 +59,19 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J117_the_print_solution_tree_and_the_print_control_of_a_voucher_type()
+        {
+            Sql("insert into SM_PrintSolutionType(id,name,IsLeaf,IdParent,InId) values('1','财务报表',0,'',1),('2','总账',1,'1',1);" +
+                "insert into eap_PrintControl(id,supMenuName,voucherInfoid,voucherInfoName,title,iscontrol,maxPrintNum,Password) values('7','销售','SA01','销货单','销货单',1,0,'old')");
+            var tree = new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("root");
+            Assert.Equal("财务报表", tree[0].Text);
+            Assert.Equal("总账", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1")[0].Text);
+            var page = new Ufida.T.SM.UIP.PrintSetting.PrintSettingController();
+            Assert.True(page.SubmitData("[{\"ID\":\"7\",\"voucherInfoID\":\"SA01\",\"Title\":\"销货单\",\"isControl\":true,\"PassWord\":\"******\",\"MaxPrintNum\":3}]"));
+            Assert.Equal("3|old", Convert.ToString(DBSessionFactory.getDBSession().findValue("select maxPrintNum||'|'||Password from eap_PrintControl")));
+        }
+
+        [Fact]
         public void J118_a_print_template_that_a_message_rule_sends_may_not_be_deleted()
         {
             Sql("insert into SM_VoucherMessageRule(id,code,name,template) values('1','01','销货单审核','tpl-1')");

@@ -96,8 +96,8 @@ namespace Ufida.T.EAP.Aop
 
     public interface IPrintSolutionType
     {
-        dynamic FindList(params object[] args);
-        dynamic FindSubList(params object[] args);
+        List<Ufida.T.SM.DTO.PrintSolutionTypeDTO> FindList();
+        List<Ufida.T.SM.DTO.PrintSolutionTypeDTO> FindSubList(string idParent);
         dynamic Detete(params object[] args);
         dynamic GetPrintSolutionTypeById(params object[] args);
         dynamic Update(params object[] args);

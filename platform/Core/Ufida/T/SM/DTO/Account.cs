@@ -77,14 +77,15 @@ namespace Ufida.T.SM.DTO
         public dynamic PrintSolutionType { get; set; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_PrintSolutionType")]
     public class PrintSolutionTypeDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic IsLeaf { get; set; }
-        public dynamic IsSystem { get; set; }
-        public dynamic Visible { get; set; }
-        public dynamic IdParent { get; set; }
-        public dynamic IsEnable { get; set; }
-        public dynamic InId { get; set; }
+        public bool IsLeaf { get; set; }
+        public bool IsSystem { get; set; }
+        public bool Visible { get; set; }
+        public string IdParent { get; set; }
+        public bool IsEnable { get; set; }
+        public int InId { get; set; }
     }
 
     public class ReturnValue

@@ -13,6 +13,6 @@ namespace Ufida.T.BAP.Web.Base
 {
     public partial class TreeNodeInfo
     {
-        public dynamic Attributes { get; set; }
+        public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
     }
 }

@@ -6,7 +6,7 @@ namespace Ufida.T.EAP.PrintSetting.Interface
 {
     public interface IPrintSetting
     {
-        dynamic GetPrintSetTable(params object[] args);
-        dynamic SavePrintSets(params object[] args);
+        System.Data.DataTable GetPrintSetTable();
+        void SavePrintSets(List<Ufida.T.EAP.PrintSetting.DTO.PrintSettingDTO> dtos);
     }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.PrintSetting.DTO;
+using Ufida.T.EAP.PrintSetting.Interface;
+using Ufida.T.SM.DTO;
+
+namespace Ufida.T.EAP.PrintSetting.Service
+{
+    /// <summary>按单据类型的打印控制（是否控制、最多打印份数、打印密码）：账套库 eap_PrintControl（schema/printcenter.sql）</summary>
+    public class PrintSettingService : IPrintSetting
+    {
+        public DataTable GetPrintSetTable()
+        {
+            return DBSessionFactory.getDBSession().findDataTable("select * from eap_PrintControl order by supMenuName, id");
+        }
+
+        public void SavePrintSets(List<PrintSettingDTO> dtos)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            foreach (PrintSettingDTO dto in dtos)
+                db.executeNonQuery("update eap_PrintControl set title=@t, iscontrol=@c, Password=@p, maxPrintNum=@m, PrintOccasion=@o where id=@id", new SqlParameter("@t", (object)dto.Title ?? ""), new SqlParameter("@c", dto.IsControl ? 1 : 0),
+                    new SqlParameter("@p", (object)dto.Password ?? ""), new SqlParameter("@m", (int)dto.MaxPrintNum), new SqlParameter("@o", (object)dto.PrintOccasion ?? ""), new SqlParameter("@id", (object)dto.Id));
+        }
+    }
+
+    /// <summary>打印方案类型的树：账套库 SM_PrintSolutionType；其余维护方法由服务的替身答（空）</summary>
+    public class PrintSolutionTypeService : Ufida.T.EAP.Aop.IPrintSolutionType
+    {
+        public List<PrintSolutionTypeDTO> FindList() { return Find("IdParent is null or IdParent=''"); }
+
+        public List<PrintSolutionTypeDTO> FindSubList(string idParent) { return Find("IdParent='" + idParent.Replace("'", "''") + "'"); }
+
+        private static List<PrintSolutionTypeDTO> Find(string whereOql) { return new DTOPersister().Search(new PrintSolutionTypeDTO(), new OqlCommand(null, whereOql + " order by InId")).Cast<PrintSolutionTypeDTO>().ToList(); }
+
+        public dynamic Detete(params object[] args) { return null; }
+        public dynamic GetPrintSolutionTypeById(params object[] args) { return null; }
+        public dynamic Update(params object[] args) { return null; }
+        public dynamic CopySolutionType(params object[] args) { return null; }
+    }
+}
