@@ -29,6 +29,29 @@ namespace Ufida.T.Tests.SMUIP
         private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
 
         [Fact]
+        public void J113_excel_receiver_lists_are_checked_and_counted_and_subscription_seats_refuse_over_the_limit()
+        {
+            Func<string, string[][], string> xls = (name, rows) =>
+            {
+                var wb = new NPOI.HSSF.UserModel.HSSFWorkbook(); var sh = wb.CreateSheet("S");
+                for (int i = 0; i < rows.Length; i++) for (int j = 0; j < rows[i].Length; j++) sh.CreateRow(i).CreateCell(j).SetCellValue(rows[i][j]);
+                string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name); using (var fs = File.Create(f)) wb.Write(fs); return f;
+            };
+            string good = xls("a.xls", new[] { new[] { "手机号" }, new[] { "13800000001" }, new[] { "13800000002" }, new[] { "13800000001" } });
+            string bad = xls("b.xls", new[] { new[] { "姓名" }, new[] { "张三" } });
+            Sql($"insert into EAP_Attachment values('1','SYS2515_1_-1','a.xls','{good}'),('2','SYS2515_1_-1','b.xls','{bad}')");
+            var view = new SearchMessageEditView();
+            Assert.Equal(new[] { "b.xls没有email或手机号列" }, view.ValidateReciversAttachments("SYS2515_1_-1"));
+            Assert.Equal(2, view.GetReceievrsCountsFromAttachments("SYS2515_1_-1"));
+
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'),('2','li','pw')");
+            Assert.Equal(0, view.IsBuyCountMoreThanFunctionAuth()); // not bought: the code lets the save on
+            Ufida.T.SM.MessageCenter.Service.SearchMessageRuleService.BoughtSeats = 1;
+            try { Assert.Equal(3, view.IsBuyCountMoreThanFunctionAuth()); } // 2 users hold the right, 1 seat bought: the save is refused
+            finally { Ufida.T.SM.MessageCenter.Service.SearchMessageRuleService.BoughtSeats = 0; }
+        }
+
+        [Fact]
         public void J115_a_subscription_is_saved_and_a_push_is_taken_only_with_its_signature()
         {
             var c = (System.Web.Http.ApiController)Activator.CreateInstance(typeof(MessageViewFactory).Assembly.GetType("Ufida.T.SM.UIP.MessageCenter.DevVoucherMessageSetController"), true);

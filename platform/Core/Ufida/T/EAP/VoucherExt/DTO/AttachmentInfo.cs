@@ -6,8 +6,8 @@ namespace Ufida.T.EAP.VoucherExt.DTO
 {
     public class AttachmentInfo
     {
-        public dynamic UploadPath { get; set; }
-        public dynamic FileName { get; set; }
+        public string UploadPath { get; set; }
+        public string FileName { get; set; }
     }
 
     public class SMSTemplateDTO

@@ -6,9 +6,9 @@ namespace Ufida.T.EAP.VoucherExt.Interface
 {
     public interface IAttachmentService
     {
-        dynamic DeleteAttachment(params object[] args);
-        dynamic GetAttachmentListByAssociateID(params object[] args);
-        dynamic UpdateAssociateID(params object[] args);
+        void DeleteAttachment(string id, string associateId);
+        IList<Ufida.T.EAP.VoucherExt.DTO.AttachmentInfo> GetAttachmentListByAssociateID(string associateId);
+        void UpdateAssociateID(string oldAssociateId, string newAssociateId);
     }
 
     public class SearchPlan : Ufida.T.EAP.Domains.DTO

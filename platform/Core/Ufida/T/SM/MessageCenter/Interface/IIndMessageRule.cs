@@ -13,9 +13,9 @@ namespace Ufida.T.SM.MessageCenter.Interface
 
     public interface ISearchMessageRule
     {
-        dynamic GetSearchMsgSetting(params object[] args);
+        System.Data.DataTable GetSearchMsgSetting();
         dynamic GetUserIdsByCsp(params object[] args);
-        dynamic GetUserIdsByFunctionAuth(params object[] args);
+        IList<string> GetUserIdsByFunctionAuth();
         dynamic GetUserIdsByWeixinAuth(params object[] args);
         dynamic IsOpenDalrevikOrStart(params object[] args);
         dynamic GetCspSubsRptStatus(params object[] args);
@@ -23,7 +23,7 @@ namespace Ufida.T.SM.MessageCenter.Interface
         dynamic FindById(params object[] args);
         dynamic Update(params object[] args);
         dynamic GetDataTable(params object[] args);
-        dynamic GetCompanyBuyInfoByProductId(params object[] args);
+        Tuple<int, string, string> GetCompanyBuyInfoByProductId();
         dynamic IsAdmin(params object[] args);
         dynamic IsHasOwnOpenWx(params object[] args);
         dynamic Delete(params object[] args);
