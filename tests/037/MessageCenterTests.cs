@@ -52,6 +52,19 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J114_a_message_sent_by_hand_goes_by_internal_message_mail_and_sms_have_no_settings()
+        {
+            var view = new SendMessageEditView();
+            Assert.False(view.CheckSettings("chkMail"));
+            Assert.True(view.CheckSettings("chkInternal"));
+            var to = SendMessageEditView.GetReceivers(new List<MessageReceiversDTO> { new MessageReceiversDTO { IduserDTO = "1", Email = "a@mail.example", Phone = "13800000001", UserName = "demo" } });
+            var msg = new UFMessage { Subject = "销货单 SA-0001", Type = MessageType.Internal, From = new MessageAddress { UserId = "2" } };
+            msg.To.AddRange(to["InternalMessageTos"]);
+            ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
+            Assert.Equal("销货单 SA-0001", new InternalMessageListController { BusinessCode = "SYS2525" }.FindPage("*", "").DataTable.Rows[0]["Subject"]);
+        }
+
+        [Fact]
         public void J115_a_subscription_is_saved_and_a_push_is_taken_only_with_its_signature()
         {
             var c = (System.Web.Http.ApiController)Activator.CreateInstance(typeof(MessageViewFactory).Assembly.GetType("Ufida.T.SM.UIP.MessageCenter.DevVoucherMessageSetController"), true);
