@@ -70,6 +70,7 @@ namespace Ufida.T.SM.DTO
         public dynamic isMobile { get; set; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_PrintSolution")]
     public class PrintSolutionDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic ObjectName { get; set; }

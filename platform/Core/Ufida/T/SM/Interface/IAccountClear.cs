@@ -20,7 +20,7 @@ namespace Ufida.T.SM.Interface
 
     public interface IPrintSolution
     {
-        dynamic FindBySolutionTypeID(params object[] args);
+        Ufida.T.SM.DTO.PrintSolutionDTO FindBySolutionTypeID(object typeId);
     }
 
     public interface ISMRetailService

@@ -42,4 +42,10 @@ namespace Ufida.T.EAP.PrintSetting.Service
         public dynamic Update(params object[] args) { return null; }
         public dynamic CopySolutionType(params object[] args) { return null; }
     }
+
+    /// <summary>打印方案：账套库 SM_PrintSolution，一个方案类型一个方案（ObjectName 是报表名）</summary>
+    public class PrintSolutionService : Ufida.T.SM.Interface.IPrintSolution
+    {
+        public PrintSolutionDTO FindBySolutionTypeID(object typeId) { return new DTOPersister().Search(new PrintSolutionDTO(), new OqlCommand(null, "PrintSolutionType=" + Convert.ToInt32(typeId))).Cast<PrintSolutionDTO>().FirstOrDefault(); }
+    }
 }
