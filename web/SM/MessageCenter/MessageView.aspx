@@ -1,0 +1,19 @@
+<%@ Page Language="C#" Inherits="Ufida.T.BAP.Web.MVC.TPage, Ufida.T.Platform.Core" Controller="Ufida.T.SM.UIP.MessageController" %>
+<%@ Register TagPrefix="l" Namespace="Lanmeria.EAP.TSystem.Web.UI.WebControls" Assembly="Lanmeria.EAP.TSystem.Web.UI" %>
+<%@ Register TagPrefix="h" Namespace="Lanmeria.EAP.TSystem.Web.UI.HtmlControls" Assembly="Lanmeria.EAP.TSystem.Web.UI" %>
+<%@ Register TagPrefix="r" Namespace="Ufida.T.EAP.WebControls" Assembly="Ufida.T.Platform.Core" %>
+<html><head runat="server"><title></title></head><body><form id="form1" runat="server">
+<l:Panel ID="divBaseInfo" runat="server"><l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" /></l:Panel>
+<l:Panel ID="fieldset_AccRecievers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></l:Panel>
+<l:Panel ID="fieldset_Receivers" runat="server"><l:Panel ID="divReceivers" runat="server" /><l:Panel ID="divSearchReceivers" runat="server" /></l:Panel>
+<l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" /><l:CheckBox ID="chkMail" runat="server" /><h:HtmlInputButton ID="btnMail" runat="server" />
+<l:CheckBox ID="chkInterMessage" runat="server" /><l:CheckBox ID="chkDalrevik" runat="server" /><l:CheckBox ID="chkWeixin" runat="server" />
+<h:HtmlInputButton ID="btnDalrevikSendContent" runat="server" /><h:HtmlInputButton ID="btnMessageContent" runat="server" /><r:RefComboBox ID="rcbPriority" runat="server" />
+<l:Panel ID="divSendTemplate" runat="server"><r:RefComboBox ID="rcbSentTemplate" runat="server" /></l:Panel>
+<l:Panel ID="divSendTime" runat="server"><l:RadioButtonList ID="rdoSendTime" runat="server" /></l:Panel>
+<l:Panel ID="divContent" runat="server"><l:TextBox ID="txtSendTitle" runat="server" /><l:TextBox ID="txtSendText" runat="server" /></l:Panel>
+<h:HtmlInputButton ID="btnSearchOption" runat="server" /><h:HtmlInputButton ID="btnSendTime" runat="server" /><l:Panel ID="scriptContainer" runat="server" />
+<l:Panel ID="divReceiversAttachments" runat="server"><h:HtmlInputButton ID="btnReceiversAttachments" runat="server" /><l:CheckBox ID="chkReceiversAttachments" runat="server" /><l:HiddenField ID="receiversAttachmentsId" runat="server" /><l:Label ID="lbReceiversAttachmentCounter" runat="server" /></l:Panel>
+<h:HtmlInputButton ID="btnRefTemplate" runat="server" /><l:Literal ID="Literal141" runat="server" />
+<l:Button ID="btnOK" runat="server" /><l:Button ID="btn_Cancel" runat="server" />
+</form></body></html>
