@@ -39,7 +39,7 @@ namespace Ufida.T.EAP.Interface
         public dynamic updateEnum(params object[] args) { return null; }
         public dynamic updateEnumValue(params object[] args) { return null; }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
-        public dynamic GetEnumItems(params object[] args) { return null; }
+        public EnumItem[] GetEnumItems(string enumId) { return GetEnumItems(enumId, 0); }
         public dynamic getEnumValues(params object[] args) { return null; }
     }
 }
