@@ -39,7 +39,7 @@ namespace Ufida.T.Tests.SMUIP
             };
             string good = xls("a.xls", new[] { new[] { "手机号" }, new[] { "13800000001" }, new[] { "13800000002" }, new[] { "13800000001" } });
             string bad = xls("b.xls", new[] { new[] { "姓名" }, new[] { "张三" } });
-            Sql($"insert into EAP_Attachment values('1','SYS2515_1_-1','a.xls','{good}'),('2','SYS2515_1_-1','b.xls','{bad}')");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_Attachment values('1','SYS2515_1_-1','a.xls',@g),('2','SYS2515_1_-1','b.xls',@b)", new System.Data.SqlClient.SqlParameter("@g", good), new System.Data.SqlClient.SqlParameter("@b", bad));
             var view = new SearchMessageEditView();
             Assert.Equal(new[] { "b.xls没有email或手机号列" }, view.ValidateReciversAttachments("SYS2515_1_-1"));
             Assert.Equal(2, view.GetReceievrsCountsFromAttachments("SYS2515_1_-1"));

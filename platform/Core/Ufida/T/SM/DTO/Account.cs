@@ -70,7 +70,6 @@ namespace Ufida.T.SM.DTO
         public dynamic isMobile { get; set; }
     }
 
-    [Ufida.T.EAP.Domains.Table("SM_PrintSolution")]
     public class PrintSolutionDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic ObjectName { get; set; }
@@ -78,7 +77,6 @@ namespace Ufida.T.SM.DTO
         public dynamic PrintSolutionType { get; set; }
     }
 
-    [Ufida.T.EAP.Domains.Table("SM_PrintSolutionType")]
     public class PrintSolutionTypeDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsLeaf { get; set; }

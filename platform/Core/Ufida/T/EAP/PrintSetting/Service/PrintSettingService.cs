@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.PrintSetting.DTO;
 using Ufida.T.EAP.PrintSetting.Interface;
 using Ufida.T.SM.DTO;
@@ -31,11 +30,18 @@ namespace Ufida.T.EAP.PrintSetting.Service
     /// <summary>打印方案类型的树：账套库 SM_PrintSolutionType；其余维护方法由服务的替身答（空）</summary>
     public class PrintSolutionTypeService : Ufida.T.EAP.Aop.IPrintSolutionType
     {
-        public List<PrintSolutionTypeDTO> FindList() { return Find("IdParent is null or IdParent=''"); }
+        public List<PrintSolutionTypeDTO> FindList() { return Find("IdParent is null or IdParent=@p", ""); }
 
-        public List<PrintSolutionTypeDTO> FindSubList(string idParent) { return Find("IdParent='" + idParent.Replace("'", "''") + "'"); }
+        public List<PrintSolutionTypeDTO> FindSubList(string idParent) { return Find("IdParent=@p", idParent); }
 
-        private static List<PrintSolutionTypeDTO> Find(string whereOql) { return new DTOPersister().Search(new PrintSolutionTypeDTO(), new OqlCommand(null, whereOql + " order by InId")).Cast<PrintSolutionTypeDTO>().ToList(); }
+        private static List<PrintSolutionTypeDTO> Find(string where, string idParent)
+        {
+            return DBSessionFactory.getDBSession().findDataTable("select * from SM_PrintSolutionType where " + where + " order by InId", new SqlParameter("@p", idParent ?? "")).Rows.Cast<DataRow>()
+                .Select(r => new PrintSolutionTypeDTO { ID = r["id"], Name = r["name"] as string, IsLeaf = Flag(r, "IsLeaf"), IsSystem = Flag(r, "IsSystem"), Visible = Flag(r, "Visible"), IsEnable = Flag(r, "IsEnable"),
+                    IdParent = r["IdParent"] as string, InId = r["InId"] == DBNull.Value ? 0 : Convert.ToInt32(r["InId"]) }).ToList();
+        }
+
+        private static bool Flag(DataRow r, string column) { return r[column] != DBNull.Value && Convert.ToInt32(r[column]) != 0; }
 
         public dynamic Detete(params object[] args) { return null; }
         public dynamic GetPrintSolutionTypeById(params object[] args) { return null; }
@@ -46,6 +52,10 @@ namespace Ufida.T.EAP.PrintSetting.Service
     /// <summary>打印方案：账套库 SM_PrintSolution，一个方案类型一个方案（ObjectName 是报表名）</summary>
     public class PrintSolutionService : Ufida.T.SM.Interface.IPrintSolution
     {
-        public PrintSolutionDTO FindBySolutionTypeID(object typeId) { return new DTOPersister().Search(new PrintSolutionDTO(), new OqlCommand(null, "PrintSolutionType=" + Convert.ToInt32(typeId))).Cast<PrintSolutionDTO>().FirstOrDefault(); }
+        public PrintSolutionDTO FindBySolutionTypeID(object typeId)
+        {
+            return DBSessionFactory.getDBSession().findDataTable("select * from SM_PrintSolution where PrintSolutionType=@t", new SqlParameter("@t", Convert.ToInt32(typeId))).Rows.Cast<DataRow>()
+                .Select(r => new PrintSolutionDTO { ID = r["id"], Name = r["name"] as string, ObjectName = r["ObjectName"] as string, IdQuerySolution = r["IdQuerySolution"] as string, PrintSolutionType = typeId }).FirstOrDefault();
+        }
     }
 }
