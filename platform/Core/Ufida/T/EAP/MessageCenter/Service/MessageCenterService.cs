@@ -80,7 +80,8 @@ namespace Ufida.T.EAP.MessageCenter.Service
             DBSession db = getDBSession();
             totalCount = Convert.ToInt32(db.executeScalar("select count(*) " + from, new SqlParameter("@d", Convert.ToInt32(direction))));
             totalPage = pageSize <= 0 ? 1 : (totalCount + pageSize - 1) / pageSize;
-            return db.findTable("select * " + from + (string.IsNullOrEmpty(sortSql) ? " order by SendTime desc" : sortSql) + (pageSize > 0 ? " limit " + pageSize + " offset " + (Math.Max(pageIndex, 1) - 1) * pageSize : ""), new SqlParameter("@d", Convert.ToInt32(direction)));
+            return db.findTable("select * " + from + (string.IsNullOrEmpty(sortSql) ? " order by SendTime desc" : sortSql) + (pageSize > 0 ? " limit @n offset @o" : ""), new SqlParameter("@d", Convert.ToInt32(direction)),
+                new SqlParameter("@n", pageSize), new SqlParameter("@o", (Math.Max(pageIndex, 1) - 1) * pageSize));
         }
     }
 }
