@@ -33,8 +33,6 @@ namespace Ufida.T.EAP.Interface
         public dynamic getShowEnums(params object[] args) { return null; }
         public dynamic updateEnumValue(params object[] args) { return null; }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
-        public dynamic GetEnumItems(params object[] args) { return null; }
-
         /// <summary>标题为 title 的枚举档案（eap_enumdef；没有：null）</summary>
         public EnumObj GetEnumByTitle(string title)
         {
@@ -72,6 +70,7 @@ namespace Ufida.T.EAP.Interface
         {
             DBSessionFactory.getDBSession().executeNonQuery("delete from eap_enumdef where id=@p0", new SqlParameter("@p0", enumId));
         }
+        public EnumItem[] GetEnumItems(string enumId) { return GetEnumItems(enumId, 0); }
         public dynamic getEnumValues(params object[] args) { return null; }
     }
 }

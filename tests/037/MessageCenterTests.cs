@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Ufida.T.EAP.AppBase;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.MessageCenter.DTO;
+using Ufida.T.EAP.MessageCenter.Interface;
+using Ufida.T.SM.UIP;
+using Ufida.T.SM.DTO.MessageCenter;
+using Ufida.T.SM.MessageCenter.DTO;
+using Newtonsoft.Json;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J113-J118: 037's message centre and print centre, called as the web app and the platform call them.</summary>
+    public class MessageCenterTests : IDisposable
+    {
+        public MessageCenterTests()
+        {
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smmsg-" + Guid.NewGuid().ToString("N")));
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
+        }
+
+        public void Dispose() { TPContext.Current.SetUser(null); }
+
+        private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
+
+        [Fact]
+        public void J113_excel_receiver_lists_are_checked_and_counted_and_subscription_seats_refuse_over_the_limit()
+        {
+            Func<string, string[][], string> xls = (name, rows) =>
+            {
+                var wb = new NPOI.HSSF.UserModel.HSSFWorkbook(); var sh = wb.CreateSheet("S");
+                for (int i = 0; i < rows.Length; i++) for (int j = 0; j < rows[i].Length; j++) sh.CreateRow(i).CreateCell(j).SetCellValue(rows[i][j]);
+                string f = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + name); using (var fs = File.Create(f)) wb.Write(fs); return f;
+            };
+            string good = xls("a.xls", new[] { new[] { "手机号" }, new[] { "13800000001" }, new[] { "13800000002" }, new[] { "13800000001" } });
+            string bad = xls("b.xls", new[] { new[] { "姓名" }, new[] { "张三" } });
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_Attachment values('1','SYS2515_1_-1','a.xls',@g),('2','SYS2515_1_-1','b.xls',@b)", new System.Data.SqlClient.SqlParameter("@g", good), new System.Data.SqlClient.SqlParameter("@b", bad));
+            var view = new SearchMessageEditView();
+            Assert.Equal(new[] { "b.xls没有email或手机号列" }, view.ValidateReciversAttachments("SYS2515_1_-1"));
+            Assert.Equal(2, view.GetReceievrsCountsFromAttachments("SYS2515_1_-1"));
+
+            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'),('2','li','pw')");
+            Assert.Equal(0, view.IsBuyCountMoreThanFunctionAuth()); // not bought: the code lets the save on
+            Ufida.T.SM.MessageCenter.Service.SearchMessageRuleService.BoughtSeats = 1;
+            try { Assert.Equal(3, view.IsBuyCountMoreThanFunctionAuth()); } // 2 users hold the right, 1 seat bought: the save is refused
+            finally { Ufida.T.SM.MessageCenter.Service.SearchMessageRuleService.BoughtSeats = 0; }
+        }
+
+        [Fact]
+        public void J114_a_message_sent_by_hand_goes_by_internal_message_mail_and_sms_have_no_settings()
+        {
+            var view = new SendMessageEditView();
+            Assert.False(view.CheckSettings("chkMail"));
+            Assert.True(view.CheckSettings("chkInternal"));
+            var to = SendMessageEditView.GetReceivers(new List<MessageReceiversDTO> { new MessageReceiversDTO { IduserDTO = "1", Email = "a@mail.example", Phone = "13800000001", UserName = "demo" } });
+            var msg = new UFMessage { Subject = "销货单 SA-0001", Type = MessageType.Internal, From = new MessageAddress { UserId = "2" } };
+            msg.To.AddRange(to["InternalMessageTos"]);
+            ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
+            Assert.Equal("销货单 SA-0001", new InternalMessageListController { BusinessCode = "SYS2525" }.FindPage("*", "").DataTable.Rows[0]["Subject"]);
+        }
+
+        [Fact]
+        public void J115_a_subscription_is_saved_and_a_push_is_taken_only_with_its_signature()
+        {
+            var c = (System.Web.Http.ApiController)Activator.CreateInstance(typeof(MessageViewFactory).Assembly.GetType("Ufida.T.SM.UIP.MessageCenter.DevVoucherMessageSetController"), true);
+            Func<string, object[], object> call = (m, a) => c.GetType().GetMethod(m).Invoke(c, a);
+            string sub = "{\"DsName\":\"acc001\",\"MenuCode\":\"SA0101\",\"SendAction\":\"Audit\"}";
+            call("Save", new object[] { sub });
+            Assert.Equal(true, ((ResultBase)call("IsExist", new object[] { sub })).Data);
+            c.Request = new System.Net.Http.HttpRequestMessage { Content = new System.Net.Http.StringContent("{\"VoucherCode\":\"SA-0001\"}") };
+            Func<string, string> post = sig => JsonConvert.SerializeObject(((dynamic)call("Post", new object[] { "n1", "1765600000", "tk", sig })).Content);
+            Assert.Contains("\"code\":\"1\"", post("bad"));
+            Assert.Contains("\"code\":\"0\"", post(DevVoucherMessageSet.Sign("n1", "1765600000", "tk")));
+        }
+
+        [Fact]
+        public void J116_an_internal_message_is_read_then_deleted_from_the_inbox()
+        {
+            var msg = new UFMessage { Subject = "盘点", Body = "<b>明天</b>盘点", Category = "系统消息", Type = MessageType.Internal, Priority = MessagePriority.Low, From = new MessageAddress { UserId = "2" } };
+            msg.To.Add(new MessageAddress { UserId = "1" });
+            ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
+            var list = new InternalMessageListController { BusinessCode = "SYS2525" };
+            var box = list.FindPage("*", "isunread=1").DataTable;
+            Assert.Equal("明天盘点", box.Rows[0]["Body"]);
+            string id = (string)box.Rows[0]["idInBox"];
+            list.ReadMessage(id);
+            Assert.Equal(0, list.FindPage("*", "isunread=1").Count);
+            list.Delete(id, (string)box.Rows[0]["MessageId"], 1);
+            Assert.Equal(0, list.FindPage("*", "").Count);
+        }
+
+        [Fact]
+        public void J117_the_print_solution_tree_and_the_print_control_of_a_voucher_type()
+        {
+            Sql("insert into SM_PrintSolutionType(id,name,IsLeaf,IdParent,InId) values('1','财务报表',0,'',1),('2','总账',1,'1',1);" +
+                "insert into eap_PrintControl(id,supMenuName,voucherInfoid,voucherInfoName,title,iscontrol,maxPrintNum,Password) values('7','销售','SA01','销货单','销货单',1,0,'old')");
+            var tree = new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("root");
+            Assert.Equal("财务报表", tree[0].Text);
+            Assert.Equal("总账", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1")[0].Text);
+            var page = new Ufida.T.SM.UIP.PrintSetting.PrintSettingController();
+            Assert.True(page.SubmitData("[{\"ID\":\"7\",\"voucherInfoID\":\"SA01\",\"Title\":\"销货单\",\"isControl\":true,\"PassWord\":\"******\",\"MaxPrintNum\":3}]"));
+            Assert.Equal("3|old", Convert.ToString(DBSessionFactory.getDBSession().findValue("select maxPrintNum||'|'||Password from eap_PrintControl")));
+        }
+
+        [Fact]
+        public void J118_a_print_template_that_a_message_rule_sends_may_not_be_deleted()
+        {
+            Sql("insert into SM_VoucherMessageRule(id,code,name,template) values('1','01','销货单审核','tpl-1')");
+            Func<string, object> allow = id => AppEventBus.Raise(this, new AppEventArgs { Data = new Dictionary<string, object> { { "PrintTemplateID", id }, { "AllowDelete", true } } }).Data["AllowDelete"];
+            Assert.Equal(false, allow("tpl-1"));
+            Assert.Equal(true, allow("tpl-2"));
+        }
+    }
+}
