@@ -45,11 +45,11 @@ namespace Ufida.T.SM.UIP
 	[ClientObject("Ufida.T.SM.Client.OrgMaintenanceAccount")]
 	public class OrgMaintenanceAccountController : ReadonlyListController<IEntityService<Ufida.T.EAP.Domains.DTO>, Ufida.T.EAP.Domains.DTO>
 	{
-		private IAccount Account = (IAccount)ServiceFactory.getService<object>();
+		private IAccount Account = ServiceFactory.getService<IAccount>();
 
-		private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = (Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo)ServiceFactory.getService<object>();
+		private Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo aInfo = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>();
 
-		private IBack back = (IBack)ServiceFactory.getService<object>();
+		private IBack back = ServiceFactory.getService<IBack>();
 
 		private bool isAdmin;
 
@@ -632,7 +632,7 @@ namespace Ufida.T.SM.UIP
 			DBName = dsName;
 			DateTime now = DateTime.Now;
 			AccountManager.GetHostAndPort();
-			Ufida.T.EAP.AccountUpdate.IVersionUpdate versionUpdate = (Ufida.T.EAP.AccountUpdate.IVersionUpdate)ServiceFactory.getService<object>();
+			Ufida.T.EAP.AccountUpdate.IVersionUpdate versionUpdate = ServiceFactory.getService<Ufida.T.EAP.AccountUpdate.IVersionUpdate>();
 			try
 			{
 				versionUpdate.SetUserInfo(GetUserInfo());

@@ -62,10 +62,12 @@ namespace Ufida.T.EAP.Aop
             return serviceType.IsInterface ? ServiceStandIn.Create(serviceType) : null;
         }
 
-        /// <summary>By name: the full name of a service interface or class.</summary>
+        /// <summary>By name: the full name of a service interface or class, or "X_Service": the interface IX, else the I…Service of namespace *.X.Interface.</summary>
         public static object getService(string serviceName)
         {
             Type type = FindType(serviceName);
+            string x = serviceName.EndsWith("_Service") ? serviceName.Substring(0, serviceName.Length - 8) : null;
+            if (type == null && x != null) type = ProgramTypes().Where(t => t.IsInterface).OrderBy(t => t.Name == "I" + x ? 0 : 1).FirstOrDefault(t => t.Name == "I" + x || t.Namespace != null && t.Namespace.EndsWith("." + x + ".Interface") && t.Name.EndsWith("Service"));
             return type == null ? null : getService(type);
         }
 

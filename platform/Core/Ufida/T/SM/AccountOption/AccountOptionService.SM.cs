@@ -39,7 +39,8 @@ namespace Ufida.T.SM.AccountOption
         public dynamic ExcuteOptionsOperatorByFunction(params object[] args) { return null; }
         public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }
         public dynamic FindFunctionSetList(params object[] args) { return null; }
-        public dynamic FindListForCreateAccount(params object[] args) { return null; }
+        /// <summary>The functions a new account may enable: the account options, each known by its name (the table has no id).</summary>
+        public IList<AccInformationDTO> FindListForCreateAccount() { IList<AccInformationDTO> list = FindList(); foreach (AccInformationDTO d in list) d.InfoID = d.Name; return list; }
         public dynamic FunctionValidator(params object[] args) { return null; }
         public dynamic GetDataStatus(params object[] args) { return null; }
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }

@@ -6,18 +6,18 @@ namespace Ufida.T.SM.Interface
 {
     public partial interface IAccountService
     {
-        dynamic IsDechRds(params object[] args);
+        bool IsDechRds();
         dynamic DeleteRestoreErrorAccount(params object[] args);
         dynamic CreateCloudAuthInfo(params object[] args);
         dynamic AccountProcessor(params object[] args);
         dynamic ActivateCloudAuthentication(params object[] args);
         dynamic UpdateUnOpenBCRetail(params object[] args);
-        dynamic IsDalrevikType(params object[] args);
+        bool IsDalrevikType(string cardNo);
         dynamic CheckAndSyncCloudEnterprise(params object[] args);
         dynamic CheckCardUsed(params object[] args);
         dynamic CreateCloudOrg(params object[] args);
         dynamic UpdateMSPLog(params object[] args);
-        dynamic GetAccountHasData(params object[] args);
+        (int, int, int, int) GetAccountHasData(string cardNo, string cardKey);
         dynamic DeleteAccountInfo(params object[] args);
         dynamic DechVerifyCode(params object[] args);
         dynamic CreateCloudUser(params object[] args);
@@ -29,10 +29,10 @@ namespace Ufida.T.SM.Interface
         dynamic SendCustomEmailVerifyCode(params object[] args);
         dynamic SendCustomMobileVerifyCode(params object[] args);
         dynamic ValidVerifyCode(params object[] args);
-        dynamic IsMailOrPhoneNum(params object[] args);
+        int IsMailOrPhoneNum(string identify);
         dynamic DechRdsCreateBaseDB(params object[] args);
         dynamic AutoCreateBackupPlan(params object[] args);
-        dynamic CreateAccount(params object[] args);
+        IList<Ufida.T.EAP.ErrorInfo.BusinessException> CreateAccount(params object[] args);
         dynamic CheckAccountPackage(params object[] args);
         dynamic SendMailForFail(params object[] args);
     }

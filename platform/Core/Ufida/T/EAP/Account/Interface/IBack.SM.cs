@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.Account.Interface
     public partial interface IBack
     {
         dynamic InsertBackup(params object[] args);
-        dynamic GetConfigTable(params object[] args);
+        System.Data.DataTable GetConfigTable();
         dynamic BackupDatabaseWithImpersonation(params object[] args);
         dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args);
         dynamic DeleteBackupPlan(params object[] args);

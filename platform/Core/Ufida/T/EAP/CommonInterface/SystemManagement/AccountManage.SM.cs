@@ -13,14 +13,12 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic AutoSignCapacity(params object[] args) { return null; }
         public dynamic BuildAccountNumb(params object[] args) { return null; }
         public dynamic CheckDBDataPath(params object[] args) { return null; }
-        public dynamic CheckIfExistAccount(params object[] args) { return null; }
         public dynamic CheckPartnerByOrgId(params object[] args) { return null; }
         public dynamic CheckRecoverDate(params object[] args) { return null; }
         public dynamic CheckRemotePath(params object[] args) { return null; }
         public dynamic CreateDsName(params object[] args) { return null; }
         public dynamic GenerateAccountStatusKey(params object[] args) { return null; }
         public dynamic GetAccount(params object[] args) { return null; }
-        public dynamic GetAccountById(params object[] args) { return null; }
         public dynamic GetAccountCapacity(params object[] args) { return null; }
         public dynamic GetAccountCodeLength(params object[] args) { return null; }
         public dynamic GetAccountDBPath(params object[] args) { return null; }

@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
             try
             {
-                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName from EAP_Account" + where + " order by cAcc_Num", paras);
+                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName,AccountID,version,cState,IDDBInstance,CloudOrganizationID from EAP_Account" + where + " order by cAcc_Num", paras);
             }
             finally
             {
@@ -34,7 +34,9 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
                 return null;
             }
             DataRow dr = dt.Rows[0];
-            return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]) };
+            return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]),
+                AccountID = dr["AccountID"] as string, Version = Convert.ToString(dr["version"]), CState = dr.IsNull("cState") ? 0 : Convert.ToInt32(dr["cState"]),
+                IDDBInstance = Convert.ToString(dr["IDDBInstance"]), CloudOrganizationID = Convert.ToString(dr["CloudOrganizationID"]) };
         }
 
         public int GetAccountNumByDsName(string dsName)
@@ -57,6 +59,16 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public AccountStruct GetAccountByDSName(string dsName)
         {
             return First(" where DsName=@v", dsName);
+        }
+
+        public AccountStruct GetAccountById(string accountId)
+        {
+            return First(" where AccountID=@v", accountId);
+        }
+
+        public bool CheckIfExistAccount(string accNum, string version)
+        {
+            return First(" where cAcc_Num=@v", accNum) != null;
         }
 
         public string GetDsName(int accNum)

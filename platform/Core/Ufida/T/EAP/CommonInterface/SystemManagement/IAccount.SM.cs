@@ -26,7 +26,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic GetUpgradeLowVersion(params object[] args);
         dynamic GetVersionNoAndSIDByCardNo(params object[] args);
         dynamic CheckPartnerByOrgId(params object[] args);
-        dynamic GetAccountById(params object[] args);
+        AccountStruct GetAccountById(string accountId);
         dynamic GetModifyAccount(params object[] args);
         dynamic GetMinReserveDechAccounts(params object[] args);
         dynamic CreateDsName(params object[] args);
@@ -51,7 +51,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic AutoSignCapacity(params object[] args);
         dynamic UpdateAccountDuration(params object[] args);
         dynamic UpdateAccount(params object[] args);
-        dynamic CheckIfExistAccount(params object[] args);
+        bool CheckIfExistAccount(string accNum, string version);
         dynamic SetContext(params object[] args);
         dynamic SetAccounts(params object[] args);
         dynamic GetAccount(params object[] args);

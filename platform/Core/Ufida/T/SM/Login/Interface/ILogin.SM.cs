@@ -12,7 +12,7 @@ namespace Ufida.T.SM.Login.Interface
         dynamic CancleAdminQRCodeLoginInfo(params object[] args);
         dynamic UnRegister(params object[] args);
         bool IsSSO(string identity, out Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO user);
-        dynamic IsSSO(params object[] args);
+        bool IsSSO(string identity);
         bool CheckBuyModel(string model, string buyInfos = null);
     }
 }

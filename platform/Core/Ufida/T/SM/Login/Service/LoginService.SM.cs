@@ -23,7 +23,7 @@ namespace Ufida.T.SM.Login.Service
         public dynamic SimulationLoginByDsName(params object[] args) { return null; }
         public dynamic UnRegister(params object[] args) { return null; }
         public bool IsSSO(string identity, out Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO user) { user = null; return false; }
-        public dynamic IsSSO(params object[] args) { return null; }
+        public bool IsSSO(string identity) { return false; }
         /// <summary>Whether the module is bought: no purchase is recorded here (not bought).</summary>
         public bool CheckBuyModel(string model, string buyInfos = null) { return false; }
     }
