@@ -12,6 +12,7 @@ namespace Ufida.T.EAP.Aop
 {
     public static partial class ServiceFactory
     {
-        public static dynamic getAyncService(params object[] args) { return null; }
+        /// <summary>(listener, name): the service of that name, its calls run at once here; without a name, null.</summary>
+        public static dynamic getAyncService(params object[] args) { return args.Length > 1 ? getService(Convert.ToString(args[1])) : null; }
     }
 }

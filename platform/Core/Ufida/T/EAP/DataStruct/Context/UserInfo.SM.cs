@@ -13,7 +13,8 @@ namespace Ufida.T.EAP.DataStruct.Context
         public dynamic VersionNo { get; set; }
         public dynamic OrgId { get; set; }
         public dynamic Domain { get; set; }
-        public dynamic GetDynamicFieldValue(params object[] args) { return null; }
+        /// <summary>A field of the user: its property of that name (any case), else null.</summary>
+        public dynamic GetDynamicFieldValue(params object[] args) { System.Reflection.PropertyInfo p = GetType().GetProperty(Convert.ToString(args[0]), System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance); return p == null ? null : p.GetValue(this); }
         public dynamic GetFieldValue(params object[] args) { return null; }
     }
 }

@@ -10,7 +10,7 @@ namespace Ufida.T.SM.CarryForward.Interface
         dynamic SaveCarryForward(params object[] args);
         dynamic CheckSave(params object[] args);
         dynamic GetMinReserveCloudAccounts(params object[] args);
-        dynamic GetCarryForwardById(params object[] args);
+        Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO GetCarryForwardById(int id);
         dynamic GetCurrentCarryForward(params object[] args);
         dynamic GetCarryForwardLog(params object[] args);
         dynamic GetCarryForwardLogCount(params object[] args);
