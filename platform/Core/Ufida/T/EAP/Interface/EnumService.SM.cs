@@ -29,7 +29,6 @@ namespace Ufida.T.EAP.Interface
         public dynamic ValidateEnumItemCode(params object[] args) { return null; }
         public dynamic delEnumValue(params object[] args) { return null; }
         public dynamic getEnum(params object[] args) { return null; }
-        public dynamic getEnumItembyEnumNameItemName(params object[] args) { return null; }
         public dynamic getShowEnums(params object[] args) { return null; }
         public dynamic updateEnumValue(params object[] args) { return null; }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
@@ -71,6 +70,5 @@ namespace Ufida.T.EAP.Interface
             DBSessionFactory.getDBSession().executeNonQuery("delete from eap_enumdef where id=@p0", new SqlParameter("@p0", enumId));
         }
         public EnumItem[] GetEnumItems(string enumId) { return GetEnumItems(enumId, 0); }
-        public dynamic getEnumValues(params object[] args) { return null; }
     }
 }
