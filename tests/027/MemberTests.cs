@@ -88,6 +88,9 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("当前操作员没有会员储值单新增权限", refused.Message);
             Assert.Null(Value("select id from ME_MemberStorage where externalcode='POS-1'"));
             Assert.Equal("会员储值单参数异常", DBSessionFactory.getUserCtrlTranSession().findValue("select logtiming from ME_MemberStorage_Logs where details='当前操作员没有会员储值单新增权限'"));
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1')");
+            dto.ExternalCode = null;
+            Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>())).Message);
         }
 
         [Fact]
@@ -99,6 +102,10 @@ namespace Ufida.T.Tests.ME
             string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
             Assert.Equal(new[] { "7|150", "8|20" }, info.TrimEnd(',').Split(',').OrderBy(x => x));
             Assert.Equal("", ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "", ""));
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1')");
+            MemberStorageDTO pos = new MemberStorageDTO { VoucherDate = new DateTime(2026, 12, 13), StorageMutiSettleDetails = new List<MemberStorageMutiSettleDetailDTO>(),
+                StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Idmember = 1, ThisStorageAmount = 100 } } };
+            Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<INewRetailMemberStorage>().Save(pos)).Message); // past the ME26 right
         }
 
         [Fact]

@@ -11,7 +11,6 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.ErrorInfo;
-using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.RCHK.BP;
 using Ufida.T.RCHK.DTO;
 using Ufida.T.RCHK.UIP;
@@ -24,14 +23,6 @@ namespace Ufida.T.RCHK.Tests
     public class RCHKReportControllerTests
     {
         const string Month = "range=2026-12-01,2026-12-31";
-
-        class Rights : IHoldFunctionAuthService
-        {
-            public void DelAuthByCode(string menuCode) { }
-            public EAP.Data.UFTable GetFunctionAuthInfo(string userId, System.Collections.Generic.List<string> menuCodes) { return null; }
-            public bool IsHasAuth(string userId, string functionCode, string authType) { return functionCode == "RCHK1003"; }
-            public bool IsHasHoldFunctionAuth(string userID, string functionCode, string authName) { return false; }
-        }
 
         public RCHKReportControllerTests()
         {
@@ -115,19 +106,15 @@ namespace Ufida.T.RCHK.Tests
         [Fact]
         public void J087_person_analysis_loads_charts_reads_settings_and_caches_keywords()
         {
-            ServiceFactory.Register(typeof(IHoldFunctionAuthService), new Rights());
-            try
-            {
-                JToken load = data(call("YlfxLoadData", "{\"reportName\":\"ywyfx\",\"QueryPeriodType\":-1,\"" + Month.Replace("=", "\":\"") + "\",\"queryReportKeys\":[\"ywy_sale\"]}"));
-                Assert.Equal("800", (string)load["roots"]["ywy_sale"]["data"][1][2]);
-                JToken set = data(call("YlfxGetSetting", "{\"reportName\":\"ywyfx\",\"querySettingsKeys\":[\"ywy_saleSetting\"]}"));
-                Assert.True((bool)set["reportInfo"]["ywy_sale"]);
-                Assert.Equal("ywy_sale", (string)set["settings"]["ywy_saleSetting"]["key"]);
-                Assert.Equal("没有盈利分析操作权限！", (string)call("YlfxGetSetting", "{\"reportName\":\"lrfx\"}")["Msg"]["Text"]);
-                call("ReportAssociate", "{\"reportName\":\"ywyfx\",\"sessionId\":\"k1\",\"searchKeywords\":[\"张三\"]}");
-                Assert.NotNull(ServiceFactory.getService<EAP.Cache.Interface.ICacheService>().Get("k1", EAP.Cache.Interface.DataType.DATASET, EAP.VCache.CacheLevel.WEBSESSION));
-            }
-            finally { ServiceFactory.Register(typeof(IHoldFunctionAuthService), null); }
+            DBSessionFactory.getDBSession("DS033").executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('RCHK1003','Operation','1')");
+            JToken load = data(call("YlfxLoadData", "{\"reportName\":\"ywyfx\",\"QueryPeriodType\":-1,\"" + Month.Replace("=", "\":\"") + "\",\"queryReportKeys\":[\"ywy_sale\"]}"));
+            Assert.Equal("800", (string)load["roots"]["ywy_sale"]["data"][1][2]);
+            JToken set = data(call("YlfxGetSetting", "{\"reportName\":\"ywyfx\",\"querySettingsKeys\":[\"ywy_saleSetting\"]}"));
+            Assert.True((bool)set["reportInfo"]["ywy_sale"]);
+            Assert.Equal("ywy_sale", (string)set["settings"]["ywy_saleSetting"]["key"]);
+            Assert.Equal("没有盈利分析操作权限！", (string)call("YlfxGetSetting", "{\"reportName\":\"lrfx\"}")["Msg"]["Text"]);
+            call("ReportAssociate", "{\"reportName\":\"ywyfx\",\"sessionId\":\"k1\",\"searchKeywords\":[\"张三\"]}");
+            Assert.NotNull(ServiceFactory.getService<EAP.Cache.Interface.ICacheService>().Get("k1", EAP.Cache.Interface.DataType.DATASET, EAP.VCache.CacheLevel.WEBSESSION));
         }
 
         [Fact]

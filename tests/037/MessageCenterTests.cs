@@ -28,6 +28,18 @@ namespace Ufida.T.Tests.SMUIP
 
         private static void Sql(string sql) { DBSessionFactory.getDBSession().executeNonQuery(sql); }
 
+        /// <summary>The message card of a menu as its page sets it up (MessageViewBase.InitPrivilege): read-only or not.</summary>
+        private static bool ReadOnlyCard(string menuCode)
+        {
+            object view = MessageViewFactory.CreateInstance(menuCode);
+            Type t = view.GetType();
+            System.Reflection.BindingFlags own = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            while (t.GetField("menuCode", own) == null) t = t.BaseType;
+            t.GetField("menuCode", own).SetValue(view, menuCode);
+            t.GetMethod("InitPrivilege", own).Invoke(view, null);
+            return (bool)t.GetProperty("IsReadOnly", own).GetValue(view);
+        }
+
         [Fact]
         public void J113_excel_receiver_lists_are_checked_and_counted_and_subscription_seats_refuse_over_the_limit()
         {
@@ -40,6 +52,10 @@ namespace Ufida.T.Tests.SMUIP
             string good = xls("a.xls", new[] { new[] { "手机号" }, new[] { "13800000001" }, new[] { "13800000002" }, new[] { "13800000001" } });
             string bad = xls("b.xls", new[] { new[] { "姓名" }, new[] { "张三" } });
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_Attachment values('1','SYS2515_1_-1','a.xls',@g),('2','SYS2515_1_-1','b.xls',@b)", new System.Data.SqlClient.SqlParameter("@g", good), new System.Data.SqlClient.SqlParameter("@b", bad));
+            TPContext.Current.User.IsAdmin = false;
+            Assert.True(ReadOnlyCard("SYS2515"));
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('SYS2515','Add','1')");
+            Assert.False(ReadOnlyCard("SYS2515"));
             var view = new SearchMessageEditView();
             Assert.Equal(new[] { "b.xls没有email或手机号列" }, view.ValidateReciversAttachments("SYS2515_1_-1"));
             Assert.Equal(2, view.GetReceievrsCountsFromAttachments("SYS2515_1_-1"));
@@ -54,6 +70,10 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J114_a_message_sent_by_hand_goes_by_internal_message_mail_and_sms_have_no_settings()
         {
+            TPContext.Current.User.IsAdmin = false;
+            Assert.True(ReadOnlyCard("SYS252501"));
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('SYS2525','Message','1')");
+            Assert.False(ReadOnlyCard("SYS252501"));
             var view = new SendMessageEditView();
             Assert.False(view.CheckSettings("chkMail"));
             Assert.True(view.CheckSettings("chkInternal"));

@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Dal;
-using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.PeriodSetting.DTO;
 using Ufida.T.SM.PeriodSetting.Interface;
 using Ufida.T.Tests.ToolSync;
@@ -71,7 +70,6 @@ namespace Ufida.T.Tests.SyncTool
 
         public void Dispose()
         {
-            ServiceFactory.Register(typeof(IHoldFunctionAuthService), null);
             ServiceFactory.Register(typeof(IPeriodService), null);
             Ufida.T.Tool.Sync.ContextManager.FunctionSelection = null;
             LocalPubFun.OnTool = false;
@@ -117,7 +115,11 @@ namespace Ufida.T.Tests.SyncTool
             Click(wizard.CurrentForm, "btnNext_Click");
             Assert.IsType<DocOption>(wizard.CurrentForm);
             Assert.Contains("无凭证查看权限", boxes.Single());
-            ServiceFactory.Register(typeof(IHoldFunctionAuthService), new Answer(typeof(IHoldFunctionAuthService), true).GetTransparentProxy()); // the voucher rights (the stand-in answers no)
+            SyncServiceTests.Sql("SrcDs", "insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('GL0101','Read','1')");
+            Click(wizard.CurrentForm, "btnNext_Click");
+            Assert.IsType<DocOption>(wizard.CurrentForm);
+            Assert.Contains("无凭证添加权限", boxes.Last());
+            SyncServiceTests.Sql("DstDs", "insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('GL0101','Add','1')");
             Click(wizard.CurrentForm, "btnNext_Click");
             Assert.IsType<ArchiveOption>(wizard.CurrentForm);
             Assert.True(cfg.Doc.IsSyncDoc);

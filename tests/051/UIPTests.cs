@@ -68,7 +68,7 @@ namespace Ufida.T.Tests.UIP
     /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
     public class UIPTests : IRelationService, ICardService, System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(IVoucherTypeService), typeof(IHoldRowAuthService), typeof(IOperationAuthService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
         private static readonly string Site = Path.Combine(Path.GetTempPath(), "uip-site-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> calls = new List<string>();
@@ -104,9 +104,10 @@ namespace Ufida.T.Tests.UIP
             ServiceFactory.Register(typeof(IRelationService), this);
             ServiceFactory.Register(typeof(ICardService), this);
             ServiceFactory.Register(typeof(IVoucherTypeService), Fake.Of<IVoucherTypeService>((m, a) => m == "FindList" ? new[] { new VoucherTypeDTO { Code = "SA01" } } : null));
-            ServiceFactory.Register(typeof(IHoldRowAuthService), Fake.Of<IHoldRowAuthService>((m, a) => m == "GetRowAuthSqlByName" ? "select id from " + a[1] :
-                m == "IsHasRowObjectAuth" ? a[1].Equals("DepartmentDTO") : m == "IsHasDetailRowAuth" ? (object)a[1].Equals(AuthArchivesEnum.DepartmentArchiveID) : null));
-            ServiceFactory.Register(typeof(IOperationAuthService), Fake.Of<IOperationAuthService>((m, a) => m == "IsHasAuth" ? !a[2].Equals("Delete") : m == "GetOperationCodes" ? (object)new List<string> { (string)a[0] } : null));
+            // demo's rights: operation SYS0405, the persons 3 and inventory 2 (rows of other archives: all); GL0101's lock is function GL0101
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('SYS0405','Operation','1');" +
+                "insert into EAP_HoldRowAuth(idactor,ArchivesID,DTOName,RowObjectId) values('1','96','PersonDTO','3'),('1','241','InventoryDTO','2');" +
+                "insert into EAP_FunctionList(ID,FunctionCode,MenuCode) values('1','GL0101','GL0101')");
         }
 
         private class Request : SimpleWorkerRequest
@@ -186,9 +187,12 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J194_reference_pickers_get_the_users_row_filter()
         {
-            Assert.Equal(" PersonDTO.ID in (select id from PersonDTO)", RefSetHelper.GetAuthString("Person"));
+            DBSessionFactory.getDBSession().executeNonQuery("insert into AA_Person(id,code) values(2,'02'),(3,'03')");
+            Assert.Equal("03", DBSessionFactory.getDBSession().findValue("select code from AA_Person PersonDTO where" + RefSetHelper.GetAuthString("Person")));
+            Assert.Equal("1=1", RefSetHelper.GetAuthString("Department"));
             Assert.Equal("", RefSetHelper.GetAuthString("Nothing"));
             Assert.True(RefSetHelper.IsHaveAuth("DepartmentDTO", "1"));
+            Assert.False(RefSetHelper.IsHaveAuth("PersonDTO", "2"));
         }
 
         [Fact]
@@ -197,6 +201,7 @@ namespace Ufida.T.Tests.UIP
             Assert.True(Ufida.T.UIP.UAUIPrivilige.UAUIPriviligeControl.HavePrevilige("SYS0405", "Operation"));
             Assert.False(Ufida.T.UIP.UAUIPrivilige.UAUIPriviligeControl.HavePrevilige("SYS0405", "Delete"));
             Assert.True(Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Department", "1"));
+            Assert.True(Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Inventory", "2"));
             Assert.False(Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Inventory", "1"));
         }
 
@@ -213,12 +218,15 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J197_warning_counts_through_REST()
         {
+            Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('UseDeliveryWarning','1')");
+            Assert.Equal(0, warnings.GetWarningRecordCount()); // no right to the delivery warning: not counted
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('PRT1030','UseDeliveryWarning','1')");
+            Assert.Throws<NullReferenceException>(() => warnings.GetWarningRecordCount()); // counted by the sale module, which is not here
             string api = "{\"MethodName\":\"lanmeria.UIP.ForcastWarning.ForcastWarning.GetWarningConfigInfos\",\"Args\":{}}";
             string result = Get(c => new RestHandlerFactory().GetHandler(c, "GET", "/tplus/api/rest", null), "api/rest", "IsFree=1&Api=" + Uri.EscapeDataString(api));
             Assert.Contains("\"WarningParameterName\":\"SaleWarning\"", result);
-            Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
             Assert.Equal(5, warnings.GetWarningRecordCount(warnings.GetWarningConfigInfos()[0]));
-            Assert.Equal(0, warnings.GetWarningRecordCount());
         }
 
         [Fact]

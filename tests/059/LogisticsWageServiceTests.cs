@@ -22,7 +22,7 @@ namespace Ufida.T.Tests.WL
     {
         private readonly DBSession db;
 
-        private static readonly Type[] Answered = { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService), typeof(IHoldRowAuthService) };
+        private static readonly Type[] Answered = { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService) };
 
         public void Dispose() { foreach (Type t in Answered) ServiceFactory.Register(t, null); }
 
