@@ -185,6 +185,35 @@ namespace Ufida.T.Tests.TaskHost
             Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), (string)Acc1("select value from eap_accInformation where name='MemberStorageLastSyncTime'"));
         }
 
+        /// <summary>In a new domain (its bin not loaded yet), two threads ask the registry at once for the classes of two units due together.</summary>
+        private static void FindTwoUnitsAtOnce()
+        {
+            string[] units = { "Ufida.T.ME.Service.MemberStorageAuditServices", "Ufida.T.ME.Service.MemberAtuoUpgradeService" };
+            Type[] found = new Type[units.Length];
+            Barrier together = new Barrier(units.Length);
+            Thread[] threads = new Thread[units.Length];
+            for (int i = 0; i < units.Length; i++)
+            {
+                int n = i;
+                threads[n] = new Thread(() => { together.SignalAndWait(); found[n] = ServiceFactory.FindType(units[n]); });
+                threads[n].Start();
+            }
+            foreach (Thread t in threads) t.Join();
+            AppDomain.CurrentDomain.SetData("found", Array.ConvertAll(found, t => t != null));
+        }
+
+        [Fact]
+        public void Two_threads_asking_the_registry_at_once_both_find_the_class()
+        {
+            AppDomain domain = AppDomain.CreateDomain("bin", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory });
+            try
+            {
+                domain.DoCallBack(FindTwoUnitsAtOnce);
+                Assert.Equal(new[] { true, true }, (bool[])domain.GetData("found"));
+            }
+            finally { AppDomain.Unload(domain); }
+        }
+
         [Fact]
         public void A_schedule_runs_daily_from_its_from_date()
         {

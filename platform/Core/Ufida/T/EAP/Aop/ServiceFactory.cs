@@ -18,7 +18,8 @@ namespace Ufida.T.EAP.Aop
         private static readonly ConcurrentDictionary<Type, Type> Implementations = new ConcurrentDictionary<Type, Type>();
         private static readonly ConcurrentDictionary<Type, object> Registered = new ConcurrentDictionary<Type, object>();
         private static readonly ILog Log = LogManager.GetLogger("ServiceFactory");
-        private static bool binLoaded;
+        private static volatile bool binLoaded;
+        private static readonly object binLock = new object();
 
         static ServiceFactory()
         {
@@ -81,15 +82,22 @@ namespace Ufida.T.EAP.Aop
         /// <summary>The program's assemblies: those loaded, and every assembly of its bin folder.</summary>
         public static IEnumerable<Assembly> ProgramAssemblies()
         {
+            // loaded once, under a lock: another thread asking meanwhile waits for all of the bin
             if (!binLoaded)
             {
-                binLoaded = true;
-                string bin = AppDomain.CurrentDomain.RelativeSearchPath;
-                if (string.IsNullOrEmpty(bin)) bin = AppDomain.CurrentDomain.BaseDirectory;
-                foreach (string path in bin.Split(';').Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "Ufida.T.*.dll")))
+                lock (binLock)
                 {
-                    try { Assembly.Load(AssemblyName.GetAssemblyName(path)); }
-                    catch (Exception e) { Log.Warn("cannot load " + path, e); }
+                    if (!binLoaded)
+                    {
+                        string bin = AppDomain.CurrentDomain.RelativeSearchPath;
+                        if (string.IsNullOrEmpty(bin)) bin = AppDomain.CurrentDomain.BaseDirectory;
+                        foreach (string path in bin.Split(';').Where(Directory.Exists).SelectMany(d => Directory.GetFiles(d, "Ufida.T.*.dll")))
+                        {
+                            try { Assembly.Load(AssemblyName.GetAssemblyName(path)); }
+                            catch (Exception e) { Log.Warn("cannot load " + path, e); }
+                        }
+                        binLoaded = true;
+                    }
                 }
             }
             return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic);
