@@ -33,6 +33,7 @@ namespace Ufida.T.Examples
                     Console.WriteLine("CreateSysDataBase: " + service.CreateSysDataBase(File.ReadAllBytes(input[1]), id));
                     break;
                 case "backup":
+                    input[1] = Path.GetFullPath(input[1]); // the agent takes its server's full path: Mono maps the "\\" the code adds only in a full path
                     Console.WriteLine("BackUpDataBase: " + service.BackUpDataBase(input[2], input[2], input[1], id));
                     Console.WriteLine("CreateDataBakFile: " + service.CreateDataBakFile(input[1], input[3], "<account>" + input[2] + "</account>", input[2], ref err, id) + " " + err);
                     Console.WriteLine("GetBackUpFileAdditionalInfo: " + service.GetBackUpFileAdditionalInfo(input[1] + "\\" + input[3], input[1] + "\\unpack\\", id));

@@ -51,6 +51,16 @@ namespace Ufida.T.Tests.DBServerOperator
         }
 
         [Fact]
+        public void A_file_that_is_no_zip_or_lacks_the_entry_is_answered_false()
+        {
+            Assert.False(service.CreateAccDataBase(Encoding.UTF8.GetBytes("not a zip"), "Bad", "", "pc"));
+            File.WriteAllBytes(folder + "/Acc001.zip", Zip("Acc001", "bak"));
+            UnZipUtility unzip = new UnZipUtility { ToDeCompressFile = folder + "/Acc001.zip", DeCompressPath = folder };
+            Assert.False(unzip.UnZipFile("Acc002"));
+            Assert.True(unzip.UnZipFile("Acc001"));
+        }
+
+        [Fact]
         public void J093_BackUpDataBase_stops_at_SQL_Server_CreateDataBakFile_packs_what_GetBackUpFileAdditionalInfo_reads()
         {
             Assert.False(service.BackUpDataBase("Acc001", "Acc001", folder, "pc"));

@@ -25,7 +25,7 @@ namespace Ufida.T.SM.DBServerOperator.Util
         }
     }
 
-    /// <summary>把 ToDeCompressFile 解压到 DeCompressPath（文件名给出时只解这一个）</summary>
+    /// <summary>把 ToDeCompressFile 解压到 DeCompressPath（文件名给出时只解这一个）；不是 zip 或其中没有该文件时返回 false</summary>
     public class UnZipUtility
     {
         public string ToDeCompressFile { get; set; }
@@ -33,16 +33,21 @@ namespace Ufida.T.SM.DBServerOperator.Util
 
         public bool UnZipFile(string fileName)
         {
-            using (ZipFile zip = new ZipFile(ToDeCompressFile))
+            bool found = false;
+            ZipFile zip;
+            try { zip = new ZipFile(ToDeCompressFile); }
+            catch (ZipException) { return false; }
+            using (zip)
             {
                 foreach (ZipEntry entry in zip)
                 {
                     if (!entry.IsFile || (!string.IsNullOrEmpty(fileName) && entry.Name != fileName)) continue;
                     string path = DeCompressPath.EndsWith("\\") || DeCompressPath.EndsWith("/") ? DeCompressPath + entry.Name : DeCompressPath + "\\" + entry.Name;
                     using (Stream input = zip.GetInputStream(entry)) using (FileStream output = File.Create(path)) input.CopyTo(output);
+                    found = true;
                 }
             }
-            return true;
+            return found || string.IsNullOrEmpty(fileName);
         }
 
         public ArrayList GetFileNameList(string password)
