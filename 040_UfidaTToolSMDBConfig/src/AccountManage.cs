@@ -3,6 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using System.Data;
+using System.IO;
+using System.Text;
+using System.Xml;
 using Ufida.T.EAP.Dal;
 
 namespace Ufida.T.Tool.SM.DBConfig
@@ -14,6 +17,23 @@ namespace Ufida.T.Tool.SM.DBConfig
         #endregion
 
         private Hashtable VersionCode = new Hashtable();
+
+        /// <summary>
+        /// 各产品版本的卸载键（注册表 Uninstall 下的键名），取自配置文件的 &lt;uninstall version="版本号"&gt;键名&lt;/uninstall&gt;
+        /// </summary>
+        public AccountManage()
+        {
+            if (!File.Exists(Constants.configFile))
+            {
+                return;
+            }
+            XmlDocument xDoc = new XmlDocument();
+            xDoc.LoadXml(File.ReadAllText(Constants.configFile, Encoding.GetEncoding("GB2312")));
+            foreach (XmlElement node in xDoc.DocumentElement.SelectNodes("uninstall"))
+            {
+                VersionCode[node.GetAttribute("version")] = node.InnerText.Trim();
+            }
+        }
 
         #region 账套重取账套号
 

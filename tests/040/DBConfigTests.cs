@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
+using Microsoft.Win32;
 using Ufida.T.EAP.CommonBE.SystemManagement;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Dict;
@@ -69,9 +70,22 @@ namespace Ufida.T.Tests.DBConfig
             DBSession session = DBSessionFactory.getUserCtrlTranSession();
             session.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,Version,VersionNo) values(1,'A','UFTData001','TPlus','12.100.000.0000'),(2,'B','UFTData002','TPlus','12.300.000.0000')");
             session.executeNonQuery("insert into eap_configPath(id,SysVersionNo) values('79CB164E-C269-4B14-9C82-04A610B0DF6E','12.100.000.0000')");
-            AccountManage accounts = new AccountManage();
-            Assert.Equal(new[] { "UFTData001", "UFTData002" }, accounts.GetAccounts("TPlus").Select(a => a.DsName));
-            Assert.True(accounts.CheckIsUninstall("12.100.000.0000"));
+            // 12.100's uninstall key is in the registry, 12.300's is not; 12.200 has no key in the config file
+            string installed = Guid.NewGuid().ToString("B"), removed = Guid.NewGuid().ToString("B");
+            File.WriteAllText(Constants.configFile, "<config><uninstall version=\"12.100.000.0000\">" + installed + "</uninstall><uninstall version=\"12.300.000.0000\">" + removed + "</uninstall></config>");
+            using (RegistryKey keys = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall"))
+            {
+                keys.CreateSubKey(installed).Close();
+                try
+                {
+                    AccountManage accounts = new AccountManage();
+                    Assert.Equal(new[] { "UFTData001", "UFTData002" }, accounts.GetAccounts("TPlus").Select(a => a.DsName));
+                    Assert.False(accounts.CheckIsUninstall("12.100.000.0000"));
+                    Assert.True(accounts.CheckIsUninstall("12.300.000.0000"));
+                    Assert.True(accounts.CheckIsUninstall("12.200.000.0000"));
+                }
+                finally { keys.DeleteSubKey(installed); }
+            }
             VersiongOperation.SetSysDBServerVersion("12.300.000.0001");
             Assert.Equal("12.300.000.0001", VersiongOperation.GetDBServerVersion());
         }
