@@ -25,6 +25,15 @@ namespace Ufida.T.Tool.Sync
             }
             Func<int, AccInfo> acc = i => new AccInfo { ServerIP = args[i], Acc = args[i + 1], AccID = args[i + 1], UserName = args[4], UserPwd = args[5], LoginTime = args[6] };
             SyncConfigInfo config = new SyncConfigInfo { SourceAcc = acc(0), AimAcc = acc(2), SyncTaskID = Guid.NewGuid().ToString() };
+            // 登录失败如向导的其他错误一样提示
+            foreach (AccInfo login in new[] { config.SourceAcc, config.AimAcc })
+            {
+                if (!LocalPubFun.SimulationLogin(login))
+                {
+                    CommonHelper.WarnMessageBoxOfHasOk("账套" + login.Acc + "登录失败");
+                    return;
+                }
+            }
             SyncConfig saved = SyncConfigOperate.GetSyncConfig();
             if (args.Length > 7 && args[7] == "autorun")
             {

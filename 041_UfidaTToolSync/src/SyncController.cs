@@ -1,6 +1,9 @@
 // Written for the tool (not in the repo): the wizard driver its pages call (FormBase.controller).
+using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Ufida.T.Tool.Sync.Common;
@@ -23,7 +26,7 @@ namespace Ufida.T.Tool.Sync
             forms.Add(new DocOption(syncConfigInfo, etySyncConfig));
             forms.Add(new ArchiveOption(syncConfigInfo, etySyncConfig));
             forms.Add(new SyncProgress(syncConfigInfo, etySyncConfig));
-            forms.ForEach(f => f.controller = this);
+            forms.ForEach(f => { f.controller = this; f.Load += delegate { Fit(f); }; });
         }
 
         public bool IsFirstForm { get { return current == 0; } }
@@ -44,6 +47,15 @@ namespace Ufida.T.Tool.Sync
             forms[current].FormRefresh();
             forms[current].DisableButtons();
             if (old != forms[current]) old.Hide();
+        }
+
+        /// <summary>On Mono the base's and the page's autoscale both move the buttons (下一步, 同步 ...): the page grows to hold them before it is placed.</summary>
+        private static void Fit(FormBase form)
+        {
+            foreach (Button button in form.Controls.OfType<Button>())
+            {
+                form.ClientSize = new Size(Math.Max(form.ClientSize.Width, button.Right + 8), Math.Max(form.ClientSize.Height, button.Bottom + 8));
+            }
         }
 
         public void FinishSync()

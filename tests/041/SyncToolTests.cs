@@ -108,11 +108,18 @@ namespace Ufida.T.Tests.SyncTool
                 .Rows.Cast<System.Data.DataRow>().Select(r => r[0] + "|" + r[1]).ToArray();
         }
 
+        /// <summary>The page's buttons (下一步, 同步 ...) lie on the page, where the mouse reaches them.</summary>
+        private static void AssertButtonsOnPage(Form page)
+        {
+            Assert.All(page.Controls.OfType<Button>(), b => Assert.True(page.ClientRectangle.Contains(b.Bounds), b.Text + " " + b.Bounds + " off " + page.ClientSize));
+        }
+
         [Fact]
         public void J145_voucher_page_refuses_without_the_voucher_right_then_takes_the_period_and_numbering()
         {
             SyncController wizard = new SyncController(cfg, new SyncConfig());
             wizard.Show(0);
+            AssertButtonsOnPage(wizard.CurrentForm);
             Field<CheckBox>(wizard.CurrentForm, "ch_Doc").Checked = true;
             Click(wizard.CurrentForm, "btnNext_Click");
             Assert.IsType<DocOption>(wizard.CurrentForm);
@@ -137,6 +144,7 @@ namespace Ufida.T.Tests.SyncTool
             Field<CheckBox>(wizard.CurrentForm, "cb_BaseDoc").Checked = true;
             Click(wizard.CurrentForm, "btnNext_Click");
             Assert.IsType<SyncProgress>(wizard.CurrentForm);
+            AssertButtonsOnPage(wizard.CurrentForm);
             Assert.Equal("记|记账", cfg.AA.AADocType);
             Assert.Equal(AARange.AllRelatedToVouch, cfg.AA.AASyncRange);
 
@@ -148,6 +156,14 @@ namespace Ufida.T.Tests.SyncTool
             IEnumerable<string> captions = typeof(SyncBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SyncBase)) && t.GetConstructor(Type.EmptyTypes) != null)
                 .Select(t => ((SyncBase)Activator.CreateInstance(t)).ModelName);
             Assert.Empty(captions.Except(filter.FunctionSelection));
+        }
+
+        [Fact]
+        public void J151_a_wrong_password_is_shown_as_a_message_and_the_tool_ends()
+        {
+            string[] args = { cfg.SourceAcc.ServerIP, cfg.SourceAcc.Acc, cfg.AimAcc.ServerIP, cfg.AimAcc.Acc, "demo", "bad", "2026-12-13", "autorun" };
+            typeof(SyncController).Assembly.EntryPoint.Invoke(null, new object[] { args });
+            Assert.Equal("账套[1]src登录失败", boxes.Single());
         }
 
         [Fact]
