@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Data.SqlClient;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
@@ -110,6 +111,20 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(0M, cup.TaxAmount);
             Assert.Equal(3.5M, cup.DetailDiscountAmount);
             Assert.False(retail.RetailDetails[0].IsPresent);
+        }
+
+        [Fact]
+        public void J082_the_POS_list_of_a_type_holds_the_audited_promotions_of_today_with_their_lines()
+        {
+            string days = ", '00:00:00', '23:59:59', 1, 1, 1, 1, 1, 1, 1)";
+            db.executeNonQuery("insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, begintime, endtime, ismonday, istuesday, iswednesday, isthursday, isfriday, issaturday, issunday) values "
+                + "(1, 'PR-01', '2104', '189', datetime(date('now', '-5 days')), datetime(date('now', '5 days'))" + days + ", (2, 'PR-02', '2104', '189', datetime(date('now', '-30 days')), datetime(date('now', '-20 days'))" + days
+                + ", (3, 'PR-03', '2104', '181', datetime(date('now', '-5 days')), datetime(date('now', '5 days'))" + days + ", (4, 'PR-04', '1615', '189', datetime(date('now', '-5 days')), datetime(date('now', '5 days'))" + days + ";"
+                + "insert into PR_SalesPromotion_MemberType (id, idSalesPromotionDTO, idmembertype) values (1, 1, 1), (2, 2, 1), (3, 3, 1), (4, 4, 1);"
+                + "insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, DiscountRate) values (1, 1, 5, 1, 0.8), (2, 1, 6, 1, 0.5), (3, 4, 5, 1, 0.9)");
+            SalesPromotionDTO found = Assert.Single(new RetailPromotionBp().PromotionBasicFilter("2104", 0));
+            Assert.Equal("PR-01", found.Code);
+            Assert.Equal(new[] { "I05 0.8", "I06 0.5" }, found.Details.Select(d => d.Inventory.Code + " " + d.DiscountRate).OrderBy(x => x));
         }
     }
 }

@@ -52,7 +52,9 @@ namespace Ufida.T.Tests.WL
         {
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
             Assert.Equal("WL10", db.findValue("select VoucherTypeCode from PBC_PieceWageSettle"));
-            Assert.Equal(6.0, Convert.ToDouble(db.findValue("select d.Amount from WL_LogisticsPieceWageSettle_Data d join PBC_PieceWageSettle_b b on b.id=d.idLogisticsPieceWageSettleVoucherDetailDTO where b.IdPerson=5")));
+            // each row keeps its voucher and its line, by the keys the program reads them with
+            Assert.Equal(6.0, Convert.ToDouble(db.findValue("select d.Amount from WL_LogisticsPieceWageSettle_Data d join PBC_PieceWageSettle_b b on b.id=d.IdPieceWageSettleDetailDTO"
+                + " join PBC_PieceWageSettle v on v.id=d.IdPieceWageSettleDTO and v.id=b.IdPieceWageSettleDTO where b.IdPerson=5")));
         }
 
         [Fact]
@@ -61,6 +63,9 @@ namespace Ufida.T.Tests.WL
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
             Assert.Equal("WL20", db.findValue("select VoucherTypeCode from PBC_PieceWageSettle"));
             Assert.Contains("WL_Voucher_00004", Rest("OtherSpecialWageSettleVoucher.Unaudit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
+            // the audit writes what it sets: the voucher keeps its type
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Audit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
+            Assert.Equal("WL20 189 demo", db.findValue("select VoucherTypeCode || ' ' || VoucherState || ' ' || Auditor from PBC_PieceWageSettle"));
         }
 
         [Fact]
@@ -86,13 +91,16 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J210_WeChat_month_query_sums_piece_wages_and_penalties()
         {
+            // the piece rows of a voucher saved as J204 saves it (its period and audit given here), and a penalty row of its line
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
             db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1'), ('WL_MBWageQueryType', '01');"
-                + "insert into PBC_PieceWageSettle (id, WagesYear, WagesMonth, VoucherState) values (1, 2026, 12, 189); insert into PBC_PieceWageSettle_b (id, PieceWageDate) values (1, '2026-12-05');"
-                + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 10, 25, null), (1, 1, 5, 0, -5, 'p')");
+                + "update PBC_PieceWageSettle set WagesYear=2026, WagesMonth=12, VoucherState=189;"
+                + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 0, -5, 'p')");
             string answer = Rest("MBWLWeiXin.QueryWLDetail", "{\"Param\":\"{\\\"SearchDate\\\":\\\"2026-12-01\\\"}\"}");
-            Assert.Contains("\"SalaryDate\":\"2026-12-05\"", answer);
+            Assert.Contains("\"SalaryDate\":\"2026-12-13", answer);
+            Assert.Contains("\"ItemName\":\"计件数量\",\"ItemValue\":\"3\"", answer);
             Assert.Contains("\"ItemName\":\"奖罚类型\",\"ItemValue\":\"迟到\"", answer);
-            Assert.Contains("\"ItemName\":\"工资合计\",\"ItemValue\":\"20", answer);
+            Assert.Contains("\"ItemName\":\"工资合计\",\"ItemValue\":\"1\"", answer);
         }
 
         [Fact]

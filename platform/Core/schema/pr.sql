@@ -1,6 +1,9 @@
 -- 促销（029/030）：促销单及其明细
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts BLOB, VoucherDate TEXT, EffectDate TEXT, Auditor TEXT, AuditedDate TEXT, BeginDate TEXT, EndDate TEXT, Week TEXT, PromotionTitle TEXT, PromotionDetails TEXT, PromotionDesc TEXT, MemberType TEXT, printCount INTEGER, PromotionType TEXT, VoucherState TEXT, IsCarriedForwardOut INTEGER, IsPRBatch INTEGER,
-  PromotionObject TEXT, MeetCondition TEXT, TrussCondition TEXT, CashBackWay TEXT, ismemberintegral INTEGER, AboveDiscountEffect NUMERIC, IsMultipleGift INTEGER, giftitem NUMERIC, amountMeet NUMERIC, quantityMeet NUMERIC);
+  PromotionObject TEXT, MeetCondition TEXT, TrussCondition TEXT, CashBackWay TEXT, ismemberintegral INTEGER, AboveDiscountEffect NUMERIC, IsMultipleGift INTEGER, giftitem NUMERIC, amountMeet NUMERIC, quantityMeet NUMERIC,
+  PromotionStore TEXT, PromotionCustomer TEXT, IsUseIntegralAndCash INTEGER, IsUseStorage INTEGER, IsMeetCondition INTEGER, PromotionProperty TEXT, IsCarriedForwardIn INTEGER, IsModifiedCode INTEGER,
+  CreatedTime TEXT, idmarketingOrgan INTEGER, IsOriginalPrice INTEGER, UseQuantity NUMERIC, Memo TEXT, MadeDate TEXT, Maker TEXT, MakerId TEXT, AuditorId TEXT, BeginTime TEXT, EndTime TEXT,
+  IsMonday INTEGER, IsTuesday INTEGER, IsWednesday INTEGER, IsThursday INTEGER, IsFriday INTEGER, IsSaturday INTEGER, IsSunday INTEGER, DiscountWay TEXT, OverallDiscountRate NUMERIC, IsMemberDiscount INTEGER, BasePrice TEXT);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_b (id INTEGER PRIMARY KEY, idSalesPromotionDTO INTEGER, idinventory INTEGER, DiscountRate NUMERIC, PromotionDesc TEXT,
   idunit INTEGER, TrussQuantity NUMERIC, quantitymeet NUMERIC, IdInventoryClass INTEGER, Corpbrand TEXT, giftitem NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Mult (id INTEGER PRIMARY KEY, idSalesPromotionDetailDTO INTEGER, idinventory INTEGER, idunit INTEGER, retailprice NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);

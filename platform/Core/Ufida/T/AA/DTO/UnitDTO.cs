@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_Unit")]
     public class UnitDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.EAP.Domains.EnumItem ChangeType1 { get; set; }

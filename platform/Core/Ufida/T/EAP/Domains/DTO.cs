@@ -51,6 +51,11 @@ namespace Ufida.T.EAP.Domains
         protected void ToChanged(string propertyName, object oldValue, object newValue)
         {
             if (!RecordChange || Equals(oldValue, newValue)) return;
+            Changed(propertyName);
+        }
+
+        private void Changed(string propertyName)
+        {
             if (!changedProperties.Exists(p => string.Equals(p, propertyName, StringComparison.OrdinalIgnoreCase)))
                 changedProperties.Add(propertyName);
             if (DTOStatus == DTOStatus.Unchanged) DTOStatus = DTOStatus.Modified;
@@ -80,12 +85,13 @@ namespace Ufida.T.EAP.Domains
             return p != null && p.GetIndexParameters().Length == 0 ? p.GetValue(this, null) : GetDynamicFieldValue(name);
         }
 
-        /// <summary>Sets the property of that name (a text value converted to a value-type property), else the dynamic field.</summary>
+        /// <summary>Sets the property of that name (a text value converted to a value-type property; recorded as changed, to be written), else the dynamic field.</summary>
         public void SetFieldValue(string name, object value)
         {
             System.Reflection.PropertyInfo p = GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.IgnoreCase);
             System.Type type = p == null ? null : System.Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType;
             if (value is string && type != null && type.IsValueType) value = System.Convert.ChangeType(value, type);
+            if (p != null && RecordChange) Changed(p.Name);
             if (p != null) p.SetValue(this, value, null); else SetDynamicFieldValue(name, value);
         }
 

@@ -15,7 +15,8 @@ namespace Ufida.T.EAP.Domains
     /// <summary>
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
-    /// table, whose column "id"+parent DTO name holds the parent's ID. In OQL the DTO name is the alias
+    /// table, whose parent key holds the parent's ID (ParentKey). A change writes the columns that changed.
+    /// A DTO found brings its references, loaded by their IDs. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)". Runs on the given session, else on
     /// getDBSession() of each call.
@@ -48,7 +49,7 @@ namespace Ufida.T.EAP.Domains
             Type type = dto.GetType();
             string select = cmd.SelectOql;
             if (string.IsNullOrWhiteSpace(select))
-                select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type.Name, cmd.OPathStr);
+                select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type, cmd.OPathStr);
             if (cmd.NeedParseSelectOql) select = Parse(type, select);
             string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql) : cmd.WhereOql;
             cmd.ParsedSelectSql = "select " + (cmd.Distinct ? "distinct " : "") + select;
@@ -162,29 +163,29 @@ namespace Ufida.T.EAP.Domains
         #region 保存
         public void SaveDto(DTO dto)
         {
-            Save(dto, null, null, false, false);
+            Save(dto, new List<DTO>(), false, false);
         }
 
         public void SaveMultilayer(DTO dto)
         {
-            Save(dto, null, null, true, false);
+            Save(dto, new List<DTO>(), true, false);
         }
 
         public void SaveMultilayer(DTO dto, OqlCommand cmd)
         {
-            Save(dto, null, null, true, cmd.CheckExist);
+            Save(dto, new List<DTO>(), true, cmd.CheckExist);
         }
 
         public void Create(DTO dto)
         {
             dto.DTOStatus = DTOStatus.New;
-            Save(dto, null, null, false, false);
+            Save(dto, new List<DTO>(), false, false);
         }
 
         public void Update(DTO dto)
         {
             dto.DTOStatus = DTOStatus.Modified;
-            Save(dto, null, null, false, false);
+            Save(dto, new List<DTO>(), false, false);
         }
 
         /// <summary>Deletes the DTO and the rows of its details.</summary>
@@ -195,13 +196,14 @@ namespace Ufida.T.EAP.Domains
             foreach (PropertyInfo p in Properties(type))
             {
                 Type item = DetailType(p);
-                if (item != null && Columns(db, TableAttribute.Of(item)).Contains("id" + type.Name))
-                    db.executeNonQuery("delete from " + TableAttribute.Of(item) + " where id" + type.Name + "=@id", new SqlParameter("@id", dto.ID));
+                if (item != null && Columns(db, TableAttribute.Of(item)).Contains(ParentKey(item, type, true)))
+                    db.executeNonQuery("delete from " + TableAttribute.Of(item) + " where " + ParentKey(item, type, true) + "=@id", new SqlParameter("@id", dto.ID));
             }
             db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
         }
 
-        private void Save(DTO dto, string link, object parentId, bool deep, bool checkExist)
+        /// <summary>Saves dto (a detail: its parents, the root first, in parents); a change writes the properties changed or set (unlike a new DTO's).</summary>
+        private void Save(DTO dto, List<DTO> parents, bool deep, bool checkExist)
         {
             Type type = dto.GetType();
             string table = TableAttribute.Of(type);
@@ -219,21 +221,29 @@ namespace Ufida.T.EAP.Domains
                 dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
             HashSet<string> columns = Columns(db, table);
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            HashSet<string> changed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            DTO fresh = status == DTOStatus.Modified ? (DTO)Activator.CreateInstance(type) : null;
             foreach (PropertyInfo p in Properties(type))
             {
                 string column = IsReference(p) ? "id" + p.Name : IsScalar(p.PropertyType) ? p.Name : p.PropertyType == typeof(EnumItem) ? (columns.Contains("id" + p.Name) ? "id" + p.Name : p.Name) : null;
                 if (column == null || !columns.Contains(column)) continue;
-                object value = p.GetValue(dto, null);
-                if (value is DTO) value = ((DTO)value).ID;
-                if (value is EnumItem) value = ((EnumItem)value).Id;
+                object value = ColumnValue(p.GetValue(dto, null));
                 if (value != null || !values.ContainsKey(column)) values[column] = value;
+                if (fresh != null && (dto.ChangedProperties.Contains(p.Name, StringComparer.OrdinalIgnoreCase) || !Equals(value, ColumnValue(p.GetValue(fresh, null))))) changed.Add(column);
             }
-            if (link != null && columns.Contains(link)) values[link] = parentId;
+            for (int i = 0; i < parents.Count; i++)
+            {
+                string key = ParentKey(type, parents[i].GetType(), i == parents.Count - 1);
+                if (key == null || !columns.Contains(key)) continue;
+                values[key] = parents[i].ID;
+                changed.Add(key);
+            }
+            if (fresh != null) values = values.Where(v => changed.Contains(v.Key)).ToDictionary(v => v.Key, v => v.Value, StringComparer.OrdinalIgnoreCase);
             List<SqlParameter> ps = values.Select((v, i) => new SqlParameter("@p" + i, v.Value ?? DBNull.Value)).ToList();
             List<string> names = values.Keys.ToList();
             if (status == DTOStatus.New)
                 db.executeNonQuery("insert into " + table + " ([" + string.Join("],[", names) + "]) values (" + string.Join(",", ps.Select(p => p.ParameterName)) + ")", ps.ToArray());
-            else if (status == DTOStatus.Modified)
+            else if (status == DTOStatus.Modified && names.Any(n => !n.Equals("id", StringComparison.OrdinalIgnoreCase)))
             {
                 ps.Add(new SqlParameter("@id", dto.ID));
                 db.executeNonQuery("update " + table + " set " + string.Join(",", names.Select((n, i) => "[" + n + "]=@p" + i).Where((s, i) => !names[i].Equals("id", StringComparison.OrdinalIgnoreCase))) + " where id=@id", ps.ToArray());
@@ -246,15 +256,16 @@ namespace Ufida.T.EAP.Domains
                 IList details = DetailType(p) != null ? p.GetValue(dto, null) as IList : null;
                 if (details == null) continue;
                 foreach (DTO detail in details.Cast<DTO>().ToList())
-                    Save(detail, "id" + type.Name, dto.ID, true, checkExist);
+                    Save(detail, parents.Concat(new[] { dto }).ToList(), true, checkExist);
             }
         }
         #endregion
 
         #region OQL 与 DTO
-        /// <summary>"ID,Unit.{Code,Name}" → "Root.ID,Root.Unit.Code as Unit_Code,Root.Unit.Name as Unit_Name".</summary>
-        private static string OPaths(string root, string paths)
+        /// <summary>"ID,Unit.{Code,Name}" → "Root.ID,Root.Unit.Code as Unit_Code,Root.Unit.Name as Unit_Name"; a field of a detail list ("Details.Code") is read with the detail rows.</summary>
+        private static string OPaths(Type type, string paths)
         {
+            string root = type.Name;
             List<string> list = new List<string>();
             foreach (Match m in Regex.Matches(paths, @"([^,{}]*)\{([^}]*)\}|[^,{}]+"))
             {
@@ -262,10 +273,12 @@ namespace Ufida.T.EAP.Domains
                 foreach (string part in parts.Where(s => s.Length > 0))
                 {
                     string path = part.StartsWith(root + ".", StringComparison.OrdinalIgnoreCase) ? part.Substring(root.Length + 1) : part;
+                    PropertyInfo first = Property(type, path.Split('.')[0]);
+                    if (path.Contains('.') && first != null && DetailType(first) != null) continue;
                     list.Add(root + "." + path + (path.Contains('.') ? " as " + path.Replace('.', '_') : ""));
                 }
             }
-            return string.Join(",", list);
+            return list.Count == 0 ? root + ".*" : string.Join(",", list);
         }
 
         /// <summary>Turns the property paths of the OQL into columns of the DTO's table (a reference's column: a subquery on its table).</summary>
@@ -318,7 +331,7 @@ namespace Ufida.T.EAP.Domains
                 {
                     object id = Value(row, "id" + p.Name) ?? Value(row, p.Name + "_ID");
                     if (id == null && !row.Table.Columns.Cast<DataColumn>().Any(c => c.ColumnName.StartsWith(p.Name + "_", StringComparison.OrdinalIgnoreCase))) continue;
-                    DTO reference = cmd.IncludeAssociation && level > 0 && id != null ? SearchByID((DTO)Activator.CreateInstance(p.PropertyType), id, new OqlCommand { StandardLevel = level - 1, IncludeAssociation = true }) : null;
+                    DTO reference = level > 0 && id != null && Columns(Session, TableAttribute.Of(p.PropertyType)).Contains("id") ? SearchByID((DTO)Activator.CreateInstance(p.PropertyType), id, new OqlCommand { StandardLevel = level - 1, IncludeAssociation = true }) : null;
                     if (reference == null)
                     {
                         reference = (DTO)Activator.CreateInstance(p.PropertyType);
@@ -336,8 +349,8 @@ namespace Ufida.T.EAP.Domains
                 else if (level > 0 && cmd.IncludeDetail && cmd.WithDetailData && DetailType(p) != null && dto.ID != null)
                 {
                     Type item = DetailType(p);
-                    if (!Columns(Session, TableAttribute.Of(item)).Contains("id" + type.Name)) continue;
-                    OqlCommand sub = new OqlCommand(null, item.Name + ".id" + type.Name + "=@id") { StandardLevel = level - 1, IncludeAssociation = cmd.IncludeAssociation };
+                    if (!Columns(Session, TableAttribute.Of(item)).Contains(ParentKey(item, type, true))) continue;
+                    OqlCommand sub = new OqlCommand(null, item.Name + "." + ParentKey(item, type, true) + "=@id") { StandardLevel = level - 1, IncludeAssociation = cmd.IncludeAssociation };
                     DTO sample = (DTO)Activator.CreateInstance(item);
                     IList details = ToDTOs(Session.findDataTable(GetSearchSql(sample, sub), new SqlParameter("@id", dto.ID)), sample, level - 1, sub);
                     IList target = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
@@ -350,6 +363,26 @@ namespace Ufida.T.EAP.Domains
             dto.DTOStatus = DTOStatus.Unchanged;
             dto.ChangedProperties.Clear();
             return dto;
+        }
+
+        /// <summary>
+        /// The column of a detail's table that holds the ID of its parent (direct) or of a parent above it: "id" + the class name
+        /// of that parent or of a base class of it, as the detail DTO names its property (IdPieceWageSettleDTO); else, for the
+        /// direct parent, "id" + its class name.
+        /// </summary>
+        private static string ParentKey(Type detail, Type parent, bool direct)
+        {
+            for (Type t = parent; t != null && t != typeof(DTO); t = t.BaseType)
+                if (Property(detail, "id" + t.Name) != null) return "id" + t.Name;
+            return direct ? "id" + parent.Name : null;
+        }
+
+        /// <summary>The value a property is stored as: a reference by its ID, an enum item by its id.</summary>
+        private static object ColumnValue(object value)
+        {
+            if (value is DTO) return ((DTO)value).ID;
+            if (value is EnumItem) return ((EnumItem)value).Id;
+            return value;
         }
 
         private static object Value(DataRow row, string column)

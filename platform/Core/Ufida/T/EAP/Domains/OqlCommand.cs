@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.Domains
         /// <summary>The selected paths when SelectOql is empty: "ID,Code,MemberType.{ID,Name}".</summary>
         public string OPathStr { get; set; }
 
-        /// <summary>How deep the DTOs found bring their details (and, with IncludeAssociation, their references).</summary>
+        /// <summary>How deep the DTOs found bring their details and references.</summary>
         public int StandardLevel { get; set; }
 
         public bool IncludeAssociation { get; set; }
