@@ -70,12 +70,19 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Single(converter.Converted);
         }
 
-        [Fact] // J162
+        [Fact] // J162: after an import (it leaves its data source in the call context: one shared session) the reports are kept
         public void ReportDataIsSummedAndChecked()
+        {
+            Assert.True(new ReportTemplateEntity().ImportReportTemplate("Demo", "99", ReportSubSysDTO.GL, "", ""));
+            try { SumAndCheck(); }
+            finally { System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("UserCtrlTranSessionDsName"); System.Runtime.Remoting.Messaging.CallContext.FreeNamedDataSlot("UserCtrlTranSession_Demo"); }
+        }
+
+        private static void SumAndCheck()
         {
             ReportTemplateBasicDTO t = Template("利润表");
             Assert.True(new ReportFormulaCheck().CreateBaseFormulaCheck(new ReportFormulaCheckDTO { ID = "1", TemplateID = t.TemplateID, CheckName = "c", Formulas = "a1+b1=c1", ErrDescript = "a1+b1<>c1", CheckType = FormulaCheckTypeDTO.Base }));
-            string good = Report(t, 100, 200, 300), bad = Report(t, 1, 2, 4);
+            string good = Report(t, 100, 200, 300, "KeyYear=2026"), bad = Report(t, 1, 2, 4);
             DataTable sum = new ReportData().SumReportData(new[] { good, bad })[0];
             Assert.Equal("304", sum.Select("row=1 and col=3")[0][2].ToString());
             Assert.Empty(new ReportData().CheckReportData(good));

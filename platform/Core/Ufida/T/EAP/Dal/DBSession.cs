@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Logging;
 using Ufida.T.Stubs;
@@ -21,6 +23,8 @@ namespace Ufida.T.EAP.Dal
         [ThreadStatic] private static Dictionary<string, DBSession> inTransaction;
         private DbConnection connection;
         private DbTransaction transaction;
+        /// <summary>The stack depth beginTransaction was called at.</summary>
+        private int transactionDepth;
 
         public DBSession(string dsName)
         {
@@ -52,12 +56,14 @@ namespace Ufida.T.EAP.Dal
         /// <summary>Parameters set here go with the next statement.</summary>
         public SqlCommand Command { get; private set; }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void beginTransaction()
         {
             if (inTransaction == null) inTransaction = new Dictionary<string, DBSession>(StringComparer.OrdinalIgnoreCase);
             if (transaction != null || inTransaction.ContainsKey(DsName)) return;
             connection = Open();
             transaction = connection.BeginTransaction();
+            transactionDepth = new StackTrace().FrameCount;
             inTransaction[DsName] = this;
         }
 
@@ -79,15 +85,20 @@ namespace Ufida.T.EAP.Dal
             End();
         }
 
+        /// <summary>
+        /// Ends the session, rolling back what it did not commit; called from inside its open transaction (deeper than
+        /// beginTransaction was: a helper that shares the session), it leaves the transaction to commit or rollback.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void close()
         {
-            if (transaction != null) transaction.Rollback();
-            End();
+            if (transaction != null && new StackTrace().FrameCount > transactionDepth) return;
+            rollback();
         }
 
         public void Dispose()
         {
-            close();
+            rollback();
         }
 
         private void End()
