@@ -185,10 +185,13 @@ namespace Ufida.T.Stubs
             return string.Join(";", result);
         }
 
+        private static readonly Regex DeclareValue = new Regex(@"\bdeclare\s+@(\w+)\s+(\w+)(?:\s*\(\s*\w+(?:\s*,\s*\d+)?\s*\))?\s*=\s*('(?:[^']|'')*'|[^;\r\n]+?)\s*(?:;|(?=\r?\n))", RegexOptions.IgnoreCase);
+
         /// <summary>
         /// A variable set once by SELECT @v = expr (no FROM), or a list built up by SELECT @v = @v + ',' + x FROM ...: a temporary
         /// table of its value(s), each later @v reads it; SET @sql = '...' + @v + '...' EXECUTE(@sql): the statements of the text.
-        /// IF EXISTS (sys.tables named t) DROP TABLE t; SELECT ... INTO t FROM ...; a join's ON right after another's ON.
+        /// IF EXISTS (sys.tables named t) DROP TABLE t; SELECT ... INTO t FROM ...; a join's ON right after another's ON;
+        /// #t a temporary table; DECLARE @v type = value.
         /// </summary>
         private static string Batch(string s)
         {
@@ -201,17 +204,32 @@ namespace Ufida.T.Stubs
                 s = s.Substring(0, one.Index) + "create temp table if not exists temp_" + one.Groups[1].Value + " (v); delete from temp_" + one.Groups[1].Value + "; insert into temp_"
                     + one.Groups[1].Value + " select " + one.Groups[2].Value + ";" + Regex.Replace(s.Substring(one.Index + one.Length), "@" + one.Groups[1].Value + @"\b", "(select v from temp_" + one.Groups[1].Value + ")");
             s = Regex.Replace(s, @"\bif\s+exists\s*\(\s*select\s+1\s+from\s+sys\.tables\s+where\s+name\s*=\s*'(\w+)'\s*\)\s*drop\s+table\s+\1\b", "drop table if exists $1;", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bselect\b((?:(?!\b(?:into|from|select)\b).)*?)\binto\s+(\w+)\s+(?=from\b)", "create table $2 as select$1 ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            s = Regex.Replace(s, @"\bselect\b((?:(?!\b(?:into|from|select)\b).)*?)\binto\s+(#?\w+)\s+(?=from\b)", "create table $2 as select$1 ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             s = Regex.Replace(s, @"(\bon\s+(?:(?!\b(?:join|on|where|select|from)\b)[^()])*?)\s+on\s", "$1 and ", RegexOptions.IgnoreCase);
+            // #name: a temporary table of the connection
+            s = Regex.Replace(s, @"\bif\s*\(?\s*object_id\s*\(\s*N?'tempdb\.\.#(\w+)'\s*\)\s*is\s+not\s+null\s*\)?\s*(begin\s+)?drop\s+table\s+#\1\b\s*;?\s*(?(2)end\b\s*;?)", "drop table if exists $1;", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bcreate\s+table\s+#", "create temp table ", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"'(?:[^']|'')*'|#(?=[A-Za-z_])", m => m.Value == "#" ? "" : m.Value);
+            // DECLARE @v type = value: each later @v is the value (a date variable's 'yyyyMMdd' as the ISO text stored dates compare with)
+            Match init;
+            while ((init = DeclareValue.Match(s)).Success)
+            {
+                string value = Regex.IsMatch(init.Groups[2].Value, "^(date|datetime)$", RegexOptions.IgnoreCase) ? Regex.Replace(init.Groups[3].Value, @"^'(\d{4})(\d{2})(\d{2})'$", "'$1-$2-$3'") : init.Groups[3].Value;
+                s = s.Substring(0, init.Index) + Regex.Replace(s.Substring(init.Index + init.Length), "@" + init.Groups[1].Value + @"\b", value.Replace("$", "$$"), RegexOptions.IgnoreCase);
+            }
             return s;
         }
+
+        private static readonly Regex Procedure = new Regex(@"\bobject_id\s*\(\s*N?'(?:dbo\.)?(?<p>\w+)'\s*\)\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsProcedure'\s*\)|\bexec(?:ute)?\s+(?!\()(?:\[?dbo\]?\.)?\[?(?<p>\w+)", RegexOptions.IgnoreCase);
+        private static readonly Regex SubTop = new Regex(@"(\(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
 
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
-            // IF EXISTS (a stored procedure in sysobjects) ...: SQLite has no stored procedures, so the block does nothing
-            if (Regex.IsMatch(sql, @"^\s*IF\s+EXISTS\s*\(\s*select\s+1\s+from\s+sysobjects\s+where\s+id\s*=\s*object_id\([^)]*\)\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsProcedure'\s*\)\s*=\s*1\s*\)", RegexOptions.IgnoreCase))
-                return "select 0";
+            // a stored procedure (EXEC p, or IF EXISTS (p in sysobjects) ...): SQLite has none, the call fails
+            Match procedure = Procedure.Match(Regex.Replace(sql, @"'(?:[^']|'')*'", m => Regex.IsMatch(m.Value, @"^'\w+'$") ? m.Value : "''"));
+            if (procedure.Success)
+                throw new SqliteException("The SQL stand-in runs no stored procedure: " + procedure.Groups["p"].Value);
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = Variables(Conditional(Batch(NoLock.Replace(sql, ""))));
@@ -234,6 +252,8 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"'(?:[^']|'')*'|\b0x([0-9A-Fa-f]+)\b", m => m.Groups[1].Success ? "x'" + m.Groups[1].Value + "'" : m.Value);
             // a date the code wrote with DateTime.ToString() (MM/dd/yyyy HH:mm:ss): the ISO text that stored dates compare with
             s = Regex.Replace(s, @"'(\d{2})/(\d{2})/(\d{4}) (\d{2}:\d{2}:\d{2})'", "'$3-$1-$2 $4'");
+            // ... and one written with ToShortDateString() (MM/dd/yyyy): its midnight, as SQL Server reads it
+            s = Regex.Replace(s, @"'(\d{2})/(\d{2})/(\d{4})'", "'$3-$1-$2 00:00:00'");
             // convert(decimal(p,s), x): x as a number (not rounded)
             s = Regex.Replace(s, @"\bconvert\s*\(\s*decimal\s*\(\s*\d+\s*,\s*\d+\s*\)\s*,", "(0.0+", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<='\s*)\+(?!\+)|(?<!\+)\+(?=\s*')", "||");
@@ -254,10 +274,11 @@ namespace Ufida.T.Stubs
             }
             s = Regex.Replace(s, @"\bdelete\s+(?!from\b)(\w+)", "delete from $1", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\binsert\s+(?!into\b)(\w+)", "insert into $1", RegexOptions.IgnoreCase);
-            // update A set A.c=U.c from T A inner join T2 U on cond: SQLite's update ... from
-            s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+(\w+)\s+\1\s+inner\s+join\s+(\w+)\s+(\w+)\s+on\s+([^;]*)", m =>
-                "update " + m.Groups[3].Value + " as " + m.Groups[1].Value + " set " + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=")
-                + " from " + m.Groups[4].Value + " as " + m.Groups[5].Value + " where " + m.Groups[6].Value, RegexOptions.IgnoreCase);
+            // update A set A.c=U.c from T A inner join T2 U on cond (A: the alias or the table; a right join to T2 updates the same rows): SQLite's update ... from
+            s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+(\w+)\s+(\w+)\s+(?:inner|right)\s+join\s+(\w+)\s+(\w+)\s+on\s+([^;]*)", m =>
+                !m.Groups[1].Value.Equals(m.Groups[3].Value, StringComparison.OrdinalIgnoreCase) && !m.Groups[1].Value.Equals(m.Groups[4].Value, StringComparison.OrdinalIgnoreCase) ? m.Value
+                : "update " + m.Groups[3].Value + " as " + m.Groups[4].Value + " set " + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])(?:" + m.Groups[1].Value + "|" + m.Groups[4].Value + @")\.(\w+)\s*=", "$1=", RegexOptions.IgnoreCase)
+                + " from " + m.Groups[5].Value + " as " + m.Groups[6].Value + " where " + m.Groups[7].Value, RegexOptions.IgnoreCase);
             // update T set T.c = ...: SQLite names the columns set bare
             s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)(?=\s+(from|where)\b|;|$)", m => "update " + m.Groups[1].Value + " set "
                 + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[1].Value + @"\.(\w+)\s*=", "$1=", RegexOptions.IgnoreCase), RegexOptions.IgnoreCase);
@@ -291,6 +312,18 @@ namespace Ufida.T.Stubs
             if (top.Success)
             {
                 s = top.Groups[1].Value + s.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[2].Value;
+            }
+            // (select top n ...): LIMIT n before the sub-select's closing parenthesis
+            while ((top = SubTop.Match(s)).Success)
+            {
+                int close = top.Index + top.Length;
+                for (int depth = 1; close < s.Length; close++)
+                {
+                    if (s[close] == '\'') close = s.IndexOf('\'', close + 1);
+                    else if (s[close] == '(') depth++;
+                    else if (s[close] == ')' && --depth == 0) break;
+                }
+                s = s.Substring(0, top.Index) + top.Groups[1].Value + s.Substring(top.Index + top.Length, close - top.Index - top.Length) + " LIMIT " + top.Groups[2].Value + s.Substring(close);
             }
             return s;
         }

@@ -104,13 +104,50 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J065_AdjustingPointsChangesBalanceAndTotalAndKeepsADetail()
         {
-            Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,memberstate,ts) values (3,'M3','赵三','C3','1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");
+            // member 3's type (普通) earns points: its type is read with the member
+            Sql("insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,ts) values (3,'M3','赵三','C3',1,'1636','t1'); insert into AA_DR_Member_Integral values (3,40,60,0)");
             Assert.True(ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "3" }, new IntegralAdjustDTO { AdjustIntegral = -15, AdjustReason = "补录" }));
             Assert.Equal("25|45", Value("select cast(balanceintegral as int)||'|'||cast(totalintegral as int) from AA_DR_Member where id=3"));
             Assert.Equal(-15, Convert.ToInt32(Value("select integral from AA_DR_MemberIntegralDetails where idmember=3 and integralchangereason='补录'")));
-            Sql("insert into AA_DR_MemberNew (id,code,cardcode,memberstate,ts) values (4,'M4','C4','1637','t1')");
+            Sql("insert into AA_DR_MemberNew (id,code,cardcode,memberstate,ts) values (4,'M4','C4','1637','t1');" +
+                "insert into AA_DR_MemberType (id,code,name,isintegral) values (3,'03','储值卡',0); insert into AA_DR_MemberNew (id,code,cardcode,idmembertype,memberstate,ts) values (5,'M5','C5',3,'1636','t1')");
             Exception disabled = Assert.Throws<Exception>(() => ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "4" }, new IntegralAdjustDTO { AdjustIntegral = 5 }));
             Assert.Contains("没有启用", string.Concat(disabled.Data.Values.Cast<object>()));
+            Exception noPoints = Assert.Throws<Exception>(() => ServiceFactory.getService<IIntegralAdjust>().IntegralAdjust(new[] { "5" }, new IntegralAdjustDTO { AdjustIntegral = 5 }));
+            Assert.Contains("C5的会员没有积分功能", string.Concat(noPoints.Data.Values.Cast<object>()));
+        }
+
+        [Fact]
+        public void J063_TopUpRulesOfAMemberFollowItsTypeAndItsTotal()
+        {
+            Sql("insert into eap_EnumItem (id,code,name) values ('2099','01','单次储值'),('2100','02','累计储值'); insert into AA_DR_Member_Storage (idmember,balancestorage,balanceTotalStorage) values (1,0,300);" +
+                "insert into AA_DR_MemberType_StorageRule (id,idMemberTypeDTO,storagetype,fullamount,presentamount,effectivedate) values (1,1,'2099',100,10,'2026-01-01'),(2,1,'2099',500,80,'2026-01-01'),(3,1,'2100',350,20,'2026-01-01'),(4,2,'2099',50,8,'2026-01-01')");
+            // 100 now: the single top-up rule of 100 and the total of 300 + 100 over 350
+            System.Data.DataTable rules = ServiceFactory.getService<IMemberStorage>().GetSingleMemberStorageRules(new DateTime(2026, 12, 13), "100", "M1");
+            Assert.Equal(new[] { "10|单次储值", "20|累计储值" }, rules.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r["presentamount"]) + "|" + r["name"]).OrderBy(x => x));
+        }
+
+        /// <summary>The current user (the user service stand-in has none).</summary>
+        private class CurrentUser : IUserService
+        {
+            public Ufida.T.EAP.Privilege.DTO.UserDTO FindById(object id) { return null; }
+            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindList(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
+            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindListWithPersonInfo(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
+            public Ufida.T.EAP.Privilege.UserDTO GetCurrentUser() { return new Ufida.T.EAP.Privilege.UserDTO { ID = 1, Code = "u1", Name = "张三", IdMarketingOrgan = 0 }; }
+        }
+
+        [Fact]
+        public void J066_BulkClearingClearsThePointsUpToTheDateThroughItsTempTable()
+        {
+            ServiceFactory.Register(typeof(IUserService), new CurrentUser());
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(1,'demo','acc1',1)");
+            // member 1: 100 points up to the date, 20 after; member 2: 10 up to the date
+            Sql("insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype,createdate) values (1,1,100,'1639','2026-11-01'),(2,1,20,'1639','2026-12-11'),(3,2,10,'1639','2026-10-01')");
+            ServiceFactory.getService<IIntegralClear>().IntegralClear(new[] { "1", "2" }, new IntegralClearDTO { ClearDate = new DateTime(2026, 12, 10), ClearReason = "年末" });
+            for (int i = 0; i < 100 && Convert.ToInt32(Value("select count(*) from ME_IntegralClear")) < 2; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal("1:100,2:10", Value("select group_concat(idmember||':'||cast(clearintegral as int)) from (select * from ME_IntegralClear order by idmember)"));
+            Assert.Equal("20|0", Value("select (select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=1)||'|'||(select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=2)"));
+            Assert.Equal(2L, Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'"));
         }
 
         [Fact]

@@ -157,17 +157,20 @@ namespace Ufida.T.Tests.TaskHost
         private static object Acc1(string sql) { return DBSessionFactory.getDBSession("acc1").findValue(sql); }
 
         [Fact]
-        public void J071_the_upgrade_resets_the_web_apps_member_cache()
+        public void J071_the_upgrade_stops_at_its_stored_procedure_and_says_so()
         {
             int webPort = ServerConstants.WebPort;
             ServerConstants.WebPort = RestCallerTests.FreePort();
             RestCallerTests.Serve(ServerConstants.WebPort);
             ResetCalls reset = new ResetCalls();
             ServiceFactory.Register(typeof(IDTODataService), reset);
-            // the upgrade itself is the stored procedure ME_SP_MemberAtuoUpgrade, which SQLite has not: no member changes
-            try { RunMember("会员自动升级服务", ""); }
+            string log = Path.Combine(Ufida.T.Platform.Settings.LogFolder, "TPlus.log");
+            int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
+            // the upgrade itself is the stored procedure ME_SP_MemberAtuoUpgrade, which SQLite has not: the account's run fails, the cache stays
+            try { RunMember("会员自动升级服务", "insert into eap_accInformation (name,value) values ('MemberAutoUpgrade','1')"); }
             finally { ServiceFactory.Register(typeof(IDTODataService), null); ServerConstants.WebPort = webPort; }
-            Assert.Equal("acc1 AA_DR_Member", reset.Called);
+            Assert.Null(reset.Called);
+            Assert.Contains("[会员自动升级服务] 1: The SQL stand-in runs no stored procedure: ME_SP_MemberAtuoUpgrade", File.ReadAllText(log).Substring(before));
         }
 
         [Fact]

@@ -42,12 +42,24 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("DI25", Assert.Throws<BusinessException>(() => FunctionEnableDispatcher.Operate(info, DataStatus.Added)).ErrorCode);
         }
 
-        // J174: 智能补货未购买（APP 标志）：补货菜单、按钮仍隐藏
+        // J173: 启用分销（账套选项保存）：任务上报报表挂到分销报表下
+        [Fact]
+        public void DistributionOnMovesTheTaskReportUnderDistribution()
+        {
+            Sql("insert into rt_reportcenter(id,code,idparent) values (1,'DI35',null),(2,'RE45',null),(3,'DI3540',2)");
+            Options.Update(new AccInformationDTO { Name = "Distribution", Value = "1" });
+            Assert.Equal(1L, Value("select idparent from rt_reportcenter where code='DI3540'"));
+        }
+
+        // J174: 智能补货未购买（APP 标志）：补货菜单、按钮仍隐藏；启用生产线：其报表与打印表单不再是系统隐藏的
         [Fact]
         public void SmartReplenishStaysHiddenWithoutTheApp()
         {
             Options.Update(new AccInformationDTO { Name = "SmartReplenish", Value = "1" });
             Assert.True(Applied("SetMenuVisibility([DIM], False)"));
+            Sql("insert into rt_reportcenter(id,code,IsSystem) values (1,'DI3507',1); insert into eap_voucherdesigntree(VoucherInfoID,isSystem) values ('223',1),('9',1)");
+            Options.Update(new AccInformationDTO { Name = "UseRunShop", Value = "1" });
+            Assert.Equal("0 0,1", Value("select (select IsSystem from rt_reportcenter) || ' ' || (select group_concat(isSystem) from (select isSystem from eap_voucherdesigntree order by VoucherInfoID))"));
         }
 
         // J175: 配送单审核：开审核时登记审核字段；有待审单据时不能关审核

@@ -3,8 +3,8 @@ CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEX
 CREATE TABLE IF NOT EXISTS AA_DR_MemberNew (id INTEGER, code TEXT, name TEXT, cardcode TEXT, cardprintdate TEXT, idmembertype INTEGER, memberstate TEXT, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_Member_Integral (idmember INTEGER, balanceintegral NUMERIC, totalintegral NUMERIC, openintegral NUMERIC);
 -- the member as the code reads it: the archive with its points
-CREATE TABLE IF NOT EXISTS AA_DR_Member_Storage (idmember INTEGER, balancestorage NUMERIC, balanceinteforstorage NUMERIC);
-CREATE VIEW IF NOT EXISTS AA_DR_Member AS SELECT m.*, i.balanceintegral, i.totalintegral, i.openintegral, s.balancestorage, s.balanceinteforstorage FROM AA_DR_MemberNew m LEFT JOIN AA_DR_Member_Integral i ON i.idmember = m.id LEFT JOIN AA_DR_Member_Storage s ON s.idmember = m.id;
+CREATE TABLE IF NOT EXISTS AA_DR_Member_Storage (idmember INTEGER, balancestorage NUMERIC, balanceinteforstorage NUMERIC, balanceTotalStorage NUMERIC);
+CREATE VIEW IF NOT EXISTS AA_DR_Member AS SELECT m.*, i.balanceintegral, i.totalintegral, i.openintegral, s.balancestorage, s.balanceinteforstorage, s.balanceTotalStorage FROM AA_DR_MemberNew m LEFT JOIN AA_DR_Member_Integral i ON i.idmember = m.id LEFT JOIN AA_DR_Member_Storage s ON s.idmember = m.id;
 CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idmember INTEGER, idnewmembertype INTEGER, idhandperson TEXT, handperson TEXT, upgradetype TEXT, memberts TEXT, newcardcode TEXT, newcode TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT);
@@ -19,7 +19,7 @@ CREATE TABLE IF NOT EXISTS ME_MemberStorageDetail_b (id INTEGER, idMemberStorage
 CREATE TABLE IF NOT EXISTS ME_MemberStorage_MutiSettle (id INTEGER, idMemberStorageDTO INTEGER, idsettleStyle INTEGER, idbankAccount INTEGER, storageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_Integral_Lock (id INTEGER, code TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralAdjust (id INTEGER, code TEXT, idmember INTEGER, adjustintegral NUMERIC, adjustreason TEXT, adjustdate TEXT, ts TEXT);
-CREATE TABLE IF NOT EXISTS AA_DR_MemberIntegralDetails (id INTEGER, idmember INTEGER, integral NUMERIC, integraltype TEXT, integralchangereason TEXT, maker TEXT, makerid TEXT, createdate TEXT, vouchercode TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberIntegralDetails (id INTEGER, idmember INTEGER, integral NUMERIC, integraltype TEXT, integralchangereason TEXT, maker TEXT, makerid TEXT, createdate TEXT, vouchercode TEXT, ts TEXT, updatedBy TEXT, idmarketingOrgan INTEGER, uid INTEGER, integralstate TEXT, sysGuid TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberStorage_Logs (ExternalCode TEXT, logtiming TEXT, recorddate TEXT, storageamount NUMERIC, integralmember TEXT, integral NUMERIC, maker TEXT, details TEXT);
 CREATE TABLE IF NOT EXISTS RE_TaskLock (lockKey TEXT, value TEXT, createdtime TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralClear (id INTEGER, idmember INTEGER, clearreason TEXT, integralbalancecleardate NUMERIC, clearintegral NUMERIC, useintegralcurdate NUMERIC, handperson TEXT, idhandperson TEXT, updatedBy TEXT, opratedate TEXT, cleardate TEXT, ts TEXT);

@@ -2,7 +2,7 @@ insert into AA_DR_MemberType (id,code,name,isintegral,isstorage) values (1,'01',
 insert into AA_DR_MemberType_IntegralForStorageRule (id,idMemberTypeDTO,fullintegral,inteforstorageamount,effectivedate) values (1,1,100,10,'2026-01-01'),(2,1,50,4,'2026-01-01');
 insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (1,'M1','王一','C1',1,'1636','2026-01-01','t1'),(2,'M2','李二','C2',1,'1636','2026-01-01','t1');
 insert into AA_DR_Member_Integral values (1,330,330,0),(2,40,40,0);
-insert into AA_DR_Member_Storage values (1,20,0);
+insert into AA_DR_Member_Storage (idmember,balancestorage,balanceinteforstorage) values (1,20,0);
 insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype,createdate) values (1,1,230,'1639','2026-11-01'),(2,1,100,'1639','2026-12-11'),(3,2,40,'1639','2026-11-05');
 insert into ME_IntegralForGift (id,code,idmember,voucherdate,maker,thistotalintegral,autooutstock,ts) values (1,'ME25-001',1,'2026-12-12','demo',80,1,'t1');
 insert into ME_IntegralForGift_b (id,idIntegralForGiftDTO,idinventory,idwarehouse,quantity,needtotalintegral) values (1,1,5,1,1,80);
