@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
-using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.QueryExt.BE;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.SM.Login.Interface;
 
 namespace Ufida.T.Examples
 {
@@ -27,10 +29,14 @@ namespace Ufida.T.Examples
             }
         }
 
-        /// <summary>The search of that name, with a system plan over the fields, made when missing (user 1 of account acc1).</summary>
+        /// <summary>The search of that name, with a system plan over the fields, made when missing (user demo, id 1, signed in to account 1, acc1).</summary>
         public static SearchInfo Define(string name, string[] fields)
         {
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", DataSource = "acc1", LoginDate = DateTime.Today, AccountantYear = DateTime.Today.Year, AccountantMonth = DateTime.Today.Month });
+            DBSession db = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource);
+            db.executeNonQuery("insert into eap_user(id,name,password) select '1','demo','' where not exists (select 1 from eap_user where name='demo')");
+            db.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) select 1,'demo','acc1' where not exists (select 1 from EAP_Account where cAcc_Num=1)");
+            db.close();
+            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("demo", "", "1", "", Guid.NewGuid().ToString(), DateTime.Today);
             SearchInfo search = SearchInfoBE.GetSearchInfoByName(name);
             if (search != null)
             {

@@ -5,6 +5,9 @@
 <%@ Import Namespace="System.Web.Http.WebHost" %>
 <%@ Import Namespace="System.Web.Routing" %>
 <%@ Import Namespace="System.Web.SessionState" %>
+<%@ Import Namespace="System.Runtime.Remoting.Messaging" %>
+<%@ Import Namespace="Ufida.T.EAP.Aop.Session" %>
+<%@ Import Namespace="Ufida.T.EAP.DataStruct.Context" %>
 <script runat="server">
     // Web API controllers (TApiControllerBase) answer api/{controller}/{action}; api/rest and api/v1/ stay with 015's RestHandlerFactory (web.config).
     void Application_Start(object sender, EventArgs e)
@@ -13,6 +16,20 @@
         RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}").RouteHandler = new SessionRouteHandler();
         GlobalConfiguration.Configuration.Services.Replace(typeof(IHttpControllerSelector), new TApiControllerSelector(GlobalConfiguration.Configuration));
         GlobalConfiguration.Configuration.EnsureInitialized();
+    }
+
+    // Each request starts from its own session: a pooled thread may still hold the session slots of an earlier call
+    // (015's REST authorization, the sign-in, a worker of Parallel.ForEach).
+    void Application_BeginRequest(object sender, EventArgs e)
+    {
+        CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
+        CallContext.FreeNamedDataSlot("SimiloginCuid");
+    }
+
+    // A signed-in session is the request's call context, which its worker threads copy (037 OptionSettingApiController).
+    void Application_PostAcquireRequestState(object sender, EventArgs e)
+    {
+        if (Context.Session != null && TPContext.Current.User != null) CallContext.SetData(SessionManager.SessionSlot, Context.Session.SessionID);
     }
 
     // The controllers read the user's session (TPContext, SessionManager): their handler asks for it.

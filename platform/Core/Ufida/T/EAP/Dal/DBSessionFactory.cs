@@ -41,10 +41,10 @@ namespace Ufida.T.EAP.Dal
             return new DBSession(dbName, DBConnectionFactory.getConnectionString(dtype.ToString(), server, dbName, user, password));
         }
 
-        /// <summary>A session on the control database.</summary>
+        /// <summary>A session of the user-controlled transaction: on the current user's account, as getDBSession().</summary>
         public static DBSession getUserCtrlTranSession()
         {
-            return getDBSession(SystemDataSource);
+            return getDBSession();
         }
 
         public static DBSession getUserCtrlTranSession(string dsName)

@@ -8,7 +8,7 @@ namespace Ufida.T.EAP.Scheduling
         /// <summary>The accounts of this server (cAcc_num, cAcc_Name) that the unit runs for; one node runs here, so every account of EAP_Account.</summary>
         protected System.Data.DataTable GetCurentServerDataBase(string productClass)
         {
-            return Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession().findDataTable("select cAcc_Num as cAcc_num, cAcc_Name from EAP_Account order by cAcc_Num");
+            return Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession(Ufida.T.EAP.Dal.DBSessionFactory.SystemDataSource).findDataTable("select cAcc_Num as cAcc_num, cAcc_Name from EAP_Account order by cAcc_Num");
         }
     }
 

@@ -11,7 +11,8 @@ namespace Ufida.T.EAP.DataStruct.Context
         public dynamic OpenCloudAppState { get; set; }
         public dynamic SetDynamicFieldValue(params object[] args) { return null; }
         public dynamic VersionNo { get; set; }
-        public dynamic OrgId { get; set; }
+        /// <summary>账套的云组织(EAP_Account.CloudOrganizationID)，登录时设置</summary>
+        public string OrgId { get; set; }
         public dynamic Domain { get; set; }
         /// <summary>A field of the user: its property of that name (any case), else null.</summary>
         public dynamic GetDynamicFieldValue(params object[] args) { System.Reflection.PropertyInfo p = GetType().GetProperty(Convert.ToString(args[0]), System.Reflection.BindingFlags.IgnoreCase | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance); return p == null ? null : p.GetValue(this); }

@@ -45,7 +45,7 @@ namespace Ufida.T.SM.DTO.MessageCenter
     /// </summary>
     public class DevVoucherMessageSet : IDevVoucherMessageSet
     {
-        private static DBSession getDBSession() { return DBSessionFactory.getUserCtrlTranSession(); }
+        private static DBSession getDBSession() { return DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource); }
 
         public static string Sign(string nonce, string timestamp, string token)
         {

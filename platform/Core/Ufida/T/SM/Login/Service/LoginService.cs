@@ -16,7 +16,8 @@ namespace Ufida.T.SM.Login.Service
 {
     /// <summary>
     /// 登录服务（plain stand-in）：登录系统数据源eap_user中的用户，密码与表中所存的相同即可；
-    /// 已登录的令牌存于内存，令牌即会话号，登录时设置该会话的TPContext用户。
+    /// 已登录的令牌存于内存，令牌即会话号，登录时设置该会话的TPContext用户：eap_user的isAdmin、账套的云组织(CloudOrganizationID)、
+    /// 账套的营销机构(AA_MarketingOrgan 的第一个)。
     /// 同一用户同一账套已在别的令牌登录时抛LoginedException，ReLogin以新令牌顶掉旧的
     /// </summary>
     public partial class LoginService : ILogin
@@ -35,7 +36,7 @@ namespace Ufida.T.SM.Login.Service
             DataTable dt;
             try
             {
-                dt = session.findDataTable("select id,password,IdPerson from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
+                dt = session.findDataTable("select id,password,IdPerson,isAdmin from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
             }
             finally
             {
@@ -48,9 +49,21 @@ namespace Ufida.T.SM.Login.Service
             {
                 UserID = Convert.ToString(dt.Rows[0]["id"]),
                 PersonId = dt.Rows[0]["IdPerson"] is DBNull ? null : dt.Rows[0]["IdPerson"],
+                IsAdmin = !(dt.Rows[0]["isAdmin"] is DBNull) && Convert.ToBoolean(dt.Rows[0]["isAdmin"]),
+                OrgId = account == null ? null : account.CloudOrganizationID,
                 ClientType = clientType,
                 SessionID = token
             };
+            session = DBSessionFactory.getDBSession(info.DataSource);
+            try
+            {
+                object org = session.findValue("select top 1 id from AA_MarketingOrgan order by id");
+                info.CurrentMarketOrg = org == null || org is DBNull ? null : new MarketOrg { ID = Convert.ToString(org) };
+            }
+            finally
+            {
+                session.close();
+            }
             if (Logined.Values.Any(u => u.UserName == userName && u.AccountNum == accNum && u.SessionID != token))
             {
                 Pending[token] = info;

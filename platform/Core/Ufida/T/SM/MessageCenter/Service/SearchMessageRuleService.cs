@@ -20,7 +20,7 @@ namespace Ufida.T.SM.MessageCenter.Service
 
         public IList<string> GetUserIdsByFunctionAuth()
         {
-            return DBSessionFactory.getUserCtrlTranSession().findDataTable("select id from eap_user").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+            return DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource).findDataTable("select id from eap_user").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
         }
 
         public DataTable GetSearchMsgSetting() { return DBSessionFactory.getDBSession().findDataTable("select id, dalrevik from SM_SearchMsgSetting"); }
