@@ -36,6 +36,13 @@ namespace Ufida.T.EAP.Dal
 
         public string ConnectionString { get; private set; }
 
+        /// <summary>
+        /// A user-controlled transaction (DBSessionFactory.getUserCtrlTranSession): on SQL Server its own connection, so what other
+        /// sessions of the thread run beside it (here: inside it) is theirs, and stays when it is rolled back.
+        /// </summary>
+        public bool UserCtrlTran { get; set; }
+        private bool othersInside;
+
         private DbConnection Open()
         {
             if (ConnectionString == null) return SqlStandIn.Open(DsName);
@@ -75,7 +82,8 @@ namespace Ufida.T.EAP.Dal
 
         public void rollback()
         {
-            if (transaction != null) transaction.Rollback();
+            if (transaction != null && UserCtrlTran && othersInside) transaction.Commit();
+            else if (transaction != null) transaction.Rollback();
             End();
         }
 
@@ -95,6 +103,7 @@ namespace Ufida.T.EAP.Dal
             DBSession holder;
             if (inTransaction != null && inTransaction.TryGetValue(DsName, out holder) && holder == this) inTransaction.Remove(DsName);
             transaction = null;
+            othersInside = false;
             if (connection != null) connection.Dispose();
             connection = null;
         }
@@ -103,6 +112,7 @@ namespace Ufida.T.EAP.Dal
         {
             DBSession holder;
             if (connection != null || inTransaction == null || !inTransaction.TryGetValue(DsName, out holder)) holder = this;
+            holder.othersInside |= holder != this;
             DbConnection cn = holder.connection ?? Open();
             try
             {

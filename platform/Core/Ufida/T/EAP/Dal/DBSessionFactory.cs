@@ -44,12 +44,16 @@ namespace Ufida.T.EAP.Dal
         /// <summary>A session of the user-controlled transaction: on the current user's account, as getDBSession().</summary>
         public static DBSession getUserCtrlTranSession()
         {
-            return getDBSession();
+            DBSession session = getDBSession();
+            session.UserCtrlTran = true;
+            return session;
         }
 
         public static DBSession getUserCtrlTranSession(string dsName)
         {
-            return getDBSession(dsName);
+            DBSession session = getDBSession(dsName);
+            session.UserCtrlTran = true;
+            return session;
         }
 
         /// <summary>Points the data sources at another folder (a test's own data).</summary>
