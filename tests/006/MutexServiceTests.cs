@@ -30,7 +30,7 @@ namespace Ufida.T.Tests.Mutex
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "mutex-" + run));
             MutexContentCacheManager.ResetCache(Ds);
             FunctionCacheManager.ResetCache(Ds);
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套',@ds)", new SqlParameter("@ds", Ds));
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套',@ds)", new SqlParameter("@ds", Ds));
             Login("u1");
         }
 
@@ -42,7 +42,7 @@ namespace Ufida.T.Tests.Mutex
 
         private static DataRow[] Rows()
         {
-            return DBSessionFactory.getUserCtrlTranSession().findDataTable("select * from eap_mutex order by id").Select();
+            return DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").findDataTable("select * from eap_mutex order by id").Select();
         }
 
         [Fact]
@@ -77,7 +77,7 @@ namespace Ufida.T.Tests.Mutex
             mutex.RegisterFunction("GL/Report.aspx?taskid=t2", "GL0201");
             Assert.True(mutex.LogoutFunction("GL/Voucher.aspx?taskid=t1", "GL0101"));
             Assert.Equal("GL0201", Rows().Single()["FunctionTag"]);
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("update eap_mutex set BeginTime='2020-01-01 00:00:00'");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("update eap_mutex set BeginTime='2020-01-01 00:00:00'");
             Assert.True(mutex.ClearAllException());
             Assert.Empty(Rows());
 

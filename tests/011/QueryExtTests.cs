@@ -3,12 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Remoting.Messaging;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.QueryExt.BE;
 using Ufida.T.EAP.QueryExt.BP;
 using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.SM.Login.Interface;
 using Xunit;
 
 namespace Ufida.T.Tests.QueryExt
@@ -43,7 +45,8 @@ namespace Ufida.T.Tests.QueryExt
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc1", LoginDate = new DateTime(2026, 3, 18), AccountantYear = 2026, AccountantMonth = 3 });
             Directory.CreateDirectory(Path.Combine(dir, "Appserver", "config"));
             File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_AfterSearchDelPland.XML"), "<operators><operator loadFrom='Ufida.T.Tests' interfaceName='Ufida.T.Tests.QueryExt.IPlanDeleted' methodName='Deleted' /></operators>");
-            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_SearchExtCfg.xml"), "<extenders><extender searchName='GL_FormulaQC' type='Ufida.T.SR.GL.UIP.Formula.FormulaQCController, Ufida.T.SR.GL.UIP.Formula' /></extenders>");
+            File.WriteAllText(Path.Combine(dir, "Appserver", "config", "Eap_SearchExtCfg.xml"), "<extenders><extender searchName='GL_FormulaQC' type='Ufida.T.SR.GL.UIP.Formula.FormulaQCController, Ufida.T.SR.GL.UIP.Formula' />" +
+                "<extender searchName='GL_FormulaFZZJ' type='Ufida.T.SR.GL.UIP.Formula.FormulaFZZJController, Ufida.T.SR.GL.UIP.Formula' /></extenders>");
             Environment.SetEnvironmentVariable("TPLUS_SitePath", dir);
             PlanDeleted.Ids.Clear();
 
@@ -100,6 +103,21 @@ namespace Ufida.T.Tests.QueryExt
             new SearchPlanSaver().DeleteSearchPlan(stored);
             Assert.Null(SearchPlanInfoBE.GetSearchPlanInfoByID(stored.ID.ToString(), true));
             Assert.Equal(new[] { stored.ID.ToString() }, PlanDeleted.Ids);
+        }
+
+        [Fact]
+        public void J139_the_account_filter_of_a_saved_FZZJ_plan_is_the_signed_in_users_marketing_organ()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into AA_MarketingOrgan(id,code,name) values(7,'02','分部'),(5,'01','总部')");
+            ServiceFactory.getService<ILogin>().UnRegister("s011", "");
+            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("demo", "pw", "1", "", "s011", new DateTime(2026, 3, 18));
+            SearchInfoBE.CopySearchInfo("GL_FormulaQC", "GL_FormulaFZZJ");
+            SearchPlanInfo fzzj = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(SearchInfoBE.GetSearchInfoByName("GL_FormulaFZZJ").ID.ToString()).Single();
+            fzzj = SearchPlanInfoBE.GetSearchPlanInfoByID(fzzj.ID.ToString(), true);
+            fzzj.PlanName = "辅助";
+            SearchPlanInfo saved = new SearchPlanSaver().SaveUserPlan_ByName(fzzj, "GL_FormulaFZZJ", "1");
+            Assert.EndsWith("AccountDTO.AccountingYear = 2026 and AccountDTO.IdMarketingOrgan = 5 ", saved.SearchPlanItems.Single(i => i.SearchItem.FieldName == "AccountCode").SearchItem.CtrlInfo.DropDownWhere);
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace Ufida.T.Tests.IR
         [Fact]
         public void J061_ScheduledRunReachesTheStoredProcedureAndRecordsTheFailure()
         {
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
             db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
             db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(2,'P2','manual only',0,189,'141','56738','00:00')");
             new SchedulingAutoCalcelService().run();

@@ -140,7 +140,7 @@ namespace Ufida.T.Tests.ME
         {
             IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
             Assert.Equal(0, integral.GetIntegralPrecision());
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_accInformation (name,value) values ('MEIntegralKeepDecimal','1'),('MEIntegralKeepDecimalPrecision','2')");
+            Sql("insert into eap_accInformation (name,value) values ('MEIntegralKeepDecimal','1'),('MEIntegralKeepDecimalPrecision','2')");
             Assert.Equal(2, integral.GetIntegralPrecision());
         }
 

@@ -44,7 +44,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(new[] { "b.xls没有email或手机号列" }, view.ValidateReciversAttachments("SYS2515_1_-1"));
             Assert.Equal(2, view.GetReceievrsCountsFromAttachments("SYS2515_1_-1"));
 
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'),('2','li','pw')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'),('2','li','pw')");
             Assert.Equal(0, view.IsBuyCountMoreThanFunctionAuth()); // not bought: the code lets the save on
             Ufida.T.SM.MessageCenter.Service.SearchMessageRuleService.BoughtSeats = 1;
             try { Assert.Equal(3, view.IsBuyCountMoreThanFunctionAuth()); } // 2 users hold the right, 1 seat bought: the save is refused

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.Login.Interface;
 using Ufida.T.SM.UIP.EnumControl;
 using Xunit;
 
@@ -25,9 +27,15 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J120_isv_authorisation_needs_the_users_cloud_organisation()
         {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1','li','pw');" +
+                "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,CloudOrganizationID) values(1,'演示账套','acc001','org1'),(2,'未上云','acc002',null)");
             var isv = new Ufida.T.SM.UIP.ISV.ISVAuthController();
+            ILogin login = ServiceFactory.getService<ILogin>();
+            login.UnRegister("s120", "browser");
+            login.SimulationLoginByAccNum("li", "pw", "2", "browser", "s120", new DateTime(2026, 12, 13));
             Assert.Contains("success = 0", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
-            TPContext.Current.User.OrgId = "org1";
+            login.UnRegister("s120", "browser");
+            login.SimulationLoginByAccNum("li", "pw", "1", "browser", "s120", new DateTime(2026, 12, 13));
             Assert.Contains("success = 1", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
         }
 

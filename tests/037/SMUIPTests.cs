@@ -4,8 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Web.Http;
 using Lanmeria.TP.Web.Http;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.SM.Login.Interface;
 using Ufida.T.SM.UIP;
 using Xunit;
 
@@ -17,7 +19,7 @@ namespace Ufida.T.Tests.SMUIP
         public SMUIPTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smuip-" + Guid.NewGuid().ToString("N")));
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
         }
 
@@ -44,9 +46,19 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J107_clearing_an_account_by_its_data_source_runs_the_clear_operators()
+        public void J107_clearing_an_account_by_its_data_source_runs_the_clear_operators_for_a_signed_in_administrator()
         {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('1','zhang','pw',0),('9','admin','pw',1)");
+            SignIn("zhang");
+            Assert.Equal("没有调用此接口的权限！", Assert.Throws<Exception>(() => new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)).Message);
+            SignIn("admin");
             Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false));
+        }
+
+        private static void SignIn(string user)
+        {
+            ServiceFactory.getService<ILogin>().UnRegister("s037", "browser");
+            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum(user, "pw", "1", "browser", "s037", new DateTime(2026, 12, 13));
         }
 
         [Fact]

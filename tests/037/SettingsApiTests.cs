@@ -32,7 +32,7 @@ namespace Ufida.T.Tests.SMUIP
         public SettingsApiTests()
         {
             DBSessionFactory.UseDataFolder(folder);
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,CloudOrganizationID) values(1,'演示账套','acc001','91110000X',1,'org-1')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,CloudOrganizationID) values(1,'演示账套','acc001','91110000X',1,'org-1')");
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "admin", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true });
             Directory.CreateDirectory(Path.Combine(folder, "UserImages"));
             Directory.CreateDirectory(Path.Combine(folder, "UserFiles"));

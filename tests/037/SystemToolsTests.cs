@@ -15,7 +15,7 @@ namespace Ufida.T.Tests.SMUIP
         public SystemToolsTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smtools-" + Guid.NewGuid().ToString("N")));
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
         }
 
@@ -27,7 +27,7 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J122_task_manage_lists_and_unlocks_the_locks_of_the_mutex_service()
         {
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,BeginTime) values('u1','1','demo','凭证',0,1,'GL0101','t1','2026-12-13 10:00:00')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,BeginTime) values('u1','1','demo','凭证',0,1,'GL0101','t1','2026-12-13 10:00:00')");
             var ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "LoadAction", new Dictionary<string, object> { { "Account", "all" } });
             Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count); // 007's MutexService lists the lock
             Assert.Equal(true, ctx.ResponseData.Infomation["isAdmin"]);

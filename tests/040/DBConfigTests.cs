@@ -66,7 +66,7 @@ namespace Ufida.T.Tests.DBConfig
         [Fact]
         public void J143_GetAccounts_CheckIsUninstall_SetSysDBServerVersion()
         {
-            DBSession session = DBSessionFactory.getUserCtrlTranSession();
+            DBSession session = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
             session.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,Version,VersionNo) values(1,'A','UFTData001','TPlus','12.100.000.0000'),(2,'B','UFTData002','TPlus','12.300.000.0000')");
             session.executeNonQuery("insert into eap_configPath(id,SysVersionNo) values('79CB164E-C269-4B14-9C82-04A610B0DF6E','12.100.000.0000')");
             AccountManage accounts = new AccountManage();
@@ -79,7 +79,7 @@ namespace Ufida.T.Tests.DBConfig
         [Fact]
         public void GetAccounts_of_a_product_version_lists_the_older_accounts_only()
         {
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,Version,VersionNo) values(1,'A','UFTData001','TPlus','12.100.000.0000'),(2,'B','UFTData002','TPlus','12.300.000.0000')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,Version,VersionNo) values(1,'A','UFTData001','TPlus','12.100.000.0000'),(2,'B','UFTData002','TPlus','12.300.000.0000')");
             Assert.Equal("UFTData001", new AccountManage().GetAccounts("TPlus", "12.300.000.0000").Single().DsName);
         }
 

@@ -133,7 +133,7 @@ namespace Ufida.T.Tests.TaskHost
         public void J061_the_apportionment_plans_run_for_every_account()
         {
             DBSessionFactory.UseDataFolder(dir);
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
             DBSession db = DBSessionFactory.getDBSession("acc1");
             db.executeNonQuery("insert into CPM_ExpenseApportionePlan(id,code,name,disabled,voucherstate,idIsAutoRun,idCycleTypeId,CycleTime) values(1,'P1','daily',0,189,'140','56738','00:00')");
             RunShipped("费用分摊方案");

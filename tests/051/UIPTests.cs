@@ -98,7 +98,7 @@ namespace Ufida.T.Tests.UIP
         {
             string run = Guid.NewGuid().ToString("N");
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "uip-" + run));
-            DBSessionFactory.getUserCtrlTranSession().executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
             CallContext.SetData(SessionManager.SessionSlot, run);
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, ClientType = "0", MachineName = "pc" });
             ServiceFactory.Register(typeof(IRelationService), this);
@@ -204,7 +204,7 @@ namespace Ufida.T.Tests.UIP
         public void J196_page_holds_its_function_lock_until_closed()
         {
             MutextManager.RegisterMutex("GL/Voucher.aspx?taskId=t1", "GL0101");
-            Func<int> locks = () => DBSessionFactory.getUserCtrlTranSession().findDataTable("select * from eap_mutex").Rows.Count;
+            Func<int> locks = () => DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").findDataTable("select * from eap_mutex").Rows.Count;
             Assert.Equal(1, locks());
             Assert.True(new Ufida.T.UIP.Base.DialogPageBase().ClearMutexAsClose("GL0101", "GL/Voucher.aspx?taskId=t1"));
             Assert.Equal(0, locks());

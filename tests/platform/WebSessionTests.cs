@@ -1,0 +1,130 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Web.Hosting;
+using Newtonsoft.Json.Linq;
+using Ufida.T.EAP.Dal;
+using Xunit;
+
+namespace Ufida.T.Tests.Platform
+{
+    /// <summary>
+    /// J030, J116, J168 (J084, J085, J180 rest on the same rules): the web app as its host runs it (web/Global.asax, web.config,
+    /// the sign-in stand-in web/SM/Login.ashx) in this process. A browser signs the administrator in to account 7956; its
+    /// requests run on the test's thread after a REST sign-in of user demo (account 1) there, as a pooled thread serves them.
+    /// </summary>
+    public class WebSessionTests
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "websession-" + Guid.NewGuid().ToString("N"));
+        private readonly Site site;
+
+        public WebSessionTests()
+        {
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1),('1','demo','pw1',0);" +
+                "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956'),(1,'demo','acc1')");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1);" +
+                "insert into DR_Token(id,MallType) values(1,'51807')");
+            site = Site.Start(Path.Combine(dir, "site"), dir);
+            Assert.Contains("\"IsAdmin\":true", site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13"));
+        }
+
+        [Fact]
+        public void J030_J116_a_request_runs_as_its_own_sessions_user_after_a_REST_sign_in_on_its_thread()
+        {
+            string token = site.Send("api/rest", "Api=" + Uri.EscapeDataString("{\"method\":\"lanmeria.Authorization.GetToken\"}"),
+                auth: "basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("demo:pw1:1:2026-12-13")), browser: false);
+            Assert.Contains("\"Value\"", token);
+            site.Send("ajaxpro/Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP.ashx", "{\"idInBox\":\"b1\"}", ajaxMethod: "ReadMessage");
+            Assert.Equal(0L, DBSessionFactory.getDBSession("acc7956").findValue("select isUnread from PLT_MessageBox where id='b1'"));
+        }
+
+        [Fact]
+        public void J168_the_option_pages_worker_threads_read_the_signed_in_account()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery(string.Concat(Enumerable.Repeat("insert into eap_accInformation(name,value,OptionType,Caption) values('UMember','0',0,'U会员');", 40)));
+            JObject page = JObject.Parse(site.Send("api/OptionSettingApi/GetAccInfos"));
+            Assert.Equal(40, page["Models"].Count());
+            Assert.All(page["Models"], m => Assert.True((bool)m["Tag"]["HasRecodes"]));
+        }
+
+        /// <summary>The site in its own application domain; keeps the browser's session cookie.</summary>
+        public class Site : MarshalByRefObject
+        {
+            private string cookie;
+
+            public static Site Start(string folder, string data)
+            {
+                string web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web"), bin = Path.Combine(folder, "bin");
+                Directory.CreateDirectory(Path.Combine(folder, "SM"));
+                Directory.CreateDirectory(bin);
+                File.Copy(Path.Combine(web, "Global.asax"), Path.Combine(folder, "Global.asax"));
+                File.Copy(Path.Combine(web, "SM", "Login.ashx"), Path.Combine(folder, "SM", "Login.ashx"));
+                File.WriteAllText(Path.Combine(folder, "web.config"), System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Path.Combine(web, "web.config")),
+                    "key=\"DataFolder\" value=\"[^\"]*\"", "key=\"DataFolder\" value=\"" + data + "\""));
+                foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => (f.EndsWith(".dll") || f.EndsWith(".exe")) && !Path.GetFileName(f).StartsWith("xunit"))) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)));
+                return (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/tplus", folder);
+            }
+
+            /// <summary>Runs the request (a POST when a body is given) on this thread; the answer's body.</summary>
+            public string Send(string path, string body = null, string auth = null, string ajaxMethod = null, bool browser = true)
+            {
+                StringWriter output = new StringWriter();
+                Request request = new Request(path, body, output) { Cookie = browser ? cookie : null, Auth = auth, AjaxMethod = ajaxMethod };
+                HttpRuntime.ProcessRequest(request);
+                request.Done.WaitOne(60000);
+                if (browser && request.SetCookie != null) cookie = request.SetCookie.Split(';')[0];
+                return output.ToString();
+            }
+
+            public override object InitializeLifetimeService() { return null; }
+        }
+
+        private class Request : SimpleWorkerRequest
+        {
+            private readonly string path, query;
+            private readonly byte[] body;
+            public string Cookie, Auth, AjaxMethod, SetCookie;
+            public readonly ManualResetEvent Done = new ManualResetEvent(false);
+
+            public Request(string page, string body, TextWriter output) : base(page.Split('?')[0], page.Contains("?") ? page.Substring(page.IndexOf('?') + 1) : "", output)
+            {
+                path = page.Split('?')[0];
+                query = page.Contains("?") ? page.Substring(page.IndexOf('?') + 1) : "";
+                this.body = body == null ? null : Encoding.UTF8.GetBytes(body);
+            }
+
+            public override string GetUriPath() { return "/tplus/" + path; }
+            public override string GetFilePath() { return GetUriPath(); }
+            public override string GetPathInfo() { return string.Empty; }
+            public override string GetRawUrl() { return GetUriPath() + (query == "" ? "" : "?" + query); }
+            public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, path); }
+            public override string GetRemoteAddress() { return "127.0.0.1"; }
+            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderCookie) return Cookie;
+                if (index == HeaderAuthorization) return Auth;
+                if (body != null && index == HeaderContentType) return AjaxMethod == null ? "application/x-www-form-urlencoded" : "application/json";
+                if (body != null && index == HeaderContentLength) return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+
+            public override string GetUnknownRequestHeader(string name) { return name == "X-AjaxPro-Method" ? AjaxMethod : null; }
+
+            public override string[][] GetUnknownRequestHeaders() { return AjaxMethod == null ? new string[0][] : new[] { new[] { "X-AjaxPro-Method", AjaxMethod } }; }
+
+            public override void SendKnownResponseHeader(int index, string value) { if (index == HeaderSetCookie) SetCookie = value; }
+
+            public override void SendUnknownResponseHeader(string name, string value) { if (name == "Set-Cookie") SetCookie = value; }
+
+            public override void EndOfRequest() { Done.Set(); }
+        }
+    }
+}
