@@ -108,10 +108,10 @@ namespace Ufida.T.Tests.QueryExt
         [Fact]
         public void J139_the_account_filter_of_a_saved_FZZJ_plan_is_the_signed_in_users_marketing_organ()
         {
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1','demo','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1','wang','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'demo','acc1')");
             DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into AA_MarketingOrgan(id,code,name) values(7,'02','分部'),(5,'01','总部')");
             ServiceFactory.getService<ILogin>().UnRegister("s011", "");
-            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("demo", "pw", "1", "", "s011", new DateTime(2026, 3, 18));
+            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("wang", "pw", "1", "", "s011", new DateTime(2026, 3, 18));
             SearchInfoBE.CopySearchInfo("GL_FormulaQC", "GL_FormulaFZZJ");
             SearchPlanInfo fzzj = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(SearchInfoBE.GetSearchInfoByName("GL_FormulaFZZJ").ID.ToString()).Single();
             fzzj = SearchPlanInfoBE.GetSearchPlanInfoByID(fzzj.ID.ToString(), true);
