@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Ufida.T.EAP.Privilege.DTO
 {
     /// <summary>用户（EAP_User）</summary>
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("eap_user")]
     public partial class UserDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.MarketingOrganDTO MarketingOrgan { get; set; }

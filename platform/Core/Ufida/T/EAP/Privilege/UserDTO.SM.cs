@@ -6,9 +6,12 @@ namespace Ufida.T.EAP.Privilege.DTO
 {
     public partial class UserDTO
     {
-        public dynamic IsWeb { get; set; }
+        private bool isStoped;
+
+        public bool IsWeb { get; set; }
         public dynamic Idgroup { get; set; }
-        public dynamic IsStoped { get; set; }
+        /// <summary>停用（eap_user.isStoped），改了才写</summary>
+        public bool IsStoped { get { return isStoped; } set { ToChanged("IsStoped", isStoped, value); isStoped = value; } }
         public dynamic IsSystem { get; set; }
         public dynamic ActorType { get; set; }
         public dynamic IsMobile { get; set; }

@@ -70,9 +70,10 @@ namespace Lanmeria.TP.EAP.Cloud.Interface
         dynamic RegisterTcToolIfRds(params object[] args);
     }
 
+    /// <summary>用户组：组的成员（EAP_UserGroupRelation）</summary>
     public interface IGroupService
     {
-        dynamic FindUser(params object[] args);
+        Ufida.T.EAP.Data.UFTable FindUser(string dsName, string groupId);
     }
 
     public class ISVAuthedInfo

@@ -1,13 +1,14 @@
-// Stand-in (037): platform types of Ufida.T.BAP.Base.SM.Interface that 037 calls; only the members it calls (services answer through the registry's stand-in).
-using System;
-using System.Collections.Generic;
+// The users list's service (037's users and groups page): the platform's UserService answers it.
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Privilege.DTO;
 
 namespace Ufida.T.BAP.Base.SM.Interface
 {
     public interface IUserListService
     {
-        dynamic FindById(params object[] args);
-        dynamic Delete(params object[] args);
-        dynamic FindTable(params object[] args);
+        UserDTO FindById(object id);
+        void Delete(UserDTO dto);
+        UFTable FindTable(string selectedFields, string whereOql);
+        UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields);
     }
 }

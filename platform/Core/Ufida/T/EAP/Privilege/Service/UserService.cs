@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
+using Lanmeria.TP.EAP.Cloud.Interface;
+using Ufida.T.AA.DTO;
+using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Privilege.Interface;
+
+namespace Ufida.T.EAP.Privilege.Service
+{
+    /// <summary>
+    /// 用户与用户组（plainest form）: 账套库的 eap_user，带上其人员（AA_Person，IdPerson）与营销机构；组的成员是 EAP_UserGroupRelation。
+    /// 给了数据源名（dsName）的查那个库，否则查当前用户的账套。当前用户是登录的用户：账套里有他的行用那一行，否则是系统库里登录所查的那一行；
+    /// 他的营销机构是登录时定下的（UserInfo.CurrentMarketOrg）。
+    /// 购买信息没有许可：购买的账套数、用户数为0，已用的是表里的。
+    /// </summary>
+    public class UserService : IUserService, IUserListService, IGroupService
+    {
+        private static IList<DTO.UserDTO> Find(string dsName, string whereOql)
+        {
+            return new DTOPersister(DBSessionFactory.getDBSession(dsName)).Search(new UserDTO(), new OqlCommand(null, whereOql)).Cast<DTO.UserDTO>().Select(Named).ToList();
+        }
+
+        private static UserDTO FindOne(string dsName, object id)
+        {
+            return (UserDTO)Named(new DTOPersister(DBSessionFactory.getDBSession(dsName)).SearchByID(new UserDTO(), id) as DTO.UserDTO);
+        }
+
+        /// <summary>用户带上其人员的姓名</summary>
+        private static DTO.UserDTO Named(DTO.UserDTO user)
+        {
+            if (user != null) user.PersonName = user.PersionName = user.Person == null ? null : user.Person.Name;
+            return user;
+        }
+
+        private static string CurrentDataSource
+        {
+            get { return TPContext.Current.User == null ? null : TPContext.Current.User.DataSource; }
+        }
+
+        public DTO.UserDTO FindById(object id)
+        {
+            return FindOne(CurrentDataSource, id);
+        }
+
+        public IList<DTO.UserDTO> FindList(string where)
+        {
+            return Find(CurrentDataSource, where);
+        }
+
+        public IList<DTO.UserDTO> FindListWithPersonInfo(string where)
+        {
+            return Find(CurrentDataSource, where);
+        }
+
+        public UserDTO GetCurrentUser()
+        {
+            UserInfo info = TPContext.Current.User;
+            if (info == null || string.IsNullOrEmpty(info.UserID)) return null;
+            UserDTO user = FindOne(info.DataSource, info.UserID) ?? FindOne(DBSessionFactory.SystemDataSource, info.UserID);
+            if (user == null || info.CurrentMarketOrg == null) return user;
+            user.MarketingOrganDTO = user.MarketingOrgan = (MarketingOrganDTO)new DTOPersister(DBSessionFactory.getDBSession(info.DataSource)).SearchByID(new MarketingOrganDTO(), info.CurrentMarketOrg.ID);
+            user.IdMarketingOrgan = user.MarketingOrganDTO == null ? null : user.MarketingOrganDTO.ID;
+            return user;
+        }
+
+        public UserDTO FindById(string dsName, string id)
+        {
+            return FindOne(dsName, id);
+        }
+
+        public UserDTO FindByIdNoCache(string dsName, string id)
+        {
+            return FindOne(dsName, id);
+        }
+
+        /// <summary>名称、手机号或邮箱是 value 的用户</summary>
+        public UserDTO FindByNameMobileEmail(string dsName, string value)
+        {
+            object id = DBSessionFactory.getDBSession(dsName).findValue("select id from eap_user where name=@v or mobile=@v or email=@v", new SqlParameter("@v", value ?? ""));
+            return id == null || id is DBNull ? null : FindOne(dsName, id);
+        }
+
+        public void Update(string dsName, DTO.UserDTO user)
+        {
+            new DTOPersister(DBSessionFactory.getDBSession(dsName)).Update(user);
+        }
+
+        /// <summary>未停用的用户数</summary>
+        public int GetUsedUsersWithSystem()
+        {
+            return Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from eap_user where isStoped=0 and IsSystem=0"));
+        }
+
+        /// <summary>卡的购买信息：没有许可，什么都没买</summary>
+        public Dictionary<string, string> GetBuyInfo(string cdKey)
+        {
+            string users = GetUsedUsersWithSystem().ToString();
+            string accounts = Convert.ToString(DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).findValue("select count(*) from EAP_Account where cState<100 or cState is null"));
+            return new Dictionary<string, string> { { "BuyAccountNum", "0" }, { "HadAccountNum", accounts }, { "BuyUserNum", "0" }, { "ActiveUser", users }, { "HadUserNum", users } };
+        }
+
+        public void Delete(DTO.UserDTO dto)
+        {
+            new DTOPersister().Delete(dto);
+        }
+
+        public UFTable FindTable(string selectedFields, string whereOql)
+        {
+            return new DTOPersister().SearchTable(new DTO.UserDTO(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
+        }
+
+        public UFTable FindPage(out int totalCount, out int totalPage, string whereOql, int currentPage, int pageSize, string selectedFields, string aggregateFields)
+        {
+            return new DTOPersister().SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new DTO.UserDTO(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
+        }
+
+        /// <summary>组的成员：UserID</summary>
+        public UFTable FindUser(string dsName, string groupId)
+        {
+            return DBSessionFactory.getDBSession(dsName).findTable("select userid as UserID from EAP_UserGroupRelation where groupid=@g", new SqlParameter("@g", groupId));
+        }
+    }
+}
