@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -71,17 +72,36 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J126_an_app_server_is_registered_through_the_server_service()
+        public void J126_an_app_server_is_registered_and_listed_the_sizing_advised_and_the_cloud_alert_lists_the_reserve_accounts()
         {
-            dynamic r = new MaintenanceServerController().Create(new Lanmeria.TP.SM.Cluster.DTO.ServerDTO { ID = "s1" });
-            Assert.Equal("s1", (string)r.GetType().GetProperty("ID").GetValue(r));
+            dynamic r = new MaintenanceServerController().Create(new Lanmeria.TP.SM.Cluster.DTO.ServerDTO { Name = "app1", IP = "10.0.0.5" });
+            var servers = (Ufida.T.EAP.Data.UFTable)Run(new MaintenanceServerController(), "LoadDataAction").ResponseData.Data;
+            Assert.Equal((string)r.GetType().GetProperty("ID").GetValue(r), servers[0]["ID"]);
+            Assert.Equal("10.0.0.5", servers[0]["IP"]);
+            DBSession sys = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
+            sys.executeNonQuery("insert into SM_HdConfig values(10,2,1,'4核','8G','500G'),(50,10,3,'8核','16G','1T')");
+            Assert.Equal("同时在线用户20个，其中互联网用户5个，每日单据500张：建议服务器配置 CPU 8核，内存 16G，硬盘 1T。", new TConfigrationControler().Calculate(20, 5, 2, "500"));
+            sys.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,version,IDDBInstance) values(901,'备用1','res901',100,'tplusstd',1),(902,'备用2','res902',100,'tpluspop',2)");
+            Assert.Equal(new[] { 901, 902 }, new CloudWatch().GetAccountList().Select(a => a.AccountNum));
+            Assert.Equal(new[] { "实例1：1", "实例2：1" }, new CloudWatch().GetDBInstanceInfo());
         }
 
         [Fact]
-        public void J127_no_dongle_no_upgrade()
+        public void The_sizing_advises_the_smallest_size_that_holds_the_load_else_the_largest_and_index_statistics_need_SQL_Server()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_HdConfig values(50,10,3,'8核','16G','1T'),(10,2,1,'4核','8G','500G')");
+            Assert.EndsWith("CPU 4核，内存 8G，硬盘 500G。", new TConfigrationControler().Calculate(10, 2, 1, "100"));
+            Assert.EndsWith("CPU 8核，内存 16G，硬盘 1T。", new TConfigrationControler().Calculate(5, 1, 4, "2000"));
+            Assert.Contains("sys.dm_db_index_physical_stats", Assert.ThrowsAny<System.Data.Common.DbException>(() => new DefragmentationControler().Analyse("acc001")).Message);
+        }
+
+        [Fact]
+        public void J127_no_dongle_no_upgrade_the_subscription_is_expired_and_no_newer_patch()
         {
             Assert.False(new TServiceControler().CanUpgrade());
             Assert.Contains("\"serviceType\": 0", new TServiceControler().GetServiceInfo());
+            Assert.Contains("\"State\":\"已过期\"", Newtonsoft.Json.JsonConvert.SerializeObject(new ProductStateController().GetProductState()));
+            Assert.StartsWith("{\"description\":\"\\u003cli\\u003e1. \\u003c/li\\u003e", new TServiceControler().GetAppInfo());
         }
     }
 }

@@ -23,7 +23,16 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GetAccountCodeLength(params object[] args) { return null; }
         public dynamic GetAccountDBPath(params object[] args) { return null; }
         public dynamic GetAccountIdListByCardNo(params object[] args) { return null; }
-        public dynamic GetAccountList(params object[] args) { return null; }
+        /// <summary>The accounts that the caller's condition (SQL on EAP_Account, without "where") picks.</summary>
+        public List<AccountStruct> GetAccountList(string where)
+        {
+            List<AccountStruct> list = new List<AccountStruct>();
+            foreach (DataRow dr in Find(string.IsNullOrWhiteSpace(where) ? string.Empty : " where " + where).Rows)
+            {
+                list.Add(First(" where cAcc_Num=@v", dr["cAcc_Num"]));
+            }
+            return list;
+        }
         public dynamic GetAllMultiCompany(params object[] args) { return null; }
         public dynamic GetBuyCapacityInfo(params object[] args) { return null; }
         public dynamic GetCardNoByUniqId(params object[] args) { return null; }
@@ -31,10 +40,26 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GetCloudDownloadDBVersion(params object[] args) { return null; }
         public dynamic GetCloudProductVersionNoByMainVersion(params object[] args) { return null; }
         public dynamic GetCurrentAccount(params object[] args) { return null; }
-        public dynamic GetDBInstanceAccount(params object[] args) { return null; }
+        /// <summary>How many accounts each database instance (EAP_Account.IDDBInstance) holds.</summary>
+        public Dictionary<string, int> GetDBInstanceAccount()
+        {
+            Dictionary<string, int> counts = new Dictionary<string, int>();
+            foreach (DataRow dr in Find(" where IDDBInstance is not null").Rows)
+            {
+                string id = Convert.ToString(dr["IDDBInstance"]);
+                counts[id] = counts.ContainsKey(id) ? counts[id] + 1 : 1;
+            }
+            return counts;
+        }
         public dynamic GetDBServerVersion(params object[] args) { return null; }
         public dynamic GetDefaultBackUpPath(params object[] args) { return null; }
-        public dynamic GetEInvoiceInfo(params object[] args) { return null; }
+        /// <summary>The account's e-invoice connection (EAP_AccountEInvoice): app id, certificate file, encrypted PIN; none kept: null. No data source: the current account's.</summary>
+        public IList<string> GetEInvoiceInfo(string dsName)
+        {
+            DataTable dt = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).findDataTable("select AppID,CertFile,Pin from EAP_AccountEInvoice where DsName=@ds",
+                new SqlParameter("@ds", string.IsNullOrEmpty(dsName) ? TPContext.Current.User.DataSource : dsName));
+            return dt.Rows.Count == 0 ? null : new List<string> { Convert.ToString(dt.Rows[0]["AppID"]), Convert.ToString(dt.Rows[0]["CertFile"]), Convert.ToString(dt.Rows[0]["Pin"]) };
+        }
         public dynamic GetMinReserveDechAccounts(params object[] args) { return null; }
         public dynamic GetModifyAccount(params object[] args) { return null; }
         public dynamic GetMultiCompanyList(params object[] args) { return null; }
@@ -65,7 +90,14 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic UpdateAccountManager(params object[] args) { return null; }
         public dynamic UpdateAccountNo(params object[] args) { return null; }
         public dynamic UpdateAccountState(params object[] args) { return null; }
-        public dynamic UpdateEInvoiceInfo(params object[] args) { return null; }
+        /// <summary>Keeps the current account's e-invoice connection (the PIN as the caller encrypted it).</summary>
+        public void UpdateEInvoiceInfo(string appId, string pin, string certFile)
+        {
+            DBSession session = DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource);
+            session.executeNonQuery("delete from EAP_AccountEInvoice where DsName=@ds", new SqlParameter("@ds", TPContext.Current.User.DataSource));
+            session.executeNonQuery("insert into EAP_AccountEInvoice(DsName,AppID,CertFile,Pin) values(@ds,@app,@cert,@pin)", new SqlParameter("@ds", TPContext.Current.User.DataSource),
+                new SqlParameter("@app", appId), new SqlParameter("@cert", certFile), new SqlParameter("@pin", pin));
+        }
         public dynamic UpdateMultiCompany(params object[] args) { return null; }
         public dynamic UpdateProductLine(params object[] args) { return null; }
         public void EncryptPass(ref string password) { }

@@ -36,7 +36,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             DataRow dr = dt.Rows[0];
             return new AccountStruct { AccountNum = Convert.ToInt32(dr["cAcc_Num"]), AccountName = Convert.ToString(dr["cAcc_Name"]), DsName = Convert.ToString(dr["DsName"]),
                 TaxNum = Convert.ToString(dr["CompanyTax"]), OpenCloudAppState = dr["OpenCloudAppState"] == DBNull.Value ? 0 : Convert.ToInt32(dr["OpenCloudAppState"]),
-                AccountID = dr["AccountID"] as string, Version = Convert.ToString(dr["version"]), CState = dr.IsNull("cState") ? 0 : Convert.ToInt32(dr["cState"]),
+                AccountID = dr["AccountID"] as string, Version = Convert.ToString(dr["version"]), CState = (Ufida.T.EAP.Aop.AccountState)(dr.IsNull("cState") ? 0 : Convert.ToInt32(dr["cState"])),
                 IDDBInstance = Convert.ToString(dr["IDDBInstance"]), CloudOrganizationID = Convert.ToString(dr["CloudOrganizationID"]) };
         }
 

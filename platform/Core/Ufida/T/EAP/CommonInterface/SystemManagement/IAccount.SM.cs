@@ -11,8 +11,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic GetVersionAllAccount(params object[] args);
         dynamic GetCurrentAccount(params object[] args);
         dynamic GetRemoteDBDataPath(params object[] args);
-        dynamic GetDBInstanceAccount(params object[] args);
-        dynamic GetAccountList(params object[] args);
+        Dictionary<string, int> GetDBInstanceAccount();
+        List<AccountStruct> GetAccountList(string where);
         dynamic GetCardNoByUniqId(params object[] args);
         dynamic UpdateAccountEnterpriseUniqId(params object[] args);
         dynamic GetCloudProductVersionNoByMainVersion(params object[] args);
@@ -55,8 +55,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic SetContext(params object[] args);
         dynamic SetAccounts(params object[] args);
         dynamic GetAccount(params object[] args);
-        dynamic GetEInvoiceInfo(params object[] args);
-        dynamic UpdateEInvoiceInfo(params object[] args);
+        IList<string> GetEInvoiceInfo(string dsName);
+        void UpdateEInvoiceInfo(string appId, string pin, string certFile);
         dynamic CheckDBDataPath(params object[] args);
         dynamic CheckRemotePath(params object[] args);
         dynamic GetAccountDBPath(params object[] args);

@@ -17,12 +17,12 @@ namespace Ufida.T.SM.Upgrade.Interface.UpgradeRecord
 
     public interface IManagement
     {
-        dynamic GetIndexFragmentation(params object[] args);
-        dynamic IndexFragmentation(params object[] args);
+        System.Data.DataTable GetIndexFragmentation(string dsName);
+        bool IndexFragmentation(string dsName, List<DefragItem> items);
     }
 
     public interface ITHdConfig
     {
-        dynamic CreateConfigInfo(params object[] args);
+        void CreateConfigInfo(System.Collections.Hashtable configInfos, System.Collections.Hashtable varsHs);
     }
 }
