@@ -12,7 +12,8 @@ namespace Ufida.T.SM.Service
     {
         /// <summary>Clears the failed tasks' locks (007's mutex service).</summary>
         public bool ClearAllExceptionTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().ClearAllException(); }
-        public dynamic GetLatestPatchInfo(params object[] args) { return null; }
+        /// <summary>No newer patch is published here: the latest is the installed build (its date, no release notes).</summary>
+        public Ufida.T.EAP.Aop.BackService.TAPPInfo GetLatestPatchInfo() { return new Ufida.T.EAP.Aop.BackService.TAPPInfo { description = string.Empty, publishdate = System.IO.File.GetLastWriteTime(GetType().Assembly.Location).ToString("yyyy-MM-dd") }; }
         /// <summary>The running tasks and the online users: counted by 007's mutex service.</summary>
         public int GetOnLineTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetTotalRecord(string.Empty, string.Empty, string.Empty); }
         public int GetOnlinUsers() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetOnlineUser().Rows.Count; }
