@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -97,6 +98,16 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J128_the_e_invoice_connection_is_kept_for_the_account()
+        {
+            Assert.True(InSite(() => new EInvoiceSettingController().Save("app1", "cert.pfx", "pin1")));
+            Dictionary<string, object> kept = new EInvoiceSettingController().Load();
+            Assert.Equal("app1", kept["AppID"]);
+            Assert.Equal(Path.Combine(folder, "UserFiles", "app1_cert.pfx"), kept["CertFile"]);
+            Assert.NotEqual("pin1", kept["Pin"]);
+        }
+
+        [Fact]
         public void J129_custom_logos_are_saved_as_image_files_and_read_back()
         {
             var controller = new Ufida.T.SM.UIP.CustomLogo.CustomLogoController();
@@ -109,22 +120,41 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J130_boards_their_authorisations_and_screens_are_handed_to_the_board_service()
+        public void J130_boards_keep_their_reports_users_and_screens()
         {
             BoardController board = new BoardController();
             Assert.Equal("1", board.SaveBoard(new BoardValue { id = 0, name = "销售看板", timer = 30 }).type);
-            Assert.Equal("1", board.SaveBoardAuth(new List<BoardAuth> { new BoardAuth() }).type);
-            Assert.Equal("1", board.SaveBoardScreen(new List<ScreenLocation> { new ScreenLocation() }).type);
+            Assert.Equal("1", board.SaveBoardReport(new BoardReportItem { IdBoard = 1, Reports = new List<Ufida.T.EAP.Aop.BoardReport> { new Ufida.T.EAP.Aop.BoardReport { ReportName = "销售日报" } } }).type);
+            Assert.Equal("1", board.SaveBoardAuth(new List<BoardAuth> { new BoardAuth { IdBoard = 1, IdUser = "2" }, new BoardAuth { IdBoard = 1, IdUser = "2" }, new BoardAuth { IdBoard = 1, IdUser = "3" } }).type);
+            Assert.Equal("1", board.SaveBoardScreen(new List<ScreenLocation> { new ScreenLocation { ScreenName = "s1", IdBoard = 1, Location = "0,0" } }).type);
+            Assert.Equal("[{\"id\":\"1\",\"name\":\"销售看板\",\"itemName\":\"销售日报\",\"authUserNum\":2}]", JsonConvert.SerializeObject(board.GetAllBoards().resultdata));
+            Assert.Equal("s1", ((IList<Ufida.T.EAP.Aop.BoardScreen>)board.GetAllBoardScreen().resultdata)[0].ScreenName);
         }
 
         [Fact]
-        public void J131_a_top_app_needs_an_id_and_the_app_service_decides()
+        public void A_board_with_an_id_is_updated_and_deleting_it_drops_its_users()
         {
+            BoardController board = new BoardController();
+            board.SaveBoard(new BoardValue { id = 0, name = "a", timer = 30 });
+            board.SaveBoard(new BoardValue { id = 1, name = "b", timer = 60 });
+            board.SaveBoardAuth(new List<BoardAuth> { new BoardAuth { IdBoard = 1, IdUser = "2" } });
+            Assert.Equal("b", ((Ufida.T.EAP.Aop.BoardDTO)board.GetBoardById("1").resultdata).name);
+            board.DelBoardById("1");
+            Assert.Empty((IList<Ufida.T.EAP.Aop.ReturnBoard>)board.GetAllBoards().resultdata);
+            Assert.Empty((IList<BoardAuth>)board.GetAuthUsersByBoardId("1").resultdata);
+        }
+
+        [Fact]
+        public void J131_an_app_of_the_open_platform_is_added_listed_and_hidden()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_TopApp values('app-1','6f1c2d3e-0000-4000-8000-0000000000a1','进销存助手','库存提醒')");
             TopAppController top = new TopAppController();
             Assert.Contains("应用ID不能为空", Body(top.AddTopApp(new TopAppController.Body())));
-            Assert.Contains("\"code\":\"500\"", Body(top.AddTopApp(new TopAppController.Body { appID = "app-1" })));
-            Assert.Contains("\"code\":\"200\"", Body(top.GetTopAppInfos()));
-            Assert.Contains("\"data\":1", Body(top.HideTopApp("app-1")));
+            Assert.Contains("{\"code\":\"500\",\"message\":\"开放平台没有应用app-2\"}", Body(top.AddTopApp(new TopAppController.Body { appID = "app-2" })));
+            Assert.Contains("\"code\":\"200\"", Body(top.AddTopApp(new TopAppController.Body { appID = "app-1" })));
+            Assert.Contains("\"appName\":\"进销存助手\"", Body(top.GetTopAppInfos()));
+            top.HideTopApp("app-1");
+            Assert.Contains("\"data\":[]", Body(top.GetTopAppInfos()));
         }
 
         [Fact]
@@ -141,24 +171,29 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J133_the_open_user_is_read_and_changed_through_the_retail_service()
+        public void J133_the_open_user_is_changed_to_a_user_of_the_system_only()
         {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('2','user2','pw2')");
             SMNortaRixntroller retail = new SMNortaRixntroller();
-            Assert.Contains("\"code\":\"0\"", Body(retail.GetOpenUser()));
-            Assert.Contains("\"data\":false", Body(retail.ChangeOpenUser("u2")));
+            Assert.Contains("\"data\":false", Body(retail.ChangeOpenUser("nosuch")));
+            Assert.Contains("\"data\":true", Body(retail.ChangeOpenUser("user2")));
+            Assert.Contains("\"data\":\"user2\"", Body(retail.GetOpenUser()));
         }
 
         [Fact]
         public void J134_pos_terminals_are_listed_and_logged_off()
         {
             HttpContext.Current = null;
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_Pos(AccountNum,StoreId,StoreCode,StoreName,PosCode,State) values(1,1,'01','一号店','POS01','Encrypted'),(1,1,'01','一号店','POS02','Encrypted'),(1,2,'02','二号店','POS03','Encrypted')");
             var pos = new Ufida.T.SM.UIP.PosManage.PosManageController();
             AjaxActionContext ctx = new AjaxActionContext();
             pos.LoadAction(ctx);
-            Assert.NotNull(ctx.ResponseData.Data);
-            ctx = new AjaxActionContext { RequestData = new Dictionary<string, object> { { "Ids", "1,2" }, { "Account", "1" } } };
+            Assert.Equal(3, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
+            ctx = new AjaxActionContext { RequestData = new Dictionary<string, object> { { "Ids", "1,2" }, { "Status", "Logoffed" } } };
             pos.LogoffAction(ctx);
-            Assert.NotNull(ctx.ResponseData.Data);
+            Ufida.T.EAP.Data.UFTable off = (Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data;
+            Assert.Equal(new object[] { "POS01", "POS02" }, off.Rows.Cast<System.Data.DataRow>().Select(r => r["PosCode"]));
+            Assert.Equal("已注销", off[0]["Status"]);
         }
 
         [Fact]

@@ -4,9 +4,10 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.Aop
 {
+    /// <summary>EAP_Account.cState: 1 a normal account (AccountBase: 1正常), 100 a reserve account ready for use (CloudWatch counts them).</summary>
     public enum AccountState
     {
-        NormalUsage, AccountNormal
+        NormalUsage = 100, AccountNormal = 1
     }
     public class Backup2OssAccDetaiSet
     {
@@ -30,11 +31,10 @@ namespace Ufida.T.EAP.Aop
         public dynamic AccDetailSetList { get; set; }
     }
 
-    public class BoardDTO
+    /// <summary>A board; GetAllBoards adds the dynamic fields reportNames and authUserNum.</summary>
+    public class BoardDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic ID { get; set; }
         public dynamic name { get; set; }
-        public dynamic GetDynamicFieldValue(params object[] args) { return null; }
         public dynamic remark { get; set; }
         public dynamic timer { get; set; }
         public dynamic bgcolor { get; set; }
@@ -46,9 +46,12 @@ namespace Ufida.T.EAP.Aop
 
     public class BoardReport
     {
+        public int IdBoard { get; set; }
+        public string ReportName { get; set; }
     }
 
-    public class BoardScreen
+    /// <summary>A screen of the big-screen page, as saved by SaveScreenLocation.</summary>
+    public class BoardScreen : Ufida.T.SM.DTO.ScreenLocation
     {
     }
 
@@ -69,10 +72,10 @@ namespace Ufida.T.EAP.Aop
     }
     public interface IBoardService
     {
-        dynamic GetAllBoards(params object[] args);
+        IList<BoardDTO> GetAllBoards();
         dynamic GetBoardAuthByUserId(params object[] args);
-        dynamic GetAllBoardReports(params object[] args);
-        dynamic SaveBoardReports(params object[] args);
+        IList<BoardReport> GetAllBoardReports(string idboard);
+        void SaveBoardReports(Ufida.T.SM.DTO.BoardReportItem boardItems);
         void SaveBoardAuth(IList<Ufida.T.SM.DTO.BoardAuth> boardauths);
         dynamic UpdateBoardAuth(params object[] args);
         dynamic GetBoardsByUserId(params object[] args);
@@ -82,15 +85,15 @@ namespace Ufida.T.EAP.Aop
         dynamic GetFontSize(params object[] args);
         dynamic GetLineHigh(params object[] args);
         dynamic GetBoardUsersByBoardId(params object[] args);
-        dynamic GetBoardAuth(params object[] args);
-        dynamic DelBoard(params object[] args);
-        dynamic GetAllBoardScreen(params object[] args);
+        IList<Ufida.T.SM.DTO.BoardAuth> GetBoardAuth(string where);
+        void DelBoard(string boardId);
+        IList<BoardScreen> GetAllBoardScreen();
         void SaveScreenLocation(IList<Ufida.T.SM.DTO.ScreenLocation> screenLocations);
         dynamic RefreshBoardStatus(params object[] args);
-        dynamic DeleteBoardScreen(params object[] args);
+        void DeleteBoardScreen(List<int> screenIds);
         dynamic GetFontSizeByScreenName(params object[] args);
         dynamic GetLineHighByScreenName(params object[] args);
-        dynamic GetBoardById(params object[] args);
+        BoardDTO GetBoardById(string id);
         void SaveBoard(BoardDTO board);
     }
 
@@ -115,10 +118,10 @@ namespace Ufida.T.EAP.Aop
     public interface ITopAppService
     {
         Dictionary<string, string> AddTopAppByID(string appID);
-        dynamic GetAddTopAppResult(params object[] args);
+        Dictionary<string, string> GetAddTopAppResult(string queryId);
         List<Dictionary<string, object>> GetTopAppAuthList();
         void HideTopApp(string appID);
-        dynamic GetTopApp(params object[] args);
+        Dictionary<string, string> GetTopApp(string appKey);
     }
 
     public enum MsgType

@@ -26,16 +26,22 @@ namespace Ufida.T.SM.DTO
         public dynamic BackupPath { get; set; }
     }
 
+    /// <summary>A user authorised to see a board.</summary>
     public class BoardAuth
     {
+        public int IdBoard { get; set; }
+        public string IdUser { get; set; }
     }
 
     public class BoardAuthInfo
     {
     }
 
+    /// <summary>The reports a board shows.</summary>
     public class BoardReportItem
     {
+        public int IdBoard { get; set; }
+        public List<Ufida.T.EAP.Aop.BoardReport> Reports { get; set; }
     }
 
     public class BoardValue
@@ -95,8 +101,13 @@ namespace Ufida.T.SM.DTO
         public dynamic resultdata { get; set; }
     }
 
+    /// <summary>A screen of the big-screen page: the board it shows and where.</summary>
     public class ScreenLocation
     {
+        public int ID { get; set; }
+        public string ScreenName { get; set; }
+        public int IdBoard { get; set; }
+        public string Location { get; set; }
     }
 
     public class TraceContext

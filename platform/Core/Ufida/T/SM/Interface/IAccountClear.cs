@@ -32,7 +32,7 @@ namespace Ufida.T.SM.Interface
         dynamic IsOpenBCRetailByDsName(params object[] args);
         dynamic UpdateTaxNo(params object[] args);
         string GetOpenUser();
-        dynamic GetChangeUsers(params object[] args);
+        List<string> GetChangeUsers();
         bool ChangeOpenUser(string userName);
     }
 
