@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.WF.DTO;
+using Ufida.T.EAP.WF.Interface;
 using Xunit;
 
 namespace Ufida.T.Tests.WF
@@ -22,6 +24,19 @@ namespace Ufida.T.Tests.WF
             Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
             Assert.Equal(new[] { 0L, 1L }, Audit.GetWFAuditLogs_All(Biz, 7).Select(l => (long)l.AuditAction).ToArray());
         }
+
+        // J044: 节点审批人为部门岗位时，担任该岗位的人员（用户 3：岗位 POS1，部门 5）审批；别的部门的同岗位人员不能审批
+        [Fact]
+        public void ThePositionHolderOfTheDepartmentApproves()
+        {
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='2' PerformerValue='POS1' DepartmentId='5' />"));
+            Audit.Submit(Biz, 7, null);
+            Sql("insert into EAP_User (id, code, name, IdPerson, isStoped) values ('4', 'u4', '外部门', 14, 0); insert into AA_Person values (14, 'p4', '赵', 'POS1', 6)");
+            LogIn("4");
+            Assert.Equal("WF_NoAuditAuthority", Assert.Throws<BusinessException>(() => Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree })).ErrorCode);
+            LogIn("3");
+            Assert.Equal(WFProcessStatus.Completed, Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree, Opinion = "岗位同意" }));
+        }
     }
 }
 
@@ -34,6 +49,8 @@ namespace Ufida.T.Tests.WF
     using Ufida.T.EAP.WF.BE;
     using Ufida.T.EAP.WF.Interface;
     using Ufida.T.BAP.Base.MessageCenter;
+    using Ufida.T.SM.VoucherSetting.DTO;
+    using Ufida.T.SM.VoucherSetting.Interface;
 
     public class WFAuditRulesTests : WFTestBase
     {
@@ -70,17 +87,34 @@ namespace Ufida.T.Tests.WF
             Assert.Equal("NodeHasNoAuditor", Assert.Throws<PlatformException>(() => Audit.Submit(Biz, 7, null)).Message);
         }
 
-        // J045: 启用审批流、单据在审、在审单据的查询语句
+        // J045: 启用审批流（单据类型的 IsNeedWorkFlow）、单据在审、在审单据的查询语句
         [Fact]
         public void TellsWhetherWorkflowIsOnAndTheVoucherInApproval()
         {
             Design();
             Assert.True(Audit.IsEnableWF(Biz));
+            Sql("update SM_VoucherType set IsNeedWorkFlow=0");
+            Assert.False(Audit.IsEnableWF(Biz));
+            Assert.False(Audit.IsEnableWF("NONE"));
             Assert.False(Audit.ChecHasInProcess(Biz, "7"));
             Audit.Submit(Biz, 7, null);
             Assert.True(Audit.ChecHasInProcess(Biz, "7"));
             Assert.False(Audit.ChecHasInProcess(Biz, "x7"));
             Assert.Equal("7", Value(Audit.GetInprocessVoucher(Biz)));
+        }
+
+        // J045, J048, J190: 单据类型的标志按编码读写 SM_VoucherType，FindList 按条件读它的行
+        [Fact]
+        public void VoucherTypeFlagsAndListAreTheTablesRows()
+        {
+            IVoucherTypeService types = ServiceFactory.getService<IVoucherTypeService>();
+            types.SetIsCreditControl(Biz, true);
+            types.SetVoucherAudingVisibleByCode(Biz, true);
+            Assert.True(types.IsCreditControl(Biz) && types.IsNeedAudit(Biz));
+            types.SetIsCreditControl(Biz, false);
+            Assert.False(types.IsCreditControl(Biz));
+            Assert.Equal("ST", ((VoucherTypeDTO)types.FindList(" [VoucherTypeDTO].Code='ST01'")[0]).ModuleName);
+            Assert.Empty(types.FindList(" [VoucherTypeDTO].Code='NONE'"));
         }
 
         // J046: 待办、审批进度、单据的审批状态

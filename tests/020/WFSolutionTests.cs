@@ -44,8 +44,8 @@ namespace Ufida.T.Tests.WF
             Assert.True(options.Updata(Biz, "CanUpdateVoucher", "0", "n1"));
             Assert.False(options.CanUpdateVoucher(Biz, "n1"));
             ServiceFactory.getService<IWFAuditService>().WFCreditControlOperate(new List<string> { Biz }, true);
+            Assert.Equal(1L, Value("select IsCreditControl from SM_VoucherType"));
             Assert.Equal(1L, Value("select CreditControl from eap_WFNode where id='n1'"));
-            Sql("update eap_WFPerformer set DepartmentId=0");
             Assert.True(ServiceFactory.getService<IWFPerformerService>().UpdatePerformer(2, 3));
             Assert.Equal("3", Value("select PerformerValue from eap_WFPerformer"));
         }
@@ -62,6 +62,10 @@ namespace Ufida.T.Tests.WF
             Assert.False(rest.HasAudited("V007", Biz));
             Assert.Throws<System.Exception>(() => rest.VoucherControlAuditByCode("V007", Biz, 99, "", "", ""));
             Assert.Throws<System.Exception>(() => rest.GetWFAuditInfosByCode("V404", Biz));
+            LogIn("2");
+            Assert.True(rest.VoucherControlAuditByCode("V007", Biz, (int)WFAuditAction.Agree, "按编码同意", "", ""));
+            Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
+            Assert.Equal("按编码同意", Value("select Opinion from eap_WFAuditLog where AuditAction=1"));
         }
 
         // J053: 功能启用开关审批流；清空“单据审批的基础信息”关掉它；单据类型审核设置后重建邮件规则

@@ -21,11 +21,11 @@ namespace Ufida.T.Tests.WF
 
     /// <summary>
     /// 一个账套（数据源 acc1）：单据类型 ST01（表 ST_Voucher，单据 7 = V007），用户 1 制单、2 审批；
-    /// 方案：开始 → 审批（用户 2）→ 结束。单据类型、消息规则、用户三项平台服务由测试自己的类回答。
+    /// 方案：开始 → 审批（用户 2）→ 结束。消息规则、用户两项平台服务由测试自己的类回答。
     /// </summary>
-    public abstract class WFTestBase : IVoucherTypeService, IVoucherMessageRule, IUserService, System.IDisposable
+    public abstract class WFTestBase : IVoucherMessageRule, IUserService, System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherTypeService), typeof(IVoucherMessageRule), typeof(IUserService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherMessageRule), typeof(IUserService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
         public const string Biz = "ST01";
         public readonly List<VoucherMessageRuleDTO> Rules = new List<VoucherMessageRuleDTO>();
@@ -33,7 +33,6 @@ namespace Ufida.T.Tests.WF
         protected WFTestBase()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-wf-" + Guid.NewGuid().ToString("N")));
-            ServiceFactory.Register(typeof(IVoucherTypeService), this);
             ServiceFactory.Register(typeof(IVoucherMessageRule), this);
             ServiceFactory.Register(typeof(IUserService), this);
             LogIn("1");
@@ -62,28 +61,11 @@ namespace Ufida.T.Tests.WF
 
         protected void Design() { ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml()); }
 
-        public VoucherTypeDTO FindByCode(string code)
+        /// <summary>单据类型（SM_VoucherType 的行），由平台的单据类型服务读出</summary>
+        protected static VoucherTypeDTO FindByCode(string code)
         {
-            return new VoucherTypeDTO { ID = 1, Code = code, Name = "测试单", ModuleName = "ST", IsEnableWFEmail = true, IsNeedWorkFlow = IsNeedWorkFlow(code) };
+            return (VoucherTypeDTO)ServiceFactory.getService<IVoucherTypeService>().FindList("VoucherTypeDTO.Code='" + code + "'")[0];
         }
-
-        public VoucherTypeDTO FindFirst(out int totalCount, VoucherTypeDTO dto, string whereOql, int level) { totalCount = 1; return FindByCode(Biz); }
-        public string GetNewAutoCode(string voucherTypeCode, DTO voucherDto) { return null; }
-        public bool IsNeedWorkFlow(string code) { return Convert.ToInt32(Value("select IsNeedWorkFlow from SM_VoucherType where code='" + code + "'")) == 1; }
-        public bool IsNeedAudit(string code) { return false; }
-        public bool IsCreditControl(string code) { return false; }
-        bool IVoucherTypeService.IsNeedAudit(string code) { return false; }
-        bool IVoucherTypeService.IsAutoEncoding(string code) { return false; }
-        void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
-        void IVoucherTypeService.SetVoucherAudingVisibleByCode(string code, bool visible) { }
-        public void SetIsCreditControl(string code, bool value) { }
-        string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
-        void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }
-        void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }
-        System.Collections.IList IVoucherTypeService.FindList(string whereOql) { return new List<VoucherTypeDTO> { FindByCode(Biz) }; }
-        VoucherTypeDTO IVoucherTypeService.GetCodeRule(string code) { return null; }
-        VoucherTypeDTO IVoucherTypeService.FindById(object id) { return null; }
-        int IVoucherTypeService.GetOrdinalNumberLength(string code) { return 0; }
         void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
         Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }

@@ -1,3 +1,6 @@
+using System;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
@@ -6,8 +9,8 @@ using Ufida.T.Stubs;
 namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
-    /// 单据类型：FindFirst 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型）；没有这样的行，
-    /// 以及其余的问题（编码规则、审核与信用控制设置，此处都没有），由服务替身回答。
+    /// 单据类型：FindFirst、FindList 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
+    /// 审批流、审核与信用控制的标志按编码读写其列；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public class VoucherTypeService : IVoucherTypeService
     {
@@ -22,16 +25,28 @@ namespace Ufida.T.SM.VoucherSetting.Service
         public VoucherTypeDTO FindById(object id) { return standIn.FindById(id); }
         public bool IsAutoEncoding(string code) { return standIn.IsAutoEncoding(code); }
         public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { return standIn.GetNewAutoCode(voucherTypeCode, voucherDto); }
-        public System.Collections.IList FindList(string whereOql) { return standIn.FindList(whereOql); }
-        public bool IsNeedWorkFlow(string code) { return standIn.IsNeedWorkFlow(code); }
-        public bool IsNeedAudit(string code) { return standIn.IsNeedAudit(code); }
+        public System.Collections.IList FindList(string whereOql) { return new NewDTOPersister().Search(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
+        public bool IsNeedWorkFlow(string code) { return GetFlag("IsNeedWorkFlow", code); }
+        public bool IsNeedAudit(string code) { return GetFlag("IsNeedAudit", code); }
         public void SetVoucherCodingVisibleByCode(string code, bool visible) { standIn.SetVoucherCodingVisibleByCode(code, visible); }
-        public void SetVoucherAudingVisibleByCode(string code, bool visible) { standIn.SetVoucherAudingVisibleByCode(code, visible); }
-        public bool IsCreditControl(string code) { return standIn.IsCreditControl(code); }
-        public void SetIsCreditControl(string code, bool value) { standIn.SetIsCreditControl(code, value); }
+        public void SetVoucherAudingVisibleByCode(string code, bool visible) { SetFlag("IsNeedAudit", code, visible); }
+        public bool IsCreditControl(string code) { return GetFlag("IsCreditControl", code); }
+        public void SetIsCreditControl(string code, bool value) { SetFlag("IsCreditControl", code, value); }
         public void DoCodeConcurrent(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoCodeConcurrent(voucherTypeCode, voucherDto); }
         public void DoBreakNumberCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoBreakNumberCode(voucherTypeCode, voucherDto); }
         public VoucherTypeDTO GetCodeRule(string voucherTypeCode) { return standIn.GetCodeRule(voucherTypeCode); }
         public int GetOrdinalNumberLength(string voucherTypeCode) { return standIn.GetOrdinalNumberLength(voucherTypeCode); }
+
+        /// <summary>单据类型的标志列（没有这一行时为否）</summary>
+        private static bool GetFlag(string column, string code)
+        {
+            object value = DBSessionFactory.getDBSession().findValue("select " + column + " from SM_VoucherType where code=@code", new SqlParameter("@code", code));
+            return value != null && value != DBNull.Value && Convert.ToInt32(value) == 1;
+        }
+
+        private static void SetFlag(string column, string code, bool value)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update SM_VoucherType set " + column + "=@value where code=@code", new SqlParameter("@value", value ? 1 : 0), new SqlParameter("@code", code));
+        }
     }
 }

@@ -9,32 +9,58 @@ using Ufida.T.EAP.WF.DTO;
 
 namespace Ufida.T.EAP.WF.BP
 {
-    /// <summary>待办任务：WFTaskBE，审批人取当前用户本人（不带部门、岗位）</summary>
+    /// <summary>待办任务：WFTaskBE，审批人取用户本人及其人员的部门、岗位（岗位审批的任务）</summary>
     public class WFTaskBP : WFTaskBE
     {
+        /// <summary>用户所挂人员（EAP_User.IdPerson → AA_Person）的部门、岗位；没有时为 null</summary>
+        private static void GetDepPosition(object userId, out object departmentId, out string positionId)
+        {
+            departmentId = null;
+            positionId = null;
+            DataTable dt = DBSessionFactory.getDBSession().findDataTable("select b.iddepartment,b.position from EAP_User a join AA_Person b on a.IdPerson=b.id where a.id=@u", new SqlParameter("@u", Convert.ToString(userId)));
+            if (dt.Rows.Count == 0) return;
+            if (dt.Rows[0][0] != DBNull.Value) departmentId = dt.Rows[0][0];
+            if (dt.Rows[0][1] != DBNull.Value && dt.Rows[0][1].ToString() != string.Empty) positionId = dt.Rows[0][1].ToString();
+        }
+
         public WFTask GetLastWFTask(string bizCode, object entityID, object userId)
         {
-            return GetLastWFTask(bizCode, entityID, userId, null, null);
+            object departmentId;
+            string positionId;
+            GetDepPosition(userId, out departmentId, out positionId);
+            return GetLastWFTask(bizCode, entityID, userId, departmentId, positionId);
         }
 
         public WFTask GetUnHandledWFTask(string bizCode, object entityID, object userID)
         {
-            return GetUnHandledWFTask(bizCode, entityID, userID, null, null);
+            object departmentId;
+            string positionId;
+            GetDepPosition(userID, out departmentId, out positionId);
+            return GetUnHandledWFTask(bizCode, entityID, userID, departmentId, positionId);
         }
 
         public IList<WFTask> GetUnHandledWFTasksByUserID(string bizCode, string userID)
         {
-            return GetUnHandledWFTasksByUserID(bizCode, userID, null, null);
+            object departmentId;
+            string positionId;
+            GetDepPosition(userID, out departmentId, out positionId);
+            return GetUnHandledWFTasksByUserID(bizCode, userID, departmentId, positionId);
         }
 
         public bool CheckHasUnHandledWFTasksByUserID(string userID)
         {
-            return CheckHasUnHandledWFTasksByUserID(userID, null, null);
+            object departmentId;
+            string positionId;
+            GetDepPosition(userID, out departmentId, out positionId);
+            return CheckHasUnHandledWFTasksByUserID(userID, departmentId, positionId);
         }
 
         public bool CheckHasUnHandledWFTasks(string bizCode, List<string> entityIDs, object userID)
         {
-            return CheckHasUnHandledWFTasks(bizCode, entityIDs, userID, null, null);
+            object departmentId;
+            string positionId;
+            GetDepPosition(userID, out departmentId, out positionId);
+            return CheckHasUnHandledWFTasks(bizCode, entityIDs, userID, departmentId, positionId);
         }
 
         /// <summary>审批中的单据，当前用户有待办任务时可重新保存</summary>
