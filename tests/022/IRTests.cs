@@ -45,21 +45,34 @@ namespace Ufida.T.Tests.IR
             return ctx;
         }
 
+        /// <summary>A POST of the tree-card page (menu ARAP0601) through the web app's ajaxaction door.</summary>
+        private static string PlanPage(string action, string body)
+        {
+            StringWriter output = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(output, "action=" + action, "ajaxaction/Ufida.T.IR.UIP.PlanOption,Ufida.T.IR.UIP.ashx", body));
+            try
+            {
+                new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionHandler().ProcessRequest(System.Web.HttpContext.Current);
+                System.Web.HttpContext.Current.Response.Flush();
+            }
+            finally { System.Web.HttpContext.Current = null; }
+            return output.ToString();
+        }
+
         [Fact]
         public void J059_SchemeSavedWithTranslationRuleThenStoppedAndStarted()
         {
-            PlanService plan = (PlanService)ServiceFactory.getService<IPlanService>();
-            TreeCardRequestContext ctx = Grids();
-            plan.save("card1", ctx, Card("S01"));
+            PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':{},'ToVoucherDetails':{}},'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(Card("S01")) + "}");
             IRReconciliationSchemeDTO saved = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01");
             Assert.Equal("0", saved.IsStop);
             Assert.Equal("S01", saved.TranslateCode);
             Assert.Equal("3", saved.DefaultValueDetails.Find(d => d.TCField == "SettleStyle").TCValue);
-            ctx.oprateModels = new List<DataModel> { new DataModel { modelKey = "card1", id = saved.ID, ts = saved.Ts } };
-            plan.Stop(ctx);
-            Assert.Equal("失败", plan.ManualExec(ctx)[0]);
-            new StartAction().Excute(ctx);
+            string models = "{'menuCode':'ARAP0601','oprateModels':[{'modelKey':'card1','id':" + saved.ID + "}]}";
+            PlanPage("StopAction", models);
+            Assert.Contains("方案已停用", PlanPage("ManualAction", models));
+            PlanPage("StartAction", models);
             Assert.Equal("0", ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S01").IsStop);
+            Assert.Contains("TreeCard_NoAction", PlanPage("Nothing", models));
         }
 
         [Fact]
@@ -128,6 +141,10 @@ namespace Ufida.T.Tests.IR
         {
             IList<Ufida.T.EAP.Domains.DTO>[] lists = (IList<Ufida.T.EAP.Domains.DTO>[])Reconciliation().RefreshGetDtoDoubleList()["data"];
             Assert.Equal("13,12,11|22,21", string.Join(",", lists[0].Select(d => d.ID)) + "|" + string.Join(",", lists[1].Select(d => d.ID)));
+            IRBankFlowOppVoucherDTO statement = (IRBankFlowOppVoucherDTO)lists[0][0];
+            Assert.Equal("30|客户一|2026-12-03|收入|RMB", statement.Amount + "|" + statement.CpAccountName + "|" + statement.DealTime.Value.ToString("yyyy-MM-dd") + "|" + statement.DealDirection.Name + "|" + statement.Currenty.Code);
+            IRRecPayAccountVoucherDTO receipt = (IRRecPayAccountVoucherDTO)lists[1][0];
+            Assert.Equal("SK-22|50|客户一|未勾对", receipt.VoucherCode + "|" + receipt.HeadTotalAmount + "|" + receipt.Partner.Name + "|" + receipt.CheckState.Name);
             List<Ufida.T.EAP.Domains.DTO> opp, tc;
             ServiceFactory.getService<IIRInteReconciliationService>().FindRecoVoucherDtos(out opp, out tc);
             Assert.Equal("100|01", opp[0].GetDynamicFieldValue("Amount") + "|" + ((Ufida.T.EAP.Domains.EnumItem)opp[0].GetDynamicFieldValue("CheckState")).Code);
@@ -161,18 +178,22 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
-        public void J057_GenerationFromTheMatchedStatementsStopsAtThePartnerArchive()
+        public void J057_GenerationMakesAReceiptPerStatementOfAKnownPartnerAccount()
         {
             IRInteReconciliationDoubleListController page = Reconciliation();
             page.AutoTick("", "");
+            db.executeNonQuery("update BEI_BankAccountStatement set cpAccountNo='6333' where id=13");
+            ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "1" }, "S05");
             string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(server);
             File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
             Dictionary<string, int> result = page.BatchGenVoucher("S05", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
-            Assert.Equal("0|2", result["Success"] + "|" + result["Fail"]);
-            // the statements pass the checks; the partner archive (service stand-in) knows no partner of account 6222
+            Assert.Equal("1|1", result["Success"] + "|" + result["Fail"]);
+            // 11's account 6222 is partner 1's (AA_PartnerBankInfo): a receipt of hers made by u7, and the statement's link to it; no partner holds 6333
+            Assert.Equal("1|1|11|u7", db.findValue("select idpartner || '|' || idcurrency || '|' || beiVoucherID || '|' || maker from ARAP_ReceivePayment where id=23"));
+            Assert.Equal("11|23|7", db.findValue("select FromVoucherID || '|' || ToVoucherID || '|' || producerId from IR_Reconciliation_Callback"));
             Assert.Contains("BEI_CreateVoucher_00003", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log")));
             db.executeNonQuery("update IR_Reconciliation_Scheme set TranslateCode = null");
             Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => page.BatchGenVoucher("S05", new[] { "11,3" })).ErrorCode);
@@ -192,9 +213,28 @@ namespace Ufida.T.Tests.IR
 
         private class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
         {
-            public SiteRequest(TextWriter output, string query) : base("/tplus", Path.GetTempPath(), "BAPView/VoucherSearch.aspx", query, output) { }
+            private readonly string page;
+            private readonly byte[] body;
+
+            public SiteRequest(TextWriter output, string query, string page = "BAPView/VoucherSearch.aspx", string body = null) : base("/tplus", Path.GetTempPath(), page, query, output)
+            {
+                this.page = page;
+                this.body = body == null ? null : System.Text.Encoding.UTF8.GetBytes(body);
+            }
 
             public override string MapPath(string path) { return Path.GetTempPath(); }
+
+            public override string GetFilePath() { return body == null ? base.GetFilePath() : "/tplus/" + page; }
+
+            public override string GetPathInfo() { return body == null ? base.GetPathInfo() : ""; }
+
+            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+
+            public override byte[] GetPreloadedEntityBody() { return body; }
+
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+            public override string GetKnownRequestHeader(int index) { return body != null && index == HeaderContentLength ? body.Length.ToString() : base.GetKnownRequestHeader(index); }
         }
     }
 }

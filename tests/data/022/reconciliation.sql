@@ -11,6 +11,7 @@ insert into IR_Reconciliation_DefaultValue(id,idIRReconciliationSchemeDTO,Scheme
 insert into SM_VoucherType(id,code,name,VoucherName) values (92,'ARAP01','收款单','ArapReceiveVoucher'),(50077,'BEI01','银行对账单','BankAccountStatement');
 insert into eap_EnumItem(id,code,name) values ('601','00','已勾对'),('602','01','未勾对'),('871','01','收入');
 insert into AA_Partner(id,code,name) values (1,'C01','客户一');
+insert into AA_PartnerBankInfo(id,idPartner,PartnerBankAccount) values (1,1,'6222');
 insert into AA_Currency(id,code,name,IsNative) values (1,'RMB','人民币',1);
 insert into AA_BankAccount(id,code,name,BankNo) values (1,'BA1','基本户','6000');
 insert into BEI_BankAccountStatement(id,code,idBankAccount,amount,cpAccountNo,cpAccountName,DealTime,idDealDirection) values (11,'B11',1,100,'6222','客户一','2026-12-01',871),(12,'B12',1,50,'6222','客户一','2026-12-02',871),(13,'B13',1,30,'6222','客户一','2026-12-03',871);

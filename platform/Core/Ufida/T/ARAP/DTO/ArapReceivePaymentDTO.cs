@@ -23,6 +23,9 @@ namespace Ufida.T.ARAP.DTO
         public object Idpartner { get; set; }
         public decimal? OrigAmount { get; set; }
         public PartnerDTO Partner { get; set; }
+        public DateTime? VoucherDate { get; set; }
+        public string Maker { get; set; }
+        public object MakerId { get; set; }
     }
 
     [Serializable]

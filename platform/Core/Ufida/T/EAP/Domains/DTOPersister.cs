@@ -323,9 +323,10 @@ namespace Ufida.T.EAP.Domains
             {
                 if (p.PropertyType == typeof(EnumItem))
                 {
-                    // An enum item is stored as its id in column id<Name> (or, where the table has no such column, <Name>).
-                    object id = Value(row, "id" + p.Name) ?? Value(row, p.Name);
-                    if (id != null) p.SetValue(dto, new EnumItem { Id = id.ToString() }, null);
+                    // An enum item is stored as its id in column id<Name> (or, where the table has no such column, <Name>);
+                    // a query may select it as <Name>_ID, <Name>_Code, <Name>_Name.
+                    object id = Value(row, "id" + p.Name) ?? Value(row, p.Name) ?? Value(row, p.Name + "_ID");
+                    if (id != null) p.SetValue(dto, new EnumItem { Id = id.ToString(), Code = Value(row, p.Name + "_Code") as string, Name = Value(row, p.Name + "_Name") as string }, null);
                 }
                 else if (IsReference(p))
                 {

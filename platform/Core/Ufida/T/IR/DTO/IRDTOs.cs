@@ -94,14 +94,46 @@ namespace Ufida.T.IR.DTO
         public int UserId { get; set; }
     }
 
+    /// <summary>对账双列表的外部单据（银行流水）一行：对账查询所选的列</summary>
     [Serializable]
     public class IRBankFlowOppVoucherDTO : EAP.Domains.DTO
     {
+        public string AccountSerialNumber { get; set; }
+        public EnumItem BankName { get; set; }
+        public BankAccountDTO BankAccount { get; set; }
+        public string CpAccountNo { get; set; }
+        public string CpAccountName { get; set; }
+        public string CpBankName { get; set; }
+        public string Comments { get; set; }
+        public CurrencyDTO Currenty { get; set; }
+        public BankAccountDTO TCBankAccount { get; set; }
+        public EnumItem DealDirection { get; set; }
+        public decimal? Amount { get; set; }
+        public decimal? ServiceChargeAmount { get; set; }
+        public DateTime? DealTime { get; set; }
+        public decimal? Balance { get; set; }
+        public string DealSerialNumber { get; set; }
+        public EnumItem CheckState { get; set; }
+        public string Checker { get; set; }
+        public EnumItem ProduceState { get; set; }
+        public DateTime? ProduceTime { get; set; }
+        public string Producer { get; set; }
+        public string CheckAccountBatchNum { get; set; }
     }
 
+    /// <summary>对账双列表的内部单据（收付款单）一行：对账查询所选的列</summary>
     [Serializable]
     public class IRRecPayAccountVoucherDTO : EAP.Domains.DTO
     {
+        public DateTime? VoucherDate { get; set; }
+        public PartnerDTO Partner { get; set; }
+        public string VoucherCode { get; set; }
+        public SM.VoucherSetting.DTO.VoucherTypeDTO VoucherType { get; set; }
+        public decimal? HeadTotalAmount { get; set; }
+        public EnumItem CheckState { get; set; }
+        public string Checker { get; set; }
+        public DateTime? CheckTime { get; set; }
+        public string CheckAccountBatchNum { get; set; }
     }
 
     /// <summary>对账单据“银行对账单”的 DTO（单据元数据所称），存于 BEI_BankAccountStatement</summary>

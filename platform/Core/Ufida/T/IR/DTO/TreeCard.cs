@@ -206,6 +206,46 @@ namespace Ufida.T.IR.DTO
         public abstract ITreeCard getService();
 
         public virtual void Init(TreeCardRequestContext ctx) { Context = ctx; }
+
+        /// <summary>
+        /// A request of the page (the ajaxaction door): the posted context, with the card's model code "mdlCode" and its row
+        /// "data" for save, the tree's "barCode" for getTree. An action class of the target's namespace (StartAction ...)
+        /// runs on it; else the service's call of that name runs (getTree, save, review, unReview, delete of the models).
+        /// </summary>
+        public object RunAction(string action, Newtonsoft.Json.Linq.JObject request)
+        {
+            TreeCardRequestContext ctx = request.ToObject<TreeCardRequestContext>();
+            Init(ctx);
+            Type actionType = GetType().Assembly.GetType(GetType().Namespace + "." + action);
+            if (actionType != null && typeof(TreeCardActionBase).IsAssignableFrom(actionType))
+            {
+                TreeCardActionBase treeCardAction = (TreeCardActionBase)Activator.CreateInstance(actionType);
+                TreeCardResponseContext rps = treeCardAction.Excute(ctx);
+                return new { treeCardAction.Message, rps.DynamicParameters };
+            }
+            TreeCardServiceBase service = (TreeCardServiceBase)getService();
+            switch (action)
+            {
+                case "getTree":
+                    return service.getTree((string)request["barCode"], ctx);
+                case "save":
+                    service.save((string)request["mdlCode"], ctx, request["data"].ToObject<DataTable>());
+                    break;
+                case "review":
+                case "unReview":
+                case "delete":
+                    foreach (DataModel dm in ctx.oprateModels ?? new List<DataModel>())
+                    {
+                        if (action == "review") service.review(dm, ctx);
+                        else if (action == "unReview") service.unReview(dm, ctx);
+                        else service.delete(dm, ctx);
+                    }
+                    break;
+                default:
+                    throw new ArgumentException("TreeCard_NoAction: " + action);
+            }
+            return new { ctx.oprateModels, ctx.RequestValues };
+        }
     }
 
     /// <summary>A tree-list page's request (by menu code).</summary>

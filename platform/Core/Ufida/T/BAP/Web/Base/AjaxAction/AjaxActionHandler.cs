@@ -5,12 +5,15 @@ using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Ufida.T.IR.DTO;
 
 namespace Ufida.T.BAP.Web.Base.AjaxAction
 {
     /// <summary>
     /// The web app's door to a template controller's [AjaxAction]: POST ajaxaction/&lt;controller type&gt;,&lt;assembly&gt;.ashx?action=Name
     /// with the request data as a JSON object; the controller runs the action and its response data is written as JSON.
+    /// A tree-card page's target (e.g. 024's PlanOption, menu ARAP0601) takes the posted context and runs the action or service call named.
     /// </summary>
     public class AjaxActionHandler : IHttpHandler, IRequiresSessionState
     {
@@ -21,11 +24,16 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
             object result;
             try
             {
-                ControllerBase controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Path.GetFileNameWithoutExtension(context.Request.FilePath), true), true);
-                AjaxActionContext ctx = new AjaxActionContext();
+                object target = Activator.CreateInstance(Type.GetType(Path.GetFileNameWithoutExtension(context.Request.FilePath), true), true);
                 string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                if (body.Trim().Length > 0) ctx.RequestData = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
-                result = controller.RunAjaxAction(context.Request["action"], ctx).ResponseData;
+                if (target is TreeCardTargetBase)
+                    result = ((TreeCardTargetBase)target).RunAction(context.Request["action"], body.Trim().Length > 0 ? JObject.Parse(body) : new JObject());
+                else
+                {
+                    AjaxActionContext ctx = new AjaxActionContext();
+                    if (body.Trim().Length > 0) ctx.RequestData = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
+                    result = ((ControllerBase)target).RunAjaxAction(context.Request["action"], ctx).ResponseData;
+                }
             }
             catch (Exception ex)
             {

@@ -1,0 +1,27 @@
+using System.Collections;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.AA.Service
+{
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo）；其余的问题由服务替身回答。</summary>
+    public class PartnerService : IPartnerService
+    {
+        private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
+
+        public IList FindList(string whereOql)
+        {
+            return new UFTable(DBSessionFactory.getDBSession().findDataTable("select distinct PartnerDTO.* from AA_Partner as PartnerDTO left join AA_PartnerBankInfo as PartnerBankInfoDTOs on PartnerBankInfoDTOs.idPartner=PartnerDTO.id where " + whereOql)).getDTOs(new PartnerDTO());
+        }
+
+        public UFTable FindTable(string where) { return standIn.FindTable(where); }
+        public PartnerDTO FindById(object id) { return standIn.FindById(id); }
+        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
+        public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
+        public void Create(PartnerDTO dto) { standIn.Create(dto); }
+        public dynamic IsEnumItemUsedByPartnerInvoiceType(params object[] args) { return standIn.IsEnumItemUsedByPartnerInvoiceType(args); }
+    }
+}
