@@ -175,9 +175,20 @@ namespace Ufida.T.Tests.WF
             Design();
             Audit.Submit(Biz, 7, null);
             Dictionary<SendType, MessageAddressCollection> to = ((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "7", Biz, "");
-            Assert.Equal("2", to[SendType.SendByMessageCenter].Single().UserId);
-            Assert.Equal("2@127.0.0.1", to[SendType.SendByEmail].Single().Address);
+            Assert.Equal("2|审批人", to[SendType.SendByMessageCenter].Single().UserId + "|" + to[SendType.SendByMessageCenter].Single().DisplayName);
             Assert.Null(((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "8", Biz, ""));
+        }
+
+        // J052: 用户改挂了人员（岗位 POS1，部门 5）后，该岗位在审的待办通知补发给他
+        [Fact]
+        public void AUserNowHoldingThePositionIsNotifiedAgain()
+        {
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='2' PerformerValue='POS1' DepartmentId='5' />"));
+            Audit.Submit(Biz, 7, null);
+            LogIn("2");
+            Assert.Null(((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "7", Biz, ""));
+            Audit.SendMsgAsync("99", "3");
+            Assert.Equal("3", ((IDefReceiverService)Audit).GetDefReceivers(MessageType.Notice, "", "7", Biz, "")[SendType.SendByMessageCenter].Single().UserId);
         }
     }
 }

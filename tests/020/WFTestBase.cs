@@ -6,8 +6,6 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.Privilege.DTO;
-using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.EAP.WF.Interface;
 using Ufida.T.SM.MessageCenter.DTO;
 using Ufida.T.SM.MessageCenter.Interface;
@@ -21,11 +19,11 @@ namespace Ufida.T.Tests.WF
 
     /// <summary>
     /// 一个账套（数据源 acc1）：单据类型 ST01（表 ST_Voucher，单据 7 = V007），用户 1 制单、2 审批；
-    /// 方案：开始 → 审批（用户 2）→ 结束。消息规则、用户两项平台服务由测试自己的类回答。
+    /// 方案：开始 → 审批（用户 2）→ 结束。消息规则这项平台服务由测试自己的类回答。
     /// </summary>
-    public abstract class WFTestBase : IVoucherMessageRule, IUserService, System.IDisposable
+    public abstract class WFTestBase : IVoucherMessageRule, System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IVoucherMessageRule), typeof(IUserService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(IVoucherMessageRule), null); }
 
         public const string Biz = "ST01";
         public readonly List<VoucherMessageRuleDTO> Rules = new List<VoucherMessageRuleDTO>();
@@ -34,7 +32,6 @@ namespace Ufida.T.Tests.WF
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-wf-" + Guid.NewGuid().ToString("N")));
             ServiceFactory.Register(typeof(IVoucherMessageRule), this);
-            ServiceFactory.Register(typeof(IUserService), this);
             LogIn("1");
             Sql("create table ST_Voucher (id INTEGER, code TEXT); insert into ST_Voucher values (7, 'V007');" +
                 "insert into SM_VoucherType (id, code, name, ModuleName, DtoName, IsNeedWorkFlow, IsEnableWFEmail) values (1, 'ST01', '测试单', 'ST', 'StVoucherDTO', 1, 1);" +
@@ -67,18 +64,9 @@ namespace Ufida.T.Tests.WF
             return (VoucherTypeDTO)ServiceFactory.getService<IVoucherTypeService>().FindList("VoucherTypeDTO.Code='" + code + "'")[0];
         }
         void IVoucherMessageRule.SendMessage(string code, SendState state, DTO dto) { }
-        Ufida.T.EAP.Privilege.UserDTO IUserService.GetCurrentUser() { return null; }
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return Rules.FirstOrDefault(r => Equals(r.ID, id)); }
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return Rules; }
         public void Create(VoucherMessageRuleDTO dto) { dto.ID = "rule" + Rules.Count; Rules.Add(dto); }
         public void Delete(VoucherMessageRuleDTO dto) { Rules.Remove(dto); }
-        public UserDTO FindById(object id) { return FindListWithPersonInfo("1=1").FirstOrDefault(u => Equals(u.ID, id)); }
-        public DTO GetCurrentUser() { return null; }
-        IList<UserDTO> IUserService.FindList(string where) { return FindListWithPersonInfo(where); }
-        public IList<UserDTO> FindListWithPersonInfo(string where)
-        {
-            return DBSessionFactory.getDBSession().findDataTable("select id, name from EAP_User where " + where).Rows.Cast<System.Data.DataRow>()
-                .Select(r => new UserDTO { ID = r[0].ToString(), Name = r[1].ToString(), Person = new Ufida.T.AA.DTO.PersonDTO { EmailAddr = r[0] + "@127.0.0.1" } }).ToList();
-        }
     }
 }
