@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 using Ufida.T.BAP.BusinessApplication.Entity;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.ME.BE;
@@ -18,8 +19,10 @@ namespace Ufida.T.ME.BP
         public void CheckMemberType(IList list)
         {
             HashSet<string> memberTypes = new HashSet<string>();
-            foreach (IntegralSteadCashSettingDTO dto in list)
+            foreach (object item in list)
             {
+                // REST 传来的列表项是 JSON 对象：先转成设置 DTO
+                IntegralSteadCashSettingDTO dto = item as IntegralSteadCashSettingDTO ?? JToken.FromObject(item).ToObject<IntegralSteadCashSettingDTO>();
                 if (dto.IdmemberType != null && !memberTypes.Add(dto.IdmemberType.ToString()))
                     throw new BusinessException("ME_IntegralSteadCashSetting_Error_00001", dto.IdmemberType);
             }

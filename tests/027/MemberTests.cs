@@ -15,6 +15,9 @@ using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.MessageCenter.Interface;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.Stubs;
+using Ufida.T.Tests.Rest;
+using Ufida.T.EAP.Aop.Session;
+using System.Runtime.Remoting.Messaging;
 using Xunit;
 
 namespace Ufida.T.Tests.ME
@@ -62,11 +65,23 @@ namespace Ufida.T.Tests.ME
             Assert.Equal(150, Convert.ToInt32(Value("select upgradecondition from ME_MemberUpgradeSetting where code='01'")));
         }
 
-        [Fact]
-        public void J069_PointsToCashSettingsTakeEachMemberTypeOnce()
+        /// <summary>lanmeria.ME.&lt;service&gt;.&lt;method&gt; over REST (015's handler) in the session of the test's user.</summary>
+        private static string Rest(string method, string args)
         {
-            var list = new List<IntegralSteadCashSettingDTO> { new IntegralSteadCashSettingDTO { IdmemberType = 1 }, new IntegralSteadCashSettingDTO { IdmemberType = 1 } };
-            Assert.Throws<BusinessException>(() => ServiceFactory.getService<IIntegralSteadCashSetting>().CheckMemberType(list));
+            string result = RestTests.Call("/tplus/api/rest?IsFree=1", "POST", "Api=" + Uri.EscapeDataString("{\"MethodName\":\"lanmeria.ME." + method + "\",\"Args\":" + args + "}"), session: "me027");
+            CallContext.SetData(SessionManager.SessionSlot, "me027");
+            return result;
+        }
+
+        [Fact]
+        public void J069_RulesKeepTheirThresholdAndPointsToCashTakesEachMemberTypeOnce()
+        {
+            CallContext.SetData(SessionManager.SessionSlot, "me027");
+            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
+            Assert.StartsWith("200", Rest("MemberUpgradeSetting.UpdateList", "{\"dtoList\":[{\"Code\":\"02\",\"IdbeforeMemType\":2,\"IdafterMemType\":1,\"Upgradecondition\":900,\"LowestTotalConsumAmount\":500,\"DTOStatus\":0}]}"));
+            Assert.Equal("900|500", Convert.ToString(Value("select cast(upgradecondition as int)||'|'||cast(LowestTotalConsumAmount as int) from ME_MemberUpgradeSetting where code='02'")));
+            Assert.Equal("200 {\"Value\":null}", Rest("IntegralSteadCashSetting.CheckMemberType", "{\"list\":[{\"IdmemberType\":1},{\"IdmemberType\":2}]}"));
+            Assert.Contains("ME_IntegralSteadCashSetting_Error_00001", Rest("IntegralSteadCashSetting.CheckMemberType", "{\"list\":[{\"IdmemberType\":1},{\"IdmemberType\":1}]}"));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -56,6 +57,38 @@ namespace Ufida.T.Tests.ME
         }
 
         private static string Value(string sql) { return Convert.ToString(DBSessionFactory.getDBSession().findValue(sql)); }
+
+        private static Ufida.T.ME.DTO.MemberMBDTO.ProjectStorageUseData Use(params decimal[] times)
+        {
+            return new Ufida.T.ME.DTO.MemberMBDTO.ProjectStorageUseData { IdMember = 1, IdStore = 1, PosCode = "P1", PackageInfo = new List<Ufida.T.ME.DTO.MemberMBDTO.PackageInfo> { new Ufida.T.ME.DTO.MemberMBDTO.PackageInfo { PackageIsLimit = true,
+                ProjectInfo = times.Select(t => new Ufida.T.ME.DTO.MemberMBDTO.ProjectInfo { ProjectID = "1", IDKey = "1", UseQuantity = t }).ToList() } } };
+        }
+
+        [Fact]
+        public void J064_ConsumingATimesCardMakesARetailReceiptAndTakesItsTimes()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
+            var result = ServiceFactory.getService<IProjectStorage>().ConsumeByPost(Use(4));
+            Assert.True(result.IsSucceed, result.ErrorMsg);
+            Assert.Equal("1|1|P1", Value("select id||'|'||idmember||'|'||POSCode from RE_Retail"));
+            Assert.Equal("1|5|4|120|35", Value("select idRetailDTO||'|'||idinventory||'|'||cast(quantity as int)||'|'||cast(taxamount as int)||'|'||cast(retailprice as int) from RE_Retail_b"));
+            Assert.Equal("6|180", Value("select cast(balancetimes as int)||'|'||cast(balanceamount as int) from ME_MemberProjectStorage_TimesCard where id=1"));
+        }
+
+        [Fact]
+        public void J064_StockCheckAnswersFromTheCurrentStockOfTheItem()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
+            IProjectStorage projects = ServiceFactory.getService<IProjectStorage>();
+            Assert.False(((Ufida.T.RE.DTO.AvailableFeedBackEntity)projects.ServiceProjectInventoryAvailableQuantityCheck(Use(2, 1)).Data).IsEnough);   // 没有现存量
+            DBSessionFactory.getDBSession().executeNonQuery("insert into ST_CurrentStock (idinventory,idwarehouse,BaseQuantity) values (5,1,2)");
+            Assert.False(((Ufida.T.RE.DTO.AvailableFeedBackEntity)projects.ServiceProjectInventoryAvailableQuantityCheck(Use(2, 1)).Data).IsEnough);   // 2 < 3
+            DBSessionFactory.getDBSession().executeNonQuery("insert into ST_CurrentStock (idinventory,idwarehouse,BaseQuantity) values (5,2,1)");
+            var enough = projects.ServiceProjectInventoryAvailableQuantityCheck(Use(2, 1));
+            Assert.Null(enough.Data);
+            Assert.Null(enough.ErrorMsg);
+        }
+
 
         [Fact]
         public void J066_OneMembersPointsAreClearedAndABulkClearNeedsEnabledMembers()

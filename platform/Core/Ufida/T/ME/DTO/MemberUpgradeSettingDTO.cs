@@ -11,5 +11,8 @@ namespace Ufida.T.ME.DTO
     {
         public object IdafterMemType { get; set; }
         public object IdbeforeMemType { get; set; }
+        public decimal? UpgradeCondition { get; set; }
+        public decimal? LowestTotalConsumAmount { get; set; }
+        public decimal? LowestStorageAmount { get; set; }
     }
 }

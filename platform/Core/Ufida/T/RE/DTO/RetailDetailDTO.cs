@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.RE.DTO
 {
-    [Serializable]
+    [Serializable, Table("RE_Retail_b")]
     public class RetailDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal? Price { get; set; }
