@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.Rest
 {
     /// <summary>
     /// 缺省服务定位器：接口名为对外部署名称(如lanmeria.EAP.Mutex)，在普通服务及REST服务中查找；
-    /// 方法按名称查找(含继承的接口)，重名时取参数都已提供的一个
+    /// 方法按名称查找(含继承的接口)，重名时取参数都已提供的重载中参数最多的一个
     /// </summary>
     public class RestServiceLocator : IRestServiceLocator
     {
@@ -43,7 +43,7 @@ namespace Ufida.T.EAP.Rest
         public MethodInfo LocateMethod(Type interfaceType)
         {
             RestContextCallInfo callInfo = this.Context.CurrentCallInfo;
-            MethodInfo found = null;
+            MethodInfo found = null, best = null;
             ArrayList types = new ArrayList(interfaceType.GetInterfaces());
             types.Insert(0, interfaceType);
             foreach (Type t in types)
@@ -52,10 +52,17 @@ namespace Ufida.T.EAP.Rest
                 {
                     if (m.Name != callInfo.MethodName) continue;
                     if (found == null) found = m;
-                    if (Array.TrueForAll(m.GetParameters(), p => p.IsOut || (callInfo.Arguments != null && callInfo.Arguments.ContainsKey(p.Name)))) return m;
+                    if (Array.TrueForAll(m.GetParameters(), p => p.IsOut || (callInfo.Arguments != null && callInfo.Arguments.ContainsKey(p.Name)))
+                        && (best == null || Given(m) > Given(best))) best = m;
                 }
             }
-            return found;
+            return best ?? found;
+        }
+
+        /// <summary>重载所用的参数数(out参数不由调用方提供)</summary>
+        private static int Given(MethodInfo m)
+        {
+            return Array.FindAll(m.GetParameters(), p => !p.IsOut).Length;
         }
     }
 }

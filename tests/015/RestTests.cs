@@ -101,6 +101,33 @@ namespace Ufida.T.Tests.Rest
             Assert.Equal("200 {\"Value\":3}", Call("/tplus/api/rest?IsFree=1", "POST", "Api=" + Uri.EscapeDataString(api)));
         }
 
+        /// <summary>Calls a method of the mutex service (007) with the Api form, signed in as a user of its own.</summary>
+        private static string Mutex(string user, string method, string args)
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values(@u,@u,'pw1')", new SqlParameter("@u", user));
+            string token = (string)Json(Call("/tplus/api/v1/Authorization/GetToken", "POST", GetTokenBody.Replace("demo", user).Replace("{0}", "pw1"), null, "application/json"))["Item2"];
+            return Call("/tplus/api/rest", "POST", "Api=" + Uri.EscapeDataString("{\"MethodName\":\"lanmeria.EAP.Mutex.Mutex." + method + "\",\"Args\":" + args + "}"), "token " + token);
+        }
+
+        [Fact]
+        public void J016_functions_and_mutex_rules_are_updated_listed_and_deleted_over_REST()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_FunctionList(ID,FunctionCode,MenuCode,Description) values('f1','GL0301','GL0301','结账');"
+                + " insert into EAP_MutexContent(ID,FunctionTag,MutexFunction,MutexType,State) values('m1','GL0301','GL0101',1,0)");
+            Assert.Equal("200 {\"Value\":true}", Mutex("u16a", "UpateFunction", "{\"fDto\":{\"ID\":\"f1\",\"FunctionCode\":\"GL0301\",\"MenuCode\":\"GL03\",\"Description\":\"期末结账\"}}"));
+            Assert.Equal("GL03 期末结账", DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select MenuCode||' '||Description from EAP_FunctionList where ID='f1'"));
+            Assert.Contains("\"ItemArray\":[\"m1\",\"GL0301\",\"GL0101\",1,0]", Mutex("u16b", "GetMutexContent", "{}"));
+            Assert.Equal("200 {\"Value\":true}", Mutex("u16c", "DeleteFunction", "{\"flID\":\"f1\"}"));
+            Assert.Equal(0L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from EAP_FunctionList"));
+        }
+
+        [Fact]
+        public void Of_the_overloads_whose_arguments_are_all_given_the_one_taking_the_most_runs()
+        {
+            Assert.Equal("200 {\"Value\":null}", Mutex("u29", "RegisterFunction", "{\"url\":\"PU/Order.aspx\",\"acaaNum\":\"7956\",\"functionTag\":\"PU0101\",\"taskID\":\"t29\",\"description\":\"own task\"}"));
+            Assert.Equal("7956 t29 own task", DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select Acaa_Num||' '||TaskID||' '||Description from eap_mutex where FunctionTag='PU0101'"));
+        }
+
         [Fact]
         public void J030_GetToken_calls_as_the_user_ReLogin_takes_over_Logout_ends()
         {

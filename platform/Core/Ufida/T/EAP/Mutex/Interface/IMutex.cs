@@ -4,6 +4,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Mutex.DTO;
+using Ufida.T.SM.SecurityStrategy;
 
 namespace Ufida.T.EAP.Mutex.Interface
 {
@@ -13,7 +14,14 @@ namespace Ufida.T.EAP.Mutex.Interface
     public interface IMutex
     {
         bool AddFunction(Eap_FunctionListDTO fDto);
+        bool UpateFunction(Eap_FunctionListDTO fDto);
+        bool DeleteFunction(string flID);
         MutexMsgInfo AddMutex(EAP_MutexContentDTO mDto, out bool isSucceed);
+        bool UpdateMutex(EAP_MutexContentDTO mDto);
+        bool DeleteMutex(string mcID);
+        UFTable GetMutexContent();
+        string AddAdminTask();
+        string AddAdminTask(string taskID);
         UFTable GetTasks(bool blnLoadAll, string strAccountID, string strUserID, TaskState state, string strSortExpression, bool IsAdmin);
         UFTable GetPagingTasks(string cacc_num, string strUserID, TaskState state, string action, int pointId, int pageSize);
         UFTable GetAccountAllCategory(bool IsAdmin);
@@ -45,6 +53,11 @@ namespace Ufida.T.EAP.Mutex.Interface
         bool LogoutFunction(string url, string acaaNum, string functionTag);
         List<string> GetFunctionCodes(string code);
         int GetSiteCountByFunction(string functionCode);
+        int GetSiteCountByModelClassType(ModelTypeEnum modelClassType);
+        int GetSiteCountByModelClassType(string userID, ModelTypeEnum modelClassType);
+        int GetSiteCountByModelClassType(string userID, ModelTypeEnum modelClassType, List<ModelTypeEnum> modelTypes);
+        int GetSiteCountByModelClassType(string userID, string modelClassType);
+        int GetOccupiedCountByModelClassType(string userID, ModelTypeEnum modelClassType);
         void ClearMutexRedisToken(string logid, int accNum);
         void RefreshTaskTime(string accountNum, string userID, VersionTypeEnum version);
         int GetTotalRecord(string acc_num, string user, string state);
