@@ -1,7 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Dispatcher;
@@ -9,31 +10,26 @@ using Lanmeria.TP.Web.Http;
 using System.Web.SessionState;
 using Newtonsoft.Json.Linq;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Server;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Monitor.Controller;
-using Ufida.T.EAP.Monitor.DTO;
-using Ufida.T.EAP.Monitor.Interface;
+using Ufida.T.SM.Login.Interface;
+using Ufida.T.Tests.Rest;
 using Xunit;
 
 namespace Ufida.T.EAP.Monitor.Tests
 {
-    // The monitor services are platform services: the tests name what they answer.
+    /// <summary>J011, J012: the monitor's probes on the platform's monitor services, with the monitor user and account 7956 in the system data source.</summary>
     public class MonitorControllerTests
     {
-        class SqlDown : ISqlMonitor
-        {
-            public MonitorResult Monitor() { return new MonitorResult { Result = false, Message = "db down", Data = new List<object>() }; }
-            public MonitorResult MonitorSystem() { return new MonitorResult { Result = true }; }
-        }
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "monitor-" + Guid.NewGuid().ToString("N"));
 
-        class OneLateNode : IMonitor
+        public MonitorControllerTests()
         {
-            public Dictionary<string, List<string>> CheckPublish(DateTime dateTime, string monitorType) { return null; }
-            public List<AppRuntimeData> GetAppStatus(string appName) { return new List<AppRuntimeData> { new AppRuntimeData { AppName = "node1", IP = "127.0.0.1", Inteval = 30 } }; }
-        }
-
-        class SampleConfig : IConfig
-        {
-            public ConfigDTO GetDTOByName(string name) { return name == "sample" ? new ConfigDTO { AssemblyName = "Ufida.T.Tests.dll", ClassName = typeof(SampleCheck).FullName } : null; }
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values('1071','monitor.user@mail.example','PASSWORD_HASH_PLACEHOLDER');"
+                + " insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'监控账套','uftdata190429_007956')");
+            typeof(MonitorController).Assembly.GetName(); // Web API finds controllers in the loaded assemblies
         }
 
         public class SampleCheck
@@ -42,19 +38,11 @@ namespace Ufida.T.EAP.Monitor.Tests
             public void Execute() { User = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserName; }
         }
 
-        static MonitorControllerTests()
-        {
-            ServiceFactory.Register(typeof(ISqlMonitor), new SqlDown());
-            ServiceFactory.Register(typeof(IMonitor), new OneLateNode());
-            ServiceFactory.Register(typeof(IConfig), new SampleConfig());
-            typeof(MonitorController).Assembly.GetName(); // Web API finds controllers in the loaded assemblies
-        }
-
-        // GET api/{controller}/{action} as the web app routes it, with an ASP.NET session.
-        static JToken get(string url)
+        // GET api/{controller}/{action} as the web app routes it, in the given ASP.NET session.
+        static JToken get(string url, string session = "s005")
         {
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
-            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s005", new SessionStateItemCollection(),
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer(session, new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpConfiguration config = new HttpConfiguration();
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
@@ -68,29 +56,53 @@ namespace Ufida.T.EAP.Monitor.Tests
         }
 
         [Fact]
-        public void ProbesReportSqlAndLateAppNodes()
+        public void J011_MonitorSql_queries_the_system_and_account_data_sources()
         {
-            Assert.Equal("非cloud版本无需测试redis", (string)get("MonitorRedis")["Error"]["Msg"]);
+            Assert.True((bool)get("MonitorSql")["Result"]);
+            DBSessionFactory.UseDataFolder(dir); // the files closed, the account's is broken
+            File.WriteAllText(Path.Combine(dir, "uftdata190429_007956.db"), "not a database file, but long enough to hold a database header");
             JToken sql = get("MonitorSql");
             Assert.False((bool)sql["Result"]);
-            Assert.Equal("db down;", (string)sql["Error"]["Message"]);
-            JToken app = get("GetAppStatus?appName=TaskService");
-            Assert.Equal(2, (int)app["Error"]["Code"]);
-            Assert.Equal("127.0.0.1", (string)app["Error"]["IP"]);
-            Assert.StartsWith("机器:node1 IP:127.0.0.1 超过30分钟没有执行!", (string)app["Error"]["Msg"]);
+            Assert.StartsWith("uftdata190429_007956: ", (string)sql["Error"]["Message"]);
+            Assert.True((bool)get("MonitorSqlSystem")["Result"]);
         }
 
         [Fact]
-        public void ServiceMonitorRunsConfiguredCheckAsMonitorUser()
+        public void Nodes_answer_when_their_port_is_open_app_status_names_a_task_service_that_does_not()
         {
-            AppDomain.CurrentDomain.AppendPrivatePath(Path.GetDirectoryName(typeof(SampleCheck).Assembly.Location));
+            int old = ServerConstants.TaskPort;
+            ServerConstants.TaskPort = RestCallerTests.FreePort();
+            try
+            {
+                Assert.Equal("未知节点node1", (string)get("MonitorServer?args=node1"));
+                Assert.StartsWith("127.0.0.1:" + ServerConstants.TaskPort + " ", (string)get("MonitorServer?args=task"));
+                JToken app = get("GetAppStatus?appName=TaskService");
+                Assert.Equal("机器:TaskService IP:127.0.0.1 超过0分钟没有执行!", ((string)app["Error"]["Msg"]).Trim());
+                TcpListener listener = new TcpListener(IPAddress.Loopback, ServerConstants.TaskPort);
+                listener.Start();
+                try { Assert.Equal("True", (string)get("MonitorServer?args=task")); }
+                finally { listener.Stop(); }
+            }
+            finally { ServerConstants.TaskPort = old; }
+        }
+
+        [Fact]
+        public void J012_a_second_login_probe_pushes_out_the_first_one()
+        {
+            Assert.True((bool)get("ServiceMonitor?args=login", "first")["Result"]);
+            JToken again = get("ServiceMonitor?args=login", "second");
+            Assert.Equal("OK", (string)again["Error"]["Msg"]);
+            Assert.True((bool)again["Result"]);
+            Assert.False(ServiceFactory.getService<ILogin>().IsLogined(null, null, null, null, "first"));
+        }
+
+        [Fact]
+        public void ServiceMonitor_runs_the_configured_check_as_the_monitor_user_an_unknown_check_answers_nothing()
+        {
+            AppDomain.CurrentDomain.AppendPrivatePath(AppDomain.CurrentDomain.BaseDirectory); // the program's bin, where the check is looked for
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_MonitorConfig(Name,AssemblyName,ClassName) values('sample','Ufida.T.Tests.dll','" + typeof(SampleCheck).FullName + "')");
             Assert.True((bool)get("ServiceMonitor?args=sample")["Result"]);
             Assert.Equal("monitor.user@mail.example", SampleCheck.User);
-        }
-
-        [Fact]
-        public void ServiceMonitorAnswersNothingForUnknownCheck()
-        {
             Assert.Equal(JTokenType.Null, get("ServiceMonitor?args=nosuchcheck").Type);
         }
     }

@@ -1,4 +1,4 @@
-// Platform monitor services: no class of this repo implements them; the service stand-in answers them.
+// Platform monitor services: implemented in Monitor/Service (SqlMonitor, NodeMonitor, MonitorService, MonitorConfig).
 using System;
 using System.Collections.Generic;
 using Ufida.T.EAP.Monitor.DTO;
