@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Data.SqlClient;
 using System.Runtime.Remoting.Messaging;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
@@ -76,17 +77,49 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Equal(new[] { "Code=01", "VoucherDate=" }, mine.SearchPlanItems.Select(i => i.SearchItem.FieldName + "=" + i.BeginValue).OrderBy(x => x));
         }
 
-        [Fact]
-        public void J034_ReportSearchControl_shows_the_report_query_dialog()
+        /// <summary>The system report plan of GL_List, grouped by Code.</summary>
+        private void ReportPlan()
         {
             plan.SearchStyle = SearchStyle.Report;
             plan.PlanName = "报表";
             SearchPlanInfoBE.SearchPlanInfoInsert(plan);
             SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = code, OrderNum = 1 });
             GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = code.ID.ToString(), FieldName = "Code", GroupTitle = "编码分组", IsGroup = true });
+        }
+
+        [Fact]
+        public void J034_ReportSearchControl_shows_the_report_query_dialog()
+        {
+            ReportPlan();
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into eap_reporttemplate(id,name,IsDirectSearch) values(1,'GL_List',1);"
+                + " insert into eap_reportsolution(id,ideap_reporttemplate,idSearchPlan,DisplayStyle) values(1,1,null,0),(2,1,@plan,1);"
+                + " insert into eap_reporttablecol(ideap_reportsolution,fieldName,title,ShowIndex,canMatrix) values(1,'v.Code','编码',1,1);"
+                + " insert into EAP_ReportFilterItem(idSearchPlan,FilterItemID,FieldName,DisplayName,Display,ShowIndex) values(@plan,'f1','Code','编码过滤',0,1)", new SqlParameter("@plan", plan.ID));
             string html = SiteHost.Start(Path.Combine(dir, "site")).Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
             Assert.Contains("PlanId:'" + plan.ID + "'", html);
             Assert.Contains("编码分组", html);
+            Assert.Contains("<td>编码过滤</td>", html);
+            Assert.Contains("].DisplayStyle = 1;", html);
+            Assert.Contains("IsShowHorizontalLayoutColumn=\"True\"", html);
+            Assert.Matches("checked=\"checked\" id=\"\\w+_NoSearch\"", html);
+        }
+
+        [Fact]
+        public void Saving_the_report_plan_keeps_its_display_style_and_the_direct_search_choice()
+        {
+            ReportPlan();
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
+            Assert.Contains("].DisplayStyle = 0;", html);
+            string state = System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            string validation = System.Text.RegularExpressions.Regex.Match(html, "id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value;
+            string noSearch = System.Text.RegularExpressions.Regex.Match(html, "name=\"([^\"]*NoSearch)\"").Groups[1].Value;
+            site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report", "__VIEWSTATE=" + Uri.EscapeDataString(state) + "&__EVENTVALIDATION=" + Uri.EscapeDataString(validation) + "&__EVENTTARGET=spm&__EVENTARGUMENT=SaveAs"
+                + "&spm%24planName=" + Uri.EscapeDataString("我的报表") + "&spm%24chkIsDefault=on&rpo%24displayStyleValue=1&" + Uri.EscapeDataString(noSearch) + "=on");
+            html = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
+            Assert.Contains("PlanId:'" + SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的报表", "1", "GL_List", false, ExternalType.PC).ID + "'", html);
+            Assert.Contains("].DisplayStyle = 1;", html);
+            Assert.Matches("checked=\"checked\" id=\"\\w+_NoSearch\"", html);
         }
 
         [Fact]
@@ -98,7 +131,9 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Equal("v.Code=N'0''1' and v.VoucherDate>=N'2026-03-01' and v.VoucherDate<=N'2026-03-31'", CacheManager.getMemoryCache(SearchCacheKey.SearchSqlKey)[key]);
             List<TreeNodeInfo> nodes = AjaxSearchHelp.LoadPlanTreeNodes("GL_List", "Condition");
             Assert.Equal(new[] { "PublicPlan", "PersonPlan" }, nodes.Select(n => n.Value));
-            Assert.Equal("", AjaxReportHelp.GetAllFieldNames("Code", "GL_Report"));
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into eap_reporttemplate(id,name) values(1,'GL_Report'); insert into eap_reportsolution(id,ideap_reporttemplate) values(1,1);"
+                + " insert into eap_reporttablecol(ideap_reportsolution,fieldName,idparent,ShowIndex) values(1,'Code','p1',1),(1,'Name','p1',2),(1,'Amount',null,3)");
+            Assert.Equal("'Code','Name',", AjaxReportHelp.GetAllFieldNames("Code", "GL_Report"));
         }
     }
 }

@@ -11,8 +11,8 @@ using Ufida.T.EAP.SystemObject.TongGrid;
 namespace Ufida.T.EAP.WebControls.Grid
 {
     /// <summary>
-    /// The platform's editable grid: a table of the DTOs set by SetDtoList, one column per TongColumn (the
-    /// DTO property FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
+    /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
+    /// per TongColumn (the DTO property or column FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
     public partial class TongGrid : WebControl
     {
@@ -74,11 +74,13 @@ namespace Ufida.T.EAP.WebControls.Grid
             writer.Write("<tr>");
             foreach (TongColumn c in Columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
             writer.Write("</tr>");
-            foreach (object dto in dtos)
+            System.Data.DataTable table = DataSource as System.Data.DataTable;
+            foreach (object dto in table != null ? (IEnumerable)table.Rows : dtos)
             {
                 writer.Write("<tr>");
                 foreach (TongColumn c in Columns)
-                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
+                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
+                        : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
                 writer.Write("</tr>");
             }
         }
