@@ -7,9 +7,10 @@ namespace Ufida.T.EAP.Aop.Client
 {
     public static partial class ClientConstants
     {
-        public static dynamic nowUseHost { get; set; }
-        public static dynamic UpgradePort { get; set; }
-        public static dynamic FENRERENPort { get; set; }
-        public static dynamic AppPort { get; set; }
+        /// <summary>应用服务器(任务服务)的主机与端口：设置 TaskServer、TaskPort</summary>
+        public static string nowUseHost { get { return ServerConstants.taskServer; } }
+        public static int UpgradePort { get { return ServerConstants.TaskPort; } }
+        public static int FENRERENPort { get { return ServerConstants.TaskPort; } }
+        public static int AppPort { get { return ServerConstants.TaskPort; } }
     }
 }
