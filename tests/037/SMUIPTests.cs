@@ -48,14 +48,8 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J137_restoring_for_upgrade_asks_the_app_server_for_the_backup_then_refuses_over_the_account_limit()
         {
-            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(file, "<schedules/>");
-            int port = Ufida.T.Tests.Rest.RestCallerTests.FreePort(), old = Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort;
-            var host = new Ufida.T.EAP.Aop.Server.ServerHost("t", port, file);
-            Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = port;
-            host.Start(new string[0]);
-            try { Assert.Equal(new[] { "1", "Account1476" }, new Ufida.T.SM.UIP.Upgrade.UpgradeControler().RestoreUpgradeValidate("UFDATA_031.zip")); }
-            finally { host.Stop(); Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = old; }
+            SystemToolsTests.OnTaskServer("<schedules/>", () =>
+                Assert.Equal(new[] { "1", "Account1476" }, new Ufida.T.SM.UIP.Upgrade.UpgradeControler().RestoreUpgradeValidate("UFDATA_031.zip")));
         }
 
         [Fact]

@@ -42,22 +42,28 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Null(ctx.ResponseData.Data); // the Open-API log service is a stand-in: no log here
         }
 
-        [Fact]
-        public void J123_a_schedule_runs_now_on_the_task_server_and_shows_in_its_log()
+        /// <summary>Runs the action with a task server of the given schedules at the TaskPort.</summary>
+        internal static void OnTaskServer(string schedules, Action action)
         {
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".xml");
-            File.WriteAllText(file, "<schedules><schedule id='1' name='s' type='NoSuchUnit' timeStr='2|00:00||'/></schedules>");
+            File.WriteAllText(file, schedules);
             int port = Ufida.T.Tests.Rest.RestCallerTests.FreePort(), old = Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort;
             var host = new Ufida.T.EAP.Aop.Server.ServerHost("t", port, file);
             Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = port;
             host.Start(new string[0]);
-            try
+            try { action(); }
+            finally { host.Stop(); Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = old; }
+        }
+
+        [Fact]
+        public void J123_a_schedule_runs_now_on_the_task_server_and_shows_in_its_log()
+        {
+            OnTaskServer("<schedules><schedule id='1' name='s' type='NoSuchUnit' timeStr='2|00:00||'/></schedules>", () =>
             {
                 var sm = new Ufida.T.SM.UIP.ScheduleManage.ScheduleManageController();
                 sm.ExecSchedule("s");
                 Assert.Contains("NoSuchUnit", sm.GetScheduleLogList("s"));
-            }
-            finally { host.Stop(); Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = old; }
+            });
         }
 
         [Fact]
