@@ -56,6 +56,10 @@ namespace Ufida.T.Tests.WA
             service.GiveOut(last);
             Assert.Equal(56371L, Value("select IsGiveOut from WA_WagesSettleVoucher where id=1"));
             Assert.Contains("from WA_WagesSettleVoucher as WagesSettleVoucherDTO", ((IToBeAudit)service).Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+            // recalculation: the voucher's 应发合计 / 实发合计 are its lines' items 010150 / 010195
+            DBSessionFactory.getDBSession().executeNonQuery("insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (9,1,8,3000,2800,3000)");
+            Assert.Equal("", service.ReCalculate("1"));
+            Assert.Equal("8000.0|7300.0", Value("select ShouldGiveOutTotal||'|'||ActualGiveOutTotal from WA_WagesSettleVoucher where id=1"));
         }
 
         [Fact]
@@ -93,22 +97,25 @@ namespace Ufida.T.Tests.WA
         }
 
         [Fact]
-        public void J203_salary_sum_report_runs_through_the_report_dispatch_by_name()
+        public void J203_salary_sum_report_runs_through_the_report_dispatch_by_name_grouped_as_its_definition_is_a_sum()
         {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (2,1,7,1000,900,1000),(3,1,8,3000,2800,3000)");
             SearchPlanInfo plan = new SearchPlanInfo();
             plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = "WagesSettleVoucher_WagesType.Id" }, RealValue = "1", Selected = true });
             ReportQueryResult result = ReportEngine.Execute(new ReportQueryContext
             {
                 ReportName = "WA_SalarySumRpt",
+                ReportType = Ufida.T.EAP.ReportModel.ReportType.SumReport,
                 SearchPlanInfo = plan,
                 SqlResult = new ReportSqlResult
                 {
                     SelectSql = "WagesSettleVoucherDetailDTO.idPerson, sum(WagesSettleVoucherDetailDTO.WI_2) as WI_2",
                     JoinSql = " from WA_WagesSettleVoucher WagesSettleVoucher join WA_WagesSettleVoucher_b WagesSettleVoucherDetailDTO on WagesSettleVoucherDetailDTO.idWagesSettleVoucherDTO=WagesSettleVoucher.id",
-                    WhereSql = " where WagesSettleVoucher.idWagesType=1"
+                    WhereSql = " where WagesSettleVoucher.idWagesType=1",
+                    GroupBySql = "WagesSettleVoucherDetailDTO.idPerson"
                 }
             });
-            Assert.Equal(4500.0, result.Data.Rows[0]["WI_2"]);
+            Assert.Equal("7:5400, 8:2800", string.Join(", ", result.Data.Rows.Cast<System.Data.DataRow>().Select(r => r["idPerson"] + ":" + r["WI_2"])));
             Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => ReportEngine.Execute(new ReportQueryContext { ReportName = "WA_NoSuchRpt" }));
         }
     }

@@ -17,9 +17,9 @@ using Ufida.T.WA.DTO;
 namespace Ufida.T.WA.BP
 {
     /// <summary>
-    /// 薪资结算单 BP: finding, copying, codes, columns and give-out on WA_WagesSettleVoucher(_b).
-    /// The payroll calculation itself (tax, thresholds, adjustment periods, checks, import/export files,
-    /// the annual meta-tax file) is a plain stand-in: each such call is logged and answers the empty value.
+    /// 薪资结算单 BP: finding, copying, codes, columns, give-out and the voucher's totals on WA_WagesSettleVoucher(_b).
+    /// The rest of the payroll calculation (item formulas, tax, thresholds, adjustment periods, checks, import/export
+    /// files, the annual meta-tax file: no code here says how) is a plain stand-in: each such call is logged and answers the empty value.
     /// </summary>
     public class WagesSettleVoucherBP : BusinessVoucherBpBase<WagesSettleVoucher, WagesSettleVoucherDTO>
     {
@@ -112,6 +112,20 @@ namespace Ufida.T.WA.BP
             return Be.FindTable("ID,Code,WagesYear,WagesMonth,ShouldGiveOutTotal,ActualGiveOutTotal", "WagesSettleVoucherDTO.WagesYear=" + year);
         }
 
+        /// <summary>
+        /// 重新计算：单据的应发合计、实发合计是其各行工资项 010150（应发合计）、010195（实发合计）之和（手机工资条的合计也按这两项求和）；
+        /// 算完答 ""。
+        /// </summary>
+        public string ReCalculate(string voucherID)
+        {
+            List<string> sums = new List<string>();
+            string should = getCloumnNameByWageType(null, "010150"), actual = getCloumnNameByWageType(null, "010195");
+            if (should != "") sums.Add("ShouldGiveOutTotal=(select sum(" + should + ") from WA_WagesSettleVoucher_b where idWagesSettleVoucherDTO=@id)");
+            if (actual != "") sums.Add("ActualGiveOutTotal=(select sum(" + actual + ") from WA_WagesSettleVoucher_b where idWagesSettleVoucherDTO=@id)");
+            if (sums.Count > 0) Session.executeNonQuery("update WA_WagesSettleVoucher set " + string.Join(",", sums) + " where id=@id", new SqlParameter("@id", voucherID));
+            return "";
+        }
+
         #region 薪资计算（plain stand-in）
         public WagesSettleVoucherDTO SyncDtoProperty(WagesSettleVoucherDTO dto) { return StandIn("SyncDtoProperty", dto); }
         public bool ModifyWagesItem(string operation, SalaryItemDTO itemDTO) { return StandIn("ModifyWagesItem", false); }
@@ -125,7 +139,6 @@ namespace Ufida.T.WA.BP
         public string GetReadOnlyColumnsStringByWagesType(string wagesTypeCode) { return StandIn("GetReadOnlyColumnsStringByWagesType", ""); }
         public string GetCanModifyColumnsStringByWagesType(string wagesTypeID) { return StandIn("GetCanModifyColumnsStringByWagesType", ""); }
         public string GetExistPersonID(string wageType, string wagePeriod, string strPersonID) { return StandIn("GetExistPersonID", ""); }
-        public string ReCalculate(string voucherID) { return StandIn("ReCalculate", ""); }
         public string CheckIsCanCalculate(WagesSettleVoucherDTO dto) { return StandIn("CheckIsCanCalculate", ""); }
         public string CheckData(string voucherID) { return StandIn("CheckData", ""); }
         public string CheckDataErr(string voucherID) { return StandIn("CheckDataErr", ""); }

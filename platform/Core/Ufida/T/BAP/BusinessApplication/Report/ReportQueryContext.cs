@@ -5,7 +5,7 @@ using Ufida.T.EAP.QueryExt.DTO;
 
 namespace Ufida.T.BAP.Base.Report
 {
-    /// <summary>A report query: the report's name, the SQL parts of its definition, the query string and search plan.</summary>
+    /// <summary>A report query: the report's name, the type and SQL parts of its definition, the query string and search plan.</summary>
     public class ReportQueryContext
     {
         public FilterContext FilterContext { get; set; }
@@ -13,6 +13,8 @@ namespace Ufida.T.BAP.Base.Report
         public string ReportName { get; set; }
         public string WhereSql { get; set; }
         public ReportSearchType ReportSearchType { get; set; }
+        /// <summary>The type of the report's definition (list, sum, crosstab ...), as its SQL parts come with the query.</summary>
+        public Ufida.T.EAP.ReportModel.ReportType ReportType { get; set; }
         public ReportSqlResult SqlResult { get; set; }
         public NameValueCollection QueryString { get; set; } = new NameValueCollection();
         public SearchPlanInfo SearchPlanInfo { get; set; }

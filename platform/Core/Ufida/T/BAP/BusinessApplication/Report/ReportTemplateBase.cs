@@ -27,11 +27,12 @@ namespace Ufida.T.BAP.BusinessApplication.Report
 
         protected abstract string GetReportSql(ReportSqlResult sqlResult);
 
-        /// <summary>The SQL context of the query: its report name, query string and search plan.</summary>
+        /// <summary>The SQL context of the query: its report name and type, query string and search plan.</summary>
         protected virtual C InitReportSqlContext(ReportQueryContext queryContext)
         {
             if (sqlContext == null) sqlContext = new C();
             sqlContext.ReportName = queryContext.ReportName;
+            sqlContext.ReportType = queryContext.ReportType;
             sqlContext.QueryString = queryContext.QueryString;
             sqlContext.SearchPlanInfo = queryContext.SearchPlanInfo;
             sqlContext.SqlResult = queryContext.SqlResult;
