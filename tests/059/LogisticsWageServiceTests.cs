@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WL
 {
-    /// <summary>J204-J206, J208, J210: the WL services over REST (015's handler, the registry finds them); J211 through the report dispatch.</summary>
+    /// <summary>J204-J206, J208 (TMS: the stand-in), J210: the WL services over REST (015's handler, the registry finds them); J211 through the report dispatch.</summary>
     public class LogisticsWageServiceTests : IDisposable
     {
         private readonly DBSession db;
@@ -80,12 +80,46 @@ namespace Ufida.T.Tests.WL
             Assert.Equal("200 {\"Value\":false}", Rest("WLCommon.IsFreeItemNameExist", "{\"idInventory\":\"7\",\"freeitemValue\":\"蓝\",\"freeitemName\":\"FreeItem8\"}"));
         }
 
-        [Fact]
-        public void J208_TMS_pull_runs_up_to_the_retail_account_service_and_logs_the_request()
+        /// <summary>Runs a with the TMS stand-in serving folder (data/059/tms) where the setting TmsServer points.</summary>
+        private static void WithTms(string folder, Action<TmsStandIn> a)
         {
-            Assert.Contains("WL_TMSInfo_00001", Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-9\"}}"));
-            Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogAction='Info' and LogContent like '%getDistributionPieceworkDetail%SA-9%'"));
-            Assert.Equal("Error", db.findValue("select LogAction from WL_Operation_Logs where LogAction='Error'"));
+            using (TmsStandIn tms = new TmsStandIn(folder, 0))
+            {
+                // the first web request reads the network settings: outside the in-process REST request, which has no site to read them in
+                try { new System.Net.WebClient().DownloadData("http://127.0.0.1:" + tms.Port + "/"); } catch (System.Net.WebException) { }
+                tms.Requests.Clear();
+                Environment.SetEnvironmentVariable("TPLUS_TmsServer", "http://127.0.0.1:" + tms.Port + "/");
+                try { a(tms); }
+                finally { Environment.SetEnvironmentVariable("TPLUS_TmsServer", null); }
+            }
+        }
+
+        [Fact]
+        public void J208_TMS_pull_reads_the_TMS_rows_and_the_state_push_hands_back_its_answer()
+        {
+            WithTms(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/059/tms"), tms =>
+            {
+                // both rows are read; the one without employee is reported, the other has no product of the inventory archive here
+                Assert.Equal("200 {\"Value\":[]}", Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-2026-0012\"}}"));
+                Assert.StartsWith("POST /tms/distribution/getDistributionPieceworkDetail {", tms.Requests[0]);
+                Assert.Contains("\"refVoucherCode\":\"SA-2026-0012\"", tms.Requests[0]);
+                Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogContent like '%获取TMS司机核算数据共2条%'"));
+                Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogContent like '%PS-0012%无送货产品或无员工%'"));
+                string pushed = Rest("TMSApi.UpdateLogisticsPieceState", "{\"param\":{\"salaryAccountingStatusEnum\":\"ACCOUNTED\",\"ids\":[11,12]}}");
+                Assert.Contains("\"id\":12,\"success\":false,\"errorCode\":\"NOT_FOUND\"", pushed);
+                Assert.Contains("\"ids\":[11,12]", tms.Requests[1]);
+            });
+        }
+
+        [Fact]
+        public void J208_TMS_pull_without_an_answer_ends_in_WL_TMSInfo_00001_and_logs_the_request()
+        {
+            WithTms(Path.GetTempPath(), tms =>
+            {
+                Assert.Contains("WL_TMSInfo_00001", Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-9\"}}"));
+                Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogAction='Info' and LogContent like '%getDistributionPieceworkDetail%SA-9%'"));
+                Assert.Equal("Error", db.findValue("select LogAction from WL_Operation_Logs where LogAction='Error'"));
+            });
         }
 
         [Fact]
@@ -111,6 +145,16 @@ namespace Ufida.T.Tests.WL
                 { SelectSql = "PieceWageSettle.code", JoinSql = " from PBC_PieceWageSettle PieceWageSettle", WhereSql = " where PieceWageSettle.VoucherTypeCode in ('司机工资核算单')" } });
             Assert.Equal("A", result.Data.Rows[0][0]);
             Assert.Equal(1, result.Data.Rows.Count);
+        }
+
+        [Fact]
+        public void J203_wage_sum_report_groups_when_its_definition_is_a_crosstab()
+        {
+            db.executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'A', 'WL10'), (2, 'B', 'WL10'), (3, 'C', 'WL20')");
+            Func<Ufida.T.EAP.ReportModel.ReportType, int> rows = type => ReportEngine.Execute(new ReportQueryContext { ReportName = "WL_WarehousingLogisticsWageSumRpt", ReportType = type, SqlResult = new ReportSqlResult
+                { SelectSql = "PieceWageSettle.VoucherTypeCode, count(*)", JoinSql = " from PBC_PieceWageSettle PieceWageSettle", WhereSql = " where 1=1", GroupBySql = "PieceWageSettle.VoucherTypeCode" } }).Data.Rows.Count;
+            Assert.Equal(2, rows(Ufida.T.EAP.ReportModel.ReportType.Crosstab));
+            Assert.Equal(1, rows(Ufida.T.EAP.ReportModel.ReportType.List));
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace Ufida.T.SM.Interface
 {
-    /// <summary>零售账套服务：对云端（TMS 等）的请求经它转发；服务本身不在此（桩：空答复）。</summary>
+    /// <summary>零售账套服务：对云端（TMS 等）的请求经它转发（SMRetailAccountService）。</summary>
     public interface ISMRetailAccountService
     {
         /// <summary>以 JSON 参数请求云端接口 interfaceName，交回答复 JSON</summary>
