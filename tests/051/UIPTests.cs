@@ -89,7 +89,8 @@ namespace Ufida.T.Tests.UIP
             File.WriteAllText(Path.Combine(Site, "THelp.xml"), "<THelp version='1'><SubSystem name='T'><Module pageUrl='Relation.aspx' helpPath='T/Relation.htm'/></SubSystem></THelp>");
             File.WriteAllText(Path.Combine(Site, "TUIP.xml"), "<Tong version='1'><SubSystem name='T' interface='Ufida.T.Tests' dto='Ufida.T.Tests'>" +
                 "<Module name='Sale' code='SA0201' interface='Ufida.T.Tests.UIP.IRelationService' dto='x'><Relation name='R' dtoName='SaDTO' columnSet='cs' redirectPath='SA/Sale.aspx' returnKey='ID'><Method name='FindByRelation'/></Relation></Module>" +
-                "<Module name='SaleWarning' businessType='Warning' code='PRT1030' interface='Ufida.T.Tests.UIP.IRelationService' dto='x' methodName='FindByRelation' getCountMethodName='CountSales'/></SubSystem></Tong>");
+                "<Module name='SaleWarning' businessType='Warning' code='PRT1030' interface='Ufida.T.Tests.UIP.IRelationService' dto='x' methodName='FindByRelation' getCountMethodName='CountSales'/></SubSystem>" +
+                ShippedRelations() + "</Tong>");
             // web.config's resource provider (globalization resourceProviderFactoryType): the test process reads no site config
             typeof(HttpContext).GetField("provider_factory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new GlobalResourceProviderFactory());
         }
@@ -236,6 +237,23 @@ namespace Ufida.T.Tests.UIP
             Assert.Contains("来源单据类型ID为空", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "UIPLog.log")));
             Assert.Contains("AA001", ExceptionHandlerFactory.GetExceptionHandler(new BusinessException("AA001")).GetMessage());
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
+        }
+
+        /// <summary>The subsystems of the web site's TUIP.xml that configure a relation.</summary>
+        private static string ShippedRelations()
+        {
+            System.Xml.XmlDocument shipped = new System.Xml.XmlDocument();
+            shipped.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "TUIP.xml"));
+            return string.Concat(shipped.SelectNodes("Tong/SubSystem[Module/Relation]").Cast<System.Xml.XmlNode>().Select(n => n.OuterXml));
+        }
+
+        [Fact]
+        public void J191_shipped_relation_lists_the_driver_wage_vouchers_made_from_the_source_voucher()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'WL10-1', 'WL10');" +
+                "insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, SourceVoucherId) values (1, '7')");
+            Assert.DoesNotContain("NoData", Relation("LogisticsPieceWageSettleVoucherRelation"));
+            Assert.Contains("NoData", Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=LogisticsPieceWageSettleVoucherRelation&SourceVoucherType=SA01&SourceVoucherID=8&RelationPosition=1"));
         }
 
         public UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition)
