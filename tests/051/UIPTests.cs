@@ -239,11 +239,13 @@ namespace Ufida.T.Tests.UIP
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
-        /// <summary>The subsystems of the web site's TUIP.xml that configure a relation.</summary>
+        /// <summary>The subsystems of the web site's TUIP.xml that configure a relation (none in an ASP.NET host's domain, tests/016, away from the repository).</summary>
         private static string ShippedRelations()
         {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "TUIP.xml");
+            if (!File.Exists(path)) return "";
             System.Xml.XmlDocument shipped = new System.Xml.XmlDocument();
-            shipped.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "TUIP.xml"));
+            shipped.Load(path);
             return string.Concat(shipped.SelectNodes("Tong/SubSystem[Module/Relation]").Cast<System.Xml.XmlNode>().Select(n => n.OuterXml));
         }
 
