@@ -70,6 +70,29 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J110_switching_a_module_off_on_the_function_enable_page_runs_its_validators()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value,OptionType) values('Promotion','1',1); insert into PR_SalesPromotion(id) values(1)");
+            var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext();
+            ctx.RequestData["DataList"] = "[\"false#Promotion#1\"]";
+            Assert.Equal("Promotion: PRPRValidator", Assert.Throws<Exception>(() => new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().SaveAction(ctx)).Message);
+            DBSessionFactory.getDBSession().executeNonQuery("delete from PR_SalesPromotion");
+            new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().SaveAction(ctx);
+            Assert.Equal("0", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='Promotion'"));
+        }
+
+        [Fact]
+        public void J173_enabling_distribution_on_the_option_page_is_refused_while_store_sales_reports_exist()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value,OptionType) values('Distribution','0',1); insert into DI_StockSalesReport(id) values(1)");
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            var views = new System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "Distribution", Value = "1" } };
+            Assert.Contains("\"State\":1,\"Message\":\"DI25", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("0", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='Distribution'"));
+        }
+
+        [Fact]
         public void J111_account_options_are_saved_through_the_option_service()
         {
             var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };

@@ -936,6 +936,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                     throw new Exception(string.Format("没有购买{0}，不能启用该功能。", isbuybuss));
                 }
                 AccountValue.SaveAccount(AccountEnum.FunctionEnabledSetModel, needUpdateData);
+                this.functionEnableService.UpdateFunctions(TPContext.Current.User.DataSource, needUpdateData);
             }
 
             catch (Exception ex)

@@ -46,7 +46,15 @@ namespace Ufida.T.SM.AccountOption
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }
         public dynamic HasFunctionRef(params object[] args) { return null; }
         public dynamic IsEnable(params object[] args) { return null; }
-        public dynamic UpdateFunctions(params object[] args) { return null; }
+        /// <summary>Switches the account's functions (data source dsName) on or off: an Update of each, with a function's states.</summary>
+        public void UpdateFunctions(string dsName, IList<AccInformationDTO> infos)
+        {
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
+            string current = user.DataSource;
+            user.DataSource = dsName;
+            try { foreach (AccInformationDTO info in infos) Update(info); }
+            finally { user.DataSource = current; }
+        }
         public dynamic BaseInfoOperators(params object[] args) { return null; }
         public bool HasInventoryClassified { get { return "1".Equals(Convert.ToString(DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", "HasInventoryClassified")))); } }
         /// <summary>The account options the condition (the caller's SQL) selects.</summary>

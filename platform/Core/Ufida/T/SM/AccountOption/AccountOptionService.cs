@@ -18,7 +18,8 @@ namespace Ufida.T.SM.AccountOption
 {
     /// <summary>
     /// Account options of the current account (eap_accInformation; Value null when not set). A change runs the validators bound to the
-    /// option (BeforeModify; a refusal throws), writes the value, then runs its operators (Modify): see AccountOptionDispatcher.
+    /// option (BeforeModify, a function's Added / EnableFunction or Del; a refusal throws), writes the value, then runs its operators
+    /// (Modify, a function's EnableFunction or Del): see AccountOptionDispatcher.
     /// </summary>
     public partial class AccountOptionService : IAccountOptionService, IFunctionEnable, Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo
     {
@@ -55,11 +56,26 @@ namespace Ufida.T.SM.AccountOption
 
         public bool Update(AccInformationDTO accInfo)
         {
-            AccountOptionDispatcher.Validate(accInfo, DataStatus.BeforeModify);
+            // a function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del
             DBSession session = DBSessionFactory.getDBSession();
-            if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name)) == 0)
-                session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
-            AccountOptionDispatcher.Operate(accInfo, DataStatus.Modify);
+            bool function = Convert.ToString(session.findValue("select OptionType from eap_accInformation where name=@name", new SqlParameter("@name", accInfo.Name))) == "1";
+            bool on = !string.IsNullOrEmpty(accInfo.Value) && accInfo.Value != "0";
+            foreach (DataStatus status in !function ? new[] { DataStatus.BeforeModify } : on ? new[] { DataStatus.Added, DataStatus.EnableFunction } : new[] { DataStatus.Del })
+                AccountOptionDispatcher.Validate(accInfo, status);
+            // the value and what the operators write are one transaction: an operator's refusal keeps neither
+            session.beginTransaction();
+            try
+            {
+                if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name)) == 0)
+                    session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
+                AccountOptionDispatcher.Operate(accInfo, !function ? DataStatus.Modify : on ? DataStatus.EnableFunction : DataStatus.Del);
+                session.commit();
+            }
+            catch
+            {
+                session.rollback();
+                throw;
+            }
             return true;
         }
 

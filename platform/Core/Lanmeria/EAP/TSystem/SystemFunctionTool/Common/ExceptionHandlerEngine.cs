@@ -6,6 +6,7 @@ namespace Lanmeria.EAP.TSystem.SystemFunctionTool.Common
 {
     public static class ExceptionHandlerEngine
     {
-        public static dynamic GetMessage(params object[] args) { return null; }
+        /// <summary>The message an exception shows the user: its own.</summary>
+        public static string GetMessage(Exception e) { return e.Message; }
     }
 }

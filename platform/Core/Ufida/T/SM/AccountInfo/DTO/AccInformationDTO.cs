@@ -6,7 +6,8 @@ namespace Ufida.T.SM.AccountInfo.DTO
     [Serializable]
     public partial class AccInformationDTO : Ufida.T.SM.DTO.AccountOptionDTO
     {
-        public object idEnablePeriod { get; set; }
+        /// <summary>The function's enable period; none: "".</summary>
+        public object idEnablePeriod { get; set; } = string.Empty;
         public Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriod { get; set; }
         public string SysId { get; set; }
     }
