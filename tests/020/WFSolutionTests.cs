@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Ufida.T.BAP.BusinessApplication.AuditProcess;
 using Ufida.T.BAP.BusinessApplication.FunctionEnable;
 using Ufida.T.BAP.BusinessApplication.SMBase;
 using Ufida.T.EAP.Aop;
@@ -75,8 +74,9 @@ namespace Ufida.T.Tests.WF
             Assert.Equal(0L, Value("select IsNeedWorkFlow from SM_VoucherType"));
             Design();
             Rules.Clear();
-            AuditProcessDispatcher.Operate(FindByCode(Biz), Ufida.T.BAP.Base.AuditProcess.Interface.DataStatus.auditted);
+            new Ufida.T.SM.VoucherSetting.Service.VoucherTypeService().SetIsNeedAudit(Biz, true);
             Assert.Equal(3, Rules.Count);
+            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType"));
         }
     }
 }

@@ -77,6 +77,7 @@ namespace Ufida.T.Tests.WF
         void IVoucherTypeService.SetVoucherCodingVisibleByCode(string code, bool visible) { }
         void IVoucherTypeService.SetVoucherAudingVisibleByCode(string code, bool visible) { }
         public void SetIsCreditControl(string code, bool value) { }
+        void IVoucherTypeService.SetIsNeedAudit(string code, bool value) { }
         string IVoucherTypeService.GetNewAutoCode(string code, DTO dto) { return null; }
         void IVoucherTypeService.DoCodeConcurrent(string code, DTO dto) { }
         void IVoucherTypeService.DoBreakNumberCode(string code, DTO dto) { }

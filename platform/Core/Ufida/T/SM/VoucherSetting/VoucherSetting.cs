@@ -40,6 +40,8 @@ namespace Ufida.T.SM.VoucherSetting.Interface
         void SetVoucherAudingVisibleByCode(string code, bool visible);
         bool IsCreditControl(string code);
         void SetIsCreditControl(string code, bool value);
+        /// <summary>单据类型是否需要审核：审核设置的处理（插件）通过后保存</summary>
+        void SetIsNeedAudit(string code, bool value);
         void DoCodeConcurrent(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         void DoBreakNumberCode(string voucherTypeCode, Ufida.T.EAP.Domains.DTO voucherDto);
         VoucherTypeDTO GetCodeRule(string voucherTypeCode);

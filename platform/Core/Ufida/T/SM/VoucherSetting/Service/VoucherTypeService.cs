@@ -9,7 +9,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
     /// 单据类型：FindFirst 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型）；没有这样的行，
     /// 以及其余的问题（编码规则、审核与信用控制设置，此处都没有），由服务替身回答。
     /// </summary>
-    public class VoucherTypeService : IVoucherTypeService
+    public partial class VoucherTypeService : IVoucherTypeService
     {
         private readonly IVoucherTypeService standIn = (IVoucherTypeService)ServiceStandIn.Create(typeof(IVoucherTypeService));
 
