@@ -54,9 +54,31 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J108_a_carry_forward_is_saved_for_the_account_found_by_number()
+        public void J108_a_reserved_carry_forward_is_queued_listed_and_cancelled()
         {
-            Assert.Contains("保存成功", JsonConvert.SerializeObject(new Ufida.T.SM.UIP.WebApi.CarryForwardController().SaveCarryForward(new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 1, carryforwardtype = 0 })));
+            var api = new Ufida.T.SM.UIP.WebApi.CarryForwardController();
+            var reserved = new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 1, carryforwardtype = 1, newaccnum = "2", orderStartTime = new DateTime(2026, 12, 13, 21, 0, 0), orderEndTime = new DateTime(2026, 12, 14, 7, 0, 0) };
+            Assert.Contains("保存成功", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
+            Assert.Contains("已有未完成的期间结转", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
+            Assert.Contains("\"status\":2,\"progress\":\"等待结转\"", JsonConvert.SerializeObject(api.GetCurrentCarryForward()));
+            Assert.Contains("取消完成", JsonConvert.SerializeObject(api.CancelCarryForward(1)));
+            Assert.Equal(4L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select status from SM_CarryForward where id=1"));
+        }
+
+        // J169, J176, J181, J188: carried forward now, every module's carry-forward processor runs on the account (logistics empties its
+        // deliver tool first); the copy of 047's member and store tables names SQL Server's system tables, which the SQL stand-in has not: the run fails there
+        [Fact]
+        public void J181_a_carry_forward_now_runs_the_modules_processors_and_a_failed_one_runs_again()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,IDDBInstance) values(2,'新年度','acc002','a2',1)");
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into LM_DeliverTool(id) values (1)");
+            var api = new Ufida.T.SM.UIP.WebApi.CarryForwardController();
+            api.SaveCarryForward(new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 1, carryforwardtype = 0, newaccnum = "2" });
+            Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));
+            Assert.Equal("1 结转失败 SQLite error\r\nno such table: syscolumns", DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select status || ' ' || progress || ' ' || message from SM_CarryForward"));
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into LM_DeliverTool(id) values (2)");
+            api.RecoverFailedAccount(1);
+            Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));
         }
     }
 }

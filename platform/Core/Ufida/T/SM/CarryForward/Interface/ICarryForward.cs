@@ -1,22 +1,23 @@
-// Stand-in (037): platform types of Ufida.T.SM.CarryForward.Interface that 037 calls; only the members it calls (services answer through the registry's stand-in).
+// The carry-forward service that 037 calls (platform/Core/Ufida/T/SM/CarryForward/CarryForwardService.cs).
 using System;
 using System.Collections.Generic;
+using Lanmeria.TP.EAP.Cloud.DTO;
 
 namespace Ufida.T.SM.CarryForward.Interface
 {
     public interface ICarryForward
     {
-        dynamic CheckCarryForward(params object[] args);
-        dynamic SaveCarryForward(params object[] args);
-        dynamic CheckSave(params object[] args);
-        dynamic GetMinReserveCloudAccounts(params object[] args);
-        Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO GetCarryForwardById(int id);
-        dynamic GetCurrentCarryForward(params object[] args);
-        dynamic GetCarryForwardLog(params object[] args);
-        dynamic GetCarryForwardLogCount(params object[] args);
-        dynamic GetCarryForwardCount(params object[] args);
-        dynamic CancelCarryForward(params object[] args);
-        dynamic RecoverFailedAccount(params object[] args);
-        dynamic SendErrorMail(params object[] args);
+        string CheckCarryForward(int caccNum);
+        void SaveCarryForward(CarryForwardDTO carryForward);
+        string CheckSave(CarryForwardDTO carryForward);
+        string GetMinReserveCloudAccounts(int accNum);
+        CarryForwardDTO GetCarryForwardById(int id);
+        List<CarryForwardDTO> GetCurrentCarryForward();
+        List<CarryForwardDTO> GetCarryForwardLog(QueryParameters queryParameters);
+        int GetCarryForwardLogCount(QueryParameters queryParameters);
+        int GetCarryForwardCount(string accNum);
+        void CancelCarryForward(int id);
+        void RecoverFailedAccount(int id);
+        void SendErrorMail(string message);
     }
 }

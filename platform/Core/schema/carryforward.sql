@@ -1,0 +1,2 @@
+-- 期间结转（037 的 CarryForwardController）的记录，在系统库：状态 2 等待、3 结转中、0 完成、1 失败、4 取消
+CREATE TABLE IF NOT EXISTS SM_CarryForward (id INTEGER PRIMARY KEY AUTOINCREMENT, accnum INTEGER, accname TEXT, newaccnum TEXT, newaccname TEXT, sourcePeriod TEXT, carryforwardtype INTEGER, orderStartTime TEXT, orderEndTime TEXT, applytime TEXT, starttime TEXT, endtime TEXT, status INTEGER, progress TEXT, message TEXT, username TEXT);
