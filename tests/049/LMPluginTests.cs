@@ -4,11 +4,13 @@ using System.Reflection;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.BAP.Base.SMInterface;
-using Ufida.T.BAP.BusinessApplication.PagePreCondition;
+using Ufida.T.BAP.Base.PagePreCondition.Interface;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.LM.DTO;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.DTO;
+using Ufida.T.SM.Login.Interface;
 using Ufida.T.SM.PeriodSetting.DTO;
 using Ufida.T.UA.LM;
 using Ufida.T.UA.LM.CarryForward;
@@ -62,12 +64,25 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(0L, Value("select count(*) from LM_DeliverTool"));
         }
 
-        // J182: 调度工作台：演示版到期（未购买）时拒绝打开
+        // J182 (J170, J177): 打开页面前的检查（051 的 PagePreConditionManager，平台的页面前置检查服务）：调度工作台在演示版到期（未购买）时不能打开；门店页、备货请求页可以
         [Fact]
         public void WorkbenchIsRefusedWhenTheDemoIsOver()
         {
-            var e = Assert.Throws<BusinessException>(() => PreConditionDispatcher.Validate("u", "CCMENUDISPATCHCAR-WORKBENCH", new string[0]));
-            Assert.Equal("SysManage_DemoEdition_NoBuy", e.ErrorCode);
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values ('1','u1','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values (49,'demo','acc1')");
+            ILogin login = ServiceFactory.getService<ILogin>();
+            login.SimulationLoginByAccNum("u1", "pw", "49", "browser", "s049", new System.DateTime(2026, 12, 13));
+            try
+            {
+                var manager = new Ufida.T.UIP.Util.PagePreConditionManager();
+                Assert.False(manager.Validate("u", "CCMENUDISPATCHCAR-WORKBENCH").Succeed);
+                Assert.True(manager.Validate("u", "ME05").Succeed && manager.Validate("u", "ST1030").Succeed);
+                var e = Assert.Throws<BusinessException>(() => ServiceFactory.getService<IPagePreConditionService>().Validate("u", "CCMENUDISPATCHCAR-WORKBENCH"));
+                Assert.Equal("SysManage_DemoEdition_NoBuy", e.ErrorCode);
+            }
+            finally
+            {
+                login.UnRegister("s049", "browser");
+            }
         }
 
         // J183: 公共自定义项用于销售订单：物流的自定义项信息启用并改名；往来单位合并改配送单与发货工具的客户
