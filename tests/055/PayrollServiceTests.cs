@@ -55,7 +55,9 @@ namespace Ufida.T.Tests.WA
             Assert.Equal(7L, Value("select idPerson from WA_WagesSettleVoucher_b where idWagesSettleVoucherDTO=2"));
             service.GiveOut(last);
             Assert.Equal(56371L, Value("select IsGiveOut from WA_WagesSettleVoucher where id=1"));
-            Assert.Contains("from WA_WagesSettleVoucher as WagesSettleVoucherDTO", ((IToBeAudit)service).Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+            // the to-be-audited list as REST asks it: the registry's to-be-audited service hands WA08 to the payroll module
+            Assert.Contains("from WA_WagesSettleVoucher as WagesSettleVoucherDTO", ServiceFactory.getService<IToBeAudit>().Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+            Assert.Null(ServiceFactory.getService<IToBeAudit>().Execute(new ToBeAuditQuery { ToBeAuditName = "ZZ01" }));
         }
 
         [Fact]

@@ -25,6 +25,8 @@ namespace Ufida.T.EAP.Aop
         {
             ServiceStandIn.Log = s => Log.Info(s);
             ServiceStandIn.Refused = m => new Ufida.T.EAP.ErrorInfo.BusinessException(m + ": not bought");
+            // the modules' to-be-audited services are plug-ins: the platform's dispatch answers for them
+            Registered[typeof(Ufida.T.PRT.Interface.IToBeAudit)] = new Ufida.T.PRT.ToBeAuditDispatcher();
         }
 
         /// <summary>The bare call the BEs make as an AOP hook (its type argument is lost): nothing to return.</summary>
