@@ -1,18 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.BAP.Base.PeriodSetting.Interface;
 using Ufida.T.BAP.Base.SM.Interface;
 using Ufida.T.BAP.Base.SMInterface;
-using Ufida.T.BAP.BusinessApplication.AuditProcess;
 using Ufida.T.BAP.BusinessApplication.FunctionEnable;
 using Ufida.T.BAP.BusinessApplication.PagePreCondition;
 using Ufida.T.DI.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.SM.AccountInfo.DTO;
 using Ufida.T.SM.PeriodSetting.DTO;
-using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.UA.DI.Common;
 using Xunit;
 
@@ -42,6 +41,25 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("DI25", Assert.Throws<BusinessException>(() => FunctionEnableDispatcher.Operate(info, DataStatus.Added)).ErrorCode);
         }
 
+        // 选项改变：操作拒绝时，选项值和操作写下的都不保留
+        [Fact]
+        public void AnOperatorsRefusalKeepsNeitherTheValueNorWhatItWrote()
+        {
+            Option("RefusedByTest", "0");
+            Assert.Equal("refused", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "RefusedByTest", Value = "1" })).ErrorCode);
+            Assert.Equal("0 ", Value("select value || ' ' || ifnull(Caption,'') from eap_accInformation where name='RefusedByTest'"));
+        }
+
+        /// <summary>绑定到选项 RefusedByTest 的操作：先写下标题，再拒绝</summary>
+        public class ConcreteRefusedByTestOperator : Ufida.T.BAP.BusinessApplication.AccountOption.AbstractOperator
+        {
+            public override void Operate(AccInformationDTO accountInfoDTO, DataStatus dataStatus)
+            {
+                Sql("update eap_accInformation set Caption='x' where name='RefusedByTest'");
+                throw new BusinessException("refused");
+            }
+        }
+
         // J173: 启用分销（账套选项保存）：任务上报报表挂到分销报表下
         [Fact]
         public void DistributionOnMovesTheTaskReportUnderDistribution()
@@ -62,14 +80,17 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("0 0,1", Value("select (select IsSystem from rt_reportcenter) || ' ' || (select group_concat(isSystem) from (select isSystem from eap_voucherdesigntree order by VoucherInfoID))"));
         }
 
-        // J175: 配送单审核：开审核时登记审核字段；有待审单据时不能关审核
+        // J175: 配送单的审核设置（单据类型服务）：开审核时登记审核字段并保存；有待审单据时不能关审核，设置不变
         [Fact]
         public void DistributionAuditSettingFollowsVoucherState()
         {
-            AuditProcessDispatcher.Operate(new VoucherTypeDTO { Code = "DI20", Name = "配送单", IsNeedAudit = true }, Ufida.T.BAP.Base.AuditProcess.Interface.DataStatus.auditted);
+            Sql("insert into SM_VoucherType(id,code,name,IsNeedAudit) values (20,'DI20','配送单',0)");
+            var voucherTypes = new Ufida.T.SM.VoucherSetting.Service.VoucherTypeService();
+            voucherTypes.SetIsNeedAudit("DI20", true);
             Assert.True(Applied("VouchersAndPropertyByVisibility([DI20:DistributionVoucher:Auditor;AuditedDate;AuditedTime;], True)"));
             Sql("insert into DI_Distribution(id,VoucherState) values (1,'181')");
-            Assert.Equal("DR_UA_00006", Assert.Throws<BusinessException>(() => AuditProcessDispatcher.Operate(new VoucherTypeDTO { Code = "DI20" }, 0)).ErrorCode);
+            Assert.Equal("DR_UA_00006", Assert.Throws<BusinessException>(() => voucherTypes.SetIsNeedAudit("DI20", false)).ErrorCode);
+            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType"));
         }
 
         // J176: 期间里有配送单时不能改期间
@@ -91,18 +112,20 @@ namespace Ufida.T.Tests.UA
             ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
         }
 
-        // J178: 批号自动分配（选项打开时）：已有批号的行保留，按行号排
+        // J178: 批号自动分配（选项打开时）：已有批号的行保留，没有的取出库仓库现存量的批号，按行号排
         [Fact]
         public void AutoAllocateBatchKeepsLinesWithBatch()
         {
             var dto = new DistributionDTO();
+            dto.DistributionDetails.Add(new DistributionDetailDTO { Code = "3", Idinventory = 7, IdoutWarehouse = 1 });
             dto.DistributionDetails.Add(new DistributionDetailDTO { Code = "2", Batch = "B2" });
             dto.DistributionDetails.Add(new DistributionDetailDTO { Code = "1", Batch = "B1" });
             AllocateBatchHelper.AutoAllocateBatchForDistribution(dto);
-            Assert.Equal("2", dto.DistributionDetails[0].Code);
+            Assert.Equal("3", dto.DistributionDetails[0].Code);
             Option("AutoConfirmBatchNumberMode", "1");
+            Sql("insert into ST_CurrentStock(idinventory,idwarehouse,batch,baseQuantity) values (7,1,'B6',0),(7,1,'B7',5),(7,2,'B5',5)");
             AllocateBatchHelper.AutoAllocateBatchForDistribution(dto);
-            Assert.Equal("1", dto.DistributionDetails[0].Code);
+            Assert.Equal("1:B1 2:B2 3:B7", string.Join(" ", dto.DistributionDetails.Select(d => d.Code + ":" + d.Batch)));
         }
     }
 }

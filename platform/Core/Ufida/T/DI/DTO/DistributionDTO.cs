@@ -14,6 +14,7 @@ namespace Ufida.T.DI.DTO
     public class DistributionDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public string Batch { get; set; }
+        public object Idinventory { get; set; }
         public string PromotionBatchMemo { get; set; }
         public object Idwarehouse { get; set; }
         public WarehouseDTO Warehouse { get; set; }
