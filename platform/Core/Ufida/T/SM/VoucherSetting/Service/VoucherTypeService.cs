@@ -12,7 +12,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
     /// 单据类型：FindFirst、FindList 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
     /// 审批流、审核与信用控制的标志按编码读写其列；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
-    public class VoucherTypeService : IVoucherTypeService
+    public partial class VoucherTypeService : IVoucherTypeService
     {
         private readonly IVoucherTypeService standIn = (IVoucherTypeService)ServiceStandIn.Create(typeof(IVoucherTypeService));
 
