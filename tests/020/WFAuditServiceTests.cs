@@ -109,8 +109,7 @@ namespace Ufida.T.Tests.WF
         {
             IVoucherTypeService types = ServiceFactory.getService<IVoucherTypeService>();
             types.SetIsCreditControl(Biz, true);
-            types.SetVoucherAudingVisibleByCode(Biz, true);
-            Assert.True(types.IsCreditControl(Biz) && types.IsNeedAudit(Biz));
+            Assert.True(types.IsCreditControl(Biz));
             types.SetIsCreditControl(Biz, false);
             Assert.False(types.IsCreditControl(Biz));
             Assert.Equal("ST", ((VoucherTypeDTO)types.FindList(" [VoucherTypeDTO].Code='ST01'")[0]).ModuleName);

@@ -68,7 +68,7 @@ namespace Ufida.T.Tests.UIP
     /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
     public class UIPTests : IRelationService, ICardService, System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
         private static readonly string Site = Path.Combine(Path.GetTempPath(), "uip-site-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> calls = new List<string>();
@@ -104,7 +104,7 @@ namespace Ufida.T.Tests.UIP
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, ClientType = "0", MachineName = "pc" });
             ServiceFactory.Register(typeof(IRelationService), this);
             ServiceFactory.Register(typeof(ICardService), this);
-            ServiceFactory.Register(typeof(IVoucherTypeService), Fake.Of<IVoucherTypeService>((m, a) => m == "FindList" ? new[] { new VoucherTypeDTO { Code = "SA01" } } : null));
+            DBSessionFactory.getDBSession().executeNonQuery("insert into SM_VoucherType(id,code,name) values(1,'SA01','销售单')");
             // demo's rights: operation SYS0405, the persons 3 and inventory 2 (rows of other archives: all); GL0101's lock is function GL0101
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('SYS0405','Operation','1');" +
                 "insert into EAP_HoldRowAuth(idactor,ArchivesID,DTOName,RowObjectId) values('1','96','PersonDTO','3'),('1','241','InventoryDTO','2');" +

@@ -10,7 +10,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
     /// 单据类型：FindFirst、FindList 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
-    /// 审批流、审核与信用控制的标志按编码读写其列；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
+    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
     {
@@ -29,7 +29,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
         public bool IsNeedWorkFlow(string code) { return GetFlag("IsNeedWorkFlow", code); }
         public bool IsNeedAudit(string code) { return GetFlag("IsNeedAudit", code); }
         public void SetVoucherCodingVisibleByCode(string code, bool visible) { standIn.SetVoucherCodingVisibleByCode(code, visible); }
-        public void SetVoucherAudingVisibleByCode(string code, bool visible) { SetFlag("IsNeedAudit", code, visible); }
+        public void SetVoucherAudingVisibleByCode(string code, bool visible) { standIn.SetVoucherAudingVisibleByCode(code, visible); }
         public bool IsCreditControl(string code) { return GetFlag("IsCreditControl", code); }
         public void SetIsCreditControl(string code, bool value) { SetFlag("IsCreditControl", code, value); }
         public void DoCodeConcurrent(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoCodeConcurrent(voucherTypeCode, voucherDto); }
