@@ -89,7 +89,12 @@ namespace Ufida.T.BAP.Web.Base
     /// <summary>The base of the template pages: the page's request, user, session and Ajax actions.</summary>
     public abstract class TemplateControllerBase<TService, TDTO> : ControllerBase
     {
-        protected TemplateControllerBase() { Init(new ControllerContext { Name = GetType().Name }); }
+        /// <summary>The page's function is the menu its URL names (MenuCode).</summary>
+        protected TemplateControllerBase()
+        {
+            MenuCode = BusinessCode = GetQueryString("MenuCode");
+            Init(new ControllerContext { Name = GetType().Name });
+        }
 
         public virtual TService EntityService { get { return Ufida.T.EAP.Aop.ServiceFactory.getService<TService>(); } }
 
@@ -194,7 +199,26 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual int TreeSideWidth { get { return 200; } }
 
-        public virtual UFTable FindPage(string selectedFields, string whereOql) { return new UFTable(); }
+        /// <summary>A page (PageIndex from 1, PageSize) of the entity service's rows, by its FindPage; a service without one: no rows.</summary>
+        public virtual UFTable FindPage(string selectedFields, string whereOql)
+        {
+            System.Reflection.MethodInfo find = typeof(TService).GetMethod("FindPage", new[] { typeof(int).MakeByRefType(), typeof(int).MakeByRefType(), typeof(string), typeof(int), typeof(int), typeof(string), typeof(string) });
+            if (find == null) return new UFTable();
+            object[] args = { 0, 0, whereOql, PageIndex, PageSize, selectedFields, null };
+            UFTable table = (UFTable)find.Invoke(EntityService, args);
+            TotalCount = (int)args[0];
+            TotalPage = (int)args[1];
+            return table;
+        }
+
+        /// <summary>The list's rows (action LoadDataAction): the page the request names (PageIndex, PageSize) of FindPage over the page's search condition.</summary>
+        public override ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
+        {
+            if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
+            PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 1;
+            if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
+            return new ResponseData { Data = FindPage(string.Empty, (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql) };
+        }
 
         protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }
 
