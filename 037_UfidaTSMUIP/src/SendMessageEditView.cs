@@ -127,7 +127,7 @@ namespace Ufida.T.SM.UIP
                 (Ctls[ControlType.btnOK] as Button).Enabled = false;
                 GetBaseData();
                 GetUFMessage();
-                IMessageCenterService service = ServiceFactory.getAyncService((AyncListener)null) as IMessageCenterService;
+                IMessageCenterService service = ServiceFactory.getAyncService<IMessageCenterService>((AyncListener)null);
                 // Messages are only sent after every channel's message has been built; a failure
                 // while building sends nothing.
                 foreach (UFMessage message in ufMessageList)

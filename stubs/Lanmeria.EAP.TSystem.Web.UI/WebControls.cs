@@ -407,14 +407,16 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
         public override string ToString() { return unit.ToString(); }
     }
 
-    /// <summary>A button: an input element of type button; OnClientClick runs in the browser.</summary>
-    public class Button : WebControl
+    /// <summary>A button: an input element of type button; OnClientClick runs in the browser, a postback it names (__EVENTTARGET) raises Click.</summary>
+    public class Button : WebControl, SW.IPostBackEventHandler
     {
         public Button() : base(SW.HtmlTextWriterTag.Input) { }
 
         public virtual string Text { get { return Get("Text", string.Empty); } set { ViewState["Text"] = value; } }
         public virtual string OnClientClick { get { return Get("OnClientClick", string.Empty); } set { ViewState["OnClientClick"] = value; } }
         public event EventHandler Click;
+
+        void SW.IPostBackEventHandler.RaisePostBackEvent(string eventArgument) { if (Click != null) Click(this, EventArgs.Empty); }
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {

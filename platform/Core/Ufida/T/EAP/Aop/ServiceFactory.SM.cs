@@ -14,5 +14,8 @@ namespace Ufida.T.EAP.Aop
     {
         /// <summary>(listener, name): the service of that name, its calls run at once here; without a name, null.</summary>
         public static dynamic getAyncService(params object[] args) { return args.Length > 1 ? getService(Convert.ToString(args[1])) : null; }
+
+        /// <summary>The service T told the listener: its calls run at once here.</summary>
+        public static T getAyncService<T>(Ufida.T.EAP.AppBase.AyncListener listener) { return getService<T>(); }
     }
 }
