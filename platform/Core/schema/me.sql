@@ -1,5 +1,5 @@
 -- ME (member module, 025-027): enumerations, account options, members, points, stored value, upgrades
-CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0, Position INTEGER, IsExtend INTEGER, DefaultValue TEXT, Remark TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberNew (id INTEGER, code TEXT, name TEXT, cardcode TEXT, cardprintdate TEXT, idmembertype INTEGER, memberstate TEXT, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_Member_Integral (idmember INTEGER, balanceintegral NUMERIC, totalintegral NUMERIC, openintegral NUMERIC);
 -- the member as the code reads it: the archive with its points

@@ -9,7 +9,7 @@ internal static class IEnumServiceExtension
 {
     public static dynamic DelSpaceItem(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "DelSpaceItem", args); }
     public static dynamic UpdateEnumItemPosition(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "UpdateEnumItemPosition", args); }
-    public static dynamic UpdateEnumItem(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "UpdateEnumItem", args); }
+    public static dynamic UpdateEnumItem(this Ufida.T.EAP.Interface.IEnumService service, EnumItem[] items) { return ServiceCall.Invoke(service, "UpdateEnumItem", new object[] { items }); }
     public static dynamic EnumOperators(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "EnumOperators", args); }
     public static dynamic GetYinZiEnumIds(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "GetYinZiEnumIds", args); }
     public static dynamic IsExistedFreeEnum(this Ufida.T.EAP.Interface.IEnumService service, params object[] args) { return ServiceCall.Invoke(service, "IsExistedFreeEnum", args); }

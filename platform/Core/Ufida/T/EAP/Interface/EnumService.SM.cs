@@ -15,21 +15,63 @@ namespace Ufida.T.EAP.Interface
         public dynamic DelSpaceItem(params object[] args) { return null; }
         public dynamic EnumOperators(params object[] args) { return null; }
         public dynamic GetAllEnumItemCodeByEnumId(params object[] args) { return null; }
-        public dynamic GetEnumValueCount(params object[] args) { return null; }
+        /// <summary>The number of items of the enumeration with that delete mark (0: the items kept) whose code or name holds filterValue.</summary>
+        public int GetEnumValueCount(string enumId, int isDeleted) { return GetEnumValueCount(enumId, isDeleted, null); }
+
+        public int GetEnumValueCount(string enumId, int isDeleted, string filterValue)
+        {
+            return Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from eap_enum where enumType=@p0 and IsDeleted=@p1 and (code like @p2 or name like @p2)",
+                new SqlParameter("@p0", enumId), new SqlParameter("@p1", isDeleted), new SqlParameter("@p2", "%" + filterValue + "%")));
+        }
+
+        /// <summary>Page pageNumber (from 1) of pageSize items, by position, as GetEnumValueCount counts them.</summary>
+        public EnumItem[] GetEnumItems(string enumId, int isDeleted, int pageSize, int pageNumber, int beginId, int flag, string filterValue)
+        {
+            DataTable t = DBSessionFactory.getDBSession().findDataTable("select * from eap_enum where enumType=@p0 and IsDeleted=@p1 and (code like @p2 or name like @p2) order by Position, code limit @p3 offset @p4",
+                new SqlParameter("@p0", enumId), new SqlParameter("@p1", isDeleted), new SqlParameter("@p2", "%" + filterValue + "%"), new SqlParameter("@p3", pageSize), new SqlParameter("@p4", (Math.Max(pageNumber, 1) - 1) * pageSize));
+            List<EnumItem> items = new List<EnumItem>();
+            foreach (DataRow r in t.Rows)
+                items.Add(new EnumItem { Id = Convert.ToString(r["id"]), EnumId = enumId, Code = Convert.ToString(r["code"]), Name = Convert.ToString(r["name"]), Position = r["Position"] is DBNull ? 0 : Convert.ToInt32(r["Position"]),
+                    CustomUse = "1".Equals(Convert.ToString(r["CustomUse"])), IsExtend = "1".Equals(Convert.ToString(r["IsExtend"])), IsDelete = "1".Equals(Convert.ToString(r["IsDeleted"])), DefaultValue = Convert.ToString(r["DefaultValue"]), remark = Convert.ToString(r["Remark"]) });
+            return items.ToArray();
+        }
         public dynamic GetRepeatItemCodeByEnumId(params object[] args) { return null; }
         public dynamic GetYinZiEnumIds(params object[] args) { return null; }
         public dynamic IsCanDeleteEnumValue(params object[] args) { return null; }
-        public dynamic IsExistedFreeEnum(params object[] args) { return null; }
-        public dynamic IsExistedUserCreateEnum(params object[] args) { return null; }
-        public dynamic IsExitedRecord(params object[] args) { return null; }
+        /// <summary>Whether there are free-item enumerations (named enumfreeitem...)</summary>
+        public bool IsExistedFreeEnum() { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "name like @p0", new SqlParameter("@p0", "enumfreeitem%")) > 0; }
+        public bool IsExistedUserCreateEnum() { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "customUser=1") > 0; }
+        /// <summary>Whether another enumeration than enumId has the title</summary>
+        public bool IsExitedRecord(string title, string enumId) { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "title=@p0 and id<>@p1", new SqlParameter("@p0", title), new SqlParameter("@p1", enumId ?? "")) > 0; }
         public dynamic IsFreeValuebyEnumId(params object[] args) { return null; }
         public dynamic IsPresetEnumValue(params object[] args) { return null; }
-        public dynamic UpdateEnumItem(params object[] args) { return null; }
+        /// <summary>Keeps the items in eap_enum: a new one (no id) is added, one marked deleted is marked so, the others are changed.</summary>
+        public void UpdateEnumItem(EnumItem[] items)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            foreach (EnumItem item in items)
+            {
+                SqlParameter[] ps = { new SqlParameter("@id", item.Id ?? Guid.NewGuid().ToString("N")), new SqlParameter("@type", item.EnumId), new SqlParameter("@code", item.Code), new SqlParameter("@name", item.Name),
+                    new SqlParameter("@pos", item.Position), new SqlParameter("@use", item.CustomUse ? 1 : 0), new SqlParameter("@ext", Convert.ToInt32(item.IsExtend ?? 0)), new SqlParameter("@del", Convert.ToInt32(item.IsDelete ?? 0)),
+                    new SqlParameter("@def", (object)item.DefaultValue ?? DBNull.Value), new SqlParameter("@remark", (object)item.remark ?? DBNull.Value) };
+                if (item.Id == null)
+                    db.executeNonQuery("insert into eap_enum(id,enumType,code,name,Position,CustomUse,IsExtend,IsDeleted,DefaultValue,Remark) values(@id,@type,@code,@name,@pos,@use,@ext,@del,@def,@remark)", ps);
+                else
+                    db.executeNonQuery("update eap_enum set code=@code,name=@name,Position=@pos,CustomUse=@use,IsExtend=@ext,IsDeleted=@del,DefaultValue=@def,Remark=@remark where id=@id", ps);
+            }
+        }
         public dynamic UpdateEnumItemPosition(params object[] args) { return null; }
         public dynamic ValidateEnumItemCode(params object[] args) { return null; }
         public dynamic delEnumValue(params object[] args) { return null; }
         public dynamic getEnum(params object[] args) { return null; }
-        public dynamic getShowEnums(params object[] args) { return null; }
+        /// <summary>The enumerations (eap_enumdef): those users made (customUser) are of type 2, the others 1</summary>
+        public EnumObj[] getShowEnums()
+        {
+            List<EnumObj> enums = new List<EnumObj>();
+            foreach (DataRow r in DBSessionFactory.getDBSession().findDataTable("select id,name,title,custom,customUser from eap_enumdef").Rows)
+                enums.Add(new EnumObj { Id = Convert.ToString(r["id"]), Name = Convert.ToString(r["name"]), Title = Convert.ToString(r["title"]), Custom = "1".Equals(Convert.ToString(r["custom"])), EnumType = "1".Equals(Convert.ToString(r["customUser"])) ? "2" : "1" });
+            return enums.ToArray();
+        }
         public dynamic updateEnumValue(params object[] args) { return null; }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
         /// <summary>标题为 title 的枚举档案（eap_enumdef；没有：null）</summary>
