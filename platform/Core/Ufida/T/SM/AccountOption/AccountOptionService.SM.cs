@@ -34,7 +34,13 @@ namespace Ufida.T.SM.AccountOption
         public dynamic SynCache(params object[] args) { return null; }
         public dynamic UpdateAccInformation(params object[] args) { return null; }
         public dynamic UpdateForCreateAccount(params object[] args) { return null; }
-        public dynamic UpdateOption(params object[] args) { return null; }
+        /// <summary>Keeps the value of an option of the data source's account (eap_accInformation); an option not there yet is added.</summary>
+        public void UpdateOption(string dsName, string name, string value, string sysId, string optionType)
+        {
+            DBSession session = DBSessionFactory.getDBSession(dsName);
+            if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", value), new SqlParameter("@name", name)) == 0)
+                session.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values(@name,@value,@sys,@type)", new SqlParameter("@name", name), new SqlParameter("@value", value), new SqlParameter("@sys", sysId), new SqlParameter("@type", optionType));
+        }
         public dynamic CanAllFunctionEnableChange(params object[] args) { return null; }
         public dynamic ExcuteOptionsOperatorByFunction(params object[] args) { return null; }
         public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }

@@ -13,8 +13,9 @@ namespace Ufida.T.SM.Service
         /// <summary>Clears the failed tasks' locks (007's mutex service).</summary>
         public bool ClearAllExceptionTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().ClearAllException(); }
         public dynamic GetLatestPatchInfo(params object[] args) { return null; }
-        /// <summary>The running tasks and the online users: counted by 007's mutex service.</summary>
-        public int GetOnLineTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetTotalRecord(string.Empty, string.Empty, string.Empty); }
+        /// <summary>The running tasks: the function-use log's rows of all accounts.</summary>
+        public int GetOnLineTasks() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.IMutexCacheManager>().GetCount(string.Empty); }
+        /// <summary>The online users: counted by 007's mutex service.</summary>
         public int GetOnlinUsers() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetOnlineUser().Rows.Count; }
         /// <summary>Whether the client's service period is over: no licence is here (expired).</summary>
         public bool IsExprised(string client) { return true; }

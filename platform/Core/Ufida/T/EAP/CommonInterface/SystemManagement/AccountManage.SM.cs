@@ -57,7 +57,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic SetAccounts(params object[] args) { return null; }
         public dynamic SetContext(params object[] args) { return null; }
         public dynamic SetSearchAccount(params object[] args) { return null; }
-        public dynamic SetSession(params object[] args) { return null; }
+        /// <summary>Makes the user the running call's user (null: none).</summary>
+        public void SetSession(UserInfo user) { TPContext.Current.SetUser(user); }
         public dynamic SyncAccountUserToSysDB(params object[] args) { return null; }
         public dynamic UpdateAccount(params object[] args) { return null; }
         public dynamic UpdateAccountDuration(params object[] args) { return null; }

@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
 {
     public partial interface IAccount
     {
-        dynamic SetSession(params object[] args);
+        void SetSession(UserInfo user);
         dynamic GetVersionAllAccount(params object[] args);
         dynamic GetCurrentAccount(params object[] args);
         dynamic GetRemoteDBDataPath(params object[] args);

@@ -4,13 +4,14 @@ using System.Collections.Generic;
 
 namespace Ufida.T.SM.Interface.RunManage
 {
+    /// <summary>刷新缓存（RefreshCacheUIP）：数据缓存与功能使用日志</summary>
     public interface IRefreshCacheService
     {
-        dynamic DeleteCache(params object[] args);
-        dynamic UpdateCache(params object[] args);
-        dynamic ClearAllException(params object[] args);
-        dynamic RefreshTaskTime(params object[] args);
-        dynamic Remove(params object[] args);
+        void DeleteCache(string key);
+        void UpdateCache(string key);
+        void ClearAllException(string lockTime, string version);
+        void RefreshTaskTime(string where);
+        void Remove(string where);
     }
 
     public class ZIPPER
