@@ -4,8 +4,9 @@ using System.Collections.Generic;
 
 namespace Ufida.T.API.Interface
 {
+    /// <summary>Open-API 调用日志</summary>
     public interface IOpanAPILog
     {
-        dynamic GetAllLog(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetAllLog(Dictionary<string, string> conditions, int currentPage, int pageSize);
     }
 }

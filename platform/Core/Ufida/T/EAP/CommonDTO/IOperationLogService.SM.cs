@@ -7,7 +7,9 @@ namespace Ufida.T.SM.CommonInterface
     public partial interface IOperationLogService
     {
         dynamic GetFilterAllCategory(params object[] args);
-        dynamic GetLog(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetLog(bool isExcludeLogicSystemUser, string moduleName, string machineName, string functionName, string userId, DateTime? startTime, DateTime? endTime, string operate, string where, bool isAdmin);
+        Ufida.T.EAP.Data.UFTable GetLog(bool isExcludeLogicSystemUser, string moduleName, string machineName, string functionName, string userId, DateTime? startTime, DateTime? endTime, string operate, string where, bool isAdmin,
+            DateTime? functionStartDate, DateTime? functionEndDate, string docNoStart, string docNoEnd);
         dynamic ResetLogBakPathAuto(params object[] args);
     }
 }

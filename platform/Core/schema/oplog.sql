@@ -1,0 +1,3 @@
+-- 操作日志（IOperationLogService.AddLog 写、GetLog 查）与 Open-API 调用日志（IOpanAPILog.GetAllLog 查），在用户的账套里
+CREATE TABLE IF NOT EXISTS EAP_OperationLog (id INTEGER PRIMARY KEY AUTOINCREMENT, OperateType INTEGER, BringType TEXT, ModuleName TEXT, FunctionName TEXT, Operate TEXT, Status INTEGER, DocNo TEXT, Description TEXT, UserID TEXT, UserName TEXT, MachineName TEXT, [Time] TEXT, FunctionDate TEXT);
+CREATE TABLE IF NOT EXISTS EAP_OpenAPILog (CaseID TEXT, CallDate TEXT, UserID TEXT, LoginDate TEXT, Version TEXT, APIResource TEXT, MethodName TEXT, CallFrom TEXT, Token TEXT, CallJson TEXT, ResultJson TEXT, IsFree INTEGER, IsDebug INTEGER, Status TEXT, Result TEXT);
