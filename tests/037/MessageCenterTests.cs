@@ -68,7 +68,7 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J114_a_message_sent_by_hand_goes_by_internal_message_mail_and_sms_have_no_settings()
+        public void The_send_card_is_read_only_without_the_message_right_and_mail_has_no_settings()
         {
             TPContext.Current.User.IsAdmin = false;
             Assert.True(ReadOnlyCard("SYS252501"));
@@ -77,11 +77,6 @@ namespace Ufida.T.Tests.SMUIP
             var view = new SendMessageEditView();
             Assert.False(view.CheckSettings("chkMail"));
             Assert.True(view.CheckSettings("chkInternal"));
-            var to = SendMessageEditView.GetReceivers(new List<MessageReceiversDTO> { new MessageReceiversDTO { IduserDTO = "1", Email = "a@mail.example", Phone = "13800000001", UserName = "demo" } });
-            var msg = new UFMessage { Subject = "销货单 SA-0001", Type = MessageType.Internal, From = new MessageAddress { UserId = "2" } };
-            msg.To.AddRange(to["InternalMessageTos"]);
-            ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
-            Assert.Equal("销货单 SA-0001", new InternalMessageListController { BusinessCode = "SYS2525" }.FindPage("*", "").DataTable.Rows[0]["Subject"]);
         }
 
         [Fact]
@@ -98,24 +93,36 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("\"code\":\"0\"", post(DevVoucherMessageSet.Sign("n1", "1765600000", "tk")));
         }
 
+        /// <summary>The inbox list as its page (MenuCode SYS2525) loads it.</summary>
+        private static System.Data.DataTable Inbox()
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/MessageCenter/InternalMessageList.aspx", "MenuCode=SYS2525"), new System.Web.HttpResponse(TextWriter.Null));
+            try
+            {
+                var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext { RequestData = new Dictionary<string, object> { { "PageIndex", 1 }, { "PageSize", 20 } } };
+                return ((Ufida.T.EAP.Data.UFTable)new InternalMessageListController().RunAjaxAction("LoadDataAction", ctx).ResponseData.Data).DataTable;
+            }
+            finally { System.Web.HttpContext.Current = null; }
+        }
+
         [Fact]
-        public void J116_an_internal_message_is_read_then_deleted_from_the_inbox()
+        public void J116_an_internal_message_is_listed_read_then_deleted_from_the_inbox()
         {
             var msg = new UFMessage { Subject = "盘点", Body = "<b>明天</b>盘点", Category = "系统消息", Type = MessageType.Internal, Priority = MessagePriority.Low, From = new MessageAddress { UserId = "2" } };
             msg.To.Add(new MessageAddress { UserId = "1" });
             ServiceFactory.getService<IMessageCenterService>().SendMessage(msg);
-            var list = new InternalMessageListController { BusinessCode = "SYS2525" };
-            var box = list.FindPage("*", "isunread=1").DataTable;
-            Assert.Equal("明天盘点", box.Rows[0]["Body"]);
+            var box = Inbox();
+            Assert.Equal("明天盘点|1", box.Rows[0]["Body"] + "|" + box.Rows[0]["isUnread"]);
             string id = (string)box.Rows[0]["idInBox"];
+            var list = new InternalMessageListController();
             list.ReadMessage(id);
-            Assert.Equal(0, list.FindPage("*", "isunread=1").Count);
+            Assert.Equal(0L, Inbox().Rows[0]["isUnread"]);
             list.Delete(id, (string)box.Rows[0]["MessageId"], 1);
-            Assert.Equal(0, list.FindPage("*", "").Count);
+            Assert.Equal(0, Inbox().Rows.Count);
         }
 
         [Fact]
-        public void J117_the_print_solution_tree_and_the_print_control_of_a_voucher_type()
+        public void J117_the_print_solution_tree_a_report_preview_and_the_print_control_of_a_voucher_type()
         {
             Sql("insert into SM_PrintSolutionType(id,name,IsLeaf,IdParent,InId) values('1','财务报表',0,'',1),('2','总账',1,'1',1);" +
                 "insert into eap_PrintControl(id,supMenuName,voucherInfoid,voucherInfoName,title,iscontrol,maxPrintNum,Password) values('7','销售','SA01','销货单','销货单',1,0,'old')");
@@ -125,6 +132,18 @@ namespace Ufida.T.Tests.SMUIP
             var page = new Ufida.T.SM.UIP.PrintSetting.PrintSettingController();
             Assert.True(page.SubmitData("[{\"ID\":\"7\",\"voucherInfoID\":\"SA01\",\"Title\":\"销货单\",\"isControl\":true,\"PassWord\":\"******\",\"MaxPrintNum\":3}]"));
             Assert.Equal("3|old", Convert.ToString(DBSessionFactory.getDBSession().findValue("select maxPrintNum||'|'||Password from eap_PrintControl")));
+            Sql("insert into SM_PrintSolution(id,code,name,ObjectName,PrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger',2)");
+            var context = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/PrintCenter/PrintCenter.aspx", ""), new System.Web.HttpResponse(TextWriter.Null));
+            System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, new System.Web.SessionState.HttpSessionStateContainer("s1", new System.Web.SessionState.SessionStateItemCollection(),
+                new System.Web.HttpStaticObjectsCollection(), 20, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));
+            System.Web.HttpContext.Current = context;
+            try
+            {
+                string preview = new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().BtnPrintOrPrintViewEvent("2", "/tplus/report.aspx?taskSessionID=t1", 2);
+                Assert.StartsWith("window.open('CommonPage/Print/ReportPrint.aspx?printType=report&status=printpreview&reportName=GL_GeneralLedger&", preview);
+                Assert.Contains("url=%2ftplus%2freport.aspx%3ftaskSessionID%3dt1", preview);
+            }
+            finally { System.Web.HttpContext.Current = null; }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -18,10 +19,33 @@ namespace Ufida.T.Tests.SMUIP
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, CDKey = "K1" });
         }
 
-        [Fact]
-        public void J119_a_user_is_not_enabled_over_the_bought_seats()
+        private static Ufida.T.EAP.Data.UFTable Users(int page, int size)
         {
-            Assert.Equal("达到最大用户数，不能再启用用户！", new Ufida.T.SM.UIP.Privilege.PreviligeControl().StopOrStartAccountUser("acc001|2|001|13800000000", false));
+            var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext { RequestData = new System.Collections.Generic.Dictionary<string, object> { { "PageIndex", page }, { "PageSize", size } } };
+            return (Ufida.T.EAP.Data.UFTable)new Ufida.T.SM.UIP.Privilege.UserList().RunAjaxAction("LoadDataAction", ctx).ResponseData.Data;
+        }
+
+        [Fact]
+        public void J119_a_user_is_stopped_listed_and_not_enabled_over_the_bought_seats()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_user(id,code,name) values('1','01','demo'),('2','02','li'),('3','03','wang')");
+            var page = new Ufida.T.SM.UIP.Privilege.PreviligeControl();
+            Assert.Equal("", page.StopOrStartAccountUser("acc001|2|001|13800000000", true));
+            Assert.Equal("达到最大用户数，不能再启用用户！", page.StopOrStartAccountUser("acc001|2|001|13800000000", false));
+            Assert.Equal(1L, DBSessionFactory.getDBSession().findValue("select isStoped from eap_user where id='2'"));
+            Assert.Equal("01,02", string.Join(",", Users(1, 2).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["code"])));
+            Assert.Equal("03|3", Users(2, 2).DataTable.Rows[0]["code"] + "|" + Users(2, 2).PagePara.TotalCount);
+        }
+
+        [Fact]
+        public void The_last_two_managers_of_an_account_are_not_stopped()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_user(id,code,name,isStoped) values('1','01','demo',0),('2','02','li',0),('3','03','wang',0);" +
+                "insert into EAP_UserGroupRelation(userid,groupid) values('1','5'),('2','5'),('3','5')");
+            var page = new Ufida.T.SM.UIP.Privilege.PreviligeControl();
+            Assert.Equal("", page.StopOrStartAccountUser("acc001|3|001|wang", true)); // three managers: one may go
+            Assert.Equal("最后一个主管不能停用", page.StopOrStartAccountUser("acc001|2|001|li", true));
+            Assert.Equal("0,0,1", Convert.ToString(DBSessionFactory.getDBSession().findValue("select group_concat(isStoped) from (select isStoped from eap_user order by id)")));
         }
 
         [Fact]
@@ -46,6 +70,11 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("CommonSaveSuccess", page.SaveEnum("", "", "颜色", 1));
             Assert.NotEqual("CommonSaveSuccess", page.SaveEnum("", "", "颜色", 1)); // the title is taken
             string id = Convert.ToString(DBSessionFactory.getDBSession().findValue("select id from eap_enumdef where title=N'颜色'"));
+            Assert.True(page.SubmitData("[{\"Id\":null,\"Code\":\"01\",\"Name\":\"红\",\"Position\":1,\"RowState\":\"added\"},{\"Id\":null,\"Code\":\"02\",\"Name\":\"蓝\",\"Position\":2,\"RowState\":\"added\"}]", id, 20, 1, 0, 0));
+            Assert.Equal("01 红,02 蓝", string.Join(",", page.GetEnumItemList(id, 20, 1, 0, 0, "").Rows.Cast<System.Data.DataRow>().Select(r => r["EnumCode"] + " " + r["Name"])));
+            Assert.Equal(2, page.GetEnumItemCount(id));
+            Assert.NotEqual("CommonDelSuccess", page.DelEnum(id, "颜色", "")); // an enumeration with items is kept
+            DBSessionFactory.getDBSession().executeNonQuery("delete from eap_enum where enumType=@id", new System.Data.SqlClient.SqlParameter("@id", id));
             Assert.Equal("CommonDelSuccess", page.DelEnum(id, "颜色", ""));
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enum(id,enumType,code,name) values('p1','47','01','经理'),('c1','9','01','红');insert into eap_WFPerformer(id,NodeID,PerformerType,PerformerValue) values(1,'n1',2,'p1');" +
                 "insert into eap_WFNode(id,SolutionID) values('n1','s1');insert into eap_WFSolution(id,BizCode) values('s1','SA01');insert into SM_VoucherType(id,code,name) values(1,'SA01','销货单')");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -25,21 +26,36 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J122_task_manage_lists_and_unlocks_the_locks_of_the_mutex_service()
+        public void J122_task_manage_lists_and_unlocks_the_locks_keeps_the_lock_timeout_and_clears_the_locks_past_it()
         {
-            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,BeginTime) values('u1','1','demo','凭证',0,1,'GL0101','t1','2026-12-13 10:00:00')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("update EAP_Account set version='UFIDA_T_PLUS';insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,Version,BeginTime) values" +
+                "('u1','1','demo','凭证',0,1,'GL0101','t1','UFIDA_T_PLUS',datetime('now','localtime')),('u2','2','li','销货单',0,1,'SA01','t2','UFIDA_T_PLUS',datetime('now','localtime','-2 hours')),('u3','2','li','进货单',0,1,'PU01','t3','UFIDA_T_PLUS',datetime('now','localtime','-10 minutes'))");
             var ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "LoadAction", new Dictionary<string, object> { { "Account", "all" } });
-            Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count); // 007's MutexService lists the lock
+            Assert.Equal(3, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count); // 007's MutexService lists the locks
             Assert.Equal(true, ctx.ResponseData.Infomation["isAdmin"]);
             ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "UnlockAction", new Dictionary<string, object> { { "Account", "all" }, { "UseLogID", "1;u1" } });
-            Assert.Equal(0, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
+            Assert.Equal(2, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
+            Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "SaveAction", new Dictionary<string, object> { { "TimeoutValue", "30" }, { "account", "All" } });
+            Assert.Equal("30", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='ScheduleLockTime'"));
+            ctx = Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "ClearExceptionAction", new Dictionary<string, object> { { "Account", "all" } });
+            Assert.Equal("u3", ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Rows[0]["UseLogID"]); // u2 began before the 30 minutes
+            Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
         }
 
         [Fact]
-        public void J125_the_operation_log_is_searched()
+        public void J125_the_operation_log_written_by_a_task_unlock_and_the_open_api_log_are_searched()
         {
-            var ctx = Run(new APILogManageController(), "APILogManageSimpleSearchAction", new Dictionary<string, object> { { "MethodName", "GetToken" } });
-            Assert.Null(ctx.ResponseData.Data); // the Open-API log service is a stand-in: no log here
+            Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "UnlockAction", new Dictionary<string, object> { { "Account", "all" }, { "UseLogID", "1;u1" } });
+            Func<string, string, Dictionary<string, object>> search = (module, function) => new[] { "StartTime", "EndTime", "MachineName", "UserID", "FunctionStartDate", "FunctionEndDate", "DocNoStart", "DocNoEnd" }
+                .ToDictionary(k => k, k => (object)"").Concat(new Dictionary<string, object> { { "ModuleName", module }, { "FunctionName", function } }).ToDictionary(p => p.Key, p => p.Value);
+            var ctx = Run(new LogManageController(), "LogManageSimpleSearchAction", search("SYS", "SYS0202"));
+            var log = ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).DataTable;
+            Assert.Equal("解锁|demo|1", log.Rows[0]["Operate"] + "|" + log.Rows[0]["UserName"] + "|" + log.Rows.Count);
+            Assert.Equal(0, ((Ufida.T.EAP.Data.UFTable)Run(new LogManageController(), "LogManageSimpleSearchAction", search("GL", "")).ResponseData.Data).Count);
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_OpenAPILog(CaseID,CallDate,UserID,MethodName) values('c1','2026-12-13 10:00:00','2','GetToken'),('c2','2026-12-13 10:05:00','2','CreateMemberStorage')");
+            ctx = Run(new APILogManageController(), "APILogManageSimpleSearchAction", new Dictionary<string, object> { { "MethodName", "GetToken" } });
+            Assert.Equal("c1", ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).DataTable.Rows[0]["CaseID"]);
+            Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
         }
 
         [Fact]
@@ -60,14 +76,26 @@ namespace Ufida.T.Tests.SMUIP
             finally { host.Stop(); Ufida.T.EAP.Aop.Server.ServerConstants.TaskPort = old; }
         }
 
-        [Fact]
-        public void J124_the_expiry_link_answers_expired()
+        /// <summary>The maintenance link (no login) with the method given: its answer.</summary>
+        private static string Link(string method)
         {
             var w = new StringWriter();
-            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/LinkTplus.aspx", "method=isexprised:browser"), new System.Web.HttpResponse(w));
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/LinkTplus.aspx", "method=" + method), new System.Web.HttpResponse(w));
             try { typeof(LinkTplus).GetMethod("Page_Load", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new LinkTplus(), new object[] { null, EventArgs.Empty }); }
             finally { System.Web.HttpContext.Current = null; }
-            Assert.Equal("True", w.ToString());
+            return w.ToString();
+        }
+
+        [Fact]
+        public void J124_the_links_answer_expired_count_the_tasks_and_clear_the_failed_ones()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserID,Acaa_Num,FunctionTag,State,Version,BeginTime) values" +
+                "('u1','1',1,'GL0101',0,'UFIDA_T_PLUS',datetime('now','localtime')),('u2','2',1,'SA01',0,'UFIDA_T_PLUS','2020-01-01 00:00:00'),('s1','2',1,'SYS11001',0,'UFIDA_T_PLUS',datetime('now','localtime'))");
+            TPContext.Current.SetUser(null);
+            Assert.Equal("True", Link("isexprised:browser"));
+            Assert.Equal("3", Link("getonlinetasks"));
+            Assert.Equal("True", Link("clearexception"));
+            Assert.Equal("2", Link("getonlinetasks")); // u2 began before the lock time (120 minutes)
         }
 
         [Fact]

@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Ufida.T.EAP.Dal;
+using Ufida.T.Tests.Platform;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>J114: the send-by-hand pages of web/SM/MessageCenter, run by the web app's host in this process, the administrator of account 7956 signed in.</summary>
+    public class ManualSendTests
+    {
+        [Fact]
+        public void J114_a_message_sent_by_hand_from_the_send_card_reaches_the_receivers_inboxes()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "smsend-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1);insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956')");
+            WebSessionTests.Site web = WebSessionTests.Site.Start(site, dir);
+            Directory.CreateDirectory(Path.Combine(site, "SM", "MessageCenter"));
+            foreach (string page in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "MessageCenter")))
+                File.Copy(page, Path.Combine(site, "SM", "MessageCenter", Path.GetFileName(page)));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "THelp.xml"), Path.Combine(site, "THelp.xml"));
+            web.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            Assert.Contains("var menuCode='GL0101'", web.Send("SM/MessageCenter/ReportManualSend.aspx?menuCode=GL0101&rptName=" + Uri.EscapeDataString("总账")));
+
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add";
+            string state = Regex.Match(web.Send(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            string sent = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(state) + "&__EVENTTARGET=btnOK&txtSendTitle=" + Uri.EscapeDataString("销货单 SA-0001") +
+                "&txtSendText=x&chkInterMessage=on&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}}]"));
+            Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
+            Assert.Equal("销货单 SA-0001", DBSessionFactory.getDBSession("acc7956").findValue("select m.Subject from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.UserId='2' and b.direction=1"));
+        }
+    }
+}
