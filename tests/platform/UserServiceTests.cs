@@ -38,7 +38,7 @@ namespace Ufida.T.Tests.Platform
         }
 
         [Fact]
-        public void J066_the_current_user_is_the_signed_in_one_with_the_accounts_marketing_organ()
+        public void J063_a_new_top_up_takes_the_signed_in_user_and_the_accounts_marketing_organ()
         {
             ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("demo", "pw", "1", "browser", "s-users", new DateTime(2026, 12, 13));
             try
