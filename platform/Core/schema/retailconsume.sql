@@ -1,3 +1,2 @@
--- 零售（034）：项目储值扣次生成的零售单明细（026 ProjectStorageBP 读 RE_Retail_b），存货现存量（026 IntegralForGiftSettingBP、零售可用量检查读 ST_CurrentStock）
+-- 零售（034）：项目储值扣次生成的零售单明细（026 ProjectStorageBP 读 RE_Retail_b）；存货现存量 ST_CurrentStock 见 stock.sql
 CREATE TABLE IF NOT EXISTS RE_Retail_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idRetailDTO INTEGER, idinventory INTEGER, idunit INTEGER, idperson INTEGER, quantity NUMERIC, bookingquantity NUMERIC, retailprice NUMERIC, memberprice NUMERIC, memberdiscountrate NUMERIC, price NUMERIC, taxprice NUMERIC, taxrate NUMERIC, discountrate NUMERIC, retailamount NUMERIC, taxamount NUMERIC, amount NUMERIC, tax NUMERIC, bookingamount NUMERIC, accountamount NUMERIC, ispresent INTEGER, ts TEXT);
-CREATE TABLE IF NOT EXISTS ST_CurrentStock (id INTEGER PRIMARY KEY, idinventory INTEGER, idwarehouse INTEGER, idmarketingOrgan INTEGER, BaseQuantity NUMERIC);
