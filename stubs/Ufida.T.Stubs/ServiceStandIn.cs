@@ -70,6 +70,7 @@ namespace Ufida.T.Stubs
             if (type == typeof(string)) return string.Empty;
             if (type.IsValueType) return Activator.CreateInstance(type);
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.FullName.StartsWith("System.Tuple`")) return Activator.CreateInstance(type, type.GetGenericArguments().Select(EmptyOf).ToArray());
             if (type == typeof(DataSet)) { DataSet ds = new DataSet(); ds.Tables.Add(); return ds; }
             if (type.IsGenericType && type.IsInterface)
             {

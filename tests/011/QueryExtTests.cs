@@ -132,6 +132,29 @@ namespace Ufida.T.Tests.QueryExt
         }
 
         [Fact]
+        public void J024_J139_period_keywords_and_the_year_list_come_from_the_accounts_periods()
+        {
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values" +
+                "(1,2025,1,'2025-01-01','2025-12-31',1,1),(2,2026,1,'2026-01-01','2026-02-15',1,1),(3,2026,2,'2026-02-16','2026-03-20',0,0),(4,2027,1,'2027-01-01','2027-12-31',0,0)");
+            SearchItem item = new SearchItem { FieldTitle = "日期", BeginDefault = "$CurrentPeriodFirstDay", EndDefault = "$CurrentPeriodLastDay" };
+            new SearchPlanSaver().FormatSearchItem(item);
+            Assert.Equal("2026-02-16|2026-03-20", item.BeginDefault + "|" + item.EndDefault);
+            item = new SearchItem { FieldTitle = "期间", BeginDefault = "$PeriodOfLoginDate", EndDefault = "$LastClosedPeriod" };
+            new SearchPlanSaver().FormatSearchItem(item);
+            Assert.Equal("2026.02|2026.01", item.BeginDefault + "|" + item.EndDefault);
+
+            SearchItem year = new SearchItem { SearchId = search.ID, FieldName = "Year", FieldTitle = "年", BeginDefault = "", EndDefault = "" };
+            SearchItemBE.SearchItemInsert(year);
+            year.CtrlInfo.ItemID = year.ID.ToString();
+            SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(year.CtrlInfo);
+            SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = year, BeginValue = "" });
+            SearchPlanInfo mine = SearchPlanInfoBE.GetSearchPlanInfoByID(plan.ID.ToString(), true);
+            mine.PlanName = "年份";
+            SearchPlanInfo saved = new SearchPlanSaver().SaveUserPlan_ByName(mine, "GL_FormulaQC", "1");
+            Assert.Equal("年/上年/2026/2027", string.Join("/", saved.SearchPlanItems.Single(i => i.SearchItem.FieldName == "Year").SearchItem.CtrlInfo.EnumItems.Select(e => e.Name)));
+        }
+
+        [Fact]
         public void J025_current_plan_is_kept_per_list_and_user_in_the_session()
         {
             SearchContext.SetCurrentPlan("GL_FormulaQC", SearchStyle.Report, plan, "1");

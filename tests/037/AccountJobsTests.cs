@@ -1,35 +1,71 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Web;
 using Newtonsoft.Json;
 using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.UIP;
+using Ufida.T.SM.UIP.SetupAccount;
 using Ufida.T.SM.UIP.SetupAccount.CreateAccount;
 using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
     /// <summary>J098, J099, J102, J105, J108: 037's account jobs, called as the web app calls them.</summary>
-    public class AccountJobsTests
+    public class AccountJobsTests : IDisposable
     {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "smacc-" + Guid.NewGuid().ToString("N"));
+
         public AccountJobsTests()
         {
-            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smacc-" + Guid.NewGuid().ToString("N")));
+            DBSessionFactory.UseDataFolder(folder);
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,cState,version,IDDBInstance) values(1,'演示账套','acc001','a1',0,'30',1)");
-            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value) values('GL','0')");
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,Caption) values('GL','0',1,'总账')");
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0", CardNo = "C001", CDKey = "K001" });
         }
 
-        [Fact]
-        public void J098_the_wizard_keeps_its_steps_and_an_unbought_module_is_refused()
+        public void Dispose()
         {
-            Assert.Equal(1, new Ufida.T.SM.UIP.SetupAccount.BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 2, AccountName = "新账套" }, ""));
+            HttpContext.Current = null;
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", null);
+        }
+
+        private static string Value(string dsName, string sql)
+        {
+            return Convert.ToString(DBSessionFactory.getDBSession(dsName).findValue(sql));
+        }
+
+        [Fact]
+        public void J098_the_wizard_makes_the_account_its_data_source_and_its_administrator()
+        {
+            Assert.Equal(0, new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 1, AccountName = "重复账套" }, "")); // the number is taken
+            Assert.Equal(1, new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 2, AccountName = "新账套" }, ""));
             var ctx = new AjaxActionContext();
-            ctx.RequestData["Year"] = "2026"; ctx.RequestData["EnablePeriod"] = "1";
-            ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\"]";
+            ctx.RequestData["Year"] = "2026"; ctx.RequestData["EnablePeriod"] = "2";
+            ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\",\"2,2026-02-01,2026-12-31,true\"]";
             new CreateAccountDurationEditController().NextStepAction(ctx);
-            Assert.Equal(2026, (int)((AccountStruct)AccountValue.GetAccount(AccountEnum.BaseModel)).Year);
+            ctx = new AjaxActionContext();
+            ctx.RequestData["EnableList"] = "[\"true#GL#2\"]";
+            new SetupAccountFunctionEnabledSetController().NextStepAction(ctx);
+            var manager = new CreateManagerController();
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
+            string key = manager.CreateAccount("zhang", "张三", "pw3", "1", "", "", "", "", "", ""), result = "";
+            for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
+            Assert.Contains("'state':'true'", result);
+            string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=2");
+            Assert.Matches("^uftdata\\d{6}_000002$", ds);
+            Assert.True(File.Exists(Path.Combine(folder, ds + ".db")));
+            Assert.Equal("2026|2|2026-02-01|2", Value(ds, "select (select value from eap_accInformation where name='EnableYear') || '|' || (select value from eap_accInformation where name='EnablePeriod') || '|' || date(begindate) || '|' || (select idEnablePeriod from eap_accInformation where name='GL' and value='1') from SM_Period where currentperiod=2"));
+            Assert.Equal("pw3|0", Value("CALVERIXSystem", "select password || '|' || isAdmin from eap_user where name='zhang'"));
+            Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
+        }
+
+        [Fact]
+        public void J098_an_unbought_module_is_refused()
+        {
             Assert.Contains("\"isBuy\":false", JsonConvert.SerializeObject(new SetupAccountFunctionEnabledSetController().IsBuyModel("GL@")));
         }
 
@@ -41,16 +77,33 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J102_no_backup_without_a_backup_configuration()
+        public void J102_a_backup_zips_the_data_source_on_the_configured_server_and_none_is_made_without_a_configuration()
         {
-            Assert.False(new OrgMaintenanceAccountController().BackAccount("1", "演示账套", "2026", "/tmp/"));
+            Assert.False(new OrgMaintenanceAccountController().BackAccount("1", "演示账套", "2026", folder + "/bak/"));
+            Directory.CreateDirectory(Path.Combine(folder, "config"));
+            Directory.CreateDirectory(Path.Combine(folder, "bak"));
+            File.WriteAllText(Path.Combine(folder, "config", "DataBaseConfig.xml"), "<config><db dsname='CALVERIXSystem'><server>127.0.0.1</server></db></config>");
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", folder);
+            Assert.True(new OrgMaintenanceAccountController().BackAccount("1", "演示账套", "2026", folder + "/bak/"));
+            string zip = Directory.GetFiles(Path.Combine(folder, "bak"), "1演示账套*.zip").Single();
+            Assert.Equal(new[] { "acc001.db" }, new ICSharpCode.SharpZipLib.Zip.ZipFile(zip).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
         }
 
         [Fact]
-        public void J105_a_point_in_time_copy_is_handed_to_the_cloud_tool()
+        public void J105_a_point_in_time_copy_is_asked_of_the_cloud_tool_at_its_setting()
         {
-            Type t = typeof(CreateAccountController).Assembly.GetType("Ufida.T.SM.UIP.WebApi.RestoreAccountController");
-            Assert.Contains("\"type\":1", JsonConvert.SerializeObject(t.GetMethod("RecoverDbHistoryAccount").Invoke(Activator.CreateInstance(t, true), new object[] { "acc001", "2026-12-01" })));
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            using (var tool = new Ufida.T.Stubs.CloudToolStandIn(port, null).Start())
+            {
+                DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_SystemOption(cName,cValue) values('tctool','" + tool.Url + "')");
+                Type t = typeof(CreateAccountController).Assembly.GetType("Ufida.T.SM.UIP.WebApi.RestoreAccountController");
+                Assert.Contains("\"type\":1", JsonConvert.SerializeObject(t.GetMethod("DownloadHistoryAccount").Invoke(Activator.CreateInstance(t, true), new object[] { "acc001", "2026-12-01" })));
+                for (int i = 0; i < 100 && tool.Requests.Count < 2; i++) Thread.Sleep(100);
+                Assert.Equal(new[] { "GET /cloudapp/downloadDb?dsName=acc001&downloadTime=2026-12-01 token=demo;", "GET /cloudapp/describeTaskStatus?id=downloaddb-acc001-2026-12-01&taskName=downloaddb token=demo;" }, tool.Requests.Take(2));
+            }
         }
 
         [Fact]

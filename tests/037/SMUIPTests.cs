@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Web.Http;
 using Lanmeria.TP.Web.Http;
+using Newtonsoft.Json;
+using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.SM.Login.Interface;
 using Ufida.T.SM.UIP;
@@ -16,43 +20,34 @@ namespace Ufida.T.Tests.SMUIP
     /// <summary>J098-J112: 037's system-management pages and Web API controllers, called as the web app calls them.</summary>
     public class SMUIPTests
     {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "smuip-" + Guid.NewGuid().ToString("N"));
+
         public SMUIPTests()
         {
-            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "smuip-" + Guid.NewGuid().ToString("N")));
-            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
+            DBSessionFactory.UseDataFolder(folder);
+            Sql("CALVERIXSystem", "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,version,VersionNo,cState) values(1,'演示账套','acc001','a1','30','13.0',1),(2,'第二账套','acc002','a2','30','13.0',1)");
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0", LoginDate = new DateTime(2026, 12, 13) });
         }
 
-        [Fact]
-        public void J104_the_web_api_finds_internal_controllers_and_the_one_without_the_suffix()
+        private static void Sql(string dsName, string sql)
         {
-            var map = new TApiControllerSelector(new HttpConfiguration()).GetControllerMapping();
-            Assert.True(new[] { "Backup2OssSet", "RestoreAccount", "DevVoucherMessageSet", "SMNortaRixntroller", "OptionSettingApi" }.All(map.ContainsKey));
-            object oss = Activator.CreateInstance(map["Backup2OssSet"].ControllerType, true);
-            dynamic result = oss.GetType().GetMethod("VerifyUrl").Invoke(oss, new object[] { "http://127.0.0.1/oss", "id", "key", "bucket" });
-            Assert.Null(result.Data); // the OSS check is the backup service's (a stand-in here)
+            DBSessionFactory.getUserCtrlTranSession(dsName).executeNonQuery(sql);
         }
 
-        [Fact]
-        public void J101_the_account_count_check_refuses_over_the_limit()
+        private static string Value(string dsName, string sql)
         {
-            Assert.True(new MaintenanceAccountController().CheckAccountCount2());
+            return Convert.ToString(DBSessionFactory.getDBSession(dsName).findValue(sql));
         }
 
-        [Fact]
-        public void J106_the_online_upgrade_needs_a_service_period()
+        private static AjaxActionContext Run(Ufida.T.BAP.Web.Base.ControllerBase c, string action, Dictionary<string, object> data)
         {
-            Assert.False(new TServiceControler().CanUpgrade());
+            try { return c.RunAjaxAction(action, new AjaxActionContext { RequestData = data }); }
+            catch (TargetInvocationException e) { throw e.InnerException; } // as the web app's door answers it
         }
 
-        [Fact]
-        public void J107_clearing_an_account_by_its_data_source_runs_the_clear_operators_for_a_signed_in_administrator()
+        private static string Rows(object table, params string[] columns)
         {
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('1','zhang','pw',0),('9','admin','pw',1)");
-            SignIn("zhang");
-            Assert.Equal("没有调用此接口的权限！", Assert.Throws<Exception>(() => new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)).Message);
-            SignIn("admin");
-            Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false));
+            return string.Join(";", ((UFTable)table).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => string.Join(",", columns.Select(c => Convert.ToString(r[c])))));
         }
 
         private static void SignIn(string user)
@@ -62,10 +57,147 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J100_the_capacity_bought_is_none_without_a_purchase()
+        {
+            Assert.Contains("已扩容<font id='buyedCapacity' style='color:blue;'>0</font>G", new OrgMaintenanceAccountController().GetCapacityInfo());
+        }
+
+        [Fact]
+        public void J100_unbinding_buy_info_from_a_card_is_refused_without_a_purchase()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Saas");
+            try { Assert.Contains("not bought", JsonConvert.SerializeObject(new CreateAccountController().UnBindBuyInfo("C001", "K001", "u1", "100", "pw"))); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
+        }
+
+        [Fact]
+        public void J101_the_account_list_pages_the_accounts_and_a_deleted_account_leaves_with_its_data_source()
+        {
+            Sql("acc002", "select 1");
+            var ctx = Run(new MaintenanceAccountController(), "LoadDataAction", new Dictionary<string, object> { { "PageIndex", 2 }, { "PageSize", 1 } });
+            Assert.Equal("000002,第二账套", Rows(ctx.ResponseData.Data, "accountNum", "cAcc_Name"));
+            Assert.Equal(2, ((UFTable)ctx.ResponseData.Data).PagePara.TotalCount);
+            Assert.True(new MaintenanceAccountController().DeleteAccount("a2", "acc002", "", "2", ""));
+            Assert.Equal("1", Value("CALVERIXSystem", "select group_concat(cAcc_Num) from EAP_Account"));
+            Assert.False(File.Exists(Path.Combine(folder, "acc002.db")));
+        }
+
+        [Fact]
+        public void J101_the_account_count_check_refuses_over_the_limit()
+        {
+            Assert.True(new MaintenanceAccountController().CheckAccountCount2());
+        }
+
+        [Fact]
+        public void J103_an_administrator_lists_every_plan_a_user_deletes_his_account_from_a_shared_plan_only()
+        {
+            Sql("CALVERIXSystem", "insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,occursDays,startday,starttime,state) values('p1',1,'每日','Account1057','Account1058','','2026-12-01','2026-12-01 02:00:00',1),('p2',2,'每周','Account1057','Account1059','3','2026-12-01','2026-12-01 03:30:00',1);" +
+                "insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values('p1',1),('p1',2),('p2',2)");
+            var ctx = Run(new DataBackUpPlanListController(), "LoadDataAction", new Dictionary<string, object>());
+            Assert.Equal("p1,02:00,;p2,03:30,Account1372", Rows(ctx.ResponseData.Data, "plan_ID", "startTime", "occursDays"));
+            Assert.True(new DataBackUpPlanListController().CheckExistID("p2"));
+            Assert.False(new DataBackUpPlanListController().CheckExistID("p3"));
+            TPContext.Current.User.IsAdmin = false;
+            Assert.Equal("p1", Rows(Run(new DataBackUpPlanListController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "plan_ID"));
+            Assert.True(new DataBackUpPlanListController().Delete("p1"));
+            Assert.Equal("p1:2;p2:2", Value("CALVERIXSystem", "select group_concat(plan_ID || ':' || cAcc_Num, ';') from EAP_BackupPlanAccount"));
+        }
+
+        [Fact]
+        public void J104_the_oss_settings_are_kept_with_each_accounts_time_and_a_bad_request_answers_a_failure()
+        {
+            var map = new TApiControllerSelector(new HttpConfiguration()).GetControllerMapping();
+            Assert.True(new[] { "Backup2OssSet", "RestoreAccount", "DevVoucherMessageSet", "SMNortaRixntroller", "OptionSettingApi" }.All(map.ContainsKey));
+            object oss = Activator.CreateInstance(map["Backup2OssSet"].ControllerType, true);
+            Func<string, object[], object> call = (m, a) => oss.GetType().GetMethod(m).Invoke(oss, a);
+            call("Save", new object[] { "{\"acc2ossSet\":{\"Url\":\"http://127.0.0.1:9/oss\",\"BucketID\":\"b1\",\"AccDetailSetList\":[{\"CAcc_DispName\":\"[1]演示账套\",\"DsName\":\"acc001\"}]},\"accInfoList\":[{\"DspName\":\"[1]演示账套\",\"BackupTimer\":\"02:00\"}]}" });
+            call("SetBackup2OssResult", new object[] { new Ufida.T.SM.DTO.Backup2OssRecord { DsName = "acc001", BackupTime = "2026-12-13 02:00", BackupPath = "oss://b1/1.zip", BackupMsg = "ok" } });
+            string info = JsonConvert.SerializeObject(call("GetBackup2OssSetInfo", new object[0]));
+            Assert.Contains("\"accinfo\":[{\"Id\":1,\"DspName\":\"[1]演示账套\",\"BackupTimer\":\"02:00\",\"LastBackupTime\":\"2026-12-13 02:00\",\"OssPath\":\"oss://b1/1.zip\",\"BackupState\":\"ok\"}]", info);
+            Assert.Contains("\"BucketID\":\"b1\"", info);
+            Assert.Contains("\"Code\":1", JsonConvert.SerializeObject(call("Save", new object[] { "{}" })));
+            Assert.Contains("\"Data\":false", JsonConvert.SerializeObject(call("VerifyUrl", new object[] { "http://127.0.0.1:9/oss", "id", "key", "bucket" }))); // nothing answers there
+        }
+
+        [Fact]
+        public void J106_the_online_upgrade_needs_a_service_period()
+        {
+            Assert.False(new TServiceControler().CanUpgrade());
+        }
+
+        [Fact]
+        public void J107_clearing_an_account_by_its_number_runs_the_clear_operators_for_a_signed_in_administrator()
+        {
+            Sql("CALVERIXSystem", "insert into eap_user(id,name,password,isAdmin) values('1','zhang','pw',0),('9','admin','pw',1)");
+            SignIn("zhang");
+            Assert.Equal("没有调用此接口的权限！", Assert.Throws<Exception>(() => new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "", false)).Message);
+            SignIn("admin");
+            Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "", false));
+            Assert.Equal("False", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)); // a data source given finds no account
+        }
+
+        private static Dictionary<string, object> Periods(string year, params string[] periods)
+        {
+            return new Dictionary<string, object> { { "Year", year }, { "PeriodList", JsonConvert.SerializeObject(periods) } };
+        }
+
+        [Fact]
+        public void J109_a_new_years_periods_are_kept_and_listed_for_editing()
+        {
+            var page = new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController();
+            Assert.Equal(true, Run(page, "SaveAction", Periods("2027", "1,2027-01-01,2027-06-30,true", "2,2027-07-01,2027-12-31,true")).ResponseData.Infomation["IsSave"]);
+            Assert.Equal("会计期间不能重复!", Assert.ThrowsAny<Exception>(() => Run(new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController(), "SaveAction", Periods("2027", "1,2027-01-01,2027-12-31,true"))).Message);
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController(), "LoadDataAction", new Dictionary<string, object>());
+            Assert.Equal("2028", ctx.ResponseData.Infomation["year"]); // the year after the last one kept
+            Assert.Equal("1,2028-01-01,2028-06-30;2,2028-07-01,2028-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+            Assert.Contains("不小于1", Assert.ThrowsAny<Exception>(() => Run(new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController(), "SaveAction", new Dictionary<string, object>(Periods("2027", "1,2027-01-01,2027-12-31,true")) { { "StartPeriod", "3" } })).Message);
+        }
+
+        [Fact]
+        public void J109_moving_a_periods_end_spreads_the_later_periods_over_the_rest_of_the_year()
+        {
+            var data = new Dictionary<string, object>(Periods("2027", "1,2027-01-01,2027-06-30,true", "2,2027-07-01,2027-12-31,true")) { { "Period", "3" }, { "StartDate", "2027-01-01" }, { "PeriodRowNumber", "1" }, { "EndPeriodDate", "2027-02-28" } };
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController(), "PeriodChangedAction", data);
+            Assert.Equal("1,2027-01-01,2027-02-28;2,2027-03-01,2027-03-31;3,2027-04-01,2027-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+        }
+
+        /// <summary>A page of the year, as the period list opens it (?EditYear=).</summary>
+        private static Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController EditYear(int year)
+        {
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/AccountDurationEdit.aspx?EditYear=" + year, "EditYear=" + year), new System.Web.HttpResponse(TextWriter.Null));
+            return new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController();
+        }
+
+        [Fact]
+        public void J109_J176_a_stored_period_with_distribution_vouchers_keeps_its_dates_the_others_change()
+        {
+            Sql("acc001", "insert into eap_accInformation(name,value) values('EnableYear','2026'),('EnablePeriod','1');" +
+                "insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values(1,2026,1,'2026-01-01','2026-01-31',0,0),(2,2026,2,'2026-02-01','2026-02-28',0,0),(3,2026,3,'2026-03-01','2026-12-31',0,0);" +
+                "insert into DI_Distribution(id,VoucherDate) values(1,'2026-01-15 00:00:00')");
+            try
+            {
+                Assert.Contains("2026.01已有业务数据", Assert.ThrowsAny<Exception>(() => Run(EditYear(2026), "SaveAction", Periods("2026", "1,2026-01-01,2026-01-20,true", "2,2026-01-21,2026-02-28,true", "3,2026-03-01,2026-12-31,true"))).Message);
+                Assert.Equal("2026-02-01", Value("acc001", "select date(begindate) from SM_Period where id=2")); // nothing of the refused change is kept
+                Run(EditYear(2026), "SaveAction", Periods("2026", "1,2026-01-01,2026-01-31,true", "2,2026-02-01,2026-03-31,true", "3,2026-04-01,2026-12-31,true"));
+                Assert.Equal("1,2026-01-01,2026-01-31;2,2026-02-01,2026-03-31;3,2026-04-01,2026-12-31", string.Join(";", new Ufida.T.SM.PeriodSetting.Service.PeriodService().GetPeriodInfoList(2026).Select(p => p.CurrentPeriod + "," + p.BeginDate.ToString("yyyy-MM-dd") + "," + p.EndDate.ToString("yyyy-MM-dd"))));
+            }
+            finally { System.Web.HttpContext.Current = null; }
+        }
+
+        [Fact]
+        public void J110_the_module_list_shows_the_function_options_with_the_period_each_is_enabled_from()
+        {
+            Sql("acc001", "insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values(1,2026,1,'2026-01-01','2026-11-30',0,0),(2,2026,2,'2026-12-01','2026-12-31',0,0);" +
+                "insert into eap_accInformation(name,value,OptionType,Caption,idEnablePeriod) values('GL','1',1,'总账',2),('SA','0',1,'销售管理',null),('PriceDecimal','2',0,'单价小数位',null)");
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>());
+            Assert.Equal("GL,True,2,2026.02;SA,False,2,2026.02", Rows(ctx.ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID"));
+        }
+
+        [Fact]
         public void J110_on_premises_an_unbought_module_is_not_enabled()
         {
             Environment.SetEnvironmentVariable("TPLUS_DeploymentType", "OnPremises");
-            try { Assert.Contains("\"IsSync\":false", Newtonsoft.Json.JsonConvert.SerializeObject(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckBuyModel("GL"))); }
+            try { Assert.Contains("\"IsSync\":false", JsonConvert.SerializeObject(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckBuyModel("GL"))); }
             finally { Environment.SetEnvironmentVariable("TPLUS_DeploymentType", null); }
         }
 
@@ -74,52 +206,32 @@ namespace Ufida.T.Tests.SMUIP
         {
             var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
             api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
-            var views = new System.Collections.Generic.List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "IsMultiCurrency", Value = "1" } };
+            var views = new List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "IsMultiCurrency", Value = "1" } };
             Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
         }
 
         [Fact]
-        public void J112_a_posted_company_class_is_saved_through_the_multi_company_service()
+        public void J111_stock_warnings_are_listed_with_their_days_and_saved()
         {
-            Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO saved = null;
-            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), Ufida.T.Tests.UIP.Fake.Of<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>((m, a) => { saved = (Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO)((object[])a[0])[0]; return "7"; }));
-            try
-            {
-                dynamic result = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassController().Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "华东", ShowIndex = 1 });
-                Assert.Equal("01", saved.Code);
-                Assert.Contains("\"Data\":\"7\"", Newtonsoft.Json.JsonConvert.SerializeObject(result));
-            }
-            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass), null); }
+            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption) values('UseStockWarning','0',0,'库存预警'),('StockWarningDays','5',0,'预警天数'),('PriceDecimal','2',0,'单价小数位')");
+            var page = new Ufida.T.SM.UIP.UA.WarningSettingController();
+            Assert.True(page.SaveData(new List<string> { "UseStockWarning:1", "StockWarningDays:9" }));
+            Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", page.GetWarningList().Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
         }
 
         [Fact]
-        public void J109_the_periods_of_a_year_are_saved_and_the_page_told_so()
+        public void J112_company_classes_form_a_tree_and_keep_their_accounts()
         {
-            var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext();
-            ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\",\"2,2026-02-01,2026-02-28,true\"]";
-            ctx.RequestData["Year"] = "2026";
-            // the period service of the platform (a stand-in: no test's fake calendar)
-            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService)));
-            new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx);
-            Assert.Equal(true, ctx.ResponseData.Infomation["IsSave"]);
-            ctx.RequestData["StartPeriod"] = "3"; // a start after the account's enable period (1) is refused
-            Assert.Contains("不小于1", Assert.ThrowsAny<Exception>(() => new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController().SaveAction(ctx)).Message);
-            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.PeriodSetting.Interface.IPeriodService), null);
-        }
-
-        [Fact]
-        public void J100_unbinding_buy_info_from_a_card_is_refused_without_a_purchase()
-        {
-            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Saas");
-            try { Assert.Contains("not bought", Newtonsoft.Json.JsonConvert.SerializeObject(new CreateAccountController().UnBindBuyInfo("C001", "K001", "u1", "100", "pw"))); }
-            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
-        }
-
-        [Fact]
-        public void J103_a_backup_plan_id_is_checked_through_the_backup_service()
-        {
-            Assert.False(new DataBackUpPlanListController().CheckExistID("plan-1"));
+            var classes = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassController();
+            Assert.Contains("\"Data\":\"1\"", JsonConvert.SerializeObject(classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "华东", ShowIndex = 1 })));
+            classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "0101", Name = "上海", ShowIndex = 1, IdParent = "1" });
+            Assert.Equal("华东>上海", string.Join(";", classes.GetTree().Children.Select(c => c.Name + ">" + string.Join(",", c.Children.Select(s => s.Name)))));
+            var map = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassMapController();
+            map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a2", "a1" } });
+            Assert.Equal("1:a1,2:a2", string.Join(",", map.Get(2).Select(m => m.Code + ":" + m.AccId)));
+            map.Delete(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a1" } });
+            Assert.Equal("a2", string.Join(",", map.Get(2).Select(m => m.AccId)));
         }
     }
 }

@@ -586,7 +586,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 IList dataSource = periodService.GetYears().DataTable.DefaultView;
                 // If no year exists, maxYear stays 0. The next year is generated from maxYear, and
                 // the page then shows maxYear + 1.
-                foreach (System.Data.DataRow row in dataSource)
+                foreach (System.Data.DataRowView row in dataSource)
                 {
                     int year = int.Parse(row["CurrentYear"].ToString());
                     if (year > maxYear)

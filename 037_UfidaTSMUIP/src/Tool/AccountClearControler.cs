@@ -98,6 +98,9 @@ namespace Ufida.T.SM.UIP.Tool
                 }
                 if (string.IsNullOrEmpty(dsName))
                 {
+                    // When dsName is passed in, ufTable stays the empty new UFTable, so the check
+                    // below finds no rows and returns "False"; only an empty dsName can lead to
+                    // clearing.
                     ufTable = account.GetAccount(accNumb);
                 }
                 if (ufTable != null && ufTable.DataTable != null && ufTable.DataTable.Rows.Count > 0)
@@ -106,7 +109,7 @@ namespace Ufida.T.SM.UIP.Tool
                     // ClearAccount.
                     dsName = ufTable.DataTable.Rows[0]["DsName"].ToString();
                 }
-                else if (string.IsNullOrEmpty(dsName))
+                else
                 {
                     // Results are strings: "True", "False", or an error message. A caller must
                     // compare against these exact texts.

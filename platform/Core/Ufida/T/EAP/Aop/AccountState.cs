@@ -10,24 +10,29 @@ namespace Ufida.T.EAP.Aop
     }
     public class Backup2OssAccDetaiSet
     {
-        public dynamic CAcc_DispName { get; set; }
-        public dynamic Timer { get; set; }
-        public dynamic DsName { get; set; }
+        public string CAcc_DispName { get; set; }
+        public string Timer { get; set; }
+        public string DsName { get; set; }
     }
 
     public class Backup2OssAccInfo
     {
-        public dynamic Id { get; set; }
-        public dynamic DspName { get; set; }
-        public dynamic BackupTimer { get; set; }
-        public dynamic LastBackupTime { get; set; }
-        public dynamic OssPath { get; set; }
-        public dynamic BackupState { get; set; }
+        public int Id { get; set; }
+        public string DspName { get; set; }
+        public string BackupTimer { get; set; }
+        public string LastBackupTime { get; set; }
+        public string OssPath { get; set; }
+        public string BackupState { get; set; }
     }
 
+    /// <summary>备份到 OSS 的设置：OSS 地址、密钥、存储空间，及各账套的备份时间</summary>
     public class Backup2OssSetInfo
     {
-        public dynamic AccDetailSetList { get; set; }
+        public string Url { get; set; }
+        public string AccessKeyID { get; set; }
+        public string AccessKeyScret { get; set; }
+        public string BucketID { get; set; }
+        public List<Backup2OssAccDetaiSet> AccDetailSetList { get; set; }
     }
 
     public class BoardDTO
@@ -123,7 +128,7 @@ namespace Ufida.T.EAP.Aop
 
     public enum MsgType
     {
-        ERROR, ErrorMsg
+        INFO, ERROR, ErrorMsg
     }
     public enum OpenCloudAppState
     {
@@ -131,7 +136,7 @@ namespace Ufida.T.EAP.Aop
     }
     public enum ResultCode
     {
-        FAIL, Error
+        SUCCESS, FAIL, Error
     }
     public class ReturnBoard
     {

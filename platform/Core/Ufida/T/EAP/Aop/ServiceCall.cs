@@ -15,7 +15,16 @@ namespace Ufida.T.EAP.Aop
             MethodInfo method = service == null ? null : service.GetType().GetMethods()
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
                     && m.GetParameters().Select((q, i) => args[i] == null || q.ParameterType.IsInstanceOfType(args[i])).All(ok => ok));
-            return method == null ? null : method.Invoke(service, args);
+            try
+            {
+                return method == null ? null : method.Invoke(service, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // the service's own error, as a direct call gives it
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Ufida.T.EAP.Data
         public string DtoName { get; set; }
 
         /// <summary>The paging of a page read (rows and pages in all).</summary>
-        public PagePara PagePara { get; set; }
+        public PagePara PagePara { get; set; } = new PagePara();
 
         public int Count { get { return DataTable.Rows.Count; } }
 

@@ -8,9 +8,11 @@ namespace Ufida.T.EAP.Login
     {
         public static dynamic GetSetupVersion(params object[] args) { return null; }
         public static dynamic GPath { get; set; }
-        public dynamic GetDsName(params object[] args) { return null; }
+        /// <summary>The data source of the account number (EAP_Account).</summary>
+        public string GetDsName(string accNum) { return new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetDsName(Convert.ToInt32(accNum)); }
         public static dynamic GetHostAndPort(params object[] args) { return null; }
-        public dynamic GetNewDsName(params object[] args) { return null; }
+        /// <summary>A new account's data source: uftdata, the day made (yyMMdd), "_", the account number in six digits.</summary>
+        public string GetNewDsName(string accNum) { return "uftdata" + DateTime.Now.ToString("yyMMdd") + "_" + accNum.PadLeft(6, '0'); }
     }
 
     public enum CreateAccountResult

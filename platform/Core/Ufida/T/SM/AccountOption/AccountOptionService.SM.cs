@@ -29,16 +29,19 @@ namespace Ufida.T.SM.AccountOption
         /// <summary>The first and last period the account's functions are enabled in: the account's enable period (option EnablePeriod, else 1).</summary>
         public int GetMinEnablePeriod() { object v = GetAccValue(DBSessionFactory.getDBSession().DsName, "EnablePeriod"); return v == null || v is DBNull ? 1 : Convert.ToInt32(v); }
         public dynamic GetSetName(params object[] args) { return null; }
-        public dynamic GetWarningInfoList(params object[] args) { return null; }
+        /// <summary>The warning options (named ...Warning...): a Use... one is a switch (bool), the others its days, bounds and times.</summary>
+        public IList<AccInformationDTO> GetWarningInfoList() { IList<AccInformationDTO> list = GetAccountInfoList("name like '%Warning%'"); foreach (AccInformationDTO d in list) d.Type = d.Name.StartsWith("Use") ? "bool" : "string"; return list; }
         public dynamic IsShowSenderUseMobileReceive(params object[] args) { return null; }
         public dynamic SynCache(params object[] args) { return null; }
         public dynamic UpdateAccInformation(params object[] args) { return null; }
         public dynamic UpdateForCreateAccount(params object[] args) { return null; }
         public dynamic UpdateOption(params object[] args) { return null; }
-        public dynamic CanAllFunctionEnableChange(params object[] args) { return null; }
+        /// <summary>The functions' enable periods may all change while no period of the account is closed.</summary>
+        public bool CanAllFunctionEnableChange() { return Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from SM_Period where FiTerminalState=1 or BizTerminalState=1")) == 0; }
         public dynamic ExcuteOptionsOperatorByFunction(params object[] args) { return null; }
         public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }
-        public dynamic FindFunctionSetList(params object[] args) { return null; }
+        /// <summary>The functions (modules) of the function-enable page, one for each function option.</summary>
+        public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList() { return FindList().Select(d => new Ufida.T.SM.FunctionEnable.DTO.FunctionSet { Name = d.Name, Info = d.InfoID, Caption = d.Caption, accInfo = d }).ToList(); }
         /// <summary>The functions a new account may enable: the account options, each known by its name (the table has no id).</summary>
         public IList<AccInformationDTO> FindListForCreateAccount() { IList<AccInformationDTO> list = FindList(); foreach (AccInformationDTO d in list) d.InfoID = d.Name; return list; }
         public dynamic FunctionValidator(params object[] args) { return null; }
@@ -53,11 +56,11 @@ namespace Ufida.T.SM.AccountOption
         public IList<AccInformationDTO> GetAccountInfoList(string where)
         {
             List<AccInformationDTO> list = new List<AccInformationDTO>();
-            foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select name,value,SysID from eap_accInformation where " + where).Rows)
-                list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]) });
+            foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select name,value,SysID,Caption,idEnablePeriod from eap_accInformation where " + where).Rows)
+                list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]), Caption = Convert.ToString(dr["Caption"]), idEnablePeriod = Convert.ToString(dr["idEnablePeriod"]) });
             return list;
         }
-        /// <summary>The function-enable items: the account options.</summary>
-        public IList<AccInformationDTO> FindList() { return GetAccountInfoList("1=1"); }
+        /// <summary>The function-enable items: the function options (OptionType 1), shown and changeable, each with the period it is enabled from.</summary>
+        public IList<AccInformationDTO> FindList() { IList<AccInformationDTO> list = GetAccountInfoList("OptionType=1"); foreach (AccInformationDTO d in list) { d.InfoID = d.Name; d.IsVisible = d.IsEnable = true; d.EnablePeriod = d.idEnablePeriod.ToString() == string.Empty ? null : new Ufida.T.SM.PeriodSetting.Service.PeriodService().FindDTOByID(d.idEnablePeriod); } return list; }
     }
 }

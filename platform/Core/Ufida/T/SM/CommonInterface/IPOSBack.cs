@@ -4,11 +4,12 @@ using System.Collections.Generic;
 
 namespace Ufida.T.SM.CommonInterface
 {
+    /// <summary>POS 的备份计划</summary>
     public interface IPOSBack
     {
-        dynamic GetBackupPlans(params object[] args);
-        dynamic CheckExistID(params object[] args);
-        dynamic DeleteBackupPlan(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetBackupPlans();
+        bool CheckExistID(string id);
+        void DeleteBackupPlan(string planId);
     }
 
     public interface ITaskService

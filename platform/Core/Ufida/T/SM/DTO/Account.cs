@@ -18,12 +18,13 @@ namespace Ufida.T.SM.DTO
         public dynamic isLogin { get; set; }
     }
 
+    /// <summary>备份到 OSS 的结果：账套、时间、OSS 路径、消息</summary>
     public class Backup2OssRecord
     {
-        public dynamic BackupMsg { get; set; }
-        public dynamic DsName { get; set; }
-        public dynamic BackupTime { get; set; }
-        public dynamic BackupPath { get; set; }
+        public string BackupMsg { get; set; }
+        public string DsName { get; set; }
+        public string BackupTime { get; set; }
+        public string BackupPath { get; set; }
     }
 
     public class BoardAuth

@@ -9,13 +9,14 @@ namespace Ufida.T.SM.Interface
         string ClearAccount(List<Ufida.T.EAP.Domains.EnumItem> itemList, string dsName);
     }
 
+    /// <summary>备份到 OSS：设置（OSS 与各账套的备份时间）及备份服务报回的结果</summary>
     public interface IBackup2OssSet
     {
-        dynamic SetBackup2OssRecord(params object[] args);
-        dynamic Save(params object[] args);
-        dynamic VerifyUrl(params object[] args);
-        dynamic GetBackup2OssSetInfo(params object[] args);
-        dynamic GetBackup2OssRecord(params object[] args);
+        void SetBackup2OssRecord(Ufida.T.SM.DTO.Backup2OssRecord record);
+        void Save(Ufida.T.EAP.Aop.Backup2OssSetInfo info);
+        bool VerifyUrl(string url, string accessKeyID, string accessKeyScret, string bucketID);
+        Ufida.T.EAP.Aop.Backup2OssSetInfo GetBackup2OssSetInfo();
+        List<Ufida.T.SM.DTO.Backup2OssRecord> GetBackup2OssRecord();
     }
 
     public interface IPrintSolution

@@ -22,7 +22,7 @@ namespace Ufida.T.SM.Interface
         dynamic DechVerifyCode(params object[] args);
         dynamic CreateCloudUser(params object[] args);
         dynamic ActivateAccount(params object[] args);
-        dynamic DeleteAccount(params object[] args);
+        bool DeleteAccount(string accountId);
         bool IsAccountExcessive(bool hasCheckCard = true);
         dynamic CreateCloudAuthInfoByDsName(params object[] args);
         dynamic DeleteCloudAccount(params object[] args);
@@ -32,7 +32,7 @@ namespace Ufida.T.SM.Interface
         int IsMailOrPhoneNum(string identify);
         dynamic DechRdsCreateBaseDB(params object[] args);
         dynamic AutoCreateBackupPlan(params object[] args);
-        IList<Ufida.T.EAP.ErrorInfo.BusinessException> CreateAccount(params object[] args);
+        IList<Ufida.T.EAP.ErrorInfo.BusinessException> CreateAccount(Ufida.T.EAP.DataStruct.Context.AccountStruct account, Dictionary<string, string> functionEnable, IList<Ufida.T.SM.AccountInfo.DTO.AccInformationDTO> options, Ufida.T.EAP.DataStruct.Context.CurrencyStruct money, Ufida.T.EAP.Privilege.UserDTO admin, Ufida.T.EAP.DataStruct.Context.VersionTypeEnum versionType, IList<Ufida.T.SM.PeriodSetting.DTO.PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo);
         dynamic CheckAccountPackage(params object[] args);
         dynamic SendMailForFail(params object[] args);
     }

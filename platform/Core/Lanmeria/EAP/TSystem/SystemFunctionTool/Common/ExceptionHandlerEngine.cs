@@ -6,6 +6,7 @@ namespace Lanmeria.EAP.TSystem.SystemFunctionTool.Common
 {
     public static class ExceptionHandlerEngine
     {
-        public static dynamic GetMessage(params object[] args) { return null; }
+        /// <summary>The text an error shows the user: its message.</summary>
+        public static string GetMessage(Exception ex) { return ex.Message; }
     }
 }

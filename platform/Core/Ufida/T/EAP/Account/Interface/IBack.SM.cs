@@ -8,12 +8,13 @@ namespace Ufida.T.EAP.Account.Interface
     {
         dynamic InsertBackup(params object[] args);
         System.Data.DataTable GetConfigTable();
-        dynamic BackupDatabaseWithImpersonation(params object[] args);
+        List<string> BackupDatabaseWithImpersonation(string dsName, string bakPath, string bakName, string backupId);
         dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args);
-        dynamic DeleteBackupPlan(params object[] args);
-        dynamic GetBackupPlan(params object[] args);
-        dynamic GetBackupPlans(params object[] args);
-        dynamic DeleteBackupPlans(params object[] args);
+        void DeleteBackupPlan(string planId);
+        Ufida.T.EAP.Data.UFTable GetBackupPlan();
+        Ufida.T.EAP.Data.UFTable GetBackupPlans(int accNum);
+        Ufida.T.EAP.Data.UFTable GetBackupPlans(string planId);
+        void DeleteBackupPlans(string planId, string accNum);
         dynamic BackupAdditionalXml(params object[] args);
         dynamic GetDataId(params object[] args);
         dynamic GetDataRoot(params object[] args);

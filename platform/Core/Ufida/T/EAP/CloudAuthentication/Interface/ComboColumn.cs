@@ -20,7 +20,7 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
     public interface ISaasAuthentication
     {
         dynamic GetSaasAuthenticationInfo(params object[] args);
-        dynamic GetOrderOrgIdByCardNo(params object[] args);
+        Tuple<string, string> GetOrderOrgIdByCardNo(string cardNo);
         dynamic GetSaasAuthenticationInfoByCDKey(params object[] args);
         void UnBindBuyInfoByCardNo(Dictionary<string, object> info);
         void BindBuyInfoByCardNo(Dictionary<string, object> info);

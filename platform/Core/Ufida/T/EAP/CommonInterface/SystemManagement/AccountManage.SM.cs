@@ -18,14 +18,16 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic CheckRemotePath(params object[] args) { return null; }
         public dynamic CreateDsName(params object[] args) { return null; }
         public dynamic GenerateAccountStatusKey(params object[] args) { return null; }
-        public dynamic GetAccount(params object[] args) { return null; }
+        /// <summary>The account's row of EAP_Account, by its number.</summary>
+        public Ufida.T.EAP.Data.UFTable GetAccount(string accNum) { return new Ufida.T.EAP.Data.UFTable(Find(" where cAcc_Num=@v", new SqlParameter("@v", accNum))); }
         public dynamic GetAccountCapacity(params object[] args) { return null; }
         public dynamic GetAccountCodeLength(params object[] args) { return null; }
         public dynamic GetAccountDBPath(params object[] args) { return null; }
         public dynamic GetAccountIdListByCardNo(params object[] args) { return null; }
         public dynamic GetAccountList(params object[] args) { return null; }
         public dynamic GetAllMultiCompany(params object[] args) { return null; }
-        public dynamic GetBuyCapacityInfo(params object[] args) { return null; }
+        /// <summary>Capacity bought for the organisation, and its used part: none is bought here.</summary>
+        public Tuple<int, int> GetBuyCapacityInfo(string orgId) { return Tuple.Create(0, 0); }
         public dynamic GetCardNoByUniqId(params object[] args) { return null; }
         public dynamic GetCloudAccountsByCardNo(params object[] args) { return null; }
         public dynamic GetCloudDownloadDBVersion(params object[] args) { return null; }
@@ -36,25 +38,54 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GetDefaultBackUpPath(params object[] args) { return null; }
         public dynamic GetEInvoiceInfo(params object[] args) { return null; }
         public dynamic GetMinReserveDechAccounts(params object[] args) { return null; }
-        public dynamic GetModifyAccount(params object[] args) { return null; }
+        /// <summary>The current account's row of EAP_Account.</summary>
+        public Ufida.T.EAP.Data.UFTable GetModifyAccount() { return new Ufida.T.EAP.Data.UFTable(Find(" where DsName=@v", new SqlParameter("@v", TPContext.Current.User.DataSource))); }
         public dynamic GetMultiCompanyList(params object[] args) { return null; }
         public dynamic GetProductFlagAndVersionNo(params object[] args) { return null; }
         public dynamic GetRegionByDbinstance(params object[] args) { return null; }
         public dynamic GetRegionCodeByCard(params object[] args) { return null; }
         public dynamic GetRemoteDBDataPath(params object[] args) { return null; }
         public dynamic GetTenantVersionAllAccount(params object[] args) { return null; }
-        public dynamic GetTenantVersionAllAccountPage(params object[] args) { return null; }
+        /// <summary>A page of the install's accounts (one tenant, one version here), with the count of all in rowCount.</summary>
+        public Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize)
+        {
+            DBSession s = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                return s.findTable("select *,(select count(*) from EAP_Account) rowCount from EAP_Account order by cAcc_Num limit @size offset @skip", new SqlParameter("@size", pageSize), new SqlParameter("@skip", (Math.Max(pageIndex, 1) - 1) * pageSize));
+            }
+            finally
+            {
+                s.close();
+            }
+        }
         public dynamic GetUpgradeLowVersion(params object[] args) { return null; }
         public dynamic GetVersionAllAccount(params object[] args) { return null; }
         public dynamic GetVersionNoAndSIDByCardNo(params object[] args) { return null; }
         public dynamic IsExistCloudOrganizationID(params object[] args) { return null; }
         public dynamic IsMaster(params object[] args) { return null; }
-        public dynamic IsOpenVipServer(params object[] args) { return null; }
+        /// <summary>The VIP server is a purchase: not bought here.</summary>
+        public bool IsOpenVipServer(string orgId) { return false; }
         public dynamic NeedCapacity(params object[] args) { return null; }
         public dynamic SendValidCode(params object[] args) { return null; }
         public dynamic SetAccountCapacity(params object[] args) { return null; }
         public void SetAccountIsUninstall(string dsName, bool isuninstall) { }
-        public dynamic SetAccounts(params object[] args) { return null; }
+        /// <summary>Registers a new account: its row of EAP_Account.</summary>
+        public void SetAccounts(AccountStruct account, string imgUrl = null)
+        {
+            DBSession s = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,0,@cloud,@org,@id,@db)",
+                    new SqlParameter("@num", account.AccountNum), new SqlParameter("@name", account.AccountName), new SqlParameter("@ds", account.DsName), new SqlParameter("@year", (object)account.Year), new SqlParameter("@duration", (object)account.Duration),
+                    new SqlParameter("@master", (object)account.AccountAdminName), new SqlParameter("@version", (object)account.CompileVersion), new SqlParameter("@versionNo", (object)account.VersionNum), new SqlParameter("@company", (object)account.CompanyName),
+                    new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance));
+            }
+            finally
+            {
+                s.close();
+            }
+        }
         public dynamic SetContext(params object[] args) { return null; }
         public dynamic SetSearchAccount(params object[] args) { return null; }
         public dynamic SetSession(params object[] args) { return null; }

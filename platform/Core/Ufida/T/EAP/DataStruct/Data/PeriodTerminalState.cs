@@ -4,8 +4,9 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.DataStruct.Data
 {
+    /// <summary>A period's FI/Biz state as SM_Period keeps it: 0 open, 1 closed (2 business closed only); a period before the start period is locked.</summary>
     public enum PeriodTerminalState
     {
-        eEndLock, eNoStop
+        eEndLock = 3, eNoStop = 0
     }
 }

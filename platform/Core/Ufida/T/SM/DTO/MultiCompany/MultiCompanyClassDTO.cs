@@ -6,15 +6,16 @@ namespace Ufida.T.SM.DTO.MultiCompany
 {
     public class MultiCompanyClassDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic CardNo { get; set; }
-        public dynamic IdParent { get; set; }
-        public dynamic ShowIndex { get; set; }
-        public dynamic IsStoped { get; set; }
+        public string CardNo { get; set; }
+        public string IdParent { get; set; }
+        public int ShowIndex { get; set; }
+        public bool IsStoped { get; set; }
     }
 
+    /// <summary>An account of a class: Code and Name are the account's number and name.</summary>
     public class MultiCompanyClassMapDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic AccId { get; set; }
-        public dynamic ClassId { get; set; }
+        public string AccId { get; set; }
+        public string ClassId { get; set; }
     }
 }

@@ -4,16 +4,17 @@ using System.Collections.Generic;
 
 namespace Ufida.T.SM.Interface.MultiCompany
 {
+    /// <summary>多公司分类：分类树及各分类的账套</summary>
     public interface IMultiCompanyClass
     {
-        dynamic AddToDefaultClass(params object[] args);
-        dynamic SetAccounts(params object[] args);
-        dynamic Get(params object[] args);
-        dynamic DeleteAccounts(params object[] args);
-        dynamic GetAll(params object[] args);
-        dynamic Save(params object[] args);
-        dynamic Delete(params object[] args);
-        dynamic UpdateAccountName(params object[] args);
+        void AddToDefaultClass(string accId, string accNum, string accName, string cardNo);
+        void SetAccounts(int classId, string[] accIds);
+        List<Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO> Get(int id, bool withChildren);
+        void DeleteAccounts(int classId, string[] accIds);
+        List<Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO> GetAll(string cardNo);
+        string Save(Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassDTO dto);
+        void Delete(int id);
+        void UpdateAccountName(string accId, string accName);
         dynamic AddMultiCompanyClass(params object[] args);
         List<Ufida.T.SM.DTO.MultiCompany.MultiCompanyClassMapDTO> GetSetAccounts(int? classId, string cardNo);
     }

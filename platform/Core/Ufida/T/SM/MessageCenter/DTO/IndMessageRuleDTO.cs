@@ -42,10 +42,14 @@ namespace Ufida.T.SM.MessageCenter.DTO
     {
     }
 
+    /// <summary>A Web API answer: its data, and what came of the call (SUCCESS unless SetCodeType says otherwise).</summary>
     public class ResultBase
     {
         public dynamic Data { get; set; }
-        public dynamic SetCodeType(params object[] args) { return null; }
+        public Ufida.T.EAP.Aop.ResultCode Code { get; set; }
+        public Ufida.T.EAP.Aop.MsgType MsgType { get; set; }
+        public string Msg { get; set; }
+        public void SetCodeType(Ufida.T.EAP.Aop.ResultCode code, Ufida.T.EAP.Aop.MsgType msgType, string msg) { Code = code; MsgType = msgType; Msg = msg; }
     }
 
     public class SearchMessageRuleDTO : Ufida.T.EAP.Domains.DTO

@@ -6,10 +6,10 @@ namespace Ufida.T.SM.PeriodSetting.DTO
 {
     public partial class PeriodDTO
     {
-        public dynamic BizTerminalState { get; set; }
-        public dynamic FiTerminalState { get; set; }
-        public dynamic IsEnable { get; set; }
-        public dynamic IsFITerminalClosing { get; set; }
-        public dynamic IYear { get; set; }
+        public int BizTerminalState { get; set; }
+        public int FiTerminalState { get; set; }
+        public bool IsEnable { get; set; }
+        public bool IsFITerminalClosing { get; set; }
+        public int IYear { get; set; }
     }
 }

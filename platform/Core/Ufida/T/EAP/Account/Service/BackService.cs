@@ -1,0 +1,116 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Ufida.T.EAP.Account.Interface;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+
+namespace Ufida.T.EAP.Account.Service
+{
+    /// <summary>
+    /// 账套备份（plainest form）: the backup plans of the accounts and of the POS (EAP_BackupPlan, with the accounts of each in
+    /// EAP_BackupPlanAccount; a POS plan names its stores) in the system data source; the backup configuration is the database server of the
+    /// site's config/DataBaseConfig.xml (the DB config tool's file); a backup zips the data source's file. Running
+    /// the plans, restoring and the print footer are the backup service's: they answer nothing here.
+    /// </summary>
+    public class BackService : IBack, Ufida.T.SM.CommonInterface.IPOSBack
+    {
+        private const string Plans = "select p.plan_ID,p.ShowIndex,p.plan_Name,p.scheduleType,p.planPeriod,p.occursDays,p.startday,p.starttime,p.state,p.isAdmin,p.saveDays,p.StoreNames from EAP_BackupPlan p";
+
+        private static T Run<T>(Func<DBSession, T> action)
+        {
+            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                return action(session);
+            }
+            finally
+            {
+                session.close();
+            }
+        }
+
+        /// <summary>The accounts' backup plans.</summary>
+        public UFTable GetBackupPlan()
+        {
+            return Run(s => s.findTable(Plans + " where p.StoreNames is null order by p.ShowIndex"));
+        }
+
+        /// <summary>The POS backup plans.</summary>
+        public UFTable GetBackupPlans()
+        {
+            return Run(s => s.findTable(Plans + " where p.StoreNames is not null order by p.ShowIndex"));
+        }
+
+        /// <summary>The plans that back up the account.</summary>
+        public UFTable GetBackupPlans(int accNum)
+        {
+            return Run(s => s.findTable(Plans + " where p.plan_ID in (select plan_ID from EAP_BackupPlanAccount where cAcc_Num=@num) order by p.ShowIndex", new SqlParameter("@num", accNum)));
+        }
+
+        /// <summary>The plan, a row for each account it backs up.</summary>
+        public UFTable GetBackupPlans(string planId)
+        {
+            return Run(s => s.findTable(Plans + " join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID where p.plan_ID=@id", new SqlParameter("@id", planId)));
+        }
+
+        public bool CheckExistID(string id)
+        {
+            return Run(s => Convert.ToInt32(s.executeScalar("select count(*) from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", id)))) > 0;
+        }
+
+        public void DeleteBackupPlan(string planId)
+        {
+            Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id", new SqlParameter("@id", planId)) + s.executeNonQuery("delete from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", planId)));
+        }
+
+        /// <summary>Takes the account out of the plan.</summary>
+        public void DeleteBackupPlans(string planId, string accNum)
+        {
+            Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id and cAcc_Num=@num", new SqlParameter("@id", planId), new SqlParameter("@num", accNum)));
+        }
+
+        /// <summary>The database server to back up on (IsLocal: this machine), from the site's config/DataBaseConfig.xml;
+        /// no row without the file.</summary>
+        public DataTable GetConfigTable()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("IsLocal", typeof(bool));
+            table.Columns.Add("DatabaseServer", typeof(string));
+            string file = Ufida.T.EAP.Aop.Util.Constants.getAbsolutePath("config/DataBaseConfig.xml");
+            if (File.Exists(file))
+            {
+                string server = (string)XDocument.Load(file).Descendants("server").FirstOrDefault() ?? string.Empty;
+                table.Rows.Add(new[] { "127.0.0.1", "localhost", ".", "(local)", Environment.MachineName }.Contains(server, StringComparer.OrdinalIgnoreCase), server);
+            }
+            return table;
+        }
+
+        /// <summary>Backs the data source up into bakPath.zip; answers the data sources not backed up (none).</summary>
+        public List<string> BackupDatabaseWithImpersonation(string dsName, string bakPath, string bakName, string backupId)
+        {
+            new Ufida.T.SM.DBServerOperator.Util.ZipUtility { FileNamesToZIP = new ArrayList { Ufida.T.Stubs.SqlStandIn.FileOf(dsName) }, FileNameZipped = bakPath + ".zip" }.ZipFiles(null);
+            return new List<string>();
+        }
+
+        /// <summary>The print footer: none is set.</summary>
+        public UFTable GetPrintAdditionalInfo() { return new UFTable(); }
+
+        public dynamic InsertBackup(params object[] args) { return null; }
+        public dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args) { return null; }
+        public dynamic BackupAdditionalXml(params object[] args) { return null; }
+        public dynamic GetDataId(params object[] args) { return null; }
+        public dynamic GetDataRoot(params object[] args) { return null; }
+        public dynamic IsLocal(params object[] args) { return null; }
+        public dynamic CheckDb(params object[] args) { return null; }
+        public dynamic UpdateBackupPlansVersion(params object[] args) { return null; }
+        public dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args) { return null; }
+        public dynamic GetAdditionalInfo(params object[] args) { return null; }
+        public dynamic Compression(params object[] args) { return null; }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.SM.AccountInfo.DTO;
+using Ufida.T.SM.Interface;
+using Ufida.T.SM.PeriodSetting.DTO;
+
+namespace Ufida.T.SM.Service
+{
+    /// <summary>
+    /// 账套服务（plainest form）: an account is its data-source file (the SQLite file of the SQL stand-in, made with the
+    /// schema) and its row of EAP_Account in the system data source (IAccount.SetAccounts). Cloud registration,
+    /// activation and verify codes are the cloud's: they answer nothing here. Licence questions answer "over the limit"
+    /// / "not bought".
+    /// </summary>
+    public class AccountService : IAccountService
+    {
+        /// <summary>Makes the account's data source: its periods (SM_Period), start (EnableYear/EnablePeriod), the functions
+        /// enabled (value 1, from the period beginning on the date given), the options chosen (eap_accInformation), and
+        /// its administrator as a user of the system data source when no user has that name.</summary>
+        public IList<BusinessException> CreateAccount(AccountStruct account, Dictionary<string, string> functionEnable, IList<AccInformationDTO> options, CurrencyStruct money,
+            Ufida.T.EAP.Privilege.UserDTO admin, VersionTypeEnum versionType, IList<PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo)
+        {
+            DBSession session = DBSessionFactory.getDBSession(account.DsName);
+            Ufida.T.SM.PeriodSetting.Service.PeriodService.Creates(session, periods);
+            string insert = "insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)";
+            session.executeNonQuery(insert, new SqlParameter("@name", "EnableYear"), new SqlParameter("@value", Convert.ToString(account.Year)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+            session.executeNonQuery(insert, new SqlParameter("@name", "EnablePeriod"), new SqlParameter("@value", Convert.ToString(account.Duration ?? 1)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+            foreach (KeyValuePair<string, string> f in functionEnable)
+            {
+                PeriodDTO begin = periods.FirstOrDefault(p => p.BeginDate.Date == Convert.ToDateTime(f.Value).Date);
+                session.executeNonQuery(insert, new SqlParameter("@name", f.Key), new SqlParameter("@value", "1"), new SqlParameter("@sys", f.Key), new SqlParameter("@type", 1), new SqlParameter("@period", begin == null ? DBNull.Value : begin.ID));
+            }
+            foreach (AccInformationDTO o in options)
+                session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+            DBSession system = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                if (system.executeScalar("select count(*) from eap_user where name=@name", new SqlParameter("@name", admin.Name)).ToString() == "0")
+                    system.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) values((select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0)",
+                        new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email));
+            }
+            finally
+            {
+                system.close();
+            }
+            return new List<BusinessException>();
+        }
+
+        /// <summary>Deletes the account: its row of EAP_Account and its data-source file.</summary>
+        public bool DeleteAccount(string accountId)
+        {
+            AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountById(accountId);
+            if (account == null) return false;
+            DBSession system = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            try
+            {
+                system.executeNonQuery("delete from EAP_Account where AccountID=@id", new SqlParameter("@id", accountId));
+            }
+            finally
+            {
+                system.close();
+            }
+            File.Delete(Ufida.T.Stubs.SqlStandIn.FileOf(account.DsName));
+            return true;
+        }
+
+        /// <summary>A mail address 2, a mobile number 1, else 0.</summary>
+        public int IsMailOrPhoneNum(string identify)
+        {
+            if (string.IsNullOrEmpty(identify)) return 0;
+            if (identify.Contains("@")) return 2;
+            return identify.Length == 11 && identify.All(char.IsDigit) ? 1 : 0;
+        }
+
+        /// <summary>Bought accounts (none: no licence is here), accounts made, bought and used query accounts.</summary>
+        public (int, int, int, int) GetAccountHasData(string cardNo, string cardKey)
+        {
+            return (0, new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountsByCardNo(cardNo, cardKey).Count, 0, 0);
+        }
+
+        /// <summary>The account licence: no licence is here, so the account count is over it.</summary>
+        public bool IsAccountExcessive(bool hasCheckCard = true) { return true; }
+
+        /// <summary>The current account keeps several accounting organs (option MultiAccountingOrgan).</summary>
+        public bool IsMultiOrgan()
+        {
+            return "1".Equals(Convert.ToString(DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='MultiAccountingOrgan'")));
+        }
+
+        /// <summary>Not a cloud RDS install.</summary>
+        public bool IsDechRds() { return false; }
+
+        /// <summary>No card of the special edition is bought here.</summary>
+        public bool IsDalrevikType(string cardNo) { return false; }
+
+        public dynamic DeleteRestoreErrorAccount(params object[] args) { return null; }
+        public dynamic CreateCloudAuthInfo(params object[] args) { return null; }
+        public dynamic AccountProcessor(params object[] args) { return null; }
+        public dynamic ActivateCloudAuthentication(params object[] args) { return null; }
+        public dynamic UpdateUnOpenBCRetail(params object[] args) { return null; }
+        public dynamic CheckAndSyncCloudEnterprise(params object[] args) { return null; }
+        public dynamic CheckCardUsed(params object[] args) { return null; }
+        public dynamic CreateCloudOrg(params object[] args) { return null; }
+        public dynamic UpdateMSPLog(params object[] args) { return null; }
+        public dynamic DeleteAccountInfo(params object[] args) { return null; }
+        public dynamic DechVerifyCode(params object[] args) { return null; }
+        public dynamic CreateCloudUser(params object[] args) { return null; }
+        public dynamic ActivateAccount(params object[] args) { return null; }
+        public dynamic CreateCloudAuthInfoByDsName(params object[] args) { return null; }
+        public dynamic DeleteCloudAccount(params object[] args) { return null; }
+        public dynamic SendCustomEmailVerifyCode(params object[] args) { return null; }
+        public dynamic SendCustomMobileVerifyCode(params object[] args) { return null; }
+        public dynamic ValidVerifyCode(params object[] args) { return null; }
+        public dynamic DechRdsCreateBaseDB(params object[] args) { return null; }
+        public dynamic AutoCreateBackupPlan(params object[] args) { return null; }
+        public dynamic CheckAccountPackage(params object[] args) { return null; }
+        public dynamic SendMailForFail(params object[] args) { return null; }
+    }
+}
