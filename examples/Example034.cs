@@ -66,6 +66,9 @@ namespace Ufida.T.Examples
         /// <summary>The account's calendar here: retail enabled from 2026-01, monthly periods, a date after today is refused.</summary>
         public class Calendar : IPeriodService, IFunctionEnable
         {
+            /// <summary>Made by the examples that register it only: the registry finds the platform's period service for the others.</summary>
+            internal Calendar() { }
+
             public int GetYear(DateTime date) { return date.Year; }
             public int GetPeriod(DateTime date) { return date.Month; }
             public PeriodDTO GetPeriodInfo(DateTime date) { return new PeriodDTO { BeginDate = new DateTime(date.Year, date.Month, 1) }; }
