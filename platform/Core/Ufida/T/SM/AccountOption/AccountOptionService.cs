@@ -27,9 +27,10 @@ namespace Ufida.T.SM.AccountOption
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
             // a purchased-app flag (SysID APP) is read from an APP row only; other options from the row of the name (of that SysID or none)
-            object value = DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name and (@sys is null or SysID=@sys or (SysID is null and @sys<>'APP'))",
-                new SqlParameter("@name", name), new SqlParameter("@sys", string.IsNullOrEmpty(sysId) ? null : sysId));
-            return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
+            System.Data.DataRow row = DBSessionFactory.getDBSession().findDataTable("select value,idEnablePeriod from eap_accInformation where name=@name and (@sys is null or SysID=@sys or (SysID is null and @sys<>'APP'))",
+                new SqlParameter("@name", name), new SqlParameter("@sys", string.IsNullOrEmpty(sysId) ? null : sysId)).Rows.Cast<System.Data.DataRow>().FirstOrDefault();
+            object value = row == null ? null : row["value"];
+            return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString(), idEnablePeriod = row == null ? string.Empty : Convert.ToString(row["idEnablePeriod"]) };
         }
 
         /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "";

@@ -38,17 +38,8 @@ namespace Ufida.T.SM.Service
             }
             foreach (AccInformationDTO o in options)
                 session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
-            DBSession system = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                if (system.executeScalar("select count(*) from eap_user where name=@name", new SqlParameter("@name", admin.Name)).ToString() == "0")
-                    system.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) values((select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0)",
-                        new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email));
-            }
-            finally
-            {
-                system.close();
-            }
+            SystemSession.Run(s => s.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) select (select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0 where not exists (select 1 from eap_user where name=@name)",
+                new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email)));
             return new List<BusinessException>();
         }
 
@@ -57,15 +48,7 @@ namespace Ufida.T.SM.Service
         {
             AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountById(accountId);
             if (account == null) return false;
-            DBSession system = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                system.executeNonQuery("delete from EAP_Account where AccountID=@id", new SqlParameter("@id", accountId));
-            }
-            finally
-            {
-                system.close();
-            }
+            SystemSession.Run(s => s.executeNonQuery("delete from EAP_Account where AccountID=@id", new SqlParameter("@id", accountId)));
             File.Delete(Ufida.T.Stubs.SqlStandIn.FileOf(account.DsName));
             return true;
         }

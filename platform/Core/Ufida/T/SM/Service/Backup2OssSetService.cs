@@ -18,22 +18,9 @@ namespace Ufida.T.SM.Service
     /// </summary>
     public class Backup2OssSetService : IBackup2OssSet
     {
-        private static T Run<T>(Func<DBSession, T> action)
-        {
-            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                return action(session);
-            }
-            finally
-            {
-                session.close();
-            }
-        }
-
         public void Save(Backup2OssSetInfo info)
         {
-            Run(s =>
+            SystemSession.Run(s =>
             {
                 s.executeNonQuery("delete from SM_Backup2OssSet");
                 s.executeNonQuery("delete from SM_Backup2OssAccSet");
@@ -49,7 +36,7 @@ namespace Ufida.T.SM.Service
         /// <summary>The settings kept (none: no OSS and no account).</summary>
         public Backup2OssSetInfo GetBackup2OssSetInfo()
         {
-            return Run(s =>
+            return SystemSession.Run(s =>
             {
                 DataTable set = s.findDataTable("select Url,AccessKeyID,AccessKeySecret,BucketID from SM_Backup2OssSet");
                 Backup2OssSetInfo info = new Backup2OssSetInfo { AccDetailSetList = s.findDataTable("select CAcc_DispName,DsName,Timer from SM_Backup2OssAccSet").Rows.Cast<DataRow>()
@@ -67,14 +54,14 @@ namespace Ufida.T.SM.Service
 
         public List<Backup2OssRecord> GetBackup2OssRecord()
         {
-            return Run(s => s.findDataTable("select DsName,BackupTime,BackupPath,BackupMsg from SM_Backup2OssRecord").Rows.Cast<DataRow>()
+            return SystemSession.Run(s => s.findDataTable("select DsName,BackupTime,BackupPath,BackupMsg from SM_Backup2OssRecord").Rows.Cast<DataRow>()
                 .Select(dr => new Backup2OssRecord { DsName = Convert.ToString(dr["DsName"]), BackupTime = Convert.ToString(dr["BackupTime"]), BackupPath = Convert.ToString(dr["BackupPath"]), BackupMsg = Convert.ToString(dr["BackupMsg"]) }).ToList());
         }
 
         /// <summary>The backup service's result for an account: it replaces the account's last one.</summary>
         public void SetBackup2OssRecord(Backup2OssRecord record)
         {
-            Run(s =>
+            SystemSession.Run(s =>
             {
                 s.executeNonQuery("delete from SM_Backup2OssRecord where DsName=@ds", new SqlParameter("@ds", record.DsName));
                 return s.executeNonQuery("insert into SM_Backup2OssRecord(DsName,BackupTime,BackupPath,BackupMsg) values(@ds,@time,@path,@msg)",

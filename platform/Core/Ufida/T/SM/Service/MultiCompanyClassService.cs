@@ -17,22 +17,9 @@ namespace Ufida.T.SM.Service
     {
         private const string DefaultCode = "999";
 
-        private static T Run<T>(Func<DBSession, T> action)
-        {
-            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                return action(session);
-            }
-            finally
-            {
-                session.close();
-            }
-        }
-
         private static List<MultiCompanyClassDTO> Find(string where, params SqlParameter[] paras)
         {
-            return Run(s => s.findDataTable("select id,code,name,idParent,ShowIndex,IsStoped,CardNo from EAP_MultiCompanyClass" + where + " order by ShowIndex,code", paras)).Rows.Cast<DataRow>()
+            return SystemSession.Run(s => s.findDataTable("select id,code,name,idParent,ShowIndex,IsStoped,CardNo from EAP_MultiCompanyClass" + where + " order by ShowIndex,code", paras)).Rows.Cast<DataRow>()
                 .Select(dr => new MultiCompanyClassDTO { ID = Convert.ToString(dr["id"]), Code = Convert.ToString(dr["code"]), Name = Convert.ToString(dr["name"]), IdParent = Convert.ToString(dr["idParent"]),
                     ShowIndex = dr.IsNull("ShowIndex") ? 0 : Convert.ToInt32(dr["ShowIndex"]), IsStoped = !dr.IsNull("IsStoped") && Convert.ToInt32(dr["IsStoped"]) == 1, CardNo = Convert.ToString(dr["CardNo"]) }).ToList();
         }
@@ -52,7 +39,7 @@ namespace Ufida.T.SM.Service
         /// <summary>Adds the class (no id) or changes it; answers its id.</summary>
         public string Save(MultiCompanyClassDTO dto)
         {
-            return Run(s =>
+            return SystemSession.Run(s =>
             {
                 object id = string.IsNullOrEmpty(Convert.ToString(dto.ID)) ? s.executeScalar("select ifnull(max(id),0)+1 from EAP_MultiCompanyClass") : dto.ID;
                 s.executeNonQuery("delete from EAP_MultiCompanyClass where id=@id", new SqlParameter("@id", id));
@@ -66,13 +53,13 @@ namespace Ufida.T.SM.Service
         /// <summary>Deletes the class and its accounts' places in it.</summary>
         public void Delete(int id)
         {
-            Run(s => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id", new SqlParameter("@id", id)) + s.executeNonQuery("delete from EAP_MultiCompanyClass where id=@id", new SqlParameter("@id", id)));
+            SystemSession.Run(s => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id", new SqlParameter("@id", id)) + s.executeNonQuery("delete from EAP_MultiCompanyClass where id=@id", new SqlParameter("@id", id)));
         }
 
         /// <summary>The accounts of the class (of every class without one), Code and Name their number and name.</summary>
         public List<MultiCompanyClassMapDTO> GetSetAccounts(int? classId, string cardNo)
         {
-            return Run(s => s.findDataTable("select m.ClassId,m.AccId,a.cAcc_Num,a.cAcc_Name from EAP_MultiCompanyClassMap m join EAP_Account a on a.AccountID=m.AccId where @id is null or m.ClassId=@id",
+            return SystemSession.Run(s => s.findDataTable("select m.ClassId,m.AccId,a.cAcc_Num,a.cAcc_Name from EAP_MultiCompanyClassMap m join EAP_Account a on a.AccountID=m.AccId where @id is null or m.ClassId=@id",
                 new SqlParameter("@id", (object)classId ?? DBNull.Value))).Rows.Cast<DataRow>()
                 .Select(dr => new MultiCompanyClassMapDTO { ClassId = Convert.ToString(dr["ClassId"]), AccId = Convert.ToString(dr["AccId"]), Code = Convert.ToString(dr["cAcc_Num"]), Name = Convert.ToString(dr["cAcc_Name"]) }).ToList();
         }
@@ -81,12 +68,12 @@ namespace Ufida.T.SM.Service
         public void SetAccounts(int classId, string[] accIds)
         {
             DeleteAccounts(classId, accIds);
-            Run(s => accIds.Sum(acc => s.executeNonQuery("insert into EAP_MultiCompanyClassMap(ClassId,AccId) values(@id,@acc)", new SqlParameter("@id", classId), new SqlParameter("@acc", acc))));
+            SystemSession.Run(s => accIds.Sum(acc => s.executeNonQuery("insert into EAP_MultiCompanyClassMap(ClassId,AccId) values(@id,@acc)", new SqlParameter("@id", classId), new SqlParameter("@acc", acc))));
         }
 
         public void DeleteAccounts(int classId, string[] accIds)
         {
-            Run(s => accIds.Sum(acc => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id and AccId=@acc", new SqlParameter("@id", classId), new SqlParameter("@acc", acc))));
+            SystemSession.Run(s => accIds.Sum(acc => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id and AccId=@acc", new SqlParameter("@id", classId), new SqlParameter("@acc", acc))));
         }
 
         /// <summary>A new account joins the default class (made when missing).</summary>

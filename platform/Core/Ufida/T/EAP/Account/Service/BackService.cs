@@ -22,57 +22,44 @@ namespace Ufida.T.EAP.Account.Service
     {
         private const string Plans = "select p.plan_ID,p.ShowIndex,p.plan_Name,p.scheduleType,p.planPeriod,p.occursDays,p.startday,p.starttime,p.state,p.isAdmin,p.saveDays,p.StoreNames from EAP_BackupPlan p";
 
-        private static T Run<T>(Func<DBSession, T> action)
-        {
-            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                return action(session);
-            }
-            finally
-            {
-                session.close();
-            }
-        }
-
         /// <summary>The accounts' backup plans.</summary>
         public UFTable GetBackupPlan()
         {
-            return Run(s => s.findTable(Plans + " where p.StoreNames is null order by p.ShowIndex"));
+            return SystemSession.Run(s => s.findTable(Plans + " where p.StoreNames is null order by p.ShowIndex"));
         }
 
         /// <summary>The POS backup plans.</summary>
         public UFTable GetBackupPlans()
         {
-            return Run(s => s.findTable(Plans + " where p.StoreNames is not null order by p.ShowIndex"));
+            return SystemSession.Run(s => s.findTable(Plans + " where p.StoreNames is not null order by p.ShowIndex"));
         }
 
         /// <summary>The plans that back up the account.</summary>
         public UFTable GetBackupPlans(int accNum)
         {
-            return Run(s => s.findTable(Plans + " where p.plan_ID in (select plan_ID from EAP_BackupPlanAccount where cAcc_Num=@num) order by p.ShowIndex", new SqlParameter("@num", accNum)));
+            return SystemSession.Run(s => s.findTable(Plans + " where p.plan_ID in (select plan_ID from EAP_BackupPlanAccount where cAcc_Num=@num) order by p.ShowIndex", new SqlParameter("@num", accNum)));
         }
 
         /// <summary>The plan, a row for each account it backs up.</summary>
         public UFTable GetBackupPlans(string planId)
         {
-            return Run(s => s.findTable(Plans + " join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID where p.plan_ID=@id", new SqlParameter("@id", planId)));
+            return SystemSession.Run(s => s.findTable(Plans + " join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID where p.plan_ID=@id", new SqlParameter("@id", planId)));
         }
 
         public bool CheckExistID(string id)
         {
-            return Run(s => Convert.ToInt32(s.executeScalar("select count(*) from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", id)))) > 0;
+            return SystemSession.Run(s => Convert.ToInt32(s.executeScalar("select count(*) from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", id)))) > 0;
         }
 
         public void DeleteBackupPlan(string planId)
         {
-            Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id", new SqlParameter("@id", planId)) + s.executeNonQuery("delete from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", planId)));
+            SystemSession.Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id", new SqlParameter("@id", planId)) + s.executeNonQuery("delete from EAP_BackupPlan where plan_ID=@id", new SqlParameter("@id", planId)));
         }
 
         /// <summary>Takes the account out of the plan.</summary>
         public void DeleteBackupPlans(string planId, string accNum)
         {
-            Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id and cAcc_Num=@num", new SqlParameter("@id", planId), new SqlParameter("@num", accNum)));
+            SystemSession.Run(s => s.executeNonQuery("delete from EAP_BackupPlanAccount where plan_ID=@id and cAcc_Num=@num", new SqlParameter("@id", planId), new SqlParameter("@num", accNum)));
         }
 
         /// <summary>The database server to back up on (IsLocal: this machine), from the site's config/DataBaseConfig.xml;

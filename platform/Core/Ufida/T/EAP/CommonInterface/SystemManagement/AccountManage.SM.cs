@@ -49,15 +49,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         /// <summary>A page of the install's accounts (one tenant, one version here), with the count of all in rowCount.</summary>
         public Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize)
         {
-            DBSession s = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                return s.findTable("select *,(select count(*) from EAP_Account) rowCount from EAP_Account order by cAcc_Num limit @size offset @skip", new SqlParameter("@size", pageSize), new SqlParameter("@skip", (Math.Max(pageIndex, 1) - 1) * pageSize));
-            }
-            finally
-            {
-                s.close();
-            }
+            return SystemSession.Run(s => s.findTable("select *,(select count(*) from EAP_Account) rowCount from EAP_Account order by cAcc_Num limit @size offset @skip", new SqlParameter("@size", pageSize), new SqlParameter("@skip", (Math.Max(pageIndex, 1) - 1) * pageSize)));
         }
         public dynamic GetUpgradeLowVersion(params object[] args) { return null; }
         public dynamic GetVersionAllAccount(params object[] args) { return null; }
@@ -73,18 +65,10 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         /// <summary>Registers a new account: its row of EAP_Account.</summary>
         public void SetAccounts(AccountStruct account, string imgUrl = null)
         {
-            DBSession s = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
-            try
-            {
-                s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,0,@cloud,@org,@id,@db)",
+            SystemSession.Run(s => s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,0,@cloud,@org,@id,@db)",
                     new SqlParameter("@num", account.AccountNum), new SqlParameter("@name", account.AccountName), new SqlParameter("@ds", account.DsName), new SqlParameter("@year", (object)account.Year), new SqlParameter("@duration", (object)account.Duration),
                     new SqlParameter("@master", (object)account.AccountAdminName), new SqlParameter("@version", (object)account.CompileVersion), new SqlParameter("@versionNo", (object)account.VersionNum), new SqlParameter("@company", (object)account.CompanyName),
-                    new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance));
-            }
-            finally
-            {
-                s.close();
-            }
+                    new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance)));
         }
         public dynamic SetContext(params object[] args) { return null; }
         public dynamic SetSearchAccount(params object[] args) { return null; }
