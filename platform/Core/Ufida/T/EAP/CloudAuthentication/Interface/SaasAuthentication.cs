@@ -23,7 +23,7 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
             return dt;
         }
 
-        public dynamic GetOrderOrgIdByCardNo(params object[] args) { return standIn.GetOrderOrgIdByCardNo(args); }
+        public Tuple<string, string> GetOrderOrgIdByCardNo(string cardNo) { return standIn.GetOrderOrgIdByCardNo(cardNo); }
         public dynamic GetSaasAuthenticationInfoByCDKey(params object[] args) { return standIn.GetSaasAuthenticationInfoByCDKey(args); }
         public void UnBindBuyInfoByCardNo(Dictionary<string, object> info) { standIn.UnBindBuyInfoByCardNo(info); }
         public void BindBuyInfoByCardNo(Dictionary<string, object> info) { standIn.BindBuyInfoByCardNo(info); }
