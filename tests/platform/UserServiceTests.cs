@@ -12,14 +12,14 @@ namespace Ufida.T.Tests.Platform
 {
     /// <summary>
     /// The platform's user service as the other folders call it: account acc1 holds users 1 (person 11 张) and 2 (stopped), the system
-    /// database the signed-in user demo; the account's first marketing organ is 3.
+    /// database the signed-in user usersvc (code demo); the account's first marketing organ is 3.
     /// </summary>
     public class UserServiceTests : IDisposable
     {
         public UserServiceTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-users-" + Guid.NewGuid().ToString("N")));
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,code,name,password) values('7','demo','demo','pw');" +
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,code,name,password) values('7','demo','usersvc','pw');" +
                 "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc1')");
             DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into eap_user(id,code,name,IdPerson,isStoped) values('1','u1','制单人',11,0),('2','u2','审批人',12,1);" +
                 "insert into AA_Person(id,code,name) values(11,'p1','张');insert into AA_MarketingOrgan(id,code,name) values(3,'01','总部'),(4,'02','分部')");
@@ -40,7 +40,7 @@ namespace Ufida.T.Tests.Platform
         [Fact]
         public void J063_a_new_top_up_takes_the_signed_in_user_and_the_accounts_marketing_organ()
         {
-            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("demo", "pw", "1", "browser", "s-users", new DateTime(2026, 12, 13));
+            ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("usersvc", "pw", "1", "browser", "s-users", new DateTime(2026, 12, 13));
             try
             {
                 var storage = new Ufida.T.ME.BP.MemberStorageBP().GetInstance(null);
