@@ -9,7 +9,7 @@ using Ufida.T.Stubs;
 namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
-    /// 单据类型：FindFirst、FindList 按条件读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
+    /// 单据类型：FindFirst、FindList 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
     /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
@@ -21,8 +21,8 @@ namespace Ufida.T.SM.VoucherSetting.Service
             return (VoucherTypeDTO)new NewDTOPersister().GetFirst(out totalCount, dto, new OqlCommand(null, whereOql)) ?? standIn.FindFirst(out totalCount, dto, whereOql, level);
         }
 
-        public VoucherTypeDTO FindByCode(string code) { return standIn.FindByCode(code); }
-        public VoucherTypeDTO FindById(object id) { return standIn.FindById(id); }
+        public VoucherTypeDTO FindByCode(string code) { return (VoucherTypeDTO)new NewDTOPersister().SearchByCode(new VoucherTypeDTO(), code) ?? standIn.FindByCode(code); }
+        public VoucherTypeDTO FindById(object id) { return (VoucherTypeDTO)new NewDTOPersister().SearchByID(new VoucherTypeDTO(), id) ?? standIn.FindById(id); }
         public bool IsAutoEncoding(string code) { return standIn.IsAutoEncoding(code); }
         public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { return standIn.GetNewAutoCode(voucherTypeCode, voucherDto); }
         public System.Collections.IList FindList(string whereOql) { return new NewDTOPersister().Search(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
