@@ -2,15 +2,12 @@ using Ufida.T.BAP.Base.Report;
 using System;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
-using Ufida.T.AA.Interface;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Privilege.Interface;
-using Ufida.T.SM.PeriodSetting.Interface;
-using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.Stubs;
 using Ufida.T.Tests.Rest;
 using Xunit;
@@ -22,7 +19,7 @@ namespace Ufida.T.Tests.WL
     {
         private readonly DBSession db;
 
-        private static readonly Type[] Answered = { typeof(IVoucherTypeService), typeof(IPeriodService), typeof(IPersonService), typeof(IDepartmentService), typeof(IRowAuthService) };
+        private static readonly Type[] Answered = { typeof(IRowAuthService) };
 
         public void Dispose() { foreach (Type t in Answered) ServiceFactory.Register(t, null); }
 
@@ -127,7 +124,9 @@ namespace Ufida.T.Tests.WL
         {
             // the piece rows of a voucher saved as J204 saves it (its period and audit given here), and a penalty row of its line
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
+            // the module is on from the account's first period of the login year (its enable period)
             db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1'), ('WL_MBWageQueryType', '01');"
+                + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 1, '2026-01-01', '2026-12-31');"
                 + "update PBC_PieceWageSettle set WagesYear=2026, WagesMonth=12, VoucherState=189;"
                 + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 0, -5, 'p')");
             string answer = Rest("MBWLWeiXin.QueryWLDetail", "{\"Param\":\"{\\\"SearchDate\\\":\\\"2026-12-01\\\"}\"}");
