@@ -60,7 +60,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("success = 0", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
             login.UnRegister("s120", "browser");
             login.SimulationLoginByAccNum("li", "pw", "1", "browser", "s120", new DateTime(2026, 12, 13));
-            Assert.Contains("success = 1", isv.SaveAuth(new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo()).ToString());
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_user(id,name,mobile) values('2','wang','13800000002')");
+            var info = new Lanmeria.TP.EAP.Cloud.Interface.ISVAuthedInfo { User = "13800000002" };
+            Assert.Contains("success = 1", isv.SaveAuth(info).ToString());
+            Assert.Equal("org1|wang", info.OrgId + "|" + info.UserName); // the account's user found by name, mobile or e-mail
         }
 
         [Fact]
