@@ -1,5 +1,6 @@
 using System;
 using Ufida.T.AA.DTO;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.PR.BE;
 using Ufida.T.PR.DTO;
@@ -16,6 +17,9 @@ namespace Ufida.T.Examples
         public static void Run(string[] input)
         {
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS029", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
+            // the signed-in user of the account (the user service reads him from eap_user)
+            DBSession db = DBSessionFactory.getDBSession();
+            if (db.getCount("eap_user", "id='1'") == 0) db.executeNonQuery("insert into eap_user (id, code, name) values ('1', 'demo', 'demo')");
             if (input[0] == "create")
             {
                 SalesPromotion be = new SalesPromotion();

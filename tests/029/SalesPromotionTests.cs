@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using Ufida.T.EAP.Dal;
-using System.Collections.Generic;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.PR.BE;
 using Ufida.T.PR.DTO;
 using Xunit;
@@ -14,21 +12,14 @@ namespace Ufida.T.Tests.PR
     /// <summary>J079 (entity part): a promotion voucher made, its texts built and saved.</summary>
     public class SalesPromotionTests : System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IUserService), typeof(Ufida.T.EAP.Interface.IEnumService), typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
-
-        internal class Users : IUserService
-        {
-            public Ufida.T.EAP.Privilege.DTO.UserDTO FindById(object id) { return null; }
-            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindList(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
-            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindListWithPersonInfo(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
-            public Ufida.T.EAP.Privilege.UserDTO GetCurrentUser() { return new Ufida.T.EAP.Privilege.UserDTO { IdMarketingOrgan = 1 }; }
-        }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(Ufida.T.EAP.Interface.IEnumService), typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
         public SalesPromotionTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-029-" + Guid.NewGuid().ToString("N")));
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc029", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
-            ServiceFactory.Register(typeof(IUserService), new Users());
+            // the signed-in user of the account, in his marketing organisation (read by the platform's user service)
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_user (id, code, name, IdMarketingOrgan) values ('1', 'demo', 'demo', 1)");
             ServiceFactory.Register(typeof(Ufida.T.EAP.Interface.IEnumService), new Ufida.T.EAP.Interface.EnumService());
             ServiceFactory.Register(typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService)));
         }
@@ -44,7 +35,7 @@ namespace Ufida.T.Tests.PR
             dto.BeginDate = new DateTime(2026, 12, 1);
             dto.EndDate = new DateTime(2026, 12, 31);
             be.Create(dto);
-            Assert.Equal(1, dto.IdmarketingOrgan);
+            Assert.Equal(1, Convert.ToInt32(dto.IdmarketingOrgan));
             Assert.Equal("周一;周二;周三;周四;周五;周六;周日", dto.Week);
             Assert.Equal(dto.Week, DBSessionFactory.getDBSession().findValue("select Week from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
             Assert.False(string.IsNullOrEmpty(dto.PromotionDetails));
