@@ -11,7 +11,6 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
-using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.SM.MessageCenter.Interface;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Ufida.T.Stubs;
@@ -28,14 +27,16 @@ namespace Ufida.T.Tests.ME
         private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-027-" + Guid.NewGuid().ToString("N"));
 
         // platform services that other tests' classes answer are answered by the stand-in here
-        private static readonly Type[] StandIns = { typeof(IUserService), typeof(IVoucherTypeService), typeof(IVoucherMessageRule) };
+        private static readonly Type[] StandIns = { typeof(IVoucherTypeService), typeof(IVoucherMessageRule) };
 
         public MemberTests()
         {
             foreach (Type t in StandIns) ServiceFactory.Register(t, ServiceStandIn.Create(t));
             DBSessionFactory.UseDataFolder(root);
-            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三" });
-            Sql("insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
+            TPContext.Current.SetUser(new UserInfo("u1", "", "acc1", new DateTime(2026, 12, 13), "1", 2026, 12) { UserID = "1", PersonName = "张三", CurrentMarketOrg = new MarketOrg { ID = "1" } });
+            // the signed-in user 1 (u1) of the account, in its marketing organ 1 (read by the platform's user service)
+            Sql("insert into eap_user (id,code,name) values ('1','u1','张三'); insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部');" +
+                "insert into AA_DR_MemberType (id,code,name,isintegral) values (1,'01','普通',1),(2,'02','银卡',1);" +
                 "insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,totalamount,effectivedate,ts) values (1,'M1','王一','C1',1,'1636',800,date('now'),'t1'),(2,'M2','李二','C2',2,'1636',50,'2020-01-05','t1');" +
                 "insert into AA_DR_Member_Integral values (1,120,120,0),(2,10,10,0);" +
                 "insert into ME_MemberUpgradeSetting (id,code,idbeforeMemType,idafterMemType,upgradecondition,LowestTotalConsumAmount,LowestStorageAmount) values (1,'01',1,2,100,0,0)");
@@ -106,12 +107,30 @@ namespace Ufida.T.Tests.ME
             Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1')");
             dto.ExternalCode = null;
             Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>())).Message);
+            // with its organ, settle style and bank account by name, the top-up is stored
+            Sql(Settlement);
+            dto.ExternalCode = "POS-1";
+            dto.MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" };
+            dto.StorageMutiSettleDetails = CashOf100();
+            ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>());
+            Assert.Equal("100|1", Value("select cast(storageamount as int)||'|'||idmarketingOrgan from ME_MemberStorage where externalcode='POS-1'"));
         }
+
+        private static List<MemberStorageMutiSettleDetailDTO> CashOf100()
+        {
+            return new List<MemberStorageMutiSettleDetailDTO> { new MemberStorageMutiSettleDetailDTO { StorageAmount = 100,
+                SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { Name = "现金" }, BankAccount = new Ufida.T.AA.DTO.BankAccountDTO { Name = "现金户" } } };
+        }
+
+        /// <summary>The member module on, the account's December period, its retail customer of organ 1, a settle style and a bank account; type 1 takes stored value.</summary>
+        private const string Settlement = "update AA_DR_MemberType set isstorage=1 where id=1; insert into eap_accInformation (name,value,SysID) values ('Member','1','SM'); insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31');" +
+            "insert into AA_Partner (id,code,name,sellcustomer,disabled,idmarketingOrgan) values (9,'C09','零售客户',1,0,1);" +
+            "insert into AA_SettleStyle (id,code,name) values (1,'01','现金'); insert into AA_BankAccount (id,code,name) values (1,'01','现金户')";
 
         [Fact]
         public void J073_PosShiftGetsItsTopUpsBySettleStyle()
         {
-            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核');" +
+            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账');" +
                 "insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','1203','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','1203','POS2','SH1');" +
                 "insert into ME_MemberStorage_MutiSettle (id,idMemberStorageDTO,idsettleStyle,storageamount) values (1,1,7,100),(2,2,7,50),(3,2,8,20),(4,3,7,999)");
             string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
@@ -121,6 +140,12 @@ namespace Ufida.T.Tests.ME
             MemberStorageDTO pos = new MemberStorageDTO { VoucherDate = new DateTime(2026, 12, 13), StorageMutiSettleDetails = new List<MemberStorageMutiSettleDetailDTO>(),
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Idmember = 1, ThisStorageAmount = 100 } } };
             Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<INewRetailMemberStorage>().Save(pos)).Message); // past the ME26 right
+            Sql(Settlement);
+            pos.ExternalCode = "POS1-1";
+            pos.MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" };
+            pos.StorageMutiSettleDetails = CashOf100();
+            ServiceFactory.getService<INewRetailMemberStorage>().Save(pos);
+            Assert.Equal(100, Convert.ToInt32(Value("select storageamount from ME_MemberStorage where externalcode='POS1-1'")));
         }
 
         [Fact]
@@ -149,19 +174,9 @@ namespace Ufida.T.Tests.ME
             Assert.Equal(new[] { "10|单次储值", "20|累计储值" }, rules.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r["presentamount"]) + "|" + r["name"]).OrderBy(x => x));
         }
 
-        /// <summary>The current user (the user service stand-in has none).</summary>
-        private class CurrentUser : IUserService
-        {
-            public Ufida.T.EAP.Privilege.DTO.UserDTO FindById(object id) { return null; }
-            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindList(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
-            public IList<Ufida.T.EAP.Privilege.DTO.UserDTO> FindListWithPersonInfo(string where) { return new List<Ufida.T.EAP.Privilege.DTO.UserDTO>(); }
-            public Ufida.T.EAP.Privilege.UserDTO GetCurrentUser() { return new Ufida.T.EAP.Privilege.UserDTO { ID = 1, Code = "u1", Name = "张三", IdMarketingOrgan = 0 }; }
-        }
-
         [Fact]
         public void J066_BulkClearingClearsThePointsUpToTheDateThroughItsTempTable()
         {
-            ServiceFactory.Register(typeof(IUserService), new CurrentUser());
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(1,'demo','acc1',1)");
             // member 1: 100 points up to the date, 20 after; member 2: 10 up to the date
             Sql("insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype,createdate) values (1,1,100,'1639','2026-11-01'),(2,1,20,'1639','2026-12-11'),(3,2,10,'1639','2026-10-01')");
@@ -169,6 +184,7 @@ namespace Ufida.T.Tests.ME
             for (int i = 0; i < 100 && Convert.ToInt32(Value("select count(*) from ME_IntegralClear")) < 2; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal("1:100,2:10", Value("select group_concat(idmember||':'||cast(clearintegral as int)) from (select * from ME_IntegralClear order by idmember)"));
             Assert.Equal("20|0", Value("select (select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=1)||'|'||(select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=2)"));
+            Assert.Equal("1|u1|1", Value("select group_concat(distinct makerid||'|'||maker||'|'||idmarketingOrgan) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'"));
             Assert.Equal(2L, Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'"));
         }
 
