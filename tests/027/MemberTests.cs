@@ -182,10 +182,10 @@ namespace Ufida.T.Tests.ME
             Sql("insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype,createdate) values (1,1,100,'1639','2026-11-01'),(2,1,20,'1639','2026-12-11'),(3,2,10,'1639','2026-10-01')");
             ServiceFactory.getService<IIntegralClear>().IntegralClear(new[] { "1", "2" }, new IntegralClearDTO { ClearDate = new DateTime(2026, 12, 10), ClearReason = "年末" });
             for (int i = 0; i < 100 && Convert.ToInt32(Value("select count(*) from ME_IntegralClear")) < 2; i++) System.Threading.Thread.Sleep(100);
-            Assert.Equal("1:100,2:10", Value("select group_concat(idmember||':'||cast(clearintegral as int)) from (select * from ME_IntegralClear order by idmember)"));
+            Assert.Equal("1:1:100,2:2:10", Value("select group_concat(id||':'||idmember||':'||cast(clearintegral as int)) from (select * from ME_IntegralClear order by idmember)"));
             Assert.Equal("20|0", Value("select (select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=1)||'|'||(select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=2)"));
             Assert.Equal("1|u1|1", Value("select group_concat(distinct makerid||'|'||maker||'|'||idmarketingOrgan) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'"));
-            Assert.Equal(2L, Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'"));
+            Assert.Equal("4,5", Value("select group_concat(id) from AA_DR_MemberIntegralDetails where integraltype='1641' and integralchangereason='年末'")); // numbered as the database numbers them
         }
 
         [Fact]
