@@ -24,7 +24,7 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.UseDataFolder(folder);
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,cState,version,IDDBInstance) values(1,'演示账套','acc001','a1',0,'30',1)");
             DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,Caption) values('GL','0',1,'总账')");
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0", CardNo = "C001", CDKey = "K001" });
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0", CardNo = "C001" });
         }
 
         public void Dispose()
