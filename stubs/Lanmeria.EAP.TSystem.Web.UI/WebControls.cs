@@ -362,7 +362,7 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
             for (int i = 0; i < Items.Count; i++)
             {
                 string id = ClientID + "_" + i;
-                writer.Write("<input type=\"" + InputType + "\" id=\"" + id + "\" name=\"" + ItemName(i) + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Items[i].Value) + "\"" + (Items[i].Selected ? " checked=\"checked\"" : "") + " />");
+                writer.Write("<input type=\"" + InputType + "\" id=\"" + id + "\" name=\"" + ItemName(i) + "\" value=\"" + HttpUtility.HtmlAttributeEncode(Items[i].Value) + "\"" + (Items[i].Selected ? " checked=\"checked\"" : "") + (Items[i].Enabled ? "" : " disabled=\"disabled\"") + " />");
                 writer.Write("<label for=\"" + id + "\">" + HttpUtility.HtmlEncode(Items[i].Text) + "</label>" + (RepeatDirection == SWC.RepeatDirection.Vertical ? "<br />" : ""));
             }
         }

@@ -23,6 +23,13 @@ namespace Ufida.T.Tests.SMUIP
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "THelp.xml"), Path.Combine(site, "THelp.xml"));
             web.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
             Assert.Contains("var menuCode='GL0101'", web.Send("SM/MessageCenter/ReportManualSend.aspx?menuCode=GL0101&rptName=" + Uri.EscapeDataString("总账")));
+            // the voucher card (the account's member module off): the associated receivers (enumeration 236) that the voucher type SA01 has in use can be ticked
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
+                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('932','236','02','业务员');insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0)");
+            string card = web.Send("SM/MessageCenter/VoucherManualSend.aspx?menuCode=SA01");
+            Assert.DoesNotContain("PageAlert", card);
+            Assert.Contains("value=\"928\" /><label for=\"chkAssociateReceiver_0\">客户", card);
+            Assert.Contains("value=\"932\" disabled=\"disabled\" />", card);
 
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add";
             string state = Regex.Match(web.Send(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;

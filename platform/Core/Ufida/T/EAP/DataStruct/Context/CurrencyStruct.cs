@@ -13,7 +13,8 @@ namespace Ufida.T.EAP.DataStruct.Context
 
     public interface IMessageAssociateInfo
     {
-        dynamic FindTable(params object[] args);
+        Ufida.T.EAP.Data.UFTable FindTable(string whereOql);
+        Ufida.T.EAP.Data.UFTable FindTable(string selectedFields, string whereOql);
     }
 
     public class ProductBuildInfo : PatchBuildInfo
