@@ -230,6 +230,11 @@ namespace Ufida.T.Tests.SMUIP
             var map = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassMapController();
             map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a2", "a1" } });
             Assert.Equal("1:a1,2:a2", string.Join(",", map.Get(2).Select(m => m.Code + ":" + m.AccId)));
+            // the account picker: the accounts of this version, with their manager, those of the class ticked
+            Sql("CALVERIXSystem", "update EAP_Account set cAcc_MasterName='张三' where cAcc_Num=2; insert into EAP_Account(cAcc_Num,cAcc_Name,VersionNo,cState,AccountID) values(3,'旧账套','12.0',1,'a3')");
+            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
+            try { Assert.Equal("000001 13.0  True;000002 13.0 张三 True", string.Join(";", new Ufida.T.SM.UIP.MultiCompany.AccountController().Get(2).Select(a => a.AccCode + " " + a.Version + " " + a.AccManager + " " + a.Selected))); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null); }
             map.Delete(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a1" } });
             Assert.Equal("a2", string.Join(",", map.Get(2).Select(m => m.AccId)));
         }
