@@ -191,6 +191,8 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into eap_accInformation(name,value,OptionType,Caption,idEnablePeriod) values('GL','1',1,'总账',2),('SA','0',1,'销售管理',null),('PriceDecimal','2',0,'单价小数位',null)");
             var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>());
             Assert.Equal("GL,True,2,2026.02;SA,False,2,2026.02", Rows(ctx.ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID"));
+            Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "SaveAction", new Dictionary<string, object> { { "DataList", "[\"true#SA#1\"]" } });
+            Assert.Equal("SA,True,1,2026.01", Rows(Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID").Split(';')[1]);
         }
 
         [Fact]
