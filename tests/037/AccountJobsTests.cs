@@ -125,6 +125,7 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,IDDBInstance) values(2,'新年度','acc002','a2',1)");
             DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into LM_DeliverTool(id) values (1)");
+            TPContext.Current.User.CDKey = null; // as the web sign-in leaves it: the key is the subscription's
             var api = new Ufida.T.SM.UIP.WebApi.CarryForwardController();
             api.SaveCarryForward(new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 1, carryforwardtype = 0, newaccnum = "2" });
             Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));

@@ -10,7 +10,7 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
     {
         private readonly ISaasAuthentication standIn = (ISaasAuthentication)Ufida.T.Stubs.ServiceStandIn.Create(typeof(ISaasAuthentication));
 
-        /// <summary>The subscription: no product, no users, ended on the first day (已过期).</summary>
+        /// <summary>The subscription: no product, no users, no licence key (cdkey), ended on the first day (已过期).</summary>
         public dynamic GetSaasAuthenticationInfo(params object[] args)
         {
             DataTable dt = new DataTable();
@@ -19,7 +19,8 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
             dt.Columns.Add("ValidityLength", typeof(int));
             dt.Columns.Add("Startdate", typeof(DateTime));
             dt.Columns.Add("Expirydate", typeof(DateTime));
-            dt.Rows.Add(string.Empty, 0, 0, DateTime.MinValue, DateTime.MinValue);
+            dt.Columns.Add("cdkey");
+            dt.Rows.Add(string.Empty, 0, 0, DateTime.MinValue, DateTime.MinValue, string.Empty);
             return dt;
         }
 
