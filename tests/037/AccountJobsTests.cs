@@ -118,6 +118,18 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(4L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select status from SM_CarryForward where id=1"));
         }
 
+        // J108, J169: the carry-forward page offers the account's closed periods, for the new account the period after the last of them, and the ledger's carry-forward with the ledger enabled
+        [Fact]
+        public void J108_the_carry_forward_page_offers_the_closed_periods_and_the_next_one()
+        {
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values" +
+                "(1,2026,1,'2026-01-01','2026-01-31',1,1),(2,2026,2,'2026-02-01','2026-02-28',1,1),(3,2026,3,'2026-03-01','2026-12-31',0,0); insert into eap_accInformation(name,value,OptionType) values('StdAccount','1',1)");
+            var data = Newtonsoft.Json.Linq.JObject.FromObject(new Ufida.T.SM.UIP.WebApi.CarryForwardController().GetCarryForwardInfo(1))["Data"];
+            Assert.Equal("2026.01,2026.02", string.Join(",", data["periodList"].Select(p => (string)p["Name"])));
+            Assert.Equal("2026.03", (string)data["newAccountPeriod"]["Name"]);
+            Assert.Equal(1, (int)data["IsGL"]);
+        }
+
         // J169, J176, J181, J188: carried forward now, every module's carry-forward processor runs on the account (logistics empties its
         // deliver tool first); the copy of 047's member and store tables names SQL Server's system tables, which the SQL stand-in has not: the run fails there
         [Fact]

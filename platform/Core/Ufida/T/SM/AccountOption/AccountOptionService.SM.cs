@@ -54,7 +54,8 @@ namespace Ufida.T.SM.AccountOption
         public dynamic GetDataStatus(params object[] args) { return null; }
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }
         public dynamic HasFunctionRef(params object[] args) { return null; }
-        public dynamic IsEnable(params object[] args) { return null; }
+        /// <summary>A function (module) is enabled when its option is set and not "0".</summary>
+        public bool IsEnable(string functionName) { string value = GetAccountInfo(null, functionName).Value; return !string.IsNullOrEmpty(value) && value != "0"; }
         /// <summary>Switches the account's functions (data source dsName) on or off: an Update of each, with a function's states.</summary>
         public void UpdateFunctions(string dsName, IList<AccInformationDTO> infos)
         {

@@ -26,7 +26,12 @@ namespace Ufida.T.SM.PeriodSetting.Service
 
         private static IList<PeriodDTO> Find(string where, params SqlParameter[] paras)
         {
-            return DBSessionFactory.getDBSession().findDataTable(Select + where + " order by begindate", paras).Rows.Cast<DataRow>().Select(ToDTO).ToList();
+            return Find(DBSessionFactory.getDBSession(), where, paras);
+        }
+
+        private static IList<PeriodDTO> Find(DBSession session, string where, params SqlParameter[] paras)
+        {
+            return session.findDataTable(Select + where + " order by begindate", paras).Rows.Cast<DataRow>().Select(ToDTO).ToList();
         }
 
         private static PeriodDTO ToDTO(DataRow dr)
@@ -48,6 +53,24 @@ namespace Ufida.T.SM.PeriodSetting.Service
         public PeriodDTO FindDTOByID(object id)
         {
             return Find(" where id=@id", new SqlParameter("@id", id)).FirstOrDefault();
+        }
+
+        /// <summary>A period of the account whose data source is named (037's carry-forward).</summary>
+        public PeriodDTO FindDTOByID(string dsName, object id)
+        {
+            return Find(DBSessionFactory.getDBSession(dsName), " where id=@id", new SqlParameter("@id", id)).FirstOrDefault();
+        }
+
+        /// <summary>The stored period after the one given, in the account whose data source is named; null when none is.</summary>
+        public PeriodDTO GetNextPeriodInfo(string dsName, PeriodDTO period)
+        {
+            return period == null ? null : Find(DBSessionFactory.getDBSession(dsName), " where date(begindate)>date(@d)", new SqlParameter("@d", period.EndDate)).FirstOrDefault();
+        }
+
+        /// <summary>The periods closed (type "Biz": in business, else in finance) in the account whose data source is named: those it may carry forward.</summary>
+        public List<PeriodDTO> GetTerminalProcessedPeriods(string dsName, string type)
+        {
+            return Find(DBSessionFactory.getDBSession(dsName), string.Empty).Where(p => State(p, type) == 1).ToList();
         }
 
         public IList<PeriodDTO> GetPeriodOnlyList(int year)
