@@ -85,6 +85,29 @@ namespace Ufida.T.Tests.UA
             }
         }
 
+        // J182: 配送依据为销售订单（DistributionBasis 43）时，调度工作台要销售订单的查看权限（平台的功能权限）：没授权时拒绝并说明，授权后可以打开
+        [Fact]
+        public void WorkbenchNeedsTheReadRightOfTheDistributionBasis()
+        {
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values ('1','u1','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values (49,'demo','acc1')");
+            Option("DistributionBasis", "43");
+            ILogin login = ServiceFactory.getService<ILogin>();
+            login.SimulationLoginByAccNum("u1", "pw", "49", "browser", "s049r", new System.DateTime(2026, 12, 13));
+            Ufida.T.SCM.Base.SCMSystem.DemoOver = false;
+            try
+            {
+                var manager = new Ufida.T.UIP.Util.PagePreConditionManager();
+                Assert.Equal("请先去授权销售订单的查看权限，再来操作！", manager.Validate("u", "CCMENUDISPATCHCAR-WORKBENCH").Message);
+                Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('SA03','Read','1')");
+                Assert.True(manager.Validate("u", "CCMENUDISPATCHCAR-WORKBENCH").Succeed);
+            }
+            finally
+            {
+                Ufida.T.SCM.Base.SCMSystem.DemoOver = true;
+                login.UnRegister("s049r", "browser");
+            }
+        }
+
         // J183: 公共自定义项用于销售订单：物流的自定义项信息启用并改名；往来单位合并改配送单与发货工具的客户
         [Fact]
         public void UdiAndPartnerMergeUpdateLogistics()

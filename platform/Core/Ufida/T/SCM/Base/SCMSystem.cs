@@ -39,10 +39,10 @@ namespace Ufida.T.SCM.Base
         }
     }
 
-    /// <summary>Stand-in: function rights of the current user; none is granted here (refused).</summary>
+    /// <summary>Rights of the current user: function rights are the platform's (an administrator holds all, another user those stored for him).</summary>
     public static class SCMAuth
     {
-        public static bool HaveFucAuth(string code, string operation) { return false; }
+        public static bool HaveFucAuth(string code, string operation) { return ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>().IsHasHoldFunctionAuth(null, code, operation); }
 
         /// <summary>The inventory rows the user may see (no data right is set up here: all).</summary>
         public static string GetInventoryAuth() { return "1=1"; }
