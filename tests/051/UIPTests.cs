@@ -68,7 +68,7 @@ namespace Ufida.T.Tests.UIP
     /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
     public class UIPTests : IRelationService, ICardService, System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IRelationService), typeof(ICardService), typeof(Ufida.T.SA.Interface.ISaleOrderService) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
 
         private static readonly string Site = Path.Combine(Path.GetTempPath(), "uip-site-" + Guid.NewGuid().ToString("N"));
         private readonly List<string> calls = new List<string>();
@@ -221,9 +221,11 @@ namespace Ufida.T.Tests.UIP
         {
             Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('UseDeliveryWarning','1')");
+            // the sale module (not here) is found by its interface's name; the test answers its count
+            ServiceFactory.Register(typeof(Ufida.T.SA.Interface.ISaleOrderService), Fake.Of<Ufida.T.SA.Interface.ISaleOrderService>((m, a) => 4));
             Assert.Equal(0, warnings.GetWarningRecordCount()); // no right to the delivery warning: not counted
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('PRT1030','UseDeliveryWarning','1')");
-            Assert.Throws<NullReferenceException>(() => warnings.GetWarningRecordCount()); // counted by the sale module, which is not here
+            Assert.Equal(4, warnings.GetWarningRecordCount());
             string api = "{\"MethodName\":\"lanmeria.UIP.ForcastWarning.ForcastWarning.GetWarningConfigInfos\",\"Args\":{}}";
             string result = Get(c => new RestHandlerFactory().GetHandler(c, "GET", "/tplus/api/rest", null), "api/rest", "IsFree=1&Api=" + Uri.EscapeDataString(api));
             Assert.Contains("\"WarningParameterName\":\"SaleWarning\"", result);

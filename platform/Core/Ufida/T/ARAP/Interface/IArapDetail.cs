@@ -1,0 +1,9 @@
+namespace Ufida.T.ARAP.Interface
+{
+    /// <summary>The warning counts 051's ForcastWarningService asks of this module (by the type's name; the module is not here).</summary>
+    public interface IArapDetail
+    {
+        int FindWarningOfCountAr();
+        int FindWarningOfCountAp();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ufida.T.SA.Interface
+{
+    /// <summary>The warning counts 051's ForcastWarningService asks of this module (by the type's name; the module is not here).</summary>
+    public interface ISaleOrderService
+    {
+        int GetSaleEarlyWarningCount();
+    }
+}
