@@ -1,0 +1,24 @@
+using System.Collections;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Domains;
+using Ufida.T.Stubs;
+
+namespace Ufida.T.AA.Service
+{
+    /// <summary>存货档案(AA_Inventory)：按ID取（其计量单位、是否计件、司机计件单位）；其余的问题由服务替身回答。</summary>
+    public class InventoryService : IInventoryService
+    {
+        private readonly IInventoryService standIn = (IInventoryService)ServiceStandIn.Create(typeof(IInventoryService));
+
+        public InventoryDTO FindById(object id)
+        {
+            return (InventoryDTO)new DTOPersister().SearchByID(new InventoryDTO(), id);
+        }
+
+        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public IList FindInventoryBarCodeDTO(string where) { return standIn.FindInventoryBarCodeDTO(where); }
+        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
+        public void Create(InventoryDTO dto) { standIn.Create(dto); }
+    }
+}
