@@ -96,8 +96,17 @@ namespace Ufida.T.Tests.WL
         {
             WithTms(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/059/tms"), tms =>
             {
-                // both rows are read; the one without employee is reported, the other has no product of the inventory archive here
-                Assert.Equal("200 {\"Value\":[]}", Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-2026-0012\"}}"));
+                // product 5 settles piece wages, person 7 drives, a rule pays signed deliveries: row 11 comes back; the one without employee is reported
+                db.executeNonQuery("insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage) values (5, 'I05', '冰柜', 'BC-200', 1);"
+                    + "insert into AA_Person (id, code, name) values (7, 'P07', '王芳'); insert into eap_enum (id, enumType, code, name) values ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
+                    + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1.5)");
+                string pulled = Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-2026-0012\"}}");
+                Assert.StartsWith("200 {\"Value\":[{\"IdTms\":11,", pulled);
+                Assert.DoesNotContain("\"IdTms\":12", pulled);
+                Assert.Contains("\"PersonName\":\"王芳\"", pulled);
+                Assert.Contains("\"InventoryName\":\"冰柜\",\"InventoryCode\":\"I05\",\"InventorySpecification\":\"BC-200\"", pulled);
+                Assert.Contains("\"SignedBaseQuantity\":10.0,\"SignedBaseIdUnit\":1,", pulled);
+                Assert.Contains("\"SignedIdUnit1\":1,\"SignedQuantity1\":10.0,", pulled);
                 Assert.StartsWith("POST /tms/distribution/getDistributionPieceworkDetail {", tms.Requests[0]);
                 Assert.Contains("\"refVoucherCode\":\"SA-2026-0012\"", tms.Requests[0]);
                 Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogContent like '%获取TMS司机核算数据共2条%'"));
