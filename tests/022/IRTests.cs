@@ -75,6 +75,17 @@ namespace Ufida.T.Tests.IR
             Assert.Contains("TreeCard_NoAction", PlanPage("Nothing", models));
         }
 
+        // J059, J057: the web sign-in names the user's person (AA_Person of the account), the scheme's maker as the generated receipt's checker
+        [Fact]
+        public void J059_SchemeMakerIsTheSignedInUsersPerson()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,IdPerson) values('8','ir-maker','pw8',21); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc1')");
+            db.executeNonQuery("insert into AA_Person(id,code,name) values(21,'p21','赵')");
+            new Ufida.T.SM.Login.UIP.LoginManager().CheckPassword("1", "ir-maker", "pw8", 2026, 12, 13, "", "", "", "", "", "", "", "browser");
+            PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':{},'ToVoucherDetails':{}},'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(Card("S06")) + "}");
+            Assert.Equal("赵", ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode("S06").Maker);
+        }
+
         [Fact]
         public void J059_SaveWithoutRuleGridsIsRefused()
         {

@@ -17,7 +17,7 @@ namespace Ufida.T.SM.Login.Service
     /// <summary>
     /// 登录服务（plain stand-in）：登录系统数据源eap_user中的用户，密码与表中所存的相同即可；
     /// 已登录的令牌存于内存，令牌即会话号，登录时设置该会话的TPContext用户：eap_user的isAdmin、账套的云组织(CloudOrganizationID)、
-    /// 账套的营销机构(AA_MarketingOrgan 的第一个)。
+    /// 账套的营销机构(AA_MarketingOrgan 的第一个)、用户的人员(IdPerson)在账套AA_Person中的姓名。
     /// 同一用户同一账套已在别的令牌登录时抛LoginedException，ReLogin以新令牌顶掉旧的
     /// </summary>
     public partial class LoginService : ILogin
@@ -59,6 +59,7 @@ namespace Ufida.T.SM.Login.Service
             {
                 object org = session.findValue("select top 1 id from AA_MarketingOrgan order by id");
                 info.CurrentMarketOrg = org == null || org is DBNull ? null : new MarketOrg { ID = Convert.ToString(org) };
+                if (info.PersonId != null) info.PersonName = Convert.ToString(session.findValue("select name from AA_Person where id=@id", new SqlParameter("@id", info.PersonId)));
             }
             finally
             {
