@@ -41,7 +41,7 @@ namespace Ufida.T.EAP.Rest
                 IsDebug = request["IsDebug"] == "1",
                 Format = "json",
                 FromIP = request.UserHostAddress ?? "",
-                IsLocalSessionCall = string.IsNullOrEmpty(request.Headers["Authorization"]) && TPContext.Current.User != null
+                IsLocalSessionCall = string.IsNullOrEmpty(request.Headers["Authorization"]) && Ufida.T.EAP.Aop.Session.SessionManager.GetUserInfo() != null
             };
             this.RestContext.AuthorizationInfo = ParseAuthorization(request.Headers["Authorization"]);
             this.RestContext.CallInfos = ParseCallInfos();

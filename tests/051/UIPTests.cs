@@ -241,6 +241,19 @@ namespace Ufida.T.Tests.UIP
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
+        // J195, J198: a browser that has not signed in gets 051's own session error: the page shows 052's session alert, the row right refuses with SessionException
+        [Fact]
+        public void J195_J198_without_a_sign_in_the_session_error_shows()
+        {
+            CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
+            Assert.Contains("MessageBox.Alert('提示','会话超时，请重新登录'", Relation("R"));
+            HttpContext.Current = new HttpContext(new Request("ajaxpro/x.ashx", "", TextWriter.Null));
+            SessionStateUtility.AddHttpSessionStateToContext(HttpContext.Current, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            try { Assert.Throws<SessionException>(() => Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Inventory", "2")); }
+            finally { HttpContext.Current = null; }
+        }
+
         /// <summary>The subsystems of the web site's TUIP.xml that configure a relation (none in an ASP.NET host's domain, tests/016, away from the repository).</summary>
         private static string ShippedRelations()
         {

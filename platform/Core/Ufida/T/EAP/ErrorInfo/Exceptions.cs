@@ -61,9 +61,9 @@ namespace Ufida.T.EAP.ErrorInfo
 
     public enum ErrorIcon { Error, Warning, Information, Question }
 
-    /// <summary>The session has no logged-in user, or it timed out.</summary>
+    /// <summary>The session has no logged-in user, or it timed out (not a PlatformException: the pages' handlers tell the two apart).</summary>
     [Serializable]
-    public class SessionException : PlatformException
+    public class SessionException : Exception
     {
         public SessionException() : base("会话超时，请重新登录") { }
 

@@ -10,7 +10,8 @@ namespace Ufida.T.EAP.ErrorInfo
     /// </summary>
     public class GlobalResourceProviderFactory : ResourceProviderFactory
     {
-        public override IResourceProvider CreateGlobalResourceProvider(string classKey) { return new Provider(classKey); }
+        /// <summary>The host names the file "Resources." + classKey (Mono's GetGlobalResourceObject).</summary>
+        public override IResourceProvider CreateGlobalResourceProvider(string classKey) { return new Provider(classKey.StartsWith("Resources.") ? classKey.Substring("Resources.".Length) : classKey); }
 
         public override IResourceProvider CreateLocalResourceProvider(string virtualPath) { return new Provider(virtualPath); }
 

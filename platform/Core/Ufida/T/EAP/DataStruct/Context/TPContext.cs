@@ -10,8 +10,16 @@ namespace Ufida.T.EAP.DataStruct.Context
 
         public static TPContext Current { get { return Instance; } }
 
-        /// <summary>The logged-in user of the running call's session, or null.</summary>
-        public UserInfo User { get { return SessionManager.GetUserInfo(); } }
+        /// <summary>The logged-in user of the running call's session, or null; in a browser's session (a web request) where
+        /// nobody has signed in, a user who is not signed in (IsLogin false), as the pages check.</summary>
+        public UserInfo User
+        {
+            get
+            {
+                UserInfo user = SessionManager.GetUserInfo();
+                return user == null && System.Web.HttpContext.Current != null && System.Web.HttpContext.Current.Session != null ? new UserInfo() : user;
+            }
+        }
 
         public UserSession Session { get { return SessionManager.getSession(); } }
 
