@@ -15,6 +15,8 @@
         RouteTable.Routes.Ignore("api/v1/{*path}");
         RouteTable.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}").RouteHandler = new SessionRouteHandler();
         GlobalConfiguration.Configuration.Services.Replace(typeof(IHttpControllerSelector), new TApiControllerSelector(GlobalConfiguration.Configuration));
+        // JSON by property name, also of a [Serializable] type (the pages read EnumItem's Name, not its backing field)
+        GlobalConfiguration.Configuration.Formatters.JsonFormatter.SerializerSettings.ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { IgnoreSerializableAttribute = true };
         GlobalConfiguration.Configuration.EnsureInitialized();
     }
 
@@ -29,7 +31,7 @@
     // A signed-in session is the request's call context, which its worker threads copy (037 OptionSettingApiController).
     void Application_PostAcquireRequestState(object sender, EventArgs e)
     {
-        if (Context.Session != null && TPContext.Current.User != null) CallContext.SetData(SessionManager.SessionSlot, Context.Session.SessionID);
+        if (Context.Session != null && SessionManager.GetUserInfo() != null) CallContext.SetData(SessionManager.SessionSlot, Context.Session.SessionID);
     }
 
     // The controllers read the user's session (TPContext, SessionManager): their handler asks for it.

@@ -74,6 +74,10 @@ namespace Ufida.T.Tests.SMUIP
         {
             System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/", ""), new System.Web.HttpResponse(TextWriter.Null));
             Assert.Contains("没有购买信息", JsonConvert.SerializeObject(new CreateAccountController().ValidateSelectCard("C001", "K001")));
+            // the cloud line's account from a card: its version asked, then its organisation, which no purchase gives
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Cloud");
+            try { Assert.Contains("没有购买信息", Assert.Throws<Exception>(() => new CreateAccountController().SimulationAdmin(new Ufida.T.SM.DTO.BusinessInfo { CardNo = "C001", CDKey = "K001", UserName = "u1" }, "0", "a1")).Message); }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
         }
 
         [Fact]
@@ -124,7 +128,11 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values" +
                 "(1,2026,1,'2026-01-01','2026-01-31',1,1),(2,2026,2,'2026-02-01','2026-02-28',1,1),(3,2026,3,'2026-03-01','2026-12-31',0,0); insert into eap_accInformation(name,value,OptionType) values('StdAccount','1',1)");
-            var data = Newtonsoft.Json.Linq.JObject.FromObject(new Ufida.T.SM.UIP.WebApi.CarryForwardController().GetCarryForwardInfo(1))["Data"];
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1)");
+            // the page's GET through the web app (its Web API as web/Global.asax sets it up), its JSON read as the page reads it
+            var site = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(Path.Combine(folder, "site"), folder);
+            site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=1&date=2026-12-13");
+            var data = Newtonsoft.Json.Linq.JObject.Parse(site.Send("api/CarryForward/GetCarryForwardInfo?accNum=1"))["Data"];
             Assert.Equal("2026.01,2026.02", string.Join(",", data["periodList"].Select(p => (string)p["Name"])));
             Assert.Equal("2026.03", (string)data["newAccountPeriod"]["Name"]);
             Assert.Equal(1, (int)data["IsGL"]);
