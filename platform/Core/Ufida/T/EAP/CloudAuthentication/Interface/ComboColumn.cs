@@ -25,7 +25,7 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
         void UnBindBuyInfoByCardNo(Dictionary<string, object> info);
         void BindBuyInfoByCardNo(Dictionary<string, object> info);
         dynamic ChangeOrgActivator(params object[] args);
-        dynamic GetVersionType(string cardNo, string cdKey, out string message);
+        Ufida.T.EAP.DataStruct.Context.VersionTypeEnum GetVersionType(string cardNo, string cdKey, out string message);
         bool IsDemoCard(params object[] args);
     }
 

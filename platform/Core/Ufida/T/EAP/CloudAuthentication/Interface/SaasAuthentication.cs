@@ -29,7 +29,7 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
         public void UnBindBuyInfoByCardNo(Dictionary<string, object> info) { standIn.UnBindBuyInfoByCardNo(info); }
         public void BindBuyInfoByCardNo(Dictionary<string, object> info) { standIn.BindBuyInfoByCardNo(info); }
         public dynamic ChangeOrgActivator(params object[] args) { return standIn.ChangeOrgActivator(args); }
-        public dynamic GetVersionType(string cardNo, string cdKey, out string message) { return standIn.GetVersionType(cardNo, cdKey, out message); }
+        public Ufida.T.EAP.DataStruct.Context.VersionTypeEnum GetVersionType(string cardNo, string cdKey, out string message) { return standIn.GetVersionType(cardNo, cdKey, out message); }
         public bool IsDemoCard(params object[] args) { return standIn.IsDemoCard(args); }
     }
 }
