@@ -219,7 +219,9 @@ namespace Ufida.T.Tests.SMUIP
             Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption) values('UseStockWarning','0',0,'库存预警'),('StockWarningDays','5',0,'预警天数'),('PriceDecimal','2',0,'单价小数位')");
             var page = new Ufida.T.SM.UIP.UA.WarningSettingController();
             Assert.True(page.SaveData(new List<string> { "UseStockWarning:1", "StockWarningDays:9" }));
-            Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", page.GetWarningList().Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
+            Dictionary<string, object> load = page.LoadWarningData(); // the page's load: the list, and whether stock ages are set (none here)
+            Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", ((List<Ufida.T.SM.WarningSetting.DTO.WarningSettingDTO>)load["GetWarningList"]).Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
+            Assert.Equal(false, load["StockAgeSettingHasData"]);
         }
 
         [Fact]

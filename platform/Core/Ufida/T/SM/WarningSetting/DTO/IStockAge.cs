@@ -6,7 +6,7 @@ namespace Ufida.T.SM.WarningSetting.DTO
 {
     public interface IStockAge
     {
-        dynamic StockAgeHasData(params object[] args);
+        bool StockAgeHasData(string where);
     }
 
     public class WarningSettingDTO : Ufida.T.EAP.Domains.DTO
