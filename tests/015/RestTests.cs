@@ -27,7 +27,7 @@ namespace Ufida.T.Tests.Rest
     public class EchoService : IEchoService
     {
         public string Echo(string text) { return text; }
-        public string GetEcho() { return TPContext.Current.User == null ? "anonymous" : TPContext.Current.User.UserName; }
+        public string GetEcho() { return TPContext.Current.User == null || !TPContext.Current.User.IsLogin ? "anonymous" : TPContext.Current.User.UserName; }
         public int Add(int a, int b) { return a + b; }
     }
 
