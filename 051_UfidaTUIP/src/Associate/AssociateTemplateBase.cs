@@ -208,7 +208,13 @@ namespace Ufida.T.UIP.Associate
         /// </summary>
         void InitData()
         {
-            if (GetGridData().DataTable.Rows.Count <= 0)
+            UFTable data = GetGridData();
+            if (grid != null)
+            {
+                grid.DataSource = data.DataTable;
+                grid.DataBind();
+            }
+            if (data.DataTable.Rows.Count <= 0)
             {
                 string msg = GetMultiLanguageText("BAP", "NoData").ToString();
                 string func = "MessageBox.Alert('d','" + msg + "');";
@@ -227,8 +233,10 @@ namespace Ufida.T.UIP.Associate
 
         protected void InitInternalControl(IGetAssociateControl o)
         {
-
+            grid = o == null ? null : o.CurrentGrid;
         }
+
+        System.Web.UI.WebControls.GridView grid;
 
 
         [AjaxPro.AjaxMethod]
