@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Ufida.T.BAP.Base.Report;
+using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.ReportModel;
+
+namespace Ufida.T.Examples
+{
+    /// <summary>
+    /// 027, 055, 059: the report viewer's part (the viewer is not in the repo) for the report plug-ins MEReportFactory (J072),
+    /// WAReportFactory (J203) and WLReportFactory (J211): the query is built from the report's definition rows and the user's
+    /// filter, ReportEngine.Execute runs it by report name on the account, and the rows are printed.
+    /// A definition row is "key value": name, type (ReportType), select, join (rows of one key are joined), where (the definition's
+    /// own condition, else 1=1), group (the group-by columns), order, and "item Field Column [sign]" (the column a filter field stands for;
+    /// sign "in" takes a comma list). The filter is "Field=value": a search plan item of the query and a condition " And (Column sign 'value')".
+    /// Input: data folder, account (data source), definition file, [SQL file run on the account first], Field=value...
+    /// </summary>
+    public static class ExampleReport
+    {
+        public static void Run(string[] input)
+        {
+            DBSessionFactory.UseDataFolder(input[0]);
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", DataSource = input[1], IsLogin = true, LoginDate = DateTime.Today, AccountantYear = DateTime.Today.Year });
+            string[] filter = input.Skip(3).ToArray();
+            if (filter.Length > 0 && !filter[0].Contains("="))
+            {
+                DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(filter[0]));
+                filter = filter.Skip(1).ToArray();
+            }
+            Dictionary<string, string> definition = new Dictionary<string, string>();
+            Dictionary<string, string[]> items = new Dictionary<string, string[]>();
+            foreach (string line in File.ReadAllLines(input[2]).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+            {
+                string[] row = line.Split(new[] { ' ', '\t' }, 2);
+                string value = row.Length > 1 ? row[1].Trim() : "";
+                if (row[0] == "item") items[value.Split(' ')[0]] = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                else definition[row[0]] = definition.ContainsKey(row[0]) ? definition[row[0]] + " " + value : value;
+            }
+            Func<string, string> part = key => definition.ContainsKey(key) ? definition[key] : null;
+
+            SearchPlanInfo plan = new SearchPlanInfo();
+            string where = " where " + (part("where") ?? "1=1");
+            foreach (string f in filter)
+            {
+                string field = f.Substring(0, f.IndexOf('=')), value = f.Substring(f.IndexOf('=') + 1);
+                string[] item = items.ContainsKey(field) ? items[field] : new[] { field };
+                string column = item.Length > 1 ? item[1] : field, sign = item.Length > 2 ? item[2] : "=";
+                plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = field, ColumnName = column }, BeginValue = value, RealValue = value, Selected = true });
+                where += " And (" + column + (sign == "in" ? " in (" + string.Join(",", value.Split(',').Select(Quote)) + ")" : sign + Quote(value)) + ")";
+            }
+            ReportQueryContext query = new ReportQueryContext
+            {
+                ReportName = part("name"),
+                ReportType = part("type") == null ? ReportType.List : (ReportType)Enum.Parse(typeof(ReportType), part("type")),
+                SearchPlanInfo = plan,
+                SqlResult = new ReportSqlResult { SelectSql = part("select"), JoinSql = " " + part("join"), WhereSql = where, GroupBySql = part("group"), OrderBySql = part("order") == null ? null : " order by " + part("order") }
+            };
+            ReportQueryResult result;
+            try { result = ReportEngine.Execute(query); }
+            catch (Ufida.T.EAP.ErrorInfo.BusinessException e) { Console.WriteLine(query.ReportName + ": " + e.Message); return; }
+            Console.WriteLine(result.ReportName + " (" + query.ReportType + "): " + result.Data.Rows.Count + " rows");
+            Console.WriteLine(string.Join(" | ", result.Data.Columns.Cast<DataColumn>().Select(c => c.ColumnName)));
+            foreach (DataRow row in result.Data.Rows) Console.WriteLine(string.Join(" | ", row.ItemArray));
+            Console.WriteLine("sql: " + result.Sql);
+        }
+
+        private static string Quote(string value)
+        {
+            return "'" + value.Replace("'", "''") + "'";
+        }
+    }
+}
