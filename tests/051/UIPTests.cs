@@ -41,7 +41,6 @@ namespace Ufida.T.Tests.UIP
     public interface IRelationService
     {
         UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition);
-        int CountSales();
     }
 
     public class CardDTO : DTO { }
@@ -63,6 +62,13 @@ namespace Ufida.T.Tests.UIP
         protected override void SetToolbar() { }
         protected override string CardName { get { return "Card"; } }
         protected override string BusinessCode { get { return "AA1001"; } }
+    }
+
+    /// <summary>web/UIP/Relation.aspx: the View page that hands its grid GridDoc1 to the related-voucher template.</summary>
+    public class RelationPage : Ufida.T.UIP.ViewManager.View, Ufida.T.UIP.Associate.IGetAssociateControl
+    {
+        public System.Web.UI.WebControls.GridView CurrentGrid { get; } = new System.Web.UI.WebControls.GridView { ID = "GridDoc1" };
+        protected override void OnInit(EventArgs e) { base.OnInit(e); Form.Controls.Add(CurrentGrid); }
     }
 
     /// <summary>J190-J198: 051/052's pages rendered in-process (a site folder with TUIP.xml, THelp.xml and web.config's resource provider) and their AjaxPro methods called as the handler calls them.</summary>
@@ -88,9 +94,8 @@ namespace Ufida.T.Tests.UIP
             Directory.CreateDirectory(Site);
             File.WriteAllText(Path.Combine(Site, "THelp.xml"), "<THelp version='1'><SubSystem name='T'><Module pageUrl='Relation.aspx' helpPath='T/Relation.htm'/></SubSystem></THelp>");
             File.WriteAllText(Path.Combine(Site, "TUIP.xml"), "<Tong version='1'><SubSystem name='T' interface='Ufida.T.Tests' dto='Ufida.T.Tests'>" +
-                "<Module name='Sale' code='SA0201' interface='Ufida.T.Tests.UIP.IRelationService' dto='x'><Relation name='R' dtoName='SaDTO' columnSet='cs' redirectPath='SA/Sale.aspx' returnKey='ID'><Method name='FindByRelation'/></Relation></Module>" +
-                "<Module name='SaleWarning' businessType='Warning' code='PRT1030' interface='Ufida.T.Tests.UIP.IRelationService' dto='x' methodName='FindByRelation' getCountMethodName='CountSales'/></SubSystem>" +
-                ShippedRelations() + "</Tong>");
+                "<Module name='Sale' code='SA0201' interface='Ufida.T.Tests.UIP.IRelationService' dto='x'><Relation name='R' dtoName='SaDTO' columnSet='cs' redirectPath='SA/Sale.aspx' returnKey='ID'><Method name='FindByRelation'/></Relation></Module></SubSystem>" +
+                Shipped() + "</Tong>");
             // web.config's resource provider (globalization resourceProviderFactoryType): the test process reads no site config
             typeof(HttpContext).GetField("provider_factory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new GlobalResourceProviderFactory());
         }
@@ -145,6 +150,12 @@ namespace Ufida.T.Tests.UIP
             return Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=" + name + "&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
         }
 
+        /// <summary>The relation page as web/UIP/Relation.aspx makes it (a View holding the grid GridDoc1), on the query.</summary>
+        private static string RelationGrid(string query)
+        {
+            return Get(new RelationPage(), "Relation.aspx", query);
+        }
+
         [Fact]
         public void J190_Relation_page_with_help_link_decimal_places()
         {
@@ -179,10 +190,19 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J193_browser_lookups_read_the_account_options_and_archives()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('IsMultiCurrency','1')");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('IsMultiCurrency','1');" +
+                "insert into AA_InvBarCode(id,barCode,idinventoryDTO,idunit) values(1,'6901',5,1),(2,'6902',6,1)");
             Assert.True(GetSystemOption.HasMultiCurrency());
             Assert.False(GetSystemOption.HasShelfLifeManage());
             Assert.Equal("SA01", GetAAData.GetVoucherTypeByCode("SA01").Code);
+            Assert.Equal(6, Convert.ToInt32(GetAAData.GetBarCodeDTO("6902").IdinventoryDTO));
+            Assert.Equal("6901", GetAAData.GetBarCodeDTOByID(5, 1).BarCode);
+            // the print style of a list, kept per list for the user
+            ListPrintHelper print = new ListPrintHelper();
+            print.SetPrintSettings("SA_List", "{cols:[1]}");
+            print.SetPrintSettings("SA_List", "{cols:[1,2]}");
+            Assert.Equal("{cols:[1,2]}", print.GetPrintSettings("SA_List"));
+            Assert.Equal("", print.GetPrintSettings("PU_List"));
         }
 
         [Fact]
@@ -221,15 +241,19 @@ namespace Ufida.T.Tests.UIP
         {
             Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('UseDeliveryWarning','1')");
-            // the sale module (not here) is found by its interface's name; the test answers its count
-            ServiceFactory.Register(typeof(Ufida.T.SA.Interface.ISaleOrderService), Fake.Of<Ufida.T.SA.Interface.ISaleOrderService>((m, a) => 4));
+            // the sale module (not here) is found by its interface's name (web/TUIP.xml's SaleEarlyWarning: by its assembly); the test answers its count and rows
+            DataTable sales = new DataTable();
+            sales.Columns.Add("Code");
+            sales.Rows.Add("SO-1");
+            ServiceFactory.Register(typeof(Ufida.T.SA.Interface.ISaleOrderService), Fake.Of<Ufida.T.SA.Interface.ISaleOrderService>((m, a) => m == "GetSaleEarlyWarningCount" ? (object)4 : new UFTable(sales)));
             Assert.Equal(0, warnings.GetWarningRecordCount()); // no right to the delivery warning: not counted
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('PRT1030','UseDeliveryWarning','1')");
             Assert.Equal(4, warnings.GetWarningRecordCount());
             string api = "{\"MethodName\":\"lanmeria.UIP.ForcastWarning.ForcastWarning.GetWarningConfigInfos\",\"Args\":{}}";
             string result = Get(c => new RestHandlerFactory().GetHandler(c, "GET", "/tplus/api/rest", null), "api/rest", "IsFree=1&Api=" + Uri.EscapeDataString(api));
-            Assert.Contains("\"WarningParameterName\":\"SaleWarning\"", result);
-            Assert.Equal(5, warnings.GetWarningRecordCount(warnings.GetWarningConfigInfos()[0]));
+            Assert.Contains("\"WarningParameterName\":\"SaleEarlyWarning\"", result);
+            Assert.Equal(4, warnings.GetWarningRecordCount(warnings.GetWarningConfigInfos().Single(i => i.WarningParameterName == "SaleEarlyWarning")));
+            Assert.Equal("SO-1", warnings.GetWarningData("SaleEarlyWarning", "Code").DataTable.Rows[0][0]);
         }
 
         [Fact]
@@ -241,14 +265,14 @@ namespace Ufida.T.Tests.UIP
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
-        /// <summary>The subsystems of the web site's TUIP.xml that configure a relation (none in an ASP.NET host's domain, tests/016, away from the repository).</summary>
-        private static string ShippedRelations()
+        /// <summary>The subsystems of the web site's TUIP.xml that configure a relation or a warning (none in an ASP.NET host's domain, tests/016, away from the repository).</summary>
+        private static string Shipped()
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "TUIP.xml");
             if (!File.Exists(path)) return "";
             System.Xml.XmlDocument shipped = new System.Xml.XmlDocument();
             shipped.Load(path);
-            return string.Concat(shipped.SelectNodes("Tong/SubSystem[Module/Relation]").Cast<System.Xml.XmlNode>().Select(n => n.OuterXml));
+            return string.Concat(shipped.SelectNodes("Tong/SubSystem[Module/Relation or Module/@businessType='Warning']").Cast<System.Xml.XmlNode>().Select(n => n.OuterXml));
         }
 
         [Fact]
@@ -256,8 +280,10 @@ namespace Ufida.T.Tests.UIP
         {
             DBSessionFactory.getDBSession().executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'WL10-1', 'WL10');" +
                 "insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, SourceVoucherId) values (1, '7')");
-            Assert.DoesNotContain("NoData", Relation("LogisticsPieceWageSettleVoucherRelation"));
-            Assert.Contains("NoData", Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=LogisticsPieceWageSettleVoucherRelation&SourceVoucherType=SA01&SourceVoucherID=8&RelationPosition=1"));
+            string html = RelationGrid("RelationName=LogisticsPieceWageSettleVoucherRelation&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
+            Assert.DoesNotContain("NoData", html);
+            Assert.Matches("<table[^>]*id=\"GridDoc1\"[\\s\\S]*<td>WL10-1</td>", html);
+            Assert.Contains("NoData", RelationGrid("RelationName=LogisticsPieceWageSettleVoucherRelation&SourceVoucherType=SA01&SourceVoucherID=8&RelationPosition=1"));
         }
 
         public UFTable FindByRelation(object sourceVoucherID, VoucherTypeDTO voucherType, string selectFields, string unknown, int relationPosition)
@@ -269,7 +295,6 @@ namespace Ufida.T.Tests.UIP
             return new UFTable(t);
         }
 
-        public int CountSales() { return 5; }
         public CardDTO FindById(object id) { return cards.Find(c => c.ID.ToString() == id.ToString()); }
         public IList FindList(string where) { return cards; }
         public void Update(CardDTO dto) { }
