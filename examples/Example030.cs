@@ -2,6 +2,8 @@ using System;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
 using Ufida.T.PR.BP;
 using Ufida.T.PR.DTO;
 using Ufida.T.PR.DTO.Sale;
@@ -14,7 +16,7 @@ namespace Ufida.T.Examples
     /// <summary>
     /// 030: a promotion voucher created and audited through its BP (J079); the gift promotions a sales order
     /// line meets (J081); a whole-receipt gift promotion applied to a POS receipt (J082).
-    /// Input: create &lt;voucher type PR0501..PR0511&gt; &lt;begin yyyy-MM-dd&gt; &lt;end yyyy-MM-dd&gt;
+    /// Input: create &lt;voucher type PR0501..PR0511&gt; &lt;begin yyyy-MM-dd&gt; &lt;end yyyy-MM-dd&gt; [&lt;voucher name, e.g. SingleDiscount&gt;] (then closed and reopened)
     ///      | gift &lt;customer&gt; &lt;inventory&gt; &lt;unit&gt; &lt;quantity&gt; | pos &lt;quantity&gt; &lt;amount to meet&gt;
     /// </summary>
     public static class Example030
@@ -82,6 +84,23 @@ namespace Ufida.T.Examples
             dto.MemberType = "1,01,普通会员;"; // as the card posts it (id,code,name)
             bp.Audit(dto);
             Console.WriteLine("J079 audited, state " + dto.VoucherState.Id + ", effective " + dto.EffectDate + ", stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
+            // J079 close and reopen: the voucher type's name (SM_VoucherType.VoucherName, the 5th input) picks the terminal processors (050's ...For<name>)
+            db.executeNonQuery("delete from SM_VoucherType where code=@code; insert into SM_VoucherType (id, code, VoucherName) values (1, @code, @name);",
+                new System.Data.SqlClient.SqlParameter("@code", input[1]), new System.Data.SqlClient.SqlParameter("@name", input.Length > 4 ? input[4] : ""));
+            // as the card posts the voucher: changed (closed: VoucherState 02), with the member types as (id,code,name) and the voucher as it was loaded
+            EnumItem audited = dto.VoucherState;
+            dto.VoucherState = ServiceFactory.getService<IEnumService>().getEnumValue("VoucherState", "02");
+            dto.MemberType = "1,01,普通会员;";
+            dto.DTOStatus = DTOStatus.Modified;
+            dto.SetDynamicFieldValue("__old_dto__", bp.FindById(dto.ID));
+            bp.Close(dto);
+            Console.WriteLine("J079 closed, stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
+            dto.VoucherState = audited;
+            dto.MemberType = "1,01,普通会员;";
+            dto.DTOStatus = DTOStatus.Modified;
+            dto.SetDynamicFieldValue("__old_dto__", bp.FindById(dto.ID));
+            bp.Open(dto);
+            Console.WriteLine("J079 reopened, stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
         }
     }
 }

@@ -117,23 +117,27 @@ namespace Ufida.T.Stubs
 
         private static readonly Regex Word = new Regex(@"\b(begin|case|end)\b", RegexOptions.IgnoreCase);
         private static readonly Regex SelectAssign = new Regex(@"\bselect\s+(@\w+)\s*=\s*(.+?)\s+(from\b[^\r\n]*)", RegexOptions.IgnoreCase);
-        private static readonly Regex IfCondition = new Regex(@"\bif\s+(?!(?:not\s+)?exists\b)(.+?)\s+begin\s", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex IfCondition = new Regex(@"\bif\b(?>\s*)(?!(?:not\s+)?exists\b)(.+?)\s+begin\s", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        private static readonly Regex SetValue = new Regex(@"\bset\s+(@\w+)\s*=\s*('(?:[^']|'')*'|-?\d+(?:\.\d+)?)\s*(?:;|(?=\r?\n|$))", RegexOptions.IgnoreCase);
 
         /// <summary>
-        /// DECLARE @v type, ...; SELECT @v = x FROM ...: each later @v becomes that select.
-        /// IF condition BEGIN ... END: each statement of the block gets the condition.
+        /// DECLARE @v type, ...; SET @v = value; SELECT @v = x FROM ...: each later @v becomes that select, one that no select sets its value.
+        /// IF condition BEGIN ... END (IF(condition) too): each statement of the block gets the condition, taken once before the block runs.
         /// </summary>
         private static string Variables(string s)
         {
             if (!Regex.IsMatch(s, @"\bdeclare\s+@\w+\s+(?!table\b)\w", RegexOptions.IgnoreCase)) return s;
             s = Regex.Replace(s, @"\bdeclare\s+@\w+\s+\w+(\(\d+\))?(\s*,\s*@\w+\s+\w+(\(\d+\))?)*", "", RegexOptions.IgnoreCase);
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            s = SetValue.Replace(s, v => { values[v.Groups[1].Value] = v.Groups[2].Value; return ""; });
             Match m;
             while ((m = SelectAssign.Match(s)).Success)
             {
                 string value = "(select " + m.Groups[2].Value + " " + m.Groups[3].Value + ")";
                 s = s.Substring(0, m.Index) + Regex.Replace(s.Substring(m.Index + m.Length), Regex.Escape(m.Groups[1].Value) + @"\b", value);
             }
-            while ((m = IfCondition.Match(s)).Success)
+            foreach (KeyValuePair<string, string> v in values) s = Regex.Replace(s, Regex.Escape(v.Key) + @"\b", v.Value.Replace("$", "$$"));
+            for (int n = 1; (m = IfCondition.Match(s)).Success; n++)
             {
                 int depth = 1, end = m.Index + m.Length;
                 for (Match w = Word.Match(s, end); w.Success && depth > 0; w = w.NextMatch())
@@ -141,7 +145,9 @@ namespace Ufida.T.Stubs
                     depth += w.Value.ToLower() == "end" ? -1 : 1;
                     end = depth == 0 ? w.Index : w.Index + w.Length;
                 }
-                s = s.Substring(0, m.Index) + Guard(Separate(s.Substring(m.Index + m.Length, end - m.Index - m.Length)), "(" + m.Groups[1].Value + ")") + ";" + s.Substring(Math.Min(s.Length, end + 3));
+                string flag = "temp_if" + n;
+                s = s.Substring(0, m.Index) + ";create temp table if not exists " + flag + " (v); delete from " + flag + "; insert into " + flag + " select 1 where (" + m.Groups[1].Value + ");"
+                    + Guard(Separate(s.Substring(m.Index + m.Length, end - m.Index - m.Length)), "exists(select 1 from " + flag + ")") + ";" + s.Substring(Math.Min(s.Length, end + 3));
             }
             return s;
         }

@@ -66,6 +66,37 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(1, db.getCount("PR_SalesPromotion_Store", "idSalesPromotionDTO=" + dto.ID));
         }
 
+        // J187: closing the promotion runs the terminal processors of its voucher type's name (SM_VoucherType PR0501: 050's ...ForSingleDiscount), reopening the un-processors
+        [Fact]
+        public void J187_closing_and_reopening_a_promotion_runs_its_terminal_processors()
+        {
+            ServiceFactory.Register(typeof(IVoucherTypeService), null);
+            db.executeNonQuery("insert into SM_VoucherType (id, code, VoucherName) values (501, 'PR0501', 'SingleDiscount')");
+            string log = Path.Combine(Ufida.T.Platform.Settings.LogFolder, "TPlus.log");
+            Func<string, int> lines = text => File.Exists(log) ? File.ReadAllLines(log).Count(l => l.Contains(text)) : 0;
+            int closed = lines("PRTerminalProcessorForSingleDiscount SingleDiscount"), reopened = lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            bp.Create(dto);
+            dto.MemberType = "1,01,M;";
+            bp.Audit(dto);
+            Ufida.T.EAP.Domains.EnumItem audited = dto.VoucherState;
+            dto.VoucherState = new Ufida.T.EAP.Domains.EnumItem { Id = "190", Code = "02" };
+            dto.MemberType = "1,01,M;";
+            dto.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            bp.Close(dto);
+            Assert.Equal("190", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
+            Assert.Equal(closed + 1, lines("PRTerminalProcessorForSingleDiscount SingleDiscount"));
+            Assert.Equal(reopened, lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount"));
+            dto.VoucherState = audited;
+            dto.MemberType = "1,01,M;";
+            dto.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            dto.SetDynamicFieldValue("__old_dto__", bp.FindById(dto.ID));
+            bp.Open(dto);
+            Assert.Equal("189", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
+            Assert.Equal(reopened + 1, lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount"));
+        }
+
         [Fact]
         public void J079_a_promotion_may_not_begin_before_its_voucher_date()
         {

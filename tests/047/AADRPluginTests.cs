@@ -74,11 +74,38 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(0L, Value("select count(*) from AA_DR_Store_PosEncryption"));
         }
 
-        // J170: 门店页的前置检查（ME05 按 AA1060 查）
+        // J170: 门店页（ME05）按门店档案（AA1060）的权限查：没登录时会话过期；登录的用户没有 AA1060 的权限时拒绝并说明，授权后可以打开
         [Fact]
-        public void StorePageIsCheckedAsMemberArchive()
+        public void StorePageIsCheckedWithTheStoreArchiveRight()
         {
-            PreConditionDispatcher.Validate("u", "ME05", new string[0]);
+            Assert.Throws<SessionException>(() => PreConditionDispatcher.Validate("u", "ME05", new string[0]));
+            Sql("insert into EAP_FunctionAuth(menucode,name) values ('AA1060','Read')");
+            var login = SignIn("s047");
+            try
+            {
+                var manager = new Ufida.T.UIP.Util.PagePreConditionManager();
+                var refused = manager.Validate("u", "ME05");
+                Assert.False(refused.Succeed);
+                Assert.Equal("没有此功能（AA1060）的权限", refused.Message);
+                Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('AA1060','Read','1')");
+                Assert.True(manager.Validate("u", "ME05").Succeed);
+            }
+            finally
+            {
+                login.UnRegister("s047", "browser");
+            }
+        }
+
+        // J166: 停用零售（模块）：分销明细表、汇总表的门店编码携带项成为系统的（隐藏），补货的仓库页签改回要货仓库
+        [Fact]
+        public void RetailOffHidesTheStoreCarriedItems()
+        {
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('Retail','1',1); insert into eap_VoucherTab(ID,Title) values ('395','门店仓库可用量');" +
+                "insert into eap_reportcarrieditem(ReportName,ColumnName,IsSystem) values ('DI_DistributionDetailRpt','Store.code',0),('DI_DistributionSummaryRpt','Store.code',0),('DI_DistributionDetailRpt','Customer.code',0)");
+            Options.Update(new AccInformationDTO { Name = "Retail", Value = "0" });
+            Assert.Equal("0", Options.GetAccountInfo("Retail").Value);
+            Assert.Equal("1,1,0", Value("select group_concat(IsSystem) from eap_reportcarrieditem"));
+            Assert.Equal("要货仓库可用量", Value("select Title from eap_VoucherTab"));
         }
 
         // J171: 会员的关联单据：会员零售

@@ -34,5 +34,14 @@ namespace Ufida.T.Tests.UA
         protected static IAccountOptionService Options { get { return ServiceFactory.getService<IAccountOptionService>(); } }
 
         protected static bool Applied(string text) { return string.Join("\n", MetaDataProcessor.Applied.ToArray()).Contains(text); }
+
+        /// <summary>u1 (not an administrator) signs in to account 49 (acc1) with the token given; the caller logs him out</summary>
+        protected static Ufida.T.SM.Login.Interface.ILogin SignIn(string token)
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values ('1','u1','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values (49,'demo','acc1')");
+            Ufida.T.SM.Login.Interface.ILogin login = ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>();
+            login.SimulationLoginByAccNum("u1", "pw", "49", "browser", token, new DateTime(2026, 12, 13));
+            return login;
+        }
     }
 }

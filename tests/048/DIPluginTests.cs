@@ -80,6 +80,38 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("0 0,1", Value("select (select IsSystem from rt_reportcenter) || ' ' || (select group_concat(isSystem) from (select isSystem from eap_voucherdesigntree order by VoucherInfoID))"));
         }
 
+        // J172: 启用新销售审批流：三张分销报表的客户编码携带项不再是系统的
+        [Fact]
+        public void SAWorkflowShowsTheCustomerCarriedItems()
+        {
+            Sql("insert into eap_reportcarrieditem(ReportName,ColumnName,IsSystem) values ('DI_DistributionSummaryRpt','Customer.code',1),('DI_DistributionSummaryAnalysisRpt','Customer.code',1),('DI_DistributionSummaryRpt','Store.code',1)");
+            Options.Update(new AccInformationDTO { Name = "SAWorkflow", Value = "1" });
+            Assert.Equal("0,0,1", Value("select group_concat(IsSystem) from eap_reportcarrieditem"));
+        }
+
+        // J173: 启用标准版（零售已启用）：要货单编码可设，配送单的选择、关联要货单操作不再是系统的；有当前生产线时不能启用生产
+        [Fact]
+        public void StdIERPOpensTheStockRequestCodingAndPSIsRefusedWithRunShopLines()
+        {
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('Retail','1',1),('StdIERP','0',1),('PS','0',1); insert into SM_VoucherType(id,code,isCodingVisible) values (15,'DI15',0);" +
+                "insert into EAP_BusOperation(ID,Code,OperationName,issystem,ParentID) values (1,'DI20','Select',1,null),(2,'DI20','AssociateInfo',1,null),(3,'DI20','SelectStockRequest',1,1),(4,'DI20','AssociateStockRequest',1,2),(5,'DI20','SelectOther',1,1)");
+            Options.Update(new AccInformationDTO { Name = "StdIERP", Value = "1" });
+            Assert.Equal(1L, Value("select isCodingVisible from SM_VoucherType"));
+            Assert.Equal("1,1,0,0,1", Value("select group_concat(issystem) from (select issystem from EAP_BusOperation order by ID)"));
+            Sql("insert into DI_RunShopLine(id,isCurrent) values (1,1)");
+            Assert.Equal("DI_UA_RunShopDI", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "PS", Value = "1" })).ErrorCode);
+            Assert.Equal("0", Options.GetAccountInfo("PS").Value);
+        }
+
+        // J174: 有生产记录时不能停用生产线
+        [Fact]
+        public void UseRunShopCannotBeSwitchedOffWithRunShopRecords()
+        {
+            Option("UseRunShop", "1");
+            Sql("insert into DI_RunShopRecord(id) values (1)");
+            Assert.Equal("DI0001065", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "UseRunShop", Value = "0" })).ErrorCode);
+        }
+
         // J175: 配送单的审核设置（单据类型服务）：开审核时登记审核字段并保存；有待审单据时不能关审核，设置不变
         [Fact]
         public void DistributionAuditSettingFollowsVoucherState()
@@ -103,11 +135,23 @@ namespace Ufida.T.Tests.UA
             Assert.False(PeriodValidatorDispatcher.Validate(period));
         }
 
-        // J177: 备货请求页按要货单检查；未用的自定义项不改列；往来单位合并交给配送服务
+        // J177: 备货请求页（ST1030）按要货单（DI15）的权限查；未用的自定义项不改列；往来单位合并交给配送服务
         [Fact]
         public void PreConditionUdiAndPartnerMergeReachTheDIPlugins()
         {
-            PreConditionDispatcher.Validate("u", "ST1030", new string[0]);
+            Sql("insert into EAP_FunctionAuth(menucode,name) values ('DI15','Read')");
+            var login = SignIn("s048");
+            try
+            {
+                var pages = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.BAP.Base.PagePreCondition.Interface.IPagePreConditionService>();
+                Assert.Throws<PermissionException>(() => pages.Validate("u", "ST1030"));
+                Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('DI15','Read','1')");
+                pages.Validate("u", "ST1030");
+            }
+            finally
+            {
+                login.UnRegister("s048", "browser");
+            }
             UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1" } });
             ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
         }

@@ -55,6 +55,30 @@ namespace Ufida.T.Tests.UA
             Assert.Single(ctx.ViewModel.DataSources);
         }
 
+        // J179: 启用物流：销货单生成出库且发货来源为销货单（U821 以上迁来的）时改为发货来源销售出库单，选来源的业务操作随之
+        [Fact]
+        public void EnablingLogisticsMovesTheSaleDeliverySourceToDispatch()
+        {
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','0',1),('IsDeliveryOrderAutoStockOrder','1',0),('LMDeliverFromSaleDeliver','1',0),('LMDeliverFromSaleDispatch','0',0);" +
+                "insert into EAP_BusOperation(ID,Code,OperationName,issystem) values (1,'LM1001','SelectSaleDispatch',1),(2,'LM1001','SelectSaleDelivery',0),(3,'LM1001','LMDeliverFromSaleOrder',0)");
+            Options.Update(new AccInformationDTO { Name = "LM", Value = "1" });
+            Assert.Equal("1 0 1", Value("select group_concat(value,' ') from (select value from eap_accInformation where name in ('LM','LMDeliverFromSaleDeliver','LMDeliverFromSaleDispatch') order by name)"));
+            Assert.Equal("0,1,1", Value("select group_concat(issystem) from (select issystem from EAP_BusOperation order by ID)"));
+        }
+
+        // J180: 选项页的标记发货：有来源单据已标记发货时不能取消（CanUnInstallMarkDelivery 0）
+        [Fact]
+        public void MarkDeliveryCannotBeUninstalledWhileSourceVouchersAreMarked()
+        {
+            var ctx = new GetAccMiddlewareContext { ViewModel = new AccInformationView { Name = "IsMarkDeliveryInUse" } };
+            Sql("insert into LM_Delivery_b(id,IdSourceVoucherType,sourceVoucherId,IsMarkDelivery) values (1,104,7,0)");
+            Options.GetMiddlewareInvork("IsMarkDeliveryInUse")(ctx);
+            Assert.Equal(1, ctx.ViewModel.Tag.CanUnInstallMarkDelivery);
+            Sql("insert into LM_Delivery_b(id,IdSourceVoucherType,sourceVoucherId,IsMarkDelivery) values (2,104,8,1)");
+            Options.GetMiddlewareInvork("IsMarkDeliveryInUse")(ctx);
+            Assert.Equal(0, ctx.ViewModel.Tag.CanUnInstallMarkDelivery);
+        }
+
         // J181: 结转前的检查删掉发货工具的行
         [Fact]
         public void CarryForwardValidateDeletesDeliverTool()

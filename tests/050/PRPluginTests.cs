@@ -41,6 +41,24 @@ namespace Ufida.T.Tests.UA
             Assert.True(Applied("SingleDiscount"));
         }
 
+        // J185: 启用新零售（模块）：单品折扣等八种促销单在消息中心显示
+        [Fact]
+        public void NewRetailShowsThePromotionsInTheMessageCenter()
+        {
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('NewRetail','0',1); insert into SM_VoucherType(id,code,isMessageCenterVisible) values (501,'PR0501',0),(509,'PR0509',0)");
+            Options.Update(new AccInformationDTO { Name = "NewRetail", Value = "1" });
+            Assert.Equal("1,0", Value("select group_concat(isMessageCenterVisible) from (select isMessageCenterVisible from SM_VoucherType order by id)"));
+        }
+
+        // J186: 启用客户分类：销售单品返现的客户分类枚举项（2106）按往来单位是否分类可用
+        [Fact]
+        public void CustomerClassSetsTheCustomUseOfTheClassItem()
+        {
+            Sql("insert into eap_EnumItem(id,code,CustomUse) values ('2106','02',0)");
+            Options.Update(new AccInformationDTO { Name = "CustomerClass", Value = "1" });
+            Assert.Equal(1L, Value("select CustomUse from eap_EnumItem"));
+        }
+
         // J187: 促销单审核设置：登记该单据（PR0501）的审核字段与审核菜单；中止与取消中止按促销类型处理
         [Fact]
         public void AuditAndTerminalProcessingPerPromotionType()
@@ -73,12 +91,15 @@ namespace Ufida.T.Tests.UA
             foreach (string c in new[] { "00", "01", "02", "03", "04", "05", "06", "07", "10", "11", "12" }) Sql("insert into eap_enum(id,enumType,code) values ('t" + c + "','DR_PromotionType','" + c + "')");
         }
 
-        // J189: 测试账套：各模块的演示数据生成（没有会员类型、门店时不生成，错误只记日志）；往来单位合并
+        // J189 (J170): 测试账套：各模块的演示数据生成（账套的档案、枚举：tests/data/048/testaccount.sql）：门店、非系统的会员类型各一；往来单位合并
         [Fact]
         public void TestAccountGeneratorsAndPartnerMergeRun()
         {
+            Sql(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/048/testaccount.sql")));
+            Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.CurrentMarketOrg = new Ufida.T.EAP.DataStruct.Context.MarketOrg { ID = "1" };
             TestAccountDispatcher.Generate();
-            Assert.Equal(0L, Value("select count(*) from PR_SalesPromotion"));
+            Assert.Equal("门店0 W01 D01 SpecialCounter", Value("select code || ' ' || (select code from AA_Warehouse where id=idwarehouse) || ' ' || (select code from AA_Department where id=iddepartment) || ' ' || StoreType from AA_DR_Store"));
+            Assert.Equal("00:1 会员类型0:0", Value("select group_concat(code || ':' || IsSystem, ' ') from AA_DR_MemberType"));
             ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
         }
     }

@@ -11,7 +11,7 @@ CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Store (id INTEGER PRIMARY KEY, code
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_MemberType (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idmemberType INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Customer (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idCustomer INTEGER, idCustomerClass INTEGER, idDepartment INTEGER, idDistrict INTEGER, idPerson INTEGER);
 -- 促销取数联到的存货、往来单位档案及其上级关系（030）
-CREATE TABLE IF NOT EXISTS AA_InventoryClass (id INTEGER PRIMARY KEY, code TEXT, name TEXT, inId TEXT);
+CREATE TABLE IF NOT EXISTS AA_InventoryClass (id INTEGER PRIMARY KEY, code TEXT, name TEXT, inId TEXT, disabled INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AA_ParentPartnerClass (idparent INTEGER, idSon INTEGER);
 CREATE TABLE IF NOT EXISTS AA_ParentDepartment (idparent INTEGER, idSon INTEGER);
 CREATE TABLE IF NOT EXISTS AA_ParentDistrict (idparent INTEGER, idSon INTEGER);

@@ -1,12 +1,14 @@
 -- UA plug-ins (047-050): the tables the option, carry-forward and middleware jobs hit.
 CREATE TABLE IF NOT EXISTS LM_DeliverTool (id INTEGER, IsDraftKept INTEGER, idcustomer INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS LM_Delivery (id INTEGER, code TEXT, idcustomer INTEGER);
+CREATE TABLE IF NOT EXISTS LM_Delivery_b (id INTEGER, idDeliveryDTO INTEGER, IdSourceVoucherType INTEGER, sourceVoucherId INTEGER, sourceVoucherCode TEXT, IsMarkDelivery INTEGER);
 CREATE TABLE IF NOT EXISTS LM_DeliverTool_b (id INTEGER, idDeliverTool INTEGER, IdSourceVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS eap_VoucherTable (ID TEXT, Visible INTEGER, VoucherID INTEGER, Name TEXT, DtoName TEXT, ParentFieldName TEXT, TableType TEXT);
 CREATE TABLE IF NOT EXISTS EAP_Template (IsSystem INTEGER, groupname TEXT, voucherInfoname TEXT);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_Retail (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
 CREATE TABLE IF NOT EXISTS RE_POSSearchDesign_OrigReturn (name TEXT, Display INTEGER, ShowInPos INTEGER, ShowInNewPOS INTEGER);
-CREATE TABLE IF NOT EXISTS AA_DR_Store (id INTEGER, code TEXT, name TEXT, IsEnabledMultiKichenManage INTEGER, cashshieldnum INTEGER);
+CREATE TABLE IF NOT EXISTS AA_DR_Store (id INTEGER, code TEXT, name TEXT, IsEnabledMultiKichenManage INTEGER, cashshieldnum INTEGER, disabled INTEGER DEFAULT 0, StoreType TEXT, Abbreviation TEXT, Shorthand TEXT, Address TEXT, idwarehouse INTEGER, iddepartment INTEGER, idcustomer INTEGER, idsettlementCustomer INTEGER, idmarketingOrgan INTEGER);
+CREATE TABLE IF NOT EXISTS AA_Warehouse (id INTEGER, code TEXT, name TEXT, disabled INTEGER DEFAULT 0, hasPosition INTEGER DEFAULT 0, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Stall (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_StorageSettleStyle (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Pos (id INTEGER, isused INTEGER, encryptionstate TEXT);
@@ -25,6 +27,12 @@ CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Customer (id INTEGER, CustomerReplenish
 CREATE TABLE IF NOT EXISTS eap_VoucherControls (id INTEGER, Name TEXT, voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
 CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RunShopLine (id INTEGER, code TEXT, isCurrent INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RunShopRecord (id INTEGER, code TEXT);
 CREATE TABLE IF NOT EXISTS DI_RunShopTarget (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);
+-- 报表携带项、单据页签、业务操作（上级操作 ParentID）：模块与选项开关所改的系统标志、标题
+CREATE TABLE IF NOT EXISTS eap_reportcarrieditem (id TEXT, ReportName TEXT, ColumnName TEXT, IsSystem INTEGER);
+CREATE TABLE IF NOT EXISTS eap_VoucherTab (ID TEXT, Title TEXT);
+CREATE TABLE IF NOT EXISTS EAP_BusOperation (ID INTEGER, Code TEXT, OperationName TEXT, issystem INTEGER, ParentID INTEGER, ToolTip TEXT);
 CREATE TABLE IF NOT EXISTS LM_ElecOrderTempletCainiao (id INTEGER, sellermemo TEXT, sellermemoids TEXT);
 CREATE TABLE IF NOT EXISTS LM_LMUserDefineMessage (voucher TEXT, code TEXT, name TEXT, issystem INTEGER);

@@ -7,15 +7,16 @@ using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
 using Ufida.T.ME.DTO;
 
 namespace Ufida.T.AA.DR
 {
     /// <summary>
-    /// The member-type archive as the member jobs read it: types of AA_DR_MemberType by id, name or OQL; on a voucher
+    /// The member-type archive as the member jobs (and the test account's promotions) read it: types of AA_DR_MemberType by id, name or OQL; on a voucher
     /// date, with the points-to-stored-value rules valid that day (AA_DR_MemberType_IntegralForStorageRule), largest first.
     /// </summary>
-    public class MemberTypeService : IMemberType
+    public class MemberTypeService : IMemberType, IEntityFindService<MemberTypeDTO>
     {
         private static readonly NewDTOPersister Persister = new NewDTOPersister();
 

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_InventoryClass")]
     public class InventoryClassDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }

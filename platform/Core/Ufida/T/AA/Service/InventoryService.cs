@@ -2,12 +2,13 @@ using System.Collections;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
 using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>存货档案(AA_Inventory)：按ID取（其计量单位、是否计件、司机计件单位）；其余的问题由服务替身回答。</summary>
-    public class InventoryService : IInventoryService
+    /// <summary>存货档案(AA_Inventory)：按ID取（其计量单位、是否计件、司机计件单位），按所选列与条件查询；其余的问题由服务替身回答。</summary>
+    public class InventoryService : IInventoryService, IEntityFindService<InventoryDTO>
     {
         private readonly IInventoryService standIn = (IInventoryService)ServiceStandIn.Create(typeof(IInventoryService));
 
@@ -18,7 +19,7 @@ namespace Ufida.T.AA.Service
 
         public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
         public IList FindInventoryBarCodeDTO(string where) { return standIn.FindInventoryBarCodeDTO(where); }
-        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new InventoryDTO(), new OqlCommand(selectFields, where)); }
         public void Create(InventoryDTO dto) { standIn.Create(dto); }
     }
 }

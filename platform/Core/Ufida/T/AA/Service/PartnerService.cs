@@ -3,11 +3,12 @@ using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Domains;
 using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo）；其余的问题由服务替身回答。</summary>
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；其余的问题由服务替身回答。</summary>
     public class PartnerService : IPartnerService
     {
         private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
@@ -19,7 +20,7 @@ namespace Ufida.T.AA.Service
 
         public UFTable FindTable(string where) { return standIn.FindTable(where); }
         public PartnerDTO FindById(object id) { return standIn.FindById(id); }
-        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
         public void Create(PartnerDTO dto) { standIn.Create(dto); }
         public dynamic IsEnumItemUsedByPartnerInvoiceType(params object[] args) { return standIn.IsEnumItemUsedByPartnerInvoiceType(args); }

@@ -57,11 +57,11 @@ namespace Ufida.T.SM.AccountOption
 
         public bool Update(AccInformationDTO accInfo)
         {
-            // a function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del
+            // a function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del; an option is BeforeModify, switched off also Close
             DBSession session = DBSessionFactory.getDBSession();
             bool function = Convert.ToString(session.findValue("select OptionType from eap_accInformation where name=@name", new SqlParameter("@name", accInfo.Name))) == "1";
             bool on = !string.IsNullOrEmpty(accInfo.Value) && accInfo.Value != "0";
-            foreach (DataStatus status in !function ? new[] { DataStatus.BeforeModify } : on ? new[] { DataStatus.Added, DataStatus.EnableFunction } : new[] { DataStatus.Del })
+            foreach (DataStatus status in !function ? (on ? new[] { DataStatus.BeforeModify } : new[] { DataStatus.BeforeModify, DataStatus.Close }) : on ? new[] { DataStatus.Added, DataStatus.EnableFunction } : new[] { DataStatus.Del })
                 AccountOptionDispatcher.Validate(accInfo, status);
             // the value and what the operators write are one transaction: an operator's refusal keeps neither
             session.beginTransaction();

@@ -1,5 +1,7 @@
 using Ufida.T.BAP.BusinessApplication.Entity;
+using Ufida.T.BAP.BusinessApplication.TerminalProcess;
 using Ufida.T.BAP.BusinessApplication.Voucher;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 
@@ -33,10 +35,29 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
         /// <summary>Checks before a save; a voucher's BP adds its own.</summary>
         public virtual void ValidateUpdate(T dto) { }
 
-        /// <summary>Close / reopen: the caller has set the voucher's state; it is saved.</summary>
-        public virtual void Close(T dto) { Be.Update(dto); }
+        /// <summary>Close / reopen: the caller has set the voucher's state; it is saved, then the terminal (un)processors of the voucher's name run.</summary>
+        public virtual void Close(T dto)
+        {
+            Be.Update(dto);
+            TerminalProcessDispatcher.Process(VoucherName, dto.ID, true);
+        }
 
-        public virtual void Open(T dto) { Be.Update(dto); }
+        public virtual void Open(T dto)
+        {
+            Be.Update(dto);
+            TerminalProcessDispatcher.Process(VoucherName, dto.ID, false);
+        }
+
+        /// <summary>The voucher's name: its voucher type's (SM_VoucherType.VoucherName of the BE's voucher type code).</summary>
+        private string VoucherName
+        {
+            get
+            {
+                string code = Be.VoucherTypeCode;
+                Ufida.T.SM.VoucherSetting.DTO.VoucherTypeDTO type = string.IsNullOrEmpty(code) ? null : ServiceFactory.getService<Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService>().FindByCode(code);
+                return type == null ? null : System.Convert.ToString(type.VoucherName);
+            }
+        }
 
         /// <summary>A copy of the voucher as a new one (no ID, no ts).</summary>
         public virtual T Copy(T dto)
