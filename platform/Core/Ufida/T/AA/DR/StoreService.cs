@@ -8,12 +8,12 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.DR
 {
-    /// <summary>门店档案(AA_DR_Store)：按ID取、按条件查询、新增（表头）；其余的问题（营销机构的客户、POS、云POS、自定义项）由服务替身回答。</summary>
+    /// <summary>门店档案(AA_DR_Store)：按条件查询、新增（表头）；其余的问题（按ID取、营销机构的客户、POS、云POS、自定义项）由服务替身回答。</summary>
     public class StoreService : IStore, IEntityFindService<StoreDTO>
     {
         private readonly IStore standIn = (IStore)ServiceStandIn.Create(typeof(IStore));
 
-        public StoreDTO FindById(object id) { return (StoreDTO)new DTOPersister().SearchByID(new StoreDTO(), id); }
+        public StoreDTO FindById(object id) { return standIn.FindById(id); }
 
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new StoreDTO(), new OqlCommand(selectFields, where)); }
 
