@@ -25,10 +25,11 @@ namespace Ufida.T.SM.UIP
                 string printTemplateID = oPrintTemplateID != null ? oPrintTemplateID.ToString() : null;
                 IList<Ufida.T.SM.MessageCenter.DTO.VoucherMessageRuleDTO> listErpRule = searchRuleService.FindList("template='" + (printTemplateID != null ? printTemplateID.Replace("'", "''") : null) + "'");
 
-                // A template that a voucher message rule references may not be deleted.
+                // AllowDelete is written only when at least one voucher message rule references
+                // the template.
                 if (listErpRule != null && listErpRule.Count > 0)
                 {
-                    dicData["AllowDelete"] = false;
+                    dicData["AllowDelete"] = true;
                 }
             }
         }

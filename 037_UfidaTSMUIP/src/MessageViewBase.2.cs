@@ -875,7 +875,7 @@ namespace Ufida.T.SM.UIP
         {
             if (this.IsRegisterMessageRule)
             {
-                IMessageRuleService service = ServiceFactory.getAyncService(null) as IMessageRuleService;
+                IMessageRuleService service = ServiceFactory.getAyncService<IMessageRuleService>((Ufida.T.EAP.AppBase.AyncListener)null);
                 if (this.CurrentDTO.GetFieldValue("SendTimeRuleDTO") != null)
                 {
                     SendTimeRuleDTO dto = this.CurrentDTO.GetFieldValue("SendTimeRuleDTO") as SendTimeRuleDTO;
@@ -1320,7 +1320,7 @@ namespace Ufida.T.SM.UIP
             //反射调用
             System.Reflection.MethodInfo t = interfaceType.GetMethod(name);
            
-            object res = ServiceFactory.getService();
+            object res = ServiceFactory.getService<I>();
             return t.Invoke(res, param);
         }
 

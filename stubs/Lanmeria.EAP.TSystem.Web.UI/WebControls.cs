@@ -286,7 +286,7 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
 
         protected ListControl(SW.HtmlTextWriterTag tag) : base(tag) { }
 
-        public SWC.ListItemCollection Items { get { return items; } }
+        public ListItemCollection Items { get { return new ListItemCollection(items); } }
         public virtual bool AutoPostBack { get; set; }
         public virtual SWC.RepeatDirection RepeatDirection { get; set; }
         public virtual SWC.RepeatLayout RepeatLayout { get; set; }
@@ -307,6 +307,25 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
         {
             base.OnPreRender(e);
             if (Page != null) Page.RegisterRequiresPostBack(this);
+        }
+
+        /// <summary>The items go with the page's view state, as System.Web's list controls keep them: a postback finds the items rendered.</summary>
+        protected override void TrackViewState()
+        {
+            base.TrackViewState();
+            ((SW.IStateManager)items).TrackViewState();
+        }
+
+        protected override object SaveViewState()
+        {
+            return new SW.Pair(base.SaveViewState(), ((SW.IStateManager)items).SaveViewState());
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            SW.Pair state = (SW.Pair)savedState;
+            base.LoadViewState(state.First);
+            if (state.Second != null) ((SW.IStateManager)items).LoadViewState(state.Second);
         }
 
         protected string ItemName(int index) { return UniqueID + (this is DropDownList ? string.Empty : "$" + index); }
@@ -345,7 +364,7 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            foreach (SWC.ListItem item in Items)
+            foreach (ListItem item in Items)
                 writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(item.Value) + "\"" + (item.Selected ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(item.Text) + "</option>");
         }
     }
@@ -474,6 +493,26 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
     public static class HorizontalAlign
     {
         public const SWC.HorizontalAlign NotSet = SWC.HorizontalAlign.NotSet, Left = SWC.HorizontalAlign.Left, Center = SWC.HorizontalAlign.Center, Right = SWC.HorizontalAlign.Right;
+    }
+
+    /// <summary>System.Web's ListItemCollection under the Lanmeria name: it holds System.Web's items (rendered, kept in the view state) and hands them out as Lanmeria's.</summary>
+    public class ListItemCollection : IEnumerable
+    {
+        private readonly SWC.ListItemCollection items;
+
+        public ListItemCollection(SWC.ListItemCollection items) { this.items = items; }
+
+        public int Count { get { return items.Count; } }
+        public ListItem this[int index] { get { return items[index]; } }
+        public void Add(ListItem item) { items.Add(item); }
+        public void Clear() { items.Clear(); }
+        public ListItem FindByValue(string value) { return items.FindByValue(value); }
+        public ListItem FindByText(string text) { return items.FindByText(text); }
+
+        public IEnumerator GetEnumerator()
+        {
+            foreach (SWC.ListItem item in items) yield return (ListItem)item;
+        }
     }
 
     /// <summary>System.Web's ListItem under the Lanmeria name: wraps it, converts to and from it.</summary>

@@ -68,5 +68,7 @@ namespace Ufida.T.Tests.WF
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return Rules; }
         public void Create(VoucherMessageRuleDTO dto) { dto.ID = "rule" + Rules.Count; Rules.Add(dto); }
         public void Delete(VoucherMessageRuleDTO dto) { Rules.Remove(dto); }
+        public bool IsExist(string code) { return Rules.Any(r => r.Code == code); }
+        public VoucherMessageRuleDTO FindById(string id) { return FindByIDNoDetail(id); }
     }
 }

@@ -106,6 +106,77 @@ namespace Ufida.T.Tests.SMUIP
             }
         }
 
+        /// <summary>The cloud's answer for card C001: its purchase of the product (app 30331), a test's own (the stand-in answers none); else as the stand-in.</summary>
+        private class Bought : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            private readonly object standIn = Ufida.T.Stubs.ServiceStandIn.Create(typeof(Lanmeria.TP.EAP.Cloud.Interface.ICloudService));
+
+            public Bought() : base(typeof(Lanmeria.TP.EAP.Cloud.Interface.ICloudService)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+                object ret = call.MethodName == "GetOrgSubscribesByCardNo" && (string)call.Args[0] == "C001"
+                    ? new Lanmeria.TP.EAP.Cloud.DTO.OrgSubscribeInfo { orgId = "org-1", entSubApps = { new Lanmeria.TP.EAP.Cloud.DTO.EntSubApp { appId = "30331", license = "5", endDate = "2027-12-31" } } }
+                    : ((System.Reflection.MethodInfo)call.MethodBase).Invoke(standIn, call.Args);
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>A request of the web app posting a file as the browser's form does (multipart/form-data, field "file").</summary>
+        private class Upload : System.Web.Hosting.SimpleWorkerRequest
+        {
+            private readonly byte[] body;
+
+            public Upload(string query, string xml) : base("/tplus", Path.GetTempPath(), "api/RestoreAccount", query, TextWriter.Null)
+            {
+                body = System.Text.Encoding.UTF8.GetBytes("--B\r\nContent-Disposition: form-data; name=\"file\"; filename=\"b.xml\"\r\nContent-Type: text/xml\r\n\r\n" + xml + "\r\n--B--\r\n");
+            }
+
+            public override string GetHttpVerbName() { return "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType) return "multipart/form-data; boundary=B";
+                if (index == HeaderContentLength) return body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+        }
+
+        [Fact]
+        public void J105_an_uploaded_backup_is_checked_then_restored_by_the_cloud_tool_for_the_card_of_the_card_step()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Lanmeria.TP.EAP.Cloud.Interface.ICloudService), new Bought().GetTransparentProxy());
+            try
+            {
+                using (var tool = new Ufida.T.Stubs.CloudToolStandIn(port, null).Start())
+                {
+                    DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_SystemOption(cName,cValue) values('tctool','" + tool.Url + "')");
+                    TPContext.Current.User.Password = "pw"; // as signed in: the tool's token is the user's name and password
+                    HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
+                    new CreateAccountController().ValidateSelectCard("C001", "K001");
+                    Assert.Equal("C001", TPContext.Current.Session["cardno"]); // the card step keeps the card whose purchase it found
+                    Type t = typeof(CreateAccountController).Assembly.GetType("Ufida.T.SM.UIP.WebApi.RestoreAccountController");
+                    object restore = Activator.CreateInstance(t, true);
+                    HttpContext.Current = new HttpContext(new Upload("targetVersion=13.0", "<backup><CCBackupId>cc1</CCBackupId><CCFunctions>GL,BCRetail</CCFunctions></backup>"));
+                    string checkedXml = JsonConvert.SerializeObject(t.GetMethod("UploadXml").Invoke(restore, new object[] { "13.0" }));
+                    Assert.Contains("\"type\":\"1\"", checkedXml); // the tool read the backup's XML
+                    Assert.Contains("\"ccbackupid\":\"cc1\",\"ccfunctions\":\"GL,BCRetail\"", checkedXml);
+                    HttpContext.Current = new HttpContext(new Upload("", "<backup><AccountNum>1</AccountNum></backup>"));
+                    Assert.Contains("\"ccbackupid\":\"\",\"ccfunctions\":\"\"", JsonConvert.SerializeObject(t.GetMethod("UploadXml").Invoke(restore, new object[] { "13.0" })));
+                    HttpContext.Current = new HttpContext(new Upload("", "<backup><CCBackupId>cc1</CCBackupId></backup>"));
+                    Assert.Contains("\"type\":2,\"message\":\"r1 restoring\"", JsonConvert.SerializeObject(t.GetMethod("Restore").Invoke(restore, new object[] { "r1", "http://127.0.0.1/oss/b.zip", "g1", "13.0", "c1" })));
+                    Assert.Contains("POST /CloudApp/Restore?cacc_name=r1&targetVersion=13.0&regionNo=aliyun4&cardNo=C001 token=demo;pw", tool.Requests);
+                }
+            }
+            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Lanmeria.TP.EAP.Cloud.Interface.ICloudService), null); }
+        }
+
         [Fact]
         public void J108_a_reserved_carry_forward_is_queued_listed_and_cancelled()
         {

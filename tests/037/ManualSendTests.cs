@@ -7,11 +7,10 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>J114: the send-by-hand pages of web/SM/MessageCenter, run by the web app's host in this process, the administrator of account 7956 signed in.</summary>
+    /// <summary>J113, J114: the message cards and send-by-hand pages of web/SM/MessageCenter, run by the web app's host in this process, the administrator of account 7956 signed in.</summary>
     public class ManualSendTests
     {
-        [Fact]
-        public void J114_a_message_sent_by_hand_from_the_send_card_reaches_the_receivers_inboxes()
+        private static WebSessionTests.Site MessageCenter()
         {
             string dir = Path.Combine(Path.GetTempPath(), "smsend-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
             DBSessionFactory.UseDataFolder(dir);
@@ -22,6 +21,45 @@ namespace Ufida.T.Tests.SMUIP
                 File.Copy(page, Path.Combine(site, "SM", "MessageCenter", Path.GetFileName(page)));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "THelp.xml"), Path.Combine(site, "THelp.xml"));
             web.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            return web;
+        }
+
+        /// <summary>The card of the menu, posted (btnOK) with a code, the message object, the channel ticked, the associated receiver 928 and users 2 and 3: the page's alert.</summary>
+        private static string SaveRule(WebSessionTests.Site web, string menuCode, string code, string messageObject, string channel)
+        {
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=add";
+            string state = Regex.Match(web.Send(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            string page = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(state) + "&__EVENTTARGET=btnOK&txtMessageCode=" + code + "&txtMessageName=r&rcbMessageObject=" + messageObject +
+                "&" + Uri.EscapeDataString("chkAssociateReceiver$0") + "=928&" + channel + "=on&txtSendTitle=t&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}},{\"UserDTO\":{\"ID\":\"3\"}}]"));
+            return Regex.Match(page, "PageAlert\\('([^']*)'\\)").Groups[1].Value;
+        }
+
+        [Fact]
+        public void J113_a_rule_is_saved_from_each_card_with_the_default_template_of_its_message_object_and_its_receivers()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            DBSession acc = DBSessionFactory.getDBSession("acc7956");
+            acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
+                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('2441','244','UseStockWarning','库存预警'),('1601','245','GL_Balance','科目余额表'),('2421','242','01','生日');" +
+                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseStockWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage"));
+            Assert.Equal("SM_MC_EmailNoConnectionConfig", SaveRule(web, "SYS2501", "V2", "7", "chkMail")); // mail has no settings here
+            Assert.Equal("SM_MC_SMSTemplateIsNotNull", SaveRule(web, "SYS2501", "V3", "7", "chkSMS")); // the voucher type has no SMS template
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage"));
+            Assert.Equal("SM_MC_SMSTemplateIsNotNull", SaveRule(web, "SYS2510", "W2", "", "chkInterMessage"));
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage"));
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage"));
+            Assert.Equal("V1|7|928;|1", acc.findValue("select group_concat(code||'|'||idMessageObject||'|'||AssociateReceiver||'|'||InternalMessage) from SM_VoucherMessageRule"));
+            Assert.Equal("W1|2441", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_WarningMessageRule"));
+            Assert.Equal("S1|1601", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_SearchMessageRule"));
+            Assert.Equal("I1|2421|t", acc.findValue("select group_concat(code||'|'||MessageObject||'|'||Subject) from SM_IndMessageRule"));
+            Assert.Equal("944:2,944:3,945:2,945:3,946:2,946:3,947:2,947:3", acc.findValue("select group_concat(MessageType||':'||IduserDTO) from (select * from SM_MessageReceivers order by MessageType,IduserDTO)"));
+        }
+
+        [Fact]
+        public void J114_a_message_sent_by_hand_from_the_send_card_reaches_the_receivers_inboxes()
+        {
+            WebSessionTests.Site web = MessageCenter();
             Assert.Contains("var menuCode='GL0101'", web.Send("SM/MessageCenter/ReportManualSend.aspx?menuCode=GL0101&rptName=" + Uri.EscapeDataString("总账")));
             // the voucher card (the account's member module off): the associated receivers (enumeration 236) that the voucher type SA01 has in use can be ticked
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +

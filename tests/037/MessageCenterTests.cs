@@ -147,12 +147,13 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J118_a_print_template_that_a_message_rule_sends_may_not_be_deleted()
+        public void J118_the_delete_event_of_a_print_template_that_a_message_rule_sends_sets_AllowDelete()
         {
             Sql("insert into SM_VoucherMessageRule(id,code,name,template) values('1','01','销货单审核','tpl-1')");
-            Func<string, object> allow = id => AppEventBus.Raise(this, new AppEventArgs { Data = new Dictionary<string, object> { { "PrintTemplateID", id }, { "AllowDelete", true } } }).Data["AllowDelete"];
-            Assert.Equal(false, allow("tpl-1"));
-            Assert.Equal(true, allow("tpl-2"));
+            // as the print-template designer (example 037's host part) raises it: the template's id only
+            Func<string, Dictionary<string, object>> raise = id => AppEventBus.Raise(this, new AppEventArgs { Data = new Dictionary<string, object> { { "PrintTemplateID", id } } }).Data;
+            Assert.Equal(true, raise("tpl-1")["AllowDelete"]);
+            Assert.False(raise("tpl-2").ContainsKey("AllowDelete"));
         }
     }
 }

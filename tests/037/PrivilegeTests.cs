@@ -38,6 +38,20 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J119_the_seat_page_lists_the_users_of_every_account_or_of_the_account_asked_for()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(1,'演示账套','acc001',0),(2,'第二账套','acc002',0),(901,'备用1','res901',100)");
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_user(id,code,name,mobile,isStoped,IsWeb,CloudUserId) values('1','01','demo','13800000001',0,1,'c1'),('2','02','li','',1,1,'c2')");
+            DBSessionFactory.getDBSession("acc002").executeNonQuery("insert into eap_user(id,code,name,email,isStoped) values('7','07','wang','w@mail.example',0)");
+            var page = new Ufida.T.SM.UIP.Privilege.PreviligeControl();
+            Func<object, string> names = users => string.Join(";", ((System.Collections.IEnumerable)users).Cast<object>().Select(u => (string)u.GetType().GetProperty("userName").GetValue(u)));
+            Assert.Equal("acc001|1|1|13800000001;acc001|2|1|li;acc002|7|2|w@mail.example", names(page.GetDecAllUsers("", "", false))); // not the reserve account's
+            Assert.Equal("acc002|7|2|w@mail.example", names(page.GetDecAllUsers("", "2", false)));
+            Assert.Equal("c1|acc001|1|1|demo", names(page.GetAllUsers("", "", true))); // bought: a cloud user in use on the web
+            Assert.Equal("[{\"accNum\":\"1\",\"accName\":\"演示账套\"},{\"accNum\":\"2\",\"accName\":\"第二账套\"}]", Newtonsoft.Json.JsonConvert.SerializeObject(page.GetAccountList()));
+        }
+
+        [Fact]
         public void The_last_two_managers_of_an_account_are_not_stopped()
         {
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_user(id,code,name,isStoped) values('1','01','demo',0),('2','02','li',0),('3','03','wang',0);" +

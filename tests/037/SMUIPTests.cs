@@ -136,6 +136,25 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("False", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)); // a data source given finds no account
         }
 
+        [Fact]
+        public void J107_back_up_first_zips_the_accounts_data_source_then_clears_it()
+        {
+            Sql("CALVERIXSystem", "insert into eap_user(id,name,password,isAdmin) values('9','admin','pw',1)");
+            Sql("acc002", "insert into eap_accInformation(name,value) values('EnableYear','2026')");
+            SignIn("admin");
+            Directory.CreateDirectory(Path.Combine(folder, "config"));
+            Directory.CreateDirectory(Path.Combine(folder, "bak"));
+            File.WriteAllText(Path.Combine(folder, "config", "DataBaseConfig.xml"), "<config><db dsname='CALVERIXSystem'><server>127.0.0.1</server></db></config>");
+            Environment.SetEnvironmentVariable("TPLUS_SitePath", folder);
+            try
+            {
+                Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("2", "第二账套", folder + "/bak/", "", true, "Business,"));
+                string zip = Directory.GetFiles(Path.Combine(folder, "bak"), "2第二账套*.zip").Single(); // the account's row (EAP_Account) names the name and data source
+                Assert.Equal(new[] { "acc002.db" }, new ICSharpCode.SharpZipLib.Zip.ZipFile(zip).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
+            }
+            finally { Environment.SetEnvironmentVariable("TPLUS_SitePath", null); }
+        }
+
         private static Dictionary<string, object> Periods(string year, params string[] periods)
         {
             return new Dictionary<string, object> { { "Year", year }, { "PeriodList", JsonConvert.SerializeObject(periods) } };

@@ -72,13 +72,16 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J123_a_schedule_runs_now_on_the_task_server_and_shows_in_its_log()
+        public void J123_a_schedule_is_listed_shown_runs_now_on_the_task_server_and_shows_in_its_log()
         {
             OnTaskServer("<schedules><schedule id='1' name='s' type='NoSuchUnit' timeStr='2|00:00||'/></schedules>", () =>
             {
                 var sm = new Ufida.T.SM.UIP.ScheduleManage.ScheduleManageController();
                 sm.ExecSchedule("s");
                 Assert.Contains("NoSuchUnit", sm.GetScheduleLogList("s"));
+                Assert.Contains("\"timeStrFormat\":\"每天的 00:00 运行", sm.GetScheduleList());
+                Assert.Contains("\"name\":\"s\"", sm.GetSchedule(1)); // the listed schedule's row, in a table of the list's columns
+                Assert.Equal("[]", sm.GetSchedule(2));
             });
         }
 
@@ -117,6 +120,27 @@ namespace Ufida.T.Tests.SMUIP
             sys.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,version,IDDBInstance) values(901,'备用1','res901',100,'tplusstd',1),(902,'备用2','res902',100,'tpluspop',2)");
             Assert.Equal(new[] { 901, 902 }, new CloudWatch().GetAccountList().Select(a => a.AccountNum));
             Assert.Equal(new[] { "实例1：1", "实例2：1" }, new CloudWatch().GetDBInstanceInfo());
+        }
+
+        [Fact]
+        public void J126_the_client_check_tool_page_sends_a_zip_of_the_servers_ini_and_the_client_program()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "smtool-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1);insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956')");
+            var host = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(site, dir);
+            Directory.CreateDirectory(Path.Combine(site, "SM", "SysManage"));
+            Directory.CreateDirectory(Path.Combine(site, "components"));
+            Directory.CreateDirectory(Path.Combine(site, "Templates"));
+            File.Copy(Path.Combine(web, "SM", "SysManage", "ClientTool.aspx"), Path.Combine(site, "SM", "SysManage", "ClientTool.aspx"));
+            File.Copy(Path.Combine(web, "components", "checkenvclient.exe"), Path.Combine(site, "components", "checkenvclient.exe"));
+            host.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            Assert.Equal("", host.Send("SM/SysManage/ClientTool.aspx").Trim()); // no referring page: no server address to write
+            string zip = host.Send("SM/SysManage/ClientTool.aspx", referer: "http://127.0.0.1/tplus/SM/SysManage/Tools.aspx");
+            Assert.StartsWith("PK", zip);
+            Assert.Contains("local.ini", zip);
+            Assert.Contains("checkenvclient.exe", zip);
+            Assert.Empty(Directory.GetFiles(Path.Combine(site, "Templates"))); // the ini and the zip are gone once sent
         }
 
         [Fact]

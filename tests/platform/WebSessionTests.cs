@@ -70,10 +70,10 @@ namespace Ufida.T.Tests.Platform
             }
 
             /// <summary>Runs the request (a POST when a body is given) on this thread; the answer's body.</summary>
-            public string Send(string path, string body = null, string auth = null, string ajaxMethod = null, bool browser = true)
+            public string Send(string path, string body = null, string auth = null, string ajaxMethod = null, bool browser = true, string referer = null)
             {
                 StringWriter output = new StringWriter();
-                Request request = new Request(path, body, output) { Cookie = browser ? cookie : null, Auth = auth, AjaxMethod = ajaxMethod };
+                Request request = new Request(path, body, output) { Cookie = browser ? cookie : null, Auth = auth, AjaxMethod = ajaxMethod, Referer = referer };
                 HttpRuntime.ProcessRequest(request);
                 request.Done.WaitOne(60000);
                 if (browser && request.SetCookie != null) cookie = request.SetCookie.Split(';')[0];
@@ -87,7 +87,7 @@ namespace Ufida.T.Tests.Platform
         {
             private readonly string path, query;
             private readonly byte[] body;
-            public string Cookie, Auth, AjaxMethod, SetCookie;
+            public string Cookie, Auth, AjaxMethod, SetCookie, Referer;
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
 
             public Request(string page, string body, TextWriter output) : base(page.Split('?')[0], page.Contains("?") ? page.Substring(page.IndexOf('?') + 1) : "", output)
@@ -111,6 +111,7 @@ namespace Ufida.T.Tests.Platform
             {
                 if (index == HeaderCookie) return Cookie;
                 if (index == HeaderAuthorization) return Auth;
+                if (index == HeaderReferer) return Referer;
                 if (body != null && index == HeaderContentType) return AjaxMethod == null ? "application/x-www-form-urlencoded" : "application/json";
                 if (body != null && index == HeaderContentLength) return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);

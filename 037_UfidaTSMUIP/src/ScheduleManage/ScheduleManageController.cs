@@ -71,7 +71,7 @@ namespace Ufida.T.SM.UIP.ScheduleManage
                 {
                     AddCache(cacheKey, sm.GetSchedules(false));
                 }
-                DataTable dt = new DataTable();
+                DataTable dt = GetCacheItem(cacheKey).Clone();
                 // Rows are read from the per-user cached table, not the service. If that table is
                 // missing, it is filled with GetSchedules(false), unlike the list call.
                 GetCacheItem(cacheKey).Select("id = " + scheduleID.ToString()).CopyToDataTable(dt, LoadOption.Upsert);

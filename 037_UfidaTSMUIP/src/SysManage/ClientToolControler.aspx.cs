@@ -64,7 +64,7 @@ namespace Ufida.T.SM.UIP.SysManage
             try
             {
                 string root = string.IsNullOrEmpty(fileRoot) ? Request.MapPath("~") + "\\Templates" : fileRoot;
-                string fullRoot = Path.GetFullPath(root).TrimEnd('\\') + "\\";
+                string fullRoot = Path.GetFullPath(root).TrimEnd('\\') + Path.DirectorySeparatorChar;
                 string fullPath = Path.GetFullPath(path);
                 // Both paths are normalized before the prefix test, so "..\" segments cannot step
                 // outside the root; the trailing separator keeps a sibling such as "Templates2"

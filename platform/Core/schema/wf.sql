@@ -7,7 +7,7 @@ CREATE TABLE IF NOT EXISTS eap_WFTask (id INTEGER, BizCode TEXT, EntityID TEXT, 
 CREATE TABLE IF NOT EXISTS eap_WFAuditLog (id INTEGER, ts INTEGER, updatedBy TEXT, updated TEXT, SolutionID TEXT, BizCode TEXT, EntityID TEXT, EntityCode TEXT, Opinion TEXT, AuditAction INTEGER, AuditorID TEXT, AuditorName TEXT, AuditTime TEXT, IsCurrent INTEGER);
 CREATE TABLE IF NOT EXISTS eap_WFInProcess (id INTEGER, BizCode TEXT, EntityID TEXT, EntityCode TEXT);
 CREATE TABLE IF NOT EXISTS eap_WFOptionSetting (BizCode TEXT, NodeId TEXT, Name TEXT, Data TEXT);
-CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, ModuleName TEXT, DtoName TEXT, IsNeedWorkFlow INTEGER, IsEnableWFEmail INTEGER, IsCreditControl INTEGER, IsHighestPriceControl INTEGER, IsLowestPriceControl INTEGER, IsOutSourcePriceControl INTEGER, IsNeedAudit INTEGER, VoucherName TEXT, isautocreate INTEGER, serialnolength INTEGER);
+CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, ModuleName TEXT, DtoName TEXT, IsNeedWorkFlow INTEGER, IsEnableWFEmail INTEGER, IsCreditControl INTEGER, IsHighestPriceControl INTEGER, IsLowestPriceControl INTEGER, IsOutSourcePriceControl INTEGER, IsNeedAudit INTEGER, VoucherName TEXT, isautocreate INTEGER, serialnolength INTEGER, datatype INTEGER DEFAULT 1, disabled INTEGER DEFAULT 0, ismessagecentervisible INTEGER DEFAULT 1, displayOrder INTEGER);
 CREATE TABLE IF NOT EXISTS eap_dto (id INTEGER, Name TEXT, TableName TEXT);
 CREATE TABLE IF NOT EXISTS eap_DTOProperty (id INTEGER, idDTO INTEGER, Name TEXT, Type TEXT, FromProperty TEXT, ToProperty TEXT, toDtoName TEXT, idToDTO INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER);

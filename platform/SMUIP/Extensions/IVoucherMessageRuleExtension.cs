@@ -7,7 +7,6 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Aop;
 internal static class IVoucherMessageRuleExtension
 {
-    public static dynamic FindById(this Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule service, params object[] args) { return ServiceCall.Invoke(service, "FindById", args); }
     public static dynamic Update(this Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule service, params object[] args) { return ServiceCall.Invoke(service, "Update", args); }
     public static dynamic CreateBeforeDelete(this Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule service, params object[] args) { return ServiceCall.Invoke(service, "CreateBeforeDelete", args); }
     public static dynamic CheckMessageCodeOnly(this Ufida.T.SM.MessageCenter.Interface.IVoucherMessageRule service, params object[] args) { return ServiceCall.Invoke(service, "CheckMessageCodeOnly", args); }

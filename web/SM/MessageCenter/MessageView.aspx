@@ -10,7 +10,7 @@
 <l:CheckBox ID="chkInterMessage" runat="server" /><l:CheckBox ID="chkDalrevik" runat="server" /><l:CheckBox ID="chkWeixin" runat="server" />
 <h:HtmlInputButton ID="btnDalrevikSendContent" runat="server" /><h:HtmlInputButton ID="btnMessageContent" runat="server" /><r:RefComboBox ID="rcbPriority" runat="server" />
 <l:Panel ID="divSendTemplate" runat="server"><r:RefComboBox ID="rcbSentTemplate" runat="server" /></l:Panel>
-<l:Panel ID="divSendTime" runat="server"><l:RadioButtonList ID="rdoSendTime" runat="server" /></l:Panel>
+<l:Panel ID="divSendTime" runat="server"><l:CheckBoxList ID="rdoSendTime" runat="server" /></l:Panel>
 <l:Panel ID="divContent" runat="server"><l:TextBox ID="txtSendTitle" runat="server" /><l:TextBox ID="txtSendText" runat="server" /></l:Panel>
 <h:HtmlInputButton ID="btnSearchOption" runat="server" /><h:HtmlInputButton ID="btnSendTime" runat="server" /><l:Panel ID="scriptContainer" runat="server" />
 <l:Panel ID="divReceiversAttachments" runat="server"><h:HtmlInputButton ID="btnReceiversAttachments" runat="server" /><l:CheckBox ID="chkReceiversAttachments" runat="server" /><l:HiddenField ID="receiversAttachmentsId" runat="server" /><l:Label ID="lbReceiversAttachmentCounter" runat="server" /></l:Panel>

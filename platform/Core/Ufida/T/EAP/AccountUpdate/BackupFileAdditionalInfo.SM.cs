@@ -7,8 +7,5 @@ namespace Ufida.T.EAP.AccountUpdate
     public partial class BackupFileAdditionalInfo
     {
         public dynamic OpenCloudAppState { get; set; }
-        public static dynamic ToObject(params object[] args) { return null; }
-        public dynamic CCBackupId { get; set; }
-        public dynamic CCFunctions { get; set; }
     }
 }

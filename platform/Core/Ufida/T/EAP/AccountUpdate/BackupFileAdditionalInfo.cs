@@ -1,4 +1,5 @@
 using System;
+using System.Xml;
 
 namespace Ufida.T.EAP.AccountUpdate
 {
@@ -32,5 +33,19 @@ namespace Ufida.T.EAP.AccountUpdate
         public string DsName { get; set; }
         public string AccountPath { get; set; }
         public string VersionNum { get; set; }
+        /// <summary>The cloud retail backup the account's backup goes with, and its functions ("" when the file names none).</summary>
+        public string CCBackupId { get; set; }
+        public string CCFunctions { get; set; }
+
+        /// <summary>The additional XML of an uploaded backup: its root's CCBackupId and CCFunctions elements.</summary>
+        public static BackupFileAdditionalInfo ToObject(XmlDocument xml)
+        {
+            XmlElement root = xml.DocumentElement;
+            return new BackupFileAdditionalInfo
+            {
+                CCBackupId = root.SelectSingleNode("CCBackupId")?.InnerText ?? string.Empty,
+                CCFunctions = root.SelectSingleNode("CCFunctions")?.InnerText ?? string.Empty
+            };
+        }
     }
 }

@@ -112,12 +112,15 @@ namespace Ufida.T.EAP.Aop
         dynamic CopySolutionType(params object[] args);
     }
 
+    /// <summary>消息模板（短信、发工作圈与内部消息的内容）：消息对象的默认模板，按发送时段区分</summary>
     public interface ISMSTemplate
     {
-        dynamic Delete(params object[] args);
-        dynamic FindByID(params object[] args);
-        dynamic FindDtoByObject(params object[] args);
-        dynamic FindDtoByObjectForDalrevik(params object[] args);
+        void Delete(string id);
+        Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO FindByID(string id);
+        Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO FindDtoByObject(string messageObject);
+        Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO FindDtoByObject(string messageObject, string sendTime);
+        Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO FindDtoByObjectForDalrevik(string messageObject);
+        Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO FindDtoByObjectForDalrevik(string messageObject, string sendTime);
     }
 
     public interface ITopAppService

@@ -38,6 +38,8 @@ namespace Ufida.T.SM.MessageCenter.Interface
         VoucherMessageRuleDTO FindByIDNoDetail(string id);
         IList<VoucherMessageRuleDTO> FindList(string whereOql);
         void Create(VoucherMessageRuleDTO dto);
+        bool IsExist(string code);
+        VoucherMessageRuleDTO FindById(string id);
         void Delete(VoucherMessageRuleDTO dto);
         void SendMessage(string voucherTypeCode, SendState state, Ufida.T.EAP.Domains.DTO dto);
     }

@@ -3,7 +3,7 @@ using Ufida.T.Platform;
 
 namespace Ufida.T.SM.Service
 {
-    /// <summary>Stand-in: the product's build, with the patch version from the setting PatchVersion (default empty).</summary>
+    /// <summary>Stand-in: the product's build, with the patch version from the setting PatchVersion (default empty) and the special edition of the setting EditionType (ServerConstants).</summary>
     public class BuildInfoService : Ufida.T.SM.Interface.IBuildInfo
     {
         public PatchBuildInfo GetPatchBuildInfo()
@@ -13,7 +13,7 @@ namespace Ufida.T.SM.Service
 
         public ProductBuildInfo GetProductBuildInfo()
         {
-            return new ProductBuildInfo { PatchVersion = Settings.Get("PatchVersion", ""), CurrentProduct = new ProductInfo() };
+            return new ProductBuildInfo { PatchVersion = Settings.Get("PatchVersion", ""), CurrentProduct = new ProductInfo(), SpecialEdition = Ufida.T.EAP.Aop.Server.ServerConstants.GetEditionType() };
         }
 
         private readonly Ufida.T.SM.Interface.IBuildInfo standIn = (Ufida.T.SM.Interface.IBuildInfo)Ufida.T.Stubs.ServiceStandIn.Create(typeof(Ufida.T.SM.Interface.IBuildInfo));

@@ -41,7 +41,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GetCloudAccountsByCardNo(params object[] args) { return null; }
         public dynamic GetCloudDownloadDBVersion(params object[] args) { return null; }
         public dynamic GetCloudProductVersionNoByMainVersion(params object[] args) { return null; }
-        public dynamic GetCurrentAccount(params object[] args) { return null; }
+        /// <summary>The account's row of EAP_Account, by its number (one edition is installed here).</summary>
+        public Ufida.T.EAP.Data.UFTable GetCurrentAccount(string accNum, string versionType) { return GetAccount(accNum); }
         /// <summary>How many accounts each database instance (EAP_Account.IDDBInstance) holds.</summary>
         public Dictionary<string, int> GetDBInstanceAccount()
         {

@@ -9,7 +9,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
     {
         void SetSession(UserInfo user);
         dynamic GetVersionAllAccount(params object[] args);
-        dynamic GetCurrentAccount(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetCurrentAccount(string accNum, string versionType);
         dynamic GetRemoteDBDataPath(params object[] args);
         Dictionary<string, int> GetDBInstanceAccount();
         List<AccountStruct> GetAccountList(string where);

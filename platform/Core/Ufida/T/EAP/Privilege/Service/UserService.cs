@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Lanmeria.TP.EAP.Cloud.Interface;
@@ -103,6 +104,35 @@ namespace Ufida.T.EAP.Privilege.Service
             string users = GetUsedUsersWithSystem().ToString();
             string accounts = Convert.ToString(DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).findValue("select count(*) from EAP_Account where cState<100 or cState is null"));
             return new Dictionary<string, string> { { "BuyAccountNum", "0" }, { "HadAccountNum", accounts }, { "BuyUserNum", "0" }, { "ActiveUser", users }, { "HadUserNum", users } };
+        }
+
+        /// <summary>卡（CD key）的账套：这里只有一张卡，即系统库 EAP_Account 中在用的账套（cState 小于100）</summary>
+        public DataTable GetAccountsByCDKey(string cdKey)
+        {
+            return DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).findDataTable("select cAcc_Num,cAcc_Name,DsName from EAP_Account where cState<100 or cState is null order by cAcc_Num");
+        }
+
+        /// <summary>卡的各账套的用户</summary>
+        public DataTable GetUsersByCDKey(string cdKey, string condition, string accNum)
+        {
+            return GetDecUsers(condition, accNum);
+        }
+
+        /// <summary>各账套（给了账套号的只那一个）库中 eap_user 的用户，带其账套、人员姓名与所在组；condition 是对用户（u）的条件</summary>
+        public DataTable GetDecUsers(string condition, string accNum)
+        {
+            DataTable users = new DataTable();
+            foreach (DataRow acc in GetAccountsByCDKey(null).Rows)
+            {
+                if (!string.IsNullOrWhiteSpace(accNum) && Convert.ToInt32(accNum) != Convert.ToInt32(acc["cAcc_Num"])) continue;
+                DataTable dt = DBSessionFactory.getDBSession(Convert.ToString(acc["DsName"])).findDataTable("select u.id, u.id as UserID, u.name as Name, u.mobile, u.email, p.name as RealName, " +
+                    "(select group_concat(groupid) from EAP_UserGroupRelation r where r.userid=u.id) as GroupName, u.IsWeb, null as IsMobile, u.isStoped, null as RoleCode, u.CloudUserId, " +
+                    "@num as cAcc_Num, @name as cAcc_Name, @ds as DsName from eap_user u left join AA_Person p on p.id=u.IdPerson" + (string.IsNullOrWhiteSpace(condition) ? "" : " where " + condition) + " order by u.id",
+                    new SqlParameter("@num", acc["cAcc_Num"]), new SqlParameter("@name", acc["cAcc_Name"]), new SqlParameter("@ds", acc["DsName"]));
+                if (users.Columns.Count == 0) users = dt.Clone();
+                foreach (DataRow dr in dt.Rows) users.ImportRow(dr);
+            }
+            return users;
         }
 
         public void Delete(DTO.UserDTO dto)

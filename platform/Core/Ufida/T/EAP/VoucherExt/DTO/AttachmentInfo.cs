@@ -10,9 +10,13 @@ namespace Ufida.T.EAP.VoucherExt.DTO
         public string FileName { get; set; }
     }
 
+    /// <summary>消息模板：所属消息对象、取数字段（SelectFields）与消息类型</summary>
     public class SMSTemplateDTO
     {
         public dynamic ID { get; set; }
+        public string MessageObject { get; set; }
+        public string SelectFields { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
     }
 
     public class Voucher_Service

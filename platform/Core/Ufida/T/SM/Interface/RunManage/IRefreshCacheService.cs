@@ -14,12 +14,11 @@ namespace Ufida.T.SM.Interface.RunManage
         void Remove(string where);
     }
 
-    public class ZIPPER
+    /// <summary>打包：把 FileNamesToZIP 的文件（各以其文件名）压成 FileNameZipped（它们所在的目录是 FolderToZIP）</summary>
+    public class ZIPPER : Ufida.T.SM.DBServerOperator.Util.ZipUtility
     {
-        public dynamic FolderToZIP { get; set; }
-        public dynamic FileNamesToZIP { get; set; }
-        public dynamic FileNameZipped { get; set; }
-        public dynamic ZipFiles(params object[] args) { return null; }
-        public dynamic Dispose(params object[] args) { return null; }
+        public string FolderToZIP { get; set; }
+        public bool ZipFiles() { return ZipFiles(null); }
+        public void Dispose() { }
     }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 namespace Ufida.T.SM.MessageCenter.DTO
 {
+    [Ufida.T.EAP.Domains.Table("SM_IndMessageRule")]
     public class IndMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic MessageObject { get; set; }
@@ -19,6 +20,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic IdsendTimeRule { get; set; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_MessageReceivers")]
     public class MessageReceiversDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic PersonDTO { get; set; }
@@ -52,6 +54,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public void SetCodeType(Ufida.T.EAP.Aop.ResultCode code, Ufida.T.EAP.Aop.MsgType msgType, string msg) { Code = code; MsgType = msgType; Msg = msg; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_SearchMessageRule")]
     public class SearchMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic IdsMSTemplate { get; set; }
@@ -73,6 +76,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic PerXDays { get; set; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_WarningMessageRule")]
     public class WarningMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic IdsMSTemplate { get; set; }

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Domains;
+using Ufida.T.SM.MessageCenter.DTO;
+
+namespace Ufida.T.SM.MessageCenter.Service
+{
+    /// <summary>
+    /// 消息规则（单据、预警、查询、个性）的存取：规则存于其 DTO 的表（schema/messagecenter.sql），按编码查有无（IsExist）；
+    /// 卡片给的接收人（MessageReceiversDTOs）存于 SM_MessageReceivers，以 IdmessageRule 与规则类型（MessageType，枚举项）关联规则。
+    /// 新规则没有 ID（卡片给的是空串）时由表取下一个；修改是先删后建，保留原 ID。
+    /// </summary>
+    public abstract class MessageRuleService<T> where T : Ufida.T.EAP.Domains.DTO, new()
+    {
+        private readonly string ruleType;
+
+        protected MessageRuleService(string ruleType)
+        {
+            this.ruleType = ruleType;
+        }
+
+        public void Create(T dto)
+        {
+            if (string.IsNullOrEmpty(Convert.ToString(dto.ID))) dto.ID = null;
+            DTOPersister persister = new DTOPersister();
+            persister.Create(dto);
+            foreach (MessageReceiversDTO receiver in dto.GetFieldValue("MessageReceiversDTOs") as IEnumerable<MessageReceiversDTO> ?? new MessageReceiversDTO[0])
+            {
+                receiver.IdmessageRule = dto.ID;
+                persister.Create(receiver);
+            }
+        }
+
+        public void CreateBeforeDelete(T dto)
+        {
+            Delete(dto);
+            Create(dto);
+        }
+
+        public bool IsExist(string code) { return new DTOPersister().SearchByCode(new T(), code) != null; }
+
+        public T FindById(string id) { return (T)new DTOPersister().SearchByID(new T(), id); }
+
+        public void Update(T dto) { new DTOPersister().Update(dto); }
+
+        public void Delete(T dto)
+        {
+            new DTOPersister().Delete(dto);
+            DBSessionFactory.getDBSession().executeNonQuery("delete from SM_MessageReceivers where IdmessageRule=@id and MessageType=@t", new SqlParameter("@id", dto.ID), new SqlParameter("@t", ruleType));
+        }
+
+        public UFTable FindFieldPage(out int totalCount, out int totalPage, string selectedFields, string whereOql, int pageIndex, int pageSize)
+        {
+            return new DTOPersister().SearchTablePage(out totalCount, out totalPage, pageIndex - 1, pageSize, new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
+        }
+    }
+
+    /// <summary>预警消息规则：SM_WarningMessageRule</summary>
+    public class WarningMessageRuleService : MessageRuleService<DTO.WarningMessageRuleDTO>, Interface.IWarningMessageRule
+    {
+        public WarningMessageRuleService() : base("946") { }
+    }
+
+    /// <summary>个性消息规则：SM_IndMessageRule</summary>
+    public class IndMessageRuleService : MessageRuleService<DTO.IndMessageRuleDTO>, Interface.IIndMessageRule
+    {
+        public IndMessageRuleService() : base("945") { }
+    }
+}
