@@ -65,6 +65,10 @@ namespace Ufida.T.Tests.WF
             Assert.True(rest.VoucherControlAuditByCode("V007", Biz, (int)WFAuditAction.Agree, "按编码同意", "", ""));
             Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
             Assert.Equal("按编码同意", Value("select Opinion from eap_WFAuditLog where AuditAction=1"));
+            // 收款单：单据状态 189（已审）为已审
+            Sql("insert into SM_VoucherType (id, code, name, DtoName) values (2, 'SK01', '收款单', 'ArapReceivePaymentDTO'); insert into ARAP_ReceivePayment (id, code, voucherstate) values (52, 'SK-52', 181), (53, 'SK-53', 189)");
+            Assert.True(rest.HasAudited("SK-53", "SK01"));
+            Assert.False(rest.HasAudited("SK-52", "SK01"));
         }
 
         // J053: 功能启用开关审批流；清空“单据审批的基础信息”关掉它；单据类型审核设置后重建邮件规则

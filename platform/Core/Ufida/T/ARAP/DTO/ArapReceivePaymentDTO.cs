@@ -26,6 +26,7 @@ namespace Ufida.T.ARAP.DTO
         public DateTime? VoucherDate { get; set; }
         public string Maker { get; set; }
         public object MakerId { get; set; }
+        public EnumItem VoucherState { get; set; }
     }
 
     [Serializable]
