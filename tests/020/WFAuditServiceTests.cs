@@ -137,7 +137,12 @@ namespace Ufida.T.Tests.WF
             Assert.Equal("", Audit.DeletePosition("POS2"));
             Assert.Equal("测试单", Audit.DeletePerson(12));
             Assert.Equal("测试单", Audit.DeleteOrStopUser("2"));
-            Assert.Equal(new[] { "测试单" }, new WFPerformerBE().OnDeleteDepartment(5));
+            // 部门档案的删除先问审批流：部门 5 的岗位是审批人，不能删；部门 6 删掉
+            Sql("insert into AA_Department (id, code, name) values (5, 'D5', '财务部'), (6, 'D6', '行政部')");
+            Ufida.T.AA.Interface.IDepartmentService departments = ServiceFactory.getService<Ufida.T.AA.Interface.IDepartmentService>();
+            Assert.StartsWith("【测试单】", Assert.Throws<BusinessException>(() => departments.Delete(departments.FindById(5))).Message);
+            departments.Delete(departments.FindById(6));
+            Assert.Equal("D5", Value("select group_concat(code) from AA_Department"));
         }
 
         // J050: 删除单据的待办与日志；清除已删除单据的审批记录

@@ -21,6 +21,7 @@ namespace Ufida.T.EAP.WF.Interface
         string DeletePosition(string positionId);
         string DeletePerson(int personId);
         string DeleteOrStopUser(string userId);
+        string BeforeDeleteDepartment(int departmentId);
         bool DeleteTaskAndAuditLogs(string bizCode, object entityID);
         List<string> DeleteTaskAndAuditLogs(List<DataRow> rowList, Dictionary<string, int> sqlDict);
         bool ClearVoucherTaskAndSubmitLogs(string bizCode, Dictionary<string, List<string>> clearId);
