@@ -260,6 +260,9 @@ namespace Ufida.T.Stubs
             // a number run together with the next join ("= 92inner join"): SQL Server ends the number there
             s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b)", "$1 ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar(?:\(\d+\))?\s*,\s*(datetime\('now','localtime'\))\s*,\s*121\s*\)", "strftime('%Y-%m-%d %H:%M:%f',$1)", RegexOptions.IgnoreCase);
+            // convert(varchar, date, 120|121): the date's text as SQLite keeps it; left(x, n): its first n characters
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^(),]+?)\s*,\s*12[01]\s*\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bleft\s*\(((?:[^(),]|\([^()]*\))+?)\s*,\s*(\d+)\s*\)", "substr($1,1,$2)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*\((\d+)\)\s*,\s*([^(),]+?)\s*,\s*\d+\s*\)", "substr($2,1,$1)", RegexOptions.IgnoreCase);

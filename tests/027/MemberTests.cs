@@ -112,8 +112,12 @@ namespace Ufida.T.Tests.ME
             dto.ExternalCode = "POS-1";
             dto.MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" };
             dto.StorageMutiSettleDetails = CashOf100();
-            ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>());
-            Assert.Equal("100|1", Value("select cast(storageamount as int)||'|'||idmarketingOrgan from ME_MemberStorage where externalcode='POS-1'"));
+            // stored and audited: member 1's stored value 5 + 100, a 2121 stored-value detail of the voucher
+            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
+            ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object> { { "IsAudit", true } });
+            Assert.Equal("100|1|1203", Value("select cast(storageamount as int)||'|'||idmarketingOrgan||'|'||poststate from ME_MemberStorage where externalcode='POS-1'"));
+            Assert.Equal("105|105", Value("select cast(balancestorage as int)||'|'||cast(totalstorage as int) from AA_DR_Member where id=1"));
+            Assert.Equal("2121|100|1", Value("select storagetype||'|'||cast(storage as int)||'|'||idmarketingOrgan from AA_DR_MemberStorageDetails where idmember=1 and vouchercode=(select code from ME_MemberStorage where externalcode='POS-1')"));
         }
 
         private static List<MemberStorageMutiSettleDetailDTO> CashOf100()
@@ -144,8 +148,10 @@ namespace Ufida.T.Tests.ME
             pos.ExternalCode = "POS1-1";
             pos.MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" };
             pos.StorageMutiSettleDetails = CashOf100();
+            Sql("insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,0,0)");
             ServiceFactory.getService<INewRetailMemberStorage>().Save(pos);
             Assert.Equal(100, Convert.ToInt32(Value("select storageamount from ME_MemberStorage where externalcode='POS1-1'")));
+            Assert.Equal(100, Convert.ToInt32(Value("select balancestorage from AA_DR_Member where id=1")));   // audited on the POS's save
         }
 
         [Fact]

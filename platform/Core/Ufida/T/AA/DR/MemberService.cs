@@ -1,9 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Ufida.T.AA.DR.DTO;
 using Ufida.T.AA.DR.Interface;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Logging;
 using Ufida.T.ME.DTO;
@@ -13,8 +18,8 @@ namespace Ufida.T.AA.DR
 {
     /// <summary>
     /// The member archive as the member jobs read it: members (AA_DR_Member) found by id, code or OQL, points
-    /// details written to AA_DR_MemberIntegralDetails. Partly a stand-in: what belongs to the member module proper
-    /// (balances changed from a voucher's SQL pieces, the cloud member service U会员) is only logged here.
+    /// details written to AA_DR_MemberIntegralDetails, balances changed from a voucher's SQL pieces. Partly a stand-in:
+    /// the cloud member service (U会员) is only logged here.
     /// </summary>
     public partial class MemberService : IMember
     {
@@ -72,15 +77,95 @@ namespace Ufida.T.AA.DR
             Persister.Create(detail);
         }
 
-        public void DeducteIntegralDetailsDTOs(List<MemberIntegralDetailsDTO> details, bool isDeduct) { Log.Info("DeducteIntegralDetailsDTOs " + details.Count + " (not applied here)"); }
+        /// <summary>
+        /// The points of the details on the members' balance, by their type (clearing, gift, POS exchange and conversion
+        /// to stored value take points, the others give them); not deducting takes the change back.
+        /// </summary>
+        public void DeducteIntegralDetailsDTOs(List<MemberIntegralDetailsDTO> details, bool isDeduct)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            foreach (MemberIntegralDetailsDTO detail in details)
+            {
+                decimal integral = (detail.Integral ?? 0) * (TakingTypes.Contains(detail.IntegralType?.Id) ? -1 : 1) * (isDeduct ? 1 : -1);
+                db.executeNonQuery("update AA_DR_Member_Integral set balanceintegral=isnull(balanceintegral,0)+@integral where idmember=@idmember",
+                    new SqlParameter("@integral", integral), new SqlParameter("@idmember", detail.Idmember ?? detail.Member?.ID));
+            }
+        }
 
         public void UpLoadIntegralDetailsDTOs(List<MemberIntegralDetailsDTO> details) { Log.Info("UpLoadIntegralDetailsDTOs " + details.Count + " (no cloud member service here)"); }
 
-        public void DeleteMemberIntergralDetail(EnumItem itemType, string code) { Log.Info("DeleteMemberIntergralDetail " + code + " (not applied here)"); }
+        public void DeleteMemberIntergralDetail(EnumItem itemType, string code)
+        {
+            DeleteDetails(DBSessionFactory.getDBSession(), "AA_DR_MemberIntegralDetails", new Dictionary<string, string> { { "integraltype", itemType.Id }, { "vouchercode", code } });
+        }
 
-        public void UpdateMemberForMemberRelate<T>(ParameterDTOByMember parameter, T dto) { Log.Info("UpdateMemberForMemberRelate " + typeof(T).Name + " (not applied here)"); }
+        /// <summary>
+        /// A voucher's audit on its members: each value of DicMember goes to the table that has its column, over that table's
+        /// pieces (SqlFrom/SqlWhere: AA_DR_MemberNew, set; MemberIntegralSqlFrom/Where: AA_DR_Member_Integral and
+        /// MemberStorageSqlFrom/Where: AA_DR_Member_Storage, added to the balance); DicStorages and DicIntegral are rows of
+        /// AA_DR_MemberStorageDetails and AA_DR_MemberIntegralDetails, their columns' values selected from their SqlFrom/SqlWhere.
+        /// </summary>
+        public void UpdateMemberForMemberRelate<T>(ParameterDTOByMember parameter, T dto)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            ChangeMembers(db, parameter.DicMember);
+            foreach (Dictionary<string, string> storage in parameter.DicStorages) InsertDetails(db, "AA_DR_MemberStorageDetails", storage);
+            if (parameter.DicIntegral.Count > 0) InsertDetails(db, "AA_DR_MemberIntegralDetails", parameter.DicIntegral);
+        }
 
-        public void DeleteMemberForMemberRelate(ParameterDTOByMember parameter) { Log.Info("DeleteMemberForMemberRelate (not applied here)"); }
+        /// <summary>The unaudit: DicMember's (negative) values as above; the detail rows whose columns hold DicStorages' and DicIntegral's values are removed.</summary>
+        public void DeleteMemberForMemberRelate(ParameterDTOByMember parameter)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            ChangeMembers(db, parameter.DicMember);
+            foreach (Dictionary<string, string> storage in parameter.DicStorages) DeleteDetails(db, "AA_DR_MemberStorageDetails", storage);
+            if (parameter.DicIntegral.Count > 0) DeleteDetails(db, "AA_DR_MemberIntegralDetails", parameter.DicIntegral);
+        }
+
+        /// <summary>The points types that take points (as the carry-forward sums them).</summary>
+        private static readonly string[] TakingTypes = { "1641", "1642", "1692", "2118" };
+
+        /// <summary>The member's tables: table, its member key, the keys of its FROM and WHERE pieces.</summary>
+        private static readonly string[][] MemberTables =
+        {
+            new[] { "AA_DR_MemberNew", "id", "SqlFrom", "SqlWhere" },
+            new[] { "AA_DR_Member_Integral", "idmember", "MemberIntegralSqlFrom", "MemberIntegralSqlWhere" },
+            new[] { "AA_DR_Member_Storage", "idmember", "MemberStorageSqlFrom", "MemberStorageSqlWhere" }
+        };
+
+        private static void ChangeMembers(DBSession db, Dictionary<string, string> pieces)
+        {
+            foreach (string[] table in MemberTables)
+            {
+                string from, where;
+                if (!pieces.TryGetValue(table[2], out from) || !pieces.TryGetValue(table[3], out where)) continue;
+                HashSet<string> tableColumns = new HashSet<string>(db.findDataTable("select * from " + table[0] + " where 1=0").Columns.Cast<DataColumn>().Select(c => c.ColumnName), StringComparer.OrdinalIgnoreCase);
+                List<string> columns = pieces.Keys.Where(tableColumns.Contains).ToList();
+                if (columns.Count == 0) continue;
+                if (!Regex.IsMatch(from, @"\b" + table[0] + @"\b", RegexOptions.IgnoreCase)) from = table[0] + ", " + from;
+                DataTable changes = db.findDataTable("select " + table[0] + "." + table[1] + string.Concat(columns.Select((c, i) => ", (" + pieces[c] + ") as v" + i)) + " from " + from + " where " + where);
+                bool set = table[0] == "AA_DR_MemberNew";
+                foreach (DataRow row in changes.Rows)
+                {
+                    List<SqlParameter> values = columns.Select((c, i) => new SqlParameter("@v" + i, row[i + 1] == DBNull.Value && !set ? 0 : row[i + 1])).ToList();
+                    values.Add(new SqlParameter("@id", row[0]));
+                    db.executeNonQuery("update " + table[0] + " set " + string.Join(",", columns.Select((c, i) => set ? c + "=@v" + i : c + "=isnull(" + c + ",0)+@v" + i)) + " where " + table[1] + "=@id", values.ToArray());
+                }
+            }
+        }
+
+        private static void InsertDetails(DBSession db, string table, Dictionary<string, string> pieces)
+        {
+            List<string> columns = pieces.Keys.Where(k => k != "SqlFrom" && k != "SqlWhere").ToList();
+            db.executeNonQuery("insert into " + table + " (" + string.Join(",", columns) + ") select " + string.Join(",", columns.Select(c => string.IsNullOrWhiteSpace(pieces[c]) ? "null" : pieces[c])) +
+                " from " + pieces["SqlFrom"] + " where " + pieces["SqlWhere"]);
+        }
+
+        private static void DeleteDetails(DBSession db, string table, Dictionary<string, string> values)
+        {
+            List<string> columns = values.Keys.ToList();
+            db.executeNonQuery("delete from " + table + " where " + string.Join(" and ", columns.Select((c, i) => c + "=@p" + i)), columns.Select((c, i) => new SqlParameter("@p" + i, values[c])).ToArray());
+        }
 
         public void DownLoadMemberDTO(string key, string value, string operation) { Log.Info("DownLoadMemberDTO " + value + " (no cloud member service here)"); }
 
