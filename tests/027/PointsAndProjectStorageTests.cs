@@ -53,6 +53,8 @@ namespace Ufida.T.Tests.ME
             Assert.True(result.IsSucceed, result.ErrorMsg);
             Assert.Equal("9|300|35", Value("select idcustomer||'|'||cast(storageamount as int)||'|'||(select cast(retailprice as int) from ME_ProjectStorage_b) from ME_ProjectStorage"));
             Assert.Equal("新增,自动审核", Value("select group_concat(logAction) from ME_ProjectStorage_Logs"));
+            // the audit puts the 10 times and 300 on the member's times card of the project (10 times, 300 before)
+            Assert.Equal("1|20|20|600|600", Value("select group_concat(id||'|'||cast(buytimes as int)||'|'||cast(balancetimes as int)||'|'||cast(projectamount as int)||'|'||cast(balanceamount as int)) from ME_MemberProjectStorage_TimesCard"));
             Assert.Contains(calls, c => c.Contains("IPayTool`1") && c.Contains(".ExecutePay("));
         }
 

@@ -32,9 +32,9 @@ CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, 
 CREATE TABLE IF NOT EXISTS AA_SettleStyle (id INTEGER, code TEXT, name TEXT, idbankAccount INTEGER, disabled INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC);
 CREATE TABLE IF NOT EXISTS AA_StoreInventoryPrice (idinventory INTEGER, idstore INTEGER, idunit INTEGER, StoreRetailPrice NUMERIC);
-CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idcustomer INTEGER, storageamount NUMERIC, points NUMERIC, maker TEXT, datasource TEXT, auditeddate TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idcustomer INTEGER, storageamount NUMERIC, points NUMERIC, maker TEXT, datasource TEXT, auditeddate TEXT, ts TEXT, idserviceclass INTEGER, effectivedate TEXT, expirationdate TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_b (id INTEGER, idProjectStorageVoucherDTO INTEGER, idserviceproject INTEGER, quantity NUMERIC, amount NUMERIC, retailprice NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_MutiSettle (id INTEGER, idProjectStorageVoucherDTO INTEGER, idsettleStyle INTEGER, storageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_Logs (ExternalCode TEXT, logAction TEXT, recorddate TEXT, storageamount NUMERIC, VoucherCode TEXT, maker TEXT, details TEXT);
 CREATE TABLE IF NOT EXISTS aa_busitype (id INTEGER, code TEXT, name TEXT, ts TEXT);
-CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCard (id INTEGER, idmember INTEGER, idserviceproject INTEGER, buytimes NUMERIC, balancetimes NUMERIC, projectamount NUMERIC, balanceamount NUMERIC, expirationdate TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCard (id INTEGER, idmember INTEGER, idserviceproject INTEGER, buytimes NUMERIC, balancetimes NUMERIC, projectamount NUMERIC, balanceamount NUMERIC, expirationdate TEXT, ts TEXT, idserviceprojectpackage INTEGER, effectdate TEXT);
