@@ -183,20 +183,26 @@ namespace Ufida.T.Tests.IR
             IRInteReconciliationDoubleListController page = Reconciliation();
             page.AutoTick("", "");
             db.executeNonQuery("update BEI_BankAccountStatement set cpAccountNo='6333' where id=13");
-            ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "1" }, "S05");
             string server = Path.Combine(Path.GetTempPath(), "ir-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(server);
             File.Copy(typeof(CreateVoucherBase).Assembly.Location, server + "\\Ufida.T.IR.BP.dll");
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", server);
-            Dictionary<string, int> result = page.BatchGenVoucher("S05", new[] { "11,3", "13,3" });
+            // the scheme's translation as the tree-card page saves it: the statement's amount onto the receipt's settle line
+            string rule = "{'columns':[{'fieldName':'FromField'},{'fieldName':'FromName'},{'fieldName':'FromNewName'},{'fieldName':'IsFormula'},{'fieldName':'Formula'},{'fieldName':'FormulaEditing'},{'fieldName':'TCField'},{'fieldName':'TCName'},{'fieldName':'TCNewName'},{'fieldName':'TCIsFormula'},{'fieldName':'TCFormula'},{'fieldName':'TCFormulaEditing'},{'fieldName':'IsAmount'},{'fieldName':'IsChecked'},{'fieldName':'Direction'}]," +
+                "'dataArry':[['Amount','金额','金额','False','','','{0}','原币金额','原币金额','False','','','True','True','True']]}";
+            Assert.DoesNotContain("error", PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':" + rule.Replace("{0}", "OrigAmount") + ",'ToVoucherDetails':" + rule.Replace("{0}", "ArapMultiSettleDetails.OrigAmount") + "}," +
+                "'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(Card("S06")) + "}"));
+            db.executeNonQuery("update EAP_SearchPlanItem_Ext set BeginValue='S06' where BeginValue='S05'");   // the double list on scheme S06
+            ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "1" }, "S06");
+            Dictionary<string, int> result = page.BatchGenVoucher("S06", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
             Assert.Equal("1|1", result["Success"] + "|" + result["Fail"]);
-            // 11's account 6222 is partner 1's (AA_PartnerBankInfo): a receipt of hers made by u7, and the statement's link to it; no partner holds 6333
-            Assert.Equal("1|1|11|u7", db.findValue("select idpartner || '|' || idcurrency || '|' || beiVoucherID || '|' || maker from ARAP_ReceivePayment where id=23"));
+            // 11's account 6222 is partner 1's (AA_PartnerBankInfo): a receipt of hers of 100 (its settle line's), numbered by ARAP01, made by u7, and the statement's link to it; no partner holds 6333
+            Assert.Equal("1|1|1.0|100.0|100.0|ARAP01-0001|11|u7", db.findValue("select idpartner || '|' || idcurrency || '|' || exchangeRate || '|' || origAmount || '|' || amount || '|' || code || '|' || beiVoucherID || '|' || maker from ARAP_ReceivePayment where id=23"));
             Assert.Equal("11|23|7", db.findValue("select FromVoucherID || '|' || ToVoucherID || '|' || producerId from IR_Reconciliation_Callback"));
             Assert.Contains("BEI_CreateVoucher_00003", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log")));
             db.executeNonQuery("update IR_Reconciliation_Scheme set TranslateCode = null");
-            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => page.BatchGenVoucher("S05", new[] { "11,3" })).ErrorCode);
+            Assert.Equal("IR_CreateVoucher_00009", Assert.Throws<Ufida.T.EAP.ErrorInfo.BusinessException>(() => page.BatchGenVoucher("S06", new[] { "11,3" })).ErrorCode);
         }
 
         [Fact]

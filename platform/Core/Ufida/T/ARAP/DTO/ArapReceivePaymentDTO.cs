@@ -27,6 +27,7 @@ namespace Ufida.T.ARAP.DTO
         public string Maker { get; set; }
         public object MakerId { get; set; }
         public EnumItem VoucherState { get; set; }
+        public decimal? ExchangeRate { get; set; }
     }
 
     [Serializable]

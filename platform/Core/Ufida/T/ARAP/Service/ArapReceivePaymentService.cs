@@ -11,7 +11,7 @@ using Ufida.T.Stubs;
 namespace Ufida.T.ARAP.Service
 {
     /// <summary>
-    /// 收付款单（最简形式）：GetInstance 给出今天的、本位币的新单据，Create 以当前用户为制单人存入 ARAP_ReceivePayment；
+    /// 收付款单（最简形式）：GetInstance 给出今天的、本位币的、金额为零的新单据，Create 以当前用户为制单人存入 ARAP_ReceivePayment；
     /// 明细与拆分由服务替身回答。
     /// </summary>
     public class ArapReceivePaymentService : IArapReceivePayment
@@ -21,7 +21,7 @@ namespace Ufida.T.ARAP.Service
         public ArapReceivePaymentDTO GetInstance(string busiTypeID)
         {
             CurrencyDTO currency = ServiceFactory.getService<ICurrencyService>().GetNative();
-            return new ArapReceivePaymentDTO { VoucherDate = DateTime.Today, Currency = currency, Idcurrency = currency.ID };
+            return new ArapReceivePaymentDTO { VoucherDate = DateTime.Today, Currency = currency, Idcurrency = currency.ID, Amount = 0, OrigAmount = 0 };
         }
 
         public void Create(ArapReceivePaymentDTO dto)

@@ -1,6 +1,6 @@
 using Lanmeria.TP.EAP.Translate.DTO;
 
-// The data-translation engine's services (not in the repo): answered by the service stand-in.
+// The data-translation engine's services (not in the repo): DataTranslateService keeps a process, DataTranslateEngine applies it.
 namespace Lanmeria.TP.EAP.Translate.Interface
 {
     public interface IDataTranslateEngine

@@ -10,7 +10,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
     /// 单据类型：FindFirst、FindList 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
-    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
+    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
     {
@@ -24,7 +24,21 @@ namespace Ufida.T.SM.VoucherSetting.Service
         public VoucherTypeDTO FindByCode(string code) { return (VoucherTypeDTO)new NewDTOPersister().SearchByCode(new VoucherTypeDTO(), code) ?? standIn.FindByCode(code); }
         public VoucherTypeDTO FindById(object id) { return (VoucherTypeDTO)new NewDTOPersister().SearchByID(new VoucherTypeDTO(), id) ?? standIn.FindById(id); }
         public bool IsAutoEncoding(string code) { return standIn.IsAutoEncoding(code); }
-        public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { return standIn.GetNewAutoCode(voucherTypeCode, voucherDto); }
+
+        /// <summary>单据类型的新编号：类型编码-流水号（长度为类型的 serialnolength，默认 4 位），接着单据表中此前缀的最大流水号</summary>
+        public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            string prefix = voucherTypeCode.Trim() + "-";
+            object length = db.findValue("select serialnolength from SM_VoucherType where code=@code", new SqlParameter("@code", voucherTypeCode.Trim()));
+            int last = 0, number;
+            foreach (System.Data.DataRow row in db.findDataTable("select code from " + TableAttribute.Of(voucherDto.GetType()) + " where code like @prefix", new SqlParameter("@prefix", prefix + "%")).Rows)
+            {
+                if (int.TryParse(row[0].ToString().Substring(prefix.Length), out number) && number > last) last = number;
+            }
+            return prefix + (last + 1).ToString().PadLeft(length == null || length == DBNull.Value ? 4 : Convert.ToInt32(length), '0');
+        }
+
         public System.Collections.IList FindList(string whereOql) { return new NewDTOPersister().Search(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
         public bool IsNeedWorkFlow(string code) { return GetFlag("IsNeedWorkFlow", code); }
         public bool IsNeedAudit(string code) { return GetFlag("IsNeedAudit", code); }
