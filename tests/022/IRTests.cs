@@ -157,13 +157,21 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
-        public void J055_AutoTickPairsEqualAmountsHandTickKeepsTheRule()
+        public void J055_AutoTickPairsEqualAmountsHandTickKeepsTheRuleUnderThePageLock()
         {
             IRInteReconciliationDoubleListController page = Reconciliation();
+            // opening BAPView/DoubleList.aspx builds the controller, which takes the page's lock; leaving the page releases it
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(new StringWriter(), "controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=Yes", "BAPView/DoubleList.aspx"));
+            new Ufida.T.BAP.Web.Voucher.DoubleList.DoubleListView { AppRelativeVirtualPath = "~/BAPView/DoubleList.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
+            System.Web.HttpContext.Current = null;
+            DBSession system = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
+            Assert.Equal("ARAP06020201|7", system.findValue("select group_concat(FunctionTag || '|' || UserID) from eap_mutex"));
             Assert.Equal("0", page.AutoTick("", "")[0]);
             Assert.Equal("11-21,12-22", Pairs());
             Assert.Equal("0", page.HandTick("13_NoDetail", "22_NoDetail")[0]);
             Assert.Equal("11-21,12-22", Pairs());
+            page.logOutFunction();
+            Assert.Equal(0L, system.findValue("select count(*) from eap_mutex"));
         }
 
         [Fact]

@@ -1,0 +1,31 @@
+using System;
+using System.Web.UI.HtmlControls;
+using Ufida.T.BAP.Web.Base;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+
+namespace Ufida.T.BAP.Web.Voucher.DoubleList
+{
+    /// <summary>
+    /// A double-list page: the controller ?controller= (type, assembly) with the search ?SearchName= builds its view (and so takes
+    /// its page lock); the form loads the controller's scripts, which fill the two grids and leave the page through its Ajax methods.
+    /// </summary>
+    public class DoubleListView : Lanmeria.EAP.TSystem.Web.UI.Page
+    {
+        protected override void OnPreInit(EventArgs e)
+        {
+            base.OnPreInit(e);
+            ControllerBase controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Request["controller"], true));
+            controller.GetType().GetProperty("SearchName").SetValue(controller, Request["SearchName"], null);
+            controller.Process(null, new AjaxActionContext());
+            HtmlForm form = new HtmlForm();
+            Controls.Add(new HtmlHead());
+            Controls.Add(form);
+            foreach (string file in controller.JsFiles)
+            {
+                HtmlGenericControl script = new HtmlGenericControl("script");
+                script.Attributes["src"] = ResolveUrl("~/" + file);
+                form.Controls.Add(script);
+            }
+        }
+    }
+}
