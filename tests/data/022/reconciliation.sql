@@ -11,6 +11,11 @@ insert into IR_OppTcVoucherContrastViewSetCode(id,OppVoucher,TcVoucher,OppVouche
 insert into IR_Reconciliation_Scheme(id,code,name,FromVoucher,TCVoucher,ToVoucher,TranslateCode,IsStop) values (5,'S05','银行对账生收款','BankAccountStatement','ArapReceiveVoucher','ArapReceiveVoucher','S05','0');
 insert into IR_Reconciliation_Rule(id,idIRReconciliationSchemeDTO,SchemeID,FromField,TCField,IsAmount,IsChecked) values (1,5,5,'Amount','OrigAmount',1,1);
 insert into IR_Reconciliation_DefaultValue(id,idIRReconciliationSchemeDTO,SchemeID,TCField,TCValue) values (1,5,5,'BusiType','15');
+-- S05's translation as the scheme page saves it (022): the statement's amount onto the receipt's settle line, one line from the statement, currency and rate of its bank account
+insert into EAP_TranslateProcess(id,Code,Name,SourceVoucher,TargetVoucher,RuleCount) values (1,'S05','银行对账生收款','BankAccountStatement','ArapReceiveVoucher',4);
+insert into EAP_TranslateRule(IdprocessInfo,Code,Source,SourceField,SourcePart,Target,TargetField,TargetFieldType,TargetPart,TranslateRuleType,Expression) values (1,'S05','Amount','Amount',1,'ArapMultiSettleDetails.OrigAmount','ArapMultiSettleDetails.OrigAmount','Decimal',1,0,null),
+ (1,'S05','root','BankAccountStatement',0,'ArapMultiSettleDetails','ArapMultiSettleDetails','DTOCollection',2,0,null),(1,'S05',null,null,0,'Currency','Currency','DTO',1,1,'src.BankAccount.Currency'),
+ (1,'S05',null,null,0,'ExchangeRate','ExchangeRate','Decimal',1,1,'bd.GetExchangeRate(src.BankAccount.Currency.Code,dt.NowTime())');
 insert into SM_VoucherType(id,code,name,VoucherName) values (92,'ARAP01','收款单','ArapReceiveVoucher'),(50077,'BEI01','银行对账单','BankAccountStatement');
 insert into eap_EnumItem(id,code,name) values ('601','00','已勾对'),('602','01','未勾对'),('871','01','收入');
 insert into AA_Partner(id,code,name) values (1,'C01','客户一');

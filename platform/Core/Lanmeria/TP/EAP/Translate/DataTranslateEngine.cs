@@ -38,7 +38,7 @@ namespace Lanmeria.TP.EAP.Translate
                 {
                     AddItem(toDTO, target);
                 }
-                else if (Convert.ToInt32(rule["TranslateRuleType"]) == (int)Lanmeria.TP.EAP.Translate.DTO.TranslateRuleType.Field && rule["Expression"] == DBNull.Value)
+                else if (Convert.ToInt32(rule["TranslateRuleType"]) == (int)Lanmeria.TP.EAP.Translate.DTO.TranslateRuleType.Field && string.IsNullOrEmpty(Convert.ToString(rule["Expression"])))
                 {
                     SetPath(toDTO, target, GetPath(fromDTO, source));
                 }
