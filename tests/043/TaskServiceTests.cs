@@ -177,7 +177,7 @@ namespace Ufida.T.Tests.TaskHost
         public void J074_audited_top_ups_are_posted()
         {
             RunMember("会员储值单记账服务", "insert into ME_MemberStorage (id,code,voucherdate,idmember,storageamount,poststate,voucherstate,ts) values (1,'ME26-001','2026-12-01',1,500,'1203','189','t');" +
-                "insert into ME_MemberStorageDetail_b values (1,1,1,500,50,'t')");
+                "insert into ME_MemberStorageDetail_b (id,idMemberStorageDTO,idmember,thisstorageamount,thispresentamount,ts) values (1,1,1,500,50,'t')");
             Assert.Equal("1201", Acc1("select poststate from ME_MemberStorage where id=1"));
         }
 
