@@ -53,6 +53,8 @@ namespace Ufida.T.Tests.ME
             Assert.True(result.IsSucceed, result.ErrorMsg);
             Assert.Equal("9|300|35", Value("select idcustomer||'|'||cast(storageamount as int)||'|'||(select cast(retailprice as int) from ME_ProjectStorage_b) from ME_ProjectStorage"));
             Assert.Equal("新增,自动审核", Value("select group_concat(logAction) from ME_ProjectStorage_Logs"));
+            // the audit puts the 10 times and 300 on the member's times card of the project (10 times, 300 before)
+            Assert.Equal("1|20|20|600|600", Value("select group_concat(id||'|'||cast(buytimes as int)||'|'||cast(balancetimes as int)||'|'||cast(projectamount as int)||'|'||cast(balanceamount as int)) from ME_MemberProjectStorage_TimesCard"));
             Assert.Contains(calls, c => c.Contains("IPayTool`1") && c.Contains(".ExecutePay("));
         }
 
@@ -129,6 +131,9 @@ namespace Ufida.T.Tests.ME
             Assert.Equal(new decimal?[] { 300, 30, 30, 50 }, new[] { detail.ForStorageIntegral, detail.ForStorageAmount, detail.BalanceIntegralAfter, detail.BalanceStorageAfter });
             storage.Audit(new IntegralForStorageDTO { ID = 1, Code = "ME28-001", VoucherDate = new DateTime(2026, 12, 13), Ts = "t1" });
             Assert.Equal("1201", Value("select poststate from ME_IntegralForStorage where id=1"));
+            // member 1: 330 - 300 points, 20 + 30 stored value (30 of it from points), a 2118 points detail and a 2123 stored-value detail
+            Assert.Equal("30|50|30", Value("select cast(balanceintegral as int)||'|'||cast(balancestorage as int)||'|'||cast(balanceinteforstorage as int) from AA_DR_Member where id=1"));
+            Assert.Equal("2118|300|2123|30", Value("select (select integraltype||'|'||cast(integral as int) from AA_DR_MemberIntegralDetails where vouchercode='ME28-001')||'|'||(select storagetype||'|'||cast(storage as int) from AA_DR_MemberStorageDetails where vouchercode='ME28-001' and idmember=1)"));
         }
     }
 }

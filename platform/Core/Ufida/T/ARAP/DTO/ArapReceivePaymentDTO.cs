@@ -26,6 +26,8 @@ namespace Ufida.T.ARAP.DTO
         public DateTime? VoucherDate { get; set; }
         public string Maker { get; set; }
         public object MakerId { get; set; }
+        public EnumItem VoucherState { get; set; }
+        public decimal? ExchangeRate { get; set; }
     }
 
     [Serializable]
