@@ -8,6 +8,7 @@ using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
+using Ufida.T.GL.DTO.GLDoc;
 using Ufida.T.Tests.Rest;
 using Ufida.T.Tool.Sync.Common;
 using Ufida.T.Tool.Sync.DTO;
@@ -57,6 +58,27 @@ namespace Ufida.T.Tests.ToolSync
             DBSessionFactory.getDBSession(ds).executeNonQuery(sql);
         }
 
+        /// <summary>The statements of a file of tests/data/041 run on the data source.</summary>
+        internal static void Load(string ds, string file)
+        {
+            foreach (string sql in File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "041", file)).Split(';').Where(s => s.Contains("insert")))
+                Sql(ds, sql);
+        }
+
+        /// <summary>Vouchers of 2026.12 to sync: the account's year (account.sql) in both, src's ledger (vouchers.sql); dst has its own voucher 0001
+        /// of 2026.12 and the two accounts and the currency under other ids.</summary>
+        private SyncConfigInfo Vouchers(params string[] functions)
+        {
+            foreach (string ds in new[] { "SrcDs", "DstDs" }) Load(ds, "account.sql");
+            Load("SrcDs", "vouchers.sql");
+            Sql("DstDs", "insert into AA_Currency(id,code,name,IsNative) values(5,'RMB','人民币',1)");
+            Sql("DstDs", "insert into AA_Account(id,code,name,accountingyear,depth,IsEndNode) values(7,'6001','主营业务收入',2026,1,1),(8,'1001','库存现金',2026,1,1)");
+            Sql("DstDs", "insert into GL_Doc(id,code,iddoctype,idperiod,accountingyear,accountingperiod,voucherdate) values(1,'0001',1,12,2026,12,'2026-12-01')");
+            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = functions.ToList() };
+            cfg.Doc = new DocRegular { IsSyncDoc = true, SDPeriod = "2026.12", DocNewCode = DocNewCodeRegular.AimAccountCodeRegular };
+            return cfg;
+        }
+
         /// <summary>The source server extracts the selected archives (J149) and names the blocks to download.</summary>
         internal static List<SendObjectFileInfomation> Extract(SyncConfigInfo cfg)
         {
@@ -96,6 +118,40 @@ namespace Ufida.T.Tests.ToolSync
             byte[] block = (byte[])Call(src, "DownLoadBlockFile", files[0].objectName);
             using (var zip = new System.IO.Compression.GZipStream(new MemoryStream(block), System.IO.Compression.CompressionMode.Decompress))
                 Assert.Equal(new[] { "01", "02" }, ((IList)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(zip)).Cast<DepartmentDTO>().Select(d => d.Code));
+        }
+
+        [Fact]
+        public void J149_source_vouchers_of_the_period_extracted_with_their_entries()
+        {
+            var files = Extract(Vouchers("凭证"));
+            Func<string, IList> block = caption =>
+            {
+                using (var zip = new System.IO.Compression.GZipStream(new MemoryStream((byte[])Call(src, "DownLoadBlockFile", files.Single(f => f.Caption == caption).objectName)), System.IO.Compression.CompressionMode.Decompress))
+                    return (IList)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(zip);
+            };
+            var docs = block("总账-凭证-凭证头").Cast<DocDTO>().ToList();
+            Assert.Equal(new[] { "0001|2026.12|记", "0002|2026.12|记" }, docs.Select(d => d.Code + "|" + d.Period.CurrentYear + "." + d.Period.CurrentPeriod + "|" + d.DocType.DocWord));
+            var entries = block("总账-凭证-分录").Cast<EntryDTO>();
+            Assert.Equal(new[] { "1|1001|100|", "1|6001||100", "2|1001|250.5|", "2|6001||250.5" },
+                entries.Select(e => e.IddocDTO + "|" + e.Account.Code + "|" + e.AmountDr + "|" + e.AmountCr).OrderBy(x => x));
+        }
+
+        [Fact]
+        public void J150_uploaded_vouchers_are_created_after_the_targets_own_renumbered_on_its_accounts()
+        {
+            var cfg = Vouchers("凭证", "基础档案-科目", "收付结算设置-币种", "凭证类别");
+            var files = Extract(cfg);
+            while ((ThreadState)Call(src, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
+            Assert.True(LocalPubFun.SimulationLogin(dst));
+            foreach (var f in files)
+                Assert.True((bool)Call(dst, "UploadBlockFile", Call(src, "DownLoadBlockFile", f.objectName), f.objectName, "2", "demo", "pw"));
+            Call(dst, "StartSyncAccData", CommonHelper.SerializeObjectToByte(cfg), CommonHelper.SerializeObjectToByte(files));
+            Wait(dst, TaskParameterType.Caption, "同步完成");
+            var rows = DBSessionFactory.getDBSession("DstDs").findDataTable("select d.code, d.voucherdate, a.code, e.amountdr, e.amountcr, e.idcurrency from GL_Doc d left join GL_Entry e on e.idDocDTO=d.id"
+                + " left join AA_Account a on a.id=e.idaccount where d.idperiod=12 order by d.code, a.code").Rows.Cast<System.Data.DataRow>();
+            Assert.Equal(new[] { "0001|2026-12-01||||", "0002|2026-12-05|1001|100||5", "0002|2026-12-05|6001||100|5", "0003|2026-12-20|1001|250.5||5", "0003|2026-12-20|6001||250.5|5" },
+                rows.Select(r => string.Join("|", r[0], Convert.ToDateTime(r[1]).ToString("yyyy-MM-dd"), r[2], r[3], r[4], r[5])));
+            Assert.Equal(3, Convert.ToInt32(DBSessionFactory.getDBSession("DstDs").findValue("select count(*) from GL_Doc")));
         }
 
         [Fact]

@@ -6,6 +6,11 @@ namespace Ufida.T.AA.DTO
     [Serializable, Ufida.T.EAP.Domains.Table("AA_Currency")]
     public partial class CurrencyDTO : Ufida.T.EAP.Domains.DTO
     {
+        public CurrencyDTO()
+        {
+            ExChangeRateDTOs = new System.Collections.Generic.List<Ufida.T.AA.DTO.ExChangeRateDTO>();
+        }
+
         public bool Disabled { get; set; }
         public System.Collections.Generic.List<Ufida.T.AA.DTO.ExChangeRateDTO> ExChangeRateDTOs { get; set; }
         public Ufida.T.EAP.Domains.EnumItem ExChangeRateType { get; set; }

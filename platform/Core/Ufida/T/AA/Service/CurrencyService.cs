@@ -6,7 +6,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>币种：本位币读 AA_Currency（IsNative=1）；没有本位币，以及其余的问题，由服务替身回答。</summary>
+    /// <summary>币种：本位币读 AA_Currency（IsNative=1），按条件查询、新增(ID由本库给出)；没有本位币，以及其余的问题，由服务替身回答。</summary>
     public class CurrencyService : ICurrencyService
     {
         private readonly ICurrencyService standIn = (ICurrencyService)ServiceStandIn.Create(typeof(ICurrencyService));
@@ -17,8 +17,17 @@ namespace Ufida.T.AA.Service
             return (CurrencyDTO)new NewDTOPersister().GetFirst(out count, new CurrencyDTO(), new OqlCommand(null, "CurrencyDTO.IsNative = 1")) ?? standIn.GetNative();
         }
 
-        public IList FindList(string selectFields, string where) { return standIn.FindList(selectFields, where); }
-        public void Create(CurrencyDTO dto) { standIn.Create(dto); }
+        public IList FindList(string selectFields, string where)
+        {
+            return new DTOPersister().Search(new CurrencyDTO(), new OqlCommand(selectFields, where));
+        }
+
+        public void Create(CurrencyDTO dto)
+        {
+            dto.ID = null;
+            new DTOPersister().Create(dto);
+        }
+
         public void Update(CurrencyDTO dto) { standIn.Update(dto); }
         public dynamic CheckCurrency(params object[] args) { return standIn.CheckCurrency(args); }
     }

@@ -11,7 +11,7 @@ namespace Ufida.T.AA.FI.DTO
         public IncomeDTO Parent { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_Account")]
     public class AccountDTO : Ufida.T.EAP.Domains.DTO
     {
         public int AccountingYear { get; set; }
@@ -61,7 +61,7 @@ namespace Ufida.T.AA.FI.DTO
     {
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_DocType")]
     public class DocTypeDTO : Ufida.T.EAP.Domains.DTO
     {
         public string DocWord { get; set; }

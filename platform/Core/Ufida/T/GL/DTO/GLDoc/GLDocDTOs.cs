@@ -1,11 +1,17 @@
 using System;
 
-// 凭证、分录、辅助项、现金流量
+// 凭证、分录、辅助项、现金流量 (GL_Doc, GL_Entry, GL_AuxiliaryInfo, GL_CashFlowInfo)；新凭证、新分录的明细列表为空表
 namespace Ufida.T.GL.DTO.GLDoc
 {
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("GL_Doc")]
     public class DocDTO : Ufida.T.EAP.Domains.DTO
     {
+        public DocDTO()
+        {
+            Entrys = new System.Collections.Generic.List<EntryDTO>();
+            CashFlowInfos = new System.Collections.Generic.List<CashFlowInfoDTO>();
+        }
+
         public int AccountingPeriod { get; set; }
         public int AccountingYear { get; set; }
         public System.DateTime? AuditedDate { get; set; }
@@ -35,9 +41,14 @@ namespace Ufida.T.GL.DTO.GLDoc
         public System.DateTime VoucherDate { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("GL_Entry")]
     public class EntryDTO : Ufida.T.EAP.Domains.DTO
     {
+        public EntryDTO()
+        {
+            AuxInfos = new System.Collections.Generic.List<AuxiliaryInfoDTO>();
+        }
+
         public Ufida.T.AA.FI.DTO.AccountDTO Account { get; set; }
         public decimal? AmountCr { get; set; }
         public decimal? AmountDr { get; set; }
@@ -55,7 +66,7 @@ namespace Ufida.T.GL.DTO.GLDoc
         public string Summary { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("GL_AuxiliaryInfo")]
     public class AuxiliaryInfoDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.DTO.PartnerDTO AuxAccCustomer { get; set; }
@@ -99,7 +110,7 @@ namespace Ufida.T.GL.DTO.GLDoc
         public Ufida.T.AA.DTO.SettleStyleDTO SettleStyle { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("GL_CashFlowInfo")]
     public class CashFlowInfoDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.FI.DTO.AccountDTO Account { get; set; }

@@ -2,8 +2,8 @@ using System;
 
 namespace Ufida.T.SM.PeriodSetting.DTO
 {
-    /// <summary>An accounting period.</summary>
-    [Serializable]
+    /// <summary>An accounting period (SM_Period).</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("SM_Period")]
     public partial class PeriodDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool IsBizTerminalClosing { get; set; }

@@ -1,0 +1,6 @@
+-- 总账凭证 (042's voucher sync; platform DocService, AccountService): vouchers, their entries, the entries' auxiliary items, cash-flow rows; the accounts.
+CREATE TABLE IF NOT EXISTS GL_Doc (id INTEGER, code TEXT, ts TEXT, iddoctype INTEGER, idperiod INTEGER, accountingyear INTEGER, accountingperiod INTEGER, voucherdate TEXT);
+CREATE TABLE IF NOT EXISTS GL_Entry (id INTEGER, ts TEXT, idDocDTO INTEGER, summary TEXT, idaccount INTEGER, idcurrency INTEGER, exchangerate REAL, origamount REAL, amountdr REAL, amountcr REAL, quantity REAL, price REAL);
+CREATE TABLE IF NOT EXISTS GL_AuxiliaryInfo (id INTEGER, ts TEXT, idEntryDTO INTEGER, idauxAccDepartment INTEGER);
+CREATE TABLE IF NOT EXISTS GL_CashFlowInfo (id INTEGER, ts TEXT, idDocDTO INTEGER, idaccount INTEGER, idcashflowitem INTEGER, idcurrency INTEGER);
+CREATE TABLE IF NOT EXISTS AA_Account (id INTEGER, code TEXT, name TEXT, ts TEXT, accountingyear INTEGER, depth INTEGER, IsEndNode INTEGER, IsAux INTEGER, IsCash INTEGER, IsBank INTEGER, IsCashEquivalents INTEGER, IsQuantity INTEGER, IsExchange INTEGER, IsAuxAccDepartment INTEGER, IsAuxAccPerson INTEGER, IsAuxAccCustomer INTEGER, IsAuxAccPartner INTEGER, IsAuxAccInventory INTEGER, IsAuxAccProject INTEGER);
