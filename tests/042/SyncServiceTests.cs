@@ -65,12 +65,14 @@ namespace Ufida.T.Tests.ToolSync
                 Sql(ds, sql);
         }
 
-        /// <summary>Vouchers of 2026.12 to sync: the account's year (account.sql) in both, src's ledger (vouchers.sql); dst has its own voucher 0001
-        /// of 2026.12 and the two accounts and the currency under other ids.</summary>
+        /// <summary>Vouchers of 2026.12 to sync: the account's year (account.sql) in both, src's ledger (vouchers.sql) and departments 01, 0101;
+        /// dst has its own voucher 0001 of 2026.12, the two accounts, the currency and department 0101 under other ids.</summary>
         private SyncConfigInfo Vouchers(params string[] functions)
         {
             foreach (string ds in new[] { "SrcDs", "DstDs" }) Load(ds, "account.sql");
             Load("SrcDs", "vouchers.sql");
+            Sql("SrcDs", "insert into AA_Department(id,code,name,idparent,isEndNode) values(1,'01','总部',null,0),(2,'0101','财务部',1,1)");
+            Sql("DstDs", "insert into AA_Department(id,code,name,isEndNode) values(7,'0101','财务部',1)");
             Sql("DstDs", "insert into AA_Currency(id,code,name,IsNative) values(5,'RMB','人民币',1)");
             Sql("DstDs", "insert into AA_Account(id,code,name,accountingyear,depth,IsEndNode) values(7,'6001','主营业务收入',2026,1,1),(8,'1001','库存现金',2026,1,1)");
             Sql("DstDs", "insert into GL_Doc(id,code,iddoctype,idperiod,accountingyear,accountingperiod,voucherdate) values(1,'0001',1,12,2026,12,'2026-12-01')");
@@ -139,7 +141,7 @@ namespace Ufida.T.Tests.ToolSync
         [Fact]
         public void J150_uploaded_vouchers_are_created_after_the_targets_own_renumbered_on_its_accounts()
         {
-            var cfg = Vouchers("凭证", "基础档案-科目", "收付结算设置-币种", "凭证类别");
+            var cfg = Vouchers("凭证", "基础档案-科目", "收付结算设置-币种", "凭证类别", "基础档案-部门");
             var files = Extract(cfg);
             while ((ThreadState)Call(src, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
             Assert.True(LocalPubFun.SimulationLogin(dst));
@@ -152,6 +154,8 @@ namespace Ufida.T.Tests.ToolSync
             Assert.Equal(new[] { "0001|2026-12-01||||", "0002|2026-12-05|1001|100||5", "0002|2026-12-05|6001||100|5", "0003|2026-12-20|1001|250.5||5", "0003|2026-12-20|6001||250.5|5" },
                 rows.Select(r => string.Join("|", r[0], Convert.ToDateTime(r[1]).ToString("yyyy-MM-dd"), r[2], r[3], r[4], r[5])));
             Assert.Equal(3, Convert.ToInt32(DBSessionFactory.getDBSession("DstDs").findValue("select count(*) from GL_Doc")));
+            Assert.Equal("0002|1001|7", DBSessionFactory.getDBSession("DstDs").findDataTable("select d.code, a.code, x.idauxAccDepartment from GL_AuxiliaryInfo x join GL_Entry e on e.id=x.idEntryDTO"
+                + " join GL_Doc d on d.id=e.idDocDTO join AA_Account a on a.id=e.idaccount").Rows.Cast<System.Data.DataRow>().Select(r => r[0] + "|" + r[1] + "|" + r[2]).Single());
         }
 
         [Fact]
