@@ -22,7 +22,8 @@ namespace Ufida.T.Examples
     /// Lines with a batch are kept; the others get a batch of their inventory's current stock in their warehouse (the platform's batch dispatch).
     /// Also the platform's plug-in hooks that no start of the repo reaches, each running every module's plug-ins (047-050): `udi &lt;field&gt; &lt;title&gt; &lt;voucher ids&gt;`
     /// (a user-defined item changed, J170, J177, J183), `merge &lt;from&gt; &lt;to&gt;` (a partner merged into another: J170, J177, J183, J189),
-    /// `testaccount` (a test account's demo data: J170, J189; the account's archives and enumerations as input, e.g. tests/data/048/testaccount.sql), printing what was made.
+    /// `testaccount` (a test account's demo data: J170, J189; the account's archives and enumerations as input, e.g. tests/data/048/testaccount.sql), printing what was made
+    /// (the members with their type, salesman, district, password and opening points).
     /// </summary>
     public static class Example048
     {
@@ -47,8 +48,11 @@ namespace Ufida.T.Examples
                     object organ = DBSessionFactory.getDBSession().findValue("select min(id) from AA_MarketingOrgan");
                     TPContext.Current.User.CurrentMarketOrg = organ == null || organ is DBNull ? null : new MarketOrg { ID = Convert.ToString(organ) };
                     TestAccountDispatcher.Generate();
-                    foreach (string table in new[] { "AA_DR_Store", "AA_DR_MemberType", "AA_DR_MemberNew", "PR_SalesPromotion" })
+                    foreach (string table in new[] { "AA_DR_Store", "AA_DR_MemberType", "PR_SalesPromotion" })
                         Console.WriteLine(table + ": " + string.Join(" ", DBSessionFactory.getDBSession().findDataTable("select code from " + table + " order by id").Rows.Cast<System.Data.DataRow>().Select(r => r[0])));
+                    // the members: code (member type, salesman, district, password, opening points)
+                    Console.WriteLine("AA_DR_Member: " + string.Join(" ", DBSessionFactory.getDBSession().findDataTable("select code || ' (' || (select code from AA_DR_MemberType where id=idmembertype) || ', ' || (select name from AA_Person where id=idperson) || ', ' ||" +
+                        " (select name from AA_District where id=iddistrict) || ', ' || isnull(password,'') || ', ' || openintegral || ')' from AA_DR_Member order by id").Rows.Cast<System.Data.DataRow>().Select(r => r[0])));
                     return;
             }
             DBSessionFactory.getDBSession().executeNonQuery("delete from eap_accInformation where name='AutoConfirmBatchNumberMode'; insert into eap_accInformation(name,value,SysID) values ('AutoConfirmBatchNumberMode','1','ST')");

@@ -31,7 +31,7 @@ namespace Ufida.T.Tests.WF
         {
             ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='2' PerformerValue='POS1' DepartmentId='5' />"));
             Audit.Submit(Biz, 7, null);
-            Sql("insert into EAP_User (id, code, name, IdPerson, isStoped) values ('4', 'u4', '外部门', 14, 0); insert into AA_Person values (14, 'p4', '赵', 'POS1', 6)");
+            Sql("insert into EAP_User (id, code, name, IdPerson, isStoped) values ('4', 'u4', '外部门', 14, 0); insert into AA_Person(id,code,name,position,iddepartment) values (14, 'p4', '赵', 'POS1', 6)");
             LogIn("4");
             Assert.Equal("WF_NoAuditAuthority", Assert.Throws<BusinessException>(() => Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree })).ErrorCode);
             LogIn("3");

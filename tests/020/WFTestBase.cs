@@ -36,7 +36,7 @@ namespace Ufida.T.Tests.WF
             Sql("create table ST_Voucher (id INTEGER, code TEXT); insert into ST_Voucher values (7, 'V007');" +
                 "insert into SM_VoucherType (id, code, name, ModuleName, DtoName, IsNeedWorkFlow, IsEnableWFEmail) values (1, 'ST01', '测试单', 'ST', 'StVoucherDTO', 1, 1);" +
                 "insert into EAP_User (id, code, name, IdPerson, isStoped) values ('1', 'u1', '制单人', 11, 0), ('2', 'u2', '审批人', 12, 0), ('3', 'u3', '岗位人', 13, 0);" +
-                "insert into AA_Person values (11, 'p1', '张', null, 5), (12, 'p2', '李', null, 5), (13, 'p3', '王', 'POS1', 5);");
+                "insert into AA_Person(id,code,name,position,iddepartment) values (11, 'p1', '张', null, 5), (12, 'p2', '李', null, 5), (13, 'p3', '王', 'POS1', 5);");
         }
 
         public static string SolutionXml(string performers = "<Performer PerformerType='0' PerformerValue='2' />")

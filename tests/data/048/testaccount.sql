@@ -3,13 +3,15 @@ insert into AA_MarketingOrgan(id,code,name) values (1,'01','总部');
 insert into AA_DR_MemberType(id,code,name,IsSystem) values (1,'00','普通会员',1);
 insert into AA_Warehouse(id,code,name) values (1,'W01','一号仓'),(2,'W02','二号仓');
 insert into AA_Department(id,code,name,disabled) values (1,'D01','零售部',0);
-insert into AA_Partner(id,code,name) values (7,'C07','华联超市'),(8,'C08','百货大楼');
+insert into AA_Partner(id,code,name,idpartnerType) values (7,'C07','华联超市','Customer'),(8,'C08','百货大楼','Vendor');
+insert into AA_Person(id,code,name,IsSalesman) values (3,'P03','王店员',1),(4,'P04','会计',0);
+insert into AA_District(id,code,name) values (1,'01','华北');
 insert into AA_Inventory(id,code,name,idUnitBySale) values (5,'I05','可乐',1),(6,'I06','纸杯',1),(9,'I09','雪碧',1);
 insert into AA_InventoryClass(id,code,name) values (1,'01','饮料'),(2,'02','日用品');
 insert into eap_enum(id,enumType,code,name) values ('Store','StoreType','01','门店'),('SpecialCounter','StoreType','02','专柜'),
  ('S1','DR_Shift','01','早班'),('S2','DR_Shift','02','中班'),('S3','DR_Shift','03','晚班'),
  ('PMT1','PromotionMemberType','00','按存货分类'),('PMT2','PromotionMemberType','01','按品牌'),
- ('B1','CorpBrand','01','自有品牌'),
+ ('B1','CorpBrand','01','自有品牌'),('Vendor','PartnerType','00','供应商'),('Customer','PartnerType','01','客户'),
  ('PT0','DR_PromotionType','00','单品折扣'),('PT1','DR_PromotionType','01','单品返现'),('PT2','DR_PromotionType','02','整单返现'),('PT3','DR_PromotionType','03','组合满返'),
  ('PT4','DR_PromotionType','04','整单满单品优惠'),('PT5','DR_PromotionType','05','单品满赠'),('PT6','DR_PromotionType','06','整单满赠'),('PT7','DR_PromotionType','07','组合满赠'),
  ('PO1','DR_PromotionObject','01','存货分类'),('PO2','DR_PromotionObject','02','品牌'),('PO3','DR_PromotionObject','03','存货'),

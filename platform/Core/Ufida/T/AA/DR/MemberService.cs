@@ -31,6 +31,7 @@ namespace Ufida.T.AA.DR
 
         public MemberDTO FindById(object id) { return FindById(null, id); }
 
+        /// <summary>Written to the view AA_DR_Member, whose insert puts the member in its tables (schema me.sql).</summary>
         public void Create(MemberDTO dto) { Persister.Create(dto); }
 
         /// <summary>Whether the account already has members (the IC-card account must be set while it has none).</summary>

@@ -1,9 +1,10 @@
 using System;
+using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DTO
 {
-    /// <summary>地区</summary>
-    [Serializable]
+    /// <summary>地区（AA_District）</summary>
+    [Serializable, Table("AA_District")]
     public class DistrictDTO : Ufida.T.EAP.Domains.DTO
     {
         public string InId { get; set; }

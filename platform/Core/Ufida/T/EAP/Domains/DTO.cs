@@ -119,7 +119,7 @@ namespace Ufida.T.EAP.Domains
     }
 
     /// <summary>One item of an enumeration (its id, code and name).</summary>
-    [Serializable]
+    [Serializable, Table("eap_enum")]
     public partial class EnumItem
     {
         public string Id { get; set; }

@@ -18,7 +18,8 @@ namespace Ufida.T.EAP.Domains
     /// table, whose parent key holds the parent's ID (ParentKey). A change writes the columns that changed.
     /// A DTO found brings its references, loaded by their IDs. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
-    /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)". Runs on the given session, else on
+    /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)", an enum item's field one on the enum
+    /// items ("PartnerType.Code" → "(select Code from eap_enum where id=PartnerDTO.idPartnerType)"). Runs on the given session, else on
     /// getDBSession() of each call.
     /// </summary>
     public class DTOPersister : IDisposable
@@ -217,6 +218,9 @@ namespace Ufida.T.EAP.Domains
             if (checkExist && status == DTOStatus.New && dto.ID != null
                 && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0)
                 status = DTOStatus.Modified;
+            // a new object's Guid (ObjectID.NewObjectID) in a table that numbers its rows (an INTEGER id, as an identity) is no ID: it gets the next number
+            if (status == DTOStatus.New && dto.ID is Guid && IdType(db, table) == typeof(long))
+                dto.ID = null;
             if (status == DTOStatus.New && dto.ID == null)
                 dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
             HashSet<string> columns = Columns(db, table);
@@ -294,7 +298,7 @@ namespace Ufida.T.EAP.Domains
                 for (int i = segments[0].Equals(root.Name, StringComparison.OrdinalIgnoreCase) ? 1 : 0; i < segments.Length - 1; i++)
                 {
                     PropertyInfo p = Property(type, segments[i]);
-                    if (p == null || !IsReference(p)) return m.Value;
+                    if (p == null || !IsReference(p) && !(p.PropertyType == typeof(EnumItem) && i == segments.Length - 2)) return m.Value;
                     id = id == null ? root.Name + ".id" + p.Name : "(select id" + p.Name + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
                     type = p.PropertyType;
                 }
@@ -412,6 +416,19 @@ namespace Ufida.T.EAP.Domains
                 // 没有这张表：没有列
             }
             return set;
+        }
+
+        /// <summary>The type the table's id column is read as (Int64 for INTEGER), else null.</summary>
+        private static Type IdType(DBSession db, string table)
+        {
+            try
+            {
+                return db.findDataTable("select id from " + table + " where 1=0").Columns[0].DataType;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>The public properties (of the DTO base only the columns), the one of the most derived class where a name is declared twice.</summary>
