@@ -19,7 +19,21 @@ namespace Ufida.T.SM.AccountOption
 {
     public partial class AccountOptionService
     {
-        public dynamic AccValidat(params object[] args) { return null; }
+        /// <summary>An option may be changed on the option page when its validators pass the change from its value: BeforeModify, and Close for one switched on now.</summary>
+        public bool AccValidat(string name)
+        {
+            AccInformationDTO info = GetAccountInfo(name);
+            bool on = !string.IsNullOrEmpty(info.Value) && info.Value != "0";
+            try
+            {
+                foreach (DataStatus status in on ? new[] { DataStatus.BeforeModify, DataStatus.Close } : new[] { DataStatus.BeforeModify }) AccountOptionDispatcher.Validate(info, status);
+                return true;
+            }
+            catch (Ufida.T.EAP.ErrorInfo.BusinessException)
+            {
+                return false;
+            }
+        }
         public dynamic ClearAccountInfoCache(params object[] args) { return null; }
         public dynamic FindRowForAdmin(params object[] args) { return null; }
         public dynamic GetAccInfoJsExpressions(params object[] args) { return null; }
@@ -31,7 +45,8 @@ namespace Ufida.T.SM.AccountOption
         public dynamic GetSetName(params object[] args) { return null; }
         /// <summary>The warning options (named ...Warning...): a Use... one is a switch (bool), the others its days, bounds and times.</summary>
         public IList<AccInformationDTO> GetWarningInfoList() { IList<AccInformationDTO> list = GetAccountInfoList("name like '%Warning%'"); foreach (AccInformationDTO d in list) d.Type = d.Name.StartsWith("Use") ? "bool" : "string"; return list; }
-        public dynamic IsShowSenderUseMobileReceive(params object[] args) { return null; }
+        /// <summary>The sender's mobile order receiving is shown where the account holds its option (IsSenderUseMobileReceive) and shows it.</summary>
+        public bool IsShowSenderUseMobileReceive() { AccInformationDTO info = GetAccountInfo("IsSenderUseMobileReceive"); return info.Value != null && info.IsVisible; }
         public dynamic SynCache(params object[] args) { return null; }
         public dynamic UpdateAccInformation(params object[] args) { return null; }
         public dynamic UpdateForCreateAccount(params object[] args) { return null; }

@@ -28,10 +28,12 @@ namespace Ufida.T.SM.AccountOption
         public AccInformationDTO GetAccountInfo(string sysId, string name)
         {
             // a purchased-app flag (SysID APP) is read from an APP row only; other options from the row of the name (of that SysID or none)
-            System.Data.DataRow row = DBSessionFactory.getDBSession().findDataTable("select value,idEnablePeriod from eap_accInformation where name=@name and (@sys is null or SysID=@sys or (SysID is null and @sys<>'APP'))",
+            System.Data.DataRow row = DBSessionFactory.getDBSession().findDataTable("select value,idEnablePeriod,type,isvisible from eap_accInformation where name=@name and (@sys is null or SysID=@sys or (SysID is null and @sys<>'APP'))",
                 new SqlParameter("@name", name), new SqlParameter("@sys", string.IsNullOrEmpty(sysId) ? null : sysId)).Rows.Cast<System.Data.DataRow>().FirstOrDefault();
             object value = row == null ? null : row["value"];
-            return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString(), idEnablePeriod = row == null ? string.Empty : Convert.ToString(row["idEnablePeriod"]) };
+            // an option the account holds is shown unless its row says not (isvisible 0)
+            return new AccInformationDTO { SysId = sysId, Name = name, Value = value == null || value is DBNull ? null : value.ToString(), idEnablePeriod = row == null ? string.Empty : Convert.ToString(row["idEnablePeriod"]),
+                Type = row == null ? null : Convert.ToString(row["type"]), IsVisible = row != null && Convert.ToString(row["isvisible"]) != "0" };
         }
 
         /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "";

@@ -255,6 +255,9 @@ namespace Ufida.T.BAP.Web
         public List<Ufida.T.BAP.Web.Base.ToolbarItemInfo> Items { get; } = new List<Ufida.T.BAP.Web.Base.ToolbarItemInfo>();
 
         public void AddItem(Ufida.T.BAP.Web.Base.ToolbarItemInfo item) { Items.Add(item); }
+
+        /// <summary>The items as the page's toolbar script takes them: a JSON array of their ids, texts, short keys and states.</summary>
+        public string GetScript() { return Newtonsoft.Json.JsonConvert.SerializeObject(Items); }
     }
 }
 

@@ -14,8 +14,8 @@ namespace Ufida.T.EAP.Interface.BasicInfo
     }
     public interface IFindDataService
     {
-        dynamic GetGridPageSizeParam(params object[] args);
-        dynamic UpdateGridPageSizeParam(params object[] args);
+        int GetGridPageSizeParam(string userId, string gridName, int defaultPageSize);
+        void UpdateGridPageSizeParam(string userId, string gridName, int pageSize);
     }
 
     public interface IVoucherDesignService

@@ -4,27 +4,6 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.PrintSetting.DTO
 {
-    public class LinkColumn
-    {
-        public dynamic Name { get; set; }
-        public dynamic OnClientClick { get; set; }
-        public dynamic LinkText { get; set; }
-        public LinkColumn() { }
-        public LinkColumn(params object[] args) { }
-    }
-
-    public class NumTextColumn
-    {
-        public dynamic Title { get; set; }
-        public dynamic Name { get; set; }
-        public dynamic Width { get; set; }
-        public dynamic Visible { get; set; }
-        public dynamic MaxValue { get; set; }
-        public dynamic MinValue { get; set; }
-        public dynamic MaxLength { get; set; }
-        public dynamic Precision { get; set; }
-    }
-
     public class PrintSettingDTO : Ufida.T.EAP.Domains.DTO
     {
         public dynamic Id { get; set; }

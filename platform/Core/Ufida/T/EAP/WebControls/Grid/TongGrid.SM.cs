@@ -20,8 +20,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public dynamic OnCellDataCheck { get; set; }
         public dynamic OnRowAdded { get; set; }
         public dynamic AllowCopyNew { get; set; }
-        public dynamic Clear(params object[] args) { return null; }
-        public dynamic AddColumn(params object[] args) { return null; }
         public dynamic AllowSorting { get; set; }
         public dynamic ColumnSizeable { get; set; }
         public dynamic ProviderType { get; set; }

@@ -54,6 +54,18 @@ namespace Ufida.T.EAP.WebControls.Grid
             return Columns.Find(c => c.ColumnName == name || c.FieldName == name);
         }
 
+        public void AddColumn(TongColumn column)
+        {
+            Columns.Add(column);
+        }
+
+        /// <summary>Takes the grid's columns and rows away (a page building its columns again).</summary>
+        public void Clear()
+        {
+            Columns.Clear();
+            dtos = new ArrayList();
+        }
+
         public void LoadTableInfo(TableInfo tableInfo)
         {
             TableInfo = tableInfo;
@@ -99,6 +111,8 @@ namespace Ufida.T.EAP.WebControls.Grid
         public string FieldName { get; set; }
         public string ColumnName { get; set; }
         public string HeaderText { get; set; }
+        public string Title { get { return HeaderText; } set { HeaderText = value; } }
+        public string Name { get { return FieldName; } set { FieldName = ColumnName = value; } }
         public bool Visible { get; set; }
         public bool ReadOnly { get; set; }
         public Unit Width { get; set; }
@@ -120,6 +134,24 @@ namespace Ufida.T.EAP.WebControls.Grid
         public CheckBoxColumn() { }
 
         public CheckBoxColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
+    }
+
+    /// <summary>A number column: its cells take a number of at most MaxLength digits and Precision decimals, between MinValue and MaxValue.</summary>
+    public class NumTextColumn : TongColumn
+    {
+        public string MaxValue { get; set; }
+        public string MinValue { get; set; }
+        public int MaxLength { get; set; }
+        public int Precision { get; set; }
+    }
+
+    /// <summary>A column of links: each cell shows LinkText and calls the page's script OnClientClick.</summary>
+    public class LinkColumn : TongColumn
+    {
+        public LinkColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
+
+        public string OnClientClick { get; set; }
+        public string LinkText { get; set; }
     }
 
     /// <summary>A lookup column: its cells are edited by its ControlEditor, a lookup combo box of the same settings.</summary>
