@@ -7,6 +7,6 @@ namespace Ufida.T.AA.Interface
 {
     public partial interface ICurrencyService
     {
-        dynamic CheckCurrency(params object[] args);
+        bool CheckCurrency(CurrencyDTO currency);
     }
 }

@@ -1,12 +1,14 @@
+using System;
 using System.Collections;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>币种：本位币读 AA_Currency（IsNative=1），按条件查询、新增(ID由本库给出)；没有本位币，以及其余的问题，由服务替身回答。</summary>
+    /// <summary>币种：本位币读 AA_Currency（IsNative=1），按条件查询、新增(ID由本库给出)；币种须有编码和名称；没有本位币，以及其余的问题，由服务替身回答。</summary>
     public class CurrencyService : ICurrencyService
     {
         private readonly ICurrencyService standIn = (ICurrencyService)ServiceStandIn.Create(typeof(ICurrencyService));
@@ -29,6 +31,13 @@ namespace Ufida.T.AA.Service
         }
 
         public void Update(CurrencyDTO dto) { standIn.Update(dto); }
-        public dynamic CheckCurrency(params object[] args) { return standIn.CheckCurrency(args); }
+
+        /// <summary>A currency needs its code and its name (the new account's base currency is checked so); else the refusal's code names which is missing.</summary>
+        public bool CheckCurrency(CurrencyDTO currency)
+        {
+            if (string.IsNullOrWhiteSpace(Convert.ToString(currency.Code))) throw new BusinessException("CurrencyCodeIsNull");
+            if (string.IsNullOrWhiteSpace(Convert.ToString(currency.Name))) throw new BusinessException("CurrencyNameIsNull");
+            return true;
+        }
     }
 }

@@ -73,7 +73,15 @@ namespace Ufida.T.EAP.Interface
             return enums.ToArray();
         }
         public dynamic updateEnumValue(params object[] args) { return null; }
-        public dynamic updateTaxRateEnum(params object[] args) { return null; }
+        /// <summary>The account's tax rate (the rate of its taxpayer category) becomes the default item of the tax-rate enumeration (TaxRate in eap_enum); a rate it lacks is added.</summary>
+        public void updateTaxRateEnum(int taxCate, object taxRate)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            SqlParameter rate = new SqlParameter("@p0", Convert.ToString(taxRate));
+            if (db.getCount("eap_enum", "enumType='TaxRate' and code=@p0", rate) == 0)
+                db.executeNonQuery("insert into eap_enum(id,enumType,code,name) values(@p1,'TaxRate',@p0,@p0)", new SqlParameter("@p0", rate.Value), new SqlParameter("@p1", Guid.NewGuid().ToString("N")));
+            db.executeNonQuery("update eap_enum set DefaultValue=case when code=@p0 then '1' else '0' end where enumType='TaxRate'", new SqlParameter("@p0", rate.Value));
+        }
         /// <summary>标题为 title 的枚举档案（eap_enumdef；没有：null）</summary>
         public EnumObj GetEnumByTitle(string title)
         {

@@ -6,8 +6,10 @@ namespace Ufida.T.EAP.Login
 {
     public class AccountManager
     {
-        public static dynamic GetSetupVersion(params object[] args) { return null; }
-        public static dynamic GPath { get; set; }
+        /// <summary>The installed product's version type (an account's version is compared with it).</summary>
+        public static Ufida.T.EAP.DataStruct.Context.VersionTypeEnum GetSetupVersion() { return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>().GetProductBuildInfo().VersionType; }
+        /// <summary>The folder of the data sources' files, with its separator: a new account's data and the local backups go there.</summary>
+        public static string GPath { get { return Ufida.T.Stubs.SqlStandIn.DataFolder + System.IO.Path.DirectorySeparatorChar; } }
         /// <summary>The data source of the account number (EAP_Account).</summary>
         public string GetDsName(string accNum) { return new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetDsName(Convert.ToInt32(accNum)); }
         public static dynamic GetHostAndPort(params object[] args) { return null; }

@@ -28,12 +28,20 @@ namespace Ufida.T.SM.AccountOption
         public int GetMaxEnablePeriod() { return GetMinEnablePeriod(); }
         /// <summary>The first and last period the account's functions are enabled in: the account's enable period (option EnablePeriod, else 1).</summary>
         public int GetMinEnablePeriod() { object v = GetAccValue(DBSessionFactory.getDBSession().DsName, "EnablePeriod"); return v == null || v is DBNull ? 1 : Convert.ToInt32(v); }
-        public dynamic GetSetName(params object[] args) { return null; }
+        /// <summary>The option settings the functions bring to a new account (SM_FunctionSetName of CALVERIXCenter), each once.</summary>
+        public IList<string> GetSetName(IList<string> functionNames)
+        {
+            return DBSessionFactory.getDBSession("CALVERIXCenter").findDataTable("select distinct FunctionName,SetName from SM_FunctionSetName").Rows.Cast<System.Data.DataRow>()
+                .Where(r => functionNames.Contains(Convert.ToString(r["FunctionName"]))).Select(r => Convert.ToString(r["SetName"])).Distinct().ToList();
+        }
         /// <summary>The warning options (named ...Warning...): a Use... one is a switch (bool), the others its days, bounds and times.</summary>
         public IList<AccInformationDTO> GetWarningInfoList() { IList<AccInformationDTO> list = GetAccountInfoList("name like '%Warning%'"); foreach (AccInformationDTO d in list) d.Type = d.Name.StartsWith("Use") ? "bool" : "string"; return list; }
         public dynamic IsShowSenderUseMobileReceive(params object[] args) { return null; }
         public dynamic SynCache(params object[] args) { return null; }
-        public dynamic UpdateAccInformation(params object[] args) { return null; }
+        /// <summary>Keeps the value of the current account's option.</summary>
+        public void UpdateAccInformation(AccInformationDTO info) { UpdateAccInformation(DBSessionFactory.getDBSession().DsName, info, false); }
+        /// <summary>Keeps the value of the option of the data source's account (the option's other columns stay; options are read from the table, no cache to sync).</summary>
+        public void UpdateAccInformation(string dsName, AccInformationDTO info, bool syncCache) { UpdateOption(dsName, info.Name, info.Value, info.SysId ?? info.SysID, "0"); }
         public dynamic UpdateForCreateAccount(params object[] args) { return null; }
         /// <summary>Keeps the value of an option of the data source's account (eap_accInformation); an option not there yet is added.</summary>
         public void UpdateOption(string dsName, string name, string value, string sysId, string optionType)

@@ -31,7 +31,7 @@ namespace Ufida.T.SM.Interface
         dynamic ValidVerifyCode(params object[] args);
         int IsMailOrPhoneNum(string identify);
         dynamic DechRdsCreateBaseDB(params object[] args);
-        dynamic AutoCreateBackupPlan(params object[] args);
+        void AutoCreateBackupPlan(int accountNum, string accountName);
         IList<Ufida.T.EAP.ErrorInfo.BusinessException> CreateAccount(Ufida.T.EAP.DataStruct.Context.AccountStruct account, Dictionary<string, string> functionEnable, IList<Ufida.T.SM.AccountInfo.DTO.AccInformationDTO> options, Ufida.T.EAP.DataStruct.Context.CurrencyStruct money, Ufida.T.EAP.Privilege.UserDTO admin, Ufida.T.EAP.DataStruct.Context.VersionTypeEnum versionType, IList<Ufida.T.SM.PeriodSetting.DTO.PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo);
         dynamic CheckAccountPackage(params object[] args);
         dynamic SendMailForFail(params object[] args);

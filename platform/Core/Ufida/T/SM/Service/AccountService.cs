@@ -37,7 +37,7 @@ namespace Ufida.T.SM.Service
                 session.executeNonQuery(insert, new SqlParameter("@name", f.Key), new SqlParameter("@value", "1"), new SqlParameter("@sys", f.Key), new SqlParameter("@type", 1), new SqlParameter("@period", begin == null ? DBNull.Value : begin.ID));
             }
             foreach (AccInformationDTO o in options)
-                session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+                session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             SystemSession.Run(s => s.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) select (select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0 where not exists (select 1 from eap_user where name=@name)",
                 new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email)));
             return new List<BusinessException>();
@@ -101,7 +101,15 @@ namespace Ufida.T.SM.Service
         public dynamic SendCustomMobileVerifyCode(params object[] args) { return null; }
         public dynamic ValidVerifyCode(params object[] args) { return null; }
         public dynamic DechRdsCreateBaseDB(params object[] args) { return null; }
-        public dynamic AutoCreateBackupPlan(params object[] args) { return null; }
+        /// <summary>Gives the account a backup plan of its own (EAP_BackupPlan): repeated every day at 00:00 from today, as the plan list reads it.</summary>
+        public void AutoCreateBackupPlan(int accountNum, string accountName)
+        {
+            string id = Guid.NewGuid().ToString();
+            SystemSession.Run(s => s.executeNonQuery("insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,occursDays,startday,starttime,state,isAdmin) select @id,ifnull(max(ShowIndex),0)+1,@name,@type,@period,'',@day,@day,1,1 from EAP_BackupPlan",
+                new SqlParameter("@id", id), new SqlParameter("@name", accountNum + accountName), new SqlParameter("@type", ResourceHelper.GetResourceValue("Account", "Account1057")),
+                new SqlParameter("@period", ResourceHelper.GetResourceValue("Account", "Account1058")), new SqlParameter("@day", DateTime.Today))
+                + s.executeNonQuery("insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values(@id,@num)", new SqlParameter("@id", id), new SqlParameter("@num", accountNum)));
+        }
         public dynamic CheckAccountPackage(params object[] args) { return null; }
         public dynamic SendMailForFail(params object[] args) { return null; }
     }

@@ -6,7 +6,7 @@ namespace Ufida.T.EAP.Account.Interface
 {
     public partial interface IBack
     {
-        dynamic InsertBackup(params object[] args);
+        void InsertBackup(string dsName, DateTime backupTime, string accountName, string fileName, string backupPath, string operatorName, int backupType);
         System.Data.DataTable GetConfigTable();
         List<string> BackupDatabaseWithImpersonation(string dsName, string bakPath, string bakName, string backupId);
         dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args);
@@ -17,8 +17,8 @@ namespace Ufida.T.EAP.Account.Interface
         void DeleteBackupPlans(string planId, string accNum);
         dynamic BackupAdditionalXml(params object[] args);
         dynamic GetDataId(params object[] args);
-        dynamic GetDataRoot(params object[] args);
-        dynamic IsLocal(params object[] args);
+        string GetDataRoot();
+        bool IsLocal();
         dynamic CheckDb(params object[] args);
         dynamic UpdateBackupPlansVersion(params object[] args);
         dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args);

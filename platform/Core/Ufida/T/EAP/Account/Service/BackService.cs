@@ -15,7 +15,8 @@ namespace Ufida.T.EAP.Account.Service
     /// <summary>
     /// 账套备份（plainest form）: the backup plans of the accounts and of the POS (EAP_BackupPlan, with the accounts of each in
     /// EAP_BackupPlanAccount; a POS plan names its stores) in the system data source; the backup configuration is the database server of the
-    /// site's config/DataBaseConfig.xml (the DB config tool's file); a backup zips the data source's file. Running
+    /// site's config/DataBaseConfig.xml (the DB config tool's file); a backup zips the data source's file (by default into the data
+    /// folder) and is kept in the history (EAP_BackupHistory). Running
     /// the plans, restoring and the print footer are the backup service's: they answer nothing here.
     /// </summary>
     public class BackService : IBack, Ufida.T.SM.CommonInterface.IPOSBack
@@ -88,12 +89,26 @@ namespace Ufida.T.EAP.Account.Service
         /// <summary>The print footer: none is set.</summary>
         public UFTable GetPrintAdditionalInfo() { return new UFTable(); }
 
-        public dynamic InsertBackup(params object[] args) { return null; }
+        /// <summary>Keeps the backup in the history (EAP_BackupHistory).</summary>
+        public void InsertBackup(string dsName, DateTime backupTime, string accountName, string fileName, string backupPath, string operatorName, int backupType)
+        {
+            SystemSession.Run(s => s.executeNonQuery("insert into EAP_BackupHistory(DsName,BackupTime,AccountName,FileName,BackupPath,Operator,BackupType) values(@ds,@time,@name,@file,@path,@operator,@type)", new SqlParameter("@ds", dsName),
+                new SqlParameter("@time", backupTime), new SqlParameter("@name", accountName), new SqlParameter("@file", fileName), new SqlParameter("@path", backupPath), new SqlParameter("@operator", operatorName), new SqlParameter("@type", backupType)));
+        }
+
         public dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args) { return null; }
         public dynamic BackupAdditionalXml(params object[] args) { return null; }
         public dynamic GetDataId(params object[] args) { return null; }
-        public dynamic GetDataRoot(params object[] args) { return null; }
-        public dynamic IsLocal(params object[] args) { return null; }
+        /// <summary>The folder a backup goes to by default: the data folder, where the data sources' files lie.</summary>
+        public string GetDataRoot() { return Ufida.T.EAP.Login.AccountManager.GPath; }
+
+        /// <summary>Whether the database server backed up on is this machine (it is, without a configuration).</summary>
+        public bool IsLocal()
+        {
+            DataTable config = GetConfigTable();
+            return config.Rows.Count == 0 || (bool)config.Rows[0]["IsLocal"];
+        }
+
         public dynamic CheckDb(params object[] args) { return null; }
         public dynamic UpdateBackupPlansVersion(params object[] args) { return null; }
         public dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args) { return null; }

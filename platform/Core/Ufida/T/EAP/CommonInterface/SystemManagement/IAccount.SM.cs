@@ -8,7 +8,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
     public partial interface IAccount
     {
         void SetSession(UserInfo user);
-        dynamic GetVersionAllAccount(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetVersionAllAccount(string version);
+        Ufida.T.EAP.Data.UFTable GetVersionAllAccount(string versionType, string patchVersion, string tenantId);
         Ufida.T.EAP.Data.UFTable GetCurrentAccount(string accNum, string versionType);
         dynamic GetRemoteDBDataPath(params object[] args);
         Dictionary<string, int> GetDBInstanceAccount();
@@ -19,7 +20,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic IsMaster(params object[] args);
         dynamic GetRegionByDbinstance(params object[] args);
         dynamic IsExistCloudOrganizationID(params object[] args);
-        dynamic SyncAccountUserToSysDB(params object[] args);
+        void SyncAccountUserToSysDB(string dsName);
         dynamic UpdateAccountManager(params object[] args);
         dynamic UpdateProductLine(params object[] args);
         dynamic UpdateAccountState(params object[] args);
@@ -31,16 +32,16 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic GetMinReserveDechAccounts(params object[] args);
         dynamic CreateDsName(params object[] args);
         dynamic SendValidCode(params object[] args);
-        dynamic SetSearchAccount(params object[] args);
+        void SetSearchAccount(string accountId);
         Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize);
         dynamic GetDBServerVersion(params object[] args);
-        dynamic BuildAccountNumb(params object[] args);
-        dynamic GetAccountCodeLength(params object[] args);
-        dynamic GetTenantVersionAllAccount(params object[] args);
+        int BuildAccountNumb();
+        int GetAccountCodeLength();
+        Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccount(string tenantId, string version, bool newTenant = false);
         dynamic GetAccountIdListByCardNo(params object[] args);
-        dynamic GetAllMultiCompany(params object[] args);
-        dynamic UpdateMultiCompany(params object[] args);
-        dynamic GetMultiCompanyList(params object[] args);
+        Ufida.T.EAP.Data.UFTable GetAllMultiCompany(string cardNo = null);
+        bool UpdateMultiCompany(string accountId, string subCompany);
+        List<Ufida.T.EAP.Domains.EnumItem> GetMultiCompanyList(string accountId, bool asSubCompany);
         void SetAccountIsUninstall(string dsName, bool isuninstall);
         dynamic GetCloudAccountsByCardNo(params object[] args);
         dynamic GetAccountCapacity(params object[] args);
@@ -49,18 +50,18 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic NeedCapacity(params object[] args);
         bool IsOpenVipServer(string orgId);
         dynamic AutoSignCapacity(params object[] args);
-        dynamic UpdateAccountDuration(params object[] args);
-        dynamic UpdateAccount(params object[] args);
+        void UpdateAccountDuration(string dsName, int enablePeriod);
+        void UpdateAccount(AccountStruct account, string imagePath);
         bool CheckIfExistAccount(string accNum, string version);
-        dynamic SetContext(params object[] args);
+        void SetContext(string dsName);
         void SetAccounts(AccountStruct account, string imgUrl = null);
         Ufida.T.EAP.Data.UFTable GetAccount(string accNum);
         IList<string> GetEInvoiceInfo(string dsName);
         void UpdateEInvoiceInfo(string appId, string pin, string certFile);
         dynamic CheckDBDataPath(params object[] args);
         dynamic CheckRemotePath(params object[] args);
-        dynamic GetAccountDBPath(params object[] args);
-        dynamic GetDefaultBackUpPath(params object[] args);
+        string GetAccountDBPath(string accountNum);
+        Lanmeria.TP.EAP.Cloud.DTO.DefaultBackUpPathInfo GetDefaultBackUpPath();
         dynamic UpdateAccountNo(params object[] args);
         dynamic GenerateAccountStatusKey(params object[] args);
         dynamic GetProductFlagAndVersionNo(params object[] args);

@@ -6,8 +6,8 @@ namespace Ufida.T.SM.IndustryType.Interface
 {
     public interface IIndustryType
     {
-        dynamic GetIndustryTypeByCode(params object[] args);
-        dynamic GetIndustryTypeList(params object[] args);
+        Ufida.T.SM.IndustryType.DTO.IndustryTypeDTO GetIndustryTypeByCode(string code);
+        IList<Ufida.T.SM.IndustryType.DTO.IndustryTypeDTO> GetIndustryTypeList();
         Ufida.T.SM.IndustryType.DTO.IndustryTypeDTO GetIndustryTypeWithSubject(string code);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -10,13 +11,32 @@ namespace Ufida.T.SM.IndustryType.Service
 {
     /// <summary>
     /// 行业类型（plainest form）: the industries of Eap_IndustryType in CALVERIXCenter, with their preset chart of accounts
-    /// (Eap_IndustrySubjectClass, Eap_IndustrySubject). The other members stand in (logged, empty).
+    /// (Eap_IndustrySubjectClass, Eap_IndustrySubject; a class or subject is known by its code).
     /// </summary>
     public class IndustryTypeService : IIndustryType
     {
-        public dynamic GetIndustryTypeByCode(params object[] args) { return null; }
+        /// <summary>The industry of the code (not disabled), with its chart of accounts; none: null.</summary>
+        public IndustryTypeDTO GetIndustryTypeByCode(string code)
+        {
+            return GetIndustryTypeList().FirstOrDefault(t => t.Code == code);
+        }
 
-        public dynamic GetIndustryTypeList(params object[] args) { return null; }
+        /// <summary>The industries that are not disabled, in their order, each with its chart of accounts (the id of an industry is its code's number).</summary>
+        public IList<IndustryTypeDTO> GetIndustryTypeList()
+        {
+            List<IndustryTypeDTO> list = new List<IndustryTypeDTO>();
+            foreach (DataRow dr in DBSessionFactory.getDBSession("CALVERIXCenter").findDataTable("select Code,StepLength,IndexOrder,Description from Eap_IndustryType where ifnull(Disabled,0)=0 order by IndexOrder,Code").Rows)
+            {
+                IndustryTypeDTO dto = GetIndustryTypeWithSubject(Convert.ToString(dr["Code"]));
+                int id;
+                dto.ID = int.TryParse(dto.Code, out id) ? id : 0;
+                dto.StepLength = Convert.ToString(dr["StepLength"]);
+                dto.IndexOrder = dr.IsNull("IndexOrder") ? 0 : Convert.ToInt32(dr["IndexOrder"]);
+                dto.Description = Convert.ToString(dr["Description"]);
+                list.Add(dto);
+            }
+            return list;
+        }
 
         public IndustryTypeDTO GetIndustryTypeWithSubject(string code)
         {
@@ -34,9 +54,9 @@ namespace Ufida.T.SM.IndustryType.Service
                 {
                     Code = code, Name = Convert.ToString(type.Rows[0]["Name"]),
                     SubjectClass = session.findDataTable("select Code,Name from Eap_IndustrySubjectClass where IDIndustryType=@code", new SqlParameter("@code", code)).Rows.Cast<DataRow>()
-                        .Select(c => new SubjectClassDTO { Code = Convert.ToString(c["Code"]), Name = Convert.ToString(c["Name"]),
+                        .Select(c => new SubjectClassDTO { ID = Convert.ToString(c["Code"]), Code = Convert.ToString(c["Code"]), Name = Convert.ToString(c["Name"]),
                             Subject = subjects.Rows.Cast<DataRow>().Where(s => Convert.ToString(s["ClassCode"]) == Convert.ToString(c["Code"]))
-                                .Select(s => new SubjectDTO { Code = Convert.ToString(s["Code"]), Name = Convert.ToString(s["Name"]) }).ToList() }).ToList()
+                                .Select(s => new SubjectDTO { ID = Convert.ToString(s["Code"]), Code = Convert.ToString(s["Code"]), Name = Convert.ToString(s["Name"]) }).ToList() }).ToList()
                 };
             }
             finally
