@@ -50,6 +50,11 @@ namespace Ufida.T.Tests.SMUIP
             ctx = new AjaxActionContext();
             ctx.RequestData["EnableList"] = "[\"true#GL#2\"]";
             new SetupAccountFunctionEnabledSetController().NextStepAction(ctx);
+            // the accounting step: the industries to choose, the options the enabled functions bring (GL's, not SA's)
+            DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType(Code,Name,StepLength,IndexOrder,Disabled) values('01','工业企业','4-2-2',1,0),('02','旧行业','4',2,1);" +
+                "insert into SM_FunctionSetName values('GL','IsBookkeepOnlyWhenVoucherAudit'),('SA','DocType')");
+            Assert.Equal("01 工业企业 4-2-2", string.Join(";", ((System.Collections.Generic.IList<Ufida.T.SM.IndustryType.DTO.IndustryTypeDTO>)new CreateFIOptionsController().LoadData()["GetIndustryTypes"]).Select(t => t.Code + " " + t.Name + " " + t.StepLength)));
+            new CreateFIOptionsController().NextStepMethod(true, false, false, "1", "4-2-2", "01");
             var manager = new CreateManagerController();
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
             string key = manager.CreateAccount("zhang", "张三", "pw3", "1", "", "", "", "", "", ""), result = "";
@@ -61,6 +66,28 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("2026|2|2026-02-01|2", Value(ds, "select (select value from eap_accInformation where name='EnableYear') || '|' || (select value from eap_accInformation where name='EnablePeriod') || '|' || date(begindate) || '|' || (select idEnablePeriod from eap_accInformation where name='GL' and value='1') from SM_Period where currentperiod=2"));
             Assert.Equal("pw3|0", Value("CALVERIXSystem", "select password || '|' || isAdmin from eap_user where name='zhang'"));
             Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
+            Assert.Equal("IsBookkeepOnlyWhenVoucherAudit=1 FI,TradeKind=01 FI,mbmessagechannel=", Value(ds, "select group_concat(name || '=' || value || ifnull(' ' || SysID,''),',') from eap_accInformation where name in ('IsBookkeepOnlyWhenVoucherAudit','DocType','TradeKind','mbmessagechannel')"));
+            Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
+        }
+
+        [Fact]
+        public void J098_the_first_screen_proposes_the_next_number_and_the_base_currency_needs_a_code()
+        {
+            var first = new BaseInfoController().LoadBaseInfoData(false);
+            Assert.Equal("999999 000002 [000001] 演示账套 " + folder + "/", string.Join(" ", first["GetAccountMaxNum"], first["GetCurrentAccountNum"], ((System.Collections.Generic.List<Ufida.T.EAP.Domains.EnumItem>)first["GetExistAccounts"])[0].Name, first["GetDataBasePath"]));
+            Assert.Null(new CreateBizOptionsController().CheckCurrency("RMB", "人民币", "￥"));
+            Assert.Equal("CurrencyCodeIsNull", new CreateBizOptionsController().CheckCurrency(" ", "人民币", "￥"));
+        }
+
+        [Fact]
+        public void J098_the_accounts_base_info_and_tax_rate_are_kept()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1)");
+            var site = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(Path.Combine(folder, "site"), folder); // the page's AjaxPro call on the web app (its logo path is the site's)
+            site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=1&date=2026-12-13");
+            site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"accInfo\":{\"AccountNum\":1,\"AccountName\":\"新名\",\"CompanyName\":\"演示公司\",\"TaxNum\":\"91110000X\",\"TaxCate\":1,\"TaxRate\":3,\"DsName\":\"acc001\"},\"logo\":\"\"}", ajaxMethod: "Save");
+            Assert.Equal("新名 演示公司 91110000X 1", Value("CALVERIXSystem", "select cAcc_Name || ' ' || CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account"));
+            Assert.Equal("3 1", Value("acc001", "select code || ' ' || DefaultValue from eap_enum where enumType='TaxRate'"));
         }
 
         [Fact]
@@ -91,6 +118,9 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new OrgMaintenanceAccountController().BackAccount("1", "演示账套", "2026", folder + "/bak/"));
             string zip = Directory.GetFiles(Path.Combine(folder, "bak"), "1演示账套*.zip").Single();
             Assert.Equal(new[] { "acc001.db" }, new ICSharpCode.SharpZipLib.Zip.ZipFile(zip).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
+            Assert.True(new OrgMaintenanceAccountController().BackAccount("1", "演示账套", "2026", "")); // no folder given: the data folder
+            Assert.Equal(folder + "/bak/;" + folder + "/", Value("CALVERIXSystem", "select group_concat(BackupPath,';') from EAP_BackupHistory where DsName='acc001'")); // both kept in the history
+            Assert.Single(Directory.GetFiles(folder, "1演示账套*.zip"));
         }
 
         [Fact]

@@ -83,6 +83,17 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J101_an_account_is_made_a_query_account_and_an_accounts_users_reach_the_system()
+        {
+            new MaintenanceAccountController().SetSearchAccount("a2");
+            Assert.Equal("000002,第二账套-查询账套", Rows(Run(new MaintenanceAccountController(), "LoadDataAction", new Dictionary<string, object> { { "PageIndex", 2 }, { "PageSize", 1 } }).ResponseData.Data, "accountNum", "cAcc_Name"));
+            Sql("acc001", "insert into eap_user(id,name,password) values('5','qian','pwQ')");
+            new MaintenanceAccountController().SyncAccountUserToSysDB("acc001");
+            Assert.Equal("5 pwQ", Value("CALVERIXSystem", "select id || ' ' || password from eap_user where name='qian'"));
+            Assert.True(new MaintenanceAccountController().GetIsUpdate("true", "30", "13.0")); // an uninstalled account of another version than the installed one
+        }
+
+        [Fact]
         public void J101_the_account_count_check_refuses_over_the_limit()
         {
             Assert.True(new MaintenanceAccountController().CheckAccountCount2());
@@ -120,6 +131,12 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J106_the_upgrade_proposes_the_accounts_data_folder_for_its_backup()
+        {
+            Assert.Equal(folder + "/", new Ufida.T.SM.UIP.Upgrade.UpgradeControler().GetDefaultBackupPath("1"));
+        }
+
+        [Fact]
         public void J106_the_online_upgrade_needs_a_service_period()
         {
             Assert.False(new TServiceControler().CanUpgrade());
@@ -143,14 +160,16 @@ namespace Ufida.T.Tests.SMUIP
             Sql("acc002", "insert into eap_accInformation(name,value) values('EnableYear','2026')");
             SignIn("admin");
             Directory.CreateDirectory(Path.Combine(folder, "config"));
-            Directory.CreateDirectory(Path.Combine(folder, "bak"));
             File.WriteAllText(Path.Combine(folder, "config", "DataBaseConfig.xml"), "<config><db dsname='CALVERIXSystem'><server>127.0.0.1</server></db></config>");
             Environment.SetEnvironmentVariable("TPLUS_SitePath", folder);
             try
             {
-                Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("2", "第二账套", folder + "/bak/", "", true, "Business,"));
-                string zip = Directory.GetFiles(Path.Combine(folder, "bak"), "2第二账套*.zip").Single(); // the account's row (EAP_Account) names the name and data source
+                var page = new Ufida.T.SM.UIP.Tool.AccountClearControler();
+                Assert.True(page.IsLocal());
+                Assert.Equal("True", page.ExecClear("2", "第二账套", page.GetDefaultBackPath(), "", true, "Business,")); // into the folder proposed: the data folder
+                string zip = Directory.GetFiles(folder, "2第二账套*.zip").Single(); // the account's row (EAP_Account) names the name and data source
                 Assert.Equal(new[] { "acc002.db" }, new ICSharpCode.SharpZipLib.Zip.ZipFile(zip).Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
+                Assert.Equal("acc002 " + Path.GetFileNameWithoutExtension(zip) + " " + folder + "/", Value("CALVERIXSystem", "select DsName || ' ' || FileName || ' ' || BackupPath from EAP_BackupHistory")); // the backup history
             }
             finally { Environment.SetEnvironmentVariable("TPLUS_SitePath", null); }
         }
@@ -201,6 +220,17 @@ namespace Ufida.T.Tests.SMUIP
                 Assert.Equal("1,2026-01-01,2026-01-31;2,2026-02-01,2026-03-31;3,2026-04-01,2026-12-31", string.Join(";", new Ufida.T.SM.PeriodSetting.Service.PeriodService().GetPeriodInfoList(2026).Select(p => p.CurrentPeriod + "," + p.BeginDate.ToString("yyyy-MM-dd") + "," + p.EndDate.ToString("yyyy-MM-dd"))));
             }
             finally { System.Web.HttpContext.Current = null; }
+        }
+
+        [Fact]
+        public void J109_a_new_start_period_is_kept_for_the_account()
+        {
+            Sql("acc001", "insert into eap_accInformation(name,value) values('EnableYear','2026'),('EnablePeriod','3');" +
+                "insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values(1,2026,1,'2026-01-01','2026-01-31',0,0),(2,2026,2,'2026-02-01','2026-02-28',0,0),(3,2026,3,'2026-03-01','2026-12-31',0,0)");
+            try { Run(EditYear(2026), "SaveAction", new Dictionary<string, object>(Periods("2026", "1,2026-01-01,2026-01-31,true", "2,2026-02-01,2026-02-28,true", "3,2026-03-01,2026-12-31,true")) { { "StartPeriod", "2" } }); }
+            finally { System.Web.HttpContext.Current = null; }
+            Assert.Equal("2 2 3", Value("CALVERIXSystem", "select iDuration from EAP_Account where cAcc_Num=1") + " " + Value("acc001", "select value from eap_accInformation where name='EnablePeriod'") + " " + Value("acc001", "select FiTerminalState from SM_Period where id=1"));
+            Assert.NotEqual("", Value("acc001", "select value from eap_accInformation where name='LastPeriodUpdateTime'")); // the time of the change
         }
 
         [Fact]
@@ -260,6 +290,18 @@ namespace Ufida.T.Tests.SMUIP
             finally { Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null); }
             map.Delete(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a1" } });
             Assert.Equal("a2", string.Join(",", map.Get(2).Select(m => m.AccId)));
+        }
+
+        [Fact]
+        public void J112_sub_companies_are_set_for_an_account_and_listed_with_it()
+        {
+            Sql("CALVERIXSystem", "update EAP_Account set AccountID='00000000-0000-0000-0000-00000000000' || cAcc_Num,iYear=2026");
+            var setting = new MultiCompanySettingController();
+            Assert.Contains("\"flag\":true", JsonConvert.SerializeObject(setting.Save("00000000-0000-0000-0000-000000000001", "00000000-0000-0000-0000-000000000002")));
+            string load = JsonConvert.SerializeObject(setting.Load("00000000-0000-0000-0000-000000000001", "1", "acc001", "30", "13.0"));
+            Assert.Contains("\"Memo\":\"000002\"", load); // the other account of the version is offered
+            Assert.Contains("\"bingArray\":\"[000002]第二账套\"", load);
+            Assert.Equal("000001,[000002]第二账套;000002,", Rows(Run(new MultiCompanyController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "accountnum", "multicompany"));
         }
 
         [Fact]

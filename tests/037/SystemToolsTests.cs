@@ -123,6 +123,13 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J126_the_defragmentation_page_lists_the_accounts_in_use()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("update EAP_Account set cState=1; insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(2,'查询账套','acc002',7)");
+            Assert.Equal("1 演示账套 acc001", string.Join(";", new DefragmentationControler().GetAccountInfo().Select(a => a.cAcc_Num + " " + a.cAcc_Name + " " + a.dsName)));
+        }
+
+        [Fact]
         public void J126_the_client_check_tool_page_sends_a_zip_of_the_servers_ini_and_the_client_program()
         {
             string dir = Path.Combine(Path.GetTempPath(), "smtool-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
