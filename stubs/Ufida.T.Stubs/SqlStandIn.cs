@@ -108,7 +108,7 @@ namespace Ufida.T.Stubs
                 Match then = Then.Match(s, close + 1), other = then.Success ? Else.Match(s, then.Index + then.Length) : Match.Empty;
                 if (!then.Success) break;
                 string yes = m.Groups[1].Success ? "not " + exists : exists, no = m.Groups[1].Success ? exists : "not " + exists;
-                string body = (other.Success && other.Groups[1].Success ? Guard(other.Groups[1].Value, no) + ";" : "") + Guard(then.Groups[1].Value, yes);
+                string body = (other.Success && other.Groups[1].Success ? Guard(Separate(other.Groups[1].Value), no) + ";" : "") + Guard(Separate(then.Groups[1].Value), yes);
                 int end = other.Success ? other.Index + other.Length : then.Index + then.Length;
                 s = s.Substring(0, m.Index) + body + ";" + s.Substring(end);
             }
@@ -263,8 +263,10 @@ namespace Ufida.T.Stubs
             // convert(decimal(p,s), x): x as a number (not rounded)
             s = Regex.Replace(s, @"\bconvert\s*\(\s*decimal\s*\(\s*\d+\s*,\s*\d+\s*\)\s*,", "(0.0+", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(?<='\s*)\+(?!\+)|(?<!\+)\+(?=\s*')", "||");
-            // a number run together with the next join ("= 92inner join"): SQL Server ends the number there
-            s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b)", "$1 ", RegexOptions.IgnoreCase);
+            // (select x from ... for xml path('')): the rows' x run together
+            s = Regex.Replace(s, @"\(\s*select\s+((?:(?!\bfrom\b)[^()]|\([^()]*\))+?)\s+(from\b(?:[^()]|\([^()]*\))*?)\s*for\s+xml\s+path\s*\(\s*''\s*\)\s*\)", "(select group_concat($1, '') $2)", RegexOptions.IgnoreCase);
+            // a number run together with the next join or order by ("= 92inner join", "1=1order by"): SQL Server ends the number there
+            s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b|order\s+by\b)", "$1 ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar(?:\(\d+\))?\s*,\s*(datetime\('now','localtime'\))\s*,\s*121\s*\)", "strftime('%Y-%m-%d %H:%M:%f',$1)", RegexOptions.IgnoreCase);
             // convert(varchar, date, 120|121): the date's text as SQLite keeps it; left(x, n): its first n characters
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^(),]+?)\s*,\s*12[01]\s*\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
@@ -272,6 +274,9 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*\((\d+)\)\s*,\s*([^(),]+?)\s*,\s*\d+\s*\)", "substr($2,1,$1)", RegexOptions.IgnoreCase);
+            // right(x, n): its last n characters; convert(date|datetime, x, style): the date as the stand-in keeps it (x may hold parentheses)
+            s = Regex.Replace(s, @"\bright\s*\(((?:[^(),]|\([^()]*\))+?)\s*,\s*(\d+)\s*\)", "substr($1,-$2)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*(?:small)?date(?:time)?\s*,\s*((?:[^()]|\((?<d>)|\)(?<-d>))+?)(?(d)(?!))\s*,\s*\d+\s*\)", "($1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(\w+(?:\(\d+\))?)\s*,\s*([^()]+?)\)", "cast($2 as $1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\)\s+(?=delete\s+from\b)", "); ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"^\s*delete\s+(?!from\b)(?=[\w\[])", "delete from ", RegexOptions.IgnoreCase);

@@ -120,6 +120,21 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("2121|100|1", Value("select storagetype||'|'||cast(storage as int)||'|'||idmarketingOrgan from AA_DR_MemberStorageDetails where idmember=1 and vouchercode=(select code from ME_MemberStorage where externalcode='POS-1')"));
         }
 
+        [Fact]
+        public void J063_UnauditOfATopUpThatUpgradedGivesBackTheTypeAndDropsTheUpgrade()
+        {
+            // a top-up of 100 reaches rule 01 (type 1 → 2 from a single top-up of 0): audited at once, member 1 becomes type 2
+            Sql(Settlement);
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5);" +
+                "insert into eap_enum(id,enumType,code,name) values ('1200','DocPostStates','00','未记账'),('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账')");
+            IMemberStorage storage = ServiceFactory.getService<IMemberStorage>();
+            storage.CreateMemberStorage(new MemberStorageDTO { ExternalCode = "UP-1", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" }, StorageMutiSettleDetails = CashOf100(),
+                StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } }, new Dictionary<string, object> { { "IsAudit", true } });
+            Assert.Equal("2|105|1", Value("select idmembertype||'|'||cast(balancestorage as int)||'|'||(select count(*) from AA_DR_MemberUpgradeRecord where idmember=1 and upgradetype='1663') from AA_DR_Member where id=1"));
+            storage.Unaudit(storage.FindById(Value("select id from ME_MemberStorage where externalcode='UP-1'")));
+            Assert.Equal("1|5|0|1200", Value("select idmembertype||'|'||cast(balancestorage as int)||'|'||(select count(*) from AA_DR_MemberUpgradeRecord)||'|'||(select poststate from ME_MemberStorage) from AA_DR_Member where id=1"));
+        }
+
         private static List<MemberStorageMutiSettleDetailDTO> CashOf100()
         {
             return new List<MemberStorageMutiSettleDetailDTO> { new MemberStorageMutiSettleDetailDTO { StorageAmount = 100,
@@ -214,6 +229,22 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("M1", result.Data.Rows[0]["Member_Code"]);
             query.ReportName = "ME_NoSuchRpt";
             Assert.Throws<BusinessException>(() => ReportEngine.Execute(query));
+        }
+
+        [Fact]
+        public void J072_BirthdayWarningAndProjectDetailsWithTheirSettleStyles()
+        {
+            // member 1's birthday in 5 days, member 2's 60 days ago: a warning of 10 days lists member 1
+            Sql("update AA_DR_MemberNew set birthdate='" + DateTime.Today.AddDays(5).AddYears(-30).ToString("yyyy-MM-dd") + "' where id=1; update AA_DR_MemberNew set birthdate='" + DateTime.Today.AddDays(-60).AddYears(-25).ToString("yyyy-MM-dd") + "' where id=2");
+            ReportQueryResult result = ReportEngine.Execute(new ReportQueryContext { ReportName = "ME_MemberBirthdayWarningRpt",
+                SqlResult = new ReportSqlResult { SelectSql = "MemberDTO.code AS Member_Code", JoinSql = " FROM AA_DR_Member MemberDTO", WhereSql = "where 1=1 And (MemberBirthdayWarningDays='10')" } });
+            Assert.Equal(new[] { "M1" }, result.Data.Rows.Cast<System.Data.DataRow>().Select(r => r["Member_Code"]));
+            // a project top-up paid in cash and by card: each of its lines shows both settle styles
+            Sql("insert into AA_SettleStyle (id,code,name) values (1,'01','现金'),(2,'02','刷卡'); insert into ME_ProjectStorage (id,code,idmember) values (1,'ME27-0001',1);" +
+                "insert into ME_ProjectStorage_b (id,idProjectStorageVoucherDTO,amount) values (1,1,250),(2,1,60); insert into ME_ProjectStorage_MutiSettle (id,idProjectStorageVoucherDTO,idsettleStyle) values (1,1,1),(2,1,2)");
+            result = ReportEngine.Execute(new ReportQueryContext { ReportName = "ME_StoredValueOfProjectDetailsRpt", SqlResult = new ReportSqlResult { SelectSql = "ProjectStorageVoucherProjectDetail.amount AS Amount, SettleStyle.Name as SettleStyle_Name",
+                JoinSql = " FROM ME_ProjectStorage_b ProjectStorageVoucherProjectDetail", WhereSql = " where 1=1" } });
+            Assert.Equal(new[] { "250|现金 刷卡 ", "60|现金 刷卡 " }, result.Data.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r["Amount"]) + "|" + r["SettleStyle_Name"]));
         }
 
         [Fact]

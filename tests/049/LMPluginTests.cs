@@ -66,6 +66,17 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("0,1,1", Value("select group_concat(issystem) from (select issystem from EAP_BusOperation order by ID)"));
         }
 
+        // J179: 物流已启用时停用新销售审批流：发货来源由销售出库单改回销货单，不再自动生成销售出库单，选来源的业务操作随之
+        [Fact]
+        public void SAWorkflowOffMovesTheDeliverySourceBackToSaleDelivery()
+        {
+            Sql("insert into eap_accInformation(name,value,SysID) values ('LM','1','SM'),('SAWorkflow','1','SA'),('LMDeliverFromSaleDispatch','1','LM'),('LMDeliverFromSaleDeliver','0','LM'),('LMDeliverAutoGenSaleDispatch','1','LM');" +
+                "insert into EAP_BusOperation(ID,Code,OperationName,issystem) values (1,'LM1001','SelectSaleDispatch',0),(2,'LM1001','SelectSaleDelivery',1),(3,'LM1001','LMDeliverFromSaleOrder',0)");
+            Options.Update(new AccInformationDTO { Name = "SAWorkflow", Value = "0" });
+            Assert.Equal("0 1 0 0", Value("select group_concat(value,' ') from (select value from eap_accInformation where name in ('LMDeliverAutoGenSaleDispatch','LMDeliverFromSaleDeliver','LMDeliverFromSaleDispatch','SAWorkflow') order by name)"));
+            Assert.Equal("1,0,1", Value("select group_concat(issystem) from (select issystem from EAP_BusOperation order by ID)"));
+        }
+
         // J180: 选项页的标记发货：有来源单据已标记发货时不能取消（CanUnInstallMarkDelivery 0）
         [Fact]
         public void MarkDeliveryCannotBeUninstalledWhileSourceVouchersAreMarked()
