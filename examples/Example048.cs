@@ -9,6 +9,7 @@ using Ufida.T.DI.DTO;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Interface;
 using Ufida.T.SM.AccountOption;
 using Ufida.T.SM.AccountOption.Interface;
 using Ufida.T.UA.DI.Common;
@@ -29,8 +30,10 @@ namespace Ufida.T.Examples
     {
         public static void Run(string[] input)
         {
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "demo", DataSource = "example" });
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "demo", DataSource = "example", LoginDate = DateTime.Today, AccountantYear = DateTime.Today.Year });
             ServiceFactory.Register(typeof(IAccountOptionService), new AccountOptionService());
+            // the account's enumerations (eap_enum), not those example 002 answers
+            ServiceFactory.Register(typeof(IEnumService), new EnumService());
             foreach (string sql in input.Where(i => i.Contains(" "))) DBSessionFactory.getDBSession().executeNonQuery(sql);
             input = input.Where(i => !i.Contains(" ")).ToArray();
             switch (input.FirstOrDefault())

@@ -112,6 +112,18 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("DI0001065", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "UseRunShop", Value = "0" })).ErrorCode);
         }
 
+        // J174: 停用智能补货：有门店补货规则时拒绝（DI00012）；补货规则、优先级都没有时停用
+        [Fact]
+        public void SmartReplenishIsSwitchedOffWithoutReplenishRules()
+        {
+            Option("SmartReplenish", "1");
+            Sql("insert into DI_RRARuleSet_Store(id) values (1)");
+            Assert.Equal("DI00012", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "SmartReplenish", Value = "0" })).ErrorCode);
+            Sql("delete from DI_RRARuleSet_Store");
+            Options.Update(new AccInformationDTO { Name = "SmartReplenish", Value = "0" });
+            Assert.Equal("0", Options.GetAccountInfo("SmartReplenish").Value);
+        }
+
         // J175: 配送单的审核设置（单据类型服务）：开审核时登记审核字段并保存；有待审单据时不能关审核，设置不变
         [Fact]
         public void DistributionAuditSettingFollowsVoucherState()

@@ -45,6 +45,29 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(0L, Value("select Custom from eap_enum where name='LMAutoLocation'"));
         }
 
+        // J180: 仓储物流工资未启用时，开运输配送清掉车辆来源、车型枚举的 Custom，关掉时恢复
+        [Fact]
+        public void TransportDistributionSetsTheTruckEnumsWithoutTheWageOption()
+        {
+            Option("WarehousingLogisticsWage", "0");
+            Sql("insert into eap_enum(id,name,enumType,Custom) values ('1','TruckSource','TruckSource',1),('2','TruckType','TruckType',1)");
+            Options.Update(new AccInformationDTO { Name = "UseTransportDistribution", Value = "1" });
+            Assert.Equal("0,0", Value("select group_concat(Custom) from eap_enum"));
+            Options.Update(new AccInformationDTO { Name = "UseTransportDistribution", Value = "0" });
+            Assert.Equal("1,1", Value("select group_concat(Custom) from eap_enum"));
+        }
+
+        // J179: 运输配送在用时不能停用物流（值不变）；不在用时停用走到卸载（存储过程 LM_SP_UnInstallLM，SQL 替身没有：到此为止）
+        [Fact]
+        public void LogisticsCannotBeSwitchedOffWhileTransportDistributionIsInUse()
+        {
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','1',1),('UseTransportDistribution','1',0)");
+            Assert.Equal("LM: LMFunctionEnableVaildate", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "LM", Value = "0" })).ErrorCode);
+            Assert.Equal("1", Options.GetAccountInfo("LM").Value);
+            Sql("update eap_accInformation set value='0' where name='UseTransportDistribution'");
+            Assert.Contains("LM_SP_UnInstallLM", Assert.ThrowsAny<System.Exception>(() => Options.Update(new AccInformationDTO { Name = "LM", Value = "0" })).Message);
+        }
+
         // J180: 选项页的中间件按选项名：单据类型列表
         [Fact]
         public void OptionPageMiddlewareFillsTheBillTypes()

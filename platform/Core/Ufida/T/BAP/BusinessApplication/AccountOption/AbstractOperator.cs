@@ -83,11 +83,22 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             return keys.Any(k => Regex.IsMatch(t.Name, "^(AADR|PR|LM|Concrete)?" + Regex.Escape(k) + "(FunctionEnable|Enable)?(Operator|Oprator|Operato|Control|FuncEnable|Validator|Vaildate)?$"));
         }
 
+        /// <summary>
+        /// 插件所测的状态：物流（049，Ufida.T.UA.LM）的插件测自己的一套——开启或改值 Modified，停用的功能（Del）与关掉的“在用”开关（…InUse）NoUse，
+        /// 关掉的别的选项 Deleted；别的插件照给平台的状态
+        /// </summary>
+        static DataStatus StatusOf(Type plugin, AccInformationDTO accInfo, DataStatus dataStatus)
+        {
+            if (plugin.Namespace == null || !plugin.Namespace.StartsWith("Ufida.T.UA.LM")) return dataStatus;
+            if (!string.IsNullOrEmpty(accInfo.Value) && accInfo.Value != "0") return DataStatus.Modified;
+            return dataStatus == DataStatus.Del || accInfo.Name.EndsWith("InUse") ? DataStatus.NoUse : DataStatus.Deleted;
+        }
+
         /// <summary>校验：绑定到该选项的校验有一个不通过就拒绝（BusinessException）</summary>
         public static void Validate(AccInformationDTO accInfo, DataStatus dataStatus)
         {
             foreach (IOptionValidator v in Plugins.Of<IOptionValidator>(t => Binds(t, accInfo.Name)))
-                if (!v.Validate(accInfo, dataStatus))
+                if (!v.Validate(accInfo, StatusOf(v.GetType(), accInfo, dataStatus)))
                     throw new BusinessException(accInfo.Name + ": " + v.GetType().Name);
         }
 
@@ -97,12 +108,12 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
             List<string> sqls = new List<string>();
             foreach (AbstractOperator o in Plugins.Of<AbstractOperator>(t => Binds(t, accInfo.Name)))
             {
-                o.Operate(accInfo, dataStatus);
+                o.Operate(accInfo, StatusOf(o.GetType(), accInfo, dataStatus));
                 sqls.AddRange(o.OptionOperatorSqls);
             }
             foreach (AbstractFunctionEnableOperator o in Plugins.Of<AbstractFunctionEnableOperator>(t => Binds(t, accInfo.Name)))
             {
-                o.Operate(accInfo, dataStatus);
+                o.Operate(accInfo, StatusOf(o.GetType(), accInfo, dataStatus));
                 sqls.AddRange(o.OptionOperatorSqls);
             }
             DBSession session = DBSessionFactory.getDBSession();
