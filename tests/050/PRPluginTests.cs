@@ -91,17 +91,20 @@ namespace Ufida.T.Tests.UA
             foreach (string c in new[] { "00", "01", "02", "03", "04", "05", "06", "07", "10", "11", "12" }) Sql("insert into eap_enum(id,enumType,code) values ('t" + c + "','DR_PromotionType','" + c + "')");
         }
 
-        // J189 (J170): 测试账套：各模块的演示数据生成（账套的档案、枚举：tests/data/048/testaccount.sql）：门店、非系统的会员类型、会员（其类型、业务员、地区、初始密码、期初积分）各一；往来单位合并
+        // J189 (J170): 测试账套：各模块的演示数据生成（账套的档案、枚举：tests/data/048/testaccount.sql）：门店、非系统的会员类型、会员（其类型、业务员、地区、初始密码、期初积分）各一；
+        // 八种促销各一张（适用门店取新建促销单的默认值：全部门店）；往来单位合并
         [Fact]
         public void TestAccountGeneratorsAndPartnerMergeRun()
         {
             Sql(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/048/testaccount.sql")));
             Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.CurrentMarketOrg = new Ufida.T.EAP.DataStruct.Context.MarketOrg { ID = "1" };
+            Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.AccountantYear = DateTime.Today.Year;
             TestAccountDispatcher.Generate();
             Assert.Equal("门店0 W01 D01 SpecialCounter", Value("select code || ' ' || (select code from AA_Warehouse where id=idwarehouse) || ' ' || (select code from AA_Department where id=iddepartment) || ' ' || StoreType from AA_DR_Store"));
             Assert.Equal("00:1 会员类型0:0", Value("select group_concat(code || ':' || IsSystem, ' ') from AA_DR_MemberType"));
             Assert.Equal("会员0 会员类型0 王店员 华北 123456 1000", Value("select code || ' ' || (select code from AA_DR_MemberType where id=idmembertype) || ' ' || (select name from AA_Person where id=idperson) || ' ' ||" +
                 " (select name from AA_District where id=iddistrict) || ' ' || password || ' ' || openintegral from AA_DR_Member"));
+            Assert.Equal("PT0,PT1,PT2,PT3,PT4,PT5,PT6,PT7 PS0", Value("select group_concat(PromotionType) || ' ' || group_concat(distinct PromotionStore) from (select * from PR_SalesPromotion order by PromotionType)"));
             ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
         }
     }

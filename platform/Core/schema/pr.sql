@@ -6,6 +6,7 @@ CREATE TABLE IF NOT EXISTS PR_SalesPromotion (id INTEGER PRIMARY KEY, code TEXT,
   IsMonday INTEGER, IsTuesday INTEGER, IsWednesday INTEGER, IsThursday INTEGER, IsFriday INTEGER, IsSaturday INTEGER, IsSunday INTEGER, DiscountWay TEXT, OverallDiscountRate NUMERIC, IsMemberDiscount INTEGER, BasePrice TEXT);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_b (id INTEGER PRIMARY KEY, idSalesPromotionDTO INTEGER, idinventory INTEGER, DiscountRate NUMERIC, PromotionDesc TEXT,
   idunit INTEGER, TrussQuantity NUMERIC, quantitymeet NUMERIC, IdInventoryClass INTEGER, Corpbrand TEXT, giftitem NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Subs (id INTEGER PRIMARY KEY, idSalesPromotionDTO INTEGER, idinventory INTEGER, idunit INTEGER, retailprice NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Mult (id INTEGER PRIMARY KEY, idSalesPromotionDetailDTO INTEGER, idinventory INTEGER, idunit INTEGER, retailprice NUMERIC, Batch TEXT, DueDate TEXT, DueDays INTEGER, DueDaysRate NUMERIC);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Store (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idstore INTEGER, idDepartment INTEGER, idDistrict INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_MemberType (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idmemberType INTEGER);

@@ -215,9 +215,9 @@ namespace Ufida.T.EAP.Domains
                 Delete(dto);
                 return;
             }
-            if (checkExist && status == DTOStatus.New && dto.ID != null
-                && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0)
-                status = DTOStatus.Modified;
+            // checking that the row exists: a new DTO whose row is there is changed, a changed one whose row is not is new
+            if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
+                status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
             // a new object's Guid (ObjectID.NewObjectID) in a table that numbers its rows (an INTEGER id, as an identity) is no ID: it gets the next number
             if (status == DTOStatus.New && dto.ID is Guid && IdType(db, table) == typeof(long))
                 dto.ID = null;
