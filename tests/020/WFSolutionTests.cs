@@ -49,7 +49,7 @@ namespace Ufida.T.Tests.WF
             Assert.Equal("3", Value("select PerformerValue from eap_WFPerformer"));
         }
 
-        // J051: 按单据编码取审批信息、审核、是否已审
+        // J051: 按单据编码取审批信息、审核、是否已审（审到最后一个节点的单据已审）
         [Fact]
         public void WorksByVoucherCode()
         {
@@ -69,6 +69,14 @@ namespace Ufida.T.Tests.WF
             Sql("insert into SM_VoucherType (id, code, name, DtoName) values (2, 'SK01', '收款单', 'ArapReceivePaymentDTO'); insert into ARAP_ReceivePayment (id, code, voucherstate) values (52, 'SK-52', 181), (53, 'SK-53', 189)");
             Assert.True(rest.HasAudited("SK-53", "SK01"));
             Assert.False(rest.HasAudited("SK-52", "SK01"));
+            // 按编码审到最后一个节点：单据审核（189，审核日期）
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution("SK01", SolutionXml().Replace("ST01", "SK01"));
+            LogIn("1");
+            Audit.Submit("SK01", 52, null);
+            LogIn("2");
+            Assert.True(rest.VoucherControlAuditByCode("SK-52", "SK01", (int)WFAuditAction.Agree, "", "", ""));
+            Assert.True(rest.HasAudited("SK-52", "SK01"));
+            Assert.Equal(1L, Value("select count(*) from ARAP_ReceivePayment where id=52 and auditeddate is not null"));
         }
 
         // J053: 功能启用开关审批流；清空“单据审批的基础信息”关掉它；单据类型审核设置后重建邮件规则

@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Query.Interface;
 using Ufida.T.EAP.WF.DTO;
 using Ufida.T.EAP.WF.Interface;
@@ -9,7 +12,8 @@ namespace Ufida.T.EAP.Query.Service
 {
     /// <summary>
     /// 单据的审核（含审批流）：VoucherControlAudit 以给定的动作、意见、下一节点走审批流（IWFAuditService.Audit），
-    /// 审批流不允许时其异常照原样抛出；可选下一节点此处没有，由服务替身回答。
+    /// 审批流不允许时其异常照原样抛出；审批流走完（最后一个节点审批通过）时单据审核，如平台的单据审核（BusinessVoucherTemplate.Audit）：
+    /// 单据类型（SM_VoucherType.DtoName）的 DTO，状态 189（已审核），审核人与审核日期。可选下一节点此处没有，由服务替身回答。
     /// </summary>
     public class VoucherAuditManageExt : IVoucherAuditManageExt
     {
@@ -17,7 +21,17 @@ namespace Ufida.T.EAP.Query.Service
 
         public bool VoucherControlAudit(string voucherId, string bizCode, int action, string opinion, string selNextNodeId, string controlCode)
         {
-            ServiceFactory.getService<IWFAuditService>().Audit(bizCode, voucherId, new WFAuditItemInfo { Action = (WFAuditAction)action, Opinion = opinion, SelNextNodeID = selNextNodeId });
+            WFProcessStatus status = ServiceFactory.getService<IWFAuditService>().Audit(bizCode, voucherId, new WFAuditItemInfo { Action = (WFAuditAction)action, Opinion = opinion, SelNextNodeID = selNextNodeId });
+            if (status == WFProcessStatus.Completed)
+            {
+                string dtoName = System.Convert.ToString(DBSessionFactory.getDBSession().findValue("select DtoName from SM_VoucherType where code=@code", new SqlParameter("@code", bizCode)));
+                DTOPersister persister = new DTOPersister();
+                DTO dto = persister.SearchByID(DTOObjectPool.getDTOByName(dtoName), voucherId);
+                dto.SetFieldValue("VoucherState", new EnumItem { Id = "189", Code = "01" });
+                dto.SetFieldValue("Auditor", Ufida.T.EAP.DataStruct.Context.TPContext.Current.User?.UserName);
+                dto.SetFieldValue("AuditedDate", System.DateTime.Now);
+                persister.Update(dto);
+            }
             return true;
         }
 
