@@ -191,12 +191,18 @@ namespace Ufida.T.Tests.UIP
         public void J193_browser_lookups_read_the_account_options_and_archives()
         {
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('IsMultiCurrency','1');" +
-                "insert into AA_InvBarCode(id,barCode,idinventoryDTO,idunit) values(1,'6901',5,1),(2,'6902',6,1)");
+                "insert into AA_InvBarCode(id,barCode,idinventoryDTO,idunit,freeItem0) values(1,'6901',5,1,null),(2,'6902',6,1,' 红 ');" +
+                "insert into AA_Inventory(id,code,Userfreeitem0) values(6,'I06',1);" +
+                "insert into AA_Person(id,code,name,iddepartment,IsSalesman) values(7,'P07','王芳',1,1);insert into AA_Department(id,code,name) values(1,'D01','运输部')");
             Assert.True(GetSystemOption.HasMultiCurrency());
             Assert.False(GetSystemOption.HasShelfLifeManage());
             Assert.Equal("SA01", GetAAData.GetVoucherTypeByCode("SA01").Code);
             Assert.Equal(6, Convert.ToInt32(GetAAData.GetBarCodeDTO("6902").IdinventoryDTO));
             Assert.Equal("6901", GetAAData.GetBarCodeDTOByID(5, 1).BarCode);
+            // archives: the department of a person, a salesman by code or name, the free items a barcode gives of those its inventory uses
+            Assert.Equal("D01", GetAAData.GetDepartmentByPerson(7).Code);
+            Assert.Equal(7, Convert.ToInt32(GetAAData.GetDtoByCodeName("PersonDTO", "王芳").ID));
+            Assert.Equal("红", new GetAAData().GetFreeItemsByInvBarCode("6902")["freeitem0"]);
             // the print style of a list, kept per list for the user
             ListPrintHelper print = new ListPrintHelper();
             print.SetPrintSettings("SA_List", "{cols:[1]}");

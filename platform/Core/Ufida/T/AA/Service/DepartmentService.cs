@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Text.RegularExpressions;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Aop;
@@ -9,11 +10,13 @@ using Ufida.T.EAP.WF.Interface;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>部门档案(AA_Department)：按条件查询、按ID取、新增、删除；ID由本库给出</summary>
+    /// <summary>部门档案(AA_Department)：按条件（或人员）查询、按ID取、新增、删除；ID由本库给出</summary>
     public class DepartmentService : IDepartmentService
     {
+        /// <summary>按条件查询；条件中的 idperson（人员ID）指该人员所在的部门（AA_Person.iddepartment）</summary>
         public IList FindList(string selectFields, string where)
         {
+            if (where != null) where = Regex.Replace(where, @"\bidperson\s*=\s*('(?:[^']|'')*'|\w+)", "DepartmentDTO.id in (select iddepartment from AA_Person where id=$1)", RegexOptions.IgnoreCase);
             return new DTOPersister().Search(new DepartmentDTO(), new OqlCommand(selectFields, where));
         }
 

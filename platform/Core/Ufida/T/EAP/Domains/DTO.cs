@@ -95,9 +95,17 @@ namespace Ufida.T.EAP.Domains
             if (p != null) p.SetValue(this, value, null); else SetDynamicFieldValue(name, value);
         }
 
+        /// <summary>The index of the dynamic field of that name (any case, as a column's), else -1.</summary>
+        private int DynamicIndex(string name)
+        {
+            for (int i = 0; i < dynamicPropertyKeys.Count; i++)
+                if (string.Equals(dynamicPropertyKeys[i] as string, name, StringComparison.OrdinalIgnoreCase)) return i;
+            return -1;
+        }
+
         public void RemoveDynamicFieldValue(string name)
         {
-            int i = dynamicPropertyKeys.IndexOf(name);
+            int i = DynamicIndex(name);
             if (i < 0) return;
             dynamicPropertyKeys.RemoveAt(i);
             dynamicPropertyValues.RemoveAt(i);
@@ -105,13 +113,13 @@ namespace Ufida.T.EAP.Domains
 
         public object GetDynamicFieldValue(string name)
         {
-            int i = dynamicPropertyKeys.IndexOf(name);
+            int i = DynamicIndex(name);
             return i < 0 ? null : dynamicPropertyValues[i];
         }
 
         public void SetDynamicFieldValue(string name, object value)
         {
-            int i = dynamicPropertyKeys.IndexOf(name);
+            int i = DynamicIndex(name);
             if (i >= 0) { dynamicPropertyValues[i] = value; return; }
             dynamicPropertyKeys.Add(name);
             dynamicPropertyValues.Add(value);

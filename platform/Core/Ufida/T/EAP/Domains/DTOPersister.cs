@@ -20,7 +20,7 @@ namespace Ufida.T.EAP.Domains
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)", an enum item's field one on the enum
     /// items ("PartnerType.Code" → "(select Code from eap_enum where id=PartnerDTO.idPartnerType)"). Runs on the given session, else on
-    /// getDBSession() of each call.
+    /// getDBSession() of each call. A column that no property takes is brought as a dynamic field of its name.
     /// </summary>
     public class DTOPersister : IDisposable
     {
@@ -322,6 +322,14 @@ namespace Ufida.T.EAP.Domains
             {
                 object value = Value(row, p.Name);
                 if (value != null) p.SetValue(dto, ToType(value, p.PropertyType), null);
+            }
+            // 没有属性的列（自由项、自定义项 ...）：以列名为动态字段
+            foreach (DataColumn c in row.Table.Columns)
+            {
+                string n = c.ColumnName;
+                if (row[c] == DBNull.Value || Property(type, n) != null || n.StartsWith("id", StringComparison.OrdinalIgnoreCase) && Property(type, n.Substring(2)) != null
+                    || n.Contains('_') && Property(type, n.Substring(0, n.IndexOf('_'))) != null) continue;
+                dto.SetDynamicFieldValue(n, row[c]);
             }
             foreach (PropertyInfo p in Properties(type).Where(p => p.CanWrite && !IsScalar(p.PropertyType)))
             {
