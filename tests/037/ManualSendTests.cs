@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Ufida.T.EAP.Dal;
 using Ufida.T.Tests.Platform;
@@ -24,24 +25,43 @@ namespace Ufida.T.Tests.SMUIP
             return web;
         }
 
-        /// <summary>The card of the menu, posted (btnOK) with a code, the message object, the channel ticked, the associated receiver 928 and users 2 and 3: the page's alert.</summary>
-        private static string SaveRule(WebSessionTests.Site web, string menuCode, string code, string messageObject, string channel)
+        /// <summary>The card of the menu, posted (btnOK) with a code, the message object, the channel ticked, the associated receiver 928, users 2 and 3 and the fields given: the page's alert.</summary>
+        private static string SaveRule(WebSessionTests.Site web, string menuCode, string code, string messageObject, string channel, string fields = "")
         {
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=add";
             string state = Regex.Match(web.Send(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
             string page = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(state) + "&__EVENTTARGET=btnOK&txtMessageCode=" + code + "&txtMessageName=r&rcbMessageObject=" + messageObject +
-                "&" + Uri.EscapeDataString("chkAssociateReceiver$0") + "=928&" + channel + "=on&txtSendTitle=t&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}},{\"UserDTO\":{\"ID\":\"3\"}}]"));
+                "&" + Uri.EscapeDataString("chkAssociateReceiver$0") + "=928&" + channel + "=on&txtSendTitle=t&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}},{\"UserDTO\":{\"ID\":\"3\"}}]") + fields);
             return Regex.Match(page, "PageAlert\\('([^']*)'\\)").Groups[1].Value;
+        }
+
+        /// <summary>The account of the cards: member module off, voucher type SA01 (id 7), associated receiver 928, a warning item, a report, a personal message object and their default templates.</summary>
+        private static DBSession Rules()
+        {
+            DBSession acc = DBSessionFactory.getDBSession("acc7956");
+            acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
+                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('2441','244','UseStockWarning','库存预警'),('1601','245','GL_Balance','科目余额表'),('2421','242','01','生日');" +
+                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseStockWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
+            return acc;
+        }
+
+        /// <summary>The value of the page's form field of that name.</summary>
+        private static string Field(string page, string name)
+        {
+            return System.Web.HttpUtility.HtmlDecode(Regex.Match(page, "name=\"" + Regex.Escape(name) + "\"[^>]*? value=\"([^\"]*)\"").Groups[1].Value);
+        }
+
+        /// <summary>The users of the receiver rows the card gives the browser.</summary>
+        private static string Receivers(string page)
+        {
+            return string.Join(",", Newtonsoft.Json.Linq.JArray.Parse(Field(page, "MessageReceiverData")).Select(r => (string)r["IduserDTO"]));
         }
 
         [Fact]
         public void J113_a_rule_is_saved_from_each_card_with_the_default_template_of_its_message_object_and_its_receivers()
         {
             WebSessionTests.Site web = MessageCenter();
-            DBSession acc = DBSessionFactory.getDBSession("acc7956");
-            acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
-                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('2441','244','UseStockWarning','库存预警'),('1601','245','GL_Balance','科目余额表'),('2421','242','01','生日');" +
-                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseStockWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
+            DBSession acc = Rules();
             Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage"));
             Assert.Equal("SM_MC_EmailNoConnectionConfig", SaveRule(web, "SYS2501", "V2", "7", "chkMail")); // mail has no settings here
             Assert.Equal("SM_MC_SMSTemplateIsNotNull", SaveRule(web, "SYS2501", "V3", "7", "chkSMS")); // the voucher type has no SMS template
@@ -57,10 +77,46 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J113_a_saved_rule_opens_again_with_its_receivers_channel_text_and_send_times_and_copies()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            DBSession acc = Rules();
+            acc.executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1516','238','01','保存时'),('1517','238','02','审核时')");
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage", "&" + Uri.EscapeDataString("rdoSendTime$1") + "=on"));
+            SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage");
+            SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage");
+            SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage", "&txtSendText=" + Uri.EscapeDataString("请查收"));
+            foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" })
+            {
+                string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=1");
+                Assert.DoesNotContain("PageAlert", card);
+                Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
+                Assert.Equal("2,3", Receivers(card));
+            }
+            string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=1");
+            Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);
+            Assert.DoesNotContain("value=\"1516\" checked", voucher);
+            Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=1"), "txtSendText"));
+
+            // the copy posted back as the browser posts its form, under a new code: a second rule with the receivers and send time
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=copy&ID=1", copy = web.Send(url);
+            Assert.Equal("", Field(copy, "txtMessageCode"));
+            web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(copy, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V2&txtMessageName=r&rcbMessageObject=7&chkInterMessage=on&" +
+                Uri.EscapeDataString("rdoSendTime$1") + "=on&MessageReceiverData=" + Uri.EscapeDataString(Field(copy, "MessageReceiverData")));
+            Assert.Equal("2|1517|2,3", acc.findValue("select r.id||'|'||t.SendTime||'|'||(select group_concat(IduserDTO) from SM_MessageReceivers where IdmessageRule=r.id and MessageType='944') " +
+                "from SM_VoucherMessageRule r join VoucherMessageSendTime t on t.IdSM_VoucherMessageRule=r.id where r.code='V2'"));
+        }
+
+        [Fact]
         public void J114_a_message_sent_by_hand_from_the_send_card_reaches_the_receivers_inboxes()
         {
             WebSessionTests.Site web = MessageCenter();
-            Assert.Contains("var menuCode='GL0101'", web.Send("SM/MessageCenter/ReportManualSend.aspx?menuCode=GL0101&rptName=" + Uri.EscapeDataString("总账")));
+            // the administrator's saved send settings of the report (receivers of type 949) come back with the card
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_ReportManualSendRule(id,code,name,iduser) values('1','GL0101','总账','9');" +
+                "insert into SM_MessageReceivers(id,IdmessageRule,MessageType,IduserDTO) values('r1','1','949','2'),('r2','1','949','3'),('r3','1','947','4')");
+            string report = web.Send("SM/MessageCenter/ReportManualSend.aspx?menuCode=GL0101&rptName=" + Uri.EscapeDataString("总账"));
+            Assert.Contains("var menuCode='GL0101'", report);
+            Assert.Equal("2,3", Receivers(report));
             // the voucher card (the account's member module off): the associated receivers (enumeration 236) that the voucher type SA01 has in use can be ticked
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
                 "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('932','236','02','业务员');insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0)");

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Ufida.T.EAP.AppBase;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.MessageCenter.DTO;
@@ -68,6 +69,18 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J113_the_voucher_card_lists_its_voucher_types_print_templates_and_a_picked_template_is_read()
+        {
+            Sql("insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');insert into eap_printdir(id,name) values(1,'销货单'),(2,'进货单');" +
+                "insert into eap_printtemplate(id,title,IdPrintDir,templateType) values(1,'样式一',1,'1'),(2,'合计联',1,'3'),(3,'样式二',1,'1'),(4,'进货单样式',2,'1');" +
+                "insert into SM_SMSTemplate(id,MessageObject,SelectFields) values('t1','7','Code')");
+            Assert.Equal(new[] { "1:样式一", "3:样式二" }, new VoucherMessageEditView().GetPrintTemplateByMessageObjectId("7").Select(t => t.Id + ":" + t.Name)); // not the total template
+            var card = new Ufida.T.UIP.SM.MessageCenter.CardHelper();
+            Assert.Equal("7|Code", card.GetMessageTemplate("<selection><row ID='t1'/></selection>").MessageObject + "|" + card.GetMessageTemplate("<selection><row ID='t1'/></selection>").SelectFields);
+            Assert.Null(card.GetMessageTemplate("<selection><row ID='t9'/></selection>"));
+        }
+
+        [Fact]
         public void The_send_card_is_read_only_without_the_message_right_and_mail_has_no_settings()
         {
             TPContext.Current.User.IsAdmin = false;
@@ -91,6 +104,16 @@ namespace Ufida.T.Tests.SMUIP
             Func<string, string> post = sig => JsonConvert.SerializeObject(((dynamic)call("Post", new object[] { "n1", "1765600000", "tk", sig })).Content);
             Assert.Contains("\"code\":\"1\"", post("bad"));
             Assert.Contains("\"code\":\"0\"", post(DevVoucherMessageSet.Sign("n1", "1765600000", "tk")));
+
+            // the pickers: the accounts, the account's modules (first-level menus), the module's vouchers (its last-level menus) and a voucher's actions
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc001')");
+            Sql("insert into eap_menu(Code,Name,SupMenuID,ShowIndex,Grade,EndGrade) values('SA','销售管理','',1,1,0),('SA01','销售','SA',1,2,0),('SA0101','销货单','SA01',1,3,1),('PU','采购管理','',2,1,0),('PU0201','进货单','PU',1,2,1);" +
+                "insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SA0101','Add','新增',1),('SA0101','Audit','审核',2),('PU0201','Add','新增',1)");
+            Func<string, object[], string> data = (m, a) => JsonConvert.SerializeObject(((ResultBase)call(m, a)).Data);
+            Assert.Equal("[{\"DsName\":\"acc001\",\"Code\":1,\"Name\":\"演示账套\"}]", data("GetAccount", new object[0]));
+            Assert.Equal("[{\"Code\":\"SA\",\"Name\":\"销售管理\"},{\"Code\":\"PU\",\"Name\":\"采购管理\"}]", data("GetModule", new object[] { "acc001" }));
+            Assert.Equal("[{\"Code\":\"SA0101\",\"Name\":\"销货单\"}]", data("GetVoucher", new object[] { "acc001", "SA" }));
+            Assert.Equal("[{\"Code\":\"Add\",\"Name\":\"新增\"},{\"Code\":\"Audit\",\"Name\":\"审核\"}]", data("GetSendActionByMenu", new object[] { "acc001", "SA0101" }));
         }
 
         /// <summary>The inbox list as its page (MenuCode SYS2525) loads it.</summary>
@@ -119,6 +142,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(0L, Inbox().Rows[0]["isUnread"]);
             list.Delete(id, (string)box.Rows[0]["MessageId"], 1);
             Assert.Equal(0, Inbox().Rows.Count);
+            // a report message's link: its report solution exists or not
+            Sql("insert into eap_reportsolution(id,ideap_reporttemplate) values(31,1)");
+            Assert.True(list.IsExistsReportSolution(31));
+            Assert.False(list.IsExistsReportSolution(32));
         }
 
         [Fact]
@@ -129,10 +156,19 @@ namespace Ufida.T.Tests.SMUIP
             var tree = new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("root");
             Assert.Equal("财务报表", tree[0].Text);
             Assert.Equal("总账", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1")[0].Text);
+            // a print solution type renamed, copied (with its solution) and the copy deleted
+            Sql("insert into SM_PrintSolution(id,code,name,ObjectName,PrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger',2)");
+            var edit = new Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit();
+            Assert.Equal("", edit.UpdatePrintSolutionTypeDTO("2", "总分类账"));
+            Assert.Equal("", edit.CopySolutionType("2", "总账副本"));
+            Assert.Equal("2:总分类账,3:总账副本", string.Join(",", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1").Select(n => n.Value + ":" + n.Text)));
+            Assert.Equal("GL_GeneralLedger", new Ufida.T.EAP.PrintSetting.Service.PrintSolutionService().FindBySolutionTypeID(3).ObjectName);
+            new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().DeletePrintSolutionTypeDTO("3");
+            Assert.Null(edit.GetPrintSolutionObjectById("3"));
+            Assert.Equal(1L, DBSessionFactory.getDBSession().findValue("select count(*) from SM_PrintSolution"));
             var page = new Ufida.T.SM.UIP.PrintSetting.PrintSettingController();
             Assert.True(page.SubmitData("[{\"ID\":\"7\",\"voucherInfoID\":\"SA01\",\"Title\":\"销货单\",\"isControl\":true,\"PassWord\":\"******\",\"MaxPrintNum\":3}]"));
             Assert.Equal("3|old", Convert.ToString(DBSessionFactory.getDBSession().findValue("select maxPrintNum||'|'||Password from eap_PrintControl")));
-            Sql("insert into SM_PrintSolution(id,code,name,ObjectName,PrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger',2)");
             var context = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/PrintCenter/PrintCenter.aspx", ""), new System.Web.HttpResponse(TextWriter.Null));
             System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, new System.Web.SessionState.HttpSessionStateContainer("s1", new System.Web.SessionState.SessionStateItemCollection(),
                 new System.Web.HttpStaticObjectsCollection(), 20, true, System.Web.HttpCookieMode.UseCookies, System.Web.SessionState.SessionStateMode.InProc, false));

@@ -5,7 +5,7 @@
 <html><head runat="server"><title></title></head><body><form id="form1" runat="server">
 <l:Panel ID="divBaseInfo" runat="server"><l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" /></l:Panel>
 <l:Panel ID="fieldset_AccRecievers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></l:Panel>
-<l:Panel ID="fieldset_Receivers" runat="server"><l:Panel ID="divReceivers" runat="server" /><l:Panel ID="divSearchReceivers" runat="server" /></l:Panel>
+<l:Panel ID="fieldset_Receivers" runat="server"><l:Panel ID="divReceivers" runat="server" /></l:Panel><l:Panel ID="divSearchReceivers" runat="server" />
 <l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" /><l:CheckBox ID="chkMail" runat="server" /><h:HtmlInputButton ID="btnMail" runat="server" />
 <l:CheckBox ID="chkInterMessage" runat="server" /><l:CheckBox ID="chkDalrevik" runat="server" /><l:CheckBox ID="chkWeixin" runat="server" />
 <h:HtmlInputButton ID="btnDalrevikSendContent" runat="server" /><h:HtmlInputButton ID="btnMessageContent" runat="server" /><r:RefComboBox ID="rcbPriority" runat="server" />

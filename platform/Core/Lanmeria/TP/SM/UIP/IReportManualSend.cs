@@ -1,4 +1,4 @@
-// Stand-in (037): platform types of Lanmeria.TP.SM.UIP that 037 calls; only the members it calls (services answer through the registry's stand-in).
+// Stand-in (037): platform types of Lanmeria.TP.SM.UIP that 037 calls; only the members it calls (the service is ReportManualSendService).
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,7 @@ namespace Lanmeria.TP.SM.UIP
 {
     public interface IReportManualSend
     {
-        dynamic FindTable(params object[] args);
-        dynamic FindById(params object[] args);
+        Ufida.T.EAP.Data.UFTable FindTable(string selectedFields, string whereOql, Dictionary<string, object> parameters);
+        Ufida.T.SM.MessageCenter.DTO.ReportManualSendRuleDTO FindById(string id);
     }
 }

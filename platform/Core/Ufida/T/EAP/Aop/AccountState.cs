@@ -106,10 +106,10 @@ namespace Ufida.T.EAP.Aop
     {
         List<Ufida.T.SM.DTO.PrintSolutionTypeDTO> FindList();
         List<Ufida.T.SM.DTO.PrintSolutionTypeDTO> FindSubList(string idParent);
-        dynamic Detete(params object[] args);
-        dynamic GetPrintSolutionTypeById(params object[] args);
-        dynamic Update(params object[] args);
-        dynamic CopySolutionType(params object[] args);
+        void Detete(string id);
+        Ufida.T.SM.DTO.PrintSolutionTypeDTO GetPrintSolutionTypeById(string id);
+        void Update(Ufida.T.SM.DTO.PrintSolutionTypeDTO dto);
+        void CopySolutionType(string id, string newTypeName);
     }
 
     /// <summary>消息模板（短信、发工作圈与内部消息的内容）：消息对象的默认模板，按发送时段区分</summary>

@@ -372,13 +372,14 @@ namespace Ufida.T.EAP.Domains
 
         /// <summary>
         /// The column of a detail's table that holds the ID of its parent (direct) or of a parent above it: "id" + the class name
-        /// of that parent or of a base class of it, as the detail DTO names its property (IdPieceWageSettleDTO); else, for the
-        /// direct parent, "id" + its class name.
+        /// of that parent or of a base class of it, or of its table, as the detail DTO names its property (IdPieceWageSettleDTO,
+        /// IdSM_VoucherMessageRule); else, for the direct parent, "id" + its class name.
         /// </summary>
         private static string ParentKey(Type detail, Type parent, bool direct)
         {
             for (Type t = parent; t != null && t != typeof(DTO); t = t.BaseType)
                 if (Property(detail, "id" + t.Name) != null) return "id" + t.Name;
+            if (Property(detail, "id" + TableAttribute.Of(parent)) != null) return "id" + TableAttribute.Of(parent);
             return direct ? "id" + parent.Name : null;
         }
 

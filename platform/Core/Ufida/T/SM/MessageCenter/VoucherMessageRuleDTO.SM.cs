@@ -11,9 +11,9 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic IdDalrevikSendContent { get; set; }
         public dynamic SMSTemplateDTO { get; set; }
         public dynamic DalrevikSendContent { get; set; }
-        public dynamic InternalMessage { get; set; }
+        public bool InternalMessage { get; set; }
         public dynamic SearchWhere { get; set; }
-        public dynamic SMS { get; set; }
+        public bool SMS { get; set; }
         public dynamic MessageContent { get; set; }
         public dynamic SearchPlanID { get; set; }
     }

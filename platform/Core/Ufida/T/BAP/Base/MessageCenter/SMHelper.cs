@@ -1,12 +1,26 @@
-// Stand-in (037): platform types of Ufida.T.BAP.Base.MessageCenter that 037 calls; only the members it calls (services answer through the registry's stand-in).
-using System;
-using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
 
 namespace Ufida.T.BAP.Base.MessageCenter
 {
+    /// <summary>消息内容的存取形式：文本以 XML 序列化后存，读时反序列化回文本</summary>
     public class SMHelper
     {
-        public static dynamic SerializeString(params object[] args) { return null; }
-        public static dynamic DeserializeString(params object[] args) { return null; }
+        public static string SerializeString(string text)
+        {
+            using (StringWriter writer = new StringWriter())
+            {
+                new XmlSerializer(typeof(string)).Serialize(writer, text);
+                return writer.ToString();
+            }
+        }
+
+        public static string DeserializeString(string text)
+        {
+            using (StringReader reader = new StringReader(text))
+            {
+                return (string)new XmlSerializer(typeof(string)).Deserialize(reader);
+            }
+        }
     }
 }

@@ -8,21 +8,30 @@ namespace Ufida.T.BAP.Web.Util
     /// <summary>
     /// A card page's grid (plainest form): its table and columns (no grid layout files are here: a column is made
     /// when the page first names it) and its rows, set by the page or posted back by the browser as a JSON array
-    /// in the form field "&lt;grid name&gt;Data".
+    /// in the form field "&lt;grid name&gt;Data"; the rows the page sets go to the browser in that field, in the grid's container.
     /// </summary>
     public class GridHelper
     {
         private readonly string name;
+        private readonly object container;
         private System.Collections.IEnumerable rows;
 
         public GridHelper() { }
-        public GridHelper(object container, string name) { this.name = name; TableInfo = new GridTable { ID = name }; }
+        public GridHelper(object container, string name) { this.container = container; this.name = name; TableInfo = new GridTable { ID = name }; }
 
         public GridTable TableInfo { get; set; }
 
         public void LoadTableInfo() { }
 
-        public void SetDtoList(System.Collections.IEnumerable list) { rows = list; }
+        public void SetDtoList(System.Collections.IEnumerable list)
+        {
+            rows = list;
+            System.Web.UI.Control parent = container as System.Web.UI.Control;
+            if (parent == null || list == null) return;
+            System.Web.UI.WebControls.HiddenField field = parent.FindControl(name + "Data") as System.Web.UI.WebControls.HiddenField;
+            if (field == null) parent.Controls.Add(field = new System.Web.UI.WebControls.HiddenField { ID = name + "Data" });
+            field.Value = Newtonsoft.Json.JsonConvert.SerializeObject(list);
+        }
 
         public List<T> GetDtoList<T>()
         {
@@ -61,9 +70,10 @@ namespace Ufida.T.BAP.Web.Util
         }
     }
 
+    /// <summary>消息规则的接收人（SM_MessageReceivers）：按给的条件（where）找</summary>
     public interface IMessageReceivers
     {
-        dynamic FindList(params object[] args);
+        IList<Ufida.T.SM.MessageCenter.DTO.MessageReceiversDTO> FindList(string where);
     }
 
     public static class JsonHelper

@@ -22,7 +22,7 @@ namespace Ufida.T.EAP.MessageCenter.Interface
         void SetMessageState(IList<string> idInBoxs, bool isUnread, string userId);
         void DeleteMessageFromMessageBox(string idInBox, string messageId, int direction);
         bool CheckSettings(Ufida.T.EAP.MessageCenter.DTO.MessageType type);
-        dynamic GetMessageTemplate(params object[] args);
+        MessageTemplate GetMessageTemplate(string id);
         dynamic GetSettings(params object[] args);
         Ufida.T.EAP.Data.UFTable FindFieldPageWithDirection(ref int totalCount, ref int totalPage, string whereOql, string sortSql, int pageIndex, int pageSize, object direction);
     }
@@ -41,7 +41,8 @@ namespace Ufida.T.EAP.MessageCenter.Interface
     {
         Fake, Normal, Urgence, Immediate, Low, Hight
     }
-    public class MessageTemplate
+    /// <summary>卡片选的消息模板：消息模板（SM_SMSTemplate）的一行</summary>
+    public class MessageTemplate : Ufida.T.EAP.VoucherExt.DTO.SMSTemplateDTO
     {
     }
 

@@ -68,7 +68,14 @@ namespace Ufida.T.EAP.MessageCenter.Service
 
         public bool CheckSettings(MessageType type) { return type == MessageType.Internal; }
 
-        public dynamic GetMessageTemplate(params object[] args) { return null; }
+        /// <summary>id 的消息模板（SM_SMSTemplate），没有时为 null</summary>
+        public MessageTemplate GetMessageTemplate(string id)
+        {
+            UFTable t = getDBSession().findTable("select id,MessageObject,SelectFields from SM_SMSTemplate where id=@id", new SqlParameter("@id", id));
+            if (t.Rows.Count == 0) return null;
+            var r = t.DataTable.Rows[0];
+            return new MessageTemplate { ID = Convert.ToString(r["id"]), MessageObject = Convert.ToString(r["MessageObject"]), SelectFields = Convert.ToString(r["SelectFields"]) };
+        }
 
         public dynamic GetSettings(params object[] args) { return null; }
 

@@ -8,6 +8,6 @@ namespace Ufida.T.EAP.Print.DTO
     public partial class PrintTemplateDTO
     {
         public dynamic Title { get; set; }
-        public dynamic TemplateType { get; set; }
+        public int TemplateType { get; set; }
     }
 }

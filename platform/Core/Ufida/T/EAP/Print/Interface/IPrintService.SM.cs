@@ -8,6 +8,6 @@ namespace Ufida.T.EAP.Print.Interface
     public partial interface IPrintService
     {
         dynamic GetTemplateByTemplateName(params object[] args);
-        dynamic GetSelectTemplateList(params object[] args);
+        IList<PrintTemplateDTO> GetSelectTemplateList(string voucherName, string templateName, string userId, string printClass);
     }
 }

@@ -27,12 +27,36 @@ namespace Ufida.T.EAP.PrintSetting.Service
         }
     }
 
-    /// <summary>打印方案类型的树：账套库 SM_PrintSolutionType；其余维护方法由服务的替身答（空）</summary>
+    /// <summary>
+    /// 打印方案类型的树：账套库 SM_PrintSolutionType，类型的打印方案在 SM_PrintSolution。改名写类型的名称；复制是同一上级下的新类型
+    /// （id 取下一个号，非系统的）带着它的方案的副本；删除连同它的方案。
+    /// </summary>
     public class PrintSolutionTypeService : Ufida.T.EAP.Aop.IPrintSolutionType
     {
         public List<PrintSolutionTypeDTO> FindList() { return Find("IdParent is null or IdParent=@p", ""); }
 
         public List<PrintSolutionTypeDTO> FindSubList(string idParent) { return Find("IdParent=@p", idParent); }
+
+        public PrintSolutionTypeDTO GetPrintSolutionTypeById(string id) { return Find("id=@p", id).FirstOrDefault(); }
+
+        public void Update(PrintSolutionTypeDTO dto)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update SM_PrintSolutionType set name=@n where id=@id", new SqlParameter("@n", (object)dto.Name ?? ""), new SqlParameter("@id", Convert.ToString(dto.ID)));
+        }
+
+        public void CopySolutionType(string id, string newTypeName)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            object newId = db.findValue("select isnull(max(cast(id as integer)),0)+1 from SM_PrintSolutionType");
+            db.executeNonQuery("insert into SM_PrintSolutionType(id,code,name,IsLeaf,IsSystem,Visible,IdParent,IsEnable,InId) select @new,code,@n,IsLeaf,0,Visible,IdParent,IsEnable,InId from SM_PrintSolutionType where id=@id;"
+                + " insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType) select (select isnull(max(cast(id as integer)),0)+1 from SM_PrintSolution),code,name,ObjectName,IdQuerySolution,@new from SM_PrintSolution where PrintSolutionType=@id",
+                new SqlParameter("@new", Convert.ToString(newId)), new SqlParameter("@n", newTypeName ?? ""), new SqlParameter("@id", id));
+        }
+
+        public void Detete(string id)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("delete from SM_PrintSolution where PrintSolutionType=@id; delete from SM_PrintSolutionType where id=@id", new SqlParameter("@id", id));
+        }
 
         private static List<PrintSolutionTypeDTO> Find(string where, string idParent)
         {
@@ -42,11 +66,6 @@ namespace Ufida.T.EAP.PrintSetting.Service
         }
 
         private static bool Flag(DataRow r, string column) { return r[column] != DBNull.Value && Convert.ToInt32(r[column]) != 0; }
-
-        public dynamic Detete(params object[] args) { return null; }
-        public dynamic GetPrintSolutionTypeById(params object[] args) { return null; }
-        public dynamic Update(params object[] args) { return null; }
-        public dynamic CopySolutionType(params object[] args) { return null; }
     }
 
     /// <summary>打印方案：账套库 SM_PrintSolution，一个方案类型一个方案（ObjectName 是报表名）</summary>

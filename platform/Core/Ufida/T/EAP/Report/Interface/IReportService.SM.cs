@@ -8,6 +8,6 @@ namespace Ufida.T.EAP.Report.Interface
     public partial interface IReportService
     {
         dynamic GetSystemReportSolution(params object[] args);
-        dynamic GetOnlySolutionById(params object[] args);
+        ReportSolution GetOnlySolutionById(int id);
     }
 }

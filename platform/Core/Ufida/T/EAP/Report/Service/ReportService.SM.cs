@@ -4,7 +4,6 @@ namespace Ufida.T.EAP.Report.Service
     public partial class ReportService
     {
         public dynamic GetSystemReportSolution(params object[] args) { return null; }
-        public dynamic GetOnlySolutionById(params object[] args) { return null; }
     }
 
     public partial class ReportFilterItemService

@@ -58,6 +58,13 @@ namespace Ufida.T.EAP.Report.Service
             return solution;
         }
 
+        /// <summary>id 的报表方案（不带栏目），没有时为null</summary>
+        public ReportSolution GetOnlySolutionById(int id)
+        {
+            DataTable dt = Find("select id from eap_reportsolution where id=@id", new SqlParameter("@id", id));
+            return dt.Rows.Count == 0 ? null : new ReportSolution { ID = dt.Rows[0]["id"] };
+        }
+
         /// <summary>删除查询方案的报表方案及其栏目</summary>
         public void DeleteReportSolution(object solutionId)
         {

@@ -27,10 +27,10 @@ namespace Ufida.T.SM.DTO.MessageCenter
         bool SaveCallbackInfo(string url, string token);
         dynamic ClearCallBackInfo(params object[] args);
         DataTable GetAll();
-        dynamic GetAccount(params object[] args);
-        dynamic GetMoudule(params object[] args);
-        dynamic GetVoucher(params object[] args);
-        dynamic GetSendActionByMenu(params object[] args);
+        List<object> GetAccount();
+        List<object> GetMoudule(string dsName);
+        List<object> GetVoucher(string dsName, string moduleCode);
+        List<object> GetSendActionByMenu(string dsName, string menuCode);
         DataTable GetCallbackInfo();
         bool CheckSignature(string nonce, string timestamp, string token, string signature);
         void Save(DevVoucherMessageSetVM vm);
@@ -41,7 +41,7 @@ namespace Ufida.T.SM.DTO.MessageCenter
     /// <summary>
     /// 二开单据消息订阅：订阅存于系统库 SM_DevVoucherMessageSet，回调地址与 Token 存于 SM_DevVoucherMessageCallback。
     /// 签名：token、timestamp、nonce 排序后相连的 SHA1（十六进制小写）；验证回调地址：带签名 GET 该地址，它须原样答回 echostr。
-    /// 账套、模块、单据的选择列表由平台菜单给，这里没有（空）。
+    /// 选择列表：系统库 EAP_Account 的账套；账套库 eap_menu 的一级菜单是模块，模块之下的末级菜单是单据，单据菜单的功能（EAP_FunctionAuth）是推送的动作。
     /// </summary>
     public class DevVoucherMessageSet : IDevVoucherMessageSet
     {
@@ -95,9 +95,32 @@ namespace Ufida.T.SM.DTO.MessageCenter
 
         public void Delete(string id) { getDBSession().executeNonQuery("delete from SM_DevVoucherMessageSet where id=@id", new SqlParameter("@id", id)); }
 
-        public dynamic GetAccount(params object[] args) { return new List<object>(); }
-        public dynamic GetMoudule(params object[] args) { return new List<object>(); }
-        public dynamic GetVoucher(params object[] args) { return new List<object>(); }
-        public dynamic GetSendActionByMenu(params object[] args) { return new List<object>(); }
+        public List<object> GetAccount() { return Rows(getDBSession().findDataTable("select DsName, cAcc_Num as Code, cAcc_Name as Name from EAP_Account order by cAcc_Num")); }
+
+        public List<object> GetMoudule(string dsName) { return Rows(DBSessionFactory.getDBSession(dsName).findDataTable("select Code, Name from eap_menu where Grade=1 order by ShowIndex")); }
+
+        public List<object> GetVoucher(string dsName, string moduleCode)
+        {
+            DataTable menus = DBSessionFactory.getDBSession(dsName).findDataTable("select Code, Name, SupMenuID, EndGrade from eap_menu order by ShowIndex");
+            HashSet<string> under = new HashSet<string> { moduleCode };
+            for (int n = 0; n != under.Count; )
+            {
+                n = under.Count;
+                foreach (DataRow r in menus.Rows) if (under.Contains(Convert.ToString(r["SupMenuID"]))) under.Add(Convert.ToString(r["Code"]));
+            }
+            return menus.Rows.Cast<DataRow>().Where(r => under.Contains(Convert.ToString(r["Code"])) && Convert.ToString(r["EndGrade"]) == "1")
+                .Select(r => (object)new Dictionary<string, object> { { "Code", r["Code"] }, { "Name", r["Name"] } }).ToList();
+        }
+
+        public List<object> GetSendActionByMenu(string dsName, string menuCode)
+        {
+            return Rows(DBSessionFactory.getDBSession(dsName).findDataTable("select name as Code, title as Name from EAP_FunctionAuth where menucode=@m order by tabindex", new SqlParameter("@m", menuCode ?? "")));
+        }
+
+        /// <summary>表的行，每行是列名到值</summary>
+        private static List<object> Rows(DataTable dt)
+        {
+            return dt.Rows.Cast<DataRow>().Select(r => (object)dt.Columns.Cast<DataColumn>().ToDictionary(c => c.ColumnName, c => r[c] is DBNull ? null : r[c])).ToList();
+        }
     }
 }

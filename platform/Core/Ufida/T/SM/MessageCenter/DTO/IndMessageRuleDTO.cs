@@ -7,15 +7,17 @@ namespace Ufida.T.SM.MessageCenter.DTO
     [Ufida.T.EAP.Domains.Table("SM_IndMessageRule")]
     public class IndMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic MessageObject { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageObject { get; set; }
         public dynamic Subject { get; set; }
         public dynamic Body { get; set; }
         public dynamic SendTimeRuleDTO { get; set; }
         public dynamic ReceiversAttachmentId { get; set; }
-        public dynamic ReceiversAttachment { get; set; }
+        public bool ReceiversAttachment { get; set; }
         public dynamic AssociateReceiver { get; set; }
-        public dynamic InternalMessage { get; set; }
-        public dynamic MessageType { get; set; }
+        public bool InternalMessage { get; set; }
+        public bool Mail { get; set; }
+        public bool SMS { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
         public dynamic Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
     }
@@ -35,11 +37,12 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic UserAccount { get; set; }
         public dynamic UserName { get; set; }
         public dynamic IdmessageRule { get; set; }
-        public dynamic MessageType { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
         public dynamic MemberDTO { get; set; }
         public dynamic IdMember { get; set; }
     }
 
+    [Ufida.T.EAP.Domains.Table("SM_ReportManualSendRule")]
     public class ReportManualSendRuleDTO : Ufida.T.EAP.Domains.DTO
     {
     }
@@ -59,10 +62,13 @@ namespace Ufida.T.SM.MessageCenter.DTO
     {
         public dynamic IdsMSTemplate { get; set; }
         public dynamic SMSTemplateDTO { get; set; }
-        public dynamic MessageObject { get; set; }
-        public dynamic Dalrevik { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageObject { get; set; }
+        public bool Dalrevik { get; set; }
+        public bool InternalMessage { get; set; }
+        public bool Mail { get; set; }
+        public bool SMS { get; set; }
         public dynamic SendTimeRuleDTO { get; set; }
-        public dynamic MessageType { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
         public dynamic Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
         public dynamic SearchPlanID { get; set; }
@@ -83,10 +89,13 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic IdDalrevikSendContent { get; set; }
         public dynamic SMSTemplateDTO { get; set; }
         public dynamic DalrevikSendContent { get; set; }
-        public dynamic MessageObject { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageObject { get; set; }
         public dynamic MessageContent { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
         public dynamic AssociateReceiver { get; set; }
-        public dynamic InternalMessage { get; set; }
+        public bool InternalMessage { get; set; }
+        public bool Mail { get; set; }
+        public bool SMS { get; set; }
         public dynamic Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
         public dynamic SearchPlanID { get; set; }

@@ -19,5 +19,8 @@ namespace Ufida.T.SM.MessageCenter.Service
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return new DTOPersister().Search(new VoucherMessageRuleDTO(), new OqlCommand(null, whereOql)).Cast<VoucherMessageRuleDTO>().ToList(); }
 
         public void SendMessage(string voucherTypeCode, SendState state, Ufida.T.EAP.Domains.DTO dto) { log.Info("SendMessage " + voucherTypeCode + " " + state); }
+
+        /// <summary>单据的打印模板中合计联模板（模板类型 3）的 id</summary>
+        public IList<string> GetSumPrintTptIdList(IList<Ufida.T.EAP.Print.DTO.PrintTemplateDTO> tptList) { return tptList.Where(t => t.TemplateType == 3).Select(t => t.ID.ToString()).ToList(); }
     }
 }
