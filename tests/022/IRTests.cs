@@ -236,7 +236,7 @@ namespace Ufida.T.Tests.IR
             Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(html.ToString(), "value=\"2026-12-(01|31)\"").Count);
         }
 
-        private class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
+        internal class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
         {
             private readonly string page;
             private readonly byte[] body;

@@ -193,6 +193,15 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(4L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select status from SM_CarryForward where id=1"));
         }
 
+        // J108, J101: whether an account uses logistics is that account's own option LM
+        [Fact]
+        public void J108_an_account_using_logistics_is_told_from_one_that_does_not()
+        {
+            DBSessionFactory.getDBSession("acc002").executeNonQuery("insert into eap_accInformation(name,value,OptionType) values('LM','1',1)");
+            Assert.Equal("1", new OrgMaintenanceAccountController().IsLM("acc002"));
+            Assert.Equal("0", new OrgMaintenanceAccountController().IsLM("acc001"));
+        }
+
         // J108, J169: the carry-forward page offers the account's closed periods, for the new account the period after the last of them, and the ledger's carry-forward with the ledger enabled
         [Fact]
         public void J108_the_carry_forward_page_offers_the_closed_periods_and_the_next_one()

@@ -98,5 +98,28 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("【销货单】", page.IsExistedWF("p1")); // a position an approver list uses: 021's WFAuditService.DeletePosition names its voucher type
             Assert.Null(page.IsExistedWF("c1"));
         }
+
+        // J121: an item's code is checked against the others', an item a stored partner uses is refused deletion and cannot be stopped,
+        // a free one is deleted, a row moved between two others takes the place after the first
+        [Fact]
+        public void J121_an_items_code_is_checked_an_item_in_use_is_kept_a_free_one_deleted_and_a_row_moved()
+        {
+            var page = new EnumListController();
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enumdef(id,name,title,custom,customUser) values('e1','','颜色',1,1);" +
+                "insert into eap_enum(id,enumType,code,name,Position,IsExtend) values('r','e1','01','红',1,1),('b','e1','02','蓝',2,1),('k','e1','03','黑',3,1),('s','e1','04','标准',4,0);" +
+                "insert into AA_Partner(id,code,name,idpartnerType,idinvoiceType) values(1,'C01','客户一','r','r')");
+            Assert.False(page.ValidateEnumItemCode("e1", "", "02"));
+            Assert.True(page.ValidateEnumItemCode("e1", "b", "02"));
+            Assert.Equal("05", page.GetRepeatItemCodeByEnumId("e1"));
+            Assert.Equal(0, page.GetDeleteFlag("标准", "e1")); // preset
+            Assert.Equal(1, page.GetDeleteFlag("蓝", "e1"));
+            Assert.Equal("该枚举项已被使用，不能删除！", page.CheckEnumItemDelete("r", "颜色"));
+            Assert.Equal("", page.CheckEnumItemDelete("b", "颜色"));
+            Assert.False(page.IsCanStopEnumItem("r")); // a partner's invoice type
+            Assert.True(page.DeleteEnumValue("b", false, "颜色"));
+            Assert.Equal(new[] { "1", "3" }, page.GetYinZiEnumIds(1, 2, "e1"));
+            Assert.True(page.SubmitData("[{\"Id\":\"s\",\"Code\":\"04\",\"Name\":\"标准\",\"Position\":4,\"RowState\":\"modified\"}]", "e1", 20, 1, 1, 3));
+            Assert.Equal("01,04,03", string.Join(",", page.GetAllEnumItemCodeByEnumId("e1")));
+        }
     }
 }

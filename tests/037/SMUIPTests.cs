@@ -232,6 +232,47 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
         }
 
+        /// <summary>A POST of the page's ajaxaction through the web app's door (AjaxActionHandler); its answer.</summary>
+        private static string Door(string controller, string action, string body)
+        {
+            StringWriter output = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new Ufida.T.Tests.IR.IRTests.SiteRequest(output, "action=" + action, "ajaxaction/Ufida.T.SM.UIP." + controller + ",Ufida.T.SM.UIP.ashx", body));
+            try
+            {
+                new AjaxActionHandler().ProcessRequest(System.Web.HttpContext.Current);
+                System.Web.HttpContext.Current.Response.Flush();
+            }
+            finally { System.Web.HttpContext.Current = null; }
+            return output.ToString();
+        }
+
+        // J110: the auxiliary-accounting list shows the account's items (an extended one an account uses is not editable, a free archive offered
+        // as the next extended item); the grid posted through the web app's door is kept, all but the item in use
+        [Fact]
+        public void J110_the_auxiliary_accounting_list_loads_and_its_grid_is_saved_but_an_item_in_use()
+        {
+            Sql("acc001", "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,dtoName,dtoID,description,Visible) values" +
+                "('1',0,'AuxAccDepartment','部门','部门',1,1,'DepartmentDTO','d1','部门',1),('2',0,'AuxAccCustomer','客户','客户',2,0,'PartnerDTO','d2','客户',1)," +
+                "('3',1,'ExAuxAcc1','仓库','仓库',3,1,'WarehouseDTO','d3','仓库',1),('4',1,'','项目','项目',4,0,'ProjectDTO','d4','项目',1); insert into AA_Account(id,code,IsExAuxAcc1) values(1,'1001',1)");
+            var ctx = Run(new AuxiliaryAccountingListController(), "LoadDataAction", new Dictionary<string, object>());
+            Assert.Equal("AuxAccDepartment,True,False;AuxAccCustomer,False,True;ExAuxAcc1,True,False;ExAuxAcc2,False,True", Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
+            Door("AuxiliaryAccountingListController", "SaveAction", "{'saveData':[{'isapply':true,'id':'2','name':'AuxAccCustomer','title':'客户','recordtitle':'客户','aaType':0,'dtoID':'d2','dtoName':'PartnerDTO','description':'客户'}," +
+                "{'isapply':false,'id':'3','name':'ExAuxAcc1','title':'','recordtitle':'','aaType':1,'dtoID':'d3','dtoName':'WarehouseDTO','description':'仓库'}," +
+                "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}]}");
+            Assert.Equal("2 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1'"));
+            Assert.Contains("“仓库、项目”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three
+        }
+
+        // J111: the option page's script expressions
+        [Fact]
+        public void J111_the_options_expressions_are_answered()
+        {
+            Sql("acc001", "insert into EAP_AccInfoExpression(name,expression) values('PriceDecimalExp','value>=0 && value<=8')");
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://127.0.0.1/tplus/api/OptionSettingApi/GetAccInfoExpressions") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            Assert.Equal("{\"PriceDecimalExp\":\"value>=0 && value<=8\"}", api.GetAccInfoExpressions().ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
+        }
+
         [Fact]
         public void J111_stock_warnings_are_listed_with_their_days_and_saved()
         {

@@ -131,6 +131,24 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("s1", ((IList<Ufida.T.EAP.Aop.BoardScreen>)board.GetAllBoardScreen().resultdata)[0].ScreenName);
         }
 
+        // J130: the users offered for the boards' rights, each with his group and boards; a user's boards changed are kept, and he sees only those
+        [Fact]
+        public void J130_a_boards_users_and_rights_are_listed_and_kept_and_a_screen_takes_its_settings()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_user(id,code,name,mobile,ActorType) values('2','u2','李四',null,0),('3','','王五','13800000003',0),('5','G5','主管组',null,1);" +
+                "insert into EAP_UserGroupRelation values('2','5'); insert into SM_BoardSetting(type,name,value) values('fontsize','s1','24px'),('staytime','30','30'),('staytime','10','10')");
+            BoardController board = new BoardController();
+            board.SaveBoard(new BoardValue { id = 0, name = "销售看板", timer = 30 });
+            board.SaveBoard(new BoardValue { id = 0, name = "财务看板", timer = 60 });
+            Assert.Equal("1", board.UpdateBoardAuth(new List<BoardAuthInfo> { new BoardAuthInfo { userId = "2", userBoards = "1,2" }, new BoardAuthInfo { userId = "3", userBoards = "2" } }).type);
+            board.UpdateBoardAuth(new List<BoardAuthInfo> { new BoardAuthInfo { userId = "2", userBoards = "1" } });
+            Assert.Equal("2 u2 主管组 1;3 13800000003  2", string.Join(";", ((IList<Ufida.T.EAP.Aop.BoardUser>)board.GetBoardUsers().resultdata).Select(u => u.userId + " " + u.userName + " " + u.userGroup + " " + u.userBoards)));
+            Assert.Equal("财务看板", ((IList<Ufida.T.EAP.Aop.ReturnBoard>)board.GetBoardAuthByUserId("3").resultdata).Single().name);
+            Assert.Equal("2", ((IList<Ufida.T.EAP.Aop.BoardUser>)board.GetBoardUsersByBoardId("1").resultdata).Single().userId);
+            Assert.Equal("{\"fontsize\":\"24px\"}", JsonConvert.SerializeObject(board.GetFontSizeByScreenName("s1").resultdata));
+            Assert.Equal(new[] { 10, 30 }, (IList<int>)board.GetStayTime().resultdata);
+        }
+
         [Fact]
         public void A_board_with_an_id_is_updated_and_deleting_it_drops_its_users()
         {

@@ -42,6 +42,20 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(1, ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).Count);
         }
 
+        // J122: outside the standard deployment the lock timeout is the task service's one setting, which 006's lock time reads
+        [Fact]
+        public void J122_the_lock_timeout_of_another_deployment_is_kept_as_the_task_setting()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_DeploymentType", "OnPremises");
+            try
+            {
+                Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "SaveAction", new Dictionary<string, object> { { "TimeoutValue", "45" }, { "account", "All" } });
+                Run(new Ufida.T.SM.UIP.TaskManage.TaskManageController(), "SaveAction", new Dictionary<string, object> { { "TimeoutValue", "50" }, { "account", "All" } });
+            }
+            finally { Environment.SetEnvironmentVariable("TPLUS_DeploymentType", null); }
+            Assert.Equal("50", new Ufida.T.EAP.Mutex.BE.UseFunctionLogBE().GetLockTimeSetting());
+        }
+
         [Fact]
         public void J125_the_operation_log_written_by_a_task_unlock_and_the_open_api_log_are_searched()
         {

@@ -7,6 +7,6 @@ namespace Ufida.T.AA.Interface
 {
     public partial interface IPartnerService
     {
-        dynamic IsEnumItemUsedByPartnerInvoiceType(params object[] args);
+        bool IsEnumItemUsedByPartnerInvoiceType(string itemId);
     }
 }

@@ -23,6 +23,7 @@ namespace Ufida.T.AA.Service
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
         public void Create(PartnerDTO dto) { standIn.Create(dto); }
-        public dynamic IsEnumItemUsedByPartnerInvoiceType(params object[] args) { return standIn.IsEnumItemUsedByPartnerInvoiceType(args); }
+        /// <summary>有往来单位的发票类型（AA_Partner.idinvoiceType）是该枚举项</summary>
+        public bool IsEnumItemUsedByPartnerInvoiceType(string itemId) { return DBSessionFactory.getDBSession().getCount("AA_Partner", "idinvoiceType=@p0", new System.Data.SqlClient.SqlParameter("@p0", itemId)) > 0; }
     }
 }

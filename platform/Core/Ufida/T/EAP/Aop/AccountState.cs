@@ -45,8 +45,14 @@ namespace Ufida.T.EAP.Aop
         public dynamic bgcolor { get; set; }
     }
 
+    /// <summary>A board of the big-screen page: its settings and the names of its reports.</summary>
     public class BoardInfo
     {
+        public int id { get; set; }
+        public string name { get; set; }
+        public int timer { get; set; }
+        public string bgcolor { get; set; }
+        public IList<string> reportNames { get; set; }
     }
 
     public class BoardReport
@@ -55,9 +61,10 @@ namespace Ufida.T.EAP.Aop
         public string ReportName { get; set; }
     }
 
-    /// <summary>A screen of the big-screen page, as saved by SaveScreenLocation.</summary>
+    /// <summary>A screen of the big-screen page, as saved by SaveScreenLocation; RefreshTime: when RefreshBoardStatus last asked it to refresh.</summary>
     public class BoardScreen : Ufida.T.SM.DTO.ScreenLocation
     {
+        public string RefreshTime { get; set; }
     }
 
     public class BoardUser
@@ -78,26 +85,26 @@ namespace Ufida.T.EAP.Aop
     public interface IBoardService
     {
         IList<BoardDTO> GetAllBoards();
-        dynamic GetBoardAuthByUserId(params object[] args);
+        IList<ReturnBoard> GetBoardAuthByUserId(string userId);
         IList<BoardReport> GetAllBoardReports(string idboard);
         void SaveBoardReports(Ufida.T.SM.DTO.BoardReportItem boardItems);
         void SaveBoardAuth(IList<Ufida.T.SM.DTO.BoardAuth> boardauths);
-        dynamic UpdateBoardAuth(params object[] args);
-        dynamic GetBoardsByUserId(params object[] args);
-        dynamic GetBoardUsers(params object[] args);
-        dynamic GetStayTimeList(params object[] args);
-        dynamic GetBackGroundColor(params object[] args);
-        dynamic GetFontSize(params object[] args);
-        dynamic GetLineHigh(params object[] args);
-        dynamic GetBoardUsersByBoardId(params object[] args);
+        void UpdateBoardAuth(IList<Ufida.T.SM.DTO.BoardAuthInfo> boardauths);
+        IList<BoardInfo> GetBoardsByUserId(string userId, string accNum);
+        IList<Ufida.T.EAP.Privilege.DTO.UserDTO> GetBoardUsers();
+        IList<int> GetStayTimeList();
+        IDictionary<string, string> GetBackGroundColor();
+        IDictionary<string, string> GetFontSize();
+        IDictionary<string, string> GetLineHigh();
+        IList<BoardUser> GetBoardUsersByBoardId(string boardId);
         IList<Ufida.T.SM.DTO.BoardAuth> GetBoardAuth(string where);
         void DelBoard(string boardId);
         IList<BoardScreen> GetAllBoardScreen();
         void SaveScreenLocation(IList<Ufida.T.SM.DTO.ScreenLocation> screenLocations);
-        dynamic RefreshBoardStatus(params object[] args);
+        void RefreshBoardStatus(string screenname);
         void DeleteBoardScreen(List<int> screenIds);
-        dynamic GetFontSizeByScreenName(params object[] args);
-        dynamic GetLineHighByScreenName(params object[] args);
+        string GetFontSizeByScreenName(string screenname);
+        string GetLineHighByScreenName(string screenname);
         BoardDTO GetBoardById(string id);
         void SaveBoard(BoardDTO board);
     }

@@ -4,9 +4,12 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.CommonException
 {
+    /// <summary>The task settings: the lock time of a task, in minutes.</summary>
     public class TaskSettingInf
     {
         public TaskSettingInf() { }
-        public TaskSettingInf(params object[] args) { }
+        public TaskSettingInf(string locktime) { Locktime = locktime; }
+
+        public string Locktime { get; set; }
     }
 }

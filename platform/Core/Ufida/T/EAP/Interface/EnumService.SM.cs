@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Data;
 using System;
+using System.Linq;
+using System.Reflection;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 
@@ -10,11 +13,42 @@ namespace Ufida.T.EAP.Interface
 {
     public partial class EnumService
     {
-        public dynamic CheckEnumItemDelete(params object[] args) { return null; }
-        public dynamic CheckEnumItemDeleteByID(params object[] args) { return null; }
-        public dynamic DelSpaceItem(params object[] args) { return null; }
+        /// <summary>删除枚举项前的检查：被保存的档案（实体的枚举属性）使用的项不能删除，答拒绝的原因；可删除：""</summary>
+        public string CheckEnumItemDelete(string itemId, string enumName) { return FindItemUse(itemId) == null ? string.Empty : "该枚举项已被使用，不能删除！"; }
+        public string CheckEnumItemDeleteByID(string itemId, string enumId) { return CheckEnumItemDelete(itemId, enumId); }
+
+        /// <summary>
+        /// 使用了该枚举项的表：账套中存放实体（DTO）的表，其枚举属性的列（id+属性名，否则属性名）存有该项的 id；没有：null
+        /// </summary>
+        private static string FindItemUse(string itemId)
+        {
+            DBSession db = DBSessionFactory.getDBSession();
+            HashSet<string> tables = new HashSet<string>(db.findDataTable("select name from sys.objects where type='U'").Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])), StringComparer.OrdinalIgnoreCase);
+            foreach (Type type in ServiceFactory.ProgramTypes().Where(t => typeof(DTO).IsAssignableFrom(t) && tables.Contains(TableAttribute.Of(t))))
+            {
+                string table = TableAttribute.Of(type);
+                DataColumnCollection columns = db.findDataTable("select * from " + table + " where 1=0").Columns;
+                foreach (PropertyInfo p in type.GetProperties().Where(p => p.PropertyType == typeof(EnumItem)))
+                {
+                    string column = columns.Contains("id" + p.Name) ? "id" + p.Name : columns.Contains(p.Name) ? p.Name : null;
+                    if (column != null && db.getCount(table, column + "=@p0", new SqlParameter("@p0", itemId)) > 0) return table;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>处理空行：删去这些项所属枚举中没有名称的项</summary>
+        public void DelSpaceItem(EnumItem[] items, string pageId)
+        {
+            foreach (string enumId in items.Where(i => i != null).Select(i => i.EnumId).Distinct())
+                DBSessionFactory.getDBSession().executeNonQuery("delete from eap_enum where enumType=@p0 and (name is null or name='')", new SqlParameter("@p0", enumId));
+        }
         public dynamic EnumOperators(params object[] args) { return null; }
-        public dynamic GetAllEnumItemCodeByEnumId(params object[] args) { return null; }
+        /// <summary>枚举的各项（未删除的）的编码</summary>
+        public List<string> GetAllEnumItemCodeByEnumId(string enumId)
+        {
+            return DBSessionFactory.getDBSession().findDataTable("select code from eap_enum where enumType=@p0 and IsDeleted=0 order by Position, code", new SqlParameter("@p0", enumId)).Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToList();
+        }
         /// <summary>The number of items of the enumeration with that delete mark (0: the items kept) whose code or name holds filterValue.</summary>
         public int GetEnumValueCount(string enumId, int isDeleted) { return GetEnumValueCount(enumId, isDeleted, null); }
 
@@ -35,16 +69,33 @@ namespace Ufida.T.EAP.Interface
                     CustomUse = "1".Equals(Convert.ToString(r["CustomUse"])), IsExtend = "1".Equals(Convert.ToString(r["IsExtend"])), IsDelete = "1".Equals(Convert.ToString(r["IsDeleted"])), DefaultValue = Convert.ToString(r["DefaultValue"]), remark = Convert.ToString(r["Remark"]) });
             return items.ToArray();
         }
-        public dynamic GetRepeatItemCodeByEnumId(params object[] args) { return null; }
-        public dynamic GetYinZiEnumIds(params object[] args) { return null; }
-        public dynamic IsCanDeleteEnumValue(params object[] args) { return null; }
+        /// <summary>可用的编码：数字编码中最大的加1，补零到其中最长的位数（没有数字编码：0001，即不给编码时的样子）</summary>
+        public string GetRepeatItemCodeByEnumId(string enumId)
+        {
+            List<string> codes = GetAllEnumItemCodeByEnumId(enumId).Where(c => c.Length > 0 && c.All(char.IsDigit)).ToList();
+            return codes.Count == 0 ? "0001" : (codes.Max(c => long.Parse(c)) + 1).ToString().PadLeft(codes.Max(c => c.Length), '0');
+        }
+
+        /// <summary>枚举（未删除的项，按顺序号、编码排）第 firstIndex 与 lastIndex 行（从1起）的顺序号，各一行；没有那一行：DBNull</summary>
+        public DataTable GetYinZiEnumIds(int firstIndex, int lastIndex, string enumId)
+        {
+            string row = "(select Position from eap_enum where enumType=@p0 and IsDeleted=0 order by Position, code limit 1 offset {0})";
+            return DBSessionFactory.getDBSession().findDataTable("select " + string.Format(row, "@p1") + " as Position union all select " + string.Format(row, "@p2"),
+                new SqlParameter("@p0", enumId), new SqlParameter("@p1", firstIndex - 1), new SqlParameter("@p2", lastIndex - 1));
+        }
+
+        /// <summary>除预置的项外，枚举值都能删除</summary>
+        public bool IsCanDeleteEnumValue(string itemName, string enumId) { return !IsPresetEnumValue(itemName, enumId); }
         /// <summary>Whether there are free-item enumerations (named enumfreeitem...)</summary>
         public bool IsExistedFreeEnum() { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "name like @p0", new SqlParameter("@p0", "enumfreeitem%")) > 0; }
         public bool IsExistedUserCreateEnum() { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "customUser=1") > 0; }
         /// <summary>Whether another enumeration than enumId has the title</summary>
         public bool IsExitedRecord(string title, string enumId) { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "title=@p0 and id<>@p1", new SqlParameter("@p0", title), new SqlParameter("@p1", enumId ?? "")) > 0; }
-        public dynamic IsFreeValuebyEnumId(params object[] args) { return null; }
-        public dynamic IsPresetEnumValue(params object[] args) { return null; }
+        /// <summary>是否自由项的枚举档案（名为 enumfreeitem...）</summary>
+        public bool IsFreeValuebyEnumId(string enumId) { return DBSessionFactory.getDBSession().getCount("eap_enumdef", "id=@p0 and name like @p1", new SqlParameter("@p0", enumId), new SqlParameter("@p1", "enumfreeitem%")) > 0; }
+
+        /// <summary>预置的枚举值：该名称的未删除项不是用户加的（IsExtend 不为1）</summary>
+        public bool IsPresetEnumValue(string itemName, string enumId) { return DBSessionFactory.getDBSession().getCount("eap_enum", "enumType=@p0 and name=@p1 and IsDeleted=0 and isnull(IsExtend,0)=0", new SqlParameter("@p0", enumId), new SqlParameter("@p1", itemName)) > 0; }
         /// <summary>Keeps the items in eap_enum: a new one (no id) is added, one marked deleted is marked so, the others are changed.</summary>
         public void UpdateEnumItem(EnumItem[] items)
         {
@@ -60,10 +111,26 @@ namespace Ufida.T.EAP.Interface
                     db.executeNonQuery("update eap_enum set code=@code,name=@name,Position=@pos,CustomUse=@use,IsExtend=@ext,IsDeleted=@del,DefaultValue=@def,Remark=@remark where id=@id", ps);
             }
         }
-        public dynamic UpdateEnumItemPosition(params object[] args) { return null; }
-        public dynamic ValidateEnumItemCode(params object[] args) { return null; }
-        public dynamic delEnumValue(params object[] args) { return null; }
-        public dynamic getEnum(params object[] args) { return null; }
+        /// <summary>为插入的项让位：枚举中顺序号不小于 from 的项都往后移 count</summary>
+        public void UpdateEnumItemPosition(int count, int from, string enumId)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_enum set Position=Position+@p0 where enumType=@p1 and Position>=@p2", new SqlParameter("@p0", count), new SqlParameter("@p1", enumId), new SqlParameter("@p2", from));
+        }
+
+        /// <summary>编码可用：枚举中没有别的（未删除的）项用这个编码</summary>
+        public bool ValidateEnumItemCode(string enumId, string enumItemId, string enumItemCode)
+        {
+            return DBSessionFactory.getDBSession().getCount("eap_enum", "enumType=@p0 and code=@p1 and IsDeleted=0 and id<>@p2", new SqlParameter("@p0", enumId), new SqlParameter("@p1", enumItemCode), new SqlParameter("@p2", enumItemId ?? "")) == 0;
+        }
+
+        public void delEnumValue(string itemId) { DBSessionFactory.getDBSession().executeNonQuery("delete from eap_enum where id=@p0", new SqlParameter("@p0", itemId)); }
+
+        /// <summary>id 为 enumId 的枚举档案（eap_enumdef；没有：null）</summary>
+        public EnumObj getEnum(string enumId)
+        {
+            DataTable t = DBSessionFactory.getDBSession().findDataTable("select id,name,title,custom from eap_enumdef where id=@p0", new SqlParameter("@p0", enumId));
+            return t.Rows.Count == 0 ? null : new EnumObj { Id = Convert.ToString(t.Rows[0]["id"]), Name = Convert.ToString(t.Rows[0]["name"]), Title = Convert.ToString(t.Rows[0]["title"]), Custom = "1".Equals(Convert.ToString(t.Rows[0]["custom"])) };
+        }
         /// <summary>The enumerations (eap_enumdef): those users made (customUser) are of type 2, the others 1</summary>
         public EnumObj[] getShowEnums()
         {
@@ -72,7 +139,12 @@ namespace Ufida.T.EAP.Interface
                 enums.Add(new EnumObj { Id = Convert.ToString(r["id"]), Name = Convert.ToString(r["name"]), Title = Convert.ToString(r["title"]), Custom = "1".Equals(Convert.ToString(r["custom"])), EnumType = "1".Equals(Convert.ToString(r["customUser"])) ? "2" : "1" });
             return enums.ToArray();
         }
-        public dynamic updateEnumValue(params object[] args) { return null; }
+        /// <summary>改一项的编码、名称、停用与删除标记</summary>
+        public void updateEnumValue(string itemId, EnumItem item)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_enum set code=@p1,name=@p2,CustomUse=@p3,IsDeleted=@p4 where id=@p0", new SqlParameter("@p0", itemId), new SqlParameter("@p1", item.Code),
+                new SqlParameter("@p2", item.Name), new SqlParameter("@p3", item.CustomUse ? 1 : 0), new SqlParameter("@p4", Convert.ToInt32(item.IsDelete ?? 0)));
+        }
         public dynamic updateTaxRateEnum(params object[] args) { return null; }
         /// <summary>标题为 title 的枚举档案（eap_enumdef；没有：null）</summary>
         public EnumObj GetEnumByTitle(string title)

@@ -14,7 +14,7 @@ namespace Ufida.T.SM.CommonInterface
 
     public interface ITaskService
     {
-        dynamic GetLockTimeSetting(params object[] args);
-        dynamic UpdateLockTimeSetting(params object[] args);
+        string GetLockTimeSetting();
+        void UpdateLockTimeSetting(Ufida.T.EAP.CommonException.TaskSettingInf setting, string id);
     }
 }

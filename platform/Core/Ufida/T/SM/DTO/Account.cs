@@ -34,8 +34,11 @@ namespace Ufida.T.SM.DTO
         public string IdUser { get; set; }
     }
 
+    /// <summary>The boards a user is authorised to (their ids, comma-separated), as GetBoardUsers lists them.</summary>
     public class BoardAuthInfo
     {
+        public string userId { get; set; }
+        public string userBoards { get; set; }
     }
 
     /// <summary>The reports a board shows.</summary>

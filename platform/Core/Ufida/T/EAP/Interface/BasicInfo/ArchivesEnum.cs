@@ -20,6 +20,14 @@ namespace Ufida.T.EAP.Interface.BasicInfo
 
     public interface IVoucherDesignService
     {
-        dynamic GetFreeItemInfoByName(params object[] args);
+        FreeItemInfo GetFreeItemInfoByName(string name);
+    }
+
+    /// <summary>A free item (freeitem0..9) of the account: its title and the longest value it takes.</summary>
+    public class FreeItemInfo
+    {
+        public string Name { get; set; }
+        public string Title { get; set; }
+        public int MaxLength { get; set; }
     }
 }

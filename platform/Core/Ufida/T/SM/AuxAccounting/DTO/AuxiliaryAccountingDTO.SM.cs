@@ -6,10 +6,10 @@ namespace Ufida.T.SM.AuxAccounting.DTO
 {
     public partial class AuxiliaryAccountingDTO
     {
-        public dynamic IndexOrder { get; set; }
-        public dynamic AAType { get; set; }
-        public dynamic Title { get; set; }
-        public dynamic RecordTitle { get; set; }
-        public dynamic DTOID { get; set; }
+        public int IndexOrder { get; set; }
+        public int AAType { get; set; }
+        public string Title { get; set; }
+        public string RecordTitle { get; set; }
+        public string DTOID { get; set; }
     }
 }

@@ -7,9 +7,9 @@ namespace Ufida.T.SM.AuxAccounting.Interface
 {
     public partial interface IAuxiliaryAcconting
     {
-        dynamic IsAuxiliaryAccountingDictUsed(params object[] args);
-        dynamic SaveAuxiliaryAccounts(params object[] args);
-        dynamic GetAuxiliaryAccountTable(params object[] args);
-        dynamic GetAuxiliaryAccounts(params object[] args);
+        bool IsAuxiliaryAccountingDictUsed(string name);
+        void SaveAuxiliaryAccounts(IList<AuxiliaryAccountingDTO> dtos);
+        System.Data.DataTable GetAuxiliaryAccountTable();
+        IList<AuxiliaryAccountingDTO> GetAuxiliaryAccounts(bool isApply);
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
@@ -32,6 +34,9 @@ namespace Ufida.T.BAP.Web.Base.AjaxAction
                 {
                     AjaxActionContext ctx = new AjaxActionContext();
                     if (body.Trim().Length > 0) ctx.RequestData = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
+                    // a grid's rows (an array of objects) reach the action as the table it reads
+                    foreach (string key in ctx.RequestData.Keys.Where(k => ctx.RequestData[k] is JArray && ((JArray)ctx.RequestData[k]).Count > 0 && ((JArray)ctx.RequestData[k]).All(t => t is JObject)).ToList())
+                        ctx.RequestData[key] = ((JArray)ctx.RequestData[key]).ToObject<DataTable>();
                     result = ((ControllerBase)target).RunAjaxAction(context.Request["action"], ctx).ResponseData;
                 }
             }
