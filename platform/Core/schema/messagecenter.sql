@@ -1,4 +1,4 @@
-CREATE TABLE IF NOT EXISTS SM_VoucherMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, template TEXT, idMessageObject TEXT, iduser TEXT, Category TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER);
+CREATE TABLE IF NOT EXISTS SM_VoucherMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, template TEXT, idMessageObject TEXT, iduser TEXT, Category TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, isVisiable INTEGER DEFAULT 1);
 -- 预警、查询（报表订阅）、个性消息规则（037 的消息卡片保存，platform MessageRuleService）
 CREATE TABLE IF NOT EXISTS SM_WarningMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, AssociateReceiver TEXT, InternalMessage INTEGER);
 CREATE TABLE IF NOT EXISTS SM_SearchMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, Dalrevik INTEGER);

@@ -73,9 +73,37 @@ namespace Ufida.T.BAP.Web.Base
         }
     }
 
-    /// <summary>The page a controller renders into.</summary>
-    public class TongPage : Page
+    /// <summary>The page a controller renders into (served: the template view of platform/BAPWeb).</summary>
+    public class TongPage : Lanmeria.EAP.TSystem.Web.UI.Page
     {
+        /// <summary>Shows the control in the page's form (a page that is not served has none).</summary>
+        public void Show(Control control)
+        {
+            if (Form != null) Form.Controls.Add(control);
+        }
+    }
+
+    /// <summary>The page's toolbar: a button for each function shown (the items added, then the functions given a state), disabled where the function is.</summary>
+    public class UiFunctionToolbar : Control
+    {
+        private readonly UiFunction function;
+
+        public UiFunctionToolbar(UiFunction function) { this.function = function; }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            writer.Write("<div id=\"toolbar\">");
+            Ufida.T.BAP.Web.CustomItemUiFunction custom = function as Ufida.T.BAP.Web.CustomItemUiFunction;
+            if (custom != null) foreach (ToolbarItemInfo item in custom.Items) if (item.Visible) Button(writer, item.Id, item.Text, item.Enable);
+            foreach (KeyValuePair<string, FunctionState> state in function.States)
+                if (state.Value != FunctionState.Hide && state.Value != FunctionState.Invisible) Button(writer, state.Key, state.Key, state.Value != FunctionState.Disable && state.Value != FunctionState.Lost);
+            writer.Write("</div>");
+        }
+
+        private static void Button(HtmlTextWriter writer, string id, string text, bool enable)
+        {
+            writer.Write("<input type=\"button\" id=\"" + HttpUtility.HtmlAttributeEncode(id) + "\" value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\"" + (enable ? "" : " disabled=\"disabled\"") + " />");
+        }
     }
 
     /// <summary>The base of the page controllers: the steps that build the view, and the page's Ajax actions.</summary>
@@ -113,7 +141,31 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual void SetState() { }
 
-        protected virtual void SaveStateToView() { }
+        /// <summary>Hands the view's controls to the controller (a page's layout).</summary>
+        protected virtual void CollectViewControls() { }
+
+        /// <summary>The view's controls of kind T that have an id, by id.</summary>
+        protected Dictionary<string, T> GetViewControls<T>() where T : Control
+        {
+            Dictionary<string, T> controls = new Dictionary<string, T>();
+            Stack<Control> parents = new Stack<Control>();
+            parents.Push(View);
+            while (parents.Count > 0)
+                foreach (Control c in parents.Pop().Controls)
+                {
+                    if (c is T && !string.IsNullOrEmpty(c.ID)) controls[c.ID] = (T)c;
+                    parents.Push(c);
+                }
+            return controls;
+        }
+
+        /// <summary>The view's scripts: the files imported and the script the controller renders.</summary>
+        protected virtual void SaveStateToView()
+        {
+            if (View.Form == null) return;
+            foreach (string file in JsFiles) View.Show(new LiteralControl("<script type=\"text/javascript\" src=\"" + VirtualPathUtility.ToAbsolute("~/" + file) + "\"></script>"));
+            if (JsRender.Count > 0) View.Show(new LiteralControl("<script type=\"text/javascript\">" + string.Join("", JsRender) + "</script>"));
+        }
 
         /// <summary>Runs a named Ajax action of the page: the controller's own (IAjaxable) or nothing.</summary>
         protected virtual void ExecuteAjaxAction(AjaxActionContext ctx)
@@ -126,6 +178,7 @@ namespace Ufida.T.BAP.Web.Base
         public AjaxActionContext Process(string action, AjaxActionContext ctx)
         {
             Action = action;
+            CollectViewControls();
             ImportJsFile();
             InitView(View);
             InitTemplateInfo();
@@ -185,6 +238,8 @@ namespace Ufida.T.BAP.Web.Controller
     public abstract class TemplateControllerBase : Ufida.T.BAP.Web.Base.ControllerBase
     {
         protected abstract void CollectControls(Dictionary<string, Control> viewControls);
+
+        protected override void CollectViewControls() { CollectControls(GetViewControls<Control>()); }
     }
 }
 

@@ -162,7 +162,17 @@ namespace Ufida.T.EAP.Aop
     public static class UserOnlineStatusHelp
     {
         public static dynamic DeleteUserOnlineInfBySessionId(params object[] args) { return null; }
-        public static dynamic GetAllUserOnlineInf(params object[] args) { return null; }
+        /// <summary>The users signed in now (the sign-in service's): their account (AccountName, as the user's Account) and login date (LoginTime).</summary>
+        public static System.Data.DataTable GetAllUserOnlineInf()
+        {
+            System.Data.DataTable online = new System.Data.DataTable();
+            online.Columns.Add("UserID");
+            online.Columns.Add("UserName");
+            online.Columns.Add("AccountName");
+            online.Columns.Add("LoginTime", typeof(DateTime));
+            foreach (Ufida.T.EAP.DataStruct.Context.UserInfo user in Ufida.T.SM.Login.Service.LoginService.SignedIn) online.Rows.Add(user.UserID, user.UserName, user.Account, user.LoginDate);
+            return online;
+        }
         public static dynamic GetCurrentOnlineUser(params object[] args) { return null; }
     }
 }

@@ -6,7 +6,7 @@ namespace Ufida.T.SM.CommonInterface
 {
     public partial interface IOperationLogService
     {
-        dynamic GetFilterAllCategory(params object[] args);
+        System.Data.DataSet GetFilterAllCategory(bool isAdmin);
         Ufida.T.EAP.Data.UFTable GetLog(bool isExcludeLogicSystemUser, string moduleName, string machineName, string functionName, string userId, DateTime? startTime, DateTime? endTime, string operate, string where, bool isAdmin);
         Ufida.T.EAP.Data.UFTable GetLog(bool isExcludeLogicSystemUser, string moduleName, string machineName, string functionName, string userId, DateTime? startTime, DateTime? endTime, string operate, string where, bool isAdmin,
             DateTime? functionStartDate, DateTime? functionEndDate, string docNoStart, string docNoEnd);

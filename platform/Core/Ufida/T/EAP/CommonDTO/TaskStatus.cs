@@ -4,7 +4,9 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.CommonDTO
 {
-    public class TaskStatus
+    /// <summary>A task's state as the task list offers it (正常, 锁定, 异常).</summary>
+    public enum TaskStatus
     {
+        Normal, Lock, Exception
     }
 }

@@ -108,6 +108,16 @@ namespace Ufida.T.EAP.WebControls
             if (EnumItems == null) EnumItems = new List<EnumItem>();
             EnumItems.Add(new EnumItem { Id = value, Code = value, Name = text });
         }
+
+        /// <summary>The box, then the enumeration items it offers.</summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            if (EnumItems == null) return;
+            writer.Write("<datalist id=\"" + ClientID + "_items\">");
+            foreach (EnumItem item in EnumItems) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(item.Id) + "\">" + HttpUtility.HtmlEncode(item.Name) + "</option>");
+            writer.Write("</datalist>");
+        }
     }
 
     /// <summary>A date box: Value is the DateTime posted (or the value set).</summary>

@@ -53,7 +53,8 @@ namespace Ufida.T.SM.AccountOption
         public dynamic FunctionValidator(params object[] args) { return null; }
         public dynamic GetDataStatus(params object[] args) { return null; }
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }
-        public dynamic HasFunctionRef(params object[] args) { return null; }
+        /// <summary>A function of the account is enabled from a period of the year.</summary>
+        public bool HasFunctionRef(int year) { return Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from eap_accInformation a join SM_Period p on p.id=a.idEnablePeriod where a.OptionType=1 and p.currentyear=@y", new SqlParameter("@y", year))) > 0; }
         /// <summary>A function (module) is enabled when its option is set and not "0".</summary>
         public bool IsEnable(string functionName) { string value = GetAccountInfo(null, functionName).Value; return !string.IsNullOrEmpty(value) && value != "0"; }
         /// <summary>Switches the account's functions (data source dsName) on or off: an Update of each, with a function's states.</summary>

@@ -14,7 +14,7 @@ namespace Ufida.T.SM.CommonInterface
 
     public interface ITaskService
     {
-        dynamic GetLockTimeSetting(params object[] args);
+        string GetLockTimeSetting();
         dynamic UpdateLockTimeSetting(params object[] args);
     }
 }

@@ -6,7 +6,11 @@ namespace Ufida.T.SM.DTO
 {
     public class Account
     {
-        public static dynamic AccountConstant { get; set; }
+        public static class AccountConstant
+        {
+            /// <summary>The capacities (text, value) a cloud account may be given: the cloud's offer, none here.</summary>
+            public static Dictionary<string, string> CapacityDropDownList { get; } = new Dictionary<string, string>();
+        }
     }
 
     public class ActivateContext

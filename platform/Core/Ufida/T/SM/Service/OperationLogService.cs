@@ -68,7 +68,28 @@ namespace Ufida.T.SM.Service
             return DBSessionFactory.getDBSession().findTable(sql + " order by [Time] desc, id desc", ps.ToArray());
         }
 
-        public dynamic GetFilterAllCategory(params object[] args) { return null; }
+        /// <summary>
+        /// The values the log's search panel offers, from the log's rows (not an administrator: his own): the users (UserCategory: UserID, UserName),
+        /// functions (FunctionCategory: FunctionID, FunctionName, the menu's name), modules (ModuleCategory: ModuleID, ModuleName) and machines (MachineNameCategory: MachineName).
+        /// </summary>
+        public System.Data.DataSet GetFilterAllCategory(bool isAdmin)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            string own = isAdmin ? "" : " and l.UserID=@u";
+            string userId = TPContext.Current.User.UserID;
+            System.Data.DataSet categories = new System.Data.DataSet();
+            Action<string, string> add = (name, sql) =>
+            {
+                System.Data.DataTable table = session.findDataTable(sql + own, new SqlParameter("@u", userId));
+                table.TableName = name;
+                categories.Tables.Add(table);
+            };
+            add("UserCategory", "select distinct l.UserID, l.UserName from EAP_OperationLog l where 1=1");
+            add("FunctionCategory", "select distinct l.FunctionName as FunctionID, ISNULL(m.Name, l.FunctionName) as FunctionName from EAP_OperationLog l left join eap_menu m on m.Code=l.FunctionName where l.FunctionName is not null");
+            add("ModuleCategory", "select distinct l.ModuleName as ModuleID, l.ModuleName from EAP_OperationLog l where l.ModuleName is not null");
+            add("MachineNameCategory", "select distinct l.MachineName from EAP_OperationLog l where l.MachineName is not null");
+            return categories;
+        }
 
         public dynamic ResetLogBakPathAuto(params object[] args) { return null; }
     }

@@ -163,12 +163,29 @@ namespace Lanmeria.TP.EAP.Cloud.DTO
         public static object Error<T>(string message) { return new { success = false, message = message }; }
     }
 
-    public class SmartGrid : Ufida.T.EAP.WebControls.Grid.TongGrid
+    /// <summary>The grid the platform's grid (TongGrid) is made on: its row and column behaviour.</summary>
+    public class SmartGrid : Lanmeria.EAP.TSystem.Web.UI.WebControls.WebControl
     {
+        public SmartGrid(System.Web.UI.HtmlTextWriterTag tag) : base(tag) { }
+
         public dynamic ActiveMode { get; set; }
+        public string OnRowClicked { get; set; }
+        public bool ReadOnly { get; set; }
+        public bool RowHeaderVisible { get; set; }
+        public dynamic AllowSorting { get; set; }
+        public dynamic ColumnSizeable { get; set; }
     }
 
-    public class SmartGridColumn : Ufida.T.EAP.WebControls.Grid.TongColumn
+    /// <summary>The column the platform's grid columns (TongColumn) are made on.</summary>
+    public class SmartGridColumn
     {
+        public string ColumnName { get; set; }
+        public bool Visible { get; set; }
+        public bool ReadOnly { get; set; }
+        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit Width { get; set; }
+        public dynamic AllowSorting { get; set; }
+        public dynamic IDColumn { get; set; }
+        public dynamic HorizontalAlign { get; set; }
+        public dynamic VerticalAlign { get; set; }
     }
 }

@@ -137,6 +137,15 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual void CollectControls(Dictionary<string, LControl> viewControls) { }
 
+        protected override void CollectViewControls() { CollectControls(GetViewControls<LControl>()); }
+
+        /// <summary>The view's toolbar of the page's functions, then its scripts.</summary>
+        protected override void SaveStateToView()
+        {
+            View.Show(new UiFunctionToolbar(UiFunction));
+            base.SaveStateToView();
+        }
+
         protected virtual void InitAjaxProcess(Dictionary<string, object> data) { }
 
         protected virtual void SetRegisterClientObjectParam(Dictionary<string, string> param) { }
@@ -188,12 +197,16 @@ namespace Ufida.T.BAP.Web.Base
 
         public object SearchControl { get; set; }
 
-        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Button SearchButton { get; set; }
+        /// <summary>The search bar's button (shown when the page gives it a text).</summary>
+        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Button SearchButton { get; set; } = new Lanmeria.EAP.TSystem.Web.UI.WebControls.Button { ID = "SearchButton" };
 
         protected void AddStyleFile(string file) { }
 
         /// <summary>A line of the page's head (a title and its value above the grid).</summary>
-        protected void AddHeader(string title, string value) { }
+        protected void AddHeader(string title, string value)
+        {
+            View.Show(new System.Web.UI.LiteralControl("<div class=\"header\">" + HttpUtility.HtmlEncode(title) + " " + HttpUtility.HtmlEncode(value) + "</div>"));
+        }
 
         protected virtual Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit GridHeight { get { return Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit.Empty; } }
 
@@ -217,10 +230,21 @@ namespace Ufida.T.BAP.Web.Base
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
             PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 1;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
-            return new ResponseData { Data = FindPage(string.Empty, (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql) };
+            return new ResponseData { Data = FindListPage() };
         }
 
-        protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }
+        /// <summary>The signed-in user's field that holds the list's condition while its page is found (037's log list reads it there).</summary>
+        private const string ListConditionField = "BA016F27-07A9-4441-8602-EFF9FAB997CE";
+
+        /// <summary>The page of rows of the list's condition: the page's search condition (else all rows) and its own.</summary>
+        private UFTable FindListPage()
+        {
+            string condition = (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql;
+            if (UserInfo != null) ((Ufida.T.EAP.Domains.DTO)UserInfo).SetDynamicFieldValue(ListConditionField, condition);
+            return FindPage(string.Empty, condition);
+        }
+
+        protected virtual UFTable GetGridData() { return FindListPage(); }
 
         protected virtual UFTable GetExportData(string selectFields, string whereOql) { return FindPage(selectFields, whereOql); }
 
@@ -239,6 +263,16 @@ namespace Ufida.T.BAP.Web.Base
         public virtual void ProcessPeriodCarry() { }
 
         protected override void InitControl() { InitGrid(); InitColumnSet(); }
+
+        /// <summary>The list's view: its grid with the rows of its first page (GetGridData).</summary>
+        protected override void SaveStateToView()
+        {
+            base.SaveStateToView();
+            if (SearchButton.Parent == null && SearchButton.Text.Length > 0) View.Show(SearchButton);
+            UFTable rows = GetGridData();
+            Grid.DataSource = rows == null ? null : rows.DataTable;
+            if (Grid.Parent == null) View.Show(Grid);
+        }
     }
 
     /// <summary>A page built on one entity (card and list pieces), as the list pages.</summary>

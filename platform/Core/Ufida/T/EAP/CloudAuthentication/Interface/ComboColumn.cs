@@ -4,10 +4,10 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.CloudAuthentication.Interface
 {
-    public class ComboColumn : Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn
+    public class ComboColumn : Ufida.T.EAP.WebControls.Grid.TongColumn
     {
         public dynamic Enable { get; set; }
-        public dynamic Items { get; set; }
+        public List<Lanmeria.EAP.TSystem.Web.UI.WebControls.ListItem> Items { get; } = new List<Lanmeria.EAP.TSystem.Web.UI.WebControls.ListItem>();
         public dynamic OnComboClick { get; set; }
     }
 

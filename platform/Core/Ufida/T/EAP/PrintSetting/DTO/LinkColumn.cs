@@ -4,24 +4,20 @@ using System.Collections.Generic;
 
 namespace Ufida.T.EAP.PrintSetting.DTO
 {
-    public class LinkColumn
+    /// <summary>A grid column of links.</summary>
+    public class LinkColumn : Ufida.T.EAP.WebControls.Grid.TongColumn
     {
-        public dynamic Name { get; set; }
         public dynamic OnClientClick { get; set; }
         public dynamic LinkText { get; set; }
         public LinkColumn() { }
-        public LinkColumn(params object[] args) { }
+        public LinkColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
     }
 
-    public class NumTextColumn
+    /// <summary>A grid column of numbers.</summary>
+    public class NumTextColumn : Ufida.T.EAP.WebControls.Grid.TextBoxColumn
     {
-        public dynamic Title { get; set; }
-        public dynamic Name { get; set; }
-        public dynamic Width { get; set; }
-        public dynamic Visible { get; set; }
         public dynamic MaxValue { get; set; }
         public dynamic MinValue { get; set; }
-        public dynamic MaxLength { get; set; }
         public dynamic Precision { get; set; }
     }
 

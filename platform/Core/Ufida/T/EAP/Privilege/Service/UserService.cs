@@ -150,6 +150,12 @@ namespace Ufida.T.EAP.Privilege.Service
             return new DTOPersister().SearchTablePage(out totalCount, out totalPage, currentPage - 1, pageSize, new DTO.UserDTO(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
 
+        /// <summary>账套主管：当前账套主管组（5）的成员</summary>
+        public bool IsAccountManager(string userId)
+        {
+            return FindUser(CurrentDataSource, "5").DataTable.Rows.Cast<DataRow>().Any(r => Convert.ToString(r["UserID"]) == userId);
+        }
+
         /// <summary>组的成员：UserID</summary>
         public UFTable FindUser(string dsName, string groupId)
         {

@@ -30,7 +30,7 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public ExternalType PlanExternalType { get; set; }
         public bool IsExternalPublish { get; set; }
         public Dictionary<string, object> Attributes { get; set; } = new Dictionary<string, object>();
-        public SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
+        public override SearchPlanItemCollection SearchPlanItems { get; set; } = new SearchPlanItemCollection();
         public GroupItemInfoCollection GroupItemInfos { get; set; } = new GroupItemInfoCollection();
         public string Expression { get; set; }
         public bool IsShowExpression { get; set; }

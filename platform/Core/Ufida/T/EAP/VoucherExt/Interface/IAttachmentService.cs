@@ -13,6 +13,6 @@ namespace Ufida.T.EAP.VoucherExt.Interface
 
     public class SearchPlan : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic SearchPlanItems { get; set; }
+        public virtual Ufida.T.EAP.QueryExt.DTO.SearchPlanItemCollection SearchPlanItems { get; set; }
     }
 }

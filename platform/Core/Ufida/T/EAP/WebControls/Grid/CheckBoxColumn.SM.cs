@@ -13,8 +13,6 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     public partial class CheckBoxColumn
     {
-        public dynamic Title { get; set; }
-        public dynamic Name { get; set; }
         public dynamic Sizeable { get; set; }
     }
 }

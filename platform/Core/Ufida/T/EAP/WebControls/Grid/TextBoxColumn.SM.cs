@@ -19,8 +19,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public dynamic BooleanText { get; set; }
         public dynamic Sizeable { get; set; }
         public dynamic DefaultValue { get; set; }
-        public dynamic Title { get; set; }
-        public dynamic Name { get; set; }
         public dynamic Format { get; set; }
         public dynamic TextMode { get; set; }
     }

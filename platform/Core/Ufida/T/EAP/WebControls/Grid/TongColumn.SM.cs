@@ -13,10 +13,10 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     public partial class TongColumn
     {
-        public dynamic AllowSorting { get; set; }
-        public dynamic IDColumn { get; set; }
-        public dynamic HorizontalAlign { get; set; }
-        public dynamic VerticalAlign { get; set; }
         public dynamic AllowEdit { get; set; }
+        /// <summary>The column's header (HeaderText).</summary>
+        public string Title { get { return HeaderText; } set { HeaderText = value; } }
+        /// <summary>The column's field (FieldName).</summary>
+        public string Name { get { return FieldName; } set { FieldName = ColumnName = value; } }
     }
 }

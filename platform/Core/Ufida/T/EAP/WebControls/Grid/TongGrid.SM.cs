@@ -20,10 +20,9 @@ namespace Ufida.T.EAP.WebControls.Grid
         public dynamic OnCellDataCheck { get; set; }
         public dynamic OnRowAdded { get; set; }
         public dynamic AllowCopyNew { get; set; }
-        public dynamic Clear(params object[] args) { return null; }
-        public dynamic AddColumn(params object[] args) { return null; }
-        public dynamic AllowSorting { get; set; }
-        public dynamic ColumnSizeable { get; set; }
+        /// <summary>Takes the grid's columns away.</summary>
+        public void Clear() { Columns.Clear(); }
+        public void AddColumn(TongColumn column) { Columns.Add(column); }
         public dynamic ProviderType { get; set; }
         public dynamic OnComboDropDown { get; set; }
         public dynamic OnRowClick { get; set; }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Web;
 using Lanmeria.EAP.TSystem.Web.UI;
 using Lanmeria.EAP.TSystem.Web.UI.WebControls;
@@ -12,22 +13,22 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     /// <summary>
     /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
-    /// per TongColumn (the DTO property or column FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
+    /// per TongColumn (the DTO property or column FieldName; a grid given no columns shows every column of its table). The browser's grid
+    /// script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
-    public partial class TongGrid : WebControl
+    public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
     {
         private IList dtos = new ArrayList();
 
         public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { }
 
-        public List<TongColumn> Columns { get; } = new List<TongColumn>();
+        public TongColumnCollection Columns { get; } = new TongColumnCollection();
         public List<TongColumn> TongColumns { get { return Columns; } }
         public TableInfo TableInfo { get; set; }
         public object DataSource { get; set; }
         public Color ActiveCellColor { get; set; }
         public string AfterLoadGrid { get; set; }
         public string OnEnterRow { get; set; }
-        public string OnRowClicked { get; set; }
         public string OnValueChange { get; set; }
         public string FrozenAlternatingCellStyleName { get; set; }
         public string FrozenAlternatingRowStyleName { get; set; }
@@ -38,8 +39,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public bool AutoKeepDtoState { get; set; }
         public bool FillMargins { get; set; }
         public bool IsRenderDefaultRow { get; set; }
-        public bool ReadOnly { get; set; }
-        public bool RowHeaderVisible { get; set; }
         public bool ShowPopToolBar { get; set; }
         public bool StatusBarVisible { get; set; }
         public bool TotalRowVisible { get; set; }
@@ -71,14 +70,15 @@ namespace Ufida.T.EAP.WebControls.Grid
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            writer.Write("<tr>");
-            foreach (TongColumn c in Columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
-            writer.Write("</tr>");
             System.Data.DataTable table = DataSource as System.Data.DataTable;
+            List<TongColumn> columns = Columns.Count == 0 && table != null ? table.Columns.Cast<System.Data.DataColumn>().Select(c => new TongColumn(c.ColumnName, c.ColumnName)).ToList() : Columns;
+            writer.Write("<tr>");
+            foreach (TongColumn c in columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
+            writer.Write("</tr>");
             foreach (object dto in table != null ? (IEnumerable)table.Rows : dtos)
             {
                 writer.Write("<tr>");
-                foreach (TongColumn c in Columns)
+                foreach (TongColumn c in columns)
                     if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
                         : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
                 writer.Write("</tr>");
@@ -86,7 +86,13 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
     }
 
-    public partial class TongColumn
+    /// <summary>A grid's columns; a column handed in as the base grid's column is the platform column it was made as.</summary>
+    public class TongColumnCollection : List<TongColumn>
+    {
+        public void Add(Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn column) { base.Add((TongColumn)column); }
+    }
+
+    public partial class TongColumn : Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn
     {
         public TongColumn() { Visible = true; }
 
@@ -96,12 +102,11 @@ namespace Ufida.T.EAP.WebControls.Grid
             HeaderText = headerText;
         }
 
-        public string FieldName { get; set; }
-        public string ColumnName { get; set; }
+        private string fieldName;
+
+        /// <summary>The column's field (a column named only by its ColumnName: that one).</summary>
+        public string FieldName { get { return fieldName ?? ColumnName; } set { fieldName = value; } }
         public string HeaderText { get; set; }
-        public bool Visible { get; set; }
-        public bool ReadOnly { get; set; }
-        public Unit Width { get; set; }
     }
 
     public partial class TextBoxColumn : TongColumn

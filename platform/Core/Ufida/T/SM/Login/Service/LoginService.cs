@@ -107,6 +107,9 @@ namespace Ufida.T.SM.Login.Service
             Register(info);
         }
 
+        /// <summary>The users signed in now.</summary>
+        internal static System.Collections.Generic.ICollection<UserInfo> SignedIn { get { return Logined.Values; } }
+
         public void UnRegister(string token, string clientType)
         {
             UserInfo old;

@@ -1,0 +1,41 @@
+using System;
+using System.Reflection;
+using Ufida.T.BAP.Web.Base;
+using Ufida.T.BAP.Web.Base.AjaxAction;
+using Ufida.T.BAP.Web.Manager;
+using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.QueryExt.DTO;
+using Ufida.T.EAP.QueryExt.Interface;
+using Ufida.T.EAP.SearchControl;
+
+namespace Ufida.T.BAP.Web.Voucher.Template
+{
+    /// <summary>
+    /// A template page (list, card or settings page; markup web/BAPView/Template.aspx, or a page's own with the controls its controller
+    /// takes): the controller the markup names (Controller) or ?controller= (type, assembly) builds its view on this page (Process): it
+    /// takes the markup's controls by their ids, and shows its toolbar, grid and scripts in the form. A list of ?SearchName= gets its
+    /// search panel over the current plan of that search.
+    /// </summary>
+    public class TemplateView : TongPage
+    {
+        public string Controller { get; set; }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            ControllerBase controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Controller ?? Request["controller"], true));
+            controller.View = this;
+            PropertyInfo searchControl = controller.GetType().GetProperty("SearchControl");
+            if (!string.IsNullOrEmpty(Request["SearchName"]) && searchControl != null)
+            {
+                SearchPlanControl control = new SearchPlanControl { ID = "SearchControl" };
+                control.SearchPlan = ServiceFactory.getService<ISearchService>().GetCurrentSearchPlan(Request["SearchName"], SearchStyle.Condition);
+                Show(control);
+                searchControl.SetValue(controller, control, null);
+                controller.GetType().GetProperty("SearchName").SetValue(controller, Request["SearchName"], null);
+                controller.GetType().GetProperty("SearchManager").SetValue(controller, new SearchControlManager(control, Request["SearchName"], SearchStyle.Condition), null);
+            }
+            controller.Process(null, new AjaxActionContext());
+        }
+    }
+}
