@@ -309,6 +309,15 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
             if (Page != null) Page.RegisterRequiresPostBack(this);
         }
 
+        /// <summary>Binding makes the items: one of each element of the DataSource.</summary>
+        protected override void OnDataBinding(EventArgs e)
+        {
+            base.OnDataBinding(e);
+            if (!(DataSource is IEnumerable)) return;
+            items.Clear();
+            foreach (object element in (IEnumerable)DataSource) items.Add(Convert.ToString(element));
+        }
+
         /// <summary>The items go with the page's view state, as System.Web's list controls keep them: a postback finds the items rendered.</summary>
         protected override void TrackViewState()
         {

@@ -263,7 +263,12 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         public VoucherInfo VoucherInfo { get; private set; }
         public Ufida.T.EAP.Domains.DTO DTO { get; private set; }
 
-        public void LoadVoucher(VoucherInfo voucherInfo) { VoucherInfo = voucherInfo; }
+        /// <summary>The card's layout: a field for each control of its template.</summary>
+        public void LoadVoucher(VoucherInfo voucherInfo)
+        {
+            VoucherInfo = voucherInfo;
+            foreach (LabelControlInfo c in voucherInfo.LabelControls) LabelControls.Add(new LabelControl { ID = c.Name, FieldName = c.FieldName, Title = c.Title });
+        }
 
         public enum EnumAlignment { Left, Up }
 

@@ -48,6 +48,8 @@ namespace Ufida.T.SM.AccountOption
         public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }
         /// <summary>The functions (modules) of the function-enable page, one for each function option.</summary>
         public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList() { return FindList().Select(d => new Ufida.T.SM.FunctionEnable.DTO.FunctionSet { Name = d.Name, Info = d.InfoID, Caption = d.Caption, accInfo = d }).ToList(); }
+        /// <summary>The functions of a version of the product (one product here: the same).</summary>
+        public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList(Ufida.T.EAP.DataStruct.Context.VersionTypeEnum versionType) { return FindFunctionSetList(); }
         /// <summary>The functions a new account may enable: the account options, each known by its name (the table has no id).</summary>
         public IList<AccInformationDTO> FindListForCreateAccount() { IList<AccInformationDTO> list = FindList(); foreach (AccInformationDTO d in list) d.InfoID = d.Name; return list; }
         public dynamic FunctionValidator(params object[] args) { return null; }

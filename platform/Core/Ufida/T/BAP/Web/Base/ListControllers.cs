@@ -230,21 +230,10 @@ namespace Ufida.T.BAP.Web.Base
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
             PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 1;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
-            return new ResponseData { Data = FindListPage() };
+            return new ResponseData { Data = FindPage(string.Empty, (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql) };
         }
 
-        /// <summary>The signed-in user's field that holds the list's condition while its page is found (037's log list reads it there).</summary>
-        private const string ListConditionField = "BA016F27-07A9-4441-8602-EFF9FAB997CE";
-
-        /// <summary>The page of rows of the list's condition: the page's search condition (else all rows) and its own.</summary>
-        private UFTable FindListPage()
-        {
-            string condition = (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql;
-            if (UserInfo != null) ((Ufida.T.EAP.Domains.DTO)UserInfo).SetDynamicFieldValue(ListConditionField, condition);
-            return FindPage(string.Empty, condition);
-        }
-
-        protected virtual UFTable GetGridData() { return FindListPage(); }
+        protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }
 
         protected virtual UFTable GetExportData(string selectFields, string whereOql) { return FindPage(selectFields, whereOql); }
 
@@ -264,13 +253,11 @@ namespace Ufida.T.BAP.Web.Base
 
         protected override void InitControl() { InitGrid(); InitColumnSet(); }
 
-        /// <summary>The list's view: its grid with the rows of its first page (GetGridData).</summary>
+        /// <summary>The list's view: its search button and its grid (the page's script loads the rows, LoadDataAction).</summary>
         protected override void SaveStateToView()
         {
             base.SaveStateToView();
             if (SearchButton.Parent == null && SearchButton.Text.Length > 0) View.Show(SearchButton);
-            UFTable rows = GetGridData();
-            Grid.DataSource = rows == null ? null : rows.DataTable;
             if (Grid.Parent == null) View.Show(Grid);
         }
     }

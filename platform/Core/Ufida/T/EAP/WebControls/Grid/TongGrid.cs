@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Web;
 using Lanmeria.EAP.TSystem.Web.UI;
 using Lanmeria.EAP.TSystem.Web.UI.WebControls;
@@ -13,8 +12,7 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     /// <summary>
     /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
-    /// per TongColumn (the DTO property or column FieldName; a grid given no columns shows every column of its table). The browser's grid
-    /// script is not here, so GetDtoList hands back the DTOs set.
+    /// per TongColumn (the DTO property or column FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
     public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
     {
@@ -70,15 +68,14 @@ namespace Ufida.T.EAP.WebControls.Grid
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            System.Data.DataTable table = DataSource as System.Data.DataTable;
-            List<TongColumn> columns = Columns.Count == 0 && table != null ? table.Columns.Cast<System.Data.DataColumn>().Select(c => new TongColumn(c.ColumnName, c.ColumnName)).ToList() : Columns;
             writer.Write("<tr>");
-            foreach (TongColumn c in columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
+            foreach (TongColumn c in Columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
             writer.Write("</tr>");
+            System.Data.DataTable table = DataSource as System.Data.DataTable;
             foreach (object dto in table != null ? (IEnumerable)table.Rows : dtos)
             {
                 writer.Write("<tr>");
-                foreach (TongColumn c in columns)
+                foreach (TongColumn c in Columns)
                     if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
                         : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
                 writer.Write("</tr>");
@@ -102,10 +99,7 @@ namespace Ufida.T.EAP.WebControls.Grid
             HeaderText = headerText;
         }
 
-        private string fieldName;
-
-        /// <summary>The column's field (a column named only by its ColumnName: that one).</summary>
-        public string FieldName { get { return fieldName ?? ColumnName; } set { fieldName = value; } }
+        public string FieldName { get; set; }
         public string HeaderText { get; set; }
     }
 

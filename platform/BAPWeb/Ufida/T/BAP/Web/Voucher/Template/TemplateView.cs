@@ -23,7 +23,16 @@ namespace Ufida.T.BAP.Web.Voucher.Template
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            ControllerBase controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Controller ?? Request["controller"], true));
+            ControllerBase controller;
+            try
+            {
+                controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Controller ?? Request["controller"], true));
+            }
+            catch (TargetInvocationException ended) when (ended.InnerException is System.Threading.ThreadAbortException)
+            {
+                Response.End(); // the controller ends the response (an administrator's page for another user)
+                return;
+            }
             controller.View = this;
             PropertyInfo searchControl = controller.GetType().GetProperty("SearchControl");
             if (!string.IsNullOrEmpty(Request["SearchName"]) && searchControl != null)

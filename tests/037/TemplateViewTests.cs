@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.Linq;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.Tests.Platform;
+using Xunit;
+
+namespace Ufida.T.Tests.SMUIP
+{
+    /// <summary>
+    /// J122, J125, J134, J058: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
+    /// pages' markup), the administrator of account 7956 signed in; each view is built by its controller from the account's data.
+    /// J109, J122, J125: the members those views reach.
+    /// </summary>
+    public class TemplateViewTests
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "smview-" + Guid.NewGuid().ToString("N"));
+
+        public TemplateViewTests()
+        {
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1);" +
+                "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,version) values(7956,'演示账套','acc7956','UFIDA_T_PLUS');" +
+                "insert into eap_mutex(UseLogID,UserID,UserName,FunctionName,State,Acaa_Num,FunctionTag,TaskID,Version,BeginTime) values('u1','4','zhang','销货单',0,7956,'SA01','t1','UFIDA_T_PLUS',datetime('now','localtime'));" +
+                "insert into SM_Pos(AccountNum,StoreId,StoreCode,StoreName,PosCode,State) values(7956,1,'01','一号店','POS01','Encrypted'),(7956,2,'02','二号店','POS02','Logoffed')");
+        }
+
+        /// <summary>The web app on a copy of web/'s pages, the administrator signed in.</summary>
+        private WebSessionTests.Site Site()
+        {
+            string site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+            WebSessionTests.Site host = WebSessionTests.Site.Start(site, dir);
+            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx" })
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
+                File.Copy(Path.Combine(web, page), Path.Combine(site, page));
+            }
+            host.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            return host;
+        }
+
+        [Fact]
+        public void J122_J134_the_task_and_pos_lists_open_with_the_accounts_users_stores_and_lock_time_of_the_data()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value) values('ScheduleLockTime','45')");
+            WebSessionTests.Site web = Site();
+            string tasks = web.Send("SM/RunManage/TaskManage.aspx?MenuCode=SYS0202");
+            Assert.Contains("<datalist id=\"account_items\"><option value=\"All\">全部</option><option value=\"7956\">演示账套</option></datalist>", tasks);
+            Assert.Contains("<option value=\"zhang\">", tasks);
+            Assert.Contains("<input type=\"text\" name=\"TimeoutTextBox\" value=\"45\" id=\"TimeoutTextBox\" />", tasks);
+            Assert.Contains("<input type=\"button\" id=\"Unlock\"", tasks);
+            string pos = web.Send("SM/PosManage/PosManage.aspx");
+            Assert.Contains("<datalist id=\"store_items\"><option value=\"1\">一号店</option><option value=\"2\">二号店</option></datalist>", pos);
+            Assert.Contains("<th>POS编码</th>", pos);
+            Assert.Contains("<input type=\"button\" id=\"Logoff\" value=\"注销\" />", pos);
+        }
+
+        [Fact]
+        public void J125_the_log_list_opens_with_a_search_panel_of_the_logs_users_functions_and_machines()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_menu(Code,Name) values('SYS0202','任务管理');" +
+                "insert into EAP_OperationLog(OperateType,ModuleName,FunctionName,Operate,UserID,UserName,MachineName,[Time]) values(1,'SYS','SYS0202','解锁','9','admin','host1','2026-12-13 10:00:00.000'),(1,'SYS','SYS0202','解锁','4','zhang','host2','2026-12-13 11:00:00.000');" +
+                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'SM01','LogManage','上机日志',0);" +
+                "insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values(1,1,'UserName','UserName','用户',0,'=',1),(2,1,'FunctionCode','FunctionName','功能',0,'=',1),(3,1,'ModuleCode','ModuleName','模块',0,'=',1),(4,1,'MachineName','MachineName','机器',0,'=',1);" +
+                "insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values(1,1,'RefComboBox',0,'Horizion'),(2,2,'RefComboBox',0,'Horizion'),(3,3,'RefComboBox',0,'Horizion'),(4,4,'RefComboBox',0,'Horizion');" +
+                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'LogManage','系统',1,0,1);" +
+                "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,''),(2,1,2,2,''),(3,1,3,3,''),(4,1,4,4,'')");
+            string page = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.LogManageController,Ufida.T.SM.UIP&SearchName=LogManage");
+            Assert.Contains("<option value=\"9\">9(admin)</option><option value=\"4\">4(zhang)</option>", page);
+            Assert.Contains("<option value=\"SYS0202\">任务管理</option>", page);
+            Assert.Contains("<option value=\"host2\">host2</option>", page);
+            // not an administrator: the categories of his own log rows
+            TPContext.Current.SetUser(new UserInfo { UserID = "4", UserName = "zhang", DataSource = "acc7956", IsLogin = true });
+            System.Data.DataSet own = new Ufida.T.SM.Service.OperationLogService().GetFilterAllCategory(false);
+            Assert.Equal("4", string.Join(",", own.Tables["UserCategory"].Rows.Cast<System.Data.DataRow>().Select(r => r["UserID"])));
+        }
+
+        [Fact]
+        public void J058_the_settlement_card_opens_with_the_users_settle_style_and_bank_account_of_the_scheme()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into IR_Reconciliation_Scheme(id,code,name) values(5,'S05','银行对账');" +
+                "insert into IR_SettlementInfoSetting(id,SchemeID,UserId,idSettleStyle,idBankAccount) values(1,5,9,'3','1'),(2,5,4,'7','2');" +
+                "insert into eap_Voucher(id,name,DtoName,Title) values(1,'IRSettlementInfoSetting','IRInteReconciliationSettlementInfoSettingDTO','结算信息设置');" +
+                "insert into eap_VoucherControls(id,voucherid,Name,Title,FieldName,FieldType) values(1,1,'SettleStyle','结算方式','idSettleStyle','Reference'),(2,1,'BankAccount','银行账户','idBankAccount','Reference')");
+            string card = Site().Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05");
+            Assert.Contains("结算方式: <span id=\"idSettleStyle\">3</span>", card);
+            Assert.Contains("银行账户: <span id=\"idBankAccount\">1</span>", card);
+        }
+
+        [Fact]
+        public void J109_a_year_is_referred_to_by_the_signed_in_users_and_the_functions_enabled_in_it()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod) values(1,2026,1),(13,2027,1);" +
+                "insert into eap_accInformation(name,value,OptionType,idEnablePeriod) values('GL','1',1,1)");
+            Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().SimulationLoginByAccNum("admin", "pwA", "7956", "browser", "s109", new DateTime(2026, 12, 13));
+            System.Data.DataRow online = Ufida.T.EAP.Aop.UserOnlineStatusHelp.GetAllUserOnlineInf().Rows.Cast<System.Data.DataRow>().Single(r => (string)r["UserName"] == "admin");
+            Assert.Equal(TPContext.Current.User.Account + "|2026-12-13", online["AccountName"] + "|" + ((DateTime)online["LoginTime"]).ToString("yyyy-MM-dd"));
+            Assert.True(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2026));
+            Assert.False(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2027));
+            Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().UnRegister("s109", "browser");
+        }
+
+        [Fact]
+        public void J122_the_centre_lock_time_off_the_standard_deployment_is_its_setting_else_120()
+        {
+            Assert.Equal("120", new Ufida.T.SM.Service.TaskService().GetLockTimeSetting());
+            DBSessionFactory.getDBSession("uftcenter").executeNonQuery("insert into Eap_TaskSetting(Locktime) values(60)");
+            Assert.Equal("60", new Ufida.T.SM.Service.TaskService().GetLockTimeSetting());
+        }
+    }
+}
