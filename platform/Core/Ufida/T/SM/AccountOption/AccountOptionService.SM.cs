@@ -73,12 +73,15 @@ namespace Ufida.T.SM.AccountOption
         public dynamic ExcuteOptionsSqlOperationByFunction(params object[] args) { return null; }
         /// <summary>The functions (modules) of the function-enable page, one for each function option.</summary>
         public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList() { return FindList().Select(d => new Ufida.T.SM.FunctionEnable.DTO.FunctionSet { Name = d.Name, Info = d.InfoID, Caption = d.Caption, accInfo = d }).ToList(); }
+        /// <summary>The functions of a version of the product (one product here: the same).</summary>
+        public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList(Ufida.T.EAP.DataStruct.Context.VersionTypeEnum versionType) { return FindFunctionSetList(); }
         /// <summary>The functions a new account may enable: the account options, each known by its name (the table has no id).</summary>
         public IList<AccInformationDTO> FindListForCreateAccount() { IList<AccInformationDTO> list = FindList(); foreach (AccInformationDTO d in list) d.InfoID = d.Name; return list; }
         public dynamic FunctionValidator(params object[] args) { return null; }
         public dynamic GetDataStatus(params object[] args) { return null; }
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }
-        public dynamic HasFunctionRef(params object[] args) { return null; }
+        /// <summary>A function of the account is enabled from a period of the year.</summary>
+        public bool HasFunctionRef(int year) { return Convert.ToInt32(DBSessionFactory.getDBSession().findValue("select count(*) from eap_accInformation a join SM_Period p on p.id=a.idEnablePeriod where a.OptionType=1 and p.currentyear=@y", new SqlParameter("@y", year))) > 0; }
         /// <summary>A function (module) is enabled when its option is set and not "0".</summary>
         public bool IsEnable(string functionName) { string value = GetAccountInfo(null, functionName).Value; return !string.IsNullOrEmpty(value) && value != "0"; }
         /// <summary>Switches the account's functions (data source dsName) on or off: an Update of each, with a function's states.</summary>

@@ -13,10 +13,11 @@ namespace Ufida.T.SM.Service
     {
         private const string CenterDataSource = "uftcenter";
 
-        /// <summary>The lock time set; none: "".</summary>
+        /// <summary>The centre's lock time; none set: 120, as MutexBE takes it.</summary>
         public string GetLockTimeSetting()
         {
-            return Convert.ToString(DBSessionFactory.getDBSession(CenterDataSource).findValue("select Locktime from Eap_TaskSetting"));
+            object lockTime = DBSessionFactory.getDBSession(CenterDataSource).findValue("select Locktime from Eap_TaskSetting");
+            return lockTime == null || lockTime is DBNull ? "120" : Convert.ToString(lockTime);
         }
 
         /// <summary>Keeps the setting's lock time (the one row of Eap_TaskSetting).</summary>

@@ -137,6 +137,15 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual void CollectControls(Dictionary<string, LControl> viewControls) { }
 
+        protected override void CollectViewControls() { CollectControls(GetViewControls<LControl>()); }
+
+        /// <summary>The view's toolbar of the page's functions, then its scripts.</summary>
+        protected override void SaveStateToView()
+        {
+            View.Show(new UiFunctionToolbar(UiFunction));
+            base.SaveStateToView();
+        }
+
         protected virtual void InitAjaxProcess(Dictionary<string, object> data) { }
 
         protected virtual void SetRegisterClientObjectParam(Dictionary<string, string> param) { }
@@ -188,12 +197,16 @@ namespace Ufida.T.BAP.Web.Base
 
         public object SearchControl { get; set; }
 
-        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Button SearchButton { get; set; }
+        /// <summary>The search bar's button (shown when the page gives it a text).</summary>
+        public Lanmeria.EAP.TSystem.Web.UI.WebControls.Button SearchButton { get; set; } = new Lanmeria.EAP.TSystem.Web.UI.WebControls.Button { ID = "SearchButton" };
 
         protected void AddStyleFile(string file) { }
 
         /// <summary>A line of the page's head (a title and its value above the grid).</summary>
-        protected void AddHeader(string title, string value) { }
+        protected void AddHeader(string title, string value)
+        {
+            View.Show(new System.Web.UI.LiteralControl("<div class=\"header\">" + HttpUtility.HtmlEncode(title) + " " + HttpUtility.HtmlEncode(value) + "</div>"));
+        }
 
         protected virtual Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit GridHeight { get { return Lanmeria.EAP.TSystem.Web.UI.WebControls.Unit.Empty; } }
 
@@ -239,6 +252,14 @@ namespace Ufida.T.BAP.Web.Base
         public virtual void ProcessPeriodCarry() { }
 
         protected override void InitControl() { InitGrid(); InitColumnSet(); }
+
+        /// <summary>The list's view: its search button and its grid (the page's script loads the rows, LoadDataAction).</summary>
+        protected override void SaveStateToView()
+        {
+            base.SaveStateToView();
+            if (SearchButton.Parent == null && SearchButton.Text.Length > 0) View.Show(SearchButton);
+            if (Grid.Parent == null) View.Show(Grid);
+        }
     }
 
     /// <summary>A page built on one entity (card and list pieces), as the list pages.</summary>

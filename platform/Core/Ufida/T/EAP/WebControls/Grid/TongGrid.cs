@@ -14,20 +14,19 @@ namespace Ufida.T.EAP.WebControls.Grid
     /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
     /// per TongColumn (the DTO property or column FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
-    public partial class TongGrid : WebControl
+    public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
     {
         private IList dtos = new ArrayList();
 
         public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { }
 
-        public List<TongColumn> Columns { get; } = new List<TongColumn>();
+        public TongColumnCollection Columns { get; } = new TongColumnCollection();
         public List<TongColumn> TongColumns { get { return Columns; } }
         public TableInfo TableInfo { get; set; }
         public object DataSource { get; set; }
         public Color ActiveCellColor { get; set; }
         public string AfterLoadGrid { get; set; }
         public string OnEnterRow { get; set; }
-        public string OnRowClicked { get; set; }
         public string OnValueChange { get; set; }
         public string FrozenAlternatingCellStyleName { get; set; }
         public string FrozenAlternatingRowStyleName { get; set; }
@@ -38,8 +37,6 @@ namespace Ufida.T.EAP.WebControls.Grid
         public bool AutoKeepDtoState { get; set; }
         public bool FillMargins { get; set; }
         public bool IsRenderDefaultRow { get; set; }
-        public bool ReadOnly { get; set; }
-        public bool RowHeaderVisible { get; set; }
         public bool ShowPopToolBar { get; set; }
         public bool StatusBarVisible { get; set; }
         public bool TotalRowVisible { get; set; }
@@ -98,7 +95,13 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
     }
 
-    public partial class TongColumn
+    /// <summary>A grid's columns; a column handed in as the base grid's column is the platform column it was made as.</summary>
+    public class TongColumnCollection : List<TongColumn>
+    {
+        public void Add(Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn column) { base.Add((TongColumn)column); }
+    }
+
+    public partial class TongColumn : Lanmeria.TP.EAP.Cloud.DTO.SmartGridColumn
     {
         public TongColumn() { Visible = true; }
 
@@ -109,13 +112,7 @@ namespace Ufida.T.EAP.WebControls.Grid
         }
 
         public string FieldName { get; set; }
-        public string ColumnName { get; set; }
         public string HeaderText { get; set; }
-        public string Title { get { return HeaderText; } set { HeaderText = value; } }
-        public string Name { get { return FieldName; } set { FieldName = ColumnName = value; } }
-        public bool Visible { get; set; }
-        public bool ReadOnly { get; set; }
-        public Unit Width { get; set; }
     }
 
     public partial class TextBoxColumn : TongColumn
