@@ -81,17 +81,25 @@ namespace Ufida.T.Tests.SMUIP
         {
             WebSessionTests.Site web = MessageCenter();
             DBSession acc = Rules();
-            acc.executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1516','238','01','保存时'),('1517','238','02','审核时')");
+            acc.executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1516','238','01','保存时'),('1517','238','02','审核时'),('938','239','01','低'),('939','239','02','高')");
             Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage", "&" + Uri.EscapeDataString("rdoSendTime$1") + "=on"));
-            SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage");
-            SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage");
-            SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage", "&txtSendText=" + Uri.EscapeDataString("请查收"));
+            SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage", "&rcbPriority=939");
+            SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage", "&rcbPriority=939");
+            SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage", "&rcbPriority=939&txtSendText=" + Uri.EscapeDataString("请查收"));
             foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" })
             {
                 string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=1");
                 Assert.DoesNotContain("PageAlert", card);
                 Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
                 Assert.Equal("2,3", Receivers(card));
+                Assert.Equal(menuCode == "SYS2501" ? "938" : "939", Field(card, "rcbPriority"));
+            }
+            // the rule cards of the template views show the rule's type and the priority of its internal message
+            foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946", "SearchMessageRuleEdit.aspx|947", "IndMessageRuleEdit.aspx|945" })
+            {
+                string card = web.Send("SM/MessageCenter/" + page.Split('|')[0] + "?Action=edit&ID=1");
+                Assert.DoesNotContain("PageAlert", card);
+                Assert.Equal(page.Split('|')[1] + "|939", Field(card, "rcbMessageType") + "|" + Field(card, "rcbPriority"));
             }
             string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=1");
             Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);

@@ -157,12 +157,13 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("财务报表", tree[0].Text);
             Assert.Equal("总账", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1")[0].Text);
             // a print solution type renamed, copied (with its solution) and the copy deleted
-            Sql("insert into SM_PrintSolution(id,code,name,ObjectName,PrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger',2)");
+            Sql("insert into SM_PrintSolution(id,code,name,ObjectName,PrintSolutionType,idPrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger',2,'1567')");
             var edit = new Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit();
             Assert.Equal("", edit.UpdatePrintSolutionTypeDTO("2", "总分类账"));
             Assert.Equal("", edit.CopySolutionType("2", "总账副本"));
             Assert.Equal("2:总分类账,3:总账副本", string.Join(",", new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().GetPrinttypeList("1").Select(n => n.Value + ":" + n.Text)));
-            Assert.Equal("GL_GeneralLedger", new Ufida.T.EAP.PrintSetting.Service.PrintSolutionService().FindBySolutionTypeID(3).ObjectName);
+            var copied = new Ufida.T.EAP.PrintSetting.Service.PrintSolutionService().FindBySolutionTypeID(3);
+            Assert.Equal("GL_GeneralLedger|1567", copied.ObjectName + "|" + copied.PrintSolutionType.Id);
             new Ufida.T.SM.UIP.PrintCenter.PrintCenterController().DeletePrintSolutionTypeDTO("3");
             Assert.Null(edit.GetPrintSolutionObjectById("3"));
             Assert.Equal(1L, DBSessionFactory.getDBSession().findValue("select count(*) from SM_PrintSolution"));

@@ -9,7 +9,7 @@ using Xunit;
 namespace Ufida.T.Tests.SMUIP
 {
     /// <summary>
-    /// J122, J125, J134, J058: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
+    /// J117, J122, J125, J134, J058: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
     /// pages' markup), the administrator of account 7956 signed in; each view is built by its controller from the account's data.
     /// J109, J122, J125: the members those views reach.
     /// </summary>
@@ -31,7 +31,7 @@ namespace Ufida.T.Tests.SMUIP
         {
             string site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
             WebSessionTests.Site host = WebSessionTests.Site.Start(site, dir);
-            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx" })
+            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx", "SM/PrintCenter/SolutionControlDetails.aspx" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
                 File.Copy(Path.Combine(web, page), Path.Combine(site, page));
@@ -86,6 +86,23 @@ namespace Ufida.T.Tests.SMUIP
             string card = Site().Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05");
             Assert.Contains("结算方式: <span id=\"idSettleStyle\">3</span>", card);
             Assert.Contains("银行账户: <span id=\"idBankAccount\">1</span>", card);
+        }
+
+        [Fact]
+        public void J117_the_print_centre_detail_shows_the_report_plan_of_a_report_solution_and_the_voucher_plan_of_a_voucher_one()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType,idPrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger','1',2,'1567'),('12','P02','销货单方案','SA_SaleDelivery','2',3,'1566');" +
+                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'GL01','GL_GeneralLedger','总账',0),(2,'SA01','SA_SaleDelivery','销货单',0);" +
+                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'GL_GeneralLedger','系统',1,0,1),(2,2,'SA_SaleDelivery','系统',17,0,1)");
+            WebSessionTests.Site web = Site();
+            string report = web.Send("SM/PrintCenter/SolutionControlDetails.aspx?typeId=2"), voucher = web.Send("SM/PrintCenter/SolutionControlDetails.aspx?typeId=3");
+            Assert.Contains("<div id=\"reportQueryPlan\">", report);
+            Assert.Contains("PlanId=\"1\"", report);
+            Assert.DoesNotContain("voucherQueryPlan", report);
+            Assert.Contains("<div id=\"voucherQueryPlan\"", voucher);
+            Assert.Contains("PlanId=\"2\"", voucher);
+            Assert.DoesNotContain("reportQueryPlan", voucher);
+            Assert.Contains("parent.IsSearchControlLoaded=true;", voucher);
         }
 
         [Fact]

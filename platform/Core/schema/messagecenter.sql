@@ -1,8 +1,8 @@
-CREATE TABLE IF NOT EXISTS SM_VoucherMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, template TEXT, idMessageObject TEXT, iduser TEXT, Category TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, isVisiable INTEGER DEFAULT 1);
+CREATE TABLE IF NOT EXISTS SM_VoucherMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, template TEXT, idMessageObject TEXT, iduser TEXT, Category TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, Priority TEXT, isVisiable INTEGER DEFAULT 1);
 -- 预警、查询（报表订阅）、个性消息规则（037 的消息卡片保存，platform MessageRuleService）
-CREATE TABLE IF NOT EXISTS SM_WarningMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER);
-CREATE TABLE IF NOT EXISTS SM_SearchMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, Dalrevik INTEGER, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER);
-CREATE TABLE IF NOT EXISTS SM_IndMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, Subject TEXT, Body TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, ReceiversAttachmentId TEXT, ReceiversAttachment INTEGER);
+CREATE TABLE IF NOT EXISTS SM_WarningMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, Priority TEXT);
+CREATE TABLE IF NOT EXISTS SM_SearchMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, Dalrevik INTEGER, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, Priority TEXT);
+CREATE TABLE IF NOT EXISTS SM_IndMessageRule (id TEXT, code TEXT, name TEXT, ts TEXT, MessageObject TEXT, MessageType TEXT, Subject TEXT, Body TEXT, AssociateReceiver TEXT, InternalMessage INTEGER, Mail INTEGER, SMS INTEGER, Priority TEXT, ReceiversAttachmentId TEXT, ReceiversAttachment INTEGER);
 -- 单据消息规则勾选的发送时段（枚举 238），随规则存取
 CREATE TABLE IF NOT EXISTS VoucherMessageSendTime (id INTEGER, IdSM_VoucherMessageRule TEXT, SendTime TEXT);
 -- 报表手工发送的设置：菜单（code）、报表名（name）、用户一份；接收人在 SM_MessageReceivers（MessageType 949）

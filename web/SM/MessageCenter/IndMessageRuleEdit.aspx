@@ -5,7 +5,7 @@
 <%@ Register TagPrefix="r" Namespace="Ufida.T.EAP.WebControls" Assembly="Ufida.T.Platform.Core" %>
 <script runat="server">
 Ufida.T.EAP.WebControls.RefComboBox Ufida.T.SM.UIP.IMessageCenterControl.MessageTypeControl { get { return rcbMessageType; } }
-string Ufida.T.SM.UIP.IMessageCenterControl.MessageTypeEnum { get { return "947"; } }
+string Ufida.T.SM.UIP.IMessageCenterControl.MessageTypeEnum { get { return "945"; } }
 Ufida.T.EAP.WebControls.RefComboBox Ufida.T.SM.UIP.IMessageCenterControl.MessageObjectControl { get { return rcbMessageObject; } }
 Lanmeria.EAP.TSystem.Web.UI.HtmlControls.HtmlGenericControl Ufida.T.SM.UIP.IMessageCenterControl.GridContainer { get { return divReceivers; } }
 Lanmeria.EAP.TSystem.Web.UI.HtmlControls.HtmlGenericControl Ufida.T.SM.UIP.IMessageCenterControl.AccReceiversContainer { get { return divAccReceivers; } }

@@ -88,7 +88,8 @@ namespace Ufida.T.SM.DTO
     {
         public dynamic ObjectName { get; set; }
         public dynamic IdQuerySolution { get; set; }
-        public dynamic PrintSolutionType { get; set; }
+        /// <summary>方案的种类（枚举项：1567 报表，1566 单据）</summary>
+        public Ufida.T.EAP.Domains.EnumItem PrintSolutionType { get; set; }
     }
 
     public class PrintSolutionTypeDTO : Ufida.T.EAP.Domains.DTO

@@ -49,7 +49,7 @@ namespace Ufida.T.EAP.PrintSetting.Service
             DBSession db = DBSessionFactory.getDBSession();
             object newId = db.findValue("select isnull(max(cast(id as integer)),0)+1 from SM_PrintSolutionType");
             db.executeNonQuery("insert into SM_PrintSolutionType(id,code,name,IsLeaf,IsSystem,Visible,IdParent,IsEnable,InId) select @new,code,@n,IsLeaf,0,Visible,IdParent,IsEnable,InId from SM_PrintSolutionType where id=@id;"
-                + " insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType) select (select isnull(max(cast(id as integer)),0)+1 from SM_PrintSolution),code,name,ObjectName,IdQuerySolution,@new from SM_PrintSolution where PrintSolutionType=@id",
+                + " insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType,idPrintSolutionType) select (select isnull(max(cast(id as integer)),0)+1 from SM_PrintSolution),code,name,ObjectName,IdQuerySolution,@new,idPrintSolutionType from SM_PrintSolution where PrintSolutionType=@id",
                 new SqlParameter("@new", Convert.ToString(newId)), new SqlParameter("@n", newTypeName ?? ""), new SqlParameter("@id", id));
         }
 
@@ -68,13 +68,14 @@ namespace Ufida.T.EAP.PrintSetting.Service
         private static bool Flag(DataRow r, string column) { return r[column] != DBNull.Value && Convert.ToInt32(r[column]) != 0; }
     }
 
-    /// <summary>打印方案：账套库 SM_PrintSolution，一个方案类型一个方案（ObjectName 是报表名）</summary>
+    /// <summary>打印方案：账套库 SM_PrintSolution，一个方案类型（PrintSolutionType 列）一个方案（ObjectName 是报表名）；方案的种类（报表、单据的枚举项）在 idPrintSolutionType 列</summary>
     public class PrintSolutionService : Ufida.T.SM.Interface.IPrintSolution
     {
         public PrintSolutionDTO FindBySolutionTypeID(object typeId)
         {
             return DBSessionFactory.getDBSession().findDataTable("select * from SM_PrintSolution where PrintSolutionType=@t", new SqlParameter("@t", Convert.ToInt32(typeId))).Rows.Cast<DataRow>()
-                .Select(r => new PrintSolutionDTO { ID = r["id"], Name = r["name"] as string, ObjectName = r["ObjectName"] as string, IdQuerySolution = r["IdQuerySolution"] as string, PrintSolutionType = typeId }).FirstOrDefault();
+                .Select(r => new PrintSolutionDTO { ID = r["id"], Name = r["name"] as string, ObjectName = r["ObjectName"] as string, IdQuerySolution = r["IdQuerySolution"] as string,
+                    PrintSolutionType = new Ufida.T.EAP.Domains.EnumItem { Id = Convert.ToString(r["idPrintSolutionType"]) } }).FirstOrDefault();
         }
     }
 }

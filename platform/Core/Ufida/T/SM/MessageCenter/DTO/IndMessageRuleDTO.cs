@@ -18,7 +18,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public bool Mail { get; set; }
         public bool SMS { get; set; }
         public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
-        public dynamic Priority { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
     }
 
@@ -69,7 +69,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public bool SMS { get; set; }
         public dynamic SendTimeRuleDTO { get; set; }
         public Ufida.T.EAP.Domains.EnumItem MessageType { get; set; }
-        public dynamic Priority { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
         public dynamic SearchPlanID { get; set; }
     }
@@ -96,7 +96,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public bool InternalMessage { get; set; }
         public bool Mail { get; set; }
         public bool SMS { get; set; }
-        public dynamic Priority { get; set; }
+        public Ufida.T.EAP.Domains.EnumItem Priority { get; set; }
         public dynamic IdsendTimeRule { get; set; }
         public dynamic SearchPlanID { get; set; }
     }
