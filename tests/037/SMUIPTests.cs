@@ -262,6 +262,20 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
         }
 
+        // J113: the warning rule list shows the rules of the warnings the account uses (options of type 3 on), their items those of the
+        // enumeration WarningMessageObject (eap_enumdef 244) that the cards list
+        [Fact]
+        public void J113_the_warning_rule_list_shows_the_rules_of_the_warnings_in_use()
+        {
+            Sql("acc001", "insert into eap_enumdef(id,name,title) values('244','WarningMessageObject','预警消息对象');" +
+                "insert into eap_enum(id,enumType,code,name) values('2441','244','UseStockWarning','库存预警'),('2442','244','UseCreditWarning','信用预警');" +
+                "insert into eap_accInformation(name,value,OptionType,type,isvisible,isenable) values('UseStockWarning','1',3,'bool',1,1),('UseCreditWarning','0',3,'bool',1,1);" +
+                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'MC02','WarningMessageRuleCondition','预警消息',0);" +
+                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'WarningMessageRuleCondition','系统',17,0,1);" +
+                "insert into SM_WarningMessageRule(id,code,name,MessageObject,MessageType,InternalMessage) values('1','W1','库存','2441','946',1),('2','W2','信用','2442','946',1)");
+            Assert.Equal("W1,2441", Rows(Run(new WarningMessageRuleListController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "code", "MessageObject"));
+        }
+
         /// <summary>A POST of the page's ajaxaction through the web app's door (AjaxActionHandler); its answer.</summary>
         private static string Door(string controller, string action, string body)
         {

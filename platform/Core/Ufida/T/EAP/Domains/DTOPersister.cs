@@ -285,8 +285,11 @@ namespace Ufida.T.EAP.Domains
             return list.Count == 0 ? root + ".*" : string.Join(",", list);
         }
 
-        /// <summary>Turns the property paths of the OQL into columns of the DTO's table (a reference's column: a subquery on its table).</summary>
-        private static string Parse(Type root, string oql)
+        /// <summary>
+        /// Turns the property paths of the OQL into columns of the DTO's table (a reference's column: a subquery on its table;
+        /// an enum item's: id&lt;Name&gt;, or &lt;Name&gt; where the table has no such column, as it is stored).
+        /// </summary>
+        private string Parse(Type root, string oql)
         {
             if (string.IsNullOrEmpty(oql)) return oql;
             return PathRx.Replace(oql, m =>
@@ -299,7 +302,8 @@ namespace Ufida.T.EAP.Domains
                 {
                     PropertyInfo p = Property(type, segments[i]);
                     if (p == null || !IsReference(p) && !(p.PropertyType == typeof(EnumItem) && i == segments.Length - 2)) return m.Value;
-                    id = id == null ? root.Name + ".id" + p.Name : "(select id" + p.Name + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
+                    string key = IsReference(p) || Columns(Session, TableAttribute.Of(type)).Contains("id" + p.Name) ? "id" + p.Name : p.Name;
+                    id = id == null ? root.Name + "." + key : "(select " + key + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
                     type = p.PropertyType;
                 }
                 string column = segments[segments.Length - 1];

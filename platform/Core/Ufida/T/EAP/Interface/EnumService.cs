@@ -51,7 +51,13 @@ namespace Ufida.T.EAP.Interface
 
         public EnumItem[] GetEnumItems(string enumId, int top) { return getEnumValuesByName(enumId, null, top); }
 
-        public EnumObj getEnumByName(string name) { return new EnumObj { Id = name, Name = name, Items = new System.Collections.Generic.List<EnumItem>(getEnumValuesByName(name)) }; }
+        /// <summary>The enumeration of that name: its items by its id in eap_enumdef (one not there: the name is its id)</summary>
+        public EnumObj getEnumByName(string name)
+        {
+            object id = DBSessionFactory.getDBSession().findValue("select id from eap_enumdef where name=@p0", new SqlParameter("@p0", name));
+            string enumId = id == null || id is DBNull ? name : Convert.ToString(id);
+            return new EnumObj { Id = enumId, Name = name, Items = new System.Collections.Generic.List<EnumItem>(getEnumValuesByName(enumId)) };
+        }
 
         public EnumObj[] getEnums()
         {
