@@ -94,8 +94,9 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod) values(1,2026,1),(13,2027,1);" +
                 "insert into eap_accInformation(name,value,OptionType,idEnablePeriod) values('GL','1',1,1)");
             Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().SimulationLoginByAccNum("admin", "pwA", "7956", "browser", "s109", new DateTime(2026, 12, 13));
-            System.Data.DataRow online = Ufida.T.EAP.Aop.UserOnlineStatusHelp.GetAllUserOnlineInf().Rows.Cast<System.Data.DataRow>().Single(r => (string)r["UserName"] == "admin");
-            Assert.Equal(TPContext.Current.User.Account + "|2026-12-13", online["AccountName"] + "|" + ((DateTime)online["LoginTime"]).ToString("yyyy-MM-dd"));
+            // the signed-in users are the process's: an administrator another test signed in to another account may be among them
+            Assert.Contains(TPContext.Current.User.Account + "|2026-12-13", Ufida.T.EAP.Aop.UserOnlineStatusHelp.GetAllUserOnlineInf().Rows.Cast<System.Data.DataRow>()
+                .Where(r => (string)r["UserName"] == "admin").Select(r => r["AccountName"] + "|" + ((DateTime)r["LoginTime"]).ToString("yyyy-MM-dd")));
             Assert.True(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2026));
             Assert.False(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2027));
             Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().UnRegister("s109", "browser");
