@@ -64,6 +64,7 @@ namespace Ufida.T.Tests.UA
             Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','1',1),('UseTransportDistribution','1',0)");
             Assert.Equal("LM: LMFunctionEnableVaildate", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "LM", Value = "0" })).ErrorCode);
             Assert.Equal("1", Options.GetAccountInfo("LM").Value);
+            Assert.False(new Ufida.T.SM.AccountOption.AccountOptionService().AccValidat("LM")); // the option page greys it out
             Sql("update eap_accInformation set value='0' where name='UseTransportDistribution'");
             Assert.Contains("LM_SP_UnInstallLM", Assert.ThrowsAny<System.Exception>(() => Options.Update(new AccInformationDTO { Name = "LM", Value = "0" })).Message);
         }

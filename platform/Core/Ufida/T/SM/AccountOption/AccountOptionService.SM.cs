@@ -19,14 +19,14 @@ namespace Ufida.T.SM.AccountOption
 {
     public partial class AccountOptionService
     {
-        /// <summary>An option may be changed on the option page when its validators pass the change from its value: BeforeModify, and Close for one switched on now.</summary>
+        /// <summary>An option may be changed on the option page when its validators pass the change from its value (to off, or to on), as Update runs them.</summary>
         public bool AccValidat(string name)
         {
             AccInformationDTO info = GetAccountInfo(name);
-            bool on = !string.IsNullOrEmpty(info.Value) && info.Value != "0";
+            info.Value = !string.IsNullOrEmpty(info.Value) && info.Value != "0" ? "0" : "1";
             try
             {
-                foreach (DataStatus status in on ? new[] { DataStatus.BeforeModify, DataStatus.Close } : new[] { DataStatus.BeforeModify }) AccountOptionDispatcher.Validate(info, status);
+                ValidateChange(info);
                 return true;
             }
             catch (Ufida.T.EAP.ErrorInfo.BusinessException)

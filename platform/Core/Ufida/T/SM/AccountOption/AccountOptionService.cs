@@ -57,14 +57,22 @@ namespace Ufida.T.SM.AccountOption
             return DBSessionFactory.getDBSession(dsName).findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
         }
 
-        public bool Update(AccInformationDTO accInfo)
+        /// <summary>A function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del; an option is BeforeModify, switched off also Close.
+        /// Answers whether accInfo is a function.</summary>
+        bool ValidateChange(AccInformationDTO accInfo)
         {
-            // a function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del; an option is BeforeModify, switched off also Close
-            DBSession session = DBSessionFactory.getDBSession();
-            bool function = Convert.ToString(session.findValue("select OptionType from eap_accInformation where name=@name", new SqlParameter("@name", accInfo.Name))) == "1";
+            bool function = Convert.ToString(DBSessionFactory.getDBSession().findValue("select OptionType from eap_accInformation where name=@name", new SqlParameter("@name", accInfo.Name))) == "1";
             bool on = !string.IsNullOrEmpty(accInfo.Value) && accInfo.Value != "0";
             foreach (DataStatus status in !function ? (on ? new[] { DataStatus.BeforeModify } : new[] { DataStatus.BeforeModify, DataStatus.Close }) : on ? new[] { DataStatus.Added, DataStatus.EnableFunction } : new[] { DataStatus.Del })
                 AccountOptionDispatcher.Validate(accInfo, status);
+            return function;
+        }
+
+        public bool Update(AccInformationDTO accInfo)
+        {
+            DBSession session = DBSessionFactory.getDBSession();
+            bool function = ValidateChange(accInfo);
+            bool on = !string.IsNullOrEmpty(accInfo.Value) && accInfo.Value != "0";
             // the value and what the operators write are one transaction: an operator's refusal keeps neither
             session.beginTransaction();
             try
