@@ -123,6 +123,24 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Single(Directory.GetFiles(folder, "1演示账套*.zip"));
         }
 
+        // J102: the account's additional XML (the file a backup carries, which the restore's UploadXml takes) is zipped where the page's answer
+        // says, the site's DBServer\data beside its folder
+        [Fact]
+        public void J102_the_additional_xml_of_an_account_is_written_where_the_page_reads_it()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1)");
+            var site = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(Path.Combine(folder, "site"), folder);
+            site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=1&date=2026-12-13");
+            string[] answer = JsonConvert.DeserializeObject<string[]>(site.Send("ajaxpro/Ufida.T.SM.UIP.MaintenanceAccountController,Ufida.T.SM.UIP.ashx", "{\"dsName\":\"acc001\",\"accNum\":\"1\",\"accName\":\"演示账套\"}", ajaxMethod: "BackupAdditionalXml"));
+            Assert.Equal((folder + "/DBServer/data/").Replace('/', '\\'), answer[0]);
+            var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile((answer[0] + answer[1] + ".zip").Replace('\\', '/'));
+            Assert.Equal(new[] { "AdditionalXml.xml" }, zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
+            var xml = new System.Xml.XmlDocument();
+            xml.Load(zip.GetInputStream(0));
+            Assert.Equal("1|演示账套|acc001", xml.DocumentElement["AccountNum"].InnerText + "|" + xml.DocumentElement["AccountName"].InnerText + "|" + xml.DocumentElement["DsName"].InnerText);
+            Assert.Equal(new[] { "data" }, Directory.GetFileSystemEntries(Path.Combine(folder, "DBServer")).Select(Path.GetFileName)); // the XML's folder is gone
+        }
+
         [Fact]
         public void J105_a_point_in_time_copy_is_asked_of_the_cloud_tool_at_its_setting()
         {

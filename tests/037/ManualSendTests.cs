@@ -74,6 +74,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("S1|1601", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_SearchMessageRule"));
             Assert.Equal("I1|2421|t", acc.findValue("select group_concat(code||'|'||MessageObject||'|'||Subject) from SM_IndMessageRule"));
             Assert.Equal("944:2,944:3,945:2,945:3,946:2,946:3,947:2,947:3", acc.findValue("select group_concat(MessageType||':'||IduserDTO) from (select * from SM_MessageReceivers order by MessageType,IduserDTO)"));
+            // the voucher rule list (its plan's conditions, the voucher types shown in the message centre) lists the rule the card saved
+            acc.executeNonQuery("insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(3,'MC01','VoucherMessageRuleCondition','单据消息',0);" +
+                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(3,3,'VoucherMessageRuleCondition','系统',17,0,1)");
+            Assert.Contains("\"code\":\"V1\"", web.Send("ajaxaction/Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction", "{\"PageIndex\":1,\"PageSize\":20}"));
         }
 
         [Fact]
@@ -86,32 +90,37 @@ namespace Ufida.T.Tests.SMUIP
             SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage", "&rcbPriority=939");
             SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage", "&rcbPriority=939");
             SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage", "&rcbPriority=939&txtSendText=" + Uri.EscapeDataString("请查收"));
+            // a rule's number is unique across the rule tables: V1 1, W1 2, S1 3, I1 4
+            Assert.Equal("1,2,3,4", acc.findValue("select group_concat(id) from (select id from SM_VoucherMessageRule union all select id from SM_WarningMessageRule union all select id from SM_SearchMessageRule union all select id from SM_IndMessageRule)"));
             foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" })
             {
-                string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=1");
+                string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=" + (Array.IndexOf(new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" }, menuCode) + 1));
                 Assert.DoesNotContain("PageAlert", card);
                 Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
                 Assert.Equal("2,3", Receivers(card));
                 Assert.Equal(menuCode == "SYS2501" ? "938" : "939", Field(card, "rcbPriority"));
             }
-            // the rule cards of the template views show the rule's type and the priority of its internal message
-            foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946", "SearchMessageRuleEdit.aspx|947", "IndMessageRuleEdit.aspx|945" })
+            // the rule cards of the template views show the rule's code, name, type, channel, the priority of its internal message and its own receivers
+            foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946|2|W1", "SearchMessageRuleEdit.aspx|947|3|S1", "IndMessageRuleEdit.aspx|945|4|I1" })
             {
-                string card = web.Send("SM/MessageCenter/" + page.Split('|')[0] + "?Action=edit&ID=1");
+                string card = web.Send("SM/MessageCenter/" + page.Split('|')[0] + "?Action=edit&ID=" + page.Split('|')[2]);
                 Assert.DoesNotContain("PageAlert", card);
-                Assert.Equal(page.Split('|')[1] + "|939", Field(card, "rcbMessageType") + "|" + Field(card, "rcbPriority"));
+                Assert.Equal(page.Split('|')[1] + "|939|" + page.Split('|')[3] + "|r", Field(card, "rcbMessageType") + "|" + Field(card, "rcbPriority") + "|" + Field(card, "txtMessageCode") + "|" + Field(card, "txtMessageName"));
+                Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
+                Assert.DoesNotContain("name=\"chkMail\" checked", card);
+                Assert.Equal("2,3", Receivers(card));
             }
             string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=1");
             Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);
             Assert.DoesNotContain("value=\"1516\" checked", voucher);
-            Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=1"), "txtSendText"));
+            Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=4"), "txtSendText"));
 
             // the copy posted back as the browser posts its form, under a new code: a second rule with the receivers and send time
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=copy&ID=1", copy = web.Send(url);
             Assert.Equal("", Field(copy, "txtMessageCode"));
             web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(copy, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V2&txtMessageName=r&rcbMessageObject=7&chkInterMessage=on&" +
                 Uri.EscapeDataString("rdoSendTime$1") + "=on&MessageReceiverData=" + Uri.EscapeDataString(Field(copy, "MessageReceiverData")));
-            Assert.Equal("2|1517|2,3", acc.findValue("select r.id||'|'||t.SendTime||'|'||(select group_concat(IduserDTO) from SM_MessageReceivers where IdmessageRule=r.id and MessageType='944') " +
+            Assert.Equal("5|1517|2,3", acc.findValue("select r.id||'|'||t.SendTime||'|'||(select group_concat(IduserDTO) from SM_MessageReceivers where IdmessageRule=r.id and MessageType='944') " +
                 "from SM_VoucherMessageRule r join VoucherMessageSendTime t on t.IdSM_VoucherMessageRule=r.id where r.code='V2'"));
         }
 

@@ -62,6 +62,17 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("已扩容<font id='buyedCapacity' style='color:blue;'>0</font>G", new OrgMaintenanceAccountController().GetCapacityInfo());
         }
 
+        // J100: the organisation's account list loads each account with the capacity given it (none bought: 0, which the list's capacity sums count as the free 15G),
+        // its size measured (the data file's, none kept) and its period, the latest first
+        [Fact]
+        public void J100_the_organisations_account_list_loads_its_accounts_with_no_capacity_bought()
+        {
+            Sql("CALVERIXSystem", "update EAP_Account set iYear=2026, iDuration=3 where cAcc_Num=1; update EAP_Account set iYear=2025, iDuration=1 where cAcc_Num=2");
+            Sql("acc001", "select 1");
+            var ctx = Run(new OrgMaintenanceAccountController(), "LoadDataAction", new Dictionary<string, object>());
+            Assert.Equal("000001,2026.03,0,0.0;000002,2025.01,0,0.0", Rows(ctx.ResponseData.Data, "accountNum", "Period", "availablecapacity", "actualcapacityfloat"));
+        }
+
         [Fact]
         public void J100_unbinding_buy_info_from_a_card_is_refused_without_a_purchase()
         {
@@ -242,6 +253,12 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("GL,True,2,2026.02;SA,False,2,2026.02", Rows(ctx.ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID"));
             Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "SaveAction", new Dictionary<string, object> { { "DataList", "[\"true#SA#1\"]" } });
             Assert.Equal("SA,True,1,2026.01", Rows(Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID").Split(';')[1]);
+            // a module switched on through the option page (no period given) keeps no period: the list offers the login period
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption) values('Member','0',1,'会员')");
+            Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(new List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "Member", Value = "1" } }).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("Member,True,2,2026.02", Rows(Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID").Split(';')[2]);
         }
 
         [Fact]

@@ -66,6 +66,9 @@ namespace Ufida.T.Tests.SMUIP
             var log = ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).DataTable;
             Assert.Equal("解锁|demo|1", log.Rows[0]["Operate"] + "|" + log.Rows[0]["UserName"] + "|" + log.Rows.Count);
             Assert.Equal(0, ((Ufida.T.EAP.Data.UFTable)Run(new LogManageController(), "LogManageSimpleSearchAction", search("GL", "")).ResponseData.Data).Count);
+            // the list's own load (FindPage over the condition the list base hands it in the user's field): the first page, from row 0
+            log = ((Ufida.T.EAP.Data.UFTable)Run(new LogManageController(), "LoadDataAction", new Dictionary<string, object> { { "PageIndex", 0 }, { "PageSize", 20 } }).ResponseData.Data).DataTable;
+            Assert.Equal("解锁|demo|1", log.Rows[0]["Operate"] + "|" + log.Rows[0]["UserName"] + "|" + log.Rows.Count);
             DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_OpenAPILog(CaseID,CallDate,UserID,MethodName) values('c1','2026-12-13 10:00:00','2','GetToken'),('c2','2026-12-13 10:05:00','2','CreateMemberStorage')");
             ctx = Run(new APILogManageController(), "APILogManageSimpleSearchAction", new Dictionary<string, object> { { "MethodName", "GetToken" } });
             Assert.Equal("c1", ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).DataTable.Rows[0]["CaseID"]);

@@ -23,6 +23,15 @@ Lanmeria.EAP.TSystem.Web.UI.WebControls.CheckBox Ufida.T.SM.UIP.IMessageCenterCo
 Lanmeria.EAP.TSystem.Web.UI.WebControls.CheckBox Ufida.T.SM.UIP.IMessageCenterControl.ChkInterMessage { get { return chkInterMessage; } }
 Ufida.T.EAP.WebControls.RefComboBox Ufida.T.SM.UIP.IMessageCenterControl.RcbPriority { get { return rcbPriority; } }
 Lanmeria.EAP.TSystem.Web.UI.WebControls.Button Ufida.T.SM.UIP.IMessageCenterControl.BtnOK { get { return btnOK; } }
+// the rule's own boxes, which the controller leaves to the page: its code (not on a copy), name and channels
+protected override void InitControlData()
+{
+    base.InitControlData();
+    if (CurrentDTO == null) return;
+    if (!string.Equals(Request.QueryString["Action"], "copy", StringComparison.OrdinalIgnoreCase)) txtMessageCode.Text = CurrentDTO.Code;
+    txtMessageName.Text = CurrentDTO.Name;
+    chkInterMessage.Checked = CurrentDTO.InternalMessage; chkSMS.Checked = CurrentDTO.SMS; chkMail.Checked = CurrentDTO.Mail;
+}
 </script>
 <html><head runat="server"><title></title></head><body><form id="form1" runat="server">
 <l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" />

@@ -77,8 +77,9 @@ namespace Ufida.T.SM.AccountOption
             session.beginTransaction();
             try
             {
-                // a function keeps the period it is enabled from with its value
-                if (session.executeNonQuery("update eap_accInformation set value=@value" + (function ? ",idEnablePeriod=@period" : "") + " where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@period", Convert.ToString(accInfo.idEnablePeriod)), new SqlParameter("@name", accInfo.Name)) == 0)
+                // a function keeps the period it is enabled from with its value (an empty one stays empty: NULL)
+                string period = Convert.ToString(accInfo.idEnablePeriod);
+                if (session.executeNonQuery("update eap_accInformation set value=@value" + (function ? ",idEnablePeriod=@period" : "") + " where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@period", period == string.Empty ? (object)DBNull.Value : period), new SqlParameter("@name", accInfo.Name)) == 0)
                     session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
                 AccountOptionDispatcher.Operate(accInfo, !function ? DataStatus.Modify : on ? DataStatus.EnableFunction : DataStatus.Del);
                 session.commit();

@@ -8,7 +8,8 @@ namespace Ufida.T.SM.MessageCenter.DTO
     [Serializable, Table("SM_VoucherMessageRule")]
     public partial class VoucherMessageRuleDTO : Ufida.T.EAP.Domains.DTO
     {
-        public bool IsVisiable { get; set; }
+        /// <summary>Shown in the rule list (SM_VoucherMessageRule.isVisiable, DEFAULT 1): a new rule is, unless its maker says otherwise (021's workflow rules).</summary>
+        public bool IsVisiable { get; set; } = true;
         public bool Mail { get; set; }
         public bool DALREVIK { get; set; }
         public string Template { get; set; }

@@ -230,7 +230,10 @@ namespace Ufida.T.BAP.Web.Base
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
             PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 1;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
-            return new ResponseData { Data = FindPage(string.Empty, (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql) };
+            string condition = (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql;
+            // the signed-in user's field that holds the list's condition while its page is found (037's log list reads it there)
+            if (UserInfo != null) ((Ufida.T.EAP.Domains.DTO)UserInfo).SetDynamicFieldValue("BA016F27-07A9-4441-8602-EFF9FAB997CE", condition);
+            return new ResponseData { Data = FindPage(string.Empty, condition) };
         }
 
         protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }

@@ -13,6 +13,16 @@ namespace Ufida.T.BAP.Web.Base
 {
     public partial class ReadonlyListController<TService, TDTO>
     {
-        public dynamic Server { get; set; }
+        /// <summary>The site's server utility (the request's).</summary>
+        public ListServerUtility Server { get; } = new ListServerUtility();
+    }
+
+    /// <summary>The server utility as the list controllers' code uses it: MapPath hands back the site's path spelt the Windows way
+    /// ("\"), as the code cuts and joins it (MONO_IOMAP=all reads it back on Linux); UrlEncode is the request's.</summary>
+    public class ListServerUtility
+    {
+        public string MapPath(string path) { return HttpContext.Current.Server.MapPath(path).Replace('/', '\\'); }
+
+        public string UrlEncode(string s) { return HttpContext.Current.Server.UrlEncode(s); }
     }
 }

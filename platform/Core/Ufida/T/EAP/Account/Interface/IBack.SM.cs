@@ -15,7 +15,7 @@ namespace Ufida.T.EAP.Account.Interface
         Ufida.T.EAP.Data.UFTable GetBackupPlans(int accNum);
         Ufida.T.EAP.Data.UFTable GetBackupPlans(string planId);
         void DeleteBackupPlans(string planId, string accNum);
-        dynamic BackupAdditionalXml(params object[] args);
+        List<string> BackupAdditionalXml(string dsName, string path, string fileName);
         dynamic GetDataId(params object[] args);
         string GetDataRoot();
         bool IsLocal();

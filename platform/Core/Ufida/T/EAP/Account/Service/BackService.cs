@@ -97,7 +97,42 @@ namespace Ufida.T.EAP.Account.Service
         }
 
         public dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args) { return null; }
-        public dynamic BackupAdditionalXml(params object[] args) { return null; }
+        /// <summary>Writes the account's additional XML (AdditionalXml.xml: its row of EAP_Account as BackupFileAdditionalInfo, the file a
+        /// backup carries and the restore's UploadXml takes) into the folder path, zipped to fileName.zip beside it (path is that folder
+        /// and fileName, whose folder the caller hands out), the folder removed; answers the data sources not backed up (the data source, without a row of EAP_Account).</summary>
+        public List<string> BackupAdditionalXml(string dsName, string path, string fileName)
+        {
+            DataTable account = SystemSession.Run(s => s.findDataTable("select * from EAP_Account where DsName=@ds", new SqlParameter("@ds", dsName)));
+            if (account.Rows.Count == 0) return new List<string> { dsName };
+            DataRow row = account.Rows[0];
+            Guid id;
+            Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo info = new Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo
+            {
+                AccountId = Guid.TryParse(Convert.ToString(row["AccountID"]), out id) ? id : Guid.Empty,
+                AccountNum = Convert.ToString(row["cAcc_Num"]),
+                AccountName = Convert.ToString(row["cAcc_Name"]),
+                AccountAdminName = Convert.ToString(row["cAcc_MasterName"]),
+                CompanyName = Convert.ToString(row["CompanyName"]),
+                TaxNum = Convert.ToString(row["CompanyTax"]),
+                DsName = dsName,
+                Year = row["iYear"] == DBNull.Value ? 0 : Convert.ToInt32(row["iYear"]),
+                Duration = row["iDuration"] == DBNull.Value ? 0 : Convert.ToInt32(row["iDuration"]),
+                State = row["cState"] == DBNull.Value ? 0 : Convert.ToInt32(row["cState"]),
+                Version = Convert.ToString(row["version"]),
+                VersionNum = Convert.ToString(row["VersionNo"])
+            };
+            // the caller's paths are spelt the Windows way
+            string folder = path.Replace('\\', Path.DirectorySeparatorChar);
+            string zip = Path.Combine((path.EndsWith(fileName) ? path.Substring(0, path.Length - fileName.Length) : path).Replace('\\', Path.DirectorySeparatorChar), fileName + ".zip");
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Path.GetDirectoryName(zip));
+            string xml = Path.Combine(folder, "AdditionalXml.xml");
+            using (StreamWriter writer = new StreamWriter(xml, false, new System.Text.UTF8Encoding(false)))
+                new System.Xml.Serialization.XmlSerializer(typeof(Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo)).Serialize(writer, info);
+            new Ufida.T.SM.DBServerOperator.Util.ZipUtility { FileNamesToZIP = new ArrayList { xml }, FileNameZipped = zip }.ZipFiles(null);
+            Directory.Delete(folder, true);
+            return new List<string>();
+        }
         public dynamic GetDataId(params object[] args) { return null; }
         /// <summary>The folder a backup goes to by default: the data folder, where the data sources' files lie.</summary>
         public string GetDataRoot() { return Ufida.T.EAP.Login.AccountManager.GPath; }

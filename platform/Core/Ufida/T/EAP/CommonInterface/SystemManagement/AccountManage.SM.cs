@@ -22,7 +22,12 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GenerateAccountStatusKey(params object[] args) { return null; }
         /// <summary>The account's row of EAP_Account, by its number.</summary>
         public Ufida.T.EAP.Data.UFTable GetAccount(string accNum) { return new Ufida.T.EAP.Data.UFTable(Find(" where cAcc_Num=@v", new SqlParameter("@v", accNum))); }
-        public dynamic GetAccountCapacity(params object[] args) { return null; }
+        /// <summary>The size the account takes (G): its data file's.</summary>
+        public float GetAccountCapacity(string dsName)
+        {
+            System.IO.FileInfo file = new System.IO.FileInfo(Ufida.T.Stubs.SqlStandIn.FileOf(dsName));
+            return file.Exists ? file.Length / 1073741824f : 0f;
+        }
         /// <summary>An account number has six digits (its data source's name pads it so).</summary>
         public int GetAccountCodeLength() { return 6; }
         /// <summary>The folder of the account's data file (with its separator).</summary>
@@ -88,10 +93,12 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic GetRegionByDbinstance(params object[] args) { return null; }
         public dynamic GetRegionCodeByCard(params object[] args) { return null; }
         public dynamic GetRemoteDBDataPath(params object[] args) { return null; }
-        /// <summary>The install's accounts (one tenant, one version here), their AccountID also as ID.</summary>
+        /// <summary>The install's accounts (one tenant, one version here), their AccountID also as ID; the capacity the organisation
+        /// gave each (availablecapacity: none is bought here, 0), the size kept for it (actualcapacity: none, the list measures it) and its
+        /// period (year.start period).</summary>
         public Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccount(string tenantId, string version, bool newTenant = false)
         {
-            return SystemSession.Run(s => s.findTable("select AccountID ID,* from EAP_Account order by cAcc_Num"));
+            return SystemSession.Run(s => s.findTable("select AccountID ID,*,0 availablecapacity,null actualcapacity,iYear || ifnull('.' || substr('0' || iDuration, -2), '') Period from EAP_Account order by cAcc_Num"));
         }
         /// <summary>A page of the install's accounts (one tenant, one version here), with the count of all in rowCount.</summary>
         public Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize)

@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         List<Ufida.T.EAP.Domains.EnumItem> GetMultiCompanyList(string accountId, bool asSubCompany);
         void SetAccountIsUninstall(string dsName, bool isuninstall);
         dynamic GetCloudAccountsByCardNo(params object[] args);
-        dynamic GetAccountCapacity(params object[] args);
+        float GetAccountCapacity(string dsName);
         dynamic SetAccountCapacity(params object[] args);
         Tuple<int, int> GetBuyCapacityInfo(string orgId);
         dynamic NeedCapacity(params object[] args);
