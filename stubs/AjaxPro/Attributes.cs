@@ -21,7 +21,10 @@ namespace AjaxPro
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method)]
     public class AjaxNamespaceAttribute : Attribute
     {
-        public AjaxNamespaceAttribute(string clientNamespace) { }
+        public AjaxNamespaceAttribute(string clientNamespace) { ClientNamespace = clientNamespace; }
+
+        /// <summary>The name of the type's object in the client proxy.</summary>
+        public string ClientNamespace { get; private set; }
     }
 }
 
