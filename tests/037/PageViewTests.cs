@@ -7,7 +7,8 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>J111, J117, J121: 037's option, print control and enumeration pages of web/SM, opened by the web app's host in this process, the administrator of account 7956 signed in.</summary>
+    /// <summary>J106, J107, J111, J117, J121, J126, J127: 037's pages of web/SM, opened by the web app's host in this process, the administrator of account 7956 signed in;
+    /// the page classes' screens call their methods through the AjaxPro proxy the page includes (posted here as the proxy posts them).</summary>
     public class PageViewTests
     {
         private readonly string site;
@@ -30,6 +31,17 @@ namespace Ufida.T.Tests.SMUIP
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", page), Path.Combine(site, page));
             return web.Send(page);
+        }
+
+        /// <summary>The client proxy of a type of 037, as the handler serves it.</summary>
+        private string Proxy(string type)
+        {
+            return web.Send("ajaxpro/" + type + ",Ufida.T.SM.UIP.ashx");
+        }
+
+        private string Ajax(string type, string method, string args)
+        {
+            return web.Send("ajaxpro/" + type + ",Ufida.T.SM.UIP.ashx", args, ajaxMethod: method);
         }
 
         [Fact]
@@ -69,6 +81,72 @@ namespace Ufida.T.Tests.SMUIP
             string page = Open("SM/PrintSetting/PrintSetting.aspx");
             Assert.Contains("<th>Voucher8095</th><th>Voucher8138</th><th>Voucher8139</th>", page); // title, repeated printing controlled, most copies
             Assert.Contains("<tr><td>销售管理</td><td>销货单打印</td><td>True</td><td>3</td><td>******</td><td>******</td><td>0</td><td></td></tr><tr><td></td><td>销售订单打印</td><td>False</td><td></td><td></td><td></td><td>1</td><td></td></tr>", page);
+        }
+
+        [Fact]
+        public void J126_the_sizing_screen_includes_its_proxy_and_its_button_advises_a_server_for_the_load()
+        {
+            string page = Open("SM/TConfigration.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.TConfigrationControler,Ufida.T.SM.UIP.ashx\" type=\"text/javascript\"></script>", page); // the page class registers its type
+            Assert.Contains("onclick=\"TConfig.Calculate(+el('onlineUser').value, +el('onlineInternetUser').value, +el('perDayVoucherLevel').value, el('perDayVoucherStr').value, show)\"", page);
+            string proxy = Proxy("Ufida.T.SM.UIP.TConfigrationControler");
+            Assert.Contains("names = \"TConfig\".split(\".\")", proxy); // the object of its AjaxNamespace
+            Assert.Contains("Calculate: function (onlineUser, onlineInternetUser, perDayVoucherLevel, perDayVoucherStr) { return invoke(\"Calculate\", [\"onlineUser\",\"onlineInternetUser\",\"perDayVoucherLevel\",\"perDayVoucherStr\"], arguments); }", proxy);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into SM_HdConfig values(10,2,1,'4核','8G','500G')");
+            Assert.Equal("\"同时在线用户5个，其中互联网用户1个，每日单据100张：建议服务器配置 CPU 4核，内存 8G，硬盘 500G。\"",
+                Ajax("Ufida.T.SM.UIP.TConfigrationControler", "Calculate", "{\"onlineUser\":5,\"onlineInternetUser\":1,\"perDayVoucherLevel\":1,\"perDayVoucherStr\":\"100\"}"));
+        }
+
+        [Fact]
+        public void J127_the_service_screen_offers_the_upgrade_only_when_the_service_period_allows_it_which_no_dongle_does()
+        {
+            string page = Open("SM/TService.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.TServiceControler,Ufida.T.SM.UIP.ashx\"", page);
+            Assert.Contains("<input type=\"button\" id=\"btnUpgrade\" value=\"升级\" disabled=\"disabled\"", page);
+            Assert.Contains("onclick=\"TServiceControler.CanUpgrade(function (r) { show(r); el('btnUpgrade').disabled = r.value !== true; })\"", page);
+            Assert.Contains("CanUpgrade: function () { return invoke(\"CanUpgrade\", [], arguments); }", Proxy("Ufida.T.SM.UIP.TServiceControler"));
+            Assert.Equal("false", Ajax("Ufida.T.SM.UIP.TServiceControler", "CanUpgrade", "{}"));
+        }
+
+        [Fact]
+        public void J107_the_clear_screen_lists_the_accounts_in_use_and_its_button_clears_one()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("update EAP_Account set cState=1");
+            string page = Open("SM/Tool/AccountClear.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.Tool.AccountClearControler,Ufida.T.SM.UIP.ashx\"", page);
+            Assert.Contains("AccountClear.ExecClear(a.cAcc_Num, a.cAcc_Name, el(\"backPath\").value, \"\", el(\"isBackAccount\").checked, type, show);", page);
+            string proxy = Proxy("Ufida.T.SM.UIP.Tool.AccountClearControler");
+            Assert.Contains("ExecClear: function (accNumb, accountName, backPath, dsName, isBackAccount, type)", proxy);
+            Assert.Contains("GetAccountInfo: function ()", proxy); // of its base, AccountBase
+            Assert.Contains("\"cAcc_Num\":\"7956\"", Ajax("Ufida.T.SM.UIP.Tool.AccountClearControler", "GetAccountInfo", "{}"));
+            Assert.Equal("\"True\"", Ajax("Ufida.T.SM.UIP.Tool.AccountClearControler", "ExecClear", "{\"accNumb\":\"7956\",\"accountName\":\"演示账套\",\"backPath\":\"\",\"dsName\":\"\",\"isBackAccount\":false,\"type\":\"Business,\"}"));
+        }
+
+        [Fact]
+        public void J106_the_upgrade_screen_has_the_upgrade_proxy_and_the_dialogs_close_hook_and_checks_the_backup_folder()
+        {
+            string page = Open("SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.UIP.Base.DialogPageBase,Ufida.T.UIP.ashx\"", page); // 051's DialogPageBase registers its close hook's type
+            Assert.Contains("window.onbeforeunload = function() {DialogPageBase.ClearMutexAsClose(", page);
+            Assert.Contains("names = \"DialogPageBase\".split(\".\")", web.Send("ajaxpro/Ufida.T.UIP.Base.DialogPageBase,Ufida.T.UIP.ashx"));
+            string proxy = Proxy("Ufida.T.SM.UIP.Upgrade.UpgradeControler");
+            Assert.Contains("names = \"VersionUpgrade\".split(\".\")", proxy);
+            Assert.Contains("RestoreUpgradeValidate: function (path)", proxy);
+            Assert.Contains("onclick=\"VersionUpgrade.CheckBackupPath(el('backupPath').value, show)\"", page);
+            Assert.Equal("\"Account1464\"", Ajax("Ufida.T.SM.UIP.Upgrade.UpgradeControler", "CheckBackupPath", "{\"path\":\"/nonexistent/i54b\"}")); // 备份路径不存在
+        }
+
+        [Fact]
+        public void J117_the_print_solution_type_screen_renames_the_type_it_opens()
+        {
+            acc.executeNonQuery("insert into SM_PrintSolutionType(id,code,name,IsLeaf,IdParent) values('2','0101','总账',1,'1')");
+            string page = Open("SM/Base/PrintSolutionTypeEdit.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit,Ufida.T.SM.UIP.ashx\"", page);
+            Assert.Contains("onclick=\"PrintTypeEdit.UpdatePrintSolutionTypeDTO(el('id').value, el('newName').value, show)\"", page);
+            Assert.Contains("names = \"PrintTypeEdit\".split(\".\")", Proxy("Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit"));
+            Assert.Contains("\"Name\":\"总账\"", Ajax("Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit", "GetPrintSolutionObjectById", "{\"id\":\"2\"}"));
+            Assert.Equal("\"\"", Ajax("Ufida.T.SM.UIP.Base.PrintSolutionTypeEdit", "UpdatePrintSolutionTypeDTO", "{\"id\":\"2\",\"newName\":\"总账(改)\"}"));
+            Assert.Equal("总账(改)", acc.findValue("select name from SM_PrintSolutionType where id='2'"));
         }
     }
 }
