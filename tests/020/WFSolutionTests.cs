@@ -49,7 +49,7 @@ namespace Ufida.T.Tests.WF
             Assert.Equal("3", Value("select PerformerValue from eap_WFPerformer"));
         }
 
-        // J051: 按单据编码取审批信息、审核、是否已审（审到最后一个节点的单据已审）
+        // J051: 按单据编码取审批信息、审核、是否已审（审到最后一个节点的单据已审）、弃审
         [Fact]
         public void WorksByVoucherCode()
         {
@@ -76,7 +76,12 @@ namespace Ufida.T.Tests.WF
             LogIn("2");
             Assert.True(rest.VoucherControlAuditByCode("SK-52", "SK01", (int)WFAuditAction.Agree, "", "", ""));
             Assert.True(rest.HasAudited("SK-52", "SK01"));
-            Assert.Equal(1L, Value("select count(*) from ARAP_ReceivePayment where id=52 and auditeddate is not null"));
+            Assert.Equal(1L, Value("select count(*) from ARAP_ReceivePayment where id=52 and auditeddate is not null and auditorid='2'"));
+            // 其审核人按编码弃审：单据回到 181，审核人与日期清空，审批记录记一条弃审
+            Assert.True(rest.VoucherControlAuditByCode("SK-52", "SK01", (int)WFAuditAction.GiveUp, "", "", ""));
+            Assert.False(rest.HasAudited("SK-52", "SK01"));
+            Assert.Equal(1L, Value("select count(*) from ARAP_ReceivePayment where id=52 and auditor is null and auditorid is null and auditeddate is null"));
+            Assert.Equal(1L, Value("select count(*) from eap_WFAuditLog where EntityID='52' and AuditAction=4 and AuditorID='2'"));
         }
 
         // J053: 功能启用开关审批流；清空“单据审批的基础信息”关掉它；单据类型审核设置后重建邮件规则

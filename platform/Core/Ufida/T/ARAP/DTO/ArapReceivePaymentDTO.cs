@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Domains;
 
-// The receipt/payment voucher's DTOs (the ARAP assemblies are not in the repo): the members 022 sets, and its audit (auditor, audit date).
+// The receipt/payment voucher's DTOs (the ARAP assemblies are not in the repo): the members 022 sets, and its audit (auditor, his id, audit date).
 namespace Ufida.T.ARAP.DTO
 {
     [Serializable, Table("ARAP_ReceivePayment")]
@@ -29,6 +29,7 @@ namespace Ufida.T.ARAP.DTO
         public EnumItem VoucherState { get; set; }
         public decimal? ExchangeRate { get; set; }
         public string Auditor { get; set; }
+        public object AuditorId { get; set; }
         public DateTime? AuditedDate { get; set; }
     }
 

@@ -16,6 +16,7 @@ namespace Ufida.T.EAP.WF.Interface
         string GetInprocessVoucher(string bizCode);
         IList<WFTask> GetUnHandledWFTasks(string bizCode, object entityID);
         IList<WFAuditLog> GetWFAuditLogs_All(string bizCode, object entityID);
+        bool SetAuditLogsAbandon(string bizCode, object entityID);
         List<DepPositionUsers> GetDepPositionUsers(List<WFAuditor> models);
         void WFCreditControlOperate(List<string> bizCodes, bool isControl);
         string DeletePosition(string positionId);

@@ -3,12 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.VCache;
 using Ufida.T.EAP.WF.BE;
 using Ufida.T.EAP.WF.DTO;
+using Ufida.T.EAP.WF.Interface;
 
 namespace Ufida.T.EAP.WF.BP
 {
@@ -17,7 +19,7 @@ namespace Ufida.T.EAP.WF.BP
     /// <summary>
     /// 审批引擎（最简形式）：提交时从开始节点走到下一节点，给节点的每位审批人生成待办任务并标记单据在审；
     /// 同意时完成当前用户在该节点的任务（同节点其余任务随之完成），走到下一节点，到结束节点即审批结束；
-    /// 退回（上一级或制单人）时关闭待办、撤去在审标记。路线条件不作判断：一个节点有多条出路时，须选定下一节点。
+    /// 退回（上一级或制单人）时关闭待办、撤去在审标记；弃审见 GiveUp。路线条件不作判断：一个节点有多条出路时，须选定下一节点。
     /// </summary>
     public class WFEngine
     {
@@ -54,6 +56,11 @@ namespace Ufida.T.EAP.WF.BP
 
         public void Execute()
         {
+            if (param.Action == WFAuditAction.Abandon)
+            {
+                GiveUp();
+                return;
+            }
             WFTaskBP taskBp = new WFTaskBP();
             WFTask task = null;
             if (param.Action != WFAuditAction.Submit)
@@ -99,6 +106,16 @@ namespace Ufida.T.EAP.WF.BP
                     throw new BusinessException("WF_NotSupportedAction", param.Action);
             }
             taskBp.ClearAuditRoutes(param.BizCode, EntityID);
+        }
+
+        /// <summary>
+        /// 弃审：审批已走完的单据没有待办，谁可弃审由调用方判断；审批记录记一条弃审，此前的记录不再是当前的
+        /// （IWFAuditService.SetAuditLogsAbandon），单据可重新提交。仍在审批中的单据不是此动作（WF_NotSupportedAction）。
+        /// </summary>
+        private void GiveUp()
+        {
+            if (new WFInProcessBP().CheckHasInProcess(param.BizCode, EntityID)) throw new BusinessException("WF_NotSupportedAction", param.Action);
+            ServiceFactory.getService<IWFAuditService>().SetAuditLogsAbandon(param.BizCode, EntityID);
         }
 
         /// <summary>当前用户的任务记为同意/不同意，同节点其余待办随之完成</summary>
