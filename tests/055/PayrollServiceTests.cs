@@ -29,7 +29,8 @@ namespace Ufida.T.Tests.WA
                 "insert into AA_SalaryItem values (1,'010150','应发合计',51526,1,'0101',1,1,'应发'),(2,'010195','实发合计',51526,2,'0101',1,2,'实发'),(3,'0102','基本工资',51526,3,'0104',0,null,null);" +
                 "insert into AA_Wage values (1,1,1,1),(2,1,2,1),(3,1,3,1); insert into eap_EnumItem (id,code,name) values ('51526','51526','数值'),('5','2026-12','2026-12');" +
                 "insert into WA_WagesSettleVoucher (id,code,idWagesType,WagesPeriodNew,WagesYear,WagesMonth,VoucherState,auditor) values (1,'2026-12001',1,5,2026,12,189,'u1');" +
-                "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (1,1,7,5000,4500,5000)");
+                "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (1,1,7,5000,4500,5000);" +
+                "insert into AA_Person (id,code,name) values (7,'P07','王芳')");
         }
 
         public void Dispose() { TPContext.Current.SetUser(null); }
@@ -96,6 +97,20 @@ namespace Ufida.T.Tests.WA
             Assert.Equal(1008, wx.VerifyMobileCode("{\"PwdCode\":\"x\"}").ErrorMsg.Code);
             SetUser(null);
             Assert.Equal(1000, ServiceFactory.getService<IMBWeiXinService>().QueryWageDetail("{}").ErrorMsg.Code);
+        }
+
+        [Fact]
+        public void J202_query_password_is_kept_and_checked_and_a_disabled_employee_is_refused()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='56191' where name='MBWageQueryConfig'");
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user (id,name,mobile,UserID,cAcc_Num) values ('1','u1','13800000000','1',1)");
+            IMBWeiXinService wx = ServiceFactory.getService<IMBWeiXinService>();
+            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"1234\"}").IsSucceed);
+            Assert.Equal(PageShowTypeEnum.InputPwdPage, Assert.Single(wx.GetWXShowPageType().PageShowType));
+            Assert.True(wx.CheckWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);
+            Assert.Equal(1003, wx.CheckWagePwd("{\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
+            DBSessionFactory.getDBSession().executeNonQuery("update AA_Person set disabled=1 where id=7");
+            Assert.Equal(1006, ServiceFactory.getService<IMBWeiXinService>().QueryWageDetail("{\"WageClassID\":\"1\"}").ErrorMsg.Code);
         }
 
         [Fact]

@@ -63,6 +63,14 @@ namespace Ufida.T.Tests.WL
             // the audit writes what it sets: the voucher keeps its type
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Audit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
             Assert.Equal("WL20 189 demo", db.findValue("select VoucherTypeCode || ' ' || VoucherState || ' ' || Auditor from PBC_PieceWageSettle"));
+            // an unaudited one is changed and deleted: its person is one the user may see (no row rights stored)
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher.Replace("V1", "V2")));
+            db.executeNonQuery("insert into AA_Person (id, code, name) values (5, 'P05', '王五')");
+            string v2 = "{\"dto\":{\"ID\":2,\"Code\":\"V2\",\"WageTotal\":7,\"ChangedProperties\":[\"WageTotal\"],\"Details\":[{\"ID\":2,\"Person\":{\"ID\":5},\"IdPerson\":5,\"DTOStatus\":1}]}}";
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Update", v2));
+            Assert.Equal(7.0, Convert.ToDouble(db.findValue("select WageTotal from PBC_PieceWageSettle where id=2")));
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Delete", v2));
+            Assert.Equal(0L, db.findValue("select count(*) from PBC_PieceWageSettle where id=2"));
         }
 
         [Fact]
@@ -137,12 +145,16 @@ namespace Ufida.T.Tests.WL
             db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1'), ('WL_MBWageQueryType', '01');"
                 + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 1, '2026-01-01', '2026-12-31');"
                 + "update PBC_PieceWageSettle set WagesYear=2026, WagesMonth=12, VoucherState=189;"
-                + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 0, -5, 'p')");
+                + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 0, -5, 'p');"
+                + "insert into AA_Person (id, code, name) values (5, 'P05', '王五')");
             string answer = Rest("MBWLWeiXin.QueryWLDetail", "{\"Param\":\"{\\\"SearchDate\\\":\\\"2026-12-01\\\"}\"}");
             Assert.Contains("\"SalaryDate\":\"2026-12-13", answer);
             Assert.Contains("\"ItemName\":\"计件数量\",\"ItemValue\":\"3\"", answer);
             Assert.Contains("\"ItemName\":\"奖罚类型\",\"ItemValue\":\"迟到\"", answer);
             Assert.Contains("\"ItemName\":\"工资合计\",\"ItemValue\":\"1\"", answer);
+            // a disabled employee is refused (1006)
+            db.executeNonQuery("update AA_Person set disabled=1 where id=5");
+            Assert.Contains("\"Code\":1006", Rest("MBWLWeiXin.QueryWLDetail", "{\"Param\":\"{\\\"SearchDate\\\":\\\"2026-12-01\\\"}\"}"));
         }
 
         [Fact]

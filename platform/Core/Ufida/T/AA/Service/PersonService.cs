@@ -17,11 +17,11 @@ namespace Ufida.T.AA.Service
             return (PersonDTO)new DTOPersister().SearchByID(new PersonDTO(), id);
         }
 
-        public PersonDTO FindByIdNoAuth(object id) { return standIn.FindByIdNoAuth(id); }
-        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public PersonDTO FindByIdNoAuth(object id) { return FindById(id); }
+        public IList FindList(string whereOql) { return FindList(null, whereOql); }
         public UFTable FindTable(string where) { return new DTOPersister().SearchTable(new PersonDTO(), new OqlCommand(null, where)); }
         public IList FindList(string selectedFields, string whereOql) { return new DTOPersister().Search(new PersonDTO(), new OqlCommand(selectedFields, whereOql)); }
         public void Create(PersonDTO dto) { standIn.Create(dto); }
-        public void UpdateForCallback(PersonDTO dto) { standIn.UpdateForCallback(dto); }
+        public void UpdateForCallback(PersonDTO dto) { new DTOPersister().Update(dto); }
     }
 }
