@@ -81,7 +81,7 @@ namespace Ufida.T.Tests.WF
             Assert.True(rest.VoucherControlAuditByCode("SK-52", "SK01", (int)WFAuditAction.GiveUp, "", "", ""));
             Assert.False(rest.HasAudited("SK-52", "SK01"));
             Assert.Equal(1L, Value("select count(*) from ARAP_ReceivePayment where id=52 and auditor is null and auditorid is null and auditeddate is null"));
-            Assert.Equal(1L, Value("select count(*) from eap_WFAuditLog where EntityID='52' and AuditAction=4 and AuditorID='2'"));
+            Assert.Equal(1L, Value("select count(*) from eap_WFAuditLog where EntityID='52' and AuditAction=4 and AuditorID='2' and typeof(id)='integer'"));
         }
 
         // J053: 功能启用开关审批流；清空“单据审批的基础信息”关掉它；单据类型审核设置后重建邮件规则

@@ -221,7 +221,8 @@ namespace Ufida.T.EAP.Domains
             // a new object's Guid (ObjectID.NewObjectID) in a table that numbers its rows (an INTEGER id, as an identity) is no ID: it gets the next number
             if (status == DTOStatus.New && dto.ID is Guid && IdType(db, table) == typeof(long))
                 dto.ID = null;
-            if (status == DTOStatus.New && dto.ID == null)
+            // an empty ID (e.g. WFAuditService.SetAuditLogsAbandon's log) is none either
+            if (status == DTOStatus.New && (dto.ID == null || "".Equals(dto.ID)))
                 dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
             HashSet<string> columns = Columns(db, table);
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
