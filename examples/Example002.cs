@@ -138,9 +138,11 @@ namespace Ufida.T.Examples
             }
         }
 
-        /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1.</summary>
+        /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1. Example 002's (and 046's, through Login)
+        /// alone: no public parameterless constructor, so the registry does not hand it to the other examples.</summary>
         public class AccountOptions : Ufida.T.SM.AccountOption.AccountOptionService, IAccountOptionService
         {
+            internal AccountOptions() { }
             AccInformationDTO IAccountOptionService.GetAccountInfo(string name) { return Info(name); }
             AccInformationDTO IAccountOptionService.GetAccountInfo(string sysId, string name) { return Info(name); }
             object IAccountOptionService.GetAccValue(string dsName, string name) { return false; }
@@ -148,8 +150,10 @@ namespace Ufida.T.Examples
             private static AccInformationDTO Info(string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
         }
 
+        /// <summary>Example 002's enumerations (registered by Login alone, as AccountOptions).</summary>
         public class Enums : EnumService, IEnumService
         {
+            internal Enums() { }
             EnumItem IEnumService.getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
         }
     }

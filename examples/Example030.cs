@@ -30,6 +30,7 @@ namespace Ufida.T.Examples
             DBSession db = DBSessionFactory.getDBSession();
             // the signed-in user of the account (the user service reads him from eap_user)
             if (db.getCount("eap_user", "id='1'") == 0) db.executeNonQuery("insert into eap_user (id, code, name) values ('1', 'demo', 'demo')");
+            Example029.PromotionEnums(db);
             // the account's default member type (every promotion but the member ones gets it)
             if (db.getCount("AA_DR_MemberType", "id=1") == 0) db.executeNonQuery("insert into AA_DR_MemberType (id, code, name) values (1, '01', '普通会员')");
             if (db.getCount("AA_DR_Store", "id=1") == 0) db.executeNonQuery("insert into AA_DR_Store (id, code, name) values (1, 'S01', '总店')");

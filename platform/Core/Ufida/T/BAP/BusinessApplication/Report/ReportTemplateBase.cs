@@ -1,6 +1,8 @@
 using Ufida.T.BAP.Base.Report;
 using System.Data;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.QueryExt.DTO;
 
 namespace Ufida.T.BAP.BusinessApplication.Report
 {
@@ -18,6 +20,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
         public ReportQueryResult Execute(ReportQueryContext queryContext)
         {
             this.queryContext = queryContext;
+            sqlContext = NewReportSqlContext(queryContext);
             sqlContext = InitReportSqlContext(queryContext);
             InitColumn();
             string sql = GetReportSql(queryContext.SqlResult ?? new ReportSqlResult());
@@ -27,22 +30,39 @@ namespace Ufida.T.BAP.BusinessApplication.Report
 
         protected abstract string GetReportSql(ReportSqlResult sqlResult);
 
-        /// <summary>The SQL context of the query: its report name and type, query string and search plan.</summary>
-        protected virtual C InitReportSqlContext(ReportQueryContext queryContext)
+        /// <summary>
+        /// The SQL context of the query as the base fills it before the report's own step (InitReportSqlContext):
+        /// report name and type, query string, search plan, SQL parts, search type, the current user's id and a
+        /// temporary table name of its own; the search style of a report's plans is Report.
+        /// </summary>
+        private C NewReportSqlContext(ReportQueryContext queryContext)
         {
-            if (sqlContext == null) sqlContext = new C();
-            sqlContext.ReportName = queryContext.ReportName;
-            sqlContext.ReportType = queryContext.ReportType;
-            sqlContext.QueryString = queryContext.QueryString;
-            sqlContext.SearchPlanInfo = queryContext.SearchPlanInfo;
-            sqlContext.SqlResult = queryContext.SqlResult;
-            return sqlContext;
+            return new C
+            {
+                ReportName = queryContext.ReportName,
+                ReportType = queryContext.ReportType,
+                QueryString = queryContext.QueryString,
+                SearchPlanInfo = queryContext.SearchPlanInfo,
+                SqlResult = queryContext.SqlResult,
+                ReportSearchType = queryContext.ReportSearchType,
+                CurrentSearchStyle = SearchStyle.Report,
+                UserID = TPContext.Current.User == null ? null : TPContext.Current.User.UserID,
+                DbTempTableName = System.Guid.NewGuid().ToString("N")
+            };
         }
 
-        /// <summary>The SQL context of a drill-through from another report.</summary>
+        /// <summary>The report's own step on the SQL context the base filled from the query (the base's: that context).</summary>
+        protected virtual C InitReportSqlContext(ReportQueryContext queryContext)
+        {
+            return sqlContext ?? (sqlContext = NewReportSqlContext(queryContext));
+        }
+
+        /// <summary>The SQL context of a drill-through from another report: filled from its query, then the report's own step.</summary>
         protected C InitReportSqlContextForAssociate(ReportQueryContext queryContext)
         {
-            return InitReportSqlContext(queryContext);
+            this.queryContext = queryContext;
+            sqlContext = NewReportSqlContext(queryContext);
+            return sqlContext = InitReportSqlContext(queryContext);
         }
 
         protected virtual void InitColumn() { }
