@@ -18,7 +18,8 @@ namespace Ufida.T.Examples
     /// filter, ReportEngine.Execute runs it by report name on the account, and the rows are printed.
     /// A definition row is "key value": name, type (ReportType), select, join (rows of one key are joined), where (the definition's
     /// own condition, else 1=1), group (the group-by columns), order, and "item Field Column [sign]" (the column a filter field stands for;
-    /// sign "in" takes a comma list). The filter is "Field=value": a search plan item of the query and a condition " And (Column sign 'value')".
+    /// sign "in" takes a comma list; column "-": an item the report reads from the plan itself). The filter is "Field=value": a search plan
+    /// item of the query and a condition " And (Column sign 'value')". The plan is the user's current plan of the report (QueryString ReportName).
     /// Input: data folder, account (data source), definition file, [SQL file run on the account first], Field=value...
     /// </summary>
     public static class ExampleReport
@@ -52,7 +53,7 @@ namespace Ufida.T.Examples
                 string[] item = items.ContainsKey(field) ? items[field] : new[] { field };
                 string column = item.Length > 1 ? item[1] : field, sign = item.Length > 2 ? item[2] : "=";
                 plan.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldName = field, ColumnName = column }, BeginValue = value, RealValue = value, Selected = true });
-                where += " And (" + column + (sign == "in" ? " in (" + string.Join(",", value.Split(',').Select(Quote)) + ")" : sign + Quote(value)) + ")";
+                if (column != "-") where += " And (" + column + (sign == "in" ? " in (" + string.Join(",", value.Split(',').Select(Quote)) + ")" : sign + Quote(value)) + ")";
             }
             ReportQueryContext query = new ReportQueryContext
             {
@@ -61,6 +62,10 @@ namespace Ufida.T.Examples
                 SearchPlanInfo = plan,
                 SqlResult = new ReportSqlResult { SelectSql = part("select"), JoinSql = " " + part("join"), WhereSql = where, GroupBySql = part("group"), OrderBySql = part("order") == null ? null : " order by " + part("order") }
             };
+            // the viewer's query names its report, whose plan of the query is the user's current one (SearchContext, style Report)
+            query.QueryString["ReportName"] = query.ReportName;
+            plan.SearchName = query.ReportName;
+            Ufida.T.EAP.QueryExt.BP.SearchContext.SetCurrentPlan(query.ReportName, SearchStyle.Report, plan, TPContext.Current.User.UserID);
             ReportQueryResult result;
             try { result = ReportEngine.Execute(query); }
             catch (Ufida.T.EAP.ErrorInfo.BusinessException e) { Console.WriteLine(query.ReportName + ": " + e.Message); return; }

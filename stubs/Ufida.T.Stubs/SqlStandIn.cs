@@ -196,7 +196,7 @@ namespace Ufida.T.Stubs
         /// <summary>
         /// A variable set once by SELECT @v = expr (no FROM), or a list built up by SELECT @v = @v + ',' + x FROM ...: a temporary
         /// table of its value(s), each later @v reads it; SET @sql = '...' + @v + '...' EXECUTE(@sql): the statements of the text.
-        /// IF EXISTS (sys.tables named t) DROP TABLE t; SELECT ... INTO t FROM ...; a join's ON right after another's ON;
+        /// IF EXISTS (t in sys.tables, or in sysobjects as a user table) DROP TABLE t; SELECT ... INTO t FROM ...; a join's ON right after another's ON;
         /// #t a temporary table; DECLARE @v type = value.
         /// </summary>
         private static string Batch(string s)
@@ -209,7 +209,8 @@ namespace Ufida.T.Stubs
             if (one.Success)
                 s = s.Substring(0, one.Index) + "create temp table if not exists temp_" + one.Groups[1].Value + " (v); delete from temp_" + one.Groups[1].Value + "; insert into temp_"
                     + one.Groups[1].Value + " select " + one.Groups[2].Value + ";" + Regex.Replace(s.Substring(one.Index + one.Length), "@" + one.Groups[1].Value + @"\b", "(select v from temp_" + one.Groups[1].Value + ")");
-            s = Regex.Replace(s, @"\bif\s+exists\s*\(\s*select\s+1\s+from\s+sys\.tables\s+where\s+name\s*=\s*'(\w+)'\s*\)\s*drop\s+table\s+\1\b", "drop table if exists $1;", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bif\s+exists\s*\(\s*select\s+\w+\s+from\s+(?:sys\.tables\s+where\s+name\s*=\s*N?'(?<t>\w+)'|sysobjects\s+where\s+id\s*=\s*object_id\s*\(\s*N?'(?:dbo\.)?(?<t>\w+)'\s*\)"
+                + @"(?:\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsUserTable'\s*\)\s*=\s*1)?)\s*\)\s*drop\s+table\s+(?:dbo\.)?\k<t>\b", "drop table if exists ${t};", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bselect\b((?:(?!\b(?:into|from|select)\b).)*?)\binto\s+(#?\w+)\s+(?=from\b)", "create table $2 as select$1 ", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             s = Regex.Replace(s, @"(\bon\s+(?:(?!\b(?:join|on|where|select|from)\b)[^()])*?)\s+on\s", "$1 and ", RegexOptions.IgnoreCase);
             // #name: a temporary table of the connection
@@ -265,8 +266,8 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"(?<='\s*)\+(?!\+)|(?<!\+)\+(?=\s*')", "||");
             // (select x from ... for xml path('')): the rows' x run together
             s = Regex.Replace(s, @"\(\s*select\s+((?:(?!\bfrom\b)[^()]|\([^()]*\))+?)\s+(from\b(?:[^()]|\([^()]*\))*?)\s*for\s+xml\s+path\s*\(\s*''\s*\)\s*\)", "(select group_concat($1, '') $2)", RegexOptions.IgnoreCase);
-            // a number run together with the next join or order by ("= 92inner join", "1=1order by"): SQL Server ends the number there
-            s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b|order\s+by\b)", "$1 ", RegexOptions.IgnoreCase);
+            // a number run together with the next join, order by, and, or ("= 92inner join", "1=1order by", "1=1and"): SQL Server ends the number there
+            s = Regex.Replace(s, @"(\b\d+)(?=(?:inner|left)\s+join\b|order\s+by\b|(?:and|or)\b)", "$1 ", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar(?:\(\d+\))?\s*,\s*(datetime\('now','localtime'\))\s*,\s*121\s*\)", "strftime('%Y-%m-%d %H:%M:%f',$1)", RegexOptions.IgnoreCase);
             // convert(varchar, date, 120|121): the date's text as SQLite keeps it; left(x, n): its first n characters
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^(),]+?)\s*,\s*12[01]\s*\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);

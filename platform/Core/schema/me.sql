@@ -1,6 +1,6 @@
 -- ME (member module, 025-027): enumerations, account options, members, points, stored value, upgrades
 CREATE TABLE IF NOT EXISTS eap_enum (id TEXT, enumType TEXT, code TEXT, name TEXT, Custom INTEGER, IsDeleted INTEGER DEFAULT 0, CustomUse INTEGER DEFAULT 0, Position INTEGER, IsExtend INTEGER, DefaultValue TEXT, Remark TEXT);
-CREATE TABLE IF NOT EXISTS AA_DR_MemberNew (id INTEGER, code TEXT, name TEXT, cardcode TEXT, cardprintdate TEXT, idmembertype INTEGER, memberstate TEXT, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT, password TEXT, iddistrict INTEGER, birthdate TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberNew (id INTEGER, code TEXT, name TEXT, cardcode TEXT, cardprintdate TEXT, idmembertype INTEGER, memberstate TEXT, totalamount NUMERIC, mobilephone TEXT, idperson INTEGER, idpartner INTEGER, effectivedate TEXT, expirationdate TEXT, uid INTEGER DEFAULT 0, ts TEXT, password TEXT, iddistrict INTEGER, birthdate TEXT, idStore INTEGER, idMarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Member_Integral (idmember INTEGER, balanceintegral NUMERIC, totalintegral NUMERIC, openintegral NUMERIC);
 -- the member as the code reads it: the archive with its points
 CREATE TABLE IF NOT EXISTS AA_DR_Member_Storage (idmember INTEGER, balancestorage NUMERIC, balanceinteforstorage NUMERIC, balanceTotalStorage NUMERIC, totalstorage NUMERIC, storagetimes INTEGER, BalanceStorageDiscount NUMERIC, BalanceTotalStorageDiscount NUMERIC, issyncopenstorage INTEGER);
@@ -32,6 +32,8 @@ CREATE TABLE IF NOT EXISTS ME_IntegralClear (id INTEGER PRIMARY KEY, idmember IN
 CREATE TABLE IF NOT EXISTS AA_ServiceProject (id INTEGER, code TEXT, name TEXT, idinventory INTEGER, isintegral INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_Inventory (id INTEGER, code TEXT, name TEXT, islaborcost INTEGER, idunit INTEGER, idUnitByRetail INTEGER, idTaxRate TEXT, ts TEXT, idinventoryclass INTEGER, productInfo TEXT, idUnitBySale INTEGER, isbatch INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0, Userfreeitem0 INTEGER DEFAULT 0, Userfreeitem1 INTEGER DEFAULT 0, Userfreeitem2 INTEGER DEFAULT 0, Userfreeitem3 INTEGER DEFAULT 0, Userfreeitem4 INTEGER DEFAULT 0, Userfreeitem5 INTEGER DEFAULT 0, Userfreeitem6 INTEGER DEFAULT 0, Userfreeitem7 INTEGER DEFAULT 0, Userfreeitem8 INTEGER DEFAULT 0, Userfreeitem9 INTEGER DEFAULT 0, IsUseSettlePieceWage INTEGER DEFAULT 0, Specification TEXT, idDriverPieceUnit TEXT, idUnitByStock INTEGER);
 CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, ts TEXT);
+-- the marketing organs as the member reports join them (one level here)
+CREATE VIEW IF NOT EXISTS AA_MarketingOrgan_Ext AS SELECT * FROM AA_MarketingOrgan;
 CREATE TABLE IF NOT EXISTS AA_SettleStyle (id INTEGER, code TEXT, name TEXT, idbankAccount INTEGER, disabled INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC);
 CREATE TABLE IF NOT EXISTS AA_StoreInventoryPrice (idinventory INTEGER, idstore INTEGER, idunit INTEGER, StoreRetailPrice NUMERIC);

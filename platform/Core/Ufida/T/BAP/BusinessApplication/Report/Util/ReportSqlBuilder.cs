@@ -1,5 +1,6 @@
 using Ufida.T.BAP.Base.Report;
 using System.Collections.Generic;
+using System.Linq;
 using Ufida.T.BAP.Base;
 using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.ReportModel;
@@ -25,14 +26,15 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
         /// <summary>The filter of the context's search plan as the report definition maps it: none is mapped here.</summary>
         public static string GetWhereSql(ReportSqlContext context) { return ""; }
 
-        /// <summary>" and field between 'begin' and 'end'" for the item's values ("" for none).</summary>
+        /// <summary>"field&gt;='begin' and field&lt;='end'" for the item's values, the condition alone (its callers join it); "" for none.</summary>
         public static string GetSqlWhereByItemInfo(SearchPlanItem item)
         {
             if (item == null || item.SearchItem == null) return "";
-            string field = item.SearchItem.FieldName, sql = "";
-            if (!string.IsNullOrEmpty(item.BeginValue)) sql += " and " + field + ">='" + item.BeginValue.Replace("'", "''") + "'";
-            if (!string.IsNullOrEmpty(item.EndValue)) sql += " and " + field + "<='" + item.EndValue.Replace("'", "''") + "'";
-            return sql;
+            string field = item.SearchItem.FieldName;
+            List<string> sql = new List<string>();
+            if (!string.IsNullOrEmpty(item.BeginValue)) sql.Add(field + ">='" + item.BeginValue.Replace("'", "''") + "'");
+            if (!string.IsNullOrEmpty(item.EndValue)) sql.Add(field + "<='" + item.EndValue.Replace("'", "''") + "'");
+            return string.Join(" and ", sql);
         }
 
         /// <summary>" and field='id'" for the marketing organ the search plan chose ("" for none).</summary>
@@ -53,12 +55,49 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
         }
     }
 
-    /// <summary>The SQL parts of a report as its definition gives them (the query's SqlResult here).</summary>
+    /// <summary>The SQL parts of a report as its definition gives them (the query's SqlResult here): a result of its own per call,
+    /// which the report may change (one half of a union keeps its condition to itself). In an account context (AccountReportSqlContext:
+    /// a query over the rows the report's first query kept in a table) the columns are those rows' columns: "x AS n" reads n,
+    /// "sum(x) AS n" sums n (written "sum( n )", as the reports look for it), and a group-by expression is the name its select item gives it.</summary>
     public static class ReportSqlInterpreterFactory<C> where C : ReportSqlContext
     {
         public static ReportSqlResult GetReportSqlResult(C context)
         {
-            return context.SqlResult ?? new ReportSqlResult();
+            ReportSqlResult r = context.SqlResult ?? new ReportSqlResult();
+            ReportSqlResult result = new ReportSqlResult { DataAuthSql = r.DataAuthSql, SelectSql = r.SelectSql, JoinSql = r.JoinSql, WhereSql = r.WhereSql, GroupBySql = r.GroupBySql, OrderBySql = r.OrderBySql,
+                SqlBufferDict = new Dictionary<string, string>(r.SqlBufferDict) };
+            if (!(context is AccountReportSqlContext) || string.IsNullOrEmpty(r.SelectSql)) return result;
+            Dictionary<string, string> names = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+            List<string> select = new List<string>();
+            foreach (string item in SplitList(r.SelectSql))
+            {
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(item, @"^(.*?)\s+as\s+\[?(\w+)\]?$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+                string expr = m.Success ? m.Groups[1].Value.Trim() : item, name = m.Success ? m.Groups[2].Value : item.Substring(item.LastIndexOf('.') + 1);
+                names[expr] = name;
+                System.Text.RegularExpressions.Match agg = System.Text.RegularExpressions.Regex.Match(expr, @"^(sum|max|min|count|avg)\s*\(", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                select.Add((agg.Success ? agg.Groups[1].Value + "( " + name + " )" : name) + " AS " + name);
+            }
+            result.SelectSql = string.Join(", ", select);
+            if (!string.IsNullOrEmpty(r.GroupBySql))
+                result.GroupBySql = string.Join(", ", SplitList(r.GroupBySql).Select(g => names.ContainsKey(g) ? names[g] : g.Substring(g.LastIndexOf('.') + 1)));
+            return result;
+        }
+
+        /// <summary>The items of a comma list, commas inside brackets kept.</summary>
+        private static IEnumerable<string> SplitList(string list)
+        {
+            int depth = 0, start = 0;
+            for (int i = 0; i <= list.Length; i++)
+            {
+                if (i == list.Length || list[i] == ',' && depth == 0)
+                {
+                    string item = list.Substring(start, i - start).Trim();
+                    if (item.Length > 0) yield return item;
+                    start = i + 1;
+                }
+                else if (list[i] == '(') depth++;
+                else if (list[i] == ')') depth--;
+            }
         }
     }
 
