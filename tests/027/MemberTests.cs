@@ -8,6 +8,7 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
@@ -245,6 +246,50 @@ namespace Ufida.T.Tests.ME
             result = ReportEngine.Execute(new ReportQueryContext { ReportName = "ME_StoredValueOfProjectDetailsRpt", SqlResult = new ReportSqlResult { SelectSql = "ProjectStorageVoucherProjectDetail.amount AS Amount, SettleStyle.Name as SettleStyle_Name",
                 JoinSql = " FROM ME_ProjectStorage_b ProjectStorageVoucherProjectDetail", WhereSql = " where 1=1" } });
             Assert.Equal(new[] { "250|现金 刷卡 ", "60|现金 刷卡 " }, result.Data.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToInt32(r["Amount"]) + "|" + r["SettleStyle_Name"]));
+        }
+
+        private static string[] Rows(string report, string select, string join, string where, string group = null, params SearchPlanItem[] items)
+        {
+            ReportQueryContext query = new ReportQueryContext { ReportName = report, SearchPlanInfo = new SearchPlanInfo(),
+                SqlResult = new ReportSqlResult { SelectSql = select, JoinSql = join, WhereSql = where, GroupBySql = group } };
+            foreach (SearchPlanItem item in items) query.SearchPlanInfo.SearchPlanItems.Add(item);
+            return ReportEngine.Execute(query).Data.Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray.Select(Convert.ToString))).ToArray();
+        }
+
+        [Fact]
+        public void J072_ReportsFillTheirOwnContextAndAnOrdinarySearchReadsItsOwnRows()
+        {
+            Sql("insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype) values (1,1,30,'1640'),(2,2,-20,'1641'),(3,1,50,'1639');" +
+                "insert into ME_IntegralForStorage (id,code) values (1,'ME28-001'); insert into ME_IntegralForStorage_b (id,idIntegralForStorageDTO,idmember,forstorageintegral) values (1,1,1,200)");
+            // the adjustments and clearings only: the report's own step sets its context's mappings on the context the base filled
+            Assert.Equal(new[] { "M1|30", "M2|-20" }, Rows("ME_IntegralModifyDetailRpt", "Member.code AS Member_Code, IntegralModify.integral AS Integral",
+                " FROM AA_DR_MemberIntegralDetails IntegralModify left join AA_DR_Member Member on IntegralModify.idmember=Member.id", " where 1=1"));
+            // a query of its own (not a drill-through from another report) reads the report's rows with its filter
+            Assert.Equal(new[] { "ME28-001|200" }, Rows("ME_IntegralForStorageDetailRpt", "Header.code AS Code, Detail.forstorageintegral AS ForStorageIntegral",
+                " FROM ME_IntegralForStorage_b Detail JOIN ME_IntegralForStorage Header ON Header.id=Detail.idIntegralForStorageDTO", " where 1=1"));
+            // the top-up statistics read the signed-in user's current plan of the report (kept by the viewer)
+            Sql("insert into ME_MemberStorageDetail_b (id,idMemberStorageDTO,idmember,thisstorageamount) values (1,1,1,200),(2,1,2,80)");
+            Ufida.T.EAP.QueryExt.BP.SearchContext.SetCurrentPlan("ME_MemberStorageStatsRpt", SearchStyle.Report, new SearchPlanInfo { SearchName = "ME_MemberStorageStatsRpt" }, "1");
+            Assert.Equal(new[] { "M1|200", "M2|80" }, Rows("ME_MemberStorageStatsRpt", "Member.code AS Member_Code, sum(Detail.thisstorageamount) AS Amount",
+                " FROM ME_MemberStorageDetail_b Detail left join AA_DR_Member Member on Member.id=Detail.idmember", " where 1=1", "Member.code"));
+        }
+
+        [Fact]
+        public void J072_ConditionsStayInTheirOwnPartOfAReport()
+        {
+            Sql("drop table AA_DR_MemberRetail; create table AA_DR_MemberRetail (id INTEGER, code TEXT, idmember INTEGER, voucherdate TEXT, consumetype TEXT, integral NUMERIC);" +
+                "insert into AA_DR_MemberRetail values (1,'RE-1',1,'2026-11-15','2127',20),(2,'RE-2',1,'2026-12-02','2128',-5);" +
+                "insert into AA_DR_MemberIntegralDetails (id,idmember,integral,integraltype) values (1,1,30,'1640'),(2,2,-20,'1641')");
+            // members without a purchase since the date: the date is the subquery's, after the report's "where 1=1and"
+            SearchPlanItem date = new SearchPlanItem { SearchItem = new SearchItem { FieldName = "VoucherDate" }, BeginValue = "2026-12-01" };
+            Assert.Equal(new[] { "M2" }, Rows("ME_RetailNoRecordDetailRpt", "MemberDTO.code AS Member_Code", " FROM AA_DR_Member MemberDTO", " where 1=1", null, date));
+            // points of sales and of returns: the return half is not bound to the sale half's kind
+            Assert.Equal(new[] { "RE-1|20", "RE-2|-5" }, Rows("ME_RetailIntegralDetailRpt", "MemberRetailDTO.code AS Code, MemberRetailDTO.integral AS Integral",
+                " FROM AA_DR_MemberRetail MemberRetailDTO", " where 1=1"));
+            // the points trace keeps its rows in a table of its own (dropped first if there) and sums them by their column names
+            Assert.Equal(new[] { "M1|30", "M2|-20" }, Rows("ME_MemberIntegralTraceRpt", "Member.code AS Member_Code, sum( MemberAdjust.Integral ) AS MemberAdjustIntegral",
+                " FROM AA_DR_Member Member left join (select SUM(integral) as integral,idmember from AA_DR_MemberIntegralDetails group by idmember) MemberAdjust on Member.id=MemberAdjust.idmember",
+                " where 1=1", "Member.code"));
         }
 
         [Fact]

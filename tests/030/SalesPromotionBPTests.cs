@@ -98,6 +98,16 @@ namespace Ufida.T.Tests.PR
         }
 
         [Fact]
+        public void J079_a_new_promotion_takes_its_type_defaults_from_the_account_enumerations()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'), ('1628', 'DR_MeetCondition', '00', 'Q'),"
+                + "('2105', 'DR_PromotionCustomer', '00', 'C'), ('2166', 'DR_PromotionStore', '00', 'S'), ('2110', 'DR_TrussCondition', '00', 'T')");
+            SalesPromotionDTO dto = new SalesPromotionBP().GetInstance("PR0506");
+            Assert.Equal("1620|1628|2105|2166|2110", string.Join("|", dto.PromotionType.Id, dto.MeetCondition.Id, dto.PromotionCustomer.Id, dto.PromotionStore.Id, dto.TrussCondition.Id));
+            Assert.True(dto.IsMultipleGift);
+        }
+
+        [Fact]
         public void J079_a_promotion_may_not_begin_before_its_voucher_date()
         {
             SalesPromotionBP bp = new SalesPromotionBP();
