@@ -174,6 +174,76 @@ namespace Ufida.T.Tests.ToolSync
             Assert.Equal(new[] { "02|", "01|", "0101|01" }, rows.Select(r => r[0] + "|" + r[1]));
         }
 
+        /// <summary>The source extracts the kinds (J149), the target's server imports them (J150): the tool's download and upload between.</summary>
+        private static void Move(SyncConfigInfo cfg)
+        {
+            var files = Extract(cfg);
+            while ((ThreadState)Call(cfg.SourceAcc, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
+            Assert.True(LocalPubFun.SimulationLogin(cfg.AimAcc));
+            foreach (var f in files)
+                Assert.True((bool)Call(cfg.AimAcc, "UploadBlockFile", Call(cfg.SourceAcc, "DownLoadBlockFile", f.objectName), f.objectName, CommonHelper.GetMidString(cfg.AimAcc.Acc, '[', ']'), "demo", "pw"));
+            Call(cfg.AimAcc, "StartSyncAccData", CommonHelper.SerializeObjectToByte(cfg), CommonHelper.SerializeObjectToByte(files));
+            Wait(cfg.AimAcc, TaskParameterType.Caption, "同步完成");
+            while ((ThreadState)Call(cfg.AimAcc, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
+        }
+
+        private static string[] Rows(string ds, string sql)
+        {
+            return DBSessionFactory.getDBSession(ds).findDataTable(sql).Rows.Cast<System.Data.DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+        }
+
+        private static void ApplyAux(string ds, params string[] dtoNames)
+        {
+            foreach (string n in dtoNames) Sql(ds, "insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) values('" + n + "',1,'" + n + "',1,1,'" + n + "')");
+        }
+
+        [Fact]
+        public void J150_persons_of_organ_1_or_none_created_in_the_target_in_its_departments()
+        {
+            ApplyAux("SrcDs", "PersonDTO");
+            ApplyAux("DstDs", "PersonDTO");
+            Sql("SrcDs", "insert into AA_Department(id,code,name,isEndNode) values(1,'01','财务部',1)");
+            Sql("SrcDs", "insert into AA_Person(id,code,name,iddepartment,idMarketingOrgan) values(1,'P01','张三',1,1),(2,'P02','李四',null,null),(3,'P03','王五',null,2)");
+            Sql("DstDs", "insert into AA_Department(id,code,name,isEndNode) values(7,'01','财务部',1)");
+            Sql("DstDs", "insert into AA_Person(id,code,name) values(1,'P09','赵六')");
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门", "基础档案-人员" } });
+            Assert.Equal(new[] { "1|P09|", "2|P01|7", "3|P02|" }, Rows("DstDs", "select id, code, iddepartment from AA_Person order by id"));
+        }
+
+        [Fact]
+        public void J150_bank_accounts_settle_styles_units_and_cash_flow_items_created_in_the_target_on_its_ids()
+        {
+            Sql("SrcDs", "insert into AA_BankAccount(id,code,name,BankNo,idmarketingOrgan) values(1,'B01','基本户','6222',null),(2,'B02','分部户','6223',2)");
+            Sql("SrcDs", "insert into AA_SettleStyle(id,code,name,idbankAccount) values(1,'S01','现金',null),(2,'S02','转账',1)");
+            Sql("SrcDs", "insert into AA_UnitGroup(id,code,name) values(1,'G01','重量组')");
+            Sql("SrcDs", "insert into AA_Unit(id,code,name,idunitGroup) values(1,'U01','个',null),(2,'U02','千克',1)");
+            Sql("SrcDs", "insert into AA_CashFlowItemClass(id,code,name,IsEndNode) values(1,'01','经营活动',1)");
+            Sql("SrcDs", "insert into AA_CashFlowItem(id,code,name,idcashFlowItemClass) values(1,'0101','销售收到的现金',1)");
+            Sql("DstDs", "insert into AA_BankAccount(id,code,name) values(5,'B09','自有户')");
+            Sql("DstDs", "insert into AA_UnitGroup(id,code,name) values(4,'G09','长度组')");
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1",
+                FunctionSelection = new List<string> { "账号", "结算方式", "计量单位组", "计量单位", "现金流量项目大类", "现金流量项目" } });
+            Assert.Equal(new[] { "5|B09", "6|B01" }, Rows("DstDs", "select id, code from AA_BankAccount order by id"));
+            Assert.Equal(new[] { "S01|", "S02|B01" }, Rows("DstDs", "select s.code, b.code from AA_SettleStyle s left join AA_BankAccount b on b.id=s.idbankAccount order by s.code"));
+            Assert.Equal(new[] { "U01|", "U02|G01" }, Rows("DstDs", "select u.code, g.code from AA_Unit u left join AA_UnitGroup g on g.id=u.idunitGroup order by u.code"));
+            Assert.Equal(new[] { "0101|01" }, Rows("DstDs", "select i.code, c.code from AA_CashFlowItem i join AA_CashFlowItemClass c on c.id=i.idcashFlowItemClass"));
+        }
+
+        [Fact]
+        public void J150_each_sync_takes_warehouses_by_its_own_targets_auxiliary_items()
+        {
+            Sql("CALVERIXSystem", "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(3,'dstE','DstEDs')");
+            ApplyAux("SrcDs", "WarehouseDTO");
+            ApplyAux("DstDs", "WarehouseDTO");
+            Sql("DstEDs", "insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) values('WarehouseDTO',1,'仓库',1,0,'WarehouseDTO')");
+            Sql("SrcDs", "insert into AA_Warehouse(id,code,name) values(1,'W01','总仓')");
+            var kinds = new List<string> { "仓库" };
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = kinds });
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = Acc("[3]dstE"), SyncTaskID = "t1", FunctionSelection = kinds });
+            Assert.Equal(new[] { "W01" }, Rows("DstDs", "select code from AA_Warehouse"));
+            Assert.Empty(Rows("DstEDs", "select code from AA_Warehouse"));
+        }
+
         [Fact]
         public void J152_screen_queries_answer_without_login_only_where_allowed()
         {

@@ -31,7 +31,8 @@ CREATE TABLE IF NOT EXISTS ME_IntegralClear (id INTEGER PRIMARY KEY, idmember IN
 -- project stored value (ME27): service projects, their inventories, the sales customer, settle styles
 CREATE TABLE IF NOT EXISTS AA_ServiceProject (id INTEGER, code TEXT, name TEXT, idinventory INTEGER, isintegral INTEGER, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_Inventory (id INTEGER, code TEXT, name TEXT, islaborcost INTEGER, idunit INTEGER, idUnitByRetail INTEGER, idTaxRate TEXT, ts TEXT, idinventoryclass INTEGER, productInfo TEXT, idUnitBySale INTEGER, isbatch INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0, Userfreeitem0 INTEGER DEFAULT 0, Userfreeitem1 INTEGER DEFAULT 0, Userfreeitem2 INTEGER DEFAULT 0, Userfreeitem3 INTEGER DEFAULT 0, Userfreeitem4 INTEGER DEFAULT 0, Userfreeitem5 INTEGER DEFAULT 0, Userfreeitem6 INTEGER DEFAULT 0, Userfreeitem7 INTEGER DEFAULT 0, Userfreeitem8 INTEGER DEFAULT 0, Userfreeitem9 INTEGER DEFAULT 0, IsUseSettlePieceWage INTEGER DEFAULT 0, Specification TEXT, idDriverPieceUnit TEXT, idUnitByStock INTEGER);
-CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, ts TEXT,
+    disabled INTEGER DEFAULT 0, idparent INTEGER);
 CREATE TABLE IF NOT EXISTS AA_SettleStyle (id INTEGER, code TEXT, name TEXT, idbankAccount INTEGER, disabled INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC);
 CREATE TABLE IF NOT EXISTS AA_StoreInventoryPrice (idinventory INTEGER, idstore INTEGER, idunit INTEGER, StoreRetailPrice NUMERIC);

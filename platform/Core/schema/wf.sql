@@ -10,6 +10,7 @@ CREATE TABLE IF NOT EXISTS eap_WFOptionSetting (BizCode TEXT, NodeId TEXT, Name 
 CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, ModuleName TEXT, DtoName TEXT, IsNeedWorkFlow INTEGER, IsEnableWFEmail INTEGER, IsCreditControl INTEGER, IsHighestPriceControl INTEGER, IsLowestPriceControl INTEGER, IsOutSourcePriceControl INTEGER, IsNeedAudit INTEGER, VoucherName TEXT, isautocreate INTEGER, serialnolength INTEGER, isCodingVisible INTEGER, datatype INTEGER DEFAULT 1, disabled INTEGER DEFAULT 0, isMessageCenterVisible INTEGER DEFAULT 1, displayOrder INTEGER);
 CREATE TABLE IF NOT EXISTS eap_dto (id INTEGER, Name TEXT, TableName TEXT);
 CREATE TABLE IF NOT EXISTS eap_DTOProperty (id INTEGER, idDTO INTEGER, Name TEXT, Type TEXT, FromProperty TEXT, ToProperty TEXT, toDtoName TEXT, idToDTO INTEGER);
-CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER, IsSalesman INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0);
+CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER, IsSalesman INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0,
+    idMarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT, idparent INTEGER, isEndNode INTEGER, disabled INTEGER, idMarketingOrgan INTEGER, iddirector INTEGER);
 CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER, CustomUse INTEGER);

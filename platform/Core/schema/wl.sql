@@ -5,4 +5,5 @@ CREATE TABLE IF NOT EXISTS WL_DriverSalaryAccountingRuleSetting (id INTEGER PRIM
 CREATE TABLE IF NOT EXISTS WL_WarehousingLogisticsPriceSetting (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT, PieceWorkRoleType TEXT, IdInventory INTEGER, IdInventoryClass INTEGER, IdCustomer INTEGER, IdPerson INTEGER, IdUnit INTEGER, LabourPrice NUMERIC, BeginDate TEXT, EndDate TEXT, Disabled INTEGER, Maker TEXT);
 CREATE TABLE IF NOT EXISTS AA_EnumFreeItemsAvailable (idInventory TEXT, idEnumitem TEXT);
 CREATE TABLE IF NOT EXISTS WL_Operation_Logs (OperationId INTEGER, OperationType TEXT, LogAction TEXT, LogDate TEXT, OperationUserID TEXT, OperationUserName TEXT, LogContent TEXT);
-CREATE TABLE IF NOT EXISTS AA_Unit (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_Unit (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT,
+    idunitGroup INTEGER, disabled INTEGER DEFAULT 0, IsMainUnit INTEGER, IsSingleUnit INTEGER, ChangeRate NUMERIC);

@@ -9,11 +9,11 @@ namespace Ufida.T.AA.DTO
         public ProjectClassDTO Parent { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_UnitGroup")]
     public class UnitGroupDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }
-        public System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO> UnitDTOs { get; set; }
+        public System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO> UnitDTOs { get; set; } = new System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO>();
     }
 
     [Serializable]

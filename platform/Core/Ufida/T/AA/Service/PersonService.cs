@@ -7,7 +7,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>人员档案(AA_Person)：按ID取（其部门、岗位）、按条件查询（所选列或表）；其余的问题由服务替身回答。</summary>
+    /// <summary>人员档案(AA_Person)：按ID取（其部门、岗位）、按条件查询（所选列或表）、新增；其余的问题由服务替身回答。</summary>
     public class PersonService : IPersonService
     {
         private readonly IPersonService standIn = (IPersonService)ServiceStandIn.Create(typeof(IPersonService));
@@ -21,7 +21,7 @@ namespace Ufida.T.AA.Service
         public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
         public UFTable FindTable(string where) { return new DTOPersister().SearchTable(new PersonDTO(), new OqlCommand(null, where)); }
         public IList FindList(string selectedFields, string whereOql) { return new DTOPersister().Search(new PersonDTO(), new OqlCommand(selectedFields, whereOql)); }
-        public void Create(PersonDTO dto) { standIn.Create(dto); }
+        public void Create(PersonDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
         public void UpdateForCallback(PersonDTO dto) { standIn.UpdateForCallback(dto); }
     }
 }

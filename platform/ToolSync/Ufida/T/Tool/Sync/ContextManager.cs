@@ -11,7 +11,9 @@ namespace Ufida.T.Tool.Sync
     {
         public static SyncConfigInfo syncConfigInfo;
         public static List<string> FunctionSelection;
-        public static IList<AuxiliaryAccountingDTO> sourceAuxList, targetAuxList;
+        // a sync's own accounts' auxiliary items: each extraction and each import runs on a new thread of its own (042 SyncServiceHelper)
+        [System.ThreadStatic] public static IList<AuxiliaryAccountingDTO> sourceAuxList;
+        [System.ThreadStatic] public static IList<AuxiliaryAccountingDTO> targetAuxList;
         public static UserInfo userInfo { get { return TPContext.Current.User; } }
     }
 }

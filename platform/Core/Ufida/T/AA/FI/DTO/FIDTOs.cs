@@ -40,7 +40,7 @@ namespace Ufida.T.AA.FI.DTO
         public bool IsQuantity { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_CashFlowItemClass")]
     public class CashFlowItemClassDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idparent { get; set; }
@@ -48,11 +48,11 @@ namespace Ufida.T.AA.FI.DTO
         public CashFlowItemClassDTO Parent { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_CashFlowItem")]
     public class CashFlowItemDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.AA.FI.DTO.CashFlowItemClassDTO CashFlowItemClass { get; set; }
-        public System.Collections.Generic.List<Ufida.T.EAP.Domains.DTO> CashItemAccountDetails { get; set; }
+        public System.Collections.Generic.List<Ufida.T.EAP.Domains.DTO> CashItemAccountDetails { get; set; } = new System.Collections.Generic.List<Ufida.T.EAP.Domains.DTO>();
         public object IdcashFlowItemClass { get; set; }
     }
 

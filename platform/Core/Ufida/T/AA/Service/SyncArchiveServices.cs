@@ -1,0 +1,62 @@
+using System.Collections;
+using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
+using Ufida.T.EAP.Data;
+using Ufida.T.EAP.Domains;
+using Ufida.T.Stubs;
+
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；其余的问题由服务替身回答。
+namespace Ufida.T.AA.Service
+{
+    /// <summary>账号(AA_BankAccount)</summary>
+    public class BankAccountService : IBankAccountService
+    {
+        private readonly IBankAccountService standIn = (IBankAccountService)ServiceStandIn.Create(typeof(IBankAccountService));
+
+        public BankAccountDTO FindById(object id) { return standIn.FindById(id); }
+        public UFTable FindTable(string whereOql) { return standIn.FindTable(whereOql); }
+        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new BankAccountDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(BankAccountDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>结算方式(AA_SettleStyle)</summary>
+    public class SettleStyleService : ISettleStyleService
+    {
+        private readonly ISettleStyleService standIn = (ISettleStyleService)ServiceStandIn.Create(typeof(ISettleStyleService));
+
+        public SettleStyleDTO FindById(object id) { return standIn.FindById(id); }
+        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new SettleStyleDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(SettleStyleDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>计量单位组(AA_UnitGroup)</summary>
+    public class UnitGroupService : IUnitGroupService
+    {
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new UnitGroupDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(UnitGroupDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>计量单位(AA_Unit)</summary>
+    public class UnitService : IUnitService
+    {
+        private readonly IUnitService standIn = (IUnitService)ServiceStandIn.Create(typeof(IUnitService));
+
+        public UnitDTO FindById(object id) { return standIn.FindById(id); }
+        public IList FindList(string where) { return standIn.FindList(where); }
+        public UFTable FindTable(string where) { return standIn.FindTable(where); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new UnitDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(UnitDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>机构(AA_MarketingOrgan)</summary>
+    public class MarketingOrganService : IMarketingOrganService
+    {
+        private readonly IMarketingOrganService standIn = (IMarketingOrganService)ServiceStandIn.Create(typeof(IMarketingOrganService));
+
+        public MarketingOrganDTO FindById(object id) { return standIn.FindById(id); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new MarketingOrganDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(MarketingOrganDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+}
