@@ -230,6 +230,20 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         [Fact]
+        public void J150_user_defined_archive_entries_created_in_the_targets_archive_of_that_code()
+        {
+            foreach (string ds in new[] { "SrcDs", "DstDs" })
+            {
+                Sql(ds, "insert into eap_userdefinearticledict(id,code,name,idStructType) values(1,'01','brand','1')");
+                Sql(ds, "create table eap_brand (id INTEGER, code TEXT, name TEXT, memo TEXT)");
+            }
+            Sql("SrcDs", "insert into eap_brand(id,code,name,memo) values(1,'B1','Acme','first'),(2,'B2','Bolt',null)");
+            Sql("DstDs", "insert into eap_brand(id,code,name) values(1,'B2','Bolt')");
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "自定义档案结构", "自定义档案" } });
+            Assert.Equal(new[] { "1|B2|Bolt|", "2|B1|Acme|first" }, Rows("DstDs", "select id, code, name, memo from eap_brand order by id"));
+        }
+
+        [Fact]
         public void J150_each_sync_takes_warehouses_by_its_own_targets_auxiliary_items()
         {
             Sql("CALVERIXSystem", "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(3,'dstE','DstEDs')");

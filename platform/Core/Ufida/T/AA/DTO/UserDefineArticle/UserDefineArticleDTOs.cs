@@ -8,7 +8,7 @@ namespace Ufida.T.AA.DTO.UserDefineArticle
     {
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("eap_userdefinearticledict")]
     public class UserDefineArticleDictDTO : Ufida.T.EAP.Domains.DTO
     {
         public Ufida.T.EAP.Domains.EnumItem StructType { get; set; }
