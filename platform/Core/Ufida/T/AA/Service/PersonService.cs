@@ -7,7 +7,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>人员档案(AA_Person)：按ID取（其部门、岗位）、按条件查询（所选列或表）、新增；其余的问题由服务替身回答。</summary>
+    /// <summary>人员档案(AA_Person)：按ID取（其部门、岗位）、按条件查询（所选列或表）；其余的问题由服务替身回答。</summary>
     public class PersonService : IPersonService
     {
         private readonly IPersonService standIn = (IPersonService)ServiceStandIn.Create(typeof(IPersonService));
