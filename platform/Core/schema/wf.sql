@@ -11,6 +11,7 @@ CREATE TABLE IF NOT EXISTS SM_VoucherType (id INTEGER, code TEXT, name TEXT, Mod
 CREATE TABLE IF NOT EXISTS eap_dto (id INTEGER, Name TEXT, TableName TEXT);
 CREATE TABLE IF NOT EXISTS eap_DTOProperty (id INTEGER, idDTO INTEGER, Name TEXT, Type TEXT, FromProperty TEXT, ToProperty TEXT, toDtoName TEXT, idToDTO INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position TEXT, iddepartment INTEGER, IsSalesman INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0,
-  EnableSalaryPassword INTEGER, SalaryPassword TEXT);
+  EnableSalaryPassword INTEGER, SalaryPassword TEXT,
+    idMarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT, idparent INTEGER, isEndNode INTEGER, disabled INTEGER, idMarketingOrgan INTEGER, iddirector INTEGER);
 CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER, CustomUse INTEGER);
