@@ -162,6 +162,31 @@ namespace Ufida.T.Tests.IR
             Assert.Equal(2, tc.Count);
         }
 
+        /// <summary>BAPView/DoubleList.aspx of the reconciliation on the query's IsFirst: the page as the web app renders it.</summary>
+        private static string DoubleListPage(string isFirst)
+        {
+            StringWriter output = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(output, "controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=" + isFirst, "BAPView/DoubleList.aspx"));
+            try
+            {
+                new Ufida.T.BAP.Web.Voucher.DoubleList.DoubleListView { AppRelativeVirtualPath = "~/BAPView/DoubleList.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
+                System.Web.HttpContext.Current.Response.Flush();
+            }
+            finally { System.Web.HttpContext.Current = null; }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void J054_the_double_list_page_shows_the_toolbar_and_both_lists_of_the_scheme()
+        {
+            Reconciliation();
+            string page = DoubleListPage("No");
+            Assert.Contains("<input type=\"button\" id=\"AutoTick\" value=\"AutoTick\" />", page);
+            Assert.Matches("<table id=\"[^\"]*Grid1\">\\s*<tr><th>ID</th>.*<th>Amount</th>.*</tr><tr><td>11</td><td>11</td><td>100</td>.*<tr><td>12</td>.*<tr><td>13</td>", page);
+            Assert.Matches("<table id=\"[^\"]*Grid2\">\\s*<tr><th>ID</th>.*</tr><tr><td>21</td>.*<tr><td>22</td>", page);
+            Assert.DoesNotContain("id=\"Save\"", page);
+        }
+
         private string Pairs()
         {
             return db.findValue("select group_concat(p) from (select o.OppVoucherID || '-' || t.TCVoucherID as p from IR_OppTcVoucherContrast_OppVoucherID o join IR_OppTcVoucherContrast_TCVoucherID t on o.idOppTcVoucherContrast = t.idOppTcVoucherContrast order by p)").ToString();
@@ -172,9 +197,8 @@ namespace Ufida.T.Tests.IR
         {
             IRInteReconciliationDoubleListController page = Reconciliation();
             // opening BAPView/DoubleList.aspx builds the controller, which takes the page's lock; leaving the page releases it
-            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(new StringWriter(), "controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=Yes", "BAPView/DoubleList.aspx"));
-            new Ufida.T.BAP.Web.Voucher.DoubleList.DoubleListView { AppRelativeVirtualPath = "~/BAPView/DoubleList.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
-            System.Web.HttpContext.Current = null;
+            // opened first (IsFirst=Yes) its grids have no rows
+            Assert.DoesNotContain("<td>", DoubleListPage("Yes"));
             DBSession system = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
             Assert.Equal("ARAP06020201|7", system.findValue("select group_concat(FunctionTag || '|' || UserID) from eap_mutex"));
             Assert.Equal("0", page.AutoTick("", "")[0]);
@@ -192,6 +216,7 @@ namespace Ufida.T.Tests.IR
             page.AutoTick("", "");
             Assert.Equal("0", page.UnTick("S05", "11_NoDetail", "")[0]);
             Assert.Equal("12-22", Pairs());
+            Assert.Contains("<input type=\"button\" id=\"HandUnTick\" value=\"HandUnTick\" />", DoubleListPage("No"));
             Assert.Equal("0", page.HandTick("11_NoDetail", "21_NoDetail")[0]);
             Assert.Equal("11-21,12-22", Pairs());
         }

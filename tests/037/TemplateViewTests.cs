@@ -89,6 +89,41 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J113_a_message_rule_list_shows_the_functions_of_its_menu_the_user_holds_and_a_column_per_field_of_its_rows()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2520','Delete','删除',2),('SYS2520','Add','新增',1),('SYS2510','Add','新增',1);" +
+                "insert into SM_IndMessageRule(id,code,name,Subject) values('1','I1','生日祝福','生日快乐')");
+            string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520");
+            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"Delete\" value=\"删除\" />", list);
+            Assert.Contains("<th>Subject</th>", list);
+        }
+
+        [Fact]
+        public void J116_the_inbox_shows_its_tree_of_message_kinds()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +
+                "insert into PLT_Message(id,Subject,Body,Category,Priority,SenderId,SendTime) values('m1','盘点通知','明天盘点','系统消息',0,'2','2026-12-13 09:00:00');" +
+                "insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1)");
+            string inbox = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP&MenuCode=SYS2525");
+            Assert.Contains("<li data-value=\"root\">MC_InterMessage<ul><li data-value=\"SysMessage\">系统消息</li><li data-value=\"AlarmMessage\">预警消息</li></ul></li>", inbox);
+            Assert.Contains("<th>Subject</th>", inbox);
+        }
+
+        [Fact]
+        public void J125_the_open_api_log_list_shows_the_columns_of_its_stored_column_set()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_ColumnSetSolution(ID,Name) values(1,'APILogManageController');" +
+                "insert into Eap_ColumnSet(ID,SolutionID,Field,Caption) values(1,1,'CallDate','调用时间'),(2,1,'MethodName','方法');" +
+                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'SM02','APILogManage','接口日志',0);" +
+                "insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values(1,1,'UserID','UserID','用户',0,'=',1);" +
+                "insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values(1,1,'RefComboBox',0,'Horizion');" +
+                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'APILogManage','系统',1,0,1);" +
+                "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,'')");
+            string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.APILogManageController,Ufida.T.SM.UIP&SearchName=APILogManage");
+            Assert.Contains("<tr><th>调用时间</th><th>方法</th></tr>", list);
+        }
+
+        [Fact]
         public void J117_the_print_centre_detail_shows_the_report_plan_of_a_report_solution_and_the_voucher_plan_of_a_voucher_one()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType,idPrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger','1',2,'1567'),('12','P02','销货单方案','SA_SaleDelivery','2',3,'1566');" +

@@ -118,7 +118,25 @@ namespace Ufida.T.Tests.UIP
 
         private class Request : SimpleWorkerRequest
         {
-            public Request(string page, string query, TextWriter output) : base("/tplus", Site, page, query, output) { }
+            private readonly byte[] body;
+
+            public Request(string page, string query, TextWriter output, string body = null) : base("/tplus", Site, page, query, output)
+            {
+                this.body = body == null ? null : System.Text.Encoding.UTF8.GetBytes(body);
+            }
+
+            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+
+            public override byte[] GetPreloadedEntityBody() { return body; }
+
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (body != null && index == HeaderContentLength) return body.Length.ToString();
+                if (body != null && index == HeaderContentType) return "application/x-www-form-urlencoded";
+                return base.GetKnownRequestHeader(index);
+            }
 
             public override string MapPath(string path) { return Path.Combine(Site, path.Replace("/tplus/", "").TrimStart('~', '/')); }
         }
@@ -129,10 +147,10 @@ namespace Ufida.T.Tests.UIP
             return Get(c => handler, path, query);
         }
 
-        private static string Get(Func<HttpContext, IHttpHandler> handlerOf, string path, string query)
+        private static string Get(Func<HttpContext, IHttpHandler> handlerOf, string path, string query, string body = null)
         {
             StringWriter output = new StringWriter();
-            HttpContext context = new HttpContext(new Request(path, query, output));
+            HttpContext context = new HttpContext(new Request(path, query, output, body));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             HttpContext.Current = context;
@@ -185,6 +203,28 @@ namespace Ufida.T.Tests.UIP
             html = Get(new Card(), "Card.aspx", "Action=copy&ID=1");
             Assert.Contains("<span id=\"Code\">01</span>", html);
             Assert.Contains("var isSave='';", html);
+        }
+
+        /// <summary>A post of the card's form as rendered in html, with its toolbar's function and the fields given (by the voucher's field id).</summary>
+        private static string Post(string html, string query, string function, params string[] fields)
+        {
+            string body = string.Join("&", System.Text.RegularExpressions.Regex.Matches(html, "<input type=\"(?:hidden|text)\" name=\"([^\"]*)\"[^>]* value=\"([^\"]*)\"").Cast<System.Text.RegularExpressions.Match>()
+                .Select(m => new { Name = HttpUtility.HtmlDecode(m.Groups[1].Value), Value = HttpUtility.HtmlDecode(m.Groups[2].Value) })
+                .Select(f => HttpUtility.UrlEncode(f.Name) + "=" + HttpUtility.UrlEncode(fields.Select(g => g.Split('=')).Where(g => f.Name.EndsWith("$" + g[0])).Select(g => g[1]).FirstOrDefault() ?? f.Value)));
+            return Get(c => new Card(), "Card.aspx", query, body + "&toolbar=" + function);
+        }
+
+        [Fact]
+        public void J192_card_saves_the_edited_archive_and_pages_to_the_next_and_previous()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('AA1001','Edit','1')");
+            string edit = Get(new Card(), "Card.aspx", "Action=edit&ID=1");
+            Assert.Contains("<button type=\"submit\" name=\"toolbar\" value=\"Save\">Save</button>", edit);
+            string saved = Post(edit, "Action=edit&ID=1", "Save", "Name=销售一部");
+            Assert.Equal("Update 1 销售一部", calls.Single());
+            Assert.Contains("var isSave='Refresh';", saved);
+            Assert.Contains("<span id=\"Name\">采购部</span>", Post(edit, "Action=edit&ID=1", "NextPage"));
+            Assert.Contains("<span id=\"Name\">销售部</span>", Post(Get(new Card(), "Card.aspx", "Action=edit&ID=2"), "Action=edit&ID=2", "PrevPage"));
         }
 
         [Fact]
@@ -316,7 +356,7 @@ namespace Ufida.T.Tests.UIP
 
         public CardDTO FindById(object id) { return cards.Find(c => c.ID.ToString() == id.ToString()); }
         public IList FindList(string where) { return cards; }
-        public void Update(CardDTO dto) { }
+        public void Update(CardDTO dto) { calls.Add("Update " + dto.ID + " " + dto.Name); }
     }
 
     /// <summary>A service of the platform answered by the test: f(method name, arguments), else the empty value.</summary>

@@ -67,6 +67,9 @@ namespace Ufida.T.BAP.Web.Base
     {
         public Dictionary<string, FunctionState> States { get; } = new Dictionary<string, FunctionState>();
 
+        /// <summary>The functions' titles on the toolbar (a function without one shows its name).</summary>
+        public Dictionary<string, string> Titles { get; } = new Dictionary<string, string>();
+
         public void SetFunction(string names, FunctionState state)
         {
             foreach (string name in names.Split(',')) States[name] = state;
@@ -96,7 +99,7 @@ namespace Ufida.T.BAP.Web.Base
             Ufida.T.BAP.Web.CustomItemUiFunction custom = function as Ufida.T.BAP.Web.CustomItemUiFunction;
             if (custom != null) foreach (ToolbarItemInfo item in custom.Items) if (item.Visible) Button(writer, item.Id, item.Text, item.Enable);
             foreach (KeyValuePair<string, FunctionState> state in function.States)
-                if (state.Value != FunctionState.Hide && state.Value != FunctionState.Invisible) Button(writer, state.Key, state.Key, state.Value != FunctionState.Disable && state.Value != FunctionState.Lost);
+                if (state.Value != FunctionState.Hide && state.Value != FunctionState.Invisible) Button(writer, state.Key, function.Titles.ContainsKey(state.Key) ? function.Titles[state.Key] : state.Key, state.Value != FunctionState.Disable && state.Value != FunctionState.Lost);
             writer.Write("</div>");
         }
 
@@ -229,6 +232,49 @@ namespace Ufida.T.BAP.Web.Base
         protected virtual string GridTitle { get { return null; } }
 
         protected virtual string Grid2Title { get { return null; } }
+
+        /// <summary>The page's toolbar: its own actions (IAjaxable) that the controller has given no state.</summary>
+        protected override void InitFunction()
+        {
+            if (this is IAjaxable)
+                foreach (string name in ((IAjaxable)this).GetAjaxActionDictionary().Keys) if (!UiFunction.States.ContainsKey(name)) UiFunction.SetFunction(name, FunctionState.Show);
+        }
+
+        /// <summary>
+        /// The page's view once built (Process): its toolbar and its two grids, each under its title; a grid's columns are its table's
+        /// (GridInfo, Grid2Info), else one per field of its rows; the rows are GetGridData's unless the page is opened first (IsFirst=Yes).
+        /// </summary>
+        public Control GetView()
+        {
+            Control view = new Control();
+            view.Controls.Add(new UiFunctionToolbar(UiFunction));
+            IList<DTO>[] rows = Request["IsFirst"] == "Yes" ? new IList<DTO>[] { new List<DTO>(), new List<DTO>() } : GetGridData();
+            view.Controls.Add(new LiteralControl("<div class=\"gridTitle\">" + HttpUtility.HtmlEncode(GridTitle) + "</div>"));
+            view.Controls.Add(Grid("Grid1", GridInfo, rows[0]));
+            view.Controls.Add(new LiteralControl("<div class=\"gridTitle\">" + HttpUtility.HtmlEncode(Grid2Title) + "</div>"));
+            view.Controls.Add(Grid("Grid2", Grid2Info, rows[1]));
+            return view;
+        }
+
+        private static Ufida.T.EAP.WebControls.Grid.TongGrid Grid(string id, TableInfo table, IList<DTO> rows)
+        {
+            Ufida.T.EAP.WebControls.Grid.TongGrid grid = new Ufida.T.EAP.WebControls.Grid.TongGrid { ID = id };
+            foreach (TableColumnInfo c in table.Columns) grid.AddColumn(new Ufida.T.EAP.WebControls.Grid.TongColumn(c.FieldName ?? c.Name, c.Title) { Visible = c.Visible });
+            if (grid.Columns.Count == 0)
+                foreach (DTO row in rows)
+                    foreach (string field in Fields(row)) if (grid.ColumnFromName(field) == null) grid.AddColumn(new Ufida.T.EAP.WebControls.Grid.TongColumn(field, field));
+            grid.SetDtoList((System.Collections.IList)rows);
+            return grid;
+        }
+
+        /// <summary>A row's fields: its ID, the properties its own class adds to DTO's, its dynamic fields.</summary>
+        private static IEnumerable<string> Fields(DTO row)
+        {
+            yield return "ID";
+            foreach (System.Reflection.PropertyInfo p in row.GetType().GetProperties())
+                if (p.DeclaringType != typeof(DTO) && p.GetIndexParameters().Length == 0) yield return p.Name;
+            foreach (object key in row.DynamicPropertyKeys) yield return Convert.ToString(key);
+        }
     }
 }
 
@@ -252,9 +298,26 @@ namespace Ufida.T.EAP.Voucher.WebComponent
     /// <summary>
     /// A voucher form (card): its template, a div of its fields and the DTO it shows, set and read through its
     /// events (the browser's voucher script is not here). Its assembly holds the voucher's web resources.
+    /// It posts its fields (a box per label control, named &lt;UniqueID&gt;$&lt;control id&gt;), its edit state (named UniqueID)
+    /// and the ID of the DTO shown (&lt;UniqueID&gt;$ID): GetDto takes the values posted.
     /// </summary>
-    public class WebVoucher : System.Web.UI.WebControls.WebControl
+    public class WebVoucher : System.Web.UI.WebControls.WebControl, IPostBackDataHandler
     {
+        private System.Collections.Specialized.NameValueCollection posted;
+
+        public bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection)
+        {
+            posted = postCollection;
+            EnumEditState state;
+            if (Enum.TryParse(postCollection[postDataKey], out state)) EditState = state;
+            return false;
+        }
+
+        public void RaisePostDataChangedEvent() { }
+
+        /// <summary>The ID of the DTO the card showed, as posted (null without a post).</summary>
+        public string PostedID { get { return posted == null ? null : posted[UniqueID + "$ID"]; } }
+
         public WebVoucher() : base(HtmlTextWriterTag.Div) { }
 
         public string OnValueChange { get; set; }
@@ -300,9 +363,11 @@ namespace Ufida.T.EAP.Voucher.WebComponent
             if (AfterSetDto != null) AfterSetDto(this, value);
         }
 
-        /// <summary>The DTO shown, with the label controls' values.</summary>
+        /// <summary>The DTO shown, with the label controls' values (those posted, the first time after a post).</summary>
         public Ufida.T.EAP.Domains.DTO GetDto()
         {
+            if (posted != null) foreach (LabelControl c in LabelControls) if (posted[UniqueID + "$" + c.ID] != null) c.Value = posted[UniqueID + "$" + c.ID];
+            posted = null;
             foreach (LabelControl c in LabelControls)
             {
                 System.Reflection.PropertyInfo p = DTO == null ? null : DTO.GetType().GetProperty(c.FieldName);
@@ -315,7 +380,14 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         protected override void RenderContents(System.Web.UI.HtmlTextWriter writer)
         {
             if (!string.IsNullOrEmpty(ErrorMessage)) writer.Write("<div class=\"error\">" + System.Web.HttpUtility.HtmlEncode(ErrorMessage) + "</div>");
-            foreach (LabelControl c in LabelControls) c.RenderControl(writer);
+            writer.Write("<input type=\"hidden\" name=\"" + UniqueID + "\" value=\"" + EditState + "\" /><input type=\"hidden\" name=\"" + UniqueID + "$ID\" value=\""
+                + System.Web.HttpUtility.HtmlAttributeEncode(System.Convert.ToString(DTO == null ? null : DTO.ID)) + "\" />");
+            foreach (LabelControl c in LabelControls)
+            {
+                c.RenderControl(writer);
+                bool readOnly = EditState == EnumEditState.Read || (EditState == EnumEditState.Add ? c.AddReadOnly : c.EditReadOnly);
+                if (c.Visible) writer.Write("<input type=\"text\" name=\"" + UniqueID + "$" + c.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(System.Convert.ToString(c.Value)) + "\"" + (readOnly ? " readonly=\"readonly\"" : "") + " />");
+            }
             foreach (Ufida.T.EAP.WebControls.Grid.TongGrid g in Grids) g.RenderControl(writer);
         }
     }

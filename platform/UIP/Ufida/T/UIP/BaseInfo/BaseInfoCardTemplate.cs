@@ -51,10 +51,39 @@ namespace Ufida.T.UIP.BaseInfo
             return currentIndex < 0 || currentIndex >= list.Count ? null : list[currentIndex] as M;
         }
 
-        /// <summary>The record the card shows (with the values entered).</summary>
+        /// <summary>The record the card shows (with the values entered); after a post, the record of the ID its voucher posted (none: a new one).</summary>
         protected virtual M GetDTO()
         {
+            if (IsPostBack && voucher.DTO == null) voucherHelper.SetDTO(string.IsNullOrEmpty(voucher.PostedID) ? GetInstance() : GetDTOByID(voucher.PostedID));
             return voucherHelper.GetDTO() as M;
+        }
+
+        /// <summary>The name of the form field the card's toolbar posts its function in.</summary>
+        private const string ToolbarField = "toolbar";
+
+        /// <summary>A post of the card's toolbar: the card's state as its voucher posted it, then the function posted (Save, PrevPage, NextPage, Copy) runs.</summary>
+        protected override void OnLoadComplete(EventArgs e)
+        {
+            base.OnLoadComplete(e);
+            string function = Request.Form[ToolbarField];
+            if (!IsPostBack || voucherHelper == null || string.IsNullOrEmpty(function)) return;
+            ResumeState(false);
+            SetAction(function);
+            ExecuteAction(function);
+        }
+
+        /// <summary>The card's toolbar: a button posting each function the card runs; Save is disabled where the card disables btnSave.</summary>
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            System.Text.StringBuilder toolbar = new System.Text.StringBuilder("<div id=\"toolbar\">");
+            foreach (string function in new[] { "Save", "PrevPage", "NextPage", "Copy" })
+            {
+                FunctionState state = GetCardFunction(function == "Save" ? "btnSave" : function);
+                if (state != FunctionState.Unvisible)
+                    toolbar.Append("<button type=\"submit\" name=\"" + ToolbarField + "\" value=\"" + function + "\"" + (state == FunctionState.Disable ? " disabled=\"disabled\"" : "") + ">" + function + "</button>");
+            }
+            Form.Controls.AddAt(0, new System.Web.UI.LiteralControl(toolbar.Append("</div>").ToString()));
         }
 
         protected virtual M GetInstance()

@@ -73,6 +73,10 @@ namespace Ufida.T.BAP.Web.Base
     public interface ITree
     {
         IList<TreeNodeInfo> GetData(object value, int level);
+
+        string RootName { get; }
+
+        bool Visible { get; }
     }
 
     /// <summary>A toolbar button of a page with its own toolbar.</summary>
@@ -251,7 +255,64 @@ namespace Ufida.T.BAP.Web.Base
 
         public virtual void ProcessPeriodCarry() { }
 
-        protected override void InitControl() { InitGrid(); InitColumnSet(); }
+        /// <summary>The list's grid and its columns (a list that makes none gets its column set's, else its rows'), and the tree of a list that is an ITree.</summary>
+        protected override void InitControl()
+        {
+            InitGrid();
+            InitColumnSet();
+            if (Grid.Columns.Count == 0) AddColumns();
+            if (this is ITree && ((ITree)this).Visible) View.Show(new System.Web.UI.LiteralControl(Tree((ITree)this)));
+        }
+
+        /// <summary>The list's toolbar: the functions of its menu (MenuCode, EAP_FunctionAuth in tabindex order) that the user holds, with their titles.</summary>
+        protected override void InitFunction()
+        {
+            if (string.IsNullOrEmpty(MenuCode)) return;
+            Ufida.T.EAP.Privilege.Interface.IOperationAuthService auth = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IOperationAuthService>();
+            foreach (System.Data.DataRow f in Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select name, title from EAP_FunctionAuth where menucode=@m order by tabindex, id",
+                new System.Data.SqlClient.SqlParameter("@m", MenuCode)).Rows)
+            {
+                string name = Convert.ToString(f["name"]);
+                if (!auth.IsHasAuth(string.Empty, MenuCode, name)) continue;
+                UiFunction.SetFunction(name, FunctionState.Show);
+                if (!(f["title"] is DBNull)) UiFunction.Titles[name] = Convert.ToString(f["title"]);
+            }
+        }
+
+        /// <summary>
+        /// The columns of the list's column set where one is stored (eap_ColumnSetSolution named ColumnSetName, else the list's type name:
+        /// its Eap_ColumnSet rows, Field and Caption), else one per field of the rows its load (LoadDataAction) answers. A load that fails
+        /// leaves the grid without columns (the page's own load shows the error).
+        /// </summary>
+        private void AddColumns()
+        {
+            System.Data.DataTable set = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select c.Field, c.Caption from Eap_ColumnSet c join eap_ColumnSetSolution s on s.ID=c.SolutionID where s.Name=@n order by c.ID",
+                new System.Data.SqlClient.SqlParameter("@n", ColumnSetName ?? GetType().Name));
+            foreach (System.Data.DataRow c in set.Rows) Grid.AddColumn(new TongColumn(Convert.ToString(c["Field"]), Convert.ToString(c["Caption"])));
+            if (set.Rows.Count > 0) return;
+            string action = Action;
+            AjaxActionContext ctx = new AjaxActionContext { RequestData = { ["PageIndex"] = 1, ["PageSize"] = PageSize } };
+            Action = "LoadDataAction";
+            try { ExecuteAjaxAction(ctx); }
+            catch (Exception e) { Ufida.T.EAP.Logging.LogManager.AddLog("the list's load gave no columns: " + (e.InnerException ?? e).Message); }
+            finally { Action = action; }
+            object rows = ctx.ResponseData.Data is UFTable ? ((UFTable)ctx.ResponseData.Data).DataTable : ctx.ResponseData.Data;
+            if (rows is System.Data.DataTable) foreach (System.Data.DataColumn c in ((System.Data.DataTable)rows).Columns) Grid.AddColumn(new TongColumn(c.ColumnName, c.ColumnName));
+        }
+
+        /// <summary>The tree side of the list: its root (RootName, value "root") and the nodes GetData gives under each node that is not a leaf.</summary>
+        private string Tree(ITree tree)
+        {
+            return "<div id=\"tree-side\" style=\"width:" + TreeSideWidth + "px\"><ul><li data-value=\"root\">" + HttpUtility.HtmlEncode(tree.RootName) + Nodes(tree, "root", 0) + "</li></ul></div>";
+        }
+
+        private static string Nodes(ITree tree, object value, int level)
+        {
+            System.Text.StringBuilder html = new System.Text.StringBuilder();
+            foreach (TreeNodeInfo node in tree.GetData(value, level) ?? new List<TreeNodeInfo>())
+                html.Append("<li data-value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\">" + HttpUtility.HtmlEncode(node.Text) + (node.IsLeaf ? "" : Nodes(tree, node.Value, level + 1)) + "</li>");
+            return html.Length == 0 ? "" : "<ul>" + html + "</ul>";
+        }
 
         /// <summary>The list's view: its search button and its grid (the page's script loads the rows, LoadDataAction).</summary>
         protected override void SaveStateToView()

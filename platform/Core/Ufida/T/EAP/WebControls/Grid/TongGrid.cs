@@ -89,7 +89,7 @@ namespace Ufida.T.EAP.WebControls.Grid
                 writer.Write("<tr>");
                 foreach (TongColumn c in Columns)
                     if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
-                        : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
+                        : dto is DTO ? ((DTO)dto).GetFieldValue(c.FieldName) : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
                 writer.Write("</tr>");
             }
         }

@@ -7,7 +7,8 @@ namespace Ufida.T.BAP.Web.Voucher.DoubleList
 {
     /// <summary>
     /// A double-list page: the controller ?controller= (type, assembly) with the search ?SearchName= builds its view (and so takes
-    /// its page lock); the form loads the controller's scripts, which fill the two grids and leave the page through its Ajax methods.
+    /// its page lock); the form shows the controller's toolbar and its two grids with their titles and rows (GetView), and loads the
+    /// controller's scripts, which leave the page through its Ajax methods.
     /// </summary>
     public class DoubleListView : Lanmeria.EAP.TSystem.Web.UI.Page
     {
@@ -20,6 +21,7 @@ namespace Ufida.T.BAP.Web.Voucher.DoubleList
             HtmlForm form = new HtmlForm();
             Controls.Add(new HtmlHead());
             Controls.Add(form);
+            form.Controls.Add((System.Web.UI.Control)controller.GetType().GetMethod("GetView").Invoke(controller, null));
             foreach (string file in controller.JsFiles)
             {
                 HtmlGenericControl script = new HtmlGenericControl("script");
