@@ -251,6 +251,8 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bNEWID\s*\(\s*\)", "upper(hex(randomblob(16)))", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(@@IDENTITY|SCOPE_IDENTITY\s*\(\s*\))", "last_insert_rowid()", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"(\[dbo\]|\bdbo)\.", "", RegexOptions.IgnoreCase);
+            // DR_FN_StorageEncrypt(x, 1): stands in for the database's function that reads a stored balance back (mode 1); balances are kept in clear here, so x as read
+            s = Regex.Replace(s, @"\bDR_FN_StorageEncrypt\s*\(((?:[^()]|\((?<d>)|\)(?<-d>))+?)(?(d)(?!)),\s*1\s*\)", "($1)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\b\w+\.\.(?=\w)", ""); // database..table: a data source is its own file
             s = Regex.Replace(s, @"\bsys\.views\b", "(select name from sqlite_master where type='view')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bsys\.objects\b", "(select name, case type when 'table' then 'U' else 'V' end as type from sqlite_master)", RegexOptions.IgnoreCase);

@@ -18,6 +18,9 @@ namespace Ufida.T.BAP.Base.Report
         public ReportSqlResult SqlResult { get; set; }
         public NameValueCollection QueryString { get; set; } = new NameValueCollection();
         public SearchPlanInfo SearchPlanInfo { get; set; }
+        /// <summary>The report's solution as its definition gives it (its group columns) and the columns it shows.</summary>
+        public ReportSolution ReportSolution { get; set; }
+        public System.Collections.Generic.IList<Ufida.T.EAP.ReportModel.ReportTableColumnInfo> VisibleColumnsInfoList { get; set; }
     }
 
     /// <summary>The filter pane of a report query.</summary>

@@ -8,8 +8,9 @@ using Ufida.T.EAP.ReportModel;
 namespace Ufida.T.BAP.BusinessApplication.Report.Util
 {
     /// <summary>
-    /// Builds pieces of report SQL. The report definitions (their join mappings and data-permission mappings)
-    /// are not here, so those come back empty; the filters are built from the search plan's items.
+    /// Builds pieces of report SQL. A report's join mappings per section are those its definition gives (LeftJoinMappings,
+    /// as the host loads the definitions); data-permission mappings are not here, so those come back empty; the filters are
+    /// built from the search plan's items.
     /// </summary>
     public static class ReportSqlBuilder
     {
@@ -19,7 +20,18 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
             return new Dictionary<string, string> { { "Table", table }, { "JoinType", joinType }, { "Parent", parentAlias }, { "On", on }, { "IsMain", isMain } };
         }
 
-        public static Dictionary<string, Dictionary<string, string>> GetLeftJoinMapping(string reportName, int section = 0) { return new Dictionary<string, Dictionary<string, string>>(); }
+        /// <summary>The report definitions' join mappings: report name, section, alias, its GetLeftTableMapping.</summary>
+        public static readonly Dictionary<string, Dictionary<int, Dictionary<string, Dictionary<string, string>>>> LeftJoinMappings =
+            new Dictionary<string, Dictionary<int, Dictionary<string, Dictionary<string, string>>>>(System.StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The join mapping of a section of the report's definition (a copy the report may add to; empty for none).</summary>
+        public static Dictionary<string, Dictionary<string, string>> GetLeftJoinMapping(string reportName, int section = 0)
+        {
+            Dictionary<int, Dictionary<string, Dictionary<string, string>>> sections;
+            Dictionary<string, Dictionary<string, string>> mapping;
+            return reportName != null && LeftJoinMappings.TryGetValue(reportName, out sections) && sections.TryGetValue(section, out mapping)
+                ? new Dictionary<string, Dictionary<string, string>>(mapping) : new Dictionary<string, Dictionary<string, string>>();
+        }
 
         public static Dictionary<string, string> GetDataAuthMapping(string reportName) { return new Dictionary<string, string>(); }
 
@@ -56,7 +68,9 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
     }
 
     /// <summary>The SQL parts of a report as its definition gives them (the query's SqlResult here): a result of its own per call,
-    /// which the report may change (one half of a union keeps its condition to itself). In an account context (AccountReportSqlContext:
+    /// which the report may change (one half of a union keeps its condition to itself). Without a join of the definition's, the joins
+    /// are the context's join mapping (FieldsAndLeftTablesMappingInfo); a select item named in the context's SpecialFields reads the
+    /// field's expression (inside its sum/max ...), and a group-by item that was that item's expression groups by it. In an account context (AccountReportSqlContext:
     /// a query over the rows the report's first query kept in a table) the columns are those rows' columns: "x AS n" reads n,
     /// "sum(x) AS n" sums n (written "sum( n )", as the reports look for it), and a group-by expression is the name its select item gives it.</summary>
     public static class ReportSqlInterpreterFactory<C> where C : ReportSqlContext
@@ -66,7 +80,13 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
             ReportSqlResult r = context.SqlResult ?? new ReportSqlResult();
             ReportSqlResult result = new ReportSqlResult { DataAuthSql = r.DataAuthSql, SelectSql = r.SelectSql, JoinSql = r.JoinSql, WhereSql = r.WhereSql, GroupBySql = r.GroupBySql, OrderBySql = r.OrderBySql,
                 SqlBufferDict = new Dictionary<string, string>(r.SqlBufferDict) };
-            if (!(context is AccountReportSqlContext) || string.IsNullOrEmpty(r.SelectSql)) return result;
+            if (!(context is AccountReportSqlContext))
+            {
+                if (string.IsNullOrWhiteSpace(r.JoinSql) && context.FieldsAndLeftTablesMappingInfo.Count > 0) result.JoinSql = JoinOf(context.FieldsAndLeftTablesMappingInfo);
+                if (!string.IsNullOrEmpty(r.SelectSql) && context.SpecialFields.Count > 0) ApplySpecialFields(result, context.SpecialFields);
+                return result;
+            }
+            if (string.IsNullOrEmpty(r.SelectSql)) return result;
             Dictionary<string, string> names = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
             List<string> select = new List<string>();
             foreach (string item in SplitList(r.SelectSql))
@@ -81,6 +101,44 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
             if (!string.IsNullOrEmpty(r.GroupBySql))
                 result.GroupBySql = string.Join(", ", SplitList(r.GroupBySql).Select(g => names.ContainsKey(g) ? names[g] : g.Substring(g.LastIndexOf('.') + 1)));
             return result;
+        }
+
+        /// <summary>The from clause of a join mapping: its main table (IsMain), then each other table joined on its condition.</summary>
+        private static string JoinOf(Dictionary<string, Dictionary<string, string>> mapping)
+        {
+            System.Text.StringBuilder sql = new System.Text.StringBuilder();
+            foreach (KeyValuePair<string, Dictionary<string, string>> t in mapping.OrderBy(t => "true".Equals(Value(t.Value, "IsMain"), System.StringComparison.OrdinalIgnoreCase) ? 0 : 1))
+                sql.Append("true".Equals(Value(t.Value, "IsMain"), System.StringComparison.OrdinalIgnoreCase) ? " from " + Value(t.Value, "Table") + " " + t.Key
+                    : " " + (Value(t.Value, "JoinType") ?? "left join").Trim() + " " + Value(t.Value, "Table") + " " + t.Key + " on " + Value(t.Value, "On"));
+            return sql.ToString();
+        }
+
+        private static string Value(Dictionary<string, string> values, string key)
+        {
+            string value;
+            return values.TryGetValue(key, out value) ? value : null;
+        }
+
+        private static void ApplySpecialFields(ReportSqlResult result, Dictionary<string, string> special)
+        {
+            Dictionary<string, string> grouped = new Dictionary<string, string>(System.StringComparer.OrdinalIgnoreCase);
+            List<string> select = new List<string>();
+            bool changed = false;
+            foreach (string item in SplitList(result.SelectSql))
+            {
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(item, @"^(.*)(\s+as\s+\[?(\w+)\]?)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+                string field;
+                if (!m.Success || !special.TryGetValue(m.Groups[3].Value, out field)) { select.Add(item); continue; }
+                string expr = m.Groups[1].Value.Trim();
+                System.Text.RegularExpressions.Match agg = System.Text.RegularExpressions.Regex.Match(expr, @"^(sum|max|min|count|avg)\s*\(.*\)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+                if (!agg.Success) grouped[expr] = field;
+                select.Add((agg.Success ? agg.Groups[1].Value + "(" + field + ")" : field) + m.Groups[2].Value);
+                changed = true;
+            }
+            if (!changed) return;
+            result.SelectSql = string.Join(", ", select);
+            if (!string.IsNullOrEmpty(result.GroupBySql))
+                result.GroupBySql = string.Join(",", SplitList(result.GroupBySql).Select(g => grouped.ContainsKey(g) ? grouped[g] : g));
         }
 
         /// <summary>The items of a comma list, commas inside brackets kept.</summary>
