@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Ufida.T.BAP.BusinessApplication.Report;
+using Ufida.T.BAP.BusinessApplication.Report.Util;
+using Ufida.T.EAP.ReportModel;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -272,6 +274,22 @@ namespace Ufida.T.Tests.ME
             Ufida.T.EAP.QueryExt.BP.SearchContext.SetCurrentPlan("ME_MemberStorageStatsRpt", SearchStyle.Report, new SearchPlanInfo { SearchName = "ME_MemberStorageStatsRpt" }, "1");
             Assert.Equal(new[] { "M1|200", "M2|80" }, Rows("ME_MemberStorageStatsRpt", "Member.code AS Member_Code, sum(Detail.thisstorageamount) AS Amount",
                 " FROM ME_MemberStorageDetail_b Detail left join AA_DR_Member Member on Member.id=Detail.idmember", " where 1=1", "Member.code"));
+            // the storage sum of cash top-ups (its plan's business type 0001): joined as its definition's section 1 maps, grouped by its solution's member
+            // column, its type and balance as its special fields give them (the balance read back through the database's function, kept in clear)
+            Sql("insert into ME_MemberStorage (id,code,voucherstate) values (1,'ME26-0001','189'); insert into AA_DR_Member_Storage (idmember,balancestorage) values (1,240)");
+            ReportSqlBuilder.LeftJoinMappings["ME_MemberStorageSumRpt"] = new Dictionary<int, Dictionary<string, Dictionary<string, string>>> { { 1, new Dictionary<string, Dictionary<string, string>> {
+                { "DetailDTO", ReportSqlBuilder.GetLeftTableMapping("ME_MemberStorageDetail_b", " from ", "", "", "True") },
+                { "Member", ReportSqlBuilder.GetLeftTableMapping("AA_DR_Member", " left join ", "DetailDTO", "Member.id=DetailDTO.idmember", "False") } } } };
+            SearchPlanInfo plan = new SearchPlanInfo { SearchName = "ME_MemberStorageSumRpt", SearchPlanItems = { new SearchPlanItem { SearchItem = new SearchItem { FieldName = "BussinessType" }, BeginValue = "0001" } } };
+            Ufida.T.EAP.QueryExt.BP.SearchContext.SetCurrentPlan("ME_MemberStorageSumRpt", SearchStyle.Report, plan, "1");
+            ReportQueryContext sum = new ReportQueryContext { ReportName = "ME_MemberStorageSumRpt", SearchPlanInfo = plan, QueryString = { { "ReportName", "ME_MemberStorageSumRpt" } },
+                SqlResult = new ReportSqlResult { SelectSql = "Member.id as Member_id, Member.code as Member_code, BusinessType as BusinessType, sum(DetailDTO.thisstorageamount) as storageamount, max(Member.balancestorage) as Member_balancestorage",
+                    WhereSql = " where 1=1", GroupBySql = "Member.id, Member.code, BusinessType" },
+                ReportSolution = new ReportSolution { GroupColumnInfoCollection = { GroupColumnInfos = { new GroupColumnInfo { ColumnName = "Member_id", FieldName = "Member.id" } } } },
+                VisibleColumnsInfoList = new List<ReportTableColumnInfo> { new ReportTableColumnInfo { FieldName = "Member_code", CanDisplay = true, Display = true },
+                    new ReportTableColumnInfo { FieldName = "storageamount", DataType = 1, CanSum = AggregateType.Summation }, new ReportTableColumnInfo { FieldName = "Member_balancestorage", DataType = 1, CanSum = AggregateType.Max } } };
+            Assert.Equal(new[] { "M1|200|240", "M2|80|0" }, ReportEngine.Execute(sum).Data.Rows.Cast<System.Data.DataRow>()
+                .Select(r => r["Member_code"] + "|" + Convert.ToInt32(r["storageamount"]) + "|" + Convert.ToInt32(r["Member_balancestorage"])).OrderBy(r => r));
         }
 
         [Fact]
