@@ -65,6 +65,19 @@ namespace Ufida.T.Tests.WA
         }
 
         [Fact]
+        public void J200_voucher_saved_again_writes_each_line_by_its_state()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (2,1,8,3000,2800,3000)");
+            IWagesSettleVoucher service = ServiceFactory.getService<IWagesSettleVoucher>();
+            WagesSettleVoucherDTO dto = service.FindById(1);
+            dto.Details[0].WI_3 = 5100;
+            dto.Details[1].DTOStatus = DTOStatus.Deleted;
+            dto.Details.Add(new WagesSettleVoucherDetailDTO { IdPerson = 9, WI_3 = 2000, DTOStatus = DTOStatus.New });
+            service.Update(dto);
+            Assert.Equal("7:5100,9:2000", Value("select group_concat(idPerson||':'||cast(WI_3 as int)) from (select * from WA_WagesSettleVoucher_b where idWagesSettleVoucherDTO=1 order by id)"));
+        }
+
+        [Fact]
         public void J201_downloaded_tax_table_replaces_its_name_and_opening_wages_are_kept()
         {
             CloudTaxRateDTO cloud = new CloudTaxRateDTO { Name = "个税", UpdateDate = "2026-01-01", BaseLine = "5000" };

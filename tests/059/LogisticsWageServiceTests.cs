@@ -9,6 +9,7 @@ using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.Stubs;
+using Newtonsoft.Json.Linq;
 using Ufida.T.Tests.Rest;
 using Xunit;
 
@@ -52,6 +53,21 @@ namespace Ufida.T.Tests.WL
             // each row keeps its voucher and its line, by the keys the program reads them with
             Assert.Equal(6.0, Convert.ToDouble(db.findValue("select d.Amount from WL_LogisticsPieceWageSettle_Data d join PBC_PieceWageSettle_b b on b.id=d.IdPieceWageSettleDetailDTO"
                 + " join PBC_PieceWageSettle v on v.id=d.IdPieceWageSettleDTO and v.id=b.IdPieceWageSettleDTO where b.IdPerson=5")));
+        }
+
+        [Fact]
+        public void J204_driver_wage_voucher_read_changed_and_saved_again_keeps_its_changed_and_new_lines()
+        {
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
+            // the voucher as read back: its line's date and its data row's quantity changed, a new line of person 6 with its data row
+            string found = Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"1\"}");
+            JObject dto = (JObject)JObject.Parse(found.Substring(found.IndexOf('{')))["Value"];
+            dto["Details"][0]["PieceWageDate"] = "2026-12-10";
+            dto["Details"][0]["DataDetails"][0]["PieceQuantity"] = 4;
+            ((JArray)dto["Details"]).Add(JObject.Parse("{\"DTOStatus\":0,\"Person\":{\"ID\":6},\"IdPerson\":6,\"PieceWageDate\":\"2026-12-11\",\"DataDetails\":[{\"DTOStatus\":0,\"IdPerson\":6,\"PieceQuantity\":2,\"LabourPrice\":1.5,\"Amount\":3}]}"));
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Update", "{\"dto\":" + dto.ToString(Newtonsoft.Json.Formatting.None) + "}"));
+            Assert.Equal("5:2026-12-10,6:2026-12-11|5:4,6:2", db.findValue("select (select group_concat(IdPerson || ':' || substr(PieceWageDate,1,10)) from (select * from PBC_PieceWageSettle_b order by id))"
+                + " || '|' || (select group_concat(d.IdPerson || ':' || cast(d.PieceQuantity as int)) from (select * from WL_LogisticsPieceWageSettle_Data order by id) d join PBC_PieceWageSettle_b b on b.id=d.IdPieceWageSettleDetailDTO and b.IdPerson=d.IdPerson where d.IdPieceWageSettleDTO=1)"));
         }
 
         [Fact]

@@ -257,7 +257,7 @@ namespace Ufida.T.EAP.Domains
             if (!deep) return;
             foreach (PropertyInfo p in Properties(type))
             {
-                IList details = DetailType(p) != null ? p.GetValue(dto, null) as IList : null;
+                IList details = DetailType(p) != null && !UnderAnotherDetail(type, p) ? p.GetValue(dto, null) as IList : null;
                 if (details == null) continue;
                 foreach (DTO detail in details.Cast<DTO>().ToList())
                     Save(detail, parents.Concat(new[] { dto }).ToList(), true, checkExist);
@@ -363,7 +363,7 @@ namespace Ufida.T.EAP.Domains
                     }
                     p.SetValue(dto, reference, null);
                 }
-                else if (level > 0 && cmd.IncludeDetail && cmd.WithDetailData && DetailType(p) != null && dto.ID != null)
+                else if (level > 0 && cmd.IncludeDetail && cmd.WithDetailData && DetailType(p) != null && dto.ID != null && !UnderAnotherDetail(type, p))
                 {
                     Type item = DetailType(p);
                     if (!Columns(Session, TableAttribute.Of(item)).Contains(ParentKey(item, type, true))) continue;
@@ -393,6 +393,13 @@ namespace Ufida.T.EAP.Domains
                 if (Property(detail, "id" + t.Name) != null) return "id" + t.Name;
             if (Property(detail, "id" + TableAttribute.Of(parent)) != null) return "id" + TableAttribute.Of(parent);
             return direct ? "id" + parent.Name : null;
+        }
+
+        /// <summary>Whether the rows of the list p also stand under another detail list of type (the import's data rows of a voucher, under its lines): they are read and written there.</summary>
+        private static bool UnderAnotherDetail(Type type, PropertyInfo p)
+        {
+            Type item = DetailType(p);
+            return Properties(type).Any(q => q != p && DetailType(q) != null && DetailType(q) != item && Properties(DetailType(q)).Any(r => DetailType(r) == item));
         }
 
         /// <summary>The value a property is stored as: a reference by its ID, an enum item by its id.</summary>

@@ -60,7 +60,12 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         protected virtual void Create() { Persister.SaveMultilayer(DTO); }
 
-        protected virtual void Update() { Persister.Update(DTO); }
+        /// <summary>Writes the changed head and each detail by its state: a new one inserted, a changed one updated, a deleted one removed.</summary>
+        protected virtual void Update()
+        {
+            DTO.DTOStatus = DTOStatus.Modified;
+            Persister.SaveMultilayer(DTO, new OqlCommand { CheckExist = true });
+        }
 
         protected virtual void Delete() { Persister.Delete(DTO); }
 
