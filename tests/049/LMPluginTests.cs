@@ -179,6 +179,21 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(16L, Value("select (select idcustomer from LM_Delivery) + (select idcustomer from LM_DeliverTool)"));
         }
 
+        // J170 J177 J183 J189: 往来单位合并的服务（REST lanmeria.AA.ReplacePartner 得到的）运行每个模块的合并：047、048、050 交给其模块的服务，049 改配送单与发货工具的客户
+        [Fact]
+        public void PartnerMergeServiceRunsEveryModulesMerge()
+        {
+            Sql("insert into LM_Delivery(id,idcustomer) values (1,7),(2,9); insert into LM_DeliverTool(id,idcustomer) values (1,7)");
+            var calls = new List<string>();
+            System.Action<string> log = Ufida.T.Stubs.ServiceStandIn.Log;
+            Ufida.T.Stubs.ServiceStandIn.Log = s => { calls.Add(s); log(s); };
+            try { ServiceFactory.getService<IReplacePartnerService>().ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 }); }
+            finally { Ufida.T.Stubs.ServiceStandIn.Log = log; }
+            Assert.Equal("8,9 8", Value("select (select group_concat(idcustomer) from LM_Delivery) || ' ' || (select idcustomer from LM_DeliverTool)"));
+            foreach (string service in new[] { "AA.DR.Interface.ICommon", "DI.Interface.IDistributionService", "PR.Interface.IPRComm" })
+                Assert.Contains(calls, c => c.StartsWith("stand-in Ufida.T." + service + ".ReplacePartners("));
+        }
+
         // J184: 发货工具的行转成配送单：表头、明细的属性与来源单据列表
         [Fact]
         public void ConvertsDeliverToolRowsIntoADelivery()

@@ -27,6 +27,8 @@ namespace Ufida.T.EAP.Aop
             ServiceStandIn.Refused = m => new Ufida.T.EAP.ErrorInfo.BusinessException(m + ": not bought");
             // the modules' to-be-audited services are plug-ins: the platform's dispatch answers for them
             Registered[typeof(Ufida.T.PRT.Interface.IToBeAudit)] = new Ufida.T.PRT.ToBeAuditDispatcher();
+            // the modules' partner-merge plug-ins: a merge runs them all
+            Registered[typeof(Ufida.T.AA.Interface.IReplacePartnerService)] = new Ufida.T.AA.Interface.ReplacePartnerDispatcher();
             // Type.GetType("Namespace.Type") without its assembly (051's warning counts): the type among the program's assemblies
             AppDomain.CurrentDomain.TypeResolve += (s, e) => ProgramTypes().Where(t => t.FullName == e.Name).Select(t => t.Assembly).FirstOrDefault();
         }
