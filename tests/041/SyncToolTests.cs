@@ -209,7 +209,7 @@ namespace Ufida.T.Tests.SyncTool
                 Click(form, "btnLoadAccounts_Click");
                 Field<ComboBox>(form, "cbAccount").SelectedIndex = 1;
                 Click(form, "btnImport_Click");
-                Pump(Field<ListBox>(form, "listBoxMsg"), "导入流程结束");
+                Pump(Field<ListBox>(form, "listBoxMsg"), "导入流程结束，"); // the end the form waits for (the target's sync thread stopped), not "等待导入流程结束..." of the start
                 Assert.Contains(Field<ListBox>(form, "listBoxMsg").Items.Cast<object>(), o => o.ToString().Contains("版本校验通过"));
                 Assert.Equal(new[] { "01|", "0101|01" }, TargetDepartments());
                 form.Close();
