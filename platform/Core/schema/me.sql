@@ -12,7 +12,8 @@ CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, 
 CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift_b (id INTEGER, idIntegralForGiftDTO INTEGER, idinventory INTEGER, idwarehouse INTEGER, quantity NUMERIC, needtotalintegral NUMERIC, ts TEXT);
-CREATE TABLE IF NOT EXISTS ME_IntegralForStorage (id INTEGER, code TEXT, voucherdate TEXT, maker TEXT, auditor TEXT, poststate TEXT, idstore INTEGER, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_IntegralForStorage (id INTEGER, code TEXT, voucherdate TEXT, maker TEXT, auditor TEXT, poststate TEXT, idstore INTEGER, ts TEXT,
+    voucherstate TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForStorage_b (id INTEGER, idIntegralForStorageDTO INTEGER, idmember INTEGER, forstorageintegral NUMERIC, forstorageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType (id INTEGER, code TEXT, name TEXT, isintegral INTEGER, isdiscount INTEGER, isstorage INTEGER, ts TEXT, IsSystem INTEGER DEFAULT 0, isneedpwd INTEGER DEFAULT 0, initpassword TEXT, validityperiod INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType_IntegralForStorageRule (id INTEGER, idMemberTypeDTO INTEGER, fullintegral NUMERIC, inteforstorageamount NUMERIC, effectivedate TEXT, expirationdate TEXT, ts TEXT);

@@ -19,7 +19,8 @@ CREATE TABLE IF NOT EXISTS eap_VoucherTableColumn (id INTEGER, VoucherID INTEGER
 CREATE TABLE IF NOT EXISTS eap_VoucherWebControls (Name TEXT, Text TEXT, "Left" INTEGER, "Top" INTEGER, Width INTEGER, Height INTEGER, ControlType TEXT, Parent TEXT, DynPropertyString TEXT, VoucherID INTEGER);
 CREATE TABLE IF NOT EXISTS DR_Token (id INTEGER, MallType TEXT);
 CREATE TABLE IF NOT EXISTS Member (id TEXT, code TEXT, name TEXT);
-CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail (id TEXT, code TEXT, idMember TEXT, VoucherDate TEXT, ConsumeType TEXT);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail (id TEXT, code TEXT, idMember TEXT, VoucherDate TEXT, ConsumeType TEXT,
+    givechangeforstorageamount NUMERIC);
 CREATE TABLE IF NOT EXISTS DI_Distribution (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_StockRequest (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
