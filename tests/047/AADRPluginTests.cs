@@ -112,7 +112,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void FindsTheRetailVouchersOfAMember()
         {
-            Sql("insert into AA_DR_MemberNew(id,code,name) values ('m1','M01','张'); insert into AA_DR_MemberRetail values ('r1','R01','m1','2026-01-02','1'), ('r2','R02','m2','2026-01-03','1')");
+            Sql("insert into AA_DR_MemberNew(id,code,name) values ('m1','M01','张'); insert into AA_DR_MemberRetail(id,code,idMember,VoucherDate,ConsumeType) values ('r1','R01','m1','2026-01-02','1'), ('r2','R02','m2','2026-01-03','1')");
             var table = AbstractFindMemberByRelation.Create("AA1060_2").FindByRelation("m1", "AA1060_2", "MemberRetailDTO.Code", null);
             Assert.Equal("R01", table.DataTable.Rows[0]["Code"]);
             Assert.Single(table.DataTable.Rows);
