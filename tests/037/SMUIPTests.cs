@@ -210,6 +210,22 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("1,2027-01-01,2027-02-28;2,2027-03-01,2027-03-31;3,2027-04-01,2027-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
         }
 
+        [Fact]
+        public void J098_the_wizards_periods_step_keeps_13_periods_inside_the_year()
+        {
+            var data = new Dictionary<string, object> { { "Year", "2026" }, { "EnablePeriod", "1" }, { "Period", "13" }, { "StartDate", "2026-01-01" } };
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.CreateAccount.CreateAccountDurationEditController(), "PeriodChangedAction", data);
+            Assert.EndsWith("11,2026-11-01,2026-11-30;12,2026-12-01,2026-12-29;13,2026-12-30,2026-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+        }
+
+        [Fact]
+        public void J109_a_year_of_14_periods_ends_its_last_periods_inside_the_year()
+        {
+            var data = new Dictionary<string, object> { { "Year", "2026" }, { "Period", "14" }, { "StartDate", "2026-01-01" }, { "EndDate", "2026-12-31" } };
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController(), "YearEndDateChangedAction", data);
+            Assert.EndsWith("11,2026-11-01,2026-11-30;12,2026-12-01,2026-12-27;13,2026-12-28,2026-12-29;14,2026-12-30,2026-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+        }
+
         /// <summary>A page of the year, as the period list opens it (?EditYear=).</summary>
         private static Ufida.T.SM.UIP.SetupAccount.AccountDurationEditController EditYear(int year)
         {

@@ -196,14 +196,22 @@ namespace Ufida.T.SM.PeriodSetting.Service
             return string.Equals(type, "Biz", StringComparison.OrdinalIgnoreCase) ? p.BizTerminalState : p.FiTerminalState;
         }
 
-        /// <summary>num periods of the year from start to end, a month each, the last ending at end.</summary>
+        /// <summary>num periods of the year from start to end, a month each (the last ones shorter when num months do not fit), the last ending at end.</summary>
         public IList<PeriodDTO> GenerateAccPeriods(int year, int num, DateTime start, DateTime end)
         {
             return Generate(year, 1, num, start, end);
         }
 
-        private static IList<PeriodDTO> Generate(int year, int first, int num, DateTime start, DateTime end)
+        private static List<PeriodDTO> Generate(int year, int first, int num, DateTime start, DateTime end)
         {
+            // As 037's create-account wizard spreads them (DateTimeArithmetic): while num months leave the last under two
+            // days, the last period is end's last two days and the others fit before it.
+            if (num > 1 && start.AddMonths(num - 1) >= end)
+            {
+                List<PeriodDTO> head = Generate(year, first, num - 1, start, end.AddDays(-2));
+                head.Add(new PeriodDTO { CurrentYear = year, IYear = year, CurrentPeriod = first + num - 1, BeginDate = end.AddDays(-1), EndDate = end, IsEnable = true });
+                return head;
+            }
             List<PeriodDTO> list = new List<PeriodDTO>();
             for (int i = 0; i < num; i++)
             {
