@@ -77,7 +77,7 @@ namespace Ufida.T.Tests.SMUIP
             // the voucher rule list (its plan's conditions, the voucher types shown in the message centre) lists the rule the card saved
             acc.executeNonQuery("insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(3,'MC01','VoucherMessageRuleCondition','单据消息',0);" +
                 "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(3,3,'VoucherMessageRuleCondition','系统',17,0,1)");
-            Assert.Contains("\"code\":\"V1\"", web.Send("ajaxaction/Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction", "{\"PageIndex\":1,\"PageSize\":20}"));
+            Assert.Contains("\"code\":\"V1\"", web.Send("ajaxaction/Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction", "{\"PageIndex\":0,\"PageSize\":20}"));
         }
 
         [Fact]

@@ -122,7 +122,7 @@ namespace Ufida.T.Tests.SMUIP
             System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.HttpRequest("", "http://127.0.0.1/tplus/SM/MessageCenter/InternalMessageList.aspx", "MenuCode=SYS2525"), new System.Web.HttpResponse(TextWriter.Null));
             try
             {
-                var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext { RequestData = new Dictionary<string, object> { { "PageIndex", 1 }, { "PageSize", 20 } } };
+                var ctx = new Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext { RequestData = new Dictionary<string, object> { { "PageIndex", 0 }, { "PageSize", 20 } } };
                 return ((Ufida.T.EAP.Data.UFTable)new InternalMessageListController().RunAjaxAction("LoadDataAction", ctx).ResponseData.Data).DataTable;
             }
             finally { System.Web.HttpContext.Current = null; }

@@ -80,7 +80,7 @@ namespace Ufida.T.Tests.SMUIP
                 "('1','v1','销货单','销货单打印',1,'pw',3,'销售管理','0'),('2','v2','销售订单','销售订单打印',0,'',0,'销售管理','1')");
             string page = Open("SM/PrintSetting/PrintSetting.aspx");
             Assert.Contains("<th>Voucher8095</th><th>Voucher8138</th><th>Voucher8139</th>", page); // title, repeated printing controlled, most copies
-            Assert.Contains("<tr><td>销售管理</td><td>销货单打印</td><td>True</td><td>3</td><td>******</td><td>******</td><td>0</td><td></td></tr><tr><td></td><td>销售订单打印</td><td>False</td><td></td><td></td><td></td><td>1</td><td></td></tr>", page);
+            Assert.Contains("<tr data-id=\"1\"><td>销售管理</td><td>销货单打印</td><td>True</td><td>3</td><td>******</td><td>******</td><td>0</td><td></td></tr><tr data-id=\"2\"><td></td><td>销售订单打印</td><td>False</td><td></td><td></td><td></td><td>1</td><td></td></tr>", page);
         }
 
         [Fact]

@@ -33,8 +33,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("", page.StopOrStartAccountUser("acc001|2|001|13800000000", true));
             Assert.Equal("达到最大用户数，不能再启用用户！", page.StopOrStartAccountUser("acc001|2|001|13800000000", false));
             Assert.Equal(1L, DBSessionFactory.getDBSession().findValue("select isStoped from eap_user where id='2'"));
-            Assert.Equal("01,02", string.Join(",", Users(1, 2).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["code"])));
-            Assert.Equal("03|3", Users(2, 2).DataTable.Rows[0]["code"] + "|" + Users(2, 2).PagePara.TotalCount);
+            Assert.Equal("01,02", string.Join(",", Users(0, 2).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["code"])));
+            Assert.Equal("03|3", Users(1, 2).DataTable.Rows[0]["code"] + "|" + Users(1, 2).PagePara.TotalCount);
         }
 
         [Fact]

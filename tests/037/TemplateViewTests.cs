@@ -67,6 +67,8 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'LogManage','系统',1,0,1);" +
                 "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,''),(2,1,2,2,''),(3,1,3,3,''),(4,1,4,4,'')");
             string page = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.LogManageController,Ufida.T.SM.UIP&SearchName=LogManage");
+            Assert.Contains("<th>Operate</th>", page); // the first page of a log shorter than a page: its rows and columns
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(page, "<tr data-id=\"\\d+\"><td>[^<]*</td>").Count);
             Assert.Contains("<option value=\"9\">9(admin)</option><option value=\"4\">4(zhang)</option>", page);
             Assert.Contains("<option value=\"SYS0202\">任务管理</option>", page);
             Assert.Contains("<option value=\"host2\">host2</option>", page);
@@ -96,17 +98,45 @@ namespace Ufida.T.Tests.SMUIP
             string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520");
             Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"Delete\" value=\"删除\" />", list);
             Assert.Contains("<th>Subject</th>", list);
+            Assert.Contains("<tr data-id=\"1\"><td>1</td><td>I1</td><td>生日祝福</td>", list);
         }
 
         [Fact]
-        public void J116_the_inbox_shows_its_tree_of_message_kinds()
+        public void J113_a_rule_ticked_on_its_list_is_deleted_by_the_lists_delete()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2520','Delete','删除',1);" +
+                "insert into SM_IndMessageRule(id,code,name) values('1','I1','生日祝福'),('2','I2','节日祝福');" +
+                "insert into SM_MessageReceivers(id,IdmessageRule,MessageType,IduserDTO) values('101','2','945','3')");
+            WebSessionTests.Site web = Site();
+            Assert.Contains("/tplus/ajaxaction/Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP.ashx?action=DeleteAction", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520"));
+            web.Send("ajaxaction/Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP.ashx?action=DeleteAction&MenuCode=SYS2520", "{\"IDs\":[\"2\"]}");
+            Assert.Equal("I1|0", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(code) || '|' || (select count(*) from SM_MessageReceivers) from SM_IndMessageRule"));
+        }
+
+        [Fact]
+        public void J113_a_user_holding_no_function_of_the_voucher_rules_gets_no_button()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('3','wang','pw3',0)");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2501','Add','新增',1),('SYS2501','ReceiversUpdates','批改接收人',5)");
+            WebSessionTests.Site web = Site();
+            string url = "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2501";
+            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"ReceiversUpdates\" value=\"批改接收人\" /></div>", web.Send(url));
+            web.Send("SM/Login.ashx?userName=wang&password=pw3&accNum=7956&date=2026-12-13");
+            Assert.Contains("<div id=\"toolbar\"></div>", web.Send(url));
+        }
+
+        [Fact]
+        public void J116_the_inbox_shows_its_tree_of_message_kinds_and_its_messages()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +
                 "insert into PLT_Message(id,Subject,Body,Category,Priority,SenderId,SendTime) values('m1','盘点通知','明天盘点','系统消息',0,'2','2026-12-13 09:00:00');" +
                 "insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1)");
-            string inbox = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP&MenuCode=SYS2525");
+            WebSessionTests.Site web = Site();
+            string inbox = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP&MenuCode=SYS2525");
             Assert.Contains("<li data-value=\"root\">MC_InterMessage<ul><li data-value=\"SysMessage\">系统消息</li><li data-value=\"AlarmMessage\">预警消息</li></ul></li>", inbox);
             Assert.Contains("<th>Subject</th>", inbox);
+            Assert.Contains("<tr data-id=\"b1\"><td>b1</td><td>m1</td>", inbox);
+            Assert.Contains("\"PagePara\":{\"TotalCount\":1,\"TotalPageNum\":1}", web.Send("ajaxaction/Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction&MenuCode=SYS2525", "{}"));
         }
 
         [Fact]

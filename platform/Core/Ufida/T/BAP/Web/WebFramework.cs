@@ -70,9 +70,10 @@ namespace Ufida.T.BAP.Web.Base
         /// <summary>The functions' titles on the toolbar (a function without one shows its name).</summary>
         public Dictionary<string, string> Titles { get; } = new Dictionary<string, string>();
 
+        /// <summary>Changes the state of the functions named that the toolbar holds; a function it does not hold stays off it.</summary>
         public void SetFunction(string names, FunctionState state)
         {
-            foreach (string name in names.Split(',')) States[name] = state;
+            foreach (string name in names.Split(',')) if (States.ContainsKey(name)) States[name] = state;
         }
     }
 
@@ -233,11 +234,11 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual string Grid2Title { get { return null; } }
 
-        /// <summary>The page's toolbar: its own actions (IAjaxable) that the controller has given no state.</summary>
-        protected override void InitFunction()
+        /// <summary>The page's toolbar: its own actions (IAjaxable), held before the controller gives them a state.</summary>
+        protected override void InitTemplateInfo()
         {
             if (this is IAjaxable)
-                foreach (string name in ((IAjaxable)this).GetAjaxActionDictionary().Keys) if (!UiFunction.States.ContainsKey(name)) UiFunction.SetFunction(name, FunctionState.Show);
+                foreach (string name in ((IAjaxable)this).GetAjaxActionDictionary().Keys) UiFunction.States[name] = FunctionState.Show;
         }
 
         /// <summary>

@@ -216,28 +216,31 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual int TreeSideWidth { get { return 200; } }
 
-        /// <summary>A page (PageIndex from 1, PageSize) of the entity service's rows, by its FindPage; a service without one: no rows.</summary>
+        /// <summary>A page (PageIndex from 0, PageSize) of the entity service's rows, by its FindPage (pages from 1); a service without one: no rows.</summary>
         public virtual UFTable FindPage(string selectedFields, string whereOql)
         {
             System.Reflection.MethodInfo find = typeof(TService).GetMethod("FindPage", new[] { typeof(int).MakeByRefType(), typeof(int).MakeByRefType(), typeof(string), typeof(int), typeof(int), typeof(string), typeof(string) });
             if (find == null) return new UFTable();
-            object[] args = { 0, 0, whereOql, PageIndex, PageSize, selectedFields, null };
+            object[] args = { 0, 0, whereOql, PageIndex + 1, PageSize, selectedFields, null };
             UFTable table = (UFTable)find.Invoke(EntityService, args);
             TotalCount = (int)args[0];
             TotalPage = (int)args[1];
             return table;
         }
 
-        /// <summary>The list's rows (action LoadDataAction): the page the request names (PageIndex, PageSize) of FindPage over the page's search condition.</summary>
+        /// <summary>The list's rows (action LoadDataAction): the page the request names (PageIndex from 0, PageSize) of FindPage over the page's search condition;
+        /// the answer's paging is the count FindPage set where the rows carry none.</summary>
         public override ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
         {
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
-            PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 1;
+            PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 0;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
             string condition = (string.IsNullOrEmpty(SearchSql) ? "1=1" : SearchSql) + DefaultWhereSql;
             // the signed-in user's field that holds the list's condition while its page is found (037's log list reads it there)
             if (UserInfo != null) ((Ufida.T.EAP.Domains.DTO)UserInfo).SetDynamicFieldValue("BA016F27-07A9-4441-8602-EFF9FAB997CE", condition);
-            return new ResponseData { Data = FindPage(string.Empty, condition) };
+            UFTable rows = FindPage(string.Empty, condition);
+            if (rows != null && rows.PagePara.TotalCount == 0) rows.PagePara = new PagePara { TotalCount = TotalCount, TotalPageNum = TotalPage };
+            return new ResponseData { Data = rows };
         }
 
         protected virtual UFTable GetGridData() { return FindPage(string.Empty, WhereCondition ?? string.Empty); }
@@ -258,7 +261,7 @@ namespace Ufida.T.BAP.Web.Base
 
         public virtual void ProcessPeriodCarry() { }
 
-        /// <summary>The list's grid and its columns (a list that makes none gets its column set's, else its rows'), and the tree of a list that is an ITree.</summary>
+        /// <summary>The list's grid and its columns (a list that makes none gets its column set's, else its rows', and its first page), and the tree of a list that is an ITree.</summary>
         protected override void InitControl()
         {
             InitGrid();
@@ -277,30 +280,31 @@ namespace Ufida.T.BAP.Web.Base
             {
                 string name = Convert.ToString(f["name"]);
                 if (!auth.IsHasAuth(string.Empty, MenuCode, name)) continue;
-                UiFunction.SetFunction(name, FunctionState.Show);
+                UiFunction.States[name] = FunctionState.Show;
                 if (!(f["title"] is DBNull)) UiFunction.Titles[name] = Convert.ToString(f["title"]);
             }
         }
 
         /// <summary>
         /// The columns of the list's column set where one is stored (eap_ColumnSetSolution named ColumnSetName, else the list's type name:
-        /// its Eap_ColumnSet rows, Field and Caption), else one per field of the rows its load (LoadDataAction) answers. A load that fails
-        /// leaves the grid without columns (the page's own load shows the error).
+        /// its Eap_ColumnSet rows, Field and Caption), else one per field of the rows its load (LoadDataAction) answers on the first page
+        /// (PageIndex 0); the grid shows those rows. A load that fails leaves the grid without rows (the page's own load shows the error).
         /// </summary>
         private void AddColumns()
         {
             System.Data.DataTable set = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select c.Field, c.Caption from Eap_ColumnSet c join eap_ColumnSetSolution s on s.ID=c.SolutionID where s.Name=@n order by c.ID",
                 new System.Data.SqlClient.SqlParameter("@n", ColumnSetName ?? GetType().Name));
             foreach (System.Data.DataRow c in set.Rows) Grid.AddColumn(new TongColumn(Convert.ToString(c["Field"]), Convert.ToString(c["Caption"])));
-            if (set.Rows.Count > 0) return;
             string action = Action;
-            AjaxActionContext ctx = new AjaxActionContext { RequestData = { ["PageIndex"] = 1, ["PageSize"] = PageSize } };
+            AjaxActionContext ctx = new AjaxActionContext { RequestData = { ["PageIndex"] = 0, ["PageSize"] = PageSize } };
             Action = "LoadDataAction";
             try { ExecuteAjaxAction(ctx); }
             catch (Exception e) { Ufida.T.EAP.Logging.LogManager.AddLog("the list's load gave no columns: " + (e.InnerException ?? e).Message); }
             finally { Action = action; }
-            object rows = ctx.ResponseData.Data is UFTable ? ((UFTable)ctx.ResponseData.Data).DataTable : ctx.ResponseData.Data;
-            if (rows is System.Data.DataTable) foreach (System.Data.DataColumn c in ((System.Data.DataTable)rows).Columns) Grid.AddColumn(new TongColumn(c.ColumnName, c.ColumnName));
+            System.Data.DataTable rows = (ctx.ResponseData.Data is UFTable ? ((UFTable)ctx.ResponseData.Data).DataTable : ctx.ResponseData.Data) as System.Data.DataTable;
+            if (rows == null) return;
+            if (set.Rows.Count == 0) foreach (System.Data.DataColumn c in rows.Columns) Grid.AddColumn(new TongColumn(c.ColumnName, c.ColumnName));
+            Grid.DataSource = rows;
         }
 
         /// <summary>The tree side of the list: its root (RootName, value "root") and the nodes GetData gives under each node that is not a leaf.</summary>
@@ -317,7 +321,7 @@ namespace Ufida.T.BAP.Web.Base
             return html.Length == 0 ? "" : "<ul>" + html + "</ul>";
         }
 
-        /// <summary>The list's view: its search button and its grid (the page's script loads the rows, LoadDataAction).</summary>
+        /// <summary>The list's view: its search button and its grid (its first page; the page's script loads others, LoadDataAction).</summary>
         protected override void SaveStateToView()
         {
             base.SaveStateToView();
@@ -354,6 +358,30 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
         public virtual TDTO FindById(object id) { return default(TDTO); }
 
         public virtual void Delete(TDTO dto) { }
+
+        /// <summary>The list's delete (action DeleteAction): each row chosen (IDs, an array of ids) found by FindById and handed to Delete.</summary>
+        [Ufida.T.BAP.Web.Base.AjaxAction.AjaxAction]
+        public void DeleteAction(Ufida.T.BAP.Web.Base.AjaxAction.AjaxActionContext ctx)
+        {
+            foreach (Newtonsoft.Json.Linq.JToken id in Newtonsoft.Json.Linq.JArray.FromObject(ctx.RequestData["IDs"]))
+            {
+                TDTO dto = FindById(id.ToString());
+                if (dto != null) Delete(dto);
+            }
+        }
+
+        /// <summary>A list with its own Delete: a tick on each row of its grid, and the toolbar's Delete posts DeleteAction with the rows ticked, then opens the list again.</summary>
+        protected override void SaveStateToView()
+        {
+            if (View.Form != null && GetType().GetMethod("Delete", new[] { typeof(TDTO) }).DeclaringType != typeof(BaseInfoListController<TService, TDTO>))
+                JsRender.Add("window.addEventListener('load', function () { var del = document.getElementById('Delete'), rows = document.querySelectorAll('tr[data-id]'); if (!del) return;"
+                    + " for (var i = 0; i < rows.length; i++) { var td = document.createElement('td'); td.innerHTML = '<input type=\"checkbox\" />'; rows[i].insertBefore(td, rows[i].firstChild); }"
+                    + " if (rows.length) rows[0].parentNode.rows[0].insertBefore(document.createElement('th'), rows[0].parentNode.rows[0].firstChild);"
+                    + " del.onclick = function () { var ids = []; for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
+                    + " var x = new XMLHttpRequest(); x.open('POST', " + Newtonsoft.Json.JsonConvert.SerializeObject(System.Web.VirtualPathUtility.ToAbsolute("~/ajaxaction/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx") + "?action=DeleteAction")
+                    + ", false); x.send(JSON.stringify({ IDs: ids })); var r = JSON.parse(x.responseText); if (r.error) alert(r.error.Message); location.reload(); }; });");
+            base.SaveStateToView();
+        }
     }
 }
 

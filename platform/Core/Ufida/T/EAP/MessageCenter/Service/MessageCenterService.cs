@@ -79,7 +79,7 @@ namespace Ufida.T.EAP.MessageCenter.Service
 
         public dynamic GetSettings(params object[] args) { return null; }
 
-        /// <summary>收件箱（direction 1）或发件箱（2）的一页：whereOql、sortSql 是列表给的，落在箱子和消息合成的行上</summary>
+        /// <summary>收件箱（direction 1）或发件箱（2）的一页（pageIndex 从 0 起）：whereOql、sortSql 是列表给的，落在箱子和消息合成的行上</summary>
         public UFTable FindFieldPageWithDirection(ref int totalCount, ref int totalPage, string whereOql, string sortSql, int pageIndex, int pageSize, object direction)
         {
             string from = "from (select b.id as idInBox,b.idMessage as MessageId,b.UserId,b.isUnread,b.isDelete,m.Subject,m.Body,m.Category,m.Priority,m.SenderId,m.SendTime from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.direction=@d) t"
@@ -88,7 +88,7 @@ namespace Ufida.T.EAP.MessageCenter.Service
             totalCount = Convert.ToInt32(db.executeScalar("select count(*) " + from, new SqlParameter("@d", Convert.ToInt32(direction))));
             totalPage = pageSize <= 0 ? 1 : (totalCount + pageSize - 1) / pageSize;
             return db.findTable("select * " + from + (string.IsNullOrEmpty(sortSql) ? " order by SendTime desc" : sortSql) + (pageSize > 0 ? " limit @n offset @o" : ""), new SqlParameter("@d", Convert.ToInt32(direction)),
-                new SqlParameter("@n", pageSize), new SqlParameter("@o", (Math.Max(pageIndex, 1) - 1) * pageSize));
+                new SqlParameter("@n", pageSize), new SqlParameter("@o", Math.Max(pageIndex, 0) * pageSize));
         }
     }
 }

@@ -12,7 +12,8 @@ namespace Ufida.T.EAP.WebControls.Grid
 {
     /// <summary>
     /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
-    /// per TongColumn (the DTO property or column FieldName). The browser's grid script is not here, so GetDtoList hands back the DTOs set.
+    /// per TongColumn (the DTO property or column FieldName); a table's row carries its id (data-id: its ID column, else its first).
+    /// The browser's grid script is not here, so GetDtoList hands back the DTOs set.
     /// </summary>
     public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
     {
@@ -84,9 +85,11 @@ namespace Ufida.T.EAP.WebControls.Grid
             foreach (TongColumn c in Columns) if (c.Visible) writer.Write("<th>" + HttpUtility.HtmlEncode(c.HeaderText) + "</th>");
             writer.Write("</tr>");
             System.Data.DataTable table = DataSource as System.Data.DataTable;
+            System.Data.DataColumn key = table == null ? null : table.Columns["ID"] ?? (table.Columns.Count > 0 ? table.Columns[0] : null);
             foreach (object dto in table != null ? (IEnumerable)table.Rows : dtos)
             {
-                writer.Write("<tr>");
+                object id = key != null ? ((System.Data.DataRow)dto)[key] : null;
+                writer.Write(id == null || id is DBNull ? "<tr>" : "<tr data-id=\"" + HttpUtility.HtmlAttributeEncode(Convert.ToString(id)) + "\">");
                 foreach (TongColumn c in Columns)
                     if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
                         : dto is DTO ? ((DTO)dto).GetFieldValue(c.FieldName) : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");

@@ -67,7 +67,7 @@ namespace Ufida.T.SM.MessageCenter.Service
 
         public UFTable FindFieldPage(out int totalCount, out int totalPage, string selectedFields, string whereOql, int pageIndex, int pageSize)
         {
-            return new DTOPersister().SearchTablePage(out totalCount, out totalPage, pageIndex - 1, pageSize, new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
+            return new DTOPersister().SearchTablePage(out totalCount, out totalPage, pageIndex, pageSize, new T(), new OqlCommand(null, whereOql) { OPathStr = selectedFields });
         }
     }
 
