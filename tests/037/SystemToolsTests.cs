@@ -183,6 +183,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("\"serviceType\": 0", new TServiceControler().GetServiceInfo());
             Assert.Contains("\"State\":\"已过期\"", Newtonsoft.Json.JsonConvert.SerializeObject(new ProductStateController().GetProductState()));
             Assert.StartsWith("{\"description\":\"\\u003cli\\u003e1. \\u003c/li\\u003e", new TServiceControler().GetAppInfo());
+            // no such patch in the catalogue: its empty notes and date as the code shows them
+            Assert.Equal("{\"description\":\"\\u003cli\\u003e1. \\u003c/li\\u003e\\u003cli\\u003e\\u003c/li\\u003e\",\"publishdate\":\"\"}", new TServiceControler().GetTAppInfoByAppNo("T0001"));
         }
     }
 }

@@ -31,6 +31,6 @@ namespace Ufida.T.EAP.CloudAuthentication.Interface
 
     public interface ITAPPService
     {
-        dynamic GetTAppInfoByAppno(params object[] args);
+        Ufida.T.EAP.Aop.BackService.TAPPInfo GetTAppInfoByAppno(string appno);
     }
 }
