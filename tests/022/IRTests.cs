@@ -25,7 +25,7 @@ namespace Ufida.T.Tests.IR
         public IRTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "ir-" + Guid.NewGuid().ToString("N")));
-            TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1" });
+            TPContext.Current.SetUser(new UserInfo { UserID = "7", UserName = "u7", PersonName = "P7", AccountNum = "1", DataSource = "acc1", IsLogin = true });
             db = DBSessionFactory.getDBSession();
         }
 

@@ -9,7 +9,7 @@ using Xunit;
 namespace Ufida.T.Tests.SMUIP
 {
     /// <summary>
-    /// J117, J122, J125, J134, J058: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
+    /// J117, J122, J125, J134, J058, J054-J056: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
     /// pages' markup), the administrator of account 7956 signed in; each view is built by its controller from the account's data.
     /// J109, J122, J125: the members those views reach.
     /// </summary>
@@ -26,17 +26,17 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into SM_Pos(AccountNum,StoreId,StoreCode,StoreName,PosCode,State) values(7956,1,'01','一号店','POS01','Encrypted'),(7956,2,'02','二号店','POS02','Logoffed')");
         }
 
-        /// <summary>The web app on a copy of web/'s pages, the administrator signed in.</summary>
-        private WebSessionTests.Site Site()
+        /// <summary>The web app on a copy of web/'s pages, the administrator signed in (unless not asked).</summary>
+        private WebSessionTests.Site Site(bool signIn = true)
         {
             string site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
             WebSessionTests.Site host = WebSessionTests.Site.Start(site, dir);
-            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx", "SM/PrintCenter/SolutionControlDetails.aspx" })
+            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx", "SM/PrintCenter/SolutionControlDetails.aspx", "BAPView/DoubleList.aspx", "BAPView/VoucherSearch.aspx" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
                 File.Copy(Path.Combine(web, page), Path.Combine(site, page));
             }
-            host.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            if (signIn) host.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
             return host;
         }
 
@@ -86,6 +86,20 @@ namespace Ufida.T.Tests.SMUIP
             string card = Site().Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05");
             Assert.Contains("结算方式: <span id=\"idSettleStyle\">3</span>", card);
             Assert.Contains("银行账户: <span id=\"idBankAccount\">1</span>", card);
+        }
+
+        [Fact]
+        public void J054_J055_J056_the_double_list_search_panel_and_settlement_card_without_a_sign_in_show_the_session_alert_and_take_no_lock()
+        {
+            WebSessionTests.Site web = Site(false);
+            foreach (string page in new[] { "BAPView/DoubleList.aspx?controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=No",
+                "BAPView/VoucherSearch.aspx?controller=Ufida.T.IR.UIP.IRUnTickSearchController,Ufida.T.IR.UIP&SearchName=IR_UnTick", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05" })
+            {
+                string html = web.Send(page);
+                Assert.Contains("会话超时，请重新登录", html);
+                Assert.DoesNotContain("NullReferenceException", html);
+            }
+            Assert.Equal("SA01", DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select group_concat(FunctionTag) from eap_mutex"));
         }
 
         [Fact]

@@ -15,6 +15,7 @@ namespace Ufida.T.BAP.Web.Voucher.DoubleList
         protected override void OnPreInit(EventArgs e)
         {
             base.OnPreInit(e);
+            if (!Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.IsLogin) throw new Ufida.T.EAP.ErrorInfo.SessionException();   // not signed in: the session alert, before the controller runs
             ControllerBase controller = (ControllerBase)Activator.CreateInstance(Type.GetType(Request["controller"], true));
             controller.GetType().GetProperty("SearchName").SetValue(controller, Request["SearchName"], null);
             controller.Process(null, new AjaxActionContext());

@@ -23,6 +23,7 @@ namespace Ufida.T.BAP.Web.Voucher.Template
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            if (!Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.IsLogin) throw new Ufida.T.EAP.ErrorInfo.SessionException();   // not signed in: the session alert, before the controller runs
             ControllerBase controller;
             try
             {

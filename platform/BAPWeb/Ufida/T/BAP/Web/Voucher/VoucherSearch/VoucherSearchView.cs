@@ -13,6 +13,7 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
         protected override void OnPreInit(EventArgs e)
         {
             base.OnPreInit(e);
+            if (!Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.IsLogin) throw new Ufida.T.EAP.ErrorInfo.SessionException();   // not signed in: the session alert, before the controller runs
             VoucherSearchController controller = (VoucherSearchController)Activator.CreateInstance(Type.GetType(Request["controller"], true));
             controller.SearchManager.SearchControl.SearchPlan = ServiceFactory.getService<ISearchService>().GetCurrentSearchPlan(Request["SearchName"], SearchStyle.Condition);
             controller.Process(null, new AjaxActionContext());
