@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>J106, J107, J111, J117, J121, J126, J127: 037's pages of web/SM, opened by the web app's host in this process, the administrator of account 7956 signed in;
+    /// <summary>J106, J107, J111, J116, J117, J121, J126, J127: 037's pages of web/SM, opened by the web app's host in this process, the administrator of account 7956 signed in;
     /// the page classes' screens call their methods through the AjaxPro proxy the page includes (posted here as the proxy posts them).</summary>
     public class PageViewTests
     {
@@ -81,6 +81,40 @@ namespace Ufida.T.Tests.SMUIP
             string page = Open("SM/PrintSetting/PrintSetting.aspx");
             Assert.Contains("<th>Voucher8095</th><th>Voucher8138</th><th>Voucher8139</th>", page); // title, repeated printing controlled, most copies
             Assert.Contains("<tr><td>销售管理</td><td>销货单打印</td><td>True</td><td>3</td><td>******</td><td>******</td><td>0</td><td></td></tr><tr><td></td><td>销售订单打印</td><td>False</td><td></td><td></td><td></td><td>1</td><td></td></tr>", page);
+        }
+
+        [Fact]
+        public void J116_the_inbox_screen_includes_its_proxy_and_script_whose_read_and_delete_change_the_users_box()
+        {
+            acc.executeNonQuery("insert into PLT_Message(id,Subject,Category,Priority,SendTime) values('m1','盘点通知','系统消息',0,'2026-12-13 09:00:00');" +
+                "insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1),('b2','m1','9',1,0,1)");
+            Open("BAPView/Template.aspx");
+            string page = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP&MenuCode=SYS2525");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP.ashx\"", page); // the template view registers a controller with [AjaxMethod]s
+            Assert.Contains("src=\"/tplus/SM/MessageCenter/Js/InternalMessageList.js\"", page);
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "MessageCenter", "Js", "InternalMessageList.js"));
+            Assert.Contains("ctl.ReadMessages(ids.join(\";\"), inboxDone)", script);
+            Assert.Contains("Delete: function (idInBox, messageid, direction)", Proxy("Ufida.T.SM.UIP.InternalMessageListController"));
+            Ajax("Ufida.T.SM.UIP.InternalMessageListController", "ReadMessages", "{\"idInBoxs\":\"b1;b2\"}");
+            Ajax("Ufida.T.SM.UIP.InternalMessageListController", "Delete", "{\"idInBox\":\"b2\",\"messageid\":\"m1\",\"direction\":1}");
+            Assert.Equal("b1|0|0,b2|0|1", acc.findValue("select group_concat(id||'|'||isUnread||'|'||isDelete) from PLT_MessageBox"));
+        }
+
+        [Fact]
+        public void J117_the_print_centre_includes_its_proxy_and_previews_the_report_of_the_type_chosen()
+        {
+            acc.executeNonQuery("insert into SM_PrintSolutionType(id,code,name,IsLeaf,IdParent) values('1','01','财务报表',0,''),('2','0101','总账',1,'1');" +
+                "insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType,idPrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger','1',2,'1567')");
+            string page = Open("SM/PrintCenter/PrintCenter.aspx");
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.PrintCenter.PrintCenterController,Ufida.T.SM.UIP.ashx\"", page);
+            Assert.Contains("<input type=\"button\" id=\"btnPreview\" value=\"预览\" onclick=\"printType(2)\" />", page);
+            Assert.Contains("BtnPrintOrPrintViewEvent: function (printSolutionTypeId, reportUrl, operationType)", Proxy("Ufida.T.SM.UIP.PrintCenter.PrintCenterController"));
+            string type = "Ufida.T.SM.UIP.PrintCenter.PrintCenterController";
+            Assert.Contains("\"Value\":\"2\",\"Text\":\"总账\",\"IsLeaf\":true", Ajax(type, "GetPrinttypeList", "{\"nodeId\":\"1\"}"));
+            string src = Newtonsoft.Json.Linq.JObject.Parse(Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Ajax(type, "GetReportIframeSrcById", "{\"printSolutionTypeId\":\"2\"}")))["value"].ToString();
+            string preview = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Ajax(type, "BtnPrintOrPrintViewEvent", Newtonsoft.Json.JsonConvert.SerializeObject(new { printSolutionTypeId = "2", reportUrl = src, operationType = 2 })));
+            Assert.StartsWith("window.open('CommonPage/Print/ReportPrint.aspx?printType=report&status=printpreview&reportName=GL_GeneralLedger&", preview);
+            Assert.Contains("&taskSessionID=" + src.Substring(src.IndexOf("taskSessionID=") + 14) + "&", preview);
         }
 
         [Fact]

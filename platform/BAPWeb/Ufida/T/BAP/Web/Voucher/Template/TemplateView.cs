@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using Ufida.T.BAP.Web.Base;
 using Ufida.T.BAP.Web.Base.AjaxAction;
@@ -14,7 +15,7 @@ namespace Ufida.T.BAP.Web.Voucher.Template
     /// A template page (list, card or settings page; markup web/BAPView/Template.aspx, or a page's own with the controls its controller
     /// takes): the controller the markup names (Controller) or ?controller= (type, assembly) builds its view on this page (Process): it
     /// takes the markup's controls by their ids, and shows its toolbar, grid and scripts in the form. A list of ?SearchName= gets its
-    /// search panel over the current plan of that search.
+    /// search panel over the current plan of that search. A controller with [AjaxMethod]s gets its AjaxPro proxy on the page.
     /// </summary>
     public class TemplateView : TongPage
     {
@@ -34,6 +35,7 @@ namespace Ufida.T.BAP.Web.Voucher.Template
                 return;
             }
             controller.View = this;
+            if (controller.GetType().GetMethods().Any(m => m.IsDefined(typeof(AjaxPro.AjaxMethodAttribute), true))) AjaxPro.Utility.RegisterTypeForAjax(controller.GetType(), this);
             PropertyInfo searchControl = controller.GetType().GetProperty("SearchControl");
             if (!string.IsNullOrEmpty(Request["SearchName"]) && searchControl != null)
             {
