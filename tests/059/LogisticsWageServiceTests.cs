@@ -90,6 +90,23 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J205_an_audited_other_wage_voucher_is_kept_from_change_and_delete_only_when_its_type_needs_approval()
+        {
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Audit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
+            db.executeNonQuery("insert into AA_Person (id, code, name) values (5, 'P05', '王五')");
+            db.executeNonQuery("insert into SM_VoucherType (id, code, name, IsNeedAudit) values (20, 'WL20', '其他特殊工资单', 1)");
+            string v1 = "{\"dto\":{\"ID\":1,\"Code\":\"V1\",\"WageTotal\":7,\"ChangedProperties\":[\"WageTotal\"],\"Details\":[{\"ID\":1,\"Person\":{\"ID\":5},\"IdPerson\":5,\"DTOStatus\":1}]}}";
+            Assert.Contains("WL_Voucher_00001", Rest("OtherSpecialWageSettleVoucher.Update", v1));
+            Assert.Contains("WL_Voucher_00001", Rest("OtherSpecialWageSettleVoucher.Delete", v1));
+            Assert.Equal(1L, db.findValue("select count(*) from PBC_PieceWageSettle where id=1 and WageTotal is not 7"));
+            // a type that needs no approval: the audited voucher is changed
+            db.executeNonQuery("update SM_VoucherType set IsNeedAudit=0");
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Update", v1));
+            Assert.Equal(7.0, Convert.ToDouble(db.findValue("select WageTotal from PBC_PieceWageSettle where id=1")));
+        }
+
+        [Fact]
         public void J206_rules_and_prices_are_kept_a_rule_needs_a_multiplier_free_items_are_checked()
         {
             Assert.Contains("WL_DriverSalaryAccountingRuleSetting_00028", Rest("DriverSalaryAccountingRuleSetting.Save", "{\"rddetailDTO\":{\"IdDriver\":5}}"));

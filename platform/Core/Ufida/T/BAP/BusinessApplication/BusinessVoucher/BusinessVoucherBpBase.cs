@@ -18,8 +18,8 @@ namespace Ufida.T.BAP.BusinessApplication.BusinessVoucher
     /// <summary>The base of a voucher's business process: an entity's, with audit and copy.</summary>
     public class BusinessVoucherBpBase<BE, T> : BusinessEntityBpBase<BE, T>, IBusinessVoucherBp<T> where BE : BusinessVoucherTemplate<T>, new() where T : DTO, new()
     {
-        /// <summary>Whether the voucher goes through an approval flow (none is set up here).</summary>
-        protected bool HasAuditProcess { get { return false; } }
+        /// <summary>Whether the voucher's type needs approval (its BE's).</summary>
+        protected bool HasAuditProcess { get { return Be.HasAuditProcess; } }
 
         public virtual void CheckBeforeAudit(T dto) { }
 

@@ -12,8 +12,8 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
     {
         public virtual string VoucherTypeCode { get { return null; } set { } }
 
-        /// <summary>Whether the voucher goes through an approval flow (none is set up here).</summary>
-        public bool HasAuditProcess { get { return false; } }
+        /// <summary>Whether the voucher's type needs approval (IVoucherTypeService.IsNeedAudit of its voucher type code).</summary>
+        public bool HasAuditProcess { get { return !string.IsNullOrEmpty(VoucherTypeCode) && Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService>().IsNeedAudit(VoucherTypeCode); } }
 
         public virtual string Module { get { return null; } }
 
