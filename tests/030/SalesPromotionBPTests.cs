@@ -98,6 +98,22 @@ namespace Ufida.T.Tests.PR
         }
 
         [Fact]
+        public void J079_a_weekend_promotion_is_created_and_changed_before_its_audit()
+        {
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            dto.IsMonday = dto.IsTuesday = dto.IsWednesday = dto.IsThursday = dto.IsFriday = false;
+            bp.Create(dto); // its weekdays are named from the resource text of the seven days
+            Assert.Equal("181 0", db.findValue("select VoucherState || ' ' || UseQuantity from PR_SalesPromotion"));
+            dto.EndDate = new DateTime(2027, 1, 20);
+            dto.MemberType = "1,01,M;";
+            dto.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            dto.SetDynamicFieldValue("__old_dto__", bp.FindById(dto.ID));
+            bp.Update(dto);
+            Assert.StartsWith("2027-01-20", Convert.ToString(db.findValue("select EndDate from PR_SalesPromotion")));
+        }
+
+        [Fact]
         public void J079_a_new_promotion_takes_its_type_defaults_from_the_account_enumerations()
         {
             db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'), ('1628', 'DR_MeetCondition', '00', 'Q'),"

@@ -20,7 +20,7 @@ namespace Ufida.T.PR.DTO
         public DateTime? AuditedDate { get; set; }
         public bool IsOriginalPrice { get; set; }
         public DateTime? CreatedTime { get; set; }
-        public decimal? UseQuantity { get; set; }
+        public decimal? UseQuantity { get; set; } = 0;
         public EnumItem PromotionType { get; set; }
         public EnumItem PromotionObject { get; set; }
         public EnumItem VoucherState { get; set; }

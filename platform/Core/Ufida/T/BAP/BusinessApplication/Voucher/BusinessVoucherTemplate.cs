@@ -17,6 +17,14 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
 
         public virtual string Module { get { return null; } }
 
+        /// <summary>A new voucher without a state is 181 (未审核), as Unaudit writes it.</summary>
+        public override T Create(T dto)
+        {
+            System.Reflection.PropertyInfo state = dto.GetType().GetProperty("VoucherState");
+            if (state != null && state.PropertyType == typeof(EnumItem) && state.GetValue(dto, null) == null) state.SetValue(dto, new EnumItem { Id = "181", Code = "00" }, null);
+            return base.Create(dto);
+        }
+
         public virtual void Audit(T dto)
         {
             DTO = dto;
