@@ -12,10 +12,18 @@ namespace Ufida.T.BAP.BusinessApplication.Voucher
     {
         public virtual string VoucherTypeCode { get { return null; } set { } }
 
-        /// <summary>Whether the voucher goes through an approval flow (none is set up here).</summary>
-        public bool HasAuditProcess { get { return false; } }
+        /// <summary>Whether the voucher's type needs approval (IVoucherTypeService.IsNeedAudit of its voucher type code).</summary>
+        public bool HasAuditProcess { get { return !string.IsNullOrEmpty(VoucherTypeCode) && Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.VoucherSetting.Interface.IVoucherTypeService>().IsNeedAudit(VoucherTypeCode); } }
 
         public virtual string Module { get { return null; } }
+
+        /// <summary>A new voucher without a state is 181 (未审核), as Unaudit writes it.</summary>
+        public override T Create(T dto)
+        {
+            System.Reflection.PropertyInfo state = dto.GetType().GetProperty("VoucherState");
+            if (state != null && state.PropertyType == typeof(EnumItem) && state.GetValue(dto, null) == null) state.SetValue(dto, new EnumItem { Id = "181", Code = "00" }, null);
+            return base.Create(dto);
+        }
 
         public virtual void Audit(T dto)
         {
