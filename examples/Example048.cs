@@ -43,8 +43,16 @@ namespace Ufida.T.Examples
                     Console.WriteLine("user-defined item " + input[1] + " changed");
                     return;
                 case "merge":
-                    ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = input[1] }, new PartnerDTO { ID = input[2] });
-                    Console.WriteLine("partner " + input[1] + " merged into " + input[2]);
+                    try
+                    {
+                        ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = input[1] }, new PartnerDTO { ID = input[2] });
+                        Console.WriteLine("partner " + input[1] + " merged into " + input[2]);
+                    }
+                    catch (Exception e)
+                    {
+                        // the promotion module's merge (029, last by name) runs EXEC [dbo].[PR_SP_ReplacePartner]: the SQL stand-in has no stored procedures
+                        Console.WriteLine("partner merge stops at: " + e.Message.Replace("\n", " "));
+                    }
                     return;
                 case "testaccount":
                     // the user's marketing organ, as the sign-in sets it: the account's first

@@ -165,7 +165,7 @@ namespace Ufida.T.Tests.UA
                 login.UnRegister("s048", "browser");
             }
             UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1" } });
-            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 })); // PR's merge: PR_SP_ReplacePartner
         }
 
         // J178: 批号自动分配（选项打开时）：已有批号的行保留，没有的取出库仓库现存量的批号，按行号排

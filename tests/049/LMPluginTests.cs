@@ -175,11 +175,11 @@ namespace Ufida.T.Tests.UA
                 "insert into LM_Delivery(id,idcustomer) values (1,7); insert into LM_DeliverTool(id,idcustomer) values (1,7)");
             UDIModifyingDispatcher.Operate(new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1", Title = "颜色", IsPublic = true, beUsed = true, VoucherIDs = "3" } });
             Assert.Equal("颜色", Value("select name from LM_LMUserDefineMessage where issystem=0"));
-            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 });
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 })); // PR's merge: PR_SP_ReplacePartner
             Assert.Equal(16L, Value("select (select idcustomer from LM_Delivery) + (select idcustomer from LM_DeliverTool)"));
         }
 
-        // J170 J177 J183 J189: 往来单位合并的服务（REST lanmeria.AA.ReplacePartner 得到的）运行每个模块的合并：047、048、050 交给其模块的服务，049 改配送单与发货工具的客户
+        // J170 J177 J183 J189: 往来单位合并的服务（REST lanmeria.AA.ReplacePartner 得到的）运行每个模块的合并：047、048 交给其模块的服务，049 改配送单与发货工具的客户，050 的促销合并止于其存储过程
         [Fact]
         public void PartnerMergeServiceRunsEveryModulesMerge()
         {
@@ -187,10 +187,10 @@ namespace Ufida.T.Tests.UA
             var calls = new List<string>();
             System.Action<string> log = Ufida.T.Stubs.ServiceStandIn.Log;
             Ufida.T.Stubs.ServiceStandIn.Log = s => { calls.Add(s); log(s); };
-            try { ServiceFactory.getService<IReplacePartnerService>().ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 }); }
+            try { Assert.ThrowsAny<System.Data.Common.DbException>(() => ServiceFactory.getService<IReplacePartnerService>().ReplacePartners(new PartnerDTO { ID = 7 }, new PartnerDTO { ID = 8 })); }
             finally { Ufida.T.Stubs.ServiceStandIn.Log = log; }
             Assert.Equal("8,9 8", Value("select (select group_concat(idcustomer) from LM_Delivery) || ' ' || (select idcustomer from LM_DeliverTool)"));
-            foreach (string service in new[] { "AA.DR.Interface.ICommon", "DI.Interface.IDistributionService", "PR.Interface.IPRComm" })
+            foreach (string service in new[] { "AA.DR.Interface.ICommon", "DI.Interface.IDistributionService" })
                 Assert.Contains(calls, c => c.StartsWith("stand-in Ufida.T." + service + ".ReplacePartners("));
         }
 

@@ -92,7 +92,7 @@ namespace Ufida.T.Tests.UA
         }
 
         // J189 (J170): 测试账套：各模块的演示数据生成（账套的档案、枚举：tests/data/048/testaccount.sql）：门店、非系统的会员类型、会员（其类型、业务员、地区、初始密码、期初积分）各一；
-        // 八种促销各一张（适用门店取新建促销单的默认值：全部门店）；往来单位合并
+        // 八种促销各一张（适用门店取新建促销单的默认值：全部门店）；往来单位合并到促销的合并（029），止于其存储过程（不在库里，SQL 替身不执行）
         [Fact]
         public void TestAccountGeneratorsAndPartnerMergeRun()
         {
@@ -105,7 +105,7 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("会员0 会员类型0 王店员 华北 123456 1000", Value("select code || ' ' || (select code from AA_DR_MemberType where id=idmembertype) || ' ' || (select name from AA_Person where id=idperson) || ' ' ||" +
                 " (select name from AA_District where id=iddistrict) || ' ' || password || ' ' || openintegral from AA_DR_Member"));
             Assert.Equal("PT0,PT1,PT2,PT3,PT4,PT5,PT6,PT7 PS0", Value("select group_concat(PromotionType) || ' ' || group_concat(distinct PromotionStore) from (select * from PR_SalesPromotion order by PromotionType)"));
-            ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 });
+            Assert.Contains("PR_SP_ReplacePartner", Assert.ThrowsAny<System.Data.Common.DbException>(() => ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 })).Message);
         }
     }
 }
