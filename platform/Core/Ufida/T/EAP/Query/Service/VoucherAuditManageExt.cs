@@ -13,8 +13,8 @@ namespace Ufida.T.EAP.Query.Service
     /// <summary>
     /// 单据的审核（含审批流）：VoucherControlAudit 以给定的动作、意见、下一节点走审批流（IWFAuditService.Audit），
     /// 审批流不允许时其异常照原样抛出；审批流走完（最后一个节点审批通过）时单据审核，如平台的单据审核（BusinessVoucherTemplate.Audit）：
-    /// 单据类型（SM_VoucherType.DtoName）的 DTO，状态 189（已审核），审核人、其ID与审核日期；
-    /// 弃审（审批引擎记下弃审）时单据弃审，如平台的单据弃审（BusinessVoucherTemplate.Unaudit）：状态 181（未审核），审核人、其ID与审核日期清空。可选下一节点此处没有，由服务替身回答。
+    /// 单据类型（SM_VoucherType.DtoName）的 DTO，状态 189（已审核），审核人与审核日期，另记审核人ID（平台的单据审核不记）；
+    /// 弃审（审批引擎记下弃审）时单据弃审，如平台的单据弃审（BusinessVoucherTemplate.Unaudit）：状态 181（未审核），审核人与审核日期清空，审核人ID也清空。可选下一节点此处没有，由服务替身回答。
     /// </summary>
     public class VoucherAuditManageExt : IVoucherAuditManageExt
     {
