@@ -93,7 +93,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP.ashx\"", page); // the template view registers a controller with [AjaxMethod]s
             Assert.Contains("src=\"/tplus/SM/MessageCenter/Js/InternalMessageList.js\"", page);
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "MessageCenter", "Js", "InternalMessageList.js"));
-            Assert.Contains("ctl.ReadMessages(ids.join(\";\"), inboxDone)", script);
+            Assert.Contains("<tr data-id=\"b1\"><td>b1</td><td>m1</td>", page); // the grid's row: its idInBox, then its MessageId, which the script's ticks post
+            Assert.Contains("done(ctl.ReadMessages(ids.join(\";\")))", script);
             Assert.Contains("Delete: function (idInBox, messageid, direction)", Proxy("Ufida.T.SM.UIP.InternalMessageListController"));
             Ajax("Ufida.T.SM.UIP.InternalMessageListController", "ReadMessages", "{\"idInBoxs\":\"b1;b2\"}");
             Ajax("Ufida.T.SM.UIP.InternalMessageListController", "Delete", "{\"idInBox\":\"b2\",\"messageid\":\"m1\",\"direction\":1}");
