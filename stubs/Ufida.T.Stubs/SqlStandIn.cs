@@ -1,7 +1,7 @@
 // Stand-in for SQL Server: runs the code's T-SQL on SQLite (Mono.Data.Sqlite), one database file
 // per data source name in a folder that a setting names. It rewrites only the T-SQL forms the jobs
 // hit and takes the SqlParameters the code builds, by name and value. Each new database file gets
-// the tables of the platform's schema files.
+// the tables of the platform's schema files. Text compares without case, as SQL Server's usual collation.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -44,7 +44,7 @@ namespace Ufida.T.Stubs
                         {
                             using (SqliteCommand cmd = init.CreateCommand())
                             {
-                                cmd.CommandText = script;
+                                cmd.CommandText = NoCase(script);
                                 cmd.ExecuteNonQuery();
                             }
                         }
@@ -53,6 +53,15 @@ namespace Ufida.T.Stubs
                 }
             }
             return Connect(file);
+        }
+
+        private static readonly Regex CreateTable = new Regex(@"\b(?:create\s+(?:temp\s+)?table\s+(?:if\s+not\s+exists\s+)?[#\w.\[\]""]+|declare\s+@\w+\s+table)\s*\((?:[^()]|\([^()]*\))*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex TextColumn = new Regex(@"(?<=[(,]\s*[\w\[\]""]+\s+)(?:n?(?:var)?char|n?text)\b(?:\s*\(\s*(?:\d+|max)\s*\))?(?!\s*collate\b)", RegexOptions.IgnoreCase);
+
+        /// <summary>The text columns a table declares compare without case (NOCASE: =, IN, LIKE, ORDER BY, GROUP BY, DISTINCT, keys), as SQL Server's usual collation.</summary>
+        private static string NoCase(string sql)
+        {
+            return CreateTable.Replace(sql, t => TextColumn.Replace(t.Value, "$0 COLLATE NOCASE"));
         }
 
         private static SqliteConnection Connect(string file)
@@ -239,7 +248,7 @@ namespace Ufida.T.Stubs
                 throw new SqliteException("The SQL stand-in runs no stored procedure: " + procedure.Groups["p"].Value);
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
-            string s = Variables(Conditional(Batch(NoLock.Replace(sql, ""))));
+            string s = Variables(Conditional(Batch(NoLock.Replace(NoCase(sql), ""))));
             s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
