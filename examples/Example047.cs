@@ -10,7 +10,7 @@ namespace Ufida.T.Examples
     /// <summary>
     /// 047: a member's related vouchers (J171) on the data source "example". Input: relation code (AA1060_1..7), member id,
     /// selected fields, then SQL statements that put the data there first, e.g.
-    /// `AA1060_2 m1 MemberRetailDTO.Code "insert into AA_DR_MemberNew(id,code,name) values ('m1','M01','Li')" "insert into AA_DR_MemberRetail values ('r1','R01','m1','2026-01-02','1')"`.
+    /// `AA1060_2 m1 MemberRetailDTO.Code "insert into AA_DR_MemberNew(id,code,name) values ('m1','M01','Li')" "insert into AA_DR_MemberRetail(id,code,idMember,VoucherDate,ConsumeType) values ('r1','R01','m1','2026-01-02','1')"`.
     /// </summary>
     public static class Example047
     {

@@ -241,8 +241,8 @@ namespace Ufida.T.Tests.IR
             Dictionary<string, int> result = page.BatchGenVoucher("S06", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
             Assert.Equal("1|1", result["Success"] + "|" + result["Fail"]);
-            // 11's account 6222 is partner 1's (AA_PartnerBankInfo): a receipt of hers of 100 (its settle line's), numbered by ARAP01, made by u7, and the statement's link to it; no partner holds 6333
-            Assert.Equal("1|1|1.0|100.0|100.0|ARAP01-0001|11|u7", db.findValue("select idpartner || '|' || idcurrency || '|' || exchangeRate || '|' || origAmount || '|' || amount || '|' || code || '|' || beiVoucherID || '|' || maker from ARAP_ReceivePayment where id=23"));
+            // 11's account 6222 is partner 1's (AA_PartnerBankInfo): a receipt of hers of 100 (its settle line's), numbered by ARAP01, made by u7, not audited (181), and the statement's link to it; no partner holds 6333
+            Assert.Equal("1|1|1.0|100.0|100.0|ARAP01-0001|11|u7|181", db.findValue("select idpartner || '|' || idcurrency || '|' || exchangeRate || '|' || origAmount || '|' || amount || '|' || code || '|' || beiVoucherID || '|' || maker || '|' || voucherstate from ARAP_ReceivePayment where id=23"));
             Assert.Equal("11|23|7", db.findValue("select FromVoucherID || '|' || ToVoucherID || '|' || producerId from IR_Reconciliation_Callback"));
             Assert.Contains("BEI_CreateVoucher_00003", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "BatchVoucher_u7_4.log")));
             db.executeNonQuery("update IR_Reconciliation_Scheme set TranslateCode = null");

@@ -139,6 +139,16 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         [Fact]
+        public void J149_vouchers_chosen_by_numbers_typed_without_leading_zeros()
+        {
+            var cfg = Vouchers("凭证");
+            cfg.Doc.SDDocCode = "2-9";
+            var files = Extract(cfg);
+            using (var zip = new System.IO.Compression.GZipStream(new MemoryStream((byte[])Call(src, "DownLoadBlockFile", files.Single(f => f.Caption == "总账-凭证-凭证头").objectName)), System.IO.Compression.CompressionMode.Decompress))
+                Assert.Equal(new[] { "0002" }, ((IList)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(zip)).Cast<DocDTO>().Select(d => d.Code));
+        }
+
+        [Fact]
         public void J150_uploaded_vouchers_are_created_after_the_targets_own_renumbered_on_its_accounts()
         {
             var cfg = Vouchers("凭证", "基础档案-科目", "收付结算设置-币种", "凭证类别", "基础档案-部门");

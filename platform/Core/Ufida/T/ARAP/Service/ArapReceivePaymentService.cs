@@ -11,7 +11,7 @@ using Ufida.T.Stubs;
 namespace Ufida.T.ARAP.Service
 {
     /// <summary>
-    /// 收付款单（最简形式）：GetInstance 给出今天的、本位币的、金额为零的新单据，Create 以当前用户为制单人存入 ARAP_ReceivePayment；
+    /// 收付款单（最简形式）：GetInstance 给出今天的、本位币的、金额为零的新单据，Create 以当前用户为制单人、未审（181）存入 ARAP_ReceivePayment；
     /// 明细与拆分由服务替身回答。
     /// </summary>
     public class ArapReceivePaymentService : IArapReceivePayment
@@ -29,6 +29,7 @@ namespace Ufida.T.ARAP.Service
             UserInfo user = TPContext.Current.User;
             dto.MakerId = user.UserID;
             dto.Maker = user.UserName;
+            if (dto.VoucherState == null) dto.VoucherState = new EnumItem { Id = "181", Code = "00" };
             new NewDTOPersister().Create(dto);
         }
 

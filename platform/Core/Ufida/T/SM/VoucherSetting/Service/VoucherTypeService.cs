@@ -10,7 +10,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
     /// 单据类型：FindFirst、FindList 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
-    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
+    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号（流水号长度见 GetOrdinalNumberLength）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
     {
@@ -30,13 +30,12 @@ namespace Ufida.T.SM.VoucherSetting.Service
         {
             DBSession db = DBSessionFactory.getDBSession();
             string prefix = voucherTypeCode.Trim() + "-";
-            object length = db.findValue("select serialnolength from SM_VoucherType where code=@code", new SqlParameter("@code", voucherTypeCode.Trim()));
             int last = 0, number;
             foreach (System.Data.DataRow row in db.findDataTable("select code from " + TableAttribute.Of(voucherDto.GetType()) + " where code like @prefix", new SqlParameter("@prefix", prefix + "%")).Rows)
             {
                 if (int.TryParse(row[0].ToString().Substring(prefix.Length), out number) && number > last) last = number;
             }
-            return prefix + (last + 1).ToString().PadLeft(length == null || length == DBNull.Value ? 4 : Convert.ToInt32(length), '0');
+            return prefix + (last + 1).ToString().PadLeft(GetOrdinalNumberLength(voucherTypeCode), '0');
         }
 
         public System.Collections.IList FindList(string whereOql) { return new NewDTOPersister().Search(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
@@ -49,7 +48,13 @@ namespace Ufida.T.SM.VoucherSetting.Service
         public void DoCodeConcurrent(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoCodeConcurrent(voucherTypeCode, voucherDto); }
         public void DoBreakNumberCode(string voucherTypeCode, EAP.Domains.DTO voucherDto) { standIn.DoBreakNumberCode(voucherTypeCode, voucherDto); }
         public VoucherTypeDTO GetCodeRule(string voucherTypeCode) { return standIn.GetCodeRule(voucherTypeCode); }
-        public int GetOrdinalNumberLength(string voucherTypeCode) { return standIn.GetOrdinalNumberLength(voucherTypeCode); }
+
+        /// <summary>单据类型的流水号长度：其 serialnolength（按去空格的编码），没有时 4 位</summary>
+        public int GetOrdinalNumberLength(string voucherTypeCode)
+        {
+            object length = DBSessionFactory.getDBSession().findValue("select serialnolength from SM_VoucherType where code=@code", new SqlParameter("@code", voucherTypeCode.Trim()));
+            return length == null || length == DBNull.Value ? 4 : Convert.ToInt32(length);
+        }
 
         /// <summary>单据类型的标志列（没有这一行时为否）</summary>
         private static bool GetFlag(string column, string code)
