@@ -9,7 +9,7 @@ using Xunit;
 namespace Ufida.T.Tests.SMUIP
 {
     /// <summary>
-    /// J117, J122, J125, J134, J058, J054-J056: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
+    /// J098, J100, J101, J103, J109, J110, J112, J117, J122, J125, J126, J134, J058, J054-J056: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
     /// pages' markup), the administrator of account 7956 signed in; each view is built by its controller from the account's data.
     /// J109, J122, J125: the members those views reach.
     /// </summary>
@@ -31,7 +31,8 @@ namespace Ufida.T.Tests.SMUIP
         {
             string site = Path.Combine(dir, "site"), web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
             WebSessionTests.Site host = WebSessionTests.Site.Start(site, dir);
-            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx", "SM/PrintCenter/SolutionControlDetails.aspx", "BAPView/DoubleList.aspx", "BAPView/VoucherSearch.aspx" })
+            foreach (string page in new[] { "BAPView/Template.aspx", "SM/RunManage/TaskManage.aspx", "SM/PosManage/PosManage.aspx", "FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx", "SM/PrintCenter/SolutionControlDetails.aspx", "BAPView/DoubleList.aspx", "BAPView/VoucherSearch.aspx",
+                "SM/SetupAccount/AccountDurationEdit.aspx", "SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx", "SM/SetupAccount/SetupAccountFunctionEnabledSet.aspx", "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, page)));
                 File.Copy(Path.Combine(web, page), Path.Combine(site, page));
@@ -50,10 +51,12 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("<option value=\"zhang\">", tasks);
             Assert.Contains("<input type=\"text\" name=\"TimeoutTextBox\" value=\"45\" id=\"TimeoutTextBox\" />", tasks);
             Assert.Contains("<input type=\"button\" id=\"Unlock\"", tasks);
+            Assert.Matches("<tr data-id=\"[^\"]*\"><td>007956</td><td>演示账套</td><td></td><td>zhang</td><td></td><td>销货单</td>", tasks);
             string pos = web.Send("SM/PosManage/PosManage.aspx");
             Assert.Contains("<datalist id=\"store_items\"><option value=\"1\">一号店</option><option value=\"2\">二号店</option></datalist>", pos);
             Assert.Contains("<th>POS编码</th>", pos);
             Assert.Contains("<input type=\"button\" id=\"Logoff\" value=\"注销\" />", pos);
+            Assert.Contains("<td>一号店</td><td>POS01</td><td>已加密</td>", pos);
         }
 
         [Fact]
@@ -196,6 +199,58 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2026));
             Assert.False(new Ufida.T.SM.AccountOption.AccountOptionService().HasFunctionRef(2027));
             Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().UnRegister("s109", "browser");
+        }
+
+        [Fact]
+        public void J100_J101_J112_the_account_lists_open_with_the_accounts()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,version,VersionNo,AccountID,IDDBInstance) values(8001,'第二账套','acc8001',1,2026,'30','13.0','a8001',1)");
+            WebSessionTests.Site web = Site();
+            foreach (string list in new[] { "OrgMaintenanceAccountController", "MaintenanceAccountController", "MultiCompanyController" })
+                Assert.Contains("<td>008001</td><td>第二账套</td><td>13.0</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP"));
+        }
+
+        [Fact]
+        public void J103_J126_the_backup_plan_store_plan_and_server_lists_open_with_their_rows()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state) values('p1',1,'每日','Account1057','Account1058','2026-12-01','2026-12-01 02:00:00',1);" +
+                "insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state,StoreNames) values('p3',3,'门店每日','Account1057','Account1058','2026-12-01','2026-12-01 23:00:00',1,'一号店');" +
+                "insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values('p1',7956),('p3',7956); insert into SM_Server(ID,Name,IP) values('sv1','app1','10.0.0.5')");
+            WebSessionTests.Site web = Site();
+            Assert.Contains("<tr data-id=\"p1\"><td>1</td><td>每日</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP"));
+            Assert.Contains("<tr data-id=\"p3\"><td>3</td><td>门店每日</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.POSDataBackUpPlanListController,Ufida.T.SM.UIP"));
+            Assert.Contains("<tr data-id=\"sv1\"><td>app1</td><td>10.0.0.5</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceServerController,Ufida.T.SM.UIP"));
+        }
+
+        [Fact]
+        public void J110_the_module_and_auxiliary_item_pages_open_with_the_modules_and_items()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31');" +
+                "insert into eap_accInformation(name,value,OptionType,Caption,SysID,idEnablePeriod) values('GL','1',1,'总账','GL',1);" +
+                "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,Visible) values('1',0,'AuxAccDepartment','部门','部门',1,1,1)");
+            WebSessionTests.Site web = Site();
+            Assert.Contains("<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>", web.Send("CommonPage/SetupAccount/FunctionEnabledSet.aspx"));
+            Assert.Contains("<tr data-id=\"1\"><td>True</td><td>部门</td>", web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx"));
+        }
+
+        [Fact]
+        public void J109_the_period_page_of_a_year_shows_its_periods_dates_under_their_headers()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-01-31'),(2,2026,2,'2026-02-01','2026-12-31');" +
+                "insert into eap_accInformation(name,value) values('EnableYear','2026'),('EnablePeriod','1')");
+            Assert.Contains("<tr><th>Account2022</th><th>Account2025</th><th>Account2026</th></tr><tr data-id=\"1\"><td>1</td><td>2026-01-01</td><td>2026-01-31</td></tr><tr data-id=\"2\"><td>2</td><td>2026-02-01</td><td>2026-12-31</td></tr>",
+                Site().Send("SM/SetupAccount/AccountDurationEdit.aspx?EditYear=2026"));
+        }
+
+        [Fact]
+        public void J098_the_wizards_module_and_period_steps_show_the_functions_and_the_periods_of_the_year_and_count_shown()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,OptionType,Caption,SysID) values('GL','1',1,'总账','GL')");
+            WebSessionTests.Site web = Site();
+            Assert.Contains("<tr data-id=\"GL\"><td>总账</td>", web.Send("SM/SetupAccount/SetupAccountFunctionEnabledSet.aspx"));
+            string periods = web.Send("SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx"), y = DateTime.Now.Year.ToString();
+            Assert.Contains("<option value=\"" + y + "\" selected=\"selected\"", periods);
+            Assert.Contains("<tr data-id=\"12\"><td>12</td><td>" + y + "-12-01</td><td>" + y + "-12-31</td></tr>", periods);
         }
 
         [Fact]

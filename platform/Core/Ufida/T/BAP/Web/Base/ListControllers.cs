@@ -261,7 +261,7 @@ namespace Ufida.T.BAP.Web.Base
 
         public virtual void ProcessPeriodCarry() { }
 
-        /// <summary>The list's grid and its columns (a list that makes none gets its column set's, else its rows', and its first page), and the tree of a list that is an ITree.</summary>
+        /// <summary>The list's grid and its columns (a list that makes none gets its column set's, else its rows' once its first page is loaded), and the tree of a list that is an ITree.</summary>
         protected override void InitControl()
         {
             InitGrid();
@@ -285,25 +285,43 @@ namespace Ufida.T.BAP.Web.Base
             }
         }
 
-        /// <summary>
-        /// The columns of the list's column set where one is stored (eap_ColumnSetSolution named ColumnSetName, else the list's type name:
-        /// its Eap_ColumnSet rows, Field and Caption), else one per field of the rows its load (LoadDataAction) answers on the first page
-        /// (PageIndex 0); the grid shows those rows. A load that fails leaves the grid without rows (the page's own load shows the error).
-        /// </summary>
+        /// <summary>The columns of the list's column set where one is stored (eap_ColumnSetSolution named ColumnSetName, else the list's type name: its Eap_ColumnSet rows, Field and Caption).</summary>
         private void AddColumns()
         {
             System.Data.DataTable set = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select c.Field, c.Caption from Eap_ColumnSet c join eap_ColumnSetSolution s on s.ID=c.SolutionID where s.Name=@n order by c.ID",
                 new System.Data.SqlClient.SqlParameter("@n", ColumnSetName ?? GetType().Name));
             foreach (System.Data.DataRow c in set.Rows) Grid.AddColumn(new TongColumn(Convert.ToString(c["Field"]), Convert.ToString(c["Caption"])));
-            string action = Action;
+        }
+
+        /// <summary>
+        /// The grid's first page: the rows its load (its LoadDataAction, else the LoadAction it declares) answers on page 0, handed the values the page
+        /// was opened with: its query string and the value each of its controls shows, under the control's id as the load names it (yearList: Year,
+        /// startDate: StartDate; an empty value is none). A grid without columns gets one per field of the rows. A load that fails leaves the grid
+        /// without rows (the page's own load shows the error).
+        /// </summary>
+        private void LoadFirstPage()
+        {
             AjaxActionContext ctx = new AjaxActionContext { RequestData = { ["PageIndex"] = 0, ["PageSize"] = PageSize } };
-            Action = "LoadDataAction";
+            foreach (KeyValuePair<string, LControl> c in GetViewControls<LControl>())
+            {
+                object value;
+                if (c.Value is Ufida.T.EAP.WebControls.DateDropDown) value = (object)((Ufida.T.EAP.WebControls.DateDropDown)c.Value).Date;
+                else if (c.Value is Lanmeria.EAP.TSystem.Web.UI.WebControls.ListControl) value = ((Lanmeria.EAP.TSystem.Web.UI.WebControls.ListControl)c.Value).SelectedValue;
+                else if (c.Value is Ufida.T.EAP.WebControls.ValueBox) value = ((Ufida.T.EAP.WebControls.ValueBox)c.Value).Value;
+                else if (c.Value is Lanmeria.EAP.TSystem.Web.UI.WebControls.TextBox) value = ((Lanmeria.EAP.TSystem.Web.UI.WebControls.TextBox)c.Value).Text;
+                else continue;
+                string id = c.Key.EndsWith("List") && c.Key.Length > 4 ? c.Key.Substring(0, c.Key.Length - 4) : c.Key;
+                ctx.RequestData[char.ToUpper(id[0]) + id.Substring(1)] = value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : string.IsNullOrEmpty(Convert.ToString(value)) ? null : value;
+            }
+            if (HttpContext.Current != null) foreach (string key in HttpContext.Current.Request.QueryString.AllKeys) if (key != null) ctx.RequestData[key] = HttpContext.Current.Request.QueryString[key];
+            string action = Action;
+            Action = GetType().GetMethod("LoadDataAction") == null && GetType().GetMethod("LoadAction") != null ? "LoadAction" : "LoadDataAction";
             try { ExecuteAjaxAction(ctx); }
-            catch (Exception e) { Ufida.T.EAP.Logging.LogManager.AddLog("the list's load gave no columns: " + (e.InnerException ?? e).Message); }
+            catch (Exception e) { Ufida.T.EAP.Logging.LogManager.AddLog("the list's load gave no rows: " + (e.InnerException ?? e).Message); }
             finally { Action = action; }
             System.Data.DataTable rows = (ctx.ResponseData.Data is UFTable ? ((UFTable)ctx.ResponseData.Data).DataTable : ctx.ResponseData.Data) as System.Data.DataTable;
             if (rows == null) return;
-            if (set.Rows.Count == 0) foreach (System.Data.DataColumn c in rows.Columns) Grid.AddColumn(new TongColumn(c.ColumnName, c.ColumnName));
+            if (Grid.Columns.Count == 0) foreach (System.Data.DataColumn c in rows.Columns) Grid.AddColumn(new TongColumn(c.ColumnName, c.ColumnName));
             Grid.DataSource = rows;
         }
 
@@ -324,6 +342,7 @@ namespace Ufida.T.BAP.Web.Base
         /// <summary>The list's view: its search button and its grid (its first page; the page's script loads others, LoadDataAction).</summary>
         protected override void SaveStateToView()
         {
+            if (Grid.Parent == null) LoadFirstPage();
             base.SaveStateToView();
             if (SearchButton.Parent == null && SearchButton.Text.Length > 0) View.Show(SearchButton);
             if (Grid.Parent == null) View.Show(Grid);

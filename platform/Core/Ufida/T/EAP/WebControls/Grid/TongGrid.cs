@@ -91,7 +91,7 @@ namespace Ufida.T.EAP.WebControls.Grid
                 object id = key != null ? ((System.Data.DataRow)dto)[key] : null;
                 writer.Write(id == null || id is DBNull ? "<tr>" : "<tr data-id=\"" + HttpUtility.HtmlAttributeEncode(Convert.ToString(id)) + "\">");
                 foreach (TongColumn c in Columns)
-                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName) ? ((System.Data.DataRow)dto)[c.FieldName] : null)
+                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName ?? c.ColumnName) ? ((System.Data.DataRow)dto)[c.FieldName ?? c.ColumnName] : null)
                         : dto is DTO ? ((DTO)dto).GetFieldValue(c.FieldName) : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
                 writer.Write("</tr>");
             }

@@ -10,7 +10,7 @@ namespace Ufida.T.BAP.Web.Base.ClientContext
         public dynamic ColumnType { get; set; }
         public dynamic DataType { get; set; }
         public DateColumn() { }
-        public DateColumn(params object[] args) { }
+        public DateColumn(string fieldName, string headerText) : base(fieldName, headerText) { }
     }
 
     public class NonClientContext : Ufida.T.BAP.Base.ClientContext
