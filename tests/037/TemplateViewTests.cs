@@ -140,6 +140,19 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J113_J116_the_rule_lists_and_the_inbox_include_scripts_whose_buttons_open_the_cards()
+        {
+            WebSessionTests.Site web = Site();
+            foreach (string[] l in new[] { new[] { "VoucherMessageRuleList", "SYS2501", "SYS2501&Action=\"" }, new[] { "IndMessageRuleList", "SYS2520", "SYS2520&Action=\"" }, new[] { "InternalMessageList", "SYS2525", "SYS252501&Action=add\"" } })
+            {
+                string page = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + l[0] + "Controller,Ufida.T.SM.UIP&MenuCode=" + l[1]);
+                string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/MessageCenter/Js/" + l[0] + ".js)\"").Groups[1].Value));
+                Assert.Contains("MessageView.aspx?MenuCode=" + l[2], script); // the card beside the script's folder
+                Assert.Contains(l[1] == "SYS2525" ? "msg.onclick = function () { window.open(sendCard); }" : "join(\"Add\", \"add\"); join(\"Edit\", \"edit\", true); join(\"Copy\", \"copy\", true);", script);
+            }
+        }
+
+        [Fact]
         public void J116_the_inbox_shows_its_tree_of_message_kinds_and_its_messages()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +

@@ -1,7 +1,10 @@
 // The inbox's script (InternalMessageListController): a tick on each message of its grid (a row's data-id is its idInBox, the MessageId
-// column its message); the toolbar's 标记已读 and 删除 call the controller's methods (its AjaxPro proxy) for the messages ticked, then open the list again.
+// column its message); the toolbar's 标记已读 and 删除 call the controller's methods (its AjaxPro proxy) for the messages ticked, then open the list again;
+// 发消息 opens the send card (MessageView.aspx of SYS252501 beside this folder).
+var sendCard = document.currentScript.src.replace(/Js\/[^\/]*$/, "MessageView.aspx?MenuCode=SYS252501&Action=add");
 window.addEventListener("load", function () {
-    var ctl = Ufida.T.SM.UIP.InternalMessageListController, rows = document.querySelectorAll("tr[data-id]"), read = document.getElementById("Read"), del = document.getElementById("Delete");
+    var ctl = Ufida.T.SM.UIP.InternalMessageListController, rows = document.querySelectorAll("tr[data-id]"), read = document.getElementById("Read"), del = document.getElementById("Delete"), msg = document.getElementById("Message");
+    if (msg) msg.onclick = function () { window.open(sendCard); };
     if (!rows.length) return;
     var head = rows[0].parentNode.rows[0], col = [].map.call(head.cells, function (c) { return c.textContent; }).indexOf("MessageId");
     for (var i = 0; i < rows.length; i++) { var td = document.createElement("td"); td.innerHTML = "<input type=\"checkbox\" />"; rows[i].insertBefore(td, rows[i].firstChild); }

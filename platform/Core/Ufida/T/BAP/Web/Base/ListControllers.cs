@@ -370,14 +370,14 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             }
         }
 
-        /// <summary>A list with its own Delete: a tick on each row of its grid, and the toolbar's Delete posts DeleteAction with the rows ticked, then opens the list again.</summary>
+        /// <summary>A list with its own Delete: a tick on each row of its grid (for its Delete and the lists' own buttons), and the toolbar's Delete posts DeleteAction with the rows ticked, then opens the list again.</summary>
         protected override void SaveStateToView()
         {
             if (View.Form != null && GetType().GetMethod("Delete", new[] { typeof(TDTO) }).DeclaringType != typeof(BaseInfoListController<TService, TDTO>))
-                JsRender.Add("window.addEventListener('load', function () { var del = document.getElementById('Delete'), rows = document.querySelectorAll('tr[data-id]'); if (!del) return;"
+                JsRender.Add("window.addEventListener('load', function () { var del = document.getElementById('Delete'), rows = document.querySelectorAll('tr[data-id]');"
                     + " for (var i = 0; i < rows.length; i++) { var td = document.createElement('td'); td.innerHTML = '<input type=\"checkbox\" />'; rows[i].insertBefore(td, rows[i].firstChild); }"
                     + " if (rows.length) rows[0].parentNode.rows[0].insertBefore(document.createElement('th'), rows[0].parentNode.rows[0].firstChild);"
-                    + " del.onclick = function () { var ids = []; for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
+                    + " if (del) del.onclick = function () { var ids = []; for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
                     + " var x = new XMLHttpRequest(); x.open('POST', " + Newtonsoft.Json.JsonConvert.SerializeObject(System.Web.VirtualPathUtility.ToAbsolute("~/ajaxaction/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx") + "?action=DeleteAction")
                     + ", false); x.send(JSON.stringify({ IDs: ids })); var r = JSON.parse(x.responseText); if (r.error) alert(r.error.Message); location.reload(); }; });");
             base.SaveStateToView();
