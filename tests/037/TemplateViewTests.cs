@@ -143,11 +143,14 @@ namespace Ufida.T.Tests.SMUIP
         public void J113_J116_the_rule_lists_and_the_inbox_include_scripts_whose_buttons_open_the_cards()
         {
             WebSessionTests.Site web = Site();
-            foreach (string[] l in new[] { new[] { "VoucherMessageRuleList", "SYS2501", "SYS2501&Action=\"" }, new[] { "IndMessageRuleList", "SYS2520", "SYS2520&Action=\"" }, new[] { "InternalMessageList", "SYS2525", "SYS252501&Action=add\"" } })
+            string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "MessageCenter", "Js");
+            foreach (string[] l in new[] { new[] { "VoucherMessageRuleList", "SYS2501" }, new[] { "IndMessageRuleList", "SYS2520" }, new[] { "InternalMessageList", "SYS2525" } })
             {
                 string page = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + l[0] + "Controller,Ufida.T.SM.UIP&MenuCode=" + l[1]);
-                string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/MessageCenter/Js/" + l[0] + ".js)\"").Groups[1].Value));
-                Assert.Contains("MessageView.aspx?MenuCode=" + l[2], script); // the card beside the script's folder
+                string script = File.ReadAllText(Path.Combine(js, System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/SM/MessageCenter/Js/(" + l[0] + ".js)\"").Groups[1].Value));
+                System.Text.RegularExpressions.Match load = System.Text.RegularExpressions.Regex.Match(script, "\"(\\w+\\.js)\"");
+                if (load.Success) script = File.ReadAllText(Path.Combine(js, load.Groups[1].Value)); // the rule lists' script that the list's own loads
+                Assert.Contains("MessageView.aspx?MenuCode=" + (l[1] == "SYS2525" ? "SYS252501&Action=add\"" : "\" + /[?&]MenuCode="), script); // the card beside the script's folder, of the page's menu
                 Assert.Contains(l[1] == "SYS2525" ? "msg.onclick = function () { window.open(sendCard); }" : "join(\"Add\", \"add\"); join(\"Edit\", \"edit\", true); join(\"Copy\", \"copy\", true);", script);
             }
         }

@@ -1,5 +1,5 @@
-// The list of voucher message rules (SYS2501): 新增 opens the rule card (MessageView.aspx beside this folder), 修改 and 复制 the card of the one rule
-// ticked (its grid row's data-id); 删除 is the platform list's.
+// The rule lists' script (voucher SYS2501; the warning, report and personal lists' scripts beside it load this one): 新增 opens the card of the
+// page's MenuCode (MessageView.aspx beside this folder), 修改 and 复制 the card of the one rule ticked (its grid row's data-id); 删除 is the platform list's.
 (function (card) {
     window.addEventListener("load", function () {
         var rows = document.querySelectorAll("tr[data-id]");
@@ -12,4 +12,4 @@
         }
         join("Add", "add"); join("Edit", "edit", true); join("Copy", "copy", true);
     });
-})(document.currentScript.src.replace(/Js\/[^\/]*$/, "MessageView.aspx?MenuCode=SYS2501&Action="));
+})(document.currentScript.src.replace(/Js\/[^\/]*$/, "MessageView.aspx?MenuCode=" + /[?&]MenuCode=([^&#]*)/i.exec(location.search)[1] + "&Action="));
