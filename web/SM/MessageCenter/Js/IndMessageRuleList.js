@@ -1,0 +1,2 @@
+// The list of personal message rules (SYS2520): its buttons are the rule lists' script beside this one, VoucherMessageRuleList.js.
+document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/[^\/]*$/, "VoucherMessageRuleList.js") + '"></script>');
