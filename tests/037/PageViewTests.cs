@@ -45,8 +45,9 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J121_the_enumeration_page_shows_its_grid_columns_its_toolbars_and_the_page_size_last_chosen()
+        public void J121_the_enumeration_page_shows_its_grid_columns_its_toolbars_the_page_size_last_chosen_and_its_tree_whose_node_fills_the_grid()
         {
+            acc.executeNonQuery("insert into eap_enumdef(id,name,title,custom,customUser) values('e1','','品牌',1,1);insert into eap_enum(id,enumType,code,name,Position,CustomUse,IsExtend,IsDeleted) values('i1','e1','01','甲',1,1,1,0)");
             Directory.CreateDirectory(Path.Combine(site, "SM", "PublicFile"));
             File.WriteAllText(Path.Combine(site, "SM", "PublicFile", "Pager.html"), "<select><option>100</option></select>"); // the page's own pager (not in the repo)
             web.Send("ajaxpro/Ufida.T.SM.UIP.EnumControl.EnumListController,Ufida.T.SM.UIP.ashx", "{\"enumId\":\"e1\",\"pageSize\":30,\"pageNumb\":1,\"beginId\":0,\"flag\":0,\"filterValue\":\"\"}", ajaxMethod: "GetEnumItemList");
@@ -56,6 +57,12 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("$T.Bap.UI.Toolbar.Create('toolbarContainer','Radtoolbar_Click_Handler',[{\"Id\":\"AddRow\",\"Text\":\"增行\",\"ShortKey\":\"N\",\"Enable\":true", page);
             Assert.Contains("'imageToolbarContainer','Radtoolbar_Click_Handler','../../BAPView/style/Ufida/images/toolbar.png',[{\"Text\":\"CommonNewAdd\",\"CommandName\":\"rpNewAdd\"", page);
             Assert.Contains("<span id=\"divPager\"><select><option>30</option></select></span>", page);
+            Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.EnumControl.EnumListController,Ufida.T.SM.UIP.ashx\"", page);
+            Assert.Contains("window.onload = function () { el(\"tree\").innerHTML = tree(\"root\"); };", page); // the tree of LoadTreeNodes, a node's click: items(its id)
+            Assert.Contains("var r = EnumPage.LoadTreeNodes(value)", page);
+            Assert.Contains("r = EnumPage.GetEnumItemList(enumId, pager ? +pager.value : 100, 1, 0, 0, \"\")", page);
+            Assert.Contains("\"Value\":\"e1#\",\"Text\":\"品牌\"", Ajax("Ufida.T.SM.UIP.EnumControl.EnumListController", "LoadTreeNodes", "{\"value\":\"UserEnum\"}"));
+            Assert.Contains("{\"ID\":\"i1\",\"EnumCode\":\"01\",\"Name\":\"甲\"", Ajax("Ufida.T.SM.UIP.EnumControl.EnumListController", "GetEnumItemList", "{\"enumId\":\"e1\",\"pageSize\":30,\"pageNumb\":1,\"beginId\":0,\"flag\":0,\"filterValue\":\"\"}"));
         }
 
         [Fact]
