@@ -58,9 +58,11 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("'imageToolbarContainer','Radtoolbar_Click_Handler','../../BAPView/style/Ufida/images/toolbar.png',[{\"Text\":\"CommonNewAdd\",\"CommandName\":\"rpNewAdd\"", page);
             Assert.Contains("<span id=\"divPager\"><select><option>30</option></select></span>", page);
             Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.EnumControl.EnumListController,Ufida.T.SM.UIP.ashx\"", page);
-            Assert.Contains("window.onload = function () { el(\"tree\").innerHTML = tree(\"root\"); };", page); // the tree of LoadTreeNodes, a node's click: items(its id)
+            Assert.Contains("window.onload = function () { el(\"tree\").innerHTML = tree(\"root\");", page); // the tree of LoadTreeNodes, a node's click: items(its id)
             Assert.Contains("var r = EnumPage.LoadTreeNodes(value)", page);
-            Assert.Contains("r = EnumPage.GetEnumItemList(enumId, pager ? +pager.value : 100, 1, 0, 0, \"\")", page);
+            Assert.Contains("r = EnumPage.GetEnumItemList(enumId, size(), 1, 0, 0, \"\")", page);
+            Assert.Contains("<script type=\"text/javascript\" src=\"/tplus/v/s/CommonJS.js?t=", page); // the toolbars' creators; their commands run the page's methods:
+            Assert.Contains("function Radtoolbar_Click_Handler(command) {", page);
             Assert.Contains("\"Value\":\"e1#\",\"Text\":\"品牌\"", Ajax("Ufida.T.SM.UIP.EnumControl.EnumListController", "LoadTreeNodes", "{\"value\":\"UserEnum\"}"));
             Assert.Contains("{\"ID\":\"i1\",\"EnumCode\":\"01\",\"Name\":\"甲\"", Ajax("Ufida.T.SM.UIP.EnumControl.EnumListController", "GetEnumItemList", "{\"enumId\":\"e1\",\"pageSize\":30,\"pageNumb\":1,\"beginId\":0,\"flag\":0,\"filterValue\":\"\"}"));
         }
