@@ -227,6 +227,28 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J100_J101_the_account_lists_include_the_script_joining_each_button_to_a_method_of_the_pages_proxy()
+        {
+            WebSessionTests.Site web = Site();
+            string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "SetupAccount", "js");
+            foreach (string list in new[] { "OrgMaintenanceAccountController", "MaintenanceAccountController" })
+            {
+                string page = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP");
+                string script = File.ReadAllText(Path.Combine(js, System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/SM/SetupAccount/js/(\\w+\\.js)\"").Groups[1].Value));
+                System.Text.RegularExpressions.Match load = System.Text.RegularExpressions.Regex.Match(script, "\"(\\w+\\.js)\"");
+                if (load.Success) script = File.ReadAllText(Path.Combine(js, load.Groups[1].Value)); // the account lists' script the organisation's loads
+                string proxy = web.Send("ajaxpro/Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP.ashx");
+                foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" id=\"(\\w+)\""))
+                    if (b.Groups[1].Value != "Exit") Assert.Matches("(each|on)\\(\"" + b.Groups[1].Value + "\"", script);
+                foreach (string method in new[] { "DeleteAccount", "SetSearchAccount", list[0] == 'O' ? "BackAccount" : "BackAccountForReal", list[0] == 'O' ? "RecoverDeleteAccount" : "SyncAccountUserToSysDB" })
+                {
+                    Assert.Contains("ctl." + method + "(", script);
+                    Assert.Contains(method + ": function", proxy);
+                }
+            }
+        }
+
+        [Fact]
         public void J103_J126_the_backup_plan_store_plan_and_server_lists_open_with_their_rows()
         {
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state) values('p1',1,'每日','Account1057','Account1058','2026-12-01','2026-12-01 02:00:00',1);" +
