@@ -159,6 +159,28 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J098_J103_J109_J110_J112_the_system_pages_include_scripts_whose_buttons_run_their_controllers_actions()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31')");
+            WebSessionTests.Site web = Site();
+            string sm = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+            foreach (string[] l in new[] { new[] { "SM/SetupAccount/AccountDurationEdit.aspx?EditYear=2026", "\"SetupAccount.AccountDurationEditController\", \"SaveAction\"" },
+                new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.SetupAccount.AccountDurationListController,Ufida.T.SM.UIP", "\"SetupAccount.AccountDurationListController\", \"LoadDataAction\", { Year: li.getAttribute(\"data-value\") }" },
+                new[] { "SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx", "\"SetupAccount.CreateAccount.CreateAccountDurationEditController\", \"NextStepAction\"" },
+                new[] { "SM/SetupAccount/SetupAccountFunctionEnabledSet.aspx", "\"SetupAccount.CreateAccount.SetupAccountFunctionEnabledSetController\", \"NextStepAction\"" },
+                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SMPage.post(ctl, \"SaveAction\", { DataList:" },
+                new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData:" },
+                new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MultiCompanyController,Ufida.T.SM.UIP", "MultiCompanySettingController.Save(acc.id, ids.join(\",\"))" },
+                new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP", "Ufida.T.SM.UIP.DataBackUpPlanListController.Delete(r.getAttribute(\"data-id\"))" } })
+            {
+                string script = File.ReadAllText(Path.Combine(sm, System.Text.RegularExpressions.Regex.Match(web.Send(l[0]), "src=\"/tplus/(SM/[\\w/]+\\.js)\"").Groups[1].Value));
+                Assert.Contains("\"SM/js/SMPage.js\"", script);
+                Assert.Contains(l[1], script);
+            }
+            Assert.Contains("x.open(\"POST\", SMPage.root + \"ajaxaction/Ufida.T.SM.UIP.\" + controller + \",Ufida.T.SM.UIP.ashx?action=\" + action", File.ReadAllText(Path.Combine(sm, "SM", "js", "SMPage.js")));
+        }
+
+        [Fact]
         public void J116_the_inbox_shows_its_tree_of_message_kinds_and_its_messages()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +
