@@ -75,6 +75,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("<option value=\"9\">9(admin)</option><option value=\"4\">4(zhang)</option>", page);
             Assert.Contains("<option value=\"SYS0202\">任务管理</option>", page);
             Assert.Contains("<option value=\"host2\">host2</option>", page);
+            JoinsButtons(page, "\"LogManageSimpleSearchAction\" \"LoadDataAction\" \"StartTime\"");
             // not an administrator: the categories of his own log rows
             TPContext.Current.SetUser(new UserInfo { UserID = "4", UserName = "zhang", DataSource = "acc7956", IsLogin = true });
             System.Data.DataSet own = new Ufida.T.SM.Service.OperationLogService().GetFilterAllCategory(false);
@@ -159,6 +160,26 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J122_J126_J134_the_task_server_and_pos_lists_include_scripts_that_join_each_button_to_its_action()
+        {
+            WebSessionTests.Site web = Site();
+            JoinsButtons(web.Send("SM/RunManage/TaskManage.aspx"), "\"Ufida.T.SM.UIP.TaskManage.TaskManageController,Ufida.T.SM.UIP\" \"SearchAction\" \"RefreshAction\" \"UnlockAction\" \"ClearExceptionAction\" \"SaveAction\"");
+            JoinsButtons(web.Send("SM/PosManage/PosManage.aspx"), "\"Ufida.T.SM.UIP.PosManage.PosManageController,Ufida.T.SM.UIP\" \"SearchAction\" \"LoadAction\" \"LogoffAction\"");
+            JoinsButtons(web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceServerController,Ufida.T.SM.UIP"), "ctl.Create( ctl.Update( \"DeleteAction\" \"LoadDataAction\"");
+        }
+
+        /// <summary>The page's own script (web/SM/*/js) joins each button of the page but the exit (and a log's export) and names the actions given; the list script it loads posts the ajaxaction.</summary>
+        private static void JoinsButtons(string page, string actions)
+        {
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+            string script = File.ReadAllText(Path.Combine(root, System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/\\w+/js/\\w+\\.js)\"").Groups[1].Value));
+            foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" (?:value=\"[^\"]*\" )?id=\"(\\w+)\""))
+                if (b.Groups[1].Value != "Exit" && b.Groups[1].Value != "Export") Assert.Contains("l.click(\"" + b.Groups[1].Value + "\"", script);
+            foreach (string a in actions.Split(' ')) Assert.Contains(a, script);
+            Assert.Contains("\"ajaxaction/\" + controller + \".ashx?action=\" + action", File.ReadAllText(Path.Combine(root, "SM", "RunManage", "js", System.Text.RegularExpressions.Regex.Match(script, "(\\w+\\.js)\"\\)").Groups[1].Value)));
+        }
+
+        [Fact]
         public void J116_the_inbox_shows_its_tree_of_message_kinds_and_its_messages()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +
@@ -184,6 +205,7 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,'')");
             string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.APILogManageController,Ufida.T.SM.UIP&SearchName=APILogManage");
             Assert.Contains("<tr><th>调用时间</th><th>方法</th></tr>", list);
+            JoinsButtons(list, "\"APILogManageSimpleSearchAction\" \"LoadDataAction\"");
         }
 
         [Fact]
