@@ -184,6 +184,9 @@ namespace Ufida.T.Tests.IR
             Assert.Contains("<input type=\"button\" id=\"AutoTick\" value=\"AutoTick\" />", page);
             Assert.Matches("<table id=\"[^\"]*Grid1\">\\s*<tr><th>ID</th>.*<th>Amount</th>.*</tr><tr><td>11</td><td>11</td><td>100</td>.*<tr><td>12</td>.*<tr><td>13</td>", page);
             Assert.Matches("<table id=\"[^\"]*Grid2\">\\s*<tr><th>ID</th>.*</tr><tr><td>21</td>.*<tr><td>22</td>", page);
+            // the page's script ticks the rows of both grids and posts the toolbar's actions of their names
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", System.Text.RegularExpressions.Regex.Match(page, "src=\"[^\"]*/(FI/IR/[^\"]*DoubleList.js)\"").Groups[1].Value));
+            Assert.Contains("join(\"AutoTick\", true); join(\"HandTick\", false); join(\"HandUnTick\", false, true); join(\"AutoUnTick\", true, true);", script);
             Assert.DoesNotContain("id=\"Save\"", page);
         }
 

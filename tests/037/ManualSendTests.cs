@@ -142,8 +142,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("value=\"928\" /><label for=\"chkAssociateReceiver_0\">客户", card);
             Assert.Contains("value=\"932\" disabled=\"disabled\" />", card);
 
-            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add";
-            string state = Regex.Match(web.Send(url), "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add", open = web.Send(url);
+            string state = Regex.Match(open, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            // the cards' script (every MenuCode's) posts the card back as btnOK, as below
+            Assert.Contains("target.name = \"__EVENTTARGET\"; target.value = ok.id;", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", Regex.Match(open, "src=\"[^\"]*/(SM/MessageCenter/Js/Card/MessageViewBase.js)\"").Groups[1].Value)));
             string sent = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(state) + "&__EVENTTARGET=btnOK&txtSendTitle=" + Uri.EscapeDataString("销货单 SA-0001") +
                 "&txtSendText=x&chkInterMessage=on&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}}]"));
             Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
