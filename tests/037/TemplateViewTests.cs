@@ -75,7 +75,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("<option value=\"9\">9(admin)</option><option value=\"4\">4(zhang)</option>", page);
             Assert.Contains("<option value=\"SYS0202\">任务管理</option>", page);
             Assert.Contains("<option value=\"host2\">host2</option>", page);
-            JoinsButtons(page, "\"LogManageSimpleSearchAction\" \"LoadDataAction\" \"StartTime\"");
+            JoinsButtons(page, "l\\.click", "\"LogManageSimpleSearchAction\"", "\"LoadDataAction\"", "\"StartTime\"");
             // not an administrator: the categories of his own log rows
             TPContext.Current.SetUser(new UserInfo { UserID = "4", UserName = "zhang", DataSource = "acc7956", IsLogin = true });
             System.Data.DataSet own = new Ufida.T.SM.Service.OperationLogService().GetFilterAllCategory(false);
@@ -164,7 +164,6 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31')");
             WebSessionTests.Site web = Site();
-            string sm = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
             foreach (string[] l in new[] { new[] { "SM/SetupAccount/AccountDurationEdit.aspx?EditYear=2026", "\"SetupAccount.AccountDurationEditController\", \"SaveAction\"" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.SetupAccount.AccountDurationListController,Ufida.T.SM.UIP", "\"SetupAccount.AccountDurationListController\", \"LoadDataAction\", { Year: li.getAttribute(\"data-value\") }" },
                 new[] { "SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx", "\"SetupAccount.CreateAccount.CreateAccountDurationEditController\", \"NextStepAction\"" },
@@ -173,32 +172,31 @@ namespace Ufida.T.Tests.SMUIP
                 new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData:" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MultiCompanyController,Ufida.T.SM.UIP", "MultiCompanySettingController.Save(acc.id, ids.join(\",\"))" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP", "Ufida.T.SM.UIP.DataBackUpPlanListController.Delete(r.getAttribute(\"data-id\"))" } })
-            {
-                string script = File.ReadAllText(Path.Combine(sm, System.Text.RegularExpressions.Regex.Match(web.Send(l[0]), "src=\"/tplus/(SM/[\\w/]+\\.js)\"").Groups[1].Value));
-                Assert.Contains("\"SM/js/SMPage.js\"", script);
-                Assert.Contains(l[1], script);
-            }
-            Assert.Contains("x.open(\"POST\", SMPage.root + \"ajaxaction/Ufida.T.SM.UIP.\" + controller + \",Ufida.T.SM.UIP.ashx?action=\" + action", File.ReadAllText(Path.Combine(sm, "SM", "js", "SMPage.js")));
+                JoinsButtons(web.Send(l[0]), null, l[1]);
         }
 
         [Fact]
         public void J122_J126_J134_the_task_server_and_pos_lists_include_scripts_that_join_each_button_to_its_action()
         {
             WebSessionTests.Site web = Site();
-            JoinsButtons(web.Send("SM/RunManage/TaskManage.aspx"), "\"Ufida.T.SM.UIP.TaskManage.TaskManageController,Ufida.T.SM.UIP\" \"SearchAction\" \"RefreshAction\" \"UnlockAction\" \"ClearExceptionAction\" \"SaveAction\"");
-            JoinsButtons(web.Send("SM/PosManage/PosManage.aspx"), "\"Ufida.T.SM.UIP.PosManage.PosManageController,Ufida.T.SM.UIP\" \"SearchAction\" \"LoadAction\" \"LogoffAction\"");
-            JoinsButtons(web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceServerController,Ufida.T.SM.UIP"), "ctl.Create( ctl.Update( \"DeleteAction\" \"LoadDataAction\"");
+            JoinsButtons(web.Send("SM/RunManage/TaskManage.aspx"), "l\\.click", "SMPage.list(\"TaskManage.TaskManageController\"", "\"SearchAction\"", "\"RefreshAction\"", "\"UnlockAction\"", "\"ClearExceptionAction\"", "\"SaveAction\"");
+            JoinsButtons(web.Send("SM/PosManage/PosManage.aspx"), "l\\.click", "SMPage.list(\"PosManage.PosManageController\"", "\"SearchAction\"", "\"LoadAction\"", "\"LogoffAction\"");
+            JoinsButtons(web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceServerController,Ufida.T.SM.UIP"), "l\\.click", "ctl.Create(", "ctl.Update(", "\"DeleteAction\"", "\"LoadDataAction\"");
         }
 
-        /// <summary>The page's own script (web/SM/*/js) joins each button of the page but the exit (and a log's export) and names the actions given; the list script it loads posts the ajaxaction.</summary>
-        private static void JoinsButtons(string page, string actions)
+        /// <summary>The page's own script (web/SM/**/js; the organisation's account list: the one beside it that it loads) loads the system pages' shared
+        /// SM/js/SMPage.js, which posts the ajaxaction of the page's controller, joins each button of the page but the exit (and a log's export) by its id
+        /// (join: the call's pattern) and holds the fragments given.</summary>
+        private static void JoinsButtons(string page, string join, params string[] fragments)
         {
-            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
-            string script = File.ReadAllText(Path.Combine(root, System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/\\w+/js/\\w+\\.js)\"").Groups[1].Value));
-            foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" (?:value=\"[^\"]*\" )?id=\"(\\w+)\""))
-                if (b.Groups[1].Value != "Exit" && b.Groups[1].Value != "Export") Assert.Contains("l.click(\"" + b.Groups[1].Value + "\"", script);
-            foreach (string a in actions.Split(' ')) Assert.Contains(a, script);
-            Assert.Contains("\"ajaxaction/\" + controller + \".ashx?action=\" + action", File.ReadAllText(Path.Combine(root, "SM", "RunManage", "js", System.Text.RegularExpressions.Regex.Match(script, "(\\w+\\.js)\"\\)").Groups[1].Value)));
+            string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web"), src = System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/[\\w/]+\\.js)\"").Groups[1].Value;
+            string script = File.ReadAllText(Path.Combine(root, src));
+            System.Text.RegularExpressions.Match load = System.Text.RegularExpressions.Regex.Match(script, "\"(\\w+\\.js)\"");
+            if (load.Success) script = File.ReadAllText(Path.Combine(root, Path.GetDirectoryName(src), load.Groups[1].Value));
+            if (join != null) foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" (?:value=\"[^\"]*\" )?id=\"(\\w+)\""))
+                if (b.Groups[1].Value != "Exit" && b.Groups[1].Value != "Export") Assert.Matches(join + "\\(\"" + b.Groups[1].Value + "\"", script);
+            foreach (string f in fragments.Concat(new[] { "\"SM/js/SMPage.js\"" })) Assert.Contains(f, script);
+            Assert.Contains("x.open(\"POST\", SMPage.root + \"ajaxaction/Ufida.T.SM.UIP.\" + controller + \",Ufida.T.SM.UIP.ashx?action=\" + action", File.ReadAllText(Path.Combine(root, "SM", "js", "SMPage.js")));
         }
 
         [Fact]
@@ -227,7 +225,7 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,'')");
             string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.APILogManageController,Ufida.T.SM.UIP&SearchName=APILogManage");
             Assert.Contains("<tr><th>调用时间</th><th>方法</th></tr>", list);
-            JoinsButtons(list, "\"APILogManageSimpleSearchAction\" \"LoadDataAction\"");
+            JoinsButtons(list, "l\\.click", "\"APILogManageSimpleSearchAction\"", "\"LoadDataAction\"");
         }
 
         [Fact]
@@ -262,57 +260,35 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J100_J101_J112_the_account_lists_open_with_the_accounts()
-        {
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,version,VersionNo,AccountID,IDDBInstance) values(8001,'第二账套','acc8001',1,2026,'30','13.0','a8001',1)");
-            WebSessionTests.Site web = Site();
-            foreach (string list in new[] { "OrgMaintenanceAccountController", "MaintenanceAccountController", "MultiCompanyController" })
-                Assert.Contains("<td>008001</td><td>第二账套</td><td>13.0</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP"));
-        }
-
-        [Fact]
         public void J100_J101_the_account_lists_include_the_script_joining_each_button_to_a_method_of_the_pages_proxy()
         {
             WebSessionTests.Site web = Site();
-            string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "SetupAccount", "js");
             foreach (string list in new[] { "OrgMaintenanceAccountController", "MaintenanceAccountController" })
             {
-                string page = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP");
-                string script = File.ReadAllText(Path.Combine(js, System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/SM/SetupAccount/js/(\\w+\\.js)\"").Groups[1].Value));
-                System.Text.RegularExpressions.Match load = System.Text.RegularExpressions.Regex.Match(script, "\"(\\w+\\.js)\"");
-                if (load.Success) script = File.ReadAllText(Path.Combine(js, load.Groups[1].Value)); // the account lists' script the organisation's loads
+                string[] methods = { "DeleteAccount", "SetSearchAccount", list[0] == 'O' ? "BackAccount" : "BackAccountForReal", list[0] == 'O' ? "RecoverDeleteAccount" : "SyncAccountUserToSysDB" };
+                JoinsButtons(web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP"), "(each|on)", methods.Select(m => "ctl." + m + "(").ToArray());
                 string proxy = web.Send("ajaxpro/Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP.ashx");
-                foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" id=\"(\\w+)\""))
-                    if (b.Groups[1].Value != "Exit") Assert.Matches("(each|on)\\(\"" + b.Groups[1].Value + "\"", script);
-                foreach (string method in new[] { "DeleteAccount", "SetSearchAccount", list[0] == 'O' ? "BackAccount" : "BackAccountForReal", list[0] == 'O' ? "RecoverDeleteAccount" : "SyncAccountUserToSysDB" })
-                {
-                    Assert.Contains("ctl." + method + "(", script);
-                    Assert.Contains(method + ": function", proxy);
-                }
+                foreach (string method in methods) Assert.Contains(method + ": function", proxy);
             }
         }
 
         [Fact]
-        public void J103_J126_the_backup_plan_store_plan_and_server_lists_open_with_their_rows()
+        public void J100_J101_J103_J110_J112_J126_the_account_backup_plan_server_module_and_auxiliary_item_lists_open_with_their_rows()
         {
-            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state) values('p1',1,'每日','Account1057','Account1058','2026-12-01','2026-12-01 02:00:00',1);" +
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,version,VersionNo,AccountID,IDDBInstance) values(8001,'第二账套','acc8001',1,2026,'30','13.0','a8001',1);" +
+                "insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state) values('p1',1,'每日','Account1057','Account1058','2026-12-01','2026-12-01 02:00:00',1);" +
                 "insert into EAP_BackupPlan(plan_ID,ShowIndex,plan_Name,scheduleType,planPeriod,startday,starttime,state,StoreNames) values('p3',3,'门店每日','Account1057','Account1058','2026-12-01','2026-12-01 23:00:00',1,'一号店');" +
                 "insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values('p1',7956),('p3',7956); insert into SM_Server(ID,Name,IP) values('sv1','app1','10.0.0.5')");
-            WebSessionTests.Site web = Site();
-            Assert.Contains("<tr data-id=\"p1\"><td>1</td><td>每日</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP"));
-            Assert.Contains("<tr data-id=\"p3\"><td>3</td><td>门店每日</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.POSDataBackUpPlanListController,Ufida.T.SM.UIP"));
-            Assert.Contains("<tr data-id=\"sv1\"><td>app1</td><td>10.0.0.5</td>", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceServerController,Ufida.T.SM.UIP"));
-        }
-
-        [Fact]
-        public void J110_the_module_and_auxiliary_item_pages_open_with_the_modules_and_items()
-        {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31');" +
                 "insert into eap_accInformation(name,value,OptionType,Caption,SysID,idEnablePeriod) values('GL','1',1,'总账','GL',1);" +
                 "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,Visible) values('1',0,'AuxAccDepartment','部门','部门',1,1,1)");
             WebSessionTests.Site web = Site();
-            Assert.Contains("<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>", web.Send("CommonPage/SetupAccount/FunctionEnabledSet.aspx"));
-            Assert.Contains("<tr data-id=\"1\"><td>True</td><td>部门</td>", web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx"));
+            string account = "<td>008001</td><td>第二账套</td><td>13.0</td>", list = "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.";
+            foreach (string[] l in new[] { new[] { list + "OrgMaintenanceAccountController,Ufida.T.SM.UIP", account }, new[] { list + "MaintenanceAccountController,Ufida.T.SM.UIP", account },
+                new[] { list + "MultiCompanyController,Ufida.T.SM.UIP", account }, new[] { list + "DataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p1\"><td>1</td><td>每日</td>" },
+                new[] { list + "POSDataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p3\"><td>3</td><td>门店每日</td>" }, new[] { list + "MaintenanceServerController,Ufida.T.SM.UIP", "<tr data-id=\"sv1\"><td>app1</td><td>10.0.0.5</td>" },
+                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>" }, new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "<tr data-id=\"1\"><td>True</td><td>部门</td>" } })
+                Assert.Contains(l[1], web.Send(l[0]));
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 // The POS list's script (PosManageController): the search boxes account, store and status go as Account, Store and Status; 查询 draws the
 // terminals SearchAction answers, 刷新 those of LoadAction (all), 注销 logs off the terminals ticked (LogoffAction, Ids: their ids) and draws the list answered.
-document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/PosManage\/js\/[^\/]*$/, "RunManage/js/ListAction.js") + '"></script>');
+document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/SM\/.*$/, "SM/js/SMPage.js") + '"></script>');
 window.addEventListener("load", function () {
-    var l = listAction("Ufida.T.SM.UIP.PosManage.PosManageController,Ufida.T.SM.UIP", ["AccountName", "StoreName", "PosCode", "Status", "Updated"], true);
+    var l = SMPage.list("PosManage.PosManageController", ["AccountName", "StoreName", "PosCode", "Status", "Updated"], true);
     function search(d) { d = d || {}; d.Account = l.value("account"); d.Store = l.value("store"); d.Status = l.value("status"); return d; }
     l.click("SearchButton", function () { l.draw(l.post("SearchAction", search())); });
     l.click("Refresh", function () { l.draw(l.post("LoadAction")); });

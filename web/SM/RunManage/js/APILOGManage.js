@@ -1,8 +1,8 @@
 // The Open-API log's script (APILogManageController): 查询 posts APILogManageSimpleSearchAction with the search panel's values (UserID ...) and opens
 // the list again with them in its address (its load runs the same search); 刷新 posts LoadDataAction and opens the list again.
-document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/[^\/]*$/, "ListAction.js") + '"></script>');
+document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/SM\/.*$/, "SM/js/SMPage.js") + '"></script>');
 window.addEventListener("load", function () {
-    var l = listAction("Ufida.T.SM.UIP.APILogManageController,Ufida.T.SM.UIP");
+    var l = SMPage.list("APILogManageController");
     l.click("Query", function () {
         var d = l.search({}), q = location.search;
         if (l.post("APILogManageSimpleSearchAction", d) === null) return;

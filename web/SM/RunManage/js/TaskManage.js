@@ -1,9 +1,9 @@
 // The task list's script (TaskManageController): the search boxes account, user and status go as Account, UserID and MutexState;
 // 查询 and 刷新 draw the tasks answered (SearchAction, RefreshAction); 解锁 unlocks the tasks ticked (UseLogID: each one's account;lock id, from the
 // tasks SearchAction answers) and 清除异常 clears the exceptions of the account chosen (none: all), both drawing the tasks left; 保存 stores the timeout (TimeoutTextBox).
-document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/[^\/]*$/, "ListAction.js") + '"></script>');
+document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/SM\/.*$/, "SM/js/SMPage.js") + '"></script>');
 window.addEventListener("load", function () {
-    var l = listAction("Ufida.T.SM.UIP.TaskManage.TaskManageController,Ufida.T.SM.UIP", ["cacc_Num", "cacc_Name", "HostName", "UserName", "PersonName", "FunctionName", "State1", "BeginTime1", "Description"], true);
+    var l = SMPage.list("TaskManage.TaskManageController", ["cacc_Num", "cacc_Name", "HostName", "UserName", "PersonName", "FunctionName", "State1", "BeginTime1", "Description"], true);
     function search(d) { d = d || {}; d.Account = l.value("account"); d.UserID = l.value("user"); d.MutexState = l.value("status"); return d; }
     l.click("SearchButton", function () { l.draw(l.post("SearchAction", search())); });
     l.click("Refresh", function () { l.draw(l.post("RefreshAction", search())); });
