@@ -28,8 +28,11 @@ namespace Ufida.T.Tests.Platform
                 "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956'),(1,'demo','acc1')");
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1);" +
                 "insert into DR_Token(id,MallType) values(1,'51807')");
-            site = Site.Start(Path.Combine(dir, "site"), dir);
-            Assert.Contains("\"IsAdmin\":true", site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13"));
+            // a new host has once answered its first request with Mono's error page (CI, after 2:49; not seen here): then a second host; a failure shows the page
+            string signIn = null;
+            for (int i = 0; i < 2 && (signIn == null || !signIn.StartsWith("{")); i++)
+                signIn = (site = Site.Start(Path.Combine(dir, "site" + i), dir)).Send("SM/Login.ashx?userName=admin&password=pwA&accNum=7956&date=2026-12-13");
+            Assert.True(signIn.Contains("\"IsAdmin\":true"), signIn);
         }
 
         [Fact]
