@@ -76,7 +76,6 @@ namespace Ufida.T.Examples
             dto.VoucherDate = new DateTime(2026, 12, 13);
             dto.BeginDate = DateTime.Parse(input[2]);
             dto.EndDate = DateTime.Parse(input[3]);
-            dto.IsMonday = dto.IsTuesday = dto.IsWednesday = dto.IsThursday = dto.IsFriday = dto.IsSaturday = dto.IsSunday = true;
             dto.OverallDiscountRate = 0.9M;
             dto.MemberType = "1,01,普通会员;";
             dto.Stores.Add(new SalesPromotionStoreDTO { Code = "0001", Idstore = 1 });

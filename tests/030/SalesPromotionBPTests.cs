@@ -46,7 +46,6 @@ namespace Ufida.T.Tests.PR
             dto.VoucherDate = new DateTime(2026, 12, 13);
             dto.BeginDate = begin;
             dto.EndDate = new DateTime(2026, 12, 31);
-            dto.IsMonday = dto.IsTuesday = dto.IsWednesday = dto.IsThursday = dto.IsFriday = dto.IsSaturday = dto.IsSunday = true;
             dto.OverallDiscountRate = 0.9M;
             dto.MemberType = "1,01,M;";
             dto.Stores.Add(new SalesPromotionStoreDTO { Code = "0001", Idstore = 1 });

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using Ufida.T.AA.DR.DocService;
 using Ufida.T.BAP.Base.SM.Interface;
 using Ufida.T.BAP.BusinessApplication.AccountOption;
@@ -116,6 +119,24 @@ namespace Ufida.T.Tests.UA
             var table = AbstractFindMemberByRelation.Create("AA1060_2").FindByRelation("m1", "AA1060_2", "MemberRetailDTO.Code", null);
             Assert.Equal("R01", table.DataTable.Rows[0]["Code"]);
             Assert.Single(table.DataTable.Rows);
+        }
+
+        // J171: 会员的关联单据：换卡、升级、储值、储值注销、计次卡，各取其表中该会员的行
+        [Fact]
+        public void FindsTheMembersRowsOnTheOtherTabs()
+        {
+            Sql("insert into AA_DR_MemberNew(id,code,name) values ('m1','M01','张'),('m2','M02','李');" +
+                "insert into AA_DR_MemberChangeCard(id,idmember,createdate,newcode) values (1,'m1','2026-11-01','M01a'),(2,'m2','2026-11-02','M02a');" +
+                "insert into AA_DR_MemberUpgradeRecord(id,idmember,upgradedate,newcode) values (1,'m1','2026-11-03','M01b'),(2,'m2','2026-11-04','M02b');" +
+                "insert into AA_DR_MemberStorageDetails(id,idmember,storagetype,createdate,vouchercode) values (1,'m1','2121','2026-11-05','ME26-1'),(2,'m1','2125','2026-11-06','ME26-2'),(3,'m2','2121','2026-11-05','ME26-3');" +
+                "insert into ME_MemberProjectStorage_TimesCardDetail(id,idmember,VoucherCode,VoucherDate) values (1,'m1','ME30-1','2026-11-07'),(2,'m2','ME30-2','2026-11-07')");
+            Func<string, string, string, string> rows = (code, fields, column) =>
+                string.Join(",", AbstractFindMemberByRelation.Create(code).FindByRelation("m1", code, fields, null).DataTable.Rows.Cast<DataRow>().Select(r => r[column]));
+            Assert.Equal("M01a", rows("AA1060_1", "MemberChangeCardDTO.NewCode", "NewCode"));
+            Assert.Equal("M01b", rows("AA1060_4", "MemberUpgradeRecordDTO.NewCode", "NewCode"));
+            Assert.Equal("ME26-2,ME26-1", rows("AA1060_5", "MemberStorageDetailsDTO.VoucherCode", "VoucherCode"));
+            Assert.Equal("ME26-2", rows("AA1060_6", "MemberStorageDetailsDTO.VoucherCode", "VoucherCode"));
+            Assert.Equal("ME30-1", rows("AA1060_7", null, "VoucherCode"));
         }
     }
 }

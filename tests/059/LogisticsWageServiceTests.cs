@@ -71,6 +71,24 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J078_new_voucher_of_the_service_has_the_defaults_of_its_BE()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('17', 'DataSource', '17', '手工录入'), ('00', 'VoucherState', '00', '保存')");
+            string dto = Rest("LogisticsPieceWageSettleVoucher.GetInstance", "{\"args\":null}");
+            Assert.Contains("\"VoucherTypeCode\":\"WL10\"", dto);
+            Assert.Contains("\"Name\":\"手工录入\"", dto);
+            Assert.Contains("\"Name\":\"保存\"", dto);
+        }
+
+        [Fact]
+        public void J078_voucher_saved_without_a_code_is_stored_with_the_next_code_of_its_type()
+        {
+            db.executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'WL10-0007', 'WL10')");
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher.Replace("\"Code\":\"V1\",", "")));
+            Assert.Contains("\"Code\":\"WL10-0008\"", Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"2\"}"));
+        }
+
+        [Fact]
         public void J205_other_wage_voucher_is_saved_and_an_unaudited_one_cannot_be_unaudited()
         {
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));

@@ -10,6 +10,8 @@ CREATE TRIGGER IF NOT EXISTS AA_DR_Member_Insert INSTEAD OF INSERT ON AA_DR_Memb
 CREATE TABLE IF NOT EXISTS AA_District (id INTEGER, code TEXT, name TEXT, disabled INTEGER DEFAULT 0, idparent INTEGER, depth INTEGER, inId TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, name TEXT, idmember INTEGER, idnewmembertype INTEGER, idhandperson TEXT, handperson TEXT, upgradetype TEXT, memberts TEXT, newcardcode TEXT, newcode TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
+-- a member's card changes (047's change-card tab)
+CREATE TABLE IF NOT EXISTS AA_DR_MemberChangeCard (id INTEGER PRIMARY KEY, idmember INTEGER, createdate TEXT, memo TEXT, newcardcode TEXT, newcode TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift_b (id INTEGER, idIntegralForGiftDTO INTEGER, idinventory INTEGER, idwarehouse INTEGER, quantity NUMERIC, needtotalintegral NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForStorage (id INTEGER, code TEXT, voucherdate TEXT, maker TEXT, auditor TEXT, poststate TEXT, idstore INTEGER, ts TEXT,
@@ -45,3 +47,6 @@ CREATE TABLE IF NOT EXISTS ME_ProjectStorage_MutiSettle (id INTEGER, idProjectSt
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_Logs (ExternalCode TEXT, logAction TEXT, recorddate TEXT, storageamount NUMERIC, VoucherCode TEXT, maker TEXT, details TEXT);
 CREATE TABLE IF NOT EXISTS aa_busitype (id INTEGER, code TEXT, name TEXT, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCard (id INTEGER, idmember INTEGER, idserviceproject INTEGER, buytimes NUMERIC, balancetimes NUMERIC, projectamount NUMERIC, balanceamount NUMERIC, expirationdate TEXT, ts TEXT, idserviceprojectpackage INTEGER, effectdate TEXT);
+-- the times-card lines of each member and the service project packages (047's times-card tab)
+CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCardDetail (id INTEGER, idmember INTEGER, IdServiceProject INTEGER, IdProjectPackage INTEGER, idStore INTEGER, VoucherType INTEGER, VoucherDate TEXT, VoucherCode TEXT, Times NUMERIC, UsedTimes NUMERIC, BalancedTimes NUMERIC, Amount NUMERIC, UsedAmount NUMERIC, BalancedAmount NUMERIC);
+CREATE TABLE IF NOT EXISTS AA_ServiceProjectPackage (id INTEGER, code TEXT, name TEXT);

@@ -1,6 +1,9 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Domains;
 using Ufida.T.SM.VoucherSetting.Interface;
 
 namespace Ufida.T.SCM.Base
@@ -10,9 +13,13 @@ namespace Ufida.T.SCM.Base
     /// <summary>单据编号：新单取单据类型的下一个自动编号，改单做编号并发检查，删单做断号处理（均由单据类型服务）。</summary>
     public static class SCMVoucherCode
     {
+        /// <summary>没有编号的新单取下一个自动编号，并写到已存的单据行上</summary>
         public static void SetVoucherCodeForCreate(string voucherTypeCode, DTO dto)
         {
-            if (string.IsNullOrEmpty(dto.Code)) dto.Code = ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, dto);
+            if (!string.IsNullOrEmpty(dto.Code)) return;
+            dto.Code = ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, dto);
+            if (!string.IsNullOrEmpty(dto.Code))
+                DBSessionFactory.getDBSession().executeNonQuery("update " + TableAttribute.Of(dto.GetType()) + " set code=@code where id=@id", new SqlParameter("@code", dto.Code), new SqlParameter("@id", dto.ID));
         }
 
         public static string GetVoucherCodeByDTO(string voucherTypeCode, DTO dto)

@@ -6,7 +6,8 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    /// <summary>会员换卡（AA_DR_MemberChangeCard）</summary>
+    [Serializable, Table("AA_DR_MemberChangeCard")]
     public class MemberChangeCardDTO : Ufida.T.EAP.Domains.DTO
     {
         public DateTime? CreateDate { get; set; }

@@ -6,8 +6,11 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    /// <summary>会员升级换卡记录（AA_DR_MemberUpgradeRecord）</summary>
+    [Serializable, Table("AA_DR_MemberUpgradeRecord")]
     public class MemberUpgradeRecordDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MemberDTO Member { get; set; }
+        public DateTime? UpgradeDate { get; set; }
     }
 }

@@ -63,10 +63,14 @@ namespace Ufida.T.AA.DR.DTO
         public string ConsumeType { get; set; }
     }
 
-    /// <summary>会员储值明细</summary>
-    [Serializable]
+    /// <summary>会员储值明细（AA_DR_MemberStorageDetails）</summary>
+    [Serializable, Table("AA_DR_MemberStorageDetails")]
     public class MemberStorageDetailsDTO : Ufida.T.EAP.Domains.DTO
     {
+        public MemberDTO Member { get; set; }
+        public EnumItem StorageType { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public string VoucherCode { get; set; }
     }
 
     /// <summary>积分加倍（会员类型的积分加倍明细）</summary>

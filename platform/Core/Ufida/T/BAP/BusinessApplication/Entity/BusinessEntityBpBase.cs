@@ -30,10 +30,10 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
         /// <summary>The business context of the call (the current user).</summary>
         protected Ufida.T.BAP.Base.BusinessContext BusinessContext { get { return Ufida.T.BAP.Base.BusinessContext.Current; } }
 
-        /// <summary>A new DTO (status New) for the card.</summary>
+        /// <summary>A new DTO for the card: its BE's (status New, with the BE's defaults).</summary>
         public virtual T GetInstance(object args)
         {
-            return new T { DTOStatus = DTOStatus.New };
+            return Be.GetInstance(args);
         }
 
         public virtual void Create(T dto) { Be.Create(dto); }
