@@ -213,6 +213,30 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
+        public void J055_the_page_frees_its_function_before_it_opens_again_and_when_left_so_its_holder_opens_it_again_under_a_rule_that_it_excludes_itself()
+        {
+            Reconciliation();
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc1')");
+            Ufida.T.EAP.Mutex.BE.MutexContentCacheManager.ResetCache("acc1");
+            bool added;
+            ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().AddMutex(new Ufida.T.EAP.Mutex.DTO.EAP_MutexContentDTO { FunctionTag = "ARAP06020201", MutexFunction = "ARAP06020201", MutexType = 1 }, out added);
+            try
+            {
+                DoubleListPage("Yes");
+                Assert.IsType<Ufida.T.EAP.ErrorInfo.MutexException>(Assert.Throws<System.Web.HttpUnhandledException>(() => DoubleListPage("Yes")).InnerException);   // his own opening counts: not freed, the page is refused to him
+                // the page's script frees the function (the AjaxPro method it posts) before it opens the page again, and when the page is left
+                string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "FI", "IR", "IRInteReconciliation", "JS", "IRInteReconciliationDoubleList.js"));
+                Assert.Contains("free(true); location.reload();", script);
+                Assert.Contains("window.addEventListener(\"pagehide\", function () { free(false); });", script);
+                System.Text.RegularExpressions.Match free = System.Text.RegularExpressions.Regex.Match(script, "\"/ajaxpro/([^\"]*)\\.ashx\", headers = \\{ \"X-AjaxPro-Method\": \"(\\w+)\" \\}");
+                Type controller = Type.GetType(free.Groups[1].Value, true);
+                controller.GetMethod(free.Groups[2].Value).Invoke(Activator.CreateInstance(controller), null);
+                Assert.Contains("id=\"AutoTick\"", DoubleListPage("Yes"));
+            }
+            finally { Ufida.T.EAP.Mutex.BE.MutexContentCacheManager.ResetCache("acc1"); }
+        }
+
+        [Fact]
         public void J056_UnTickRemovesTheSelectedMatch()
         {
             IRInteReconciliationDoubleListController page = Reconciliation();

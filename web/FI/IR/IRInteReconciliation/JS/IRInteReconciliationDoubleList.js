@@ -1,7 +1,9 @@
 // The reconciliation double list's script (IRInteReconciliationDoubleListController): a tick on each row of both grids (Grid1 the bank's
 // side, Grid2 the business side; a row's data-id is "<Voucher_ID>_<DetailID, else NoDetail>"); the toolbar's buttons post the controller's actions
-// of their names: HandTick and HandUnTick with the rows ticked of each side (at least one), AutoTick and AutoUnTick with every row shown,
-// the untickings under the scheme of the page's search (IR_InteRecoDoubleList); then the page is opened again.
+// of their names: HandTick and HandUnTick with the rows ticked of each side (at least one, else the text of FI/IR/JS/IR-resx.JS), AutoTick and
+// AutoUnTick with every row shown, the untickings under the scheme of the page's search (IR_InteRecoDoubleList); then the page is opened again.
+// The page's function, which the controller takes on every opening, is freed (its AjaxPro logOutFunction) before the page is opened again and
+// when it is left.
 window.addEventListener("load", function () {
     var base = location.pathname.replace(/\/BAPView\/.*$/, "");
     function post(path, headers, body) {
@@ -19,7 +21,13 @@ window.addEventListener("load", function () {
             return { key: key, box: box };
         });
     }
-    var opp = side("Grid1"), tc = side("Grid2");
+    var opp = side("Grid1"), tc = side("Grid2"), freed = false;
+    function free(wait) {
+        var path = "/ajaxpro/Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP.ashx", headers = { "X-AjaxPro-Method": "logOutFunction" };
+        if (freed) return; freed = true;
+        if (wait || !window.fetch) post(path, headers, {}); else fetch(base + path, { method: "POST", headers: headers, body: "{}", keepalive: true });
+    }
+    window.addEventListener("pagehide", function () { free(false); });
     function ids(rows, all) { return rows.filter(function (r) { return all || r.box.checked; }).map(function (r) { return r.key; }).join(","); }
     function scheme() {
         var xml = post("/ajaxpro/AjaxSearchHelp,Ufida.T.EAP.SearchControl.ashx", { "X-AjaxPro-Method": "GetCurrentSearchPlanXml" }, { SearchName: "IR_InteRecoDoubleList", sStyle: "Voucher", UserID: "" });
@@ -29,10 +37,10 @@ window.addEventListener("load", function () {
         var b = document.getElementById(action);
         if (b) b.onclick = function () {
             var data = { oppVoucherIDs: ids(opp, all), tcVoucherIDs: ids(tc, all) };
-            if (!all && !data.oppVoucherIDs && !data.tcVoucherIDs) return;
+            if (!all && !data.oppVoucherIDs && !data.tcVoucherIDs) { alert(IR_resx.NoRowTicked); return; }
             if (unTick) data.schemeCode = scheme();
             var r = post("/ajaxaction/Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP.ashx?action=" + action, {}, data);
-            if (r.error) alert(r.error.Message); location.reload();
+            if (r.error) alert(r.error.Message); free(true); location.reload();
         };
     }
     join("AutoTick", true); join("HandTick", false); join("HandUnTick", false, true); join("AutoUnTick", true, true);
