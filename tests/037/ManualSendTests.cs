@@ -151,5 +151,19 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
             Assert.Equal("销货单 SA-0001", DBSessionFactory.getDBSession("acc7956").findValue("select m.Subject from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.UserId='2' and b.direction=1"));
         }
+
+        // J113 J114 (issue 71): the cards' answers (PageAlert) are shown by the site's message box, which the cards' pages include
+        [Fact]
+        public void J113_J114_the_cards_answers_are_shown_by_the_message_box_their_pages_include()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            foreach (string card in new[] { "MessageView.aspx?MenuCode=SYS252501&Action=add", "WarningMessageRuleEdit.aspx?Action=add" })
+            {
+                string src = Regex.Match(web.Send("SM/MessageCenter/" + card), "src=\"(\\.\\./\\.\\./JS/MessageBox.js)\"").Groups[1].Value;
+                string box = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "MessageCenter", src));
+                Assert.Contains("function PageAlert(message) {", box);
+                Assert.Contains("MessageBox.Alert(\"\", message);", box);
+            }
+        }
     }
 }

@@ -324,6 +324,52 @@ namespace Ufida.T.Tests.UIP
             finally { HttpContext.Current = null; }
         }
 
+        /// <summary>The site's web folder (web/ of the repository).</summary>
+        private static readonly string Web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+
+        // J198: 052's message page (no sign-in) includes the site's message box and its style sheet; the box shows the title and the message
+        // 052 writes (also where it writes Talert 'title <br> message'); a page with no portal above it signs out through itself
+        [Fact]
+        public void J198_the_message_page_includes_the_message_box_that_shows_the_title_and_the_message()
+        {
+            CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
+            string page = Relation("R");
+            Assert.Contains("<link rel=\"stylesheet\" type=\"text/css\" href=\"App_Themes/Ufida/common.css\"></link><script charset=\"utf-8\" type=\"text/javascript\" src=\"JS/MessageBox.js\"></script>", page);
+            Assert.True(File.Exists(Path.Combine(Web, "App_Themes", "Ufida", "common.css")));
+            string box = File.ReadAllText(Path.Combine(Web, "JS", "MessageBox.js"));
+            Assert.Contains("Alert: function (title, message, fn, option) {", box);
+            Assert.Contains("MessageBox.Alert(parts.shift(), parts.join(\" \"));", box); // Talert
+            Assert.Contains("if (window.top == window && !window.logout) window.logout = function () { window.close(); };", box);
+        }
+
+        // J191: web/UIP/Relation.aspx as the web app serves it: its grid and the scripts it includes (the message box, the grid's script), which
+        // join a row's double-click to 051's associateDblClickHandler (GetUrl reads the row's KeyValues) and a column's resizing to its GridColumnResized
+        [Fact]
+        public void J191_a_row_double_click_opens_its_voucher_a_resized_column_calls_GridColumnResized()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "uippage-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('3','clerk','pw3',1);insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956')");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_VoucherType(id,code,name) values(1,'SA01','销售单');" +
+                "insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (5, 'WL10-5', 'WL10');insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, SourceVoucherId) values (5, '7')");
+            Platform.WebSessionTests.Site web = Platform.WebSessionTests.Site.Start(site, dir);
+            Directory.CreateDirectory(Path.Combine(site, "UIP"));
+            File.Copy(Path.Combine(Web, "TUIP.xml"), Path.Combine(site, "TUIP.xml"));
+            File.Copy(Path.Combine(Web, "UIP", "Relation.aspx"), Path.Combine(site, "UIP", "Relation.aspx"));
+            web.Send("SM/Login.ashx?userName=clerk&password=pw3&accNum=7956&date=2026-12-13");
+            string page = web.Send("UIP/Relation.aspx?RelationName=LogisticsPieceWageSettleVoucherRelation&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
+            Assert.Matches("<table[^>]*id=\"GridDoc1\"[\\s\\S]*<td>5</td><td>WL10-5</td>", page);
+            Assert.Contains("var row = window['GridDoc1'].MasterTableView.Rows[index];", page);
+            Assert.Contains("GridColumnResized(columnIndex, width){AssociateTemplateBase.GridColumnResized('clerk','LogisticsPieceWageSettleVoucherRelation',this.Columns[columnIndex].UniqueName", page);
+            Assert.Contains("Alert: function (title, message, fn, option)", File.ReadAllText(Path.Combine(Web, "UIP", System.Text.RegularExpressions.Regex.Match(page, "src=\"(\\.\\./JS/MessageBox.js)\"").Groups[1].Value)));
+            string grid = File.ReadAllText(Path.Combine(Web, "UIP", System.Text.RegularExpressions.Regex.Match(page, "src=\"(js/Relation.js)\"").Groups[1].Value));
+            Assert.Contains("var view = grid.MasterTableView = { Columns: [], Rows: [] };", grid);
+            Assert.Contains("view.Rows.push({ KeyValues: new Proxy(values,", grid);
+            Assert.Contains("tr.ondblclick = function () { associateDblClickHandler(index); };", grid);
+            Assert.Contains("GridColumnResized.call(view, i, parseInt(th.style.width, 10));", grid);
+            Assert.Contains("window.open(root + url, code);", grid); // CreateTab without a portal
+        }
+
         /// <summary>The subsystems of the web site's TUIP.xml that configure a relation or a warning (none in an ASP.NET host's domain, tests/016, away from the repository).</summary>
         private static string Shipped()
         {

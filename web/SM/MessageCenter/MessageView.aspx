@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="l" Namespace="Lanmeria.EAP.TSystem.Web.UI.WebControls" Assembly="Lanmeria.EAP.TSystem.Web.UI" %>
 <%@ Register TagPrefix="h" Namespace="Lanmeria.EAP.TSystem.Web.UI.HtmlControls" Assembly="Lanmeria.EAP.TSystem.Web.UI" %>
 <%@ Register TagPrefix="r" Namespace="Ufida.T.EAP.WebControls" Assembly="Ufida.T.Platform.Core" %>
-<html><head runat="server"><title></title></head><body><form id="form1" runat="server">
+<html><head runat="server"><meta charset="utf-8" /><title></title><link rel="stylesheet" type="text/css" href="../../App_Themes/Ufida/common.css" /><script type="text/javascript" src="../../JS/MessageBox.js"></script></head><body><form id="form1" runat="server">
 <l:Panel ID="divBaseInfo" runat="server"><l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" /></l:Panel>
 <l:Panel ID="fieldset_AccRecievers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></l:Panel>
 <l:Panel ID="fieldset_Receivers" runat="server"><l:Panel ID="divReceivers" runat="server" /></l:Panel><l:Panel ID="divSearchReceivers" runat="server" />

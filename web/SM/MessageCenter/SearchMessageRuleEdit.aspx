@@ -33,7 +33,7 @@ protected override void InitControlData()
     chkInterMessage.Checked = CurrentDTO.InternalMessage; chkSMS.Checked = CurrentDTO.SMS; chkMail.Checked = CurrentDTO.Mail;
 }
 </script>
-<html><head runat="server"><title></title></head><body><form id="form1" runat="server">
+<html><head runat="server"><meta charset="utf-8" /><title></title><link rel="stylesheet" type="text/css" href="../../App_Themes/Ufida/common.css" /><script type="text/javascript" src="../../JS/MessageBox.js"></script></head><body><form id="form1" runat="server">
 <l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" />
 <h:HtmlGenericControl ID="divAccReceivers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></h:HtmlGenericControl>
 <h:HtmlGenericControl ID="divReceivers" runat="server" />

@@ -24,7 +24,7 @@ Lanmeria.EAP.TSystem.Web.UI.WebControls.CheckBox Ufida.T.SM.UIP.IMessageCenterCo
 Ufida.T.EAP.WebControls.RefComboBox Ufida.T.SM.UIP.IMessageCenterControl.RcbPriority { get { return rcbPriority; } }
 Lanmeria.EAP.TSystem.Web.UI.WebControls.Button Ufida.T.SM.UIP.IMessageCenterControl.BtnOK { get { return btnOK; } }
 </script>
-<html><head runat="server"><title></title></head><body><form id="form1" runat="server">
+<html><head runat="server"><meta charset="utf-8" /><title></title><link rel="stylesheet" type="text/css" href="../../App_Themes/Ufida/common.css" /><script type="text/javascript" src="../../JS/MessageBox.js"></script></head><body><form id="form1" runat="server">
 <l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" />
 <h:HtmlGenericControl ID="divAccReceivers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></h:HtmlGenericControl>
 <h:HtmlGenericControl ID="divReceivers" runat="server" />
