@@ -151,5 +151,57 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
             Assert.Equal("销货单 SA-0001", DBSessionFactory.getDBSession("acc7956").findValue("select m.Subject from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.UserId='2' and b.direction=1"));
         }
+
+        [Fact]
+        public void J113_J114_J116_a_new_card_lists_the_accounts_users_and_members_in_its_receivers_grid_and_the_rows_picked_are_sent_and_saved()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            DBSession acc = Rules();
+            acc.executeNonQuery("insert into AA_Person(id,code,name) values(1,'P1','李明');insert into eap_user(id,name,IdPerson) values('9','admin',null),('2','li.ming',1);" +
+                "insert into AA_DR_MemberNew(id,code,name,cardcode) values(5,'M05','会员甲','C005')");
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add", open = web.Send(url);
+            Assert.Contains("<select id=\"MessageReceiver_0_UserDTO\" data-ref=\"UserDTO\" onchange=\"GridHelper_Pick(this, 'MessageReceiverData')\">", open);
+            Assert.Contains("<option value=\"2\" data-name=\"li.ming\" data-personname=\"李明\">li.ming</option>", open);
+            Assert.Equal("[]", Field(open, "MessageReceiverData"));
+            // 确定 posts the grid's field as its script writes it when li.ming is picked in the second row
+            string sent = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtSendTitle=t&chkInterMessage=on&MessageReceiverData=" +
+                Uri.EscapeDataString("[{},{\"UserDTO\":{\"ID\":\"2\",\"Name\":\"li.ming\",\"PersonName\":\"李明\"}}]"));
+            Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
+            Assert.Equal("2", acc.findValue("select group_concat(UserId) from PLT_MessageBox where direction=1"));
+
+            // with the member module on, the voucher card's grid lists the members too; a rule saved with one opens again with it picked
+            acc.executeNonQuery("update eap_accInformation set value='1' where name='Member'");
+            url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=add";
+            open = web.Send(url);
+            Assert.Contains("<option value=\"5\" data-name=\"会员甲\" data-cardcode=\"C005\">会员甲</option>", open);
+            Assert.Contains("PageAlert('MC_SaveSuccess')", web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V1&txtMessageName=r&rcbMessageObject=7&chkInterMessage=on&MessageReceiverData=" +
+                Uri.EscapeDataString("[{\"MemberDTO\":{\"ID\":\"5\",\"Name\":\"会员甲\",\"CardCode\":\"C005\"}}]")));
+            Assert.Contains("<option value=\"5\" selected=\"selected\" data-name=\"会员甲\" data-cardcode=\"C005\">会员甲</option></select></td><td data-field=\"MemberDTO_CardCode\">C005</td>",
+                web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=" + acc.findValue("select id from SM_VoucherMessageRule where code='V1'")));
+        }
+
+        [Fact]
+        public void J001_a_workbook_uploaded_for_the_personal_rule_is_checked_and_counted_and_the_rule_saved_with_it_opens_again_with_its_count()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            Rules();
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=add", open = web.Send(url);
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", Regex.Match(open, "src=\"/tplus/(SM/MessageCenter/Js/Card/IndMessageEditView.js)\"").Groups[1].Value))); // the card's own script
+            var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
+            var sheet = wb.CreateSheet("S");
+            string[] rows = { "手机号", "13800000001", "13800000002", "13800000001" };
+            for (int i = 0; i < rows.Length; i++) sheet.CreateRow(i).CreateCell(0).SetCellValue(rows[i]);
+            MemoryStream xls = new MemoryStream();
+            wb.Write(xls);
+            Assert.Contains("\"FileName\":\"a.xls\"", web.Upload("attachment/upload.ashx", "a.xls", xls.ToArray(), "associateId=r1"));
+            string ajax = "ajaxpro/Ufida.T.SM.UIP.IndMessageEditView,Ufida.T.SM.UIP.ashx", id = "{\"receiversAttachemntId\":\"r1\"}";
+            Assert.Equal("null", web.Send(ajax, id, ajaxMethod: "ValidateReciversAttachments"));
+            Assert.Equal("2", web.Send(ajax, id, ajaxMethod: "GetReceievrsCountsFromAttachments"));
+            // 确定 with the box ticked and no receiver: the rule keeps the workbook's id, and opens again with its count
+            web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=I1&txtMessageName=r&rcbMessageObject=2421&chkInterMessage=on&chkReceiversAttachments=on&receiversAttachmentsId=r1");
+            string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=" + DBSessionFactory.getDBSession("acc7956").findValue("select id from SM_IndMessageRule where ReceiversAttachmentId='r1'"));
+            Assert.Equal("r1", Field(card, "receiversAttachmentsId"));
+            Assert.Contains("<span id=\"lbReceiversAttachmentCounter\">2</span>", card);
+        }
     }
 }

@@ -83,14 +83,31 @@ namespace Ufida.T.Tests.Platform
                 return output.ToString();
             }
 
+            /// <summary>Posts a file as a form's file box sends it (multipart, field "file") with the form fields given; the answer's body.</summary>
+            public string Upload(string path, string fileName, byte[] content, params string[] fields)
+            {
+                MemoryStream body = new MemoryStream();
+                Action<string> put = t => { byte[] b = Encoding.UTF8.GetBytes(t); body.Write(b, 0, b.Length); };
+                foreach (string f in fields) put("--b\r\nContent-Disposition: form-data; name=\"" + f.Split('=')[0] + "\"\r\n\r\n" + f.Substring(f.IndexOf('=') + 1) + "\r\n");
+                put("--b\r\nContent-Disposition: form-data; name=\"file\"; filename=\"" + fileName + "\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+                body.Write(content, 0, content.Length);
+                put("\r\n--b--\r\n");
+                StringWriter output = new StringWriter();
+                Request request = new Request(path, null, output) { Cookie = cookie, Body = body.ToArray(), ContentType = "multipart/form-data; boundary=b" };
+                HttpRuntime.ProcessRequest(request);
+                request.Done.WaitOne(60000);
+                return output.ToString();
+            }
+
             public override object InitializeLifetimeService() { return null; }
         }
 
         private class Request : SimpleWorkerRequest
         {
             private readonly string path, query;
-            private readonly byte[] body;
-            public string Cookie, Auth, AjaxMethod, SetCookie, Referer;
+            private byte[] body;
+            public string Cookie, Auth, AjaxMethod, SetCookie, Referer, ContentType;
+            public byte[] Body { set { body = value; } }
             public readonly ManualResetEvent Done = new ManualResetEvent(false);
 
             public Request(string page, string body, TextWriter output) : base(page.Split('?')[0], page.Contains("?") ? page.Substring(page.IndexOf('?') + 1) : "", output)
@@ -115,7 +132,7 @@ namespace Ufida.T.Tests.Platform
                 if (index == HeaderCookie) return Cookie;
                 if (index == HeaderAuthorization) return Auth;
                 if (index == HeaderReferer) return Referer;
-                if (body != null && index == HeaderContentType) return AjaxMethod == null ? "application/x-www-form-urlencoded" : "application/json";
+                if (body != null && index == HeaderContentType) return ContentType ?? (AjaxMethod == null ? "application/x-www-form-urlencoded" : "application/json");
                 if (body != null && index == HeaderContentLength) return body.Length.ToString();
                 return base.GetKnownRequestHeader(index);
             }

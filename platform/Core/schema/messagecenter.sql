@@ -7,7 +7,7 @@ CREATE TABLE IF NOT EXISTS SM_IndMessageRule (id TEXT, code TEXT, name TEXT, ts 
 CREATE TABLE IF NOT EXISTS VoucherMessageSendTime (id INTEGER, IdSM_VoucherMessageRule TEXT, SendTime TEXT);
 -- 报表手工发送的设置：菜单（code）、报表名（name）、用户一份；接收人在 SM_MessageReceivers（MessageType 949）
 CREATE TABLE IF NOT EXISTS SM_ReportManualSendRule (id TEXT, code TEXT, name TEXT, ts TEXT, iduser TEXT);
-CREATE TABLE IF NOT EXISTS SM_MessageReceivers (id TEXT, IdmessageRule TEXT, MessageType TEXT, IduserDTO TEXT, UserAccount TEXT, IdpersonDTO TEXT, Email TEXT, Phone TEXT);
+CREATE TABLE IF NOT EXISTS SM_MessageReceivers (id TEXT, IdmessageRule TEXT, MessageType TEXT, IduserDTO TEXT, UserAccount TEXT, IdpersonDTO TEXT, Email TEXT, Phone TEXT, IdMember TEXT);
 -- 消息对象的默认消息模板（ISMSTemplate）：MessageObject 是卡片给的键（单据类型 id、预警项编码、报表项 id），SendTime 发送时段（无则空串），Dalrevik 1 是发工作圈/内部消息的内容
 CREATE TABLE IF NOT EXISTS SM_SMSTemplate (id TEXT, MessageObject TEXT, SendTime TEXT DEFAULT '', Dalrevik INTEGER DEFAULT 0, SelectFields TEXT);
 CREATE TABLE IF NOT EXISTS PLT_Message (id TEXT, Subject TEXT, Body TEXT, Category TEXT, Priority INTEGER, SenderId TEXT, SendTime TEXT);

@@ -71,7 +71,7 @@ namespace Ufida.T.SM.MessageCenter.Service
         }
     }
 
-    /// <summary>消息规则的接收人：SM_MessageReceivers 的行，用户、人员按其 ID 带出（卡片的表格以它们显示接收人）</summary>
+    /// <summary>消息规则的接收人：SM_MessageReceivers 的行，用户、人员、会员按其 ID 带出（卡片的表格以它们显示接收人）</summary>
     public class MessageReceiversService : Ufida.T.BAP.Web.Util.IMessageReceivers
     {
         public IList<MessageReceiversDTO> FindList(string where) { return FindList(where, new SqlParameter[0]); }
@@ -86,6 +86,7 @@ namespace Ufida.T.SM.MessageCenter.Service
             {
                 if (receiver.IduserDTO != null) receiver.UserDTO = new Ufida.T.EAP.Privilege.DTO.UserDTO { ID = receiver.IduserDTO, Name = receiver.UserAccount };
                 if (receiver.IdpersonDTO != null) receiver.PersonDTO = new Ufida.T.AA.DTO.PersonDTO { ID = receiver.IdpersonDTO };
+                if (receiver.IdMember != null) receiver.MemberDTO = new Ufida.T.AA.DR.DTO.MemberDTO { ID = receiver.IdMember };
             }
             return list;
         }
