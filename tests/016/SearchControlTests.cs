@@ -77,6 +77,41 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Equal(new[] { "Code=01", "VoucherDate=" }, mine.SearchPlanItems.Select(i => i.SearchItem.FieldName + "=" + i.BeginValue).OrderBy(x => x));
         }
 
+        /// <summary>The shared script the page includes (web/v/s/CommonJS.js), which declares every object the page's own scripts make or call.</summary>
+        private static string SharedScript(string page)
+        {
+            Assert.Contains("src=\"/tplus/v/s/CommonJS.js?t=", page);
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "v", "s", "CommonJS.js"));
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(page, "new (\\w+)\\(|(\\w+)\\.call\\(document|return (\\w+)\\("))
+                Assert.Contains("function " + (m.Groups[1].Value + m.Groups[2].Value + m.Groups[3].Value) + "(", script);
+            return script;
+        }
+
+        [Fact]
+        public void J033_J035_J036_J037_the_panel_and_its_plan_manager_run_on_the_shared_script()
+        {
+            string html = SiteHost.Start(Path.Combine(dir, "site")).Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            Assert.True(html.IndexOf("<div id=\"spc\"") < html.IndexOf("window['spc']=(new SearchPlanControl())"), "the panel's script follows its elements");
+            string script = SharedScript(html);
+            foreach (string join in new[] { "AjaxSearchHelp.LoadPlanTreeNodes(this.SearchName, this.SearchStyle)", "this.PostBackOptionsClientString.replace(\"{eventArgument}\", argument)",
+                "me.PostBack(\"SelectSearchPlan;\" + list.value)", "[[\"Save\", \"保存\"], [\"SaveAs\", \"另存\"], [\"Rename\", \"重命名\"], [\"Delete\", \"删除\"]]", "me.PostBack(same ? \"OverSave;\" + same : me.Command)",
+                "x.open(\"POST\", this.SqlWhereHandler, false)", "\"__VIEWSTATE=&StateKey=\" + encodeURIComponent(this.StateKey) + \"&CtrlId=\" + encodeURIComponent(this.DomElement.id)" })
+                Assert.Contains(join, script);
+        }
+
+        [Fact]
+        public void J034_the_report_dialogs_moves_display_style_and_links_run_on_the_shared_script()
+        {
+            ReportPlan();
+            string html = SiteHost.Start(Path.Combine(dir, "site")).Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
+            Assert.Contains("onclick=\"window[&#39;gic_GridMoveClickHandler&#39;](&#39;up&#39;);return false;\"", html);
+            Assert.Contains("var giData = [{", html);
+            string script = SharedScript(html);
+            foreach (string join in new[] { "window[this.id + \"_GridMoveClickHandler\"] = SearchGridRows(grid)", "window.giData.slice()", "this.GridMoveClickHandler = SearchGridRows(",
+                "me.DisplayStyle = me.DisplayStyleField.value = 1 - i", "ReportSearchControl.prototype.OnReadyHandler", "window.open(RptSearchEventEntry.Dialog.SearchPlanControl.FilterSetPage)" })
+                Assert.Contains(join, script);
+        }
+
         /// <summary>The system report plan of GL_List, grouped by Code.</summary>
         private void ReportPlan()
         {

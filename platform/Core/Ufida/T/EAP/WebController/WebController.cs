@@ -5,14 +5,17 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.WebController
 {
-    /// <summary>Renders a control into a buffer (FileWriter) and then onto the page (PageWriter).</summary>
+    /// <summary>Renders a control into a buffer (FileWriter) and then onto the page, followed by what was written for the page
+    /// (PageWriter: a control's script, which finds the control's elements above it).</summary>
     public class HtmlFileRender
     {
-        private readonly StringWriter buffer = new StringWriter();
+        private readonly StringWriter buffer = new StringWriter(), pageBuffer = new StringWriter();
+        private readonly System.Web.UI.HtmlTextWriter pageWriter;
 
         public HtmlFileRender(System.Web.UI.HtmlTextWriter pageWriter)
         {
-            PageWriter = HtmlTextWriter.Of(pageWriter);
+            this.pageWriter = pageWriter;
+            PageWriter = new HtmlTextWriter(pageBuffer);
             FileWriter = new HtmlTextWriter(buffer);
         }
 
@@ -22,7 +25,8 @@ namespace Ufida.T.EAP.WebController
         public void RenderToFile(string name, System.Web.UI.Page page)
         {
             FileWriter.Flush();
-            PageWriter.Write(buffer.ToString());
+            PageWriter.Flush();
+            pageWriter.Write(buffer.ToString() + pageBuffer.ToString());
         }
     }
 
