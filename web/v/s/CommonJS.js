@@ -70,6 +70,7 @@ SearchPlanManager.prototype.Init = function () {
     var me = this, id = this.DomElement.id, bar = this.DomElement.insertBefore(document.createElement("div"), this.DomElement.firstChild);
     var list = bar.appendChild(document.createElement("select")), plans = {}, nodes = AjaxSearchHelp.LoadPlanTreeNodes(this.SearchName, this.SearchStyle);
     list.id = id + "_plans";
+    this.Command = "SaveAs";
     if (nodes.error) alert(nodes.error.Message);
     (nodes.value || []).forEach(function (node) {
         var group = list.appendChild(document.createElement("optgroup"));
