@@ -1,4 +1,4 @@
-// The platform's shared page script (served at ~/v/s/CommonJS.js, the URL Utility.getHtcJSurl gives); here only the toolbar creators the pages call:
+// The platform's shared page script (served at ~/v/s/CommonJS.js, the URL Utility.getHtcJSurl gives); here the toolbar creators and the search panels' objects (below) the pages call:
 // each item is drawn as a button in the element renderTo; a click calls the page's function named clickEvent with the item's Id (Toolbar) or CommandName (ImageToolbar).
 var $T = { Bap: { UI: {} } };
 $T.Bap.UI.Toolbar = {
