@@ -164,15 +164,20 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31')");
             WebSessionTests.Site web = Site();
-            foreach (string[] l in new[] { new[] { "SM/SetupAccount/AccountDurationEdit.aspx?EditYear=2026", "\"SetupAccount.AccountDurationEditController\", \"SaveAction\"" },
-                new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.SetupAccount.AccountDurationListController,Ufida.T.SM.UIP", "\"SetupAccount.AccountDurationListController\", \"LoadDataAction\", { Year: li.getAttribute(\"data-value\") }" },
-                new[] { "SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx", "\"SetupAccount.CreateAccount.CreateAccountDurationEditController\", \"NextStepAction\"" },
+            foreach (string[] l in new[] { new[] { "SM/SetupAccount/AccountDurationEdit.aspx?EditYear=2026", "SMPage.post(ctl, \"SaveAction\"", "function AfterGridLoad() {", "SMPage.post(ctl, \"LoadDataAction\"",
+                    "[\"year\", \"period\", \"startDate\", \"endDate\"].forEach(function (id) { box(id).value = r.Infomation[id]; });", "function BodyValueChanged(row, date) { post(\"PeriodChangedAction\", { PeriodRowNumber: row, EndPeriodDate: date }); }",
+                    "box(\"period\").onchange = function () { post(\"PeriodListChangedAction\", {}); };", "box(\"endDate\").onchange = function () { post(\"YearEndDateChangedAction\", {}); };" },
+                new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.SetupAccount.AccountDurationListController,Ufida.T.SM.UIP", "SMPage.post(ctl, \"AjaxClickEvent\", { Year: year })",
+                    "SMPage.click(\"Edit\", function () { if (year) window.open(edit + \"?EditYear=\" + year); });", "SMPage.post(ctl, \"DeleteNodeAction\", { Value: year, Level: 1 })" },
+                new[] { "SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx", "SMPage.post(ctl, \"NextStepAction\", values({}))", "post(\"LoadDataAction\");", "post(\"PeriodChangedAction\");", "post(\"YearChangedAction\");",
+                    "box(\"startDate\").onchange = box(\"endDate\").onchange = function () { post(\"YearDateChangedAction\"); };", "post(\"EnablePeriodChangedAction\");",
+                    "function BodyValueChanged(row, date) { post(\"PeriodChangedNewAction\", { CurrentRow: row, RowEndDate: date }); }" },
                 new[] { "SM/SetupAccount/SetupAccountFunctionEnabledSet.aspx", "\"SetupAccount.CreateAccount.SetupAccountFunctionEnabledSetController\", \"NextStepAction\"" },
                 new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SMPage.post(ctl, \"SaveAction\", { DataList:" },
                 new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData:" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MultiCompanyController,Ufida.T.SM.UIP", "MultiCompanySettingController.Save(acc.id, ids.join(\",\"))" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP", "Ufida.T.SM.UIP.DataBackUpPlanListController.Delete(r.getAttribute(\"data-id\"))" } })
-                JoinsButtons(web.Send(l[0]), null, l[1]);
+                JoinsButtons(web.Send(l[0]), null, l.Skip(1).ToArray());
         }
 
         [Fact]
@@ -185,8 +190,8 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         /// <summary>The page's own script (web/SM/**/js; the organisation's account list: the one beside it that it loads) loads the system pages' shared
-        /// SM/js/SMPage.js, which posts the ajaxaction of the page's controller, joins each button of the page but the exit (and a log's export) by its id
-        /// (join: the call's pattern) and holds the fragments given.</summary>
+        /// SM/js/SMPage.js, which posts the ajaxaction of the page's controller and closes the page by its exit or cancel button; the page's script joins each
+        /// other button (but a log's export) by its id (join: the call's pattern) and holds the fragments given.</summary>
         private static void JoinsButtons(string page, string join, params string[] fragments)
         {
             string root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web"), src = System.Text.RegularExpressions.Regex.Match(page, "src=\"/tplus/(SM/[\\w/]+\\.js)\"").Groups[1].Value;
@@ -196,7 +201,10 @@ namespace Ufida.T.Tests.SMUIP
             if (join != null) foreach (System.Text.RegularExpressions.Match b in System.Text.RegularExpressions.Regex.Matches(page, "<input type=\"button\" (?:value=\"[^\"]*\" )?id=\"(\\w+)\""))
                 if (b.Groups[1].Value != "Exit" && b.Groups[1].Value != "Export") Assert.Matches(join + "\\(\"" + b.Groups[1].Value + "\"", script);
             foreach (string f in fragments.Concat(new[] { "\"SM/js/SMPage.js\"" })) Assert.Contains(f, script);
-            Assert.Contains("x.open(\"POST\", SMPage.root + \"ajaxaction/Ufida.T.SM.UIP.\" + controller + \",Ufida.T.SM.UIP.ashx?action=\" + action", File.ReadAllText(Path.Combine(root, "SM", "js", "SMPage.js")));
+            string shared = File.ReadAllText(Path.Combine(root, "SM", "js", "SMPage.js"));
+            Assert.Contains("x.open(\"POST\", SMPage.root + \"ajaxaction/Ufida.T.SM.UIP.\" + controller + \",Ufida.T.SM.UIP.ashx?action=\" + action", shared);
+            if (page.Contains("id=\"Exit\"") || page.Contains("id=\"cancel\""))
+                Assert.Contains("[\"Exit\", \"cancel\"].forEach(function (id) { var b = document.getElementById(id); if (b && !b.onclick) b.onclick = CancelButton; });", shared);
         }
 
         [Fact]
@@ -260,6 +268,19 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J109_the_years_list_deletes_the_year_clicked_and_refuses_a_year_in_use()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31'),(2,2027,1,'2027-01-01','2027-12-31')");
+            WebSessionTests.Site web = Site();
+            string list = "ajaxaction/Ufida.T.SM.UIP.SetupAccount.AccountDurationListController,Ufida.T.SM.UIP.ashx?action=";
+            Assert.Contains("\"Infomation\":{\"CanDelete\":false,\"CanEdit\":true}", web.Send(list + "AjaxClickEvent", "{\"Year\":\"2026\"}")); // the year the user signed in to
+            Assert.Contains("当前期间已被使用，不能删除！", web.Send(list + "DeleteNodeAction", "{\"Value\":\"2026\",\"Level\":1}"));
+            Assert.Contains("\"CanDelete\":true", web.Send(list + "AjaxClickEvent", "{\"Year\":\"2027\"}"));
+            web.Send(list + "DeleteNodeAction", "{\"Value\":\"2027\",\"Level\":1}");
+            Assert.Equal("2026", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(distinct currentyear) from SM_Period"));
+        }
+
+        [Fact]
         public void J100_J101_the_account_lists_include_the_script_joining_each_button_to_a_method_of_the_pages_proxy()
         {
             WebSessionTests.Site web = Site();
@@ -287,7 +308,7 @@ namespace Ufida.T.Tests.SMUIP
             foreach (string[] l in new[] { new[] { list + "OrgMaintenanceAccountController,Ufida.T.SM.UIP", account }, new[] { list + "MaintenanceAccountController,Ufida.T.SM.UIP", account },
                 new[] { list + "MultiCompanyController,Ufida.T.SM.UIP", account }, new[] { list + "DataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p1\"><td>1</td><td>每日</td>" },
                 new[] { list + "POSDataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p3\"><td>3</td><td>门店每日</td>" }, new[] { list + "MaintenanceServerController,Ufida.T.SM.UIP", "<tr data-id=\"sv1\"><td>app1</td><td>10.0.0.5</td>" },
-                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>" }, new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "<tr data-id=\"1\"><td>True</td><td>部门</td>" } })
+                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>" }, new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "var IsCarryPerioded=false;" }, new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "<tr data-id=\"1\"><td>True</td><td>部门</td>" } })
                 Assert.Contains(l[1], web.Send(l[0]));
         }
 
@@ -301,7 +322,7 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J098_the_wizards_module_and_period_steps_show_the_functions_and_the_periods_of_the_year_and_count_shown()
+        public void J098_the_wizards_module_and_period_steps_show_the_functions_and_the_periods_and_dates_of_the_year_and_count_shown()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,OptionType,Caption,SysID) values('GL','1',1,'总账','GL')");
             WebSessionTests.Site web = Site();
@@ -309,6 +330,7 @@ namespace Ufida.T.Tests.SMUIP
             string periods = web.Send("SM/SetupAccount/CreateAccount/CreateAccountDurationEdit.aspx"), y = DateTime.Now.Year.ToString();
             Assert.Contains("<option value=\"" + y + "\" selected=\"selected\"", periods);
             Assert.Contains("<tr data-id=\"12\"><td>12</td><td>" + y + "-12-01</td><td>" + y + "-12-31</td></tr>", periods);
+            Assert.Contains("<input type=\"text\" name=\"startDate\" value=\"" + y + "-01-01\" id=\"startDate\" /><span id=\"endDateLabel\">Account20262</span><input type=\"text\" name=\"endDate\" value=\"" + y + "-12-31\" id=\"endDate\" />", periods);
         }
 
         [Fact]

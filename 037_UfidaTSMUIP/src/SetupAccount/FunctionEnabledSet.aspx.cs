@@ -176,7 +176,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             JsRender.Add("var CurrPeriodID='" + this.CurrPeriod.ID + "';");
 
             var service = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
-            JsRender.Add("var IsCarryPerioded=" + (service.IsCarryPerioded(UserInfo.DataSource)) + ";");
+            JsRender.Add("var IsCarryPerioded=" + (service.IsCarryPerioded(UserInfo.DataSource)).ToString().ToLower() + ";");
            
             this.DropDownPanel.ID = RefComboBox.DefaultDropDownComboListID;//控件默认ID
             foreach (TongColumn col in this.Grid.Columns)

@@ -61,3 +61,37 @@ var SMPage = {
     }
 };
 function CancelButton() { window.close(); }
+// The close buttons (the lists' 退出 Exit, the pages' 取消 cancel) close the page as CancelButton does where the page's script joins them to nothing else.
+// SMPage.periods(change) (the period pages, J098 J109): draw(table) shows the periods of an answered table in the grid (the page's last table), a box for
+// the end date of each row whose editable is "true" (change(row number, date) runs when it changes); list() the periods shown as the controllers take
+// them, "number,begin,end,enabled" (a period locked before the start, FiTerminalState 3, is not enabled).
+window.addEventListener("load", function () {
+    ["Exit", "cancel"].forEach(function (id) { var b = document.getElementById(id); if (b && !b.onclick) b.onclick = CancelButton; });
+});
+SMPage.periods = function (change) {
+    var grid = [].slice.call(document.getElementsByTagName("table")).pop();
+    return {
+        draw: function (table) {
+            if (!table) return;
+            while (grid.rows.length > 1) grid.deleteRow(1);
+            table.DataTable.forEach(function (p, i) {
+                var r = grid.insertRow(-1), end;
+                r.setAttribute("data-id", p.periodNumber);
+                r.setAttribute("data-enabled", p.FiTerminalState != "3");
+                r.insertCell(-1).textContent = p.periodNumber;
+                r.insertCell(-1).textContent = p.startDate;
+                end = r.insertCell(-1);
+                if (p.editable != "true") { end.textContent = p.endDate; return; }
+                end.innerHTML = "<input type=\"text\" />";
+                end.firstChild.value = p.endDate;
+                end.firstChild.onchange = function () { change(i + 1, this.value); };
+            });
+        },
+        list: function () {
+            return JSON.stringify(SMPage.rows().map(function (r) {
+                var end = r.cells[2].firstElementChild;
+                return [r.cells[0].textContent, r.cells[1].textContent, end ? end.value : r.cells[2].textContent, r.getAttribute("data-enabled") != "false"].join(",");
+            }));
+        }
+    };
+};

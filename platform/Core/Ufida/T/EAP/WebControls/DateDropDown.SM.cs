@@ -12,6 +12,7 @@ namespace Ufida.T.EAP.WebControls
 {
     public partial class DateDropDown
     {
-        public dynamic Date { get; set; }
+        /// <summary>The date the box shows (its Value).</summary>
+        public dynamic Date { get { return Value; } set { Value = value; } }
     }
 }

@@ -74,9 +74,15 @@ namespace Ufida.T.BAP.Web.Base
     {
         IList<TreeNodeInfo> GetData(object value, int level);
 
+        /// <summary>Deletes the node of the value and level given.</summary>
+        void Delete(object value, int level);
+
         string RootName { get; }
 
         bool Visible { get; }
+
+        /// <summary>The rows of the node clicked (the page posts its value and paging).</summary>
+        Ufida.T.BAP.Web.Base.AjaxAction.ResponseData AjaxClickEvent(Dictionary<string, object> data);
     }
 
     /// <summary>A toolbar button of a page with its own toolbar.</summary>
@@ -158,7 +164,7 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual void BeforeProcessEnd() { }
 
-        /// <summary>Runs the [AjaxAction] method the action names, else the controller's own action.</summary>
+        /// <summary>Runs the [AjaxAction] method the action names, else the controller's own action (its answer's data and information).</summary>
         protected override void ExecuteAjaxAction(AjaxActionContext ctx)
         {
             InitAjaxProcess(ctx.RequestData);
@@ -167,7 +173,11 @@ namespace Ufida.T.BAP.Web.Base
             else
             {
                 ResponseData data = ExecuteAjaxActionInternal(Action, ctx.RequestData);
-                if (data != null) ctx.ResponseData.Data = data.Data;
+                if (data != null)
+                {
+                    ctx.ResponseData.Data = data.Data;
+                    foreach (KeyValuePair<string, object> i in data.Infomation) ctx.ResponseData.Infomation[i.Key] = i.Value;
+                }
                 else base.ExecuteAjaxAction(ctx);
             }
             BeforeProcessEnd();
@@ -229,9 +239,10 @@ namespace Ufida.T.BAP.Web.Base
         }
 
         /// <summary>The list's rows (action LoadDataAction): the page the request names (PageIndex from 0, PageSize) of FindPage over the page's search condition;
-        /// the answer's paging is the count FindPage set where the rows carry none.</summary>
+        /// the answer's paging is the count FindPage set where the rows carry none. A list that is an ITree answers a click on its tree (action AjaxClickEvent).</summary>
         public override ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
         {
+            if (action == "AjaxClickEvent" && this is ITree) return ((ITree)this).AjaxClickEvent(data);
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
             PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 0;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
@@ -337,6 +348,13 @@ namespace Ufida.T.BAP.Web.Base
             foreach (TreeNodeInfo node in tree.GetData(value, level) ?? new List<TreeNodeInfo>())
                 html.Append("<li data-value=\"" + HttpUtility.HtmlAttributeEncode(node.Value) + "\">" + HttpUtility.HtmlEncode(node.Text) + (node.IsLeaf ? "" : Nodes(tree, node.Value, level + 1)) + "</li>");
             return html.Length == 0 ? "" : "<ul>" + html + "</ul>";
+        }
+
+        /// <summary>A node of the list's tree deleted (action DeleteNodeAction: the node's Value and Level), by the tree's Delete.</summary>
+        [AjaxAction]
+        public void DeleteNodeAction(AjaxActionContext ctx)
+        {
+            ((ITree)this).Delete(ctx.RequestData["Value"], Convert.ToInt32(ctx.RequestData["Level"]));
         }
 
         /// <summary>The list's view: its search button and its grid (its first page; the page's script loads others, LoadDataAction).</summary>

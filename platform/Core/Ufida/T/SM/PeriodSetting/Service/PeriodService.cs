@@ -138,6 +138,12 @@ namespace Ufida.T.SM.PeriodSetting.Service
             return DBSessionFactory.getDBSession().findTable("select distinct currentyear from SM_Period order by currentyear");
         }
 
+        /// <summary>Deletes the periods of the year.</summary>
+        public void Delete(int year)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("delete from SM_Period where currentyear=@y", new SqlParameter("@y", year));
+        }
+
         public bool IsExistAccountingYear(int year)
         {
             return GetPeriodNum(year) > 0;
