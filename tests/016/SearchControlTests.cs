@@ -65,6 +65,17 @@ namespace Ufida.T.Tests.SearchControl
         }
 
         [Fact]
+        public void J037_the_handlers_WHERE_holds_the_date_range_the_plan_stored()
+        {
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("update EAP_SearchPlanItem_Ext set BeginValue='2026-03-01', EndValue='2026-03-31' where SearchItemId=@date", new SqlParameter("@date", date.ID));
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            string stateKey = System.Text.RegularExpressions.Regex.Match(html, "StateKey:'(\\w+)'").Groups[1].Value;
+            Assert.Contains("v.VoucherDate>=N'2026-03-01' and v.VoucherDate<=N'2026-03-31'",
+                site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc"));
+        }
+
+        [Fact]
         public void J035_SearchPlanManager_saves_the_shown_plan_as_the_users_default_plan()
         {
             SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
@@ -107,7 +118,7 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Contains("onclick=\"window[&#39;gic_GridMoveClickHandler&#39;](&#39;up&#39;);return false;\"", html);
             Assert.Contains("var giData = [{", html);
             string script = SharedScript(html);
-            foreach (string join in new[] { "window[this.id + \"_GridMoveClickHandler\"] = SearchGridRows(grid)", "window.giData.slice()", "this.GridMoveClickHandler = SearchGridRows(",
+            foreach (string join in new[] { "window[this.id + \"_GridMoveClickHandler\"] = SearchGridRows(grid, ", "SearchGridRows(grid, rows, \"GroupOrderNum\")", "window.giSetCellEnable.split(\";\")", "this.GridMoveClickHandler = SearchGridRows(",
                 "me.DisplayStyle = me.DisplayStyleField.value = 1 - i", "ReportSearchControl.prototype.OnReadyHandler", "window.open(RptSearchEventEntry.Dialog.SearchPlanControl.FilterSetPage)" })
                 Assert.Contains(join, script);
         }
@@ -120,6 +131,36 @@ namespace Ufida.T.Tests.SearchControl
             SearchPlanInfoBE.SearchPlanInfoInsert(plan);
             SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = code, OrderNum = 1 });
             GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = code.ID.ToString(), FieldName = "Code", GroupTitle = "编码分组", IsGroup = true });
+        }
+
+        [Fact]
+        public void J034_the_group_items_and_header_filters_moved_and_ticked_in_the_dialog_are_saved_as_and_shown()
+        {
+            ReportPlan();
+            GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = date.ID.ToString(), FieldName = "VoucherDate", GroupTitle = "日期分组", GroupOrderNum = 2 });
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into EAP_ReportFilterItem(idSearchPlan,FilterItemID,FieldName,DisplayName,Display,ShowIndex) values(@plan,'f1','Code','编码过滤',0,1),(@plan,'f2','Memo','备注过滤',0,2)", new SqlParameter("@plan", plan.ID));
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report"), form = "";
+            // the grids' rows as the page's script leaves them in their hidden fields: the second row of each moved up (the two exchange their
+            // order numbers), then the date group's 小计 and the memo filter's 是否显示 ticked
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(html, "id=\"\\w+_rows\" name=\"(\\w+)\" value=\"([^\"]*)\""))
+            {
+                bool groups = m.Groups[1].Value == "tongGrid";
+                string order = groups ? "GroupOrderNum" : "ShowIndex", tick = groups ? "IsSum" : "Display";
+                Newtonsoft.Json.Linq.JArray rows = Newtonsoft.Json.Linq.JArray.Parse(groups ? System.Text.RegularExpressions.Regex.Match(html, "var giData = (.*);").Groups[1].Value : System.Web.HttpUtility.HtmlDecode(m.Groups[2].Value));
+                Newtonsoft.Json.Linq.JToken first = rows[0], second = rows[1], n = first[order];
+                first[order] = second[order];
+                second[order] = n;
+                second[tick] = groups ? (Newtonsoft.Json.Linq.JToken)true : 1;
+                form += "&" + m.Groups[1].Value + "=" + Uri.EscapeDataString(new Newtonsoft.Json.Linq.JArray(second, first).ToString());
+            }
+            string answer = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report", "__VIEWSTATE=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value)
+                + "&__EVENTTARGET=spm&__EVENTARGUMENT=SaveAs&spm%24planName=" + Uri.EscapeDataString("我的分组") + form);
+            string mine = SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的分组", "1", "GL_List", false, ExternalType.PC).ID.ToString();
+            Assert.Equal(new[] { "日期分组 True", "编码分组 False" }, GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(mine).Select(g => g.GroupTitle + " " + g.IsSum));
+            Assert.Equal("备注过滤 1,编码过滤 0", DBSessionFactory.getDBSession("acc1").findDataTable("select group_concat(DisplayName||' '||Display) from (select * from EAP_ReportFilterItem where idSearchPlan=@plan order by ShowIndex)", new SqlParameter("@plan", mine)).Rows[0][0]);
+            string shown = System.Text.RegularExpressions.Regex.Match(answer, "var giData = (.*);").Groups[1].Value;
+            Assert.True(shown.IndexOf("日期分组") >= 0 && shown.IndexOf("日期分组") < shown.IndexOf("编码分组"), "the answer shows the saved group rows in their order");
         }
 
         [Fact]

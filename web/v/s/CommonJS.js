@@ -137,40 +137,68 @@ ReportOptionControl.prototype.Init = function () {
     });
 };
 
-// a grid's rows: a click picks one (ActiveCellColor), 上移/下移 moves the row picked past its neighbour
-function SearchGridRows(grid) {
-    grid.onclick = function (e) {
-        var row = e.target.closest("tr");
-        if (!row || !row.cells.length || row.cells[0].tagName != "TD") return;
-        if (grid.CurrentRow) grid.CurrentRow.style.backgroundColor = "";
-        grid.CurrentRow = row;
-        row.style.backgroundColor = "LightSteelBlue";
-    };
+// a grid of the platform (TongGrid): the rows given, else those its hidden field <grid id>_rows holds, drawn under its header in its visible
+// columns (the field's data-columns): a CheckBox column as tick boxes, a TextBox one not ReadOnly as text boxes, the others as text. A click
+// picks a row (ActiveCellColor); a tick or text changes its row; the function returned moves the row picked up or down past its neighbour,
+// the two exchanging their order numbers (field order). The field holds the rows as the user leaves them: the form posts them to the grid.
+function SearchGridRows(grid, rows, order) {
+    var field = document.getElementById(grid.id + "_rows"), columns = JSON.parse(field.getAttribute("data-columns")), picked = null;
+    rows = rows || JSON.parse(field.value);
+    function draw() {
+        field.value = JSON.stringify(rows);
+        while (grid.rows.length > 1) grid.deleteRow(-1);
+        rows.forEach(function (row) {
+            var tr = grid.insertRow(-1);
+            tr.style.backgroundColor = row == picked ? "LightSteelBlue" : "";
+            tr.onclick = function () {
+                picked = row;
+                for (var k = 1; k < grid.rows.length; k++) grid.rows[k].style.backgroundColor = grid.rows[k] == tr ? "LightSteelBlue" : "";
+            };
+            columns.forEach(function (c) {
+                var cell = tr.insertCell(-1), value = row[c.Field], box;
+                if (c.Type != "CheckBox" && (c.Type != "TextBox" || c.ReadOnly)) { cell.textContent = value == null ? "" : value; return; }
+                box = cell.appendChild(document.createElement("input"));
+                box.type = c.Type == "CheckBox" ? "checkbox" : "text";
+                box.disabled = c.ReadOnly || !!(row.Disabled && row.Disabled[c.Field]);
+                if (box.type == "checkbox") box.checked = value === true || value == 1 || String(value).toLowerCase() == "true";
+                else box.value = value == null ? "" : value;
+                box.onchange = function () {
+                    row[c.Field] = box.type == "text" ? box.value : typeof row[c.Field] == "number" ? +box.checked : box.checked;
+                    field.value = JSON.stringify(rows);
+                };
+            });
+        });
+    }
+    draw();
     return function (direction) {
-        var row = grid.CurrentRow, to = row && (direction == "up" ? row.previousElementSibling : row.nextElementSibling);
-        if (to && to.cells.length && to.cells[0].tagName == "TD") row.parentNode.insertBefore(row, direction == "up" ? to : to.nextSibling);
+        var i = rows.indexOf(picked), j = direction == "up" ? i - 1 : i + 1, n;
+        if (i < 0 || j < 0 || j >= rows.length) return;
+        if (order) { n = rows[i][order]; rows[i][order] = rows[j][order]; rows[j][order] = n; }
+        rows[i] = rows[j];
+        rows[j] = picked;
+        draw();
     };
 }
 
-// the group items (this: the control's div): drawn from giData when the client binds them (ClientBindData), a row each in their order
-// (GroupOrderNum) with the item's title; window['<id>_GridMoveClickHandler'] moves the row picked
+// the group items (this: the control's div), in their order (GroupOrderNum): the client binds them (ClientBindData) from giData, their cells
+// greyed as giSetCellEnable says ("row,column,enabled;" ..., the last for a cell counts), else the grid holds them;
+// window['<id>_GridMoveClickHandler'] moves the row picked
 function clsGroupSumItem() {
-    var grid = document.getElementById(this.getAttribute("gridClientId"));
-    if (this.getAttribute("ClientBindData") == "True") window.giData.slice().sort(function (a, b) { return a.GroupOrderNum - b.GroupOrderNum; }).forEach(function (gi) {
-        var row = grid.insertRow(-1);
-        row.setAttribute("data-id", gi.ID);
-        row.insertCell(-1).textContent = gi.GroupTitle;
+    var grid = document.getElementById(this.getAttribute("gridClientId")), rows = this.getAttribute("ClientBindData") == "True" ? window.giData : null;
+    if (rows) window.giSetCellEnable.split(";").forEach(function (cell) {
+        cell = cell.split(",");
+        if (rows[cell[0]]) (rows[cell[0]].Disabled = rows[cell[0]].Disabled || {})[cell[1]] = cell[2] == "false";
     });
-    window[this.id + "_GridMoveClickHandler"] = SearchGridRows(grid);
+    window[this.id + "_GridMoveClickHandler"] = SearchGridRows(grid, rows, "GroupOrderNum");
 }
 
-// the header filters: GridMoveClickHandler moves the row picked of its grid (the table in the control when the grid was given no id)
+// the header filters, in their order (ShowIndex): GridMoveClickHandler moves the row picked of its grid
 function ReportFilterItemControl(id, gridId) {
     this.ID = id;
     this.GridId = gridId;
 }
 ReportFilterItemControl.prototype.Init = function () {
-    this.GridMoveClickHandler = SearchGridRows(document.getElementById(this.GridId) || this.DomElement.querySelector("table table"));
+    this.GridMoveClickHandler = SearchGridRows(document.getElementById(this.GridId), null, "ShowIndex");
 };
 
 // the report dialog's links: 更多条件 (ReportFilterSet) opens the panel's filter-set page (FilterSetPage); 横排栏目设置 (ReportColumnSet) has none

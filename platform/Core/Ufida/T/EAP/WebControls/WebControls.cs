@@ -120,10 +120,20 @@ namespace Ufida.T.EAP.WebControls
         }
     }
 
-    /// <summary>A date box: Value is the DateTime posted (or the value set).</summary>
+    /// <summary>A date box: Value is the DateTime posted or set (a date text set is read as its date, an empty or unreadable one as none;
+    /// any other value is kept as set); the box shows the text set.</summary>
     public partial class DateDropDown : ValueBox
     {
-        public new object Value { get { return ViewState["Date"]; } set { ViewState["Date"] = value; base.Value = value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value); } }
+        public new object Value
+        {
+            get { return ViewState["Date"]; }
+            set
+            {
+                DateTime date;
+                ViewState["Date"] = !(value is string) ? value : DateTime.TryParse((string)value, out date) ? (object)date : null;
+                base.Value = value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value);
+            }
+        }
 
         public override bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {

@@ -2,29 +2,43 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Web;
 using Lanmeria.EAP.TSystem.Web.UI;
 using Lanmeria.EAP.TSystem.Web.UI.WebControls;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.SystemObject.TongGrid;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Ufida.T.EAP.WebControls.Grid
 {
     /// <summary>
     /// The platform's editable grid: a table of the DTOs set by SetDtoList (or the rows of a DataTable DataSource), one column
-    /// per TongColumn (the DTO property or column FieldName); a table's row carries its id (data-id: its ID column, else its first).
-    /// The browser's grid script is not here, so GetDtoList hands back the DTOs set.
+    /// per TongColumn (the DTO property or column FieldName; LoadTableInfo makes them from the table's columns); a table's row
+    /// carries its id (data-id: its ID column, else its first). After the table a hidden field ("&lt;id&gt;_rows", posted under the
+    /// grid's UniqueID) holds the rows as JSON (each a field → value object, a DTO's with its ID) and the visible columns
+    /// (data-columns); the page's script (web/v/s/CommonJS.js, SearchGridRows) draws the rows from it, and writes back the rows as
+    /// the user leaves them (order, ticks, text). Posted back, those rows are the grid's (GetDtoList, DataSource) until the page
+    /// sets others.
     /// </summary>
     public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
     {
         private IList dtos = new ArrayList();
+        private object dataSource;
+        private bool bound; // rows set in this request (SetDtoList, DataSource, Clear): the rows posted back are no longer the grid's
 
         public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { }
 
         public TongColumnCollection Columns { get; } = new TongColumnCollection();
         public List<TongColumn> TongColumns { get { return Columns; } }
         public TableInfo TableInfo { get; set; }
-        public object DataSource { get; set; }
+        /// <summary>The table set, else (no rows set) the rows posted back as a table of their fields.</summary>
+        public object DataSource
+        {
+            get { return bound ? dataSource : dataSource ?? (dataSource = PostedTable()); }
+            set { dataSource = value; bound = true; }
+        }
         public Color ActiveCellColor { get; set; }
         public string AfterLoadGrid { get; set; }
         public string OnEnterRow { get; set; }
@@ -62,21 +76,72 @@ namespace Ufida.T.EAP.WebControls.Grid
         {
             Columns.Clear();
             dtos = new ArrayList();
+            bound = true;
         }
 
+        /// <summary>The table's columns become the grid's: a CheckBox one a CheckBoxColumn, a RefComboBox one a RefComboColumn, else a TextBoxColumn.</summary>
         public void LoadTableInfo(TableInfo tableInfo)
         {
             TableInfo = tableInfo;
+            foreach (TableColumnInfo c in tableInfo.Columns)
+            {
+                TongColumn column = c.ColumnType == "CheckBox" ? new CheckBoxColumn(c.FieldName, c.Title) : c.ColumnType == "RefComboBox" ? new RefComboColumn(c.FieldName, c.Title) : (TongColumn)new TextBoxColumn(c.FieldName, c.Title);
+                column.Visible = c.Visible;
+                column.ReadOnly = c.ReadOnly;
+                Columns.Add(column);
+            }
         }
 
         public void SetDtoList(IList list)
         {
             dtos = list;
+            bound = true;
         }
 
+        /// <summary>The DTOs set, else (posted back) the rows posted, each a new item of the list's type with its ID and the fields of the grid's columns.</summary>
         public void GetDtoList(IList list, object filter)
         {
-            foreach (object dto in dtos) list.Add(dto);
+            JArray posted = bound ? null : Posted;
+            if (posted == null)
+            {
+                foreach (object dto in dtos) list.Add(dto);
+                return;
+            }
+            Type type = list.GetType().IsGenericType ? list.GetType().GetGenericArguments()[0] : typeof(object);
+            foreach (JObject row in posted) list.Add(new JObject(row.Properties().Where(p => p.Name == "ID" || ColumnFromName(p.Name) != null)).ToObject(type));
+        }
+
+        /// <summary>The rows the browser posted back (null when none).</summary>
+        private JArray Posted
+        {
+            get
+            {
+                string rows = Page != null && Page.IsPostBack ? Page.Request.Form[UniqueID] : null;
+                return string.IsNullOrEmpty(rows) ? null : JArray.Parse(rows);
+            }
+        }
+
+        private System.Data.DataTable PostedTable()
+        {
+            JArray posted = Posted;
+            if (posted == null) return null;
+            System.Data.DataTable table = new System.Data.DataTable();
+            foreach (JProperty p in posted.Children<JObject>().SelectMany(row => row.Properties()))
+                if (!table.Columns.Contains(p.Name)) table.Columns.Add(p.Name, typeof(object));
+            foreach (JObject row in posted)
+                table.Rows.Add(table.Columns.Cast<System.Data.DataColumn>().Select(c => row[c.ColumnName] is JValue && ((JValue)row[c.ColumnName]).Value != null ? ((JValue)row[c.ColumnName]).Value : DBNull.Value).ToArray());
+            return table;
+        }
+
+        private static object FieldValue(object dto, string field)
+        {
+            return dto is DTO ? ((DTO)dto).GetFieldValue(field) : dto.GetType().GetProperty(field) == null ? null : dto.GetType().GetProperty(field).GetValue(dto, null);
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            if (ID == null) writer.AddAttribute(System.Web.UI.HtmlTextWriterAttribute.Id, ClientID);
+            base.AddAttributesToRender(writer);
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
@@ -92,9 +157,21 @@ namespace Ufida.T.EAP.WebControls.Grid
                 writer.Write(id == null || id is DBNull ? "<tr>" : "<tr data-id=\"" + HttpUtility.HtmlAttributeEncode(Convert.ToString(id)) + "\">");
                 foreach (TongColumn c in Columns)
                     if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName ?? c.ColumnName) ? ((System.Data.DataRow)dto)[c.FieldName ?? c.ColumnName] : null)
-                        : dto is DTO ? ((DTO)dto).GetFieldValue(c.FieldName) : dto.GetType().GetProperty(c.FieldName) == null ? null : dto.GetType().GetProperty(c.FieldName).GetValue(dto, null))) + "</td>");
+                        : FieldValue(dto, c.FieldName))) + "</td>");
                 writer.Write("</tr>");
             }
+        }
+
+        /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns.</summary>
+        protected override void Render(HtmlTextWriter writer)
+        {
+            base.Render(writer);
+            IEnumerable<string> fields = Columns.Select(c => c.FieldName ?? c.ColumnName).Where(f => f != null);
+            object rows = DataSource as System.Data.DataTable ?? (object)dtos.Cast<object>().Select(dto => (dto is DTO ? new[] { "ID" } : new string[0]).Concat(fields).Distinct()
+                .ToDictionary(f => f, f => { object v = FieldValue(dto, f); return v == null || v is string || v is ValueType ? v : Convert.ToString(v); })).ToList();
+            object columns = Columns.Where(c => c.Visible).Select(c => new { Field = c.FieldName ?? c.ColumnName, Type = c.GetType().Name.Replace("Column", ""), c.ReadOnly });
+            writer.Write("<input type=\"hidden\" id=\"" + ClientID + "_rows\" name=\"" + UniqueID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(rows))
+                + "\" data-columns=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(columns)) + "\" />");
         }
     }
 
