@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>J098-J112: 037's system-management pages and Web API controllers, called as the web app calls them.</summary>
+    /// <summary>J098-J112, J167, J168, J180: 037's system-management pages and Web API controllers, called as the web app calls them.</summary>
     public class SMUIPTests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "smuip-" + Guid.NewGuid().ToString("N"));
@@ -85,8 +85,9 @@ namespace Ufida.T.Tests.SMUIP
         public void J101_the_account_list_pages_the_accounts_and_a_deleted_account_leaves_with_its_data_source()
         {
             Sql("acc002", "select 1");
+            Sql("CALVERIXSystem", "update EAP_Account set iYear=2025, iDuration=4 where cAcc_Num=2");
             var ctx = Run(new MaintenanceAccountController(), "LoadDataAction", new Dictionary<string, object> { { "PageIndex", 2 }, { "PageSize", 1 } });
-            Assert.Equal("000002,第二账套", Rows(ctx.ResponseData.Data, "accountNum", "cAcc_Name"));
+            Assert.Equal("000002,第二账套,2025.04", Rows(ctx.ResponseData.Data, "accountNum", "cAcc_Name", "Period")); // its period: year.start period
             Assert.Equal(2, ((UFTable)ctx.ResponseData.Data).PagePara.TotalCount);
             Assert.True(new MaintenanceAccountController().DeleteAccount("a2", "acc002", "", "2", ""));
             Assert.Equal("1", Value("CALVERIXSystem", "select group_concat(cAcc_Num) from EAP_Account"));
@@ -338,6 +339,21 @@ namespace Ufida.T.Tests.SMUIP
                 "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}]}");
             Assert.Equal("2 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1'"));
             Assert.Contains("“仓库、项目”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three
+        }
+
+        // J167 J168 J180: the option page's list shows an option of the account where its row and version say so, with its section, place and the
+        // plug-ins' hints; a section's list takes its options
+        [Fact]
+        public void J167_J168_J180_the_option_pages_list_answers_each_options_section_place_and_visibility()
+        {
+            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption,ParentName,ShowIndex,AllowVersions,isvisible,isenable) values" +
+                "('UMember','0',0,'U会员','Member',2,'UFIDA_T_PLUS,FlagShip',1,1),('IsMarkDeliveryInUse','1',0,'标记配送','Member',1,'FlagShip',1,0),('IsMultiCurrency','0',0,'多币种',null,3,'UFIDA_T_PLUS',0,1),('GL','1',1,'总账',null,null,null,1,1)");
+            var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://127.0.0.1/tplus/api/OptionSettingApi/GetAccInfos") };
+            api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
+            Func<System.Web.Http.IHttpActionResult, string> shown = r => string.Join(";", Newtonsoft.Json.Linq.JObject.Parse(r.ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result)["Models"]
+                .OrderBy(m => (string)m["Name"]).Select(m => m["Name"] + "," + m["ParentName"] + "," + m["ShowIndex"] + "," + m["OptionType"] + "," + m["IsVisible"] + "," + m["IsEnable"] + "," + (m["Tag"] != null && m["Tag"].HasValues)));
+            Assert.Equal("GL,,0,1,True,True,False;IsMarkDeliveryInUse,Member,1,0,False,False,True;IsMultiCurrency,,3,0,False,True,False;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos()));
+            Assert.Equal("IsMarkDeliveryInUse,Member,1,0,False,False,True;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos("Member")));
         }
 
         // J111: the option page's script expressions

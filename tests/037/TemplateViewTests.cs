@@ -9,7 +9,7 @@ using Xunit;
 namespace Ufida.T.Tests.SMUIP
 {
     /// <summary>
-    /// J098, J100, J101, J103, J109, J110, J112, J117, J122, J125, J126, J134, J058, J054-J056: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
+    /// J098, J100, J101, J103, J109, J110, J112, J117, J119, J122, J125, J126, J134, J058, J054-J056: list and card pages of 037 and 024 opened on the web app's own pipeline (web/BAPView/Template.aspx and the
     /// pages' markup), the administrator of account 7956 signed in; each view is built by its controller from the account's data.
     /// J109, J122, J125: the members those views reach.
     /// </summary>
@@ -129,6 +129,22 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("/tplus/ajaxaction/Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP.ashx?action=DeleteAction", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520"));
             web.Send("ajaxaction/Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP.ashx?action=DeleteAction&MenuCode=SYS2520", "{\"IDs\":[\"2\"]}");
             Assert.Equal("I1|0", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(code) || '|' || (select count(*) from SM_MessageReceivers) from SM_IndMessageRule"));
+        }
+
+        // J119: the user list deletes a user ticked through its service, and a group clicked on its tree (its script's AjaxClickEvent) answers the group's users
+        [Fact]
+        public void J119_the_user_lists_delete_removes_the_user_and_a_group_clicked_answers_its_users()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_user(id,code,name,ActorType) values('1','01','admin',0),('2','02','li',0),('3','03','wang',0),('5','G5','主管组',1);" +
+                "insert into EAP_UserGroupRelation(userid,groupid) values('1','5'),('3','5')");
+            WebSessionTests.Site web = Site();
+            string list = "ajaxaction/Ufida.T.SM.UIP.Privilege.UserList,Ufida.T.SM.UIP.ashx?MenuCode=SYS0201&action=";
+            Assert.Contains("src=\"/tplus/BaseInfo/Js/UserList.js\"", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.Privilege.UserList,Ufida.T.SM.UIP&MenuCode=SYS0201"));
+            Assert.Contains("Privilege.UserList,Ufida.T.SM.UIP.ashx?action=AjaxClickEvent", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "BaseInfo", "Js", "UserList.js")));
+            web.Send(list + "DeleteAction", "{\"IDs\":[\"3\"]}");
+            Assert.Equal("1,2,5", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(id) from eap_user"));
+            Newtonsoft.Json.Linq.JToken rows = Newtonsoft.Json.Linq.JObject.Parse(web.Send(list + "AjaxClickEvent", "{\"Id\":\"5\",\"PageIndex\":0,\"PageSize\":20}"))["Data"]["DataTable"];
+            Assert.Equal("admin", string.Join(",", rows.Select(r => (string)r["name"])));
         }
 
         [Fact]

@@ -3,5 +3,5 @@ CREATE TABLE IF NOT EXISTS eap_mutex (id INTEGER PRIMARY KEY AUTOINCREMENT, UseL
 CREATE TABLE IF NOT EXISTS EAP_FunctionList (ID TEXT, FunctionCode TEXT, MenuCode TEXT, Description TEXT);
 CREATE TABLE IF NOT EXISTS EAP_MutexContent (ID TEXT, FunctionTag TEXT, MutexFunction TEXT, MutexType INTEGER, State INTEGER);
 CREATE TABLE IF NOT EXISTS Eap_TaskSetting (Locktime INTEGER);
-CREATE TABLE IF NOT EXISTS eap_accInformation (name TEXT, value TEXT, SysID TEXT, OptionType INTEGER, Caption TEXT, idEnablePeriod INTEGER, type TEXT, isvisible INTEGER DEFAULT 1, isenable INTEGER DEFAULT 1);
+CREATE TABLE IF NOT EXISTS eap_accInformation (name TEXT, value TEXT, SysID TEXT, OptionType INTEGER, Caption TEXT, idEnablePeriod INTEGER, type TEXT, isvisible INTEGER DEFAULT 1, isenable INTEGER DEFAULT 1, ParentName TEXT, ShowIndex INTEGER, AllowVersions TEXT, EnumNames TEXT, [Default] TEXT, ClassName TEXT, Component TEXT, Description TEXT, JsExpressionName TEXT);
 CREATE TABLE IF NOT EXISTS EAP_Account (cAcc_Num INTEGER, cAcc_Name TEXT, DsName TEXT, cState INTEGER, iYear INTEGER, iDuration INTEGER, cAcc_MasterName TEXT, cacc_type INTEGER, version TEXT, CompanyName TEXT, CompanyTax TEXT, CompanyTaxCatelog TEXT, TaxArea TEXT, VersionNo TEXT, IsUninstall INTEGER, OpenCloudAppState INTEGER, CloudOrganizationID TEXT, AccountID TEXT, IDDBInstance INTEGER);

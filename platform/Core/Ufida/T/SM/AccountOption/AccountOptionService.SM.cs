@@ -95,12 +95,16 @@ namespace Ufida.T.SM.AccountOption
         }
         public dynamic BaseInfoOperators(params object[] args) { return null; }
         public bool HasInventoryClassified { get { return "1".Equals(Convert.ToString(DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", "HasInventoryClassified")))); } }
-        /// <summary>The account options the condition (the caller's SQL) selects.</summary>
+        /// <summary>The account options the condition (the caller's SQL) selects, with what the option page shows of each: its kind, section, place,
+        /// the versions it is shown in, its enumerations and view; an option is shown and changeable unless its row says not (isvisible, isenable 0).</summary>
         public IList<AccInformationDTO> GetAccountInfoList(string where)
         {
             List<AccInformationDTO> list = new List<AccInformationDTO>();
-            foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select name,value,SysID,Caption,idEnablePeriod from eap_accInformation where " + where).Rows)
-                list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]), Caption = Convert.ToString(dr["Caption"]), idEnablePeriod = Convert.ToString(dr["idEnablePeriod"]) });
+            foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select * from eap_accInformation where " + where).Rows)
+                list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]), Caption = Convert.ToString(dr["Caption"]), idEnablePeriod = Convert.ToString(dr["idEnablePeriod"]),
+                    OptionType = dr["OptionType"] is DBNull ? 0 : Convert.ToInt32(dr["OptionType"]), IsVisible = Convert.ToString(dr["isvisible"]) != "0", IsEnable = Convert.ToString(dr["isenable"]) != "0",
+                    ParentName = dr["ParentName"] as string, ShowIndex = dr["ShowIndex"] is DBNull ? (int?)null : Convert.ToInt32(dr["ShowIndex"]), AllowVersions = dr["AllowVersions"] as string, EnumNames = dr["EnumNames"] as string,
+                    Default = dr["Default"] as string, ClassName = dr["ClassName"] as string, Component = dr["Component"] as string, Description = dr["Description"] as string, JsExpressionName = dr["JsExpressionName"] as string });
             return list;
         }
         /// <summary>The function-enable items: the function options (OptionType 1), shown and changeable, each with the period it is enabled from.</summary>

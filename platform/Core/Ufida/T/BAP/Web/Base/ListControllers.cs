@@ -77,6 +77,9 @@ namespace Ufida.T.BAP.Web.Base
         string RootName { get; }
 
         bool Visible { get; }
+
+        /// <summary>The rows of the node clicked (the page posts its value and paging).</summary>
+        Ufida.T.BAP.Web.Base.AjaxAction.ResponseData AjaxClickEvent(Dictionary<string, object> data);
     }
 
     /// <summary>A toolbar button of a page with its own toolbar.</summary>
@@ -229,9 +232,10 @@ namespace Ufida.T.BAP.Web.Base
         }
 
         /// <summary>The list's rows (action LoadDataAction): the page the request names (PageIndex from 0, PageSize) of FindPage over the page's search condition;
-        /// the answer's paging is the count FindPage set where the rows carry none.</summary>
+        /// the answer's paging is the count FindPage set where the rows carry none. A list that is an ITree answers a click on its tree (action AjaxClickEvent).</summary>
         public override ResponseData ExecuteAjaxActionInternal(string action, Dictionary<string, object> data)
         {
+            if (action == "AjaxClickEvent" && this is ITree) return ((ITree)this).AjaxClickEvent(data);
             if (action != "LoadDataAction") return base.ExecuteAjaxActionInternal(action, data);
             PageIndex = data.ContainsKey("PageIndex") ? Convert.ToInt32(data["PageIndex"]) : 0;
             if (data.ContainsKey("PageSize")) PageSize = Convert.ToInt32(data["PageSize"]);
@@ -374,9 +378,19 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
     /// <summary>A list of base archives: the list page with delete and find-by-id.</summary>
     public abstract class BaseInfoListController<TService, TDTO> : Ufida.T.BAP.Web.Base.ReadonlyListController<TService, TDTO>
     {
-        public virtual TDTO FindById(object id) { return default(TDTO); }
+        /// <summary>The row of the id, by the list's service's FindById (a service without one: none).</summary>
+        public virtual TDTO FindById(object id)
+        {
+            System.Reflection.MethodInfo find = typeof(TService).GetMethod("FindById", new[] { typeof(object) });
+            return find == null ? default(TDTO) : (TDTO)find.Invoke(EntityService, new[] { id });
+        }
 
-        public virtual void Delete(TDTO dto) { }
+        /// <summary>Deletes the row by the list's service's Delete (a service without one: nothing).</summary>
+        public virtual void Delete(TDTO dto)
+        {
+            System.Reflection.MethodInfo delete = typeof(TService).GetMethod("Delete", new[] { typeof(TDTO) });
+            if (delete != null) delete.Invoke(EntityService, new object[] { dto });
+        }
 
         /// <summary>The list's delete (action DeleteAction): each row chosen (IDs, an array of ids) found by FindById and handed to Delete.</summary>
         [Ufida.T.BAP.Web.Base.AjaxAction.AjaxAction]
@@ -389,14 +403,15 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             }
         }
 
-        /// <summary>A list with its own Delete: a tick on each row of its grid (for its Delete and the lists' own buttons), and the toolbar's Delete posts DeleteAction with the rows ticked, then opens the list again.</summary>
+        /// <summary>A list with its own Delete: a tick on each row of its grid (for its Delete and the lists' own buttons), and the toolbar's Delete posts DeleteAction with the rows ticked
+        /// (those the grid shows then), then opens the list again.</summary>
         protected override void SaveStateToView()
         {
             if (View.Form != null && GetType().GetMethod("Delete", new[] { typeof(TDTO) }).DeclaringType != typeof(BaseInfoListController<TService, TDTO>))
                 JsRender.Add("window.addEventListener('load', function () { var del = document.getElementById('Delete'), rows = document.querySelectorAll('tr[data-id]');"
                     + " for (var i = 0; i < rows.length; i++) { var td = document.createElement('td'); td.innerHTML = '<input type=\"checkbox\" />'; rows[i].insertBefore(td, rows[i].firstChild); }"
                     + " if (rows.length) rows[0].parentNode.rows[0].insertBefore(document.createElement('th'), rows[0].parentNode.rows[0].firstChild);"
-                    + " if (del) del.onclick = function () { var ids = []; for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
+                    + " if (del) del.onclick = function () { var ids = []; rows = document.querySelectorAll('tr[data-id]'); for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
                     + " var x = new XMLHttpRequest(); x.open('POST', " + Newtonsoft.Json.JsonConvert.SerializeObject(System.Web.VirtualPathUtility.ToAbsolute("~/ajaxaction/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx") + "?action=DeleteAction")
                     + ", false); x.send(JSON.stringify({ IDs: ids })); var r = JSON.parse(x.responseText); if (r.error) alert(r.error.Message); location.reload(); }; });");
             base.SaveStateToView();

@@ -100,10 +100,10 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         {
             return SystemSession.Run(s => s.findTable("select AccountID ID,*,0 availablecapacity,null actualcapacity,iYear || ifnull('.' || substr('0' || iDuration, -2), '') Period from EAP_Account order by cAcc_Num"));
         }
-        /// <summary>A page of the install's accounts (one tenant, one version here), with the count of all in rowCount.</summary>
+        /// <summary>A page of the install's accounts (one tenant, one version here), with the count of all in rowCount and each one's period (year.start period).</summary>
         public Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize)
         {
-            return SystemSession.Run(s => s.findTable("select *,(select count(*) from EAP_Account) rowCount from EAP_Account order by cAcc_Num limit @size offset @skip", new SqlParameter("@size", pageSize), new SqlParameter("@skip", (Math.Max(pageIndex, 1) - 1) * pageSize)));
+            return SystemSession.Run(s => s.findTable("select *,(select count(*) from EAP_Account) rowCount,iYear || ifnull('.' || substr('0' || iDuration, -2), '') Period from EAP_Account order by cAcc_Num limit @size offset @skip", new SqlParameter("@size", pageSize), new SqlParameter("@skip", (Math.Max(pageIndex, 1) - 1) * pageSize)));
         }
         public dynamic GetUpgradeLowVersion(params object[] args) { return null; }
         /// <summary>The accounts of the version (one is installed here): all of them.</summary>
