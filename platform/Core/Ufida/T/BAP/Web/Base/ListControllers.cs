@@ -392,9 +392,19 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
     /// <summary>A list of base archives: the list page with delete and find-by-id.</summary>
     public abstract class BaseInfoListController<TService, TDTO> : Ufida.T.BAP.Web.Base.ReadonlyListController<TService, TDTO>
     {
-        public virtual TDTO FindById(object id) { return default(TDTO); }
+        /// <summary>The row of the id, by the list's service's FindById (a service without one: none).</summary>
+        public virtual TDTO FindById(object id)
+        {
+            System.Reflection.MethodInfo find = typeof(TService).GetMethod("FindById", new[] { typeof(object) });
+            return find == null ? default(TDTO) : (TDTO)find.Invoke(EntityService, new[] { id });
+        }
 
-        public virtual void Delete(TDTO dto) { }
+        /// <summary>Deletes the row by the list's service's Delete (a service without one: nothing).</summary>
+        public virtual void Delete(TDTO dto)
+        {
+            System.Reflection.MethodInfo delete = typeof(TService).GetMethod("Delete", new[] { typeof(TDTO) });
+            if (delete != null) delete.Invoke(EntityService, new object[] { dto });
+        }
 
         /// <summary>The list's delete (action DeleteAction): each row chosen (IDs, an array of ids) found by FindById and handed to Delete.</summary>
         [Ufida.T.BAP.Web.Base.AjaxAction.AjaxAction]
@@ -407,14 +417,15 @@ namespace Ufida.T.BAP.Web.BaseInfo.List
             }
         }
 
-        /// <summary>A list with its own Delete: a tick on each row of its grid (for its Delete and the lists' own buttons), and the toolbar's Delete posts DeleteAction with the rows ticked, then opens the list again.</summary>
+        /// <summary>A list with its own Delete: a tick on each row of its grid (for its Delete and the lists' own buttons), and the toolbar's Delete posts DeleteAction with the rows ticked
+        /// (those the grid shows then), then opens the list again.</summary>
         protected override void SaveStateToView()
         {
             if (View.Form != null && GetType().GetMethod("Delete", new[] { typeof(TDTO) }).DeclaringType != typeof(BaseInfoListController<TService, TDTO>))
                 JsRender.Add("window.addEventListener('load', function () { var del = document.getElementById('Delete'), rows = document.querySelectorAll('tr[data-id]');"
                     + " for (var i = 0; i < rows.length; i++) { var td = document.createElement('td'); td.innerHTML = '<input type=\"checkbox\" />'; rows[i].insertBefore(td, rows[i].firstChild); }"
                     + " if (rows.length) rows[0].parentNode.rows[0].insertBefore(document.createElement('th'), rows[0].parentNode.rows[0].firstChild);"
-                    + " if (del) del.onclick = function () { var ids = []; for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
+                    + " if (del) del.onclick = function () { var ids = []; rows = document.querySelectorAll('tr[data-id]'); for (var i = 0; i < rows.length; i++) if (rows[i].firstChild.firstChild.checked) ids.push(rows[i].getAttribute('data-id')); if (!ids.length) return;"
                     + " var x = new XMLHttpRequest(); x.open('POST', " + Newtonsoft.Json.JsonConvert.SerializeObject(System.Web.VirtualPathUtility.ToAbsolute("~/ajaxaction/" + GetType().FullName + "," + GetType().Assembly.GetName().Name + ".ashx") + "?action=DeleteAction")
                     + ", false); x.send(JSON.stringify({ IDs: ids })); var r = JSON.parse(x.responseText); if (r.error) alert(r.error.Message); location.reload(); }; });");
             base.SaveStateToView();
