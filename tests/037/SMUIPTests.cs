@@ -251,6 +251,16 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
+        public void J109_a_smaller_count_saved_keeps_only_the_periods_shown()
+        {
+            Sql("acc001", "insert into eap_accInformation(name,value) values('EnableYear','2026'),('EnablePeriod','1');" +
+                "insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values(1,2027,1,'2027-01-01','2027-06-30',0,0),(2,2027,2,'2027-07-01','2027-12-29',0,0),(3,2027,3,'2027-12-30','2027-12-31',0,0)");
+            try { Run(EditYear(2027), "SaveAction", Periods("2027", "1,2027-01-01,2027-06-30,true", "2,2027-07-01,2027-12-31,true")); }
+            finally { System.Web.HttpContext.Current = null; }
+            Assert.Equal("1,2027-01-01,2027-06-30;2,2027-07-01,2027-12-31", string.Join(";", new Ufida.T.SM.PeriodSetting.Service.PeriodService().GetPeriodInfoList(2027).Select(p => p.CurrentPeriod + "," + p.BeginDate.ToString("yyyy-MM-dd") + "," + p.EndDate.ToString("yyyy-MM-dd"))));
+        }
+
+        [Fact]
         public void J109_a_new_start_period_is_kept_for_the_account()
         {
             Sql("acc001", "insert into eap_accInformation(name,value) values('EnableYear','2026'),('EnablePeriod','3');" +

@@ -283,13 +283,14 @@ namespace Ufida.T.SM.PeriodSetting.Service
                 new SqlParameter("@b", p.BeginDate.Date), new SqlParameter("@e", p.EndDate.Date), new SqlParameter("@fi", p.FiTerminalState), new SqlParameter("@biz", p.BizTerminalState));
         }
 
-        /// <summary>Stores the periods given (a new one is added). The stored periods changed are kept only when every
-        /// period validator passes each as it stands; otherwise none is.</summary>
+        /// <summary>Stores the periods given (a new one is added) as their years' periods: a stored period of the year after the last
+        /// given is dropped (a smaller count). The stored periods changed or dropped are kept only when every period validator passes
+        /// each as it stands; otherwise none is.</summary>
         public void Updates(IList<PeriodDTO> periods)
         {
-            foreach (PeriodDTO p in periods.Where(p => p.ID != null && p.Status == DTOStatus.Updated))
+            IList<PeriodDTO> dropped = periods.GroupBy(p => p.CurrentYear).SelectMany(y => Find(" where currentyear=@y and currentperiod>@n", new SqlParameter("@y", y.Key), new SqlParameter("@n", y.Max(p => p.CurrentPeriod)))).ToList();
+            foreach (PeriodDTO stored in periods.Where(p => p.ID != null && p.Status == DTOStatus.Updated).Select(p => FindDTOByID(p.ID)).Concat(dropped))
             {
-                PeriodDTO stored = FindDTOByID(p.ID);
                 if (stored != null && !PeriodValidatorDispatcher.Validate(stored))
                     throw new BusinessException(string.Format("会计期间{0}.{1}已有业务数据，不能修改", stored.CurrentYear, stored.CurrentPeriod.ToString().PadLeft(2, '0')));
             }
@@ -305,6 +306,7 @@ namespace Ufida.T.SM.PeriodSetting.Service
                     new SqlParameter("@y", p.CurrentYear), new SqlParameter("@p", p.CurrentPeriod), new SqlParameter("@b", p.BeginDate.Date), new SqlParameter("@e", p.EndDate.Date),
                     new SqlParameter("@fi", p.FiTerminalState), new SqlParameter("@biz", p.BizTerminalState), new SqlParameter("@id", p.ID));
             }
+            foreach (PeriodDTO p in dropped) session.executeNonQuery("delete from SM_Period where id=@id", new SqlParameter("@id", p.ID));
         }
     }
 }
