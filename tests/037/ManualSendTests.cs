@@ -200,7 +200,8 @@ namespace Ufida.T.Tests.SMUIP
             WebSessionTests.Site web = MessageCenter();
             Rules();
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=add", open = web.Send(url);
-            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", Regex.Match(open, "src=\"/tplus/(SM/MessageCenter/Js/Card/IndMessageEditView.js)\"").Groups[1].Value))); // the card's own script
+            Assert.Contains("src=\"/tplus/SM/MessageCenter/Js/Card/IndMessageEditView.js\"", open); // the card's own script; every script it includes is served
+            foreach (Match src in Regex.Matches(open, "src=\"/tplus/((BAPView|CommonPage|SM)/[^\"]*)\"")) Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", src.Groups[1].Value)), src.Value);
             var wb = new NPOI.HSSF.UserModel.HSSFWorkbook();
             var sheet = wb.CreateSheet("S");
             string[] rows = { "手机号", "13800000001", "13800000002", "13800000001" };
