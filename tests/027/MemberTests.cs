@@ -296,8 +296,7 @@ namespace Ufida.T.Tests.ME
         public void J072_StorageChangeAndProjectCheckSumsFindAMemberByACodeWithALetter()
         {
             Sql("insert into AA_DR_MemberStorageDetails (id,idmember,storagetype,createdate,storage,discountAmount) values (1,1,'2121','2026-12-01 00:00:00',200,20),(2,2,'2121','2026-12-01 00:00:00',80,0);" +
-                "drop table ME_MemberProjectStorage_TimesCardDetail; create table ME_MemberProjectStorage_TimesCardDetail (id INTEGER, idmember INTEGER, idserviceproject INTEGER, VoucherType INTEGER, VoucherDate TEXT, Amount NUMERIC, Times NUMERIC, UsedAmount NUMERIC, UsedTimes NUMERIC);" +
-                "insert into ME_MemberProjectStorage_TimesCardDetail values (1,1,1,56749,'2026-12-01 00:00:00',250,5,0,0),(2,1,1,56750,'2026-12-06 00:00:00',0,0,100,2),(3,2,1,56749,'2026-12-01 00:00:00',90,3,0,0),(4,2,1,56750,'2026-12-06 00:00:00',0,0,30,1)");
+                "insert into ME_MemberProjectStorage_TimesCardDetail (id,idmember,idserviceproject,VoucherType,VoucherDate,Amount,Times,UsedAmount,UsedTimes) values (1,1,1,56749,'2026-12-01 00:00:00',250,5,0,0),(2,1,1,56750,'2026-12-06 00:00:00',0,0,100,2),(3,2,1,56749,'2026-12-01 00:00:00',90,3,0,0),(4,2,1,56750,'2026-12-06 00:00:00',0,0,30,1)");
             // both lowercase their SQL (the project check counts members with a use), so M1 reaches the database as m1: text compares without case, as on SQL Server
             Assert.Equal(new[] { "M1|200" }, Rows("ME_MemberStorageChangeSumRpt", "member.code as member_code, sum( cashstorage ) as cashstorage",
                 " FROM AA_DR_MemberStorageDetails MemberStorageDetails left join aa_dr_member member on member.id=MemberStorageDetails.idmember", " where 1=1 And (member.code='M1')", "member.code"));
