@@ -1,4 +1,2 @@
-// The reconciliation pages' texts (FI/IR/IRInteReconciliation/JS/IRInteReconciliationDoubleList.js).
-var IR_resx = {
-    NoRowTicked: "请先勾选要勾对或取消勾对的单据"
-};
+// Stand-in: the reconciliation pages' resource strings; the double list that includes it (IRInteReconciliationDoubleListController)
+// reads none of them; served so that it loads it.

@@ -1,6 +1,6 @@
 // The reconciliation double list's script (IRInteReconciliationDoubleListController): a tick on each row of both grids (Grid1 the bank's
 // side, Grid2 the business side; a row's data-id is "<Voucher_ID>_<DetailID, else NoDetail>"); the toolbar's buttons post the controller's actions
-// of their names: HandTick and HandUnTick with the rows ticked of each side (at least one, else the text of FI/IR/JS/IR-resx.JS), AutoTick and
+// of their names: HandTick and HandUnTick with the rows ticked of each side (at least one), AutoTick and
 // AutoUnTick with every row shown, the untickings under the scheme of the page's search (IR_InteRecoDoubleList); then the page is opened again.
 // The page's function, which the controller takes on every opening, is freed (its AjaxPro logOutFunction) before the page is opened again and
 // when it is left.
@@ -37,7 +37,7 @@ window.addEventListener("load", function () {
         var b = document.getElementById(action);
         if (b) b.onclick = function () {
             var data = { oppVoucherIDs: ids(opp, all), tcVoucherIDs: ids(tc, all) };
-            if (!all && !data.oppVoucherIDs && !data.tcVoucherIDs) { alert(IR_resx.NoRowTicked); return; }
+            if (!all && !data.oppVoucherIDs && !data.tcVoucherIDs) return;
             if (unTick) data.schemeCode = scheme();
             var r = post("/ajaxaction/Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP.ashx?action=" + action, {}, data);
             if (r.error) alert(r.error.Message); free(true); location.reload();
