@@ -62,6 +62,9 @@ namespace Ufida.T.Tests.SearchControl
             Assert.NotEqual("", stateKey);
             string where = site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc");
             Assert.Equal("v.Code=N'01'", where);
+            // the panel's boxes as the user left them, posted beside the key (spc.GetSqlWhere): the WHERE of what is typed
+            string box = System.Text.RegularExpressions.Regex.Match(html, "name=\"(spc\\$\\w+)\" value=\"01\"").Groups[1].Value;
+            Assert.Equal("v.Code=N'0''2'", site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc&" + Uri.EscapeDataString(box) + "=0%272"));
         }
 
         [Fact]
@@ -106,7 +109,7 @@ namespace Ufida.T.Tests.SearchControl
             string script = SharedScript(html);
             foreach (string join in new[] { "AjaxSearchHelp.LoadPlanTreeNodes(this.SearchName, this.SearchStyle)", "this.PostBackOptionsClientString.replace(\"{eventArgument}\", argument)",
                 "me.PostBack(\"SelectSearchPlan;\" + list.value)", "[[\"Save\", \"保存\"], [\"SaveAs\", \"另存\"], [\"Rename\", \"重命名\"], [\"Delete\", \"删除\"]]", "me.PostBack(same ? \"OverSave;\" + same : me.Command)",
-                "x.open(\"POST\", this.SqlWhereHandler, false)", "\"__VIEWSTATE=&StateKey=\" + encodeURIComponent(this.StateKey) + \"&CtrlId=\" + encodeURIComponent(this.DomElement.id)" })
+                "x.open(\"POST\", this.SqlWhereHandler, false)", "this.DomElement.querySelectorAll(\"input[name], select[name], textarea[name]\")", "\"__VIEWSTATE=&StateKey=\" + encodeURIComponent(this.StateKey) + \"&CtrlId=\" + encodeURIComponent(this.DomElement.id)" })
                 Assert.Contains(join, script);
         }
 
@@ -119,7 +122,9 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Contains("var giData = [{", html);
             string script = SharedScript(html);
             foreach (string join in new[] { "window[this.id + \"_GridMoveClickHandler\"] = SearchGridRows(grid, ", "SearchGridRows(grid, rows, \"GroupOrderNum\")", "window.giSetCellEnable.split(\";\")", "this.GridMoveClickHandler = SearchGridRows(",
-                "me.DisplayStyle = me.DisplayStyleField.value = 1 - i", "ReportSearchControl.prototype.OnReadyHandler", "window.open(RptSearchEventEntry.Dialog.SearchPlanControl.FilterSetPage)" })
+                "me.DisplayStyle = me.DisplayStyleField.value = 1 - i", "ReportSearchControl.prototype.OnReadyHandler", "window.open(RptSearchEventEntry.Dialog.SearchPlanControl.FilterSetPage)",
+                "if (eventName == \"ReportColumnSet\") RptSearchEventEntry.ColumnSet(RptSearchEventEntry.Dialog)", "AjaxReportHelp.GetCanMatrixFieldNameList(dialog.SearchPlanControl.SearchName)",
+                "row.IsHorizontalLayout = (row.ColumnName || row.FieldName) == list.value", "grid.DrawRows = draw" })
                 Assert.Contains(join, script);
         }
 
@@ -138,11 +143,14 @@ namespace Ufida.T.Tests.SearchControl
         {
             ReportPlan();
             GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = date.ID.ToString(), FieldName = "VoucherDate", GroupTitle = "日期分组", GroupOrderNum = 2 });
-            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into EAP_ReportFilterItem(idSearchPlan,FilterItemID,FieldName,DisplayName,Display,ShowIndex) values(@plan,'f1','Code','编码过滤',0,1),(@plan,'f2','Memo','备注过滤',0,2)", new SqlParameter("@plan", plan.ID));
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into EAP_ReportFilterItem(idSearchPlan,FilterItemID,FieldName,DisplayName,Display,ShowIndex) values(@plan,'f1','Code','编码过滤',0,1),(@plan,'f2','Memo','备注过滤',0,2);"
+                + " insert into eap_reporttemplate(id,name) values(1,'GL_List'); insert into eap_reportsolution(id,ideap_reporttemplate) values(1,1); insert into eap_reporttablecol(ideap_reportsolution,fieldName,ShowIndex,canMatrix) values(1,'VoucherDate',1,1)", new SqlParameter("@plan", plan.ID));
             SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
             string html = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report"), form = "";
+            IList<string> across = AjaxReportHelp.GetCanMatrixFieldNameList("GL_List");
             // the grids' rows as the page's script leaves them in their hidden fields: the second row of each moved up (the two exchange their
-            // order numbers), then the date group's 小计 and the memo filter's 是否显示 ticked
+            // order numbers), then the date group's 小计 and the memo filter's 是否显示 ticked; 横排栏目设置's pick (the column that may go across)
+            // lays its group item across (IsHorizontalLayout)
             foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(html, "id=\"\\w+_rows\" name=\"(\\w+)\" value=\"([^\"]*)\""))
             {
                 bool groups = m.Groups[1].Value == "tongGrid";
@@ -152,12 +160,13 @@ namespace Ufida.T.Tests.SearchControl
                 first[order] = second[order];
                 second[order] = n;
                 second[tick] = groups ? (Newtonsoft.Json.Linq.JToken)true : 1;
+                if (groups) foreach (Newtonsoft.Json.Linq.JToken row in rows) row["IsHorizontalLayout"] = across.Contains(string.IsNullOrEmpty((string)row["ColumnName"]) ? (string)row["FieldName"] : (string)row["ColumnName"]);
                 form += "&" + m.Groups[1].Value + "=" + Uri.EscapeDataString(new Newtonsoft.Json.Linq.JArray(second, first).ToString());
             }
             string answer = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report", "__VIEWSTATE=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value)
                 + "&__EVENTTARGET=spm&__EVENTARGUMENT=SaveAs&spm%24planName=" + Uri.EscapeDataString("我的分组") + form);
             string mine = SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的分组", "1", "GL_List", false, ExternalType.PC).ID.ToString();
-            Assert.Equal(new[] { "日期分组 True", "编码分组 False" }, GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(mine).Select(g => g.GroupTitle + " " + g.IsSum));
+            Assert.Equal(new[] { "日期分组 True True", "编码分组 False False" }, GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(mine).Select(g => g.GroupTitle + " " + g.IsSum + " " + g.IsHorizontalLayout));
             Assert.Equal("备注过滤 1,编码过滤 0", DBSessionFactory.getDBSession("acc1").findDataTable("select group_concat(DisplayName||' '||Display) from (select * from EAP_ReportFilterItem where idSearchPlan=@plan order by ShowIndex)", new SqlParameter("@plan", mine)).Rows[0][0]);
             string shown = System.Text.RegularExpressions.Regex.Match(answer, "var giData = (.*);").Groups[1].Value;
             Assert.True(shown.IndexOf("日期分组") >= 0 && shown.IndexOf("日期分组") < shown.IndexOf("编码分组"), "the answer shows the saved group rows in their order");

@@ -29,8 +29,9 @@ function clsTextBox() { }
 function FilterControl() { }
 FilterControl.prototype.loadFromJSON = SearchLoadFromJSON;
 
-// the filter panel; Init hands it to the page's function OnInited (if named); GetSqlWhere answers the panel's WHERE as the server keeps
-// its state (StateKey): SearchSqlWhereHandler.aspx (SqlWhereHandler) rebuilds the panel of that state and answers its WHERE text
+// the filter panel; Init hands it to the page's function OnInited (if named); GetSqlWhere answers the panel's WHERE of its values as they
+// stand: SearchSqlWhereHandler.aspx (SqlWhereHandler) rebuilds the panel of its state (StateKey), loads the panel's fields posted beside the
+// key (as a browser posts them) and answers its WHERE text
 function SearchPlanControl() { }
 SearchPlanControl.prototype.loadFromJSON = SearchLoadFromJSON;
 SearchPlanControl.prototype.Init = function () {
@@ -40,7 +41,10 @@ SearchPlanControl.prototype.GetSqlWhere = function () {
     var x = new XMLHttpRequest();
     x.open("POST", this.SqlWhereHandler, false);
     x.setRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-    x.send("__VIEWSTATE=&StateKey=" + encodeURIComponent(this.StateKey) + "&CtrlId=" + encodeURIComponent(this.DomElement.id));
+    x.send("__VIEWSTATE=&StateKey=" + encodeURIComponent(this.StateKey) + "&CtrlId=" + encodeURIComponent(this.DomElement.id)
+        + [].map.call(this.DomElement.querySelectorAll("input[name], select[name], textarea[name]"), function (e) {
+            return e.disabled || /^(button|submit|image|reset)$/.test(e.type) || /^(checkbox|radio)$/.test(e.type) && !e.checked ? "" : "&" + encodeURIComponent(e.name) + "=" + encodeURIComponent(e.value);
+        }).join(""));
     return x.responseText;
 };
 
@@ -170,6 +174,8 @@ function SearchGridRows(grid, rows, order) {
         });
     }
     draw();
+    grid.GridRows = rows;
+    grid.DrawRows = draw;
     return function (direction) {
         var i = rows.indexOf(picked), j = direction == "up" ? i - 1 : i + 1, n;
         if (i < 0 || j < 0 || j >= rows.length) return;
@@ -201,8 +207,28 @@ ReportFilterItemControl.prototype.Init = function () {
     this.GridMoveClickHandler = SearchGridRows(document.getElementById(this.GridId), null, "ShowIndex");
 };
 
-// the report dialog's links: 更多条件 (ReportFilterSet) opens the panel's filter-set page (FilterSetPage); 横排栏目设置 (ReportColumnSet) has none
+// the report dialog's links: 更多条件 (ReportFilterSet) opens the panel's filter-set page (FilterSetPage); 横排栏目设置 (ReportColumnSet) lists
+// beside its link the columns that may go across (AjaxReportHelp.GetCanMatrixFieldNameList)
 function RptSearchEventEntry(eventName) {
     if (eventName == "ReportFilterSet") window.open(RptSearchEventEntry.Dialog.SearchPlanControl.FilterSetPage);
+    if (eventName == "ReportColumnSet") RptSearchEventEntry.ColumnSet(RptSearchEventEntry.Dialog);
     return false;
 }
+
+// the column picked is laid across: the group item of that column (its ColumnName, else FieldName, as the server gives it the 横排 tick) gets
+// IsHorizontalLayout, the others lose it ("(无)": none); the grid's rows field carries it to 保存 / 另存
+RptSearchEventEntry.ColumnSet = function (dialog) {
+    var link = document.getElementById(dialog.ReportOptionControl.ID + "_ReportColumnSet"), list = document.getElementById(link.id + "_list");
+    var grid = document.getElementById(dialog.GroupSumItemControl.getAttribute("gridClientId")), names;
+    if (list) return;
+    names = AjaxReportHelp.GetCanMatrixFieldNameList(dialog.SearchPlanControl.SearchName);
+    if (names.error) alert(names.error.Message);
+    list = link.parentNode.insertBefore(document.createElement("select"), link.nextSibling);
+    list.id = link.id + "_list";
+    [""].concat(names.value || []).forEach(function (name) { list.appendChild(new Option(name || "(无)", name)); });
+    grid.GridRows.forEach(function (row) { if (row.IsHorizontalLayout) list.value = row.ColumnName || row.FieldName; });
+    list.onchange = function () {
+        grid.GridRows.forEach(function (row) { row.IsHorizontalLayout = (row.ColumnName || row.FieldName) == list.value; });
+        grid.DrawRows();
+    };
+};
