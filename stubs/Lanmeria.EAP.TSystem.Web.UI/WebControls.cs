@@ -220,6 +220,13 @@ namespace Lanmeria.EAP.TSystem.Web.UI.WebControls
             base.AddAttributesToRender(writer);
         }
 
+        /// <summary>As System.Web's: a box the browser posts (enabled, not read-only, shown) keeps no Text in its view state: the post brings it.</summary>
+        protected override object SaveViewState()
+        {
+            if (Enabled && !ReadOnly && Visible) ViewState.SetItemDirty("Text", false);
+            return base.SaveViewState();
+        }
+
         public virtual bool LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
             string value = postCollection[postDataKey];

@@ -199,6 +199,38 @@ namespace Ufida.T.Tests.SearchControl
         }
 
         [Fact]
+        public void J034_more_conditions_opens_the_filter_set_page_whose_items_and_order_the_panel_then_shows()
+        {
+            SearchItem memo = Item(plan.SearchInfo, "Memo", "备注", ControlType.TextBox, false);
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("update EAP_SearchItem_Ext set BeginDefault='' where Id=@memo", new SqlParameter("@memo", memo.ID));
+            ReportPlan();
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report");
+            Assert.Contains("FilterSetPage:\"/tplus/CommonPage/SearchFilter/RefFilterSet.aspx?planId=" + plan.ID, html);
+            string page = site.Send("CommonPage/SearchFilter/RefFilterSet.aspx", "planId=" + plan.ID);
+            Newtonsoft.Json.Linq.JArray rows = Newtonsoft.Json.Linq.JArray.Parse(System.Web.HttpUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(page, "name=\"items_rows\"[^>]* value=\"([^\"]*)\"").Groups[1].Value));
+            Assert.Equal(new[] { "编码 True", "日期 False", "备注 False" }, rows.Select(r => r["Title"] + " " + r["Visible"]));
+            // as the page's script leaves the rows: 备注 ticked and moved to the top, 编码 under it, 日期 not ticked
+            rows[2]["Visible"] = true;
+            rows[2]["OrderNum"] = 1;
+            rows[0]["OrderNum"] = 2;
+            rows[1]["OrderNum"] = 3;
+            string answer = site.Send("CommonPage/SearchFilter/RefFilterSet.aspx", "planId=" + plan.ID, "__VIEWSTATE=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(page, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value)
+                + "&__EVENTVALIDATION=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(page, "id=\"__EVENTVALIDATION\" value=\"([^\"]*)\"").Groups[1].Value)
+                + "&btnOk=" + Uri.EscapeDataString("确定") + "&items_rows=" + Uri.EscapeDataString(new Newtonsoft.Json.Linq.JArray(rows[2], rows[0], rows[1]).ToString()));
+            string cacheId = System.Text.RegularExpressions.Regex.Match(answer, "FilterSetDone\\('(\\w+)'\\)").Groups[1].Value;
+            Assert.NotEqual("", cacheId);
+            // the page's FilterSetDone: the id in the opener's <panel>$filterSetCacheId, the opener's form posted (with the panel's own box)
+            string shown = site.Send("CommonPage/SearchFilter/ReportSearch.aspx", "SearchName=GL_List&Style=Report", "__VIEWSTATE=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value)
+                + "&spc%24filterSetCacheId=" + cacheId + "&" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(html, "name=\"(spc\\$fc\\d+c)\"").Groups[1].Value) + "=01");
+            Assert.True(shown.IndexOf("FilterControls[\"Memo\"]") > 0 && shown.IndexOf("FilterControls[\"Memo\"]") < shown.IndexOf("FilterControls[\"Code\"]"), "the panel shows 备注, then 编码");
+            Assert.DoesNotContain("FilterControls[\"VoucherDate\"]", shown);
+            // the new box starts empty (its default), not with the value of the box that stood in its place
+            string stateKey = System.Text.RegularExpressions.Regex.Match(shown, "StateKey:'(\\w+)'").Groups[1].Value;
+            Assert.Equal("v.Code=N'01'", site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc"));
+        }
+
+        [Fact]
         public void J036_GetSqlWhere_keeps_the_WHERE_under_a_key_LoadPlanTreeNodes_lists_the_plans()
         {
             string key = AjaxSearchHelp.GetSqlWhere(new SearchClientData { PlanId = plan.ID.ToString(), SearchItemValues = new List<SearchItemValue> {

@@ -143,6 +143,13 @@ namespace Ufida.T.EAP.WebControls
             return changed;
         }
 
+        /// <summary>As a text box: a box the browser posts (not read-only, shown) keeps not its date in its view state: the post brings it.</summary>
+        protected override object SaveViewState()
+        {
+            if (!ReadOnly && Visible) foreach (string key in new[] { "Date", "Value", "Text" }) ViewState.SetItemDirty(key, false);
+            return base.SaveViewState();
+        }
+
         public bool RenderInitScript { get; set; }
         public WebControl Editor { get { return this; } }
     }
