@@ -302,12 +302,19 @@ namespace Ufida.T.Tests.UIP
             Assert.Equal("SO-1", warnings.GetWarningData("SaleEarlyWarning", "Code").DataTable.Rows[0][0]);
         }
 
+        // J198: the card's service errors are shown by 052's handler of their type: a business error one line per error it gathers,
+        // the mutex error titled 提示, the memory error closing the tab or window
         [Fact]
-        public void J198_unknown_errors_are_shown_and_logged_business_and_session_errors_shown()
+        public void J198_unknown_errors_are_shown_and_logged_business_mutex_memory_and_session_errors_by_their_handlers()
         {
             Assert.Contains("来源单据类型ID为空", Get(new Ufida.T.UIP.ViewManager.View(), "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&RelationPosition=1"));
             Assert.Contains("来源单据类型ID为空", File.ReadAllText(Path.Combine(Ufida.T.Platform.Settings.LogFolder, "UIPLog.log")));
-            Assert.Contains("AA001", ExceptionHandlerFactory.GetExceptionHandler(new BusinessException("AA001")).GetMessage());
+            refusal = new BusinessException("档案检查未通过") { BusinessExceptions = new List<BusinessException> { new BusinessException("名称不能为空"), new BusinessException("编码已存在") } };
+            Assert.Contains("MessageBox.Alert('档案检查未通过','档案检查未通过\\\\n名称不能为空\\\\n编码已存在',null,{Icon:'Error',MultiLine:true})", Get(new Card(), "Card.aspx", "Action=edit&ID=1"));
+            refusal = new MutexException(new MutexMsgInfo { Description = "部门档案正被admin修改" });
+            Assert.Contains("MessageBox.Alert('提示','部门档案正被admin修改'", Get(new Card(), "Card.aspx", "Action=edit&ID=1"));
+            refusal = new MemoryCheckException("服务器可用内存不足");
+            Assert.Contains("if(top&&top.top.closeopenedtab){top.closeopenedtab();}else{self.close();}", Get(new Card(), "Card.aspx", "Action=edit&ID=1"));
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
@@ -400,7 +407,10 @@ namespace Ufida.T.Tests.UIP
             return new UFTable(t);
         }
 
-        public CardDTO FindById(object id) { return cards.Find(c => c.ID.ToString() == id.ToString()); }
+        /// <summary>The error the card's service raises on reading a record (J198), if any.</summary>
+        private Exception refusal;
+
+        public CardDTO FindById(object id) { if (refusal != null) throw refusal; return cards.Find(c => c.ID.ToString() == id.ToString()); }
         public IList FindList(string where) { return cards; }
         public void Update(CardDTO dto) { calls.Add("Update " + dto.ID + " " + dto.Name); }
     }

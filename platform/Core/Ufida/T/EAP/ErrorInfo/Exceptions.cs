@@ -31,9 +31,10 @@ namespace Ufida.T.EAP.ErrorInfo
         public ErrorIcon ErrorIcon { get; set; }
     }
 
-    /// <summary>A business rule refused the operation; the code names a resource text that the variables fill.</summary>
+    /// <summary>A business rule refused the operation; the code names a resource text that the variables fill (not a PlatformException,
+    /// nor are the permission, memory and mutex errors: 052's handler factory tests PlatformException before them).</summary>
     [Serializable]
-    public class BusinessException : PlatformException
+    public class BusinessException : Exception
     {
         public BusinessException() { }
 
@@ -43,13 +44,26 @@ namespace Ufida.T.EAP.ErrorInfo
         public BusinessException(string errorCode) : this(errorCode, new object[0]) { }
 
         public BusinessException(string errorCode, params object[] variables)
-            : base(Text(errorCode, variables), errorCode, null)
+            : base(Text(errorCode, variables))
         {
+            ErrorCode = errorCode;
             Variables = variables == null ? null : variables.Select(v => Convert.ToString(v)).ToList();
         }
 
         /// <summary>The message of the error code, filled with its variables.</summary>
         public string GetResourceValue() { return Message; }
+
+        public string ErrorCode { get; set; }
+
+        public string OperatingValue { get; set; }
+
+        public string DetailMessage { get; set; }
+
+        public System.Collections.Generic.List<string> Variables { get; set; }
+
+        public string UserFieldName { get; set; }
+
+        public ErrorIcon ErrorIcon { get; set; }
 
         private static string Text(string errorCode, object[] variables)
         {
@@ -87,21 +101,21 @@ namespace Ufida.T.EAP.ErrorInfo
 
     /// <summary>The user lacks the right for the operation.</summary>
     [Serializable]
-    public class PermissionException : PlatformException
+    public class PermissionException : Exception
     {
         public PermissionException(string message) : base(message) { }
     }
 
     /// <summary>The server's free memory is below the limit.</summary>
     [Serializable]
-    public class MemoryCheckException : PlatformException
+    public class MemoryCheckException : Exception
     {
         public MemoryCheckException(string message) : base(message) { }
     }
 
     /// <summary>A function is in use and excludes the one asked for.</summary>
     [Serializable]
-    public class MutexException : PlatformException
+    public class MutexException : Exception
     {
         public MutexException(MutexMsgInfo info) : base(info == null ? "Mutex" : info.Description)
         {
