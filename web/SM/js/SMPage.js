@@ -52,7 +52,7 @@ var SMPage = {
                 var d = {};
                 [].forEach.call(document.querySelectorAll(".FilterItem"), function (item) {
                     var f = /FieldName:"(\w+)"/.exec(item.nextElementSibling.textContent)[1];
-                    d[names[f] || f] = item.querySelector("input").value || null;
+                    d[names[f] || f] = item.querySelector("input, select").value || null;
                 });
                 return d;
             },

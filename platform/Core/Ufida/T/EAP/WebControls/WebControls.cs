@@ -32,9 +32,9 @@ namespace Ufida.T.EAP.WebControls
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
-            writer.AddAttribute(SW.HtmlTextWriterAttribute.Type, "text");
+            if (TagKey == SW.HtmlTextWriterTag.Input) writer.AddAttribute(SW.HtmlTextWriterAttribute.Type, "text");
             writer.AddAttribute(SW.HtmlTextWriterAttribute.Name, UniqueID);
-            writer.AddAttribute(SW.HtmlTextWriterAttribute.Value, Value);
+            if (TagKey == SW.HtmlTextWriterTag.Input) writer.AddAttribute(SW.HtmlTextWriterAttribute.Value, Value);
             if (ReadOnly) writer.AddAttribute(SW.HtmlTextWriterAttribute.ReadOnly, "readonly");
             base.AddAttributesToRender(writer);
         }
@@ -109,13 +109,48 @@ namespace Ufida.T.EAP.WebControls
             EnumItems.Add(new EnumItem { Id = value, Code = value, Name = text });
         }
 
-        /// <summary>The box, then the enumeration items it offers.</summary>
+        /// <summary>The items offered (id, name, ...): those set, else those shown before the postback (kept in the view state).</summary>
+        private string[] Items
+        {
+            get
+            {
+                if (EnumItems == null && string.IsNullOrEmpty(EnumName)) return (string[])ViewState["Items"];
+                List<string> items = new List<string>();
+                foreach (EnumItem item in EnumItems ?? new EnumItem[0]) { items.Add(item.Id); items.Add(item.Name); }
+                return items.ToArray();
+            }
+        }
+
+        /// <summary>A box bound to an enumeration or given items that takes no typed value is a list (select) of the items by name,
+        /// posting the id picked; one that does is a text box offering the items (its datalist).</summary>
+        protected override SW.HtmlTextWriterTag TagKey { get { return Items != null && !AllowEdit ? SW.HtmlTextWriterTag.Select : SW.HtmlTextWriterTag.Input; } }
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            ViewState["Items"] = Items;
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            if (TagKey != SW.HtmlTextWriterTag.Select) { base.RenderContents(writer); return; }
+            string[] items = Items;
+            bool found = false;
+            for (int i = 0; i < items.Length; i += 2) found |= items[i] == Value;
+            if (!found && Value.Length > 0) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(Value) + "\" selected=\"selected\">" + HttpUtility.HtmlEncode(Text) + "</option>");
+            for (int i = 0; i < items.Length; i += 2)
+                writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(items[i]) + "\"" + (items[i] == Value ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(items[i + 1]) + "</option>");
+        }
+
+        /// <summary>The box, then the items it offers.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
+            string[] items = Items;
+            if (items != null && AllowEdit) Attributes["list"] = ClientID + "_items";
             base.Render(writer);
-            if (EnumItems == null) return;
+            if (items == null || !AllowEdit) return;
             writer.Write("<datalist id=\"" + ClientID + "_items\">");
-            foreach (EnumItem item in EnumItems) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(item.Id) + "\">" + HttpUtility.HtmlEncode(item.Name) + "</option>");
+            for (int i = 0; i < items.Length; i += 2) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(items[i]) + "\">" + HttpUtility.HtmlEncode(items[i + 1]) + "</option>");
             writer.Write("</datalist>");
         }
     }
