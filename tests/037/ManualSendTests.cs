@@ -45,11 +45,15 @@ namespace Ufida.T.Tests.SMUIP
             return acc;
         }
 
-        /// <summary>The value of the page's form field of that name.</summary>
+        /// <summary>The value of the page's form field of that name (a list's: the item picked).</summary>
         private static string Field(string page, string name)
         {
-            return System.Web.HttpUtility.HtmlDecode(Regex.Match(page, "name=\"" + Regex.Escape(name) + "\"[^>]*? value=\"([^\"]*)\"").Groups[1].Value);
+            Match list = Regex.Match(page, "<select name=\"" + Regex.Escape(name) + "\"[^>]*>(?:(?!</select>)[\\s\\S])*?<option value=\"([^\"]*)\" selected=\"selected\"");
+            return System.Web.HttpUtility.HtmlDecode(list.Success ? list.Groups[1].Value : Regex.Match(page, "name=\"" + Regex.Escape(name) + "\"[^>]*? value=\"([^\"]*)\"").Groups[1].Value);
         }
+
+        /// <summary>The page without the line breaks and indents its lists are written with.</summary>
+        private static string Flat(string page) { return Regex.Replace(page, "\\s*\\n\\s*", ""); }
 
         /// <summary>The users of the receiver rows the card gives the browser.</summary>
         private static string Receivers(string page)
@@ -174,7 +178,7 @@ namespace Ufida.T.Tests.SMUIP
             acc.executeNonQuery("insert into AA_Person(id,code,name) values(1,'P1','李明');insert into eap_user(id,name,IdPerson) values('9','admin',null),('2','li.ming',1);" +
                 "insert into AA_DR_MemberNew(id,code,name,cardcode) values(5,'M05','会员甲','C005')");
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS252501&Action=add", open = web.Send(url);
-            Assert.Contains("<select id=\"MessageReceiver_0_UserDTO\" data-ref=\"UserDTO\" onchange=\"GridHelper_Pick(this, 'MessageReceiverData')\">", open);
+            Assert.Contains("<select id=\"MessageReceiver_0_UserDTO\" data-ref=\"UserDTO\" onchange=\"GridHelper_Pick(this, 'MessageReceiverData'); if (window.OnGridRowValueChangeHandler) OnGridRowValueChangeHandler(this)\">", open);
             Assert.Contains("<option value=\"2\" data-name=\"li.ming\" data-personname=\"李明\">li.ming</option>", open);
             Assert.Equal("[]", Field(open, "MessageReceiverData"));
             // 确定 posts the grid's field as its script writes it when li.ming is picked in the second row
@@ -192,6 +196,47 @@ namespace Ufida.T.Tests.SMUIP
                 Uri.EscapeDataString("[{\"MemberDTO\":{\"ID\":\"5\",\"Name\":\"会员甲\",\"CardCode\":\"C005\"}}]")));
             Assert.Contains("<option value=\"5\" selected=\"selected\" data-name=\"会员甲\" data-cardcode=\"C005\">会员甲</option></select></td><td data-field=\"MemberDTO_CardCode\">C005</td>",
                 web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=" + acc.findValue("select id from SM_VoucherMessageRule where code='V1'")));
+        }
+
+        // J113 J114 J116 (issue 77): a card's boxes are lists of their items by name that post the id picked (still listed once the card is
+        // posted), its buttons show their captions, and the scripts it includes are served: every card's code check and 取消, the voucher
+        // card's templates of the object picked, the report card's users who hold the report's right (its user lists call the card's handler)
+        [Fact]
+        public void J113_J114_J116_the_cards_list_their_boxes_items_by_name_show_their_captions_and_include_their_scripts()
+        {
+            WebSessionTests.Site web = MessageCenter();
+            DBSession acc = Rules();
+            acc.executeNonQuery("insert into eap_user(id,name) values('9','admin'),('5','zhao');insert into eap_enum(id,enumType,code,name) values('2391','239','01','低'),('2392','239','02','高');" +
+                "insert into eap_printdir(id,name) values(1,'销货单');insert into eap_printtemplate(id,title,IdPrintDir,templateType) values(1,'样式一',1,'1'),(2,'合计联',1,'3')");
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
+            foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520", "SYS252501" })
+            {
+                string card = Flat(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=add"));
+                foreach (Match src in Regex.Matches(card, "src=\"/tplus/((BAPView|CommonPage|SM)/[^\"]*)\"")) Assert.True(File.Exists(Path.Combine(dir, src.Groups[1].Value)), src.Value);
+                Assert.Contains("<select name=\"rcbPriority\" id=\"rcbPriority\"><option value=\"2391\" selected=\"selected\">低</option><option value=\"2392\">高</option></select>", card);
+                Assert.Contains("value=\"确定\" id=\"btnOK\"", card);
+                Assert.Contains("value=\"取消\" id=\"btn_Cancel\"", card);
+            }
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=add", open = web.Send(url);
+            Assert.Contains("<select name=\"rcbMessageObject\" id=\"rcbMessageObject\"><option value=\"\" selected=\"selected\"></option><option value=\"7\">销货单</option></select>", Flat(open));
+            string saved = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V1&txtMessageName=r&rcbMessageObject=7&rcbSentTemplate=1&chkInterMessage=on&MessageReceiverData=" +
+                Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}}]"));
+            Assert.Contains("PageAlert('MC_SaveSuccess')", saved);
+            Assert.Contains("<option value=\"7\" selected=\"selected\">销货单</option>", saved);
+            Assert.Equal("7|1", acc.findValue("select idMessageObject||'|'||template from SM_VoucherMessageRule where code='V1'"));
+            // the scripts' calls: a taken code, the templates of the object picked (not the total one), the holders of the report's right (the system's users)
+            string ajax = "ajaxpro/Ufida.T.SM.UIP.VoucherMessageEditView,Ufida.T.SM.UIP.ashx";
+            Assert.Equal("true|false", web.Send(ajax, "{\"messageCode\":\"V1\"}", ajaxMethod: "IsExitMessageCode") + "|" + web.Send(ajax, "{\"messageCode\":\"V2\"}", ajaxMethod: "IsExitMessageCode"));
+            Assert.Contains("MessageTemplate.IsExitMessageCode(code.value)", File.ReadAllText(Path.Combine(dir, "SM", "MessageCenter", "Js", "Card", "MessageViewBase.js")));
+            string templates = web.Send(ajax, "{\"idMessageObject\":\"7\"}", ajaxMethod: "GetPrintTemplateByMessageObjectId");
+            Assert.Contains("\"Id\":\"1\",", templates);
+            Assert.DoesNotContain("合计联", templates);
+            Assert.Contains("MessageTemplate.GetPrintTemplateByMessageObjectId(obj.value)", File.ReadAllText(Path.Combine(dir, "SM", "MessageCenter", "Js", "Card", "VoucherMessageEditView.js")));
+            string report = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2515&Action=add");
+            Assert.Contains("<select id=\"MessageReceiver_0_UserDTO\" data-ref=\"UserDTO\" onchange=\"GridHelper_Pick(this, 'MessageReceiverData'); if (window.OnGridRowValueChangeHandler) OnGridRowValueChangeHandler(this)\" onfocus=\"if (window.OnUserBeforeDropDown) OnUserBeforeDropDown(this)\"", report);
+            Assert.Contains("<option value=\"5\" data-name=\"zhao\"", report);
+            Assert.Equal("\"'9'\"", web.Send("ajaxpro/Ufida.T.SM.UIP.SearchMessageEditView,Ufida.T.SM.UIP.ashx", "{}", ajaxMethod: "GetUserIdsByFunctionAuth"));
+            Assert.Contains("function OnUserBeforeDropDown(list) {", File.ReadAllText(Path.Combine(dir, "SM", "MessageCenter", "Js", "Card", "SearchMessageEditView.js")));
         }
 
         [Fact]

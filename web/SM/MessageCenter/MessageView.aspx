@@ -6,14 +6,14 @@
 <l:Panel ID="divBaseInfo" runat="server"><l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" /></l:Panel>
 <l:Panel ID="fieldset_AccRecievers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></l:Panel>
 <l:Panel ID="fieldset_Receivers" runat="server"><l:Panel ID="divReceivers" runat="server" /></l:Panel><l:Panel ID="divSearchReceivers" runat="server" />
-<l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" /><l:CheckBox ID="chkMail" runat="server" /><h:HtmlInputButton ID="btnMail" runat="server" />
+<l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" Value="短信模板" /><l:CheckBox ID="chkMail" runat="server" /><h:HtmlInputButton ID="btnMail" runat="server" Value="邮件附件" />
 <l:CheckBox ID="chkInterMessage" runat="server" /><l:CheckBox ID="chkDalrevik" runat="server" /><l:CheckBox ID="chkWeixin" runat="server" />
-<h:HtmlInputButton ID="btnDalrevikSendContent" runat="server" /><h:HtmlInputButton ID="btnMessageContent" runat="server" /><r:RefComboBox ID="rcbPriority" runat="server" />
+<h:HtmlInputButton ID="btnDalrevikSendContent" runat="server" Value="工作圈内容" /><h:HtmlInputButton ID="btnMessageContent" runat="server" Value="消息内容" /><r:RefComboBox ID="rcbPriority" runat="server" />
 <l:Panel ID="divSendTemplate" runat="server"><r:RefComboBox ID="rcbSentTemplate" runat="server" /></l:Panel>
 <l:Panel ID="divSendTime" runat="server"><l:CheckBoxList ID="rdoSendTime" runat="server" /></l:Panel>
 <l:Panel ID="divContent" runat="server"><l:TextBox ID="txtSendTitle" runat="server" /><l:TextBox ID="txtSendText" runat="server" /></l:Panel>
-<h:HtmlInputButton ID="btnSearchOption" runat="server" /><h:HtmlInputButton ID="btnSendTime" runat="server" /><l:Panel ID="scriptContainer" runat="server" />
-<l:Panel ID="divReceiversAttachments" runat="server"><h:HtmlInputButton ID="btnReceiversAttachments" runat="server" /><l:CheckBox ID="chkReceiversAttachments" runat="server" /><l:HiddenField ID="receiversAttachmentsId" runat="server" /><l:Label ID="lbReceiversAttachmentCounter" runat="server" /></l:Panel>
-<h:HtmlInputButton ID="btnRefTemplate" runat="server" /><l:Literal ID="Literal141" runat="server" />
-<l:Button ID="btnOK" runat="server" /><l:Button ID="btn_Cancel" runat="server" />
+<h:HtmlInputButton ID="btnSearchOption" runat="server" Value="查询条件" /><h:HtmlInputButton ID="btnSendTime" runat="server" Value="发送时间" /><l:Panel ID="scriptContainer" runat="server" />
+<l:Panel ID="divReceiversAttachments" runat="server"><h:HtmlInputButton ID="btnReceiversAttachments" runat="server" Value="上传" /><l:CheckBox ID="chkReceiversAttachments" runat="server" /><l:HiddenField ID="receiversAttachmentsId" runat="server" /><l:Label ID="lbReceiversAttachmentCounter" runat="server" /></l:Panel>
+<h:HtmlInputButton ID="btnRefTemplate" runat="server" Value="参照模板" /><l:Literal ID="Literal141" runat="server" />
+<l:Button ID="btnOK" runat="server" Text="确定" /><l:Button ID="btn_Cancel" runat="server" Text="取消" />
 </form></body></html>

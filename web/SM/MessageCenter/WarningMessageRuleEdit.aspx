@@ -37,8 +37,8 @@ protected override void InitControlData()
 <l:TextBox ID="txtMessageCode" runat="server" /><l:TextBox ID="txtMessageName" runat="server" /><r:RefComboBox ID="rcbMessageType" runat="server" /><r:RefComboBox ID="rcbMessageObject" runat="server" />
 <h:HtmlGenericControl ID="divAccReceivers" runat="server"><l:CheckBoxList ID="chkAssociateReceiver" runat="server" /></h:HtmlGenericControl>
 <h:HtmlGenericControl ID="divReceivers" runat="server" />
-<l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" /><h:HtmlInputCheckBox ID="chkControlSendNum" runat="server" /><l:TextBox ID="txtSendNum" runat="server" />
+<l:CheckBox ID="chkSMS" runat="server" /><h:HtmlInputButton ID="btnSetSMSTemplate" runat="server" Value="短信模板" /><h:HtmlInputCheckBox ID="chkControlSendNum" runat="server" /><l:TextBox ID="txtSendNum" runat="server" />
 <l:CheckBox ID="chkMail" runat="server" /><l:CheckBox ID="chkInterMessage" runat="server" /><r:RefComboBox ID="rcbPriority" runat="server" />
-<h:HtmlInputButton ID="btnSearchOption" runat="server" /><h:HtmlInputButton ID="btnSendTime" runat="server" />
-<l:Button ID="btnOK" runat="server" />
+<h:HtmlInputButton ID="btnSearchOption" runat="server" Value="查询条件" /><h:HtmlInputButton ID="btnSendTime" runat="server" Value="发送时间" />
+<l:Button ID="btnOK" runat="server" Text="确定" />
 </form></body></html>

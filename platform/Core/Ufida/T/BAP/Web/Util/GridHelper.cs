@@ -11,7 +11,9 @@ namespace Ufida.T.BAP.Web.Util
     /// in the form field "&lt;grid name&gt;Data", which the grid keeps in its container.
     /// The grid draws its rows (the rows set or posted, then EmptyRowCount empty ones) with its visible columns: a column
     /// "X_Y" is field Y of the reference X, drawn after X, which is a list of X's items (UserDTO: the account's users,
-    /// MemberDTO: the members); picking one in a row writes it ({"ID","Name", its fields}) into that row of the field.
+    /// MemberDTO: the members); picking one in a row writes it ({"ID","Name", its fields}) into that row of the field, then calls the
+    /// handlers the page named (the column's OnRefClicked, the table's OnCellValueChanged); a list's focus calls the column's
+    /// beforeDropDown, its click the column's OnRefClick.
     /// </summary>
     public class GridHelper
     {
@@ -122,7 +124,12 @@ namespace Ufida.T.BAP.Web.Util
                         Dictionary<string, object> picked = items[reference].FirstOrDefault(i => Convert.ToString(i["ID"]) == id);
                         if (f == reference)
                         {
-                            html.Append("<td><select id=\"" + grid.name + "_" + r + "_" + f + "\" data-ref=\"" + f + "\" onchange=\"GridHelper_Pick(this, '" + grid.field.ClientID + "')\"" + (table.ReadOnly ? " disabled=\"disabled\"" : "") + "><option value=\"\"></option>");
+                            GridColumn column = table.FindColumn(f);
+                            html.Append("<td><select id=\"" + grid.name + "_" + r + "_" + f + "\" data-ref=\"" + f + "\" onchange=\"GridHelper_Pick(this, '" + grid.field.ClientID + "')"
+                                + Hook("; ", column.GetFieldValue("OnRefClicked")) + Hook("; ", table.GetFieldValue("OnCellValueChanged")) + "\""
+                                + (column.GetFieldValue("beforeDropDown") != null ? " onfocus=\"" + Hook("", column.GetFieldValue("beforeDropDown")) + "\"" : "")
+                                + (column.GetFieldValue("OnRefClick") != null ? " onclick=\"" + Hook("", column.GetFieldValue("OnRefClick")) + "\"" : "")
+                                + (table.ReadOnly ? " disabled=\"disabled\"" : "") + "><option value=\"\"></option>");
                             foreach (Dictionary<string, object> i in items[f])
                                 html.Append("<option value=\"" + Encode(i["ID"]) + "\"" + (i == picked ? " selected=\"selected\"" : "")
                                     + string.Concat(i.Where(p => p.Key != "ID").Select(p => " data-" + p.Key.ToLower() + "=\"" + Encode(p.Value) + "\"")) + ">" + Encode(i["Name"]) + "</option>");
@@ -150,6 +157,12 @@ namespace Ufida.T.BAP.Web.Util
             }
 
             private static string Encode(object value) { return System.Web.HttpUtility.HtmlEncode(Convert.ToString(value)); }
+
+            /// <summary>The call of the handler the page named for a list's event (its script's function, where the page has it; none named: nothing).</summary>
+            private static string Hook(string before, object handler)
+            {
+                return handler == null ? string.Empty : before + "if (window." + Encode(handler) + ") " + Encode(handler) + "(this)";
+            }
         }
     }
 
