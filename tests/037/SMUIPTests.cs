@@ -364,6 +364,10 @@ namespace Ufida.T.Tests.SMUIP
                 .OrderBy(m => (string)m["Name"]).Select(m => m["Name"] + "," + m["ParentName"] + "," + m["ShowIndex"] + "," + m["OptionType"] + "," + m["IsVisible"] + "," + m["IsEnable"] + "," + (m["Tag"] != null && m["Tag"].HasValues)));
             Assert.Equal("GL,,0,1,True,True,False;IsMarkDeliveryInUse,Member,1,0,False,False,True;IsMultiCurrency,,3,0,False,True,False;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos()));
             Assert.Equal("IsMarkDeliveryInUse,Member,1,0,False,False,True;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos("Member")));
+            // an option's drop-down items come in their set order, not in the table's
+            Sql("acc001", "update eap_accInformation set EnumNames='TruckSource' where name='IsMultiCurrency'; insert into eap_enum(id,enumType,code,name,Position) values('2','TruckSource','02','自有车',2),('1','TruckSource','01','外协车',1)");
+            Assert.Equal("[[{\"text\":\"外协车\",\"value\":\"01\"},{\"text\":\"自有车\",\"value\":\"02\"}]]", Newtonsoft.Json.Linq.JObject.Parse(api.GetAccInfos().ExecuteAsync(default(System.Threading.CancellationToken)).Result
+                .Content.ReadAsStringAsync().Result)["Models"].Single(m => (string)m["Name"] == "IsMultiCurrency")["DataSources"].ToString(Formatting.None));
         }
 
         // J111: the option page's script expressions

@@ -7,7 +7,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.EAP.Interface
 {
-    /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name); an item not there is an empty item with the id or code asked for.</summary>
+    /// <summary>The enumerations of the account, read from its table eap_enum (id, enumType, code, name, Position); an item not there is an empty item with the id or code asked for.</summary>
     public partial class EnumService : IEnumService
     {
         public EnumItem getEnumItem(string id)
@@ -69,9 +69,9 @@ namespace Ufida.T.EAP.Interface
 
         public EnumItem[] getEnumValuesByName(string enumType, string where, int top)
         {
-            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name from eap_enum where enumType=@p0" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new SqlParameter("@p0", enumType));
+            DataTable table = DBSessionFactory.getDBSession().findDataTable("select id,code,name,Position from eap_enum where enumType=@p0" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new SqlParameter("@p0", enumType));
             EnumItem[] items = new EnumItem[table.Rows.Count];
-            for (int i = 0; i < items.Length; i++) items[i] = new EnumItem { Id = Convert.ToString(table.Rows[i]["id"]), Code = Convert.ToString(table.Rows[i]["code"]), Name = Convert.ToString(table.Rows[i]["name"]) };
+            for (int i = 0; i < items.Length; i++) items[i] = new EnumItem { Id = Convert.ToString(table.Rows[i]["id"]), Code = Convert.ToString(table.Rows[i]["code"]), Name = Convert.ToString(table.Rows[i]["name"]), Position = table.Rows[i]["Position"] is DBNull ? 0 : Convert.ToInt32(table.Rows[i]["Position"]) };
             return items;
         }
 
