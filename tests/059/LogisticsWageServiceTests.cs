@@ -73,11 +73,19 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J078_new_voucher_of_the_service_has_the_defaults_of_its_BE()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('17', 'DataSource', '17', '手工录入'), ('00', 'VoucherState', '00', '保存')");
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('17', 'DataSource', '17', '手工录入'), ('00', 'VoucherState', '00', '保存'), ('5302', 'WL_PieceType', '01', '按件'), ('202612', 'WA_WagePeriod', '202612', '2026年12月')");
+            db.executeNonQuery("insert into eap_accInformation (name, value, SysID) values ('WarehousingLogisticsWage', '1', 'SM'); insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 11, '2026-11-01', '2026-11-30')");
             string dto = Rest("LogisticsPieceWageSettleVoucher.GetInstance", "{\"args\":null}");
             Assert.Contains("\"VoucherTypeCode\":\"WL10\"", dto);
             Assert.Contains("\"Name\":\"手工录入\"", dto);
             Assert.Contains("\"Name\":\"保存\"", dto);
+            // saved as it came, with a line, and opened again: it keeps its source, piece type and wage period
+            JObject v = (JObject)JObject.Parse(dto.Substring(dto.IndexOf('{')))["Value"];
+            v["Details"] = JObject.Parse(Voucher)["dto"]["Details"];
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", "{\"dto\":" + v.ToString(Newtonsoft.Json.Formatting.None) + "}"));
+            string found = Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"1\"}");
+            JObject back = (JObject)JObject.Parse(found.Substring(found.IndexOf('{')))["Value"];
+            Assert.Equal("17 5302 202612", back.SelectToken("DataSource.Id") + " " + back.SelectToken("PieceType.Id") + " " + back.SelectToken("WagesPeriodNew.Id"));
         }
 
         [Fact]
