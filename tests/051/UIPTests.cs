@@ -303,7 +303,7 @@ namespace Ufida.T.Tests.UIP
         }
 
         // J198: the card's service errors are shown by 052's handler of their type: a business error one line per error it gathers,
-        // the mutex error titled 提示, the memory error closing the tab or window
+        // the mutex error titled 提示, the memory error (UA's text, its OK 确定) closing the tab or window
         [Fact]
         public void J198_unknown_errors_are_shown_and_logged_business_mutex_memory_and_session_errors_by_their_handlers()
         {
@@ -314,7 +314,9 @@ namespace Ufida.T.Tests.UIP
             refusal = new MutexException(new MutexMsgInfo { Description = "部门档案正被admin修改" });
             Assert.Contains("MessageBox.Alert('提示','部门档案正被admin修改'", Get(new Card(), "Card.aspx", "Action=edit&ID=1"));
             refusal = new MemoryCheckException("服务器可用内存不足");
-            Assert.Contains("if(top&&top.top.closeopenedtab){top.closeopenedtab();}else{self.close();}", Get(new Card(), "Card.aspx", "Action=edit&ID=1"));
+            string memory = Get(new Card(), "Card.aspx", "Action=edit&ID=1");
+            Assert.Contains("var UA_Common_ClientTip_OK='确定';", memory);
+            Assert.Contains("MessageBox.Alert('d','服务器可用内存不足，请稍后再试',function(){if(top&&top.top.closeopenedtab){top.closeopenedtab();}else{self.close();}});", memory);
             Assert.Equal("会话超时，请重新登录", ExceptionHandlerFactory.GetExceptionHandler(new SessionException()).GetMessage());
         }
 
