@@ -47,13 +47,13 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value) values('ScheduleLockTime','45')");
             WebSessionTests.Site web = Site();
             string tasks = web.Send("SM/RunManage/TaskManage.aspx?MenuCode=SYS0202");
-            Assert.Contains("<select name=\"account\" id=\"account\"><option value=\"All\">全部</option><option value=\"7956\">演示账套</option></select>", System.Text.RegularExpressions.Regex.Replace(tasks, "\\s*\\n\\s*", ""));
+            Assert.Contains("<select name=\"account\" id=\"account\"><option value=\"\" selected=\"selected\"></option><option value=\"All\">全部</option><option value=\"7956\">演示账套</option></select>", System.Text.RegularExpressions.Regex.Replace(tasks, "\\s*\\n\\s*", ""));
             Assert.Contains("<option value=\"zhang\">", tasks);
             Assert.Contains("<input type=\"text\" name=\"TimeoutTextBox\" value=\"45\" id=\"TimeoutTextBox\" />", tasks);
             Assert.Contains("<input type=\"button\" id=\"Unlock\"", tasks);
             Assert.Matches("<tr data-id=\"[^\"]*\"><td>007956</td><td>演示账套</td><td></td><td>zhang</td><td></td><td>销货单</td>", tasks);
             string pos = web.Send("SM/PosManage/PosManage.aspx");
-            Assert.Contains("<select name=\"store\" id=\"store\"><option value=\"1\">一号店</option><option value=\"2\">二号店</option></select>", System.Text.RegularExpressions.Regex.Replace(pos, "\\s*\\n\\s*", ""));
+            Assert.Contains("<select name=\"store\" id=\"store\"><option value=\"\" selected=\"selected\"></option><option value=\"1\">一号店</option><option value=\"2\">二号店</option></select>", System.Text.RegularExpressions.Regex.Replace(pos, "\\s*\\n\\s*", ""));
             Assert.Contains("<th>POS编码</th>", pos);
             Assert.Contains("<input type=\"button\" id=\"Logoff\" value=\"注销\" />", pos);
             Assert.Contains("<td>一号店</td><td>POS01</td><td>已加密</td>", pos);

@@ -30,13 +30,12 @@ namespace Ufida.T.EAP.WebController
         }
     }
 
-    /// <summary>An enumeration and its items.</summary>
-    /// <summary>Plain stand-in for the enumerations' metadata (not here): an enumeration has no items, an item is its name.</summary>
+    /// <summary>An enumeration and its items: the account's (IEnumService, eap_enumdef / eap_enum); an item asked for by name alone is its name.</summary>
     public static partial class AjaxEnumService
     {
         public static EnumObj getEnum(string enumName)
         {
-            return new EnumObj { Name = enumName };
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Interface.IEnumService>().getEnumByName(enumName);
         }
 
         public static EnumItem getEnumItem(string name)

@@ -122,7 +122,8 @@ namespace Ufida.T.EAP.WebControls
         }
 
         /// <summary>A box bound to an enumeration or given items that takes no typed value is a list (select) of the items by name,
-        /// posting the id picked; one that does is a text box offering the items (its datalist).</summary>
+        /// posting the id picked (none picked yet: an empty choice first, as the box showed nothing); one that does is a text box
+        /// offering the items (its datalist).</summary>
         protected override SW.HtmlTextWriterTag TagKey { get { return Items != null && !AllowEdit ? SW.HtmlTextWriterTag.Select : SW.HtmlTextWriterTag.Input; } }
 
         protected override void OnPreRender(EventArgs e)
@@ -137,7 +138,7 @@ namespace Ufida.T.EAP.WebControls
             string[] items = Items;
             bool found = false;
             for (int i = 0; i < items.Length; i += 2) found |= items[i] == Value;
-            if (!found && Value.Length > 0) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(Value) + "\" selected=\"selected\">" + HttpUtility.HtmlEncode(Text) + "</option>");
+            if (!found) writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(Value) + "\" selected=\"selected\">" + HttpUtility.HtmlEncode(Text) + "</option>");
             for (int i = 0; i < items.Length; i += 2)
                 writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(items[i]) + "\"" + (items[i] == Value ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(items[i + 1]) + "</option>");
         }
