@@ -116,6 +116,18 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J204_J205_saved_vouchers_opened_again_keep_the_fields_set_on_their_data_rows()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('pwr02', 'PieceWorkRoleType', '02', '物流'), ('df02', 'WL_DataFrom', '02', '手工')");
+            Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher.Replace("V1", "V2")));
+            // WL10: the role type 056's BE sets; WL20: the source and the line's date 057's BP sets
+            Func<string, string, JToken> row = (be, id) => { string s = Rest(be + ".FindById", "{\"id\":\"" + id + "\"}"); return JObject.Parse(s.Substring(s.IndexOf('{')))["Value"]["Details"][0]["DataDetails"][0]; };
+            JToken wl10 = row("LogisticsPieceWageSettleVoucher", "1"), wl20 = row("OtherSpecialWageSettleVoucher", "2");
+            Assert.Equal("pwr02 df02 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
+        }
+
+        [Fact]
         public void J205_an_audited_other_wage_voucher_is_kept_from_change_and_delete_only_when_its_type_needs_approval()
         {
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
