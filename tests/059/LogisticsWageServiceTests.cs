@@ -120,11 +120,11 @@ namespace Ufida.T.Tests.WL
         {
             db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('pwr02', 'PieceWorkRoleType', '02', '物流'), ('df02', 'WL_DataFrom', '02', '手工')");
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
-            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher.Replace("V1", "V2")));
-            // WL10: the role type 056's BE sets; WL20: the source and the line's date 057's BP sets
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher.Replace("V1", "V2").Replace("\"PieceWageDate\"", "\"IdDepartment\":3,\"PieceWageDate\"")));
+            // WL10: the role type 056's BE sets; WL20: the source, the line's department and date 057's BP sets
             Func<string, string, JToken> row = (be, id) => { string s = Rest(be + ".FindById", "{\"id\":\"" + id + "\"}"); return JObject.Parse(s.Substring(s.IndexOf('{')))["Value"]["Details"][0]["DataDetails"][0]; };
             JToken wl10 = row("LogisticsPieceWageSettleVoucher", "1"), wl20 = row("OtherSpecialWageSettleVoucher", "2");
-            Assert.Equal("pwr02 df02 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
+            Assert.Equal("pwr02 df02 3 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + wl20["IdDepartment"] + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
         }
 
         [Fact]
