@@ -288,6 +288,39 @@ namespace Ufida.T.Tests.IR
             Assert.Equal(4, System.Text.RegularExpressions.Regex.Matches(html.ToString(), "value=\"2026-12-(01|31)\"").Count);
         }
 
+        [Fact]
+        public void J062_the_double_list_from_its_menu_leads_to_its_panel_whose_OK_keeps_the_plan_typed_frees_the_lock_and_lists_its_rows()
+        {
+            Reconciliation();
+            db.executeNonQuery("insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (6,1,'IR_InteRecoDoubleList','条件',1,0,1); insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values (6,6,1,1,'S05'); insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (3,1,'TextBox',0,'Horizion')");
+            string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "FI", "IR", "IRInteReconciliation", "JS");
+            // opened from its menu (IsFirst=Yes) the double list takes its lock and its script leads to the search panel: the panel spc with its controller's script
+            Assert.DoesNotContain("<td>", DoubleListPage("Yes"));
+            System.Text.RegularExpressions.Match to = System.Text.RegularExpressions.Regex.Match(File.ReadAllText(Path.Combine(js, "IRInteReconciliationDoubleList.js")), "IsFirst=Yes.*location.replace\\(base \\+ \"/([^\"?]*)\\?([^\"]*)\"");
+            StringWriter panel = new StringWriter();
+            System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(panel, to.Groups[2].Value, to.Groups[1].Value));
+            new Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchView { AppRelativeVirtualPath = "~/" + to.Groups[1].Value }.ProcessRequest(System.Web.HttpContext.Current);
+            System.Web.HttpContext.Current.Response.Flush();
+            System.Web.HttpContext.Current = null;
+            Assert.Contains("<div id=\"spc\" class=\"SearchPlanControl\" SearchName=\"IR_InteRecoDoubleList\" PlanId=\"6\"", panel.ToString());
+            Assert.Contains("src=\"/tplus/FI/IR/IRInteReconciliation/JS/IRInteReconciliationDoubleListSearch.js\"", panel.ToString());
+            // its 确定 keeps what is typed as the plan of each style the double list reads (AjaxSearchHelp.GetSqlWhere4ClientData), frees the lock (the controller's logOutFunction)
+            // and opens the double list again (IsFirst=No): the scheme emptied lists nothing, S05 its rows
+            string script = File.ReadAllText(Path.Combine(js, "IRInteReconciliationDoubleListSearch.js"));
+            string[] styles = System.Text.RegularExpressions.Regex.Match(script, "\\[\"(\\w+)\", \"(\\w+)\"\\]\\.some").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
+            Assert.Contains("\"logOutFunction\"", script);
+            Assert.Contains("DoubleList.aspx?controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=No", script);
+            foreach (string scheme in new[] { "", "S05" })
+            {
+                foreach (string style in styles)
+                    AjaxSearchHelp.GetSqlWhere4ClientData(System.Xml.Linq.XElement.Parse(AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", style, "")).Attribute("ID").Value,
+                        new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "1", B = scheme } });
+                new IRInteReconciliationDoubleListSearchController().logOutFunction();
+                Assert.Equal(0L, DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").findValue("select count(*) from eap_mutex"));
+                Assert.Equal(scheme == "" ? 0 : 5, System.Text.RegularExpressions.Regex.Matches(DoubleListPage("No"), "<tr><td>").Count);
+            }
+        }
+
         internal class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
         {
             private readonly string page;

@@ -3,7 +3,8 @@
 // of their names: HandTick and HandUnTick with the rows ticked of each side (at least one), AutoTick and
 // AutoUnTick with every row shown, the untickings under the scheme of the page's search (IR_InteRecoDoubleList); then the page is opened again.
 // The page's function, which the controller takes on every opening, is freed (its AjaxPro logOutFunction) before the page is opened again and
-// when it is left.
+// when it is left. Opened from its menu (IsFirst=Yes: its grids empty) the page leads to its search panel (BAPView/VoucherSearch.aspx of
+// IRInteReconciliationDoubleListSearchController), whose 确定 opens it again on what is typed.
 window.addEventListener("load", function () {
     var base = location.pathname.replace(/\/BAPView\/.*$/, "");
     function post(path, headers, body) {
@@ -44,4 +45,5 @@ window.addEventListener("load", function () {
         };
     }
     join("AutoTick", true); join("HandTick", false); join("HandUnTick", false, true); join("AutoUnTick", true, true);
+    if (/[?&]IsFirst=Yes(&|$)/.test(location.search)) location.replace(base + "/BAPView/VoucherSearch.aspx?controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListSearchController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList");
 });

@@ -7,7 +7,10 @@ using Ufida.T.EAP.QueryExt.Interface;
 
 namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
 {
-    /// <summary>A search page: the controller ?controller= (type, assembly) over the current plan of ?SearchName=, its panel in the form.</summary>
+    /// <summary>
+    /// A search page: the controller ?controller= (type, assembly) over the current plan of ?SearchName=, its panel in the form under the
+    /// id spc (as 016's pages name theirs: its page object and the WHERE handler find it by that id), and the controller's scripts.
+    /// </summary>
     public class VoucherSearchView : Lanmeria.EAP.TSystem.Web.UI.Page
     {
         protected override void OnPreInit(EventArgs e)
@@ -20,7 +23,14 @@ namespace Ufida.T.BAP.Web.Voucher.VoucherSearch
             HtmlForm form = new HtmlForm();
             Controls.Add(new HtmlHead());
             Controls.Add(form);
+            controller.SearchManager.SearchControl.ID = "spc";
             form.Controls.Add(controller.SearchManager.SearchControl);
+            foreach (string file in controller.JsFiles)
+            {
+                HtmlGenericControl script = new HtmlGenericControl("script");
+                script.Attributes["src"] = ResolveUrl("~/" + file);
+                form.Controls.Add(script);
+            }
         }
     }
 }
