@@ -47,7 +47,7 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value) values('ScheduleLockTime','45')");
             WebSessionTests.Site web = Site();
             string tasks = web.Send("SM/RunManage/TaskManage.aspx?MenuCode=SYS0202");
-            Assert.Contains("<select name=\"account\" id=\"account\"><option value=\"\" selected=\"selected\"></option><option value=\"All\">全部</option><option value=\"7956\">演示账套</option></select>", System.Text.RegularExpressions.Regex.Replace(tasks, "\\s*\\n\\s*", ""));
+            Assert.Contains("<select name=\"account\" id=\"account\" onchange=\"ComboClick()\"><option value=\"\" selected=\"selected\"></option><option value=\"All\">全部</option><option value=\"7956\">演示账套</option></select>", System.Text.RegularExpressions.Regex.Replace(tasks, "\\s*\\n\\s*", ""));
             Assert.Contains("<option value=\"zhang\">", tasks);
             Assert.Contains("<input type=\"text\" name=\"TimeoutTextBox\" value=\"45\" id=\"TimeoutTextBox\" />", tasks);
             Assert.Contains("<input type=\"button\" id=\"Unlock\"", tasks);
@@ -57,6 +57,29 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("<th>POS编码</th>", pos);
             Assert.Contains("<input type=\"button\" id=\"Logoff\" value=\"注销\" />", pos);
             Assert.Contains("<td>一号店</td><td>POS01</td><td>已加密</td>", pos);
+        }
+
+        [Fact]
+        public void J122_the_task_lists_account_box_runs_ComboClick_which_shows_the_lock_time_and_users_of_the_account_picked()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,version) values(7957,'分公司账套','acc7957','UFIDA_T_PLUS')");
+            DBSessionFactory.getDBSession("acc7957").executeNonQuery("insert into eap_accInformation(name,value) values('ScheduleLockTime','60')");
+            WebSessionTests.Site web = Site();
+            string ajax = "ajaxpro/Ufida.T.SM.UIP.TaskManage.TaskManageController,Ufida.T.SM.UIP.ashx";
+            JoinsButtons(web.Send("SM/RunManage/TaskManage.aspx"), null, "function ComboClick()", "timeout.value = ctl.GetTimeOut(account).value;", "ctl.GetAccountUserByAccountNum(account).value");
+            Assert.Equal("60", web.Send(ajax, "{\"cacc_num\":\"7957\"}", ajaxMethod: "GetTimeOut"));
+            Assert.Equal("[\"zhang;\"]", web.Send(ajax, "{\"acc_num\":\"7956\"}", ajaxMethod: "GetAccountUserByAccountNum"));
+        }
+
+        [Fact]
+        public void J134_picking_an_account_on_the_pos_list_lists_its_stores()
+        {
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into SM_Pos(AccountNum,StoreId,StoreCode,StoreName,PosCode,State) values(7957,3,'03','三号店','POS04','Encrypted')");
+            WebSessionTests.Site web = Site();
+            JoinsButtons(web.Send("SM/PosManage/PosManage.aspx"), null, "document.getElementById(\"account\").onchange = function () {", "l.post(\"GetStoresAction\", { Account: l.value(\"account\") })");
+            string stores = web.Send("ajaxaction/Ufida.T.SM.UIP.PosManage.PosManageController,Ufida.T.SM.UIP.ashx?action=GetStoresAction", "{\"Account\":\"7957\"}");
+            Assert.Contains("三号店", stores);
+            Assert.DoesNotContain("一号店", stores);
         }
 
         [Fact]

@@ -144,11 +144,12 @@ namespace Ufida.T.EAP.WebControls
                 writer.Write("<option value=\"" + HttpUtility.HtmlAttributeEncode(items[i]) + "\"" + (items[i] == Value ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(items[i + 1]) + "</option>");
         }
 
-        /// <summary>The box, then the items it offers.</summary>
+        /// <summary>The box (OnComboClick: the page's script run when its value changes), then the items it offers.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
             string[] items = Items;
             if (items != null && AllowEdit) Attributes["list"] = ClientID + "_items";
+            if (OnComboClick != null) Attributes["onchange"] = (string)OnComboClick;
             base.Render(writer);
             if (items == null || !AllowEdit) return;
             writer.Write("<datalist id=\"" + ClientID + "_items\">");

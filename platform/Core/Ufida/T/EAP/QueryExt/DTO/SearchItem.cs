@@ -95,7 +95,8 @@ namespace Ufida.T.EAP.QueryExt.DTO
         public bool RefContinuumSelect { get; set; }
         public bool RefMultiMode { get; set; }
         public bool ShowComboButton { get; set; }
-        public bool ShowEmptyRow { get; set; }
+        /// <summary>A list offers an empty choice first (no column of its own: a search item's list always does, so that its condition can be taken out).</summary>
+        public bool ShowEmptyRow { get; set; } = true;
         public bool ShowRefButton { get; set; }
     }
 
