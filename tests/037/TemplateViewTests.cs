@@ -199,8 +199,10 @@ namespace Ufida.T.Tests.SMUIP
                     "box(\"startDate\").onchange = box(\"endDate\").onchange = function () { post(\"YearDateChangedAction\"); };", "post(\"EnablePeriodChangedAction\");",
                     "function BodyValueChanged(row, date) { post(\"PeriodChangedNewAction\", { CurrentRow: row, RowEndDate: date }); }" },
                 new[] { "SM/SetupAccount/SetupAccountFunctionEnabledSet.aspx", "\"SetupAccount.CreateAccount.SetupAccountFunctionEnabledSetController\", \"NextStepAction\"" },
-                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SMPage.post(ctl, \"SaveAction\", { DataList:" },
-                new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData:" },
+                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SMPage.post(ctl, \"SaveAction\", { DataList:", "\"#\" + grid.GridRows[r.rowIndex - 1].PeriodID", "function loadOperationPeriod(box, row) {",
+                    "ctl.GetAllFunctionPeriod2(status,", "function ComboClicked(box, row) { row.PeriodID = box.value; }" },
+                new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData: grid().GridRows })", "function AfterGridLoad() {",
+                    "function LoadDropDownData(box, row) {", "archives = load.Infomation.DropDownSource", "function OnRefChanged(box, row) {" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MultiCompanyController,Ufida.T.SM.UIP", "MultiCompanySettingController.Save(acc.id, ids.join(\",\"))" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP", "Ufida.T.SM.UIP.DataBackUpPlanListController.Delete(r.getAttribute(\"data-id\"))" } })
                 JoinsButtons(web.Send(l[0]), null, l.Skip(1).ToArray());
@@ -334,8 +336,24 @@ namespace Ufida.T.Tests.SMUIP
             foreach (string[] l in new[] { new[] { list + "OrgMaintenanceAccountController,Ufida.T.SM.UIP", account }, new[] { list + "MaintenanceAccountController,Ufida.T.SM.UIP", account },
                 new[] { list + "MultiCompanyController,Ufida.T.SM.UIP", account }, new[] { list + "DataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p1\"><td>1</td><td>每日</td>" },
                 new[] { list + "POSDataBackUpPlanListController,Ufida.T.SM.UIP", "<tr data-id=\"p3\"><td>3</td><td>门店每日</td>" }, new[] { list + "MaintenanceServerController,Ufida.T.SM.UIP", "<tr data-id=\"sv1\"><td>app1</td><td>10.0.0.5</td>" },
-                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "<tr data-id=\"GL\"><td>总账</td><td>True</td><td>2026.01</td></tr>" }, new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "var IsCarryPerioded=false;" }, new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "<tr data-id=\"1\"><td>True</td><td>部门</td>" } })
+                new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "<tr data-id=\"GL\"><td>总账</td><td>True</td><td><select" }, new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "var IsCarryPerioded=false;" }, new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "<tr data-id=\"1\"><td>True</td><td><input type=\"text\" data-field=\"title\"" } })
                 Assert.Contains(l[1], web.Send(l[0]));
+        }
+
+        [Fact]
+        public void J110_the_functions_period_and_an_auxiliary_items_name_and_archive_are_boxes_that_the_page_scripts_fill_and_follow()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31');" +
+                "insert into eap_accInformation(name,value,OptionType,Caption,SysID,idEnablePeriod) values('GL','1',1,'总账','GL',1),('StdAccount','0',1,'标准账','StdAccount',null);" +
+                "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,dtoName,dtoID,description,Visible) values('4',1,'ExAuxAcc2','项目','项目',4,0,'ProjectDTO','d4','项目',1)");
+            WebSessionTests.Site web = Site();
+            Assert.Matches("<tr data-id=\"GL\"><td>总账</td><td>True</td><td><select data-field=\"DropDownListPeriodID\" id=\"\\w+_GL_DropDownListPeriodID\" BeforeDataLoad=\"loadOperationPeriod\" AutoLoadData=\"true\" " +
+                "OnRefChanged=\"ComboClicked\"><option value=\"2026.01\" selected=\"selected\">2026.01</option></select></td></tr>", web.Send("CommonPage/SetupAccount/FunctionEnabledSet.aspx"));
+            // the function's PeriodStatusValidate, for the periods its list offers (GetAllFunctionPeriod2)
+            Assert.Contains("\\\"Name\\\":\\\"GL\\\"", web.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController,Ufida.T.SM.UIP.ashx", "{}", ajaxMethod: "GetFunctionSetList"));
+            // an archive not yet used: a new extended item that may be named and given it
+            Assert.Matches("<tr data-id=\"4\"><td>False</td><td><input type=\"text\" data-field=\"title\" id=\"\\w+_4_title\" value=\"ExtandAuxiliaryAccounting1\" /></td><td><select data-field=\"recordtitle\" " +
+                "id=\"\\w+_4_recordtitle\" BeforeDataLoad=\"LoadDropDownData\" AutoLoadData=\"true\" OnRefChanged=\"OnRefChanged\"><option value=\"\" selected=\"selected\"></option></select></td></tr>", web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx"));
         }
 
         [Fact]

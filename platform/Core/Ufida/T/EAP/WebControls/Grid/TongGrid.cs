@@ -19,7 +19,8 @@ namespace Ufida.T.EAP.WebControls.Grid
     /// carries its id (data-id: its ID column, else its first). After the table a hidden field ("&lt;id&gt;_rows", posted under the
     /// grid's UniqueID) holds the rows as JSON (each a field → value object, a DTO's with its ID) and the visible columns
     /// (data-columns); the page's script (web/v/s/CommonJS.js, SearchGridRows) draws the rows from it, and writes back the rows as
-    /// the user leaves them (order, ticks, text). Posted back, those rows are the grid's (GetDtoList, DataSource) until the page
+    /// the user leaves them (order, ticks, text); an editable grid draws its editable text and list cells as boxes (Cell) that its own script
+    /// joins to those rows (CellScript). Posted back, those rows are the grid's (GetDtoList, DataSource) until the page
     /// sets others.
     /// </summary>
     public partial class TongGrid : Lanmeria.TP.EAP.Cloud.DTO.SmartGrid
@@ -27,8 +28,10 @@ namespace Ufida.T.EAP.WebControls.Grid
         private IList dtos = new ArrayList();
         private object dataSource;
         private bool bound; // rows set in this request (SetDtoList, DataSource, Clear): the rows posted back are no longer the grid's
+        private bool boxes; // cells drawn as boxes (Cell): the grid's script joins them to its rows
 
-        public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { }
+        /// <summary>A grid is read-only until its page makes it editable (ReadOnly false).</summary>
+        public TongGrid() : base(System.Web.UI.HtmlTextWriterTag.Table) { ReadOnly = true; }
 
         public TongColumnCollection Columns { get; } = new TongColumnCollection();
         public List<TongColumn> TongColumns { get { return Columns; } }
@@ -156,13 +159,56 @@ namespace Ufida.T.EAP.WebControls.Grid
                 object id = key != null ? ((System.Data.DataRow)dto)[key] : null;
                 writer.Write(id == null || id is DBNull ? "<tr>" : "<tr data-id=\"" + HttpUtility.HtmlAttributeEncode(Convert.ToString(id)) + "\">");
                 foreach (TongColumn c in Columns)
-                    if (c.Visible) writer.Write("<td>" + HttpUtility.HtmlEncode(Convert.ToString(table != null ? (table.Columns.Contains(c.FieldName ?? c.ColumnName) ? ((System.Data.DataRow)dto)[c.FieldName ?? c.ColumnName] : null)
-                        : FieldValue(dto, c.FieldName))) + "</td>");
+                    if (c.Visible) writer.Write("<td>" + Cell(c, id, table != null ? (table.Columns.Contains(c.FieldName ?? c.ColumnName) ? ((System.Data.DataRow)dto)[c.FieldName ?? c.ColumnName] : null)
+                        : FieldValue(dto, c.FieldName)) + "</td>");
                 writer.Write("</tr>");
             }
         }
 
-        /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns.</summary>
+        /// <summary>A cell: its value as text; in a grid not read-only, a cell of a column not read-only of text boxes (TextBoxColumn) is a text box
+        /// holding the value, of lists (RefComboColumn) a list of the column's items (EnumItems) picking the value (by name or id), else holding
+        /// the value as its one item. A box names its field (data-field), its id is "&lt;grid&gt;_&lt;row id&gt;_&lt;field&gt;"; a list names the page
+        /// script's functions that fill it (its editor's BeforeDataLoad; AutoLoadData: as the page loads) and that follow a pick (OnRefChanged).</summary>
+        private string Cell(TongColumn c, object id, object value)
+        {
+            string text = Convert.ToString(value), field = c.FieldName ?? c.ColumnName;
+            RefComboColumn list = c as RefComboColumn;
+            if (ReadOnly || c.ReadOnly || !(c is TextBoxColumn || list != null)) return HttpUtility.HtmlEncode(text);
+            boxes = true;
+            string box = " data-field=\"" + HttpUtility.HtmlAttributeEncode(field) + "\"" + (id == null || id is DBNull ? "" : " id=\"" + HttpUtility.HtmlAttributeEncode(ClientID + "_" + id + "_" + field) + "\"");
+            if (list == null) return "<input type=\"text\"" + box + " value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\" />";
+            IList<EnumItem> items = list.EnumItems ?? new List<EnumItem>();
+            EnumItem picked = items.FirstOrDefault(i => i.Name == text || i.Id == text);
+            string load = ((RefComboBox)list.ControlEditor).Attributes["BeforeDataLoad"], changed = list.OnRefChanged;
+            return "<select" + box + (load == null ? "" : " BeforeDataLoad=\"" + HttpUtility.HtmlAttributeEncode(load) + "\"") + (list.AutoLoadData ? " AutoLoadData=\"true\"" : "")
+                + (changed == null ? "" : " OnRefChanged=\"" + HttpUtility.HtmlAttributeEncode(changed) + "\"") + ">" + (picked == null ? Option(text, text, true) : "")
+                + string.Concat(items.Select(i => Option(i.Id, i.Name, i == picked))) + "</select>";
+        }
+
+        private static string Option(string value, string text, bool picked)
+        {
+            return "<option value=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"" + (picked ? " selected=\"selected\"" : "") + ">" + HttpUtility.HtmlEncode(text) + "</option>";
+        }
+
+        /// <summary>The grid's script where it drew boxes: the table's GridRows are its rows (the hidden field's); a box changed sets its row's
+        /// field (a list: the name picked), runs its list's OnRefChanged (box, row) and writes the rows back to the hidden field; a list's
+        /// BeforeDataLoad (box, row) fills it once the page has loaded (AutoLoadData), else when it is first entered.</summary>
+        private const string CellScript = @"<script type=""text/javascript"">(function (grid, field) {
+    var rows = grid.GridRows = JSON.parse(field.value);
+    function run(box, name, row) { var f = window[box.getAttribute(name)]; if (typeof f == ""function"") f(box, row); }
+    [].forEach.call(grid.querySelectorAll(""[data-field]""), function (box) {
+        var row = rows[box.parentNode.parentNode.rowIndex - 1], load = function () { box.onfocus = null; if (grid.contains(box)) run(box, ""BeforeDataLoad"", row); };
+        box.onchange = function () {
+            row[box.getAttribute(""data-field"")] = box.tagName == ""SELECT"" ? (box.selectedIndex < 0 ? """" : box.options[box.selectedIndex].text) : box.value;
+            run(box, ""OnRefChanged"", row);
+            field.value = JSON.stringify(rows);
+        };
+        if (box.tagName == ""SELECT"" && box.hasAttribute(""AutoLoadData"")) window.addEventListener(""load"", load); else if (box.tagName == ""SELECT"") box.onfocus = load;
+    });
+})(document.getElementById(""@grid""), document.getElementById(""@grid_rows""));</script>";
+
+        /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns,
+        /// then the grid's script where it drew boxes.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
             base.Render(writer);
@@ -172,6 +218,7 @@ namespace Ufida.T.EAP.WebControls.Grid
             object columns = Columns.Where(c => c.Visible).Select(c => new { Field = c.FieldName ?? c.ColumnName, Type = c.GetType().Name.Replace("Column", ""), c.ReadOnly });
             writer.Write("<input type=\"hidden\" id=\"" + ClientID + "_rows\" name=\"" + UniqueID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(rows))
                 + "\" data-columns=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(columns)) + "\" />");
+            if (boxes) writer.Write(CellScript.Replace("@grid", ClientID));
         }
     }
 

@@ -11,8 +11,8 @@ namespace Ufida.T.SM.FunctionEnable.DTO
         public string Name { get; set; }
         public string Info { get; set; }
         public string Caption { get; set; }
-        public dynamic IsDefaultFunction { get; set; }
-        public dynamic hasVoucherData { get; set; }
+        public bool IsDefaultFunction { get; set; }
+        public bool hasVoucherData { get; set; }
         public dynamic PreFunctionValidate { get; set; }
         public dynamic MutexFunctionValidate { get; set; }
         public dynamic FunctionEnableConsistentOperator { get; set; }
