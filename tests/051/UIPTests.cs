@@ -64,6 +64,24 @@ namespace Ufida.T.Tests.UIP
         protected override string BusinessCode { get { return "AA1001"; } }
     }
 
+    /// <summary>J198: a card whose archive service refuses for want of memory, for a page of the web app (the registry finds its service).</summary>
+    public interface IMemoryCardService { CardDTO FindById(object id); IList FindList(string where); }
+    public class MemoryCardService : IMemoryCardService
+    {
+        public CardDTO FindById(object id) { throw new MemoryCheckException("服务器可用内存不足"); }
+        public IList FindList(string where) { return new ArrayList(); }
+    }
+    public class MemoryCard : BaseInfoCardTemplate<IMemoryCardService, CardDTO>, IGetCardControl
+    {
+        public WebVoucher CurrentVoucher { get; } = new WebVoucher();
+        protected override void OnInit(EventArgs e) { base.OnInit(e); Form.Controls.Add(CurrentVoucher); }
+        protected override void SetCard() { }
+        protected override void SetCardControl() { }
+        protected override void SetToolbar() { }
+        protected override string CardName { get { return "MemoryCard"; } }
+        protected override string BusinessCode { get { return "AA1001"; } }
+    }
+
     /// <summary>web/UIP/Relation.aspx: the View page that hands its grid GridDoc1 to the related-voucher template.</summary>
     public class RelationPage : Ufida.T.UIP.ViewManager.View, Ufida.T.UIP.Associate.IGetAssociateControl
     {
@@ -331,6 +349,27 @@ namespace Ufida.T.Tests.UIP
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
             try { Assert.Throws<SessionException>(() => Ufida.T.UIP.Privilege.PrivilegeManager.IsHasAuth("Inventory", "2")); }
             finally { HttpContext.Current = null; }
+        }
+
+        // J198: in the web app the memory error's answer is 052's message page alone: Response.End's abort ends the card page, also where Mono
+        // does not raise it again after Run's catch (the thread caught an error in a higher frame before, as the host's threads do)
+        [Fact]
+        public void J198_the_memory_error_answers_the_message_page_alone()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "uipcard-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('3','clerk','pw3',1);insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(7956,'演示账套','acc7956')");
+            Platform.WebSessionTests.Site web = Platform.WebSessionTests.Site.Start(site, dir);
+            File.Copy(Path.Combine(Web, "THelp.xml"), Path.Combine(site, "THelp.xml"));
+            File.WriteAllText(Path.Combine(site, "Card.aspx"), "<%@ Page Language=\"C#\" Inherits=\"Ufida.T.Tests.UIP.MemoryCard\" %><html><head runat=\"server\"></head><body><form id=\"form1\" runat=\"server\"></form></body></html>");
+            web.Send("SM/Login.ashx?userName=clerk&password=pw3&accNum=7956&date=2026-12-13");
+            try { throw new InvalidOperationException(); } catch (InvalidOperationException) { }
+            for (int i = 0; i < 4; i++)
+            {
+                string page = web.Send("Card.aspx?Action=edit&ID=1");
+                Assert.Contains("MessageBox.Alert('d','服务器可用内存不足，请稍后再试'", page);
+                Assert.DoesNotContain("form1", page);
+            }
         }
 
         /// <summary>The site's web folder (web/ of the repository).</summary>

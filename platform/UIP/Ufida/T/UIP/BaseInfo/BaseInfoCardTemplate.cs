@@ -58,6 +58,16 @@ namespace Ufida.T.UIP.BaseInfo
             return voucherHelper.GetDTO() as M;
         }
 
+        /// <summary>
+        /// A response ended in Load (052's message page: Response.End) ends the page here: Mono raises the abort again at the end of
+        /// Run's catch only when the thread has caught no exception in a higher frame before, else the page would go on and render.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if ((System.Threading.Thread.CurrentThread.ThreadState & System.Threading.ThreadState.AbortRequested) != 0) Response.End();
+        }
+
         /// <summary>The name of the form field the card's toolbar posts its function in.</summary>
         private const string ToolbarField = "toolbar";
 
