@@ -315,6 +315,8 @@ namespace Ufida.T.Tests.IR
                 foreach (string style in styles)
                     AjaxSearchHelp.GetSqlWhere4ClientData(System.Xml.Linq.XElement.Parse(AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", style, "")).Attribute("ID").Value,
                         new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "1", B = scheme } });
+                // the double list's script reads the scheme of its untickings from that plan (GetCurrentSearchPlanXml with UserID "")
+                Assert.Contains("FieldName=\"IRReconciliationSchemeDTO.Code\" BeginValue=\"" + scheme + "\"", AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", "Voucher", ""));
                 new IRInteReconciliationDoubleListSearchController().logOutFunction();
                 Assert.Equal(0L, DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").findValue("select count(*) from eap_mutex"));
                 Assert.Equal(scheme == "" ? 0 : 5, System.Text.RegularExpressions.Regex.Matches(DoubleListPage("No"), "<tr><td>").Count);

@@ -90,7 +90,7 @@ namespace Ufida.T.EAP.QueryExt.Service
 
         public SearchPlanInfo GetSearchPlanWithSimpleValue(SearchPlanInfo planInfo) { return planInfo; }
         public SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle) { return GetCurrentSearchPlan(searchName, searchStyle, UserId); }
-        public SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle, string userId) { return SearchContext.GetCurrentPlan(searchName, searchStyle, userId) ?? GetDefaultSearchPlan(searchName, searchStyle); }
+        public SearchPlanInfo GetCurrentSearchPlan(string searchName, SearchStyle searchStyle, string userId) { return SearchContext.GetCurrentPlan(searchName, searchStyle, string.IsNullOrEmpty(userId) ? UserId : userId) ?? GetDefaultSearchPlan(searchName, searchStyle); }
         public void SetCurrentSearchPlan(SearchPlanInfo planInfo) { SearchContext.SetCurrentPlan(planInfo, UserId); }
         public string GetCurrentSearchPlanSQLWhere(string searchName, SearchStyle searchStyle) { return GetSearchPlanSQLWhere(GetCurrentSearchPlan(searchName, searchStyle)); }
 
