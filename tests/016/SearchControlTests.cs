@@ -68,7 +68,7 @@ namespace Ufida.T.Tests.SearchControl
         }
 
         [Fact]
-        public void J033_the_panels_enumeration_box_lists_the_accounts_items_none_picked_and_the_WHERE_takes_the_one_picked()
+        public void J033_J034_the_panels_enumeration_box_lists_the_accounts_items_and_the_empty_choice_and_the_WHERE_takes_the_one_picked()
         {
             SearchItem state = Item(plan.SearchInfo, "State", "状态", ControlType.ComboBox, false);
             DBSessionFactory.getDBSession("acc1").executeNonQuery("update EAP_SearchItemCtrlInfo_Ext set EnumName='GLState' where ItemId=@p0; update EAP_SearchItem_Ext set BeginDefault='' where Id=@p0;"
@@ -81,19 +81,11 @@ namespace Ufida.T.Tests.SearchControl
             string handler = "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc&" + Uri.EscapeDataString(box) + "=";
             Assert.Equal("v.Code=N'01'", site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", handler));
             Assert.Contains("v.State=N'e2'", site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", handler + "e2"));
-        }
-
-        [Fact]
-        public void J033_J034_a_plans_enumeration_box_holding_a_value_offers_the_empty_choice_that_takes_its_condition_out()
-        {
-            SearchItem state = Item(plan.SearchInfo, "State", "状态", ControlType.ComboBox, false);
-            DBSessionFactory.getDBSession("acc1").executeNonQuery("update EAP_SearchItemCtrlInfo_Ext set EnumName='GLState' where ItemId=@p0; update EAP_SearchItem_Ext set BeginDefault='' where Id=@p0;"
-                + "update EAP_SearchPlanItem_Ext set BeginValue='e2' where SearchItemId=@p0; insert into eap_enum(id,enumType,code,name) values('e1','GLState','01','未审'),('e2','GLState','02','已审')", new SqlParameter("@p0", state.ID));
-            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
-            string html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            // J034 too: a plan holding a value still offers the empty choice, which takes the condition out
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("update EAP_SearchPlanItem_Ext set BeginValue='e2' where SearchItemId=@p0", new SqlParameter("@p0", state.ID));
+            html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
             Assert.Contains("<option value=\"\"></option><option value=\"e1\">未审</option><option value=\"e2\" selected=\"selected\">已审</option></select>", System.Text.RegularExpressions.Regex.Replace(html, "\\s*\\n\\s*", ""));
-            string stateKey = System.Text.RegularExpressions.Regex.Match(html, "StateKey:'(\\w+)'").Groups[1].Value;
-            string box = System.Text.RegularExpressions.Regex.Match(html, "<select name=\"(spc\\$\\w+)\"").Groups[1].Value;
+            stateKey = System.Text.RegularExpressions.Regex.Match(html, "StateKey:'(\\w+)'").Groups[1].Value;
             Assert.Equal("v.Code=N'01'", site.Send("CommonPage/SearchFilter/SearchSqlWhereHandler.aspx", "", "__VIEWSTATE=&StateKey=" + stateKey + "&CtrlId=spc&" + Uri.EscapeDataString(box) + "="));
         }
 
