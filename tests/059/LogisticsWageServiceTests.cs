@@ -171,14 +171,15 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
-        public void J208_TMS_pull_reads_the_TMS_rows_and_the_state_push_hands_back_its_answer()
+        public void J208_TMS_pull_reads_the_TMS_rows_a_voucher_made_of_them_keeps_its_data_row_fields_and_the_state_push_hands_back_its_answer()
         {
             WithTms(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/059/tms"), tms =>
             {
-                // product 5 settles piece wages, person 7 drives, a rule pays signed deliveries: row 11 comes back; the one without employee is reported
-                db.executeNonQuery("insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage) values (5, 'I05', '冰柜', 'BC-200', 1);"
-                    + "insert into AA_Person (id, code, name) values (7, 'P07', '王芳'); insert into eap_enum (id, enumType, code, name) values ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
-                    + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1.5)");
+                // product 5 settles piece wages (by its main unit), person 7 drives, a rule and a price pay signed deliveries: row 11 comes back; the one without employee is reported
+                db.executeNonQuery("insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idDriverPieceUnit, idunit) values (5, 'I05', '冰柜', 'BC-200', 1, 'dpu1', 1);"
+                    + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name) values (21, 'C21', '客户'); insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单');"
+                    + "insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
+                    + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1.5); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice) values (1, 2)");
                 string pulled = Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-2026-0012\"}}");
                 Assert.StartsWith("200 {\"Value\":[{\"IdTms\":11,", pulled);
                 Assert.DoesNotContain("\"IdTms\":12", pulled);
@@ -190,6 +191,13 @@ namespace Ufida.T.Tests.WL
                 Assert.Contains("\"refVoucherCode\":\"SA-2026-0012\"", tms.Requests[0]);
                 Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogContent like '%获取TMS司机核算数据共2条%'"));
                 Assert.Equal(1L, db.findValue("select count(*) from WL_Operation_Logs where LogContent like '%PS-0012%无送货产品或无员工%'"));
+                // the voucher made from row 11, saved as the voucher page saves it and opened again, keeps the data-row fields the conversion set
+                string made = Rest("TMSApi.ConvertFromTmsSourceDataDetailIds", "{\"dto\":{\"Code\":\"V1\",\"VoucherDate\":\"2026-12-13\"},\"selectSourceIds\":[\"11\"]}");
+                Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", "{\"dto\":" + JObject.Parse(made.Substring(4))["Value"].ToString(Newtonsoft.Json.Formatting.None) + "}"));
+                string read = Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"1\"}");
+                JToken row = JObject.Parse(read.Substring(4))["Value"]["Details"][0]["DataDetails"][0];
+                Assert.Equal("11 1 SA-2026-0012 121 2026-12-10 ls1 10 0 签收数量*1.5 BC-200", string.Join(" ", row["IdTMS"], row["IdSourceVoucherType"], row["SourceVoucherCode"], row["SourceVoucherDetailId"],
+                    ((DateTime)row["SourceVoucherDate"]).ToString("yyyy-MM-dd"), row.SelectToken("LogisticsStatus.Id"), (decimal?)row["SignedQuantity"], (decimal?)row["AbnormalSignedQuantity"], row["CountWeight"], row["Specification"]));
                 string pushed = Rest("TMSApi.UpdateLogisticsPieceState", "{\"param\":{\"salaryAccountingStatusEnum\":\"ACCOUNTED\",\"ids\":[11,12]}}");
                 Assert.Contains("\"id\":12,\"success\":false,\"errorCode\":\"NOT_FOUND\"", pushed);
                 Assert.Contains("\"ids\":[11,12]", tms.Requests[1]);
