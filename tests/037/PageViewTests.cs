@@ -117,7 +117,11 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into SM_PrintSolution(id,code,name,ObjectName,IdQuerySolution,PrintSolutionType,idPrintSolutionType) values('11','P01','总账方案','GL_GeneralLedger','1',2,'1567')");
             string page = Open("SM/PrintCenter/PrintCenter.aspx");
             Assert.Contains("<script src=\"/tplus/ajaxpro/Ufida.T.SM.UIP.PrintCenter.PrintCenterController,Ufida.T.SM.UIP.ashx\"", page);
-            Assert.Contains("<input type=\"button\" id=\"btnPreview\" value=\"预览\" onclick=\"printType(2)\" />", page);
+            Assert.Contains("<input type=\"button\" id=\"btnPreview\" value=\"预览\" disabled=\"disabled\" onclick=\"ReadySqlWhere(2)\" />", page); // enabled by the condition page in its frame
+            Assert.Contains("src=\"/tplus/SM/PrintCenter/js/PrintCenter.js\"", page);
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "PrintCenter", "js", "PrintCenter.js"));
+            Assert.Contains("el(\"searchFrame\").src = url.value + encodeURIComponent(id);", script);
+            Assert.Contains("window.onpagehide = function () { center.ClearCurrentSession(function () { }); center.LogoutMutex(function () { }); };", script);
             Assert.Contains("BtnPrintOrPrintViewEvent: function (printSolutionTypeId, reportUrl, operationType)", Proxy("Ufida.T.SM.UIP.PrintCenter.PrintCenterController"));
             string type = "Ufida.T.SM.UIP.PrintCenter.PrintCenterController";
             Assert.Contains("\"Value\":\"2\",\"Text\":\"总账\",\"IsLeaf\":true", Ajax(type, "GetPrinttypeList", "{\"nodeId\":\"1\"}"));
@@ -125,6 +129,11 @@ namespace Ufida.T.Tests.SMUIP
             string preview = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Ajax(type, "BtnPrintOrPrintViewEvent", Newtonsoft.Json.JsonConvert.SerializeObject(new { printSolutionTypeId = "2", reportUrl = src, operationType = 2 })));
             Assert.StartsWith("window.open('CommonPage/Print/ReportPrint.aspx?printType=report&status=printpreview&reportName=GL_GeneralLedger&", preview);
             Assert.Contains("&taskSessionID=" + src.Substring(src.IndexOf("taskSessionID=") + 14) + "&", preview);
+            // leaving the page (its pagehide): the print session cleared and the lock GL9201 the print took freed
+            Assert.Equal(1L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from eap_mutex where FunctionTag='GL9201'"));
+            Ajax(type, "ClearCurrentSession", "{}");
+            Ajax(type, "LogoutMutex", "{}");
+            Assert.Equal(0L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from eap_mutex where FunctionTag='GL9201'"));
         }
 
         [Fact]

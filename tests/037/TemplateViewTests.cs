@@ -302,6 +302,18 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("PlanId=\"2\"", voucher);
             Assert.DoesNotContain("reportQueryPlan", voucher);
             Assert.Contains("parent.IsSearchControlLoaded=true;", voucher);
+            // in the print centre (its script SM/PrintCenter/js/PrintCenter.js shows the page in its frame and prints on HandlerSqlWhere): 打印 posts the
+            // condition as the page's script does (ReadySqlWhere, the box changed); the answer hands the changed condition and the operation to the print centre
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch,BeginDefault) values(11,1,'Code','Code','科目',0,'=',1,'1001');" +
+                "insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values(11,11,'TextBox',0,'Horizion');insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(11,1,11,1,'1001')");
+            report = web.Send("SM/PrintCenter/SolutionControlDetails.aspx?typeId=2");
+            string web0 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "PrintCenter", "js"), field = "id=\"{0}\" value=\"([^\"]*)\"";
+            Assert.Contains("src=\"/tplus/SM/PrintCenter/js/PrintCenterDetail.js\"", report);
+            Assert.Contains("document.getElementById(\"__EVENTTARGET\").value = \"btnReadySqlWhere\";", File.ReadAllText(Path.Combine(web0, "PrintCenterDetail.js")));
+            Assert.Contains("function HandlerSqlWhere(sql, paras) { printType(+paras); }", File.ReadAllText(Path.Combine(web0, "PrintCenter.js")));
+            string answer = web.Send("SM/PrintCenter/SolutionControlDetails.aspx?typeId=2", string.Join("&", new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.Select(n => n + "=" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(report, string.Format(field, n)).Groups[1].Value)))
+                + "&" + Uri.EscapeDataString(System.Text.RegularExpressions.Regex.Match(report, "name=\"(spc\\$fc\\d+c)\" value=\"1001\"").Groups[1].Value) + "=1002&txtParas=1&__EVENTTARGET=btnReadySqlWhere");
+            Assert.Contains("parent.HandlerSqlWhere(\"Code=N\\u00271002\\u0027\",\"1\")", answer);
         }
 
         [Fact]

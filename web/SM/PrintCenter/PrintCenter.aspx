@@ -1,5 +1,6 @@
 <%@ Page Language="C#" Inherits="Ufida.T.BAP.Web.Voucher.Template.TemplateView" Controller="Ufida.T.SM.UIP.PrintCenter.PrintCenterController, Ufida.T.SM.UIP" %>
-<html><head runat="server"><title>打印中心</title></head><body><form id="form1" runat="server">
+<html><head runat="server"><title>打印中心</title></head><body>
+<script type="text/javascript" src="<%= ResolveUrl("~/v/s/CommonJS.js") %>"></script><form id="form1" runat="server">
 <script type="text/javascript">
 function el(id) { return document.getElementById(id); }
 function show(r) { el("answer").innerHTML = r.error ? r.error.Message : typeof r.value == "string" && r.value != "" ? r.value : JSON.stringify(r.value); }
@@ -15,8 +16,8 @@ function tree(nodeId) {
     }
     return "<ul>" + html + "</ul>";
 }
-function choose(id, name) { el("typeId").value = id; el("typeName").innerHTML = name; }
-// 打印 (1) / 预览 (2) of the chosen type: its report's url, then the script the print answers is run
+function choose(id, name) { el("typeId").value = id; el("typeName").innerHTML = name; ShowSearchPage(id); }
+// 打印 (1) / 预览 (2) of the chosen type, once its search condition is posted (PrintCenter.js): its report's url, then the script the print answers is run
 function printType(operationType) {
     var id = el("typeId").value, src;
     if (id == "") return;
@@ -30,7 +31,8 @@ window.onload = function () { center = Ufida.T.SM.UIP.PrintCenter.PrintCenterCon
 </script>
 <div id="tree-side"><div id="tree-toolbar"></div><div id="tree"></div></div><div id="search-side">
 打印方案类型 <span id="typeName"></span><input type="hidden" id="typeId" />
-<input type="button" id="btnPrint" value="打印" onclick="printType(1)" />
-<input type="button" id="btnPreview" value="预览" onclick="printType(2)" />
-<div id="answer"></div></div>
+<input type="button" id="btnPrint" value="打印" disabled="disabled" onclick="ReadySqlWhere(1)" />
+<input type="button" id="btnPreview" value="预览" disabled="disabled" onclick="ReadySqlWhere(2)" />
+<div id="answer"></div>
+<iframe id="searchFrame" frameborder="0" style="width:100%;height:400px"></iframe></div>
 </form></body></html>

@@ -1,4 +1,4 @@
-// The platform's shared page script (served at ~/v/s/CommonJS.js, the URL Utility.getHtcJSurl gives); here the toolbar creators and the search panels' objects (below) the pages call:
+// The platform's shared page script (served at ~/v/s/CommonJS.js, the URL Utility.getHtcJSurl gives); here the toolbar creators, the splitter and the search panels' objects (below) the pages call:
 // each item is drawn as a button in the element renderTo; a click calls the page's function named clickEvent with the item's Id (Toolbar) or CommandName (ImageToolbar).
 var $T = { Bap: { UI: {} } };
 $T.Bap.UI.Toolbar = {
@@ -13,6 +13,14 @@ $T.Bap.UI.Toolbar = {
     }
 };
 $T.Bap.UI.ImageToolbar = { Create: function (renderTo, clickEvent, imageUrl, items) { $T.Bap.UI.Toolbar.Create(renderTo, clickEvent, items); } };
+// the splitter of a page's two sides: the first (a tree) takes the width given, the second the rest beside it
+$T.Bap.UI.Splitter = {
+    Create: function (first, second, width) {
+        document.getElementById(first).style.cssFloat = "left";
+        document.getElementById(first).style.width = width + "px";
+        document.getElementById(second).style.marginLeft = width + "px";
+    }
+};
 
 // The search panels' and the report query dialog's page objects (016): the scripts that SearchPlanControl, FilterControl, FilterTextBox,
 // DivDialog, SearchPlanManager, ReportSearchControl, ReportOptionControl, GroupSumItemControl and ReportFilterItemControl write make and call them.

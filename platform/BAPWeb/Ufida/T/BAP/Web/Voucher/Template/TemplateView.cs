@@ -47,7 +47,22 @@ namespace Ufida.T.BAP.Web.Voucher.Template
                 controller.GetType().GetProperty("SearchName").SetValue(controller, Request["SearchName"], null);
                 controller.GetType().GetProperty("SearchManager").SetValue(controller, new SearchControlManager(control, Request["SearchName"], SearchStyle.Condition), null);
             }
+            System.Collections.Generic.HashSet<System.Web.UI.Control> before = IsPostBack ? new System.Collections.Generic.HashSet<System.Web.UI.Control>(Tree(this)) : null;
             controller.Process(null, new AjaxActionContext());
+            // a postback's values also reach the controls the controller built (or built anew) while loading, as ASP.NET hands the values
+            // left over to the controls made in Load (e.g. the boxes of a search panel whose plan the controller sets on every request)
+            if (before != null)
+                foreach (System.Web.UI.Control c in Tree(this))
+                    if (!before.Contains(c) && c is System.Web.UI.IPostBackDataHandler && Request.Form[c.UniqueID] != null) ((System.Web.UI.IPostBackDataHandler)c).LoadPostData(c.UniqueID, Request.Form);
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Web.UI.Control> Tree(System.Web.UI.Control parent)
+        {
+            foreach (System.Web.UI.Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (System.Web.UI.Control d in Tree(c)) yield return d;
+            }
         }
     }
 }
