@@ -628,15 +628,16 @@ namespace Ufida.T.IR.BP
         {
             if (oppVoucher == "BankAccountStatement")
             {
+                // the statements under the voucher's DTO name, as the where and order parts name them (they were named IRBankAccountStatementDTO here)
                 oppFromSubSql =
-                    "from BEI_BankAccountStatement IRBankAccountStatementDTO \r\n" +
-                    "                                    left join eap_EnumItem EI on IRBankAccountStatementDTO.idDealDirection = EI.ID\r\n" +
-                    "                                    left join eap_EnumItem EI1 on IRBankAccountStatementDTO.idCheckState = EI1.ID\r\n" +
-                    "                                    left join eap_EnumItem EI2 on IRBankAccountStatementDTO.idProduceState = EI2.ID\r\n" +
-                    "                                    left join AA_BankAccount BankAccountDTO on IRBankAccountStatementDTO.idBankAccount = BankAccountDTO.ID\r\n" +
+                    "from BEI_BankAccountStatement " + oppDtoName + " \r\n" +
+                    "                                    left join eap_EnumItem EI on " + oppDtoName + ".idDealDirection = EI.ID\r\n" +
+                    "                                    left join eap_EnumItem EI1 on " + oppDtoName + ".idCheckState = EI1.ID\r\n" +
+                    "                                    left join eap_EnumItem EI2 on " + oppDtoName + ".idProduceState = EI2.ID\r\n" +
+                    "                                    left join AA_BankAccount BankAccountDTO on " + oppDtoName + ".idBankAccount = BankAccountDTO.ID\r\n" +
                     "                                    left join eap_EnumItem EI4 on BankAccountDTO.BankName = EI4.ID\r\n" +
                     "                                    left join AA_Currency CurrencyDTO on CurrencyDTO.ID = " + IRHelper.GetNativeCurrencyDTO().ID.ToString() + "\r\n" +
-                    "                                    left join BEI_OppTcVoucherContrast_OppVoucherID OppTcVoucherContrast_OppVoucherID on IRBankAccountStatementDTO.ID = OppTcVoucherContrast_OppVoucherID.OppVoucherID and OppTcVoucherContrast_OppVoucherID.idOppVoucherType = " + oppVoucherTypeID + "\r\n" +
+                    "                                    left join BEI_OppTcVoucherContrast_OppVoucherID OppTcVoucherContrast_OppVoucherID on " + oppDtoName + ".ID = OppTcVoucherContrast_OppVoucherID.OppVoucherID and OppTcVoucherContrast_OppVoucherID.idOppVoucherType = " + oppVoucherTypeID + "\r\n" +
                     "                                    left join BEI_OppTcVoucherContrast OppTcVoucherContrast on OppTcVoucherContrast_OppVoucherID.idOppTcVoucherContrast = OppTcVoucherContrast.id";
             }
         }
@@ -1117,9 +1118,9 @@ namespace Ufida.T.IR.BP
         {
             if (oppVoucher == "BankAccountStatement")
             {//对账凭证为银行对账单
-                oppVoucherFields.Add("ID", "IRBankAccountStatementDTO.ID");
-                oppVoucherFields.Add("AccountSerialNumber", "IRBankAccountStatementDTO.AccountSerialNumber");
-                oppVoucherFields.Add("CreatedTime", "IRBankAccountStatementDTO.CreatedTime");
+                oppVoucherFields.Add("ID", oppDtoName + ".ID");
+                oppVoucherFields.Add("AccountSerialNumber", oppDtoName + ".AccountSerialNumber");
+                oppVoucherFields.Add("CreatedTime", oppDtoName + ".CreatedTime");
 
                 oppVoucherFields.Add("BankName_ID", "EI4.ID");
                 oppVoucherFields.Add("BankName_Code", "EI4.Code");
@@ -1161,7 +1162,7 @@ namespace Ufida.T.IR.BP
                 oppVoucherFields.Add("produceTime", "produceTime");
                 oppVoucherFields.Add("producerId", "producerId");
                 oppVoucherFields.Add("producer", "producer");
-                oppVoucherFields.Add("TS", "IRBankAccountStatementDTO.TS");
+                oppVoucherFields.Add("TS", oppDtoName + ".TS");
                 oppVoucherFields.Add("CheckAccountBatchNum", "OppTcVoucherContrast.CheckAccountBatchNum");
 
         }

@@ -293,6 +293,8 @@ namespace Ufida.T.Tests.IR
         {
             Reconciliation();
             db.executeNonQuery("insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (6,1,'IR_InteRecoDoubleList','条件',1,0,1); insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values (6,6,1,1,'S05'); insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (3,1,'TextBox',0,'Horizion')");
+            // the panel's date, under the name 022 reads it (IRInteReconciliationConfig.SetOppVoucherSearchItems)
+            db.executeNonQuery("insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values (5,1,'IRBankAccountStatementDTO.VoucherDate','DealTime','日期',1,'=',1); insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum) values (7,6,5,2); insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (4,5,'DateTextBox',0,'Horizion')");
             string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "FI", "IR", "IRInteReconciliation", "JS");
             // opened from its menu (IsFirst=Yes) the double list takes its lock and its script leads to the search panel: the panel spc with its controller's script
             Assert.DoesNotContain("<td>", DoubleListPage("Yes"));
@@ -310,16 +312,19 @@ namespace Ufida.T.Tests.IR
             string[] styles = System.Text.RegularExpressions.Regex.Match(script, "\\[\"(\\w+)\", \"(\\w+)\"\\]\\.some").Groups.Cast<System.Text.RegularExpressions.Group>().Skip(1).Select(g => g.Value).ToArray();
             Assert.Contains("\"logOutFunction\"", script);
             Assert.Contains("DoubleList.aspx?controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=No", script);
-            foreach (string scheme in new[] { "", "S05" })
+            // the scheme emptied lists nothing, S05 its rows, S05 with the dates 12-02..03 typed statements 12, 13 and receipt 22
+            foreach (string typed in new[] { ",,", "S05,,", "S05,2026-12-02,2026-12-03" })
             {
+                string[] v = typed.Split(',');
+                string scheme = v[0];
                 foreach (string style in styles)
                     AjaxSearchHelp.GetSqlWhere4ClientData(System.Xml.Linq.XElement.Parse(AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", style, "")).Attribute("ID").Value,
-                        new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "1", B = scheme } });
+                        new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "1", B = scheme }, new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "5", B = v[1], E = v[2] } });
                 // the double list's script reads the scheme of its untickings from that plan (GetCurrentSearchPlanXml with UserID "")
                 Assert.Contains("FieldName=\"IRReconciliationSchemeDTO.Code\" BeginValue=\"" + scheme + "\"", AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", "Voucher", ""));
                 new IRInteReconciliationDoubleListSearchController().logOutFunction();
                 Assert.Equal(0L, DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").findValue("select count(*) from eap_mutex"));
-                Assert.Equal(scheme == "" ? 0 : 5, System.Text.RegularExpressions.Regex.Matches(DoubleListPage("No"), "<tr><td>").Count);
+                Assert.Equal(scheme == "" ? "" : v[1] == "" ? "11,12,13,21,22" : "12,13,22", string.Join(",", System.Text.RegularExpressions.Regex.Matches(DoubleListPage("No"), "<tr><td>(\\d+)</td>").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value)));
             }
         }
 

@@ -136,14 +136,6 @@ namespace Ufida.T.IR.DTO
         public string CheckAccountBatchNum { get; set; }
     }
 
-    /// <summary>对账单据“银行对账单”的 DTO（单据元数据所称），存于 BEI_BankAccountStatement</summary>
-    [Serializable, Table("BEI_BankAccountStatement")]
-    public class IRBankAccountStatementDTO : BEI.DTO.BEIBankAccountStatementDTO
-    {
-        public decimal? Amount { get; set; }
-        public BankAccountDTO BankAccount { get; set; }
-    }
-
     [Serializable, Table("CPM_ExpenseApportionePlan")]
     public class CPMExpenseApportionePlanDTO : EAP.Domains.DTO
     {
