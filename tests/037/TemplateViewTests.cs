@@ -225,7 +225,8 @@ namespace Ufida.T.Tests.SMUIP
                 new[] { "CommonPage/SetupAccount/FunctionEnabledSet.aspx", "SMPage.post(ctl, \"SaveAction\", { DataList:", "\"#\" + grid.GridRows[r.rowIndex - 1].PeriodID", "function loadOperationPeriod(box, row) {",
                     "ctl.GetAllFunctionPeriod2(status,", "function ComboClicked(box, row) { row.PeriodID = box.value; }" },
                 new[] { "SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx", "SMPage.post(\"AuxiliaryAccountingListController\", \"SaveAction\", { saveData: grid().GridRows })", "function AfterGridLoad() {",
-                    "function LoadDropDownData(box, row) {", "archives = load.Infomation.DropDownSource", "function OnRefChanged(box, row) {" },
+                    "function LoadDropDownData(box, row) {", "archives = load.Infomation.DropDownSource", "function OnRefChanged(box, row) {",
+                    "if (!grid().CheckNull(function (row) { return row.isapply; })) return;" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MultiCompanyController,Ufida.T.SM.UIP", "MultiCompanySettingController.Save(acc.id, ids.join(\",\"))" },
                 new[] { "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.DataBackUpPlanListController,Ufida.T.SM.UIP", "Ufida.T.SM.UIP.DataBackUpPlanListController.Delete(r.getAttribute(\"data-id\"))" } })
                 JoinsButtons(web.Send(l[0]), null, l.Skip(1).ToArray());
@@ -374,9 +375,11 @@ namespace Ufida.T.Tests.SMUIP
                 "OnRefChanged=\"ComboClicked\"><option value=\"2026.01\" selected=\"selected\">2026.01</option></select></td></tr>", web.Send("CommonPage/SetupAccount/FunctionEnabledSet.aspx"));
             // the function's PeriodStatusValidate, for the periods its list offers (GetAllFunctionPeriod2)
             Assert.Contains("\\\"Name\\\":\\\"GL\\\"", web.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController,Ufida.T.SM.UIP.ashx", "{}", ajaxMethod: "GetFunctionSetList"));
-            // an archive not yet used: a new extended item that may be named and given it
-            Assert.Matches("<tr data-id=\"4\"><td>False</td><td><input type=\"text\" data-field=\"title\" id=\"\\w+_4_title\" value=\"ExtandAuxiliaryAccounting1\" /></td><td><select data-field=\"recordtitle\" " +
-                "id=\"\\w+_4_recordtitle\" BeforeDataLoad=\"LoadDropDownData\" AutoLoadData=\"true\" OnRefChanged=\"OnRefChanged\"><option value=\"\" selected=\"selected\"></option></select></td></tr>", web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx"));
+            // an archive not yet used: a new extended item that may be named (at most 30 characters) and given it, neither left empty (CheckNull, run by 保存)
+            string aux = web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx");
+            Assert.Matches("<tr data-id=\"4\"><td>False</td><td><input type=\"text\" data-field=\"title\" id=\"\\w+_4_title\" data-allownull=\"false\" maxlength=\"30\" value=\"ExtandAuxiliaryAccounting1\" /></td><td><select data-field=\"recordtitle\" " +
+                "id=\"\\w+_4_recordtitle\" data-allownull=\"false\" BeforeDataLoad=\"LoadDropDownData\" AutoLoadData=\"true\" OnRefChanged=\"OnRefChanged\"><option value=\"\" selected=\"selected\"></option></select></td></tr>", aux);
+            Assert.Contains("grid.CheckNull = function (use) {", aux);
         }
 
         [Fact]

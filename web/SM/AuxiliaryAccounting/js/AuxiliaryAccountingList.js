@@ -2,7 +2,8 @@
 // 关联信息 as a list. The grid's handlers the controller names: AfterGridLoad (on opening) leaves them as text on a row that may not be edited
 // (isEnable false); the list's BeforeDataLoad LoadDropDownData fills it with the archives of LoadDataAction's DropDownSource, after the row's own (picked);
 // its OnRefChanged keeps the archive picked (dtoID, dtoName, description, aatype) on the row. 保存 posts SaveAction with the grid's rows as left
-// (name typed, archive picked), each used as ticked, then opens the page again.
+// (name typed, archive picked), each used as ticked, then opens the page again; while a row ticked has an empty 名称 or 关联信息 box (the columns'
+// AllowNull false) the grid's CheckNull alerts and nothing is posted.
 document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/SM\/.*$/, "SM/js/SMPage.js") + '"></script>');
 var archives = null;
 function grid() { var rows = SMPage.rows(); return rows.length ? rows[0].closest("table") : null; }
@@ -34,6 +35,7 @@ window.addEventListener("load", function () {
         var rows = SMPage.rows();
         if (!rows.length) return;
         rows.forEach(function (r) { grid().GridRows[r.rowIndex - 1].isapply = ticked(r); });
+        if (!grid().CheckNull(function (row) { return row.isapply; })) return;
         if (SMPage.post("AuxiliaryAccountingListController", "SaveAction", { saveData: grid().GridRows })) location.reload();
     };
 });

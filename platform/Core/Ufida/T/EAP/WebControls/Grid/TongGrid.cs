@@ -168,15 +168,18 @@ namespace Ufida.T.EAP.WebControls.Grid
         /// <summary>A cell: its value as text; in a grid not read-only, a cell of a column not read-only of text boxes (TextBoxColumn) is a text box
         /// holding the value, of lists (RefComboColumn) a list of the column's items (EnumItems) picking the value (by name or id), else holding
         /// the value as its one item. A box names its field (data-field), its id is "&lt;grid&gt;_&lt;row id&gt;_&lt;field&gt;"; a list names the page
-        /// script's functions that fill it (its editor's BeforeDataLoad; AutoLoadData: as the page loads) and that follow a pick (OnRefChanged).</summary>
+        /// script's functions that fill it (its editor's BeforeDataLoad; AutoLoadData: as the page loads) and that follow a pick (OnRefChanged).
+        /// A text box takes at most its column's MaxLength; a box of a column not AllowNull says so (data-allownull, for CheckNull).</summary>
         private string Cell(TongColumn c, object id, object value)
         {
             string text = Convert.ToString(value), field = c.FieldName ?? c.ColumnName;
             RefComboColumn list = c as RefComboColumn;
             if (ReadOnly || c.ReadOnly || !(c is TextBoxColumn || list != null)) return HttpUtility.HtmlEncode(text);
             boxes = true;
-            string box = " data-field=\"" + HttpUtility.HtmlAttributeEncode(field) + "\"" + (id == null || id is DBNull ? "" : " id=\"" + HttpUtility.HtmlAttributeEncode(ClientID + "_" + id + "_" + field) + "\"");
-            if (list == null) return "<input type=\"text\"" + box + " value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\" />";
+            object allowNull = list != null ? list.AllowNull : ((TextBoxColumn)c).AllowNull, maxLength = list != null ? null : ((TextBoxColumn)c).MaxLength;
+            string box = " data-field=\"" + HttpUtility.HtmlAttributeEncode(field) + "\"" + (id == null || id is DBNull ? "" : " id=\"" + HttpUtility.HtmlAttributeEncode(ClientID + "_" + id + "_" + field) + "\"")
+                + (false.Equals(allowNull) ? " data-allownull=\"false\"" : "");
+            if (list == null) return "<input type=\"text\"" + box + (maxLength is int && (int)maxLength > 0 ? " maxlength=\"" + maxLength + "\"" : "") + " value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\" />";
             IList<EnumItem> items = list.EnumItems ?? new List<EnumItem>();
             EnumItem picked = items.FirstOrDefault(i => i.Name == text || i.Id == text);
             string load = ((RefComboBox)list.ControlEditor).Attributes["BeforeDataLoad"], changed = list.OnRefChanged;
@@ -192,7 +195,9 @@ namespace Ufida.T.EAP.WebControls.Grid
 
         /// <summary>The grid's script where it drew boxes: the table's GridRows are its rows (the hidden field's); a box changed sets its row's
         /// field (a list: the name picked), runs its list's OnRefChanged (box, row) and writes the rows back to the hidden field; a list's
-        /// BeforeDataLoad (box, row) fills it once the page has loaded (AutoLoadData), else when it is first entered.</summary>
+        /// BeforeDataLoad (box, row) fills it once the page has loaded (AutoLoadData), else when it is first entered. The table's CheckNull(use) (the page's
+        /// save runs it) answers false, alerting "&lt;header&gt;不能为空", while a box of a column not AllowNull (data-allownull) still in the grid is empty
+        /// in its row (of the rows use answers true for).</summary>
         private const string CellScript = @"<script type=""text/javascript"">(function (grid, field) {
     var rows = grid.GridRows = JSON.parse(field.value);
     function run(box, name, row) { var f = window[box.getAttribute(name)]; if (typeof f == ""function"") f(box, row); }
@@ -205,6 +210,15 @@ namespace Ufida.T.EAP.WebControls.Grid
         };
         if (box.tagName == ""SELECT"" && box.hasAttribute(""AutoLoadData"")) window.addEventListener(""load"", load); else if (box.tagName == ""SELECT"") box.onfocus = load;
     });
+    grid.CheckNull = function (use) {
+        return [].every.call(grid.querySelectorAll(""[data-allownull=false]""), function (box) {
+            var row = rows[box.parentNode.parentNode.rowIndex - 1], value = row[box.getAttribute(""data-field"")];
+            if (value != null && value !== """" || use && !use(row)) return true;
+            alert(grid.rows[0].cells[box.parentNode.cellIndex].textContent + ""不能为空"");
+            box.focus();
+            return false;
+        });
+    };
 })(document.getElementById(""@grid""), document.getElementById(""@grid_rows""));</script>";
 
         /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns,
