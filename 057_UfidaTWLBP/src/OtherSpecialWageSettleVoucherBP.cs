@@ -665,7 +665,7 @@ namespace Ufida.T.WL.BP
                 // values.
                 if (Detaildto.Inventory != null && !string.IsNullOrEmpty(Detaildto.Inventory.Code))
                 {
-                    var inventoryList = (ServiceFactory.getService<IInventoryService>()).FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
+                    var inventoryList = (ServiceFactory.getService<IInventoryService>()).FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled,Specification", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
                     if (inventoryList.Count == 0)
                         throw new BusinessException("WL_Voucher_00039", iRow.ToString());
                     var inventory = inventoryList[0] as InventoryDTO;

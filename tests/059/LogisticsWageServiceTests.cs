@@ -1,16 +1,22 @@
 using Ufida.T.BAP.Base.Report;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Aop.Session;
+using Ufida.T.AA.DTO;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
+using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.SystemObject;
 using Ufida.T.EAP.Privilege.Interface;
 using Ufida.T.Stubs;
 using Newtonsoft.Json.Linq;
 using Ufida.T.Tests.Rest;
+using Ufida.T.WL.DTO;
+using Ufida.T.WL.Interface;
 using Xunit;
 
 namespace Ufida.T.Tests.WL
@@ -125,6 +131,16 @@ namespace Ufida.T.Tests.WL
             Func<string, string, JToken> row = (be, id) => { string s = Rest(be + ".FindById", "{\"id\":\"" + id + "\"}"); return JObject.Parse(s.Substring(s.IndexOf('{')))["Value"]["Details"][0]["DataDetails"][0]; };
             JToken wl10 = row("LogisticsPieceWageSettleVoucher", "1"), wl20 = row("OtherSpecialWageSettleVoucher", "2");
             Assert.Equal("pwr02 df02 3 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + wl20["IdDepartment"] + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
+            // WL20 imported (through the registry's service: over REST the untyped list arrives as JSON objects): a row with an inventory code takes the inventory's specification
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('wp', 'WA_WagePeriod', '202612', '2026.12'), ('pt', 'WL_PieceType', '01', '按件'), ('bt', 'WL_BusinessType', '01', '配送');"
+                + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 12, '2026-12-01', '2026-12-31'); insert into AA_Person (id, code, name, iddepartment) values (5, 'P05', '王五', 3);"
+                + "insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idunit) values (9, 'I09', '冰柜', 'BC-200', 1, 1)");
+            LogisticsPieceWageSettleVoucherDTO imported = new LogisticsPieceWageSettleVoucherDTO { Code = "V3", VoucherDate = new DateTime(2026, 12, 13), WagesPeriodNew = new EnumItem { Name = "2026.12" }, PieceType = new EnumItem { Name = "按件" } };
+            imported.SetDynamicFieldValue("IsAutoNewCode", false); imported.SetDynamicFieldValue("IsNewInsert", true); imported.SetDynamicFieldValue("ImportVoucherCode", "V3");
+            imported.ImportDataDetails.Add(new LogisticsPieceWageSettleVoucherDataDetailDTO { BusinessType = new EnumItem { Name = "配送" }, Person = new PersonDTO { Code = "P05" }, Inventory = new InventoryDTO { Code = "I09" }, PieceWageDate = new DateTime(2026, 12, 13), PieceQuantity = 2, Amount = 4 });
+            Assert.Empty(ServiceFactory.getService<IOtherSpecialWageSettleVoucher>().ImportVoucher(new List<Ufida.T.EAP.Domains.DTO> { imported }, new Dictionary<string, object> { { "voucherInfo", new VoucherInfo { Name = "WL20" } }, { "voucherTypeCode", "WL20" } }));
+            JToken wl20i = row("OtherSpecialWageSettleVoucher", "3");
+            Assert.Equal("9 BC-200", wl20i["IdInventory"] + " " + wl20i["Specification"]);
         }
 
         [Fact]
