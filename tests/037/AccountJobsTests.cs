@@ -158,6 +158,23 @@ namespace Ufida.T.Tests.SMUIP
             }
         }
 
+        // J105: the download copy's additional info is the account's XML (its EAP_Account row) zipped as <name>_附加信息.zip
+        [Fact]
+        public void J105_the_additional_info_of_a_download_copy_is_the_accounts_xml_zipped()
+        {
+            Type t = typeof(CreateAccountController).Assembly.GetType("Ufida.T.SM.UIP.WebApi.RestoreAccountController");
+            var answer = (System.Net.Http.HttpResponseMessage)t.GetMethod("GetDownloadXmlUrl").Invoke(Activator.CreateInstance(t, true), new object[] { "acc001", "2026-12-01", "http://oss.example/b/hins1_20261201.bak" });
+            Assert.Equal("hins1_20261201_附加信息.zip", answer.Content.Headers.ContentDisposition.FileName);
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(answer.Content.ReadAsStreamAsync().Result))
+            {
+                Assert.Equal(new[] { "acc001.xml" }, zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
+                var xml = new System.Xml.XmlDocument();
+                xml.Load(zip.GetInputStream(0));
+                Assert.Equal("1|演示账套|acc001|30", string.Join("|", new[] { "AccountNum", "AccountName", "DsName", "Version" }.Select(n => xml.DocumentElement[n].InnerText)));
+            }
+            Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "Templates", true); // the action's Templates folder
+        }
+
         /// <summary>The cloud's answer for card C001: its purchase of the product (app 30331), a test's own (the stand-in answers none); else as the stand-in.</summary>
         private class Bought : System.Runtime.Remoting.Proxies.RealProxy
         {

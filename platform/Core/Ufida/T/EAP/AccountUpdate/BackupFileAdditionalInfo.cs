@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.Text;
 using System.Xml;
+using System.Xml.Serialization;
 
 namespace Ufida.T.EAP.AccountUpdate
 {
@@ -46,6 +49,15 @@ namespace Ufida.T.EAP.AccountUpdate
                 CCBackupId = root.SelectSingleNode("CCBackupId")?.InnerText ?? string.Empty,
                 CCFunctions = root.SelectSingleNode("CCFunctions")?.InnerText ?? string.Empty
             };
+        }
+
+        /// <summary>Its XML, as the backup's AdditionalXml.xml holds it (UTF-8).</summary>
+        public override string ToString()
+        {
+            MemoryStream stream = new MemoryStream();
+            using (StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false)))
+                new XmlSerializer(typeof(BackupFileAdditionalInfo)).Serialize(writer, this);
+            return Encoding.UTF8.GetString(stream.ToArray());
         }
     }
 }

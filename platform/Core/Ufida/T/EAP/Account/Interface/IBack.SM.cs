@@ -22,8 +22,8 @@ namespace Ufida.T.EAP.Account.Interface
         dynamic CheckDb(params object[] args);
         dynamic UpdateBackupPlansVersion(params object[] args);
         dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args);
-        dynamic GetAdditionalInfo(params object[] args);
-        dynamic Compression(params object[] args);
+        Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo GetAdditionalInfo(string dsName);
+        void Compression(System.Collections.ArrayList files, string zipPath);
         bool CheckExistID(string id);
     }
 }

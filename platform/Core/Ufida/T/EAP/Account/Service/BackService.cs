@@ -97,16 +97,14 @@ namespace Ufida.T.EAP.Account.Service
         }
 
         public dynamic UpdatePrintAdditionalInfoForNewAcount(params object[] args) { return null; }
-        /// <summary>Writes the account's additional XML (AdditionalXml.xml: its row of EAP_Account as BackupFileAdditionalInfo, the file a
-        /// backup carries and the restore's UploadXml takes) into the folder path, zipped to fileName.zip beside it (path is that folder
-        /// and fileName, whose folder the caller hands out), the folder removed; answers the data sources not backed up (the data source, without a row of EAP_Account).</summary>
-        public List<string> BackupAdditionalXml(string dsName, string path, string fileName)
+        /// <summary>The account's additional information: its row of EAP_Account (none without one).</summary>
+        public Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo GetAdditionalInfo(string dsName)
         {
             DataTable account = SystemSession.Run(s => s.findDataTable("select * from EAP_Account where DsName=@ds", new SqlParameter("@ds", dsName)));
-            if (account.Rows.Count == 0) return new List<string> { dsName };
+            if (account.Rows.Count == 0) return null;
             DataRow row = account.Rows[0];
             Guid id;
-            Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo info = new Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo
+            return new Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo
             {
                 AccountId = Guid.TryParse(Convert.ToString(row["AccountID"]), out id) ? id : Guid.Empty,
                 AccountNum = Convert.ToString(row["cAcc_Num"]),
@@ -121,14 +119,22 @@ namespace Ufida.T.EAP.Account.Service
                 Version = Convert.ToString(row["version"]),
                 VersionNum = Convert.ToString(row["VersionNo"])
             };
+        }
+
+        /// <summary>Writes the account's additional XML (AdditionalXml.xml: its row of EAP_Account as BackupFileAdditionalInfo, the file a
+        /// backup carries and the restore's UploadXml takes) into the folder path, zipped to fileName.zip beside it (path is that folder
+        /// and fileName, whose folder the caller hands out), the folder removed; answers the data sources not backed up (the data source, without a row of EAP_Account).</summary>
+        public List<string> BackupAdditionalXml(string dsName, string path, string fileName)
+        {
+            Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo info = GetAdditionalInfo(dsName);
+            if (info == null) return new List<string> { dsName };
             // the caller's paths are spelt the Windows way
             string folder = path.Replace('\\', Path.DirectorySeparatorChar);
             string zip = Path.Combine((path.EndsWith(fileName) ? path.Substring(0, path.Length - fileName.Length) : path).Replace('\\', Path.DirectorySeparatorChar), fileName + ".zip");
             Directory.CreateDirectory(folder);
             Directory.CreateDirectory(Path.GetDirectoryName(zip));
             string xml = Path.Combine(folder, "AdditionalXml.xml");
-            using (StreamWriter writer = new StreamWriter(xml, false, new System.Text.UTF8Encoding(false)))
-                new System.Xml.Serialization.XmlSerializer(typeof(Ufida.T.EAP.AccountUpdate.BackupFileAdditionalInfo)).Serialize(writer, info);
+            File.WriteAllText(xml, info.ToString(), new System.Text.UTF8Encoding(false));
             new Ufida.T.SM.DBServerOperator.Util.ZipUtility { FileNamesToZIP = new ArrayList { xml }, FileNameZipped = zip }.ZipFiles(null);
             Directory.Delete(folder, true);
             return new List<string>();
@@ -147,7 +153,10 @@ namespace Ufida.T.EAP.Account.Service
         public dynamic CheckDb(params object[] args) { return null; }
         public dynamic UpdateBackupPlansVersion(params object[] args) { return null; }
         public dynamic AfterRestoreDatabaseForCreateByDsName(params object[] args) { return null; }
-        public dynamic GetAdditionalInfo(params object[] args) { return null; }
-        public dynamic Compression(params object[] args) { return null; }
+        /// <summary>Zips the files named into zipPath.</summary>
+        public void Compression(ArrayList files, string zipPath)
+        {
+            new Ufida.T.SM.DBServerOperator.Util.ZipUtility { FileNamesToZIP = files, FileNameZipped = zipPath }.ZipFiles(null);
+        }
     }
 }
