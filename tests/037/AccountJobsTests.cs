@@ -88,6 +88,7 @@ namespace Ufida.T.Tests.SMUIP
             site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"accInfo\":{\"AccountNum\":1,\"AccountName\":\"新名\",\"CompanyName\":\"演示公司\",\"TaxNum\":\"91110000X\",\"TaxCate\":1,\"TaxRate\":3,\"DsName\":\"acc001\"},\"logo\":\"\"}", ajaxMethod: "Save");
             Assert.Equal("新名 演示公司 91110000X 1", Value("CALVERIXSystem", "select cAcc_Name || ' ' || CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account"));
             Assert.Equal("3 1", Value("acc001", "select code || ' ' || DefaultValue from eap_enum where enumType='TaxRate'"));
+            Assert.False(File.Exists(Path.Combine(folder, "logs", "CreateAccount.log"))); // the save logged no error
         }
 
         [Fact]
@@ -248,6 +249,16 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.getDBSession("acc002").executeNonQuery("insert into eap_accInformation(name,value,OptionType) values('LM','1',1)");
             Assert.Equal("1", new OrgMaintenanceAccountController().IsLM("acc002"));
             Assert.Equal("0", new OrgMaintenanceAccountController().IsLM("acc001"));
+        }
+
+        // J108, J101, J107: whether an account opened the BC retail is its own option OpenBCRetailStatus; the CC app, a purchase, is not opened, so the carry-forward is not refused
+        [Fact]
+        public void J108_an_account_without_the_cc_app_may_be_carried_forward_and_its_bc_retail_is_its_option()
+        {
+            DBSessionFactory.getDBSession("acc002").executeNonQuery("insert into eap_accInformation(name,value,SysID) values('OpenBCRetailStatus','1','SM')");
+            Assert.Equal("", new MaintenanceAccountController().CheckCarryForward("acc001"));
+            Assert.Equal("True False", new OrgMaintenanceAccountController().IsOpenBCRetail("acc002") + " " + new OrgMaintenanceAccountController().IsOpenBCRetail("acc001"));
+            Assert.False(new Ufida.T.SM.UIP.Tool.AccountClearControler().GetisInitBCRetail("1"));
         }
 
         // J108, J169: the carry-forward page offers the account's closed periods, for the new account the period after the last of them, and the ledger's carry-forward with the ledger enabled

@@ -26,11 +26,11 @@ namespace Ufida.T.SM.Interface
 
     public interface ISMRetailService
     {
-        dynamic IsOpenCCApp(params object[] args);
+        bool IsOpenCCApp(string dsName);
         dynamic BatchSyncPrinterById(params object[] args);
         dynamic ClearDomainNameCache(params object[] args);
         dynamic BatchSyncPrinter(params object[] args);
-        dynamic IsOpenBCRetailByDsName(params object[] args);
+        bool IsOpenBCRetailByDsName(string dsName);
         dynamic UpdateTaxNo(params object[] args);
         string GetOpenUser();
         List<string> GetChangeUsers();

@@ -9,7 +9,8 @@ using Ufida.T.SM.Interface;
 namespace Ufida.T.SM.Service
 {
     /// <summary>
-    /// 零售的开放用户（plainest form）: the system option OpenUser, one of the users of eap_user. The other retail calls
+    /// 零售的开放用户（plainest form）: the system option OpenUser, one of the users of eap_user; an account's BC retail is its option, the CC app
+    /// a purchase (not opened). The other retail calls
     /// answer as the registry's stand-in does.
     /// </summary>
     public class SMRetailService : ISMRetailService
@@ -38,11 +39,17 @@ namespace Ufida.T.SM.Service
             return true;
         }
 
-        public dynamic IsOpenCCApp(params object[] args) { return standIn.IsOpenCCApp(args); }
+        /// <summary>The CC app (smart retail, expense, self-delivery) is a cloud app bought online: no purchase is held here (not opened).</summary>
+        public bool IsOpenCCApp(string dsName) { return false; }
         public dynamic BatchSyncPrinterById(params object[] args) { return standIn.BatchSyncPrinterById(args); }
         public dynamic ClearDomainNameCache(params object[] args) { return standIn.ClearDomainNameCache(args); }
         public dynamic BatchSyncPrinter(params object[] args) { return standIn.BatchSyncPrinter(args); }
-        public dynamic IsOpenBCRetailByDsName(params object[] args) { return standIn.IsOpenBCRetailByDsName(args); }
+        /// <summary>Whether the account of data source dsName has opened the BC retail: its option OpenBCRetailStatus set ("1" or true, as SCMOption reads it).</summary>
+        public bool IsOpenBCRetailByDsName(string dsName)
+        {
+            string value = Convert.ToString(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(dsName, "OpenBCRetailStatus"));
+            return value == "1" || "true".Equals(value, StringComparison.OrdinalIgnoreCase);
+        }
         public dynamic UpdateTaxNo(params object[] args) { return standIn.UpdateTaxNo(args); }
     }
 }
