@@ -116,6 +116,7 @@ namespace Ufida.T.Tests.SMUIP
             }
             string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=1");
             Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);
+            Assert.Contains("var messageRuleId='1';", voucher); // J113 (issue 91): the card's script knows the rule it edits
             Assert.DoesNotContain("value=\"1516\" checked", voucher);
             Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=4"), "txtSendText"));
 

@@ -6,6 +6,6 @@ namespace Ufida.T.EAP.Utils.Security
 {
     public class HttpInterceptor
     {
-        public static dynamic HtmlEncode(params object[] args) { return null; }
+        public static string HtmlEncode(string text) { return System.Web.HttpUtility.HtmlEncode(text); }
     }
 }
