@@ -121,7 +121,6 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("src=\"/tplus/SM/PrintCenter/js/PrintCenter.js\"", page);
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "SM", "PrintCenter", "js", "PrintCenter.js"));
             Assert.Contains("el(\"searchFrame\").src = url.value + encodeURIComponent(id);", script);
-            Assert.Contains("window.onpagehide = function () { center.ClearCurrentSession(function () { }); center.LogoutMutex(function () { }); };", script);
             Assert.Contains("BtnPrintOrPrintViewEvent: function (printSolutionTypeId, reportUrl, operationType)", Proxy("Ufida.T.SM.UIP.PrintCenter.PrintCenterController"));
             string type = "Ufida.T.SM.UIP.PrintCenter.PrintCenterController";
             Assert.Contains("\"Value\":\"2\",\"Text\":\"总账\",\"IsLeaf\":true", Ajax(type, "GetPrinttypeList", "{\"nodeId\":\"1\"}"));
@@ -129,10 +128,14 @@ namespace Ufida.T.Tests.SMUIP
             string preview = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(Ajax(type, "BtnPrintOrPrintViewEvent", Newtonsoft.Json.JsonConvert.SerializeObject(new { printSolutionTypeId = "2", reportUrl = src, operationType = 2 })));
             Assert.StartsWith("window.open('CommonPage/Print/ReportPrint.aspx?printType=report&status=printpreview&reportName=GL_GeneralLedger&", preview);
             Assert.Contains("&taskSessionID=" + src.Substring(src.IndexOf("taskSessionID=") + 14) + "&", preview);
-            // leaving the page (its pagehide): the print session cleared and the lock GL9201 the print took freed
+            // leaving the page (its pagehide): ClearCurrentSession and LogoutMutex posted as keepalive fetches (a closing page does not cancel them), as the
+            // double list's leave call; posted so, the print session is cleared and the lock GL9201 the print took freed
+            Match leave = Regex.Match(script, "window.onpagehide = function \\(\\) \\{\\s*var path = [^;]*\"/(ajaxpro/[^\"]*)\";\\s*\\[\"(\\w+)\", \"(\\w+)\"\\]\\.forEach");
+            Assert.Equal("ClearCurrentSession LogoutMutex", leave.Groups[2].Value + " " + leave.Groups[3].Value);
+            Assert.Contains("else fetch(path, { method: \"POST\", headers: { \"X-AjaxPro-Method\": method }, body: \"{}\", keepalive: true });", script);
             Assert.Equal(1L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from eap_mutex where FunctionTag='GL9201'"));
-            Ajax(type, "ClearCurrentSession", "{}");
-            Ajax(type, "LogoutMutex", "{}");
+            web.Send(leave.Groups[1].Value, "{}", ajaxMethod: leave.Groups[2].Value);
+            web.Send(leave.Groups[1].Value, "{}", ajaxMethod: leave.Groups[3].Value);
             Assert.Equal(0L, DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from eap_mutex where FunctionTag='GL9201'"));
         }
 
