@@ -105,6 +105,21 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new MaintenanceAccountController().GetIsUpdate("true", "30", "13.0")); // an uninstalled account of another version than the installed one
         }
 
+        // J101: an account without option CSPOrgState has not opened a cloud org: the org is opened for it (Users 0), the edition's question answers it
+        [Fact]
+        public void J101_an_account_without_a_cloud_org_state_is_taken_as_not_opened()
+        {
+            Assert.True(new MaintenanceAccountController().CreateCloudOrg("13800000000", "pwC", "cu1", "acc001"));
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Dec"); Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
+            try
+            {
+                Assert.True(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
+                Sql("acc001", "insert into eap_accInformation(name,value) values('CSPOrgState','Opened')");
+                Assert.False(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
+            }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null); }
+        }
+
         [Fact]
         public void J101_the_account_count_check_refuses_over_the_limit()
         {

@@ -35,7 +35,7 @@ namespace Ufida.T.SM.AccountOption
             }
         }
         public dynamic ClearAccountInfoCache(params object[] args) { return null; }
-        /// <summary>The option of the account of data source dsName (its Value null when not set).</summary>
+        /// <summary>The option of the account of data source dsName (its Value empty when not set).</summary>
         public AccInformationDTO FindRowForAdmin(string dsName, string name) { return GetAccountInfoByName(dsName, name); }
         /// <summary>The options' script expressions (EAP_AccInfoExpression), by the name an option gives as its JsExpressionName.</summary>
         public IDictionary<string, string> GetAccInfoJsExpressions() { return DBSessionFactory.getDBSession().findDataTable("select name,expression from EAP_AccInfoExpression").Rows.Cast<System.Data.DataRow>().ToDictionary(r => Convert.ToString(r["name"]), r => Convert.ToString(r["expression"])); }

@@ -49,7 +49,7 @@ namespace Ufida.T.SM.AccountOption
         public AccInformationDTO GetAccountInfoByName(string dsName, string name)
         {
             object value = GetAccValue(dsName, name);
-            return new AccInformationDTO { Name = name, Value = value == null || value is DBNull ? null : value.ToString() };
+            return new AccInformationDTO { Name = name, Value = value == null || value is DBNull ? string.Empty : value.ToString() };
         }
 
         public object GetAccValue(string dsName, string name)
