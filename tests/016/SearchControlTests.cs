@@ -209,6 +209,11 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Contains("].DisplayStyle = 1;", html);
             Assert.Contains("IsShowHorizontalLayoutColumn=\"True\"", html);
             Assert.Matches("checked=\"checked\" id=\"\\w+_NoSearch\"", html);
+            // the header filter's width: a whole number of at most 4 characters (016's column), handed to the shared script that draws its box
+            Assert.Matches("<input type=\"text\" data-field=\"Width\" id=\"\\w+_Width\" maxlength=\"4\"", html);
+            Assert.Contains("{\"Field\":\"Width\",\"Type\":\"TextBox\",\"ReadOnly\":false,\"MaxLength\":4,\"DataType\":\"System.Int32\"}", System.Web.HttpUtility.HtmlDecode(html));
+            Assert.Contains("if (c.MaxLength) box.maxLength = c.MaxLength;", SharedScript(html));
+            Assert.Contains("if (box.type == \"text\" && c.DataType == \"System.Int32\" && !/^\\d+$/.test(box.value)) { box.value = row[c.Field] == null ? \"\" : row[c.Field]; return; }", SharedScript(html));
         }
 
         [Fact]

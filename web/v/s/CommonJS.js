@@ -150,7 +150,8 @@ ReportOptionControl.prototype.Init = function () {
 };
 
 // a grid of the platform (TongGrid): the rows given, else those its hidden field <grid id>_rows holds, drawn under its header in its visible
-// columns (the field's data-columns): a CheckBox column as tick boxes, a TextBox one not ReadOnly as text boxes, the others as text. A click
+// columns (the field's data-columns): a CheckBox column as tick boxes, a TextBox one not ReadOnly as text boxes (of at most its MaxLength; of
+// a System.Int32 column only digits are taken, else the box shows its row's value again), the others as text. A click
 // picks a row (ActiveCellColor); a tick or text changes its row; the function returned moves the row picked up or down past its neighbour,
 // the two exchanging their order numbers (field order). The field holds the rows as the user leaves them: the form posts them to the grid.
 function SearchGridRows(grid, rows, order) {
@@ -174,7 +175,9 @@ function SearchGridRows(grid, rows, order) {
                 box.disabled = c.ReadOnly || !!(row.Disabled && row.Disabled[c.Field]);
                 if (box.type == "checkbox") box.checked = value === true || value == 1 || String(value).toLowerCase() == "true";
                 else box.value = value == null ? "" : value;
+                if (c.MaxLength) box.maxLength = c.MaxLength;
                 box.onchange = function () {
+                    if (box.type == "text" && c.DataType == "System.Int32" && !/^\d+$/.test(box.value)) { box.value = row[c.Field] == null ? "" : row[c.Field]; return; }
                     row[c.Field] = box.type == "text" ? box.value : typeof row[c.Field] == "number" ? +box.checked : box.checked;
                     field.value = JSON.stringify(rows);
                 };

@@ -169,14 +169,14 @@ namespace Ufida.T.EAP.WebControls.Grid
         /// holding the value, of lists (RefComboColumn) a list of the column's items (EnumItems) picking the value (by name or id), else holding
         /// the value as its one item. A box names its field (data-field), its id is "&lt;grid&gt;_&lt;row id&gt;_&lt;field&gt;"; a list names the page
         /// script's functions that fill it (its editor's BeforeDataLoad; AutoLoadData: as the page loads) and that follow a pick (OnRefChanged).
-        /// A text box takes at most its column's MaxLength; a box of a column not AllowNull says so (data-allownull, for CheckNull).</summary>
+        /// A text box takes at most its column's MaxLength (else MLength); a box of a column not AllowNull says so (data-allownull, for CheckNull).</summary>
         private string Cell(TongColumn c, object id, object value)
         {
             string text = Convert.ToString(value), field = c.FieldName ?? c.ColumnName;
             RefComboColumn list = c as RefComboColumn;
             if (ReadOnly || c.ReadOnly || !(c is TextBoxColumn || list != null)) return HttpUtility.HtmlEncode(text);
             boxes = true;
-            object allowNull = list != null ? list.AllowNull : ((TextBoxColumn)c).AllowNull, maxLength = list != null ? null : ((TextBoxColumn)c).MaxLength;
+            object allowNull = list != null ? list.AllowNull : ((TextBoxColumn)c).AllowNull, maxLength = Length(c);
             string box = " data-field=\"" + HttpUtility.HtmlAttributeEncode(field) + "\"" + (id == null || id is DBNull ? "" : " id=\"" + HttpUtility.HtmlAttributeEncode(ClientID + "_" + id + "_" + field) + "\"")
                 + (false.Equals(allowNull) ? " data-allownull=\"false\"" : "");
             if (list == null) return "<input type=\"text\"" + box + (maxLength is int && (int)maxLength > 0 ? " maxlength=\"" + maxLength + "\"" : "") + " value=\"" + HttpUtility.HtmlAttributeEncode(text) + "\" />";
@@ -186,6 +186,14 @@ namespace Ufida.T.EAP.WebControls.Grid
             return "<select" + box + (load == null ? "" : " BeforeDataLoad=\"" + HttpUtility.HtmlAttributeEncode(load) + "\"") + (list.AutoLoadData ? " AutoLoadData=\"true\"" : "")
                 + (changed == null ? "" : " OnRefChanged=\"" + HttpUtility.HtmlAttributeEncode(changed) + "\"") + ">" + (picked == null ? Option(text, text, true) : "")
                 + string.Concat(items.Select(i => Option(i.Id, i.Name, i == picked))) + "</select>";
+        }
+
+        /// <summary>The most characters a text column's box takes: its MaxLength, else its MLength (none: null).</summary>
+        private static object Length(TongColumn c)
+        {
+            TextBoxColumn t = c as TextBoxColumn;
+            object n = t == null ? null : t.MaxLength ?? t.MLength;
+            return n is int && (int)n > 0 ? n : null;
         }
 
         private static string Option(string value, string text, bool picked)
@@ -221,15 +229,15 @@ namespace Ufida.T.EAP.WebControls.Grid
     };
 })(document.getElementById(""@grid""), document.getElementById(""@grid_rows""));</script>";
 
-        /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns,
-        /// then the grid's script where it drew boxes.</summary>
+        /// <summary>The table, then the hidden field of its rows (a DTO's: its ID and its columns' fields; a value not a text or number as its text) and visible columns
+        /// (a text column's with its length and DataType), then the grid's script where it drew boxes.</summary>
         protected override void Render(HtmlTextWriter writer)
         {
             base.Render(writer);
             IEnumerable<string> fields = Columns.Select(c => c.FieldName ?? c.ColumnName).Where(f => f != null);
             object rows = DataSource as System.Data.DataTable ?? (object)dtos.Cast<object>().Select(dto => (dto is DTO ? new[] { "ID" } : new string[0]).Concat(fields).Distinct()
                 .ToDictionary(f => f, f => { object v = FieldValue(dto, f); return v == null || v is string || v is ValueType ? v : Convert.ToString(v); })).ToList();
-            object columns = Columns.Where(c => c.Visible).Select(c => new { Field = c.FieldName ?? c.ColumnName, Type = c.GetType().Name.Replace("Column", ""), c.ReadOnly });
+            object columns = Columns.Where(c => c.Visible).Select(c => new { Field = c.FieldName ?? c.ColumnName, Type = c.GetType().Name.Replace("Column", ""), c.ReadOnly, MaxLength = Length(c), DataType = (c as TextBoxColumn)?.DataType });
             writer.Write("<input type=\"hidden\" id=\"" + ClientID + "_rows\" name=\"" + UniqueID + "\" value=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(rows))
                 + "\" data-columns=\"" + HttpUtility.HtmlAttributeEncode(JsonConvert.SerializeObject(columns)) + "\" />");
             if (boxes) writer.Write(CellScript.Replace("@grid", ClientID));
