@@ -105,6 +105,19 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new MaintenanceAccountController().GetIsUpdate("true", "30", "13.0")); // an uninstalled account of another version than the installed one
         }
 
+        // J101: an account of the installed edition needs an upgrade only below the system database's version (eap_configPath.SysVersionNo)
+        [Fact]
+        public void J101_the_account_lists_ask_an_upgrade_of_an_account_below_the_system_databases_version()
+        {
+            Sql("CALVERIXSystem", "insert into eap_configPath(id,SysVersionNo) values('c1','13.000.000.0001')");
+            string edition = Ufida.T.EAP.Login.AccountManager.GetSetupVersion().ToString();
+            foreach (Func<string, string, string, bool> isUpdate in new Func<string, string, string, bool>[] { new MaintenanceAccountController().GetIsUpdate, new OrgMaintenanceAccountController().GetIsUpdate, new MultiCompanyController().GetIsUpdate })
+            {
+                Assert.False(isUpdate("false", edition, "13.000.000.0001"));
+                Assert.True(isUpdate("false", edition, "12.300.000.0000"));
+            }
+        }
+
         [Fact]
         public void J101_the_account_count_check_refuses_over_the_limit()
         {

@@ -67,7 +67,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             }
             return counts;
         }
-        public dynamic GetDBServerVersion(params object[] args) { return null; }
+        /// <summary>The system database's version (eap_configPath.SysVersionNo), as 040's VersiongOperation.GetDBServerVersion answers it.</summary>
+        public string GetDBServerVersion() { return Ufida.T.SM.Upgrade.Service.UpgradeHelper.GetCurrentSysVersion().ToString(); }
         /// <summary>The default backup folder: the data folder.</summary>
         public Lanmeria.TP.EAP.Cloud.DTO.DefaultBackUpPathInfo GetDefaultBackUpPath() { return new Lanmeria.TP.EAP.Cloud.DTO.DefaultBackUpPathInfo { BackUpPath = Ufida.T.EAP.Login.AccountManager.GPath }; }
         /// <summary>The account's e-invoice connection (EAP_AccountEInvoice): app id, certificate file, encrypted PIN; none kept: null. No data source: the current account's.</summary>

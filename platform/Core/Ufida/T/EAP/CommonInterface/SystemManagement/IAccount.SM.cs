@@ -34,7 +34,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         dynamic SendValidCode(params object[] args);
         void SetSearchAccount(string accountId);
         Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccountPage(string tenantId, string version, int pageIndex, int pageSize);
-        dynamic GetDBServerVersion(params object[] args);
+        string GetDBServerVersion();
         int BuildAccountNumb();
         int GetAccountCodeLength();
         Ufida.T.EAP.Data.UFTable GetTenantVersionAllAccount(string tenantId, string version, bool newTenant = false);
