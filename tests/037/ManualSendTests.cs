@@ -155,6 +155,13 @@ namespace Ufida.T.Tests.SMUIP
                 "&txtSendText=x&chkInterMessage=on&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}}]"));
             Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
             Assert.Equal("销货单 SA-0001", DBSessionFactory.getDBSession("acc7956").findValue("select m.Subject from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.UserId='2' and b.direction=1"));
+
+            // 全部用户 (associated receiver 1006) reaches every user of the account who is neither system nor stopped
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1006','249','01','全部用户');insert into AA_Person(id,code,name) values(1,'P1','李明');" +
+                "insert into eap_user(id,name,IdPerson,IsSystem,isStoped) values('9','admin',null,0,0),('2','li.ming',1,0,0),('5','sys',null,1,0),('6','stop',null,0,1)");
+            sent = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(web.Send(url), "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtSendTitle=all&chkInterMessage=on&" + Uri.EscapeDataString("chkAssociateReceiver$0") + "=1006&MessageReceiverData=[]");
+            Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
+            Assert.Equal("2,9", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(UserId) from (select b.UserId from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where m.Subject='all' and b.direction=1 order by b.UserId)"));
         }
 
         // J113 J114 (issue 71): the cards' answers (PageAlert) are shown by the site's message box, which the cards' pages include

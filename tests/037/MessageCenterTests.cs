@@ -80,6 +80,21 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Null(card.GetMessageTemplate("<selection><row ID='t9'/></selection>"));
         }
 
+        // J113: the cards' person look-ups: a user's person by the user's name, the persons of ids, with the menu only those the user holds rows of
+        [Fact]
+        public void J113_the_cards_find_a_users_person_and_the_persons_the_user_may_see()
+        {
+            Sql("insert into AA_Person(id,code,name) values(1,'P1','李明'),(3,'P3','张三');insert into eap_user(id,name,IdPerson) values('1','demo',3),('2','li.ming',1)");
+            var card = new Ufida.T.UIP.SM.MessageCenter.CardHelper();
+            Assert.Equal("张三", card.GetPersonInfo("demo").Name);
+            Assert.Equal("李明", new SendMessageEditView().GetPersonInfo("li.ming").Name);
+            Assert.Equal(new[] { "李明", "张三" }, card.GetPersonDTOs("1,3").Select(p => p.Name));
+            Assert.Equal(new[] { "李明", "张三" }, card.GetPersonDTOs("1,3", "SYS2501").Select(p => p.Name)); // the administrator sees all
+            TPContext.Current.User.IsAdmin = false;
+            Sql("insert into EAP_HoldRowAuth(idactor,ArchivesID,DTOName,RowObjectId) values('1','96','PersonDTO','3')");
+            Assert.Equal(new[] { "张三" }, card.GetPersonDTOs("1,3", "SYS2501").Select(p => p.Name));
+        }
+
         [Fact]
         public void The_send_card_is_read_only_without_the_message_right_and_mail_has_no_settings()
         {

@@ -116,6 +116,11 @@ namespace Ufida.T.Tests.SMUIP
                 Assert.True(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
                 Sql("acc001", "insert into eap_accInformation(name,value) values('CSPOrgState','Opened')");
                 Assert.False(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
+                // Stopped: not opened unless an administrator of the account is bound to a cloud user (eap_user.CloudUserId)
+                Sql("acc001", "update eap_accInformation set value='Stopped' where name='CSPOrgState';insert into eap_user(id,name,isAdmin,CloudUserId) values('1','demo',1,'cu1'),('2','li',0,'cu2')");
+                Assert.False(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
+                Sql("acc001", "update eap_user set CloudUserId=null where id='1'");
+                Assert.True(new MaintenanceAccountController().IsDecAccountNotOpenedCloud("acc001"));
             }
             finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null); }
         }

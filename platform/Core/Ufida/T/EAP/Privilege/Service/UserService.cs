@@ -5,7 +5,9 @@ using System.Data.SqlClient;
 using System.Linq;
 using Lanmeria.TP.EAP.Cloud.Interface;
 using Ufida.T.AA.DTO;
+using Ufida.T.AA.Interface;
 using Ufida.T.BAP.Base.SM.Interface;
+using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.DataStruct.Context;
@@ -85,6 +87,45 @@ namespace Ufida.T.EAP.Privilege.Service
         {
             object id = DBSessionFactory.getDBSession(dsName).findValue("select id from eap_user where name=@v or mobile=@v or email=@v", new SqlParameter("@v", value ?? ""));
             return id == null || id is DBNull ? null : FindOne(dsName, id);
+        }
+
+        /// <summary>当前账套的全部用户；isSystem、isStoped 是 True/False</summary>
+        public UFTable FindAll()
+        {
+            return DBSessionFactory.getDBSession(CurrentDataSource).findTable("select id, code, name, ActorType, case when IsSystem=1 then 'True' else 'False' end as isSystem, " +
+                "case when isStoped=1 then 'True' else 'False' end as isStoped from eap_user");
+        }
+
+        /// <summary>用户的人员（AA_Person）：disabled 是 True/False；手机号、邮箱人员表没有，为空</summary>
+        public UFTable GetPerson(string userId)
+        {
+            return DBSessionFactory.getDBSession(CurrentDataSource).findTable("select p.name, case when p.disabled=1 then 'True' else 'False' end as disabled, '' as mobilePhoneNo, '' as emailAddr " +
+                "from eap_user u join AA_Person p on p.id=u.IdPerson where u.id=@id", new SqlParameter("@id", userId ?? ""));
+        }
+
+        /// <summary>名称是 userName 的用户，带其人员的姓名</summary>
+        public UFTable GetUserByName(string userName)
+        {
+            return DBSessionFactory.getDBSession(CurrentDataSource).findTable("select u.*, p.name as PersonName from eap_user u left join AA_Person p on p.id=u.IdPerson where u.name=@n", new SqlParameter("@n", userName ?? ""));
+        }
+
+        /// <summary>条件内的人员</summary>
+        public IList<PersonDTO> FindPersonList(string whereSql)
+        {
+            return ServiceFactory.getService<IPersonService>().FindList(whereSql).Cast<PersonDTO>().ToList();
+        }
+
+        /// <summary>条件内当前用户有行权限的人员（管理员、或没有存人员行的用户：全部）</summary>
+        public IList<PersonDTO> FindPersonList(string whereSql, string menuCode)
+        {
+            string rows = ServiceFactory.getService<IHoldRowAuthService>().GetRowAuthSqlByName(string.Empty, "PersonDTO");
+            return FindPersonList(rows.Trim() == "1=1" ? whereSql : "(" + whereSql + ") and PersonDTO.ID in (" + rows + ")");
+        }
+
+        /// <summary>账套（dsName）中有绑定了云用户（CloudUserId）的管理员</summary>
+        public bool IsHaveAdminCloudUser(string dsName)
+        {
+            return Convert.ToInt32(DBSessionFactory.getDBSession(dsName).findValue("select count(*) from eap_user where isAdmin=1 and ifnull(CloudUserId,'')<>''")) > 0;
         }
 
         public void Update(string dsName, DTO.UserDTO user)
