@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Logging;
 using Ufida.T.SM.MessageCenter.DTO;
@@ -17,6 +21,22 @@ namespace Ufida.T.SM.MessageCenter.Service
         public VoucherMessageRuleDTO FindByIDNoDetail(string id) { return (VoucherMessageRuleDTO)new DTOPersister().SearchByID(new VoucherMessageRuleDTO(), id); }
 
         public IList<VoucherMessageRuleDTO> FindList(string whereOql) { return new DTOPersister().Search(new VoucherMessageRuleDTO(), new OqlCommand(null, whereOql)).Cast<VoucherMessageRuleDTO>().ToList(); }
+
+        /// <summary>没有规则用这个编码时为真</summary>
+        public bool CheckMessageCodeOnly(string messageCode) { return !IsExist(messageCode); }
+
+        /// <summary>所给 SQL 在当前账套上的行</summary>
+        public DataTable GetDataTable(string sql) { return DBSessionFactory.getDBSession().findDataTable(sql); }
+
+        /// <summary>消息对象可选的关联接收人：在用（SM_MessageAssociateInfo.isuse）的枚举 236 的项，名称 → ID，按项的次序（同名时后者为准）</summary>
+        public Dictionary<string, string> GetAccReceiversByMsgObjId(string msgObjecId)
+        {
+            Dictionary<string, string> receivers = new Dictionary<string, string>();
+            foreach (DataRow row in DBSessionFactory.getDBSession().findDataTable("select id,name from eap_enum where enumType='236' and id in('928','932','934','937','939','1512')"
+                + " and id in (select associatetype from SM_MessageAssociateInfo where messageObject=@id and isuse=1) order by Position", new SqlParameter("@id", msgObjecId ?? string.Empty)).Rows)
+                receivers[Convert.ToString(row["name"])] = Convert.ToString(row["id"]);
+            return receivers;
+        }
 
         public void SendMessage(string voucherTypeCode, SendState state, Ufida.T.EAP.Domains.DTO dto) { log.Info("SendMessage " + voucherTypeCode + " " + state); }
 
