@@ -154,6 +154,9 @@ namespace Ufida.T.Tests.SMUIP
             Sql("insert into eap_reportsolution(id,ideap_reporttemplate) values(31,1)");
             Assert.True(list.IsExistsReportSolution(31));
             Assert.False(list.IsExistsReportSolution(32));
+            // a voucher message's tab: the voucher type of that name
+            Sql("insert into SM_VoucherType(id,code,name,disabled) values(7,'SA01','销货单',0)");
+            Assert.Equal("{\"hasAuth\":true,\"messageType\":\"voucher\",\"realCode\":\"SA01\"}", JsonConvert.SerializeObject(list.HasAuth("销货单")));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlClient;
 using Ufida.T.EAP.Dal;
+using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.SM.VoucherSetting.DTO;
 using Ufida.T.SM.VoucherSetting.Interface;
@@ -9,7 +10,7 @@ using Ufida.T.Stubs;
 namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
-    /// 单据类型：FindFirst、FindList 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
+    /// 单据类型：FindFirst、FindList、FindTable 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
     /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号（流水号长度见 GetOrdinalNumberLength）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
@@ -39,6 +40,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
         }
 
         public System.Collections.IList FindList(string whereOql) { return new NewDTOPersister().Search(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
+        public UFTable FindTable(string whereOql) { return new NewDTOPersister().SearchTable(new VoucherTypeDTO(), new OqlCommand(null, whereOql)); }
         public bool IsNeedWorkFlow(string code) { return GetFlag("IsNeedWorkFlow", code); }
         public bool IsNeedAudit(string code) { return GetFlag("IsNeedAudit", code); }
         public void SetVoucherCodingVisibleByCode(string code, bool visible) { standIn.SetVoucherCodingVisibleByCode(code, visible); }
