@@ -78,6 +78,14 @@ namespace Ufida.T.Tests.SMUIP
             var card = new Ufida.T.UIP.SM.MessageCenter.CardHelper();
             Assert.Equal("7|Code", card.GetMessageTemplate("<selection><row ID='t1'/></selection>").MessageObject + "|" + card.GetMessageTemplate("<selection><row ID='t1'/></selection>").SelectFields);
             Assert.Null(card.GetMessageTemplate("<selection><row ID='t9'/></selection>"));
+            // the card's code check, the object's associated receivers and the voucher type's operations
+            Sql("insert into SM_VoucherMessageRule(id,code,name) values('1','V1','规则');insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('932','236','02','业务员');" +
+                "insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0);insert into EAP_FunctionAuth(menucode,name,issystem) values('SA01','Add',0),('SA01','Audit',0)");
+            var view = new VoucherMessageEditView();
+            Assert.Equal("False|True", view.CheckMessageCodeOnly("V1") + "|" + view.CheckMessageCodeOnly("V2"));
+            Assert.Equal(new Dictionary<string, string> { { "客户", "928" } }, view.GetAccReceiversByMsgObjId("7"));
+            Assert.Equal(view.GetAccReceiversByMessageObject("7"), view.GetAccReceiversByMsgObjId("7"));
+            Assert.Equal("save,audit", view.GetFunctionCode("7"));
         }
 
         // J113: the cards' person look-ups: a user's person by the user's name, the persons of ids, with the menu only those the user holds rows of
@@ -161,6 +169,9 @@ namespace Ufida.T.Tests.SMUIP
             Sql("insert into eap_reportsolution(id,ideap_reporttemplate) values(31,1)");
             Assert.True(list.IsExistsReportSolution(31));
             Assert.False(list.IsExistsReportSolution(32));
+            // a voucher message's tab: the voucher type of that name
+            Sql("insert into SM_VoucherType(id,code,name,disabled) values(7,'SA01','销货单',0)");
+            Assert.Equal("{\"hasAuth\":true,\"messageType\":\"voucher\",\"realCode\":\"SA01\"}", JsonConvert.SerializeObject(list.HasAuth("销货单")));
         }
 
         [Fact]
