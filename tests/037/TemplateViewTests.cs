@@ -355,6 +355,16 @@ namespace Ufida.T.Tests.SMUIP
                 string proxy = web.Send("ajaxpro/Ufida.T.SM.UIP." + list + ",Ufida.T.SM.UIP.ashx");
                 foreach (string method in methods) Assert.Contains(method + ": function", proxy);
             }
+            // the Dec line's toolbar adds 开通云组织 (CreateCloudOrg): joined too, its call posted as the script posts it
+            Environment.SetEnvironmentVariable("TPLUS_ProductLine", "Dec");
+            try
+            {
+                string dec = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.MaintenanceAccountController,Ufida.T.SM.UIP");
+                Assert.Contains("id=\"CreateCloudOrg\"", dec);
+                JoinsButtons(dec, "(each|on)", "ctl.CreateCloudOrg(u, p, \"\", a.DsName)");
+                Assert.Equal("true", web.Send("ajaxpro/Ufida.T.SM.UIP.MaintenanceAccountController,Ufida.T.SM.UIP.ashx", "{\"CloudUserName\":\"u1\",\"CloudPassword\":\"pw\",\"CloudUserId\":\"\",\"dsName\":\"acc7956\"}", ajaxMethod: "CreateCloudOrg"));
+            }
+            finally { Environment.SetEnvironmentVariable("TPLUS_ProductLine", null); }
         }
 
         [Fact]

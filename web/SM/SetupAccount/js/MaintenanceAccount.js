@@ -2,8 +2,9 @@
 // account row; each button runs for the accounts ticked (their fields from the list's own load, LoadDataAction) the controller's method
 // through the page's AjaxPro proxy, the Web API (api/CarryForward, api/RestoreAccount) or the page it names, shows the answer and opens the
 // list again. Asked by prompt: the backup folder (empty: the server's), the carry-forward's new account number (the one proposed), the
-// history date, the new account's name (新建, 恢复) and the backup's URL (恢复, with the backup's additional XML picked as file). The
-// organisation's 恢复 (RecoverDelete) recovers a deleted account (已删除), another one to its copy of the date asked.
+// history date, the new account's name (新建, 恢复), the backup's URL (恢复, with the backup's additional XML picked as file) and the cloud
+// user's name and password (开通云组织, CreateCloudOrg: the Dec and CCPlus lines' toolbar). The organisation's 恢复 (RecoverDelete) recovers
+// a deleted account (已删除), another one to its copy of the date asked.
 document.write('<script type="text/javascript" src="' + document.currentScript.src.replace(/SM\/.*$/, "SM/js/SMPage.js") + '"></script>');
 window.addEventListener("load", function () {
     var name = Ufida.T.SM.UIP.OrgMaintenanceAccountController ? "OrgMaintenanceAccountController" : "MaintenanceAccountController", org = name[0] == "O";
@@ -44,6 +45,7 @@ window.addEventListener("load", function () {
     });
     each("SyncUser", function (a) { return ctl.SyncAccountUserToSysDB(a.DsName); });
     each("Search", function (a) { return ctl.SetSearchAccount(a.AccountID); });
+    each("CreateCloudOrg", function (a) { return asked("云用户名", "", function (u) { return asked("密码", "", function (p) { return ctl.CreateCloudOrg(u, p, "", a.DsName); }); }); });
     each("DownLoadHistory", date("DownloadHistoryAccount"));
     each("RecoverDelete", function (a) { return a.IsDelete == "已删除" ? ctl.RecoverDeleteAccount(a.DsName) : date("RecoverDbHistoryAccount")(a); });
     on("Update", function () { window.open(site + "SM/SetupAccount/VersionUpdate/VersionUpgrade.aspx"); });
