@@ -8,8 +8,6 @@ using Ufida.T.PR.BP;
 using Ufida.T.PR.DTO;
 using Ufida.T.PR.DTO.Sale;
 using Ufida.T.RE.DTO;
-using Ufida.T.SM.FunctionEnableSetting.Interface;
-using Ufida.T.SM.PeriodSetting.Interface;
 
 namespace Ufida.T.Examples
 {
@@ -23,11 +21,10 @@ namespace Ufida.T.Examples
     {
         public static void Run(string[] input)
         {
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS030", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
-            // the account's calendar and module start (promotions from 2026-01), as 034's example has it
-            ServiceFactory.Register(typeof(IPeriodService), new Example034.Calendar());
-            ServiceFactory.Register(typeof(IFunctionEnable), new Example034.Calendar());
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS030", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026 });
             DBSession db = DBSessionFactory.getDBSession();
+            // the account's calendar, promotions and members enabled in 2026, as 034's example has it
+            Example034.Calendar(db, "Promotion", "Member");
             // the signed-in user of the account (the user service reads him from eap_user)
             if (db.getCount("eap_user", "id='1'") == 0) db.executeNonQuery("insert into eap_user (id, code, name) values ('1', 'demo', 'demo')");
             Example029.PromotionEnums(db);

@@ -7,10 +7,7 @@ using Ufida.T.EAP.Domains;
 using Ufida.T.RE.BE;
 using Ufida.T.RE.DTO;
 using Ufida.T.SA.DTO;
-using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.SM.FunctionEnableSetting.Interface;
-using Ufida.T.SM.PeriodSetting.DTO;
-using Ufida.T.SM.PeriodSetting.Interface;
+using Ufida.T.SM.PeriodSetting.Service;
 
 namespace Ufida.T.Examples
 {
@@ -23,10 +20,10 @@ namespace Ufida.T.Examples
     {
         public static void Run(string[] input)
         {
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS034", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
-            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(IPeriodService), new Calendar());
-            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(IFunctionEnable), new Calendar());
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS034", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026 });
             DBSession db = DBSessionFactory.getDBSession();
+            // retail enabled in 2026
+            Calendar(db, "Retail");
             switch (input[0])
             {
                 case "retail":
@@ -62,26 +59,14 @@ namespace Ufida.T.Examples
                     break;
             }
         }
-    
-        /// <summary>The account's calendar here: retail enabled from 2026-01, monthly periods, a date after today is refused.</summary>
-        public class Calendar : IPeriodService, IFunctionEnable
-        {
-            /// <summary>Made by the examples that register it only: the registry finds the platform's period service for the others.</summary>
-            internal Calendar() { }
 
-            public int GetYear(DateTime date) { return date.Year; }
-            public int GetPeriod(DateTime date) { return date.Month; }
-            public PeriodDTO GetPeriodInfo(DateTime date) { return new PeriodDTO { BeginDate = new DateTime(date.Year, date.Month, 1) }; }
-            public int GetPeriodInfo(DateTime date, ref PeriodDTO period) { period = GetPeriodInfo(date); return date > DateTime.Today ? 1 : 0; }
-            public void GetPeriodInfo(int year, int month, out PeriodDTO period) { period = GetPeriodInfo(new DateTime(year, month, 1)); }
-            public PeriodDTO GetFirstPeriodInfo(int year) { return GetPeriodInfo(new DateTime(year, 1, 1)); }
-            public System.Collections.Generic.IList<PeriodDTO> GetPeriodInfoList(int year) { return null; }
-            public int GetEnablePeriod(int year) { return 1; }
-            public DateTime GetYearMaxDate(int year) { return new DateTime(year, 12, 31); }
-            public PeriodDTO GetFirstNoTerminalProcessedPeriod() { return null; }
-            public PeriodDTO GetLatestTerminalProcessedPeriod() { return null; }
-            public Ufida.T.EAP.Data.UFTable GetYears() { return new Ufida.T.EAP.Data.UFTable(); }
-            public AccInformationDTO GetAccountInfo(string dsName, string name) { return new AccInformationDTO { Name = name, idEnablePeriod = "202601", EnablePeriod = GetPeriodInfo(new DateTime(2026, 1, 1)) }; }
+        /// <summary>The account's calendar: the months of 2026 (SM_Period) and the modules given enabled (eap_accInformation), from the
+        /// first period of the login year as the platform's function enable answers.</summary>
+        internal static void Calendar(DBSession db, params string[] modules)
+        {
+            if (db.getCount("SM_Period", "currentyear=2026") == 0) PeriodService.Creates(db, new PeriodService().GenerateAccPeriods(2026, 12, new DateTime(2026, 1, 1), new DateTime(2026, 12, 31)));
+            foreach (string module in modules)
+                db.executeNonQuery("delete from eap_accInformation where name=@name; insert into eap_accInformation (name, value) values (@name, '1')", new System.Data.SqlClient.SqlParameter("@name", module));
         }
     }
 }

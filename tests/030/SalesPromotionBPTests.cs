@@ -11,8 +11,6 @@ using Ufida.T.PR.BP;
 using Ufida.T.PR.DTO;
 using Ufida.T.PR.DTO.Sale;
 using Ufida.T.RE.DTO;
-using Ufida.T.SM.FunctionEnableSetting.Interface;
-using Ufida.T.SM.PeriodSetting.Interface;
 using Ufida.T.SM.VoucherSetting.Interface;
 using Xunit;
 
@@ -21,19 +19,18 @@ namespace Ufida.T.Tests.PR
     /// <summary>J079 (process part), J081, J082: promotion vouchers kept, sales-order gifts found, POS gifts given.</summary>
     public class SalesPromotionBPTests : System.IDisposable
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IPeriodService), typeof(IFunctionEnable), typeof(IEnumService), typeof(IVoucherTypeService) }) ServiceFactory.Register(t, null); }
+        public void Dispose() { foreach (System.Type t in new[] { typeof(IEnumService), typeof(IVoucherTypeService) }) ServiceFactory.Register(t, null); }
 
         private readonly DBSession db;
 
         public SalesPromotionBPTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-030-" + Guid.NewGuid().ToString("N")));
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc030", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
-            ServiceFactory.Register(typeof(IPeriodService), new Ufida.T.Tests.RE.RetailTests.Calendar());
-            ServiceFactory.Register(typeof(IFunctionEnable), new Ufida.T.Tests.RE.RetailTests.Calendar());
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc030", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026 });
             ServiceFactory.Register(typeof(IEnumService), new EnumService());
             ServiceFactory.Register(typeof(IVoucherTypeService), Ufida.T.Stubs.ServiceStandIn.Create(typeof(IVoucherTypeService)));
             db = DBSessionFactory.getDBSession();
+            Ufida.T.Tests.RE.RetailTests.Calendar(db, "Promotion", "Member");
             db.executeNonQuery("insert into eap_user (id, code, name, IdMarketingOrgan) values ('1', 'demo', 'demo', 1); insert into AA_DR_MemberType (id, code, name) values (1, '01', 'M'); insert into AA_DR_Store (id, code, name) values (1, 'S01', 'S');"
                 + "insert into eap_enum (id, enumType, code, name) values ('1615', 'DR_PromotionType', '00', 'D');"
                 + "insert into AA_Inventory (id, code, name) values (5, 'I05', 'A'); insert into AA_Inventory (id, code, name) values (6, 'I06', 'B');");

@@ -9,46 +9,30 @@ using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.RE.BE;
 using Ufida.T.RE.DTO;
 using Ufida.T.SA.DTO;
-using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.SM.FunctionEnableSetting.Interface;
-using Ufida.T.SM.PeriodSetting.DTO;
-using Ufida.T.SM.PeriodSetting.Interface;
+using Ufida.T.SM.PeriodSetting.Service;
 using Xunit;
 
 namespace Ufida.T.Tests.RE
 {
     /// <summary>J088-J091: retail receipts, settlements, partner merge and the POS port.</summary>
-    public class RetailTests : System.IDisposable
+    public class RetailTests
     {
-        public void Dispose() { foreach (System.Type t in new[] { typeof(IPeriodService), typeof(IFunctionEnable) }) Ufida.T.EAP.Aop.ServiceFactory.Register(t, null); }
-
         private readonly DBSession db;
 
         public RetailTests()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-034-" + Guid.NewGuid().ToString("N")));
-            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc034", IsLogin = true, LoginDate = new DateTime(2026, 12, 13) });
-            ServiceFactory.Register(typeof(IPeriodService), new Calendar());
-            ServiceFactory.Register(typeof(IFunctionEnable), new Calendar());
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc034", IsLogin = true, LoginDate = new DateTime(2026, 12, 13), AccountantYear = 2026 });
             db = DBSessionFactory.getDBSession();
+            // retail enabled from 2026-01; a date after the login date is "later than the system date"
+            Calendar(db, "Retail");
         }
 
-        /// <summary>Retail enabled from 2026-01; a date after 2026-12-31 is "later than the system date".</summary>
-        internal class Calendar : IPeriodService, IFunctionEnable
+        /// <summary>The account's months of 2026 and 2027 (SM_Period) and the modules given enabled (eap_accInformation), from the first period of the login year.</summary>
+        internal static void Calendar(DBSession db, params string[] modules)
         {
-            public int GetYear(DateTime date) { return date.Year; }
-            public int GetPeriod(DateTime date) { return date.Month; }
-            public PeriodDTO GetPeriodInfo(DateTime date) { return new PeriodDTO { BeginDate = new DateTime(date.Year, date.Month, 1) }; }
-            public int GetPeriodInfo(DateTime date, ref PeriodDTO period) { period = GetPeriodInfo(date); return date.Year > 2026 ? 1 : 0; }
-            public void GetPeriodInfo(int year, int month, out PeriodDTO period) { period = GetPeriodInfo(new DateTime(year, month, 1)); }
-            public PeriodDTO GetFirstPeriodInfo(int year) { return GetPeriodInfo(new DateTime(year, 1, 1)); }
-            public System.Collections.Generic.IList<PeriodDTO> GetPeriodInfoList(int year) { return null; }
-            public int GetEnablePeriod(int year) { return 1; }
-            public DateTime GetYearMaxDate(int year) { return new DateTime(year, 12, 31); }
-            public PeriodDTO GetFirstNoTerminalProcessedPeriod() { return null; }
-            public PeriodDTO GetLatestTerminalProcessedPeriod() { return null; }
-            public Ufida.T.EAP.Data.UFTable GetYears() { return new Ufida.T.EAP.Data.UFTable(); }
-            public AccInformationDTO GetAccountInfo(string dsName, string name) { return new AccInformationDTO { idEnablePeriod = 1, EnablePeriod = GetPeriodInfo(new DateTime(2026, 1, 1)) }; }
+            foreach (int year in new[] { 2026, 2027 }) PeriodService.Creates(db, new PeriodService().GenerateAccPeriods(year, 12, new DateTime(year, 1, 1), new DateTime(year, 12, 31)));
+            foreach (string module in modules) db.executeNonQuery("insert into eap_accInformation (name, value) values (@name, '1')", new System.Data.SqlClient.SqlParameter("@name", module));
         }
 
         private static RetailSettleDTO Settle(decimal wipeChange, params decimal[] taxAmounts)

@@ -90,13 +90,13 @@ namespace Ufida.T.SM.PeriodSetting.Service
             return Find(" where date(begindate)<=date(@d) and date(enddate)>=date(@d)", new SqlParameter("@d", date)).FirstOrDefault();
         }
 
-        /// <summary>0: the date is in an open period; 1: in a closed one; -1: in no period.</summary>
+        /// <summary>0: the date is in a period; 1: in one, but after the system date (the login date); -1: in no period.</summary>
         public int GetPeriodInfo(DateTime date, ref PeriodDTO period)
         {
             PeriodDTO found = GetPeriodInfo(date);
             if (found == null) return -1;
             period = found;
-            return found.IsFITerminalClosing ? 1 : 0;
+            return date.Date > Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.LoginDate.Date ? 1 : 0;
         }
 
         public void GetPeriodInfo(int year, int month, out PeriodDTO period)
