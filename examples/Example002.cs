@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.FormReport.BE;
 using Ufida.T.EAP.FormReport.DTO;
-using Ufida.T.SM.AccountOption.Interface;
-using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.Interface;
 
 namespace Ufida.T.Examples
 {
@@ -31,12 +26,15 @@ namespace Ufida.T.Examples
             else Console.WriteLine("jobs: template, report, formula, extend");
         }
 
-        /// <summary>Logs the example user into the account "Demo"; the account's option StdAccount is off.</summary>
+        /// <summary>Logs the example user into the account "Demo", which holds the options and enumerations 002 and 046 read (made when
+        /// missing): StdAccount off, the industry (TradeKind) 1, the tax area 11 北京 and the tax states 10 and 20.</summary>
         public static void Login()
         {
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", PersonName = "demo", DataSource = "Demo", LoginDate = DateTime.Today });
-            ServiceFactory.Register(typeof(IAccountOptionService), new AccountOptions());
-            ServiceFactory.Register(typeof(IEnumService), new Enums());
+            DBSession db = DBSessionFactory.getDBSession();
+            if (db.getCount("eap_accInformation", "name='StdAccount'") > 0) return;
+            db.executeNonQuery("insert into eap_accInformation (name, value, SysID, OptionType) values ('StdAccount', '0', 'StdAccount', 1), ('TradeKind', '1', 'FI', 0);"
+                + "insert into eap_enum (id, enumType, code, name) values ('TaxArea11', 'TaxArea', '11', '北京'), ('TufoTaxState10', 'TufoTaxState', '10', '已提交'), ('TufoTaxState20', 'TufoTaxState', '20', '已申报')");
         }
 
         /// <summary>Prints what a step returned, or the exception it ended with.</summary>
@@ -136,25 +134,6 @@ namespace Ufida.T.Examples
                 data.ForEach(d => d.ReportData = "<cells checked='1'/>");
                 return data;
             }
-        }
-
-        /// <summary>The account's options: StdAccount is off, the industry (TradeKind) is 1. Example 002's (and 046's, through Login)
-        /// alone: no public parameterless constructor, so the registry does not hand it to the other examples.</summary>
-        public class AccountOptions : Ufida.T.SM.AccountOption.AccountOptionService, IAccountOptionService
-        {
-            internal AccountOptions() { }
-            AccInformationDTO IAccountOptionService.GetAccountInfo(string name) { return Info(name); }
-            AccInformationDTO IAccountOptionService.GetAccountInfo(string sysId, string name) { return Info(name); }
-            object IAccountOptionService.GetAccValue(string dsName, string name) { return false; }
-            AccInformationDTO IAccountOptionService.GetAccountInfoByName(string dsName, string name) { return Info(name); }
-            private static AccInformationDTO Info(string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
-        }
-
-        /// <summary>Example 002's enumerations (registered by Login alone, as AccountOptions).</summary>
-        public class Enums : EnumService, IEnumService
-        {
-            internal Enums() { }
-            EnumItem IEnumService.getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" && code == "11" ? "北京" : code }; }
         }
     }
 }

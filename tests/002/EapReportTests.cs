@@ -8,11 +8,9 @@ using Xunit;
 
 namespace Ufida.T.Tests.EapFormReport
 {
-    public class EapReportTests : IDisposable
+    public class EapReportTests
     {
         public EapReportTests() { ReportWorld.Open(); }
-
-        public void Dispose() { ReportWorld.Close(); }
 
         private static ReportTemplateBasicDTO NewTemplate(string name)
         {

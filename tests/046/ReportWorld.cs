@@ -2,18 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
-using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.Domains;
-using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.VCache;
-using Ufida.T.SM.AccountInfo.DTO;
-using Ufida.T.SM.AccountOption.Interface;
 
 namespace Ufida.T.Tests.TufoFormReport
 {
-    /// <summary>The report tests' world: a new data folder, the user of the account "Demo", its options and enumerations.</summary>
+    /// <summary>The report tests' world: a new data folder, the user of the account "Demo", its options (StdAccount off, TradeKind 1)
+    /// and enumerations (tax area 11 北京, tax states 10 and 20).</summary>
     public static class ReportWorld
     {
         public static void Open()
@@ -23,15 +19,8 @@ namespace Ufida.T.Tests.TufoFormReport
             DBSessionFactory.UseDataFolder(dir);
             CacheManager.ClearAll();
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "demo", PersonName = "demo", DataSource = "Demo", LoginDate = DateTime.Today });
-            ServiceFactory.Register(typeof(IAccountOptionService), new Options());
-            ServiceFactory.Register(typeof(IEnumService), new Enums());
-        }
-
-        /// <summary>Hands the account options and enumerations back to the program's own services.</summary>
-        public static void Close()
-        {
-            ServiceFactory.Register(typeof(IAccountOptionService), null);
-            ServiceFactory.Register(typeof(IEnumService), null);
+            Run("insert into eap_accInformation (name, value, SysID, OptionType) values ('StdAccount', '0', 'StdAccount', 1), ('TradeKind', '1', 'FI', 0);"
+                + "insert into eap_enum (id, enumType, code, name) values ('TaxArea11', 'TaxArea', '11', '北京'), ('TufoTaxState10', 'TufoTaxState', '10', '已提交'), ('TufoTaxState20', 'TufoTaxState', '20', '已申报')");
         }
 
         public static object Value(string sql, params SqlParameter[] ps)
@@ -50,20 +39,6 @@ namespace Ufida.T.Tests.TufoFormReport
             foreach (int t in extendTypes)
                 Run("insert into EAP_ReportServiceExtend (ExtendId, SubSysId, Assembly, ClassName, ExtendType) values (@id, @sys, @dll, @cls, @t)", new SqlParameter("@id", Guid.NewGuid().ToString()),
                     new SqlParameter("@sys", subSys), new SqlParameter("@dll", Path.GetFileName(addOn.Assembly.Location)), new SqlParameter("@cls", addOn.FullName), new SqlParameter("@t", t));
-        }
-
-        private class Options : Ufida.T.SM.AccountOption.AccountOptionService, IAccountOptionService
-        {
-            AccInformationDTO IAccountOptionService.GetAccountInfo(string name) { return Info(name); }
-            AccInformationDTO IAccountOptionService.GetAccountInfo(string sysId, string name) { return Info(name); }
-            object IAccountOptionService.GetAccValue(string dsName, string name) { return false; }
-            AccInformationDTO IAccountOptionService.GetAccountInfoByName(string dsName, string name) { return Info(name); }
-            private static AccInformationDTO Info(string name) { return new AccInformationDTO { Value = name == "TradeKind" ? "1" : "" }; }
-        }
-
-        private class Enums : EnumService, IEnumService
-        {
-            EnumItem IEnumService.getEnumValue(string enumName, string code) { return new EnumItem { Id = enumName + code, Code = code, Name = enumName == "TaxArea" ? "北京" : code }; }
         }
     }
 }

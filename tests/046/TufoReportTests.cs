@@ -18,7 +18,7 @@ namespace Ufida.T.Tests.TufoFormReport
     {
         public TufoReportTests() { ReportWorld.Open(); }
 
-        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); ReportWorld.Close(); }
+        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); }
 
         private static ReportTemplateBasicDTO Template(string name)
         {
@@ -53,6 +53,16 @@ namespace Ufida.T.Tests.TufoFormReport
             ReportWorld.Run("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the search the templates' searches copy
             Assert.True(new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
             Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
+        }
+
+        [Fact] // J160, J165: the options are the signed-in account's (an empty data source name), not the system database's; a module switch on is true
+        public void OptionsAreTheSignedInAccounts()
+        {
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_accInformation (name, value) values ('TradeKind', '2')");
+            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("insert into Eap_IndustryType (Code, Name, IndexOrder, Disabled) values ('1', 'SME', 1, 0), ('2', 'LE', 2, 0)");
+            Assert.Equal("1", new QuickTaxBE().GetIndustryTypeDTOByCode().Code);
+            ReportWorld.Run("update eap_accInformation set value='1' where name='StdAccount'");
+            Assert.Equal("GLFIR00001", Template("利润表").MenuCode);
         }
 
         private class Converter : ITemplateService

@@ -48,13 +48,23 @@ namespace Ufida.T.SM.AccountOption
 
         public AccInformationDTO GetAccountInfoByName(string dsName, string name)
         {
-            object value = GetAccValue(dsName, name);
+            object value = Session(dsName).findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
             return new AccInformationDTO { Name = name, Value = value == null || value is DBNull ? string.Empty : value.ToString() };
         }
 
+        /// <summary>The option's stored value; a module switch (OptionType 1, e.g. StdAccount) as a bool: set and not "0".</summary>
         public object GetAccValue(string dsName, string name)
         {
-            return DBSessionFactory.getDBSession(dsName).findValue("select value from eap_accInformation where name=@name", new SqlParameter("@name", name));
+            System.Data.DataRow row = Session(dsName).findDataTable("select value,OptionType from eap_accInformation where name=@name", new SqlParameter("@name", name)).Rows.Cast<System.Data.DataRow>().FirstOrDefault();
+            if (row == null) return null;
+            string value = Convert.ToString(row["value"]);
+            return Convert.ToString(row["OptionType"]) == "1" ? (object)(value != string.Empty && value != "0") : row["value"];
+        }
+
+        /// <summary>The account of data source dsName; none named (null or ""): the signed-in user's.</summary>
+        private static DBSession Session(string dsName)
+        {
+            return string.IsNullOrEmpty(dsName) ? DBSessionFactory.getDBSession() : DBSessionFactory.getDBSession(dsName);
         }
 
         /// <summary>A function (OptionType 1) switched on is Added / EnableFunction to its validators, switched off Del; an option is BeforeModify, switched off also Close.
