@@ -40,7 +40,10 @@ namespace AjaxPro
                 context.Response.Write(Proxy(context.Request.FilePath));
                 return;
             }
-            MethodInfo method = Type.GetMethods().FirstOrDefault(m => m.Name == methodName && m.IsDefined(typeof(AjaxMethodAttribute), true));
+            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            JObject args = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
+            // of methods of one name, the one taking the most of the arguments posted (the first declared on a tie)
+            MethodInfo method = Type.GetMethods().Where(m => m.Name == methodName && m.IsDefined(typeof(AjaxMethodAttribute), true)).OrderByDescending(m => m.GetParameters().Count(p => args[p.Name] != null)).FirstOrDefault();
             context.Response.ContentType = "application/json; charset=utf-8";
             if (method == null)
             {
@@ -48,8 +51,6 @@ namespace AjaxPro
                 context.Response.Write(JavaScriptSerializer.Serialize(new { error = new { Message = "No AjaxMethod " + methodName + " on " + Type.FullName } }));
                 return;
             }
-            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            JObject args = string.IsNullOrWhiteSpace(body) ? new JObject() : JObject.Parse(body);
             object[] values = method.GetParameters().Select(p => args[p.Name] == null ? (p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null) : args[p.Name].ToObject(p.ParameterType)).ToArray();
             try
             {
