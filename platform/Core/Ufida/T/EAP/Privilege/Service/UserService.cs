@@ -103,10 +103,10 @@ namespace Ufida.T.EAP.Privilege.Service
                 "from eap_user u join AA_Person p on p.id=u.IdPerson where u.id=@id", new SqlParameter("@id", userId ?? ""));
         }
 
-        /// <summary>名称是 userName 的用户，带其人员的姓名</summary>
+        /// <summary>名称是 userName 的用户（其人员：IdPerson）</summary>
         public UFTable GetUserByName(string userName)
         {
-            return DBSessionFactory.getDBSession(CurrentDataSource).findTable("select u.*, p.name as PersonName from eap_user u left join AA_Person p on p.id=u.IdPerson where u.name=@n", new SqlParameter("@n", userName ?? ""));
+            return DBSessionFactory.getDBSession(CurrentDataSource).findTable("select * from eap_user where name=@n", new SqlParameter("@n", userName ?? ""));
         }
 
         /// <summary>条件内的人员</summary>
