@@ -70,6 +70,29 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
         }
 
+        [Fact] // J098, J004, J160: the modules offered and left unticked are off in the new account, also in the second one made in the session
+        public void J098_a_module_offered_and_left_unticked_is_off_in_each_new_account()
+        {
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,SysID) values('StdAccount','1',1,'GL')");
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
+            foreach (int num in new[] { 2, 3 })
+            {
+                new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = num, AccountName = "账套" + num }, "");
+                var ctx = new AjaxActionContext();
+                ctx.RequestData["Year"] = "2026"; ctx.RequestData["EnablePeriod"] = "1"; ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-12-31,true\"]";
+                new CreateAccountDurationEditController().NextStepAction(ctx);
+                ctx = new AjaxActionContext();
+                ctx.RequestData["EnableList"] = "[\"true#GL#1\"]";
+                new SetupAccountFunctionEnabledSetController().NextStepAction(ctx);
+                var manager = new CreateManagerController();
+                string key = manager.CreateAccount("u" + num, "管理员", "pw", "1", "", "", "", "", "", ""), result = "";
+                for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
+                string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=" + num);
+                Assert.Equal("GL=1 1,StdAccount=0 ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
+                Assert.False((bool)Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(ds, "StdAccount")); // as 046's templates read it
+            }
+        }
+
         [Fact]
         public void J098_the_first_screen_proposes_the_next_number_and_the_base_currency_needs_a_code()
         {

@@ -75,8 +75,17 @@ namespace Ufida.T.SM.AccountOption
         public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList() { return FindList().Select(d => new Ufida.T.SM.FunctionEnable.DTO.FunctionSet { Name = d.Name, Info = d.InfoID, Caption = d.Caption, accInfo = d }).ToList(); }
         /// <summary>The functions of a version of the product (one product here: the same).</summary>
         public IList<Ufida.T.SM.FunctionEnable.DTO.FunctionSet> FindFunctionSetList(Ufida.T.EAP.DataStruct.Context.VersionTypeEnum versionType) { return FindFunctionSetList(); }
-        /// <summary>The functions a new account may enable: the account options, each known by its name (the table has no id).</summary>
-        public IList<AccInformationDTO> FindListForCreateAccount() { IList<AccInformationDTO> list = FindList(); foreach (AccInformationDTO d in list) d.InfoID = d.Name; return list; }
+        /// <summary>The functions a new account may enable: the function options of the account the user signed in to (once the wizard has made
+        /// an account it turns the session to the system data source), each known by its name (the table has no id).</summary>
+        public IList<AccInformationDTO> FindListForCreateAccount()
+        {
+            Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User;
+            Ufida.T.EAP.DataStruct.Context.AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountByAccNum(user.AccountNum);
+            string current = user.DataSource;
+            user.DataSource = account == null ? current : account.DsName;
+            try { return FindList(); }
+            finally { user.DataSource = current; }
+        }
         public dynamic FunctionValidator(params object[] args) { return null; }
         public dynamic GetDataStatus(params object[] args) { return null; }
         public dynamic GetStdIERPPreFunction(params object[] args) { return null; }

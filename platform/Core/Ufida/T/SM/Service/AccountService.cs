@@ -21,7 +21,8 @@ namespace Ufida.T.SM.Service
     public class AccountService : IAccountService
     {
         /// <summary>Makes the account's data source: its periods (SM_Period), start (EnableYear/EnablePeriod), the functions
-        /// enabled (value 1, from the period beginning on the date given), the options chosen (eap_accInformation), and
+        /// enabled (value 1, from the period beginning on the date given), the other functions the wizard offers (value 0, no period),
+        /// the options chosen (eap_accInformation), and
         /// its administrator as a user of the system data source when no user has that name.</summary>
         public IList<BusinessException> CreateAccount(AccountStruct account, Dictionary<string, string> functionEnable, IList<AccInformationDTO> options, CurrencyStruct money,
             Ufida.T.EAP.Privilege.UserDTO admin, VersionTypeEnum versionType, IList<PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo)
@@ -36,6 +37,8 @@ namespace Ufida.T.SM.Service
                 PeriodDTO begin = periods.FirstOrDefault(p => p.BeginDate.Date == Convert.ToDateTime(f.Value).Date);
                 session.executeNonQuery(insert, new SqlParameter("@name", f.Key), new SqlParameter("@value", "1"), new SqlParameter("@sys", f.Key), new SqlParameter("@type", 1), new SqlParameter("@period", begin == null ? DBNull.Value : begin.ID));
             }
+            foreach (AccInformationDTO f in new Ufida.T.SM.AccountOption.AccountOptionService().FindListForCreateAccount().Where(d => !functionEnable.ContainsKey(d.Name)))
+                session.executeNonQuery(insert, new SqlParameter("@name", f.Name), new SqlParameter("@value", "0"), new SqlParameter("@sys", f.SysId), new SqlParameter("@type", 1), new SqlParameter("@period", DBNull.Value));
             foreach (AccInformationDTO o in options)
                 session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             SystemSession.Run(s => s.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) select (select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0 where not exists (select 1 from eap_user where name=@name)",
