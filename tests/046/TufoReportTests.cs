@@ -65,6 +65,19 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal("GLFIR00001", Template("利润表").MenuCode);
         }
 
+        [Fact] // J160: the keywords' re-save rebuilds the template's search TUFO_<id> from TUFO_pubplan; the delete removes it
+        public void DelTemplateDeletesItsSearchScheme()
+        {
+            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Code, Name, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', 1); insert into EAP_SearchItem_Ext (SearchId, FieldName, LinkSign) values (1, 'KeyYear', ''), (1, 'KeyDeptName', '');"
+                + "insert into EAP_SearchItemCtrlInfo_Ext (ItemId, ControlType, GroupLayoutStyle) select Id, 'TextBox', 'Horizion' from EAP_SearchItem_Ext; insert into EAP_SearchPlanInfo_Ext (SearchId, PlanName, SearchStyle) values (1, 'p', 1); insert into EAP_SearchPlanItem_Ext (PlanId, SearchItemId) values (1, 1), (1, 2)");
+            ReportTemplateBasicDTO t = Template("利润表");
+            Func<string[], long> keys = names => { new ReportKeyWordsData().Create(new List<string>(names).ConvertAll(k => new ReportKeyWordsDataDTO { ID = t.TemplateID, KeyName = k, KeyDataType = ReportKeyWordsDataTypeDTO.TemplateKeyWordsData })); return (long)ReportWorld.Value("select count(*) from EAP_SearchPlanItem_Ext"); };
+            Assert.Equal(3L, keys(new[] { "KeyYear" })); // TUFO_1's plan keeps KeyYear only
+            Assert.Equal(4L, keys(new[] { "KeyYear", "KeyDeptName" }));
+            Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
+            Assert.Equal(8L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext) + (select count(*) from EAP_SearchItem_Ext) + (select count(*) from EAP_SearchItemCtrlInfo_Ext) + (select count(*) from EAP_SearchPlanInfo_Ext) + (select count(*) from EAP_SearchPlanItem_Ext)"));
+        }
+
         private class Converter : ITemplateService
         {
             public Dictionary<string, Cell2000Net> Converted;
