@@ -248,6 +248,18 @@ namespace Ufida.T.Tests.IR
             Assert.Equal("11-21,12-22", Pairs());
         }
 
+        // J057, J058: the double list's default settle style is the one of the bank setting BEI06 (none without it); the card's setting holds its settle style and bank account
+        [Fact]
+        public void J057_J058_DefaultSettleStyleAndTheCardsBankAccountFromTheArchives()
+        {
+            IRInteReconciliationDoubleListController page = Reconciliation();
+            Assert.Empty(page.GetDefaultSettleStyle());
+            db.executeNonQuery("insert into AA_SettleStyle(id,code,name) values(3,'03','电汇');insert into IR_SettlementInfoSetting(id,code,SchemeID,UserId,idSettleStyle,idBankAccount) values(9,'BEI06',5,7,'3','1')");
+            IRInteReconciliationDoubleListController.AAStruct style = page.GetDefaultSettleStyle()["100"];
+            Assert.Equal("3|03|电汇", style.id + "|" + style.code + "|" + style.name);
+            Assert.Equal("基本户", ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().FindSettleInfo("5", "7").BankAccount.Name);
+        }
+
         [Fact]
         public void J057_GenerationMakesAReceiptPerStatementOfAKnownPartnerAccount()
         {

@@ -269,6 +269,18 @@ namespace Ufida.T.Tests.UIP
             Assert.Equal("", print.GetPrintSettings("PU_List"));
         }
 
+        // J193: the unit, partner and business-type look-ups read the account's archives (unit group 7: 箱 of 12, 瓶 of 1 the main unit)
+        [Fact]
+        public void J193_unit_partner_and_business_type_lookups_read_the_archives()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into AA_Unit(id,code,name,idunitGroup,IsMainUnit,ChangeRate) values(71,'X','箱',7,0,12),(72,'P','瓶',7,1,1);" +
+                "insert into AA_Inventory(id,code,idunitGroup) values(5,'I05',7);insert into AA_Partner(id,code) values(41,'C41');insert into aa_busitype(id,code,name) values(1,'01','普通销售')");
+            Assert.Equal(27d, GetAAData.GetQuantity("7", new[] { 2d, 3d }, "72"));
+            Assert.Equal("瓶|箱", GetAAData.GetMainUnit("7").Name + "|" + GetAAData.GetSecondaryUnit("7").Name);
+            Assert.False(new GetAAData().IsMainUnit("5", "71"));
+            Assert.Equal("C41|普通销售", GetAAData.GetPartnerDTO("41").Code + "|" + GetAAData.GetBusinessType("01").Name);
+        }
+
         [Fact]
         public void J194_reference_pickers_get_the_users_row_filter()
         {

@@ -8,7 +8,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；其余的问题由服务替身回答。</summary>
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；按ID取；其余的问题由服务替身回答。</summary>
     public class PartnerService : IPartnerService
     {
         private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
@@ -19,7 +19,7 @@ namespace Ufida.T.AA.Service
         }
 
         public UFTable FindTable(string where) { return standIn.FindTable(where); }
-        public PartnerDTO FindById(object id) { return standIn.FindById(id); }
+        public PartnerDTO FindById(object id) { return (PartnerDTO)new DTOPersister().SearchByID(new PartnerDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
         public void Create(PartnerDTO dto) { standIn.Create(dto); }

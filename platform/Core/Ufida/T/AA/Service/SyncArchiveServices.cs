@@ -5,7 +5,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.Stubs;
 
-// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；其余的问题由服务替身回答。
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位按ID取，计量单位按条件查询；其余的问题由服务替身回答。
 namespace Ufida.T.AA.Service
 {
     /// <summary>账号(AA_BankAccount)</summary>
@@ -13,7 +13,7 @@ namespace Ufida.T.AA.Service
     {
         private readonly IBankAccountService standIn = (IBankAccountService)ServiceStandIn.Create(typeof(IBankAccountService));
 
-        public BankAccountDTO FindById(object id) { return standIn.FindById(id); }
+        public BankAccountDTO FindById(object id) { return (BankAccountDTO)new DTOPersister().SearchByID(new BankAccountDTO(), id); }
         public UFTable FindTable(string whereOql) { return standIn.FindTable(whereOql); }
         public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new BankAccountDTO(), new OqlCommand(selectFields, where)); }
@@ -25,7 +25,7 @@ namespace Ufida.T.AA.Service
     {
         private readonly ISettleStyleService standIn = (ISettleStyleService)ServiceStandIn.Create(typeof(ISettleStyleService));
 
-        public SettleStyleDTO FindById(object id) { return standIn.FindById(id); }
+        public SettleStyleDTO FindById(object id) { return (SettleStyleDTO)new DTOPersister().SearchByID(new SettleStyleDTO(), id); }
         public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new SettleStyleDTO(), new OqlCommand(selectFields, where)); }
         public void Create(SettleStyleDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
@@ -41,11 +41,9 @@ namespace Ufida.T.AA.Service
     /// <summary>计量单位(AA_Unit)</summary>
     public class UnitService : IUnitService
     {
-        private readonly IUnitService standIn = (IUnitService)ServiceStandIn.Create(typeof(IUnitService));
-
-        public UnitDTO FindById(object id) { return standIn.FindById(id); }
-        public IList FindList(string where) { return standIn.FindList(where); }
-        public UFTable FindTable(string where) { return standIn.FindTable(where); }
+        public UnitDTO FindById(object id) { return (UnitDTO)new DTOPersister().SearchByID(new UnitDTO(), id); }
+        public IList FindList(string where) { return FindList(null, where); }
+        public UFTable FindTable(string where) { return new DTOPersister().SearchTable(new UnitDTO(), new OqlCommand(null, where)); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new UnitDTO(), new OqlCommand(selectFields, where)); }
         public void Create(UnitDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
     }
