@@ -45,9 +45,7 @@ namespace Ufida.T.Tests.ME
             Ufida.T.ME.DTO.MemberMBDTO.MbSubCardEntity result;
             try
             {
-                result = ServiceFactory.getService<IProjectStorage>().SaveByPost(new ProjectStorageVoucherDTO { IdMember = 1, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 300,
-                    Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 10, Amount = 300 } },
-                    StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { IdsettleStyle = 1, SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { ID = 1, Code = "01" }, StorageAmount = 300 } } });
+                result = ServiceFactory.getService<IProjectStorage>().SaveByPost(Sale(1));
             }
             finally { ServiceStandIn.Log = log; }
             Assert.True(result.IsSucceed, result.ErrorMsg);
@@ -56,6 +54,23 @@ namespace Ufida.T.Tests.ME
             // the audit puts the 10 times and 300 on the member's times card of the project (10 times, 300 before)
             Assert.Equal("1|20|20|600|600", Value("select group_concat(id||'|'||cast(buytimes as int)||'|'||cast(balancetimes as int)||'|'||cast(projectamount as int)||'|'||cast(balanceamount as int)) from ME_MemberProjectStorage_TimesCard"));
             Assert.Contains(calls, c => c.Contains("IPayTool`1") && c.Contains(".ExecutePay("));
+        }
+
+        // J064: a sale for the disabled store 2 or for a store that does not exist is refused and not kept
+        [Fact]
+        public void J064_ASaleForADisabledOrUnknownStoreIsRefused()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
+            foreach (int store in new[] { 2, 77 })
+                Assert.Equal("当前门店(Store)不存在或已停用", ServiceFactory.getService<IProjectStorage>().SaveByPost(Sale(store)).ErrorMsg);
+            Assert.Equal("0", Value("select count(*) from ME_ProjectStorage"));
+        }
+
+        private static ProjectStorageVoucherDTO Sale(int store)
+        {
+            return new ProjectStorageVoucherDTO { IdMember = 1, IdStore = store, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 300,
+                Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 10, Amount = 300 } },
+                StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { IdsettleStyle = 1, SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { ID = 1, Code = "01" }, StorageAmount = 300 } } };
         }
 
         private static string Value(string sql) { return Convert.ToString(DBSessionFactory.getDBSession().findValue(sql)); }
@@ -72,7 +87,7 @@ namespace Ufida.T.Tests.ME
             DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
             var result = ServiceFactory.getService<IProjectStorage>().ConsumeByPost(Use(4));
             Assert.True(result.IsSucceed, result.ErrorMsg);
-            Assert.Equal("1|1|P1", Value("select id||'|'||idmember||'|'||POSCode from RE_Retail"));
+            Assert.Equal("1|1|P1|2", Value("select id||'|'||idmember||'|'||POSCode||'|'||idmarketingOrgan from RE_Retail"));   // the organ of store 1
             Assert.Equal("1|5|4|120|35", Value("select idRetailDTO||'|'||idinventory||'|'||cast(quantity as int)||'|'||cast(taxamount as int)||'|'||cast(retailprice as int) from RE_Retail_b"));
             Assert.Equal("6|180", Value("select cast(balancetimes as int)||'|'||cast(balanceamount as int) from ME_MemberProjectStorage_TimesCard where id=1"));
         }

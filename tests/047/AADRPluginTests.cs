@@ -66,6 +66,20 @@ namespace Ufida.T.Tests.UA
             Assert.True(ctx.ViewModel.Tag.HasRecodes);
         }
 
+        // J168: 收银机在用时不能改收银机启用校验（UADR0003），选项不变；没有在用的收银机时改得了
+        [Fact]
+        public void CashierCheckAccountIsRefusedWhileAPosIsInUse()
+        {
+            Option("CashierCheckAccount", "1746");
+            Sql("insert into AA_DR_Store_Pos(id,isused) values (1,1)");
+            var change = new AccInformationDTO { Name = "CashierCheckAccount", Value = "1747" };
+            Assert.Equal("UADR0003", Assert.Throws<BusinessException>(() => Options.Update(change)).ErrorCode);
+            Assert.Equal("1746", Options.GetAccountInfo("CashierCheckAccount").Value);
+            Sql("update AA_DR_Store_Pos set isused=0");
+            Options.Update(change);
+            Assert.Equal("1747", Options.GetAccountInfo("CashierCheckAccount").Value);
+        }
+
         // J169: 清空账套（含基础信息 1742）：订单同步设置恢复默认，收银机未用、加密记录删掉
         [Fact]
         public void AccountClearResetsStoreData()

@@ -132,15 +132,30 @@ namespace Ufida.T.Tests.WL
             JToken wl10 = row("LogisticsPieceWageSettleVoucher", "1"), wl20 = row("OtherSpecialWageSettleVoucher", "2");
             Assert.Equal("pwr02 df02 3 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + wl20["IdDepartment"] + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
             // WL20 imported (through the registry's service: over REST the untyped list arrives as JSON objects): a row with an inventory code takes the inventory's specification
+            Assert.Empty(ImportWL20("V3", false));
+            JToken wl20i = row("OtherSpecialWageSettleVoucher", "3");
+            Assert.Equal("9 BC-200", wl20i["IdInventory"] + " " + wl20i["Specification"]);
+        }
+
+        // J205: WL20 numbered automatically (isautocreate 1) and the import asking for new codes: the imported code gives way to the type's next one
+        [Fact]
+        public void J205_an_import_asking_for_new_codes_numbers_the_voucher_when_its_type_numbers_automatically()
+        {
+            db.executeNonQuery("insert into SM_VoucherType (id, code, name, isautocreate) values (20, 'WL20', '其他特殊工资单', 1)");
+            Assert.Empty(ImportWL20("WL20-I09", true));
+            Assert.Equal("WL20-0001", db.findValue("select code from PBC_PieceWageSettle"));
+        }
+
+        /// <summary>One WL20 voucher imported as the import tool hands it over (period 2026.12, 按件, a row of P05 with inventory I09): its errors</summary>
+        private Dictionary<string, object> ImportWL20(string code, bool autoNewCode)
+        {
             db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('wp', 'WA_WagePeriod', '202612', '2026.12'), ('pt', 'WL_PieceType', '01', '按件'), ('bt', 'WL_BusinessType', '01', '配送');"
                 + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 12, '2026-12-01', '2026-12-31'); insert into AA_Person (id, code, name, iddepartment) values (5, 'P05', '王五', 3);"
                 + "insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idunit) values (9, 'I09', '冰柜', 'BC-200', 1, 1)");
-            LogisticsPieceWageSettleVoucherDTO imported = new LogisticsPieceWageSettleVoucherDTO { Code = "V3", VoucherDate = new DateTime(2026, 12, 13), WagesPeriodNew = new EnumItem { Name = "2026.12" }, PieceType = new EnumItem { Name = "按件" } };
-            imported.SetDynamicFieldValue("IsAutoNewCode", false); imported.SetDynamicFieldValue("IsNewInsert", true); imported.SetDynamicFieldValue("ImportVoucherCode", "V3");
+            LogisticsPieceWageSettleVoucherDTO imported = new LogisticsPieceWageSettleVoucherDTO { Code = code, VoucherDate = new DateTime(2026, 12, 13), WagesPeriodNew = new EnumItem { Name = "2026.12" }, PieceType = new EnumItem { Name = "按件" } };
+            imported.SetDynamicFieldValue("IsAutoNewCode", autoNewCode); imported.SetDynamicFieldValue("IsNewInsert", true); imported.SetDynamicFieldValue("ImportVoucherCode", code);
             imported.ImportDataDetails.Add(new LogisticsPieceWageSettleVoucherDataDetailDTO { BusinessType = new EnumItem { Name = "配送" }, Person = new PersonDTO { Code = "P05" }, Inventory = new InventoryDTO { Code = "I09" }, PieceWageDate = new DateTime(2026, 12, 13), PieceQuantity = 2, Amount = 4 });
-            Assert.Empty(ServiceFactory.getService<IOtherSpecialWageSettleVoucher>().ImportVoucher(new List<Ufida.T.EAP.Domains.DTO> { imported }, new Dictionary<string, object> { { "voucherInfo", new VoucherInfo { Name = "WL20" } }, { "voucherTypeCode", "WL20" } }));
-            JToken wl20i = row("OtherSpecialWageSettleVoucher", "3");
-            Assert.Equal("9 BC-200", wl20i["IdInventory"] + " " + wl20i["Specification"]);
+            return ServiceFactory.getService<IOtherSpecialWageSettleVoucher>().ImportVoucher(new List<Ufida.T.EAP.Domains.DTO> { imported }, new Dictionary<string, object> { { "voucherInfo", new VoucherInfo { Name = "WL20" } }, { "voucherTypeCode", "WL20" } });
         }
 
         [Fact]

@@ -7,3 +7,4 @@ insert into eap_accInformation (name,value,SysID) values ('CashierCheckAccount',
 insert into AA_InventoryPrice values (5,1,35);
 insert into aa_busitype (id,code,name) values (90,'RE90','门店零售');
 insert into ME_MemberProjectStorage_TimesCard (id,idmember,idserviceproject,buytimes,balancetimes,projectamount,balanceamount) values (1,1,1,10,10,300,300);
+insert into AA_DR_Store (id,code,name,disabled,idmarketingOrgan) values (1,'S01','西湖店',0,2),(2,'S02','停用店',1,2);

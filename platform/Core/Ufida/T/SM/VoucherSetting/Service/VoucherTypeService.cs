@@ -11,7 +11,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
 {
     /// <summary>
     /// 单据类型：FindFirst、FindList、FindTable 按条件，FindByCode、FindById 按编码、ID 读 SM_VoucherType（如对账按 VoucherTypeDTO.VoucherName 取单据类型），
-    /// 审批流、审核与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号（流水号长度见 GetOrdinalNumberLength）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
+    /// 审批流、审核、自动编码(isautocreate)与信用控制的标志按编码读其列（信用控制也写；审核设置的改变见 VoucherTypeService.Audit.cs）；新编号按类型编码加流水号（流水号长度见 GetOrdinalNumberLength）；没有这样的行，以及其余的问题（编码规则，此处没有），由服务替身回答。
     /// </summary>
     public partial class VoucherTypeService : IVoucherTypeService
     {
@@ -24,7 +24,7 @@ namespace Ufida.T.SM.VoucherSetting.Service
 
         public VoucherTypeDTO FindByCode(string code) { return (VoucherTypeDTO)new NewDTOPersister().SearchByCode(new VoucherTypeDTO(), code) ?? standIn.FindByCode(code); }
         public VoucherTypeDTO FindById(object id) { return (VoucherTypeDTO)new NewDTOPersister().SearchByID(new VoucherTypeDTO(), id) ?? standIn.FindById(id); }
-        public bool IsAutoEncoding(string code) { return standIn.IsAutoEncoding(code); }
+        public bool IsAutoEncoding(string code) { return GetFlag("isautocreate", code); }
 
         /// <summary>单据类型的新编号：类型编码-流水号（长度为类型的 serialnolength，默认 4 位），接着单据表中此前缀的最大流水号</summary>
         public string GetNewAutoCode(string voucherTypeCode, EAP.Domains.DTO voucherDto)
