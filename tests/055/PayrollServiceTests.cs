@@ -79,6 +79,17 @@ namespace Ufida.T.Tests.WA
         }
 
         [Fact]
+        public void J200_to_be_audited_list_keeps_where_workflow_runs_the_vouchers_waiting_on_the_user()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into SM_VoucherType (id,code,IsNeedWorkFlow) values (4,'WA08',0);" +
+                "insert into eap_WFTask (id,BizCode,EntityID,UserID,AuditorType,TaskStatus) values (1,'WA08','2','1',0,0),(2,'WA08','3','5',0,0),(3,'WA08','4','1',0,1)");
+            IToBeAudit list = ServiceFactory.getService<IToBeAudit>();
+            Assert.EndsWith(" and 1=1", list.Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+            DBSessionFactory.getDBSession().executeNonQuery("update SM_VoucherType set IsNeedWorkFlow=1");
+            Assert.EndsWith(" and 1=1 and WagesSettleVoucherDTO.id in (N'2')", list.Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
+        }
+
+        [Fact]
         public void J201_downloaded_tax_table_replaces_its_name_and_opening_wages_are_kept()
         {
             CloudTaxRateDTO cloud = new CloudTaxRateDTO { Name = "个税", UpdateDate = "2026-01-01", BaseLine = "5000" };
@@ -124,6 +135,15 @@ namespace Ufida.T.Tests.WA
             Assert.Equal(1003, wx.CheckWagePwd("{\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
             DBSessionFactory.getDBSession().executeNonQuery("update AA_Person set disabled=1 where id=7");
             Assert.Equal(1006, ServiceFactory.getService<IMBWeiXinService>().QueryWageDetail("{\"WageClassID\":\"1\"}").ErrorMsg.Code);
+        }
+
+        [Fact]
+        public void J202_page_types_start_the_piece_wage_years_with_its_enable_period()
+        {
+            // the account's year 2026 begins 2025-12-26; piece wage is on from that period
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='1',idEnablePeriod=1 where name='PieceWage';" +
+                "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (1,2026,1,'2025-12-26','2026-01-25')");
+            Assert.Equal("2025", ServiceFactory.getService<IMBWeiXinService>().GetWXShowPageType().Data.PWCanStartYaer);
         }
 
         [Fact]
