@@ -55,6 +55,18 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
         }
 
+        [Fact] // J160: the shared menu FIR06 is found, not made again; the template's menu, tree node and relation, rights are kept; its delete removes them (the category's node stays)
+        public void ATemplatesMenuTreeAndRightsAreKeptThenRemoved()
+        {
+            ReportWorld.Run("insert into eap_menu (Code, Name) values ('FIR06', '财务报表')");
+            ReportTemplateBasicDTO t = Template("利润表");
+            const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu) || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
+            Assert.Equal("FIR06 财务报表,GLFIR00001 利润表|利润表 T利润表|ReadReport", ReportWorld.Value(kept));
+            Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
+            Assert.Equal("FIR06 财务报表||", ReportWorld.Value(kept));
+            Assert.Equal(1L, ReportWorld.Value("select count(*) from Eap_MenuTree where title='T利润表'"));
+        }
+
         [Fact] // J160, J165: the options are the signed-in account's (an empty data source name), not the system database's; a module switch on is true
         public void OptionsAreTheSignedInAccounts()
         {

@@ -195,11 +195,11 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J190_Relation_page_with_help_link_decimal_places()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('QuantityPrecision','3')");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('QuantityPrecision','3');insert into eap_menu(Code,Name) values('SA0201','销售订单')");
             Ufida.T.UIP.ViewManager.View view = new Ufida.T.UIP.ViewManager.View();
             view.Load += (s, e) => { SystemManager.RegisterDecimalDigit(view); HelpControl.PutContainer(view.Form, view.Request.Url.ToString()); };
             string html = Get(view, "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
-            Assert.Contains("var RelationObj = {Title:'',Code:'SA0201',ReturnKeys:'ID',Path:'SA/Sale.aspx'};", html);
+            Assert.Contains("var RelationObj = {Title:'销售订单',Code:'SA0201',ReturnKeys:'ID',Path:'SA/Sale.aspx'};", html);
             Assert.Contains("var QuantityDecimalDigits=3;", html);
             Assert.Contains("/tplus/WebHelp/T3Help.htm#navigate=T/Relation.htm", html);
         }

@@ -22,8 +22,8 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyD
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportKeyWordsData_ByRow AS SELECT ReportID AS reportid, max(CASE KeyName WHEN 'KeyDeptName' THEN KeyValue END) AS KeyDeptName, max(CASE KeyName WHEN 'KeyYear' THEN KeyValue END) AS KeyYear, max(CASE KeyName WHEN 'KeyMonth' THEN KeyValue END) AS KeyMonth FROM TUFO_ReportKeyWordsData WHERE KeyDataType = 1 GROUP BY ReportID;
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
-CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER);
-CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int, Category TEXT);
+CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER, RequestUrl text);
+CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int, Category TEXT, Name text, ExpressionName text);
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateID, t.Name, t.MenuCode, m.ShowIndex FROM TUFO_ReportTemplateBasic t LEFT JOIN eap_menu m ON m.Code = t.MenuCode;
 CREATE TABLE IF NOT EXISTS TUFO_ReportType (ID integer primary key, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID int, TypeState int, InId text, IsEndNode int);
 CREATE TABLE IF NOT EXISTS EAP_FunctionAuth (id integer primary key, menucode text, name text, title text, tabindex int, issystem int, functioncode text, description text, ExpressionName text, Category text, ControlType int, IsHasTag int, ControlID text);
@@ -55,4 +55,4 @@ CREATE TABLE IF NOT EXISTS EAP_ReportParameter (ReportID text, ParamterName text
 CREATE TABLE IF NOT EXISTS EAP_ReportFormula (FormulaId text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormulaType (TypeID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS EAP_ReportType (ID text, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID integer primary key, TypeState int, InId text, isEndNode int);
-CREATE TABLE IF NOT EXISTS Eap_MenuTree (id integer primary key, title text, inid text);
+CREATE TABLE IF NOT EXISTS Eap_MenuTree (id integer primary key, title text, inid text, parentID text, isSystem int);

@@ -1,4 +1,4 @@
-// Stand-in (037): platform types of Ufida.T.EAP.Privilege.DTO that 037 calls; only the members it calls (services answer through the registry's stand-in).
+// Platform type of Ufida.T.EAP.Privilege.DTO that 037 calls: its Name is the DTO's (051 reads it through the base type).
 using System;
 using System.Collections.Generic;
 
@@ -6,6 +6,5 @@ namespace Ufida.T.EAP.Privilege.DTO
 {
     public class MenuDTO : Ufida.T.EAP.Domains.DTO
     {
-        public dynamic Name { get; set; }
     }
 }

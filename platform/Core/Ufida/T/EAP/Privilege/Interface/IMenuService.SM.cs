@@ -1,4 +1,4 @@
-// Stand-in (037): the members of IMenuService that 037 calls (the registry's stand-in answers a service's).
+// The members of IMenuService that 037 calls (MenuService answers them).
 using System.Collections.Generic;
 using System;
 using Ufida.T.EAP.Privilege.DTO;
@@ -7,7 +7,8 @@ namespace Ufida.T.EAP.Privilege.Interface
 {
     public partial interface IMenuService
     {
-        dynamic SetMenuVisibility(params object[] args);
-        dynamic SetMenuTreeRelationVisibility(params object[] args);
+        void SetMenuVisibility(string dsName, string menuCodes, bool visibility);
+        void SetMenuVisibility(string menuCodes, bool visibility);
+        void SetMenuTreeRelationVisibility(string dsName, string menuCodes, bool visibility);
     }
 }

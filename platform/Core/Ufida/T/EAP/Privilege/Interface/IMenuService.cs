@@ -3,7 +3,7 @@ using Ufida.T.EAP.Privilege.DTO;
 
 namespace Ufida.T.EAP.Privilege.Interface
 {
-    /// <summary>菜单服务（平台服务，由服务替身应答）。</summary>
+    /// <summary>菜单服务。</summary>
     public partial interface IMenuService
     {
         MenuDTO GetMenuNameByCode(string menuCode);
