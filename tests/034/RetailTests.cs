@@ -54,6 +54,14 @@ namespace Ufida.T.Tests.RE
         }
 
         [Fact]
+        public void J088_date_before_the_period_retail_is_switched_on_from_is_refused()
+        {
+            db.executeNonQuery("update eap_accInformation set idEnablePeriod=(select id from SM_Period where currentyear=2026 and currentperiod=6) where name='Retail'");
+            Assert.Equal("UA_Common_Biz_Voucher_014", Assert.Throws<BusinessException>(() => ValidateHelper.CheckVoucherDate(new RetailDTO(), new DateTime(2026, 3, 10))).Message);
+            ValidateHelper.CheckVoucherDate(new RetailDTO(), new DateTime(2026, 6, 1));
+        }
+
+        [Fact]
         public void J089_settlement_spreads_the_write_off_from_the_smallest_line_and_totals_it()
         {
             RetailSettleDTO dto = Settle(40m, 30m, 50m);

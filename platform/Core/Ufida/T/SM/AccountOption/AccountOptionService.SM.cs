@@ -108,6 +108,8 @@ namespace Ufida.T.SM.AccountOption
             return list;
         }
         /// <summary>The function-enable items: the function options (OptionType 1), shown and changeable, each with the period it is enabled from.</summary>
-        public IList<AccInformationDTO> FindList() { IList<AccInformationDTO> list = GetAccountInfoList("OptionType=1"); foreach (AccInformationDTO d in list) { d.InfoID = d.Name; d.IsVisible = d.IsEnable = true; d.EnablePeriod = d.idEnablePeriod.ToString() == string.Empty ? null : new Ufida.T.SM.PeriodSetting.Service.PeriodService().FindDTOByID(d.idEnablePeriod); } return list; }
+        public IList<AccInformationDTO> FindList() { IList<AccInformationDTO> list = GetAccountInfoList("OptionType=1"); foreach (AccInformationDTO d in list) { d.InfoID = d.Name; d.IsVisible = d.IsEnable = true; d.EnablePeriod = EnablePeriodOf(d); } return list; }
+        /// <summary>The SM_Period the function is enabled from (its idEnablePeriod), null when it names none.</summary>
+        private static Ufida.T.SM.PeriodSetting.DTO.PeriodDTO EnablePeriodOf(AccInformationDTO d) { return d.idEnablePeriod.ToString() == string.Empty ? null : new Ufida.T.SM.PeriodSetting.Service.PeriodService().FindDTOByID(d.idEnablePeriod); }
     }
 }

@@ -36,13 +36,14 @@ namespace Ufida.T.SM.AccountOption
                 Type = row == null ? null : Convert.ToString(row["type"]), IsVisible = row != null && Convert.ToString(row["isvisible"]) != "0" };
         }
 
-        /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the value, else "";
-        /// an enabled one's EnablePeriod is the first period of the login year (the period service's).</summary>
+        /// <summary>A function (module) is enabled when its option is set and not "0": idEnablePeriod holds the SM_Period it is enabled from
+        /// (one enabled without a period: the value), else ""; an enabled one's EnablePeriod is that period, else the first period of the login year (the period service's).</summary>
         AccInformationDTO IFunctionEnable.GetAccountInfo(string sysId, string functionCode)
         {
             AccInformationDTO dto = GetAccountInfo(sysId, functionCode);
-            dto.idEnablePeriod = dto.Value == null || dto.Value == "0" ? string.Empty : dto.Value;
-            if (!dto.idEnablePeriod.Equals(string.Empty)) dto.EnablePeriod = GetFirstPeriodInfo() as Ufida.T.SM.PeriodSetting.DTO.PeriodDTO;
+            Ufida.T.SM.PeriodSetting.DTO.PeriodDTO period = EnablePeriodOf(dto);
+            dto.idEnablePeriod = dto.Value == null || dto.Value == "0" ? string.Empty : period == null ? dto.Value : dto.idEnablePeriod;
+            if (!dto.idEnablePeriod.Equals(string.Empty)) dto.EnablePeriod = period ?? GetFirstPeriodInfo() as Ufida.T.SM.PeriodSetting.DTO.PeriodDTO;
             return dto;
         }
 
