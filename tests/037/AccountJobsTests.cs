@@ -88,7 +88,7 @@ namespace Ufida.T.Tests.SMUIP
                 string key = manager.CreateAccount("u" + num, "管理员", "pw", "1", "", "", "", "", "", ""), result = "";
                 for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
                 string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=" + num);
-                Assert.Equal("GL=1 1,StdAccount=0 ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
+                Assert.Equal("GL=1 - 1,StdAccount=0 GL ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(SysID,'-') || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
                 Assert.False((bool)Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(ds, "StdAccount")); // as 046's templates read it
             }
         }

@@ -32,13 +32,16 @@ namespace Ufida.T.SM.Service
             string insert = "insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)";
             session.executeNonQuery(insert, new SqlParameter("@name", "EnableYear"), new SqlParameter("@value", Convert.ToString(account.Year)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             session.executeNonQuery(insert, new SqlParameter("@name", "EnablePeriod"), new SqlParameter("@value", Convert.ToString(account.Duration ?? 1)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+            // each function keeps the SysID the wizard offered it under (IFunctionEnable.GetAccountInfo("SM", name) finds it by that)
+            IList<AccInformationDTO> offered = new Ufida.T.SM.AccountOption.AccountOptionService().FindListForCreateAccount();
+            Func<string, object> sysOf = name => offered.Where(d => d.Name == name && !string.IsNullOrEmpty(d.SysId)).Select(d => (object)d.SysId).FirstOrDefault() ?? DBNull.Value;
             foreach (KeyValuePair<string, string> f in functionEnable)
             {
                 PeriodDTO begin = periods.FirstOrDefault(p => p.BeginDate.Date == Convert.ToDateTime(f.Value).Date);
-                session.executeNonQuery(insert, new SqlParameter("@name", f.Key), new SqlParameter("@value", "1"), new SqlParameter("@sys", f.Key), new SqlParameter("@type", 1), new SqlParameter("@period", begin == null ? DBNull.Value : begin.ID));
+                session.executeNonQuery(insert, new SqlParameter("@name", f.Key), new SqlParameter("@value", "1"), new SqlParameter("@sys", sysOf(f.Key)), new SqlParameter("@type", 1), new SqlParameter("@period", begin == null ? DBNull.Value : begin.ID));
             }
-            foreach (AccInformationDTO f in new Ufida.T.SM.AccountOption.AccountOptionService().FindListForCreateAccount().Where(d => !functionEnable.ContainsKey(d.Name)))
-                session.executeNonQuery(insert, new SqlParameter("@name", f.Name), new SqlParameter("@value", "0"), new SqlParameter("@sys", f.SysId), new SqlParameter("@type", 1), new SqlParameter("@period", DBNull.Value));
+            foreach (AccInformationDTO f in offered.Where(d => !functionEnable.ContainsKey(d.Name)))
+                session.executeNonQuery(insert, new SqlParameter("@name", f.Name), new SqlParameter("@value", "0"), new SqlParameter("@sys", sysOf(f.Name)), new SqlParameter("@type", 1), new SqlParameter("@period", DBNull.Value));
             foreach (AccInformationDTO o in options)
                 session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             SystemSession.Run(s => s.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) select (select ifnull(max(cast(id as integer)),0)+1 from eap_user),@code,@name,@pw,@mobile,@email,0 where not exists (select 1 from eap_user where name=@name)",
