@@ -28,10 +28,20 @@
         CallContext.FreeNamedDataSlot("SimiloginCuid");
     }
 
-    // A signed-in session is the request's call context, which its worker threads copy (037 OptionSettingApiController).
+    // A signed-in session is the request's call context, which its worker threads copy (037 OptionSettingApiController), and its
+    // user the request's principal (051's list print footer). The thread may hold a slot another call left there: the request's own
+    // session decides.
     void Application_PostAcquireRequestState(object sender, EventArgs e)
     {
-        if (Context.Session != null && SessionManager.GetUserInfo() != null) CallContext.SetData(SessionManager.SessionSlot, Context.Session.SessionID);
+        CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
+        UserInfo user = Context.Session == null ? null : SessionManager.GetUserInfo();
+        if (user != null) { CallContext.SetData(SessionManager.SessionSlot, Context.Session.SessionID); Context.User = user; }
+    }
+
+    // No request leaves its session slot on the thread for the next.
+    void Application_EndRequest(object sender, EventArgs e)
+    {
+        CallContext.FreeNamedDataSlot(SessionManager.SessionSlot);
     }
 
     // The controllers read the user's session (TPContext, SessionManager): their handler asks for it.

@@ -372,6 +372,19 @@ namespace Ufida.T.Tests.UIP
             }
         }
 
+        // J193: the list print footer through its AjaxPro call in the web app, signed in: the user's login date and person, the account's company
+        [Fact]
+        public void J193_the_list_print_footer_shows_the_signed_in_users_date_person_and_company()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "uipfooter-" + Guid.NewGuid().ToString("N"));
+            DBSessionFactory.UseDataFolder(dir);
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,IdPerson) values('3','clerk','pw3',8);insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,CompanyName) values(7956,'演示账套','acc7956','演示商贸有限公司')");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into AA_Person(id,code,name) values(8,'P08','李强')");
+            Platform.WebSessionTests.Site web = Platform.WebSessionTests.Site.Start(Path.Combine(dir, "site"), dir);
+            web.Send("SM/Login.ashx?userName=clerk&password=pw3&accNum=7956&date=2026-12-13");
+            Assert.Matches(":2026-12-13 +[^ ]*:李强 +[^ ]*:演示商贸有限公司", web.Send("ajaxpro/Ufida.T.UIP.Util.ListPrintHelper,Ufida.T.UIP.ashx", "{}", ajaxMethod: "GetPageEnderInfo"));
+        }
+
         /// <summary>The site's web folder (web/ of the repository).</summary>
         private static readonly string Web = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
 

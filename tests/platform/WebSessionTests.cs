@@ -45,6 +45,17 @@ namespace Ufida.T.Tests.Platform
             Assert.Equal(0L, DBSessionFactory.getDBSession("acc7956").findValue("select isUnread from PLT_MessageBox where id='b1'"));
         }
 
+        // J117, J191: a request whose thread holds a slot another call left (put there here while its handler is made, after BeginRequest,
+        // as a thread it reaches the session on may hold one) runs as its own session's user
+        [Fact]
+        public void J117_J191_a_request_runs_as_its_own_sessions_user_whatever_slot_its_thread_holds()
+        {
+            File.WriteAllText(Path.Combine(Directory.GetDirectories(dir, "site*").Max(), "Left.ashx"), "<%@ WebHandler Language=\"C#\" Class=\"Left\" %>\n" +
+                "public class Left : System.Web.IHttpHandler, System.Web.SessionState.IRequiresSessionState { public Left() { System.Runtime.Remoting.Messaging.CallContext.SetData(\"c_u_i_d\", \"left\"); }\n" +
+                "public bool IsReusable { get { return false; } } public void ProcessRequest(System.Web.HttpContext c) { c.Response.Write(Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserName); } }");
+            Assert.Equal("admin", site.Send("Left.ashx"));
+        }
+
         [Fact]
         public void J168_the_option_pages_worker_threads_read_the_signed_in_account()
         {

@@ -4,7 +4,7 @@ namespace Ufida.T.EAP.DataStruct.Context
 {
     /// <summary>The logged-in user and the account (data source) the user works in.</summary>
     [Serializable]
-    public partial class UserInfo : Ufida.T.EAP.Domains.DTO, IUser
+    public partial class UserInfo : Ufida.T.EAP.Domains.DTO, IUser, System.Security.Principal.IPrincipal
     {
         public string ID { get; set; }
         public string DuduPhone { get; set; }
@@ -61,5 +61,10 @@ namespace Ufida.T.EAP.DataStruct.Context
         public bool IsPeriodOver { get; set; }
         public bool IsPeriodOverAccount { get; set; }
         public MarketOrg CurrentMarketOrg { get; set; }
+
+        // A signed-in web request's principal (HttpContext.User, web/Global.asax); explicit, so the user serialises as before.
+        System.Security.Principal.IIdentity System.Security.Principal.IPrincipal.Identity { get { return new System.Security.Principal.GenericIdentity(UserName ?? ""); } }
+
+        bool System.Security.Principal.IPrincipal.IsInRole(string role) { return false; }
     }
 }
