@@ -55,6 +55,16 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
         }
 
+        [Fact] // J160, J163: a rename's transaction, begun and ended on sessions Command asks for anew, is committed: another thread's connection reads it and the template made after it
+        public void ARenameIsCommittedWithWhatFollowsIt()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            t.Name = "利润表2";
+            Assert.True(new ReportTemplateBasic().Update(t));
+            Template("现金流量表");
+            Assert.Equal("利润表2,现金流量表", System.Threading.Tasks.Task.Run(() => Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("Demo").findValue("select group_concat(Name) from TUFO_ReportTemplateBasic")).Result);
+        }
+
         [Fact] // J160: the shared menu FIR06 is found, not made again; the template's menu, tree node and relation, rights are kept; its delete removes them (the category's node stays)
         public void ATemplatesMenuTreeAndRightsAreKeptThenRemoved()
         {

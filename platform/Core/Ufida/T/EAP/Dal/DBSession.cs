@@ -80,14 +80,20 @@ namespace Ufida.T.EAP.Dal
             if (connection == null) connection = SqlStandIn.Open(DsName);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void commit()
         {
+            DBSession began = Began();
+            if (began != null) began.commit();
             if (transaction != null) transaction.Commit();
             End();
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void rollback()
         {
+            DBSession began = Began();
+            if (began != null) began.rollback();
             if (transaction != null && UserCtrlTran && othersInside) transaction.Commit();
             else if (transaction != null) transaction.Rollback();
             End();
@@ -107,6 +113,18 @@ namespace Ufida.T.EAP.Dal
         public void Dispose()
         {
             rollback();
+        }
+
+        /// <summary>
+        /// The session holding the thread's transaction on this data source, when this one (asked for anew, as a Command property does
+        /// on each access) has none and its commit or rollback is called no deeper than beginTransaction was (a helper's is deeper, as
+        /// in close; close and Dispose, calling rollback, count one frame more, so in the method that began it they leave it too).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private DBSession Began()
+        {
+            DBSession holder;
+            return transaction == null && inTransaction != null && inTransaction.TryGetValue(DsName, out holder) && new StackTrace().FrameCount - 1 <= holder.transactionDepth ? holder : null;
         }
 
         private void End()
