@@ -12,10 +12,10 @@ CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, 
 CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
 -- a member's card changes (047's change-card tab)
 CREATE TABLE IF NOT EXISTS AA_DR_MemberChangeCard (id INTEGER PRIMARY KEY, idmember INTEGER, createdate TEXT, memo TEXT, newcardcode TEXT, newcode TEXT);
-CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift_b (id INTEGER, idIntegralForGiftDTO INTEGER, idinventory INTEGER, idwarehouse INTEGER, quantity NUMERIC, needtotalintegral NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForStorage (id INTEGER, code TEXT, voucherdate TEXT, maker TEXT, auditor TEXT, poststate TEXT, idstore INTEGER, ts TEXT,
-    voucherstate TEXT);
+    voucherstate TEXT, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS ME_IntegralForStorage_b (id INTEGER, idIntegralForStorageDTO INTEGER, idmember INTEGER, forstorageintegral NUMERIC, forstorageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType (id INTEGER, code TEXT, name TEXT, isintegral INTEGER, isdiscount INTEGER, isstorage INTEGER, ts TEXT, IsSystem INTEGER DEFAULT 0, isneedpwd INTEGER DEFAULT 0, initpassword TEXT, validityperiod INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberType_IntegralForStorageRule (id INTEGER, idMemberTypeDTO INTEGER, fullintegral NUMERIC, inteforstorageamount NUMERIC, effectivedate TEXT, expirationdate TEXT, ts TEXT);
@@ -41,7 +41,7 @@ CREATE VIEW IF NOT EXISTS AA_MarketingOrgan_Ext AS SELECT * FROM AA_MarketingOrg
 CREATE TABLE IF NOT EXISTS AA_SettleStyle (id INTEGER, code TEXT, name TEXT, idbankAccount INTEGER, disabled INTEGER DEFAULT 0, ts TEXT);
 CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC);
 CREATE TABLE IF NOT EXISTS AA_StoreInventoryPrice (idinventory INTEGER, idstore INTEGER, idunit INTEGER, StoreRetailPrice NUMERIC);
-CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idcustomer INTEGER, storageamount NUMERIC, points NUMERIC, maker TEXT, datasource TEXT, auditeddate TEXT, ts TEXT, idserviceclass INTEGER, effectivedate TEXT, expirationdate TEXT);
+CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idcustomer INTEGER, storageamount NUMERIC, points NUMERIC, maker TEXT, datasource TEXT, auditeddate TEXT, ts TEXT, idserviceclass INTEGER, effectivedate TEXT, expirationdate TEXT, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_b (id INTEGER, idProjectStorageVoucherDTO INTEGER, idserviceproject INTEGER, quantity NUMERIC, amount NUMERIC, retailprice NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_MutiSettle (id INTEGER, idProjectStorageVoucherDTO INTEGER, idsettleStyle INTEGER, storageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_Logs (ExternalCode TEXT, logAction TEXT, recorddate TEXT, storageamount NUMERIC, VoucherCode TEXT, maker TEXT, details TEXT);

@@ -51,9 +51,7 @@ namespace Ufida.T.AA.Service
     /// <summary>机构(AA_MarketingOrgan)</summary>
     public class MarketingOrganService : IMarketingOrganService
     {
-        private readonly IMarketingOrganService standIn = (IMarketingOrganService)ServiceStandIn.Create(typeof(IMarketingOrganService));
-
-        public MarketingOrganDTO FindById(object id) { return standIn.FindById(id); }
+        public MarketingOrganDTO FindById(object id) { return (MarketingOrganDTO)new DTOPersister().SearchByID(new MarketingOrganDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new MarketingOrganDTO(), new OqlCommand(selectFields, where)); }
         public void Create(MarketingOrganDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
     }
