@@ -113,6 +113,21 @@ namespace Ufida.T.Tests.UA
             }
         }
 
+        // J170: 测试账套的门店（例 048 testaccount 所跑的 047 生成器）：机构 1 有零售客户 9，门店0 为其门店(Store)，带每个在用结算方式的明细（停用的不带），随门店读回
+        [Fact]
+        public void TestAccountStoreIsTheOrgansRetailStoreWithTheActiveSettleStyles()
+        {
+            Sql(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/048/testaccount.sql")) +
+                "insert into AA_BankAccount(id,code,name,BankNoType) values (1,'01','现金','Cash'),(2,'02','工行','Bank');" +
+                "insert into AA_SettleStyle(id,code,name,idbankAccount,disabled) values (1,'02','银行卡',2,0),(2,'01','现金',1,0),(3,'03','停用',2,1);" +
+                "insert into AA_Partner(id,code,name,idpartnerType,sellcustomer,idmarketingOrgan) values (9,'C09','总部零售客户','Customer',1,1)");
+            Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.CurrentMarketOrg = new Ufida.T.EAP.DataStruct.Context.MarketOrg { ID = "1" };
+            new Ufida.T.UA.AA.DR.TestAccount.AADRGenerator().Generate();
+            var store = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.DR.Interface.IStore>().FindById(1);
+            Assert.Equal("Store 9", store.StoreType.Id + " " + store.Idcustomer);
+            Assert.Equal("1:2 2:1", string.Join(" ", store.SettleStyleDetails.Select(d => d.IdsettleStyle + ":" + d.IdbankAccount)));
+        }
+
         // J166: 停用零售（模块）：分销明细表、汇总表的门店编码携带项成为系统的（隐藏），补货的仓库页签改回要货仓库
         [Fact]
         public void RetailOffHidesTheStoreCarriedItems()

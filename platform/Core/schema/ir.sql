@@ -24,5 +24,5 @@ CREATE TABLE IF NOT EXISTS ARAP_ReceivePayment (id INTEGER, code TEXT, name TEXT
 CREATE TABLE IF NOT EXISTS AA_Partner (id INTEGER, code TEXT, name TEXT, sellcustomer INTEGER, disabled INTEGER DEFAULT 0, idmarketingOrgan INTEGER, ts TEXT, idpartnerclass INTEGER, idsaledepartment INTEGER, iddistrict INTEGER, idsaleman INTEGER, idpartnerType TEXT, idinvoiceType TEXT);
 CREATE TABLE IF NOT EXISTS AA_PartnerBankInfo (id INTEGER, idPartner INTEGER, PartnerBankAccount TEXT);
 CREATE TABLE IF NOT EXISTS AA_BankAccount (id INTEGER, code TEXT, name TEXT, BankNo TEXT, BankName INTEGER, disabled INTEGER DEFAULT 0, idcurrency INTEGER,
-    iddepartment INTEGER, idmarketingOrgan INTEGER);
+    iddepartment INTEGER, idmarketingOrgan INTEGER, BankNoType TEXT);
 CREATE TABLE IF NOT EXISTS AA_Currency (id INTEGER, code TEXT, name TEXT, IsNative INTEGER, Disabled INTEGER);

@@ -11,6 +11,7 @@ CREATE TABLE IF NOT EXISTS AA_DR_Store (id INTEGER, code TEXT, name TEXT, IsEnab
 CREATE TABLE IF NOT EXISTS AA_Warehouse (id INTEGER, code TEXT, name TEXT, disabled INTEGER DEFAULT 0, hasPosition INTEGER DEFAULT 0, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Stall (id INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_StorageSettleStyle (id INTEGER);
+CREATE TABLE IF NOT EXISTS AA_DR_Store_SettleStyle (id INTEGER, idstoredto INTEGER, idsettlestyle INTEGER, idbankaccount INTEGER);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_Pos (id INTEGER, isused INTEGER, encryptionstate TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_Store_PosEncryption (id INTEGER);
 CREATE TABLE IF NOT EXISTS RE_OrderSyncSetting (OrderSource TEXT, Interval INTEGER, OrderStatus INTEGER, RefundOrderStatus INTEGER, IdWarehouse INTEGER, createdtime TEXT);

@@ -5,7 +5,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.Stubs;
 
-// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位按ID取，计量单位按条件查询；其余的问题由服务替身回答。
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位按ID取，结算方式、计量单位按条件查询；其余的问题由服务替身回答。
 namespace Ufida.T.AA.Service
 {
     /// <summary>账号(AA_BankAccount)</summary>
@@ -23,10 +23,8 @@ namespace Ufida.T.AA.Service
     /// <summary>结算方式(AA_SettleStyle)</summary>
     public class SettleStyleService : ISettleStyleService
     {
-        private readonly ISettleStyleService standIn = (ISettleStyleService)ServiceStandIn.Create(typeof(ISettleStyleService));
-
         public SettleStyleDTO FindById(object id) { return (SettleStyleDTO)new DTOPersister().SearchByID(new SettleStyleDTO(), id); }
-        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public IList FindList(string whereOql) { return FindList(null, whereOql); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new SettleStyleDTO(), new OqlCommand(selectFields, where)); }
         public void Create(SettleStyleDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
     }

@@ -13,7 +13,8 @@ namespace Ufida.T.AA.DR.DTO
         public const string Store = "Store", SpecialCounter = "SpecialCounter";
     }
 
-    [Serializable]
+    /// <summary>门店的结算方式明细（AA_DR_Store_SettleStyle，idstoredto 为门店）</summary>
+    [Serializable, Table("AA_DR_Store_SettleStyle")]
     public class StoreSettleStyleDTO : Ufida.T.EAP.Domains.DTO
     {
         public SettleStyleDTO SettleStyle { get; set; }
