@@ -19,6 +19,15 @@ namespace Ufida.T.Tests.UA
 {
     public class AADRPluginTests : UATestBase
     {
+        // J170: 测试账套的会员类型（档案 tests/data/048/testaccount.sql）：第二个（积分）的单品积分规则取账套里在售的存货（AA_Inventory.IsSale），有它这个会员类型才生成
+        [Fact]
+        public void TestAccountMemberTypeTakesASaleInventory()
+        {
+            Sql(System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/048/testaccount.sql")) + "; update AA_Inventory set issale=1 where id=9");
+            new Ufida.T.UA.AA.DR.TestAccount.MemberTypeGenerator().GenerateEntity(new Ufida.T.BAP.Test.TestAccount.EntityGenerateDescription { EntityName = "MemberType", GenerateCount = 2 });
+            Assert.Equal("会员类型0:0 会员类型1:1", Value("select group_concat(code || ':' || isintegral, ' ') from AA_DR_MemberType where IsSystem=0"));
+        }
+
         // J166: 启用会员（零售已启用）：会员单据 304/305/245 可见，POS 查询显示会员列，会员菜单、权限、单据设计交给元数据
         [Fact]
         public void EnablingMemberShowsMemberVouchersAndFields()

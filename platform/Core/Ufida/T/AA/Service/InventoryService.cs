@@ -7,7 +7,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>存货档案(AA_Inventory)：按ID取（其计量单位、是否计件、司机计件单位），按所选列与条件查询；存货条码(AA_InvBarCode)按条件查；其余的问题由服务替身回答。</summary>
+    /// <summary>存货档案(AA_Inventory)：按ID取（其计量单位、是否计件、司机计件单位），按条件（也可按所选列）查询；存货条码(AA_InvBarCode)按条件查；其余的问题由服务替身回答。</summary>
     public class InventoryService : IInventoryService, IEntityFindService<InventoryDTO>
     {
         private readonly IInventoryService standIn = (IInventoryService)ServiceStandIn.Create(typeof(IInventoryService));
@@ -17,7 +17,7 @@ namespace Ufida.T.AA.Service
             return (InventoryDTO)new DTOPersister().SearchByID(new InventoryDTO(), id);
         }
 
-        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public IList FindList(string whereOql) { return FindList(null, whereOql); }
         public IList FindInventoryBarCodeDTO(string where) { return new DTOPersister().Search(new InvBarCodeDTO(), new OqlCommand(null, where)); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new InventoryDTO(), new OqlCommand(selectFields, where)); }
         public void Create(InventoryDTO dto) { standIn.Create(dto); }

@@ -8,7 +8,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；按ID取；其余的问题由服务替身回答。</summary>
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；FindTable 按条件读 AA_Partner；按ID取；其余的问题由服务替身回答。</summary>
     public class PartnerService : IPartnerService
     {
         private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
@@ -18,7 +18,7 @@ namespace Ufida.T.AA.Service
             return new UFTable(DBSessionFactory.getDBSession().findDataTable("select distinct PartnerDTO.* from AA_Partner as PartnerDTO left join AA_PartnerBankInfo as PartnerBankInfoDTOs on PartnerBankInfoDTOs.idPartner=PartnerDTO.id where " + whereOql)).getDTOs(new PartnerDTO());
         }
 
-        public UFTable FindTable(string where) { return standIn.FindTable(where); }
+        public UFTable FindTable(string where) { return new DTOPersister().SearchTable(new PartnerDTO(), new OqlCommand(null, where)); }
         public PartnerDTO FindById(object id) { return (PartnerDTO)new DTOPersister().SearchByID(new PartnerDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }

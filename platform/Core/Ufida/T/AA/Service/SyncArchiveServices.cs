@@ -5,17 +5,15 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.Stubs;
 
-// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位按ID取，计量单位按条件查询；其余的问题由服务替身回答。
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位按ID取，账号、计量单位按条件查询；其余的问题由服务替身回答。
 namespace Ufida.T.AA.Service
 {
     /// <summary>账号(AA_BankAccount)</summary>
     public class BankAccountService : IBankAccountService
     {
-        private readonly IBankAccountService standIn = (IBankAccountService)ServiceStandIn.Create(typeof(IBankAccountService));
-
         public BankAccountDTO FindById(object id) { return (BankAccountDTO)new DTOPersister().SearchByID(new BankAccountDTO(), id); }
-        public UFTable FindTable(string whereOql) { return standIn.FindTable(whereOql); }
-        public IList FindList(string whereOql) { return standIn.FindList(whereOql); }
+        public UFTable FindTable(string whereOql) { return new DTOPersister().SearchTable(new BankAccountDTO(), new OqlCommand(null, whereOql)); }
+        public IList FindList(string whereOql) { return FindList(null, whereOql); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new BankAccountDTO(), new OqlCommand(selectFields, where)); }
         public void Create(BankAccountDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
     }

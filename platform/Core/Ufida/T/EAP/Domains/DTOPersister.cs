@@ -24,7 +24,7 @@ namespace Ufida.T.EAP.Domains
     /// </summary>
     public class DTOPersister : IDisposable
     {
-        private static readonly Regex PathRx = new Regex(@"'(?:[^']|'')*'|(?<![\w.\]@#])\[?[A-Za-z_]\w*\]?(?:\.\[?[A-Za-z_]\w*\]?)+");
+        private static readonly Regex PathRx = new Regex(@"'(?:[^']|'')*'|(?<![\w.\]@#])\[?[A-Za-z_]\w*\]?(?:\.\[?[A-Za-z_]\w*\]?)*");
         private static readonly string[] BaseColumns = { "ID", "Code", "Name", "Ts" };
         private readonly DBSession session;
 
@@ -52,7 +52,7 @@ namespace Ufida.T.EAP.Domains
             if (string.IsNullOrWhiteSpace(select))
                 select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type, cmd.OPathStr);
             if (cmd.NeedParseSelectOql) select = Parse(type, select);
-            string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql) : cmd.WhereOql;
+            string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql, true) : cmd.WhereOql;
             cmd.ParsedSelectSql = "select " + (cmd.Distinct ? "distinct " : "") + select;
             cmd.ParsedFromSql = " from " + TableAttribute.Of(type) + " as " + type.Name;
             cmd.ParsedWhereSql = string.IsNullOrWhiteSpace(where) ? "" : (Regex.IsMatch(where, @"^\s*order\s+by\b", RegexOptions.IgnoreCase) ? " " : " where ") + where;
@@ -288,15 +288,17 @@ namespace Ufida.T.EAP.Domains
 
         /// <summary>
         /// Turns the property paths of the OQL into columns of the DTO's table (a reference's column: a subquery on its table;
-        /// an enum item's: id&lt;Name&gt;, or &lt;Name&gt; where the table has no such column, as it is stored).
+        /// an enum item's, in a condition also named alone: id&lt;Name&gt;, or &lt;Name&gt; where the table has no such column, as it is stored).
         /// </summary>
-        private string Parse(Type root, string oql)
+        private string Parse(Type root, string oql, bool where = false)
         {
             if (string.IsNullOrEmpty(oql)) return oql;
             return PathRx.Replace(oql, m =>
             {
                 if (m.Value[0] == '\'') return m.Value;
                 string[] segments = m.Value.Replace("[", "").Replace("]", "").Split('.');
+                PropertyInfo alone = segments.Length == 1 && where ? Property(root, segments[0]) : null;
+                if (segments.Length == 1) return alone != null && alone.PropertyType == typeof(EnumItem) && Columns(Session, TableAttribute.Of(root)).Contains("id" + alone.Name) ? root.Name + ".id" + alone.Name : m.Value;
                 string id = null;
                 Type type = root;
                 for (int i = segments[0].Equals(root.Name, StringComparison.OrdinalIgnoreCase) ? 1 : 0; i < segments.Length - 1; i++)
