@@ -70,10 +70,14 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
         }
 
-        [Fact] // J098, J004, J160: the modules offered and left unticked are off in the new account, also in the second one made in the session
+        [Fact] // J098, J004, J160: the modules offered and left unticked are off in the new account, also in the second one made in the session;
+        // J122, J110: the lock time the task page saved to account 1 is an option there, no module: a new account has the default
         public void J098_a_module_offered_and_left_unticked_is_off_in_each_new_account()
         {
             DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,SysID) values('StdAccount','1',1,'GL')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("update EAP_Account set version='UFIDA_T_PLUS';insert into eap_mutex(UseLogID,UserID,State,Acaa_Num,Version) values('u1','1',0,1,'UFIDA_T_PLUS')");
+            var task = new Ufida.T.SM.UIP.TaskManage.TaskManageController();
+            task.RunAjaxAction("SaveAction", new AjaxActionContext { RequestData = { { "TimeoutValue", "45" }, { "account", "All" } } });
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
             foreach (int num in new[] { 2, 3 })
             {
@@ -88,6 +92,7 @@ namespace Ufida.T.Tests.SMUIP
                 string key = manager.CreateAccount("u" + num, "管理员", "pw", "1", "", "", "", "", "", ""), result = "";
                 for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
                 string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=" + num);
+                Assert.Equal("45 30", task.GetTimeOut("1") + " " + task.GetTimeOut(num.ToString()));
                 Assert.Equal("GL=1 - 1,StdAccount=0 GL ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(SysID,'-') || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
                 Assert.False((bool)Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(ds, "StdAccount")); // as 046's templates read it
             }

@@ -58,10 +58,10 @@ namespace Ufida.T.SM.AccountOption
         /// <summary>Keeps the value of the current account's option.</summary>
         public void UpdateAccInformation(AccInformationDTO info) { UpdateAccInformation(DBSessionFactory.getDBSession().DsName, info, false); }
         /// <summary>Keeps the value of the option of the data source's account (the option's other columns stay; options are read from the table, no cache to sync).</summary>
-        public void UpdateAccInformation(string dsName, AccInformationDTO info, bool syncCache) { UpdateOption(dsName, info.Name, info.Value, info.SysId ?? info.SysID, "0"); }
+        public void UpdateAccInformation(string dsName, AccInformationDTO info, bool syncCache) { UpdateOption(dsName, info.Name, info.Value, "0", info.SysId ?? info.SysID); }
         public dynamic UpdateForCreateAccount(params object[] args) { return null; }
         /// <summary>Keeps the value of an option of the data source's account (eap_accInformation); an option not there yet is added.</summary>
-        public void UpdateOption(string dsName, string name, string value, string sysId, string optionType)
+        public void UpdateOption(string dsName, string name, string value, string optionType, string sysId)
         {
             DBSession session = DBSessionFactory.getDBSession(dsName);
             if (session.executeNonQuery("update eap_accInformation set value=@value where name=@name", new SqlParameter("@value", value), new SqlParameter("@name", name)) == 0)
