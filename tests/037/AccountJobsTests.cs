@@ -68,6 +68,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
             Assert.Equal("IsBookkeepOnlyWhenVoucherAudit=1 FI,TradeKind=01 FI,mbmessagechannel=", Value(ds, "select group_concat(name || '=' || value || ifnull(' ' || SysID,''),',') from eap_accInformation where name in ('IsBookkeepOnlyWhenVoucherAudit','DocType','TradeKind','mbmessagechannel')"));
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u1','zhang',2,'UFIDA_T_PLUS')"); // J122: a task in it, listed in the task page's account box (accounts of the edition)
+            Assert.Equal("2 新账套", string.Join(";", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetAccountAllCategory(true).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["acaa_Num"] + " " + r["cAcc_Name"])));
         }
 
         [Fact] // J098, J004, J160: the modules offered and left unticked are off in the new account, also in the second one made in the session
