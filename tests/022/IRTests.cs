@@ -254,7 +254,7 @@ namespace Ufida.T.Tests.IR
         {
             IRInteReconciliationDoubleListController page = Reconciliation();
             Assert.Empty(page.GetDefaultSettleStyle());
-            db.executeNonQuery("insert into AA_SettleStyle(id,code,name) values(3,'03','电汇');insert into IR_SettlementInfoSetting(id,code,SchemeID,UserId,idSettleStyle,idBankAccount) values(9,'BEI06',5,7,'3','1')");
+            db.executeNonQuery("insert into IR_SettlementInfoSetting(id,code,SchemeID,UserId,idSettleStyle,idBankAccount) values(9,'BEI06',5,7,'3','1')");
             IRInteReconciliationDoubleListController.AAStruct style = page.GetDefaultSettleStyle()["100"];
             Assert.Equal("3|03|电汇", style.id + "|" + style.code + "|" + style.name);
             Assert.Equal("基本户", ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().FindSettleInfo("5", "7").BankAccount.Name);

@@ -121,10 +121,23 @@ namespace Ufida.T.Tests.SMUIP
             foreach (System.Text.RegularExpressions.Match js in System.Text.RegularExpressions.Regex.Matches(card, "src=\"/tplus/([^\"]*\\.js)\"")) script += File.ReadAllText(Path.Combine(webDir, js.Groups[1].Value));
             Assert.Contains("name=\"WebVoucher1$SettleStyle\" value=\"3\" readonly=\"readonly\"", card);
             Assert.Contains("Voucher.Edit(\"WebVoucher1\", [\"SettleStyle\", \"BankAccount\"]);", script);
-            Assert.Contains("card.Save({ IdSettleStyle: Voucher.Box(\"WebVoucher1\", \"SettleStyle\").value, IdBankAccount: Voucher.Box(\"WebVoucher1\", \"BankAccount\").value },", script);
+            Assert.Contains("card.Save({ IdSettleStyle: Voucher.Value(\"WebVoucher1\", \"SettleStyle\"), IdBankAccount: Voucher.Value(\"WebVoucher1\", \"BankAccount\") },", script);
             Assert.Contains("document.getElementById(\"btnCancle\").onclick = function () { window.close(); return false; };", script);
             Assert.Equal("true", web.Send("ajaxpro/Ufida.T.IR.UIP.IRInteReconciliationSettlementInfoSettingController,Ufida.T.IR.UIP.ashx", "{\"dto\":{\"IdSettleStyle\":\"4\",\"IdBankAccount\":\"2\"},\"schemeCode\":\"S05\"}", ajaxMethod: "Save"));
             Assert.Contains("结算方式: <span id=\"idSettleStyle\">4</span>", web.Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05"));
+        }
+
+        [Fact]
+        public void J058_on_the_reconciliation_data_the_card_shows_the_names_of_the_settle_style_and_bank_account_saved_and_its_Load_answers_them()
+        {
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/022/reconciliation.sql")));
+            WebSessionTests.Site web = Site();
+            web.Send("ajaxpro/Ufida.T.IR.UIP.IRInteReconciliationSettlementInfoSettingController,Ufida.T.IR.UIP.ashx", "{\"dto\":{\"IdSettleStyle\":\"3\",\"IdBankAccount\":\"1\"},\"schemeCode\":\"S05\"}", ajaxMethod: "Save");
+            string card = web.Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05");
+            Assert.Contains("结算方式: <span id=\"SettleStyle\">电汇</span>", card);
+            Assert.Contains("name=\"WebVoucher1$BankAccount\" value=\"基本户\" data-id=\"1\"", card);
+            Assert.Matches("\"SettleStyle\":\\{[^{}]*\"ID\":3,\"Name\":\"电汇\".*\"BankAccount\":\\{.*\"ID\":1,\"Name\":\"基本户\"",
+                web.Send("ajaxaction/Ufida.T.IR.UIP.IRInteReconciliationSettlementInfoSettingController,Ufida.T.IR.UIP.ashx?action=Load", "{\"SchemeCode\":\"S05\"}"));
         }
 
         [Fact]

@@ -5,6 +5,9 @@ insert into eap_VoucherControls(id,voucherid,Name,Title,FieldName,FieldType) val
 -- the receipt's settle lines (多结算明细), whose amounts the receipt sums
 insert into eap_VoucherTable(ID,VoucherID,Name,DtoName,ParentFieldName) values ('T2',2,'ArapMultiSettleDetails','ArapMultiSettleDetailDTO','ArapMultiSettleDetails');
 insert into eap_VoucherTableColumn(id,VoucherID,TableID,Name,Title,FieldName,FieldType) values (1,2,'T2','OrigAmount','原币金额','origAmount','Decimal');
+-- the settlement card's templates (024): the card (IRSettlementInfoSetting) and its Load (BEISettlementInfoSetting), each the references settle style and bank account
+insert into eap_Voucher(id,name,DtoName,Title) values (3,'IRSettlementInfoSetting','IRInteReconciliationSettlementInfoSettingDTO','结算信息设置'),(4,'BEISettlementInfoSetting','IRInteReconciliationSettlementInfoSettingDTO','结算信息设置');
+insert into eap_VoucherControls(id,voucherid,Name,Title,FieldName,FieldType) values (5,3,'SettleStyle','结算方式','SettleStyle','Reference'),(6,3,'BankAccount','银行账户','BankAccount','Reference'),(7,4,'SettleStyle','结算方式','SettleStyle','Reference'),(8,4,'BankAccount','银行账户','BankAccount','Reference');
 insert into eap_DTO(id,Name,TableName) values (1,'BEIBankAccountStatementDTO','BEI_BankAccountStatement'),(2,'ArapReceivePaymentDTO','ARAP_ReceivePayment'),(3,'IRBankFlowOppVoucherDTO',''),(4,'IRRecPayAccountVoucherDTO','');
 insert into eap_DTOProperty(id,idDTO,Name,Type) values (1,1,'ID','int'),(2,1,'Amount','decimal'),(3,1,'CpAccountNo','string'),(4,2,'ID','int'),(5,2,'OrigAmount','decimal'),(6,2,'Code','string'),(7,3,'ID','int'),(8,3,'Amount','decimal'),(9,3,'CpAccountNo','string'),(10,4,'ID','int'),(11,4,'OrigAmount','decimal'),(12,4,'Code','string');
 insert into IR_OppTcVoucherContrastViewSetCode(id,OppVoucher,TcVoucher,OppVoucherTableName,TcVoucherTableName,OppVoucherDtoName,TcVoucherDtoName,ViewSetCode) values (1,'BankAccountStatement','ArapReceiveVoucher','IRBankFlowOppVoucher','IRRecPayAccountVoucher','IRBankFlowOppVoucherDTO','IRRecPayAccountVoucherDTO','IR_BankToReceive');
@@ -22,6 +25,7 @@ insert into AA_Partner(id,code,name) values (1,'C01','客户一');
 insert into AA_PartnerBankInfo(id,idPartner,PartnerBankAccount) values (1,1,'6222');
 insert into AA_Currency(id,code,name,IsNative) values (1,'RMB','人民币',1);
 insert into AA_BankAccount(id,code,name,BankNo,idcurrency) values (1,'BA1','基本户','6000',1);
+insert into AA_SettleStyle(id,code,name) values (3,'03','电汇');
 insert into BEI_BankAccountStatement(id,code,idBankAccount,amount,cpAccountNo,cpAccountName,DealTime,idDealDirection) values (11,'B11',1,100,'6222','客户一','2026-12-01 00:00:00',871),(12,'B12',1,50,'6222','客户一','2026-12-02 00:00:00',871),(13,'B13',1,30,'6222','客户一','2026-12-03 00:00:00',871);
 insert into ARAP_ReceivePayment(id,code,VoucherDate,idpartner,origAmount,amount,voucherstate,isReceiveFlag) values (21,'SK-21','2026-12-01 00:00:00',1,100,100,189,1),(22,'SK-22','2026-12-02 00:00:00',1,50,50,189,1);
 -- the double list's searches: the system plans pick scheme S05

@@ -300,7 +300,7 @@ namespace Ufida.T.EAP.Voucher.WebComponent
     /// A voucher form (card): its template, a div of its fields and the DTO it shows, set and read through its
     /// events (the browser's voucher script is not here). Its assembly holds the voucher's web resources.
     /// It posts its fields (a box per label control, named &lt;UniqueID&gt;$&lt;control id&gt;), its edit state (named UniqueID)
-    /// and the ID of the DTO shown (&lt;UniqueID&gt;$ID): GetDto takes the values posted.
+    /// and the ID of the DTO shown (&lt;UniqueID&gt;$ID): GetDto takes the values posted. A reference's box shows its name, its ID in data-id.
     /// </summary>
     public class WebVoucher : System.Web.UI.WebControls.WebControl, IPostBackDataHandler
     {
@@ -387,7 +387,8 @@ namespace Ufida.T.EAP.Voucher.WebComponent
             {
                 c.RenderControl(writer);
                 bool readOnly = EditState == EnumEditState.Read || (EditState == EnumEditState.Add ? c.AddReadOnly : c.EditReadOnly);
-                if (c.Visible) writer.Write("<input type=\"text\" name=\"" + UniqueID + "$" + c.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(System.Convert.ToString(c.Value)) + "\"" + (readOnly ? " readonly=\"readonly\"" : "") + " />");
+                if (c.Visible) writer.Write("<input type=\"text\" name=\"" + UniqueID + "$" + c.ID + "\" value=\"" + System.Web.HttpUtility.HtmlAttributeEncode(c.Text) + "\""
+                    + (c.Value is Ufida.T.EAP.Domains.DTO ? " data-id=\"" + System.Web.HttpUtility.HtmlAttributeEncode(System.Convert.ToString(((Ufida.T.EAP.Domains.DTO)c.Value).ID)) + "\"" : "") + (readOnly ? " readonly=\"readonly\"" : "") + " />");
             }
             foreach (Ufida.T.EAP.WebControls.Grid.TongGrid g in Grids) g.RenderControl(writer);
         }

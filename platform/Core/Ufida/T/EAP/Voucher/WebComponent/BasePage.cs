@@ -45,10 +45,12 @@ namespace Ufida.T.EAP.Voucher.WebComponent
         public object Value { get; set; }
         public bool AddReadOnly { get; set; }
         public bool EditReadOnly { get; set; }
+        /// <summary>The value as shown: a reference (a DTO) by its name.</summary>
+        public string Text { get { return Value is Ufida.T.EAP.Domains.DTO ? ((Ufida.T.EAP.Domains.DTO)Value).Name : System.Convert.ToString(Value); } }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            writer.Write(System.Web.HttpUtility.HtmlEncode(Title) + ": <span id=\"" + FieldName + "\">" + System.Web.HttpUtility.HtmlEncode(System.Convert.ToString(Value)) + "</span>");
+            writer.Write(System.Web.HttpUtility.HtmlEncode(Title) + ": <span id=\"" + FieldName + "\">" + System.Web.HttpUtility.HtmlEncode(Text) + "</span>");
         }
     }
 }
