@@ -3,6 +3,7 @@ using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
+using Ufida.T.EAP.Interface;
 using Ufida.T.Stubs;
 
 // 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位、机构按ID取，账号、结算方式、计量单位按条件查询；其余的问题由服务替身回答。
@@ -45,7 +46,7 @@ namespace Ufida.T.AA.Service
     }
 
     /// <summary>机构(AA_MarketingOrgan)</summary>
-    public class MarketingOrganService : IMarketingOrganService
+    public class MarketingOrganService : IMarketingOrganService, IEntityFindService<MarketingOrganDTO>
     {
         public MarketingOrganDTO FindById(object id) { return (MarketingOrganDTO)new DTOPersister().SearchByID(new MarketingOrganDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new MarketingOrganDTO(), new OqlCommand(selectFields, where)); }
