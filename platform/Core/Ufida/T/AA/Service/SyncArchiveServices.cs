@@ -4,9 +4,8 @@ using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Interface;
-using Ufida.T.Stubs;
 
-// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位、机构按ID取，账号、结算方式、计量单位按条件查询；其余的问题由服务替身回答。
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位、机构按ID取，账号、结算方式、计量单位按条件查询。
 namespace Ufida.T.AA.Service
 {
     /// <summary>账号(AA_BankAccount)</summary>
