@@ -180,6 +180,9 @@ namespace Ufida.T.EAP.FormReport.BE
             // The stored row is read before any SQL runs so that its previous ParentID is still
             // known after the update moves it.
             ReportTypeDTO selfDTO = GetReportTypeByID(new System.Guid(_ReportTypeDTO.TypeID));
+            // 同 046：按改名前的名称找到分类的菜单树节点，UpdateMenuTree 改它的标题
+            if (!string.IsNullOrEmpty(selfDTO.TypeName))
+                _ReportTypeDTO.SetDynamicFieldValue("MenuTree_ID", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IMenuService>().GetAuthMenuTreeID(selfDTO.TypeName));
 
             string sql = SqlStringHelper(BEOperateType.Update, _ReportTypeDTO);
             if (_ReportTypeDTO.ParentID.Length > 0)//更新父栏目的子节点数量

@@ -329,6 +329,16 @@ namespace Ufida.T.TUFO.FormReport.BE
         }
 
         /// <summary>
+        /// 取得模板所在的报表分类（002 的 FormReportAuth 取它自己的分类）
+        /// </summary>
+        /// <param name="typeID"></param>
+        /// <returns></returns>
+        protected virtual ReportTypeDTO GetReportTypeByID(string typeID)
+        {
+            return new ReportType().GetReportTypeByID(typeID);
+        }
+
+        /// <summary>
         /// 增加菜单code和表达式树的关系
         /// </summary>
         /// <param name="tempBasicDTO"></param>
@@ -342,7 +352,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 throw new PlatformException("FPTool0048");
             }
             bool success = true;
-            ReportTypeDTO typeDTO = new ReportType().GetReportTypeByID(tempBasicDTO.TypeID);
+            ReportTypeDTO typeDTO = GetReportTypeByID(tempBasicDTO.TypeID);
             string menuTreeID = MenuService.GetAuthMenuTreeID(typeDTO.TypeName);
             if (string.IsNullOrEmpty(menuTreeID))
             {

@@ -35,6 +35,21 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal("FIR0600001", ReportWorld.Value("select MenuCode from EAP_ReportTemplateBasic where TemplateName='资产负债表'"));
         }
 
+        [Fact] // J004, J006: a template made in a 002 category sits under that category's node; the category's rename retitles the node
+        public void ATemplateSitsUnderItsCategorysNodeThatTheRenameRetitles()
+        {
+            ReportTypeDTO type = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "资产类", TypeCode = "01", SubSysId = "EAP_Report", TypeLevel = 1 };
+            Assert.True(new ReportType().Create(type));
+            ReportTemplateBasicDTO t = NewTemplate("资产负债表");
+            t.TypeID = type.TypeID;
+            Assert.True(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { TemplateID = t.TemplateID, SheetName = "Sheet1" } }, new ReportTemplateFormatDTO { TemplateID = t.TemplateID }));
+            const string node = "select m.title from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID where r.MenuCode=@code";
+            Assert.Equal("资产类", ReportWorld.Value(node, new SqlParameter("@code", t.MenuCode)));
+            type.TypeName = "资产类2";
+            Assert.True(new ReportType().Update(type));
+            Assert.Equal("资产类2", ReportWorld.Value(node, new SqlParameter("@code", t.MenuCode)));
+        }
+
         [Fact] // J005
         public void ReportsAreCreatedUpdatedAndDeletedBySubSystem()
         {
