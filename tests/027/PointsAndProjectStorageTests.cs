@@ -142,13 +142,28 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J067_GiftVoucherKeepsItsMarketingOrgan()
         {
+            IntegralForGiftDTO read = CreatedGiftVoucher();
+            Assert.Equal("01|总部", read.MarketingOrgan?.Code + "|" + read.MarketingOrgan?.Name);
+        }
+
+        // J067: a gift voucher is kept unaudited (181) when made and audited (189) when audited as read back
+        [Fact]
+        public void J067_AuditedGiftVoucherIsReadBackAudited()
+        {
+            IntegralForGiftDTO read = CreatedGiftVoucher();
+            Assert.Equal("181", read.VoucherState?.Id);
+            ServiceFactory.getService<IIntegralForGift>().Audit(read);
+            Assert.Equal("189", ServiceFactory.getService<IIntegralForGift>().FindById(read.ID).VoucherState?.Id);
+        }
+
+        private IntegralForGiftDTO CreatedGiftVoucher()
+        {
             DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +
                 "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31')");
             IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
             gifts.Create(new IntegralForGiftDTO { Code = "ME25-002", Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 13), IdmarketingOrgan = 1,
                 Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { Idinventory = 5, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5 }, Quantity = 1 } } });
-            IntegralForGiftDTO read = gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-002'"));
-            Assert.Equal("01|总部", read.MarketingOrgan?.Code + "|" + read.MarketingOrgan?.Name);
+            return gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-002'"));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ CREATE TABLE IF NOT EXISTS ME_MemberUpgrade (id INTEGER PRIMARY KEY, code TEXT, 
 CREATE TABLE IF NOT EXISTS AA_DR_MemberUpgradeRecord (id INTEGER PRIMARY KEY, handperson TEXT, idhandperson TEXT, newcardcode TEXT, newcode TEXT, upgradetype TEXT, oldcardcode TEXT, oldcode TEXT, idmember INTEGER, idnewmembertype INTEGER, idoldmembertype INTEGER, upgradedate TEXT);
 -- a member's card changes (047's change-card tab)
 CREATE TABLE IF NOT EXISTS AA_DR_MemberChangeCard (id INTEGER PRIMARY KEY, idmember INTEGER, createdate TEXT, memo TEXT, newcardcode TEXT, newcode TEXT);
-CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, ts TEXT, idmarketingOrgan INTEGER);
+CREATE TABLE IF NOT EXISTS ME_IntegralForGift (id INTEGER, code TEXT, idmember INTEGER, idmembertype INTEGER, voucherdate TEXT, maker TEXT, thistotalintegral NUMERIC, autooutstock INTEGER, outstockstate TEXT, voucherstate TEXT, ts TEXT, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS ME_IntegralForGift_b (id INTEGER, idIntegralForGiftDTO INTEGER, idinventory INTEGER, idwarehouse INTEGER, quantity NUMERIC, needtotalintegral NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralForStorage (id INTEGER, code TEXT, voucherdate TEXT, maker TEXT, auditor TEXT, poststate TEXT, idstore INTEGER, ts TEXT,
     voucherstate TEXT, idmarketingOrgan INTEGER);
