@@ -151,6 +151,25 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("01|总部", read.MarketingOrgan?.Code + "|" + read.MarketingOrgan?.Name);
         }
 
+        // J067: an audited gift voucher unaudited gives its points back (its points details removed); deleted, it takes them with it
+        [Fact]
+        public void J067_AuditedGiftVoucherUnauditedOrDeletedTakesItsPointsDetails()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +
+                "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31')");
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
+            foreach (string code in new[] { "ME25-003", "ME25-004" })
+            {
+                gifts.Create(new IntegralForGiftDTO { Code = code, Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 13), IdmarketingOrgan = 1,
+                    Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { Idinventory = 5, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5 }, Quantity = 1 } } });
+                gifts.Audit(gifts.FindById(Value("select id from ME_IntegralForGift where code='" + code + "'")));
+            }
+            Assert.Equal("4", Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642'"));   // each at its create and at its audit (no approval flow)
+            gifts.Unaudit(gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-003'")));
+            gifts.Delete(gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-004'")));
+            Assert.Equal("0|ME25-003", Value("select (select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642')||'|'||group_concat(code) from ME_IntegralForGift where code>'ME25-002'"));
+        }
+
         [Fact]
         public void J068_PointsTurnIntoStoredValueByTheTypesRulesAndTheVoucherIsPosted()
         {

@@ -48,7 +48,7 @@ namespace Ufida.T.EAP.Domains
         public string GetSearchSql(DTO dto, OqlCommand cmd)
         {
             Type type = dto.GetType();
-            string select = cmd.SelectOql;
+            string select = cmd.SelectOql != null && cmd.SelectOql.Contains('{') ? OPaths(type, cmd.SelectOql) : cmd.SelectOql;
             if (string.IsNullOrWhiteSpace(select))
                 select = string.IsNullOrWhiteSpace(cmd.OPathStr) ? type.Name + ".*" : OPaths(type, cmd.OPathStr);
             if (cmd.NeedParseSelectOql) select = Parse(type, select);
@@ -267,11 +267,12 @@ namespace Ufida.T.EAP.Domains
         #endregion
 
         #region OQL 与 DTO
-        /// <summary>"ID,Unit.{Code,Name}" → "Root.ID,Root.Unit.Code as Unit_Code,Root.Unit.Name as Unit_Name"; a field of a detail list ("Details.Code") is read with the detail rows.</summary>
-        private static string OPaths(Type type, string paths)
+        /// <summary>"ID,Unit.{Code,Name}" → "Root.ID,Root.Unit.Code as Unit_Code,Root.Unit.Name as Unit_Name"; a field of a detail list ("Details.Code") is read with the detail rows, a base column the table lacks not at all.</summary>
+        private string OPaths(Type type, string paths)
         {
             string root = type.Name;
             List<string> list = new List<string>();
+            HashSet<string> columns = Columns(Session, TableAttribute.Of(type));
             foreach (Match m in Regex.Matches(paths, @"([^,{}]*)\{([^}]*)\}|[^,{}]+"))
             {
                 IEnumerable<string> parts = m.Groups[2].Success ? m.Groups[2].Value.Split(',').Select(s => m.Groups[1].Value + s.Trim()) : new[] { m.Value.Trim() };
@@ -280,6 +281,7 @@ namespace Ufida.T.EAP.Domains
                     string path = part.StartsWith(root + ".", StringComparison.OrdinalIgnoreCase) ? part.Substring(root.Length + 1) : part;
                     PropertyInfo first = Property(type, path.Split('.')[0]);
                     if (path.Contains('.') && first != null && DetailType(first) != null) continue;
+                    if (BaseColumns.Contains(path, StringComparer.OrdinalIgnoreCase) && !columns.Contains(path)) continue;
                     list.Add(root + "." + path + (path.Contains('.') ? " as " + path.Replace('.', '_') : ""));
                 }
             }
