@@ -151,6 +151,25 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("01|总部", read.MarketingOrgan?.Code + "|" + read.MarketingOrgan?.Name);
         }
 
+        // J067: a gift voucher read back and changed (its date) is updated over its service, which hands its BP the stored voucher
+        [Fact]
+        public void J067_GiftVoucherChangedAsReadBackKeepsItsChange()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +
+                "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31'); insert into eap_enum(id,enumType,code,name) values ('2230','VoucherOutStockState','00','未出库'),('2231','VoucherOutStockState','01','已出库');" +
+                "insert into AA_Inventory (id,code,name,islaborcost,idunit,idUnitByRetail,idTaxRate) values (8,'GF08','礼品杯',0,1,1,'6')");
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
+            gifts.Create(new IntegralForGiftDTO { Code = "ME25-003", Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 10),
+                Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { Idinventory = 8, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 8 }, Quantity = 2 } } });
+            string id = Value("select id from ME_IntegralForGift where code='ME25-003'");
+            IntegralForGiftDTO read = gifts.FindById(id);
+            read.VoucherDate = new DateTime(2026, 12, 11);
+            gifts.Update(read);
+            Assert.Equal(new DateTime(2026, 12, 11), gifts.FindById(id).VoucherDate);
+            // the stored voucher's points detail is taken back and the changed voucher's written
+            Assert.Equal("40", Value("select group_concat(cast(integral as int)) from AA_DR_MemberIntegralDetails where integraltype='1642'"));
+        }
+
         [Fact]
         public void J068_PointsTurnIntoStoredValueByTheTypesRulesAndTheVoucherIsPosted()
         {

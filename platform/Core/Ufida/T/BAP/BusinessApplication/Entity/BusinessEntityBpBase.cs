@@ -70,7 +70,12 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual void Create(T dto) { Bp.Create(dto); }
 
-        public virtual void Update(T dto) { Bp.Update(dto); }
+        /// <summary>The BP gets the stored copy (read by the ID before the save) as "__old_dto__", unless the caller gave one.</summary>
+        public virtual void Update(T dto)
+        {
+            if (dto.GetDynamicFieldValue("__old_dto__") == null) dto.SetDynamicFieldValue("__old_dto__", Bp.FindById(dto.ID));
+            Bp.Update(dto);
+        }
 
         public virtual void Delete(T dto) { Bp.Delete(dto); }
 
