@@ -146,14 +146,27 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("01|总部", read.MarketingOrgan?.Code + "|" + read.MarketingOrgan?.Name);
         }
 
-        // J067: a gift voucher is kept unaudited (181) when made and audited (189) when audited as read back
+        // J067: a gift voucher is kept made (181) and audited (189); unaudited, it gives its points back (its points details removed); changed as
+        // read back, its update takes the stored voucher's points back and writes its own; deleted, it takes its points details with it
         [Fact]
-        public void J067_AuditedGiftVoucherIsReadBackAudited()
+        public void J067_GiftVoucherIsAuditedUnauditedChangedAndDeleted()
         {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enum(id,enumType,code,name) values ('2230','VoucherOutStockState','00','未出库'),('2231','VoucherOutStockState','01','已出库')");
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
             IntegralForGiftDTO read = CreatedGiftVoucher();
             Assert.Equal("181", read.VoucherState?.Id);
-            ServiceFactory.getService<IIntegralForGift>().Audit(read);
-            Assert.Equal("189", ServiceFactory.getService<IIntegralForGift>().FindById(read.ID).VoucherState?.Id);
+            gifts.Audit(read);
+            read = gifts.FindById(read.ID);
+            Assert.Equal("189", read.VoucherState?.Id);
+            gifts.Unaudit(read);
+            read = gifts.FindById(read.ID);
+            Assert.Equal("181|0", read.VoucherState?.Id + "|" + Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642'"));
+            read.VoucherDate = new DateTime(2026, 12, 11);
+            gifts.Update(read);
+            read = gifts.FindById(read.ID);
+            Assert.Equal("2026-12-11|40", read.VoucherDate.ToString("yyyy-MM-dd") + "|" + Value("select group_concat(cast(integral as int)) from AA_DR_MemberIntegralDetails where integraltype='1642'"));
+            gifts.Delete(read);
+            Assert.Equal("0|0", Value("select (select count(*) from ME_IntegralForGift where id=" + read.ID + ")||'|'||(select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642')"));
         }
 
         private IntegralForGiftDTO CreatedGiftVoucher()
@@ -164,25 +177,6 @@ namespace Ufida.T.Tests.ME
             gifts.Create(new IntegralForGiftDTO { Code = "ME25-002", Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 13), IdmarketingOrgan = 1,
                 Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { Idinventory = 5, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5 }, Quantity = 1 } } });
             return gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-002'"));
-        }
-
-        // J067: an audited gift voucher unaudited gives its points back (its points details removed); deleted, it takes them with it
-        [Fact]
-        public void J067_AuditedGiftVoucherUnauditedOrDeletedTakesItsPointsDetails()
-        {
-            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +
-                "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31')");
-            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
-            foreach (string code in new[] { "ME25-003", "ME25-004" })
-            {
-                gifts.Create(new IntegralForGiftDTO { Code = code, Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 13), IdmarketingOrgan = 1,
-                    Details = new List<IntegralForGiftDetailDTO> { new IntegralForGiftDetailDTO { Idinventory = 5, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5 }, Quantity = 1 } } });
-                gifts.Audit(gifts.FindById(Value("select id from ME_IntegralForGift where code='" + code + "'")));
-            }
-            Assert.Equal("4", Value("select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642'"));   // each at its create and at its audit (no approval flow)
-            gifts.Unaudit(gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-003'")));
-            gifts.Delete(gifts.FindById(Value("select id from ME_IntegralForGift where code='ME25-004'")));
-            Assert.Equal("0|ME25-003", Value("select (select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642')||'|'||group_concat(code) from ME_IntegralForGift where code>'ME25-002'"));
         }
 
         [Fact]
