@@ -70,11 +70,13 @@ namespace Ufida.T.BAP.BusinessApplication.Entity
 
         public virtual void Create(T dto) { Bp.Create(dto); }
 
-        /// <summary>The BP gets the stored copy (read by the ID before the save) as "__old_dto__", unless the caller gave one.</summary>
+        /// <summary>The BP gets the stored copy (read by the ID before the save) as "__old_dto__", unless the caller gave one; the saved DTO is handed back without it.</summary>
         public virtual void Update(T dto)
         {
-            if (dto.GetDynamicFieldValue("__old_dto__") == null) dto.SetDynamicFieldValue("__old_dto__", Bp.FindById(dto.ID));
+            bool given = dto.GetDynamicFieldValue("__old_dto__") != null;
+            if (!given) dto.SetDynamicFieldValue("__old_dto__", Bp.FindById(dto.ID));
             Bp.Update(dto);
+            if (!given) dto.RemoveDynamicFieldValue("__old_dto__");
         }
 
         public virtual void Delete(T dto) { Bp.Delete(dto); }
