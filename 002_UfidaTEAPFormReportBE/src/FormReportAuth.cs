@@ -6,11 +6,12 @@ namespace Ufida.T.EAP.FormReport.BE
     public class FormReportAuth : Ufida.T.TUFO.FormReport.BE.FormReportAuth
     {
         /// <summary>
-        /// 模板的分类是本库的分类（EAP_ReportType）：菜单树节点按它的名称找、加
+        /// 模板的分类是本库的分类（EAP_ReportType）：菜单树节点按它的名称找、加；不是 Guid 的分类号照旧取
         /// </summary>
         protected override Ufida.T.TUFO.FormReport.DTO.ReportTypeDTO GetReportTypeByID(string typeID)
         {
-            return new ReportType().GetReportTypeByID(new System.Guid(typeID));
+            System.Guid id;
+            return System.Guid.TryParse(typeID, out id) ? new ReportType().GetReportTypeByID(id) : base.GetReportTypeByID(typeID);
         }
     }
 }
