@@ -23,6 +23,7 @@ namespace Ufida.T.Tests.SearchControl
             Directory.CreateDirectory(bin);
             foreach (string f in Directory.GetFiles(Path.Combine(web, "CommonPage", "SearchFilter"))) File.Copy(f, Path.Combine(folder, "CommonPage", "SearchFilter", Path.GetFileName(f)), true);
             foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.*").Where(f => (f.EndsWith(".dll") || f.EndsWith(".exe")) && !Path.GetFileName(f).StartsWith("xunit"))) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)), true);
+            Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled"); // no restart watchers (see WebSessionTests.Site.Start)
             return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/tplus", folder);
         }
 

@@ -80,6 +80,10 @@ namespace Ufida.T.Tests.Platform
                 File.WriteAllText(Path.Combine(folder, "web.config"), System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Path.Combine(web, "web.config")),
                     "key=\"DataFolder\" value=\"[^\"]*\"", "key=\"DataFolder\" value=\"" + data + "\""));
                 foreach (string f in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => (f.EndsWith(".dll") || f.EndsWith(".exe")) && !Path.GetFileName(f).StartsWith("xunit"))) File.Copy(f, Path.Combine(bin, Path.GetFileName(f)));
+                // Each site is an application domain that stays for the run, and Mono's file watchers of its restart take inotify instances
+                // (128 a user): past that, a watcher starting in a site's first request could throw, which answered an error page and never
+                // ended the request. No test changes a site's files to restart it: its watchers are off.
+                Environment.SetEnvironmentVariable("MONO_MANAGED_WATCHER", "disabled");
                 return (Site)ApplicationHost.CreateApplicationHost(typeof(Site), "/tplus", folder);
             }
 
