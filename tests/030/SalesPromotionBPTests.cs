@@ -109,6 +109,24 @@ namespace Ufida.T.Tests.PR
             Assert.StartsWith("2027-01-20", Convert.ToString(db.findValue("select EndDate from PR_SalesPromotion")));
         }
 
+        // issue 114: the promotion read back (the platform's voucher service, as REST and the cards reach the BP) carries its type's code and name
+        // from eap_enum, so the extension of an audited promotion's end date is logged and a type-00 promotion's empty detail row is not answered
+        [Fact]
+        public void J079_extending_an_audited_promotion_read_back_writes_the_operation_log()
+        {
+            var svc = new Ufida.T.BAP.BusinessApplication.BusinessVoucher.BusinessVoucherServiceBase<SalesPromotionBP, SalesPromotionDTO>();
+            SalesPromotionDTO dto = NewDiscount(new SalesPromotionBP(), new DateTime(2026, 12, 13));
+            svc.Create(dto);
+            dto.MemberType = "1,01,M;";
+            svc.Audit(dto);
+            db.executeNonQuery("insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory) values (91, @id, 5), (92, @id, null)", new SqlParameter("@id", dto.ID));
+            SalesPromotionDTO d = svc.FindById(dto.ID);
+            Assert.Equal("00 D 5", d.PromotionType.Code + " " + d.PromotionType.Name + " " + string.Join(",", d.Details.Select(x => x.Idinventory)));
+            d.IsChanged = true; d.EndDate = new DateTime(2027, 2, 28); d.MemberType = "1,01,M;"; d.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            svc.Update(d);
+            Assert.Equal("延长失效日期[2026-12-31]到[2027-02-28]", db.findValue("select Description from EAP_OperationLog"));
+        }
+
         [Fact]
         public void J079_a_new_promotion_takes_its_type_defaults_from_the_account_enumerations()
         {

@@ -320,11 +320,12 @@ namespace Ufida.T.EAP.Domains
         internal IList ToDTOs(DataTable table, DTO dto, int level, OqlCommand cmd)
         {
             ArrayList list = new ArrayList();
-            foreach (DataRow row in table.Rows) list.Add(Fill(row, dto.GetType(), level, cmd));
+            Dictionary<string, EnumItem> enums = new Dictionary<string, EnumItem>();
+            foreach (DataRow row in table.Rows) list.Add(Fill(row, dto.GetType(), level, cmd, enums));
             return list;
         }
 
-        private DTO Fill(DataRow row, Type type, int level, OqlCommand cmd)
+        private DTO Fill(DataRow row, Type type, int level, OqlCommand cmd, Dictionary<string, EnumItem> enums)
         {
             DTO dto = (DTO)Activator.CreateInstance(type);
             foreach (PropertyInfo p in Properties(type).Where(p => p.CanWrite && IsScalar(p.PropertyType)))
@@ -345,9 +346,13 @@ namespace Ufida.T.EAP.Domains
                 if (p.PropertyType == typeof(EnumItem))
                 {
                     // An enum item is stored as its id in column id<Name> (or, where the table has no such column, <Name>);
-                    // a query may select it as <Name>_ID, <Name>_Code, <Name>_Name.
+                    // a query may select it as <Name>_ID, <Name>_Code, <Name>_Name. Where it selects neither code nor name,
+                    // they are those of the account's item of that id in eap_enum (none there: left empty), read once for the rows of a table.
                     object id = Value(row, "id" + p.Name) ?? Value(row, p.Name) ?? Value(row, p.Name + "_ID");
-                    if (id != null) p.SetValue(dto, new EnumItem { Id = id.ToString(), Code = Value(row, p.Name + "_Code") as string, Name = Value(row, p.Name + "_Name") as string }, null);
+                    if (id == null) continue;
+                    EnumItem e = new EnumItem { Id = id.ToString(), Code = Value(row, p.Name + "_Code") as string, Name = Value(row, p.Name + "_Name") as string };
+                    if (!row.Table.Columns.Contains(p.Name + "_Code") && !row.Table.Columns.Contains(p.Name + "_Name")) EnumCodeName(Session, e, enums);
+                    p.SetValue(dto, e, null);
                 }
                 else if (IsReference(p))
                 {
@@ -441,6 +446,28 @@ namespace Ufida.T.EAP.Domains
                 // 没有这张表：没有列
             }
             return set;
+        }
+
+        /// <summary>Sets the code and name of the enum item from the account's item of its id in eap_enum, where there is one (read: the items read so far, none: null).</summary>
+        private static void EnumCodeName(DBSession db, EnumItem item, Dictionary<string, EnumItem> read)
+        {
+            EnumItem stored;
+            if (!read.TryGetValue(item.Id, out stored))
+            {
+                try
+                {
+                    DataTable table = db.findDataTable("select code,name from eap_enum where id=@id", new SqlParameter("@id", item.Id));
+                    if (table.Rows.Count > 0) stored = new EnumItem { Code = Convert.ToString(table.Rows[0]["code"]), Name = Convert.ToString(table.Rows[0]["name"]) };
+                }
+                catch (Exception)
+                {
+                    // 没有 eap_enum：编码、名称不变
+                }
+                read[item.Id] = stored;
+            }
+            if (stored == null) return;
+            item.Code = stored.Code;
+            item.Name = stored.Name;
         }
 
         /// <summary>The type the table's id column is read as (Int64 for INTEGER), else null.</summary>
