@@ -270,8 +270,8 @@ namespace Ufida.T.IR.Service
 
              if (!string.IsNullOrEmpty(id))
              {
-                 // The Ts sent by the client is carried into Update, which presumably lets the
-                 // scheme service detect a concurrent edit.
+                 // The Ts sent by the client is carried into Update, which lets the platform's
+                 // persister refuse a concurrent edit (IntercurrentException).
                  iRReconciliationSchemeDTO.Ts = ts;
                  iRReconciliationSchemeDTO.Status = DTOStatus.Updated;
                  iSchemeService.Update(iRReconciliationSchemeDTO);

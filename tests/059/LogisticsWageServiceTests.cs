@@ -176,6 +176,24 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J205_a_copy_of_an_other_wage_voucher_changed_or_deleted_since_it_was_read_is_refused()
+        {
+            db.executeNonQuery("insert into AA_Person (id, code, name) values (5, 'P05', '王五')");
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
+            Func<decimal, string> read = total => { string s = Rest("OtherSpecialWageSettleVoucher.FindById", "{\"id\":\"1\"}"); JObject v = (JObject)JObject.Parse(s.Substring(s.IndexOf('{')))["Value"]; v["WageTotal"] = total; return "{\"dto\":" + v.ToString(Newtonsoft.Json.Formatting.None) + "}"; };
+            string mine = read(14), theirs = read(15);
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Update", mine));
+            // the other copy's update and audit are refused; once the voucher is deleted, its update too
+            Assert.Contains("WL_UA_00001", Rest("OtherSpecialWageSettleVoucher.Update", theirs));
+            Assert.Contains("WL_UA_00001", Rest("OtherSpecialWageSettleVoucher.Audit", theirs));
+            Assert.Equal("14 181", db.findValue("select cast(WageTotal as int) || ' ' || VoucherState from PBC_PieceWageSettle"));
+            string last = read(16);
+            Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Delete", last));
+            Assert.Contains("WL_UA_00001", Rest("OtherSpecialWageSettleVoucher.Update", last));
+            Assert.Equal(0L, db.findValue("select count(*) from PBC_PieceWageSettle"));
+        }
+
+        [Fact]
         public void J206_rules_and_prices_are_kept_a_rule_needs_a_multiplier_free_items_are_checked()
         {
             Assert.Contains("WL_DriverSalaryAccountingRuleSetting_00028", Rest("DriverSalaryAccountingRuleSetting.Save", "{\"rddetailDTO\":{\"IdDriver\":5}}"));

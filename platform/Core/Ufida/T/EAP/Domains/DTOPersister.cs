@@ -16,6 +16,7 @@ namespace Ufida.T.EAP.Domains
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
     /// table, whose parent key holds the parent's ID (ParentKey). A change writes the columns that changed.
+    /// A root DTO's row (a table with a text ts) gets a new ts on each write; a changed root whose Ts is no longer the stored one is refused (IntercurrentException).
     /// A DTO found brings its references, loaded by their IDs. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)", an enum item's field one on the enum
@@ -206,6 +207,8 @@ namespace Ufida.T.EAP.Domains
         /// <summary>Saves dto (a detail: its parents, the root first, in parents); a change writes the properties changed or set (unlike a new DTO's).</summary>
         private void Save(DTO dto, List<DTO> parents, bool deep, bool checkExist)
         {
+            // a root's saves run one at a time for one DTO, so its ts is checked and written together (026's ProjectStorageBP.Audit saves its voucher on a pool thread while it audits it)
+            if (parents.Count == 0 && !System.Threading.Monitor.IsEntered(dto)) { lock (dto) Save(dto, parents, deep, checkExist); return; }
             Type type = dto.GetType();
             string table = TableAttribute.Of(type);
             DBSession db = Session;
@@ -215,6 +218,12 @@ namespace Ufida.T.EAP.Domains
                 Delete(dto);
                 return;
             }
+            HashSet<string> columns = Columns(db, table);
+            // a root (no parent) whose ts reads back as text (not a BLOB's bytes, as PR_SalesPromotion's, nor an INTEGER) keeps it
+            bool root = parents.Count == 0 && columns.Contains("ts") && db.findDataTable("select ts from " + table + " where 1=0").Columns[0].DataType == typeof(string);
+            // a root changed or deleted since its copy was read (the stored ts is no longer the copy's Ts) is refused before any write
+            if (root && dto.DTOStatus == DTOStatus.Modified && !string.IsNullOrEmpty(dto.Ts) && IsChangeTest(dto, dto.Ts))
+                throw new Ufida.T.EAP.ErrorInfo.IntercurrentException(table + " " + dto.ID + " 已被他人修改或删除");
             // checking that the row exists: a new DTO whose row is there is changed, a changed one whose row is not is new
             if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
                 status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
@@ -224,7 +233,8 @@ namespace Ufida.T.EAP.Domains
             // an empty ID (e.g. WFAuditService.SetAuditLogsAbandon's log) is none either
             if (status == DTOStatus.New && (dto.ID == null || "".Equals(dto.ID)))
                 dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
-            HashSet<string> columns = Columns(db, table);
+            // a root's row gets a new ts on each write (increasing, 16 hex digits as a rowversion reads), which the DTO saved carries
+            if (root && (status == DTOStatus.New || status == DTOStatus.Modified)) dto.Ts = DateTime.UtcNow.Ticks.ToString("x16");
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             HashSet<string> changed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             DTO fresh = status == DTOStatus.Modified ? (DTO)Activator.CreateInstance(type) : null;
