@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Data;
+using Ufida.T.EAP.ErrorInfo;
 
 namespace Ufida.T.EAP.Domains
 {
@@ -223,7 +224,7 @@ namespace Ufida.T.EAP.Domains
             bool root = parents.Count == 0 && columns.Contains("ts") && db.findDataTable("select ts from " + table + " where 1=0").Columns[0].DataType == typeof(string);
             // a root changed or deleted since its copy was read (the stored ts is no longer the copy's Ts) is refused before any write
             if (root && dto.DTOStatus == DTOStatus.Modified && !string.IsNullOrEmpty(dto.Ts) && IsChangeTest(dto, dto.Ts))
-                throw new Ufida.T.EAP.ErrorInfo.IntercurrentException(table + " " + dto.ID + " 已被他人修改或删除");
+                throw new IntercurrentException(table + " " + dto.ID + " 已被他人修改或删除");
             // checking that the row exists: a new DTO whose row is there is changed, a changed one whose row is not is new
             if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
                 status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
