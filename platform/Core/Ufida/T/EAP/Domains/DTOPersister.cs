@@ -221,7 +221,7 @@ namespace Ufida.T.EAP.Domains
             }
             HashSet<string> columns = Columns(db, table);
             // a root (no parent) whose ts reads back as text (not a BLOB's bytes, as PR_SalesPromotion's, nor an INTEGER) keeps it
-            bool root = parents.Count == 0 && columns.Contains("ts") && db.findDataTable("select ts from " + table + " where 1=0").Columns[0].DataType == typeof(string);
+            bool root = parents.Count == 0 && columns.Contains("ts") && ColumnType(db, table, "ts") == typeof(string);
             // a root changed or deleted since its copy was read (the stored ts is no longer the copy's Ts) is refused before any write
             if (root && dto.DTOStatus == DTOStatus.Modified && !string.IsNullOrEmpty(dto.Ts) && IsChangeTest(dto, dto.Ts))
                 throw new IntercurrentException(table + " " + dto.ID + " 已被他人修改或删除");
@@ -229,7 +229,7 @@ namespace Ufida.T.EAP.Domains
             if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
                 status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
             // a new object's Guid (ObjectID.NewObjectID) in a table that numbers its rows (an INTEGER id, as an identity) is no ID: it gets the next number
-            if (status == DTOStatus.New && dto.ID is Guid && IdType(db, table) == typeof(long))
+            if (status == DTOStatus.New && dto.ID is Guid && ColumnType(db, table, "id") == typeof(long))
                 dto.ID = null;
             // an empty ID (e.g. WFAuditService.SetAuditLogsAbandon's log) is none either
             if (status == DTOStatus.New && (dto.ID == null || "".Equals(dto.ID)))
@@ -481,12 +481,12 @@ namespace Ufida.T.EAP.Domains
             item.Name = stored.Name;
         }
 
-        /// <summary>The type the table's id column is read as (Int64 for INTEGER), else null.</summary>
-        private static Type IdType(DBSession db, string table)
+        /// <summary>The type the table's column is read as (Int64 for INTEGER, String for TEXT), else null.</summary>
+        private static Type ColumnType(DBSession db, string table, string column)
         {
             try
             {
-                return db.findDataTable("select id from " + table + " where 1=0").Columns[0].DataType;
+                return db.findDataTable("select " + column + " from " + table + " where 1=0").Columns[0].DataType;
             }
             catch (Exception)
             {
