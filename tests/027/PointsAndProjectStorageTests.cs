@@ -169,6 +169,18 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("0|0", Value("select (select count(*) from ME_IntegralForGift where id=" + read.ID + ")||'|'||(select count(*) from AA_DR_MemberIntegralDetails where integraltype='1642')"));
         }
 
+        // J067: of two copies of a gift voucher read back, the second's delete, the voucher deleted by the first, is refused and a cloud member's points come back once
+        [Fact]
+        public void J067_ASecondCopysDeleteOfADeletedGiftVoucherIsRefused()
+        {
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
+            DBSessionFactory.getDBSession().executeNonQuery("update AA_DR_MemberNew set uid=7 where id=1");
+            IntegralForGiftDTO first = CreatedGiftVoucher(), second = gifts.FindById(first.ID);
+            gifts.Delete(first);
+            Assert.Throws<IntercurrentException>(() => gifts.Delete(second));
+            Assert.Equal("330", Value("select cast(balanceintegral as int) from AA_DR_Member_Integral where idmember=1"));   // 290 while it was made
+        }
+
         private IntegralForGiftDTO CreatedGiftVoucher()
         {
             DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +

@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.Domains
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
     /// table, whose parent key holds the parent's ID (ParentKey). A change writes the columns that changed.
-    /// A root DTO's row (a table with a text ts) gets a new ts on each write; a changed root whose Ts is no longer the stored one is refused (IntercurrentException).
+    /// A root DTO's row (a table with a text ts) gets a new ts on each write; a changed or deleted root whose Ts is no longer the stored one is refused (IntercurrentException).
     /// A DTO found brings its references, loaded by their IDs. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)", an enum item's field one on the enum
@@ -191,11 +191,12 @@ namespace Ufida.T.EAP.Domains
             Save(dto, new List<DTO>(), false, false);
         }
 
-        /// <summary>Deletes the DTO and the rows of its details.</summary>
-        public void Delete(DTO dto)
+        /// <summary>Deletes the DTO and the rows of its details; a root (not a detail that Save deletes) changed or deleted since its copy was read is refused first.</summary>
+        public void Delete(DTO dto, bool root = true)
         {
             Type type = dto.GetType();
             DBSession db = Session;
+            if (root) RootTs(db, TableAttribute.Of(type), dto);
             foreach (PropertyInfo p in Properties(type))
             {
                 Type item = DetailType(p);
@@ -203,6 +204,15 @@ namespace Ufida.T.EAP.Domains
                     db.executeNonQuery("delete from " + TableAttribute.Of(item) + " where " + ParentKey(item, type, true) + "=@id", new SqlParameter("@id", dto.ID));
             }
             db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
+        }
+
+        /// <summary>Whether a root's table keeps its ts as text (not a BLOB's bytes, as PR_SalesPromotion's, nor an INTEGER); if so, a copy (checked) changed or deleted since it was read (the stored ts is no longer its Ts) is refused before any write.</summary>
+        private bool RootTs(DBSession db, string table, DTO checkedCopy)
+        {
+            if (!Columns(db, table).Contains("ts") || ColumnType(db, table, "ts") != typeof(string)) return false;
+            if (checkedCopy != null && !string.IsNullOrEmpty(checkedCopy.Ts) && IsChangeTest(checkedCopy, checkedCopy.Ts))
+                throw new IntercurrentException(table + " " + checkedCopy.ID + " 已被他人修改或删除");
+            return true;
         }
 
         /// <summary>Saves dto (a detail: its parents, the root first, in parents); a change writes the properties changed or set (unlike a new DTO's).</summary>
@@ -216,15 +226,11 @@ namespace Ufida.T.EAP.Domains
             DTOStatus status = dto.DTOStatus;
             if (status == DTOStatus.Deleted)
             {
-                Delete(dto);
+                Delete(dto, parents.Count == 0);
                 return;
             }
             HashSet<string> columns = Columns(db, table);
-            // a root (no parent) whose ts reads back as text (not a BLOB's bytes, as PR_SalesPromotion's, nor an INTEGER) keeps it
-            bool root = parents.Count == 0 && columns.Contains("ts") && ColumnType(db, table, "ts") == typeof(string);
-            // a root changed or deleted since its copy was read (the stored ts is no longer the copy's Ts) is refused before any write
-            if (root && dto.DTOStatus == DTOStatus.Modified && !string.IsNullOrEmpty(dto.Ts) && IsChangeTest(dto, dto.Ts))
-                throw new IntercurrentException(table + " " + dto.ID + " 已被他人修改或删除");
+            bool root = parents.Count == 0 && RootTs(db, table, dto.DTOStatus == DTOStatus.Modified ? dto : null);
             // checking that the row exists: a new DTO whose row is there is changed, a changed one whose row is not is new
             if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
                 status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
