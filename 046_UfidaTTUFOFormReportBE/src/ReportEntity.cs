@@ -60,7 +60,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 string strDelete = string.Empty;
                 strDelete = ReportReject.SqlStringHelper(reportID, BEOperateType.Delete);
                 strDelete += ";" + ReportFormulaValue.SqlStringHelper(reportID, BEOperateType.Delete);
-                strDelete += ";" + ReportKeyWordsData.SqlStringHelper(reportID, DTO.ReportKeyWordsDataTypeDTO.ReportData, BEOperateType.Delete);
+                strDelete += ";" + ReportKeyWordsData.SqlStringHelper(reportID, DTO.ReportKeyWordsDataTypeDTO.ReportKeyWordsData, BEOperateType.Delete);
                 strDelete += ";" + ReportData.SqlStringHelper(reportID, BEOperateType.Delete);
                 strDelete += ";" + ReportFormat.SqlStringHelper(reportID, BEOperateType.Delete);
                 strDelete += ";" + ReportBasic.SqlStringHelper(reportID, BEOperateType.Delete);

@@ -134,6 +134,22 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal(new[] { "a1+b1<>c1" }, new ReportData().CheckReportData(bad));
         }
 
+        [Fact] // J162: a delete removes the report's rows, its formula values and keywords too; the other report's stay; the next report (the same id again) reads its keywords once
+        public void DeleteReportRemovesItsRowsAndKeywords()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            string kept = Report(t, 1, 2, 3, "KeyYear=2026"), gone = Report(t, 4, 5, 6, "KeyYear=2026", "KeyMonth=11");
+            foreach (string id in new[] { kept, gone }) Assert.True(new ReportFormulaValue().UpdateFormulaValue(id, t.TemplateID, "<f/>", 0));
+            Func<string, object> rows = id => ReportWorld.Value("select (select count(*) from TUFO_ReportBasic where ID=@id) || (select count(*) from TUFO_ReportFormat where ReportID=@id) || (select count(*) from TUFO_ReportData where ReportID=@id)"
+                + " || (select count(*) from TUFO_ReportFormulaValue where ReportID=@id) || (select count(*) from TUFO_ReportKeyWordsData where ReportID=@id)", new SqlParameter("@id", id));
+            Assert.True(new ReportEntity().DeleteReport(gone));
+            Assert.Equal("00000", rows(gone));
+            Assert.Equal("11111", rows(kept));
+            Assert.False(new ReportEntity().DeleteReport(gone));
+            Assert.Equal(gone, Report(t, 7, 8, 9, "KeyYear=2027"));
+            Assert.Equal("2027", Assert.Single(new ReportKeyWordsData().GetReportKeyWrodsDataByReportID(gone)).KeyValue);
+        }
+
         [Fact] // J163
         public void FormulasTypesAndKeywordsAreKept()
         {

@@ -31,6 +31,7 @@ CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucod
 CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportData (ID integer primary key, ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaValue (ReportID text, TemplateId int, ReportFormulaValue text, Sheet int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
