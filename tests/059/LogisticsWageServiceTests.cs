@@ -205,6 +205,16 @@ namespace Ufida.T.Tests.WL
             Assert.Equal("200 {\"Value\":false}", Rest("WLCommon.IsFreeItemNameExist", "{\"idInventory\":\"7\",\"freeitemValue\":\"蓝\",\"freeitemName\":\"FreeItem8\"}"));
         }
 
+        [Fact]
+        public void J206_a_price_for_an_inventory_with_piece_unit_02_keeps_its_sale_unit()
+        {
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱'); insert into eap_enum (id, enumType, code, name) values ('dpu2', 'DriverPieceUnit', '02', '销售单位');"
+                + "insert into AA_Inventory (id, code, name, idDriverPieceUnit, idunit, idUnitBySale) values (5, 'I05', '冰柜', 'dpu2', 1, 2)");
+            Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.Save", "{\"rddetailDTO\":{\"IdInventory\":5,\"LabourPrice\":6.5}}"));
+            JToken found = JObject.Parse(Rest("WarehousingLogisticsPriceSetting.FindById", "{\"id\":\"1\"}").Substring(4))["Value"];
+            Assert.Equal("2 箱", found["IdUnit"] + " " + found["Unit"]["Name"]);
+        }
+
         /// <summary>Runs a with the TMS stand-in serving folder (data/059/tms) where the setting TmsServer points.</summary>
         private static void WithTms(string folder, Action<TmsStandIn> a)
         {
