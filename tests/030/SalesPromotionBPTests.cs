@@ -93,6 +93,24 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(reopened + 1, lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount"));
         }
 
+        // issue 123: of two copies of an audited promotion read back, B closes it; A's delete, read before the close, is refused (its byte ts) and the promotion is kept, closed
+        [Fact]
+        public void J079_a_copy_read_before_another_closed_the_promotion_may_not_delete_it()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('189', 'VoucherState', '01', 'A'), ('190', 'VoucherState', '02', 'C')");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            bp.Create(dto);
+            dto.MemberType = "1,01,M;";
+            bp.Audit(dto);
+            SalesPromotionDTO a = bp.FindById(dto.ID), b = bp.FindById(dto.ID);
+            b.VoucherState = new Ufida.T.EAP.Domains.EnumItem { Id = "190", Code = "02" };
+            b.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            bp.Close(b);
+            Assert.Throws<IntercurrentException>(() => bp.Delete(a));
+            Assert.Equal("190", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
+        }
+
         [Fact]
         public void J079_a_weekend_promotion_is_created_and_changed_before_its_audit()
         {

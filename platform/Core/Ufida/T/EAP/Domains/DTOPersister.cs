@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.Domains
     /// Stores DTOs in their tables (TableAttribute.Of): a scalar property in the column of its name, a
     /// property of DTO type by its ID in the column "id"+property, a list of DTOs (details) in the child
     /// table, whose parent key holds the parent's ID (ParentKey). A change writes the columns that changed.
-    /// A root DTO's row (a table with a text ts) gets a new ts on each write; a changed or deleted root whose Ts is no longer the stored one is refused (IntercurrentException).
+    /// A root DTO's row (a table with a text ts, or a BLOB's bytes as PR_SalesPromotion's) gets a new ts on each write; a changed or deleted root whose Ts is no longer the stored one is refused (IntercurrentException).
     /// A DTO found brings its references, loaded by their IDs. In OQL the DTO name is the alias
     /// of its table and a reference on a path a subquery on the referenced table: "InventoryDTO.Unit.Name"
     /// → "(select Name from aa_unit where id=InventoryDTO.idUnit)", an enum item's field one on the enum
@@ -159,7 +159,7 @@ namespace Ufida.T.EAP.Domains
         public bool IsChangeTest(DTO dto, string ts)
         {
             object stored = Session.findValue("select ts from " + TableAttribute.Of(dto.GetType()) + " where id=@id", new SqlParameter("@id", dto.ID));
-            return Convert.ToString(stored, CultureInfo.InvariantCulture) != (ts ?? "");
+            return Convert.ToString(stored is byte[] ? ToType(stored, typeof(string)) : stored, CultureInfo.InvariantCulture) != (ts ?? "");
         }
         #endregion
 
@@ -206,13 +206,14 @@ namespace Ufida.T.EAP.Domains
             db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
         }
 
-        /// <summary>Whether a root's table keeps its ts as text (not a BLOB's bytes, as PR_SalesPromotion's, nor an INTEGER); if so, a copy (checked) changed or deleted since it was read (the stored ts is no longer its Ts) is refused before any write.</summary>
-        private bool RootTs(DBSession db, string table, DTO checkedCopy)
+        /// <summary>The type a root's table keeps its ts as, text or a BLOB's bytes (PR_SalesPromotion's, which 030 reads as bytes), else null (none, or an INTEGER); if one, a copy (checked) changed or deleted since it was read (the stored ts is no longer its Ts) is refused before any write.</summary>
+        private Type RootTs(DBSession db, string table, DTO checkedCopy)
         {
-            if (!Columns(db, table).Contains("ts") || ColumnType(db, table, "ts") != typeof(string)) return false;
+            Type ts = Columns(db, table).Contains("ts") ? ColumnType(db, table, "ts") : null;
+            if (ts != typeof(string) && ts != typeof(byte[])) return null;
             if (checkedCopy != null && !string.IsNullOrEmpty(checkedCopy.Ts) && IsChangeTest(checkedCopy, checkedCopy.Ts))
                 throw new IntercurrentException(table + " " + checkedCopy.ID + " 已被他人修改或删除");
-            return true;
+            return ts;
         }
 
         /// <summary>Saves dto (a detail: its parents, the root first, in parents); a change writes the properties changed or set (unlike a new DTO's).</summary>
@@ -230,7 +231,7 @@ namespace Ufida.T.EAP.Domains
                 return;
             }
             HashSet<string> columns = Columns(db, table);
-            bool root = parents.Count == 0 && RootTs(db, table, dto.DTOStatus == DTOStatus.Modified ? dto : null);
+            Type ts = parents.Count == 0 ? RootTs(db, table, dto.DTOStatus == DTOStatus.Modified ? dto : null) : null;
             // checking that the row exists: a new DTO whose row is there is changed, a changed one whose row is not is new
             if (checkExist && (status == DTOStatus.New || status == DTOStatus.Modified))
                 status = dto.ID != null && Convert.ToInt32(db.findValue("select count(*) from " + table + " where id=@id", new SqlParameter("@id", dto.ID))) > 0 ? DTOStatus.Modified : DTOStatus.New;
@@ -241,7 +242,7 @@ namespace Ufida.T.EAP.Domains
             if (status == DTOStatus.New && (dto.ID == null || "".Equals(dto.ID)))
                 dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
             // a root's row gets a new ts on each write (increasing, 16 hex digits as a rowversion reads), which the DTO saved carries
-            if (root && (status == DTOStatus.New || status == DTOStatus.Modified)) dto.Ts = DateTime.UtcNow.Ticks.ToString("x16");
+            if (ts != null && (status == DTOStatus.New || status == DTOStatus.Modified)) dto.Ts = DateTime.UtcNow.Ticks.ToString("x16");
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             HashSet<string> changed = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             DTO fresh = status == DTOStatus.Modified ? (DTO)Activator.CreateInstance(type) : null;
@@ -260,6 +261,8 @@ namespace Ufida.T.EAP.Domains
                 values[key] = parents[i].ID;
                 changed.Add(key);
             }
+            // a ts kept as bytes is written as the 8 bytes of those 16 hex digits
+            if (ts == typeof(byte[]) && (status == DTOStatus.New || status == DTOStatus.Modified)) values["ts"] = Enumerable.Range(0, 8).Select(i => Convert.ToByte(dto.Ts.Substring(2 * i, 2), 16)).ToArray();
             if (fresh != null) values = values.Where(v => changed.Contains(v.Key)).ToDictionary(v => v.Key, v => v.Value, StringComparer.OrdinalIgnoreCase);
             List<SqlParameter> ps = values.Select((v, i) => new SqlParameter("@p" + i, v.Value ?? DBNull.Value)).ToList();
             List<string> names = values.Keys.ToList();
@@ -446,6 +449,8 @@ namespace Ufida.T.EAP.Domains
         {
             Type t = Nullable.GetUnderlyingType(type) ?? type;
             if (t.IsInstanceOfType(value)) return value;
+            // a ts kept as bytes reads as 030's StringHelper.Byte2String writes it: two lowercase hex digits a byte
+            if (value is byte[] && t == typeof(string)) return string.Concat(((byte[])value).Select(b => b.ToString("x2")));
             if (t.IsEnum) return Enum.ToObject(t, Convert.ToInt64(value));
             if (t == typeof(Guid)) return new Guid(value.ToString());
             return Convert.ChangeType(value, t, CultureInfo.InvariantCulture);
