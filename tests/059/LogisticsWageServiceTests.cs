@@ -215,6 +215,20 @@ namespace Ufida.T.Tests.WL
             Assert.Equal("2 箱", found["IdUnit"] + " " + found["Unit"]["Name"]);
         }
 
+        [Fact]
+        public void J206_a_batch_for_two_inventories_makes_two_numbered_prices_and_a_price_keeps_its_department_and_memo()
+        {
+            // the account's voucher states, which the batch's prices are made in (00)
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱'); insert into eap_enum (id, enumType, code, name) values ('181', 'VoucherState', '00', '未审核'), ('189', 'VoucherState', '01', '已审核');"
+                + "insert into AA_Inventory (id, code, name, idunit) values (5, 'I05', '冰柜', 1), (6, 'I06', '冷柜', 2)");
+            Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.BatchInsert", "{\"weiDuList\":{\"IdInventory\":\"5,6\"}}"));
+            Assert.Equal("5:1:1 6:2:2 2", db.findValue("select (select group_concat(IdInventory || ':' || IdUnit || ':' || IdentifyCode, ' ') from (select * from WL_WarehousingLogisticsPriceSetting order by id))"
+                + " || ' ' || (select Number from PBC_SerialNumber where TableName='WL_WarehousingLogisticsPriceSetting' and ColumnName='IdentifyCode')"));
+            Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.Save", "{\"rddetailDTO\":{\"IdInventory\":5,\"LabourPrice\":6.5,\"IdDepartment\":3,\"Memo\":\"部门价\"}}"));
+            JToken found = JObject.Parse(Rest("WarehousingLogisticsPriceSetting.FindById", "{\"id\":\"3\"}").Substring(4))["Value"];
+            Assert.Equal("3 部门价", found["IdDepartment"] + " " + found["Memo"]);
+        }
+
         /// <summary>Runs a with the TMS stand-in serving folder (data/059/tms) where the setting TmsServer points.</summary>
         private static void WithTms(string folder, Action<TmsStandIn> a)
         {
