@@ -111,6 +111,28 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("190", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
         }
 
+        // issue 127: a type-10 promotion names its customer; 029 reads the customer's address contact from AA_PartnerAddress on create, read-back and change
+        [Fact]
+        public void J079_a_cash_back_promotion_for_a_customer_is_read_back_with_his_address_contact_and_changed()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('2103', 'DR_PromotionType', '10', 'R');"
+                + "insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "2103", Code = "10" };
+            dto.Customers.Add(new SalesPromotionCustomerDTO { IdCustomer = 8 });
+            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, DiscountAmount = 4 });
+            bp.Create(dto);
+            db.executeNonQuery("insert into AA_PartnerAddress (id, idpartner, contact, mobilePhone) values (1, 8, 'Li', '13800000008')");
+            SalesPromotionCustomerDTO read = Assert.Single(bp.FindById(dto.ID).Customers);
+            Assert.Equal("Li 13800000008", string.Join(" ", read.Customer.PartnerAddresDTOs.Select(a => a.Contact + " " + a.MobilePhone)));
+            dto.EndDate = new DateTime(2027, 1, 20);
+            dto.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
+            dto.SetDynamicFieldValue("__old_dto__", bp.FindById(dto.ID));
+            bp.Update(dto);
+            Assert.StartsWith("2027-01-20", Convert.ToString(db.findValue("select EndDate from PR_SalesPromotion")));
+        }
+
         [Fact]
         public void J079_a_weekend_promotion_is_created_and_changed_before_its_audit()
         {

@@ -22,6 +22,7 @@ CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast (id INTEGER, CheckAccountBat
 CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast_OppVoucherID (idOppTcVoucherContrast INTEGER, OppVoucherID INTEGER, idOppVoucherType INTEGER);
 CREATE TABLE IF NOT EXISTS ARAP_ReceivePayment (id INTEGER, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, idpartner INTEGER, origAmount REAL, amount REAL, beiCheckerId TEXT, beiChecker TEXT, beiCheckTime TEXT, beiVoucherID INTEGER, voucherstate INTEGER, isReceiveFlag INTEGER, idcurrency INTEGER, maker TEXT, makerid TEXT, exchangeRate REAL, auditor TEXT, auditeddate TEXT, auditorid TEXT);
 CREATE TABLE IF NOT EXISTS AA_Partner (id INTEGER, code TEXT, name TEXT, sellcustomer INTEGER, disabled INTEGER DEFAULT 0, idmarketingOrgan INTEGER, ts TEXT, idpartnerclass INTEGER, idsaledepartment INTEGER, iddistrict INTEGER, idsaleman INTEGER, idpartnerType TEXT, idinvoiceType TEXT);
+CREATE TABLE IF NOT EXISTS AA_PartnerAddress (id INTEGER, code TEXT, name TEXT, ts TEXT, idpartner INTEGER, contact TEXT, mobilePhone TEXT, isDefaultAddress INTEGER, shipmentAddress TEXT, emailAddr TEXT);
 CREATE TABLE IF NOT EXISTS AA_PartnerBankInfo (id INTEGER, idPartner INTEGER, PartnerBankAccount TEXT);
 CREATE TABLE IF NOT EXISTS AA_BankAccount (id INTEGER, code TEXT, name TEXT, BankNo TEXT, BankName INTEGER, disabled INTEGER DEFAULT 0, idcurrency INTEGER,
     iddepartment INTEGER, idmarketingOrgan INTEGER, BankNoType TEXT);

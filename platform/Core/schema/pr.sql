@@ -11,6 +11,8 @@ CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Mult (id INTEGER PRIMARY KEY, idSal
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Store (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idstore INTEGER, idDepartment INTEGER, idDistrict INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_MemberType (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idmemberType INTEGER);
 CREATE TABLE IF NOT EXISTS PR_SalesPromotion_Customer (id INTEGER PRIMARY KEY, code TEXT, idSalesPromotionDTO INTEGER, idCustomer INTEGER, idCustomerClass INTEGER, idDepartment INTEGER, idDistrict INTEGER, idPerson INTEGER);
+-- 已被订单调用的促销（030 IsOrderCalled）：调用促销的单据表及其促销编码、促销类型字段
+CREATE TABLE IF NOT EXISTS PR_SALEPROMOTION_ORDERCALLED (OrderCalledTableName TEXT, OrderCalledPromotionCodeField TEXT, OrderCalledPromotionTypeField TEXT);
 -- 促销取数联到的存货、往来单位档案及其上级关系（030）
 CREATE TABLE IF NOT EXISTS AA_InventoryClass (id INTEGER PRIMARY KEY, code TEXT, name TEXT, inId TEXT, disabled INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AA_ParentPartnerClass (idparent INTEGER, idSon INTEGER);

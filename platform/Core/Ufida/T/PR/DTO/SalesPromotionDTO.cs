@@ -59,7 +59,9 @@ namespace Ufida.T.PR.DTO
         public string PromotionTitle { get; set; }
         public List<SalesPromotionDetailDTO> Details { get; set; } = new List<SalesPromotionDetailDTO>();
         public List<SalesPromotionCustomerDTO> Customers { get; set; } = new List<SalesPromotionCustomerDTO>();
-        public IList<SalesPromotionMemberTypeDTO> MemberTypes { get; set; } = new List<SalesPromotionMemberTypeDTO>();
+        private IList<SalesPromotionMemberTypeDTO> memberTypes = new List<SalesPromotionMemberTypeDTO>();
+        /// <summary>The member types; set to null (030 does for customer promotions) it answers an empty list, as 029 reads it.</summary>
+        public IList<SalesPromotionMemberTypeDTO> MemberTypes { get { return memberTypes ?? (memberTypes = new List<SalesPromotionMemberTypeDTO>()); } set { memberTypes = value; } }
         public List<SalesPromotionStoreDTO> Stores { get; set; } = new List<SalesPromotionStoreDTO>();
         public List<SalesPromotionSubsDetailDTO> SubsDetails { get; set; } = new List<SalesPromotionSubsDetailDTO>();
         public bool IsMemberIntegral { get; set; }
