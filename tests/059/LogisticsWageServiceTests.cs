@@ -278,6 +278,21 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J208_a_price_of_an_inventory_class_and_customer_class_prices_in_the_budget_only_rows_of_those_classes()
+        {
+            // products 5 (class 1) and 6 (class 2), customers 21 (class 1) and 22 (class 2); a rule pays signed deliveries, the only price is for class 1's products and customers
+            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, 'dpu1', 1, 1), (6, 'I06', '冷柜', 1, 'dpu1', 1, 2);"
+                + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name, idpartnerclass) values (21, 'C21', '客户', 1), (22, 'C22', '客户二', 2);"
+                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单'); insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
+                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass, IdCustomerClass) values (1, 2, 1, 1)");
+            Func<int, int, string> budget = (product, customer) => Rest("TMSApi.BudgetLogisticsSalaryByTmsData", new JObject { ["budgetDataStr"] = "{\"success\":true,\"data\":[{\"id\":41,\"employeeId\":7,\"productId\":" + product + ",\"custVendorId\":" + customer
+                + ",\"refBoName\":\"SA01\",\"refVoucherCode\":\"SA-41\",\"signedDate\":\"2026-12-12T00:00:00\",\"baseUomId\":1,\"baseQty\":10,\"baseSignedQty\":10,\"transUomId\":1,\"signedQty\":10,\"logisticsStatusEnum\":\"SIGNED\"}]}" }.ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Contains("\\\"LabourPrice\\\":2.0,", budget(5, 21));
+            Assert.Contains("第1行未取到工价", budget(6, 21));
+            Assert.Contains("第1行未取到工价", budget(5, 22));
+        }
+
+        [Fact]
         public void J208_TMS_pull_without_an_answer_ends_in_WL_TMSInfo_00001_and_logs_the_request()
         {
             WithTms(Path.GetTempPath(), tms =>

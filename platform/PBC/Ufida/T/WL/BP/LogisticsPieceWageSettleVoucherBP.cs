@@ -49,22 +49,24 @@ namespace Ufida.T.WL.BP
         }
 
         /// <summary>
-        /// 按计件日期、存货、客户、员工、计件角色、部门、客户地区、收货方式、车辆来源取启用的工价（维度越多越先）：工价与金额（计件数量×工价，两位小数）写到行上；
+        /// 按计件日期、存货、存货分类、客户、客户分类、员工、计件角色、部门、客户地区、收货方式、车辆来源取启用的工价（维度越多越先；存货与客户的分类取行上所带档案的，未带时读其档案）：工价与金额（计件数量×工价，两位小数）写到行上；
         /// 取不到工价的行记下 ErrorMsg，此时交回 false。
         /// </summary>
         public bool GetLabourPrice(List<LogisticsPieceWageSettleVoucherDataDetailDTO> dataDetailDTO, out string errMsg)
         {
             errMsg = string.Empty;
             List<WarehousingLogisticsPriceSettingDTO> prices = new WarehousingLogisticsPriceSetting().Find("").Cast<WarehousingLogisticsPriceSettingDTO>()
-                .Where(p => p.Disabled != true).OrderByDescending(p => new[] { p.IdInventory, p.IdCustomer, p.IdPerson, p.PieceWorkRoleType?.Id, p.IdDepartment, p.IdCustomerDistrict, p.ReceiveMode?.Id, p.TruckSource?.Id }.Count(v => v != null)).ToList();
+                .Where(p => p.Disabled != true).OrderByDescending(p => new[] { p.IdInventory, p.IdCustomer, p.IdPerson, p.PieceWorkRoleType?.Id, p.IdDepartment, p.IdCustomerDistrict, p.ReceiveMode?.Id, p.TruckSource?.Id, p.IdInventoryClass, p.IdCustomerClass }.Count(v => v != null)).ToList();
             for (int i = 0; i < dataDetailDTO.Count; i++)
             {
                 LogisticsPieceWageSettleVoucherDataDetailDTO row = dataDetailDTO[i];
+                object inventoryClass = row.Inventory?.InventoryClass?.ID ?? GetInventoryUnit(row.IdInventory)?.InventoryClass?.ID, customerClass = row.Customer?.PartnerClass?.ID ?? GetPartnerDTO(row.IdCustomer)?.PartnerClass?.ID;
                 WarehousingLogisticsPriceSettingDTO price = prices.FirstOrDefault(p => (p.IdInventory == null || Same(p.IdInventory, row.IdInventory))
                     && (p.IdCustomer == null || Same(p.IdCustomer, row.IdCustomer)) && (p.IdPerson == null || Same(p.IdPerson, row.IdPerson))
                     && (p.PieceWorkRoleType?.Id == null || Same(p.PieceWorkRoleType.Id, row.PieceWorkRoleType?.Id))
                     && (p.IdDepartment == null || Same(p.IdDepartment, row.IdDepartment)) && (p.IdCustomerDistrict == null || Same(p.IdCustomerDistrict, row.IdDistrict))
                     && (p.ReceiveMode?.Id == null || Same(p.ReceiveMode.Id, row.ReceiveMode?.Id)) && (p.TruckSource?.Id == null || Same(p.TruckSource.Id, row.TruckSource?.Id))
+                    && (p.IdInventoryClass == null || Same(p.IdInventoryClass, inventoryClass)) && (p.IdCustomerClass == null || Same(p.IdCustomerClass, customerClass))
                     && (p.BeginDate == null || p.BeginDate <= row.PieceWageDate) && (p.EndDate == null || p.EndDate >= row.PieceWageDate));
                 if (price == null)
                 {
