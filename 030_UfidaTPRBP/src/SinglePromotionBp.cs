@@ -732,9 +732,9 @@ namespace Ufida.T.PR.BP
             // null.
             if (goList == null || goList.Count == 0) return null;
             returnDTO.PromotionGifts.AddRange(goList);
-            // MultDetails is set to null here, and the next lines still read
-            // returnDTO.Details[0].MultDetails. The gift list has to be built from Details[0]
-            // before this point, since ToGiftsDTO reads the same detail.
+            // MultDetails is set to null here; read on the next lines it answers an empty list.
+            // The gift list has to be built from Details[0] before this point, since ToGiftsDTO
+            // reads the same detail.
             returnDTO.Details[0].MultDetails = null;
             returnDTO.GiftItem = SafeConvert.SafeDecimal(returnDTO.Details[0].GiftItem);
             returnDTO.ViewInfos = new List<ViewInfoDTO>();

@@ -235,5 +235,69 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("PR-01", found.Code);
             Assert.Equal(new[] { "I05 0.8", "I06 0.5" }, found.Details.Select(d => d.Inventory.Code + " " + d.DiscountRate).OrderBy(x => x));
         }
+
+        // issue 130: a customer promotion of type 10 (单品返现) keeps its line's cash back and piece condition (PR_SalesPromotion_b's columns)
+        [Fact]
+        public void J079_a_single_item_cash_back_promotion_keeps_its_cash_back()
+        {
+            db.executeNonQuery("insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "2103", Code = "10" };
+            dto.Customers.Add(new SalesPromotionCustomerDTO { IdCustomer = 8 });
+            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, PieceMeet = 6, DiscountAmount = 4 });
+            bp.Create(dto);
+            SalesPromotionDetailDTO read = Assert.Single(bp.FindById(dto.ID).Details);
+            Assert.Equal("4 6", read.DiscountAmount + " " + read.PieceMeet);
+        }
+
+        // issue 130: a sales order's look-up lists and matches the audited single-item gift (type 11) of customer 7 with its gift row, none for customer 9
+        [Fact]
+        public void J081_the_sales_order_look_up_finds_the_gift_promotion_of_its_customer_only()
+        {
+            db.executeNonQuery("insert into AA_Partner (id, code, name, sellcustomer, disabled) values (7, 'C07', 'P', 1, 0)");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
+            dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "2104", Code = "11" };
+            dto.PromotionCustomer = new Ufida.T.EAP.Domains.EnumItem { Id = "2105" };
+            dto.PromotionObject = new Ufida.T.EAP.Domains.EnumItem { Id = "1625" };
+            dto.Customers.Add(new SalesPromotionCustomerDTO { IdCustomer = 7 });
+            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, GiftItem = 2 });
+            dto.Details[0].MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = 6, Idunit = 1 });
+            bp.Create(dto);
+            dto.MemberType = "1,01,M;";
+            bp.Audit(dto);
+            QueryPromotionParameterDTO order = new QueryPromotionParameterDTO { Idcustomer = 7, VoucherDate = new DateTime(2026, 12, 13) };
+            order.Details.Add(new QueryPromotionDetailParameterDTO { IdInventory = 5, Idunit = 1, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5, Idunit = 1 }, Quantity = 20, DiscountRate = 1 });
+            SalesPromotionDTO found = Assert.Single(new NewSalesPromotionBP(order).MatchSalesSingleFullGift(order.Details, "1625"));
+            Assert.Equal("PR-1 6", found.Code + " " + Assert.Single(found.Details[0].MultDetails).Idinventory);
+            Assert.Empty(new NewSalesPromotionBP().GetAllSalesPromotions(9, new DateTime(2026, 12, 13)));
+        }
+
+        // issue 130: the till's single-item gift look-up gives the gift of an audited 单品满赠 (6 of item 5 give item 6) to a receipt of 20, none to one of 2
+        [Fact]
+        public void J082_the_till_gives_the_single_item_gift_to_a_receipt_that_meets_it()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'); insert into AA_Unit (id, code, name) values (1, '01', 'U')");
+            SalesPromotionBP bp = new SalesPromotionBP();
+            // the till takes the promotions that run today
+            SalesPromotionDTO dto = NewDiscount(bp, DateTime.Today);
+            dto.EndDate = DateTime.Today.AddDays(1);
+            dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "1620", Code = "05" };
+            dto.PromotionStore = new Ufida.T.EAP.Domains.EnumItem { Id = "2162" };
+            dto.PromotionObject = new Ufida.T.EAP.Domains.EnumItem { Id = "1625" };
+            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, GiftItem = 1 });
+            dto.Details[0].MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = 6, Idunit = 1 });
+            bp.Create(dto);
+            dto.MemberType = "1,01,M;";
+            bp.Audit(dto);
+            Func<decimal, System.Collections.Generic.List<RetailPromotionReturnDTO>> till = quantity => {
+                RetailDTO retail = new RetailDTO { Code = "RE-1", Idstore = 1 };
+                retail.RetailDetails.Add(new RetailDetailDTO { Code = "0001", Idinventory = 5, Idunit = 1, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5, Idunit = 1, Unit = new Ufida.T.AA.DTO.UnitDTO { ID = 1 } }, Quantity = quantity, TaxPrice = 2, RetailPrice = 2, TaxAmount = 2 * quantity, DiscountRate = 1 });
+                return new SinglePromotionBp(new Ufida.T.AA.DR.DTO.StoreDTO { ID = 1, Code = "S01" }, new RetailPromotionBp().AllPromotionBasicFilter(1), retail).GetAllSingleFullGift(new System.Collections.Generic.List<FreeItem>()); };
+            RetailPromotionReturnDTO gift = Assert.Single(till(20));
+            Assert.Equal("PR-1 6", gift.PromotionCode + " " + Assert.Single(gift.PromotionGifts).Idinventory);
+            Assert.Empty(till(2));
+        }
     }
 }

@@ -103,7 +103,9 @@ namespace Ufida.T.PR.DTO
         public decimal? LimitedSaleQuantity { get; set; }
         public decimal? DayLimitedSaleQuantity { get; set; }
         public string PromotionDesc { get; set; }
-        public List<SalesPromotionMultDetailDTO> MultDetails { get; set; } = new List<SalesPromotionMultDetailDTO>();
+        private List<SalesPromotionMultDetailDTO> multDetails = new List<SalesPromotionMultDetailDTO>();
+        /// <summary>The gift rows; set to null (030's till gift look-up does, then reads it) it answers an empty list, as MemberTypes.</summary>
+        public List<SalesPromotionMultDetailDTO> MultDetails { get { return multDetails ?? (multDetails = new List<SalesPromotionMultDetailDTO>()); } set { multDetails = value; } }
     }
 
     [Serializable]
