@@ -235,5 +235,30 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("PR-01", found.Code);
             Assert.Equal(new[] { "I05 0.8", "I06 0.5" }, found.Details.Select(d => d.Inventory.Code + " " + d.DiscountRate).OrderBy(x => x));
         }
+
+        // issue 131: a deleted promotion (the platform's voucher service) takes its lines' gift rows with it, so the next promotion's line, which takes the deleted line's id, reads back only its own gift
+        [Fact]
+        public void J079_a_deleted_single_item_gift_promotion_leaves_its_gift_rows_to_no_later_promotion()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('2104', 'DR_PromotionType', '11', 'G'), ('181', 'VoucherState', '00', 'U');"
+                + "insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
+            var svc = new Ufida.T.BAP.BusinessApplication.BusinessVoucher.BusinessVoucherServiceBase<SalesPromotionBP, SalesPromotionDTO>();
+            Func<string, long, SalesPromotionDTO> make = (code, gift) =>
+            {
+                SalesPromotionDTO dto = NewDiscount(new SalesPromotionBP(), new DateTime(2026, 12, 13));
+                dto.Code = code;
+                dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "2104", Code = "11" };
+                dto.Customers.Add(new SalesPromotionCustomerDTO { IdCustomer = 8 });
+                SalesPromotionDetailDTO line = new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, GiftItem = 2 };
+                line.MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = gift, Idunit = 1 });
+                dto.Details.Add(line);
+                svc.Create(dto);
+                return dto;
+            };
+            svc.Delete(svc.FindById(make("PR-C11", 6).ID));
+            Assert.Equal(0, db.getCount("PR_SalesPromotion_Mult", "1=1"));
+            SalesPromotionDetailDTO read = Assert.Single(svc.FindById(make("PR-C12", 5).ID).Details);
+            Assert.Equal(5L, Convert.ToInt64(Assert.Single(read.MultDetails).Idinventory));
+        }
     }
 }

@@ -191,19 +191,27 @@ namespace Ufida.T.EAP.Domains
             Save(dto, new List<DTO>(), false, false);
         }
 
-        /// <summary>Deletes the DTO and the rows of its details; a root (not a detail that Save deletes) changed or deleted since its copy was read is refused first.</summary>
+        /// <summary>Deletes the DTO and the rows of its details at every level (by their parent keys, so also details the DTO has not loaded); a root (not a detail that Save deletes) changed or deleted since its copy was read is refused first.</summary>
         public void Delete(DTO dto, bool root = true)
         {
             Type type = dto.GetType();
             DBSession db = Session;
             if (root) RootTs(db, TableAttribute.Of(type), dto);
+            DeleteDetails(db, type, "=@id", dto.ID);
+            db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
+        }
+
+        /// <summary>Deletes the rows of type's details whose parent key is one of the parent rows (ids: "=@id" of the DTO's, or " in (select id ...)" of its details' rows), the rows of their own details first.</summary>
+        private void DeleteDetails(DBSession db, Type type, string ids, object id)
+        {
             foreach (PropertyInfo p in Properties(type))
             {
                 Type item = DetailType(p);
-                if (item != null && Columns(db, TableAttribute.Of(item)).Contains(ParentKey(item, type, true)))
-                    db.executeNonQuery("delete from " + TableAttribute.Of(item) + " where " + ParentKey(item, type, true) + "=@id", new SqlParameter("@id", dto.ID));
+                if (item == null || !Columns(db, TableAttribute.Of(item)).Contains(ParentKey(item, type, true))) continue;
+                string rows = " where " + ParentKey(item, type, true) + ids;
+                DeleteDetails(db, item, " in (select id from " + TableAttribute.Of(item) + rows + ")", id);
+                db.executeNonQuery("delete from " + TableAttribute.Of(item) + rows, new SqlParameter("@id", id));
             }
-            db.executeNonQuery("delete from " + TableAttribute.Of(type) + " where id=@id", new SqlParameter("@id", dto.ID));
         }
 
         /// <summary>The type a root's table keeps its ts as, text or a BLOB's bytes (PR_SalesPromotion's, which 030 reads as bytes), else null (none, or an INTEGER); if one, a copy (checked) changed or deleted since it was read (the stored ts is no longer its Ts) is refused before any write.</summary>
