@@ -343,5 +343,20 @@ namespace Ufida.T.Tests.WL
             Assert.Equal(2, rows(Ufida.T.EAP.ReportModel.ReportType.Crosstab));
             Assert.Equal(1, rows(Ufida.T.EAP.ReportModel.ReportType.List));
         }
+
+        [Fact]
+        public void J208_an_inventory_or_customer_price_saved_after_its_class_price_prices_the_budget_row()
+        {
+            // products 5 (class 1) and 6 (class 2), customers 21 (class 1) and 22 (class 2); each class's price is saved before the own price of its product or customer
+            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, 'dpu1', 1, 1), (6, 'I06', '冷柜', 1, 'dpu1', 1, 2);"
+                + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name, idpartnerclass) values (21, 'C21', '客户', 1), (22, 'C22', '客户二', 2);"
+                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单'); insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
+                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1);"
+                + "insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass, IdInventory, IdCustomerClass, IdCustomer) values (1, 4.20, 1, null, null, null), (2, 5.46, null, 5, null, null), (3, 4.31, null, null, 1, null), (4, 4.61, null, null, null, 21)");
+            Func<int, int, string> budget = (product, customer) => Rest("TMSApi.BudgetLogisticsSalaryByTmsData", new JObject { ["budgetDataStr"] = "{\"success\":true,\"data\":[{\"id\":41,\"employeeId\":7,\"productId\":" + product + ",\"custVendorId\":" + customer
+                + ",\"refBoName\":\"SA01\",\"refVoucherCode\":\"SA-41\",\"signedDate\":\"2026-12-12T00:00:00\",\"baseUomId\":1,\"baseQty\":10,\"baseSignedQty\":10,\"transUomId\":1,\"signedQty\":10,\"logisticsStatusEnum\":\"SIGNED\"}]}" }.ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Contains("\\\"LabourPrice\\\":5.46,", budget(5, 22));
+            Assert.Contains("\\\"LabourPrice\\\":4.61,", budget(6, 21));
+        }
     }
 }

@@ -49,14 +49,15 @@ namespace Ufida.T.WL.BP
         }
 
         /// <summary>
-        /// 按计件日期、存货、存货分类、客户、客户分类、员工、计件角色、部门、客户地区、收货方式、车辆来源取启用的工价（维度越多越先；存货与客户的分类取行上所带档案的，未带时读其档案）：工价与金额（计件数量×工价，两位小数）写到行上；
+        /// 按计件日期、存货、存货分类、客户、客户分类、员工、计件角色、部门、客户地区、收货方式、车辆来源取启用的工价（维度越多越先，维度一样多时指明存货、客户的先于只指其分类的；存货与客户的分类取行上所带档案的，未带时读其档案）：工价与金额（计件数量×工价，两位小数）写到行上；
         /// 取不到工价的行记下 ErrorMsg，此时交回 false。
         /// </summary>
         public bool GetLabourPrice(List<LogisticsPieceWageSettleVoucherDataDetailDTO> dataDetailDTO, out string errMsg)
         {
             errMsg = string.Empty;
             List<WarehousingLogisticsPriceSettingDTO> prices = new WarehousingLogisticsPriceSetting().Find("").Cast<WarehousingLogisticsPriceSettingDTO>()
-                .Where(p => p.Disabled != true).OrderByDescending(p => new[] { p.IdInventory, p.IdCustomer, p.IdPerson, p.PieceWorkRoleType?.Id, p.IdDepartment, p.IdCustomerDistrict, p.ReceiveMode?.Id, p.TruckSource?.Id, p.IdInventoryClass, p.IdCustomerClass }.Count(v => v != null)).ToList();
+                .Where(p => p.Disabled != true).OrderByDescending(p => new[] { p.IdInventory, p.IdCustomer, p.IdPerson, p.PieceWorkRoleType?.Id, p.IdDepartment, p.IdCustomerDistrict, p.ReceiveMode?.Id, p.TruckSource?.Id, p.IdInventoryClass, p.IdCustomerClass }.Count(v => v != null))
+                .ThenByDescending(p => new[] { p.IdInventory, p.IdCustomer }.Count(v => v != null) - new[] { p.IdInventoryClass, p.IdCustomerClass }.Count(v => v != null)).ToList();
             for (int i = 0; i < dataDetailDTO.Count; i++)
             {
                 LogisticsPieceWageSettleVoucherDataDetailDTO row = dataDetailDTO[i];
