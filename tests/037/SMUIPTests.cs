@@ -488,5 +488,22 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("\"State\":1,\"Message\":\"DI25", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal("0", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='Distribution'"));
         }
+
+        [Fact]
+        public void J112_a_deleted_company_class_takes_its_sub_classes_and_their_accounts_with_it()
+        {
+            var classes = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassController();
+            var map = new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassMapController();
+            classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "0101", Name = "二二子", ShowIndex = 1 });
+            classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "010101", Name = "二二孙", ShowIndex = 1, IdParent = "1" });
+            classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "二二父", ShowIndex = 1 });
+            classes.Put(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Id = "1", Code = "0101", Name = "二二子", ShowIndex = 1, IdParent = "3" }); // 二二子 moved under the last class made
+            map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 1, accids = new List<string> { "a1" } });
+            map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a2" } });
+            classes.Delete(3);
+            Assert.Equal("0,0", Value("CALVERIXSystem", "select count(*) from EAP_MultiCompanyClass") + "," + Value("CALVERIXSystem", "select count(*) from EAP_MultiCompanyClassMap"));
+            classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "02", Name = "二二丙新", ShowIndex = 1 });
+            Assert.Equal("二二丙新>", string.Join(";", classes.GetTree().Children.Select(c => c.Name + ">" + string.Join(",", c.Children.Select(s => s.Name)))));
+        }
     }
 }

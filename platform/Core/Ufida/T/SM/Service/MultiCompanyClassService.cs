@@ -50,9 +50,10 @@ namespace Ufida.T.SM.Service
             });
         }
 
-        /// <summary>Deletes the class and its accounts' places in it.</summary>
+        /// <summary>Deletes the class with its sub-classes (at every level) and their accounts' places in them.</summary>
         public void Delete(int id)
         {
+            Find(" where idParent=@parent", new SqlParameter("@parent", id.ToString())).ForEach(c => Delete(Convert.ToInt32(c.ID)));
             SystemSession.Run(s => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id", new SqlParameter("@id", id)) + s.executeNonQuery("delete from EAP_MultiCompanyClass where id=@id", new SqlParameter("@id", id)));
         }
 
