@@ -35,7 +35,7 @@ namespace Ufida.T.Stubs
             string file = FileOf(dsName);
             lock (Sync)
             {
-                if (!Ready.Contains(file))
+                if (!Ready.Contains(file) || !File.Exists(file))
                 {
                     Directory.CreateDirectory(DataFolder);
                     using (SqliteConnection init = Connect(file))

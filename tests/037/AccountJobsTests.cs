@@ -340,5 +340,39 @@ namespace Ufida.T.Tests.SMUIP
             api.RecoverFailedAccount(1);
             Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));
         }
+
+        // J101, J098: an account deleted on the account list takes its plan places (its own plan too), sub-company rows, class places and OSS time with it;
+        // one made again with its number in the same process is made and holds none of them
+        [Fact]
+        public void J101_a_deleted_account_leaves_no_places_and_its_number_is_made_again()
+        {
+            HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
+            Func<string> make = () =>
+            {
+                new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 2, AccountName = "新账套" }, "");
+                var ctx = new AjaxActionContext();
+                ctx.RequestData["Year"] = "2026"; ctx.RequestData["EnablePeriod"] = "1"; ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-12-31,true\"]";
+                new CreateAccountDurationEditController().NextStepAction(ctx);
+                ctx = new AjaxActionContext();
+                ctx.RequestData["EnableList"] = "[\"true#GL#1\"]";
+                new SetupAccountFunctionEnabledSetController().NextStepAction(ctx);
+                var manager = new CreateManagerController();
+                string key = manager.CreateAccount("u2", "管理员", "pw", "1", "", "", "", "", "", ""), result = "";
+                for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
+                return result;
+            };
+            string places = "select (select group_concat(ifnull(p.plan_Name,p.plan_ID) || ':' || a.cAcc_Num) from EAP_BackupPlanAccount a join EAP_BackupPlan p on p.plan_ID=a.plan_ID) || '|' || "
+                + "(select count(*) from EAP_BackupPlan) || '|' || (select ifnull(group_concat(ClassId),'') from EAP_MultiCompanyClassMap) || '|' || (select count(*) from EAP_MultiCompany) || '|' || (select count(*) from SM_Backup2OssAccSet)";
+            Assert.Contains("'state':'true'", make());
+            string id = Value("CALVERIXSystem", "select AccountID from EAP_Account where cAcc_Num=2"), ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=2");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_BackupPlan(plan_ID,plan_Name) values('p84','p84'); insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values('p84',1),('p84',2)");
+            new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassMapController().Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 3, accids = new System.Collections.Generic.List<string> { id } });
+            new MultiCompanySettingController().Save("a1", id);
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_Backup2OssAccSet(CAcc_DispName,DsName,Timer) values('[2]新账套','" + ds + "','06:16')");
+            Assert.True(new MaintenanceAccountController().DeleteAccount(id, ds, "", "2", ""));
+            Assert.Equal("p84:1|1||0|0", Value("CALVERIXSystem", places));
+            Assert.Contains("'state':'true'", make());
+            Assert.Equal("p84:1,2新账套:2|2|1|0|0", Value("CALVERIXSystem", places)); // its own new plan and the default class only
+        }
     }
 }

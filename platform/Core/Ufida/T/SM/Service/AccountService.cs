@@ -49,12 +49,18 @@ namespace Ufida.T.SM.Service
             return new List<BusinessException>();
         }
 
-        /// <summary>Deletes the account: its row of EAP_Account and its data-source file.</summary>
+        /// <summary>Deletes the account: its row of EAP_Account, its backup plan places (a plan left with no account goes too), its sub-company
+        /// rows (as parent or sub company), its company-class places, its OSS backup time, and its data-source file.</summary>
         public bool DeleteAccount(string accountId)
         {
             AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountById(accountId);
             if (account == null) return false;
-            SystemSession.Run(s => s.executeNonQuery("delete from EAP_Account where AccountID=@id", new SqlParameter("@id", accountId)));
+            SystemSession.Run(s => s.executeNonQuery("delete from EAP_Account where AccountID=@id", new SqlParameter("@id", accountId))
+                + s.executeNonQuery("delete from EAP_BackupPlan where plan_ID in (select plan_ID from EAP_BackupPlanAccount where cAcc_Num=@num) and plan_ID not in (select plan_ID from EAP_BackupPlanAccount where cAcc_Num<>@num)", new SqlParameter("@num", account.AccountNum))
+                + s.executeNonQuery("delete from EAP_BackupPlanAccount where cAcc_Num=@num", new SqlParameter("@num", account.AccountNum))
+                + s.executeNonQuery("delete from EAP_MultiCompany where ParentAccId=@id or AccId=@id", new SqlParameter("@id", accountId))
+                + s.executeNonQuery("delete from EAP_MultiCompanyClassMap where AccId=@id", new SqlParameter("@id", accountId))
+                + s.executeNonQuery("delete from SM_Backup2OssAccSet where DsName=@ds", new SqlParameter("@ds", account.DsName)));
             File.Delete(Ufida.T.Stubs.SqlStandIn.FileOf(account.DsName));
             return true;
         }
