@@ -324,5 +324,35 @@ namespace Ufida.T.Tests.PR
             SalesPromotionDetailDTO read = Assert.Single(svc.FindById(make("PR-C12", 5).ID).Details);
             Assert.Equal(5L, Convert.ToInt64(Assert.Single(read.MultDetails).Idinventory));
         }
+
+        // issue 135: two audited 单品满赠 of today whose gift rows share unit 1 (6 of item 5 give item 6, 10 of item 7 give 2 of item 5) both give their gift at the till
+        [Fact]
+        public void J082_the_till_gives_the_gifts_of_two_promotions_whose_gift_rows_share_a_unit()
+        {
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'); insert into AA_Unit (id, code, name) values (1, '01', 'U');"
+                + "insert into AA_Inventory (id, code, name) values (7, 'I07', 'C')");
+            Action<string, long, decimal, long, int> make = (code, item, meet, gift, count) =>
+            {
+                SalesPromotionBP bp = new SalesPromotionBP();
+                SalesPromotionDTO dto = NewDiscount(bp, DateTime.Today);
+                dto.Code = code;
+                dto.EndDate = DateTime.Today.AddDays(1);
+                dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "1620", Code = "05" };
+                dto.PromotionStore = new Ufida.T.EAP.Domains.EnumItem { Id = "2162" };
+                dto.PromotionObject = new Ufida.T.EAP.Domains.EnumItem { Id = "1625" };
+                dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = item, Idunit = 1, QuantityMeet = meet, GiftItem = count });
+                dto.Details[0].MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = gift, Idunit = 1 });
+                bp.Create(dto);
+                dto.MemberType = "1,01,M;";
+                bp.Audit(dto);
+            };
+            make("PR-PG1", 5, 6, 6, 1);
+            make("PR-PG2", 7, 10, 5, 2);
+            RetailDTO retail = new RetailDTO { Code = "RE-1", Idstore = 1 };
+            foreach (long item in new long[] { 5, 7 })
+                retail.RetailDetails.Add(new RetailDetailDTO { Code = "000" + item, Idinventory = item, Idunit = 1, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = item, Idunit = 1, Unit = new Ufida.T.AA.DTO.UnitDTO { ID = 1 } }, Quantity = 20, TaxPrice = 2, RetailPrice = 2, TaxAmount = 40, DiscountRate = 1 });
+            System.Collections.Generic.List<RetailPromotionReturnDTO> gifts = new SinglePromotionBp(new Ufida.T.AA.DR.DTO.StoreDTO { ID = 1, Code = "S01" }, new RetailPromotionBp().AllPromotionBasicFilter(1), retail).GetAllSingleFullGift(new System.Collections.Generic.List<FreeItem>());
+            Assert.Equal(new[] { "PR-PG1 6", "PR-PG2 5" }, gifts.Select(g => g.PromotionCode + " " + string.Join(",", g.PromotionGifts.Select(x => x.Idinventory))).OrderBy(x => x));
+        }
     }
 }

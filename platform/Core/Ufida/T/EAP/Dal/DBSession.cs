@@ -172,7 +172,7 @@ namespace Ufida.T.EAP.Dal
             return Run(sql, parameters, cmd =>
             {
                 DataTable table = new DataTable();
-                using (DbDataReader reader = cmd.ExecuteReader()) table.Load(reader);
+                using (DbDataReader reader = cmd.ExecuteReader()) new ReaderAdapter().Load(table, reader);
                 return table;
             });
         }
@@ -218,9 +218,24 @@ namespace Ufida.T.EAP.Dal
             {
                 DataSet ds = new DataSet();
                 using (DbDataReader reader = cmd.ExecuteReader())
-                    do ds.Tables.Add().Load(reader); while (!reader.IsClosed);
+                    do new ReaderAdapter().Load(ds.Tables.Add(), reader); while (reader.NextResult());
                 return ds;
             });
+        }
+
+        /// <summary>Fills a table with a result's rows and columns (a text column's MaxLength too) as DataTable.Load does, but without the reader's keys and constraints, which would merge or refuse rows.</summary>
+        private class ReaderAdapter : DataAdapter
+        {
+            public void Load(DataTable table, IDataReader reader)
+            {
+                DataTable schema = reader.GetSchemaTable();
+                Fill(new[] { table }, reader, 0, 0);
+                if (schema != null) foreach (DataRow c in schema.Rows)
+                {
+                    DataColumn column = table.Columns[Convert.ToInt32(c["ColumnOrdinal"])];
+                    if (column.DataType == typeof(string) && c["ColumnSize"] is int size && size > 0) column.MaxLength = size;
+                }
+            }
         }
 
         /// <summary>One page of the rows; pageIndex counts from 0.</summary>
