@@ -223,18 +223,17 @@ namespace Ufida.T.EAP.Dal
             });
         }
 
-        /// <summary>Fills a table with a result's rows and columns (a text column's MaxLength too) as DataTable.Load does, but without the reader's keys and constraints, which would merge or refuse rows.</summary>
+        /// <summary>Fills a table with a result's rows and columns (its name, a column's length, read-only and auto-increment too) as DataTable.Load does, but without the reader's keys and constraints, which would merge or refuse rows.</summary>
         private class ReaderAdapter : DataAdapter
         {
             public void Load(DataTable table, IDataReader reader)
             {
-                DataTable schema = reader.GetSchemaTable();
+                FillSchema(table, SchemaType.Mapped, reader);
+                DataColumn[] keys = table.PrimaryKey;
+                table.PrimaryKey = null;
+                table.Constraints.Clear();
+                foreach (DataColumn key in keys) key.AllowDBNull = true;
                 Fill(new[] { table }, reader, 0, 0);
-                if (schema != null) foreach (DataRow c in schema.Rows)
-                {
-                    DataColumn column = table.Columns[Convert.ToInt32(c["ColumnOrdinal"])];
-                    if (column.DataType == typeof(string) && c["ColumnSize"] is int size && size > 0) column.MaxLength = size;
-                }
             }
         }
 
