@@ -498,6 +498,7 @@ namespace Ufida.T.Tests.SMUIP
             classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "010101", Name = "二二孙", ShowIndex = 1, IdParent = "1" });
             classes.Post(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Code = "01", Name = "二二父", ShowIndex = 1 });
             classes.Put(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Id = "1", Code = "0101", Name = "二二子", ShowIndex = 1, IdParent = "3" }); // 二二子 moved under the last class made
+            classes.Put(new Ufida.T.SM.UIP.MultiCompany.MultiCompClassInfo { Id = "3", Code = "01", Name = "二二父", ShowIndex = 1, IdParent = "2" }); // and 二二父 under 二二孙: the branch is a ring, which the API takes
             map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 1, accids = new List<string> { "a1" } });
             map.Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 2, accids = new List<string> { "a2" } });
             classes.Delete(3);

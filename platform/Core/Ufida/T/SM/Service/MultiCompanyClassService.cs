@@ -50,11 +50,11 @@ namespace Ufida.T.SM.Service
             });
         }
 
-        /// <summary>Deletes the class with its sub-classes (at every level) and their accounts' places in them.</summary>
+        /// <summary>Deletes the class with its sub-classes (at every level, each after its parent, so a class under itself ends too) and their accounts' places in them.</summary>
         public void Delete(int id)
         {
-            Find(" where idParent=@parent", new SqlParameter("@parent", id.ToString())).ForEach(c => Delete(Convert.ToInt32(c.ID)));
             SystemSession.Run(s => s.executeNonQuery("delete from EAP_MultiCompanyClassMap where ClassId=@id", new SqlParameter("@id", id)) + s.executeNonQuery("delete from EAP_MultiCompanyClass where id=@id", new SqlParameter("@id", id)));
+            Find(" where idParent=@parent", new SqlParameter("@parent", id.ToString())).ForEach(c => Delete(Convert.ToInt32(c.ID)));
         }
 
         /// <summary>The accounts of the class (of every class without one), Code and Name their number and name.</summary>
