@@ -23,18 +23,20 @@ namespace Ufida.T.Stubs
 
         private static readonly object Sync = new object();
         private static readonly HashSet<string> Ready = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private static readonly HashSet<string> Dropped = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public static string FileOf(string dsName)
         {
             return Path.Combine(DataFolder, dsName + ".db");
         }
 
-        /// <summary>Opens the database of a data source, creating it with the schema when new.</summary>
+        /// <summary>Opens the database of a data source, creating it with the schema when new; a dropped one is refused, as SQL Server refuses it.</summary>
         public static DbConnection Open(string dsName)
         {
             string file = FileOf(dsName);
             lock (Sync)
             {
+                if (Dropped.Contains(file)) throw new InvalidOperationException("Cannot open database \"" + dsName + "\": it was dropped.");
                 if (!Ready.Contains(file) || !File.Exists(file))
                 {
                     Directory.CreateDirectory(DataFolder);
@@ -71,10 +73,34 @@ namespace Ufida.T.Stubs
             return cn;
         }
 
-        /// <summary>Forgets which files are ready, e.g. after a test removed the folder.</summary>
+        /// <summary>Drops the database of a data source (DROP DATABASE): its file goes, and it is not opened again until Create makes it.</summary>
+        public static void Drop(string dsName)
+        {
+            string file = FileOf(dsName);
+            lock (Sync)
+            {
+                File.Delete(file);
+                Ready.Remove(file);
+                Dropped.Add(file);
+            }
+        }
+
+        /// <summary>Makes the database of a data source anew (CREATE DATABASE): the next open gives it the schema and nothing else.</summary>
+        public static void Create(string dsName)
+        {
+            string file = FileOf(dsName);
+            lock (Sync)
+            {
+                File.Delete(file);
+                Ready.Remove(file);
+                Dropped.Remove(file);
+            }
+        }
+
+        /// <summary>Forgets which files are ready or dropped, e.g. after a test removed the folder.</summary>
         public static void Reset()
         {
-            lock (Sync) Ready.Clear();
+            lock (Sync) { Ready.Clear(); Dropped.Clear(); }
         }
 
         private static readonly Regex Top = new Regex(@"^(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);

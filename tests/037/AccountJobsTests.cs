@@ -341,10 +341,10 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));
         }
 
-        // J101, J098: an account deleted on the account list takes its plan places (its own plan too), sub-company rows, class places and OSS time with it;
-        // one made again with its number in the same process is made and holds none of them
+        // J101, J098, J108: an account deleted on the account list takes its plan places (its own plan too), sub-company rows, class places, OSS time, waiting carry-forward
+        // and locks with it; its data source is refused until one made again with its number is made, from an empty data source, and holds none of them
         [Fact]
-        public void J101_a_deleted_account_leaves_no_places_and_its_number_is_made_again()
+        public void J101_a_deleted_account_leaves_no_places_carry_forward_or_locks_and_its_data_source_is_refused_until_made_again_empty()
         {
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
             Func<string> make = () =>
@@ -362,17 +362,26 @@ namespace Ufida.T.Tests.SMUIP
                 return result;
             };
             string places = "select (select group_concat(ifnull(p.plan_Name,p.plan_ID) || ':' || a.cAcc_Num) from EAP_BackupPlanAccount a join EAP_BackupPlan p on p.plan_ID=a.plan_ID) || '|' || "
-                + "(select count(*) from EAP_BackupPlan) || '|' || (select ifnull(group_concat(ClassId),'') from EAP_MultiCompanyClassMap) || '|' || (select count(*) from EAP_MultiCompany) || '|' || (select count(*) from SM_Backup2OssAccSet)";
+                + "(select count(*) from EAP_BackupPlan) || '|' || (select ifnull(group_concat(ClassId),'') from EAP_MultiCompanyClassMap) || '|' || (select count(*) from EAP_MultiCompany) || '|' || (select count(*) from SM_Backup2OssAccSet) || '|' || "
+                + "(select count(*) from SM_CarryForward) || '|' || (select count(*) from eap_mutex where Acaa_Num=2)";
+            var api = new Ufida.T.SM.UIP.WebApi.CarryForwardController();
+            var reserved = new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 2, carryforwardtype = 1, newaccnum = "3", orderStartTime = DateTime.Today.AddDays(1).AddHours(21), orderEndTime = DateTime.Today.AddDays(2).AddHours(7) };
             Assert.Contains("'state':'true'", make());
             string id = Value("CALVERIXSystem", "select AccountID from EAP_Account where cAcc_Num=2"), ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=2");
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_BackupPlan(plan_ID,plan_Name) values('p84','p84'); insert into EAP_BackupPlanAccount(plan_ID,cAcc_Num) values('p84',1),('p84',2)");
             new Ufida.T.SM.UIP.MultiCompany.MultiCompanyClassMapController().Save(new Ufida.T.SM.UIP.MultiCompany.MultiCompanys { classId = 3, accids = new System.Collections.Generic.List<string> { id } });
             new MultiCompanySettingController().Save("a1", id);
-            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_Backup2OssAccSet(CAcc_DispName,DsName,Timer) values('[2]新账套','" + ds + "','06:16')");
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_Backup2OssAccSet(CAcc_DispName,DsName,Timer) values('[2]新账套','" + ds + "','06:16'); insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u2','u2',2,'UFIDA_T_PLUS')");
+            Assert.Contains("保存成功", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
             Assert.True(new MaintenanceAccountController().DeleteAccount(id, ds, "", "2", ""));
-            Assert.Equal("p84:1|1||0|0", Value("CALVERIXSystem", places));
+            Assert.Equal("p84:1|1||0|0|0|0", Value("CALVERIXSystem", places));
+            Assert.ThrowsAny<Exception>(() => DBSessionFactory.getDBSession(ds).executeNonQuery("insert into eap_accInformation(name,value) values('IsBookkeepOnlyWhenVoucherAudit','deleted')"));
+            DBSessionFactory.UseDataFolder(folder); // a new process: the write makes the data source again
+            DBSessionFactory.getDBSession(ds).executeNonQuery("insert into eap_accInformation(name,value) values('IsBookkeepOnlyWhenVoucherAudit','deleted')");
             Assert.Contains("'state':'true'", make());
-            Assert.Equal("p84:1,2新账套:2|2|1|0|0", Value("CALVERIXSystem", places)); // its own new plan and the default class only
+            Assert.Equal("p84:1,2新账套:2|2|1|0|0|0|0", Value("CALVERIXSystem", places)); // its own new plan and the default class only
+            Assert.Equal("0", Value(ds, "select count(*) from eap_accInformation where value='deleted'"));
+            Assert.Contains("保存成功", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
         }
     }
 }

@@ -20,13 +20,14 @@ namespace Ufida.T.SM.Service
     /// </summary>
     public class AccountService : IAccountService
     {
-        /// <summary>Makes the account's data source: its periods (SM_Period), start (EnableYear/EnablePeriod), the functions
+        /// <summary>Makes the account's data source anew (empty but for the schema): its periods (SM_Period), start (EnableYear/EnablePeriod), the functions
         /// enabled (value 1, from the period beginning on the date given), the other functions the wizard offers (value 0, no period),
         /// the options chosen (eap_accInformation), and
         /// its administrator as a user of the system data source when no user has that name.</summary>
         public IList<BusinessException> CreateAccount(AccountStruct account, Dictionary<string, string> functionEnable, IList<AccInformationDTO> options, CurrencyStruct money,
             Ufida.T.EAP.Privilege.UserDTO admin, VersionTypeEnum versionType, IList<PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo)
         {
+            Ufida.T.Stubs.SqlStandIn.Create(account.DsName);
             DBSession session = DBSessionFactory.getDBSession(account.DsName);
             Ufida.T.SM.PeriodSetting.Service.PeriodService.Creates(session, periods);
             string insert = "insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)";
@@ -50,7 +51,7 @@ namespace Ufida.T.SM.Service
         }
 
         /// <summary>Deletes the account: its row of EAP_Account, its backup plan places (a plan left with no account goes too), its sub-company
-        /// rows (as parent or sub company), its company-class places, its OSS backup time, and its data-source file.</summary>
+        /// rows (as parent or sub company), its company-class places, its OSS backup time, its carry-forward rows, its function locks, and its data source (dropped).</summary>
         public bool DeleteAccount(string accountId)
         {
             AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountById(accountId);
@@ -60,8 +61,10 @@ namespace Ufida.T.SM.Service
                 + s.executeNonQuery("delete from EAP_BackupPlanAccount where cAcc_Num=@num", new SqlParameter("@num", account.AccountNum))
                 + s.executeNonQuery("delete from EAP_MultiCompany where ParentAccId=@id or AccId=@id", new SqlParameter("@id", accountId))
                 + s.executeNonQuery("delete from EAP_MultiCompanyClassMap where AccId=@id", new SqlParameter("@id", accountId))
-                + s.executeNonQuery("delete from SM_Backup2OssAccSet where DsName=@ds", new SqlParameter("@ds", account.DsName)));
-            File.Delete(Ufida.T.Stubs.SqlStandIn.FileOf(account.DsName));
+                + s.executeNonQuery("delete from SM_Backup2OssAccSet where DsName=@ds", new SqlParameter("@ds", account.DsName))
+                + s.executeNonQuery("delete from SM_CarryForward where accnum=@num", new SqlParameter("@num", account.AccountNum))
+                + s.executeNonQuery("delete from eap_mutex where Acaa_Num=@num", new SqlParameter("@num", account.AccountNum)));
+            Ufida.T.Stubs.SqlStandIn.Drop(account.DsName);
             return true;
         }
 
