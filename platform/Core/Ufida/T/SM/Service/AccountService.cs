@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.IO;
 using System.Linq;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
