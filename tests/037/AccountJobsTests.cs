@@ -341,8 +341,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal(0L, DBSessionFactory.getDBSession("acc001").findValue("select count(*) from LM_DeliverTool"));
         }
 
-        // J101, J098, J108: an account deleted on the account list takes its plan places (its own plan too), sub-company rows, class places, OSS time, waiting carry-forward
-        // and locks with it; its data source is refused until one made again with its number is made, from an empty data source, and holds none of them
+        // J101, J098, J108: an account deleted on the account list takes its plan places (its own plan too), sub-company rows, class places, OSS time, waiting carry-forward,
+        // locks, voucher-message subscriptions, e-invoice connection and portal logo with it; its data source is refused until one made again with its number is made, from an empty data source, and holds none of them
         [Fact]
         public void J101_a_deleted_account_leaves_no_places_carry_forward_or_locks_and_its_data_source_is_refused_until_made_again_empty()
         {
@@ -363,7 +363,8 @@ namespace Ufida.T.Tests.SMUIP
             };
             string places = "select (select group_concat(ifnull(p.plan_Name,p.plan_ID) || ':' || a.cAcc_Num) from EAP_BackupPlanAccount a join EAP_BackupPlan p on p.plan_ID=a.plan_ID) || '|' || "
                 + "(select count(*) from EAP_BackupPlan) || '|' || (select ifnull(group_concat(ClassId),'') from EAP_MultiCompanyClassMap) || '|' || (select count(*) from EAP_MultiCompany) || '|' || (select count(*) from SM_Backup2OssAccSet) || '|' || "
-                + "(select count(*) from SM_CarryForward) || '|' || (select count(*) from eap_mutex where Acaa_Num=2)";
+                + "(select count(*) from SM_CarryForward) || '|' || (select count(*) from eap_mutex where Acaa_Num=2) || '|' || (select count(*) from SM_DevVoucherMessageSet) || '|' || "
+                + "(select count(*) from EAP_AccountEInvoice) || '|' || (select count(*) from eap_CustomLogo)";
             var api = new Ufida.T.SM.UIP.WebApi.CarryForwardController();
             var reserved = new Lanmeria.TP.EAP.Cloud.DTO.CarryForwardDTO { accnum = 2, carryforwardtype = 1, newaccnum = "3", orderStartTime = DateTime.Today.AddDays(1).AddHours(21), orderEndTime = DateTime.Today.AddDays(2).AddHours(7) };
             Assert.Contains("'state':'true'", make());
@@ -373,13 +374,18 @@ namespace Ufida.T.Tests.SMUIP
             new MultiCompanySettingController().Save("a1", id);
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into SM_Backup2OssAccSet(CAcc_DispName,DsName,Timer) values('[2]新账套','" + ds + "','06:16'); insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u2','u2',2,'UFIDA_T_PLUS')");
             Assert.Contains("保存成功", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
+            new Ufida.T.SM.DTO.MessageCenter.DevVoucherMessageSet().Save(new Ufida.T.SM.DTO.MessageCenter.DevVoucherMessageSetVM { DsName = ds, MenuCode = "SA0101", SendAction = "Audit" });
+            TPContext.Current.User.DataSource = ds;
+            new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().UpdateEInvoiceInfo("app2", "pin2", "cert2");
+            TPContext.Current.User.DataSource = "acc001";
+            new Ufida.T.SM.Service.CustomLogoService().savePortalLogoList(new System.Collections.Generic.List<Ufida.T.SM.DTO.CustomLogo.CustomLogoDTO> { new Ufida.T.SM.DTO.CustomLogo.CustomLogoDTO { cAcc_Num = "2", browserTitle = "账套2" } });
             Assert.True(new MaintenanceAccountController().DeleteAccount(id, ds, "", "2", ""));
-            Assert.Equal("p84:1|1||0|0|0|0", Value("CALVERIXSystem", places));
+            Assert.Equal("p84:1|1||0|0|0|0|0|0|0", Value("CALVERIXSystem", places));
             Assert.ThrowsAny<Exception>(() => DBSessionFactory.getDBSession(ds).executeNonQuery("insert into eap_accInformation(name,value) values('IsBookkeepOnlyWhenVoucherAudit','deleted')"));
             DBSessionFactory.UseDataFolder(folder); // a new process: the write makes the data source again
             DBSessionFactory.getDBSession(ds).executeNonQuery("insert into eap_accInformation(name,value) values('IsBookkeepOnlyWhenVoucherAudit','deleted')");
             Assert.Contains("'state':'true'", make());
-            Assert.Equal("p84:1,2新账套:2|2|1|0|0|0|0", Value("CALVERIXSystem", places)); // its own new plan and the default class only
+            Assert.Equal("p84:1,2新账套:2|2|1|0|0|0|0|0|0|0", Value("CALVERIXSystem", places)); // its own new plan and the default class only
             Assert.Equal("0", Value(ds, "select count(*) from eap_accInformation where value='deleted'"));
             Assert.Contains("保存成功", JsonConvert.SerializeObject(api.SaveCarryForward(reserved)));
         }

@@ -50,7 +50,8 @@ namespace Ufida.T.SM.Service
         }
 
         /// <summary>Deletes the account: its row of EAP_Account, its backup plan places (a plan left with no account goes too), its sub-company
-        /// rows (as parent or sub company), its company-class places, its OSS backup time, its carry-forward rows, its function locks, and its data source (dropped).</summary>
+        /// rows (as parent or sub company), its company-class places, its OSS backup time, its carry-forward rows, its function locks, its voucher-message subscriptions,
+        /// its e-invoice connection, its portal logo, and its data source (dropped).</summary>
         public bool DeleteAccount(string accountId)
         {
             AccountStruct account = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountById(accountId);
@@ -62,7 +63,10 @@ namespace Ufida.T.SM.Service
                 + s.executeNonQuery("delete from EAP_MultiCompanyClassMap where AccId=@id", new SqlParameter("@id", accountId))
                 + s.executeNonQuery("delete from SM_Backup2OssAccSet where DsName=@ds", new SqlParameter("@ds", account.DsName))
                 + s.executeNonQuery("delete from SM_CarryForward where accnum=@num", new SqlParameter("@num", account.AccountNum))
-                + s.executeNonQuery("delete from eap_mutex where Acaa_Num=@num", new SqlParameter("@num", account.AccountNum)));
+                + s.executeNonQuery("delete from eap_mutex where Acaa_Num=@num", new SqlParameter("@num", account.AccountNum))
+                + s.executeNonQuery("delete from SM_DevVoucherMessageSet where DsName=@ds", new SqlParameter("@ds", account.DsName))
+                + s.executeNonQuery("delete from EAP_AccountEInvoice where DsName=@ds", new SqlParameter("@ds", account.DsName))
+                + s.executeNonQuery("delete from eap_CustomLogo where cAcc_Num=@num", new SqlParameter("@num", Convert.ToString(account.AccountNum))));
             Ufida.T.Stubs.SqlStandIn.Drop(account.DsName);
             return true;
         }
