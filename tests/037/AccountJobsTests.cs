@@ -64,12 +64,17 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Matches("^uftdata\\d{6}_000002$", ds);
             Assert.True(File.Exists(Path.Combine(folder, ds + ".db")));
             Assert.Equal("2026|2|2026-02-01|2", Value(ds, "select (select value from eap_accInformation where name='EnableYear') || '|' || (select value from eap_accInformation where name='EnablePeriod') || '|' || date(begindate) || '|' || (select idEnablePeriod from eap_accInformation where name='GL' and value='1') from SM_Period where currentperiod=2"));
-            Assert.Equal("pw3|0", Value("CALVERIXSystem", "select password || '|' || isAdmin from eap_user where name='zhang'"));
+            Assert.Equal("pw3|1", Value("CALVERIXSystem", "select password || '|' || isAdmin from eap_user where name='zhang'"));
             Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
             Assert.Equal("IsBookkeepOnlyWhenVoucherAudit=1 FI,TradeKind=01 FI,mbmessagechannel=", Value(ds, "select group_concat(name || '=' || value || ifnull(' ' || SysID,''),',') from eap_accInformation where name in ('IsBookkeepOnlyWhenVoucherAudit','DocType','TradeKind','mbmessagechannel')"));
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u1','zhang',2,'UFIDA_T_PLUS')"); // J122: a task in it, listed in the task page's account box (accounts of the edition)
             Assert.Equal("2 新账套", string.Join(";", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetAccountAllCategory(true).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["acaa_Num"] + " " + r["cAcc_Name"])));
+            // issue 144: signed in to the new account, its administrator is one (a function right passes) and its user list shows him, under the id he signed in with
+            Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().SimulationLoginByAccNum("zhang", "pw3", "2", "browser", "s098", DateTime.Today);
+            Assert.True(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>().IsHasAuth("", "GL0101", "Read"));
+            var list = new AjaxActionContext { RequestData = { { "PageIndex", 0 }, { "PageSize", 20 } } };
+            Assert.Equal(TPContext.Current.User.UserID + " zhang", string.Join(";", ((Ufida.T.EAP.Data.UFTable)new Ufida.T.SM.UIP.Privilege.UserList().RunAjaxAction("LoadDataAction", list).ResponseData.Data).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["id"] + " " + r["name"])));
         }
 
         [Fact] // J098, J004, J160: the modules offered and left unticked are off in the new account, also in the second one made in the session;
