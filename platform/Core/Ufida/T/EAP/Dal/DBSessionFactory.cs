@@ -10,7 +10,8 @@ namespace Ufida.T.EAP.Dal
 {
     /// <summary>
     /// Opens sessions on a data source. The data sources are SQLite files of the SQL stand-in in the
-    /// folder the DataFolder setting names; a new file gets the tables of the schema files.
+    /// folder the DataFolder setting names; a new file gets the tables of the schema files, then the rows every account
+    /// holds from its start (schema/presets).
     /// </summary>
     public static class DBSessionFactory
     {
@@ -66,7 +67,7 @@ namespace Ufida.T.EAP.Dal
         private static IEnumerable<string> SchemaScripts()
         {
             Assembly assembly = typeof(DBSessionFactory).Assembly;
-            foreach (string name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".sql")).OrderBy(n => n))
+            foreach (string name in assembly.GetManifestResourceNames().Where(n => n.EndsWith(".sql")).OrderBy(n => n.Contains(".schema.presets.")).ThenBy(n => n))
             {
                 using (StreamReader reader = new StreamReader(assembly.GetManifestResourceStream(name)))
                 {
