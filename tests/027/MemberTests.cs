@@ -121,6 +121,13 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("100|1|1203", Value("select cast(storageamount as int)||'|'||idmarketingOrgan||'|'||poststate from ME_MemberStorage where externalcode='POS-1'"));
             Assert.Equal("105|105", Value("select cast(balancestorage as int)||'|'||cast(totalstorage as int) from AA_DR_Member where id=1"));
             Assert.Equal("2121|100|1", Value("select storagetype||'|'||cast(storage as int)||'|'||idmarketingOrgan from AA_DR_MemberStorageDetails where idmember=1 and vouchercode=(select code from ME_MemberStorage where externalcode='POS-1')"));
+            // from the till (IsPosPost) of account 1, made by user 2 of organ 2 (the retail customer now of organ 2 only; member 1, now 银卡, takes stored value): stored as his organ's
+            Sql("update AA_DR_MemberType set isstorage=1 where id=2; insert into eap_user (id,code,name,IdMarketingOrgan) values ('2','u2','李四',2); insert into AA_MarketingOrgan (id,code,name) values (2,'02','分部');" +
+                "update AA_Partner set idmarketingOrgan=2 where id=9; insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','2')");
+            DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc1')");
+            ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(new MemberStorageDTO { ExternalCode = "POS-2", MakerId = "2", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "02" }, StorageMutiSettleDetails = CashOf100(),
+                StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } }, new Dictionary<string, object> { { "IsPosPost", true }, { "AccNum", 1 } });
+            Assert.Equal("100|2", Value("select cast(storageamount as int)||'|'||idmarketingOrgan from ME_MemberStorage where externalcode='POS-2'"));
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace Ufida.T.EAP.Privilege.Service
     /// <summary>
     /// 用户与用户组（plainest form）: 账套库的 eap_user，带上其人员（AA_Person，IdPerson）与营销机构；组的成员是 EAP_UserGroupRelation。
     /// 给了数据源名（dsName）的查那个库，否则查当前用户的账套。当前用户是登录的用户：账套里有他的行用那一行，否则是系统库里登录所查的那一行；
-    /// 他的营销机构是登录时定下的（UserInfo.CurrentMarketOrg）。
+    /// 他的营销机构是登录时定下的（UserInfo.CurrentMarketOrg），上下文没有的是他 eap_user 的 IdMarketingOrgan，那也为空的如登录所取。
     /// 购买信息没有许可：购买的账套数、用户数为0，已用的是表里的。
     /// </summary>
     public class UserService : IUserService, IUserListService, IGroupService
@@ -66,8 +66,10 @@ namespace Ufida.T.EAP.Privilege.Service
             UserInfo info = TPContext.Current.User;
             if (info == null || string.IsNullOrEmpty(info.UserID)) return null;
             UserDTO user = FindOne(info.DataSource, info.UserID) ?? FindOne(DBSessionFactory.SystemDataSource, info.UserID);
-            if (user == null || info.CurrentMarketOrg == null) return user;
-            user.MarketingOrganDTO = user.MarketingOrgan = (MarketingOrganDTO)new DTOPersister(DBSessionFactory.getDBSession(info.DataSource)).SearchByID(new MarketingOrganDTO(), info.CurrentMarketOrg.ID);
+            if (user == null) return user;
+            object org = info.CurrentMarketOrg != null ? info.CurrentMarketOrg.ID : user.IdMarketingOrgan ?? Ufida.T.SM.Login.Service.LoginService.FirstMarketingOrgan(DBSessionFactory.getDBSession(info.DataSource));
+            if (org == null || org is DBNull) return user;
+            user.MarketingOrganDTO = user.MarketingOrgan = (MarketingOrganDTO)new DTOPersister(DBSessionFactory.getDBSession(info.DataSource)).SearchByID(new MarketingOrganDTO(), org);
             user.IdMarketingOrgan = user.MarketingOrganDTO == null ? null : user.MarketingOrganDTO.ID;
             return user;
         }

@@ -57,7 +57,7 @@ namespace Ufida.T.SM.Login.Service
             session = DBSessionFactory.getDBSession(info.DataSource);
             try
             {
-                object org = session.findValue("select top 1 id from AA_MarketingOrgan order by id");
+                object org = FirstMarketingOrgan(session);
                 info.CurrentMarketOrg = org == null || org is DBNull ? null : new MarketOrg { ID = Convert.ToString(org) };
                 if (info.PersonId != null) info.PersonName = Convert.ToString(session.findValue("select name from AA_Person where id=@id", new SqlParameter("@id", info.PersonId)));
             }
@@ -72,6 +72,12 @@ namespace Ufida.T.SM.Login.Service
             }
             Register(info);
             return info;
+        }
+
+        /// <summary>账套的营销机构：AA_MarketingOrgan 的第一个</summary>
+        internal static object FirstMarketingOrgan(DBSession session)
+        {
+            return session.findValue("select top 1 id from AA_MarketingOrgan order by id");
         }
 
         /// <summary>密码为表中所存的，或其MD5(同步工具的离线导入所送)</summary>
