@@ -50,19 +50,12 @@ namespace Ufida.T.Tests.QueryExt
             Environment.SetEnvironmentVariable("TPLUS_SitePath", dir);
             PlanDeleted.Ids.Clear();
 
-            search = new SearchInfo { Code = "QC", Name = "GL_FormulaQC", Title = "期初", SearchType = SearchType.ReportType };
-            SearchInfoBE.SearchInsert(search);
-            plan = new SearchPlanInfo { PlanName = "系统", SearchInfo = search, SearchStyle = SearchStyle.Report, IsSystem = true };
-            SearchPlanInfoBE.SearchPlanInfoInsert(plan);
-            foreach (string field in new[] { "AccountCode", "DCDirection" })
+            // the program's search GL_FormulaQC and its system plan, grouped by the account and the direction
+            search = SearchInfoBE.GetSearchInfoByName("GL_FormulaQC");
+            plan = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(search.ID.ToString()).Single();
+            foreach (SearchPlanItem item in SearchPlanItemBE.GetSearchPlanItems(plan.ID.ToString(), true, SearchStyle.Report).Where(i => i.SearchItem.FieldName == "AccountCode" || i.SearchItem.FieldName == "DCDirection"))
             {
-                SearchItem item = new SearchItem { SearchId = search.ID, FieldName = field, FieldTitle = field, BeginDefault = "", EndDefault = "", IsSystem = field == "AccountCode" };
-                SearchItemBE.SearchItemInsert(item);
-                item.CtrlInfo.ItemID = item.ID.ToString();
-                SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(item.CtrlInfo);
-                SearchPlanItem planItem = new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = item, BeginValue = "1001" };
-                SearchPlanItemBE.SearchPlanItemInsert(planItem);
-                GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = item.ID.ToString(), FieldName = field, IsGroup = true });
+                GroupItemInfoBE.ItemGroupInfoInsert(new GroupItemInfo { PlanID = plan.ID.ToString(), ItemID = item.SearchItem.ID.ToString(), FieldName = item.SearchItem.FieldName, IsGroup = true });
             }
         }
 
@@ -78,7 +71,7 @@ namespace Ufida.T.Tests.QueryExt
             SearchInfo copy = SearchInfoBE.GetSearchInfoByName("GL_FormulaQC2");
             SearchPlanInfo copied = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(copy.ID.ToString()).Single();
             SearchPlanItemCollection items = SearchPlanItemBE.GetSearchPlanItems(copied.ID.ToString(), true, SearchStyle.Report);
-            Assert.Equal(new[] { "AccountCode", "DCDirection" }, items.Select(i => i.SearchItem.FieldName));
+            Assert.Equal(new[] { "AccountCode", "Year", "Period", "DCDirection", "Currency", "GetValue" }, items.Select(i => i.SearchItem.FieldName));
             Assert.All(items, i => Assert.Equal(copy.ID.ToString(), i.SearchItem.SearchId.ToString()));
             Assert.Equal(2, GroupItemInfoBE.GetPlanItemGroupInfoListByPlanId(copied.ID.ToString()).Count);
             GroupItemInfoBE.SetGroupFieldVisibility("GL_FormulaQC", new[] { "DCDirection" }, false);
@@ -91,13 +84,13 @@ namespace Ufida.T.Tests.QueryExt
             SearchPlanInfo mine = SearchPlanInfoBE.GetSearchPlanInfoByID(plan.ID.ToString(), true);
             mine.PlanName = "我的";
             mine.SearchPlanItems.RemoveAt(0); // a system condition: the copy keeps it
-            mine.SearchPlanItems[0].BeginValue = "00";
+            mine.SearchPlanItems.Single(i => i.SearchItem.FieldName == "DCDirection").BeginValue = "00";
             SearchPlanInfo saved = new SearchPlanSaver().SaveUserPlan_ByName(mine, "GL_FormulaQC", "1");
             Assert.NotEqual(plan.ID.ToString(), saved.ID.ToString());
-            SearchItem direction = saved.SearchPlanItems.Single().SearchItem;
+            SearchItem direction = saved.SearchPlanItems.Single(i => i.SearchItem.FieldName == "DCDirection").SearchItem;
             Assert.Equal(new[] { "借方", "贷方", "自借", "自贷", "" }, direction.CtrlInfo.EnumItems.Select(e => e.Name));
             SearchPlanInfo stored = SearchPlanInfoBE.GetUserSearchPlanInfoByName("我的", "1", "GL_FormulaQC", false, ExternalType.PC);
-            Assert.Equal(new[] { "AccountCode:1001", "DCDirection:00" }, stored.SearchPlanItems.Select(i => i.SearchItem.FieldName + ":" + i.BeginValue));
+            Assert.Equal(new[] { "AccountCode:", "Year:", "Period:", "DCDirection:00", "Currency:", "GetValue:" }, stored.SearchPlanItems.Select(i => i.SearchItem.FieldName + ":" + i.BeginValue));
             Assert.Equal(stored.ID.ToString(), SearchPlanInfoBE.IsExistUserPlan("我的", "GL_FormulaQC", "1", false, ExternalType.PC));
 
             new SearchPlanSaver().DeleteSearchPlan(stored);
@@ -112,7 +105,6 @@ namespace Ufida.T.Tests.QueryExt
             DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into AA_MarketingOrgan(id,code,name) values(7,'02','分部'),(5,'01','总部')");
             ServiceFactory.getService<ILogin>().UnRegister("s011", "");
             ServiceFactory.getService<ILogin>().SimulationLoginByAccNum("wang", "pw", "1", "", "s011", new DateTime(2026, 3, 18));
-            SearchInfoBE.CopySearchInfo("GL_FormulaQC", "GL_FormulaFZZJ");
             SearchPlanInfo fzzj = SearchPlanInfoBE.GetSearchPlanInfoListBySearchId(SearchInfoBE.GetSearchInfoByName("GL_FormulaFZZJ").ID.ToString()).Single();
             fzzj = SearchPlanInfoBE.GetSearchPlanInfoByID(fzzj.ID.ToString(), true);
             fzzj.PlanName = "辅助";
@@ -143,11 +135,6 @@ namespace Ufida.T.Tests.QueryExt
             new SearchPlanSaver().FormatSearchItem(item);
             Assert.Equal("2026.02|2026.01", item.BeginDefault + "|" + item.EndDefault);
 
-            SearchItem year = new SearchItem { SearchId = search.ID, FieldName = "Year", FieldTitle = "年", BeginDefault = "", EndDefault = "" };
-            SearchItemBE.SearchItemInsert(year);
-            year.CtrlInfo.ItemID = year.ID.ToString();
-            SearchItemCtrlInfoBE.SearchItemCtrlInfoInsert(year.CtrlInfo);
-            SearchPlanItemBE.SearchPlanItemInsert(new SearchPlanItem { PlanID = plan.ID.ToString(), SearchItem = year, BeginValue = "" });
             SearchPlanInfo mine = SearchPlanInfoBE.GetSearchPlanInfoByID(plan.ID.ToString(), true);
             mine.PlanName = "年份";
             SearchPlanInfo saved = new SearchPlanSaver().SaveUserPlan_ByName(mine, "GL_FormulaQC", "1");

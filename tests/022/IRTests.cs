@@ -29,7 +29,7 @@ namespace Ufida.T.Tests.IR
             db = DBSessionFactory.getDBSession();
         }
 
-        private static DataTable Card(string code)
+        internal static DataTable Card(string code)
         {
             DataTable dt = new DataTable();
             foreach (string c in "id,ts,Code,Name,Memo,SuccessCreateFlag,FromVoucher,TCVoucher,ToVoucher,ReconciliationDimension,ExpenseItem,BillType,TaxRate,SettleStyle,BankAccount,BusiType".Split(',')) dt.Columns.Add(c);
@@ -46,7 +46,7 @@ namespace Ufida.T.Tests.IR
         }
 
         /// <summary>A POST of the tree-card page (menu ARAP0601) through the web app's ajaxaction door.</summary>
-        private static string PlanPage(string action, string body)
+        internal static string PlanPage(string action, string body)
         {
             StringWriter output = new StringWriter();
             System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(output, "action=" + action, "ajaxaction/Ufida.T.IR.UIP.PlanOption,Ufida.T.IR.UIP.ashx", body));
@@ -144,7 +144,16 @@ namespace Ufida.T.Tests.IR
         private IRInteReconciliationDoubleListController Reconciliation()
         {
             db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/022/reconciliation.sql")));
+            Pick("S05", "", "");
             return new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
+        }
+
+        /// <summary>The double list's panel's 确定 (IRInteReconciliationDoubleListSearch.js): the scheme and dates typed become the current plan of each style the double list reads.</summary>
+        internal static void Pick(string scheme, string begin, string end)
+        {
+            foreach (string style in new[] { "QueryDefault", "Voucher" })
+                AjaxSearchHelp.GetSqlWhere4ClientData(System.Xml.Linq.XElement.Parse(AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", style, "")).Attribute("ID").Value,
+                    new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "91101", B = scheme }, new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "91102", B = begin, E = end } });
         }
 
         [Fact]
@@ -163,7 +172,7 @@ namespace Ufida.T.Tests.IR
         }
 
         /// <summary>BAPView/DoubleList.aspx of the reconciliation on the query's IsFirst: the page as the web app renders it.</summary>
-        private static string DoubleListPage(string isFirst)
+        internal static string DoubleListPage(string isFirst)
         {
             StringWriter output = new StringWriter();
             System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(output, "controller=Ufida.T.IR.UIP.IRInteReconciliationDoubleListController,Ufida.T.IR.UIP&SearchName=IR_InteRecoDoubleList&IsFirst=" + isFirst, "BAPView/DoubleList.aspx"));
@@ -275,7 +284,7 @@ namespace Ufida.T.Tests.IR
                 "'dataArry':[['Amount','金额','金额','False','','','{0}','原币金额','原币金额','False','','','True','True','True']]}";
             Assert.DoesNotContain("error", PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':" + rule.Replace("{0}", "OrigAmount") + ",'ToVoucherDetails':" + rule.Replace("{0}", "ArapMultiSettleDetails.OrigAmount") + "}," +
                 "'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(Card("S06")) + "}"));
-            db.executeNonQuery("update EAP_SearchPlanItem_Ext set BeginValue='S06' where BeginValue='S05'");   // the double list on scheme S06
+            Pick("S06", "", "");   // the double list on scheme S06
             ServiceFactory.getService<IIRInteReconciliationSettlementInfoSettingService>().Save(new IRInteReconciliationSettlementInfoSettingDTO { IdSettleStyle = "3", IdBankAccount = "1" }, "S06");
             Dictionary<string, int> result = page.BatchGenVoucher("S06", new[] { "11,3", "13,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
@@ -292,6 +301,8 @@ namespace Ufida.T.Tests.IR
         public void J062_UnTickSearchPageTakesTheStatementDatesForTradeAndTickDates()
         {
             Reconciliation();
+            // the double list's quick query (its statement dates) as the user keeps it
+            AjaxSearchHelp.GetSqlWhere4ClientData("91204", new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "91103", B = "2026-12-01", E = "2026-12-31" } });
             StringWriter html = new StringWriter();
             System.Web.HttpContext.Current = new System.Web.HttpContext(new SiteRequest(html, "controller=Ufida.T.IR.UIP.IRUnTickSearchController,Ufida.T.IR.UIP&SearchName=IR_UnTick"));
             new Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchView { AppRelativeVirtualPath = "~/BAPView/VoucherSearch.aspx" }.ProcessRequest(System.Web.HttpContext.Current);
@@ -304,9 +315,6 @@ namespace Ufida.T.Tests.IR
         public void J062_the_double_list_from_its_menu_leads_to_its_panel_whose_OK_keeps_the_plan_typed_frees_the_lock_and_lists_its_rows()
         {
             Reconciliation();
-            db.executeNonQuery("insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values (6,1,'IR_InteRecoDoubleList','条件',1,0,1); insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values (6,6,1,1,'S05'); insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (3,1,'TextBox',0,'Horizion')");
-            // the panel's date, under the name 022 reads it (IRInteReconciliationConfig.SetOppVoucherSearchItems)
-            db.executeNonQuery("insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values (5,1,'IRBankAccountStatementDTO.VoucherDate','DealTime','日期',1,'=',1); insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum) values (7,6,5,2); insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values (4,5,'DateTextBox',0,'Horizion')");
             string js = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", "FI", "IR", "IRInteReconciliation", "JS");
             // opened from its menu (IsFirst=Yes) the double list takes its lock and its script leads to the search panel: the panel spc with its controller's script
             Assert.DoesNotContain("<td>", DoubleListPage("Yes"));
@@ -316,7 +324,7 @@ namespace Ufida.T.Tests.IR
             new Ufida.T.BAP.Web.Voucher.VoucherSearch.VoucherSearchView { AppRelativeVirtualPath = "~/" + to.Groups[1].Value }.ProcessRequest(System.Web.HttpContext.Current);
             System.Web.HttpContext.Current.Response.Flush();
             System.Web.HttpContext.Current = null;
-            Assert.Contains("<div id=\"spc\" class=\"SearchPlanControl\" SearchName=\"IR_InteRecoDoubleList\" PlanId=\"6\"", panel.ToString());
+            Assert.Contains("<div id=\"spc\" class=\"SearchPlanControl\" SearchName=\"IR_InteRecoDoubleList\" PlanId=\"91201\"", panel.ToString());
             Assert.Contains("src=\"/tplus/FI/IR/IRInteReconciliation/JS/IRInteReconciliationDoubleListSearch.js\"", panel.ToString());
             // its 确定 keeps what is typed as the plan of each style the double list reads (AjaxSearchHelp.GetSqlWhere4ClientData), frees the lock (the controller's logOutFunction)
             // and opens the double list again (IsFirst=No): the scheme emptied lists nothing, S05 its rows
@@ -331,7 +339,7 @@ namespace Ufida.T.Tests.IR
                 string scheme = v[0];
                 foreach (string style in styles)
                     AjaxSearchHelp.GetSqlWhere4ClientData(System.Xml.Linq.XElement.Parse(AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", style, "")).Attribute("ID").Value,
-                        new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "1", B = scheme }, new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "5", B = v[1], E = v[2] } });
+                        new List<Ufida.T.EAP.SearchControl.SearchItemValue> { new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "91101", B = scheme }, new Ufida.T.EAP.SearchControl.SearchItemValue { itemID = "91102", B = v[1], E = v[2] } });
                 // the double list's script reads the scheme of its untickings from that plan (GetCurrentSearchPlanXml with UserID "")
                 Assert.Contains("FieldName=\"IRReconciliationSchemeDTO.Code\" BeginValue=\"" + scheme + "\"", AjaxSearchHelp.GetCurrentSearchPlanXml("IR_InteRecoDoubleList", "Voucher", ""));
                 new IRInteReconciliationDoubleListSearchController().logOutFunction();

@@ -110,21 +110,20 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into IR_Reconciliation_Scheme(id,code,name) values(5,'S05','银行对账');" +
                 "insert into IR_SettlementInfoSetting(id,SchemeID,UserId,idSettleStyle,idBankAccount) values(1,5,9,'3','1'),(2,5,4,'7','2');" +
-                "insert into eap_Voucher(id,name,DtoName,Title) values(1,'IRSettlementInfoSetting','IRInteReconciliationSettlementInfoSettingDTO','结算信息设置');" +
-                "insert into eap_VoucherControls(id,voucherid,Name,Title,FieldName,FieldType) values(1,1,'SettleStyle','结算方式','idSettleStyle','Reference'),(2,1,'BankAccount','银行账户','idBankAccount','Reference')");
+                "insert into AA_SettleStyle(id,code,name) values (3,'03','电汇'),(4,'04','现金'); insert into AA_BankAccount(id,code,name) values (1,'BA1','基本户'),(2,'BA2','一般户')");
             WebSessionTests.Site web = Site();
             string card = web.Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05");
-            Assert.Contains("结算方式: <span id=\"idSettleStyle\">3</span>", card);
-            Assert.Contains("银行账户: <span id=\"idBankAccount\">1</span>", card);
+            Assert.Contains("结算方式: <span id=\"SettleStyle\">电汇</span>", card);
+            Assert.Contains("银行账户: <span id=\"BankAccount\">基本户</span>", card);
             // its scripts are the repo's: the boxes of SettleStyle and BankAccount open to typing, 确定 keeps them through the controller's AjaxPro Save, 取消 closes the card
             string webDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web"), script = "";
             foreach (System.Text.RegularExpressions.Match js in System.Text.RegularExpressions.Regex.Matches(card, "src=\"/tplus/([^\"]*\\.js)\"")) script += File.ReadAllText(Path.Combine(webDir, js.Groups[1].Value));
-            Assert.Contains("name=\"WebVoucher1$SettleStyle\" value=\"3\" readonly=\"readonly\"", card);
+            Assert.Contains("name=\"WebVoucher1$SettleStyle\" value=\"电汇\" data-id=\"3\" readonly=\"readonly\"", card);
             Assert.Contains("Voucher.Edit(\"WebVoucher1\", [\"SettleStyle\", \"BankAccount\"]);", script);
             Assert.Contains("card.Save({ IdSettleStyle: Voucher.Value(\"WebVoucher1\", \"SettleStyle\"), IdBankAccount: Voucher.Value(\"WebVoucher1\", \"BankAccount\") },", script);
             Assert.Contains("document.getElementById(\"btnCancle\").onclick = function () { window.close(); return false; };", script);
             Assert.Equal("true", web.Send("ajaxpro/Ufida.T.IR.UIP.IRInteReconciliationSettlementInfoSettingController,Ufida.T.IR.UIP.ashx", "{\"dto\":{\"IdSettleStyle\":\"4\",\"IdBankAccount\":\"2\"},\"schemeCode\":\"S05\"}", ajaxMethod: "Save"));
-            Assert.Contains("结算方式: <span id=\"idSettleStyle\">4</span>", web.Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05"));
+            Assert.Contains("结算方式: <span id=\"SettleStyle\">现金</span>", web.Send("FI/IR/IRInteReconciliation/IRInteReconciliationSettlementInfoSetting.aspx?schemeCode=S05"));
         }
 
         [Fact]
