@@ -27,7 +27,6 @@ namespace Ufida.T.Examples
             Example034.Calendar(db, "Promotion", "Member");
             // the signed-in user of the account (the user service reads him from eap_user)
             if (db.getCount("eap_user", "id='1'") == 0) db.executeNonQuery("insert into eap_user (id, code, name) values ('1', 'demo', 'demo')");
-            Example029.PromotionEnums(db);
             // the account's default member type (every promotion but the member ones gets it)
             if (db.getCount("AA_DR_MemberType", "id=1") == 0) db.executeNonQuery("insert into AA_DR_MemberType (id, code, name) values (1, '01', '普通会员')");
             if (db.getCount("AA_DR_Store", "id=1") == 0) db.executeNonQuery("insert into AA_DR_Store (id, code, name) values (1, 'S01', '总店')");
@@ -36,8 +35,7 @@ namespace Ufida.T.Examples
             if (input[0] == "gift")
             {
                 // an audited single-item gift promotion (type 2104) for customer 7: buy 10 of inventory 5, get 1 of inventory 6
-                db.executeNonQuery("delete from eap_EnumItem where id='2104'; insert into eap_EnumItem (id, code, name) values ('2104', '05', '单品赠货');"
-                    + "delete from PR_SalesPromotion where id=10; insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject, PromotionDetails) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'0001', 0, 0, 0, '1625', '买10送1');"
+                db.executeNonQuery("delete from PR_SalesPromotion where id=10; insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject, PromotionDetails) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'0001', 0, 0, 0, '1625', '买10送1');"
                     + "delete from PR_SalesPromotion_Customer where id=10; insert into PR_SalesPromotion_Customer (id, idSalesPromotionDTO, idCustomer) values (10, 10, 7);"
                     + "delete from PR_SalesPromotion_b where id=11; insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, quantitymeet, giftitem) values (11, 10, 5, 1, 10, 1);"
                     + "delete from PR_SalesPromotion_Mult where id=12; insert into PR_SalesPromotion_Mult (id, idSalesPromotionDetailDTO, idinventory, idunit, retailprice) values (12, 11, 6, 1, 3.5);");

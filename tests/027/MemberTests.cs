@@ -128,14 +128,13 @@ namespace Ufida.T.Tests.ME
         {
             // a top-up of 100 reaches rule 01 (type 1 → 2 from a single top-up of 0): audited at once, member 1 becomes type 2
             Sql(Settlement);
-            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5);" +
-                "insert into eap_enum(id,enumType,code,name) values ('1200','DocPostStates','00','未记账'),('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账')");
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
             IMemberStorage storage = ServiceFactory.getService<IMemberStorage>();
             storage.CreateMemberStorage(new MemberStorageDTO { ExternalCode = "UP-1", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" }, StorageMutiSettleDetails = CashOf100(),
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } }, new Dictionary<string, object> { { "IsAudit", true } });
             Assert.Equal("2|105|1", Value("select idmembertype||'|'||cast(balancestorage as int)||'|'||(select count(*) from AA_DR_MemberUpgradeRecord where idmember=1 and upgradetype='1663') from AA_DR_Member where id=1"));
             storage.Unaudit(storage.FindById(Value("select id from ME_MemberStorage where externalcode='UP-1'")));
-            Assert.Equal("1|5|0|1200", Value("select idmembertype||'|'||cast(balancestorage as int)||'|'||(select count(*) from AA_DR_MemberUpgradeRecord)||'|'||(select poststate from ME_MemberStorage) from AA_DR_Member where id=1"));
+            Assert.Equal("1|5|0|93000", Value("select idmembertype||'|'||cast(balancestorage as int)||'|'||(select count(*) from AA_DR_MemberUpgradeRecord)||'|'||(select poststate from ME_MemberStorage) from AA_DR_Member where id=1"));
         }
 
         private static List<MemberStorageMutiSettleDetailDTO> CashOf100()
@@ -152,8 +151,7 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J073_PosShiftGetsItsTopUpsBySettleStyle()
         {
-            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账');" +
-                "insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','1203','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','1203','POS2','SH1');" +
+            Sql("insert into ME_MemberStorage (id,code,poststate,poscode,shiftvouchercode) values (1,'S1','93003','POS1','SH1'),(2,'S2','637','POS1','SH1'),(3,'S3','93003','POS2','SH1');" +
                 "insert into ME_MemberStorage_MutiSettle (id,idMemberStorageDTO,idsettleStyle,storageamount) values (1,1,7,100),(2,2,7,50),(3,2,8,20),(4,3,7,999)");
             string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
             Assert.Equal(new[] { "7|150", "8|20" }, info.TrimEnd(',').Split(',').OrderBy(x => x));
@@ -191,7 +189,7 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J063_TopUpRulesOfAMemberFollowItsTypeAndItsTotal()
         {
-            Sql("insert into eap_EnumItem (id,code,name) values ('2099','01','单次储值'),('2100','02','累计储值'); insert into AA_DR_Member_Storage (idmember,balancestorage,balanceTotalStorage) values (1,0,300);" +
+            Sql("insert into AA_DR_Member_Storage (idmember,balancestorage,balanceTotalStorage) values (1,0,300);" +
                 "insert into AA_DR_MemberType_StorageRule (id,idMemberTypeDTO,storagetype,fullamount,presentamount,effectivedate) values (1,1,'2099',100,10,'2026-01-01'),(2,1,'2099',500,80,'2026-01-01'),(3,1,'2100',350,20,'2026-01-01'),(4,2,'2099',50,8,'2026-01-01')");
             // 100 now: the single top-up rule of 100 and the total of 300 + 100 over 350
             System.Data.DataTable rules = ServiceFactory.getService<IMemberStorage>().GetSingleMemberStorageRules(new DateTime(2026, 12, 13), "100", "M1");

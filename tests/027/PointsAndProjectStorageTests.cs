@@ -151,7 +151,6 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J067_GiftVoucherIsAuditedUnauditedChangedAndDeleted()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_enum(id,enumType,code,name) values ('2230','VoucherOutStockState','00','未出库'),('2231','VoucherOutStockState','01','已出库')");
             IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
             IntegralForGiftDTO read = CreatedGiftVoucher();
             Assert.Equal("181", read.VoucherState?.Id);
@@ -198,7 +197,7 @@ namespace Ufida.T.Tests.ME
             IntegralForStorageDetailDTO detail = Assert.Single(storage.MemberChanged(null, "2026-12-13"));
             Assert.Equal(new decimal?[] { 300, 30, 30, 50 }, new[] { detail.ForStorageIntegral, detail.ForStorageAmount, detail.BalanceIntegralAfter, detail.BalanceStorageAfter });
             storage.Audit(new IntegralForStorageDTO { ID = 1, Code = "ME28-001", VoucherDate = new DateTime(2026, 12, 13), Ts = "t1" });
-            Assert.Equal("1201", Value("select poststate from ME_IntegralForStorage where id=1"));
+            Assert.Equal("637", Value("select poststate from ME_IntegralForStorage where id=1"));
             // member 1: 330 - 300 points, 20 + 30 stored value (30 of it from points), a 2118 points detail and a 2123 stored-value detail
             Assert.Equal("30|50|30", Value("select cast(balanceintegral as int)||'|'||cast(balancestorage as int)||'|'||cast(balanceinteforstorage as int) from AA_DR_Member where id=1"));
             Assert.Equal("2118|300|2123|30", Value("select (select integraltype||'|'||cast(integral as int) from AA_DR_MemberIntegralDetails where vouchercode='ME28-001')||'|'||(select storagetype||'|'||cast(storage as int) from AA_DR_MemberStorageDetails where vouchercode='ME28-001' and idmember=1)"));

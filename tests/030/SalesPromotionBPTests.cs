@@ -32,7 +32,6 @@ namespace Ufida.T.Tests.PR
             db = DBSessionFactory.getDBSession();
             Ufida.T.Tests.RE.RetailTests.Calendar(db, "Promotion", "Member");
             db.executeNonQuery("insert into eap_user (id, code, name, IdMarketingOrgan) values ('1', 'demo', 'demo', 1); insert into AA_DR_MemberType (id, code, name) values (1, '01', 'M'); insert into AA_DR_Store (id, code, name) values (1, 'S01', 'S');"
-                + "insert into eap_enum (id, enumType, code, name) values ('1615', 'DR_PromotionType', '00', 'D');"
                 + "insert into AA_Inventory (id, code, name) values (5, 'I05', 'A'); insert into AA_Inventory (id, code, name) values (6, 'I06', 'B');");
         }
 
@@ -97,7 +96,6 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J079_a_copy_read_before_another_closed_the_promotion_may_not_delete_it()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('189', 'VoucherState', '01', 'A'), ('190', 'VoucherState', '02', 'C')");
             SalesPromotionBP bp = new SalesPromotionBP();
             SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
             bp.Create(dto);
@@ -115,8 +113,7 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J079_a_cash_back_promotion_for_a_customer_is_read_back_with_his_address_contact_and_changed()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('2103', 'DR_PromotionType', '10', 'R');"
-                + "insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
+            db.executeNonQuery("insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
             SalesPromotionBP bp = new SalesPromotionBP();
             SalesPromotionDTO dto = NewDiscount(bp, new DateTime(2026, 12, 13));
             dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "2103", Code = "10" };
@@ -161,7 +158,7 @@ namespace Ufida.T.Tests.PR
             svc.Audit(dto);
             db.executeNonQuery("insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory) values (91, @id, 5), (92, @id, null)", new SqlParameter("@id", dto.ID));
             SalesPromotionDTO d = svc.FindById(dto.ID);
-            Assert.Equal("00 D 5", d.PromotionType.Code + " " + d.PromotionType.Name + " " + string.Join(",", d.Details.Select(x => x.Idinventory)));
+            Assert.Equal("00 整单折扣 5", d.PromotionType.Code + " " + d.PromotionType.Name + " " + string.Join(",", d.Details.Select(x => x.Idinventory)));
             d.IsChanged = true; d.EndDate = new DateTime(2027, 2, 28); d.MemberType = "1,01,M;"; d.DTOStatus = Ufida.T.EAP.Domains.DTOStatus.Modified;
             svc.Update(d);
             Assert.Equal("延长失效日期[2026-12-31]到[2027-02-28]", db.findValue("select Description from EAP_OperationLog"));
@@ -170,8 +167,6 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J079_a_new_promotion_takes_its_type_defaults_from_the_account_enumerations()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'), ('1628', 'DR_MeetCondition', '00', 'Q'),"
-                + "('2105', 'DR_PromotionCustomer', '00', 'C'), ('2166', 'DR_PromotionStore', '00', 'S'), ('2110', 'DR_TrussCondition', '00', 'T')");
             SalesPromotionDTO dto = new SalesPromotionBP().GetInstance("PR0506");
             Assert.Equal("1620|1628|2105|2166|2110", string.Join("|", dto.PromotionType.Id, dto.MeetCondition.Id, dto.PromotionCustomer.Id, dto.PromotionStore.Id, dto.TrussCondition.Id));
             Assert.True(dto.IsMultipleGift);
@@ -188,8 +183,7 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J081_a_sales_line_of_12_meets_the_buy_10_get_1_gift_promotion()
         {
-            db.executeNonQuery("insert into eap_EnumItem (id, code, name) values ('2104', '05', 'G');"
-                + "insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'01', 0, 0, 0, '1625');"
+            db.executeNonQuery("insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, ts, ismemberintegral, IsMultipleGift, AboveDiscountEffect, promotionObject) values (10, 'PR-SG1', '2104', '189', '2026-12-01', '2026-12-31', X'01', 0, 0, 0, '1625');"
                 + "insert into PR_SalesPromotion_Customer (id, idSalesPromotionDTO, idCustomer) values (10, 10, 7);"
                 + "insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, quantitymeet, giftitem) values (11, 10, 5, 1, 10, 1);"
                 + "insert into PR_SalesPromotion_Mult (id, idSalesPromotionDetailDTO, idinventory, idunit, retailprice) values (12, 11, 6, 1, 3.5);");
@@ -278,7 +272,7 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J082_the_till_gives_the_single_item_gift_to_a_receipt_that_meets_it()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'); insert into AA_Unit (id, code, name) values (1, '01', 'U')");
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, '01', 'U')");
             SalesPromotionBP bp = new SalesPromotionBP();
             // the till takes the promotions that run today
             SalesPromotionDTO dto = NewDiscount(bp, DateTime.Today);
@@ -304,8 +298,7 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J079_a_deleted_single_item_gift_promotion_leaves_its_gift_rows_to_no_later_promotion()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('2104', 'DR_PromotionType', '11', 'G'), ('181', 'VoucherState', '00', 'U');"
-                + "insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
+            db.executeNonQuery("insert into AA_Partner (id, code, name, sellcustomer, disabled) values (8, 'C08', 'P', 1, 0)");
             var svc = new Ufida.T.BAP.BusinessApplication.BusinessVoucher.BusinessVoucherServiceBase<SalesPromotionBP, SalesPromotionDTO>();
             Func<string, long, SalesPromotionDTO> make = (code, gift) =>
             {
@@ -329,7 +322,7 @@ namespace Ufida.T.Tests.PR
         [Fact]
         public void J082_the_till_gives_the_gifts_of_two_promotions_whose_gift_rows_share_a_unit()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('1620', 'DR_PromotionType', '05', 'G'); insert into AA_Unit (id, code, name) values (1, '01', 'U');"
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, '01', 'U');"
                 + "insert into AA_Inventory (id, code, name) values (7, 'I07', 'C')");
             Action<string, long, decimal, long, int> make = (code, item, meet, gift, count) =>
             {

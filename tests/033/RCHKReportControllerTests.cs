@@ -81,7 +81,7 @@ namespace Ufida.T.RCHK.Tests
             Assert.False((bool)s["settings"][0]["show"]);
             Assert.Equal("0", (string)s["settings"][0]["dimensions"][0]["checked"]);
             Assert.Equal(0.9m, (decimal)s["settings"][0]["warningvalue"][0]["value"]);
-            Assert.Equal("acc_SAAmount", DBSessionFactory.getDBSession("DS033").findValue("select Selector from RCHK_SearchItem where IsTop=1 and IdReport=10"));
+            Assert.Equal("acc_SAAmount", DBSessionFactory.getDBSession("DS033").findValue("select Selector from RCHK_SearchItem where IsTop=1 and IdReport=93110"));
         }
 
         [Fact]

@@ -148,7 +148,7 @@ namespace Ufida.T.Tests.TaskHost
             {
                 ServiceFactory.Register(typeof(IEnumService), new EnumService()); // the account's eap_enum, not another test's
                 DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState) values(1,'demo','acc1',1)");
-                DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账');" + sql);
+                DBSessionFactory.getDBSession("acc1").executeNonQuery(sql);
                 RunShipped(name);
                 ServiceFactory.Register(typeof(IEnumService), null);
             }
@@ -176,9 +176,9 @@ namespace Ufida.T.Tests.TaskHost
         [Fact]
         public void J074_audited_top_ups_are_posted()
         {
-            RunMember("会员储值单记账服务", "insert into ME_MemberStorage (id,code,voucherdate,idmember,storageamount,poststate,voucherstate,ts) values (1,'ME26-001','2026-12-01',1,500,'1203','189','t');" +
+            RunMember("会员储值单记账服务", "insert into ME_MemberStorage (id,code,voucherdate,idmember,storageamount,poststate,voucherstate,ts) values (1,'ME26-001','2026-12-01',1,500,'93003','189','t');" +
                 "insert into ME_MemberStorageDetail_b (id,idMemberStorageDTO,idmember,thisstorageamount,thispresentamount,ts) values (1,1,1,500,50,'t')");
-            Assert.Equal("1201", Acc1("select poststate from ME_MemberStorage where id=1"));
+            Assert.Equal("637", Acc1("select poststate from ME_MemberStorage where id=1"));
         }
 
         [Fact]

@@ -87,7 +87,6 @@ namespace Ufida.T.Tests.UA
 
         static void PromotionTypes()
         {
-            Sql("insert into eap_enum(id,enumType,code) values ('v2','VoucherState','02')");
             foreach (string c in new[] { "00", "01", "02", "03", "04", "05", "06", "07", "10", "11", "12" }) Sql("insert into eap_enum(id,enumType,code) values ('t" + c + "','DR_PromotionType','" + c + "')");
         }
 

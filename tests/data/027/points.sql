@@ -8,4 +8,3 @@ insert into ME_IntegralForGift (id,code,idmember,voucherdate,maker,thistotalinte
 insert into ME_IntegralForGift_b (id,idIntegralForGiftDTO,idinventory,idwarehouse,quantity,needtotalintegral) values (1,1,5,1,1,80);
 insert into ME_IntegralForStorage (id,code,voucherdate,maker,ts) values (1,'ME28-001','2026-12-13','demo','t1');
 insert into ME_IntegralForStorage_b (id,idIntegralForStorageDTO,idmember,forstorageintegral,forstorageamount) values (1,1,1,300,30);
-insert into eap_enum(id,enumType,code,name) values ('1201','DocPostStates','01','已记账');
