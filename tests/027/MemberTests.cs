@@ -116,9 +116,9 @@ namespace Ufida.T.Tests.ME
             dto.MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" };
             dto.StorageMutiSettleDetails = CashOf100();
             // stored and audited: member 1's stored value 5 + 100, a 2121 stored-value detail of the voucher
-            Sql("insert into eap_enum(id,enumType,code,name) values ('1203','DocPostStates','03','已审核'),('1201','DocPostStates','01','已记账'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
+            Sql("insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
             ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object> { { "IsAudit", true } });
-            Assert.Equal("100|1|1203", Value("select cast(storageamount as int)||'|'||idmarketingOrgan||'|'||poststate from ME_MemberStorage where externalcode='POS-1'"));
+            Assert.Equal("100|1|93003", Value("select cast(storageamount as int)||'|'||idmarketingOrgan||'|'||poststate from ME_MemberStorage where externalcode='POS-1'"));
             Assert.Equal("105|105", Value("select cast(balancestorage as int)||'|'||cast(totalstorage as int) from AA_DR_Member where id=1"));
             Assert.Equal("2121|100|1", Value("select storagetype||'|'||cast(storage as int)||'|'||idmarketingOrgan from AA_DR_MemberStorageDetails where idmember=1 and vouchercode=(select code from ME_MemberStorage where externalcode='POS-1')"));
             // from the till (IsPosPost) of account 1, made by user 2 of organ 2 (the retail customer now of organ 2 only; member 1, now 银卡, takes stored value): stored as his organ's
