@@ -40,8 +40,8 @@ namespace Ufida.T.Tests.SMUIP
         {
             DBSession acc = DBSessionFactory.getDBSession("acc7956");
             acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
-                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('2441','244','UseStockWarning','库存预警'),('1601','245','GL_Balance','科目余额表'),('2421','242','01','生日');" +
-                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseStockWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
+                "insert into eap_enum(id,enumType,code,name) values('1601','245','GL_Balance','科目余额表');" +
+                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseReceiveWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
             return acc;
         }
 
@@ -69,18 +69,16 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage"));
             Assert.Equal("SM_MC_EmailNoConnectionConfig", SaveRule(web, "SYS2501", "V2", "7", "chkMail")); // mail has no settings here
             Assert.Equal("SM_MC_SMSTemplateIsNotNull", SaveRule(web, "SYS2501", "V3", "7", "chkSMS")); // the voucher type has no SMS template
-            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage"));
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2510", "W1", "90104", "chkInterMessage"));
             Assert.Equal("SM_MC_SMSTemplateIsNotNull", SaveRule(web, "SYS2510", "W2", "", "chkInterMessage"));
             Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage"));
-            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage"));
+            Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2520", "I1", "970", "chkInterMessage"));
             Assert.Equal("V1|7|928;|1", acc.findValue("select group_concat(code||'|'||idMessageObject||'|'||AssociateReceiver||'|'||InternalMessage) from SM_VoucherMessageRule"));
-            Assert.Equal("W1|2441", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_WarningMessageRule"));
+            Assert.Equal("W1|90104", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_WarningMessageRule"));
             Assert.Equal("S1|1601", acc.findValue("select group_concat(code||'|'||MessageObject) from SM_SearchMessageRule"));
-            Assert.Equal("I1|2421|t", acc.findValue("select group_concat(code||'|'||MessageObject||'|'||Subject) from SM_IndMessageRule"));
+            Assert.Equal("I1|970|t", acc.findValue("select group_concat(code||'|'||MessageObject||'|'||Subject) from SM_IndMessageRule"));
             Assert.Equal("944:2,944:3,945:2,945:3,946:2,946:3,947:2,947:3", acc.findValue("select group_concat(MessageType||':'||IduserDTO) from (select * from SM_MessageReceivers order by MessageType,IduserDTO)"));
             // the voucher rule list (its plan's conditions, the voucher types shown in the message centre) lists the rule the card saved
-            acc.executeNonQuery("insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(3,'MC01','VoucherMessageRuleCondition','单据消息',0);" +
-                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(3,3,'VoucherMessageRuleCondition','系统',17,0,1)");
             Assert.Contains("\"code\":\"V1\"", web.Send("ajaxaction/Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction", "{\"PageIndex\":0,\"PageSize\":20}"));
         }
 
@@ -89,11 +87,10 @@ namespace Ufida.T.Tests.SMUIP
         {
             WebSessionTests.Site web = MessageCenter();
             DBSession acc = Rules();
-            acc.executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1516','238','01','保存时'),('1517','238','02','审核时'),('938','239','01','低'),('939','239','02','高')");
             Assert.Equal("MC_SaveSuccess", SaveRule(web, "SYS2501", "V1", "7", "chkInterMessage", "&" + Uri.EscapeDataString("rdoSendTime$1") + "=on"));
-            SaveRule(web, "SYS2510", "W1", "2441", "chkInterMessage", "&rcbPriority=939");
-            SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage", "&rcbPriority=939");
-            SaveRule(web, "SYS2520", "I1", "2421", "chkInterMessage", "&rcbPriority=939&txtSendText=" + Uri.EscapeDataString("请查收"));
+            SaveRule(web, "SYS2510", "W1", "90104", "chkInterMessage", "&rcbPriority=956");
+            SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage", "&rcbPriority=956");
+            SaveRule(web, "SYS2520", "I1", "970", "chkInterMessage", "&rcbPriority=956&txtSendText=" + Uri.EscapeDataString("请查收"));
             // a rule's number is unique across the rule tables: V1 1, W1 2, S1 3, I1 4
             Assert.Equal("1,2,3,4", acc.findValue("select group_concat(id) from (select id from SM_VoucherMessageRule union all select id from SM_WarningMessageRule union all select id from SM_SearchMessageRule union all select id from SM_IndMessageRule)"));
             foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" })
@@ -102,14 +99,14 @@ namespace Ufida.T.Tests.SMUIP
                 Assert.DoesNotContain("PageAlert", card);
                 Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
                 Assert.Equal("2,3", Receivers(card));
-                Assert.Equal(menuCode == "SYS2501" ? "938" : "939", Field(card, "rcbPriority"));
+                Assert.Equal(menuCode == "SYS2501" ? "957" : "956", Field(card, "rcbPriority"));
             }
             // the rule cards of the template views show the rule's code, name, type, channel, the priority of its internal message and its own receivers
             foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946|2|W1", "SearchMessageRuleEdit.aspx|947|3|S1", "IndMessageRuleEdit.aspx|945|4|I1" })
             {
                 string card = web.Send("SM/MessageCenter/" + page.Split('|')[0] + "?Action=edit&ID=" + page.Split('|')[2]);
                 Assert.DoesNotContain("PageAlert", card);
-                Assert.Equal(page.Split('|')[1] + "|939|" + page.Split('|')[3] + "|r", Field(card, "rcbMessageType") + "|" + Field(card, "rcbPriority") + "|" + Field(card, "txtMessageCode") + "|" + Field(card, "txtMessageName"));
+                Assert.Equal(page.Split('|')[1] + "|956|" + page.Split('|')[3] + "|r", Field(card, "rcbMessageType") + "|" + Field(card, "rcbPriority") + "|" + Field(card, "txtMessageCode") + "|" + Field(card, "txtMessageName"));
                 Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
                 Assert.DoesNotContain("name=\"chkMail\" checked", card);
                 Assert.Equal("2,3", Receivers(card));
@@ -141,7 +138,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("2,3", Receivers(report));
             // the voucher card (the account's member module off): the associated receivers (enumeration 236) that the voucher type SA01 has in use can be ticked
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
-                "insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('932','236','02','业务员');insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0)");
+                "insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0)");
             string card = web.Send("SM/MessageCenter/VoucherManualSend.aspx?menuCode=SA01");
             Assert.DoesNotContain("PageAlert", card);
             Assert.Contains("value=\"928\" /><label for=\"chkAssociateReceiver_0\">客户", card);
@@ -157,7 +154,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("销货单 SA-0001", DBSessionFactory.getDBSession("acc7956").findValue("select m.Subject from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where b.UserId='2' and b.direction=1"));
 
             // 全部用户 (associated receiver 1006) reaches every user of the account who is neither system nor stopped
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('1006','249','01','全部用户');insert into AA_Person(id,code,name) values(1,'P1','李明');" +
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into AA_Person(id,code,name) values(1,'P1','李明');" +
                 "insert into eap_user(id,name,IdPerson,IsSystem,isStoped) values('9','admin',null,0,0),('2','li.ming',1,0,0),('5','sys',null,1,0),('6','stop',null,0,1)");
             sent = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(web.Send(url), "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtSendTitle=all&chkInterMessage=on&" + Uri.EscapeDataString("chkAssociateReceiver$0") + "=1006&MessageReceiverData=[]");
             Assert.Contains("PageAlert('SM_MessageCenter_SendSuccess')", sent);
@@ -214,14 +211,14 @@ namespace Ufida.T.Tests.SMUIP
         {
             WebSessionTests.Site web = MessageCenter();
             DBSession acc = Rules();
-            acc.executeNonQuery("insert into eap_user(id,name) values('9','admin'),('5','zhao');insert into eap_enum(id,enumType,code,name) values('2391','239','01','低'),('2392','239','02','高');" +
+            acc.executeNonQuery("insert into eap_user(id,name) values('9','admin'),('5','zhao');" +
                 "insert into eap_printdir(id,name) values(1,'销货单');insert into eap_printtemplate(id,title,IdPrintDir,templateType) values(1,'样式一',1,'1'),(2,'合计联',1,'3')");
             string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web");
             foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520", "SYS252501" })
             {
                 string card = Flat(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=add"));
                 foreach (Match src in Regex.Matches(card, "src=\"/tplus/((BAPView|CommonPage|SM)/[^\"]*)\"")) Assert.True(File.Exists(Path.Combine(dir, src.Groups[1].Value)), src.Value);
-                Assert.Contains("<select name=\"rcbPriority\" id=\"rcbPriority\"><option value=\"2391\" selected=\"selected\">低</option><option value=\"2392\">高</option></select>", card);
+                Assert.Contains("<select name=\"rcbPriority\" id=\"rcbPriority\"><option value=\"957\" selected=\"selected\">普通</option><option value=\"956\">紧急</option><option value=\"955\">非常紧急</option></select>", card);
                 Assert.Contains("value=\"确定\" id=\"btnOK\"", card);
                 Assert.Contains("value=\"取消\" id=\"btn_Cancel\"", card);
             }
@@ -266,7 +263,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("null", web.Send(ajax, id, ajaxMethod: "ValidateReciversAttachments"));
             Assert.Equal("2", web.Send(ajax, id, ajaxMethod: "GetReceievrsCountsFromAttachments"));
             // 确定 with the box ticked and no receiver: the rule keeps the workbook's id, and opens again with its count
-            web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=I1&txtMessageName=r&rcbMessageObject=2421&chkInterMessage=on&chkReceiversAttachments=on&receiversAttachmentsId=r1");
+            web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=I1&txtMessageName=r&rcbMessageObject=970&chkInterMessage=on&chkReceiversAttachments=on&receiversAttachmentsId=r1");
             string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=" + DBSessionFactory.getDBSession("acc7956").findValue("select id from SM_IndMessageRule where ReceiversAttachmentId='r1'"));
             Assert.Equal("r1", Field(card, "receiversAttachmentsId"));
             Assert.Contains("<span id=\"lbReceiversAttachmentCounter\">2</span>", card);

@@ -79,7 +79,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("7|Code", card.GetMessageTemplate("<selection><row ID='t1'/></selection>").MessageObject + "|" + card.GetMessageTemplate("<selection><row ID='t1'/></selection>").SelectFields);
             Assert.Null(card.GetMessageTemplate("<selection><row ID='t9'/></selection>"));
             // the card's code check, the object's associated receivers and the voucher type's operations
-            Sql("insert into SM_VoucherMessageRule(id,code,name) values('1','V1','规则');insert into eap_enum(id,enumType,code,name) values('928','236','01','客户'),('932','236','02','业务员');" +
+            Sql("insert into SM_VoucherMessageRule(id,code,name) values('1','V1','规则');" +
                 "insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0);insert into EAP_FunctionAuth(menucode,name,issystem) values('SA01','Add',0),('SA01','Audit',0)");
             var view = new VoucherMessageEditView();
             Assert.Equal("False|True", view.CheckMessageCodeOnly("V1") + "|" + view.CheckMessageCodeOnly("V2"));

@@ -348,13 +348,9 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J113_the_warning_rule_list_shows_the_rules_of_the_warnings_in_use()
         {
-            Sql("acc001", "insert into eap_enumdef(id,name,title) values('244','WarningMessageObject','预警消息对象');" +
-                "insert into eap_enum(id,enumType,code,name) values('2441','244','UseStockWarning','库存预警'),('2442','244','UseCreditWarning','信用预警');" +
-                "insert into eap_accInformation(name,value,OptionType,type,isvisible,isenable) values('UseStockWarning','1',3,'bool',1,1),('UseCreditWarning','0',3,'bool',1,1);" +
-                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'MC02','WarningMessageRuleCondition','预警消息',0);" +
-                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'WarningMessageRuleCondition','系统',17,0,1);" +
-                "insert into SM_WarningMessageRule(id,code,name,MessageObject,MessageType,InternalMessage) values('1','W1','库存','2441','946',1),('2','W2','信用','2442','946',1)");
-            Assert.Equal("W1,2441", Rows(Run(new WarningMessageRuleListController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "code", "MessageObject"));
+            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,type,isvisible,isenable) values('UseReceiveWarning','1',3,'bool',1,1),('UsePaymentWarning','0',3,'bool',1,1);" +
+                "insert into SM_WarningMessageRule(id,code,name,MessageObject,MessageType,InternalMessage) values('1','W1','应收','90104','946',1),('2','W2','应付','90105','946',1)");
+            Assert.Equal("W1,90104", Rows(Run(new WarningMessageRuleListController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "code", "MessageObject"));
         }
 
         /// <summary>A POST of the page's ajaxaction through the web app's door (AjaxActionHandler); its answer.</summary>

@@ -86,12 +86,7 @@ namespace Ufida.T.Tests.SMUIP
         public void J125_the_log_list_opens_with_a_search_panel_of_the_logs_users_functions_and_machines()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_menu(Code,Name) values('SYS0202','任务管理');" +
-                "insert into EAP_OperationLog(OperateType,ModuleName,FunctionName,Operate,UserID,UserName,MachineName,[Time]) values(1,'SYS','SYS0202','解锁','9','admin','host1','2026-12-13 10:00:00.000'),(1,'SYS','SYS0202','解锁','4','zhang','host2','2026-12-13 11:00:00.000');" +
-                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'SM01','LogManage','上机日志',0);" +
-                "insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values(1,1,'UserName','UserName','用户',0,'=',1),(2,1,'FunctionCode','FunctionName','功能',0,'=',1),(3,1,'ModuleCode','ModuleName','模块',0,'=',1),(4,1,'MachineName','MachineName','机器',0,'=',1);" +
-                "insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values(1,1,'RefComboBox',0,'Horizion'),(2,2,'RefComboBox',0,'Horizion'),(3,3,'RefComboBox',0,'Horizion'),(4,4,'RefComboBox',0,'Horizion');" +
-                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'LogManage','系统',1,0,1);" +
-                "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,''),(2,1,2,2,''),(3,1,3,3,''),(4,1,4,4,'')");
+                "insert into EAP_OperationLog(OperateType,ModuleName,FunctionName,Operate,UserID,UserName,MachineName,[Time]) values(1,'SYS','SYS0202','解锁','9','admin','host1','2026-12-13 10:00:00.000'),(1,'SYS','SYS0202','解锁','4','zhang','host2','2026-12-13 11:00:00.000')");
             string page = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.LogManageController,Ufida.T.SM.UIP&SearchName=LogManage");
             Assert.Contains("<th>Operate</th>", page); // the first page of a log shorter than a page: its rows and columns
             Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(page, "<tr data-id=\"\\d+\"><td>[^<]*</td>").Count);
@@ -157,10 +152,9 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J113_a_message_rule_list_shows_the_functions_of_its_menu_the_user_holds_and_a_column_per_field_of_its_rows()
         {
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2520','Delete','删除',2),('SYS2520','Add','新增',1),('SYS2510','Add','新增',1);" +
-                "insert into SM_IndMessageRule(id,code,name,Subject) values('1','I1','生日祝福','生日快乐')");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_IndMessageRule(id,code,name,Subject) values('1','I1','生日祝福','生日快乐')");
             string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520");
-            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"Delete\" value=\"删除\" />", list);
+            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"Edit\" value=\"修改\" /><input type=\"button\" id=\"Copy\" value=\"复制\" /><input type=\"button\" id=\"Delete\" value=\"删除\" /></div>", list);
             Assert.Contains("<th>Subject</th>", list);
             Assert.Contains("<tr data-id=\"1\"><td>1</td><td>I1</td><td>生日祝福</td>", list);
         }
@@ -168,8 +162,7 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J113_a_rule_ticked_on_its_list_is_deleted_by_the_lists_delete()
         {
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2520','Delete','删除',1);" +
-                "insert into SM_IndMessageRule(id,code,name) values('1','I1','生日祝福'),('2','I2','节日祝福');" +
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_IndMessageRule(id,code,name) values('1','I1','生日祝福'),('2','I2','节日祝福');" +
                 "insert into SM_MessageReceivers(id,IdmessageRule,MessageType,IduserDTO) values('101','2','945','3')");
             WebSessionTests.Site web = Site();
             Assert.Contains("/tplus/ajaxaction/Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP.ashx?action=DeleteAction", web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.IndMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2520"));
@@ -197,10 +190,10 @@ namespace Ufida.T.Tests.SMUIP
         public void J113_a_user_holding_no_function_of_the_voucher_rules_gets_no_button()
         {
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('3','wang','pw3',0)");
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2501','Add','新增',1),('SYS2501','ReceiversUpdates','批改接收人',5)");
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into EAP_FunctionAuth(menucode,name,title,tabindex) values('SYS2501','ReceiversUpdates','批改接收人',5)");
             WebSessionTests.Site web = Site();
             string url = "BAPView/Template.aspx?controller=Ufida.T.SM.UIP.VoucherMessageRuleListController,Ufida.T.SM.UIP&MenuCode=SYS2501";
-            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"ReceiversUpdates\" value=\"批改接收人\" /></div>", web.Send(url));
+            Assert.Contains("<div id=\"toolbar\"><input type=\"button\" id=\"Add\" value=\"新增\" /><input type=\"button\" id=\"Edit\" value=\"修改\" /><input type=\"button\" id=\"Copy\" value=\"复制\" /><input type=\"button\" id=\"Delete\" value=\"删除\" /><input type=\"button\" id=\"ReceiversUpdates\" value=\"批改接收人\" /></div>", web.Send(url));
             web.Send("SM/Login.ashx?userName=wang&password=pw3&accNum=7956&date=2026-12-13");
             Assert.Contains("<div id=\"toolbar\"></div>", web.Send(url));
         }
@@ -275,12 +268,11 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J116_the_inbox_shows_its_tree_of_message_kinds_and_its_messages()
         {
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_enum(id,enumType,code,name) values('2511','251','SysMessage','系统消息'),('2512','251','AlarmMessage','预警消息');" +
-                "insert into PLT_Message(id,Subject,Body,Category,Priority,SenderId,SendTime) values('m1','盘点通知','明天盘点','系统消息',0,'2','2026-12-13 09:00:00');" +
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into PLT_Message(id,Subject,Body,Category,Priority,SenderId,SendTime) values('m1','盘点通知','明天盘点','系统消息',0,'2','2026-12-13 09:00:00');" +
                 "insert into PLT_MessageBox(id,idMessage,UserId,isUnread,isDelete,direction) values('b1','m1','9',1,0,1)");
             WebSessionTests.Site web = Site();
             string inbox = web.Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP&MenuCode=SYS2525");
-            Assert.Contains("<li data-value=\"root\">MC_InterMessage<ul><li data-value=\"SysMessage\">系统消息</li><li data-value=\"AlarmMessage\">预警消息</li></ul></li>", inbox);
+            Assert.Contains("<li data-value=\"root\">MC_InterMessage<ul><li data-value=\"VoucherMessage\">单据信息</li><li data-value=\"AuditMessage\">审核通知</li><li data-value=\"SearchMessage\">查询消息</li><li data-value=\"AlarmMessage\">预警消息</li><li data-value=\"CustomMessage\">个性化消息</li><li data-value=\"SysMessage\">系统消息</li></ul></li>", inbox);
             Assert.Contains("<th>Subject</th>", inbox);
             Assert.Contains("<tr data-id=\"b1\"><td>b1</td><td>m1</td>", inbox);
             Assert.Contains("\"PagePara\":{\"TotalCount\":1,\"TotalPageNum\":1}", web.Send("ajaxaction/Ufida.T.SM.UIP.InternalMessageListController,Ufida.T.SM.UIP.ashx?action=LoadDataAction&MenuCode=SYS2525", "{}"));
@@ -290,12 +282,7 @@ namespace Ufida.T.Tests.SMUIP
         public void J125_the_open_api_log_list_shows_the_columns_of_its_stored_column_set()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_ColumnSetSolution(ID,Name) values(1,'APILogManageController');" +
-                "insert into Eap_ColumnSet(ID,SolutionID,Field,Caption) values(1,1,'CallDate','调用时间'),(2,1,'MethodName','方法');" +
-                "insert into EAP_SearchInfo_Ext(Id,Code,Name,Title,SearchType) values(1,'SM02','APILogManage','接口日志',0);" +
-                "insert into EAP_SearchItem_Ext(Id,SearchId,FieldName,ColumnName,FieldTitle,IsBetween,CompareSign,CanFilterSearch) values(1,1,'UserID','UserID','用户',0,'=',1);" +
-                "insert into EAP_SearchItemCtrlInfo_Ext(Id,ItemId,ControlType,PrefixCheckCtrlStyle,GroupLayoutStyle) values(1,1,'RefComboBox',0,'Horizion');" +
-                "insert into EAP_SearchPlanInfo_Ext(Id,SearchId,SearchName,PlanName,SearchStyle,IsDefault,IsSystem) values(1,1,'APILogManage','系统',1,0,1);" +
-                "insert into EAP_SearchPlanItem_Ext(Id,PlanId,SearchItemId,OrderNum,BeginValue) values(1,1,1,1,'')");
+                "insert into Eap_ColumnSet(ID,SolutionID,Field,Caption) values(1,1,'CallDate','调用时间'),(2,1,'MethodName','方法')");
             string list = Site().Send("BAPView/Template.aspx?controller=Ufida.T.SM.UIP.APILogManageController,Ufida.T.SM.UIP&SearchName=APILogManage");
             Assert.Contains("<tr><th>调用时间</th><th>方法</th></tr>", list);
             JoinsButtons(list, "l\\.click", "\"APILogManageSimpleSearchAction\"", "\"LoadDataAction\"");

@@ -70,7 +70,7 @@ namespace Ufida.T.Tests.TufoFormReport
         {
             ReportWorld.Run("insert into eap_menu (Code, Name) values ('FIR06', '财务报表')");
             ReportTemplateBasicDTO t = Template("利润表");
-            const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu) || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
+            const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu where Code not like 'SYS%') || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
             Assert.Equal("FIR06 财务报表,GLFIR00001 利润表|利润表 T利润表|ReadReport", ReportWorld.Value(kept));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
             Assert.Equal("FIR06 财务报表||", ReportWorld.Value(kept));
@@ -90,14 +90,14 @@ namespace Ufida.T.Tests.TufoFormReport
         [Fact] // J160: the keywords' re-save rebuilds the template's search TUFO_<id> from TUFO_pubplan; the delete removes it
         public void DelTemplateDeletesItsSearchScheme()
         {
-            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Code, Name, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', 1); insert into EAP_SearchItem_Ext (SearchId, FieldName, LinkSign) values (1, 'KeyYear', ''), (1, 'KeyDeptName', '');"
-                + "insert into EAP_SearchItemCtrlInfo_Ext (ItemId, ControlType, GroupLayoutStyle) select Id, 'TextBox', 'Horizion' from EAP_SearchItem_Ext; insert into EAP_SearchPlanInfo_Ext (SearchId, PlanName, SearchStyle) values (1, 'p', 1); insert into EAP_SearchPlanItem_Ext (PlanId, SearchItemId) values (1, 1), (1, 2)");
+            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Id, Code, Name, SearchType) values (1, 'TUFO_pubplan', 'TUFO_pubplan', 1); insert into EAP_SearchItem_Ext (Id, SearchId, FieldName, LinkSign) values (1, 1, 'KeyYear', ''), (2, 1, 'KeyDeptName', '');"
+                + "insert into EAP_SearchItemCtrlInfo_Ext (ItemId, ControlType, GroupLayoutStyle) select Id, 'TextBox', 'Horizion' from EAP_SearchItem_Ext where SearchId = 1; insert into EAP_SearchPlanInfo_Ext (Id, SearchId, PlanName, SearchStyle) values (1, 1, 'p', 1); insert into EAP_SearchPlanItem_Ext (Id, PlanId, SearchItemId) values (1, 1, 1), (2, 1, 2)");
             ReportTemplateBasicDTO t = Template("利润表");
-            Func<string[], long> keys = names => { new ReportKeyWordsData().Create(new List<string>(names).ConvertAll(k => new ReportKeyWordsDataDTO { ID = t.TemplateID, KeyName = k, KeyDataType = ReportKeyWordsDataTypeDTO.TemplateKeyWordsData })); return (long)ReportWorld.Value("select count(*) from EAP_SearchPlanItem_Ext"); };
+            Func<string[], long> keys = names => { new ReportKeyWordsData().Create(new List<string>(names).ConvertAll(k => new ReportKeyWordsDataDTO { ID = t.TemplateID, KeyName = k, KeyDataType = ReportKeyWordsDataTypeDTO.TemplateKeyWordsData })); return (long)ReportWorld.Value("select count(*) from EAP_SearchPlanItem_Ext where Id < 90000"); };
             Assert.Equal(3L, keys(new[] { "KeyYear" })); // TUFO_1's plan keeps KeyYear only
             Assert.Equal(4L, keys(new[] { "KeyYear", "KeyDeptName" }));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
-            Assert.Equal(8L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext) + (select count(*) from EAP_SearchItem_Ext) + (select count(*) from EAP_SearchItemCtrlInfo_Ext) + (select count(*) from EAP_SearchPlanInfo_Ext) + (select count(*) from EAP_SearchPlanItem_Ext)"));
+            Assert.Equal(8L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchItem_Ext where Id < 90000) + (select count(*) from EAP_SearchItemCtrlInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanItem_Ext where Id < 90000)"));
         }
 
         private class Converter : ITemplateService

@@ -80,6 +80,7 @@ namespace Ufida.T.SM.MessageCenter.DTO
         public dynamic TimeFormat { get; set; }
         public dynamic SendTime { get; set; }
         public dynamic PerXDays { get; set; }
+        public dynamic LeadDays { get; set; }
     }
 
     [Ufida.T.EAP.Domains.Table("SM_WarningMessageRule")]
