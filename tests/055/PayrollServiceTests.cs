@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WA
 {
-    /// <summary>账套 acc1：工资类别 1 含工资项 1 应发合计、2 实发合计、3 基本工资；2026-12 的结算单 1（已审）有人员 7 的一行；手机查询无需密码。</summary>
+    /// <summary>账套 acc1：工资类别 1 含预置工资项 1 应发合计、2 实发合计和工资项 3 基本工资；2026-12 的结算单 1（已审）有人员 7 的一行；手机查询无需密码。</summary>
     public class PayrollServiceTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "tplus-055-" + Guid.NewGuid().ToString("N"));
@@ -24,9 +24,9 @@ namespace Ufida.T.Tests.WA
         {
             DBSessionFactory.UseDataFolder(root);
             SetUser(7);
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation (name,value,SysID) values ('MBWageQueryConfig','56193','WA'),('WA_MBWageQueryType','01','WA'),('Wages','1','SM'),('PieceWage','0','SM'),('WarehousingLogisticsWage','0','SM');" +
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation (name,value,SysID) values ('Wages','1','SM'),('PieceWage','0','SM'),('WarehousingLogisticsWage','0','SM');" +
                 "insert into AA_WageClass values (1,'01','工资','01',1,1);" +
-                "insert into AA_SalaryItem values (1,'010150','应发合计',51526,1,'0101',1,1,'应发'),(2,'010195','实发合计',51526,2,'0101',1,2,'实发'),(3,'0102','基本工资',51526,3,'0104',0,null,null);" +
+                "insert into AA_SalaryItem values (3,'0102','基本工资',51526,3,'0104',0,null,null);" +
                 "insert into AA_Wage values (1,1,1,1),(2,1,2,1),(3,1,3,1); insert into eap_EnumItem (id,code,name) values ('51526','51526','数值'),('5','2026-12','2026-12');" +
                 "insert into WA_WagesSettleVoucher (id,code,idWagesType,WagesPeriodNew,WagesYear,WagesMonth,VoucherState,auditor) values (1,'2026-12001',1,5,2026,12,189,'u1');" +
                 "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (1,1,7,5000,4500,5000);" +

@@ -79,19 +79,18 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J078_new_voucher_of_the_service_has_the_defaults_of_its_BE()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('17', 'DataSource', '17', '手工录入'), ('00', 'VoucherState', '00', '保存'), ('5302', 'WL_PieceType', '01', '按件'), ('202612', 'WA_WagePeriod', '202612', '2026年12月')");
             db.executeNonQuery("insert into eap_accInformation (name, value, SysID) values ('WarehousingLogisticsWage', '1', 'SM'); insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 11, '2026-11-01', '2026-11-30')");
             string dto = Rest("LogisticsPieceWageSettleVoucher.GetInstance", "{\"args\":null}");
             Assert.Contains("\"VoucherTypeCode\":\"WL10\"", dto);
             Assert.Contains("\"Name\":\"手工录入\"", dto);
-            Assert.Contains("\"Name\":\"保存\"", dto);
+            Assert.Contains("\"Name\":\"未审\"", dto);
             // saved as it came, with a line, and opened again: it keeps its source, piece type and wage period
             JObject v = (JObject)JObject.Parse(dto.Substring(dto.IndexOf('{')))["Value"];
             v["Details"] = JObject.Parse(Voucher)["dto"]["Details"];
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", "{\"dto\":" + v.ToString(Newtonsoft.Json.Formatting.None) + "}"));
             string found = Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"1\"}");
             JObject back = (JObject)JObject.Parse(found.Substring(found.IndexOf('{')))["Value"];
-            Assert.Equal("17 5302 202612", back.SelectToken("DataSource.Id") + " " + back.SelectToken("PieceType.Id") + " " + back.SelectToken("WagesPeriodNew.Id"));
+            Assert.Equal("93017 94011 94423", back.SelectToken("DataSource.Id") + " " + back.SelectToken("PieceType.Id") + " " + back.SelectToken("WagesPeriodNew.Id"));
         }
 
         [Fact]
@@ -124,13 +123,12 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J204_J205_saved_vouchers_opened_again_keep_the_fields_set_on_their_data_rows()
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('pwr02', 'PieceWorkRoleType', '02', '物流'), ('df02', 'WL_DataFrom', '02', '手工')");
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher.Replace("V1", "V2").Replace("\"PieceWageDate\"", "\"IdDepartment\":3,\"PieceWageDate\"")));
             // WL10: the role type 056's BE sets; WL20: the source, the line's department and date 057's BP sets
             Func<string, string, JToken> row = (be, id) => { string s = Rest(be + ".FindById", "{\"id\":\"" + id + "\"}"); return JObject.Parse(s.Substring(s.IndexOf('{')))["Value"]["Details"][0]["DataDetails"][0]; };
             JToken wl10 = row("LogisticsPieceWageSettleVoucher", "1"), wl20 = row("OtherSpecialWageSettleVoucher", "2");
-            Assert.Equal("pwr02 df02 3 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + wl20["IdDepartment"] + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
+            Assert.Equal("94032 94042 3 2026-12-13", wl10.SelectToken("PieceWorkRoleType.Id") + " " + wl20.SelectToken("DataFrom.Id") + " " + wl20["IdDepartment"] + " " + ((DateTime)wl20["PieceWageDate"]).ToString("yyyy-MM-dd"));
             // WL20 imported (through the registry's service: over REST the untyped list arrives as JSON objects): a row with an inventory code takes the inventory's specification
             Assert.Empty(ImportWL20("V3", false));
             JToken wl20i = row("OtherSpecialWageSettleVoucher", "3");
@@ -149,7 +147,7 @@ namespace Ufida.T.Tests.WL
         /// <summary>One WL20 voucher imported as the import tool hands it over (period 2026.12, 按件, a row of P05 with inventory I09): its errors</summary>
         private Dictionary<string, object> ImportWL20(string code, bool autoNewCode)
         {
-            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('wp', 'WA_WagePeriod', '202612', '2026.12'), ('pt', 'WL_PieceType', '01', '按件'), ('bt', 'WL_BusinessType', '01', '配送');"
+            db.executeNonQuery("insert into eap_enum (id, enumType, code, name) values ('bt', 'WL_BusinessType', '01', '配送');"
                 + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 12, '2026-12-01', '2026-12-31'); insert into AA_Person (id, code, name, iddepartment) values (5, 'P05', '王五', 3);"
                 + "insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idunit) values (9, 'I09', '冰柜', 'BC-200', 1, 1)");
             LogisticsPieceWageSettleVoucherDTO imported = new LogisticsPieceWageSettleVoucherDTO { Code = code, VoucherDate = new DateTime(2026, 12, 13), WagesPeriodNew = new EnumItem { Name = "2026.12" }, PieceType = new EnumItem { Name = "按件" } };
@@ -208,8 +206,8 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J206_a_price_for_an_inventory_with_piece_unit_02_keeps_its_sale_unit()
         {
-            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱'); insert into eap_enum (id, enumType, code, name) values ('dpu2', 'DriverPieceUnit', '02', '销售单位');"
-                + "insert into AA_Inventory (id, code, name, idDriverPieceUnit, idunit, idUnitBySale) values (5, 'I05', '冰柜', 'dpu2', 1, 2)");
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱');"
+                + "insert into AA_Inventory (id, code, name, idDriverPieceUnit, idunit, idUnitBySale) values (5, 'I05', '冰柜', '94062', 1, 2)");
             Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.Save", "{\"rddetailDTO\":{\"IdInventory\":5,\"LabourPrice\":6.5}}"));
             JToken found = JObject.Parse(Rest("WarehousingLogisticsPriceSetting.FindById", "{\"id\":\"1\"}").Substring(4))["Value"];
             Assert.Equal("2 箱", found["IdUnit"] + " " + found["Unit"]["Name"]);
@@ -218,8 +216,8 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J206_a_batch_for_two_inventories_makes_two_numbered_prices_and_a_price_keeps_its_department_and_memo()
         {
-            // the account's voucher states, which the batch's prices are made in (00)
-            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱'); insert into eap_enum (id, enumType, code, name) values ('181', 'VoucherState', '00', '未审核'), ('189', 'VoucherState', '01', '已审核');"
+            // the batch's prices are made in the account's voucher state 00 (181)
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, 'U1', '台'), (2, 'U2', '箱');"
                 + "insert into AA_Inventory (id, code, name, idunit) values (5, 'I05', '冰柜', 1), (6, 'I06', '冷柜', 2)");
             Assert.StartsWith("200", Rest("WarehousingLogisticsPriceSetting.BatchInsert", "{\"weiDuList\":{\"IdInventory\":\"5,6\"}}"));
             Assert.Equal("5:1:1 6:2:2 2", db.findValue("select (select group_concat(IdInventory || ':' || IdUnit || ':' || IdentifyCode, ' ') from (select * from WL_WarehousingLogisticsPriceSetting order by id))"
@@ -249,10 +247,9 @@ namespace Ufida.T.Tests.WL
             WithTms(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/059/tms"), tms =>
             {
                 // product 5 settles piece wages (by its main unit), person 7 drives, a rule and a price pay signed deliveries: row 11 comes back; the one without employee is reported
-                db.executeNonQuery("insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idDriverPieceUnit, idunit) values (5, 'I05', '冰柜', 'BC-200', 1, 'dpu1', 1);"
+                db.executeNonQuery("insert into AA_Inventory (id, code, name, Specification, IsUseSettlePieceWage, idDriverPieceUnit, idunit) values (5, 'I05', '冰柜', 'BC-200', 1, '94061', 1);"
                     + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name) values (21, 'C21', '客户'); insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单');"
-                    + "insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
-                    + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1.5); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice) values (1, 2)");
+                    + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, '94051', 1.5); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice) values (1, 2)");
                 string pulled = Rest("TMSApi.GetLogisticsPieceDetail", "{\"param\":{\"refVoucherCode\":\"SA-2026-0012\"}}");
                 Assert.StartsWith("200 {\"Value\":[{\"IdTms\":11,", pulled);
                 Assert.DoesNotContain("\"IdTms\":12", pulled);
@@ -269,7 +266,7 @@ namespace Ufida.T.Tests.WL
                 Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", "{\"dto\":" + JObject.Parse(made.Substring(4))["Value"].ToString(Newtonsoft.Json.Formatting.None) + "}"));
                 string read = Rest("LogisticsPieceWageSettleVoucher.FindById", "{\"id\":\"1\"}");
                 JToken row = JObject.Parse(read.Substring(4))["Value"]["Details"][0]["DataDetails"][0];
-                Assert.Equal("11 1 SA-2026-0012 121 2026-12-10 ls1 10 0 签收数量*1.5 BC-200", string.Join(" ", row["IdTMS"], row["IdSourceVoucherType"], row["SourceVoucherCode"], row["SourceVoucherDetailId"],
+                Assert.Equal("11 1 SA-2026-0012 121 2026-12-10 94051 10 0 签收数量*1.5 BC-200", string.Join(" ", row["IdTMS"], row["IdSourceVoucherType"], row["SourceVoucherCode"], row["SourceVoucherDetailId"],
                     ((DateTime)row["SourceVoucherDate"]).ToString("yyyy-MM-dd"), row.SelectToken("LogisticsStatus.Id"), (decimal?)row["SignedQuantity"], (decimal?)row["AbnormalSignedQuantity"], row["CountWeight"], row["Specification"]));
                 string pushed = Rest("TMSApi.UpdateLogisticsPieceState", "{\"param\":{\"salaryAccountingStatusEnum\":\"ACCOUNTED\",\"ids\":[11,12]}}");
                 Assert.Contains("\"id\":12,\"success\":false,\"errorCode\":\"NOT_FOUND\"", pushed);
@@ -281,10 +278,10 @@ namespace Ufida.T.Tests.WL
         public void J208_a_price_of_an_inventory_class_and_customer_class_prices_in_the_budget_only_rows_of_those_classes()
         {
             // products 5 (class 1) and 6 (class 2), customers 21 (class 1) and 22 (class 2); a rule pays signed deliveries, the only price is for class 1's products and customers
-            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, 'dpu1', 1, 1), (6, 'I06', '冷柜', 1, 'dpu1', 1, 2);"
+            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, '94061', 1, 1), (6, 'I06', '冷柜', 1, '94061', 1, 2);"
                 + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name, idpartnerclass) values (21, 'C21', '客户', 1), (22, 'C22', '客户二', 2);"
-                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单'); insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
-                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass, IdCustomerClass) values (1, 2, 1, 1)");
+                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单');"
+                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, '94051', 1); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass, IdCustomerClass) values (1, 2, 1, 1)");
             Func<int, int, string> budget = (product, customer) => Rest("TMSApi.BudgetLogisticsSalaryByTmsData", new JObject { ["budgetDataStr"] = "{\"success\":true,\"data\":[{\"id\":41,\"employeeId\":7,\"productId\":" + product + ",\"custVendorId\":" + customer
                 + ",\"refBoName\":\"SA01\",\"refVoucherCode\":\"SA-41\",\"signedDate\":\"2026-12-12T00:00:00\",\"baseUomId\":1,\"baseQty\":10,\"baseSignedQty\":10,\"transUomId\":1,\"signedQty\":10,\"logisticsStatusEnum\":\"SIGNED\"}]}" }.ToString(Newtonsoft.Json.Formatting.None));
             Assert.Contains("\\\"LabourPrice\\\":2.0,", budget(5, 21));
@@ -309,7 +306,7 @@ namespace Ufida.T.Tests.WL
             // the piece rows of a voucher saved as J204 saves it (its period and audit given here), and a penalty row of its line
             Assert.StartsWith("200", Rest("LogisticsPieceWageSettleVoucher.Create", Voucher));
             // the module is on from the account's first period of the login year (its enable period)
-            db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1'), ('WL_MBWageQueryType', '01');"
+            db.executeNonQuery("insert into eap_accInformation (name, value) values ('WarehousingLogisticsWage', '1');"
                 + "insert into SM_Period (id, currentyear, currentperiod, begindate, enddate) values (1, 2026, 1, '2026-01-01', '2026-12-31');"
                 + "update PBC_PieceWageSettle set WagesYear=2026, WagesMonth=12, VoucherState=189;"
                 + "insert into eap_EnumItem (id, name) values ('p', '迟到'); insert into WL_LogisticsPieceWageSettle_Data (IdPieceWageSettleDTO, IdPieceWageSettleDetailDTO, IdPerson, PieceQuantity, Amount, BusinessType) values (1, 1, 5, 0, -5, 'p');"
@@ -348,10 +345,10 @@ namespace Ufida.T.Tests.WL
         public void J208_an_inventory_or_customer_price_saved_after_its_class_price_prices_the_budget_row()
         {
             // products 5 (class 1) and 6 (class 2), customers 21 (class 1) and 22 (class 2); each class's price is saved before the own price of its product or customer
-            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, 'dpu1', 1, 1), (6, 'I06', '冷柜', 1, 'dpu1', 1, 2);"
+            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, '94061', 1, 1), (6, 'I06', '冷柜', 1, '94061', 1, 2);"
                 + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name, idpartnerclass) values (21, 'C21', '客户', 1), (22, 'C22', '客户二', 2);"
-                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单'); insert into eap_enum (id, enumType, code, name) values ('dpu1', 'DriverPieceUnit', '01', '主计量'), ('ls1', 'WL_LogisticsStatus', '01', '已签收');"
-                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, 'ls1', 1);"
+                + "insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单');"
+                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, '94051', 1);"
                 + "insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass, IdInventory, IdCustomerClass, IdCustomer) values (1, 4.20, 1, null, null, null), (2, 5.46, null, 5, null, null), (3, 4.31, null, null, 1, null), (4, 4.61, null, null, null, 21)");
             Func<int, int, string> budget = (product, customer) => Rest("TMSApi.BudgetLogisticsSalaryByTmsData", new JObject { ["budgetDataStr"] = "{\"success\":true,\"data\":[{\"id\":41,\"employeeId\":7,\"productId\":" + product + ",\"custVendorId\":" + customer
                 + ",\"refBoName\":\"SA01\",\"refVoucherCode\":\"SA-41\",\"signedDate\":\"2026-12-12T00:00:00\",\"baseUomId\":1,\"baseQty\":10,\"baseSignedQty\":10,\"transUomId\":1,\"signedQty\":10,\"logisticsStatusEnum\":\"SIGNED\"}]}" }.ToString(Newtonsoft.Json.Formatting.None));
