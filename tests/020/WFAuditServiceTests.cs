@@ -72,7 +72,7 @@ namespace Ufida.T.Tests.WF
             Audit.Submit(Biz, 7, null);
             LogIn("2");
             bool isEnd;
-            Audit.WFAudit(new WFParameter { Action = WFAuditAction.BackToMaker, BizCode = Biz, Entity = new StVoucherDTO { ID = 7, Code = "V007" }, Opinion = "不行" }, out isEnd);
+            Audit.WFAudit(new WFParameter { Action = WFAuditAction.BackToMaker, BizCode = Biz, Entity = new Ufida.T.WA.DTO.WagesSettleVoucherDTO { ID = 7, Code = "V007" }, Opinion = "不行" }, out isEnd);
             Assert.False(isEnd);
             Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
             Assert.False(Audit.ChecHasInProcess(Biz, "7"));
@@ -112,7 +112,7 @@ namespace Ufida.T.Tests.WF
             Assert.True(types.IsCreditControl(Biz));
             types.SetIsCreditControl(Biz, false);
             Assert.False(types.IsCreditControl(Biz));
-            Assert.Equal("ST", ((VoucherTypeDTO)types.FindList(" [VoucherTypeDTO].Code='ST01'")[0]).ModuleName);
+            Assert.Equal("WA", ((VoucherTypeDTO)types.FindList(" [VoucherTypeDTO].Code='WA08'")[0]).ModuleName);
             Assert.Empty(types.FindList(" [VoucherTypeDTO].Code='NONE'"));
         }
 
@@ -133,14 +133,14 @@ namespace Ufida.T.Tests.WF
         public void OrgChangesNameTheVoucherTypesThatUseTheApprover()
         {
             ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='0' PerformerValue='2' /><Performer PerformerType='2' PerformerValue='POS1' DepartmentId='5' />"));
-            Assert.Equal("测试单", Audit.DeletePosition("POS1"));
+            Assert.Equal("工资结算单", Audit.DeletePosition("POS1"));
             Assert.Equal("", Audit.DeletePosition("POS2"));
-            Assert.Equal("测试单", Audit.DeletePerson(12));
-            Assert.Equal("测试单", Audit.DeleteOrStopUser("2"));
+            Assert.Equal("工资结算单", Audit.DeletePerson(12));
+            Assert.Equal("工资结算单", Audit.DeleteOrStopUser("2"));
             // 部门档案的删除先问审批流：部门 5 的岗位是审批人，不能删；部门 6 删掉
             Sql("insert into AA_Department (id, code, name) values (5, 'D5', '财务部'), (6, 'D6', '行政部')");
             Ufida.T.AA.Interface.IDepartmentService departments = ServiceFactory.getService<Ufida.T.AA.Interface.IDepartmentService>();
-            Assert.StartsWith("【测试单】", Assert.Throws<BusinessException>(() => departments.Delete(departments.FindById(5))).Message);
+            Assert.StartsWith("【工资结算单】", Assert.Throws<BusinessException>(() => departments.Delete(departments.FindById(5))).Message);
             departments.Delete(departments.FindById(6));
             Assert.Equal("D5", Value("select group_concat(code) from AA_Department"));
         }
@@ -155,7 +155,7 @@ namespace Ufida.T.Tests.WF
             Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
             Assert.Empty(Audit.GetWFAuditLogs_All(Biz, 7));
             Audit.Submit(Biz, 7, null);
-            Sql("insert into eap_dto(Name,TableName) values ('StVoucherDTO', 'ST_Voucher'); update eap_WFTask set EntityCode='V007'; delete from ST_Voucher");
+            Sql("insert into eap_dto(Name,TableName) values ('WagesSettleVoucherDTO', 'WA_WagesSettleVoucher'); update eap_WFTask set EntityCode='V007'; delete from WA_WagesSettleVoucher");
             Assert.True(Audit.WFForwardProcessor("acc1"));
             Assert.Equal(0L, Value("select count(*) from eap_WFTask"));
             Assert.Equal(0L, Value("select count(*) from eap_WFInProcess"));

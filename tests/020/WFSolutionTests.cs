@@ -43,7 +43,7 @@ namespace Ufida.T.Tests.WF
             Assert.True(options.Updata(Biz, "CanUpdateVoucher", "0", "n1"));
             Assert.False(options.CanUpdateVoucher(Biz, "n1"));
             ServiceFactory.getService<IWFAuditService>().WFCreditControlOperate(new List<string> { Biz }, true);
-            Assert.Equal(1L, Value("select IsCreditControl from SM_VoucherType"));
+            Assert.Equal(1L, Value("select IsCreditControl from SM_VoucherType where code='WA08'"));
             Assert.Equal(1L, Value("select CreditControl from eap_WFNode where id='n1'"));
             Assert.True(ServiceFactory.getService<IWFPerformerService>().UpdatePerformer(2, 3));
             Assert.Equal("3", Value("select PerformerValue from eap_WFPerformer"));
@@ -70,7 +70,7 @@ namespace Ufida.T.Tests.WF
             Assert.True(rest.HasAudited("SK-53", "SK01"));
             Assert.False(rest.HasAudited("SK-52", "SK01"));
             // 按编码审到最后一个节点：单据审核（189，审核日期）
-            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution("SK01", SolutionXml().Replace("ST01", "SK01"));
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution("SK01", SolutionXml().Replace("WA08", "SK01"));
             LogIn("1");
             Audit.Submit("SK01", 52, null);
             LogIn("2");
@@ -90,14 +90,14 @@ namespace Ufida.T.Tests.WF
         {
             Sql("update SM_VoucherType set IsNeedWorkFlow=0");
             FunctionEnableDispatcher.Operate(new AccInformationDTO { Name = "IsWorkFlow", Value = "true" }, Ufida.T.BAP.Base.SM.Interface.DataStatus.EnableFunction);
-            Assert.Equal(1L, Value("select IsNeedWorkFlow from SM_VoucherType"));
+            Assert.Equal(1L, Value("select IsNeedWorkFlow from SM_VoucherType where code='WA08'"));
             Assert.True(AccountClearDispatcher.AfterClear("acc1", new List<EnumItem> { new EnumItem { Id = "1742" } }));
-            Assert.Equal(0L, Value("select IsNeedWorkFlow from SM_VoucherType"));
+            Assert.Equal(0L, Value("select IsNeedWorkFlow from SM_VoucherType where code='WA08'"));
             Design();
             Rules.Clear();
             new Ufida.T.SM.VoucherSetting.Service.VoucherTypeService().SetIsNeedAudit(Biz, true);
             Assert.Equal(3, Rules.Count);
-            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType"));
+            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType where code='WA08'"));
         }
     }
 }

@@ -226,7 +226,8 @@ namespace Ufida.T.Tests.SMUIP
                 Assert.Contains("value=\"取消\" id=\"btn_Cancel\"", card);
             }
             string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=add", open = web.Send(url);
-            Assert.Contains("<select name=\"rcbMessageObject\" id=\"rcbMessageObject\"><option value=\"\" selected=\"selected\"></option><option value=\"7\">销货单</option></select>", Flat(open));
+            Assert.Contains("<select name=\"rcbMessageObject\" id=\"rcbMessageObject\"><option value=\"\" selected=\"selected\"></option>", Flat(open));
+            Assert.Contains("<option value=\"7\">销货单</option>", Flat(open));
             string saved = web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(open, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V1&txtMessageName=r&rcbMessageObject=7&rcbSentTemplate=1&chkInterMessage=on&MessageReceiverData=" +
                 Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"2\"}}]"));
             Assert.Contains("PageAlert('MC_SaveSuccess')", saved);

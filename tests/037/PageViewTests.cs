@@ -72,7 +72,7 @@ namespace Ufida.T.Tests.SMUIP
         {
             acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Retail','0','SM',1),('Stock','1','SM',1),('NewRetail','0','SM',1),('PS','1','SM',1),('StdIERP','1','SM',1),('CS','0','SM',1)," +
                 "('DSTTWO','0','SM',1),('Asset','0','SM',1),('Member','0','SM',1),('Manufacture','0','SM',1),('OutSource','0','SM',1),('ARAPProjectManagement','0','SM',1),('PriceOpportunity','2','SM',0);" +
-                "insert into eap_accInformation(name,value,SysID,OptionType,isvisible) values('IsMultiMarketing','1','SM',0,1),('IsEInvoice','0','SM',0,1),('UseRunShop','1','SM',0,1),('DetaileMerge','1','SM',0,0);insert into DI_RunShopRecord default values");
+                "insert into eap_accInformation(name,value,SysID,OptionType,isvisible) values('IsMultiMarketing','1','SM',0,1),('IsEInvoice','0','SM',0,1),('DetaileMerge','1','SM',0,0);update eap_accInformation set value='1' where name='UseRunShop';insert into DI_RunShopRecord default values");
             string page = Open("SM/AccountOption/MainOption.aspx");
             Assert.Contains("name=\"chkIsMultiMarketing\" checked=\"checked\"", page);
             Assert.Contains("name=\"chkIsEInvoice\" id=", page);

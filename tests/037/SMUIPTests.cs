@@ -377,15 +377,15 @@ namespace Ufida.T.Tests.SMUIP
         public void J110_the_auxiliary_accounting_list_loads_and_its_grid_is_saved_but_an_item_in_use()
         {
             Sql("acc001", "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,dtoName,dtoID,description,Visible) values" +
-                "('1',0,'AuxAccDepartment','部门','部门',1,1,'DepartmentDTO','d1','部门',1),('2',0,'AuxAccCustomer','客户','客户',2,0,'PartnerDTO','d2','客户',1)," +
-                "('3',1,'ExAuxAcc1','仓库','仓库',3,1,'WarehouseDTO','d3','仓库',1),('4',1,'','项目','项目',4,0,'ProjectDTO','d4','项目',1); insert into AA_Account(id,code,IsExAuxAcc1) values(1,'1001',1)");
+                "('1',0,'AuxAccDepartment','部门','部门',1,1,'DepartmentDTO','d1','部门',1)," +
+                "('3',1,'ExAuxAcc1','仓库','仓库',5,1,'WarehouseDTO','d3','仓库',1),('4',1,'','项目','项目',6,0,'ProjectDTO','d4','项目',1); insert into AA_Account(id,code,IsExAuxAcc1) values(1,'1001',1)");
             var ctx = Run(new AuxiliaryAccountingListController(), "LoadDataAction", new Dictionary<string, object>());
-            Assert.Equal("AuxAccDepartment,True,False;AuxAccCustomer,False,True;ExAuxAcc1,True,False;ExAuxAcc2,False,True", Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
-            Door("AuxiliaryAccountingListController", "SaveAction", "{'saveData':[{'isapply':true,'id':'2','name':'AuxAccCustomer','title':'客户','recordtitle':'客户','aaType':0,'dtoID':'d2','dtoName':'PartnerDTO','description':'客户'}," +
+            Assert.Equal("AuxAccDepartment,True,False;AuxAccPerson,False,True;AuxAccCustomer,False,True;AuxAccInventory,False,True;ExAuxAcc1,True,False;ExAuxAcc2,False,True", Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
+            Door("AuxiliaryAccountingListController", "SaveAction", "{'saveData':[{'isapply':true,'id':'92202','name':'AuxAccCustomer','title':'往来单位','recordtitle':'往来单位','aaType':0,'dtoID':'','dtoName':'PartnerDTO','description':''}," +
                 "{'isapply':false,'id':'3','name':'ExAuxAcc1','title':'','recordtitle':'','aaType':1,'dtoID':'d3','dtoName':'WarehouseDTO','description':'仓库'}," +
                 "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}]}");
-            Assert.Equal("2 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1'"));
-            Assert.Contains("“仓库、项目”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three
+            Assert.Equal("92202 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1' and isapply=1"));
+            Assert.Contains("“项目、仓库”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three
         }
 
         // J167 J168 J180: the option page's list shows an option of the account where its row and version say so, with its section, place and the
@@ -393,12 +393,12 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J167_J168_J180_the_option_pages_list_answers_each_options_section_place_and_visibility()
         {
-            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption,ParentName,ShowIndex,AllowVersions,isvisible,isenable) values" +
-                "('UMember','0',0,'U会员','Member',2,'UFIDA_T_PLUS,FlagShip',1,1),('IsMarkDeliveryInUse','1',0,'标记配送','Member',1,'FlagShip',1,0),('IsMultiCurrency','0',0,'多币种',null,3,'UFIDA_T_PLUS',0,1),('GL','1',1,'总账',null,null,null,1,1)");
+            Sql("acc001", "update eap_accInformation set ShowIndex=2,AllowVersions='UFIDA_T_PLUS,FlagShip' where name='UMember'; update eap_accInformation set value='1',ParentName='Member',ShowIndex=1,AllowVersions='FlagShip',isenable=0 where name='IsMarkDeliveryInUse';" +
+                "update eap_accInformation set ShowIndex=3,isvisible=0 where name='IsMultiCurrency'; insert into eap_accInformation(name,value,OptionType,Caption) values ('GL','1',1,'总账')");
             var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://127.0.0.1/tplus/api/OptionSettingApi/GetAccInfos") };
             api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
             Func<System.Web.Http.IHttpActionResult, string> shown = r => string.Join(";", Newtonsoft.Json.Linq.JObject.Parse(r.ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result)["Models"]
-                .OrderBy(m => (string)m["Name"]).Select(m => m["Name"] + "," + m["ParentName"] + "," + m["ShowIndex"] + "," + m["OptionType"] + "," + m["IsVisible"] + "," + m["IsEnable"] + "," + (m["Tag"] != null && m["Tag"].HasValues)));
+                .Where(m => new[] { "GL", "IsMarkDeliveryInUse", "IsMultiCurrency", "UMember" }.Contains((string)m["Name"])).OrderBy(m => (string)m["Name"]).Select(m => m["Name"] + "," + m["ParentName"] + "," + m["ShowIndex"] + "," + m["OptionType"] + "," + m["IsVisible"] + "," + m["IsEnable"] + "," + (m["Tag"] != null && m["Tag"].HasValues)));
             Assert.Equal("GL,,0,1,True,True,False;IsMarkDeliveryInUse,Member,1,0,False,False,True;IsMultiCurrency,,3,0,False,True,False;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos()));
             Assert.Equal("IsMarkDeliveryInUse,Member,1,0,False,False,True;UMember,Member,2,0,True,True,True", shown(api.GetAccInfos("Member")));
             // an option's drop-down items come in their set order, not in the table's
@@ -424,7 +424,7 @@ namespace Ufida.T.Tests.SMUIP
             var page = new Ufida.T.SM.UIP.UA.WarningSettingController();
             Assert.True(page.SaveData(new List<string> { "UseStockWarning:1", "StockWarningDays:9" }));
             Dictionary<string, object> load = page.LoadWarningData(); // the page's load: the list, and whether stock ages are set (none here)
-            Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", ((List<Ufida.T.SM.WarningSetting.DTO.WarningSettingDTO>)load["GetWarningList"]).Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
+            Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", ((List<Ufida.T.SM.WarningSetting.DTO.WarningSettingDTO>)load["GetWarningList"]).Where(w => w.WarningName == "UseStockWarning").Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
             Assert.Equal(false, load["StockAgeSettingHasData"]);
         }
 

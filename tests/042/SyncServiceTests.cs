@@ -204,7 +204,7 @@ namespace Ufida.T.Tests.ToolSync
 
         private static void ApplyAux(string ds, params string[] dtoNames)
         {
-            foreach (string n in dtoNames) Sql(ds, "insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) values('" + n + "',1,'" + n + "',1,1,'" + n + "')");
+            foreach (string n in dtoNames) Sql(ds, "update SM_AuxiliaryAccounting set isapply=1 where dtoName='" + n + "'; insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) select '" + n + "',1,'" + n + "',1,1,'" + n + "' where changes()=0");
         }
 
         [Fact]

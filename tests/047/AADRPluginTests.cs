@@ -59,7 +59,7 @@ namespace Ufida.T.Tests.UA
         {
             var e = Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "FaceRecognition", Value = "1" }));
             Assert.Equal("UADR0005", e.ErrorCode);
-            Assert.Null(Options.GetAccountInfo("FaceRecognition").Value);
+            Assert.Equal("0", Options.GetAccountInfo("FaceRecognition").Value);
         }
 
         // J168: 已开微信营销时不能改 U 会员；选项页：微信营销未购买（过期），已有商城令牌

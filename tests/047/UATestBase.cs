@@ -29,7 +29,7 @@ namespace Ufida.T.Tests.UA
 
         protected static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
 
-        protected static void Option(string name, string value) { Sql("insert into eap_accInformation(name,value) values ('" + name + "','" + value + "')"); }
+        protected static void Option(string name, string value) { Sql("update eap_accInformation set value='" + value + "' where name='" + name + "'; insert into eap_accInformation(name,value) select '" + name + "','" + value + "' where changes()=0"); }
 
         protected static IAccountOptionService Options { get { return ServiceFactory.getService<IAccountOptionService>(); } }
 

@@ -96,7 +96,7 @@ namespace Ufida.T.Tests.UA
             Sql("insert into eap_accInformation(name,value,OptionType) values ('Retail','1',1),('StdIERP','0',1),('PS','0',1); insert into SM_VoucherType(id,code,isCodingVisible) values (15,'DI15',0);" +
                 "insert into EAP_BusOperation(ID,Code,OperationName,issystem,ParentID) values (1,'DI20','Select',1,null),(2,'DI20','AssociateInfo',1,null),(3,'DI20','SelectStockRequest',1,1),(4,'DI20','AssociateStockRequest',1,2),(5,'DI20','SelectOther',1,1)");
             Options.Update(new AccInformationDTO { Name = "StdIERP", Value = "1" });
-            Assert.Equal(1L, Value("select isCodingVisible from SM_VoucherType"));
+            Assert.Equal(1L, Value("select isCodingVisible from SM_VoucherType where code='DI15'"));
             Assert.Equal("1,1,0,0,1", Value("select group_concat(issystem) from (select issystem from EAP_BusOperation order by ID)"));
             Sql("insert into DI_RunShopLine(id,isCurrent) values (1,1)");
             Assert.Equal("DI_UA_RunShopDI", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "PS", Value = "1" })).ErrorCode);
@@ -134,7 +134,7 @@ namespace Ufida.T.Tests.UA
             Assert.True(Applied("VouchersAndPropertyByVisibility([DI20:DistributionVoucher:Auditor;AuditedDate;AuditedTime;], True)"));
             Sql("insert into DI_Distribution(id,VoucherState) values (1,'181')");
             Assert.Equal("DR_UA_00006", Assert.Throws<BusinessException>(() => voucherTypes.SetIsNeedAudit("DI20", false)).ErrorCode);
-            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType"));
+            Assert.Equal(1L, Value("select IsNeedAudit from SM_VoucherType where code='DI20'"));
         }
 
         // J176: 期间里有配送单时不能改期间

@@ -61,7 +61,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void LogisticsCannotBeSwitchedOffWhileTransportDistributionIsInUse()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','1',1),('UseTransportDistribution','1',0)");
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','1',1); update eap_accInformation set value='1' where name='UseTransportDistribution'");
             Assert.Equal("LM: LMFunctionEnableVaildate", Assert.Throws<BusinessException>(() => Options.Update(new AccInformationDTO { Name = "LM", Value = "0" })).ErrorCode);
             Assert.Equal("1", Options.GetAccountInfo("LM").Value);
             Assert.False(new Ufida.T.SM.AccountOption.AccountOptionService().AccValidat("LM")); // the option page greys it out
@@ -130,6 +130,7 @@ namespace Ufida.T.Tests.UA
             Ufida.T.EAP.Dal.DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password) values ('1','u1','pw'); insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values (49,'demo','acc1')");
             ILogin login = ServiceFactory.getService<ILogin>();
             login.SimulationLoginByAccNum("u1", "pw", "49", "browser", "s049", new System.DateTime(2026, 12, 13));
+            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('AA1060','Read','1'),('DI15','Read','1')");
             try
             {
                 var manager = new Ufida.T.UIP.Util.PagePreConditionManager();

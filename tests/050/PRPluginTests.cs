@@ -45,9 +45,9 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void NewRetailShowsThePromotionsInTheMessageCenter()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('NewRetail','0',1); insert into SM_VoucherType(id,code,isMessageCenterVisible) values (501,'PR0501',0),(509,'PR0509',0)");
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('NewRetail','0',1); update SM_VoucherType set isMessageCenterVisible=0 where code in ('PR0501','PR0509')");
             Options.Update(new AccInformationDTO { Name = "NewRetail", Value = "1" });
-            Assert.Equal("1,0", Value("select group_concat(isMessageCenterVisible) from (select isMessageCenterVisible from SM_VoucherType order by id)"));
+            Assert.Equal("1,0", Value("select group_concat(isMessageCenterVisible) from (select isMessageCenterVisible from SM_VoucherType where code in ('PR0501','PR0509') order by id)"));
         }
 
         // J186: 启用客户分类：销售单品返现的客户分类枚举项（2106）按往来单位是否分类可用

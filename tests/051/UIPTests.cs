@@ -195,7 +195,7 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J190_Relation_page_with_help_link_decimal_places()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('QuantityPrecision','3');insert into eap_menu(Code,Name) values('SA0201','销售订单')");
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='3' where name='QuantityPrecision';insert into eap_menu(Code,Name) values('SA0201','销售订单')");
             Ufida.T.UIP.ViewManager.View view = new Ufida.T.UIP.ViewManager.View();
             view.Load += (s, e) => { SystemManager.RegisterDecimalDigit(view); HelpControl.PutContainer(view.Form, view.Request.Url.ToString()); };
             string html = Get(view, "Relation.aspx", "RelationName=R&SourceVoucherType=SA01&SourceVoucherID=7&RelationPosition=1");
@@ -248,7 +248,7 @@ namespace Ufida.T.Tests.UIP
         [Fact]
         public void J193_browser_lookups_read_the_account_options_and_archives()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('IsMultiCurrency','1');" +
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='1' where name='IsMultiCurrency';" +
                 "insert into AA_InvBarCode(id,barCode,idinventoryDTO,idunit,freeItem0) values(1,'6901',5,1,null),(2,'6902',6,1,' 红 ');" +
                 "insert into AA_Inventory(id,code,Userfreeitem0) values(6,'I06',1);" +
                 "insert into AA_Person(id,code,name,iddepartment,IsSalesman) values(7,'P07','王芳',1,1);insert into AA_Department(id,code,name) values(1,'D01','运输部')");

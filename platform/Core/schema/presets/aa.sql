@@ -1,0 +1,4 @@
+-- 辅助核算的固定项（aatype 0）：辅助核算页列出它们由用户应用；042 的同步按应用的项带人员、存货、往来单位
+INSERT INTO SM_AuxiliaryAccounting (id, aatype, name, title, recordtitle, indexorder, isapply, dtoName, Visible) SELECT '92201', 0, 'AuxAccPerson', '个人', '个人', 2, 0, 'PersonDTO', 1 WHERE NOT EXISTS (SELECT 1 FROM SM_AuxiliaryAccounting WHERE name = 'AuxAccPerson');
+INSERT INTO SM_AuxiliaryAccounting (id, aatype, name, title, recordtitle, indexorder, isapply, dtoName, Visible) SELECT '92202', 0, 'AuxAccCustomer', '往来单位', '往来单位', 3, 0, 'PartnerDTO', 1 WHERE NOT EXISTS (SELECT 1 FROM SM_AuxiliaryAccounting WHERE name = 'AuxAccCustomer');
+INSERT INTO SM_AuxiliaryAccounting (id, aatype, name, title, recordtitle, indexorder, isapply, dtoName, Visible) SELECT '92203', 0, 'AuxAccInventory', '存货', '存货', 4, 0, 'InventoryDTO', 1 WHERE NOT EXISTS (SELECT 1 FROM SM_AuxiliaryAccounting WHERE name = 'AuxAccInventory');
