@@ -66,7 +66,6 @@ namespace Ufida.T.Tests.PR
         public void J187_closing_and_reopening_a_promotion_runs_its_terminal_processors()
         {
             ServiceFactory.Register(typeof(IVoucherTypeService), null);
-            db.executeNonQuery("insert into SM_VoucherType (id, code, VoucherName) values (501, 'PR0501', 'SingleDiscount')");
             string log = Path.Combine(Ufida.T.Platform.Settings.LogFolder, "TPlus.log");
             Func<string, int> lines = text => File.Exists(log) ? File.ReadAllLines(log).Count(l => l.Contains(text)) : 0;
             int closed = lines("PRTerminalProcessorForSingleDiscount SingleDiscount"), reopened = lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount");

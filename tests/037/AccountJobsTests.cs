@@ -81,7 +81,7 @@ namespace Ufida.T.Tests.SMUIP
         // J122, J110: the lock time the task page saved to account 1 is an option there, no module: a new account has the default
         public void J098_a_module_offered_and_left_unticked_is_off_in_each_new_account()
         {
-            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,SysID) values('StdAccount','1',1,'GL')");
+            DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType,SysID) values('StdAccount','1',1,'GL'),('Stock','1',1,'SM')");
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("update EAP_Account set version='UFIDA_T_PLUS';insert into eap_mutex(UseLogID,UserID,State,Acaa_Num,Version) values('u1','1',0,1,'UFIDA_T_PLUS')");
             var task = new Ufida.T.SM.UIP.TaskManage.TaskManageController();
             task.RunAjaxAction("SaveAction", new AjaxActionContext { RequestData = { { "TimeoutValue", "45" }, { "account", "All" } } });
@@ -100,7 +100,8 @@ namespace Ufida.T.Tests.SMUIP
                 for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
                 string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=" + num);
                 Assert.Equal("45 30", task.GetTimeOut("1") + " " + task.GetTimeOut(num.ToString()));
-                Assert.Equal("GL=1 - 1,StdAccount=0 GL ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(SysID,'-') || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
+                Assert.Equal("1", Value(ds, "select count(*) from eap_accInformation where name='Stock'")); // the wizard's row in place of the preset one
+                Assert.Equal("GL=1 - 1,StdAccount=0 GL ,Stock=0 SM ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(SysID,'-') || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
                 Assert.False((bool)Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(ds, "StdAccount")); // as 046's templates read it
             }
         }

@@ -30,7 +30,7 @@ namespace Ufida.T.Tests.UA
             Options.Update(new AccInformationDTO { Name = "LMDeliverFromSaleOrder", Value = "1" });
             Assert.Equal("43", Value("select group_concat(IdSourceVoucherType) from LM_DeliverTool"));
             Assert.Equal(1L, Value("select count(*) from LM_ElecOrderTempletCainiao where sellermemo is null"));
-            Assert.Equal(1L, Value("select IsDeleted from eap_EnumItem"));
+            Assert.Equal(1L, Value("select IsDeleted from eap_EnumItem where id='51'"));
         }
 
         // J180: 运输配送开关经账套选项服务改变：只运行绑定到该选项的操作（按仓储物流工资选项设 TruckSource/TruckType 的 Custom）

@@ -56,7 +56,7 @@ namespace Ufida.T.Tests.UA
         {
             Sql("insert into eap_EnumItem(id,code,CustomUse) values ('2106','02',0)");
             Options.Update(new AccInformationDTO { Name = "CustomerClass", Value = "1" });
-            Assert.Equal(1L, Value("select CustomUse from eap_EnumItem"));
+            Assert.Equal(1L, Value("select CustomUse from eap_EnumItem where id='2106'"));
         }
 
         // J187: 促销单审核设置：登记该单据（PR0501）的审核字段与审核菜单；中止与取消中止按促销类型处理
@@ -105,7 +105,7 @@ namespace Ufida.T.Tests.UA
             Assert.Equal("00:1 会员类型0:0", Value("select group_concat(code || ':' || IsSystem, ' ') from AA_DR_MemberType"));
             Assert.Equal("会员0 会员类型0 王店员 华北 123456 1000", Value("select code || ' ' || (select code from AA_DR_MemberType where id=idmembertype) || ' ' || (select name from AA_Person where id=idperson) || ' ' ||" +
                 " (select name from AA_District where id=iddistrict) || ' ' || password || ' ' || openintegral from AA_DR_Member"));
-            Assert.Equal("PT0,PT1,PT2,PT3,PT4,PT5,PT6,PT7 PS0", Value("select group_concat(distinct PromotionType) || ' ' || group_concat(distinct PromotionStore) from (select * from PR_SalesPromotion order by PromotionType)"));
+            Assert.Equal("1615,1616,1617,1618,1619,1620,1621,1622 2166", Value("select group_concat(distinct PromotionType) || ' ' || group_concat(distinct PromotionStore) from (select * from PR_SalesPromotion order by PromotionType)"));
             Assert.Contains("PR_SP_ReplacePartner", Assert.ThrowsAny<System.Data.Common.DbException>(() => ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 })).Message);
         }
     }

@@ -81,8 +81,7 @@ namespace Ufida.T.Tests.WA
         [Fact]
         public void J200_to_be_audited_list_keeps_where_workflow_runs_the_vouchers_waiting_on_the_user()
         {
-            DBSessionFactory.getDBSession().executeNonQuery("insert into SM_VoucherType (id,code,IsNeedWorkFlow) values (4,'WA08',0);" +
-                "insert into eap_WFTask (id,BizCode,EntityID,UserID,AuditorType,TaskStatus) values (1,'WA08','2','1',0,0),(2,'WA08','3','5',0,0),(3,'WA08','4','1',0,1)");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_WFTask (id,BizCode,EntityID,UserID,AuditorType,TaskStatus) values (1,'WA08','2','1',0,0),(2,'WA08','3','5',0,0),(3,'WA08','4','1',0,1)");
             IToBeAudit list = ServiceFactory.getService<IToBeAudit>();
             Assert.EndsWith(" and 1=1", list.Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql);
             DBSessionFactory.getDBSession().executeNonQuery("update SM_VoucherType set IsNeedWorkFlow=1");

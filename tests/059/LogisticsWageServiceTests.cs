@@ -139,7 +139,7 @@ namespace Ufida.T.Tests.WL
         [Fact]
         public void J205_an_import_asking_for_new_codes_numbers_the_voucher_when_its_type_numbers_automatically()
         {
-            db.executeNonQuery("insert into SM_VoucherType (id, code, name, isautocreate) values (20, 'WL20', '其他特殊工资单', 1)");
+            db.executeNonQuery("update SM_VoucherType set isautocreate=1 where code='WL20'");
             Assert.Empty(ImportWL20("WL20-I09", true));
             Assert.Equal("WL20-0001", db.findValue("select code from PBC_PieceWageSettle"));
         }
@@ -162,7 +162,7 @@ namespace Ufida.T.Tests.WL
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Create", Voucher));
             Assert.StartsWith("200", Rest("OtherSpecialWageSettleVoucher.Audit", "{\"dto\":{\"ID\":1,\"Code\":\"V1\"}}"));
             db.executeNonQuery("insert into AA_Person (id, code, name) values (5, 'P05', '王五')");
-            db.executeNonQuery("insert into SM_VoucherType (id, code, name, IsNeedAudit) values (20, 'WL20', '其他特殊工资单', 1)");
+            db.executeNonQuery("update SM_VoucherType set IsNeedAudit=1 where code='WL20'");
             string v1 = "{\"dto\":{\"ID\":1,\"Code\":\"V1\",\"WageTotal\":7,\"ChangedProperties\":[\"WageTotal\"],\"Details\":[{\"ID\":1,\"Person\":{\"ID\":5},\"IdPerson\":5,\"DTOStatus\":1}]}}";
             Assert.Contains("WL_Voucher_00001", Rest("OtherSpecialWageSettleVoucher.Update", v1));
             Assert.Contains("WL_Voucher_00001", Rest("OtherSpecialWageSettleVoucher.Delete", v1));

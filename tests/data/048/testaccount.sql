@@ -9,14 +9,10 @@ insert into AA_District(id,code,name) values (1,'01','华北');
 insert into AA_Inventory(id,code,name,idUnitBySale) values (5,'I05','可乐',1),(6,'I06','纸杯',1),(9,'I09','雪碧',1);
 insert into AA_InventoryClass(id,code,name,inId) values (1,'01','饮料','1'),(2,'02','日用品','2');
 insert into eap_enum(id,enumType,code,name) values ('Store','StoreType','01','门店'),('SpecialCounter','StoreType','02','专柜'),
- ('S1','DR_Shift','01','早班'),('S2','DR_Shift','02','中班'),('S3','DR_Shift','03','晚班'),
+ ('S1','DR_Shift','01','早班'),('S2','DR_Shift','02','中班'),
  ('PMT1','PromotionMemberType','00','按存货分类'),('PMT2','PromotionMemberType','01','按品牌'),
  ('B1','CorpBrand','01','自有品牌'),('Vendor','PartnerType','00','供应商'),('Customer','PartnerType','01','客户'),
- ('PT0','DR_PromotionType','00','单品折扣'),('PT1','DR_PromotionType','01','单品返现'),('PT2','DR_PromotionType','02','整单返现'),('PT3','DR_PromotionType','03','组合满返'),
- ('PT4','DR_PromotionType','04','整单满单品优惠'),('PT5','DR_PromotionType','05','单品满赠'),('PT6','DR_PromotionType','06','整单满赠'),('PT7','DR_PromotionType','07','组合满赠'),
- ('PO1','DR_PromotionObject','01','存货分类'),('PO2','DR_PromotionObject','02','品牌'),('PO3','DR_PromotionObject','03','存货'),
- ('MC0','DR_MeetCondition','00','数量'),('MC1','DR_MeetCondition','01','金额'),
- ('DW0','DR_DiscountWay','00','折扣'),('PS0','DR_PromotionStore','00','全部门店'),('PC0','DR_PromotionCustomer','00','全部客户'),('CW0','DR_CashBackWay','00','按比例'),('CW1','DR_CashBackWay','01','按金额');
+ ('PO3','DR_PromotionObject','03','存货');
 -- promotions: the module on, a period around today (the demo vouchers are dated within the last 60 days)
 insert into eap_accInformation(name,value,OptionType) values ('Promotion','1',1);
 insert into SM_Period(id,code,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState,isadjustment) values (1,'p1',strftime('%Y','now'),1,date('now','-90 days'),date('now','10 days'),0,0,0);

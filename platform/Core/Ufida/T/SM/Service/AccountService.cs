@@ -29,7 +29,7 @@ namespace Ufida.T.SM.Service
             Ufida.T.Stubs.SqlStandIn.Create(account.DsName);
             DBSession session = DBSessionFactory.getDBSession(account.DsName);
             Ufida.T.SM.PeriodSetting.Service.PeriodService.Creates(session, periods);
-            string insert = "insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)";
+            string insert = "delete from eap_accInformation where name=@name;insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)"; // in place of the account's preset row of the name
             session.executeNonQuery(insert, new SqlParameter("@name", "EnableYear"), new SqlParameter("@value", Convert.ToString(account.Year)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             session.executeNonQuery(insert, new SqlParameter("@name", "EnablePeriod"), new SqlParameter("@value", Convert.ToString(account.Duration ?? 1)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
             // each function keeps the SysID the wizard offered it under (IFunctionEnable.GetAccountInfo("SM", name) finds it by that)
