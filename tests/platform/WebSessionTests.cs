@@ -61,8 +61,9 @@ namespace Ufida.T.Tests.Platform
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery(string.Concat(Enumerable.Repeat("insert into eap_accInformation(name,value,OptionType,Caption) values('UMember','0',0,'U会员');", 40)));
             JObject page = JObject.Parse(site.Send("api/OptionSettingApi/GetAccInfos"));
-            Assert.Equal(40, page["Models"].Count());
-            Assert.All(page["Models"], m => Assert.True((bool)m["Tag"]["HasRecodes"]));
+            var models = page["Models"].Where(m => (string)m["Name"] == "UMember").ToList();
+            Assert.Equal(41, models.Count); // the 40 and the account's own from its start
+            Assert.All(models, m => Assert.True((bool)m["Tag"]["HasRecodes"]));
         }
 
         /// <summary>The site in its own application domain; keeps the browser's session cookie.</summary>
