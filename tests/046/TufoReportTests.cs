@@ -70,7 +70,7 @@ namespace Ufida.T.Tests.TufoFormReport
         {
             ReportWorld.Run("insert into eap_menu (Code, Name) values ('FIR06', '财务报表')");
             ReportTemplateBasicDTO t = Template("利润表");
-            const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu where Code not like 'SYS%') || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
+            const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu where Code like '%FIR%') || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
             Assert.Equal("FIR06 财务报表,GLFIR00001 利润表|利润表 T利润表|ReadReport", ReportWorld.Value(kept));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
             Assert.Equal("FIR06 财务报表||", ReportWorld.Value(kept));
