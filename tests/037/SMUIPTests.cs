@@ -379,8 +379,11 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("AuxAccDepartment,True,False;AuxAccPerson,False,True;AuxAccCustomer,False,True;AuxAccInventory,False,True;ExAuxAcc1,True,False;ExAuxAcc2,False,True", Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
             Door("AuxiliaryAccountingListController", "SaveAction", "{'saveData':[{'isapply':true,'id':'92202','name':'AuxAccCustomer','title':'往来单位','recordtitle':'往来单位','aaType':0,'dtoID':'','dtoName':'PartnerDTO','description':''}," +
                 "{'isapply':false,'id':'3','name':'ExAuxAcc1','title':'','recordtitle':'','aaType':1,'dtoID':'d3','dtoName':'WarehouseDTO','description':'仓库'}," +
-                "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}]}");
+                "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}," +
+                "{'isapply':false,'id':'92201','name':'','title':'','recordtitle':'','aaType':0,'dtoID':'','dtoName':'PersonDTO','description':''}]}"); // a fixed item unticked is posted back without its name
             Assert.Equal("92202 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1' and isapply=1"));
+            DBSessionFactory.UseDataFolder(folder); // the web app started again: the account's presets are not made again
+            Assert.Equal("1", Value("acc001", "select count(*) from SM_AuxiliaryAccounting where id='92201'"));
             Assert.Contains("“项目、仓库”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three
         }
 
