@@ -54,7 +54,6 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void CustomerClassSetsTheCustomUseOfTheClassItem()
         {
-            Sql("insert into eap_EnumItem(id,code,CustomUse) values ('2106','02',0)");
             Options.Update(new AccInformationDTO { Name = "CustomerClass", Value = "1" });
             Assert.Equal(1L, Value("select CustomUse from eap_EnumItem where id='2106'"));
         }

@@ -8,9 +8,7 @@ insert into AA_Person(id,code,name,IsSalesman) values (3,'P03','王店员',1),(4
 insert into AA_District(id,code,name) values (1,'01','华北');
 insert into AA_Inventory(id,code,name,idUnitBySale) values (5,'I05','可乐',1),(6,'I06','纸杯',1),(9,'I09','雪碧',1);
 insert into AA_InventoryClass(id,code,name,inId) values (1,'01','饮料','1'),(2,'02','日用品','2');
-insert into eap_enum(id,enumType,code,name) values ('Store','StoreType','01','门店'),('SpecialCounter','StoreType','02','专柜'),
- ('S1','DR_Shift','01','早班'),('S2','DR_Shift','02','中班'),
- ('PMT1','PromotionMemberType','00','按存货分类'),('PMT2','PromotionMemberType','01','按品牌'),
+insert into eap_enum(id,enumType,code,name) values ('S1','DR_Shift','01','早班'),('S2','DR_Shift','02','中班'),
  ('B1','CorpBrand','01','自有品牌'),('Vendor','PartnerType','00','供应商'),('Customer','PartnerType','01','客户'),
  ('PO3','DR_PromotionObject','03','存货');
 -- promotions: the module on, a period around today (the demo vouchers are dated within the last 60 days)

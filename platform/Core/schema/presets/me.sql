@@ -82,3 +82,13 @@ INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '2104', 392, '11', '单
 INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '51115', 392, '12', '销售组合满赠' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '51115');
 -- 业务类型 门店零售（026 ProjectStorageBP 按编码 RE90 取）
 INSERT INTO aa_busitype (id, code, name) SELECT 93090, 'RE90', '门店零售' WHERE NOT EXISTS (SELECT 1 FROM aa_busitype WHERE code = 'RE90');
+-- 客户分类（2106）也是 eap_EnumItem 的项：050 PRCustomerClassOperatorForSaleSingleCashBack 按往来单位分类改它的 CustomUse
+INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '2106', NULL, '01', '客户分类' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '2106');
+-- 会员状态 正常：代码比较 id 1636（025-027）与编码 0002（026 IntegralForGiftBp 读 eap_enum，047 AADRMemberUniquePhone 读 eap_enumitem）
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1636', 'DR_MemberState', '0002', '正常' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_MemberState' AND code = '0002');
+INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '1636', NULL, '0002', '正常' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '1636');
+-- 测试账套的生成器（047 StoreGenerator 按 id 取门店类型；MemberTypeGenerator 取积分/折扣类型的第一项 按存货分类 或第二项 按品牌）
+INSERT INTO eap_enum (id, enumType, code, name) SELECT 'Store', 'StoreType', '01', '门店' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'StoreType' AND code = '01');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT 'SpecialCounter', 'StoreType', '02', '专柜' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'StoreType' AND code = '02');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97000', 'PromotionMemberType', '00', '按存货分类', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '00');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97001', 'PromotionMemberType', '01', '按品牌', 2 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '01');
