@@ -15,8 +15,8 @@ INSERT INTO eap_enum (id, enumType, code, name) SELECT '93006', 'DocPostStates',
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '93010', 'MemberStorageDataSource', '00', '后台手工' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'MemberStorageDataSource' AND code = '00');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '51204', 'MemberStorageDataSource', '01', '微生活' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'MemberStorageDataSource' AND code = '01');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '93013', 'MemberStorageDataSource', '03', 'U会员' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'MemberStorageDataSource' AND code = '03');
-INSERT INTO eap_enum (id, enumType, code, name) SELECT '93020', 'TickState', '00', '未核对' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'TickState' AND code = '00');
-INSERT INTO eap_enum (id, enumType, code, name) SELECT '93021', 'TickState', '01', '已核对' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'TickState' AND code = '01');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '601', 'TickState', '00', '已勾对' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'TickState' AND code = '00');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '602', 'TickState', '01', '未勾对' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'TickState' AND code = '01');
 -- 积分兑换礼品的出库状态（026 IntegralForGiftBp）
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '93030', 'VoucherOutStockState', '00', '未出库' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'VoucherOutStockState' AND code = '00');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '93031', 'VoucherOutStockState', '01', '已出库' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'VoucherOutStockState' AND code = '01');
