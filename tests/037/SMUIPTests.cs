@@ -373,15 +373,14 @@ namespace Ufida.T.Tests.SMUIP
         public void J110_the_auxiliary_accounting_list_loads_and_its_grid_is_saved_but_an_item_in_use()
         {
             Sql("acc001", "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,dtoName,dtoID,description,Visible) values" +
-                "('1',0,'AuxAccDepartment','部门','部门',1,1,'DepartmentDTO','d1','部门',1)," +
-                "('3',1,'ExAuxAcc1','仓库','仓库',5,1,'WarehouseDTO','d3','仓库',1),('4',1,'','项目','项目',6,0,'ProjectDTO','d4','项目',1); insert into AA_Account(id,code,IsExAuxAcc1) values(1,'1001',1)");
+                "('1',0,'AuxAccDepartment','部门','部门',1,1,'DepartmentDTO','d1','部门',1); update SM_AuxiliaryAccounting set name='ExAuxAcc1',isapply=1 where id='98001'; insert into AA_Account(id,code,IsExAuxAcc1) values(1,'1001',1)");
             var ctx = Run(new AuxiliaryAccountingListController(), "LoadDataAction", new Dictionary<string, object>());
-            Assert.Equal("AuxAccDepartment,True,False;AuxAccPerson,False,True;AuxAccCustomer,False,True;AuxAccInventory,False,True;ExAuxAcc1,True,False;ExAuxAcc2,False,True", Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
+            Assert.Equal("AuxAccDepartment,True,False;AuxAccPerson,False,True;AuxAccCustomer,False,True;AuxAccInventory,False,True;ExAuxAcc1,True,False;" + string.Join(";", Enumerable.Range(2, 9).Select(i => "ExAuxAcc" + i + ",False,True")), Rows(ctx.ResponseData.Data, "name", "isapply", "isEnable"));
             Door("AuxiliaryAccountingListController", "SaveAction", "{'saveData':[{'isapply':true,'id':'92202','name':'AuxAccCustomer','title':'往来单位','recordtitle':'往来单位','aaType':0,'dtoID':'','dtoName':'PartnerDTO','description':''}," +
-                "{'isapply':false,'id':'3','name':'ExAuxAcc1','title':'','recordtitle':'','aaType':1,'dtoID':'d3','dtoName':'WarehouseDTO','description':'仓库'}," +
-                "{'isapply':true,'id':'4','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'d4','dtoName':'ProjectDTO','description':'项目'}," +
+                "{'isapply':false,'id':'98001','name':'ExAuxAcc1','title':'','recordtitle':'','aaType':1,'dtoID':'98001','dtoName':'WarehouseDTO','description':'仓库'}," +
+                "{'isapply':true,'id':'98010','name':'ExAuxAcc2','title':'项目','recordtitle':'项目','aaType':1,'dtoID':'98010','dtoName':'ProjectDTO','description':'项目'}," +
                 "{'isapply':false,'id':'92201','name':'','title':'','recordtitle':'','aaType':0,'dtoID':'','dtoName':'PersonDTO','description':''}]}"); // a fixed item unticked is posted back without its name
-            Assert.Equal("92202 AuxAccCustomer 1,3 ExAuxAcc1 1,4 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1' and isapply=1"));
+            Assert.Equal("92202 AuxAccCustomer 1,98001 ExAuxAcc1 1,98010 ExAuxAcc2 1", Value("acc001", "select group_concat(id||' '||name||' '||isapply) from SM_AuxiliaryAccounting where id>'1' and isapply=1"));
             DBSessionFactory.UseDataFolder(folder); // the web app started again: the account's presets are not made again
             Assert.Equal("1", Value("acc001", "select count(*) from SM_AuxiliaryAccounting where id='92201'"));
             Assert.Contains("“项目、仓库”", new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController().CheckAuxiliaryAccount()); // the items applied, more than the ledger's three

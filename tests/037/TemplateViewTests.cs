@@ -389,8 +389,7 @@ namespace Ufida.T.Tests.SMUIP
         public void J110_the_functions_period_and_an_auxiliary_items_name_and_archive_are_boxes_that_the_page_scripts_fill_and_follow()
         {
             DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate) values(1,2026,1,'2026-01-01','2026-12-31');" +
-                "insert into eap_accInformation(name,value,OptionType,Caption,SysID,idEnablePeriod) values('GL','1',1,'总账','GL',1),('StdAccount','0',1,'标准账','StdAccount',null);" +
-                "insert into SM_AuxiliaryAccounting(id,aatype,name,title,recordtitle,indexorder,isapply,dtoName,dtoID,description,Visible) values('4',1,'ExAuxAcc2','项目','项目',4,0,'ProjectDTO','d4','项目',1)");
+                "insert into eap_accInformation(name,value,OptionType,Caption,SysID,idEnablePeriod) values('GL','1',1,'总账','GL',1),('StdAccount','0',1,'标准账','StdAccount',null)");
             WebSessionTests.Site web = Site();
             Assert.Matches("<tr data-id=\"GL\"><td>总账</td><td>True</td><td><select data-field=\"DropDownListPeriodID\" id=\"\\w+_GL_DropDownListPeriodID\" BeforeDataLoad=\"loadOperationPeriod\" AutoLoadData=\"true\" " +
                 "OnRefChanged=\"ComboClicked\"><option value=\"2026.01\" selected=\"selected\">2026.01</option></select></td></tr>", web.Send("CommonPage/SetupAccount/FunctionEnabledSet.aspx"));
@@ -398,8 +397,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("\\\"Name\\\":\\\"GL\\\"", web.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController,Ufida.T.SM.UIP.ashx", "{}", ajaxMethod: "GetFunctionSetList"));
             // an archive not yet used: a new extended item that may be named (at most 30 characters) and given it, neither left empty (CheckNull, run by 保存)
             string aux = web.Send("SM/AuxiliaryAccounting/AuxiliaryAccountingList.aspx");
-            Assert.Matches("<tr data-id=\"4\"><td>False</td><td><input type=\"text\" data-field=\"title\" id=\"\\w+_4_title\" data-allownull=\"false\" maxlength=\"30\" value=\"ExtandAuxiliaryAccounting1\" /></td><td><select data-field=\"recordtitle\" " +
-                "id=\"\\w+_4_recordtitle\" data-allownull=\"false\" BeforeDataLoad=\"LoadDropDownData\" AutoLoadData=\"true\" OnRefChanged=\"OnRefChanged\"><option value=\"\" selected=\"selected\"></option></select></td></tr>", aux);
+            Assert.Matches("<tr data-id=\"98001\"><td>False</td><td><input type=\"text\" data-field=\"title\" id=\"\\w+_98001_title\" data-allownull=\"false\" maxlength=\"30\" value=\"ExtandAuxiliaryAccounting1\" /></td><td><select data-field=\"recordtitle\" " +
+                "id=\"\\w+_98001_recordtitle\" data-allownull=\"false\" BeforeDataLoad=\"LoadDropDownData\" AutoLoadData=\"true\" OnRefChanged=\"OnRefChanged\"><option value=\"\" selected=\"selected\"></option></select></td></tr>", aux);
             Assert.Contains("grid.CheckNull = function (use) {", aux);
         }
 

@@ -76,13 +76,13 @@ namespace Ufida.T.Tests.SyncTool
             new SyncServiceHelper().AbortTask();
         }
 
-        private static T Field<T>(object form, string name)
+        internal static T Field<T>(object form, string name)
         {
             return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
         /// <summary>A button's handler, as its click runs it.</summary>
-        private static void Click(object form, string handler)
+        internal static void Click(object form, string handler)
         {
             Type t = form.GetType();
             while (t.GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(object), typeof(EventArgs) }, null) == null) t = t.BaseType;
@@ -90,7 +90,7 @@ namespace Ufida.T.Tests.SyncTool
         }
 
         /// <summary>Lets the page show what the tool's threads send it, until the text comes.</summary>
-        private static void Pump(ListBox list, string text)
+        internal static void Pump(ListBox list, string text)
         {
             for (int i = 0; i < 1200 && !list.Items.Cast<object>().Any(o => o.ToString().Contains(text)); i++)
             {
@@ -194,7 +194,6 @@ namespace Ufida.T.Tests.SyncTool
                 foreach (SendObjectFileInfomation f in files) put("blocks/" + f.objectName, (byte[])SyncServiceTests.Call(cfg.SourceAcc, "DownLoadBlockFile", f.objectName));
             }
             while ((ThreadState)SyncServiceTests.Call(cfg.SourceAcc, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
-            SyncServiceTests.Sql("CALVERIXSystem", "update EAP_Account set cAcc_Name='[' || cAcc_Num || ']' || cAcc_Name"); // the list names an account [number]name
             int webPort = ServerConstants.WebPort;
             ServerConstants.WebPort = int.Parse(cfg.SourceAcc.ServerIP.Split(':')[1]); // the form's fixed 127.0.0.1/tplus: this machine's web app
             Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");

@@ -204,7 +204,7 @@ namespace Ufida.T.Tests.ToolSync
 
         private static void ApplyAux(string ds, params string[] dtoNames)
         {
-            foreach (string n in dtoNames) Sql(ds, "update SM_AuxiliaryAccounting set isapply=1 where dtoName='" + n + "'; insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) select '" + n + "',1,'" + n + "',1,1,'" + n + "' where changes()=0");
+            foreach (string n in dtoNames) Sql(ds, "update SM_AuxiliaryAccounting set isapply=1 where dtoName='" + n + "'");
         }
 
         [Fact]
@@ -259,7 +259,6 @@ namespace Ufida.T.Tests.ToolSync
             Sql("CALVERIXSystem", "insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(3,'dstE','DstEDs')");
             ApplyAux("SrcDs", "WarehouseDTO");
             ApplyAux("DstDs", "WarehouseDTO");
-            Sql("DstEDs", "insert into SM_AuxiliaryAccounting(id,aatype,name,indexorder,isapply,dtoName) values('WarehouseDTO',1,'仓库',1,0,'WarehouseDTO')");
             Sql("SrcDs", "insert into AA_Warehouse(id,code,name) values(1,'W01','总仓')");
             var kinds = new List<string> { "仓库" };
             Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = kinds });
@@ -272,7 +271,7 @@ namespace Ufida.T.Tests.ToolSync
         public void J152_screen_queries_answer_without_login_only_where_allowed()
         {
             var accounts = (System.Data.DataTable)CommonHelper.ClientExcuteMethodOfGLSyncService(src.ServerIP, "Ufida.T.Tool.Sync.Service.SyncUI", "GetAccountDataTable", new object[] { "demo", CommonHelper.EncodeMD5("pw"), "" });
-            Assert.Equal(new[] { "src", "dst" }, accounts.Rows.Cast<System.Data.DataRow>().Select(r => r["AccountName"]));
+            Assert.Equal(new[] { "[1]src", "[2]dst" }, accounts.Rows.Cast<System.Data.DataRow>().Select(r => r["AccountName"]));
             var e = Assert.ThrowsAny<Exception>(() => CommonHelper.ClientExcuteMethodOfGLSyncService(src.ServerIP, "Ufida.T.Tool.Sync.Service.SyncUI", "CheckUserCanReadDoc", new object[] { "demo" }));
             Assert.Contains("请先登录", e.Message);
             Assert.True(LocalPubFun.SimulationLogin(src));

@@ -51,7 +51,7 @@ namespace Ufida.T.AA.DTO
         public UnitDTO UnitByRetail { get; set; }
         public object IdUnitBySale { get; set; }
         public DateTime MadeRecordDate { get; set; }
-        public IList<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; }
+        public IList<InvUnitPriceDTO> InvUnitPriceDTOs { get; set; } = new List<InvUnitPriceDTO>();
         public decimal? AvagCost { get; set; }
         public decimal? LatestCost { get; set; }
     }

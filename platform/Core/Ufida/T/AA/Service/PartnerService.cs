@@ -8,7 +8,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；FindTable 按条件读 AA_Partner；按ID取；其余的问题由服务替身回答。</summary>
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；FindTable 按条件读 AA_Partner；按ID取；新增（目标账套自己的ID）；其余的问题由服务替身回答。</summary>
     public class PartnerService : IPartnerService
     {
         private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
@@ -22,7 +22,7 @@ namespace Ufida.T.AA.Service
         public PartnerDTO FindById(object id) { return (PartnerDTO)new DTOPersister().SearchByID(new PartnerDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
-        public void Create(PartnerDTO dto) { standIn.Create(dto); }
+        public void Create(PartnerDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
         /// <summary>有往来单位的发票类型（AA_Partner.idinvoiceType）是该枚举项</summary>
         public bool IsEnumItemUsedByPartnerInvoiceType(string itemId) { return DBSessionFactory.getDBSession().getCount("AA_Partner", "idinvoiceType=@p0", new System.Data.SqlClient.SqlParameter("@p0", itemId)) > 0; }
     }

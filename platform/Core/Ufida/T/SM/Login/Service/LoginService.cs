@@ -94,7 +94,7 @@ namespace Ufida.T.SM.Login.Service
                 DataTable user = session.findDataTable("select password from eap_user where name=@name", new SqlParameter("@name", userName ?? ""));
                 string pwd = user.Rows.Count == 0 ? null : Convert.ToString(user.Rows[0]["password"]);
                 bool ok = pwd != null && IsPassword(pwd, password);
-                return session.findDataTable("select cAcc_Num AccountID, cAcc_Name AccountName, DsName from EAP_Account where @ok=1", new SqlParameter("@ok", ok ? 1 : 0));
+                return session.findDataTable("select cAcc_Num AccountID, '[' || cAcc_Num || ']' || cAcc_Name AccountName, DsName from EAP_Account where @ok=1", new SqlParameter("@ok", ok ? 1 : 0));
             }
             finally
             {
