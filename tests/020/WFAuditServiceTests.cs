@@ -155,7 +155,7 @@ namespace Ufida.T.Tests.WF
             Assert.Empty(Audit.GetUnHandledWFTasks(Biz, 7));
             Assert.Empty(Audit.GetWFAuditLogs_All(Biz, 7));
             Audit.Submit(Biz, 7, null);
-            Sql("insert into eap_dto(Name,TableName) values ('WagesSettleVoucherDTO', 'WA_WagesSettleVoucher'); update eap_WFTask set EntityCode='V007'; delete from WA_WagesSettleVoucher");
+            Sql("update eap_WFTask set EntityCode='V007'; delete from WA_WagesSettleVoucher");
             Assert.True(Audit.WFForwardProcessor("acc1"));
             Assert.Equal(0L, Value("select count(*) from eap_WFTask"));
             Assert.Equal(0L, Value("select count(*) from eap_WFInProcess"));

@@ -1,5 +1,5 @@
 -- 薪资管理 (folders 054, 055): payroll vouchers and their lines (one WI_<id> column per salary item), opening wages, tax tables, wage classes and salary items.
-CREATE TABLE IF NOT EXISTS WA_WagesSettleVoucher (id INTEGER, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, idWagesType INTEGER, WagesPeriodNew INTEGER, WagesYear INTEGER, WagesMonth INTEGER, ShouldGiveOutTotal REAL, ActualGiveOutTotal REAL, VoucherState INTEGER, IsGiveOut INTEGER, GiveOuter TEXT, GiveOutDate TEXT, maker TEXT, auditor TEXT, AuditedDate TEXT);
+CREATE TABLE IF NOT EXISTS WA_WagesSettleVoucher (id INTEGER, code TEXT, name TEXT, ts TEXT, VoucherDate TEXT, idWagesType INTEGER, WagesPeriodNew INTEGER, WagesYear INTEGER, WagesMonth INTEGER, ShouldGiveOutTotal REAL, ActualGiveOutTotal REAL, VoucherState INTEGER, IsGiveOut INTEGER, GiveOuter TEXT, GiveOutDate TEXT, maker TEXT, auditor TEXT, AuditedDate TEXT, AuditorId TEXT);
 CREATE TABLE IF NOT EXISTS WA_WagesSettleVoucher_b (id INTEGER, idWagesSettleVoucherDTO INTEGER, idPerson INTEGER, iddepartment INTEGER, WI_1 REAL, WI_2 REAL, WI_3 REAL);
 CREATE TABLE IF NOT EXISTS WA_InitialWageHead (id INTEGER, code TEXT, name TEXT, ts TEXT, Period TEXT);
 CREATE TABLE IF NOT EXISTS WA_InitialWage (id INTEGER, idInitialWageHeadDTO INTEGER, Period TEXT, IdPerson INTEGER, PersonCode TEXT, PersonName TEXT, CumIncidence REAL, CumDeduction REAL);

@@ -1,6 +1,5 @@
--- An account's year 2026 for the sync tool's voucher page: periods, the ledger enabled from period 1, precisions, automatic voucher numbers, a voucher type, the user.
+-- An account's year 2026 for the sync tool's voucher page: periods, the ledger enabled from period 1, precisions, a voucher type, the user.
 insert into SM_Period(id,code,currentyear,currentperiod,begindate,enddate,FiTerminalState) values (1,'202601',2026,1,'2026-01-01','2026-01-31',0),(2,'202602',2026,2,'2026-02-01','2026-02-28',0),(3,'202603',2026,3,'2026-03-01','2026-03-31',0),(4,'202604',2026,4,'2026-04-01','2026-04-30',0),(5,'202605',2026,5,'2026-05-01','2026-05-31',0),(6,'202606',2026,6,'2026-06-01','2026-06-30',0),(7,'202607',2026,7,'2026-07-01','2026-07-31',0),(8,'202608',2026,8,'2026-08-01','2026-08-31',0),(9,'202609',2026,9,'2026-09-01','2026-09-30',0),(10,'202610',2026,10,'2026-10-01','2026-10-31',0),(11,'202611',2026,11,'2026-11-01','2026-11-30',0),(12,'202612',2026,12,'2026-12-01','2026-12-31',0);
 insert into eap_accInformation(name,value,SysID,Caption,optiontype,idEnablePeriod) values('Ledger','1','GL','总账',1,1),('QuantityPrecision','2','SM','数量',0,null),('PricePrecision','2','SM','单价',0,null),('IsMultiCurrency','0','SM','多币种',0,null);
-insert into SM_VoucherType(id,code,name,isautocreate,serialnolength) values(1,'GL01','凭证',1,4);
 insert into AA_DocType(id,code,name,docword) values(1,'01','记','记');
 insert into eap_user(id,name) values('1','demo');
