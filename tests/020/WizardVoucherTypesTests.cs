@@ -16,8 +16,8 @@ namespace Ufida.T.Tests.WF
         public void Dispose() { System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }
 
         // J044 J050 J051 (issue 156): on an account the wizard makes, with workflow switched on and only business rows (the vouchers) entered,
-        // a WL20 voucher is submitted and audited, the forward processor removes the task of a deleted WA08 voucher, and an audited WA08
-        // voucher is given up by code by its auditor
+        // a WL20 voucher is submitted and audited, the forward processor removes the task of a deleted WA08 voucher, and audited WL20 and WA08
+        // vouchers are given up by code by their auditor
         [Fact]
         public void On_a_wizard_account_WL20_is_audited_a_deleted_vouchers_task_is_removed_and_WA08_is_given_up_by_code()
         {
@@ -37,6 +37,8 @@ namespace Ufida.T.Tests.WF
             Assert.True(audit.Submit("WL20", 3, null));
             Assert.True(rest.VoucherControlAuditByCode("WL20-0003", "WL20", (int)WFAuditAction.Agree, "同意", "", ""));
             Assert.True(rest.HasAudited("WL20-0003", "WL20"));
+            Assert.True(rest.VoucherControlAuditByCode("WL20-0003", "WL20", (int)WFAuditAction.GiveUp, "弃审", "", ""));
+            Assert.False(rest.HasAudited("WL20-0003", "WL20"));
             Assert.True(audit.Submit("WA08", 8, null));
             db.executeNonQuery("delete from WA_WagesSettleVoucher where id=8");
             Assert.True(audit.WFForwardProcessor(ds));

@@ -23,6 +23,7 @@ namespace Ufida.T.PBC.DTO
         public string Reviser { get; set; }
         public object ReviserId { get; set; }
         public string Auditor { get; set; }
+        public object AuditorId { get; set; }
         public DateTime GiveOutDate { get; set; }
         public string GiveOuter { get; set; }
         public object GiveOuterId { get; set; }
