@@ -332,7 +332,7 @@ namespace Ufida.T.Tests.ME
         {
             IMemberIntegral integral = ServiceFactory.getService<IMemberIntegral>();
             Assert.Equal(0, integral.GetIntegralPrecision());
-            Sql("insert into eap_accInformation (name,value) values ('MEIntegralKeepDecimal','1'),('MEIntegralKeepDecimalPrecision','2')");
+            Sql("update eap_accInformation set value='1' where name='MEIntegralKeepDecimal'; update eap_accInformation set value='2' where name='MEIntegralKeepDecimalPrecision'");
             Assert.Equal(2, integral.GetIntegralPrecision());
         }
 

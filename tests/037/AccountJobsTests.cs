@@ -100,7 +100,7 @@ namespace Ufida.T.Tests.SMUIP
                 for (int i = 0; i < 200 && result == ""; i++) { Thread.Sleep(100); result = manager.GetResult(key); }
                 string ds = Value("CALVERIXSystem", "select DsName from EAP_Account where cAcc_Num=" + num);
                 Assert.Equal("45 30", task.GetTimeOut("1") + " " + task.GetTimeOut(num.ToString()));
-                Assert.Equal("1", Value(ds, "select count(*) from eap_accInformation where name='Stock'")); // the wizard's row in place of the preset one
+                Assert.Equal("1", Value(ds, "select count(*) from eap_accInformation where name='Stock'")); // one row: the preset one with the wizard's value
                 Assert.Equal("GL=1 - 1,StdAccount=0 GL ,Stock=0 SM ", Value(ds, "select group_concat(name || '=' || value || ' ' || ifnull(SysID,'-') || ' ' || ifnull(idEnablePeriod,''),',') from (select * from eap_accInformation where OptionType=1 order by name)"));
                 Assert.False((bool)Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccValue(ds, "StdAccount")); // as 046's templates read it
             }
@@ -308,7 +308,7 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J108_an_account_without_the_cc_app_may_be_carried_forward_and_its_bc_retail_is_its_option()
         {
-            DBSessionFactory.getDBSession("acc002").executeNonQuery("insert into eap_accInformation(name,value,SysID) values('OpenBCRetailStatus','1','SM')");
+            DBSessionFactory.getDBSession("acc002").executeNonQuery("update eap_accInformation set value='1' where name='OpenBCRetailStatus'");
             Assert.Equal("", new MaintenanceAccountController().CheckCarryForward("acc001"));
             Assert.Equal("True False", new OrgMaintenanceAccountController().IsOpenBCRetail("acc002") + " " + new OrgMaintenanceAccountController().IsOpenBCRetail("acc001"));
             Assert.False(new Ufida.T.SM.UIP.Tool.AccountClearControler().GetisInitBCRetail("1"));

@@ -348,7 +348,7 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J113_the_warning_rule_list_shows_the_rules_of_the_warnings_in_use()
         {
-            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,type,isvisible,isenable) values('UseReceiveWarning','1',3,'bool',1,1),('UsePaymentWarning','0',3,'bool',1,1);" +
+            Sql("acc001", "update eap_accInformation set value='1' where name='UseReceiveWarning';" +
                 "insert into SM_WarningMessageRule(id,code,name,MessageObject,MessageType,InternalMessage) values('1','W1','应收','90104','946',1),('2','W2','应付','90105','946',1)");
             Assert.Equal("W1,90104", Rows(Run(new WarningMessageRuleListController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "code", "MessageObject"));
         }

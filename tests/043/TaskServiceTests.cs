@@ -167,7 +167,7 @@ namespace Ufida.T.Tests.TaskHost
             string log = Path.Combine(Ufida.T.Platform.Settings.LogFolder, "TPlus.log");
             int before = File.Exists(log) ? File.ReadAllText(log).Length : 0;
             // the upgrade itself is the stored procedure ME_SP_MemberAtuoUpgrade, which SQLite has not: the account's run fails, the cache stays
-            try { RunMember("会员自动升级服务", "insert into eap_accInformation (name,value) values ('MemberAutoUpgrade','1')"); }
+            try { RunMember("会员自动升级服务", "update eap_accInformation set value='1' where name='MemberAutoUpgrade'"); }
             finally { ServiceFactory.Register(typeof(IDTODataService), null); ServerConstants.WebPort = webPort; }
             Assert.Null(reset.Called);
             Assert.Contains("[会员自动升级服务] 1: The SQL stand-in runs no stored procedure: ME_SP_MemberAtuoUpgrade", File.ReadAllText(log).Substring(before));
@@ -184,7 +184,7 @@ namespace Ufida.T.Tests.TaskHost
         [Fact]
         public void J075_the_cloud_pull_moves_the_last_sync_time()
         {
-            RunMember("批量拉取会员储值单调度", "insert into eap_accInformation(name,value) values('MemberStorageLastSyncTime','2026-01-01 00:00:00')");
+            RunMember("批量拉取会员储值单调度", "update eap_accInformation set value='2026-01-01 00:00:00' where name='MemberStorageLastSyncTime'");
             Assert.StartsWith(DateTime.Now.ToString("yyyy-MM-dd"), (string)Acc1("select value from eap_accInformation where name='MemberStorageLastSyncTime'"));
         }
 

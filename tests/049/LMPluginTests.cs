@@ -83,7 +83,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void EnablingLogisticsMovesTheSaleDeliverySourceToDispatch()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','0',1),('IsDeliveryOrderAutoStockOrder','1',0),('LMDeliverFromSaleDeliver','1',0),('LMDeliverFromSaleDispatch','0',0);" +
+            Sql("insert into eap_accInformation(name,value,OptionType) values ('LM','0',1); update eap_accInformation set value='1' where name in ('IsDeliveryOrderAutoStockOrder','LMDeliverFromSaleDeliver');" +
                 "insert into EAP_BusOperation(ID,Code,OperationName,issystem) values (1,'LM1001','SelectSaleDispatch',1),(2,'LM1001','SelectSaleDelivery',0),(3,'LM1001','LMDeliverFromSaleOrder',0)");
             Options.Update(new AccInformationDTO { Name = "LM", Value = "1" });
             Assert.Equal("1 0 1", Value("select group_concat(value,' ') from (select value from eap_accInformation where name in ('LM','LMDeliverFromSaleDeliver','LMDeliverFromSaleDispatch') order by name)"));
@@ -94,7 +94,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void SAWorkflowOffMovesTheDeliverySourceBackToSaleDelivery()
         {
-            Sql("insert into eap_accInformation(name,value,SysID) values ('LM','1','SM'),('SAWorkflow','1','SA'),('LMDeliverFromSaleDispatch','1','LM'),('LMDeliverFromSaleDeliver','0','LM'),('LMDeliverAutoGenSaleDispatch','1','LM');" +
+            Sql("insert into eap_accInformation(name,value,SysID) values ('LM','1','SM'); update eap_accInformation set value='1' where name in ('LMDeliverFromSaleDispatch','LMDeliverAutoGenSaleDispatch');" +
                 "insert into EAP_BusOperation(ID,Code,OperationName,issystem) values (1,'LM1001','SelectSaleDispatch',0),(2,'LM1001','SelectSaleDelivery',1),(3,'LM1001','LMDeliverFromSaleOrder',0)");
             Options.Update(new AccInformationDTO { Name = "SAWorkflow", Value = "0" });
             Assert.Equal("0 1 0 0", Value("select group_concat(value,' ') from (select value from eap_accInformation where name in ('LMDeliverAutoGenSaleDispatch','LMDeliverFromSaleDeliver','LMDeliverFromSaleDispatch','SAWorkflow') order by name)"));

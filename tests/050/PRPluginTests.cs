@@ -45,7 +45,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void NewRetailShowsThePromotionsInTheMessageCenter()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('NewRetail','0',1); update SM_VoucherType set isMessageCenterVisible=0 where code in ('PR0501','PR0509')");
+            Sql("update eap_accInformation set OptionType=1 where name='NewRetail'; update SM_VoucherType set isMessageCenterVisible=0 where code in ('PR0501','PR0509')");
             Options.Update(new AccInformationDTO { Name = "NewRetail", Value = "1" });
             Assert.Equal("1,0", Value("select group_concat(isMessageCenterVisible) from (select isMessageCenterVisible from SM_VoucherType where code in ('PR0501','PR0509') order by id)"));
         }

@@ -316,7 +316,7 @@ namespace Ufida.T.Tests.UIP
         public void J197_warning_counts_through_REST()
         {
             Ufida.T.UIP.ForcastWarning.IForcastWarning warnings = Ufida.T.UIP.ForcastWarning.WarningFactory.GetWarningService();
-            DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation(name,value) values('UseDeliveryWarning','1')");
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='1' where name='UseDeliveryWarning'");
             // the sale module (not here) is found by its interface's name (web/TUIP.xml's SaleEarlyWarning: by its assembly); the test answers its count and rows
             DataTable sales = new DataTable();
             sales.Columns.Add("Code");

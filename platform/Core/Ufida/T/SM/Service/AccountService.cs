@@ -29,9 +29,9 @@ namespace Ufida.T.SM.Service
             Ufida.T.Stubs.SqlStandIn.Create(account.DsName);
             DBSession session = DBSessionFactory.getDBSession(account.DsName);
             Ufida.T.SM.PeriodSetting.Service.PeriodService.Creates(session, periods);
-            string insert = "delete from eap_accInformation where name=@name;insert into eap_accInformation(name,value,SysID,OptionType,idEnablePeriod) values(@name,@value,@sys,@type,@period)"; // in place of the account's preset row of the name
-            session.executeNonQuery(insert, new SqlParameter("@name", "EnableYear"), new SqlParameter("@value", Convert.ToString(account.Year)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
-            session.executeNonQuery(insert, new SqlParameter("@name", "EnablePeriod"), new SqlParameter("@value", Convert.ToString(account.Duration ?? 1)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+            string insert = "insert into eap_accInformation(name,SysID,OptionType) select @name,@sys,@type where not exists (select 1 from eap_accInformation where name=@name);update eap_accInformation set value=@value,idEnablePeriod=@period,OptionType=ifnull(OptionType,@type) where name=@name"; // the value in the account's preset row of the name (its type, caption, parent ... kept), else in a new row
+            session.executeNonQuery(insert, new SqlParameter("@name", "EnableYear"), new SqlParameter("@value", Convert.ToString(account.Year)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", (object)0), new SqlParameter("@period", DBNull.Value));
+            session.executeNonQuery(insert, new SqlParameter("@name", "EnablePeriod"), new SqlParameter("@value", Convert.ToString(account.Duration ?? 1)), new SqlParameter("@sys", "SM"), new SqlParameter("@type", (object)0), new SqlParameter("@period", DBNull.Value));
             // each function keeps the SysID the wizard offered it under (IFunctionEnable.GetAccountInfo("SM", name) finds it by that)
             IList<AccInformationDTO> offered = new Ufida.T.SM.AccountOption.AccountOptionService().FindListForCreateAccount();
             Func<string, object> sysOf = name => offered.Where(d => d.Name == name && !string.IsNullOrEmpty(d.SysId)).Select(d => (object)d.SysId).FirstOrDefault() ?? DBNull.Value;
@@ -43,7 +43,7 @@ namespace Ufida.T.SM.Service
             foreach (AccInformationDTO f in offered.Where(d => !functionEnable.ContainsKey(d.Name)))
                 session.executeNonQuery(insert, new SqlParameter("@name", f.Name), new SqlParameter("@value", "0"), new SqlParameter("@sys", sysOf(f.Name)), new SqlParameter("@type", 1), new SqlParameter("@period", DBNull.Value));
             foreach (AccInformationDTO o in options)
-                session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", 0), new SqlParameter("@period", DBNull.Value));
+                session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", (object)0), new SqlParameter("@period", DBNull.Value));
             object id = SystemSession.Run(s => s.executeScalar("select ifnull((select id from eap_user where name=@name),(select ifnull(max(cast(id as integer)),0)+1 from eap_user))", new SqlParameter("@name", admin.Name)));
             session.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) values(@id,@code,@name,@pw,@mobile,@email,@admin)", new SqlParameter("@id", id),
                 new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email), new SqlParameter("@admin", admin.IsAdmin ? 1 : 0));
