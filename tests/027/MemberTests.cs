@@ -151,7 +151,7 @@ namespace Ufida.T.Tests.ME
         }
 
         /// <summary>The member module on, the account's December period, its retail customer of organ 1, a settle style and a bank account; type 1 takes stored value.</summary>
-        private const string Settlement = "update AA_DR_MemberType set isstorage=1 where id=1; insert into eap_accInformation (name,value,SysID) values ('Member','1','SM'); insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31');" +
+        private const string Settlement = "update AA_DR_MemberType set isstorage=1 where id=1; update eap_accInformation set value='1' where name='Member'; insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31');" +
             "insert into AA_Partner (id,code,name,sellcustomer,disabled,idmarketingOrgan) values (9,'C09','零售客户',1,0,1);" +
             "insert into AA_SettleStyle (id,code,name) values (1,'01','现金'); insert into AA_BankAccount (id,code,name) values (1,'01','现金户')";
 

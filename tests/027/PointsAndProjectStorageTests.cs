@@ -182,7 +182,7 @@ namespace Ufida.T.Tests.ME
 
         private IntegralForGiftDTO CreatedGiftVoucher()
         {
-            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into eap_accInformation (name,value,SysID) values ('Member','1','SM');" +
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); update eap_accInformation set value='1' where name='Member';" +
                 "insert into SM_Period (id,currentyear,currentperiod,begindate,enddate) values (12,2026,12,'2026-12-01','2026-12-31')");
             IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
             gifts.Create(new IntegralForGiftDTO { Code = "ME25-002", Idmember = 1, ThisTotalIntegral = 40, VoucherDate = new DateTime(2026, 12, 13), IdmarketingOrgan = 1,

@@ -32,7 +32,7 @@ namespace Ufida.T.Tests.RE
         internal static void Calendar(DBSession db, params string[] modules)
         {
             foreach (int year in new[] { 2026, 2027 }) PeriodService.Creates(db, new PeriodService().GenerateAccPeriods(year, 12, new DateTime(year, 1, 1), new DateTime(year, 12, 31)));
-            foreach (string module in modules) db.executeNonQuery("insert into eap_accInformation (name, value) values (@name, '1')", new System.Data.SqlClient.SqlParameter("@name", module));
+            foreach (string module in modules) db.executeNonQuery("insert into eap_accInformation (name) select @name where not exists (select 1 from eap_accInformation where name=@name); update eap_accInformation set value='1' where name=@name", new System.Data.SqlClient.SqlParameter("@name", module));
         }
 
         private static RetailSettleDTO Settle(decimal wipeChange, params decimal[] taxAmounts)

@@ -39,7 +39,7 @@ namespace Ufida.T.Tests.SMUIP
         private static DBSession Rules()
         {
             DBSession acc = DBSessionFactory.getDBSession("acc7956");
-            acc.executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
+            acc.executeNonQuery("update eap_accInformation set OptionType=1 where name='Member';insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
                 "insert into eap_enum(id,enumType,code,name) values('1601','245','GL_Balance','科目余额表');" +
                 "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseReceiveWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
             return acc;
@@ -137,7 +137,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("var menuCode='GL0101'", report);
             Assert.Equal("2,3", Receivers(report));
             // the voucher card (the account's member module off): the associated receivers (enumeration 236) that the voucher type SA01 has in use can be ticked
-            DBSessionFactory.getDBSession("acc7956").executeNonQuery("insert into eap_accInformation(name,value,SysID,OptionType) values('Member','0','SM',1);insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
+            DBSessionFactory.getDBSession("acc7956").executeNonQuery("update eap_accInformation set OptionType=1 where name='Member';insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
                 "insert into SM_MessageAssociateInfo(messageObject,associatetype,isuse) values('7','928',1),('7','932',0)");
             string card = web.Send("SM/MessageCenter/VoucherManualSend.aspx?menuCode=SA01");
             Assert.DoesNotContain("PageAlert", card);

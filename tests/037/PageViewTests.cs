@@ -70,7 +70,7 @@ namespace Ufida.T.Tests.SMUIP
         [Fact]
         public void J111_the_option_page_shows_each_option_as_kept_the_hidden_ones_and_those_that_cannot_be_changed_now()
         {
-            acc.executeNonQuery("update eap_accInformation set value='1' where name in ('Stock','PS','StdIERP','UseRunShop');insert into eap_accInformation(name,value,SysID,OptionType) values('Retail','0','SM',1),('Member','0','SM',1),('PriceOpportunity','2','SM',0);" +
+            acc.executeNonQuery("update eap_accInformation set value='1' where name in ('Stock','PS','StdIERP','UseRunShop');update eap_accInformation set OptionType=1 where name in ('Retail','Member');insert into eap_accInformation(name,value,SysID,OptionType) values('PriceOpportunity','2','SM',0);" +
                 "update eap_accInformation set value='1' where name='IsMultiMarketing';insert into eap_accInformation(name,value,SysID,OptionType,isvisible) values('IsEInvoice','0','SM',0,1),('DetaileMerge','1','SM',0,0);insert into DI_RunShopRecord default values");
             string page = Open("SM/AccountOption/MainOption.aspx");
             Assert.Contains("name=\"chkIsMultiMarketing\" checked=\"checked\"", page);

@@ -316,9 +316,9 @@ namespace Ufida.T.Tests.SMUIP
             // a module switched on through the option page (no period given) keeps no period: the list offers the login period
             var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, "http://127.0.0.1/tplus/api/OptionSettingApi/SetAccInfos") };
             api.Request.Properties["MS_HttpConfiguration"] = new HttpConfiguration();
-            Sql("acc001", "insert into eap_accInformation(name,value,OptionType,Caption) values('Member','0',1,'会员')");
+            Sql("acc001", "update eap_accInformation set OptionType=1,Caption='会员' where name='Member'");
             Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(new List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "Member", Value = "1" } }).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
-            Assert.Equal("Member,True,2,2026.02", Rows(Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID").Split(';')[2]);
+            Assert.Equal("Member,True,2,2026.02", Rows(Run(new Ufida.T.SM.UIP.SetupAccount.FunctionEnabledSetController(), "LoadDataAction", new Dictionary<string, object>()).ResponseData.Data, "Name", "IsApply", "PeriodID", "DropDownListPeriodID").Split(';')[0]);
         }
 
         [Fact]

@@ -15,14 +15,14 @@ namespace Ufida.T.Tests.SMUIP
     /// <summary>Issue 158: on an account the wizard makes, the options the code reads by name are the account's from its start, the wizard's keep their type.</summary>
     public class WizardOptionsTests
     {
-        // J111 J098 J179 J180 J064 J113: the option page opens and lists the wizard's QuantityPrecision and the logistics options; LMDeliverFromSaleOrder
+        // J111 J098 J179 J180 J064 J113: the option page opens with the account's values (no Retail or Member module ticked) and lists the wizard's QuantityPrecision and the logistics options; LMDeliverFromSaleOrder
         // switched on there runs its operator; a project sale is stored; with UseReceiveWarning on, a warning rule is made on its card and listed
         [Fact]
         public void On_a_wizard_account_the_option_page_lists_the_options_read_a_project_sale_is_stored_and_a_warning_rule_is_made_and_listed()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tplus-158-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
             DBSessionFactory.UseDataFolder(dir);
-            string ds = Wizard.MakeAccount(89, "a89", "pw89", "Retail", "Member", "LM");
+            string ds = Wizard.MakeAccount(89, "a89", "pw89", "LM");
             DBSession db = DBSessionFactory.getDBSession(ds);
             // the user's rows: README's member and project data, two consignment rows (from a sale order and a sale delivery), README's default template of the receive warning
             db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/points.sql")) + File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) +
@@ -51,7 +51,7 @@ namespace Ufida.T.Tests.SMUIP
                 File.Copy(Path.Combine(webDir, page), Path.Combine(site, page));
             }
             web.Send("SM/Login.ashx?userName=a89&password=pw89&accNum=89&date=" + DateTime.Today.ToString("yyyy-MM-dd"));
-            Assert.Contains("<input type=\"checkbox\" name=\"chkIsQualityPeriodManage\" id=", web.Send("SM/AccountOption/MainOption.aspx"));
+            Assert.Contains("<input type=\"text\" name=\"txtIsSenderUseMobileReceive\" value=\"0\"", web.Send("SM/AccountOption/MainOption.aspx"));
             string card = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2510&Action=add", open = web.Send(card);
             Assert.Contains("<option value=\"90104\"", open);
             string saved = web.Send(card, "__VIEWSTATE=" + Uri.EscapeDataString(Regex.Match(open, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value) +

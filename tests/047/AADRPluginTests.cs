@@ -141,7 +141,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void RetailOffHidesTheStoreCarriedItems()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('Retail','1',1); insert into eap_VoucherTab(ID,Title) values ('395','门店仓库可用量');" +
+            Sql("update eap_accInformation set value='1',OptionType=1 where name='Retail'; insert into eap_VoucherTab(ID,Title) values ('395','门店仓库可用量');" +
                 "insert into eap_reportcarrieditem(ReportName,ColumnName,IsSystem) values ('DI_DistributionDetailRpt','Store.code',0),('DI_DistributionSummaryRpt','Store.code',0),('DI_DistributionDetailRpt','Customer.code',0)");
             Options.Update(new AccInformationDTO { Name = "Retail", Value = "0" });
             Assert.Equal("0", Options.GetAccountInfo("Retail").Value);

@@ -24,9 +24,9 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void J170_J186_the_test_account_makes_a_typed_store_a_member_type_and_a_member_and_CustomerClass_sets_its_item()
         {
-            string ds = Wizard.MakeAccount(87, "a87", "pw87", "Member", "Promotion");
+            string ds = Wizard.MakeAccount(77, "a77", "pw77", "Member", "Promotion");
             DBSessionFactory.getDBSession(ds).executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/048/testaccount.sql")));
-            Wizard.SignIn(87, "a87", "pw87");
+            Wizard.SignIn(77, "a77", "pw77");
             TestAccountDispatcher.Generate();
             Assert.Equal("门店0 专柜", DBSessionFactory.getDBSession(ds).findValue("select s.code || ' ' || e.name from AA_DR_Store s join eap_enum e on e.id=s.StoreType"));
             Assert.Equal("会员0 会员类型0", DBSessionFactory.getDBSession(ds).findValue("select code || ' ' || (select code from AA_DR_MemberType where id=idmembertype and IsSystem=0) from AA_DR_Member"));

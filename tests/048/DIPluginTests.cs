@@ -93,7 +93,7 @@ namespace Ufida.T.Tests.UA
         [Fact]
         public void StdIERPOpensTheStockRequestCodingAndPSIsRefusedWithRunShopLines()
         {
-            Sql("insert into eap_accInformation(name,value,OptionType) values ('Retail','1',1); update eap_accInformation set OptionType=1 where name in ('StdIERP','PS'); insert into SM_VoucherType(id,code,isCodingVisible) values (15,'DI15',0);" +
+            Sql("update eap_accInformation set value='1',OptionType=1 where name='Retail'; update eap_accInformation set OptionType=1 where name in ('StdIERP','PS'); insert into SM_VoucherType(id,code,isCodingVisible) values (15,'DI15',0);" +
                 "insert into EAP_BusOperation(ID,Code,OperationName,issystem,ParentID) values (1,'DI20','Select',1,null),(2,'DI20','AssociateInfo',1,null),(3,'DI20','SelectStockRequest',1,1),(4,'DI20','AssociateStockRequest',1,2),(5,'DI20','SelectOther',1,1)");
             Options.Update(new AccInformationDTO { Name = "StdIERP", Value = "1" });
             Assert.Equal(1L, Value("select isCodingVisible from SM_VoucherType where code='DI15'"));

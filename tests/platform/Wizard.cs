@@ -27,7 +27,7 @@ namespace Ufida.T.Tests.Platform
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,AccountID,cState,version,IDDBInstance) select 1,'演示账套','acc001','a1',0,'30',1 where not exists (select 1 from EAP_Account where cAcc_Num=1)");
             foreach (string module in modules)
             {
-                DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name,value,OptionType) select @p0,'1',1 where not exists (select 1 from eap_accInformation where name=@p0)", new System.Data.SqlClient.SqlParameter("@p0", module));
+                DBSessionFactory.getDBSession("acc001").executeNonQuery("insert into eap_accInformation(name) select @p0 where not exists (select 1 from eap_accInformation where name=@p0);update eap_accInformation set value='1',OptionType=1 where name=@p0", new System.Data.SqlClient.SqlParameter("@p0", module));
             }
             TPContext.Current.SetUser(new UserInfo { UserID = "1", UserName = "admin", AccountNum = "001", DataSource = "acc001", IsLogin = true, IsAdmin = true, ClientType = "0" });
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
