@@ -41,7 +41,7 @@ namespace Ufida.T.Tests.SMUIP
             DBSession acc = DBSessionFactory.getDBSession("acc7956");
             acc.executeNonQuery("update eap_accInformation set OptionType=1 where name='Member';insert into SM_VoucherType(id,code,name,VoucherName) values(7,'SA01','销货单','销货单');" +
                 "insert into eap_enum(id,enumType,code,name) values('1601','245','GL_Balance','科目余额表');" +
-                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t3','UseReceiveWarning',0,'InventoryName'),('t4','1601',0,'Balance')");
+                "insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','7',1,'Code'),('t4','1601',0,'Balance')");
             return acc;
         }
 

@@ -32,6 +32,14 @@ INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '90104', '244',
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '90105', '244', 'UsePaymentWarning', '应付预警', 5 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE id = '90105');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '90106', '244', 'UseDeliveryWarning', '发货预警', 6 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE id = '90106');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '90107', '244', 'UsePurchaseWarning', '到货预警', 7 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE id = '90107');
+-- 预警消息对象的默认消息模板（037 预警卡片按项编码找，没有则拒绝 SM_MC_SMSTemplateIsNotNull）
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90111', 'UseOutOfStockWarning', 0, 'InventoryName' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90111');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90112', 'UseShortOfStockWarning', 0, 'InventoryName' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90112');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90113', 'UseQualityPeriodWarning', 0, 'InventoryName' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90113');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90114', 'UseReceiveWarning', 0, 'PartnerName' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90114');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90115', 'UsePaymentWarning', 0, 'PartnerName' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90115');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90116', 'UseDeliveryWarning', 0, 'Code' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90116');
+INSERT INTO SM_SMSTemplate (id, MessageObject, Dalrevik, SelectFields) SELECT '90117', 'UsePurchaseWarning', 0, 'Code' WHERE NOT EXISTS (SELECT 1 FROM SM_SMSTemplate WHERE id = '90117');
 INSERT INTO eap_enumdef (id, name, title) SELECT '246', 'SearchMessageType', '查询消息类型' WHERE NOT EXISTS (SELECT 1 FROM eap_enumdef WHERE id = '246');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '1565', '246', '01', '集团合并报表', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE id = '1565');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '1005', '249', '01', '全部客商联系人', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE id = '1005');
