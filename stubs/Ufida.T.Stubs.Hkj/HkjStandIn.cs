@@ -115,7 +115,13 @@ namespace Ufida.T.Stubs
 
         private static X509Certificate2 makeCertificate()
         {
-            RSA rsa = new RSACryptoServiceProvider(2048);
+            RSA rsa;
+            RSAParameters key;
+            do // a key part that begins with a zero byte is written by Mono.Security in a form the TLS library refuses (no private key: the handshake fails)
+            {
+                rsa = new RSACryptoServiceProvider(2048);
+                key = rsa.ExportParameters(true);
+            } while (key.D[0] == 0 || key.P[0] == 0 || key.Q[0] == 0 || key.DP[0] == 0 || key.DQ[0] == 0 || key.InverseQ[0] == 0);
             Mono.Security.X509.X509CertificateBuilder builder = new Mono.Security.X509.X509CertificateBuilder(3);
             builder.SerialNumber = new byte[] { 1 };
             builder.IssuerName = builder.SubjectName = "CN=127.0.0.1";

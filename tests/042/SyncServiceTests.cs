@@ -43,6 +43,7 @@ namespace Ufida.T.Tests.ToolSync
             if (port == 0) RestCallerTests.Serve(port = RestCallerTests.FreePort());
             LocalPubFun.OnTool = true;
             SimulateLoginHelper.SyncTaskID = null; // a new token: nothing logged in
+            SyncRunningTask.StartServiceListen(0, null); // the messages of an earlier test's import (the offline form takes none) are not this test's
             ServiceFactory.Register(typeof(IDepartmentService), null); // the program's department service, not a stand-in another test left
             return new[] { Acc("[1]src"), Acc("[2]dst") };
         }
