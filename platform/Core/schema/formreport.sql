@@ -53,6 +53,9 @@ CREATE TABLE IF NOT EXISTS EAP_ReportFormat (ReportID text, FormatData blob, Upd
 CREATE TABLE IF NOT EXISTS EAP_ReportData (ReportID text, TemplateId text, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS EAP_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
 CREATE TABLE IF NOT EXISTS EAP_ReportParameter (ReportID text, ParamterName text, ParameterText text, Value text);
+CREATE TABLE IF NOT EXISTS EAP_ReportParameterDefine (ParamterName text, ParameterText text, ParameterType text);
+CREATE TABLE IF NOT EXISTS EAP_ReportKeyWords (ID integer primary key, KeyName text, KeyText text, KeyType text, SubSysId text);
+CREATE TABLE IF NOT EXISTS EAP_ReportFormulaValue (ReportID text, TemplateId text, ReportFormulaValue text, Sheet int);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormula (FormulaId text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
 CREATE TABLE IF NOT EXISTS EAP_ReportFormulaType (TypeID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS EAP_ReportType (ID text, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID integer primary key, TypeState int, InId text, isEndNode int);
