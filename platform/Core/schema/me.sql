@@ -39,7 +39,9 @@ CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, 
 -- the marketing organs as the member reports join them (one level here)
 CREATE VIEW IF NOT EXISTS AA_MarketingOrgan_Ext AS SELECT * FROM AA_MarketingOrgan;
 CREATE TABLE IF NOT EXISTS AA_SettleStyle (id INTEGER, code TEXT, name TEXT, idbankAccount INTEGER, disabled INTEGER DEFAULT 0, ts TEXT);
-CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC);
+CREATE TABLE IF NOT EXISTS AA_InventoryPrice (idinventory INTEGER, idunit INTEGER, retailPriceNew NUMERIC, MemberPrice NUMERIC);
+-- an inventory's units and their rates of exchange (InvUnitPriceDTO: 029's promotion copy, 027's profit report by sub unit, the sync)
+CREATE TABLE IF NOT EXISTS AA_InventoryUnitPrice (id INTEGER, code TEXT, name TEXT, ts TEXT, idinventory INTEGER, idunit INTEGER, idunitGroup INTEGER, rateOfExchange NUMERIC);
 CREATE TABLE IF NOT EXISTS AA_StoreInventoryPrice (idinventory INTEGER, idstore INTEGER, idunit INTEGER, StoreRetailPrice NUMERIC);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate TEXT, idmember INTEGER, idstore INTEGER, idcustomer INTEGER, storageamount NUMERIC, points NUMERIC, maker TEXT, datasource TEXT, auditeddate TEXT, ts TEXT, idserviceclass INTEGER, effectivedate TEXT, expirationdate TEXT, idmarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_b (id INTEGER, idProjectStorageVoucherDTO INTEGER, idserviceproject INTEGER, quantity NUMERIC, amount NUMERIC, retailprice NUMERIC, ts TEXT);

@@ -39,8 +39,8 @@ namespace Ufida.T.BAP.Base
 
         public bool IsFunctionEnable(string name) { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("SM", name); }
 
-        /// <summary>往来单位分类（选项 PartnerClass）</summary>
-        public bool HasPartnerClassified { get { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("AA", "PartnerClass"); } }
+        /// <summary>往来单位分类（选项 IsPartnerClass）</summary>
+        public bool HasPartnerClassified { get { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("AA", "IsPartnerClass"); } }
 
         /// <summary>销售流程合并（选项 SAProcessMerge）</summary>
         public bool HasSAProcessMerge { get { return Ufida.T.SCM.Base.SCMOption.GetBoolAccValue("SA", "SAProcessMerge"); } }
