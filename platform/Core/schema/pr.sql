@@ -22,3 +22,6 @@ CREATE TABLE IF NOT EXISTS AA_ParentPartnerClass (idparent INTEGER, idSon INTEGE
 CREATE TABLE IF NOT EXISTS AA_ParentDepartment (idparent INTEGER, idSon INTEGER);
 CREATE TABLE IF NOT EXISTS AA_ParentDistrict (idparent INTEGER, idSon INTEGER);
 CREATE TABLE IF NOT EXISTS AA_ParentInventoryClass (idparent INTEGER, idSon INTEGER);
+-- 促销限量的使用记录（030 RetailPromotionBp：赠品记一行，已赠数量按门店、存货、促销合计）；促销按存货读批号、保质期管理（030 GetInventoryDTOList 的 AA_InventoryEntity：账套的存货）
+CREATE TABLE IF NOT EXISTS PR_SalesPromotion_LimitSale (SaleQuantity NUMERIC, idstore INTEGER, idinventory INTEGER, idSalesPromotionDTO INTEGER, idSalesPromotionDetailDTO INTEGER, createdtime TEXT, promotiontype INTEGER);
+CREATE VIEW IF NOT EXISTS AA_InventoryEntity AS SELECT id, isbatch AS IsBatch, isQualityPeriod AS IsQualityPeriod FROM AA_Inventory;
