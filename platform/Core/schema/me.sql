@@ -32,7 +32,7 @@ CREATE TABLE IF NOT EXISTS ME_MemberStorage_Logs (ExternalCode TEXT, logtiming T
 CREATE TABLE IF NOT EXISTS RE_TaskLock (lockKey TEXT, value TEXT, createdtime TEXT);
 CREATE TABLE IF NOT EXISTS ME_IntegralClear (id INTEGER PRIMARY KEY, idmember INTEGER, clearreason TEXT, integralbalancecleardate NUMERIC, clearintegral NUMERIC, useintegralcurdate NUMERIC, handperson TEXT, idhandperson TEXT, updatedBy TEXT, opratedate TEXT, cleardate TEXT, ts TEXT);
 -- project stored value (ME27): service projects, their inventories, the sales customer, settle styles
-CREATE TABLE IF NOT EXISTS AA_ServiceProject (id INTEGER, code TEXT, name TEXT, idinventory INTEGER, isintegral INTEGER, ts TEXT);
+CREATE TABLE IF NOT EXISTS AA_ServiceProject (id INTEGER, code TEXT, name TEXT, idinventory INTEGER, isintegral INTEGER, ts TEXT, ServiceFee NUMERIC, ServicerPerfRate NUMERIC, SalesmanPerfRate NUMERIC, ValidPeriod INTEGER, Disabled INTEGER DEFAULT 0);
 CREATE TABLE IF NOT EXISTS AA_Inventory (id INTEGER, code TEXT, name TEXT, islaborcost INTEGER, issale INTEGER, idunit INTEGER, idUnitByRetail INTEGER, idTaxRate TEXT, ts TEXT, idinventoryclass INTEGER, productInfo TEXT, idUnitBySale INTEGER, isbatch INTEGER DEFAULT 0, disabled INTEGER DEFAULT 0, Userfreeitem0 INTEGER DEFAULT 0, Userfreeitem1 INTEGER DEFAULT 0, Userfreeitem2 INTEGER DEFAULT 0, Userfreeitem3 INTEGER DEFAULT 0, Userfreeitem4 INTEGER DEFAULT 0, Userfreeitem5 INTEGER DEFAULT 0, Userfreeitem6 INTEGER DEFAULT 0, Userfreeitem7 INTEGER DEFAULT 0, Userfreeitem8 INTEGER DEFAULT 0, Userfreeitem9 INTEGER DEFAULT 0, IsUseSettlePieceWage INTEGER DEFAULT 0, Specification TEXT, idDriverPieceUnit TEXT, idUnitByStock INTEGER, isSingleUnit INTEGER DEFAULT 0, idunitgroup INTEGER, isQualityPeriod INTEGER DEFAULT 0, IsSerialNumber INTEGER DEFAULT 0, idMarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_MarketingOrgan (id INTEGER, code TEXT, name TEXT, ts TEXT,
     disabled INTEGER DEFAULT 0, idparent INTEGER);
@@ -52,4 +52,14 @@ CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCard (id INTEGER, idmemb
 -- the times-card lines of each member and the service project packages (047's times-card tab, 027's project storage check report)
 CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCardDetail (id INTEGER, idmember INTEGER, IdServiceProject INTEGER, IdProjectPackage INTEGER, idStore INTEGER, VoucherType INTEGER, VoucherDate TEXT, VoucherCode TEXT, Times NUMERIC, UsedTimes NUMERIC, BalancedTimes NUMERIC, Amount NUMERIC, UsedAmount NUMERIC, BalancedAmount NUMERIC,
     IdTimesCard INTEGER, ExpirationDate TEXT, idmaker INTEGER, idmarketingorgan INTEGER, IdProjectStorageVoucherProjectDetailDTO INTEGER);
-CREATE TABLE IF NOT EXISTS AA_ServiceProjectPackage (id INTEGER, code TEXT, name TEXT);
+CREATE TABLE IF NOT EXISTS AA_ServiceProjectPackage (id INTEGER, code TEXT, name TEXT, ValidPeriod INTEGER, IsLimit INTEGER, Price NUMERIC, Disabled INTEGER DEFAULT 0);
+-- 积分兑换礼品设置及其会员类别（026 IntegralForGiftSettingBP、IntegralForGiftBp）
+CREATE TABLE IF NOT EXISTS ME_IntegralForGiftSetting (id INTEGER, code TEXT, membertype TEXT, updatedBy TEXT, idinventory INTEGER, exchangebegindate TEXT, exchangeenddate TEXT);
+CREATE TABLE IF NOT EXISTS ME_IntegralForGiftSetting_MemberType (id INTEGER, code TEXT, name TEXT, sequencenumber TEXT, updatedBy TEXT, idmembertype INTEGER, idIntegralForGiftSettingDTO INTEGER);
+-- 服务项目包的项目（025 ProjectStorage）
+CREATE TABLE IF NOT EXISTS AA_ServiceProjectPackage_b (idPackage INTEGER, idServiceProject INTEGER, PackageQuantity NUMERIC);
+-- 会员消费记录（AA_DR_MemberRetail，见 ua.sql）的明细与付款（026 ProjectStorageBP，027 会员消费汇总、储值变动汇总的联查）
+CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail_b (id INTEGER PRIMARY KEY, code TEXT, name TEXT, quantity NUMERIC, retailprice NUMERIC, memberprice NUMERIC, memberdiscountrate NUMERIC, discountrate NUMERIC, taxprice NUMERIC, retailamount NUMERIC, taxamount NUMERIC, retaildetailid INTEGER, idinventory INTEGER,
+    idMemberRetailDTO TEXT, promotiontype TEXT, freeItem0 TEXT, freeItem1 TEXT, freeItem2 TEXT, freeItem3 TEXT, freeItem4 TEXT, freeItem5 TEXT, freeItem6 TEXT, freeItem7 TEXT, freeItem8 TEXT, freeItem9 TEXT,
+    basequantity NUMERIC, subquantity NUMERIC, unitexchangerate NUMERIC, idbaseunit INTEGER, idsubunit INTEGER, idunit INTEGER, detailDiscountAmount NUMERIC, CashSettleAmount NUMERIC, VirtualSettleAmount NUMERIC, idunit2 INTEGER, quantity2 NUMERIC);
+CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail_Payment (idMemberRetailDTO TEXT, idsettlestyle INTEGER);

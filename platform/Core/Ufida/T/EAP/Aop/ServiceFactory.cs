@@ -29,6 +29,8 @@ namespace Ufida.T.EAP.Aop
             Registered[typeof(Ufida.T.PRT.Interface.IToBeAudit)] = new Ufida.T.PRT.ToBeAuditDispatcher();
             // the modules' partner-merge plug-ins: a merge runs them all
             Registered[typeof(Ufida.T.AA.Interface.IReplacePartnerService)] = new Ufida.T.AA.Interface.ReplacePartnerDispatcher();
+            // a drill-through: the source report's own IReportAssociate answers it
+            Registered[typeof(Ufida.T.BAP.BusinessApplication.Report.IReportAssociate)] = new Ufida.T.BAP.BusinessApplication.Report.ReportAssociateDispatcher();
             // Type.GetType("Namespace.Type") without its assembly (051's warning counts): the type among the program's assemblies
             AppDomain.CurrentDomain.TypeResolve += (s, e) => ProgramTypes().Where(t => t.FullName == e.Name).Select(t => t.Assembly).FirstOrDefault();
         }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForGiftSetting")]
     public class IntegralForGiftSettingDTO : Ufida.T.EAP.Domains.DTO
     {
         public string MemberType { get; set; }

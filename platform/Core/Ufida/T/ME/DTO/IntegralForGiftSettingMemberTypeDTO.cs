@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.ME.DTO
 {
-    [Serializable]
+    [Serializable, Table("ME_IntegralForGiftSetting_MemberType")]
     public class IntegralForGiftSettingMemberTypeDTO : Ufida.T.EAP.Domains.DTO
     {
         public object IdmemberType { get; set; }

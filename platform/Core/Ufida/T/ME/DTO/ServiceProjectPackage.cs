@@ -13,6 +13,6 @@ namespace Ufida.T.ME.DTO
         public bool IsLimit { get; set; }
         public decimal? Price { get; set; }
         public bool Disabled { get; set; }
-        public List<ServiceProject> ServiceProjectDetail { get; set; }
+        public List<ServiceProject> ServiceProjectDetail { get; set; } = new List<ServiceProject>();
     }
 }

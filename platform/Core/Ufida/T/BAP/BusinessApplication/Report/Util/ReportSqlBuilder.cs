@@ -17,7 +17,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
         /// <summary>How a table joins into a report's SQL (its table, join, parent alias, condition and whether it is the main one).</summary>
         public static Dictionary<string, string> GetLeftTableMapping(string table, string joinType, string parentAlias, string on, string isMain)
         {
-            return new Dictionary<string, string> { { "Table", table }, { "JoinType", joinType }, { "Parent", parentAlias }, { "On", on }, { "IsMain", isMain } };
+            return new Dictionary<string, string> { { "RealTable", table }, { "JoinType", joinType }, { "Parent", parentAlias }, { "On", on }, { "IsMain", isMain } };
         }
 
         /// <summary>The report definitions' join mappings: report name, section, alias, its GetLeftTableMapping.</summary>
@@ -108,8 +108,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
         {
             System.Text.StringBuilder sql = new System.Text.StringBuilder();
             foreach (KeyValuePair<string, Dictionary<string, string>> t in mapping.OrderBy(t => "true".Equals(Value(t.Value, "IsMain"), System.StringComparison.OrdinalIgnoreCase) ? 0 : 1))
-                sql.Append("true".Equals(Value(t.Value, "IsMain"), System.StringComparison.OrdinalIgnoreCase) ? " from " + Value(t.Value, "Table") + " " + t.Key
-                    : " " + (Value(t.Value, "JoinType") ?? "left join").Trim() + " " + Value(t.Value, "Table") + " " + t.Key + " on " + Value(t.Value, "On"));
+                sql.Append("true".Equals(Value(t.Value, "IsMain"), System.StringComparison.OrdinalIgnoreCase) ? " from " + Value(t.Value, "RealTable") + " " + t.Key
+                    : " " + (Value(t.Value, "JoinType") ?? "left join").Trim() + " " + Value(t.Value, "RealTable") + " " + t.Key + " on " + Value(t.Value, "On"));
             return sql.ToString();
         }
 
