@@ -186,13 +186,13 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         /// <summary>The source extracts the kinds (J149), the target's server imports them (J150): the tool's download and upload between.</summary>
-        private static void Move(SyncConfigInfo cfg)
+        internal static void Move(SyncConfigInfo cfg)
         {
             var files = Extract(cfg);
             while ((ThreadState)Call(cfg.SourceAcc, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
             Assert.True(LocalPubFun.SimulationLogin(cfg.AimAcc));
             foreach (var f in files)
-                Assert.True((bool)Call(cfg.AimAcc, "UploadBlockFile", Call(cfg.SourceAcc, "DownLoadBlockFile", f.objectName), f.objectName, CommonHelper.GetMidString(cfg.AimAcc.Acc, '[', ']'), "demo", "pw"));
+                Assert.True((bool)Call(cfg.AimAcc, "UploadBlockFile", Call(cfg.SourceAcc, "DownLoadBlockFile", f.objectName), f.objectName, CommonHelper.GetMidString(cfg.AimAcc.Acc, '[', ']'), cfg.AimAcc.UserName, cfg.AimAcc.UserPwd));
             Call(cfg.AimAcc, "StartSyncAccData", CommonHelper.SerializeObjectToByte(cfg), CommonHelper.SerializeObjectToByte(files));
             Wait(cfg.AimAcc, TaskParameterType.Caption, "同步完成");
             while ((ThreadState)Call(cfg.AimAcc, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);

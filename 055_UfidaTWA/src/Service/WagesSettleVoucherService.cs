@@ -32,7 +32,7 @@ namespace Ufida.T.WA.Service
             var busiCode = c.ToBeAuditName;
             var busiCodeLiteral = (busiCode ?? string.Empty).Replace("'", "''");
             var sql = "select [WagesSettleVoucherDTO].id as ID,VoucherType.name as VoucherTypeName,BusiType.name as busitypename,";
-            sql += "[WagesSettleVoucherDTO].Code as Code,[WagesSettleVoucherDTO].VoucherDate as VoucherDate,[Department].name as DepartmentName,[Partner].name as PartnerName,[WagesSettleVoucherDTO].maker as MakerName,'BAPView/Voucher.aspx?cId=" + busiCodeLiteral + "_edit&sysId=ARAP&mId=" + busiCodeLiteral + "&pId=voucherView&voucherID=' as requesturl,'" + busiCodeLiteral + "' as BusiCode";
+            sql += "[WagesSettleVoucherDTO].Code as Code,[WagesSettleVoucherDTO].VoucherDate as VoucherDate,null as DepartmentName,null as PartnerName,[WagesSettleVoucherDTO].maker as MakerName,'BAPView/Voucher.aspx?cId=" + busiCodeLiteral + "_edit&sysId=ARAP&mId=" + busiCodeLiteral + "&pId=voucherView&voucherID=' as requesturl,'" + busiCodeLiteral + "' as BusiCode";
             var from = " from WA_WagesSettleVoucher as WagesSettleVoucherDTO left join AA_AssetClass as BusiType on BusiType.id = WagesSettleVoucherDTO.idWagesType left join SM_VoucherType as VoucherType on VoucherType.Code = '" + busiCodeLiteral + "'";
             var where = " where (WagesSettleVoucherDTO.auditor is Null or WagesSettleVoucherDTO.auditor='') and " + new DataAuthSqlBuilder().GetDataAuthSql("WA", "WA08", "findPage");
             IToBeAuditForBAP api = ServiceFactory.getService<IToBeAuditForBAP>();

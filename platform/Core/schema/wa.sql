@@ -8,3 +8,5 @@ CREATE TABLE IF NOT EXISTS WA_TaxRate_b (id INTEGER, idTaxRateDTO INTEGER, code 
 CREATE TABLE IF NOT EXISTS AA_WageClass (id INTEGER, code TEXT, name TEXT, wageType TEXT, isEndNode BIT, isMobileShow BIT);
 CREATE TABLE IF NOT EXISTS AA_Wage (id INTEGER, wageClassId INTEGER, idSalaryItem INTEGER, isMobileShow BIT);
 CREATE TABLE IF NOT EXISTS AA_SalaryItem (id INTEGER, code TEXT, name TEXT, fieldType INTEGER, sequenceNumber INTEGER, salaryClassCode TEXT, IsMobileTotalItem BIT, MobileTotalItemIndex INTEGER, MobileTotalItemShowTitle TEXT);
+-- 工资结算单待审列表(055 WagesSettleVoucherService.Execute)：业务类型
+CREATE TABLE IF NOT EXISTS AA_AssetClass (id INTEGER, name TEXT);

@@ -21,7 +21,7 @@ namespace Ufida.T.AA.DTO
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable] public class InvLocationDTO : Ufida.T.EAP.Domains.DTO
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_InventoryLocation")] public class InvLocationDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }
         public object Idparent { get; set; }
@@ -56,7 +56,7 @@ namespace Ufida.T.AA.DTO
 
 namespace Ufida.T.AA.DTO
 {
-    [Serializable] public class PartnerClassDTO : Ufida.T.EAP.Domains.DTO
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_PartnerClass")] public class PartnerClassDTO : Ufida.T.EAP.Domains.DTO
     {
         public string InId { get; set; }
         public bool Disabled { get; set; }

@@ -3,7 +3,7 @@ using System;
 // 项目分类、计量单位组、收发类别、汇率
 namespace Ufida.T.AA.DTO
 {
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_ProjectClass")]
     public class ProjectClassDTO : Ufida.T.EAP.Domains.DTO
     {
         public ProjectClassDTO Parent { get; set; }
@@ -16,7 +16,7 @@ namespace Ufida.T.AA.DTO
         public System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO> UnitDTOs { get; set; } = new System.Collections.Generic.List<Ufida.T.AA.DTO.UnitDTO>();
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_RdStyle")]
     public class RdStyleDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }

@@ -4,7 +4,7 @@ using System.Collections;
 // Expense items (the AA FI assemblies are not in the repo): 023 lists a scheme's default expense item.
 namespace Ufida.T.AA.FI.DTO
 {
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_ExpenseItem")]
     public class ExpenseItemDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }

@@ -5,7 +5,7 @@ using Ufida.T.EAP.Data;
 using Ufida.T.EAP.Domains;
 using Ufida.T.EAP.Interface;
 
-// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位、机构按ID取，账号、结算方式、计量单位按条件查询。
+// 同步工具(042)取数、新增的基础档案：账号、结算方式、计量单位组、计量单位、机构、收发类别、货位、往来单位分类、项目分类；按条件查询、新增(ID由本库给出)；账号、结算方式、计量单位、机构按ID取，账号、结算方式、计量单位按条件查询。
 namespace Ufida.T.AA.Service
 {
     /// <summary>账号(AA_BankAccount)</summary>
@@ -50,5 +50,34 @@ namespace Ufida.T.AA.Service
         public MarketingOrganDTO FindById(object id) { return (MarketingOrganDTO)new DTOPersister().SearchByID(new MarketingOrganDTO(), id); }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new MarketingOrganDTO(), new OqlCommand(selectFields, where)); }
         public void Create(MarketingOrganDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>收发类别(AA_RdStyle)</summary>
+    public class RdStyleService : IRdStyleService
+    {
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new RdStyleDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(RdStyleDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>货位(AA_InventoryLocation)</summary>
+    public class InvLocationService : IInvLocationService
+    {
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new InvLocationDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(InvLocationDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>往来单位分类(AA_PartnerClass)</summary>
+    public class PartnerClassService : IPartnerClassService
+    {
+        public PartnerClassDTO FindById(object id) { return (PartnerClassDTO)new DTOPersister().SearchByID(new PartnerClassDTO(), id); }
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerClassDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(PartnerClassDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
+    }
+
+    /// <summary>项目分类(AA_ProjectClass)；042 的新增经自定义档案服务(UserDefineArticleService)</summary>
+    public class ProjectClassService : IProjectClassService
+    {
+        public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new ProjectClassDTO(), new OqlCommand(selectFields, where)); }
+        public void Create(ProjectClassDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }
     }
 }

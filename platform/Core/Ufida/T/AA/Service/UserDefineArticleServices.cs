@@ -25,7 +25,7 @@ namespace Ufida.T.AA.Service
         public dynamic ResetMetaDataCache(params object[] args) { return standIn.ResetMetaDataCache(args); }
     }
 
-    /// <summary>自定义档案的条目：按档案名查询(条件、排序)、新增；列 id, code, name 之外的列是条目的动态字段。</summary>
+    /// <summary>自定义档案的条目：按档案名查询(条件、排序)、新增；列 id, code, name 之外的列是条目的动态字段；以 DTO 名称呼的(项目分类)：写入该 DTO 的表。</summary>
     public class UserDefineArticleService : IUserDefineArticleService
     {
         private static string Table(string articleName)
@@ -52,7 +52,8 @@ namespace Ufida.T.AA.Service
         public void Create(string articleName, Ufida.T.EAP.Domains.DTO dto)
         {
             DBSession db = DBSessionFactory.getDBSession();
-            string table = Table(articleName);
+            // 以条目的 DTO 名称呼的档案(042 的项目分类 ProjectClassDTO)：该 DTO 的表
+            string table = articleName == dto.GetType().Name ? TableAttribute.Of(dto.GetType()) : Table(articleName);
             HashSet<string> columns = new HashSet<string>(db.findDataTable("select * from " + table + " where 1=0").Columns.Cast<DataColumn>().Select(c => c.ColumnName), StringComparer.OrdinalIgnoreCase);
             dto.ID = db.findValue("select isnull(max(id),0)+1 from " + table);
             Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "id", dto.ID }, { "code", dto.Code }, { "name", dto.Name } };

@@ -3,7 +3,7 @@ using System;
 // 财务档案：收入类别、科目、现金流量项目及分类、单据用途、凭证类别
 namespace Ufida.T.AA.FI.DTO
 {
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_Income")]
     public class IncomeDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }
@@ -56,7 +56,7 @@ namespace Ufida.T.AA.FI.DTO
         public object IdcashFlowItemClass { get; set; }
     }
 
-    [Serializable]
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_DocumentsUsage")]
     public class DocumentsUsageDTO : Ufida.T.EAP.Domains.DTO
     {
     }
