@@ -79,9 +79,10 @@ namespace Ufida.T.Examples
             dto.MemberType = "1,01,普通会员;"; // as the card posts it (id,code,name)
             bp.Audit(dto);
             Console.WriteLine("J079 audited, state " + dto.VoucherState.Id + ", effective " + dto.EffectDate + ", stored state " + db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)));
-            // J079 close and reopen: the voucher type's name (SM_VoucherType.VoucherName, the 5th input) picks the terminal processors (050's ...For<name>)
-            db.executeNonQuery("delete from SM_VoucherType where code=@code; insert into SM_VoucherType (id, code, VoucherName) values (1, @code, @name);",
-                new System.Data.SqlClient.SqlParameter("@code", input[1]), new System.Data.SqlClient.SqlParameter("@name", input.Length > 4 ? input[4] : ""));
+            // J079 close and reopen: the voucher type's name (SM_VoucherType.VoucherName, the 5th input set on the account's row) picks the terminal processors (050's ...For<name>)
+            if (input.Length > 4)
+                db.executeNonQuery("update SM_VoucherType set VoucherName=@name where code=@code",
+                    new System.Data.SqlClient.SqlParameter("@code", input[1]), new System.Data.SqlClient.SqlParameter("@name", input[4]));
             // as the card posts the voucher: changed (closed: VoucherState 02), with the member types as (id,code,name) and the voucher as it was loaded
             EnumItem audited = dto.VoucherState;
             dto.VoucherState = ServiceFactory.getService<IEnumService>().getEnumValue("VoucherState", "02");

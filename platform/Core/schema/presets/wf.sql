@@ -27,7 +27,10 @@ INSERT INTO eap_dto (id, Name, TableName) SELECT 95014, 'MemberStorageDTO', 'ME_
 INSERT INTO eap_dto (id, Name, TableName) SELECT 95015, 'ProjectStorageVoucherDTO', 'ME_ProjectStorage' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'ProjectStorageVoucherDTO');
 INSERT INTO eap_dto (id, Name, TableName) SELECT 95016, 'IntegralForStorageDTO', 'ME_IntegralForStorage' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'IntegralForStorageDTO');
 INSERT INTO eap_dto (id, Name, TableName) SELECT 95017, 'SalesPromotionDTO', 'PR_SalesPromotion' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'SalesPromotionDTO');
--- 操作类型：操作日志的操作（051 LogWriter 按编码读）
+-- 操作类型：操作日志的操作（051 LogWriter 按编码读；037 预警设置的保存读 BusinessFlow，电子发票设置的修改读 Change，029 已审促销单延长失效日期读 Edit）
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '92101', 'OperationType', 'Save', '保存' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'Save');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '92102', 'OperationType', 'Print', '打印' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'Print');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '92103', 'OperationType', 'Export', '输出' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'Export');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '92104', 'OperationType', 'BusinessFlow', '业务流程' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'BusinessFlow');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '92105', 'OperationType', 'Change', '变更' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'Change');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '92106', 'OperationType', 'Edit', '修改' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'OperationType' AND code = 'Edit');
