@@ -28,7 +28,7 @@ namespace Ufida.T.Tests.ME
             db.executeNonQuery("insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into AA_Partner (id,code,name,sellcustomer,disabled,idmarketingOrgan) values (9,'C09','零售客户',1,0,1);" +
                 "insert into AA_DR_MemberType (id,code,name,isintegral,isstorage) values (1,'01','普通',1,1),(2,'02','金卡',1,1); insert into AA_DR_Store (id,code,name,disabled,idmarketingOrgan) values (1,'S01','西湖店',0,1);" +
                 "insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (1,'V01','王一','K01',1,'1636','2026-01-01','t1'); insert into AA_DR_Member_Integral values (1,100,100,0);" +
-                "insert into AA_Inventory (id,code,name,islaborcost,idunit,idUnitByRetail,idTaxRate) values (5,'SV01','洗车服务',1,1,1,'6'); insert into AA_InventoryPrice values (5,1,35)");
+                "insert into AA_Inventory (id,code,name,islaborcost,idunit,idUnitByRetail,idTaxRate) values (5,'SV01','洗车服务',1,1,1,'6'); insert into AA_InventoryPrice (idinventory,idunit,retailPriceNew) values (5,1,35)");
             Wizard.SignIn(96, "a96", "pw96");
         }
 
