@@ -337,6 +337,8 @@ namespace Ufida.T.Stubs
             // update T set ... from T A, X B where ...: the rows of T (A, its one reference) that the join finds, as SQLite's update T as A set ... from X B where ...
             s = Regex.Replace(s, @"\bupdate\s+(\w+)\s+set\s+([^;]*?)\s+from\s+\1\s+(\w+)\s*,", m => "update " + m.Groups[1].Value + " as " + m.Groups[3].Value + " set "
                 + Regex.Replace(m.Groups[2].Value, @"(?<![\w.])" + m.Groups[3].Value + @"\.(\w+)\s*=", "$1=", RegexOptions.IgnoreCase) + " from ", RegexOptions.IgnoreCase);
+            // update T set ... from T where ...: the rows of T the where finds
+            s = Regex.Replace(s, @"\b(update\s+(\w+)\s+set\s+(?:(?!\b(?:from|select)\b)[^;])*?)\s+from\s+\2\s+(?=where\b)", "$1 ", RegexOptions.IgnoreCase);
             // IF [NOT] EXISTS (q) update ... ELSE insert ... values (...): the update, then the insert where q finds nothing
             s = Regex.Replace(s, @"\bif\s+exists\s*\((select\b[^()]*)\)\s*(update\b.*?)\belse\s+insert\s+into\s+([\w\[\]]+)\s*\(([^()]*)\)\s*values\s*\(([^()]*)\)",
                 "$2; insert into $3 ($4) select $5 where not exists ($1)", RegexOptions.IgnoreCase | RegexOptions.Singleline);

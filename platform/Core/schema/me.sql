@@ -47,7 +47,7 @@ CREATE TABLE IF NOT EXISTS ME_ProjectStorage (id INTEGER, code TEXT, voucherdate
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_b (id INTEGER, idProjectStorageVoucherDTO INTEGER, idserviceproject INTEGER, quantity NUMERIC, amount NUMERIC, retailprice NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_MutiSettle (id INTEGER, idProjectStorageVoucherDTO INTEGER, idsettleStyle INTEGER, storageamount NUMERIC, ts TEXT);
 CREATE TABLE IF NOT EXISTS ME_ProjectStorage_Logs (ExternalCode TEXT, logAction TEXT, recorddate TEXT, storageamount NUMERIC, VoucherCode TEXT, maker TEXT, details TEXT);
-CREATE TABLE IF NOT EXISTS aa_busitype (id INTEGER, code TEXT, name TEXT, ts TEXT);
+CREATE TABLE IF NOT EXISTS aa_busitype (id INTEGER, code TEXT, name TEXT, ts TEXT, isSystem INTEGER);
 CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCard (id INTEGER, idmember INTEGER, idserviceproject INTEGER, buytimes NUMERIC, balancetimes NUMERIC, projectamount NUMERIC, balanceamount NUMERIC, expirationdate TEXT, ts TEXT, idserviceprojectpackage INTEGER, effectdate TEXT);
 -- the times-card lines of each member and the service project packages (047's times-card tab, 027's project storage check report)
 CREATE TABLE IF NOT EXISTS ME_MemberProjectStorage_TimesCardDetail (id INTEGER, idmember INTEGER, IdServiceProject INTEGER, IdProjectPackage INTEGER, idStore INTEGER, VoucherType INTEGER, VoucherDate TEXT, VoucherCode TEXT, Times NUMERIC, UsedTimes NUMERIC, BalancedTimes NUMERIC, Amount NUMERIC, UsedAmount NUMERIC, BalancedAmount NUMERIC,

@@ -28,6 +28,8 @@ CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDa
 CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Customer (id INTEGER, CustomerReplenishmentRule TEXT);
 CREATE TABLE IF NOT EXISTS DI_RRARuleSet_Store (id INTEGER);
 CREATE TABLE IF NOT EXISTS DI_ReplenishmentPriorityLevelLevel (id INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RRAOption (id INTEGER);
+CREATE TABLE IF NOT EXISTS DI_RRARuleObj (id INTEGER, updated TEXT, idEnum INTEGER, name TEXT, ruleTypeID INTEGER);
 CREATE TABLE IF NOT EXISTS eap_VoucherControls (id INTEGER, Name TEXT, voucherid TEXT, FieldName TEXT, Title TEXT, AddReadOnly INTEGER, EditReadOnly INTEGER, ControlType TEXT, DefaultValue TEXT, Format TEXT, Expression TEXT, MaxLength INTEGER, Precision INTEGER, EnumName TEXT, FieldType TEXT, RefPage TEXT, RefDTOName TEXT, RefShowField TEXT, RefLinkField TEXT, UserCheck TEXT, UserPrompt TEXT, RefDataSource TEXT, ShowSysField TEXT, Visible INTEGER, AutoReDeploy INTEGER, ExpressionTips TEXT, DynPropertyString TEXT);
 CREATE TABLE IF NOT EXISTS eap_reporttablecol (fieldName TEXT, canDisplay INTEGER, ideap_reportsolution INTEGER);
 CREATE TABLE IF NOT EXISTS DI_RunShopLine_b (idPartner INTEGER, isReportSalesQuantity INTEGER, isReportStockQuantity INTEGER, isOrderedDirect INTEGER);

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.Logging;
 using Ufida.T.SM.AccountOption.Interface;
 
@@ -9,7 +10,7 @@ namespace Ufida.T.BAP.BusinessApplication.SM.AlterMetaData
     /// <summary>
     /// Stand-in: changes the metadata (menus, voucher/list/filter/report fields, toolbar buttons, rights, print settings) that
     /// an option, function-enable or audit operator asks for. Applying it is the platform's work: each call is written to the log.
-    /// Options are read from eap_accInformation (GetProperty/GetAccVisible); the metadata SQL of SetOptionOperatorSql is logged too.
+    /// Options are read from eap_accInformation (GetProperty/GetAccVisible); SetOptionOperatorSql logs its SQL and runs it on the account (in the option's transaction).
     /// </summary>
     public static class MetaDataProcessor
     {
@@ -25,7 +26,7 @@ namespace Ufida.T.BAP.BusinessApplication.SM.AlterMetaData
 
         public static string GetProperty(string sysId, string name) { return ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(sysId, name).Value; }
         public static bool GetAccVisible(string sysId, string name) { return GetProperty(sysId, name) == "1"; }
-        public static void SetOptionOperatorSql(string sql) { Apply("SetOptionOperatorSql", sql); }
+        public static void SetOptionOperatorSql(string sql) { Apply("SetOptionOperatorSql", sql); DBSessionFactory.getDBSession().executeNonQuery(sql); }
 
         public static void AddMarketingOrganCodeToCodeRule(params object[] a) { Apply("AddMarketingOrganCodeToCodeRule", a); }
         public static void ControlMenuTreeVisibilityByID(params object[] a) { Apply("ControlMenuTreeVisibilityByID", a); }
