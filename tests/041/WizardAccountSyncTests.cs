@@ -52,6 +52,25 @@ namespace Ufida.T.Tests.SyncTool
             SimulateLoginHelper.SyncTaskID = null;
             var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[86]账套86", UserName = "a86", UserPwd = "pw86", LoginTime = "2026-05-01", SyncTaskID = "t1" };
             var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-人员", "存货", "基础档案-往来单位", "仓库" } };
+            string pack = Pack(src, cfg);
+            int webPort = ServerConstants.WebPort;
+            ServerConstants.WebPort = port;
+            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
+            try
+            {
+                Import(pack, 87);
+            }
+            finally
+            {
+                ServerConstants.WebPort = webPort;
+                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
+            }
+            Assert.Equal("P01 张三|I01 螺丝|C01 华联|W01 总仓", string.Join("|", new[] { "AA_Person", "AA_Inventory", "AA_Partner", "AA_Warehouse" }.Select(t => Convert.ToString(ds[87].findValue("select group_concat(code || ' ' || name) from " + t)))));
+        }
+
+        /// <summary>The source's extraction written as the tool's package file (package.bin and its blocks).</summary>
+        internal static string Pack(AccInfo src, SyncConfigInfo cfg)
+        {
             List<SendObjectFileInfomation> files = SyncServiceTests.Extract(cfg);
             string pack = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tsyncpack");
             using (ZipArchive zip = new ZipArchive(File.Create(pack), ZipArchiveMode.Create))
@@ -61,30 +80,24 @@ namespace Ufida.T.Tests.SyncTool
                 foreach (SendObjectFileInfomation f in files) put("blocks/" + f.objectName, (byte[])SyncServiceTests.Call(src, "DownLoadBlockFile", f.objectName));
             }
             while ((ThreadState)SyncServiceTests.Call(src, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
-            int webPort = ServerConstants.WebPort;
-            ServerConstants.WebPort = port;
-            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
-            try
-            {
-                OfflineImportForm form = new OfflineImportForm();
-                form.Show();
-                typeof(OfflineImportForm).GetField("_pkgPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, pack);
-                typeof(OfflineImportForm).GetMethod("LoadPackage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                SyncToolTests.Field<TextBox>(form, "txtUserName").Text = "a87";
-                SyncToolTests.Field<TextBox>(form, "txtPwd").Text = "pw87";
-                SyncToolTests.Click(form, "btnLoadAccounts_Click");
-                ComboBox list = SyncToolTests.Field<ComboBox>(form, "cbAccount");
-                list.SelectedIndex = ((DataTable)list.DataSource).Rows.Cast<DataRow>().ToList().FindIndex(r => r["AccountName"].ToString() == "[87]账套87");
-                SyncToolTests.Click(form, "btnImport_Click");
-                SyncToolTests.Pump(SyncToolTests.Field<ListBox>(form, "listBoxMsg"), "导入流程结束，");
-                form.Close();
-            }
-            finally
-            {
-                ServerConstants.WebPort = webPort;
-                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
-            }
-            Assert.Equal("P01 张三|I01 螺丝|C01 华联|W01 总仓", string.Join("|", new[] { "AA_Person", "AA_Inventory", "AA_Partner", "AA_Warehouse" }.Select(t => Convert.ToString(ds[87].findValue("select group_concat(code || ' ' || name) from " + t)))));
+            return pack;
+        }
+
+        /// <summary>The offline import form: the package imported into account n, signed in as its admin and chosen from the list (one window an import).</summary>
+        internal static void Import(string pack, int n)
+        {
+            OfflineImportForm form = new OfflineImportForm();
+            form.Show();
+            typeof(OfflineImportForm).GetField("_pkgPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, pack);
+            typeof(OfflineImportForm).GetMethod("LoadPackage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            SyncToolTests.Field<TextBox>(form, "txtUserName").Text = "a" + n;
+            SyncToolTests.Field<TextBox>(form, "txtPwd").Text = "pw" + n;
+            SyncToolTests.Click(form, "btnLoadAccounts_Click");
+            ComboBox list = SyncToolTests.Field<ComboBox>(form, "cbAccount");
+            list.SelectedIndex = ((DataTable)list.DataSource).Rows.Cast<DataRow>().ToList().FindIndex(r => r["AccountName"].ToString() == "[" + n + "]账套" + n);
+            SyncToolTests.Click(form, "btnImport_Click");
+            SyncToolTests.Pump(SyncToolTests.Field<ListBox>(form, "listBoxMsg"), "导入流程结束，");
+            form.Close();
         }
     }
 }

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Threading;
-using System.Windows.Forms;
 using Ufida.T.EAP.Aop.Server;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -19,7 +15,6 @@ using Ufida.T.Tool.Sync;
 using Ufida.T.Tool.Sync.Common;
 using Ufida.T.Tool.Sync.DTO;
 using Xunit;
-using ThreadState = System.Threading.ThreadState;
 
 namespace Ufida.T.Tests.SyncTool
 {
@@ -61,15 +56,7 @@ namespace Ufida.T.Tests.SyncTool
             var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1",
                 FunctionSelection = new List<string> { "计量单位组", "计量单位", "存货", "凭证", "基础档案-科目", "收付结算设置-币种", "凭证类别" },
                 Doc = new DocRegular { IsSyncDoc = true, SDPeriod = "2026.1", DocNewCode = DocNewCodeRegular.Origin } };
-            List<SendObjectFileInfomation> files = SyncServiceTests.Extract(cfg);
-            string pack = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".tsyncpack");
-            using (ZipArchive zip = new ZipArchive(File.Create(pack), ZipArchiveMode.Create))
-            {
-                Action<string, byte[]> put = (name, data) => { using (Stream s = zip.CreateEntry(name).Open()) s.Write(data, 0, data.Length); };
-                put("package.bin", CommonHelper.SerializeObjectToByte(new SyncPackageHelper.ImportResult { ExportTime = DateTime.Now, SourcePatchVersion = "13.0", Config = cfg, FileInfos = files }));
-                foreach (SendObjectFileInfomation f in files) put("blocks/" + f.objectName, (byte[])SyncServiceTests.Call(src, "DownLoadBlockFile", f.objectName));
-            }
-            while ((ThreadState)SyncServiceTests.Call(src, "GetThreadState") != ThreadState.Stopped) Thread.Sleep(100);
+            string pack = WizardAccountSyncTests.Pack(src, cfg);
             int webPort = ServerConstants.WebPort;
             ServerConstants.WebPort = port;
             Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
@@ -79,18 +66,7 @@ namespace Ufida.T.Tests.SyncTool
                 for (int run = 0; run < 2; run++)
                 {
                     long before = File.Exists(Logs.LogFile) ? new FileInfo(Logs.LogFile).Length : 0;
-                    OfflineImportForm form = new OfflineImportForm(); // one window an import, as the form asks
-                    form.Show();
-                    typeof(OfflineImportForm).GetField("_pkgPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, pack);
-                    typeof(OfflineImportForm).GetMethod("LoadPackage", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
-                    SyncToolTests.Field<TextBox>(form, "txtUserName").Text = "a94";
-                    SyncToolTests.Field<TextBox>(form, "txtPwd").Text = "pw94";
-                    SyncToolTests.Click(form, "btnLoadAccounts_Click");
-                    ComboBox list = SyncToolTests.Field<ComboBox>(form, "cbAccount");
-                    list.SelectedIndex = ((DataTable)list.DataSource).Rows.Cast<DataRow>().ToList().FindIndex(r => r["AccountName"].ToString() == "[94]账套94");
-                    SyncToolTests.Click(form, "btnImport_Click");
-                    SyncToolTests.Pump(SyncToolTests.Field<ListBox>(form, "listBoxMsg"), "导入流程结束，");
-                    form.Close();
+                    WizardAccountSyncTests.Import(pack, 94);
                     using (var s = new FileStream(Logs.LogFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) { s.Seek(before, SeekOrigin.Begin); log = new StreamReader(s).ReadToEnd(); }
                 }
             }
