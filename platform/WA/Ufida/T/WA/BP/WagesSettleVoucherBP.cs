@@ -18,6 +18,7 @@ namespace Ufida.T.WA.BP
 {
     /// <summary>
     /// 薪资结算单 BP: finding, copying, codes, columns, give-out and the voucher's totals on WA_WagesSettleVoucher(_b).
+    /// The next voucher, the persons already on a voucher and the next wage period are read from the account.
     /// The rest of the payroll calculation (item formulas, tax, thresholds, adjustment periods, checks, import/export
     /// files, the annual meta-tax file: no code here says how) is a plain stand-in: each such call is logged and answers the empty value.
     /// </summary>
@@ -126,6 +127,27 @@ namespace Ufida.T.WA.BP
             return "";
         }
 
+        /// <summary>The persons of the list (ids, comma separated) already on a voucher of the wage type (id) in the wage period (id), in the list's order.</summary>
+        public string GetExistPersonID(string wageType, string wagePeriod, string strPersonID)
+        {
+            DataTable t = Session.findDataTable("select distinct b.idPerson from WA_WagesSettleVoucher_b b join WA_WagesSettleVoucher v on v.id=b.idWagesSettleVoucherDTO where v.idWagesType=@t and v.WagesPeriodNew=@p", new SqlParameter("@t", wageType), new SqlParameter("@p", wagePeriod));
+            HashSet<string> on = new HashSet<string>(t.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])));
+            return string.Join(",", (strPersonID ?? "").Split(',').Select(id => id.Trim()).Where(on.Contains));
+        }
+
+        /// <summary>判断是否有下一期单据: whether a voucher of the voucher's wage type stands in a later wage period (WA_WagePeriod's yyyymm code).</summary>
+        public bool AjdustHaveNextVoucher(string voucherID)
+        {
+            return Convert.ToInt32(Session.findValue("select count(*) from WA_WagesSettleVoucher v join eap_enum p on p.id=v.WagesPeriodNew, WA_WagesSettleVoucher n join eap_enum np on np.id=n.WagesPeriodNew where v.id=@id and n.idWagesType=v.idWagesType and np.code>p.code", new SqlParameter("@id", voucherID))) > 0;
+        }
+
+        /// <summary>The wage period (WA_WagePeriod) after the given one (id); null after the account's last. Type is not used: no code says what it selects.</summary>
+        public EnumItem GetNewPeriod(string wagesPeriod, string Type)
+        {
+            DataTable t = Session.findDataTable("select top 1 n.id,n.code,n.name from eap_enum n join eap_enum p on p.enumType=n.enumType and p.code<n.code where p.enumType='WA_WagePeriod' and p.id=@p order by n.code", new SqlParameter("@p", wagesPeriod));
+            return t.Rows.Count == 0 ? null : new EnumItem { Id = Convert.ToString(t.Rows[0]["id"]), Code = Convert.ToString(t.Rows[0]["code"]), Name = Convert.ToString(t.Rows[0]["name"]) };
+        }
+
         #region 薪资计算（plain stand-in）
         public WagesSettleVoucherDTO SyncDtoProperty(WagesSettleVoucherDTO dto) { return StandIn("SyncDtoProperty", dto); }
         public bool ModifyWagesItem(string operation, SalaryItemDTO itemDTO) { return StandIn("ModifyWagesItem", false); }
@@ -138,7 +160,6 @@ namespace Ufida.T.WA.BP
         public bool ModifyColumsetIsVisible(string operate, int wageItemID) { return StandIn("ModifyColumsetIsVisible", false); }
         public string GetReadOnlyColumnsStringByWagesType(string wagesTypeCode) { return StandIn("GetReadOnlyColumnsStringByWagesType", ""); }
         public string GetCanModifyColumnsStringByWagesType(string wagesTypeID) { return StandIn("GetCanModifyColumnsStringByWagesType", ""); }
-        public string GetExistPersonID(string wageType, string wagePeriod, string strPersonID) { return StandIn("GetExistPersonID", ""); }
         public string CheckIsCanCalculate(WagesSettleVoucherDTO dto) { return StandIn("CheckIsCanCalculate", ""); }
         public string CheckData(string voucherID) { return StandIn("CheckData", ""); }
         public string CheckDataErr(string voucherID) { return StandIn("CheckDataErr", ""); }
@@ -146,7 +167,6 @@ namespace Ufida.T.WA.BP
         public bool AdjustVoucherOnly(string voucherID, string idWagesType, string wagesPeriod) { return StandIn("AdjustVoucherOnly", false); }
         public bool AdjustHavePreviewVoucher(string voucherID, string idWagesType, string wagesPeriod) { return StandIn("AdjustHavePreviewVoucher", false); }
         public bool AdjustIsStartPeriod(string wagesPeriod) { return StandIn("AdjustIsStartPeriod", false); }
-        public bool AjdustHaveNextVoucher(string voucherID) { return StandIn("AjdustHaveNextVoucher", false); }
         public WagesSettleVoucherDTO GetNewVoucherByDraft(WagesSettleVoucherDTO dto) { return StandIn("GetNewVoucherByDraft", dto); }
         public string VoucherCanUnAudit(string voucherID) { return StandIn("VoucherCanUnAudit", ""); }
         public IList CheckMachineImport(WagesSettleVoucherDTO oldWagesSettleVoucherDTO, IList importDTO) { return StandIn("CheckMachineImport", importDTO); }
@@ -155,7 +175,6 @@ namespace Ufida.T.WA.BP
         public bool IsNeedAddNewYearPeriod(string wagesTypeID, string voucherDate, string wagesPeriodID) { return StandIn("IsNeedAddNewYearPeriod", false); }
         public IList ExportWageSettleVoucher(IList list) { return StandIn("ExportWageSettleVoucher", list); }
         public string GenerateMetaTax(string fileName, string iYear) { return StandIn("GenerateMetaTax", ""); }
-        public EnumItem GetNewPeriod(string wagesPeriod, string Type) { return StandIn<EnumItem>("GetNewPeriod", null); }
         public List<WagesSettleVoucherDTO> GetPrintDTOByWagesSettleDetailRpt(string wagesType, string wagesPeriodStart, string wagesPeriodEnd, List<string> idPersons) { return StandIn("GetPrintDTOByWagesSettleDetailRpt", new List<WagesSettleVoucherDTO>()); }
         #endregion
     }
