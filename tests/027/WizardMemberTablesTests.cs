@@ -9,6 +9,7 @@ using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.ErrorInfo;
+using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.Interface;
 using Ufida.T.Tests.Platform;
@@ -79,19 +80,23 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J072_the_use_and_stored_value_change_sums_drill_through_to_the_accounts_retail_lines()
         {
-            db.executeNonQuery("insert into AA_SettleStyle (id,code,name) values (4,'99','储值'); insert into AA_DR_MemberRetail (id,code,idMember,VoucherDate,ConsumeType) values ('1','RE-1','1','2026-12-01','2128'),('2','RE-2','1','2026-12-02','2128');" +
-                "insert into AA_DR_MemberRetail_b (id,idMemberRetailDTO,idinventory,retailamount) values (1,'1',5,35),(2,'2',5,20); insert into AA_DR_MemberRetail_Payment values ('1',4);" +
+            db.executeNonQuery("insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (2,'V02','王二','K02',1,'1636','2026-01-01','t2');" +
+                "insert into AA_SettleStyle (id,code,name) values (4,'99','储值'); insert into AA_DR_MemberRetail (id,code,idMember,VoucherDate,ConsumeType) values ('1','RE-1','1','2026-12-01','2128'),('2','RE-2','2','2026-12-02','2128'),('3','RE-3','1','2026-11-30','2128'),('4','RE-4','2','2026-11-02','2128');" +
+                "insert into AA_DR_MemberRetail_b (id,idMemberRetailDTO,idinventory,retailamount) values (1,'1',5,35),(2,'2',5,20),(3,'3',5,15),(4,'4',5,10); insert into AA_DR_MemberRetail_Payment values ('1',4),('2',4),('3',4),('4',4);" +
                 "insert into AA_DR_MemberStorageDetails (id,idmember,storagetype,vouchercode,storage) values (1,1,'2124','RE-1',-35)");
-            Func<string, string, string[]> drill = (source, column) =>
+            Func<string, string, SearchPlanInfo, string[]> drill = (source, column, plan) =>
             {
                 ReportQueryContext query = new ReportQueryContext { ReportName = "ME_MemberRetailDetailRpt", ReportSearchType = ReportSearchType.fromreport, UrlString = "", ReportSolution = new ReportSolution { ReportTemplate = { MainEntity = "MemberRetailDTO" } },
-                    QueryString = { { "SourceReportName", source }, { "reportname", "ME_MemberRetailDetailRpt" }, { "storagetype", "2124" }, { column, "1" } },
+                    SearchPlanInfo = plan, QueryString = { { "SourceReportName", source }, { "reportname", "ME_MemberRetailDetailRpt" }, { "storagetype", "2124" }, { column, "1" } },
                     SqlResult = new ReportSqlResult { SelectSql = "MemberRetail.code AS Code, MemberRetailDetailsDTO.retailamount AS Amount", WhereSql = " where 1=1",
                         JoinSql = " FROM AA_DR_MemberRetail_b MemberRetailDetailsDTO left join AA_DR_MemberRetail MemberRetail on MemberRetail.id=MemberRetailDetailsDTO.idMemberRetailDTO" } };
                 return ReportEngine.Execute(query).Data.Rows.Cast<System.Data.DataRow>().Select(r => r["Code"] + "|" + Convert.ToInt32(r["Amount"])).OrderBy(r => r).ToArray();
             };
-            Assert.Equal(new[] { "RE-1|35", "RE-2|20" }, drill("ME_MemberUseSumRpt", "MemberRetailDTO_steadCashAmount"));
-            Assert.Equal(new[] { "RE-1|35" }, drill("ME_MemberStorageChangeSumRpt", "storagesettleamount"));
+            // the plan's member V01 and December: V01's December receipt only
+            SearchPlanInfo v01InDecember = new SearchPlanInfo { SearchPlanItems = { new SearchPlanItem { SearchItem = new SearchItem { FieldName = "Member.code" }, BeginValue = "V01", EndValue = "V01" },
+                new SearchPlanItem { SearchItem = new SearchItem { FieldName = "MemberRetailDTO.VoucherDate" }, BeginValue = "2026-12-01", EndValue = "2026-12-31" } } };
+            Assert.Equal(new[] { "RE-1|35" }, drill("ME_MemberUseSumRpt", "MemberRetailDTO_steadCashAmount", v01InDecember));
+            Assert.Equal(new[] { "RE-1|35" }, drill("ME_MemberStorageChangeSumRpt", "storagesettleamount", new SearchPlanInfo()));
         }
     }
 }

@@ -21,7 +21,8 @@ CREATE TABLE IF NOT EXISTS eap_VoucherWebControls (Name TEXT, Text TEXT, "Left" 
 CREATE TABLE IF NOT EXISTS DR_Token (id INTEGER, MallType TEXT);
 CREATE TABLE IF NOT EXISTS Member (id TEXT, code TEXT, name TEXT);
 CREATE TABLE IF NOT EXISTS AA_DR_MemberRetail (id TEXT, code TEXT, idMember TEXT, VoucherDate TEXT, ConsumeType TEXT,
-    givechangeforstorageamount NUMERIC);
+    givechangeforstorageamount NUMERIC, integral NUMERIC, steadcashintegral NUMERIC, idmarketingorgan INTEGER, idbusitype TEXT, idstore INTEGER, idperson INTEGER,
+    iddepartment INTEGER, storagesettleamount NUMERIC, refundtostorageamount NUMERIC, RetailId INTEGER);
 CREATE TABLE IF NOT EXISTS DI_Distribution (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_StockRequest (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);
 CREATE TABLE IF NOT EXISTS DI_StockSalesReport (id INTEGER, code TEXT, VoucherDate TEXT, VoucherState TEXT);

@@ -32,7 +32,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
 
         /// <summary>
         /// The SQL context of the query as the base fills it before the report's own step (InitReportSqlContext):
-        /// report name and type, query string, search plan, SQL parts, search type, solution (group columns) and shown columns, the current user's id and a
+        /// report name and type, query string, search plan, SQL parts, search type, solution (group columns), shown columns and its definition's join mapping, the current user's id and a
         /// temporary table name of its own; the search style of a report's plans is Report.
         /// </summary>
         private C NewReportSqlContext(ReportQueryContext queryContext)
@@ -47,6 +47,7 @@ namespace Ufida.T.BAP.BusinessApplication.Report
                 ReportSearchType = queryContext.ReportSearchType,
                 ReportSolution = queryContext.ReportSolution ?? new ReportSolution(),
                 VisibleColumnsInfoList = queryContext.VisibleColumnsInfoList ?? new System.Collections.Generic.List<Ufida.T.EAP.ReportModel.ReportTableColumnInfo>(),
+                FieldsAndLeftTablesMappingInfo = Util.ReportSqlBuilder.GetLeftJoinMapping(queryContext.ReportName),
                 CurrentSearchStyle = SearchStyle.Report,
                 UserID = TPContext.Current.User == null ? null : TPContext.Current.User.UserID,
                 DbTempTableName = System.Guid.NewGuid().ToString("N")

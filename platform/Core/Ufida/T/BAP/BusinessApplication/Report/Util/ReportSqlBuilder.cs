@@ -35,8 +35,31 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
 
         public static Dictionary<string, string> GetDataAuthMapping(string reportName) { return new Dictionary<string, string>(); }
 
-        /// <summary>The filter of the context's search plan as the report definition maps it: none is mapped here.</summary>
-        public static string GetWhereSql(ReportSqlContext context) { return ""; }
+        /// <summary>" where 1=1" and " and " each condition of the context's search plan items (GetSqlWhereByItemInfo) and of the drilled row's values
+        /// in its QueryString (a group column's: "isNull(cast(field as varchar(100)),'') = 'value'"); a field of a joined table of the context's
+        /// FieldsAndLeftTablesMappingInfo as an exists-subquery through the tables it joins by.</summary>
+        public static string GetWhereSql(ReportSqlContext context)
+        {
+            string sql = " where 1=1";
+            foreach (SearchPlanItem item in context.SearchPlanItems)
+            {
+                string condition = GetSqlWhereByItemInfo(item);
+                if (condition.Length > 0) sql += " and " + Exists(context.FieldsAndLeftTablesMappingInfo, item.SearchItem.FieldName, condition);
+            }
+            foreach (GroupColumnInfo column in TReportControler.GetGroupColumnInfoCollectionFromReportSolution(context.ReportSolution).GroupColumnInfos)
+                if (context.QueryString != null && context.QueryString[column.ColumnName] != null)
+                    sql += " and " + Exists(context.FieldsAndLeftTablesMappingInfo, column.FieldName, "isNull(cast(" + column.FieldName + " as varchar(100)),'') = '" + context.QueryString[column.ColumnName].Replace("'", "''") + "'");
+            return sql;
+        }
+
+        /// <summary>The condition on a field of a joined (not the main) table: "exists (select id from table alias where on and condition)", up to the main table.</summary>
+        private static string Exists(Dictionary<string, Dictionary<string, string>> mapping, string field, string condition)
+        {
+            Dictionary<string, string> table = null;
+            for (string alias = field.Contains(".") ? field.Substring(0, field.LastIndexOf('.')) : ""; mapping.TryGetValue(alias, out table) && !"true".Equals(table["IsMain"].Trim(), System.StringComparison.OrdinalIgnoreCase); alias = table["Parent"].Trim())
+                condition = "exists (select id from " + table["RealTable"].TrimStart() + " " + alias + " where " + table["On"] + " and " + condition + ")";
+            return condition;
+        }
 
         /// <summary>"field&gt;='begin' and field&lt;='end'" for the item's values, the condition alone (its callers join it); "" for none.</summary>
         public static string GetSqlWhereByItemInfo(SearchPlanItem item)
