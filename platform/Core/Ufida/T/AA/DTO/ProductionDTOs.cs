@@ -6,7 +6,7 @@ namespace Ufida.T.AA.DTO
     [Serializable] public class RoutingDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessDTO : Ufida.T.EAP.Domains.DTO { }
     [Serializable] public class ProcessTeamDTO : Ufida.T.EAP.Domains.DTO { }
-    [Serializable] public class ProjectDTO : Ufida.T.EAP.Domains.DTO
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_Project")] public class ProjectDTO : Ufida.T.EAP.Domains.DTO
     {
         public bool Disabled { get; set; }
         public object IdMarketingOrgan { get; set; }
@@ -46,6 +46,7 @@ namespace Ufida.T.AA.DTO
         public Ufida.T.AA.DTO.UnitDTO Unit { get; set; }
         public Ufida.T.AA.DTO.UnitGroupDTO UnitGroup { get; set; }
         public object Idinventory { get; set; }
+        public decimal? RateOfExchange { get; set; }
     }
 }
 

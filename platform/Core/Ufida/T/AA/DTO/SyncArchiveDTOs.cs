@@ -6,6 +6,7 @@ namespace Ufida.T.AA.DTO
     [Serializable, Ufida.T.EAP.Domains.Table("AA_ProjectClass")]
     public class ProjectClassDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idparent { get; set; }
         public ProjectClassDTO Parent { get; set; }
     }
 

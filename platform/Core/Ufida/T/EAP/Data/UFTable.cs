@@ -63,6 +63,7 @@ namespace Ufida.T.EAP.Data
         }
     }
 
+    [Serializable]
     public class PagePara
     {
         public int TotalCount { get; set; }
