@@ -265,6 +265,26 @@ namespace Ufida.T.Stubs
         private static readonly Regex Procedure = new Regex(@"\bobject_id\s*\(\s*N?'(?:dbo\.)?(?<p>\w+)'\s*\)\s+and\s+OBJECTPROPERTY\s*\(\s*id\s*,\s*N?'IsProcedure'\s*\)|\bexec(?:ute)?\s+(?!\()(?:\[?dbo\]?\.)?\[?(?<p>\w+)", RegexOptions.IgnoreCase);
         private static readonly Regex SubTop = new Regex(@"(\(\s*select\s+(?:distinct\s+)?)top\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase);
 
+        /// <summary>s split at each union [all] outside parentheses and quotes: the arms, with the unions between them.</summary>
+        private static List<string> Arms(string s)
+        {
+            List<string> arms = new List<string>();
+            int depth = 0, start = 0;
+            foreach (Match m in Regex.Matches(s, @"'(?:[^']|'')*'|\(|\)|\bunion(?:\s+all)?\b", RegexOptions.IgnoreCase))
+            {
+                if (m.Value == "(") depth++;
+                else if (m.Value == ")") depth--;
+                else if (depth == 0 && m.Value[0] != '\'')
+                {
+                    arms.Add(s.Substring(start, m.Index - start));
+                    arms.Add(m.Value);
+                    start = m.Index + m.Length;
+                }
+            }
+            arms.Add(s.Substring(start));
+            return arms;
+        }
+
         /// <summary>Rewrites the T-SQL forms SQLite lacks.</summary>
         public static string Translate(string sql)
         {
@@ -365,6 +385,14 @@ namespace Ufida.T.Stubs
                     + " select " + ifNot.Groups["v"].Value + " where not exists(" + q + ");";
             }
             s = Separate(s);
+            // select top n .. union [all] select top n ..: each arm its own LIMIT n, in a sub-select (SQLite takes a LIMIT only after the last arm)
+            List<string> arms = Arms(s);
+            for (int i = 0; arms.Count > 1 && i < arms.Count; i += 2)
+            {
+                Match arm = Top.Match(arms[i]);
+                if (arm.Success) arms[i] = " select * from (" + arm.Groups[1].Value + arms[i].Substring(arm.Length).TrimEnd().TrimEnd(';') + " LIMIT " + arm.Groups[2].Value + ") ";
+            }
+            s = string.Concat(arms);
             Match top = Top.Match(s);
             if (top.Success)
             {

@@ -57,8 +57,30 @@ namespace Ufida.T.EAP.Domains
             string where = cmd.NeedParseWhereOql ? Parse(type, cmd.WhereOql, true) : cmd.WhereOql;
             cmd.ParsedSelectSql = "select " + (cmd.Distinct ? "distinct " : "") + select;
             cmd.ParsedFromSql = " from " + TableAttribute.Of(type) + " as " + type.Name;
+            // a line DTO's OQL that names its header's alias (IntegralForGift.VoucherState): the header's table joined by the line's parent key
+            foreach (string alias in PathRx.Matches(select + " " + where).Cast<Match>().Select(m => m.Value.Replace("[", "").Replace("]", "").Split('.')).Where(p => p.Length > 1 && p[0][0] != '\''
+                && !p[0].Equals(type.Name, StringComparison.OrdinalIgnoreCase) && Property(type, p[0]) == null).Select(p => p[0]).Distinct(StringComparer.OrdinalIgnoreCase).ToList())
+            {
+                Type header = Header(type, alias);
+                if (header != null) cmd.ParsedFromSql += " left join " + TableAttribute.Of(header) + " as " + alias + " on " + alias + ".id=" + type.Name + "." + ParentKey(type, header, true);
+            }
             cmd.ParsedWhereSql = string.IsNullOrWhiteSpace(where) ? "" : (Regex.IsMatch(where, @"^\s*order\s+by\b", RegexOptions.IgnoreCase) ? " " : " where ") + where;
             return cmd.ParsedSelectSql + cmd.ParsedFromSql + cmd.ParsedWhereSql;
+        }
+
+        private static readonly Dictionary<string, Type> Headers = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The DTO named alias (or alias + "DTO") that holds a list of line's rows, else null.</summary>
+        private static Type Header(Type line, string alias)
+        {
+            lock (Headers)
+            {
+                Type header;
+                if (!Headers.TryGetValue(line.FullName + "|" + alias, out header))
+                    Headers[line.FullName + "|" + alias] = header = Ufida.T.EAP.Aop.ServiceFactory.ProgramTypes().FirstOrDefault(t => typeof(DTO).IsAssignableFrom(t)
+                        && (t.Name.Equals(alias, StringComparison.OrdinalIgnoreCase) || t.Name.Equals(alias + "DTO", StringComparison.OrdinalIgnoreCase)) && Properties(t).Any(p => DetailType(p) == line));
+                return header;
+            }
         }
 
         public UFTable SearchTable(DTO dto, OqlCommand cmd)
@@ -340,7 +362,10 @@ namespace Ufida.T.EAP.Domains
                     type = p.PropertyType;
                 }
                 string column = segments[segments.Length - 1];
-                return id == null ? root.Name + "." + column : "(select " + column + " from " + TableAttribute.Of(type) + " where id=" + id + ")";
+                if (id == null) return root.Name + "." + column;
+                // a select item that is a reference's path alone is named by its path (Member.MemberState.Name: Member_MemberState_Name), as OPaths names it
+                bool item = !where && Regex.IsMatch(oql.Substring(0, m.Index), @"(^|,)\s*(distinct\s+)?$", RegexOptions.IgnoreCase) && Regex.IsMatch(oql.Substring(m.Index + m.Length), @"^\s*(,|$)");
+                return "(select " + column + " from " + TableAttribute.Of(type) + " where id=" + id + ")" + (item ? " as " + string.Join("_", segments.Skip(segments[0].Equals(root.Name, StringComparison.OrdinalIgnoreCase) ? 1 : 0)) : "");
             });
         }
 

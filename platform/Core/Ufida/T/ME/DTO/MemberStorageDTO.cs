@@ -34,7 +34,7 @@ namespace Ufida.T.ME.DTO
         public string CardCode { get; set; }
         public MemberDTO Member { get; set; }
         public IList<MemberStorageDetailDTO> StorageDetails { get; set; }
-        public IList<MemberStorageMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; }
+        public IList<MemberStorageMutiSettleDetailDTO> StorageMutiSettleDetails { get; set; } = new List<MemberStorageMutiSettleDetailDTO>();
         public MemberDTO IntegralMember { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
         public object IdmarketingOrgan { get; set; }
