@@ -15,8 +15,8 @@ CREATE TABLE IF NOT EXISTS EAP_TranslateRule (id INTEGER PRIMARY KEY AUTOINCREME
 -- the two sides of a bank reconciliation (bank statements, receipts/payments), the archives they show, the double list's views
 CREATE TABLE IF NOT EXISTS IR_OppTcVoucherContrastViewSetCode (id INTEGER, SchemeID TEXT, OppVoucher TEXT, TcVoucher TEXT, OppVoucherTableName TEXT, TcVoucherTableName TEXT, OppVoucherDtoName TEXT, TcVoucherDtoName TEXT, ViewSetCode TEXT);
 CREATE TABLE IF NOT EXISTS IR_Reconciliation_DefaultDetail (VoucherName TEXT, DetailsName TEXT, VoucherTitle TEXT, Name TEXT);
--- the low-code vouchers' menus (a double list's grid title is the voucher type of its voucher's menu)
-CREATE TABLE IF NOT EXISTS EAP_DevVchConfig (id INTEGER PRIMARY KEY, MenuCode TEXT);
+-- the low-code vouchers' menus (a double list's grid title is the voucher type of its voucher's menu; IsCheckAccount: offered as a scheme's 对账单据)
+CREATE TABLE IF NOT EXISTS EAP_DevVchConfig (id INTEGER PRIMARY KEY, MenuCode TEXT, IsCheckAccount INTEGER);
 CREATE TABLE IF NOT EXISTS BEI_BankAccountStatement (id INTEGER, code TEXT, name TEXT, ts TEXT, AccountSerialNumber TEXT, CreatedTime TEXT, idBankAccount INTEGER, cpAccountNo TEXT, cpAccountName TEXT, cpBankName TEXT, Comments TEXT, amount REAL, serviceChargeAmount REAL, DealTime TEXT, balance REAL, dealSerialNumber TEXT, checkerId TEXT, checker TEXT, produceTime TEXT, producerId TEXT, producer TEXT, idDealDirection INTEGER, idCheckState INTEGER, idProduceState INTEGER);
 CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast (id INTEGER, CheckAccountBatchNum TEXT);
 CREATE TABLE IF NOT EXISTS BEI_OppTcVoucherContrast_OppVoucherID (idOppTcVoucherContrast INTEGER, OppVoucherID INTEGER, idOppVoucherType INTEGER);

@@ -16,7 +16,7 @@ CREATE TABLE IF NOT EXISTS AA_DR_Store_Pos (id INTEGER, isused INTEGER, encrypti
 CREATE TABLE IF NOT EXISTS AA_DR_Store_PosEncryption (id INTEGER);
 CREATE TABLE IF NOT EXISTS RE_OrderSyncSetting (OrderSource TEXT, Interval INTEGER, OrderStatus INTEGER, RefundOrderStatus INTEGER, IdWarehouse INTEGER, createdtime TEXT);
 CREATE TABLE IF NOT EXISTS eap_Voucher (id INTEGER, name TEXT, DtoName TEXT, Title TEXT);
-CREATE TABLE IF NOT EXISTS eap_VoucherTableColumn (id INTEGER, VoucherID INTEGER, TableID TEXT, Name TEXT, Title TEXT, FieldName TEXT, FieldType TEXT, DefaultValue TEXT, EnumName TEXT, RefDtoName TEXT);
+CREATE TABLE IF NOT EXISTS eap_VoucherTableColumn (id INTEGER, VoucherID INTEGER, TableID TEXT, Name TEXT, Title TEXT, FieldName TEXT, FieldType TEXT, DefaultValue TEXT, EnumName TEXT, RefDtoName TEXT, ShowSysField INTEGER);
 CREATE TABLE IF NOT EXISTS eap_VoucherWebControls (Name TEXT, Text TEXT, "Left" INTEGER, "Top" INTEGER, Width INTEGER, Height INTEGER, ControlType TEXT, Parent TEXT, DynPropertyString TEXT, VoucherID INTEGER);
 CREATE TABLE IF NOT EXISTS DR_Token (id INTEGER, MallType TEXT);
 CREATE TABLE IF NOT EXISTS Member (id TEXT, code TEXT, name TEXT);

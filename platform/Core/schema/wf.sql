@@ -14,4 +14,4 @@ CREATE TABLE IF NOT EXISTS AA_Person (id INTEGER, code TEXT, name TEXT, position
   EnableSalaryPassword INTEGER, SalaryPassword TEXT,
     idMarketingOrgan INTEGER);
 CREATE TABLE IF NOT EXISTS AA_Department (id INTEGER, code TEXT, name TEXT, idparent INTEGER, isEndNode INTEGER, disabled INTEGER, idMarketingOrgan INTEGER, iddirector INTEGER);
-CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER, CustomUse INTEGER);
+CREATE TABLE IF NOT EXISTS eap_EnumItem (id TEXT, idEnum INTEGER, code TEXT, name TEXT, IsDeleted INTEGER, CustomUse INTEGER, Position INTEGER);

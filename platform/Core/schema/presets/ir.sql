@@ -84,6 +84,10 @@ INSERT INTO eap_DTOProperty (id, idDTO, Name, Type) SELECT 91010, 91004, 'ID', '
 INSERT INTO eap_DTOProperty (id, idDTO, Name, Type) SELECT 91011, 91004, 'OrigAmount', 'decimal' WHERE NOT EXISTS (SELECT 1 FROM eap_DTOProperty WHERE id = 91011);
 INSERT INTO eap_DTOProperty (id, idDTO, Name, Type) SELECT 91012, 91004, 'Code', 'string' WHERE NOT EXISTS (SELECT 1 FROM eap_DTOProperty WHERE id = 91012);
 INSERT INTO IR_OppTcVoucherContrastViewSetCode (id, OppVoucher, TcVoucher, OppVoucherTableName, TcVoucherTableName, OppVoucherDtoName, TcVoucherDtoName, ViewSetCode) SELECT 91001, 'BankAccountStatement', 'ArapReceiveVoucher', 'IRBankFlowOppVoucher', 'IRRecPayAccountVoucher', 'IRBankFlowOppVoucherDTO', 'IRRecPayAccountVoucherDTO', 'IR_BankToReceive' WHERE NOT EXISTS (SELECT 1 FROM IR_OppTcVoucherContrastViewSetCode WHERE OppVoucher = 'BankAccountStatement' AND TcVoucher = 'ArapReceiveVoucher');
+-- 视图所列单据的标题与表体（022 双列表的表格标题、IRHelper 的表体名，023 方案卡片的系统单据），方案卡片可选为对账单据的单据（023 getdzdj：银行对账单的单据类型 BEI01）
+INSERT INTO IR_Reconciliation_DefaultDetail (VoucherName, DetailsName, VoucherTitle) SELECT 'BankAccountStatement', '', '银行对账单' WHERE NOT EXISTS (SELECT 1 FROM IR_Reconciliation_DefaultDetail WHERE VoucherName = 'BankAccountStatement');
+INSERT INTO IR_Reconciliation_DefaultDetail (VoucherName, DetailsName, VoucherTitle) SELECT 'ArapReceiveVoucher', '', '收款单' WHERE NOT EXISTS (SELECT 1 FROM IR_Reconciliation_DefaultDetail WHERE VoucherName = 'ArapReceiveVoucher');
+INSERT INTO EAP_DevVchConfig (id, MenuCode, IsCheckAccount) SELECT 91001, 'BEI01', 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_DevVchConfig WHERE MenuCode = 'BEI01');
 -- 022 以 id 比较的：收款单、银行对账单的单据类型（92、50077；生成的收款单按 ARAP01 编号），勾对状态（601 已勾对、602 未勾对），收支方向 871 收入
 INSERT INTO SM_VoucherType (id, code, name, VoucherName) SELECT 92, 'ARAP01', '收款单', 'ArapReceiveVoucher' WHERE NOT EXISTS (SELECT 1 FROM SM_VoucherType WHERE code = 'ARAP01');
 INSERT INTO SM_VoucherType (id, code, name, VoucherName) SELECT 50077, 'BEI01', '银行对账单', 'BankAccountStatement' WHERE NOT EXISTS (SELECT 1 FROM SM_VoucherType WHERE code = 'BEI01');

@@ -234,6 +234,20 @@ namespace Ufida.T.BAP.Web.Base
 
         protected virtual string Grid2Title { get { return null; } }
 
+        /// <summary>
+        /// The grids' names: the tables of the view set (IR_OppTcVoucherContrastViewSetCode) of the page's scheme, the one its plan holds, as 022's
+        /// GetViewSetCodeFromSchemeCode picks it (the scheme's FromVoucher and TCVoucher; none, the first by id).
+        /// </summary>
+        protected override void InitControl()
+        {
+            Ufida.T.EAP.QueryExt.DTO.SearchPlanItem scheme = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.QueryExt.Interface.ISearchService>().GetCurrentSearchPlan(SearchName, Ufida.T.EAP.QueryExt.DTO.SearchStyle.Voucher).SearchPlanItems["IRReconciliationSchemeDTO.Code"];
+            System.Data.DataTable view = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findDataTable("select top 1 v.OppVoucherTableName, v.TcVoucherTableName from IR_OppTcVoucherContrastViewSetCode v left join IR_Reconciliation_Scheme s on s.code = @p0 and s.FromVoucher = v.OppVoucher and s.TCVoucher = v.TcVoucher order by case when s.code is null then 1 else 0 end, v.id",
+                new System.Data.SqlClient.SqlParameter("@p0", scheme == null ? "" : scheme.BeginValue ?? ""));
+            if (view.Rows.Count == 0) return;
+            ((DTO)GridInfo).Name = Convert.ToString(view.Rows[0][0]);
+            ((DTO)Grid2Info).Name = Convert.ToString(view.Rows[0][1]);
+        }
+
         /// <summary>The page's toolbar: its own actions (IAjaxable), held before the controller gives them a state.</summary>
         protected override void InitTemplateInfo()
         {

@@ -17,7 +17,7 @@ namespace Ufida.T.EAP.Domains
         private readonly List<string> changedProperties = new List<string>();
         private object id;
         private string name, code, ts;
-        private ArrayList dynamicPropertyKeys = new ArrayList();
+        private ArrayList dynamicPropertyKeys = new KeyList();
         private ArrayList dynamicPropertyValues = new ArrayList();
 
         public DTOStatus DTOStatus { get; set; }
@@ -69,7 +69,7 @@ namespace Ufida.T.EAP.Domains
         /// <summary>Copies the dynamic (user-defined) fields of another DTO.</summary>
         public void CopyDynamicPropsFromDto(DTO dto)
         {
-            DynamicPropertyKeys = dto.DynamicPropertyKeys == null ? null : new ArrayList(dto.DynamicPropertyKeys);
+            DynamicPropertyKeys = dto.DynamicPropertyKeys == null ? null : new KeyList(dto.DynamicPropertyKeys);
             DynamicPropertyValues = dto.DynamicPropertyValues == null ? null : new ArrayList(dto.DynamicPropertyValues);
         }
 
@@ -77,6 +77,21 @@ namespace Ufida.T.EAP.Domains
         public ArrayList DynamicPropertyKeys { get { return dynamicPropertyKeys; } set { dynamicPropertyKeys = value; } }
 
         public ArrayList DynamicPropertyValues { get { return dynamicPropertyValues; } set { dynamicPropertyValues = value; } }
+
+        /// <summary>The dynamic fields' names, looked up (Contains) in any case, as GetDynamicFieldValue looks a field up.</summary>
+        [Serializable]
+        private class KeyList : ArrayList
+        {
+            public KeyList() { }
+
+            public KeyList(ICollection keys) : base(keys) { }
+
+            public override bool Contains(object item)
+            {
+                foreach (object key in this) if (key is string && item is string ? string.Equals((string)key, (string)item, StringComparison.OrdinalIgnoreCase) : Equals(key, item)) return true;
+                return false;
+            }
+        }
 
         /// <summary>The value of the property of that name (any case), else of the dynamic field.</summary>
         public object GetFieldValue(string name)

@@ -209,8 +209,8 @@ namespace Ufida.T.IR.DTO
 
         /// <summary>
         /// A request of the page (the ajaxaction door): the posted context, with the card's model code "mdlCode" and its row
-        /// "data" for save, the tree's "barCode" for getTree. An action class of the target's namespace (StartAction ...)
-        /// runs on it; else the service's call of that name runs (getTree, save, review, unReview, delete of the models).
+        /// "data" for save (the card's panels for create), the tree's "barCode" for getTree. An action class of the target's namespace (StartAction ...)
+        /// runs on it; else the service's call of that name runs (getTree, create, save, review, unReview, delete of the models).
         /// </summary>
         public object RunAction(string action, Newtonsoft.Json.Linq.JObject request)
         {
@@ -228,6 +228,10 @@ namespace Ufida.T.IR.DTO
             {
                 case "getTree":
                     return service.getTree((string)request["barCode"], ctx);
+                case "create":
+                    CardModelBase card = service.Cards[(string)request["mdlCode"]];
+                    card.create(ctx);
+                    return card.Panels;
                 case "save":
                     service.save((string)request["mdlCode"], ctx, request["data"].ToObject<DataTable>());
                     break;
