@@ -54,8 +54,7 @@ namespace Ufida.T.Tests.ME
         public void J064_J073_J063_the_packages_list_their_projects_sales_paid_by_a_scanned_code_are_settled_by_its_pay_code_rule_and_checked_top_ups_are_marked()
         {
             db.executeNonQuery("insert into AA_ServiceProject (id,code,name,idinventory,isintegral) values (1,'P01','洗车',5,1); insert into AA_ServiceProjectPackage (id,code,name) values (1,'B01','洗车套餐'); insert into AA_ServiceProjectPackage_b values (1,1,10);" +
-                "insert into AA_SettleStyle (id,code,name) values (2,'02','微信'),(3,'03','支付宝'); insert into AA_BankAccount (id,code,name) values (1,'01','微信户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) values (1,1,2,1);" +
-                "insert into RE_PayCode2SettleRule values ('02','^1[0-5][0-9]{16}$'),('03','^2[5-9][0-9]{14,22}$')");
+                "insert into AA_BankAccount (id,code,name) values (1,'01','微信户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) values (1,1,999,1)");
             IProjectStorage projects = ServiceFactory.getService<IProjectStorage>();
             var packages = projects.GetServiceProjectPackageAndDetail(DataRangeEnum.可用, null, "1");
             Assert.True(packages.IsSucceed, packages.ErrorMsg);
@@ -65,12 +64,12 @@ namespace Ufida.T.Tests.ME
                 Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 10, Amount = 300 } },
                 StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { Code = "995" }, PaymentCode = "134567890123456789", StorageAmount = 300 } } });
             Assert.True(result.IsSucceed, result.ErrorMsg);
-            Assert.Equal("2|300", db.findValue("select idsettleStyle||'|'||cast(storageamount as int) from ME_ProjectStorage_MutiSettle"));
+            Assert.Equal("999|300", db.findValue("select idsettleStyle||'|'||cast(storageamount as int) from ME_ProjectStorage_MutiSettle"));
             // J073: a till's top-up paid by a scanned code likewise
             ServiceFactory.getService<INewRetailMemberStorage>().Save(new MemberStorageDTO { ExternalCode = "POS1-1", Idstore = 1, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" },
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Idmember = 1, ThisStorageAmount = 100 } },
                 StorageMutiSettleDetails = new List<MemberStorageMutiSettleDetailDTO> { new MemberStorageMutiSettleDetailDTO { SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { Code = "995" }, PaymentCode = "134567890123456789", StorageAmount = 100 } } });
-            Assert.Equal("2|100", db.findValue("select idsettleStyle||'|'||cast(storageamount as int) from ME_MemberStorage_MutiSettle"));
+            Assert.Equal("999|100", db.findValue("select idsettleStyle||'|'||cast(storageamount as int) from ME_MemberStorage_MutiSettle"));
             // J063: the top-ups the user's retail receipts checked take the checked state
             db.executeNonQuery("insert into ME_MemberStorage (id,code,reconciliationstatus) values (11,'ME26-1','602'),(12,'ME26-2','602'); insert into RE_ReceiveByRetailMemberStorage values (11,'" + TPContext.Current.User.UserID + "','MemberStorage')");
             ServiceFactory.getService<IMemberStorage>().SetMemberStoragePostStates();
@@ -81,8 +80,8 @@ namespace Ufida.T.Tests.ME
         public void J072_the_use_and_stored_value_change_sums_drill_through_to_the_accounts_retail_lines()
         {
             db.executeNonQuery("insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (2,'V02','王二','K02',1,'1636','2026-01-01','t2');" +
-                "insert into AA_SettleStyle (id,code,name) values (4,'99','储值'); insert into AA_DR_MemberRetail (id,code,idMember,VoucherDate,ConsumeType) values ('1','RE-1','1','2026-12-01','2128'),('2','RE-2','2','2026-12-02','2128'),('3','RE-3','1','2026-11-30','2128'),('4','RE-4','2','2026-11-02','2128');" +
-                "insert into AA_DR_MemberRetail_b (id,idMemberRetailDTO,idinventory,retailamount) values (1,'1',5,35),(2,'2',5,20),(3,'3',5,15),(4,'4',5,10); insert into AA_DR_MemberRetail_Payment values ('1',4),('2',4),('3',4),('4',4);" +
+                "insert into AA_DR_MemberRetail (id,code,idMember,VoucherDate,ConsumeType) values ('1','RE-1','1','2026-12-01','2128'),('2','RE-2','2','2026-12-02','2128'),('3','RE-3','1','2026-11-30','2128'),('4','RE-4','2','2026-11-02','2128');" +
+                "insert into AA_DR_MemberRetail_b (id,idMemberRetailDTO,idinventory,retailamount) values (1,'1',5,35),(2,'2',5,20),(3,'3',5,15),(4,'4',5,10); insert into AA_DR_MemberRetail_Payment values ('1',99),('2',99),('3',99),('4',99);" +
                 "insert into AA_DR_MemberStorageDetails (id,idmember,storagetype,vouchercode,storage) values (1,1,'2124','RE-1',-35)");
             Func<string, string, SearchPlanInfo, string[]> drill = (source, column, plan) =>
             {

@@ -235,7 +235,7 @@ namespace Ufida.T.Tests.ToolSync
             Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1",
                 FunctionSelection = new List<string> { "账号", "结算方式", "计量单位组", "计量单位", "现金流量项目大类", "现金流量项目" } });
             Assert.Equal(new[] { "5|B09", "6|B01" }, Rows("DstDs", "select id, code from AA_BankAccount order by id"));
-            Assert.Equal(new[] { "S01|", "S02|B01" }, Rows("DstDs", "select s.code, b.code from AA_SettleStyle s left join AA_BankAccount b on b.id=s.idbankAccount order by s.code"));
+            Assert.Equal(new[] { "94|", "99|", "995|", "998|", "999|", "S01|", "S02|B01" }, Rows("DstDs", "select s.code, b.code from AA_SettleStyle s left join AA_BankAccount b on b.id=s.idbankAccount order by s.code"));
             Assert.Equal(new[] { "U01|", "U02|G01" }, Rows("DstDs", "select u.code, g.code from AA_Unit u left join AA_UnitGroup g on g.id=u.idunitGroup order by u.code"));
             Assert.Equal(new[] { "0101|01" }, Rows("DstDs", "select i.code, c.code from AA_CashFlowItem i join AA_CashFlowItemClass c on c.id=i.idcashFlowItemClass"));
         }

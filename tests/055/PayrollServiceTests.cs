@@ -27,7 +27,7 @@ namespace Ufida.T.Tests.WA
             DBSessionFactory.getDBSession().executeNonQuery("insert into eap_accInformation (name,value,SysID) values ('Wages','1','SM'),('PieceWage','0','SM'),('WarehousingLogisticsWage','0','SM');" +
                 "insert into AA_WageClass values (1,'01','工资','01',1,1);" +
                 "insert into AA_SalaryItem values (3,'0102','基本工资',51526,3,'0104',0,null,null);" +
-                "insert into AA_Wage values (1,1,1,1),(2,1,2,1),(3,1,3,1); insert into eap_EnumItem (id,code,name) values ('51526','51526','数值'),('5','2026-12','2026-12');" +
+                "insert into AA_Wage values (1,1,1,1),(2,1,2,1),(3,1,3,1); insert into eap_EnumItem (id,code,name) values ('5','2026-12','2026-12');" +
                 "insert into WA_WagesSettleVoucher (id,code,idWagesType,WagesPeriodNew,WagesYear,WagesMonth,VoucherState,auditor) values (1,'2026-12001',1,5,2026,12,189,'u1');" +
                 "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1,WI_2,WI_3) values (1,1,7,5000,4500,5000);" +
                 "insert into AA_Person (id,code,name) values (7,'P07','王芳')");

@@ -122,3 +122,6 @@ INSERT INTO eap_accInformation (name, value, SysID) SELECT 'Asset', '0', 'SM' WH
 INSERT INTO eap_accInformation (name, value, SysID) SELECT 'Manufacture', '0', 'SM' WHERE NOT EXISTS (SELECT 1 FROM eap_accInformation WHERE name = 'Manufacture');
 INSERT INTO eap_accInformation (name, value, SysID) SELECT 'OutSource', '0', 'SM' WHERE NOT EXISTS (SELECT 1 FROM eap_accInformation WHERE name = 'OutSource');
 INSERT INTO eap_accInformation (name, value, SysID) SELECT 'ARAPProjectManagement', '0', 'SM' WHERE NOT EXISTS (SELECT 1 FROM eap_accInformation WHERE name = 'ARAPProjectManagement');
+-- 系统选项（系统数据源 eap_SystemOption）：向导的税率（037 BaseInfoController.GetTaxRate）一般纳税人 generaltax 13、小规模纳税人 smalltax 3
+INSERT INTO eap_SystemOption (cName, cValue) SELECT 'generaltax', '13' WHERE NOT EXISTS (SELECT 1 FROM eap_SystemOption WHERE cName = 'generaltax');
+INSERT INTO eap_SystemOption (cName, cValue) SELECT 'smalltax', '3' WHERE NOT EXISTS (SELECT 1 FROM eap_SystemOption WHERE cName = 'smalltax');

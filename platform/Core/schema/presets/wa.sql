@@ -26,3 +26,7 @@ CREATE TRIGGER IF NOT EXISTS WA_WagePeriod_Of_Year AFTER INSERT ON SM_Period BEG
 -- 预置工资项：应发合计、实发合计（工资单按其代码求合计，手机工资条的合计项；id 即单据行的列 WI_1、WI_2），类型数值（51526）
 INSERT INTO AA_SalaryItem (id, code, name, fieldType, sequenceNumber, salaryClassCode, IsMobileTotalItem, MobileTotalItemIndex, MobileTotalItemShowTitle) SELECT 1, '010150', '应发合计', 51526, 1, '0101', 1, 1, '应发' WHERE NOT EXISTS (SELECT 1 FROM AA_SalaryItem WHERE code = '010150');
 INSERT INTO AA_SalaryItem (id, code, name, fieldType, sequenceNumber, salaryClassCode, IsMobileTotalItem, MobileTotalItemIndex, MobileTotalItemShowTitle) SELECT 2, '010195', '实发合计', 51526, 2, '0101', 1, 2, '实发' WHERE NOT EXISTS (SELECT 1 FROM AA_SalaryItem WHERE code = '010195');
+-- 工资项的类型（054 FieldTypeEnum：数值 51526、整数 51527、字符 51528）：055 工资汇总表、银行代发表、工资结算明细表按它内连工资项
+INSERT INTO eap_EnumItem (id, code, name) SELECT '51526', '01', '数值' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '51526');
+INSERT INTO eap_EnumItem (id, code, name) SELECT '51527', '02', '整数' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '51527');
+INSERT INTO eap_EnumItem (id, code, name) SELECT '51528', '03', '字符' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '51528');
