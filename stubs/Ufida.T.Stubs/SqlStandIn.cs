@@ -421,6 +421,8 @@ namespace Ufida.T.Stubs
             {
                 if (p == null) continue;
                 string name = p.ParameterName.StartsWith("@") || p.ParameterName.StartsWith(":") ? p.ParameterName : "@" + p.ParameterName;
+                // SQL Server takes a parameter's name without case: each spelling of it in the statement becomes the one given
+                command.CommandText = Regex.Replace(command.CommandText, Regex.Escape(name) + @"\b", name, RegexOptions.IgnoreCase);
                 object value = p.Value ?? DBNull.Value;
                 if (value is Guid) value = value.ToString().ToUpperInvariant();
                 command.Parameters.Add(new SqliteParameter(name, value));

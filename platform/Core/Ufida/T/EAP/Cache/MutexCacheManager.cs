@@ -13,14 +13,15 @@ namespace Ufida.T.EAP.Cache
     /// <summary>
     /// 功能使用日志缓存：一个节点运行，行存于系统数据源的 eap_mutex（调用方的条件是其上的 SQL 条件）。
     /// 站点数按用户计：一个模块的站点数是正在使用其功能的不同用户数。
+    /// 账套的行也写入该账套数据源的 eap_mutex（007 在那里数账套的任务）。
     /// </summary>
     public class MutexCacheManager : IMutexCacheManager
     {
         private const string Columns = "id,UseLogID,UserID,UserName,PersonName,Url,HostAddress,HostName,FunctionName,State,Description,Acaa_Num,FunctionTag,Version,TaskID,ClientType,BeginTime";
 
-        private static T Run<T>(Func<DBSession, T> action)
+        private static T Run<T>(Func<DBSession, T> action, string dsName = null)
         {
-            DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
+            DBSession session = DBSessionFactory.getUserCtrlTranSession(dsName ?? DBSessionFactory.SystemDataSource);
             try
             {
                 return action(session);
@@ -42,6 +43,20 @@ namespace Ufida.T.EAP.Cache
             return where;
         }
 
+        /// <summary>写系统数据源的行，也写所涉账套（行的 Acaa_Num）数据源的行</summary>
+        private static int Write(string sql, string where, params SqlParameter[] paras)
+        {
+            foreach (DataRow dr in Run(s => s.findDataTable("select distinct Acaa_Num from eap_mutex" + where, paras)).Rows)
+                Account(dr[0], s => s.executeNonQuery(sql + where, paras));
+            return Run(s => s.executeNonQuery(sql + where, paras));
+        }
+
+        private static void Account(object acaaNum, Func<DBSession, int> action)
+        {
+            AccountStruct acc = new Ufida.T.EAP.CommonInterface.SystemManagement.AccountManage().GetAccountByAccNum(Convert.ToString(acaaNum));
+            if (acc != null) Run(action, acc.DsName);
+        }
+
         private static int Count(string sql, params SqlParameter[] paras)
         {
             return Run(s => Convert.ToInt32(s.findValue(sql, paras)));
@@ -54,7 +69,7 @@ namespace Ufida.T.EAP.Cache
 
         public void Reset()
         {
-            Run(s => s.executeNonQuery("delete from eap_mutex"));
+            Write("delete from eap_mutex", string.Empty);
         }
 
         public void Add(EAP_UseFunctionLogDTO ufld, string modelClassType, string modelClassType2, string serverName)
@@ -62,15 +77,16 @@ namespace Ufida.T.EAP.Cache
             object[] values = { ufld.UseLogID, ufld.UserID, ufld.UserName, ufld.PersonName, ufld.Url, ufld.HostAddress, ufld.HostName, ufld.FunctionName, (int)ufld.State,
                 ufld.Description, ufld.Acaa_Num, ufld.FunctionTag, ufld.Version.ToString(), ufld.TaskID, ufld.ClientType, modelClassType, modelClassType2, serverName };
             SqlParameter[] paras = values.Select((v, i) => new SqlParameter("@p" + i, v ?? DBNull.Value)).ToArray();
-            Run(s => s.executeNonQuery("insert into eap_mutex(UseLogID,UserID,UserName,PersonName,Url,HostAddress,HostName,FunctionName,State,Description,Acaa_Num,FunctionTag,Version,TaskID,ClientType,ModelClassType,ModelClassType2,ServerName,BeginTime) values("
-                + string.Join(",", paras.Select(p => p.ParameterName)) + ",getdate())", paras));
+            string sql = "insert into eap_mutex(UseLogID,UserID,UserName,PersonName,Url,HostAddress,HostName,FunctionName,State,Description,Acaa_Num,FunctionTag,Version,TaskID,ClientType,ModelClassType,ModelClassType2,ServerName,BeginTime) values("
+                + string.Join(",", paras.Select(p => p.ParameterName)) + ",getdate())";
+            Run(s => s.executeNonQuery(sql, paras));
+            Account(ufld.Acaa_Num, s => s.executeNonQuery(sql, paras));
         }
 
         public int Remove(string strWhere, AccountStruct accStruct)
         {
             List<SqlParameter> paras = new List<SqlParameter>();
-            string sql = "delete from eap_mutex" + Where(strWhere, accStruct, paras);
-            return Run(s => s.executeNonQuery(sql, paras.ToArray()));
+            return Write("delete from eap_mutex", Where(strWhere, accStruct, paras), paras.ToArray());
         }
 
         public int GetCount(string strWhere)
@@ -162,8 +178,7 @@ namespace Ufida.T.EAP.Cache
         {
             List<SqlParameter> paras = new List<SqlParameter> { new SqlParameter("@v", version), new SqlParameter("@s", (int)TaskState.Exception),
                 new SqlParameter("@t", DateTime.Now.AddMinutes(-lockTime).ToString("yyyy-MM-dd HH:mm:ss")) };
-            string sql = "delete from eap_mutex" + Where("Version=@v and (State=@s or BeginTime<@t)", accStruct, paras);
-            return Run(s => s.executeNonQuery(sql, paras.ToArray()));
+            return Write("delete from eap_mutex", Where("Version=@v and (State=@s or BeginTime<@t)", accStruct, paras), paras.ToArray());
         }
 
         public int ClearExceptionExceptMB(int lockTime, string version)
@@ -173,7 +188,7 @@ namespace Ufida.T.EAP.Cache
 
         public void RefreshTaskTime(string strWhere)
         {
-            Run(s => s.executeNonQuery("update eap_mutex set BeginTime=getdate()" + Where(strWhere, null, null)));
+            Write("update eap_mutex set BeginTime=getdate()", Where(strWhere, null, null));
         }
     }
 }

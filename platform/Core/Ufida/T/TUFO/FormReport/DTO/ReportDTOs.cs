@@ -102,6 +102,10 @@ namespace Ufida.T.TUFO.FormReport.DTO
     [Serializable]
     public class ReportFormulaValueDTO : ReportAbstractDTO
     {
+        public string ReportID { get; set; }
+        public string TemplateId { get; set; }
+        public string ReportFormulaValue { get; set; }
+        public int Sheet { get; set; }
     }
 
     [Serializable]
