@@ -331,7 +331,7 @@ namespace Ufida.T.Stubs
             s = Regex.Replace(s, @"\bleft\s*\(((?:[^(),]|\([^()]*\))+?)\s*,\s*(\d+)\s*\)", "substr($1,1,$2)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\+\s*convert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "|| CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*,\s*([^()]+?)\)", "CAST($1 AS TEXT)", RegexOptions.IgnoreCase);
-            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?varchar\s*\((\d+)\)\s*,\s*([^(),]+?)\s*,\s*\d+\s*\)", "substr($2,1,$1)", RegexOptions.IgnoreCase);
+            s = Regex.Replace(s, @"\bconvert\s*\(\s*n?(?:var)?char\s*\((\d+)\)\s*,\s*([^(),]+?)\s*,\s*\d+\s*\)", "substr($2,1,$1)", RegexOptions.IgnoreCase);
             // right(x, n): its last n characters; convert(date|datetime, x, style): the date as the stand-in keeps it (x may hold parentheses)
             s = Regex.Replace(s, @"\bright\s*\(((?:[^(),]|\([^()]*\))+?)\s*,\s*(\d+)\s*\)", "substr($1,-$2)", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bconvert\s*\(\s*(?:small)?date(?:time)?\s*,\s*((?:[^()]|\((?<d>)|\)(?<-d>))+?)(?(d)(?!))\s*,\s*\d+\s*\)", "($1)", RegexOptions.IgnoreCase);

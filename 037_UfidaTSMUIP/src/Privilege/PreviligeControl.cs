@@ -110,20 +110,16 @@ namespace Ufida.T.SM.UIP.Privilege
         {
             if (string.IsNullOrEmpty(BaseRecordID) || BaseRecordID.Split('-').Length < 5)
                 return true;
-            object obj = ServiceFactory.getService();
             try
             {
                 switch (BussinessCode)
                 {
                     case "SYS2504":
-                        (obj as IVoucherMessageRule).FindByIDNoDetail(BaseRecordID);
-                        return false;
+                        return ServiceFactory.getService<IVoucherMessageRule>().FindByIDNoDetail(BaseRecordID) == null;
                     case "SYS2511":
-                        (obj as IWarningMessageRule).FindById(BaseRecordID);
-                        return false;
+                        return ServiceFactory.getService<IWarningMessageRule>().FindById(BaseRecordID) == null;
                     case "SYS2507":
-                        (obj as ISearchMessageRule).FindById(BaseRecordID);
-                        return false;
+                        return ServiceFactory.getService<ISearchMessageRule>().FindById(BaseRecordID) == null;
                 }
             }
             catch (Exception ex)

@@ -21,7 +21,7 @@ CREATE TABLE IF NOT EXISTS TUFO_SYSReportTemplateFormulas (TemplateID int, Formu
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int, Ts text);
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportKeyWordsData_ByRow AS SELECT ReportID AS reportid, max(CASE KeyName WHEN 'KeyDeptName' THEN KeyValue END) AS KeyDeptName, max(CASE KeyName WHEN 'KeyYear' THEN KeyValue END) AS KeyYear, max(CASE KeyName WHEN 'KeyMonth' THEN KeyValue END) AS KeyMonth FROM TUFO_ReportKeyWordsData WHERE KeyDataType = 1 GROUP BY ReportID;
 CREATE TABLE IF NOT EXISTS TUFO_SYSReportKeyWordsData (ID text, ReportID text, KeyDataType int, KeyName text, KeyValue text, SortId int);
-CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID text, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaCheck (ID integer primary key, TemplateID int, Formulas text, CheckName text, CheckType int, ErrDescript text);
 CREATE TABLE IF NOT EXISTS eap_menu (Code text, Name text, SupMenuID text, ShowIndex int, ShowIndex2 int, Visibility int, inID TEXT, SupMenuID2 TEXT, Grade INTEGER, EndGrade INTEGER, RequestUrl text);
 CREATE TABLE IF NOT EXISTS Eap_MenuTreeRelation (MenuCode text, TreeID text, isSystem int, Category TEXT, Name text, ExpressionName text);
 CREATE VIEW IF NOT EXISTS v_TUFO_ReportTemplateBasic AS SELECT t.ID, t.TemplateID, t.Name, t.MenuCode, m.ShowIndex FROM TUFO_ReportTemplateBasic t LEFT JOIN eap_menu m ON m.Code = t.MenuCode;
@@ -31,9 +31,14 @@ CREATE TABLE IF NOT EXISTS EAP_HoldFunctionAuth (id integer primary key, menucod
 CREATE TABLE IF NOT EXISTS TUFO_ReportBasic (ID int, ReportCode text, TypeID text, TemplateId int, ReportName text, CreateDate text, Createor text, UpdateDate text, Updater text, ReportFlag int, Memo text, UpdateID text, SubSysId text, TS text, MenuCode text, ParentMenuCode text, taxState text, taxPeriod text, taxDateTime text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportData (ID integer primary key, ReportID text, TemplateId int, ReportData text, TemplateChanged int, UpdateID text, Sheet int, Cols int, Rows int, SheetName text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormat (ReportID text, FormatData blob, UpdateID text);
+-- 报表列表按关键字月份(KeyMonth，'1'-'12')排序：月份枚举的十二个月
+CREATE TABLE IF NOT EXISTS TUFO_ReportMonthEnum (month text, showindex int);
+WITH RECURSIVE m(n) AS (SELECT 1 UNION ALL SELECT n + 1 FROM m WHERE n < 12) INSERT INTO TUFO_ReportMonthEnum (month, showindex) SELECT n, n FROM m WHERE NOT EXISTS (SELECT 1 FROM TUFO_ReportMonthEnum WHERE month = CAST(n AS text));
+CREATE TABLE IF NOT EXISTS TUFO_ReportBasicListSetting (userid text, ReportTemplateType int, Period int, auxAccDepartment int, auxAccPerson int, auxAccCustomer int, auxAccCustomerClass int, auxAccInventory int, auxAccInventoryClass int, auxAccProject int, auxAccProjectClass int, AccountType int, Account int);
+CREATE TABLE IF NOT EXISTS TUFO_FinanceDataKeyConfig (dataType text, datakey text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaValue (ReportID text, TemplateId int, ReportFormulaValue text, Sheet int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
-CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text, IsVisible int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);
@@ -60,3 +65,6 @@ CREATE TABLE IF NOT EXISTS EAP_ReportFormula (FormulaId text, TypeID text, Formu
 CREATE TABLE IF NOT EXISTS EAP_ReportFormulaType (TypeID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS EAP_ReportType (ID text, Name text, Code text, CreateDate text, IsSystem int, IDParent text, TypeLevel int, SubSysId text, HasChild int, NumbID integer primary key, TypeState int, InId text, isEndNode int);
 CREATE TABLE IF NOT EXISTS Eap_MenuTree (id integer primary key, title text, inid text, parentID text, isSystem int);
+-- 报表列表（046 ReportBasic.CreateSqlPart）按用户的当前查询方案组装：查询 FormReportSI 与其高级（3）系统方案
+INSERT INTO EAP_SearchInfo_Ext (Id, Code, Name, Title, SearchType) SELECT 91901, 'FormReportSI', 'FormReportSI', '报表查询', 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_SearchInfo_Ext WHERE Name = 'FormReportSI');
+INSERT INTO EAP_SearchPlanInfo_Ext (Id, SearchId, SearchName, PlanName, SearchStyle, IsDefault, IsSystem) SELECT 91951, 91901, 'FormReportSI', '系统', 3, 0, 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_SearchPlanInfo_Ext WHERE SearchName = 'FormReportSI' AND SearchStyle = 3 AND IsSystem = 1);

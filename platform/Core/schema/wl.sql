@@ -6,4 +6,4 @@ CREATE TABLE IF NOT EXISTS WL_WarehousingLogisticsPriceSetting (id INTEGER PRIMA
 CREATE TABLE IF NOT EXISTS AA_EnumFreeItemsAvailable (idInventory TEXT, idEnumitem TEXT);
 CREATE TABLE IF NOT EXISTS WL_Operation_Logs (OperationId INTEGER, OperationType TEXT, LogAction TEXT, LogDate TEXT, OperationUserID TEXT, OperationUserName TEXT, LogContent TEXT);
 CREATE TABLE IF NOT EXISTS AA_Unit (id INTEGER PRIMARY KEY, code TEXT, name TEXT, ts TEXT,
-    idunitGroup INTEGER, disabled INTEGER DEFAULT 0, IsMainUnit INTEGER, IsSingleUnit INTEGER, ChangeRate NUMERIC);
+    idunitGroup INTEGER, disabled INTEGER DEFAULT 0, IsMainUnit INTEGER, IsSingleUnit INTEGER, ChangeRate NUMERIC, ChangeType TEXT);

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using Ufida.T.AA.DTO;
 using Ufida.T.AA.Interface;
 using Ufida.T.EAP.Dal;
@@ -8,7 +9,7 @@ using Ufida.T.Stubs;
 
 namespace Ufida.T.AA.Service
 {
-    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；FindTable 按条件读 AA_Partner；按ID取；新增（目标账套自己的ID）；其余的问题由服务替身回答。</summary>
+    /// <summary>往来单位：FindList 按条件读 AA_Partner，条件可及其银行账号行（PartnerBankInfoDTOs：AA_PartnerBankInfo），也可按所选列；FindTable 按条件读 AA_Partner；按ID取（带其地址：AA_PartnerAddress）；新增（目标账套自己的ID）；其余的问题由服务替身回答。</summary>
     public class PartnerService : IPartnerService
     {
         private readonly IPartnerService standIn = (IPartnerService)ServiceStandIn.Create(typeof(IPartnerService));
@@ -19,7 +20,13 @@ namespace Ufida.T.AA.Service
         }
 
         public UFTable FindTable(string where) { return new DTOPersister().SearchTable(new PartnerDTO(), new OqlCommand(null, where)); }
-        public PartnerDTO FindById(object id) { return (PartnerDTO)new DTOPersister().SearchByID(new PartnerDTO(), id); }
+        public PartnerDTO FindById(object id)
+        {
+            PartnerDTO dto = (PartnerDTO)new DTOPersister().SearchByID(new PartnerDTO(), id);
+            if (dto != null)
+                dto.PartnerAddresDTOs = new DTOPersister().ToDTOs(DBSessionFactory.getDBSession().findDataTable("select * from AA_PartnerAddress where idpartner=@id", new System.Data.SqlClient.SqlParameter("@id", dto.ID)), new PartnerAddressDTO(), 0, new OqlCommand()).Cast<PartnerAddressDTO>().ToList();
+            return dto;
+        }
         public IList FindList(string selectFields, string where) { return new DTOPersister().Search(new PartnerDTO(), new OqlCommand(selectFields, where)); }
         public string GetUserDefineActiveState() { return standIn.GetUserDefineActiveState(); }
         public void Create(PartnerDTO dto) { dto.ID = null; new DTOPersister().Create(dto); }

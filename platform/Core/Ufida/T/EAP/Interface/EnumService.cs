@@ -49,6 +49,8 @@ namespace Ufida.T.EAP.Interface
         public EnumItem[] getEnumValuesByName(string enumType) { return getEnumValuesByName(enumType, null, 0); }
 
         public EnumItem[] getEnumValues(string enumId) { return getEnumValuesByName(enumId); }
+        /// <summary>枚举 enumId 中 where 选出的项</summary>
+        public EnumItem[] getEnumValues(string enumId, string where) { return getEnumValuesByName(enumId, where, 0); }
 
         public EnumItem[] GetEnumItems(string enumId, int top) { return getEnumValuesByName(enumId, null, top); }
 
