@@ -41,6 +41,7 @@ namespace Ufida.T.Tests.PR
             dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 2, DiscountRate = 0.9M });
             bp.Create(dto);
             SalesPromotionDTO copy = bp.Copy(bp.FindById(dto.ID));
+            Assert.Equal(120M, Assert.Single(copy.Details).RetailPrice); // the retail price of the line's unit (IPriceStrategyService)
             copy.MemberType = "1,01,M;";
             bp.Create(copy);
             SalesPromotionDetailDTO line = Assert.Single(bp.FindById(copy.ID).Details);

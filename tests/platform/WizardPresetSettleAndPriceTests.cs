@@ -11,14 +11,12 @@ using Ufida.T.EAP.QueryExt.DTO;
 using Ufida.T.ME.DTO;
 using Ufida.T.ME.DTO.MemberMBDTO;
 using Ufida.T.ME.Interface;
-using Ufida.T.PR.BP;
-using Ufida.T.PR.DTO;
 using Ufida.T.SM.UIP.SetupAccount;
 using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 170: on account 67 made with the wizard and business rows only, the settle styles and pay-code rules (J064, J073), the retail price of a copied promotion (J079), the wage item types (J203) and the wizard's tax rates (J098).</summary>
+    /// <summary>Issue 170: on account 67 made with the wizard and business rows only, the settle styles and pay-code rules (J064, J073), the wage item types (J203) and the wizard's tax rates (J098).</summary>
     public class WizardPresetSettleAndPriceTests : IDisposable
     {
         public WizardPresetSettleAndPriceTests()
@@ -50,25 +48,6 @@ namespace Ufida.T.Tests.Platform
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Idmember = 1, ThisStorageAmount = 100 } },
                 StorageMutiSettleDetails = new List<MemberStorageMutiSettleDetailDTO> { new MemberStorageMutiSettleDetailDTO { SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { Code = "995" }, PaymentCode = "284567890123456789", StorageAmount = 100 } } });
             Assert.Equal("支付宝|100", db.findValue("select s.name||'|'||cast(m.storageamount as int) from ME_MemberStorage_MutiSettle m join AA_SettleStyle s on s.id=m.idsettleStyle"));
-        }
-
-        [Fact]
-        public void J079_a_copied_promotions_line_carries_the_retail_price_of_its_unit()
-        {
-            DBSession db = DBSessionFactory.getDBSession(Wizard.MakeAccount(67, "a67", "pw67", "Member", "Promotion"));
-            // the user's rows: a member type, a store, an inventory with its retail prices by the piece (50) and by the box of 12 (600)
-            db.executeNonQuery("insert into AA_DR_MemberType (id, code, name) values (1, '01', 'M'); insert into AA_DR_Store (id, code, name) values (1, 'S01', 'S'); insert into AA_Inventory (id, code, name, idunit) values (5, 'I05', 'A', 1);"
-                + "insert into AA_InventoryPrice (idinventory, idunit, retailPriceNew, MemberPrice) values (5, 1, 50, 45), (5, 2, 600, 540); insert into AA_InventoryUnitPrice (id, idinventory, idunit, rateOfExchange) values (1, 5, 2, 12)");
-            Wizard.SignIn(67, "a67", "pw67");
-            SalesPromotionBP bp = new SalesPromotionBP();
-            SalesPromotionDTO dto = bp.GetInstance("PR0501");
-            dto.VoucherDate = dto.BeginDate = new DateTime(2026, 12, 13);
-            dto.EndDate = new DateTime(2026, 12, 31);
-            dto.MemberType = "1,01,M;";
-            dto.Stores.Add(new SalesPromotionStoreDTO { Code = "0001", Idstore = 1 });
-            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 2, DiscountRate = 0.9M });
-            bp.Create(dto);
-            Assert.Equal(600M, Assert.Single(bp.Copy(bp.FindById(dto.ID)).Details).RetailPrice);
         }
 
         [Fact]
