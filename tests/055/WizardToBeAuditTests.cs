@@ -19,9 +19,9 @@ namespace Ufida.T.Tests.WA
         public void J200_to_be_audited_payroll_vouchers_listed_by_their_sql_on_a_wizard_made_account()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-055w-" + Guid.NewGuid().ToString("N")));
-            string ds = Wizard.MakeAccount(90, "a90", "pw90", "Wages");
-            DBSessionFactory.getDBSession(ds).executeNonQuery("insert into WA_WagesSettleVoucher (id,code,idWagesType,VoucherDate,maker) values (1,'2026-12001',1,'2026-12-13','a90')");
-            Wizard.SignIn(90, "a90", "pw90");
+            string ds = Wizard.MakeAccount(92, "a92", "pw92", "Wages");
+            DBSessionFactory.getDBSession(ds).executeNonQuery("insert into WA_WagesSettleVoucher (id,code,idWagesType,VoucherDate,maker) values (1,'2026-12001',1,'2026-12-13','a92')");
+            Wizard.SignIn(92, "a92", "pw92");
             string sql = ServiceFactory.getService<IToBeAudit>().Execute(new ToBeAuditQuery { ToBeAuditName = "WA08" }).DataRecordSql;
             Assert.Equal("2026-12001|WA08", string.Join(",", DBSessionFactory.getDBSession().findDataTable(sql).Rows.Cast<System.Data.DataRow>().Select(r => r["Code"] + "|" + r["BusiCode"])));
         }
