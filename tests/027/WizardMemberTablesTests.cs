@@ -54,7 +54,7 @@ namespace Ufida.T.Tests.ME
         public void J064_J073_J063_the_packages_list_their_projects_sales_paid_by_a_scanned_code_are_settled_by_its_pay_code_rule_and_checked_top_ups_are_marked()
         {
             db.executeNonQuery("insert into AA_ServiceProject (id,code,name,idinventory,isintegral) values (1,'P01','洗车',5,1); insert into AA_ServiceProjectPackage (id,code,name) values (1,'B01','洗车套餐'); insert into AA_ServiceProjectPackage_b values (1,1,10);" +
-                "insert into AA_BankAccount (id,code,name) values (1,'01','微信户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) values (1,1,999,1)");
+                "insert into AA_BankAccount (id,code,name) values (1,'01','微信户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) values (1,1,999,1); update AA_SettleStyle set disabled=0, idbankAccount=1 where code='999'");
             IProjectStorage projects = ServiceFactory.getService<IProjectStorage>();
             var packages = projects.GetServiceProjectPackageAndDetail(DataRangeEnum.可用, null, "1");
             Assert.True(packages.IsSucceed, packages.ErrorMsg);

@@ -30,11 +30,11 @@ namespace Ufida.T.Tests.Platform
         public void J064_J073_a_sale_paid_by_a_WeChat_code_is_settled_as_WeChat_an_unknown_code_refused_and_a_top_up_by_an_Alipay_code_stored()
         {
             DBSession db = DBSessionFactory.getDBSession(Wizard.MakeAccount(67, "a67", "pw67", "Member"));
-            // the user's rows: a member, a store with the 微信 and 支付宝 settle styles, a project of an inventory with its retail price
+            // the user's rows: a member, a store with the 微信 and 支付宝 settle styles (switched on with their bank accounts), a project of an inventory with its retail price
             db.executeNonQuery("insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部'); insert into AA_Partner (id,code,name,sellcustomer,disabled,idmarketingOrgan) values (9,'C09','零售客户',1,0,1); insert into AA_DR_MemberType (id,code,name,isintegral,isstorage) values (1,'01','普通',1,1); insert into AA_DR_Store (id,code,name,disabled,idmarketingOrgan) values (1,'S01','西湖店',0,1);" +
                 "insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (1,'V01','王一','K01',1,'1636','2026-01-01','t1'); insert into AA_DR_Member_Integral values (1,100,100,0);" +
                 "insert into AA_Inventory (id,code,name,islaborcost,idunit,idUnitByRetail,idTaxRate) values (5,'SV01','洗车服务',1,1,1,'6'); insert into AA_InventoryPrice (idinventory,idunit,retailPriceNew) values (5,1,35); insert into AA_ServiceProject (id,code,name,idinventory,isintegral) values (1,'P01','洗车',5,1);" +
-                "insert into AA_BankAccount (id,code,name) values (1,'01','微信户'),(2,'02','支付宝户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) select id,1,id,case code when '999' then 1 else 2 end from AA_SettleStyle where name in ('微信','支付宝')");
+                "insert into AA_BankAccount (id,code,name) values (1,'01','微信户'),(2,'02','支付宝户'); insert into AA_DR_Store_SettleStyle (id,idstoredto,idsettlestyle,idbankaccount) select id,1,id,case code when '999' then 1 else 2 end from AA_SettleStyle where name in ('微信','支付宝'); update AA_SettleStyle set disabled=0, idbankAccount=case code when '999' then 1 else 2 end where code in ('999','998')");
             Wizard.SignIn(67, "a67", "pw67");
             IProjectStorage projects = ServiceFactory.getService<IProjectStorage>();
             Func<string, MbSubCardEntity> sale = code => projects.SaveByPost(new ProjectStorageVoucherDTO { IdMember = 1, IdStore = 1, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 300,

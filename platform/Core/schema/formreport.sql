@@ -38,7 +38,7 @@ CREATE TABLE IF NOT EXISTS TUFO_ReportBasicListSetting (userid text, ReportTempl
 CREATE TABLE IF NOT EXISTS TUFO_FinanceDataKeyConfig (dataType text, datakey text);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaValue (ReportID text, TemplateId int, ReportFormulaValue text, Sheet int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportReject (ReportID text, Factor text, Symbol text, Digits text, FormulaArea text, Expression text);
-CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text, IsVisible int);
+CREATE TABLE IF NOT EXISTS TUFO_ReportFormula (Id text, TypeID text, FormulaCode text, FormulaName text, FormulaTitle text, FormulaFormat text, FormulaDescription text, FormulaHelp text, IsHasReference int, ReferenceUrl text, Example text, ShowIndex int, LinkUrl text, IsVisible int DEFAULT 1);
 CREATE TABLE IF NOT EXISTS TUFO_ReportFormulaType (ID text, TypeName text, SubSysId text, Assembly text, ClassName text, IsVisible int, Flag int, IdParent text, IsEndNode int, Position int, TypeLevel int);
 CREATE TABLE IF NOT EXISTS TUFO_ReportKeyWords (ID text, KeyName text, KeyText text, KeyType text, SubSysId text);
 CREATE TABLE IF NOT EXISTS EAP_ReportServiceExtend (ExtendId text, ServiceName text, Assembly text, ClassName text, FuncName text, SubSysId text, ExtendType int, FileName text, Comment text);

@@ -14,5 +14,3 @@ insert into eap_enum(id,enumType,code,name) values ('S1','DR_Shift','01','早班
 -- promotions: the module on, a period around today (the demo vouchers are dated within the last 60 days)
 insert into eap_accInformation(name,value,OptionType) values ('Promotion','1',1);
 insert into SM_Period(id,code,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState,isadjustment) values (1,'p1',strftime('%Y','now'),1,date('now','-90 days'),date('now','10 days'),0,0,0);
--- settle styles: the preset ones (微信, 支付宝, 扫码支付, 储值, 计次储值) are switched off, as they have no bank account here
-update AA_SettleStyle set disabled=1 where idbankAccount is null;

@@ -92,12 +92,12 @@ INSERT INTO eap_enum (id, enumType, code, name) SELECT 'Store', 'StoreType', '01
 INSERT INTO eap_enum (id, enumType, code, name) SELECT 'SpecialCounter', 'StoreType', '02', '专柜' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'StoreType' AND code = '02');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97000', 'PromotionMemberType', '00', '按存货分类', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '00');
 INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97001', 'PromotionMemberType', '01', '按品牌', 2 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '01');
--- 结算方式：程序内置的 微信 999、支付宝 998、扫码支付 995（026 SaveMemberStorageForNewRetail、ProjectStorageBP 按付款码把 995 换成规则所指的）；储值 99、计次储值 94（027 MemberUseSumRpt、IntegralSteadCashDetailRpt 按编码取）
-INSERT INTO AA_SettleStyle (id, code, name) SELECT 999, '999', '微信' WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '999');
-INSERT INTO AA_SettleStyle (id, code, name) SELECT 998, '998', '支付宝' WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '998');
-INSERT INTO AA_SettleStyle (id, code, name) SELECT 995, '995', '扫码支付' WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '995');
-INSERT INTO AA_SettleStyle (id, code, name) SELECT 99, '99', '储值' WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '99');
-INSERT INTO AA_SettleStyle (id, code, name) SELECT 94, '94', '计次储值' WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '94');
+-- 结算方式：程序内置的 微信 999、支付宝 998、扫码支付 995（026 SaveMemberStorageForNewRetail、ProjectStorageBP 按付款码把 995 换成规则所指的）；储值 99、计次储值 94（027 MemberUseSumRpt、IntegralSteadCashDetailRpt 按编码取）；未设银行账户，停用（047 生成门店时每个启用的结算方式都要有银行账户）
+INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 999, '999', '微信', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '999');
+INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 998, '998', '支付宝', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '998');
+INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 995, '995', '扫码支付', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '995');
+INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 99, '99', '储值', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '99');
+INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 94, '94', '计次储值', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '94');
 -- 付款码规则（026 按 Regex.IsMatch(付款码, PatternMode)）：微信付款码 10-15 开头的 18 位数字，支付宝付款码 25-30 开头的 16-24 位数字
 INSERT INTO RE_PayCode2SettleRule (SettleStyleCode, PatternMode) SELECT '999', '^1[0-5][0-9]{16}$' WHERE NOT EXISTS (SELECT 1 FROM RE_PayCode2SettleRule WHERE SettleStyleCode = '999');
 INSERT INTO RE_PayCode2SettleRule (SettleStyleCode, PatternMode) SELECT '998', '^(2[5-9]|30)[0-9]{14,22}$' WHERE NOT EXISTS (SELECT 1 FROM RE_PayCode2SettleRule WHERE SettleStyleCode = '998');
