@@ -35,7 +35,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
 
         public static Dictionary<string, string> GetDataAuthMapping(string reportName) { return new Dictionary<string, string>(); }
 
-        /// <summary>" where 1=1" and " and " each condition of the context's search plan items (GetSqlWhereByItemInfo) and of the drilled row's values
+        /// <summary>" where 1=1" and " and " each condition of the context's search plan items on a table of its mapping (GetSqlWhereByItemInfo; the
+        /// report takes its other items, e.g. createdate, ContainChild, itself) and of the drilled row's values
         /// in its QueryString (a group column's: "isNull(cast(field as varchar(100)),'') = 'value'"); a field of a joined table of the context's
         /// FieldsAndLeftTablesMappingInfo as an exists-subquery through the tables it joins by.</summary>
         public static string GetWhereSql(ReportSqlContext context)
@@ -43,8 +44,8 @@ namespace Ufida.T.BAP.BusinessApplication.Report.Util
             string sql = " where 1=1";
             foreach (SearchPlanItem item in context.SearchPlanItems)
             {
-                string condition = GetSqlWhereByItemInfo(item);
-                if (condition.Length > 0) sql += " and " + Exists(context.FieldsAndLeftTablesMappingInfo, item.SearchItem.FieldName, condition);
+                string condition = GetSqlWhereByItemInfo(item), field = condition.Length > 0 ? item.SearchItem.FieldName : "";
+                if (field.Contains(".") && context.FieldsAndLeftTablesMappingInfo.ContainsKey(field.Substring(0, field.LastIndexOf('.')))) sql += " and " + Exists(context.FieldsAndLeftTablesMappingInfo, item.SearchItem.FieldName, condition);
             }
             foreach (GroupColumnInfo column in TReportControler.GetGroupColumnInfoCollectionFromReportSolution(context.ReportSolution).GroupColumnInfos)
                 if (context.QueryString != null && context.QueryString[column.ColumnName] != null)
