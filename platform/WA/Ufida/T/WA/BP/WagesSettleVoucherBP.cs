@@ -18,7 +18,7 @@ namespace Ufida.T.WA.BP
 {
     /// <summary>
     /// 薪资结算单 BP: finding, copying, codes, columns, give-out and the voucher's totals on WA_WagesSettleVoucher(_b).
-    /// The next voucher, the persons already on a voucher and the next wage period are read from the account.
+    /// The next voucher, the persons already on a voucher, the next wage period and the detail report's vouchers are read from the account.
     /// The rest of the payroll calculation (item formulas, tax, thresholds, adjustment periods, checks, import/export
     /// files, the annual meta-tax file: no code here says how) is a plain stand-in: each such call is logged and answers the empty value.
     /// </summary>
@@ -71,6 +71,8 @@ namespace Ufida.T.WA.BP
             WagesSettleVoucherDTO copy = Copy((WagesSettleVoucherDTO)new NewDTOPersister().SearchByID(new WagesSettleVoucherDTO(), id, new OqlCommand { StandardLevel = 2, IncludeDetail = true }));
             foreach (WagesSettleVoucherDetailDTO d in copy.Details) { d.ID = null; d.DTOStatus = DTOStatus.New; }
             copy.WagesPeriodNew = new EnumItem { Id = wagesPeriod };
+            int yyyymm;
+            if (int.TryParse(Convert.ToString(Session.findValue("select code from eap_enum where enumType='WA_WagePeriod' and id=@p", new SqlParameter("@p", wagesPeriod))), out yyyymm)) { copy.WagesYear = yyyymm / 100; copy.WagesMonth = yyyymm % 100; }
             copy.Code = GetVoucherCodeByWagesPeriod(wagesPeriod, "", null);
             copy.Auditor = null;
             copy.VoucherState = null;
@@ -148,6 +150,16 @@ namespace Ufida.T.WA.BP
             return t.Rows.Count == 0 ? null : new EnumItem { Id = Convert.ToString(t.Rows[0]["id"]), Code = Convert.ToString(t.Rows[0]["code"]), Name = Convert.ToString(t.Rows[0]["name"]) };
         }
 
+        /// <summary>报表打印: the vouchers of the wage type (id) whose wage period lies between the two (ids, by their yyyymm codes), with their lines; only the lines of the persons named (ids), all when none.</summary>
+        public List<WagesSettleVoucherDTO> GetPrintDTOByWagesSettleDetailRpt(string wagesType, string wagesPeriodStart, string wagesPeriodEnd, List<string> idPersons)
+        {
+            DataTable t = Session.findDataTable("select v.id from WA_WagesSettleVoucher v join eap_enum p on p.id=v.WagesPeriodNew, eap_enum s, eap_enum e where v.idWagesType=@t and s.id=@s and e.id=@e and p.code between s.code and e.code order by p.code, v.id", new SqlParameter("@t", wagesType), new SqlParameter("@s", wagesPeriodStart), new SqlParameter("@e", wagesPeriodEnd));
+            List<WagesSettleVoucherDTO> list = t.Rows.Cast<DataRow>().Select(r => (WagesSettleVoucherDTO)new NewDTOPersister().SearchByID(new WagesSettleVoucherDTO(), r[0], new OqlCommand { StandardLevel = 2, IncludeDetail = true })).ToList();
+            if (idPersons != null && idPersons.Count > 0)
+                foreach (WagesSettleVoucherDTO v in list) v.Details = v.Details.Where(d => idPersons.Contains(Convert.ToString(d.IdPerson))).ToList();
+            return list;
+        }
+
         #region 薪资计算（plain stand-in）
         public WagesSettleVoucherDTO SyncDtoProperty(WagesSettleVoucherDTO dto) { return StandIn("SyncDtoProperty", dto); }
         public bool ModifyWagesItem(string operation, SalaryItemDTO itemDTO) { return StandIn("ModifyWagesItem", false); }
@@ -175,7 +187,6 @@ namespace Ufida.T.WA.BP
         public bool IsNeedAddNewYearPeriod(string wagesTypeID, string voucherDate, string wagesPeriodID) { return StandIn("IsNeedAddNewYearPeriod", false); }
         public IList ExportWageSettleVoucher(IList list) { return StandIn("ExportWageSettleVoucher", list); }
         public string GenerateMetaTax(string fileName, string iYear) { return StandIn("GenerateMetaTax", ""); }
-        public List<WagesSettleVoucherDTO> GetPrintDTOByWagesSettleDetailRpt(string wagesType, string wagesPeriodStart, string wagesPeriodEnd, List<string> idPersons) { return StandIn("GetPrintDTOByWagesSettleDetailRpt", new List<WagesSettleVoucherDTO>()); }
         #endregion
     }
 }
