@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 174: wizard-made accounts (72 to 73; 74); price-line rates, project classes two levels deep, a parent receive/send style, projects (J150); the source's account table over REST (J152).</summary>
+    /// <summary>Issue 174: wizard-made accounts (72 to 73; 74); project classes two levels deep, a parent receive/send style, projects (J150); the source's account table over REST (J152).</summary>
     public class WizardSyncArchiveCodesTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }
@@ -35,7 +35,7 @@ namespace Ufida.T.Tests.SyncTool
                 ds[n] = DBSessionFactory.getDBSession(Wizard.MakeAccount(n, "a" + n, "pw" + n, "GL"));
                 Wizard.SignIn(n, "a" + n, "pw" + n);
                 IAuxiliaryAcconting aux = Ufida.T.EAP.Aop.ServiceFactory.getService<IAuxiliaryAcconting>(); // applied as the auxiliary-items page saves them
-                var items = aux.GetAuxiliaryAccounts().Where(d => new[] { "InventoryDTO", "RdStyleDTO", "ProjectClassDTO" }.Contains(d.DTOName)).ToList();
+                var items = aux.GetAuxiliaryAccounts().Where(d => new[] { "RdStyleDTO", "ProjectClassDTO" }.Contains(d.DTOName)).ToList();
                 foreach (var d in items) d.IsApply = true;
                 aux.SaveAuxiliaryAccounts(items);
                 Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>().Update(new AccInformationDTO { Name = "IsProgramDossier", Value = "1" }); // as the option page saves it
@@ -44,13 +44,11 @@ namespace Ufida.T.Tests.SyncTool
         }
 
         [Fact]
-        public void J150_price_rates_project_class_parents_and_projects_arrive_and_a_parent_style_stands_once()
+        public void J150_project_class_parents_and_projects_arrive_and_a_parent_style_stands_once()
         {
             RuntimeHelpers.RunClassConstructor(typeof(SyncToolTests).TypeHandle); // the X display, message boxes answered OK
             var ds = Accounts("sync-c-", 72, 73);
-            ds[72].executeNonQuery("insert into AA_UnitGroup(id,code,name) values(1,'G01','箱组'); insert into AA_Unit(id,code,name,idunitGroup,IsMainUnit) values(1,'U01','个',1,1),(2,'U02','箱',1,0);" +
-                " insert into AA_Inventory(id,code,name,idunit,idunitgroup) values(1,'I01','螺丝',1,1); insert into AA_InventoryUnitPrice(id,code,idinventory,idunit,idunitGroup,rateOfExchange) values(1,'01',1,1,1,1),(2,'02',1,2,1,0.001);" +
-                " insert into AA_RdStyle(id,code,name,idparent) values(1,'R1','入库',null),(2,'R101','采购入库',1);" +
+            ds[72].executeNonQuery("insert into AA_RdStyle(id,code,name,idparent) values(1,'R1','入库',null),(2,'R101','采购入库',1);" +
                 " insert into AA_ProjectClass(id,code,name,idparent) values(1,'J1','工程',null),(2,'J101','土建',1),(3,'J10101','基础',2);" +
                 " insert into AA_Project(id,code,name,disabled,idclass) values('1','P01','一号楼',0,'3')");
             int port = RestCallerTests.FreePort();
@@ -59,7 +57,7 @@ namespace Ufida.T.Tests.SyncTool
             SimulateLoginHelper.SyncTaskID = null;
             SyncRunningTask.StartServiceListen(0, null); // an earlier test's queued messages are not this test's
             var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[72]账套72", UserName = "a72", UserPwd = "pw72", LoginTime = "2026-05-01", SyncTaskID = "t1" };
-            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "计量单位组", "计量单位", "存货", "出入库类别", "项目分类", "项目" } };
+            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "出入库类别", "项目分类", "项目" } };
             string pack = WizardAccountSyncTests.Pack(src, cfg);
             int webPort = ServerConstants.WebPort;
             ServerConstants.WebPort = port;
@@ -74,7 +72,6 @@ namespace Ufida.T.Tests.SyncTool
                 Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
             }
             Func<string, string> rows = sql => string.Join(";", ds[73].findDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
-            Assert.Equal("U01|1;U02|0.001", rows("select u.code, p.rateOfExchange from AA_InventoryUnitPrice p join AA_Unit u on u.id=p.idunit order by u.code"));
             Assert.Equal("J1|;J101|J1;J10101|J101", rows("select c.code, p.code from AA_ProjectClass c left join AA_ProjectClass p on p.id=c.idparent order by c.code"));
             Assert.Equal("R1|;R101|R1", rows("select s.code, p.code from AA_RdStyle s left join AA_RdStyle p on p.id=s.idparent order by s.code"));
             Assert.Equal("P01|一号楼|J10101", rows("select p.code, p.name, c.code from AA_Project p left join AA_ProjectClass c on c.id=p.idclass"));

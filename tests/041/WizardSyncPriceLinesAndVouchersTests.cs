@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 164 (J150): two wizard-made accounts (93, 94); a package of the source's inventory with two price lines and two vouchers, imported twice into the target with 同来源凭证编号.</summary>
+    /// <summary>Issue 164 (J150): two wizard-made accounts (93, 94); a package of the source's inventory with two price lines (their rates, issue 174) and two vouchers, imported twice into the target with 同来源凭证编号.</summary>
     public class WizardSyncPriceLinesAndVouchersTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }
@@ -40,7 +40,7 @@ namespace Ufida.T.Tests.SyncTool
             }
             object period = ds[93].findValue("select id from SM_Period where currentyear=2026 and currentperiod=1");
             ds[93].executeNonQuery("insert into AA_UnitGroup(id,code,name) values(1,'G01','箱组'); insert into AA_Unit(id,code,name,idunitGroup,IsMainUnit) values(1,'U01','个',1,1),(2,'U02','箱',1,0);" +
-                " insert into AA_Inventory(id,code,name,idunit,idunitgroup) values(1,'I01','螺丝',1,1); insert into AA_InventoryUnitPrice(id,code,idinventory,idunit,idunitGroup) values(1,'01',1,1,1),(2,'02',1,2,1);" +
+                " insert into AA_Inventory(id,code,name,idunit,idunitgroup) values(1,'I01','螺丝',1,1); insert into AA_InventoryUnitPrice(id,code,idinventory,idunit,idunitGroup,rateOfExchange) values(1,'01',1,1,1,1),(2,'02',1,2,1,0.001);" +
                 " insert into AA_DocType(id,code,name,docword) values(1,'01','记','记'); insert into AA_Currency(id,code,name,IsNative) values(1,'RMB','人民币',1);" +
                 " insert into AA_Account(id,code,name,accountingyear,depth,IsEndNode) values(1,'1001','库存现金',2026,1,1),(2,'6001','主营业务收入',2026,1,1);" +
                 " insert into GL_Doc(id,code,iddoctype,idperiod,accountingyear,accountingperiod,voucherdate) values(1,'0001',1,@p,2026,1,'2026-03-05'),(2,'0002',1,@p,2026,1,'2026-03-20');" +
@@ -76,7 +76,7 @@ namespace Ufida.T.Tests.SyncTool
                 Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
             }
             Func<string, string> rows = sql => string.Join(";", ds[94].findDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
-            Assert.Equal("I01|U01;I01|U02", rows("select i.code, u.code from AA_InventoryUnitPrice p join AA_Inventory i on i.id=p.idinventory join AA_Unit u on u.id=p.idunit order by u.code"));
+            Assert.Equal("I01|U01|1;I01|U02|0.001", rows("select i.code, u.code, p.rateOfExchange from AA_InventoryUnitPrice p join AA_Inventory i on i.id=p.idinventory join AA_Unit u on u.id=p.idunit order by u.code"));
             Assert.Equal("0001|100;0002|250", rows("select d.code, sum(e.amountdr) from GL_Doc d join GL_Entry e on e.idDocDTO=d.id group by d.id order by d.code"));
             Assert.Contains("目的账套已经存在凭证编号为0002的凭证", log);
             Assert.Contains("同步成功0条凭证", log);
