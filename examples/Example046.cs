@@ -50,7 +50,6 @@ namespace Ufida.T.Examples
         private static void Template(string name)
         {
             DBSession db = DBSessionFactory.getDBSession();
-            db.executeNonQuery("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the public search each template's search copies
             ReportTemplateBasicDTO basic = CreateTemplate(name);
             basic.Name = name + "(改)";
             Example002.Show("UpdateTemplate", () => new ReportTemplateEntity().UpdateTemplate(basic, new ReportTemplateFormatDTO { TemplateID = basic.TemplateID, UpdateID = basic.TemplateID, TemplateData = new byte[] { 4 } }, new List<ReportTemplateFormulasDTO>(), new List<ReportTemplateModelDTO>()));

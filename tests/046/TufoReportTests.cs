@@ -50,7 +50,6 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.True(new ReportType().Create(new ReportTypeDTO { TypeName = "系统报表", TypeCode = "GL0002", SubSysId = "GL", TypeLevel = 1 }));
             ReportWorld.Run("insert into TUFO_SYSReportTemplateBasic (TemplateID, TemplateName, Code, SubSysId, IDIndustryType, InSubSys) values (900, '资产负债表', 'S900', 'GL', '1', 1)");
             ReportWorld.Run("insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, '<formulas/>')");
-            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Code, Name, Title, SearchType) values ('TUFO_pubplan', 'TUFO_pubplan', '', 1)"); // the search the templates' searches copy
             Assert.True(new ReportTemplateEntity().ImportReportTemplate("Demo", "1", ReportSubSysDTO.GL, "", ""));
             Assert.Equal("GLFIR00002", ReportWorld.Value("select MenuCode from TUFO_ReportTemplateBasic where Name='资产负债表'"));
         }
@@ -71,7 +70,7 @@ namespace Ufida.T.Tests.TufoFormReport
             ReportWorld.Run("insert into eap_menu (Code, Name) values ('FIR06', '财务报表')");
             ReportTemplateBasicDTO t = Template("利润表");
             const string kept = "select (select group_concat(Code || ' ' || Name, ',') from eap_menu where Code like '%FIR%') || '|' || ifnull((select group_concat(r.Name || ' ' || m.title, ',') from Eap_MenuTreeRelation r join Eap_MenuTree m on m.id = r.TreeID), '') || '|' || ifnull((select group_concat(name) from EAP_FunctionAuth where menucode='GLFIR00001'), '')";
-            Assert.Equal("FIR06 财务报表,GLFIR00001 利润表|利润表 T利润表|ReadReport", ReportWorld.Value(kept));
+            Assert.Equal("FIR06 财务报表,GLFIR00001 利润表|利润表 T利润表|Read,ReadReport,Edit,Delete,Print,Export,Import,SendMail", ReportWorld.Value(kept));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
             Assert.Equal("FIR06 财务报表||", ReportWorld.Value(kept));
             Assert.Equal(1L, ReportWorld.Value("select count(*) from Eap_MenuTree where title='T利润表'"));
@@ -90,14 +89,12 @@ namespace Ufida.T.Tests.TufoFormReport
         [Fact] // J160: the keywords' re-save rebuilds the template's search TUFO_<id> from TUFO_pubplan; the delete removes it
         public void DelTemplateDeletesItsSearchScheme()
         {
-            ReportWorld.Run("insert into EAP_SearchInfo_Ext (Id, Code, Name, SearchType) values (1, 'TUFO_pubplan', 'TUFO_pubplan', 1); insert into EAP_SearchItem_Ext (Id, SearchId, FieldName, LinkSign) values (1, 1, 'KeyYear', ''), (2, 1, 'KeyDeptName', '');"
-                + "insert into EAP_SearchItemCtrlInfo_Ext (ItemId, ControlType, GroupLayoutStyle) select Id, 'TextBox', 'Horizion' from EAP_SearchItem_Ext where SearchId = 1; insert into EAP_SearchPlanInfo_Ext (Id, SearchId, PlanName, SearchStyle) values (1, 1, 'p', 1); insert into EAP_SearchPlanItem_Ext (Id, PlanId, SearchItemId) values (1, 1, 1), (2, 1, 2)");
             ReportTemplateBasicDTO t = Template("利润表");
             Func<string[], long> keys = names => { new ReportKeyWordsData().Create(new List<string>(names).ConvertAll(k => new ReportKeyWordsDataDTO { ID = t.TemplateID, KeyName = k, KeyDataType = ReportKeyWordsDataTypeDTO.TemplateKeyWordsData })); return (long)ReportWorld.Value("select count(*) from EAP_SearchPlanItem_Ext where Id < 90000"); };
-            Assert.Equal(3L, keys(new[] { "KeyYear" })); // TUFO_1's plan keeps KeyYear only
+            Assert.Equal(3L, keys(new[] { "KeyYear" })); // TUFO_1's plan keeps KeyYear, with KeyMonth and KeyMonthEnd
             Assert.Equal(4L, keys(new[] { "KeyYear", "KeyDeptName" }));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
-            Assert.Equal(8L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchItem_Ext where Id < 90000) + (select count(*) from EAP_SearchItemCtrlInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanItem_Ext where Id < 90000)"));
+            Assert.Equal(0L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchItem_Ext where Id < 90000) + (select count(*) from EAP_SearchItemCtrlInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanItem_Ext where Id < 90000)"));
         }
 
         private class Converter : ITemplateService

@@ -15,3 +15,12 @@ INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'DI3530', 'SendMail', '发送邮件', 2, 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'DI3530' AND name = 'SendMail');
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'DI3530', 'Print', '打印', 3, 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'DI3530' AND name = 'Print');
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'DI3530', 'Export', '输出', 4, 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'DI3530' AND name = 'Export');
+-- 功能权限：财务报表模板的权限样板 FIR20（046 FormReportAuth 把这些名字的权限复制到每个模板的菜单上；模板自己的这些权限非系统，可授给用户）
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Read', '查询', 1, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Read');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Edit', '编辑', 2, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Edit');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Delete', '删除', 3, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Delete');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Print', '打印', 4, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Print');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Export', '输出', 5, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Export');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'Import', '引入', 6, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'Import');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'SendMail', '发送邮件', 7, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'SendMail');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'FIR20', 'MC', '多公司', 8, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'FIR20' AND name = 'MC');
