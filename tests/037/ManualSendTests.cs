@@ -91,18 +91,18 @@ namespace Ufida.T.Tests.SMUIP
             SaveRule(web, "SYS2510", "W1", "90104", "chkInterMessage", "&rcbPriority=956");
             SaveRule(web, "SYS2515", "S1", "1601", "chkInterMessage", "&rcbPriority=956");
             SaveRule(web, "SYS2520", "I1", "970", "chkInterMessage", "&rcbPriority=956&txtSendText=" + Uri.EscapeDataString("请查收"));
-            // a rule's number is unique across the rule tables: V1 1, W1 2, S1 3, I1 4
-            Assert.Equal("1,2,3,4", acc.findValue("select group_concat(id) from (select id from SM_VoucherMessageRule union all select id from SM_WarningMessageRule union all select id from SM_SearchMessageRule union all select id from SM_IndMessageRule)"));
+            // a new rule's id is a GUID (J119): V1, W1, S1, I1
+            string[] ids = new[] { "SM_VoucherMessageRule", "SM_WarningMessageRule", "SM_SearchMessageRule", "SM_IndMessageRule" }.Select(t => Convert.ToString(acc.findValue("select id from " + t))).ToArray();
             foreach (string menuCode in new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" })
             {
-                string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=" + (Array.IndexOf(new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" }, menuCode) + 1));
+                string card = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + menuCode + "&Action=edit&ID=" + ids[Array.IndexOf(new[] { "SYS2501", "SYS2510", "SYS2515", "SYS2520" }, menuCode)]);
                 Assert.DoesNotContain("PageAlert", card);
                 Assert.Contains("name=\"chkInterMessage\" checked=\"checked\"", card);
                 Assert.Equal("2,3", Receivers(card));
                 Assert.Equal(menuCode == "SYS2501" ? "957" : "956", Field(card, "rcbPriority"));
             }
             // the rule cards of the template views show the rule's code, name, type, channel, the priority of its internal message and its own receivers
-            foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946|2|W1", "SearchMessageRuleEdit.aspx|947|3|S1", "IndMessageRuleEdit.aspx|945|4|I1" })
+            foreach (string page in new[] { "WarningMessageRuleEdit.aspx|946|" + ids[1] + "|W1", "SearchMessageRuleEdit.aspx|947|" + ids[2] + "|S1", "IndMessageRuleEdit.aspx|945|" + ids[3] + "|I1" })
             {
                 string card = web.Send("SM/MessageCenter/" + page.Split('|')[0] + "?Action=edit&ID=" + page.Split('|')[2]);
                 Assert.DoesNotContain("PageAlert", card);
@@ -111,19 +111,19 @@ namespace Ufida.T.Tests.SMUIP
                 Assert.DoesNotContain("name=\"chkMail\" checked", card);
                 Assert.Equal("2,3", Receivers(card));
             }
-            string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=1");
+            string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=" + ids[0]);
             Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);
-            Assert.Contains("var messageRuleId='1';", voucher); // J113 (issue 91): the card's script knows the rule it edits
+            Assert.Contains("var messageRuleId='" + ids[0] + "';", voucher); // J113 (issue 91): the card's script knows the rule it edits
             Assert.DoesNotContain("value=\"1516\" checked", voucher);
-            Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=4"), "txtSendText"));
+            Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=" + ids[3]), "txtSendText"));
 
             // the copy posted back as the browser posts its form, under a new code: a second rule with the receivers and send time
-            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=copy&ID=1", copy = web.Send(url);
+            string url = "SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=copy&ID=" + ids[0], copy = web.Send(url);
             Assert.Equal("", Field(copy, "txtMessageCode"));
             web.Send(url, "__VIEWSTATE=" + Uri.EscapeDataString(Field(copy, "__VIEWSTATE")) + "&__EVENTTARGET=btnOK&txtMessageCode=V2&txtMessageName=r&rcbMessageObject=7&chkInterMessage=on&" +
                 Uri.EscapeDataString("rdoSendTime$1") + "=on&MessageReceiverData=" + Uri.EscapeDataString(Field(copy, "MessageReceiverData")));
-            Assert.Equal("5|1517|2,3", acc.findValue("select r.id||'|'||t.SendTime||'|'||(select group_concat(IduserDTO) from SM_MessageReceivers where IdmessageRule=r.id and MessageType='944') " +
-                "from SM_VoucherMessageRule r join VoucherMessageSendTime t on t.IdSM_VoucherMessageRule=r.id where r.code='V2'"));
+            Assert.Equal("1517|2,3", acc.findValue("select t.SendTime||'|'||(select group_concat(IduserDTO) from SM_MessageReceivers where IdmessageRule=r.id and MessageType='944') " +
+                "from SM_VoucherMessageRule r join VoucherMessageSendTime t on t.IdSM_VoucherMessageRule=r.id where r.code='V2' and r.id<>'" + ids[0] + "'"));
         }
 
         [Fact]

@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using Ufida.T.EAP.Aop;
+using System.Text.RegularExpressions;
 using Ufida.T.EAP.Dal;
-using Ufida.T.SM.MessageCenter.DTO;
-using Ufida.T.SM.MessageCenter.Interface;
 using Ufida.T.SM.UIP.EnumControl;
 using Ufida.T.SM.UIP.Privilege;
 using Ufida.T.Tests.Platform;
@@ -27,15 +25,30 @@ namespace Ufida.T.Tests.SMUIP
             return DBSessionFactory.getDBSession(ds);
         }
 
-        [Fact] // J119: the delete button stays enabled for a saved voucher rule (SYS2504) and warning rule (SYS2511), not for an id with no rule
-        public void J119_CheckDeleteData_finds_a_saved_voucher_and_warning_rule()
+        [Fact] // J119 (issue 180): a voucher (SYS2501), warning (SYS2510) and search rule (SYS2515) saved through their cards get GUID ids: each card opens its rule again
+        // with its receiver, the delete button stays enabled for each (SYS2504, SYS2511, SYS2507), not for an id with no rule
+        public void J119_CheckDeleteData_finds_the_rules_saved_through_their_cards()
         {
-            Open("GL");
-            string voucher = Guid.NewGuid().ToString(), warning = Guid.NewGuid().ToString();
-            ServiceFactory.getService<IVoucherMessageRule>().Create(new VoucherMessageRuleDTO { ID = voucher, Code = "V1", Name = "v" });
-            ServiceFactory.getService<IWarningMessageRule>().Create(new WarningMessageRuleDTO { ID = warning, Code = "W1", Name = "w" });
-            Assert.False(PreviligeControl.CheckDeleteData(voucher, "SYS2504"));
-            Assert.False(PreviligeControl.CheckDeleteData(warning, "SYS2511"));
+            string dir = Path.Combine(Path.GetTempPath(), "tplus-180-" + Guid.NewGuid().ToString("N")), site = Path.Combine(dir, "site");
+            DBSessionFactory.UseDataFolder(dir);
+            DBSession db = DBSessionFactory.getDBSession(Wizard.MakeAccount(85, "a85", "pw85", "GL"));
+            db.executeNonQuery("insert into SM_SMSTemplate(id,MessageObject,Dalrevik,SelectFields) values('t1','92501',1,'Code')"); // the internal message's content of the voucher type PR0501
+            Wizard.SignIn(85, "a85", "pw85");
+            WebSessionTests.Site web = WebSessionTests.Site.Start(site, dir);
+            Directory.CreateDirectory(Path.Combine(site, "SM", "MessageCenter"));
+            foreach (string page in new[] { "SM/MessageCenter/MessageView.aspx", "THelp.xml" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "web", page), Path.Combine(site, page));
+            web.Send("SM/Login.ashx?userName=a85&password=pw85&accNum=85&date=" + DateTime.Today.ToString("yyyy-MM-dd"));
+            foreach (string[] rule in new[] { new[] { "SYS2501", "SM_VoucherMessageRule", "92501", "SYS2504" }, new[] { "SYS2510", "SM_WarningMessageRule", "90104", "SYS2511" }, new[] { "SYS2515", "SM_SearchMessageRule", "1565", "SYS2507" } })
+            {
+                string card = "SM/MessageCenter/MessageView.aspx?MenuCode=" + rule[0] + "&Action=add", open = web.Send(card);
+                Assert.Equal("MC_SaveSuccess", Regex.Match(web.Send(card, "__VIEWSTATE=" + Uri.EscapeDataString(Regex.Match(open, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value) +
+                    "&__EVENTTARGET=btnOK&txtMessageCode=R05&txtMessageName=r&rcbMessageObject=" + rule[2] + "&chkInterMessage=on&MessageReceiverData=" + Uri.EscapeDataString("[{\"UserDTO\":{\"ID\":\"1\"}}]")), "PageAlert\\('([^']*)'\\)").Groups[1].Value);
+                string id = Convert.ToString(db.findValue("select id from " + rule[1] + " where code='R05'"));
+                string saved = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=" + rule[0] + "&Action=edit&ID=" + id);
+                Assert.Contains("\"IduserDTO\":\"1\"", System.Web.HttpUtility.HtmlDecode(Regex.Match(saved, "name=\"MessageReceiverData\"[^>]*? value=\"([^\"]*)\"").Groups[1].Value));
+                Assert.False(PreviligeControl.CheckDeleteData(id, rule[3]), rule[1] + " " + id);
+            }
             Assert.True(PreviligeControl.CheckDeleteData(Guid.NewGuid().ToString(), "SYS2511"));
         }
 

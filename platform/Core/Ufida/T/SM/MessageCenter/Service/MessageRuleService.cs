@@ -13,7 +13,7 @@ namespace Ufida.T.SM.MessageCenter.Service
     /// 消息规则（单据、预警、查询、个性）的存取：规则存于其 DTO 的表（schema/messagecenter.sql），按编码查有无（IsExist）；
     /// 卡片给的接收人（MessageReceiversDTOs）存于 SM_MessageReceivers，以 IdmessageRule 与规则类型（MessageType，枚举项）关联规则，
     /// 规则的明细（单据规则的发送时段）随规则存取；找到的规则带着它的接收人（复制时卡片从规则带出）。
-    /// 新规则没有 ID（卡片给的是空串）时取各规则表与接收人中最大的号加一（跨规则表不重号）；修改是先删后建，保留原 ID。
+    /// 新规则没有 ID（卡片给的是空串）时取一个新的 GUID（删除按钮的 CheckDeleteData 只认 GUID）；修改是先删后建，保留原 ID。
     /// </summary>
     public abstract class MessageRuleService<T> where T : Ufida.T.EAP.Domains.DTO, new()
     {
@@ -24,13 +24,10 @@ namespace Ufida.T.SM.MessageCenter.Service
             this.ruleType = ruleType;
         }
 
-        /// <summary>The rule tables: a rule's number is unique across them (the template cards find a rule's receivers by its number alone).</summary>
-        private static readonly string[] RuleTables = { "SM_VoucherMessageRule", "SM_WarningMessageRule", "SM_SearchMessageRule", "SM_IndMessageRule", "SM_ReportManualSendRule" };
-
         public void Create(T dto)
         {
             if (string.IsNullOrEmpty(Convert.ToString(dto.ID)))
-                dto.ID = DBSessionFactory.getDBSession().findValue("select max(n)+1 from (select 0 n union all select cast(IdmessageRule as integer) from SM_MessageReceivers union all select cast(id as integer) from " + string.Join(" union all select cast(id as integer) from ", RuleTables) + ")");
+                dto.ID = Guid.NewGuid().ToString();
             DTOPersister persister = new DTOPersister();
             dto.DTOStatus = DTOStatus.New;
             persister.SaveMultilayer(dto);
