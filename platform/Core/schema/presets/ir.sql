@@ -61,12 +61,12 @@ INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldTyp
 -- 022 按名读取的单据（IRHelper：银行对账单 BankAccountStatement、收款单 ArapReceiveVoucher）：模板、收款单的多结算明细、DTO，双列表的视图（IR_BankToReceive）
 INSERT INTO eap_Voucher (id, name, DtoName, Title) SELECT 91001, 'BankAccountStatement', 'BEIBankAccountStatementDTO', '银行对账单' WHERE NOT EXISTS (SELECT 1 FROM eap_Voucher WHERE name = 'BankAccountStatement');
 INSERT INTO eap_Voucher (id, name, DtoName, Title) SELECT 91002, 'ArapReceiveVoucher', 'ArapReceivePaymentDTO', '收款单' WHERE NOT EXISTS (SELECT 1 FROM eap_Voucher WHERE name = 'ArapReceiveVoucher');
-INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType) SELECT 91001, 91001, 'Amount', '金额', 'amount', 'Decimal' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91001);
-INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType) SELECT 91002, 91001, 'CpAccountNo', '对方账号', 'cpAccountNo', 'String' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91002);
-INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType) SELECT 91003, 91002, 'OrigAmount', '原币金额', 'origAmount', 'Decimal' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91003);
-INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType) SELECT 91004, 91002, 'Partner', '往来单位', 'idpartner', 'Reference' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91004);
+INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType, ShowSysField) SELECT 91001, 91001, 'Amount', '金额', 'amount', 'Decimal', '1' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91001);
+INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType, ShowSysField) SELECT 91002, 91001, 'CpAccountNo', '对方账号', 'cpAccountNo', 'String', '1' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91002);
+INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType, ShowSysField) SELECT 91003, 91002, 'OrigAmount', '原币金额', 'origAmount', 'Decimal', '1' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91003);
+INSERT INTO eap_VoucherControls (id, voucherid, Name, Title, FieldName, FieldType, ShowSysField) SELECT 91004, 91002, 'Partner', '往来单位', 'idpartner', 'Reference', '1' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherControls WHERE id = 91004);
 INSERT INTO eap_VoucherTable (ID, VoucherID, Name, DtoName, ParentFieldName) SELECT '91001', 91002, 'ArapMultiSettleDetails', 'ArapMultiSettleDetailDTO', 'ArapMultiSettleDetails' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherTable WHERE ID = '91001');
-INSERT INTO eap_VoucherTableColumn (id, VoucherID, TableID, Name, Title, FieldName, FieldType) SELECT 91001, 91002, '91001', 'OrigAmount', '原币金额', 'origAmount', 'Decimal' WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherTableColumn WHERE id = 91001);
+INSERT INTO eap_VoucherTableColumn (id, VoucherID, TableID, Name, Title, FieldName, FieldType, ShowSysField) SELECT 91001, 91002, '91001', 'OrigAmount', '原币金额', 'origAmount', 'Decimal', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_VoucherTableColumn WHERE id = 91001);
 INSERT INTO eap_dto (id, Name, TableName) SELECT 91001, 'BEIBankAccountStatementDTO', 'BEI_BankAccountStatement' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'BEIBankAccountStatementDTO');
 INSERT INTO eap_dto (id, Name, TableName) SELECT 91002, 'ArapReceivePaymentDTO', 'ARAP_ReceivePayment' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'ArapReceivePaymentDTO');
 INSERT INTO eap_dto (id, Name, TableName) SELECT 91003, 'IRBankFlowOppVoucherDTO', '' WHERE NOT EXISTS (SELECT 1 FROM eap_dto WHERE Name = 'IRBankFlowOppVoucherDTO');
@@ -94,3 +94,12 @@ INSERT INTO SM_VoucherType (id, code, name, VoucherName) SELECT 50077, 'BEI01', 
 INSERT INTO eap_EnumItem (id, code, name) SELECT '601', '00', '已勾对' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '601');
 INSERT INTO eap_EnumItem (id, code, name) SELECT '602', '01', '未勾对' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '602');
 INSERT INTO eap_EnumItem (id, code, name) SELECT '871', '01', '收入' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '871');
+-- 方案卡片（023 CardModel1）的选项：生单条件（SuccessCreateFlag；022 GetCreateRuleFromSchemeCode 以 57674 为要求生单成功）、对账维度（ReconciliationDimension；新方案取 02）、
+-- 票据类型（eap_EnumItem 枚举 18 的 01-04；022 生成费用单时 455 不分税）；字段与规则只列 ShowSysField 为 1 的模板字段（上面的单据模板）
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '57674', 'SuccessCreateFlag', '01', '要求生单成功', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'SuccessCreateFlag' AND code = '01');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '91901', 'SuccessCreateFlag', '02', '不要求生单成功', 2 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'SuccessCreateFlag' AND code = '02');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '91902', 'ReconciliationDimension', '02', '按单据', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'ReconciliationDimension' AND code = '02');
+INSERT INTO eap_EnumItem (id, idEnum, code, name, IsDeleted, CustomUse, Position) SELECT '91911', 18, '01', '增值税专用发票', 0, 0, 1 WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '91911');
+INSERT INTO eap_EnumItem (id, idEnum, code, name, IsDeleted, CustomUse, Position) SELECT '91912', 18, '02', '增值税普通发票', 0, 0, 2 WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '91912');
+INSERT INTO eap_EnumItem (id, idEnum, code, name, IsDeleted, CustomUse, Position) SELECT '91913', 18, '03', '其他发票', 0, 0, 3 WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '91913');
+INSERT INTO eap_EnumItem (id, idEnum, code, name, IsDeleted, CustomUse, Position) SELECT '455', 18, '04', '收据', 0, 0, 4 WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '455');
