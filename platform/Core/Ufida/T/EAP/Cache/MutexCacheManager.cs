@@ -13,7 +13,7 @@ namespace Ufida.T.EAP.Cache
     /// <summary>
     /// 功能使用日志缓存：一个节点运行，行存于系统数据源的 eap_mutex（调用方的条件是其上的 SQL 条件）。
     /// 站点数按用户计：一个模块的站点数是正在使用其功能的不同用户数。
-    /// 账套的行也写入该账套数据源的 eap_mutex（007 在那里数账套的任务）。
+    /// 账套的行也写入该账套数据源的 eap_mutex，与系统的行同 id（007 在那里数账套的任务）。
     /// </summary>
     public class MutexCacheManager : IMutexCacheManager
     {
@@ -77,10 +77,10 @@ namespace Ufida.T.EAP.Cache
             object[] values = { ufld.UseLogID, ufld.UserID, ufld.UserName, ufld.PersonName, ufld.Url, ufld.HostAddress, ufld.HostName, ufld.FunctionName, (int)ufld.State,
                 ufld.Description, ufld.Acaa_Num, ufld.FunctionTag, ufld.Version.ToString(), ufld.TaskID, ufld.ClientType, modelClassType, modelClassType2, serverName };
             SqlParameter[] paras = values.Select((v, i) => new SqlParameter("@p" + i, v ?? DBNull.Value)).ToArray();
-            string sql = "insert into eap_mutex(UseLogID,UserID,UserName,PersonName,Url,HostAddress,HostName,FunctionName,State,Description,Acaa_Num,FunctionTag,Version,TaskID,ClientType,ModelClassType,ModelClassType2,ServerName,BeginTime) values("
+            string sql = "insert into eap_mutex({0}UseLogID,UserID,UserName,PersonName,Url,HostAddress,HostName,FunctionName,State,Description,Acaa_Num,FunctionTag,Version,TaskID,ClientType,ModelClassType,ModelClassType2,ServerName,BeginTime) values({1}"
                 + string.Join(",", paras.Select(p => p.ParameterName)) + ",getdate())";
-            Run(s => s.executeNonQuery(sql, paras));
-            Account(ufld.Acaa_Num, s => s.executeNonQuery(sql, paras));
+            object id = Run(s => s.executeScalar(string.Format(sql, "", "") + "; select @@identity", paras));
+            Account(ufld.Acaa_Num, s => s.executeNonQuery(string.Format(sql, "id,", "@id,"), paras.Concat(new[] { new SqlParameter("@id", id) }).ToArray()));
         }
 
         public int Remove(string strWhere, AccountStruct accStruct)
