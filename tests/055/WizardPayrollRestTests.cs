@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
@@ -9,7 +10,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WA
 {
-    /// <summary>Issue 173: 055's payroll services over REST (lanmeria.WA.*) with a token of account 70's administrator; the wizard makes the account with the wage module (its wage periods 202601-202612, ids 94412-94423).</summary>
+    /// <summary>Issue 173: 055's payroll services over REST (lanmeria.WA.*) with a token of account 70's administrator (issue 182: a copy's year and month, the detail report's print finder); the wizard makes the account with the wage module (its wage periods 202601-202612, ids 94412-94423).</summary>
     public class WizardPayrollRestTests : IDisposable
     {
         private readonly DBSession db;
@@ -48,6 +49,18 @@ namespace Ufida.T.Tests.WA
             Assert.Equal("True,False", Rest("WagesSettleVoucher.AjdustHaveNextVoucher", "{\"voucherID\":\"1\"}") + "," + Rest("WagesSettleVoucher.AjdustHaveNextVoucher", "{\"voucherID\":\"2\"}"));
             Assert.Equal("7,8", (string)Rest("WagesSettleVoucher.GetExistPersonID", "{\"wageType\":\"1\",\"wagePeriod\":\"94422\",\"strPersonID\":\"7,9,8\"}"));
             Assert.Equal("94423 2026.12", (string)Rest("WagesSettleVoucher.GetNewPeriod", "{\"wagesPeriod\":\"94422\",\"Type\":\"\"}").SelectToken("Id") + " " + Rest("WagesSettleVoucher.GetNewPeriod", "{\"wagesPeriod\":\"94422\",\"Type\":\"\"}").SelectToken("Name"));
+        }
+
+        [Fact]
+        public void J200_copy_for_a_new_period_stored_under_its_year_and_month_and_the_range_printed_with_the_persons_lines()
+        {
+            db.executeNonQuery("insert into WA_WagesSettleVoucher (id,code,idWagesType,WagesPeriodNew,WagesYear,WagesMonth,VoucherState) values (1,'202611001',1,94422,2026,11,181);" +
+                "insert into WA_WagesSettleVoucher_b (id,idWagesSettleVoucherDTO,idPerson,WI_1) values (1,1,7,5000),(2,1,8,3000),(3,1,9,4000)");
+            Rest("WagesSettleVoucher.Create", "{\"dto\":" + Rest("WagesSettleVoucher.CopyPreviewWagesSettleVoucher", "{\"idWagesType\":\"1\",\"wagesPeriod\":\"94423\"}").ToString(Newtonsoft.Json.Formatting.None) + "}");
+            Assert.Equal("2026-12", db.findValue("select WagesYear||'-'||WagesMonth from WA_WagesSettleVoucher where WagesPeriodNew=94423"));
+            Assert.Equal("11,12", string.Join(",", Rest("WagesSettleVoucher.GetYearData", "{\"sYear\":\"2026\"}")["DataTable"].Select(r => (string)r["WagesMonth"]).OrderBy(m => m)));
+            JToken printed = Rest("WagesSettleVoucher.GetPrintDTOByWagesSettleDetailRpt", "{\"wagesType\":\"1\",\"wagesPeriodStart\":\"94422\",\"wagesPeriodEnd\":\"94423\",\"idPersons\":[\"7\",\"8\"]}");
+            Assert.Equal("94422:7,8 94423:7,8", string.Join(" ", printed.Select(v => v["WagesPeriodNew"]["Id"] + ":" + string.Join(",", v["Details"].Select(d => (string)d["IdPerson"])))));
         }
 
         [Fact]
