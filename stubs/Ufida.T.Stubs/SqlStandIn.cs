@@ -58,6 +58,7 @@ namespace Ufida.T.Stubs
         }
 
         private static readonly Regex CreateTable = new Regex(@"\b(?:create\s+(?:temp\s+)?table\s+(?:if\s+not\s+exists\s+)?[#\w.\[\]""]+|declare\s+@\w+\s+table)\s*\((?:[^()]|\([^()]*\))*\)", RegexOptions.IgnoreCase);
+        private static readonly Regex IsNull = new Regex(@"\bISNULL\s*\(((?:[^()]|\((?<d>)|\)(?<-d>))*?)(?(d)(?!))\)", RegexOptions.IgnoreCase);
         private static readonly Regex TextColumn = new Regex(@"(?<=[(,]\s*[\w\[\]""]+\s+)(?:n?(?:var)?char|n?text)\b(?:\s*\(\s*(?:\d+|max)\s*\))?(?!\s*collate\b)", RegexOptions.IgnoreCase);
 
         /// <summary>The text columns a table declares compare without case (NOCASE: =, IN, LIKE, ORDER BY, GROUP BY, DISTINCT, keys), as SQL Server's usual collation.</summary>
@@ -295,7 +296,8 @@ namespace Ufida.T.Stubs
             Match exec = BeginExec.Match(sql);
             if (exec.Success) sql = exec.Groups["s"].Value.Replace("''", "'");
             string s = Variables(Conditional(Batch(NoLock.Replace(NoCase(sql), ""))));
-            s = Regex.Replace(s, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
+            // ISNULL(a, b): IFNULL, its result compared without case as its column's (SQLite compares a function's result by BINARY): a drilled row's isnull(cast(member.code as varchar(100)),'') = 'v01'
+            while (IsNull.IsMatch(s)) s = IsNull.Replace(s, "(IFNULL($1) COLLATE NOCASE)");
             s = Regex.Replace(s, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", RegexOptions.IgnoreCase);
             s = Regex.Replace(s, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
             // datediff(MONTH|DAY, a, b): whole months / days from a to b

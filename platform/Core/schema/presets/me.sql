@@ -87,11 +87,21 @@ INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '2106', NULL, '01', '�
 -- 会员状态 正常：代码比较 id 1636（025-027）与编码 0002（026 IntegralForGiftBp 读 eap_enum，047 AADRMemberUniquePhone 读 eap_enumitem）
 INSERT INTO eap_enum (id, enumType, code, name) SELECT '1636', 'DR_MemberState', '0002', '正常' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_MemberState' AND code = '0002');
 INSERT INTO eap_EnumItem (id, idEnum, code, name) SELECT '1636', NULL, '0002', '正常' WHERE NOT EXISTS (SELECT 1 FROM eap_EnumItem WHERE id = '1636');
--- 测试账套的生成器（047 StoreGenerator 按 id 取门店类型；MemberTypeGenerator 取积分/折扣类型的第一项 按存货分类 或第二项 按品牌）
+-- 积分类型：会员积分明细按 id 写入与比较（025 IntegralClear，026 IntegralAdjustBP、IntegralClearBP、IntegralForGiftBp、MemberStorageBP、ProjectStorageBP）；027 IntegralModifyDetailRpt 取编码 0002 调整、0003 清除
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1639', 'DR_IntegralType', '0001', '零售获得积分' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0001');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1640', 'DR_IntegralType', '0002', '调整获得积分' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0002');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1641', 'DR_IntegralType', '0003', '积分清除' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0003');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1642', 'DR_IntegralType', '0004', '兑换礼品' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0004');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '1692', 'DR_IntegralType', '0005', '换现金' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0005');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '2118', 'DR_IntegralType', '0006', '余额换现金' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0006');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '2119', 'DR_IntegralType', '0007', '超额消费赠送' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0007');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '2120', 'DR_IntegralType', '0008', '充值赠送积分' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0008');
+INSERT INTO eap_enum (id, enumType, code, name) SELECT '56764', 'DR_IntegralType', '0009', '项目充值赠送积分' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'DR_IntegralType' AND code = '0009');
+-- 测试账套的生成器（047 StoreGenerator 按 id 取门店类型；MemberTypeGenerator 取积分/折扣类型的第一项 按存货分类 或第二项 按品牌，026 MemberIntegralBP 比较积分类型 id 1608 按存货分类、其余 按品牌）
 INSERT INTO eap_enum (id, enumType, code, name) SELECT 'Store', 'StoreType', '01', '门店' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'StoreType' AND code = '01');
 INSERT INTO eap_enum (id, enumType, code, name) SELECT 'SpecialCounter', 'StoreType', '02', '专柜' WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'StoreType' AND code = '02');
-INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97000', 'PromotionMemberType', '00', '按存货分类', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '00');
-INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '97001', 'PromotionMemberType', '01', '按品牌', 2 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '01');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '1608', 'PromotionMemberType', '00', '按存货分类', 1 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '00');
+INSERT INTO eap_enum (id, enumType, code, name, Position) SELECT '1607', 'PromotionMemberType', '01', '按品牌', 2 WHERE NOT EXISTS (SELECT 1 FROM eap_enum WHERE enumType = 'PromotionMemberType' AND code = '01');
 -- 结算方式：程序内置的 微信 999、支付宝 998、扫码支付 995（026 SaveMemberStorageForNewRetail、ProjectStorageBP 按付款码把 995 换成规则所指的）；储值 99、计次储值 94（027 MemberUseSumRpt、IntegralSteadCashDetailRpt 按编码取）；未设银行账户，停用（047 生成门店时每个启用的结算方式都要有银行账户）
 INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 999, '999', '微信', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '999');
 INSERT INTO AA_SettleStyle (id, code, name, disabled) SELECT 998, '998', '支付宝', 1 WHERE NOT EXISTS (SELECT 1 FROM AA_SettleStyle WHERE code = '998');

@@ -24,7 +24,8 @@ namespace Ufida.T.AA.DR
 
         public MemberTypeDTO FindByIdNoAuth(object id) { return FindById(id); }
 
-        public void Create(MemberTypeDTO dto) { Persister.Create(dto); }
+        /// <summary>Saves a new type with its lines (its points rules and double-points periods, as 047's generator gives them).</summary>
+        public void Create(MemberTypeDTO dto) { dto.DTOStatus = DTOStatus.New; Persister.SaveMultilayer(dto); }
 
         public IList FindList(string selectedFields, string whereOql) { return Persister.Search(new MemberTypeDTO(), new OqlCommand(null, whereOql) { OPathStr = selectedFields }); }
 

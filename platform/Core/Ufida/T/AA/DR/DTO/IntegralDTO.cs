@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_MemberType_Integral")]
     public class IntegralDTO : Ufida.T.EAP.Domains.DTO
     {
         public object Idinventory { get; set; }

@@ -6,7 +6,7 @@ using Ufida.T.EAP.Domains;
 
 namespace Ufida.T.AA.DR.DTO
 {
-    [Serializable]
+    [Serializable, Table("AA_DR_MemberType_IntegralDouble")]
     public class IntegralDoubleDetailDTO : Ufida.T.EAP.Domains.DTO
     {
         public decimal IntegralMulti { get; set; }
