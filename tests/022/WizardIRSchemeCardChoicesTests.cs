@@ -30,6 +30,7 @@ namespace Ufida.T.Tests.IR
             Func<string, string, JArray> list = (panel, code) => (JArray)panels[panel].First(c => (string)c["code"] == code)["data"];
             Func<JArray, string, string, JToken> field = (fields, voucher, code) => fields.Single(f => (string)f["VoucherCode"] == voucher && (string)f["code"] == code);
             JToken from = field(list("panel2", "FromVoucherDetails"), "BankAccountStatement", "Amount"), tc = field(list("panel2", "FromVoucherDetails"), "ArapReceiveVoucher", "OrigAmount");
+            JToken to = field(list("panel3", "ToVoucherDetails"), "ArapReceiveVoucher", "ArapMultiSettleDetails.OrigAmount");   // 原币金额(表体): the receipt's settle line
             System.Data.DataTable card = IRTests.Card("S07");
             card.Rows[0]["SuccessCreateFlag"] = (string)list("panel3", "SuccessCreateFlag").Single(i => (string)i["id"] == "57674")["id"];
             card.Rows[0]["ReconciliationDimension"] = (string)list("panel2", "ReconciliationDimension")[0]["id"];
@@ -37,8 +38,8 @@ namespace Ufida.T.Tests.IR
             string rule = "{'columns':[{'fieldName':'FromField'},{'fieldName':'FromName'},{'fieldName':'FromNewName'},{'fieldName':'IsFormula'},{'fieldName':'Formula'},{'fieldName':'FormulaEditing'},{'fieldName':'TCField'},{'fieldName':'TCName'},{'fieldName':'TCNewName'},{'fieldName':'TCIsFormula'},{'fieldName':'TCFormula'},{'fieldName':'TCFormulaEditing'},{'fieldName':'IsAmount'},{'fieldName':'IsChecked'},{'fieldName':'Direction'}]," +
                 "'dataArry':[['" + from["code"] + "','" + from["name"] + "','" + from["name"] + "','False','','','@f','@n','@n','False','','','True','True','True']]}";
             Assert.DoesNotContain("error", IRTests.PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':" + rule.Replace("@f", (string)tc["code"]).Replace("@n", (string)tc["name"]) +
-                ",'ToVoucherDetails':{}},'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(card) + "}"));
-            // the double list on S07: its rule asks generation to succeed; the statements ticked against the receipts by the rule picked, 11 generates a receipt of its partner
+                ",'ToVoucherDetails':" + rule.Replace("@f", (string)to["code"]).Replace("@n", (string)to["name"]) + "},'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(card) + "}"));
+            // the double list on S07: its rule asks generation to succeed; the statements ticked against the receipts by the rule picked, 11 generates a receipt of its partner of its amount (onto the settle line picked)
             IRTests.Pick("S07", "", "");
             IRInteReconciliationDoubleListController page = new IRInteReconciliationDoubleListController { SearchName = "IR_InteRecoDoubleList" };
             Assert.Equal("checked", page.GetCreateRuleFromSchemeCode("S07"));
@@ -51,7 +52,7 @@ namespace Ufida.T.Tests.IR
             Dictionary<string, int> result = page.BatchGenVoucher("S07", new[] { "11,3" });
             Environment.SetEnvironmentVariable("TPLUS_ServerPath", null);
             Assert.Equal("1|0", result["Success"] + "|" + result["Fail"]);
-            Assert.Equal("1|11", DBSessionFactory.getDBSession(ds).findValue("select idpartner || '|' || beiVoucherID from ARAP_ReceivePayment where id=23"));
+            Assert.Equal("1|11|100.0", DBSessionFactory.getDBSession(ds).findValue("select idpartner || '|' || beiVoucherID || '|' || origAmount from ARAP_ReceivePayment where id=23"));
         }
     }
 }
