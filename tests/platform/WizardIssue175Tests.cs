@@ -1,7 +1,9 @@
 using System;
+using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Ufida.T.BAP.Web.Base.AjaxAction;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.FormReport.BE;
@@ -14,7 +16,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 175 on wizard-made accounts 76 and 78: formula values read back (J006), running tasks counted (J014), README's 009 line (J020), a group by its DTO property (J022).</summary>
+    /// <summary>Issue 175 on wizard-made accounts 76 and 78: formula values read back (J006), running tasks counted and paged (J014, issue 178), README's 009 line (J020), a group by its DTO property (J022).</summary>
     public class WizardIssue175Tests
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "issue175-" + Guid.NewGuid().ToString("N"));
@@ -36,7 +38,7 @@ namespace Ufida.T.Tests.Platform
         }
 
         [Fact]
-        public void J014_GetTotalRecord_and_the_task_page_count_the_tasks_running_on_the_cards_accounts()
+        public void J014_GetTotalRecord_the_task_page_count_and_its_next_page_the_tasks_running_on_the_cards_accounts()
         {
             Wizard.MakeAccount(76, "a76", "pw76", "GL");
             Wizard.MakeAccount(78, "a78", "pw78", "GL");
@@ -47,6 +49,11 @@ namespace Ufida.T.Tests.Platform
             mutex.RegisterFunction("GL/Voucher.aspx?taskid=t2", "GL0101");
             mutex.RegisterFunction("GL/Report.aspx?taskid=t3", "GL0201");
             Assert.Equal(3, mutex.GetTotalRecord(string.Empty, string.Empty, string.Empty));
+            // 下一页 after account 76's task (its id the page's lastId) goes on with account 78's tasks, newest first
+            object id76 = DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select id from eap_mutex where Acaa_Num=76");
+            var ctx = new TaskManageController().RunAjaxAction("NextPageAction", new AjaxActionContext { RequestData = { { "Account", "76" }, { "Action", "nextpage" }, { "lastId", Convert.ToInt32(id76) }, { "pageSize", 10 } } });
+            Assert.Equal("000078 GL/Report.aspx?taskid=t3;000078 GL/Voucher.aspx?taskid=t2",
+                string.Join(";", ((Ufida.T.EAP.Data.UFTable)ctx.ResponseData.Data).DataTable.Rows.Cast<DataRow>().Select(r => r["cacc_Num"] + " " + r["Url"])));
             Assert.True(mutex.LogoutFunction("GL/Report.aspx?taskid=t3", "GL0201"));
             Assert.Equal(2, new TaskManageController().GetCount());
         }
