@@ -53,6 +53,30 @@ namespace Ufida.T.Tests.IR
         }
 
         [Fact]
+        public void J059_弃审_through_the_card_clears_the_schemes_auditor_id_and_audit_date_in_its_row_and_a_second_审核_writes_them_again()
+        {
+            string ds = Account();
+            // the signed-in user's person (eap_user.IdPerson) is the scheme's auditor
+            DBSessionFactory.getDBSession(ds).executeNonQuery("insert into AA_Person(id,code,name) values(21,'p21','赵')");
+            DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("update eap_user set IdPerson=21 where name='n68'");
+            Wizard.SignIn(68, "n68", "pw68");
+            Assert.DoesNotContain("error", IRTests.PlanPage("save", "{'menuCode':'ARAP0601','mdlCode':'card1','ListTableDic':{'FromVoucherDetails':{},'ToVoucherDetails':{}},'data':" + Newtonsoft.Json.JsonConvert.SerializeObject(IRTests.Card("S08")) + "}"));
+            IIRReconciliationSchemeService schemes = ServiceFactory.getService<IIRReconciliationSchemeService>();
+            IRReconciliationSchemeDTO scheme = schemes.FindByCode("S08");
+            // each button posts the card's model with the ts of the card the last answer gave; then the row and the scheme as the card loads it (FindById)
+            string ts = scheme.Ts;
+            Func<string, string> press = action =>
+            {
+                ts = (string)JObject.Parse(IRTests.PlanPage(action, "{'menuCode':'ARAP0601','oprateModels':[{'modelKey':'card1','id':" + scheme.ID + ",'ts':'" + ts + "'}]}"))["RequestValues"]["card1"]["Ts"];
+                IRReconciliationSchemeDTO found = schemes.FindById(scheme.ID);
+                return DBSessionFactory.getDBSession(ds).findValue("select ifnull(AuditorId,'') || '|' || ifnull(AuditDate,'') from IR_Reconciliation_Scheme where id=" + scheme.ID) + " " + found.AuditorId + "|" + found.AuditDate.HasValue;
+            };
+            Assert.Matches("^21\\|\\d{4}-.+ 21\\|True$", press("review"));
+            Assert.Equal("| |False", press("unReview"));
+            Assert.Matches("^21\\|\\d{4}-.+ 21\\|True$", press("review"));
+        }
+
+        [Fact]
         public void J059_the_scheme_card_opens_through_the_door_and_a_scheme_made_from_its_choices_with_生单条件_57674_generates()
         {
             string ds = Account();

@@ -9,9 +9,11 @@ namespace Ufida.T.IR.DTO
     [Serializable, Table("IR_Reconciliation_Scheme")]
     public class IRReconciliationSchemeDTO : EAP.Domains.DTO
     {
-        public DateTime? AuditDate { get; set; }
+        private DateTime? auditDate;
+        private object auditorId;
+        public DateTime? AuditDate { get { return auditDate; } set { ToChanged("AuditDate", auditDate, value); auditDate = value; } }
         public string Auditor { get; set; }
-        public object AuditorId { get; set; }
+        public object AuditorId { get { return auditorId; } set { ToChanged("AuditorId", auditorId, value); auditorId = value; } }
         public DateTime CreatedTime { get; set; }
         public int IsDefault { get; set; }
         public string IsStop { get; set; }
