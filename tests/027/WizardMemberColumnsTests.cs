@@ -39,6 +39,14 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J063_the_top_ups_message_helper_answers_each_members_phone_and_mail()
+        {
+            db.executeNonQuery("update AA_DR_MemberNew set mobilephone='13800000001', email='wy@example.com' where id=1; insert into ME_MemberStorage (id,code,idmember) values (7,'ME26-7',1)");
+            DataRow row = ServiceFactory.getService<IMemberStorage>().getMemberInfo(new[] { "ID='7'" }).DataTable.Rows.Cast<DataRow>().Single();
+            Assert.Equal("7|13800000001|wy@example.com", row["id"] + "|" + row["phone"] + "|" + row["mail"]);
+        }
+
+        [Fact]
         public void J065_the_points_query_lists_the_members_changes_with_their_identification_code()
         {
             db.executeNonQuery("update AA_DR_MemberNew set identificationcode='330102199001011234' where id=1; insert into AA_DR_MemberIntegralDetails (idmember,integral,integraltype,createdate,vouchercode) values (1,100,'1','2026-12-01','RE-1'),(2,30,'1','2026-12-02','RE-2')");
@@ -55,6 +63,18 @@ namespace Ufida.T.Tests.ME
                 "insert into ME_IntegralForGift_b (id,idIntegralForGiftDTO,quantity) values (11,1,1),(12,2,1)");
             IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
             Assert.Equal(new[] { true, false }, new[] { gifts.CheckGenerateVoucher(1), gifts.CheckGenerateVoucher(2) });
+        }
+
+        [Fact]
+        public void J067_a_gift_voucher_reads_without_its_lines_and_its_message_helper_answers_the_members_phone_and_mail()
+        {
+            db.executeNonQuery("update AA_DR_MemberNew set mobilephone='13800000001', email='wy@example.com' where id=1; insert into ME_IntegralForGift (id,code,idmember,voucherstate) values (1,'ME25-1',1,'189');" +
+                "insert into ME_IntegralForGift_b (id,idIntegralForGiftDTO,quantity) values (11,1,1)");
+            IIntegralForGift gifts = ServiceFactory.getService<IIntegralForGift>();
+            Ufida.T.ME.DTO.IntegralForGiftDTO gift = gifts.FindByIdWithOutDetail(1);
+            Assert.Equal("ME25-1|0", gift.Code + "|" + gift.Details.Count);
+            DataRow row = gifts.getMemberInfo(new[] { "ID='1'" }).DataTable.Rows.Cast<DataRow>().Single();
+            Assert.Equal("13800000001|wy@example.com", row["phone"] + "|" + row["mail"]);
         }
 
         [Fact]

@@ -50,6 +50,24 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J066_the_clear_of_the_whole_search_clears_every_members_points()
+        {
+            // the clearing user's marketing organ is the account's first (README)
+            db.executeNonQuery("insert into AA_MarketingOrgan (id,code,name) values (1,'01','总部');" +
+                "insert into AA_DR_MemberIntegralDetails (idmember,integral,integraltype,createdate) values (1,100,'1639','2026-11-01'),(2,10,'1639','2026-10-01')");
+            ServiceFactory.getService<IIntegralClear>().IntegralClearAllQuery(new IntegralClearDTO { ClearDate = new DateTime(2026, 12, 10), ClearReason = "年末" }, Ufida.T.EAP.QueryExt.DTO.SearchStyle.Simple);
+            for (int i = 0; i < 100 && Convert.ToInt32(db.findValue("select count(*) from ME_IntegralClear")) < 2; i++) System.Threading.Thread.Sleep(100);
+            Assert.Equal("1:100,2:10", db.findValue("select group_concat(idmember||':'||cast(clearintegral as int)) from (select * from ME_IntegralClear order by idmember)"));
+        }
+
+        [Fact]
+        public void J070_the_upgrade_page_lists_the_accounts_upgrades()
+        {
+            db.executeNonQuery("insert into ME_MemberUpgrade (id,code,idmember,idnewmembertype,newcardcode) values (1,'U1',1,1,'K11'),(2,'U2',2,1,'K12')");
+            Assert.Equal(new[] { "U2|V02|K12" }, ServiceFactory.getService<IMemberUpgrade>().FindPage(1, 2).Cast<MemberUpgradeDTO>().Select(u => u.Code + "|" + u.Member.Code + "|" + u.NewCardCode).ToArray());
+        }
+
+        [Fact]
         public void J076_a_member_type_saved_with_points_rules_gives_a_sale_invoice_and_a_delivery_their_points()
         {
             // by inventory class (the account's item), 3 points for 20 of class 3, 1 for 10 of item 6, else 1 for 10; double on Sundays, 1.5 times on 2026-12-14

@@ -328,7 +328,7 @@ namespace Ufida.T.EAP.Domains
                 IEnumerable<string> parts = m.Groups[2].Success ? m.Groups[2].Value.Split(',').Select(s => m.Groups[1].Value + s.Trim()) : new[] { m.Value.Trim() };
                 foreach (string part in parts.Where(s => s.Length > 0))
                 {
-                    string path = part.StartsWith(root + ".", StringComparison.OrdinalIgnoreCase) ? part.Substring(root.Length + 1) : part;
+                    string path = Regex.Replace(part, @"^\[?" + root + @"\]?\.", "", RegexOptions.IgnoreCase);
                     PropertyInfo first = Property(type, path.Split('.')[0]);
                     if (path.Contains('.') && first != null && DetailType(first) != null) continue;
                     if (BaseColumns.Contains(path, StringComparer.OrdinalIgnoreCase) && !columns.Contains(path)) continue;

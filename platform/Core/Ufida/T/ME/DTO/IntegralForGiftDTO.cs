@@ -27,6 +27,6 @@ namespace Ufida.T.ME.DTO
         public decimal? ThisTotalIntegral { get; set; }
         public object IdmarketingOrgan { get; set; }
         public MarketingOrganDTO MarketingOrgan { get; set; }
-        public IList<IntegralForGiftDetailDTO> Details { get; set; }
+        public IList<IntegralForGiftDetailDTO> Details { get; set; } = new List<IntegralForGiftDetailDTO>();
     }
 }

@@ -96,7 +96,8 @@ namespace Ufida.T.EAP.QueryExt.Service
 
         /// <summary>
         /// Each condition with a value: "column sign 'value'" (like: '%value%'; a range: column &gt;= 'begin' and column
-        /// &lt;= 'end'), joined by and; a condition with a prefix check box counts only when checked.
+        /// &lt;= 'end'), joined by and; a condition with a prefix check box counts only when checked. None (or no plan): 1=1, a where
+        /// always true, as the callers append " and ..." to the answer or put it after where.
         /// </summary>
         public string GetSearchPlanSQLWhere(SearchPlanInfo planInfo)
         {
@@ -117,7 +118,7 @@ namespace Ufida.T.EAP.QueryExt.Service
                     parts.Add(sign.Trim().ToLowerInvariant() == "like" ? column + " like " + Quote("%" + item.BeginValue + "%") : column + sign + Quote(item.BeginValue));
                 }
             }
-            return string.Join(" and ", parts);
+            return parts.Count == 0 ? "1=1" : string.Join(" and ", parts);
         }
 
         private static string Quote(string value)
