@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 174: wizard-made accounts (72 to 73; 74); project classes two levels deep, a parent receive/send style, projects (J150); the source's account table over REST (J152).</summary>
+    /// <summary>Issue 174: wizard-made accounts (72 to 73; 74); project classes two levels deep, a parent receive/send style, projects (J150); issue 189 (105 to 106): currencies' rate types and rates (J150); the source's account table over REST (J152).</summary>
     public class WizardSyncArchiveCodesTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }
@@ -75,6 +75,39 @@ namespace Ufida.T.Tests.SyncTool
             Assert.Equal("J1|;J101|J1;J10101|J101", rows("select c.code, p.code from AA_ProjectClass c left join AA_ProjectClass p on p.id=c.idparent order by c.code"));
             Assert.Equal("R1|;R101|R1", rows("select s.code, p.code from AA_RdStyle s left join AA_RdStyle p on p.id=s.idparent order by s.code"));
             Assert.Equal("P01|一号楼|J10101", rows("select p.code, p.name, c.code from AA_Project p left join AA_ProjectClass c on c.id=p.idclass"));
+        }
+
+        [Fact]
+        public void J150_a_currencys_rate_type_and_rates_reach_a_new_target_currency_and_update_an_existing_one()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(SyncToolTests).TypeHandle); // the X display, message boxes answered OK
+            var ds = Accounts("sync-r-", 105, 106);
+            ds[105].executeNonQuery("insert into AA_Currency(id,code,name,IsNative,idExChangeRateType) values(11,'USD','美元',0,'2'),(12,'EUR','欧元',0,'2');" +
+                " insert into AA_ExchangeRate(id,idcurrency,AdjustDate,AccountDateRange,ExchangeRate,idExChangeRateStyle) values(1,11,'2026-01-01','2026.1',7.1,'1'),(2,12,'2026-01-01','2026.1',7.8,'1'),(3,12,'2026-02-01','2026.2',7.9,'1')");
+            ds[106].executeNonQuery("insert into AA_Currency(id,code,name,IsNative,idExChangeRateType) values(21,'EUR','欧元',0,'1');" +
+                " insert into AA_ExchangeRate(id,idcurrency,AdjustDate,AccountDateRange,ExchangeRate,idExChangeRateStyle) values(5,21,'2026-01-01','2026.1',7.5,'1')");
+            int port = RestCallerTests.FreePort();
+            RestCallerTests.Serve(port);
+            LocalPubFun.OnTool = true;
+            SimulateLoginHelper.SyncTaskID = null;
+            SyncRunningTask.StartServiceListen(0, null); // an earlier test's queued messages are not this test's
+            var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[105]账套105", UserName = "a105", UserPwd = "pw105", LoginTime = "2026-05-01", SyncTaskID = "t1" };
+            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "收付结算设置-币种" } };
+            string pack = WizardAccountSyncTests.Pack(src, cfg);
+            int webPort = ServerConstants.WebPort;
+            ServerConstants.WebPort = port;
+            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
+            try
+            {
+                WizardAccountSyncTests.Import(pack, 106);
+            }
+            finally
+            {
+                ServerConstants.WebPort = webPort;
+                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
+            }
+            Func<string, string> rows = sql => string.Join(";", ds[106].findDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
+            Assert.Equal("EUR|2|2026-01-01|2026.1|7.8;EUR|2|2026-02-01|2026.2|7.9;USD|2|2026-01-01|2026.1|7.1", rows("select c.code, c.idExChangeRateType, substr(r.AdjustDate,1,10), r.AccountDateRange, r.ExchangeRate from AA_Currency c join AA_ExchangeRate r on r.idcurrency=c.id order by c.code, r.AccountDateRange"));
         }
 
         [Fact]

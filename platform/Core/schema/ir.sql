@@ -26,7 +26,8 @@ CREATE TABLE IF NOT EXISTS AA_PartnerAddress (id INTEGER, code TEXT, name TEXT, 
 CREATE TABLE IF NOT EXISTS AA_PartnerBankInfo (id INTEGER, idPartner INTEGER, PartnerBankAccount TEXT);
 CREATE TABLE IF NOT EXISTS AA_BankAccount (id INTEGER, code TEXT, name TEXT, BankNo TEXT, BankName INTEGER, disabled INTEGER DEFAULT 0, idcurrency INTEGER,
     iddepartment INTEGER, idmarketingOrgan INTEGER, BankNoType TEXT);
-CREATE TABLE IF NOT EXISTS AA_Currency (id INTEGER, code TEXT, name TEXT, IsNative INTEGER, Disabled INTEGER);
+CREATE TABLE IF NOT EXISTS AA_Currency (id INTEGER, code TEXT, name TEXT, IsNative INTEGER, Disabled INTEGER, idExChangeRateType TEXT);
+CREATE TABLE IF NOT EXISTS AA_ExchangeRate (id INTEGER, idcurrency INTEGER, AdjustDate TEXT, AccountDateRange TEXT, ExchangeRate NUMERIC, idExChangeRateStyle TEXT);
 -- receivables' open lines (022 ReceivePaymentHelper: a receipt made against sale deliveries or invoices takes their unsettled lines) and the expense vouchers' apportionment links (022 ExpenseApportionPlanRunningBP)
 CREATE TABLE IF NOT EXISTS ARAP_Detail (VoucherCode TEXT, VoucherDate TEXT, VoucherID INTEGER, ArrivalDate TEXT, Memo TEXT, VoucherDetailID INTEGER, DetailID INTEGER, DetailCode TEXT, DetailName TEXT, IdDetailProject INTEGER,
   IdvoucherType INTEGER, SourceOrderCode TEXT, SourceOrderID INTEGER, IdsourceOrderType INTEGER, IdnoSettlePartner INTEGER, Iddepartment INTEGER, Idproject INTEGER, Idperson INTEGER, Idcurrency INTEGER,

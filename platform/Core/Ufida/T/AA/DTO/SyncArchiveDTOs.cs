@@ -25,10 +25,12 @@ namespace Ufida.T.AA.DTO
         public RdStyleDTO Parent { get; set; }
     }
 
-    /// <summary>币种的汇率</summary>
-    [Serializable]
+    /// <summary>币种的汇率（AA_ExchangeRate，币种的行，idcurrency）</summary>
+    [Serializable, Ufida.T.EAP.Domains.Table("AA_ExchangeRate")]
     public class ExChangeRateDTO : Ufida.T.EAP.Domains.DTO
     {
+        public object Idcurrency { get; set; }
+        public DateTime? AdjustDate { get; set; }
         public decimal? ExchangeRate { get; set; }
         public string AccountDateRange { get; set; }
         public Ufida.T.EAP.Domains.EnumItem ExChangeRateStyle { get; set; }
