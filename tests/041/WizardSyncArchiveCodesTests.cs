@@ -43,6 +43,30 @@ namespace Ufida.T.Tests.SyncTool
             return ds;
         }
 
+        /// <summary>The source account's archives of the functions picked, packed over the tool's REST path and imported into the target.</summary>
+        private static void Sync(int from, int to, params string[] functions)
+        {
+            int port = RestCallerTests.FreePort();
+            RestCallerTests.Serve(port);
+            LocalPubFun.OnTool = true;
+            SimulateLoginHelper.SyncTaskID = null;
+            SyncRunningTask.StartServiceListen(0, null); // an earlier test's queued messages are not this test's
+            var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[" + from + "]账套" + from, UserName = "a" + from, UserPwd = "pw" + from, LoginTime = "2026-05-01", SyncTaskID = "t1" };
+            string pack = WizardAccountSyncTests.Pack(src, new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = functions.ToList() });
+            int webPort = ServerConstants.WebPort;
+            ServerConstants.WebPort = port;
+            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
+            try
+            {
+                WizardAccountSyncTests.Import(pack, to);
+            }
+            finally
+            {
+                ServerConstants.WebPort = webPort;
+                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
+            }
+        }
+
         [Fact]
         public void J150_project_class_parents_and_projects_arrive_and_a_parent_style_stands_once()
         {
@@ -51,26 +75,7 @@ namespace Ufida.T.Tests.SyncTool
             ds[72].executeNonQuery("insert into AA_RdStyle(id,code,name,idparent) values(1,'R1','入库',null),(2,'R101','采购入库',1);" +
                 " insert into AA_ProjectClass(id,code,name,idparent) values(1,'J1','工程',null),(2,'J101','土建',1),(3,'J10101','基础',2);" +
                 " insert into AA_Project(id,code,name,disabled,idclass) values('1','P01','一号楼',0,'3')");
-            int port = RestCallerTests.FreePort();
-            RestCallerTests.Serve(port);
-            LocalPubFun.OnTool = true;
-            SimulateLoginHelper.SyncTaskID = null;
-            SyncRunningTask.StartServiceListen(0, null); // an earlier test's queued messages are not this test's
-            var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[72]账套72", UserName = "a72", UserPwd = "pw72", LoginTime = "2026-05-01", SyncTaskID = "t1" };
-            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "出入库类别", "项目分类", "项目" } };
-            string pack = WizardAccountSyncTests.Pack(src, cfg);
-            int webPort = ServerConstants.WebPort;
-            ServerConstants.WebPort = port;
-            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
-            try
-            {
-                WizardAccountSyncTests.Import(pack, 73);
-            }
-            finally
-            {
-                ServerConstants.WebPort = webPort;
-                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
-            }
+            Sync(72, 73, "出入库类别", "项目分类", "项目");
             Func<string, string> rows = sql => string.Join(";", ds[73].findDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
             Assert.Equal("J1|;J101|J1;J10101|J101", rows("select c.code, p.code from AA_ProjectClass c left join AA_ProjectClass p on p.id=c.idparent order by c.code"));
             Assert.Equal("R1|;R101|R1", rows("select s.code, p.code from AA_RdStyle s left join AA_RdStyle p on p.id=s.idparent order by s.code"));
@@ -86,26 +91,7 @@ namespace Ufida.T.Tests.SyncTool
                 " insert into AA_ExchangeRate(id,idcurrency,AdjustDate,AccountDateRange,ExchangeRate,idExChangeRateStyle) values(1,11,'2026-01-01','2026.1',7.1,'1'),(2,12,'2026-01-01','2026.1',7.8,'1'),(3,12,'2026-02-01','2026.2',7.9,'1')");
             ds[106].executeNonQuery("insert into AA_Currency(id,code,name,IsNative,idExChangeRateType) values(21,'EUR','欧元',0,'1');" +
                 " insert into AA_ExchangeRate(id,idcurrency,AdjustDate,AccountDateRange,ExchangeRate,idExChangeRateStyle) values(5,21,'2026-01-01','2026.1',7.5,'1')");
-            int port = RestCallerTests.FreePort();
-            RestCallerTests.Serve(port);
-            LocalPubFun.OnTool = true;
-            SimulateLoginHelper.SyncTaskID = null;
-            SyncRunningTask.StartServiceListen(0, null); // an earlier test's queued messages are not this test's
-            var src = new AccInfo { ServerIP = "127.0.0.1:" + port, Acc = "[105]账套105", UserName = "a105", UserPwd = "pw105", LoginTime = "2026-05-01", SyncTaskID = "t1" };
-            var cfg = new SyncConfigInfo { SourceAcc = src, AimAcc = src, SyncTaskID = "t1", FunctionSelection = new List<string> { "收付结算设置-币种" } };
-            string pack = WizardAccountSyncTests.Pack(src, cfg);
-            int webPort = ServerConstants.WebPort;
-            ServerConstants.WebPort = port;
-            Environment.SetEnvironmentVariable("TPLUS_PatchVersion", "13.0");
-            try
-            {
-                WizardAccountSyncTests.Import(pack, 106);
-            }
-            finally
-            {
-                ServerConstants.WebPort = webPort;
-                Environment.SetEnvironmentVariable("TPLUS_PatchVersion", null);
-            }
+            Sync(105, 106, "收付结算设置-币种");
             Func<string, string> rows = sql => string.Join(";", ds[106].findDataTable(sql).Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
             Assert.Equal("EUR|2|2026-01-01|2026.1|7.8;EUR|2|2026-02-01|2026.2|7.9;USD|2|2026-01-01|2026.1|7.1", rows("select c.code, c.idExChangeRateType, substr(r.AdjustDate,1,10), r.AccountDateRange, r.ExchangeRate from AA_Currency c join AA_ExchangeRate r on r.idcurrency=c.id order by c.code, r.AccountDateRange"));
         }
