@@ -852,9 +852,8 @@ namespace Ufida.T.EAP.FormReport.BE
                     new SqlParameter("@TemplateID", (object)templateId ?? string.Empty),
                     new SqlParameter("@Sheet", sheet)
                 };
-                // No commit follows on the success path, so what happens to the open transaction
-                // is left to cmd.close().
                 result = cmd.executeNonQuery(move, ps);
+                cmd.commit();
             }
             catch (Exception ex)
             {

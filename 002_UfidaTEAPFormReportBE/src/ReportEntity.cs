@@ -458,6 +458,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 _sqlParameters[0] = new SqlParameter("@ReportID", SqlDbType.VarChar);
                 _sqlParameters[0].Value = reportId ?? string.Empty;
                 _Return = _DBSessionConnection.executeNonQuery(sql, _sqlParameters);
+                _DBSessionConnection.commit();
             }
             catch (Exception _exception)
             {

@@ -40,7 +40,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             Delete From {3} where {7} in({0});
             Delete From {4} where {1} in({0});
             Delete From {5} where {1} in({0});
-            Delete From {6} where {1} in({0});
+            Delete From {6} where ID in({0});
             ",sql1,ReportReject.cacheKey_ReportID,ReportReject.cacheKey,ReportKeyWordsData.cacheKey,ReportData.cacheKey,ReportFormat.cacheKey,ReportBasic.cacheKey,ReportReject.cacheKey_ReportID);
                 return Del(sql) >= 0;
             }
@@ -425,6 +425,7 @@ namespace Ufida.T.TUFO.FormReport.BE
 
                 sql = "Update " + ReportData.cacheKey + " Set Rows=" + rows.ToString() + ",Cols=" + cols.ToString() + " Where ReportID=N'" + EscapeSql(reportId) + "' and Sheet=" + sheet.ToString();
                 iResult = dBSession.executeNonQuery(sql);
+                dBSession.commit();
             }
             catch (Exception ex)
             {

@@ -1380,11 +1380,10 @@ namespace Ufida.T.TUFO.FormReport.BE
                 // result 0 and returns false.
                 strSql = "Update TUFO_ReportTemplateModel Set Rows=" + rows.ToString() + ",Cols=" + cols.ToString() + " Where TemplateID=N'" + EscapeSql(templateId) + "' and Sheet=" + sheet.ToString();
                 result = dbs.executeNonQuery(strSql);
+                dbs.commit();
             }
             catch (Exception ex)
             {
-                // There is no commit on success; the statement's effect then depends on how close
-                // ends the open transaction.
                 dbs.rollback();
                 result = -1;
                 ReportBusinessEntity.WiteLog(ex.Message + " At BE.ReportEntity.CreateReport");

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
@@ -66,6 +67,20 @@ namespace Ufida.T.Stubs
         {
             return CreateTable.Replace(sql, t => TextColumn.Replace(t.Value, "$0 COLLATE NOCASE"));
         }
+
+        /// <summary>replace(x, a, b): each a in x found without case, as SQL Server's usual collation finds it (SQLite's own replace keeps case).</summary>
+        [SqliteFunction(Name = "replace", Arguments = 3, FuncType = FunctionType.Scalar)]
+        private class Replace : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (Array.Exists(args, a => a is DBNull)) return DBNull.Value;
+                string find = Convert.ToString(args[1], CultureInfo.InvariantCulture), with = Convert.ToString(args[2], CultureInfo.InvariantCulture);
+                return find.Length == 0 ? args[0] : Regex.Replace(Convert.ToString(args[0], CultureInfo.InvariantCulture), Regex.Escape(find), m => with, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+            }
+        }
+
+        static SqlStandIn() { SqliteFunction.RegisterFunction(typeof(Replace)); }
 
         private static SqliteConnection Connect(string file)
         {

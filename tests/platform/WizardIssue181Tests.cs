@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 181 on wizard-made accounts 88 and 101: a template's keywords (J163), a system template's import (J160), a plain user's report list by the template's rights, the report list's keyword columns and department tree (J163).</summary>
+    /// <summary>Issue 181 on wizard-made accounts 88 and 101: a template's keywords and its plan's account item (J163), a system template's import (J160), a plain user's report list by the template's rights, the report list's keyword columns and department tree (J163); issue 196: a template's and a report's new size kept (J160, J162), a subsystem's reports deleted (J162).</summary>
     public class WizardIssue181Tests
     {
         public WizardIssue181Tests()
@@ -47,7 +47,7 @@ namespace Ufida.T.Tests.Platform
         }
 
         [Fact]
-        public void J163_a_templates_keywords_are_saved_and_read_back_with_its_reports()
+        public void J163_a_templates_keywords_are_saved_and_read_back_with_its_reports_and_its_account_item_names_it()
         {
             Wizard.MakeAccount(88, "a88", "pw88", "GL", "StdAccount");
             Wizard.SignIn(88, "a88", "pw88");
@@ -56,6 +56,9 @@ namespace Ufida.T.Tests.Platform
             Assert.Equal("KeyYear=,KeyMonth=,auxAccDepartment=", Keys(new ReportKeyWordsData().GetTemplateKeyWordsDataByTemplateID(t.TemplateID)));
             string report = Report(t, "KeyYear=2026", "KeyMonth=11", "auxAccDepartment=1");
             Assert.Equal("KeyYear=2026,KeyMonth=11,auxAccDepartment=", Keys(new ReportKeyWordsData().GetReportKeyWrodsShowDataByReportID(report)));
+            ReportTemplateBasicDTO account = Template("资产负债表");
+            Assert.True(new ReportKeyWordsData().Create(new[] { "KeyYear", "KeyAccount" }.ToList().ConvertAll(k => new ReportKeyWordsDataDTO { ID = account.TemplateID, KeyName = k, KeyValue = "", KeyDataType = ReportKeyWordsDataTypeDTO.TemplateKeyWordsData })));
+            Assert.Equal(account.TemplateID + "=资产负债表", string.Join(",", new ReportKeyWordsData().TemplateHasAccountSearchItem(new List<string> { t.TemplateID, account.TemplateID }).Select(p => p.Key + "=" + p.Value)));
         }
 
         [Fact]
@@ -71,6 +74,32 @@ namespace Ufida.T.Tests.Platform
             finally { CallContext.FreeNamedDataSlot("UserCtrlTranSessionDsName"); CallContext.FreeNamedDataSlot("UserCtrlTranSession_" + ds); }
             Assert.Equal("资产负债表", new ReportTemplateBasic().GetTemplateBasicByTemplateID("900").Name);
             Assert.Equal("KeyYear=,KeyMonth=,KeyDeptName=,KeyProof=", Keys(new ReportKeyWordsData().GetTemplateKeyWordsDataByTemplateID("900")));
+        }
+
+        [Fact] // issue 196: a sheet's new size is committed, read back on another session
+        public void J160_a_templates_new_size_is_kept()
+        {
+            string ds = Wizard.MakeAccount(88, "a88", "pw88", "GL", "StdAccount");
+            Wizard.SignIn(88, "a88", "pw88");
+            ReportTemplateBasicDTO t = Template("利润表");
+            Assert.True(new ReportTemplateEntity().UpdateSize(t.TemplateID, 5, 9, 0));
+            Assert.Equal("9 5", DBSessionFactory.getDBSession(ds).findValue("select Rows || ' ' || Cols from TUFO_ReportTemplateModel where TemplateID=@t", new SqlParameter("@t", t.TemplateID)));
+        }
+
+        [Fact] // issue 196: a report's new size is committed; the GL delete removes the GL reports with their rows, the other subsystem's stay
+        public void J162_a_reports_new_size_is_kept_and_the_subsystems_delete_removes_its_reports()
+        {
+            string ds = Wizard.MakeAccount(88, "a88", "pw88", "GL", "StdAccount");
+            Wizard.SignIn(88, "a88", "pw88");
+            DBSession db = DBSessionFactory.getDBSession(ds);
+            ReportTemplateBasicDTO t = Template("利润表");
+            string gl = Report(t, "KeyYear=2026"), other = Report(t, "KeyYear=2026");
+            Assert.True(new ReportEntity().UpdateSize(gl, 5, 9, 0));
+            Assert.Equal("9 5", db.findValue("select Rows || ' ' || Cols from TUFO_ReportData where ReportID=@id", new SqlParameter("@id", gl)));
+            db.executeNonQuery("update TUFO_ReportBasic set SubSysId='CA' where ID=@id", new SqlParameter("@id", other));
+            Assert.True(new ReportEntity().DeleteBySubSysId("GL"));
+            Assert.Equal(string.Join(",", Enumerable.Repeat(other, 4)), db.findValue("select group_concat(ReportID) from (select ID as ReportID from TUFO_ReportBasic union all select ReportID from TUFO_ReportFormat"
+                + " union all select ReportID from TUFO_ReportData union all select ReportID from TUFO_ReportKeyWordsData)"));
         }
 
         [Fact]
