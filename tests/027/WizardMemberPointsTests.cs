@@ -68,6 +68,15 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J070_the_upgrade_pages_member_list_answers_the_members_consumption_counts_and_identification_type()
+        {
+            db.executeNonQuery("insert into eap_enum (id,code,name) values ('9001','01','身份证'); update AA_DR_MemberNew set totalconsumtimes=3, IdentificationType='9001' where id=1");
+            int count, pages;
+            System.Data.DataTable members = new Ufida.T.ME.BP.MemberUpgradeBP().FindPage(out count, out pages, "MemberDTO.MemberState.Code='0002'", 1, 20, null, null).DataTable;
+            Assert.Equal(new[] { "V01|3|身份证", "V02||" }, members.Rows.Cast<System.Data.DataRow>().Select(r => r["Code"] + "|" + r["TotalConsumTimes"] + "|" + r["IdentificationType_Name"]).OrderBy(r => r).ToArray());
+        }
+
+        [Fact]
         public void J076_a_member_type_saved_with_points_rules_gives_a_sale_invoice_and_a_delivery_their_points()
         {
             // by inventory class (the account's item), 3 points for 20 of class 3, 1 for 10 of item 6, else 1 for 10; double on Sundays, 1.5 times on 2026-12-14

@@ -77,6 +77,20 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J064_a_tills_project_sale_is_stored_once_by_its_external_code()
+        {
+            db.executeNonQuery("insert into AA_ServiceProject (id,code,name,idinventory,isintegral) values (1,'P01','洗车',5,1); insert into AA_SettleStyle (id,code,name,disabled) values (1,'01','现金',0)");
+            Func<Ufida.T.ME.DTO.MemberMBDTO.MbSubCardEntity> sale = () => ServiceFactory.getService<IProjectStorage>().SaveByPost(new ProjectStorageVoucherDTO { IdMember = 1, IdStore = 1, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 35,
+                DataSource = new Ufida.T.EAP.Domains.EnumItem { Id = "51205" }, PosCode = "P1", ShiftVoucherCode = "SH-1", ExternalCode = "PX-1",
+                Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 1, Amount = 35 } },
+                StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { IdsettleStyle = 1, SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { ID = 1, Code = "01" }, StorageAmount = 35 } } });
+            var first = sale();
+            Assert.True(first.IsSucceed, first.ErrorMsg);
+            Assert.Equal("外部系统单据编码(ExternalCode):PX-1已使用", sale().ErrorMsg);
+            Assert.Equal("P1|SH-1|PX-1", db.findValue("select group_concat(poscode||'|'||shiftvouchercode||'|'||externalcode) from ME_ProjectStorage"));
+        }
+
+        [Fact]
         public void J072_the_use_and_stored_value_change_sums_drill_through_to_the_accounts_retail_lines()
         {
             db.executeNonQuery("insert into AA_DR_MemberNew (id,code,name,cardcode,idmembertype,memberstate,effectivedate,ts) values (2,'V02','王二','K02',1,'1636','2026-01-01','t2');" +

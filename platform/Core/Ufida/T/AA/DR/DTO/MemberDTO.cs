@@ -25,6 +25,7 @@ namespace Ufida.T.AA.DR.DTO
         public DateTime? CardPrintDate { get; set; }
         public decimal? BalanceIntegral { get; set; }
         public EnumItem MemberState { get; set; }
+        public EnumItem IdentificationType { get; set; }
         public string Password { get; set; }
         public DateTime? EffectiveDate { get; set; }
         public Ufida.T.AA.DTO.PersonDTO Person { get; set; }
