@@ -42,7 +42,7 @@ namespace Ufida.T.Tests.SMUIP
         public void J098_the_wizard_makes_the_account_its_data_source_and_its_administrator()
         {
             Assert.Equal(0, new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 1, AccountName = "重复账套" }, "")); // the number is taken
-            Assert.Equal(1, new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 2, AccountName = "新账套" }, ""));
+            Assert.Equal(1, new BaseInfoController().NextStepMethod(new AccountStruct { AccountNum = 2, AccountName = "新账套", CompanyName = "八六商贸有限公司", TaxNum = "91110108MA0086", TaxCate = 2, TaxRate = "3" }, ""));
             var ctx = new AjaxActionContext();
             ctx.RequestData["Year"] = "2026"; ctx.RequestData["EnablePeriod"] = "2";
             ctx.RequestData["PeriodList"] = "[\"1,2026-01-01,2026-01-31,true\",\"2,2026-02-01,2026-12-31,true\"]";
@@ -55,6 +55,7 @@ namespace Ufida.T.Tests.SMUIP
                 "insert into SM_FunctionSetName values('GL','IsBookkeepOnlyWhenVoucherAudit'),('SA','DocType')");
             Assert.Equal("01 工业企业 4-2-2", string.Join(";", ((System.Collections.Generic.IList<Ufida.T.SM.IndustryType.DTO.IndustryTypeDTO>)new CreateFIOptionsController().LoadData()["GetIndustryTypes"]).Select(t => t.Code + " " + t.Name + " " + t.StepLength)));
             new CreateFIOptionsController().NextStepMethod(true, false, false, "1", "4-2-2", "01");
+            new CreateBizOptionsController().NextStepMethod("CNY", "人民币", "¥", false, false, false, false, "1", true, "", "", "", "", "", "", "2", "", "2", "", "", "2", "6", "", "", "", "2"); // the base currency
             var manager = new CreateManagerController();
             HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/tplus/", ""), new HttpResponse(TextWriter.Null));
             string key = manager.CreateAccount("zhang", "张三", "pw3", "1", "", "", "", "", "", ""), result = "";
@@ -68,11 +69,16 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
             Assert.Equal("IsBookkeepOnlyWhenVoucherAudit=1 FI,TradeKind=01 FI,mbmessagechannel=", Value(ds, "select group_concat(name || '=' || value || ifnull(' ' || SysID,''),',') from eap_accInformation where name in ('IsBookkeepOnlyWhenVoucherAudit','DocType','TradeKind','mbmessagechannel')"));
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
+            // J098 (issue 194): the company's tax number and taxpayer kind are kept, its tax rate is the default of the account's rates
+            Assert.Equal("八六商贸有限公司 91110108MA0086 2", Value("CALVERIXSystem", "select CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account where cAcc_Num=2"));
+            Assert.Equal("3 1", Value(ds, "select group_concat(code || ' ' || DefaultValue) from eap_enum where enumType='TaxRate'"));
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u1','zhang',2,'UFIDA_T_PLUS')"); // J122: a task in it, listed in the task page's account box (accounts of the edition)
             Assert.Equal("2 新账套", string.Join(";", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetAccountAllCategory(true).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["acaa_Num"] + " " + r["cAcc_Name"])));
             // issue 144: signed in to the new account, its administrator is one (a function right passes) and its user list shows him, under the id he signed in with
             Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().SimulationLoginByAccNum("zhang", "pw3", "2", "browser", "s098", DateTime.Today);
             Assert.True(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>().IsHasAuth("", "GL0101", "Read"));
+            var native = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.ICurrencyService>().GetNative(); // issue 194: its base currency
+            Assert.Equal("1 CNY 人民币", native.ID + " " + native.Code + " " + native.Name);
             var list = new AjaxActionContext { RequestData = { { "PageIndex", 0 }, { "PageSize", 20 } } };
             Assert.Equal(TPContext.Current.User.UserID + " zhang", string.Join(";", ((Ufida.T.EAP.Data.UFTable)new Ufida.T.SM.UIP.Privilege.UserList().RunAjaxAction("LoadDataAction", list).ResponseData.Data).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["id"] + " " + r["name"])));
         }
@@ -116,7 +122,7 @@ namespace Ufida.T.Tests.SMUIP
         }
 
         [Fact]
-        public void J098_the_accounts_base_info_and_tax_rate_are_kept()
+        public void J098_J111_the_accounts_base_info_and_tax_rate_are_kept_and_the_page_loads_them()
         {
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1)");
             var site = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(Path.Combine(folder, "site"), folder); // the page's AjaxPro call on the web app (its logo path is the site's)
@@ -125,6 +131,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("新名 演示公司 91110000X 1", Value("CALVERIXSystem", "select cAcc_Name || ' ' || CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account"));
             Assert.Equal("3 1", Value("acc001", "select code || ' ' || DefaultValue from eap_enum where enumType='TaxRate'"));
             Assert.False(File.Exists(Path.Combine(folder, "logs", "CreateAccount.log"))); // the save logged no error
+            var info = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"isFromPortal\":true}", ajaxMethod: "LoadBaseInfoData"))["GetAccountInfo"];
+            Assert.Equal("演示公司 91110000X 1", info["CompanyName"] + " " + info["TaxNum"] + " " + info["TaxCate"]); // J111 (issue 194): the page's load from the portal answers what it kept
         }
 
         [Fact]

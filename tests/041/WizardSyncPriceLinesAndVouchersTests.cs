@@ -41,7 +41,7 @@ namespace Ufida.T.Tests.SyncTool
             object period = ds[93].findValue("select id from SM_Period where currentyear=2026 and currentperiod=1");
             ds[93].executeNonQuery("insert into AA_UnitGroup(id,code,name) values(1,'G01','箱组'); insert into AA_Unit(id,code,name,idunitGroup,IsMainUnit) values(1,'U01','个',1,1),(2,'U02','箱',1,0);" +
                 " insert into AA_Inventory(id,code,name,idunit,idunitgroup) values(1,'I01','螺丝',1,1); insert into AA_InventoryUnitPrice(id,code,idinventory,idunit,idunitGroup,rateOfExchange) values(1,'01',1,1,1,1),(2,'02',1,2,1,0.001);" +
-                " insert into AA_DocType(id,code,name,docword) values(1,'01','记','记'); insert into AA_Currency(id,code,name,IsNative) values(1,'RMB','人民币',1);" +
+                " insert into AA_DocType(id,code,name,docword) values(1,'01','记','记');" +
                 " insert into AA_Account(id,code,name,accountingyear,depth,IsEndNode) values(1,'1001','库存现金',2026,1,1),(2,'6001','主营业务收入',2026,1,1);" +
                 " insert into GL_Doc(id,code,iddoctype,idperiod,accountingyear,accountingperiod,voucherdate) values(1,'0001',1,@p,2026,1,'2026-03-05'),(2,'0002',1,@p,2026,1,'2026-03-20');" +
                 " insert into GL_Entry(id,idDocDTO,summary,idaccount,idcurrency,amountdr,amountcr) values(1,1,'现销',1,1,100,null),(2,1,'现销',2,1,null,100),(3,2,'收款',1,1,250,null),(4,2,'收款',2,1,null,250)",

@@ -10,7 +10,7 @@ insert into EAP_TranslateRule(IdprocessInfo,Code,Source,SourceField,SourcePart,T
  (1,'S05',null,null,0,'ExchangeRate','ExchangeRate','Decimal',1,1,'bd.GetExchangeRate(src.BankAccount.Currency.Code,dt.NowTime())');
 insert into AA_Partner(id,code,name) values (1,'C01','客户一');
 insert into AA_PartnerBankInfo(id,idPartner,PartnerBankAccount) values (1,1,'6222');
-insert into AA_Currency(id,code,name,IsNative) values (1,'RMB','人民币',1);
+insert into AA_Currency(id,code,name,IsNative) select 1,'RMB','人民币',1 where not exists (select 1 from AA_Currency where IsNative=1);
 insert into AA_BankAccount(id,code,name,BankNo,idcurrency) values (1,'BA1','基本户','6000',1);
 insert into AA_SettleStyle(id,code,name) values (3,'03','电汇');
 insert into BEI_BankAccountStatement(id,code,idBankAccount,amount,cpAccountNo,cpAccountName,DealTime,idDealDirection) values (11,'B11',1,100,'6222','客户一','2026-12-01 00:00:00',871),(12,'B12',1,50,'6222','客户一','2026-12-02 00:00:00',871),(13,'B13',1,30,'6222','客户一','2026-12-03 00:00:00',871);

@@ -146,9 +146,11 @@ namespace Ufida.T.EAP.Interface
                 new SqlParameter("@p2", item.Name), new SqlParameter("@p3", item.CustomUse ? 1 : 0), new SqlParameter("@p4", Convert.ToInt32(item.IsDelete ?? 0)));
         }
         /// <summary>The account's tax rate (the rate of its taxpayer category) becomes the default item of the tax-rate enumeration (TaxRate in eap_enum); a rate it lacks is added.</summary>
-        public void updateTaxRateEnum(int taxCate, object taxRate)
+        public void updateTaxRateEnum(int taxCate, object taxRate) { UpdateTaxRateEnum(DBSessionFactory.getDBSession(), taxRate); }
+
+        /// <summary>The same in the account of the session given (a new account's, the wizard's rate).</summary>
+        internal static void UpdateTaxRateEnum(DBSession db, object taxRate)
         {
-            DBSession db = DBSessionFactory.getDBSession();
             SqlParameter rate = new SqlParameter("@p0", Convert.ToString(taxRate));
             if (db.getCount("eap_enum", "enumType='TaxRate' and code=@p0", rate) == 0)
                 db.executeNonQuery("insert into eap_enum(id,enumType,code,name) values(@p1,'TaxRate',@p0,@p0)", new SqlParameter("@p0", rate.Value), new SqlParameter("@p1", Guid.NewGuid().ToString("N")));

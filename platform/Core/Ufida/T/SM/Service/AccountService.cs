@@ -21,7 +21,7 @@ namespace Ufida.T.SM.Service
     {
         /// <summary>Makes the account's data source anew (empty but for the schema): its periods (SM_Period), start (EnableYear/EnablePeriod), the functions
         /// enabled (value 1, from the period beginning on the date given), the other functions the wizard offers (value 0, no period),
-        /// the options chosen (eap_accInformation), and
+        /// the options chosen (eap_accInformation), its base currency (its native AA_Currency), the tax rate given as the default of its TaxRate items, and
         /// its administrator as a user of the account (isAdmin as given; the id the system data source holds for his name, else a new one), which the wizard's SyncAccountUserToSysDB then brings to the system.</summary>
         public IList<BusinessException> CreateAccount(AccountStruct account, Dictionary<string, string> functionEnable, IList<AccInformationDTO> options, CurrencyStruct money,
             Ufida.T.EAP.Privilege.UserDTO admin, VersionTypeEnum versionType, IList<PeriodDTO> periods, Ufida.T.SM.DTO.BusinessInfo busiInfo)
@@ -44,6 +44,8 @@ namespace Ufida.T.SM.Service
                 session.executeNonQuery(insert, new SqlParameter("@name", f.Name), new SqlParameter("@value", "0"), new SqlParameter("@sys", sysOf(f.Name)), new SqlParameter("@type", 1), new SqlParameter("@period", DBNull.Value));
             foreach (AccInformationDTO o in options)
                 session.executeNonQuery(insert, new SqlParameter("@name", o.Name), new SqlParameter("@value", o.Value), new SqlParameter("@sys", o.SysId ?? o.SysID), new SqlParameter("@type", (object)0), new SqlParameter("@period", DBNull.Value));
+            session.executeNonQuery("insert into AA_Currency(id,code,name,IsNative) values(1,@code,@name,1)", new SqlParameter("@code", (object)money.Code), new SqlParameter("@name", (object)money.Name));
+            if (account.TaxRate != null) Ufida.T.EAP.Interface.EnumService.UpdateTaxRateEnum(session, account.TaxRate);
             object id = SystemSession.Run(s => s.executeScalar("select ifnull((select id from eap_user where name=@name),(select ifnull(max(cast(id as integer)),0)+1 from eap_user))", new SqlParameter("@name", admin.Name)));
             session.executeNonQuery("insert into eap_user(id,code,name,password,mobile,email,isAdmin) values(@id,@code,@name,@pw,@mobile,@email,@admin)", new SqlParameter("@id", id),
                 new SqlParameter("@code", admin.Code), new SqlParameter("@name", admin.Name), new SqlParameter("@pw", admin.Password), new SqlParameter("@mobile", admin.Mobile), new SqlParameter("@email", admin.Email), new SqlParameter("@admin", admin.IsAdmin ? 1 : 0));

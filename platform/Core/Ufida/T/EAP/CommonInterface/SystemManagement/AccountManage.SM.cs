@@ -119,13 +119,13 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         public dynamic SendValidCode(params object[] args) { return null; }
         public dynamic SetAccountCapacity(params object[] args) { return null; }
         public void SetAccountIsUninstall(string dsName, bool isuninstall) { }
-        /// <summary>Registers a new account: its row of EAP_Account.</summary>
+        /// <summary>Registers a new account: its row of EAP_Account (with its company, tax number and category).</summary>
         public void SetAccounts(AccountStruct account, string imgUrl = null)
         {
-            SystemSession.Run(s => s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,0,@cloud,@org,@id,@db)",
+            SystemSession.Run(s => s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,CompanyTax,CompanyTaxCatelog,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,@tax,@cate,0,@cloud,@org,@id,@db)",
                     new SqlParameter("@num", account.AccountNum), new SqlParameter("@name", account.AccountName), new SqlParameter("@ds", account.DsName), new SqlParameter("@year", (object)account.Year), new SqlParameter("@duration", (object)account.Duration),
                     new SqlParameter("@master", (object)account.AccountAdminName), new SqlParameter("@version", (object)account.Version ?? Ufida.T.EAP.Login.AccountManager.GetSetupVersion().ToString()), new SqlParameter("@versionNo", (object)account.VersionNum), new SqlParameter("@company", (object)account.CompanyName),
-                    new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance)));
+                    new SqlParameter("@tax", (object)account.TaxNum), new SqlParameter("@cate", account.TaxCate), new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance)));
         }
         /// <summary>Makes the data source the running call's user works on.</summary>
         public void SetContext(string dsName) { if (TPContext.Current.User != null) TPContext.Current.User.DataSource = dsName; }

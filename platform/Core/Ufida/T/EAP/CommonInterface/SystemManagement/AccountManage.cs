@@ -18,7 +18,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             DBSession session = DBSessionFactory.getUserCtrlTranSession(DBSessionFactory.SystemDataSource);
             try
             {
-                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,AccountID,version,cState,IDDBInstance,CloudOrganizationID,VersionNo,cAcc_MasterName from EAP_Account" + where + " order by cAcc_Num", paras);
+                return session.findDataTable("select cAcc_Num,cAcc_Name,DsName,CompanyTax,OpenCloudAppState,AccountID,version,cState,IDDBInstance,CloudOrganizationID,VersionNo,cAcc_MasterName,CompanyName,CompanyTaxCatelog from EAP_Account" + where + " order by cAcc_Num", paras);
             }
             finally
             {
@@ -38,7 +38,8 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
                 TaxNum = Convert.ToString(dr["CompanyTax"]), OpenCloudAppState = dr["OpenCloudAppState"] == DBNull.Value ? 0 : Convert.ToInt32(dr["OpenCloudAppState"]),
                 AccountID = dr["AccountID"] as string, Version = Convert.ToString(dr["version"]), CState = (Ufida.T.EAP.Aop.AccountState)(dr.IsNull("cState") ? 0 : Convert.ToInt32(dr["cState"])),
                 IDDBInstance = Convert.ToString(dr["IDDBInstance"]), CloudOrganizationID = Convert.ToString(dr["CloudOrganizationID"]),
-                VersionNum = Convert.ToString(dr["VersionNo"]), AccountAdminName = Convert.ToString(dr["cAcc_MasterName"]) };
+                VersionNum = Convert.ToString(dr["VersionNo"]), AccountAdminName = Convert.ToString(dr["cAcc_MasterName"]), CompanyName = dr["CompanyName"] as string,
+                TaxCate = dr.IsNull("CompanyTaxCatelog") ? 0 : Convert.ToInt32(dr["CompanyTaxCatelog"]) };
         }
 
         public int GetAccountNumByDsName(string dsName)
