@@ -55,6 +55,13 @@ namespace Ufida.T.Tests.ME
 
         private static object Value(string sql) { return DBSessionFactory.getDBSession().findValue(sql); }
 
+        /// <summary>A right given to a user by README's line: copied from its EAP_FunctionAuth row.</summary>
+        private static void Grant(string menuCode, string name, string user)
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,@u from EAP_FunctionAuth where menucode=@m and name=@n",
+                new System.Data.SqlClient.SqlParameter("@u", user), new System.Data.SqlClient.SqlParameter("@m", menuCode), new System.Data.SqlClient.SqlParameter("@n", name));
+        }
+
         [Fact]
         public void J069_SettingsAreCreatedChangedAndAnySqlRuns()
         {
@@ -107,7 +114,7 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("当前操作员没有会员储值单新增权限", refused.Message);
             Assert.Null(Value("select id from ME_MemberStorage where externalcode='POS-1'"));
             Assert.Equal("会员储值单参数异常", DBSessionFactory.getUserCtrlTranSession().findValue("select logtiming from ME_MemberStorage_Logs where details='当前操作员没有会员储值单新增权限'"));
-            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1')");
+            Grant("ME26", "Add", "1");
             dto.ExternalCode = null;
             Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, new Dictionary<string, object>())).Message);
             // with its organ, settle style and bank account by name, the top-up is stored
@@ -123,7 +130,8 @@ namespace Ufida.T.Tests.ME
             Assert.Equal("2121|100|1", Value("select storagetype||'|'||cast(storage as int)||'|'||idmarketingOrgan from AA_DR_MemberStorageDetails where idmember=1 and vouchercode=(select code from ME_MemberStorage where externalcode='POS-1')"));
             // from the till (IsPosPost) of account 1, made by user 2 of organ 2 (the retail customer now of organ 2 only; member 1, now 银卡, takes stored value): stored as his organ's
             Sql("update AA_DR_MemberType set isstorage=1 where id=2; insert into eap_user (id,code,name,IdMarketingOrgan) values ('2','u2','李四',2); insert into AA_MarketingOrgan (id,code,name) values (2,'02','分部');" +
-                "update AA_Partner set idmarketingOrgan=2 where id=9; insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','2')");
+                "update AA_Partner set idmarketingOrgan=2 where id=9");
+            Grant("ME26", "Add", "2");
             DBSessionFactory.getDBSession(DBSessionFactory.SystemDataSource).executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName) values(1,'演示账套','acc1')");
             ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(new MemberStorageDTO { ExternalCode = "POS-2", MakerId = "2", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "02" }, StorageMutiSettleDetails = CashOf100(),
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } }, new Dictionary<string, object> { { "IsPosPost", true }, { "AccNum", 1 } });
@@ -135,7 +143,8 @@ namespace Ufida.T.Tests.ME
         {
             // a top-up of 100 reaches rule 01 (type 1 → 2 from a single top-up of 0): audited at once, member 1 becomes type 2
             Sql(Settlement);
-            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1'); insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
+            Grant("ME26", "Add", "1");
+            Sql("insert into AA_DR_Member_Storage (idmember,balancestorage,totalstorage) values (1,5,5)");
             IMemberStorage storage = ServiceFactory.getService<IMemberStorage>();
             storage.CreateMemberStorage(new MemberStorageDTO { ExternalCode = "UP-1", StorageAmount = 100, VoucherDate = new DateTime(2026, 12, 13), MarketingOrgan = new Ufida.T.AA.DTO.MarketingOrganDTO { Code = "01" }, StorageMutiSettleDetails = CashOf100(),
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Member = new Ufida.T.AA.DR.DTO.MemberDTO { CardCode = "C1" }, ThisStorageAmount = 100 } } }, new Dictionary<string, object> { { "IsAudit", true } });
@@ -163,7 +172,7 @@ namespace Ufida.T.Tests.ME
             string info = ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "SH1", "");
             Assert.Equal(new[] { "7|150", "8|20" }, info.TrimEnd(',').Split(',').OrderBy(x => x));
             Assert.Equal("", ServiceFactory.getService<IMemberStorage>().GetPosMemberStorageInfo("POS1", "", ""));
-            Sql("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('ME26','Add','1')");
+            Grant("ME26", "Add", "1");
             MemberStorageDTO pos = new MemberStorageDTO { VoucherDate = new DateTime(2026, 12, 13), StorageMutiSettleDetails = new List<MemberStorageMutiSettleDetailDTO>(),
                 StorageDetails = new List<MemberStorageDetailDTO> { new MemberStorageDetailDTO { Idmember = 1, ThisStorageAmount = 100 } } };
             Assert.Equal("没有传入外部系统单据编码(ExternalCode)", Assert.Throws<Exception>(() => ServiceFactory.getService<INewRetailMemberStorage>().Save(pos)).Message); // past the ME26 right
@@ -175,6 +184,11 @@ namespace Ufida.T.Tests.ME
             ServiceFactory.getService<INewRetailMemberStorage>().Save(pos);
             Assert.Equal(100, Convert.ToInt32(Value("select storageamount from ME_MemberStorage where externalcode='POS1-1'")));
             Assert.Equal(100, Convert.ToInt32(Value("select balancestorage from AA_DR_Member where id=1")));   // audited on the POS's save
+            // a refund at the till wants RE3002 ReturnStorage: given, the refund of more than the balance is refused by its amount
+            Grant("RE3002", "ReturnStorage", "1");
+            pos.ExternalCode = "POS1-2";
+            pos.StorageDetails[0].ThisStorageAmount = -500;
+            Assert.Equal("AADR_Member_Error_00028: 本次退还的储值金额不可超出原储值余数！", Assert.ThrowsAny<Exception>(() => ServiceFactory.getService<INewRetailMemberStorage>().Save(pos)).Message);
         }
 
         [Fact]

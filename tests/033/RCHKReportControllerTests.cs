@@ -106,7 +106,7 @@ namespace Ufida.T.RCHK.Tests
         [Fact]
         public void J087_person_analysis_loads_charts_reads_settings_and_caches_keywords()
         {
-            DBSessionFactory.getDBSession("DS033").executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('RCHK1003','Operation','1')");
+            DBSessionFactory.getDBSession("DS033").executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='RCHK1003' and name='Operation'");
             JToken load = data(call("YlfxLoadData", "{\"reportName\":\"ywyfx\",\"QueryPeriodType\":-1,\"" + Month.Replace("=", "\":\"") + "\",\"queryReportKeys\":[\"ywy_sale\"]}"));
             Assert.Equal("800", (string)load["roots"]["ywy_sale"]["data"][1][2]);
             JToken set = data(call("YlfxGetSetting", "{\"reportName\":\"ywyfx\",\"querySettingsKeys\":[\"ywy_saleSetting\"]}"));

@@ -403,6 +403,10 @@ namespace Ufida.T.Tests.SMUIP
             Sql("acc001", "update eap_accInformation set EnumNames='TruckSource' where name='IsMultiCurrency'; insert into eap_enum(id,enumType,code,name,Position) values('2','TruckSource','02','自有车',2),('1','TruckSource','01','外协车',1)");
             Assert.Equal("[[{\"text\":\"外协车\",\"value\":\"01\"},{\"text\":\"自有车\",\"value\":\"02\"}]]", Newtonsoft.Json.Linq.JObject.Parse(api.GetAccInfos().ExecuteAsync(default(System.Threading.CancellationToken)).Result
                 .Content.ReadAsStringAsync().Result)["Models"].Single(m => (string)m["Name"] == "IsMultiCurrency")["DataSources"].ToString(Formatting.None));
+            // J111: a plain user given SYS0404 AddAndUpdate by README's line may change the options
+            TPContext.Current.User.IsAdmin = false;
+            Sql("acc001", "insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='SYS0404' and name='AddAndUpdate'");
+            Assert.True((bool)Newtonsoft.Json.Linq.JObject.Parse(api.GetAccInfos().ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result)["OtherData"]["HasPrvg"]);
         }
 
         // J111: the option page's script expressions
@@ -424,6 +428,10 @@ namespace Ufida.T.Tests.SMUIP
             Dictionary<string, object> load = page.LoadWarningData(); // the page's load: the list, and whether stock ages are set (none here)
             Assert.Equal("UseStockWarning,True,StockWarningDays,9", string.Join(";", ((List<Ufida.T.SM.WarningSetting.DTO.WarningSettingDTO>)load["GetWarningList"]).Where(w => w.WarningName == "UseStockWarning").Select(w => w.WarningName + "," + w.IsChecked + "," + w.WarningDaysName + "," + w.WarningDays)));
             Assert.Equal(false, load["StockAgeSettingHasData"]);
+            // a plain user given the page's right SYS0405 Operation by README's line holds it
+            TPContext.Current.User.IsAdmin = false;
+            Sql("acc001", "insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='SYS0405' and name='Operation'");
+            Assert.Equal(true, page.LoadWarningData()["HasPrivilege"]);
         }
 
         [Fact]

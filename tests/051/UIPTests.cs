@@ -129,7 +129,7 @@ namespace Ufida.T.Tests.UIP
             ServiceFactory.Register(typeof(ICardService), this);
             DBSessionFactory.getDBSession().executeNonQuery("insert into SM_VoucherType(id,code,name) values(1,'SA01','销售单')");
             // demo's rights: operation SYS0405, the persons 3 and inventory 2 (rows of other archives: all); GL0101's lock is function GL0101
-            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('SYS0405','Operation','1');" +
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='SYS0405' and name='Operation';" +
                 "insert into EAP_HoldRowAuth(idactor,ArchivesID,DTOName,RowObjectId) values('1','96','PersonDTO','3'),('1','241','InventoryDTO','2');" +
                 "insert into EAP_FunctionList(ID,FunctionCode,MenuCode) values('1','GL0101','GL0101')");
         }
@@ -323,7 +323,7 @@ namespace Ufida.T.Tests.UIP
             sales.Rows.Add("SO-1");
             ServiceFactory.Register(typeof(Ufida.T.SA.Interface.ISaleOrderService), Fake.Of<Ufida.T.SA.Interface.ISaleOrderService>((m, a) => m == "GetSaleEarlyWarningCount" ? (object)4 : new UFTable(sales)));
             Assert.Equal(0, warnings.GetWarningRecordCount()); // no right to the delivery warning: not counted
-            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('PRT1030','UseDeliveryWarning','1')");
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='PRT1030' and name='UseDeliveryWarning'");
             Assert.Equal(4, warnings.GetWarningRecordCount());
             string api = "{\"MethodName\":\"lanmeria.UIP.ForcastWarning.ForcastWarning.GetWarningConfigInfos\",\"Args\":{}}";
             string result = Get(c => new RestHandlerFactory().GetHandler(c, "GET", "/tplus/api/rest", null), "api/rest", "IsFree=1&Api=" + Uri.EscapeDataString(api));

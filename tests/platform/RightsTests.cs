@@ -19,7 +19,7 @@ namespace Ufida.T.Tests.Platform
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "tplus-rights-" + Guid.NewGuid().ToString("N")));
             TPContext.Current.SetUser(new UserInfo { UserID = "2", DataSource = "acc1", IsLogin = true });
-            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_FunctionAuth(menucode,name) values ('GL0101','Read'),('GL0101','Add'),('GL0101','Edit');" +
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_FunctionAuth(menucode,name) values ('GL0101','Edit');" + // Read and Add: the account's from its start
                 "insert into EAP_HoldFunctionAuth(menucode,name,idactor) values ('GL0101','Read','2'),('GL0101','Add','3');" +
                 "insert into EAP_HoldRowAuth(idactor,ArchivesID,DTOName,RowObjectId) values ('2','240','DepartmentDTO','5'),('3','96','PersonDTO','7');" +
                 "insert into AA_Department(id,code) values (5,'05'),(6,'06')");

@@ -112,6 +112,9 @@ INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex) SELECT 'SYS2520',
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex) SELECT 'SYS2525', 'Read', '标记已读', 1 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'SYS2525' AND name = 'Read');
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex) SELECT 'SYS2525', 'Delete', '删除', 2 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'SYS2525' AND name = 'Delete');
 INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex) SELECT 'SYS2525', 'Message', '发消息', 3 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'SYS2525' AND name = 'Message');
+-- 选项页（037 OptionSettingApiController.GetAccInfos 的 HasPrvg）与预警设置页（WarningSettingController.HasPrivilege）查的功能权限，非系统，可授给用户
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'SYS0404', 'AddAndUpdate', 'AddAndUpdate', 1, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'SYS0404' AND name = 'AddAndUpdate');
+INSERT INTO EAP_FunctionAuth (menucode, name, title, tabindex, issystem) SELECT 'SYS0405', 'Operation', '操作', 1, 0 WHERE NOT EXISTS (SELECT 1 FROM EAP_FunctionAuth WHERE menucode = 'SYS0405' AND name = 'Operation');
 -- 选项页（037 MainOption）读的模块开关，别的模块区不管的
 INSERT INTO eap_accInformation (name, value, SysID) SELECT 'Stock', '0', 'SM' WHERE NOT EXISTS (SELECT 1 FROM eap_accInformation WHERE name = 'Stock');
 INSERT INTO eap_accInformation (name, value, SysID) SELECT 'PS', '0', 'SM' WHERE NOT EXISTS (SELECT 1 FROM eap_accInformation WHERE name = 'PS');
