@@ -72,6 +72,7 @@ namespace Ufida.T.Tests.SMUIP
             // J098 (issue 194): the company's tax number and taxpayer kind are kept, its tax rate is the default of the account's rates
             Assert.Equal("八六商贸有限公司 91110108MA0086 2", Value("CALVERIXSystem", "select CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account where cAcc_Num=2"));
             Assert.Equal("3 1", Value(ds, "select group_concat(code || ' ' || DefaultValue) from eap_enum where enumType='TaxRate'"));
+            Assert.EndsWith("\\SM\\SetupAccount\\images\\index.jpg", Value("CALVERIXSystem", "select ImagePath from EAP_Account where cAcc_Num=2")); // issue 199: the wizard's logo
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u1','zhang',2,'UFIDA_T_PLUS')"); // J122: a task in it, listed in the task page's account box (accounts of the edition)
             Assert.Equal("2 新账套", string.Join(";", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetAccountAllCategory(true).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["acaa_Num"] + " " + r["cAcc_Name"])));
             // issue 144: signed in to the new account, its administrator is one (a function right passes) and its user list shows him, under the id he signed in with
@@ -127,12 +128,16 @@ namespace Ufida.T.Tests.SMUIP
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_user(id,name,password,isAdmin) values('9','admin','pwA',1)");
             var site = Ufida.T.Tests.Platform.WebSessionTests.Site.Start(Path.Combine(folder, "site"), folder); // the page's AjaxPro call on the web app (its logo path is the site's)
             site.Send("SM/Login.ashx?userName=admin&password=pwA&accNum=1&date=2026-12-13");
-            site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"accInfo\":{\"AccountNum\":1,\"AccountName\":\"新名\",\"CompanyName\":\"演示公司\",\"TaxNum\":\"91110000X\",\"TaxCate\":1,\"TaxRate\":3,\"DsName\":\"acc001\"},\"logo\":\"\"}", ajaxMethod: "Save");
+            Directory.CreateDirectory(Path.Combine(folder, "site", "SM", "SetupAccount", "images"));
+            File.WriteAllText(Path.Combine(folder, "site", "SM", "SetupAccount", "images", "logo1.png"), "png");
+            site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"accInfo\":{\"AccountNum\":1,\"AccountName\":\"新名\",\"CompanyName\":\"演示公司\",\"TaxNum\":\"91110000X\",\"TaxCate\":1,\"TaxRate\":3,\"DsName\":\"acc001\"},\"logo\":\"../images/logo1.png\"}", ajaxMethod: "Save");
             Assert.Equal("新名 演示公司 91110000X 1", Value("CALVERIXSystem", "select cAcc_Name || ' ' || CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account"));
             Assert.Equal("3 1", Value("acc001", "select code || ' ' || DefaultValue from eap_enum where enumType='TaxRate'"));
             Assert.False(File.Exists(Path.Combine(folder, "logs", "CreateAccount.log"))); // the save logged no error
-            var info = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"isFromPortal\":true}", ajaxMethod: "LoadBaseInfoData"))["GetAccountInfo"];
+            var load = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"isFromPortal\":true}", ajaxMethod: "LoadBaseInfoData"));
+            var info = load["GetAccountInfo"];
             Assert.Equal("演示公司 91110000X 1", info["CompanyName"] + " " + info["TaxNum"] + " " + info["TaxCate"]); // J111 (issue 194): the page's load from the portal answers what it kept
+            Assert.Equal("/tplus/SM/SetupAccount/images/logo1.png", (string)load["GetImageUrl"]); // issue 199: and the logo the save named
         }
 
         [Fact]

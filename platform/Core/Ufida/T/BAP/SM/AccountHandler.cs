@@ -1,16 +1,17 @@
+using System.Data;
 using System.Data.SqlClient;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 
 namespace Ufida.T.BAP.SM
 {
-    /// <summary>The current account's attached information: its company name first (EAP_Account).</summary>
+    /// <summary>The current account's attached information: its company name, then its logo's path (EAP_Account).</summary>
     public class AccountHandler
     {
         public string[] GetAttachInfo()
         {
-            object name = DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select CompanyName from EAP_Account where DsName=@ds", new SqlParameter("@ds", TPContext.Current.User.DataSource));
-            return new[] { name == null ? string.Empty : name.ToString() };
+            DataTable dt = DBSessionFactory.getDBSession("CALVERIXSystem").findDataTable("select CompanyName,ImagePath from EAP_Account where DsName=@ds", new SqlParameter("@ds", TPContext.Current.User.DataSource));
+            return dt.Rows.Count == 0 ? new[] { string.Empty, string.Empty } : new[] { dt.Rows[0]["CompanyName"].ToString(), dt.Rows[0]["ImagePath"].ToString() };
         }
     }
 }
