@@ -377,7 +377,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 ReportBasicDTO itemDTO = ReaderCache(item);
                 if (null != itemDTO) _List.Add(itemDTO);
             }
-            if (_List.Count > 0) return _List;
+            if (_List.Count > 0 && _List.Count == idList.Count) return _List;
             string strSql = "";
             StringBuilder sb = new StringBuilder();
             foreach (string id in idList)
