@@ -358,7 +358,7 @@ namespace Ufida.T.EAP.FormReport.BE
                     _FormatDTOList.Add((ReportFormatDTO)_HashTable[_TemporaryID.ToString()]);
                 }
             }
-            if (_FormatDTOList.Count > 0)
+            if (_FormatDTOList.Count > 0 && _FormatDTOList.Count == idList.Count)
             {
                 return _FormatDTOList;
             }
@@ -367,7 +367,7 @@ namespace Ufida.T.EAP.FormReport.BE
             StringBuilder _StringBuilder = new StringBuilder();
             foreach (string _TemporaryID in idList)
             {
-                _StringBuilder.Append("'").Append(_TemporaryID).Append("',");
+                _StringBuilder.Append("'").Append(_TemporaryID.Replace("'", "''")).Append("',");
             }
             _FilterString = _StringBuilder.ToString();
             if (_FilterString.EndsWith(","))

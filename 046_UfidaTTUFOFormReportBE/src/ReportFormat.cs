@@ -285,7 +285,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 if (ht.Contains(id.ToString()))
                     lstFormat.Add((ReportFormatDTO)ht[id.ToString()]);
             }
-            if (lstFormat.Count > 0)
+            if (lstFormat.Count > 0 && lstFormat.Count == idList.Count)
                 return lstFormat;
             StringBuilder strBuilder = new StringBuilder();
             foreach (string id in idList)
