@@ -85,7 +85,7 @@ namespace Ufida.T.EAP.FormReport.BE
             int result = -1;
             if (onDelete(extendId))
             {
-                string strSql = GetSelectSqlMain() + " Where ExtendId='" + extendId.ToString() + "'";
+                string strSql = "Delete From EAP_ReportFormulaExtend Where ExtendId='" + extendId.ToString() + "'";
                 result = Del(strSql);
             }
             if (result <= 0)

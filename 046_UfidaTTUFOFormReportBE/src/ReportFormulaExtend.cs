@@ -62,7 +62,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             int iRet = -1;
             if (onDelete(extendId))
             {
-                string s = GetSelectSqlMain() + " Where ExtendId=N'" + EscapeSqlValue(extendId.ToString()) + "'";
+                string s = "Delete From EAP_ReportFormulaExtend Where ExtendId=N'" + EscapeSqlValue(extendId.ToString()) + "'";
                 iRet = Del(s);
             }
 
