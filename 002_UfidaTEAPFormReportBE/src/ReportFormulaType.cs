@@ -310,11 +310,16 @@ namespace Ufida.T.EAP.FormReport.BE
 
         public bool Update(ReportFormulaTypeDTO _ReportFormulaTypeDTO)
         {
-            // Update skips the ID and name checks in onCreate, so it can rename a type to an
-            // existing name.
+            // Update skips the ID check in onCreate, but a name already used by another type is
+            // rejected.
             if (_ReportFormulaTypeDTO == null)
             {
                 return false;
+            }
+            ReportFormulaTypeDTO tempfct = GetFormulaTypeByName(_ReportFormulaTypeDTO.TypeName);
+            if (tempfct.TypeName.Length > 0 && !string.Equals(tempfct.TypeID, _ReportFormulaTypeDTO.TypeID, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new BusinessException("FP0002");
             }
             int result = -1;
             string strSql = SqlStringHelper(BEOperateType.Update, _ReportFormulaTypeDTO);
@@ -417,8 +422,9 @@ namespace Ufida.T.EAP.FormReport.BE
         public List<ReportFormulaTypeDTO> GetFormulaTypeOnlyBySubSysID(ReportSubSysDTO reportSubSysDTO)
         {
             List<ReportFormulaTypeDTO> typeList = new List<ReportFormulaTypeDTO>();
-            // This method does not set subSysID, so the list it filters depends on the value left
-            // by the previous getter call on this instance.
+            // EAP_Report disables prefiltering, so every type is checked against the requested
+            // subsystem.
+            subSysID = ReportSubSysDTO.EAP_Report;
             List<ReportFormulaTypeDTO> allTypelist = GetFormulaType();
             foreach (ReportFormulaTypeDTO dto in allTypelist)
             {

@@ -284,6 +284,11 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             if (_ReportFormulaTypeDTO == null)
                 return false;
+            ReportFormulaTypeDTO tempfct = GetFormulaTypeByName(_ReportFormulaTypeDTO.TypeName);
+            if (tempfct.TypeName.Length > 0 && string.Compare(tempfct.TypeID, _ReportFormulaTypeDTO.TypeID, StringComparison.OrdinalIgnoreCase) != 0)
+            {
+                throw new BusinessException("FP0002");
+            }
             string strSql = SqlStringHelper(ReportBusinessEntity.BEOperateType.Update, _ReportFormulaTypeDTO);
             int iRet = base.Update(strSql);
             if (iRet > 0)
@@ -360,6 +365,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         public List<ReportFormulaTypeDTO> GetFormulaTypeOnlyBySubSysID( ReportSubSysDTO reportSubSysDTO)
         {
             List<ReportFormulaTypeDTO> lst=new List<ReportFormulaTypeDTO>();
+            subSysID = ReportSubSysDTO.NoLevel;
             List<ReportFormulaTypeDTO> lstAllFormula=GetFormulaType();
             foreach (ReportFormulaTypeDTO fp in lstAllFormula)
             {
