@@ -325,6 +325,11 @@ namespace Ufida.T.EAP.FormReport.BE
 					}
 					listReportKeywordDTO.Clear();
 				}
+				string SqlString = "Select KeyName From EAP_ReportKeyWords Where KeyName='" + EscapeSql(_ReportKeyWordsDTO.KeyName) + "'";
+				if (this.HasRow(SqlString))
+				{
+					throw new BusinessException("FP0013");
+				}
 			}
 			return true;
 		}

@@ -385,6 +385,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                 }
                 _ReportKeyWordsList.Clear();
             }
+            string sql = "Select KeyName From TUFO_ReportKeyWords Where KeyName=N'" + EscapeSql(_ReportKeyWordsDTO.KeyName) + "'";
+            if (this.HasRow(sql))
+            {
+                throw new BusinessException("FP0013");//已存在相同的关键字呢称
+            }
             return true;
         }
 
