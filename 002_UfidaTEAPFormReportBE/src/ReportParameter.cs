@@ -86,11 +86,14 @@ namespace Ufida.T.EAP.FormReport.BE
                     SqlStringBuilder.Append(EscapeSql(_ReportParameterDTO.Value));
                     SqlStringBuilder.Append("'");
                     SqlStringBuilder.Append(" Where ");
-                    // The update is keyed only by ReportID, so every parameter row of that report
-                    // gets the same name, text and value.
+                    // The update is keyed by ReportID and ParamterName, so only the matching
+                    // parameter row of that report is changed.
                     SqlStringBuilder.Append("ReportID");
                     SqlStringBuilder.Append("='");
                     SqlStringBuilder.Append(_ReportParameterDTO.ReportID);
+                    SqlStringBuilder.Append("'");
+                    SqlStringBuilder.Append(" And ParamterName='");
+                    SqlStringBuilder.Append(EscapeSql(_ReportParameterDTO.ParamterName));
                     SqlStringBuilder.Append("'");
                     SqlString = SqlStringBuilder.ToString();
                     break;

@@ -75,12 +75,15 @@ namespace Ufida.T.TUFO.FormReport.BE
                     strSqlBuilder.Append("='");
                     strSqlBuilder.Append(EscapeSqlValue(_ReportParameterDTO.Value));
                     strSqlBuilder.Append("'");
-                    // Filters by ReportID alone, so every parameter of the report is overwritten
-                    // with this DTO's name, text and value.
+                    // Filters by ReportID and ParamterName, so only the matching parameter row of
+                    // the report is changed.
                     strSqlBuilder.Append(" Where ");
                     strSqlBuilder.Append("ReportID");
                     strSqlBuilder.Append("=N'");
                     strSqlBuilder.Append(EscapeSqlValue(_ReportParameterDTO.ReportID));
+                    strSqlBuilder.Append("'");
+                    strSqlBuilder.Append(" And ParamterName=N'");
+                    strSqlBuilder.Append(EscapeSqlValue(_ReportParameterDTO.ParamterName));
                     strSqlBuilder.Append("'");
                     strSQL = strSqlBuilder.ToString();
                     break;
