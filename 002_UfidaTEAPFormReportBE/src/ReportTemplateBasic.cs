@@ -58,7 +58,10 @@ namespace Ufida.T.EAP.FormReport.BE
 
                 }
             }
-            ht.Clear();
+            if (ht != null)
+            {
+                ht.Clear();
+            }
         }
         #endregion
 
@@ -278,7 +281,7 @@ namespace Ufida.T.EAP.FormReport.BE
 
                     strSql.Append("CopyFrom");
                     strSql.Append("=");
-                    if (_ReportTemplateBasicDTO.CopyFrom != null && _ReportTemplateBasicDTO.CopyFrom.Length > 1)
+                    if (_ReportTemplateBasicDTO.CopyFrom != null && _ReportTemplateBasicDTO.CopyFrom.Length > 0)
                     {
                         strSql.Append("'");
                         strSql.Append(EscapeSql(_ReportTemplateBasicDTO.CopyFrom));
@@ -672,7 +675,7 @@ namespace Ufida.T.EAP.FormReport.BE
         /// <returns>已删除模板信息列表</returns>
         public List<ReportTemplateBasicDTO> GetOldTemplateBasicBySubSys(ReportSubSysDTO CurrentSubSys)
         {
-            string selectSql = GetSelectSqlMain() + " Where IsVisible=0 And TemplateFlag=" + (int)TemplateFlagDTO.OldTemplate;
+            string selectSql = GetSelectSqlMain() + " Where IsVisible=0 And TemplateFlag=" + (int)TemplateFlagDTO.OldTemplate + " And TypeID In ( Select ID  From EAP_ReportType Where SubSysId='" + CurrentSubSys.ToString() + "')";
             UFTable myTable = GetData(selectSql);
             List<ReportTemplateBasicDTO> reportTemplateBasicDTOList = FormReportAdapter<ReportTemplateBasicDTO>.AdaptToList(myTable);
             return reportTemplateBasicDTOList;
@@ -870,6 +873,10 @@ namespace Ufida.T.EAP.FormReport.BE
         private List<ReportTemplateBasicDTO> ReadAllData()
         {
             Hashtable ht = FormReportCacheManager.GetData(cacheKey);
+            if (ht == null)
+            {
+                ht = new Hashtable();
+            }
             string selectSql = GetSelectSqlMain() + " Order By  Code ASC ";
             UFTable myTable = GetData(selectSql);
             List<ReportTemplateBasicDTO> templateBasicList = FormReportAdapter<ReportTemplateBasicDTO>.AdaptToList(myTable);

@@ -972,7 +972,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// <returns></returns>
         public List<ReportTemplateBasicDTO> GetOldTemplateBasicBySubSys(ReportSubSysDTO CurrentSubSys)
         {
-            string sql = GetSelectSqlMain() + " Where IsVisible=0 And TemplateFlag=" + TemplateFlagDTO.Old.ToString();
+            string sql = GetSelectSqlMain() + " Where IsVisible=0 And TemplateFlag=" + Convert.ToInt32(TemplateFlagDTO.Old) + " And TypeID In ( Select ID  From TUFO_ReportType Where SubSysId=N'" + CurrentSubSys.ToString() + "')";
             UFTable _UFTable = GetData(sql);
             List<ReportTemplateBasicDTO> _List = FormReportAdapter<ReportTemplateBasicDTO>.AdaptToList(_UFTable);
             return _List;
