@@ -221,7 +221,7 @@ namespace Ufida.T.EAP.FormReport.BE
             // TemplateChangeFlagDTO.Format; the flag update's own result is not checked.
             if (result > 0)
             {
-                sql = " Update EAP_ReportData Set @TemplateChanged=" + TemplateChangeFlagDTO.Format + " Where TemplateId='" + EscapeSqlValue(_ReportTemplateFormatDTO.TemplateID) + "'";
+                sql = " Update EAP_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.Format) + " Where TemplateId='" + EscapeSqlValue(_ReportTemplateFormatDTO.TemplateID) + "'";
                 base.Update(sql);
             }
 

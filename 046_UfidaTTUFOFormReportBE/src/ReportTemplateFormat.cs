@@ -205,7 +205,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 // 更新报表的模板变化标记为05，强制表样升级
 
-                strSQL = " Update TUFO_ReportData Set @TemplateChanged=" + TemplateChangeFlagDTO.CheckToUpgrade.ToString()
+                strSQL = " Update TUFO_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.CheckToUpgrade)
                     + " Where TemplateId=N'" + EscapeSqlValue(_ReportTemplateFormatDTO.TemplateID) + "'";
                 this.Update(strSQL);
             }
