@@ -34,8 +34,8 @@ namespace Ufida.T.EAP.FormReport.BE
         {
             if (formulasDTOList == null || formulasDTOList.Count < 1) return false;
             int result = -1;
-            // sb is never cleared, so each pass runs all earlier upserts again together with the
-            // new one; result reflects the whole accumulated batch.
+            // sb is cleared at the start of each pass, so each batch holds only the current
+            // upsert; result reflects that batch.
             StringBuilder sb = new StringBuilder();
             string querySql = "";
 
@@ -45,10 +45,10 @@ namespace Ufida.T.EAP.FormReport.BE
                 command.beginTransaction();
                 foreach (ReportTemplateFormulasDTO formulasDTO in formulasDTOList)
                 {
-                    // The existence test checks only TemplateID, not Sheet, so once any sheet
-                    // exists for a template, later sheets take the update branch matched on
-                    // TemplateID and Sheet.
-                    sb.Append(" If Not Exists(Select TemplateID From EAP_ReportTemplateFormulas Where TemplateID= '" + EscapeSqlValue(formulasDTO.TemplateID) + "')\r\n  Begin \r\n");
+                    sb.Length = 0;
+                    // The existence test checks TemplateID and Sheet, matching the update
+                    // branch's condition.
+                    sb.Append(" If Not Exists(Select TemplateID From EAP_ReportTemplateFormulas Where TemplateID= '" + EscapeSqlValue(formulasDTO.TemplateID) + "' And Sheet=" + formulasDTO.Sheet + ")\r\n  Begin \r\n");
                     sb.Append(SqlStringHelper(BEOperateType.Create, formulasDTO)).Append("\r\n");
                     sb.Append("End \r\n Else \r\n Begin\r\n");
                     sb.Append(SqlStringHelper(BEOperateType.Update, formulasDTO)).Append("\r\n");
@@ -75,6 +75,7 @@ namespace Ufida.T.EAP.FormReport.BE
             }
             catch (Exception e)
             {
+                result = -1;
                 command.rollback();
                 command.Command.Parameters.Clear();
                 ReportBusinessEntity.WiteLog(querySql + " Execute: " + e.Message); 	

@@ -47,17 +47,17 @@ namespace Ufida.T.TUFO.FormReport.BE
                 PartContext.beginTransaction();
                 foreach (ReportTemplateFormulasDTO _ReportTemplateFormulasDTO in formulasDTOList)
                 {
-                    // strAppend is never cleared, so each pass re-sends the batches of all earlier
-                    // DTOs together with the current one. With three DTOs, the third execute
-                    // carries three upserts.
-                    strAppend.Append(" If Not Exists(Select TemplateID From TUFO_ReportTemplateFormulas Where TemplateID= N'" + EscapeSqlValue(_ReportTemplateFormulasDTO.TemplateID) + "')\r\n  Begin \r\n");
+                    // strAppend is cleared at the start of each pass, so each execute carries only
+                    // the current DTO's upsert; the existence test matches TemplateID and Sheet,
+                    // like the update branch.
+                    strAppend.Length = 0;
+                    strAppend.Append(" If Not Exists(Select TemplateID From TUFO_ReportTemplateFormulas Where TemplateID= N'" + EscapeSqlValue(_ReportTemplateFormulasDTO.TemplateID) + "' And Sheet=" + _ReportTemplateFormulasDTO.Sheet + ")\r\n  Begin \r\n");
                     strAppend.Append(ReportTemplateFormulas.SqlStringHelper(global::Ufida.T.TUFO.FormReport.BE.ReportBusinessEntity.BEOperateType.Create, _ReportTemplateFormulasDTO)).Append("\r\n");
                     strAppend.Append("End \r\n Else \r\n Begin\r\n");
                     strAppend.Append(ReportTemplateFormulas.SqlStringHelper(global::Ufida.T.TUFO.FormReport.BE.ReportBusinessEntity.BEOperateType.Update, _ReportTemplateFormulasDTO)).Append("\r\n");
                     strAppend.Append("End \r\n");
                     strSQL = strAppend.ToString();
-                    // Only the current DTO's parameters are bound. The earlier statements repeated
-                    // in the batch rely on their inline literals.
+                    // Only the current DTO's parameters are bound.
                     SqlParameter[] sqlPara = CreateSqlParameter(_ReportTemplateFormulasDTO);
                      
                     intResult = Command.executeNonQuery(strSQL, sqlPara);
@@ -79,6 +79,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             catch (Exception ex)
             {
+                intResult = -1;
                 PartContext.rollback();
                 PartContext.Command.Parameters.Clear();
                 WiteLog(strSQL + " Execute: " + ex.Message);
