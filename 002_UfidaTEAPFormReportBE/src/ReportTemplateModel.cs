@@ -132,9 +132,11 @@ namespace Ufida.T.EAP.FormReport.BE
                     catch (System.Exception ex)
                     {
                         WiteLog(" Create Module Error At ReportTemplateModel.Create(xxx) \r\n" + ex.Message);
+                        i = -1;
+                        ReportBusinessEntity.Command.rollback();
                     }
                  // The cache is refreshed only when the last executed statement wrote a row. A
-                 // logged exception leaves i at its last value.
+                 // logged exception sets i to -1 and rolls the transaction back.
                  if (i > 0)
                      this.UpdateCache(modelList,templateId);
 
@@ -154,7 +156,7 @@ namespace Ufida.T.EAP.FormReport.BE
         {
             if (this.onDelete(templateID))
             {
-                string strSQL = GetSelectSqlMain() + " Where TemplateID='" + templateID.ToString() + "'";
+                string strSQL = ReportTemplateModel.SqlStringHelper(templateID, BEOperateType.Delete);
                 int i = Del(strSQL);
                 if (i > 0)
                     this.RemoveCache(ReportTemplateModel.cacheKey, templateID.ToString());
@@ -207,11 +209,6 @@ namespace Ufida.T.EAP.FormReport.BE
                     {
 
                         string tempSql = ReportTemplateModel.SqlStringHelper(BEOperateType.Update, modelDTO);
-                        // The report-data flag is appended to the same batch and reuses the
-                        // @TemplateID parameter. Every report row of the template is marked on
-                        // each loop pass, once per sheet in the list.
-                        tempSql += "; Update EAP_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.TemplateModuleChanged) + " Where TemplateId=@TemplateID";
-
                         SqlParameter[] p = this.CreateSqlParameter(modelDTO);
                         i=Command.executeNonQuery(tempSql, p);
 
@@ -223,6 +220,10 @@ namespace Ufida.T.EAP.FormReport.BE
                             i = -1;
                             break;
                         }
+                        // The report-data flag runs as its own statement after the sheet's count
+                        // is checked. Every report row of the template is marked on each loop
+                        // pass, once per sheet in the list.
+                        Command.executeNonQuery("Update EAP_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.TemplateModuleChanged) + " Where TemplateId=@TemplateID", this.CreateSqlParameter(modelDTO));
                     }
                     Command.commit();
 
@@ -233,6 +234,8 @@ namespace Ufida.T.EAP.FormReport.BE
                 catch (System.Exception ex)
                 {
                     WiteLog("Update ReportTemplateModel Error At:ReportTemplateModel.Update(List<>) \r\n" + ex.Message);
+                    i = -1;
+                    ReportBusinessEntity.Command.rollback();
                 }
 
                 // The result reflects only the count from the last statement executed. It is true

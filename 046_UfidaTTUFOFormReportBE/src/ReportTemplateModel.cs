@@ -159,9 +159,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                 }
                 catch (Exception _Err)
                 {
-                    // Exceptions are only logged; the result then depends on the last value of i,
-                    // so a failure after a successful insert can still return true.
+                    // An exception is logged, the transaction rolled back and i set to -1, so the
+                    // method returns false.
                     WiteLog(" Create Module Error At ReportTemplateModel.Create(xxx) \r\n" + _Err.Message);
+                    i = -1;
+                    Command.rollback();
                 }
 
                 // Only a batch whose last insert affected a row refreshes the cache, keeping cache
@@ -191,9 +193,8 @@ namespace Ufida.T.TUFO.FormReport.BE
             int i = -1;
             if (onDelete(templateID))
             {
-                // Del receives a SELECT statement for this template, not a DELETE; what is removed
-                // depends on how Del treats it.
-                string sql = GetSelectSqlMain() + " Where " + "TemplateID" + "=N'" + templateID.ToString().Replace("'", "''") + "'";
+                // Del receives the DELETE statement for this template's rows.
+                string sql = SqlStringHelper(templateID, BEOperateType.Delete);
 
                 i = Del(sql);
                 // The cache is cleared only when rows were affected, so a template with no rows
@@ -244,10 +245,6 @@ namespace Ufida.T.TUFO.FormReport.BE
                 foreach (ReportTemplateModelDTO item in modelList)
                 {
                     string sql = SqlStringHelper(BEOperateType.Update, item);
-                    // Appending the ReportData update to the same batch marks every report using
-                    // this template as changed in the same transaction as the sheet update. The
-                    // count checked below then reflects that batch, not only the sheet row.
-                    sql = sql + "; Update TUFO_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.TrueCheck) + " Where TemplateId=N'" + ("" + item.TemplateID).Replace("'", "''") + "'";
 
                     SqlParameter[] _SqlParameters = CreateSqlParameter(item);
                     {
@@ -263,6 +260,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                             i = -1;
                             break;
                         }
+                        // The ReportData update runs after the sheet's count is checked, in the
+                        // same transaction, and marks every report using this template as changed.
+                        cmd.executeNonQuery("Update TUFO_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.TrueCheck) + " Where TemplateId=N'" + ("" + item.TemplateID).Replace("'", "''") + "'");
                     }
                 }
 
@@ -276,6 +276,8 @@ namespace Ufida.T.TUFO.FormReport.BE
             catch (Exception _Err)
             {
                 WiteLog("Update ReportTemplateModel Error At:ReportTemplateModel.Update(List<>) \r\n" + _Err.Message);
+                i = -1;
+                Command.rollback();
             }
             if (i > 0) return true;
 
