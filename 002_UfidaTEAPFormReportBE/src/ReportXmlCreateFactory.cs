@@ -111,11 +111,11 @@ namespace Ufida.T.EAP.FormReport.BE
                 sb.Append("   ");
                 sb.Append("KeyName");
                 sb.Append("=\"");
-                sb.Append(_ReportKeyWordsDTO.KeyName);
+                sb.Append(System.Security.SecurityElement.Escape(_ReportKeyWordsDTO.KeyName));
                 sb.Append("\"    ");
                 sb.Append("KeyText");
                 sb.Append("=\"");
-                sb.Append(_ReportKeyWordsDTO.KeyText);
+                sb.Append(System.Security.SecurityElement.Escape(_ReportKeyWordsDTO.KeyText));
                 sb.Append("\"    ");
                 sb.Append("KeyType");
                 sb.Append("=\"");
@@ -225,13 +225,13 @@ namespace Ufida.T.EAP.FormReport.BE
                 sb.Append("   ");
                 sb.Append("ParameterText");
                 sb.Append("=\"");
-                sb.Append(_ReportParameterDTO.ParameterText);
+                sb.Append(System.Security.SecurityElement.Escape(_ReportParameterDTO.ParameterText));
                 sb.Append("\"    ");
                 // The attribute keeps the ParamterName spelling of the DTO property. Readers must
                 // match it exactly.
                 sb.Append("ParamterName");
                 sb.Append("=\"");
-                sb.Append(_ReportParameterDTO.ParamterName);
+                sb.Append(System.Security.SecurityElement.Escape(_ReportParameterDTO.ParamterName));
                 sb.Append("\"    ");
                 sb.Append("ReportID");
                 sb.Append("=\"");
@@ -239,7 +239,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 sb.Append("\"    ");
                 sb.Append("Value");
                 sb.Append("=\"");
-                sb.Append(_ReportParameterDTO.Value);
+                sb.Append(System.Security.SecurityElement.Escape(System.Convert.ToString(_ReportParameterDTO.Value)));
                 // Unlike the other builders, the last attribute has no trailing spaces before the
                 // closing "  />".
                 sb.Append("\"");

@@ -95,11 +95,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                 str.Append("   ");
                 str.Append("KeyName");
                 str.Append("=\"");
-                str.Append(_ReportKeyWordsDTO.KeyName);
+                str.Append(System.Security.SecurityElement.Escape(_ReportKeyWordsDTO.KeyName));
                 str.Append("\"    ");
                 str.Append("KeyText");
                 str.Append("=\"");
-                str.Append(_ReportKeyWordsDTO.KeyText);
+                str.Append(System.Security.SecurityElement.Escape(_ReportKeyWordsDTO.KeyText));
                 str.Append("\"    ");
                 str.Append("KeyType");
                 str.Append("=\"");
@@ -218,13 +218,13 @@ namespace Ufida.T.TUFO.FormReport.BE
                 str.Append("   ");
                 str.Append("ParameterText");
                 str.Append("=\"");
-                str.Append(_ReportTypeDTO.ParameterText);
+                str.Append(System.Security.SecurityElement.Escape(_ReportTypeDTO.ParameterText));
                 str.Append("\"    ");
                 // The attribute is spelled ParamterName, like the property, and readers must match
                 // that spelling.
                 str.Append("ParamterName");
                 str.Append("=\"");
-                str.Append(_ReportTypeDTO.ParamterName);
+                str.Append(System.Security.SecurityElement.Escape(_ReportTypeDTO.ParamterName));
                 str.Append("\"    ");
                 str.Append("ReportID");
                 str.Append("=\"");
@@ -232,7 +232,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 str.Append("\"    ");
                 str.Append("Value");
                 str.Append("=\"");
-                str.Append(_ReportTypeDTO.Value);
+                str.Append(System.Security.SecurityElement.Escape(System.Convert.ToString(_ReportTypeDTO.Value)));
                 str.Append("\"");
                 str.Append("  />");
 
