@@ -95,7 +95,7 @@ namespace Ufida.T.EAP.FormReport.BE
 			int _v = -1;
 			if (onDelete(extendId))
 			{
-				string sql = GetSelectSqlMain() + " Where ExtendId='" + extendId + "'";
+				string sql = "Delete From EAP_Report_ClientExtend Where ExtendId='" + extendId + "'";
 				_v = Del(sql);
 			}
 			if (_v > 0)

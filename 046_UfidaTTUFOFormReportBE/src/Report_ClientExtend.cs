@@ -113,7 +113,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 // The id is quote-escaped before it goes into the N'...' literal. A null id
                 // matches ExtendId=N''.
-                string sql = GetSelectSqlMain() + " Where ExtendId=N'" + SqlEscape(extendId) + "'";
+                string sql = "Delete From EAP_Report_ClientExtend Where ExtendId=N'" + SqlEscape(extendId) + "'";
                 ret = Del(sql);
             }
 
