@@ -30,7 +30,7 @@ namespace Ufida.T.EAP.DALREVIK.BE
                 log.Error("message:" + ex.Message);
                 log.Error("stack:" + ex.StackTrace);
                 dbSession.rollback();
-                return null;
+                throw;
             }
             finally
             {
@@ -60,7 +60,8 @@ namespace Ufida.T.EAP.DALREVIK.BE
                 log.Error("stack:" + ex.StackTrace);
                 dbSession.rollback();
 
-                // 出异常的时候无需抛出异常，需要先打印日志
+                // 出异常的时候需要先打印日志，再抛出异常
+                throw;
             }
             finally
             {
@@ -97,6 +98,7 @@ namespace Ufida.T.EAP.DALREVIK.BE
             {
                 log.Error("方法GetUserCtrlTranDBSession异常：message:" + ex.Message);
                 log.Error("stack:" + ex.StackTrace);
+                throw;
             }
 
             return dbSession;
