@@ -216,6 +216,7 @@ namespace Ufida.T.EAP.Monitor.Controller
             catch (Exception ex)
             {
                 logSrv.Error(ex.Message);
+                result = new { Result = false, Error = new { Code = 1, Msg = ex.Message } };
             }
             finally {
                 ReleaseContext();
@@ -224,7 +225,7 @@ namespace Ufida.T.EAP.Monitor.Controller
         }
         private object MobileAppBuy() {
             dynamic data = new AppStoreController().GetData();
-            return null != data && data.groups.Count > 0 ? new { Result = true, Error = new { Code = 0, Msg = "OK" } } as object : new { Result = false, Error = new { Code = 0, Msg = "获取不到应用列表" } } as object;
+            return null != data && data.groups.Count > 0 ? new { Result = true, Error = new { Code = 0, Msg = "OK" } } as object : new { Result = false, Error = new { Code = 1, Msg = "获取不到应用列表" } } as object;
         }
         private object Login() {
             LoginManager lm = new LoginManager();
@@ -300,7 +301,10 @@ namespace Ufida.T.EAP.Monitor.Controller
         }
         private void ReleaseContext()
         {
-            string sessionId = System.Runtime.Remoting.Messaging.CallContext.GetData("c_u_i_d").ToString();
+            object cuid = System.Runtime.Remoting.Messaging.CallContext.GetData("c_u_i_d");
+            if (cuid == null)
+                return;
+            string sessionId = cuid.ToString();
             UserSession session = SessionManager.getSession();
             Object mocked = session["MockContext"];
             session.clear();

@@ -97,13 +97,15 @@ namespace Ufida.T.EAP.Monitor.Tests
         }
 
         [Fact]
-        public void ServiceMonitor_runs_the_configured_check_as_the_monitor_user_an_unknown_check_answers_nothing()
+        public void ServiceMonitor_runs_the_configured_check_as_the_monitor_user_an_unknown_check_answers_a_failure()
         {
             AppDomain.CurrentDomain.AppendPrivatePath(AppDomain.CurrentDomain.BaseDirectory); // the program's bin, where the check is looked for
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into EAP_MonitorConfig(Name,AssemblyName,ClassName) values('sample','Ufida.T.Tests.dll','" + typeof(SampleCheck).FullName + "')");
             Assert.True((bool)get("ServiceMonitor?args=sample")["Result"]);
             Assert.Equal("monitor.user@mail.example", SampleCheck.User);
-            Assert.Equal(JTokenType.Null, get("ServiceMonitor?args=nosuchcheck").Type);
+            JToken unknown = get("ServiceMonitor?args=nosuchcheck");
+            Assert.False((bool)unknown["Result"]);
+            Assert.Equal(1, (int)unknown["Error"]["Code"]);
         }
     }
 }
