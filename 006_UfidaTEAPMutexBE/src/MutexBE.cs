@@ -302,8 +302,8 @@ namespace Ufida.T.EAP.Mutex.BE
             {
                 //建立互斥关系
                 MutexMsgInfo mmInfo = FunctionMutex(dataSource, acaaNum, currUser.UserID, functionTag, currUser.VersionType, out isMutex);
-                // For the two simulate users, this call resets isMutex from its own query alone. A
-                // function-level conflict found just above is then replaced by this result, while
+                // For the two simulate users, this call sets isMutex when its own query finds a
+                // conflict, and a function-level conflict found just above is kept, while
                 // mmInfo still holds the function-level info. For any other user it leaves isMutex
                 // as it was. It throws SessionException when the user is not logged in.
                 SpecialUserIsMutex(dataSource, currUser, ref isMutex);
@@ -387,7 +387,8 @@ namespace Ufida.T.EAP.Mutex.BE
             // Any existing SYS11001 row held by either simulate user in the same version counts as
             // a conflict. Account number is not part of the filter.
             string where = string.Format("functiontag in ('{0}') and userName in('lanmeriasimulateuser','lanmeriasimulateposuser') and Version = '{1}'", functionTag, userInfo.VersionType);
-            mmInfo = GetMutexMessageAsFunction(where, functionTag, out isMutex);
+            bool specialMutex;
+            mmInfo = GetMutexMessageAsFunction(where, functionTag, out specialMutex);
 
             if (mmInfo != null)
             {
@@ -1025,10 +1026,12 @@ namespace Ufida.T.EAP.Mutex.BE
                 return;
             }
             StringBuilder temp = new StringBuilder();
+            Dal.DBSession detailSession = null;
             try
             {
                 MutexBE.log.Warn("RecordDetail:" + sql);
-                var me = Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession(dsName).findDataTable(sql);
+                detailSession = Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession(dsName);
+                var me = detailSession.findDataTable(sql);
                 if (me != null)
                 {
                     MutexBE.log.Warn("RecordDetail_Count:" + me.Rows.Count.ToString());
@@ -1046,6 +1049,13 @@ namespace Ufida.T.EAP.Mutex.BE
             catch (Exception ex)
             {
                 MutexBE.log.Warn(ex.Message);
+            }
+            finally
+            {
+                if (detailSession != null)
+                {
+                    detailSession.close();
+                }
             }
         }
 
@@ -1078,11 +1088,11 @@ namespace Ufida.T.EAP.Mutex.BE
                 }
                 dalSession = Dal.DBSessionFactory.getUserCtrlTranSession(dsName);
                 var reslut = dalSession.findValue(lockTimeSql);
-                // If a value is returned but is not an integer, TryParse sets lockTime to 0 and 0
-                // is returned below, not 120.
-                if (reslut != null && int.TryParse(reslut.ToString(), out lockTime))
+                // If a value is returned but is not an integer, the 120 default is returned below.
+                int parsedLockTime;
+                if (reslut != null && int.TryParse(reslut.ToString(), out parsedLockTime))
                 {
-                    return lockTime;
+                    return parsedLockTime;
                 }
             }
             catch (Exception)
