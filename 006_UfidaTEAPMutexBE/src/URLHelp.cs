@@ -38,9 +38,9 @@ namespace Ufida.T.EAP.Mutex.BE
 				//为了解决修改快照时报错
 				if (strTaskID.IndexOf('#') != -1)
 				{
-					// Cuts at the last '#', so "12#a#b" becomes "12#a"; only the final fragment is
+					// Cuts at the first '#', so "12#a#b" becomes "12"; the whole fragment is
 					// removed.
-					strTaskID = strTaskID.Substring(0, strTaskID.LastIndexOf("#"));
+					strTaskID = strTaskID.Substring(0, strTaskID.IndexOf('#'));
 				}
 
 				return strTaskID;
