@@ -611,10 +611,16 @@ namespace Ufida.T.EAP.Mutex.BE
                 if (accinfo.Length > 0)
                 {
                     DBSession session = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
-                    session.beginTransaction();
-                    returnTable = session.findTable("select cAcc_Num as acaa_Num,cAcc_Name,dsName from eap_account where cacc_num in (" + accinfo + ") and Version = '" + user.VersionType.ToString() + "'");
-                    session.commit();
-                    session.close();
+                    try
+                    {
+                        session.beginTransaction();
+                        returnTable = session.findTable("select cAcc_Num as acaa_Num,cAcc_Name,dsName from eap_account where cacc_num in (" + accinfo + ") and Version = '" + user.VersionType.ToString() + "'");
+                        session.commit();
+                    }
+                    finally
+                    {
+                        session.close();
+                    }
                 }
                 return returnTable;
             }
@@ -717,17 +723,16 @@ namespace Ufida.T.EAP.Mutex.BE
 
 
                 DataTable dt = dbSession.findDataTable(strSql);
-                dbSession.close();
                 return dt;
             }
             catch (Exception Err)
             {
-                dbSession.close();
                 log.Error(Err.Message);
             }
             finally
             {
-                dbSession.close();
+                if (dbSession != null)
+                    dbSession.close();
             }
             return new DataTable();
         }
@@ -792,10 +797,16 @@ namespace Ufida.T.EAP.Mutex.BE
                 accFunctionTag = accFunctionTag.TrimEnd(',');
 
                 DBSession s = DBSessionFactory.getUserCtrlTranSession(user.DataSource);
-                s.beginTransaction();
-                dtLog = s.findTable("select distinct FunctionTag from EAP_MutexContent where FunctionTag in (" + accFunctionTag + ") and FunctionTag = MutexFunction ");
-                s.commit();
-                s.close();
+                try
+                {
+                    s.beginTransaction();
+                    dtLog = s.findTable("select distinct FunctionTag from EAP_MutexContent where FunctionTag in (" + accFunctionTag + ") and FunctionTag = MutexFunction ");
+                    s.commit();
+                }
+                finally
+                {
+                    s.close();
+                }
                 List<String> lstFun = new List<string>();
 
                 foreach (System.Data.DataRow dr in dtLog.DataTable.Rows)
@@ -804,11 +815,12 @@ namespace Ufida.T.EAP.Mutex.BE
                 }
 
                 System.Data.DataTable originTable = dtTask.DataTable.Copy();
-                foreach (System.Data.DataRow dr in dtTask.DataTable.Rows)
+                for (int i = dtTask.DataTable.Rows.Count - 1; i >= 0; i--)
                 {
+                    System.Data.DataRow dr = dtTask.DataTable.Rows[i];
                     if (lstFun.Contains(Convert.ToString(dr["FunctionTag"]).ToLower()) && user.UserID == Convert.ToString(dr["UserID"]))
                     {
-                        originTable.Rows.RemoveAt(dtTask.DataTable.Rows.IndexOf(dr));
+                        originTable.Rows.RemoveAt(i);
                     }
                 }
                 dtLog.DataTable = originTable;
@@ -1105,6 +1117,7 @@ namespace Ufida.T.EAP.Mutex.BE
         {
             //增加账套类型控制
             DBSession testdbSession = DBSessionFactory.getUserCtrlTranSession("uftcenter");
+            testdbSession.close();
             try
             {
                 acaaNum = Convert.ToInt32(acaaNum).ToString();
@@ -1263,7 +1276,7 @@ namespace Ufida.T.EAP.Mutex.BE
                 return;
             }
             UserInfo userInfo = TPContext.Current.User as UserInfo;
-            if (userInfo.IsLogin)
+            if (userInfo != null && userInfo.IsLogin)
             {
                 string strWhere = string.Empty;
                 if (userInfo.IsAdmin)
