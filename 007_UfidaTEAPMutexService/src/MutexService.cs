@@ -842,7 +842,6 @@ namespace Ufida.T.EAP.Mutex.Service
         [Obsolete]
         public MutexMsgInfo IsMutex(string url, string functionTag, string taskID,out bool isMutex)
         {
-            url = url.Replace("'", "''");
             isMutex = false;
             MutexMsgInfo info = new MutexMsgInfo();
             IUser user = TPContext.Current.User;
