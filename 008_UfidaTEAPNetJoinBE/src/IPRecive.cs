@@ -132,16 +132,19 @@ namespace Ufida.T.EAP.NetJoin.BE
                     parameters[8] = parameter;
 
                     session.executeNonQuery(builder.ToString(), parameters);
-                    NCacheManager.SetEnterpriseInfo(enterpriseInfo.EntId, enterpriseInfo);
                 }
                 session.commit();
+                foreach (EnterpriseInfo enterpriseInfo in dto.TPServer.Enterprise)
+                {
+                    NCacheManager.SetEnterpriseInfo(enterpriseInfo.EntId, enterpriseInfo);
+                }
                 session.close();
             }
             catch (Exception ex)
             {
                 session.rollback();
                 logService.Error(ex.Message);
-
+                throw;
             }
             finally
             {
@@ -178,6 +181,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             catch (Exception ex)
             {
                 logService.Error(ex.Message);
+                throw;
             }
             return dto;
         }
