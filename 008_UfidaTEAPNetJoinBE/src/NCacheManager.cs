@@ -13,8 +13,8 @@ namespace Ufida.T.EAP.NetJoin.BE
         const string TMP = "NETJOIN";
 
         /// <summary>
-        /// Same value as ENTERPRISEKEY, so string entries and company entries share one cache name
-        /// and one Hashtable.
+        /// Same value as ENTERPRISEKEY; the cache names differ, so string entries and company
+        /// entries keep separate Hashtables.
         /// </summary>
         public const string TOTALDATAUSERKEY = "8f442ec3-713e-4133-b64c-5d2d828c5426";
 
@@ -29,7 +29,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         }
         private static string GetEnterpriseKey()
         {
-            return ENTERPRISEKEY + TMP;
+            return ENTERPRISEKEY + TMP + "ENTERPRISE";
         }
         private static string GerUserAppKey()
         {
