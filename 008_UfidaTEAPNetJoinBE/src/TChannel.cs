@@ -281,7 +281,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         private TSocketConnectionInfo GenerateConnectInfo(Ufida.T.EAP.NetJoin.DTO.ConfigItem communicateConfig, string host, int port)
         {
             TSocketConnectionInfo connectionInfo = null;
-            if (!string.IsNullOrEmpty(communicateConfig.Proxy.HttpPorxyHost) && communicateConfig.Proxy.HttpPorxyHost.Length > 0)
+            if (!string.IsNullOrEmpty(communicateConfig.Proxy.SocksPorxyHost) && communicateConfig.Proxy.SocksPorxyHost.Length > 0)
             {
                 connectionInfo = new TSocketConnectionInfo(host, port,
                 communicateConfig.Proxy.SocksPorxyHost, communicateConfig.Proxy.SocksPorxyPort, communicateConfig.Proxy.SocksPorxyUser, communicateConfig.Proxy.SocksPorxyPassword, communicateConfig.Proxy.HeartBeat);
@@ -878,7 +878,6 @@ namespace Ufida.T.EAP.NetJoin.BE
                         log.Error(ex.Message);
                         log.Error(ex.StackTrace);
                         log.Error("at TransferData1");
-                        throw;
                     }                    
                     Thread.Sleep(5);
                 }
@@ -1031,7 +1030,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                         }
                         else
                         {
-                            if (CheckBusiType(remainData))
+                            if (remainData.Length >= 8 && CheckBusiType(remainData))
                             {
                                 byte[] messageBuffer = ms.ToArray();
                                 BeginHttp(messageBuffer);
@@ -1116,6 +1115,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                                 Buffer.BlockCopy(inBuffer, 0, twiceData, remainBuffer.Length, inBuffer.Length);
                                 len = len + inBuffer.Length;
                                 ms.Write(twiceData, 0, twiceData.Length);
+                                remainBuffer = new byte[0];
                             }
                             outerBuffer = ms.ToArray();
                         }
