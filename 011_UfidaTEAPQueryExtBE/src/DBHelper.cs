@@ -131,9 +131,16 @@ namespace Ufida.T.EAP.QueryExt.BE
         public static int GetCount(string tableName, string where)
         {
             var db = DBSessionFactory.getDBSession();
-            // This count runs with no explicit transaction.
-            var count = db.getCount(tableName, where);
-            db.close();
+            int count;
+            try
+            {
+                // This count runs with no explicit transaction.
+                count = db.getCount(tableName, where);
+            }
+            finally
+            {
+                db.close();
+            }
 
             return count;
         }
@@ -141,10 +148,17 @@ namespace Ufida.T.EAP.QueryExt.BE
         public static int GetCount(string tableName, string where, Dictionary<string, Object> parameters)
         {
             var db = DBSessionFactory.getDBSession();
-            // The dictionary values are handed to getCount as named values for the where
-            // condition.
-            var count = db.getCount(tableName, where, parameters);
-            db.close();
+            int count;
+            try
+            {
+                // The dictionary values are handed to getCount as named values for the where
+                // condition.
+                count = db.getCount(tableName, where, parameters);
+            }
+            finally
+            {
+                db.close();
+            }
 
             return count;
         }
