@@ -146,7 +146,7 @@ namespace Ufida.T.EAP.QueryExt.BE.Util
                 MultiSql = SqlHelper.GetDBStr(dr[ColOfIndex(dictOfIndexCurrBegin, "MultiSql")]),
                 RangeSql = SqlHelper.GetDBStr(dr[ColOfIndex(dictOfIndexCurrBegin, "RangeSql")]),
 
-                AttachmentType = SqlHelper.GetDBStr(dr["AttachmentType"])
+                AttachmentType = SqlHelper.GetDBStr(dr[ColOfIndex(dictOfIndexCurrBegin, "AttachmentType")])
 
             };
 
