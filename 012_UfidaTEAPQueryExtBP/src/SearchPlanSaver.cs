@@ -395,9 +395,16 @@ namespace Ufida.T.EAP.QueryExt.BP
 			ISearchServiceEvent service = ServiceFactory.getService<ISearchServiceEvent>();
 			try
 			{
-				// A failing configured hook also skips the AfterDeletePlan event. Both failures
-				// are swallowed.
+				// A failing configured hook is logged and does not skip the AfterDeletePlan
+				// event. A failing AfterDeletePlan is swallowed.
 				this.AfterDeleteSearchPland(planInfo.ID.ToString());
+			}
+			catch (Exception hookException)
+			{
+				log.Error(@"AfterDeleteSearchPland:" + hookException.Message + @";" + hookException.StackTrace);
+			}
+			try
+			{
 				service.AfterDeletePlan(planInfo.ID.ToString());
 			}
 			catch (Exception exception)
@@ -700,9 +707,9 @@ namespace Ufida.T.EAP.QueryExt.BP
 			}
 			// Defaults are split on '$'. "$LoginDate" yields two parts. A three-part value carries
 			// an account key in [1] and a keyword in [2], which period() reads. An empty string
-			// yields one part. The null check above only writes a log entry before this Split.
-			string[] begArr = item.BeginDefault.Split('$');
-			strExternalValue = item.BeginDefault;
+			// yields one part. A null default is split and matched as an empty string.
+			strExternalValue = item.BeginDefault ?? string.Empty;
+			string[] begArr = strExternalValue.Split('$');
 			// Membership test is a substring search in the pipe-joined list, so any fragment of it
 			// also passes. DateTimeGetFixDate returns such a value unchanged when no case matches.
 			if (strExternalArr.IndexOf(strExternalValue) > -1 && !string.IsNullOrEmpty(strExternalValue))
@@ -1044,13 +1051,13 @@ namespace Ufida.T.EAP.QueryExt.BP
 						// within the current quarter, then back to day 1. Example: May 20 gives -3
 						// - 1 = -4 months, so January 20, then January 1.
 						DateTime tempTime = dtmServerDateTime.AddMonths(-3 - (dtmServerDateTime.Month - 1) % 3);
-						result = TPDateTime.ToString(tempTime.AddDays(1 - dtmServerDateTime.Day));
+						result = TPDateTime.ToString(tempTime.AddDays(1 - tempTime.Day));
 						break;
 					}
 					// End of the previous quarter is the day before the current quarter starts.
 					// Example: May 20 goes to April 20, then April 1, then March 31.
 					DateTime tempTime2 = dtmServerDateTime.AddMonths(0 - (dtmServerDateTime.Month - 1) % 3);
-					tempTime2 = tempTime2.AddDays(1 - dtmServerDateTime.Day);
+					tempTime2 = tempTime2.AddDays(1 - tempTime2.Day);
 					result = TPDateTime.ToString(tempTime2.AddDays(-1));
 					break;
 				}
