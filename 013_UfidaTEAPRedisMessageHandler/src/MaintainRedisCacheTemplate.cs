@@ -89,13 +89,19 @@ namespace Ufida.T.EAP.RedisMessage.Handler
                 DBSession sqlCtrlSession = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
                 var sql = string.Format(
                        "select name,cachekey,tablename,ruleid from EAP_CacheTemplate");
-                dt = sqlCtrlSession.findDataTable(sql);
-                //强制释放当前会话
-                if (sqlCtrlSession != null)
+                try
                 {
-                    // This line is skipped if findDataTable throws, so the session is then not
-                    // closed on that path.
-                    sqlCtrlSession.close();
+                    dt = sqlCtrlSession.findDataTable(sql);
+                }
+                finally
+                {
+                    //强制释放当前会话
+                    if (sqlCtrlSession != null)
+                    {
+                        // This line also runs when findDataTable throws, so the session is
+                        // closed on that path too.
+                        sqlCtrlSession.close();
+                    }
                 }
                 return dt;
             }
