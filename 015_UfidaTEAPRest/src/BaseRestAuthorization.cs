@@ -16,10 +16,13 @@ namespace Ufida.T.EAP.Rest
 
     public class BaseRestAuthorization : IRestAuthorization
     {
+        [ThreadStatic]
+        private static RestContext _context;
+
         public RestContext Context
         {
-            get;
-            set;
+            get { return _context; }
+            set { _context = value; }
         }
 
         private ILogin _loginSrv;
