@@ -71,7 +71,7 @@ namespace Ufida.T.EAP.Rest
                 {
                     result = new DynamicJsonObject(result as IDictionary<string, object>);
                 }
-                else if (result is ArrayList && (result as ArrayList) is IDictionary<string, object>)
+                else if (result is ArrayList && (result as ArrayList).Count > 0 && (result as ArrayList)[0] is IDictionary<string, object>)
                 {
                     result = new List<DynamicJsonObject>((result as ArrayList).ToArray().Select(x => new DynamicJsonObject(x as IDictionary<string, object>)));
                 }
