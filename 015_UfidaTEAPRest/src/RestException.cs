@@ -31,7 +31,7 @@ namespace Ufida.T.EAP.Rest
         public Dictionary<string, object> GetRenderContentV1()
         {
             var renderContent = new Dictionary<string, object>();
-            var isDebug = HttpContext.Current.Request["IsDebug"] != null && HttpContext.Current.Request["IsDebug"].ToString() == "1";
+            var isDebug = HttpContext.Current.Request.IsLocal && HttpContext.Current.Request["IsDebug"] != null && HttpContext.Current.Request["IsDebug"].ToString() == "1";
 
             if (!string.IsNullOrEmpty(Code))
             {
@@ -49,7 +49,7 @@ namespace Ufida.T.EAP.Rest
         public object GetRenderContent()
         {
             object renderContent = null;
-            var isDebug = HttpContext.Current.Request["IsDebug"] != null && HttpContext.Current.Request["IsDebug"].ToString() == "1";
+            var isDebug = HttpContext.Current.Request.IsLocal && HttpContext.Current.Request["IsDebug"] != null && HttpContext.Current.Request["IsDebug"].ToString() == "1";
 
             if (isDebug)
             {
