@@ -36,7 +36,17 @@ namespace Ufida.T.EAP.Rest
         /// <param name="context">请求的Http上下文</param>
         public void ProcessRequest(HttpContext context)
         {
-           Parse(context);
+            try
+            {
+                Parse(context);
+            }
+            catch (Exception ex)
+            {
+                Context.RestRender.Begin();
+                Context.RestRender.Write(ex);
+                Context.RestRender.End();
+                return;
+            }
           
             //对每个调用执行调用
             Context.RestRender.Begin();
