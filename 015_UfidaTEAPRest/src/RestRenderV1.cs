@@ -190,6 +190,8 @@ namespace Ufida.T.EAP.Rest
             else if (ex is ThreadAbortException)
             {
                 //线程终止异常
+                _hasError = _lastErrorContent != null;
+                return;
             }
             else if (ex is SessionException)
             {
