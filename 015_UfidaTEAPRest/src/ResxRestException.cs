@@ -5,7 +5,7 @@ namespace Ufida.T.EAP.Rest
     public class ResxRestException : RestException
     {
         public ResxRestException(string resxKey)
-            : this(resxKey, ResxHelper.GetResxValue(resxKey), null)
+            : base(resxKey, ResxHelper.GetResxValue(resxKey), null)
         {
         }
 
