@@ -85,7 +85,12 @@ namespace Ufida.T.EAP.SearchControl
         public string ClientTabSelected
         {
             get { return clientTabSelected; }
-            set { clientTabSelected = value; }
+            set
+            {
+                clientTabSelected = value;
+                if (this.TabStrip != null)
+                    this.TabStrip.OnClientTabSelected = value;
+            }
         }
         /// <summary>
         /// 获取方案控件
@@ -375,6 +380,15 @@ namespace Ufida.T.EAP.SearchControl
             {
                 if (TabStrip.Tabs[i].Text == item.Tab.Text)
                 {
+                    for (int j = 0; j < TabPages.Count; j++)
+                    {
+                        if (TabPages[j] != item && TabPages[j].Tab == TabStrip.Tabs[i])
+                        {
+                            TabPages[j].Owner = null;
+                            ((System.Collections.IList)TabPages).RemoveAt(j);
+                            break;
+                        }
+                    }
                     TabStrip.Tabs.RemoveAt(i);
                     MultiPage.PageViews.RemoveAt(i);
                     break;
@@ -534,7 +548,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             foreach (TabPage item in this)
             {
-                item.Owner = this.advSearchControl;
+                item.Owner = null;
             }
             this.InnerList.Clear();
             this.advSearchControl.ClearTabPageItem();
@@ -620,7 +634,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             StringBuilder sb = new StringBuilder();
 
-            sb.AppendFormat(@"<div style=""font-family: MS Sans Serif; font-size: 8pt; color: red"">Error rendering AdvancedSearchControl: " + e.Message + "<br /><br /><pre>" + e.StackTrace + "</pre></div>");
+            sb.Append(@"<div style=""font-family: MS Sans Serif; font-size: 8pt; color: red"">Error rendering AdvancedSearchControl: " + e.Message + "<br /><br /><pre>" + e.StackTrace + "</pre></div>");
 
             return sb.ToString();
         }
@@ -719,6 +733,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             itemContainer = new ItemContainer(HtmlTextWriterTag.Div);
             itemContainer.CssClass = "itemContainer";
+            groupControls.Clear();
             // Items without a RepelGroup are added directly, in list order.
             foreach (FilterControl item in searchItemControls)
             {
