@@ -287,8 +287,8 @@ namespace Ufida.T.EAP.SearchControl
                         writer.AddStyleAttribute("padding-top", "2px");
                         writer.AddStyleAttribute("margin-left", "0px");
                         writer.RenderBeginTag(HtmlTextWriterTag.Div);
-                        // The caption is written as raw HTML without encoding.
-                        writer.Write(" <span id='" + this.ClientID + "_caption' class='pl-top' style='font-family: 宋体; font-size: 12px; height:16px; '>" + this.Caption + "</span>");
+                        // The caption is HTML-encoded before it is written.
+                        writer.Write(" <span id='" + this.ClientID + "_caption' class='pl-top' style='font-family: 宋体; font-size: 12px; height:16px; '>" + System.Web.HttpUtility.HtmlEncode(this.Caption) + "</span>");
                         writer.RenderEndTag();
 
 
