@@ -627,7 +627,7 @@ namespace Ufida.T.EAP.SearchControl
         /// </summary>
         private void CreateChildControlsHierarchy()
         {
-            SearchStyle ss = SearchStyle.MoreField;
+            SearchStyle ss = SearchStyle.MoreFields;
             // A plan that is not saved yet keeps the default style. A saved plan uses the cached
             // style first and asks the service only when that is None, which saves a lookup on
             // each reload of the same plan.
@@ -759,8 +759,12 @@ namespace Ufida.T.EAP.SearchControl
                 htmlTD.Attributes.Add("style", "display:none");
                 htmlTD.Attributes.Add("title", "删除");
                 // The hidden delete link calls a client function with this control's ID and the
-                // plan item id. This happens after RenderCreateClientObjScript may have set a
-                // temporary id, so that id is read at build time.
+                // plan item id. An unsaved plan item gets its temporary id here, and
+                // RenderCreateClientObjScript keeps that same id later.
+                if (this.PlanItem.ID == null)
+                {
+                    this.PlanItem.ID = DateTime.Now.Ticks * -1;
+                }
                 htmlTD.Attributes.Add("onClick", "moeronClick('" + this.ID + "','" + this.PlanItem.ID.ToString() + "')");
                 htmlTD.Attributes.Add("id", "hid_" + this.ID);
                 this.Controls.Add(htmlTD);
