@@ -224,10 +224,10 @@ namespace Ufida.T.EAP.SearchControl
                 }
             }
             EnumItem curitem = null;
-            // Selector ids are matched without regard to case. A null realValue throws here.
+            // Selector ids are matched without regard to case. A null realValue matches nothing.
             foreach (EnumItem item in sDate.sel.EnumItems)
             {
-                if (item.Id.ToLower().Equals(realValue.ToLower()))
+                if (realValue != null && item.Id.ToLower().Equals(realValue.ToLower()))
                 {
                     curitem = item;
                     break;
