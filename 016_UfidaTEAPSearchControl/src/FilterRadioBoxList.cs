@@ -30,8 +30,10 @@ namespace Ufida.T.EAP.SearchControl
                 return;
             }
             filterCtrl.ClearSelection();
-            // FindByValue returns null for an unknown value, which makes this line throw.
-            filterCtrl.Items.FindByValue(value).Selected = true;
+            // FindByValue returns null for an unknown value, which leaves nothing selected.
+            ListItem match = filterCtrl.Items.FindByValue(value);
+            if (match != null)
+                match.Selected = true;
         }
         #endregion
 
