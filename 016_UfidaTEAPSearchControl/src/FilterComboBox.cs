@@ -266,7 +266,7 @@ namespace Ufida.T.EAP.SearchControl
                 value = (refCombo.Value.Replace("undefined", string.Empty));
             }
             //如果设置了TEnumCode属性，那么取Code值作为查询值
-            if (!string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && item.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+            if (!string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && string.Equals(item.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
             {
                 if (!string.IsNullOrEmpty(value))
                 {
@@ -301,7 +301,7 @@ namespace Ufida.T.EAP.SearchControl
                     
                 }
             }
-            if (!string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && item.SearchItem.CtrlInfo.ValueType.ToLower() == "id")
+            if (!string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && string.Equals(item.SearchItem.CtrlInfo.ValueType, "id", StringComparison.OrdinalIgnoreCase))
             {
                 if (!string.IsNullOrEmpty(value))
                 {
@@ -333,7 +333,7 @@ namespace Ufida.T.EAP.SearchControl
                 }
             }
             //如果没有设置枚举码，那么取会单据码Code作为查询值
-            if (string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && item.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+            if (string.IsNullOrEmpty(item.SearchItem.CtrlInfo.EnumName) && string.Equals(item.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
             {
                 // Without an enum, the value comes from Code instead of Value, and a single code
                 // stays unquoted.
@@ -345,7 +345,7 @@ namespace Ufida.T.EAP.SearchControl
                 }
             }
             //如果指定使用Text为查询值
-            if (item.SearchItem.CtrlInfo.ValueType.ToLower() == "text")
+            if (string.Equals(item.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase))
             {
                 value = refCombo.Text.Replace("undefined", string.Empty);
                 if (value.Contains(";"))

@@ -138,7 +138,7 @@ namespace Ufida.T.EAP.SearchControl
                         idd.Name = texts[i];
                     }
                     if (multiRefTextBoxCtrl.RefDataSource == "Eap_EnumItemDTO" &&
-                        PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "text" &&
+                        string.Equals(PlanItem.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase) &&
                         PlanItem.SearchItem.CtrlInfo.EnumName.IndexOf("Freeitem") != -1)
                     {
                         // A negative id from the clock ticks stands for an item with no real key,
@@ -151,11 +151,11 @@ namespace Ufida.T.EAP.SearchControl
                     else
                     {
                         idd.ID = DateTime.Now.Ticks * -1;
-                        if (PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+                        if (string.Equals(PlanItem.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
                         {
                             idd.Code = tmpV;
                         }
-                        else if (PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "text")
+                        else if (string.Equals(PlanItem.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase))
                         {
                             idd.Name = tmpV;
                         }
@@ -211,11 +211,11 @@ namespace Ufida.T.EAP.SearchControl
                     string tmp = string.Empty;
                     if ((DTO)ids[i] != null)
                     {
-                        if (PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+                        if (string.Equals(PlanItem.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
                         {
                             tmp = ((DTO)ids[i]).Code.ToString();
                         }
-                        else if (PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "text")
+                        else if (string.Equals(PlanItem.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase))
                         {
                             tmp = ((DTO)ids[i]).Name.ToString();
                         }

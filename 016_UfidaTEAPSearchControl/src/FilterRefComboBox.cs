@@ -261,10 +261,9 @@ namespace Ufida.T.EAP.SearchControl
                                         index = snNewField.Split('.').Length - 1;
                                         snNewField = snNewField.Split('.')[index].ToString();
                                     }
-                                    // This is a substring test on the whole list, so "price," is
-                                    // also found inside "saleprice," and that column is hidden
-                                    // too.
-                                    if (notAuthfield.IndexOf(snNewField) == -1)
+                                    // A leading comma is put on both sides so only a whole name
+                                    // matches; "price," is not found inside "saleprice,".
+                                    if (("," + notAuthfield).IndexOf("," + snNewField) == -1)
                                     {
                                         if (item.IndexOf('.') > -1)
                                         {
@@ -420,8 +419,8 @@ namespace Ufida.T.EAP.SearchControl
 
         /// <summary>
         /// Compares with case ignored, using the current culture. An empty or missing ValueType, or
-        /// an unknown one, compares by Name. An item whose chosen property is null throws on
-        /// Equals.
+        /// an unknown one, compares by Name. An item whose chosen property is null does not
+        /// match.
         /// </summary>
         private EnumItem getEnumItem(string value, string valueType, IList<EnumItem> eItems)
         {
@@ -452,7 +451,7 @@ namespace Ufida.T.EAP.SearchControl
                         itemValueByType = item.Name;
                         break;
                 }
-                if (itemValueByType.Equals(value, StringComparison.CurrentCultureIgnoreCase))
+                if (itemValueByType != null && itemValueByType.Equals(value, StringComparison.CurrentCultureIgnoreCase))
                     return item;
             }
             return null;
@@ -490,11 +489,11 @@ namespace Ufida.T.EAP.SearchControl
                     item = null;
                 }
             }
-            if (item != null && p.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+            if (item != null && string.Equals(p.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
             {
                 value = item.Code;
             }
-            else if (item != null && p.SearchItem.CtrlInfo.ValueType.ToLower() == "id")
+            else if (item != null && string.Equals(p.SearchItem.CtrlInfo.ValueType, "id", StringComparison.OrdinalIgnoreCase))
             {
                 value = item.Id;
                 if (string.IsNullOrEmpty(value))
@@ -504,7 +503,7 @@ namespace Ufida.T.EAP.SearchControl
             }
             // For a non-enum "code" field the value sent back is normally the Id, so the stored
             // Code is used, falling back to Value when Code is empty.
-            if (string.IsNullOrEmpty(p.SearchItem.CtrlInfo.EnumName) && p.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+            if (string.IsNullOrEmpty(p.SearchItem.CtrlInfo.EnumName) && string.Equals(p.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
             {
                 //当DropDownGrid需要传值code时，接口默认传回来的Value为Id。所以工具箱传入的refShowField为Code.Name时，Code需要赋值
                 //由于对工具箱设置刷新历史数据会有很大影响，故缓兼容方案。
@@ -517,7 +516,7 @@ namespace Ufida.T.EAP.SearchControl
                     value = refComboBox.Value.Replace("undefined", string.Empty);
                 }
             }
-            else if (p.SearchItem.CtrlInfo.ValueType.ToLower() == "text")
+            else if (string.Equals(p.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase))
             {
                 value = refComboBox.Text.Replace("undefined", string.Empty);
             }

@@ -72,16 +72,16 @@ namespace Ufida.T.EAP.SearchControl
                 // An enum code field is converted to the item's code only when the plan item has a
                 // begin value. The checks run in order, so a later matching rule overrides an
                 // earlier one; a "text" ValueType always ends with the text.
-                if (this.PlanItem.SearchItem.CtrlInfo.EnumName != string.Empty && this.PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "code"
+                if (this.PlanItem.SearchItem.CtrlInfo.EnumName != string.Empty && string.Equals(this.PlanItem.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase)
                     && !string.IsNullOrEmpty(this.PlanItem.BeginValue))
                 {
                     value = Ufida.T.EAP.WebController.AjaxEnumService.getEnumItem(value).Code;
                 }
-                if (this.PlanItem.SearchItem.CtrlInfo.EnumName == string.Empty && this.PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "code")
+                if (this.PlanItem.SearchItem.CtrlInfo.EnumName == string.Empty && string.Equals(this.PlanItem.SearchItem.CtrlInfo.ValueType, "code", StringComparison.OrdinalIgnoreCase))
                 {
                     value = refTextBox.Code.Replace("undefined", string.Empty);
                 }
-                if (this.PlanItem.SearchItem.CtrlInfo.ValueType.ToLower() == "text")
+                if (string.Equals(this.PlanItem.SearchItem.CtrlInfo.ValueType, "text", StringComparison.OrdinalIgnoreCase))
                 {
                     value = refTextBox.Text.Replace("undefined", string.Empty);
                 }
