@@ -27,8 +27,8 @@ namespace Ufida.T.EAP.SearchControl
             RefComboBox refCombo = new RefComboBox();
 
             SearchPlanItem item = this.PlanItem;
-            // MaxLength must have a value here, otherwise reading .Value throws.
-            refCombo.TextBox.MaxLength = item.SearchItem.CtrlInfo.MaxLength.Value;
+            // An unset MaxLength gives 0, no limit.
+            refCombo.TextBox.MaxLength = item.SearchItem.CtrlInfo.MaxLength.GetValueOrDefault();
             refCombo.Attributes.Add("class", ("vch-" + item.SearchItem.CtrlInfo.ControlType.ToString()));
             refCombo.AllowEdit = item.SearchItem.CtrlInfo.AllowEdit;
             refCombo.AllowAdd = item.SearchItem.CtrlInfo.AllowAdd;

@@ -27,8 +27,8 @@ namespace Ufida.T.EAP.SearchControl
         protected override WebControl BuildControl()
         {
             MultiRefTextBox filterCtrl = new MultiRefTextBox();
-            // MaxLength must have a value, or .Value throws.
-            filterCtrl.TextBox.MaxLength = PlanItem.SearchItem.CtrlInfo.MaxLength.Value;
+            // An unset MaxLength gives 0, no limit.
+            filterCtrl.TextBox.MaxLength = PlanItem.SearchItem.CtrlInfo.MaxLength.GetValueOrDefault();
             filterCtrl.Attributes.Add("class", "vch-" + PlanItem.SearchItem.CtrlInfo.ControlType.ToString());
             filterCtrl.RefPage = PlanItem.SearchItem.CtrlInfo.RefPage;
             filterCtrl.RefObject = PlanItem.SearchItem.CtrlInfo.DtoName;

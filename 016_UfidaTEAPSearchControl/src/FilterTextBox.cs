@@ -7,7 +7,7 @@ namespace Ufida.T.EAP.SearchControl
 	{
 		protected override Lanmeria.EAP.TSystem.Web.UI.WebControls.WebControl BuildControl()
 		{
-		    var tb = new Lanmeria.EAP.TSystem.Web.UI.WebControls.TextBox { MaxLength = PlanItem.SearchItem.CtrlInfo.MaxLength.Value};
+		    var tb = new Lanmeria.EAP.TSystem.Web.UI.WebControls.TextBox { MaxLength = PlanItem.SearchItem.CtrlInfo.MaxLength.GetValueOrDefault()};
 		    // The CSS class is built from the control type, so each control type can be styled
 		    // separately on the client.
 		    tb.Attributes.Add("class", "vch-" + PlanItem.SearchItem.CtrlInfo.ControlType);
