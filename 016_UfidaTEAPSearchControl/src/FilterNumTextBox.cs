@@ -16,7 +16,8 @@ namespace Ufida.T.EAP.SearchControl
             NumTextBox filterCtrl = new NumTextBox();
             filterCtrl.Attributes.Add("fieldType", "Decimal");
             filterCtrl.Attributes.Add("NegativeFormatColor", "red");
-            filterCtrl.Attributes.Add("maxLength", PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
+            if (PlanItem.SearchItem.CtrlInfo.MaxLength.HasValue)
+                filterCtrl.Attributes.Add("maxLength", PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
             // A precision that is zero or negative is sent as "0".
             filterCtrl.Attributes.Add("precision", PlanItem.SearchItem.CtrlInfo.Precision.Value > 0
                 ? PlanItem.SearchItem.CtrlInfo.Precision.ToString()

@@ -19,8 +19,9 @@ namespace Ufida.T.EAP.SearchControl
                                                            };
             // Max length and multi-select are passed as HTML attributes, so the client script
             // reads them from the element.
-            cmb.Attributes.Add("maxLength",
-                               PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
+            if (PlanItem.SearchItem.CtrlInfo.MaxLength.HasValue)
+                cmb.Attributes.Add("maxLength",
+                                   PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
             cmb.Attributes.Add("multiSelect", this.planItem.SearchItem.CtrlInfo.MultiSelect.ToString());
             return cmb;
         }

@@ -12,8 +12,9 @@ namespace Ufida.T.EAP.SearchControl
         protected override WebControl BuildControl()
         {
             var timeTextBoxCtrl = new TimeTextBox();
-            // Needs CtrlInfo.MaxLength to have a value; an unset MaxLength throws here.
-            timeTextBoxCtrl.Attributes.Add("maxLength", this.PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
+            // An unset CtrlInfo.MaxLength leaves the maxLength attribute out.
+            if (this.PlanItem.SearchItem.CtrlInfo.MaxLength.HasValue)
+                timeTextBoxCtrl.Attributes.Add("maxLength", this.PlanItem.SearchItem.CtrlInfo.MaxLength.Value.ToString());
             timeTextBoxCtrl.Attributes.Add("class", "vch-TextBox");
             timeTextBoxCtrl.Height = Unit.Pixel(20);
             // Marks the field as String, so the time is handled as text.
