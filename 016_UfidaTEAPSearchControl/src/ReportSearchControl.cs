@@ -213,9 +213,9 @@ namespace Ufida.T.EAP.SearchControl
             //更新数据
             if (this.ReportFilterItemControl.ReportFilterItems != null && this.ReportFilterItemControl.ReportFilterItems.Rows.Count > 0)
             {
-                // Keys the filter rows by the plan ID of SearchPlanControl rather than
-                // e.SearchPlan, unlike AfterSavePlan, which uses e.SearchPlan.ID.
-                reportFilterItemService.UpdateReportFilterItems(this.SearchPlanControl.SearchPlan.ID.ToString(), this.ReportFilterItemControl.ReportFilterItems, e.SearchPlan.SearchInfo.Name,"");
+                // Keys the filter rows by e.SearchPlan.ID, the new plan's ID, as AfterSavePlan
+                // does.
+                reportFilterItemService.UpdateReportFilterItems(e.SearchPlan.ID.ToString(), this.ReportFilterItemControl.ReportFilterItems, e.SearchPlan.SearchInfo.Name,"");
             }
         }
 
@@ -298,6 +298,7 @@ namespace Ufida.T.EAP.SearchControl
             }
             //循环表头二次过滤datatable，
             //若其中DSiplay字段值等于true或1，则只能进行明细显示
+            _reportFilterItemControl.Visible = this.ReportType != "0";
             this.ReportFilterItemControl.ReportFilterItems = dt;
             // Any single row whose Display value is "1" or "true" (case-insensitive) locks the
             // display style to 1 and makes it read-only; later rows cannot undo this, and rows
