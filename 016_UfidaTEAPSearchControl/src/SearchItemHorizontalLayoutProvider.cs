@@ -80,7 +80,11 @@ namespace Ufida.T.EAP.SearchControl
                     }
                     //如果当前项上一项为“介于类”，且它输出到了表格中，标识上一个控件在列对应位置上已输出了两个查询控件，且自动插入新行；
                     //如果当前项不是“介于类”，且单元格数等于设置的列数，则自动插入行；
-                    else if ((i > 0 && searchItemControls[i - 1].PlanItem.SearchItem.IsBetween) ||
+                    else if ((i > 0 && (searchItemControls[i - 1].PlanItem.SearchItem.IsBetween ||
+                        searchItemControls[i - 1].PlanItem.SearchItem.CtrlInfo.ControlType ==
+                        Ufida.T.EAP.QueryExt.DTO.ControlType.MultiComboboxTextbox ||
+                        searchItemControls[i - 1].PlanItem.SearchItem.CtrlInfo.ControlType ==
+                        Ufida.T.EAP.QueryExt.DTO.ControlType.MultiVoucherTypeComboboxTextbox)) ||
                         currRow.Cells.Count == planControl.LayoutColumns)
                     {
                         currRow = CreateRow();
