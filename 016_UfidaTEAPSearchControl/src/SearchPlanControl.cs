@@ -1096,7 +1096,7 @@ namespace Ufida.T.EAP.SearchControl
                                 string[] vals = s.Split(':');
 
                                 string f = vals[0];
-                                if (fields.IndexOf("," + f + ",") < 0 && fields.IndexOf("," + f + ":") < 0 && fields.IndexOf("," + f.Replace("_", ".")) < 0)
+                                if (fields.IndexOf("," + f + ",") < 0 && fields.IndexOf("," + f + ":") < 0 && fields.IndexOf("," + f.Replace("_", ".") + ",") < 0 && fields.IndexOf("," + f.Replace("_", ".") + ":") < 0)
                                 {
                                     // Only the 5th and 6th colon-separated parts of a field spec
                                     // are kept with the name. For example, "A:b:c:d:e:f" is added
