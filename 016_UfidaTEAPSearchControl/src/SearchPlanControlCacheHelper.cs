@@ -21,16 +21,19 @@ namespace Ufida.T.EAP.SearchControl
             if (CacheManager.HasCache(CacheName))
             {
                 var cache = CacheManager.getMemoryCache(CacheName);
-                if (cache.Contains(cacheKey))
+                lock (_locker)
                 {
-                    var hashtableData = cache[cacheKey].Clone() as Hashtable;
-                    if (hashtableData == null)
+                    if (cache.Contains(cacheKey))
                     {
-                        throw new Exception(string.Format("SearchPlanControlCacheHelper获取{0}对应Cache内键值为{1}的对象转为Hashtable类型失败，原对象为{2}.", CacheName, cacheKey, cache[cacheKey]));
+                        var hashtableData = cache[cacheKey].Clone() as Hashtable;
+                        if (hashtableData == null)
+                        {
+                            throw new Exception(string.Format("SearchPlanControlCacheHelper获取{0}对应Cache内键值为{1}的对象转为Hashtable类型失败，原对象为{2}.", CacheName, cacheKey, cache[cacheKey]));
+                        }
+                        // The entry is cloned before slot 1 is read; any other cache content under
+                        // this key that is not a Hashtable throws here.
+                        return hashtableData[1];
                     }
-                    // The entry is cloned before slot 1 is read; any other cache content under
-                    // this key that is not a Hashtable throws here.
-                    return hashtableData[1];
                 }
             }
             return null;
