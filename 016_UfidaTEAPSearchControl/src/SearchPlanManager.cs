@@ -566,16 +566,16 @@ namespace Ufida.T.EAP.SearchControl
 		/// </summary>
 		public void SavaSelectedPlan()
 		{
-			OnBeforeSavePlan(new PlanManageEventArgs(PlanControl.SearchPlan));
 			if (PlanControl != null)
 			{
+				OnBeforeSavePlan(new PlanManageEventArgs(PlanControl.SearchPlan));
 				var sp = PlanControl.SearchPlan;
 				if (sp != null)
 				{
 					SearchService.UpdateSearchPlanInfo(sp);
 				}
+				OnAfterSavePlan(new PlanManageEventArgs(PlanControl.SearchPlan));
 			}
-			OnAfterSavePlan(new PlanManageEventArgs(PlanControl.SearchPlan));
 		}
 
 		/// <summary>
@@ -705,6 +705,10 @@ namespace Ufida.T.EAP.SearchControl
 		public void OkClickBeforeSavePlan()
 		{
 			//判断保存方案的 是个人方案 并且 保存的方案名称 和个人方案名称一样  给出提示 （如果不是个人方案：直接保存为个人方案）
+			if (PlanControl == null || PlanControl.SearchPlan == null)
+				return;
+			if (string.IsNullOrWhiteSpace(Ufida.T.EAP.DataStruct.Context.TPContext.Current.User?.UserID))
+				throw new ErrorInfo.ServiceException("获取登录用户信息失败。");
 			string targetPlanid = SearchService.IsExistUserPlan(PlanControl.SearchPlan.PlanName,
 				this.SearchName, Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.UserID);
 			if (targetPlanid != string.Empty)
