@@ -116,7 +116,8 @@ namespace Ufida.T.EAP.SearchControl
                 base.Load();
                 // This only runs when the hidden-field state is missing. Real posted state is left
                 // as is.
-                if (this.ControlState == null || this.ViewState == null)
+                if (this.ControlState == null && this.ViewState == null
+                    && Page.Request.Form["CtrlId"] != null)
                 {
                     String stateKey =
                         Page.Request.Form["StateKey"];
