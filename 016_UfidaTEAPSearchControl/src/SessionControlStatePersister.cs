@@ -69,6 +69,7 @@ namespace Ufida.T.EAP.SearchControl
                 }
                 catch
                 {
+                    throw;
                 }
 
             }
