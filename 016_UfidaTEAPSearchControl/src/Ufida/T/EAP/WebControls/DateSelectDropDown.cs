@@ -581,7 +581,7 @@ namespace Ufida.T.EAP.WebControls
             this.prequarter1 = Ufida.T.EAP.DataStruct.TPDateTime.ToString(LoginDate.AddDays(1 - LoginDate.Day).AddMonths(-3 - (LoginDate.Month - 1) % 3));
             // This steps back to the same day in the quarter's first month, then to day 1, then
             // one day before it. For example, 20 May becomes 20 Apr, then 1 Apr, then 31 Mar.
-            this.prequarter2 = Ufida.T.EAP.DataStruct.TPDateTime.ToString(LoginDate.AddMonths(0 - (LoginDate.Month - 1) % 3).AddDays(1 - LoginDate.Day).AddDays(-1));
+            this.prequarter2 = Ufida.T.EAP.DataStruct.TPDateTime.ToString(LoginDate.AddMonths(0 - (LoginDate.Month - 1) % 3).AddDays(1 - LoginDate.AddMonths(0 - (LoginDate.Month - 1) % 3).Day).AddDays(-1));
             //去年
             this.preyear1 = Ufida.T.EAP.DataStruct.TPDateTime.ToString(DateTime.Parse(LoginDate.ToString("yyyy-01-01")).AddYears(-1));
             this.preyear2 = Ufida.T.EAP.DataStruct.TPDateTime.ToString(DateTime.Parse(LoginDate.ToString("yyyy-01-01")).AddDays(-1));
