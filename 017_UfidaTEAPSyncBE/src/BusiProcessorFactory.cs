@@ -46,7 +46,8 @@ namespace Ufida.T.EAP.Sync.BE
             }
             catch (Exception ex)
             {
-                log.Error(ex.Message);
+                log.Error(implateClassName + ": " + ex.ToString());
+                BusiProcessorFactory.updateProcessor.Remove(implateClassName);
             }
         }
 

@@ -32,7 +32,7 @@ namespace Ufida.T.EAP.Sync.BE
             {
                 queryProcessor.Add(queryClass, dllPath);
                 // Runs only for a class not seen before, so a later call with the same class never
-                // reloads it.
+                // reloads it; a class that failed to load is forgotten and tried again.
                 RegisterActivator(queryClass, dllPath);
             }
         }
@@ -62,6 +62,7 @@ namespace Ufida.T.EAP.Sync.BE
             {
                 log.Error(ex.Message);
                 log.Error(ex.StackTrace);
+                queryProcessor.Remove(queryClass);
             }
         }
 
