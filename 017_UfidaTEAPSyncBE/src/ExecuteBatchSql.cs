@@ -47,8 +47,8 @@ namespace Ufida.T.EAP.Sync.BE
                         {
                             conn.beginTransaction();
                             conn.executeNonQuery(subbuilder.ToString());
-                            // On failure the builder is not reset, so the failed statements carry
-                            // over into the next batch and run again.
+                            // On failure the builder is reset in the catch as well, so the failed
+                            // statements do not run again in the next batch.
                             subbuilder = new StringBuilder();
                             conn.commit();
                             flag = 0;
@@ -58,6 +58,8 @@ namespace Ufida.T.EAP.Sync.BE
                             conn.rollback();
                             list.Add(ex.Message + subbuilder.ToString());
                             log.Fatal(ex.Message + subbuilder.ToString());
+                            subbuilder = new StringBuilder();
+                            flag = 0;
                         }
                     }
                 }
@@ -112,6 +114,8 @@ namespace Ufida.T.EAP.Sync.BE
                             conn.rollback();
                             list.Add(ex.Message + subbuilder.ToString());
                             log.Fatal(ex.Message + subbuilder.ToString());
+                            subbuilder = new StringBuilder();
+                            flag = 0;
                         }
                     }
                 }
