@@ -47,7 +47,7 @@ namespace Ufida.T.EAP.Sync.BE
             DataTable tables = new DataTable();
             if (resultrow > 0)
             {
-                pagecount = resultrow / pagesize;
+                pagecount = (resultrow - 1) / pagesize;
                 for (int i = 0; i <= pagecount; i++)
                 {
                     tables = GetData(tbInfo, i + 1, pagesize, premaxts);
@@ -73,7 +73,7 @@ namespace Ufida.T.EAP.Sync.BE
             if (resultrow > 0)
             {
                 CreateTable(tbInfo);
-                pagecount = resultrow / pagesize;
+                pagecount = (resultrow - 1) / pagesize;
                 for (int i = 0; i <= pagecount; i++)
                 {
                     string strbuff = ReadRenneTiaSQL(tbInfo, i + 1, pagesize, premaxts);
@@ -119,7 +119,7 @@ namespace Ufida.T.EAP.Sync.BE
                 resultrow = int.Parse(rows[0].ToString());
                 if (resultrow > 0 & hastsField)
                     maxts = DataTools.Byte2String((byte[])rows[1]);
-                else
+                else if (!hastsField)
                     maxts = "0000000000000000";
             }
             return resultrow;
@@ -239,6 +239,7 @@ namespace Ufida.T.EAP.Sync.BE
             catch (Exception exp)
             {
                 log.Error(exp.Message);
+                throw;
             }
             finally
             {
@@ -258,6 +259,7 @@ namespace Ufida.T.EAP.Sync.BE
             catch (Exception exp)
             {
                 log.Error(exp.Message);
+                throw;
             }
             return dt;
         }
@@ -289,7 +291,8 @@ namespace Ufida.T.EAP.Sync.BE
                     }
                     else if (strtype.IndexOf("image") == 0)
                     {
-                        sv.Append("" + reader.GetByte(i).ToString() + ",");
+                        byte[] img = (byte[])reader.GetValue(i);
+                        sv.Append("X'" + BitConverter.ToString(img).Replace("-", "") + "',");
                     }
 
                     else if (strtype.IndexOf("uniqueidentifier") == 0)
