@@ -45,10 +45,12 @@ namespace Ufida.T.EAP.Sync.BE
         /// <returns></returns>
         protected virtual int GetRowCount()
         {
-            SQLiteCommand selectcmd = new SQLiteCommand();
+            using (SQLiteCommand selectcmd = new SQLiteCommand())
+            {
             selectcmd.Connection = _SQLiteCon;
             selectcmd.CommandText = "select count(*) from " + TableName();
-            SQLiteDataReader dr = selectcmd.ExecuteReader();
+            using (SQLiteDataReader dr = selectcmd.ExecuteReader())
+            {
             int count = 0;
             while (dr.Read())
             {
@@ -56,6 +58,8 @@ namespace Ufida.T.EAP.Sync.BE
             }
             dr.Close();
             return count;
+            }
+            }
 
         }
         protected virtual string GetPageSqlStr(string tablename, string strFields, int currentpage, int pagesize)

@@ -44,10 +44,12 @@ namespace Ufida.T.EAP.Sync.BE
         }
         protected override int GetRowCount()
         {
-            SQLiteCommand selectcmd = new SQLiteCommand();
+            using (SQLiteCommand selectcmd = new SQLiteCommand())
+            {
             selectcmd.Connection = _SQLiteCon;
             selectcmd.CommandText = "select count(*) from " + TableNameOriginal();
-            SQLiteDataReader dr = selectcmd.ExecuteReader();
+            using (SQLiteDataReader dr = selectcmd.ExecuteReader())
+            {
             int count = 0;
             while (dr.Read())
             {
@@ -55,6 +57,8 @@ namespace Ufida.T.EAP.Sync.BE
             }
             dr.Close();
             return count;
+            }
+            }
 
         }
         protected override string GetPageSqlStr(string tablename, string strFields, int currentpage, int pagesize)

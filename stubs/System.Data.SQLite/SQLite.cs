@@ -21,7 +21,7 @@ namespace System.Data.SQLite
         public override string ToString() { return "Data Source=" + DataSource + ";Version=3"; }
     }
 
-    public sealed class SQLiteCommand
+    public sealed class SQLiteCommand : IDisposable
     {
         internal readonly SqliteCommand Inner = new SqliteCommand();
         private SQLiteConnection connection;
@@ -30,9 +30,10 @@ namespace System.Data.SQLite
         public string CommandText { get { return Inner.CommandText; } set { Inner.CommandText = value; } }
         public int ExecuteNonQuery() { return Inner.ExecuteNonQuery(); }
         public SQLiteDataReader ExecuteReader() { return new SQLiteDataReader(Inner.ExecuteReader()); }
+        public void Dispose() { Inner.Dispose(); }
     }
 
-    public sealed class SQLiteDataReader
+    public sealed class SQLiteDataReader : IDisposable
     {
         private readonly SqliteDataReader inner;
         internal SQLiteDataReader(SqliteDataReader reader) { inner = reader; }
@@ -41,6 +42,7 @@ namespace System.Data.SQLite
         public bool IsClosed { get { return inner.IsClosed; } }
         public bool Read() { return inner.Read(); }
         public void Close() { inner.Close(); }
+        public void Dispose() { inner.Dispose(); }
         public int GetInt32(int i) { return inner.GetInt32(i); }
         public string GetString(int i) { return inner.GetString(i); }
         public object GetValue(int i) { return inner.GetValue(i); }
