@@ -60,6 +60,7 @@ namespace Ufida.T.EAP.Sync.BE
         {
             string res = premaxTs;
             string tmpStr = string.Empty;
+            bool failed = false;
             foreach (var tbInfo in tables)
             {
                 try
@@ -86,7 +87,13 @@ namespace Ufida.T.EAP.Sync.BE
                 catch (Exception e1)
                 {
                     log.Error(tbInfo.Name + "\r\n" + e1.Message + "\r\n" + e1.StackTrace);
+                    failed = true;
                 }
+            }
+
+            if (failed)
+            {
+                return premaxTs;
             }
 
             // An empty result becomes sixteen zeros, which sorts before any real stamp of that

@@ -128,6 +128,7 @@ namespace Ufida.T.EAP.Sync.BE
 		#region 生成SQLite数据库的帮助方法
 		public string CreateTableAndInsertValueForSqlite(List<SyncTableInfo> tables, string localMaxTs, string preMaxTs, SQLiteCommand cmd)
 		{
+			bool failed = false;
 			foreach (SyncTableInfo syntable in tables)
 			{
 				try
@@ -148,7 +149,12 @@ namespace Ufida.T.EAP.Sync.BE
 				catch (Exception ex)
 				{
 					log.Error(syntable.Name + "\r\n" + ex.Message + "\r\n" + ex.StackTrace);
+					failed = true;
 				}
+			}
+			if (failed)
+			{
+				return preMaxTs;
 			}
 			if (localMaxTs.Trim().Length < 1)
 			{
