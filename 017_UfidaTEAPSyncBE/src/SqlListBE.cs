@@ -120,6 +120,8 @@ namespace Ufida.T.EAP.Sync.BE
 				{
 					fileInfo.UpdateDBFileInfo(fileid, null, null, null, true);
 				}
+				localMaxTs = premaxts;
+				localOtherMaxTs = preOtherMaxTs;
 				dbFullName = string.Empty;
 			}
 			return new List<string>() { localMaxTs, localOtherMaxTs };
@@ -311,6 +313,7 @@ namespace Ufida.T.EAP.Sync.BE
 			catch(Exception exp)
 			{
 				log.Error(exp.Message);
+				this.ConSQLite.Close();
 				#region 生成sqlite数据库异常，删除文件夹中的数据库文件
 				if (!string.IsNullOrEmpty(fileid))
 				{
@@ -344,6 +347,8 @@ namespace Ufida.T.EAP.Sync.BE
 					string strBackupPath = path.Replace(".db", "_back.db");
 					File.Copy(path, strBackupPath);
 					string strZipPath = strBackupPath.Replace(".db", "ziped.zip");
+					FilePaths.Clear();
+					FilePaths.Add(strBackupPath);
 					dbziped.FileNamesToZIP = FilePaths;
 					dbziped.FileNameZipped = strZipPath;
 					dbziped.ZipFiles(string.Empty);
@@ -452,9 +457,10 @@ namespace Ufida.T.EAP.Sync.BE
 				log.Warn(ex.Message);
 				throw new PlatformException("解压zip文件发生异常", "Sync_0011", new Exception("解压zip文件发生异常"));
 			}
+			SQLiteConnection conn = null;
 			try
 			{
-				SQLiteConnection conn = new SQLiteConnection();
+				conn = new SQLiteConnection();
 				SQLiteConnectionStringBuilder connstr = new SQLiteConnectionStringBuilder();
 				connstr.DataSource = strSingleSQLitePath.ToString();
 				conn.ConnectionString = connstr.ToString();
@@ -489,6 +495,12 @@ namespace Ufida.T.EAP.Sync.BE
 			catch (Exception ex)
 			{
 				log.Warn(ex.Message);
+				if (conn != null)
+				{
+					conn.Dispose();
+				}
+				File.Delete(strSingleSQLitePath);
+				File.Delete(strZippedPath);
 				throw new PlatformException("解析unzip文件发生异常", "Sync_0012", new Exception("解析unzip文件发生异常"));
 			}
 		}
