@@ -151,7 +151,7 @@ namespace Ufida.T.EAP.Sync.BE
                     {
                         info.SQL = cnode.InnerText;
                     }
-                    else
+                    else if (cnode.NodeType == XmlNodeType.Element)
                     {
                         info.Synctype = cnode.InnerText;
                     }
