@@ -105,10 +105,10 @@ namespace Ufida.T.EAP.Sync.BE
         public int ExecuteNonQuery(string sql)
         {
             DBSession session = DBSessionFactory.getDBSession();
-            sql =sql.ToLower();
-            if (sql.LastIndexOf("where") > 0)                
+            int whereIndex = sql.LastIndexOf("where", StringComparison.OrdinalIgnoreCase);
+            if (whereIndex > 0)                
             {
-                sql = sql + " And BAPType=" + SyncFileInfo.GetCurrentUserType();
+                sql = sql.Substring(0, whereIndex + 5) + " (" + sql.Substring(whereIndex + 5) + ") And BAPType=" + SyncFileInfo.GetCurrentUserType();
             }
             else {
                 sql = sql + " where BAPType=" + SyncFileInfo.GetCurrentUserType();
