@@ -32,8 +32,7 @@ namespace Ufida.T.EAP.Voucher.Formula
 
         public static bool IsString(string value)
         {
-            // Only text already wrapped in double quotes counts; a value like abc fails, so
-            // callers that only check this leave such values without a formula.
+            // Only text already wrapped in double quotes counts; a value like abc fails.
             return Regex.IsMatch(value, "^\".*\"$");
         }
 
@@ -211,7 +210,7 @@ namespace Ufida.T.EAP.Voucher.Formula
                                     {
                                         formula = $"Convert.ToDecimal(dto.DynamicPropertyValues[{a}].ToString())";
                                     }
-                                    else if (AdaptUtils.IsString(dto.DynamicPropertyValues[a].ToString()))
+                                    else
                                     {
                                         formula =
                                             $"dto.DynamicPropertyValues[{a}]";
@@ -267,7 +266,7 @@ namespace Ufida.T.EAP.Voucher.Formula
                                 {
                                     formula = $"Convert.ToDecimal(dto.{detailName}[{detailIndex}].DynamicPropertyValues[{a}].ToString())";
                                 }
-                                else if (AdaptUtils.IsString(dynamicValueList[a].ToString()))
+                                else
                                 {
                                     formula =
                                         $"dto.{detailName}[{detailIndex}].DynamicPropertyValues[{a}]";
