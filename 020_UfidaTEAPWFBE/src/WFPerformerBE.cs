@@ -220,7 +220,7 @@ namespace Ufida.T.EAP.WF.BE
             var depPositionCts = new List<DepPositionCt>();
             foreach (DataRow dr in dt.Rows)
             {
-                var dId = int.Parse(dr["iddepartment"].ToString());
+                var dId = dr["iddepartment"] == DBNull.Value ? 0 : int.Parse(dr["iddepartment"].ToString());
                 var pos = dr["position"].ToString();
                 var ct = int.Parse(dr["ct"].ToString());
                 depPositionCts.Add(new DepPositionCt { DepartmentId = dId, Ct = ct, Position = pos });
