@@ -80,11 +80,11 @@ namespace Ufida.T.EAP.WF.BE
                 // plain table name.
                 string tableName = result.Rows[i]["tablename"].ToString();
                 string bizcode = EscapeSqlLiteral(result.Rows[i]["bizcode"].ToString());
-                // The three deletes are sent as one batch, and the key is the code joined directly
-                // to the ID, for example code AB with ID 12 gives AB12.
-                PersistUtil.ExecuteSql(" delete from eap_wftask WHERE BizCode= '" + bizcode + "' and EntityCode+convert(varchar,EntityID) NOT IN (SELECT code + convert(varchar,id) FROM " + tableName + ")" +
-                    "  delete from eap_wfauditlog WHERE BizCode = '" + bizcode + "' and EntityCode+convert(varchar, EntityID) NOT IN (SELECT code + convert(varchar, id) FROM " + tableName + ")" +
-                    "  delete from eap_wfinprocess WHERE BizCode = '" + bizcode + "' and EntityCode+convert(varchar, EntityID) NOT IN (SELECT code + convert(varchar, id) FROM " + tableName + ") ");
+                // The three deletes are sent as one batch, and a row is kept while the document
+                // table has a row with the same code and the same ID.
+                PersistUtil.ExecuteSql(dataSource, " delete from eap_wftask WHERE BizCode= '" + bizcode + "' and NOT EXISTS (SELECT 1 FROM " + tableName + " t WHERE t.code = eap_wftask.EntityCode and t.id = eap_wftask.EntityID)" +
+                    "  delete from eap_wfauditlog WHERE BizCode = '" + bizcode + "' and NOT EXISTS (SELECT 1 FROM " + tableName + " t WHERE t.code = eap_wfauditlog.EntityCode and t.id = eap_wfauditlog.EntityID)" +
+                    "  delete from eap_wfinprocess WHERE BizCode = '" + bizcode + "' and NOT EXISTS (SELECT 1 FROM " + tableName + " t WHERE t.code = eap_wfinprocess.EntityCode and t.id = eap_wfinprocess.EntityID) ");
             }
             return true;
         }
