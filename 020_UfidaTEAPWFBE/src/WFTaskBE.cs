@@ -182,7 +182,7 @@ namespace Ufida.T.EAP.WF.BE
                 else
                 {
                     // This closes the brackets opened above when there is no department filter.
-                    sqlWhere += " ) ";
+                    sqlWhere += " )) ";
                 }
             }
             else
