@@ -273,10 +273,10 @@ namespace Ufida.T.EAP.WF.Services {
                 foreach (DepPositionUsers dp in positionUser) {
                     dpUserIds.AddRange(dp.UserIds);
                 }
-                dpUserIds = dpUserIds.Distinct().ToList();
+                dpUserIds = dpUserIds.Select(m => m.ToLower()).Distinct().ToList();
                 foreach (string userID in dpUserIds) {
-                    // Dictionary keys are lowercase, but position user IDs are looked up as
-                    // returned, so an ID in a different case is skipped.
+                    // Dictionary keys are lowercase, and position user IDs are lowercased above
+                    // before lookup.
                     if (dict.ContainsKey(userID)) {
                         string personName = dict[userID].PersonName;
                         string userName = dict[userID].Name + " （" + personName + "）";
