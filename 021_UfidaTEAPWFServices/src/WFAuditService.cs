@@ -1001,7 +1001,7 @@ namespace Ufida.T.EAP.WF.Services
 
         /// <summary>
         /// The engine is built from paramObj before the entity may be swapped below. The lock is
-        /// taken outside the try block, so it is released only if Execute is reached.
+        /// taken outside the try block and is released after the reload or Execute, even if they throw.
         /// </summary>
         public void WFSubmit(WFParameter paramObj)
         {
@@ -1010,12 +1010,12 @@ namespace Ufida.T.EAP.WF.Services
             {
                 WFLockUtil.AddLock(paramObj);
             }
-            if (string.IsNullOrEmpty(paramObj.Entity.Code))
-            {
-                paramObj.Entity = VoucherUtilBP.GetDTOByID(VoucherUtilBP.GetDTOByBizCode(paramObj.BizCode), paramObj.Entity.ID, 0);
-            }
             try
             {
+                if (string.IsNullOrEmpty(paramObj.Entity.Code))
+                {
+                    paramObj.Entity = VoucherUtilBP.GetDTOByID(VoucherUtilBP.GetDTOByBizCode(paramObj.BizCode), paramObj.Entity.ID, 0);
+                }
                 engine.Execute();
             }
             finally
@@ -1466,8 +1466,10 @@ namespace Ufida.T.EAP.WF.Services
             XmlDocument doc = new XmlDocument();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.IgnoreComments = true;
-            XmlReader reader = XmlReader.Create(configPath, settings);
-            doc.Load(reader);
+            using (XmlReader reader = XmlReader.Create(configPath, settings))
+            {
+                doc.Load(reader);
+            }
             XmlNode root = doc.DocumentElement;
             if (root != null)
             {
@@ -1585,8 +1587,10 @@ namespace Ufida.T.EAP.WF.Services
             XmlDocument doc = new XmlDocument();
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.IgnoreComments = true;
-            XmlReader reader = XmlReader.Create(configPath, settings);
-            doc.Load(reader);
+            using (XmlReader reader = XmlReader.Create(configPath, settings))
+            {
+                doc.Load(reader);
+            }
             XmlNode root = doc.DocumentElement;
             if (root != null)
             {
