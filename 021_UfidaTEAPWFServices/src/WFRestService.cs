@@ -37,10 +37,9 @@ namespace Ufida.T.EAP.WF.Services
                 var workflowService = ServiceFactory.getService<IWFDataService>();
                 log.Action = workflowService.GetAction(log.AuditAction);
                 log.Status = workflowService.GetStatus(log.AuditAction);
-                // Unlike the table version, this relabels the log with action "4" itself, not the
-                // one before it.
+                // Like the table version, this relabels the log before the one with action "4".
                 if (log.AuditAction.ToString() == "4" && i > 0) {
-                    log.Action = "终审通过";
+                    logList[i - 1].Action = "终审通过";
                 }
             }
             if (taskList.Count == 0 && logList.Count > 1 &&
