@@ -68,9 +68,10 @@ namespace Ufida.T.EAP.WF.Services
             }
             catch (Exception)
             {
-                // A failed update is rolled back and not rethrown, so AfterClearOperator still
-                // returns true.
+                // A failed update is rolled back and rethrown, so AfterClearOperator returns
+                // false.
                 dBSession.rollback();
+                throw;
             }
             finally
             {
