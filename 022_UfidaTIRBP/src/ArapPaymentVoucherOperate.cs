@@ -100,7 +100,7 @@ namespace Ufida.T.IR.BP
                 }
 
                 // For a foreign currency, the header and each settle line are converted from their
-                // current values. In the native branch, each line's home amount is copied from its
+                // original amounts. In the native branch, each line's home amount is copied from its
                 // original amount, and both totals are added onto the existing header totals.
                 if (!dto.Currency.IsNative)
                 {
@@ -110,7 +110,7 @@ namespace Ufida.T.IR.BP
                         dto.Amount = FI.FIUtils.FromOriginalityToNative(dto.OrigAmount, dto.Currency, exchangeRate);
                         foreach (ArapMultiSettleDetailDTO multiSettleDetailDTO in dto.ArapMultiSettleDetails)
                         {
-                            multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.Amount, dto.Currency, exchangeRate);
+                            multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.OrigAmount, dto.Currency, exchangeRate);
                         }
                     }
                     else
@@ -218,7 +218,7 @@ namespace Ufida.T.IR.BP
                     dto.Amount = FI.FIUtils.FromOriginalityToNative(dto.OrigAmount, dto.Currency, exchangeRate);
                     foreach (ArapMultiSettleDetailDTO multiSettleDetailDTO in dto.ArapMultiSettleDetails)
                     {
-                        multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.Amount, dto.Currency, exchangeRate);
+                        multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.OrigAmount, dto.Currency, exchangeRate);
                     }
                 }
                 else

@@ -108,7 +108,7 @@ namespace Ufida.T.IR.BP
                         dto.Amount = FI.FIUtils.FromOriginalityToNative(dto.OrigAmount, dto.Currency, exchangeRate);
                         foreach(ArapMultiSettleDetailDTO multiSettleDetailDTO in dto.ArapMultiSettleDetails)
                         {
-                            multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.Amount, dto.Currency, exchangeRate);
+                            multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.OrigAmount, dto.Currency, exchangeRate);
                         }
                     }
                     else
@@ -213,7 +213,7 @@ namespace Ufida.T.IR.BP
                     dto.Amount = FI.FIUtils.FromOriginalityToNative(dto.OrigAmount, dto.Currency, exchangeRate);
                     foreach (ArapMultiSettleDetailDTO multiSettleDetailDTO in dto.ArapMultiSettleDetails)
                     {
-                        multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.Amount, dto.Currency, exchangeRate);
+                        multiSettleDetailDTO.Amount = FI.FIUtils.FromOriginalityToNative(multiSettleDetailDTO.OrigAmount, dto.Currency, exchangeRate);
                     }
                 }
                 else

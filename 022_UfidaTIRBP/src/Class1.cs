@@ -146,9 +146,8 @@ namespace Ufida.T.IR.BP
 
                         foreach (ArapMultiSettleDetailDTO detail in to.ArapMultiSettleDetails)
                         {
-                            // Each row's Amount is converted in place, so it must still hold the
-                            // original-currency value at this point.
-                            detail.Amount = FIUtils.FromOriginalityToNative(detail.Amount, to.Currency, exchangeRate);
+                            // Each row's Amount is converted from its original-currency amount.
+                            detail.Amount = FIUtils.FromOriginalityToNative(detail.OrigAmount, to.Currency, exchangeRate);
                         }
                     }
                     else //币种兑换率为空，无法处理，报错。
@@ -271,7 +270,7 @@ namespace Ufida.T.IR.BP
 
                     foreach (ArapMultiSettleDetailDTO detail in arapReceivePay.ArapMultiSettleDetails)
                     {
-                        detail.Amount = FIUtils.FromOriginalityToNative(detail.Amount, arapReceivePay.Currency, exchangeRate);
+                        detail.Amount = FIUtils.FromOriginalityToNative(detail.OrigAmount, arapReceivePay.Currency, exchangeRate);
                     }
                 }
                 else
@@ -395,7 +394,7 @@ namespace Ufida.T.IR.BP
 
                         foreach (ArapMultiSettleDetailDTO detail in to.ArapMultiSettleDetails)
                         {
-                            detail.Amount = FIUtils.FromOriginalityToNative(detail.Amount, to.Currency, exchangeRate);
+                            detail.Amount = FIUtils.FromOriginalityToNative(detail.OrigAmount, to.Currency, exchangeRate);
                         }
                     }
                     else //币种兑换率为空，无法处理，报错。
@@ -502,7 +501,7 @@ namespace Ufida.T.IR.BP
 
                     foreach (ArapMultiSettleDetailDTO detail in arapReceivePay.ArapMultiSettleDetails)
                     {
-                        detail.Amount = FIUtils.FromOriginalityToNative(detail.Amount, arapReceivePay.Currency, exchangeRate);
+                        detail.Amount = FIUtils.FromOriginalityToNative(detail.OrigAmount, arapReceivePay.Currency, exchangeRate);
                     }
                 }
                 else
