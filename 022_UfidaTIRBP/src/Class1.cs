@@ -511,7 +511,7 @@ namespace Ufida.T.IR.BP
             }
             else
             {
-                // This path sets no BeiChecker fields, unlike the receipt version.
+                // The BeiChecker fields are set after this branch, as in the receipt version.
                 foreach (ArapMultiSettleDetailDTO detail1 in arapReceivePay.ArapMultiSettleDetails)
                 {
                     detail1.Amount = detail1.OrigAmount;
@@ -519,6 +519,10 @@ namespace Ufida.T.IR.BP
                     arapReceivePay.OrigAmount = arapReceivePay.OrigAmount + detail1.OrigAmount;
                 }
             }
+
+            arapReceivePay.BeiChecker = BusinessContext.Current.UserInfo.PersonName;
+            arapReceivePay.BeiCheckTime = DateTime.Now;
+            arapReceivePay.BeiCheckerId = BusinessContext.Current.UserInfo.UserID;
         }
     }
     #endregion
