@@ -26,6 +26,7 @@ namespace Ufida.T.IR.BP
             if (dtoList == null || dtoList.Count == 0)
             {
                 BapResourceHelper.GetGlobalResourceText("IR", "IR_CreateVoucher_00001");
+                dtoList = dtoList ?? new List<EAP.Domains.DTO>();
             }
             // Without a translation code GetDTO has nothing to map, so the whole batch stops
             // before any record is processed.
@@ -51,11 +52,11 @@ namespace Ufida.T.IR.BP
                     createOerate.SetDTO(fromDTO, toDTO, schemeDTO);
                     createOerate.Create(toDTO);
                     createOerate.Callback(fromDTO, toDTO, schemeDTO);
-                    //成功数
-                    successCount += 1;
                     // Each record commits on its own, so one failure does not undo records that
                     // already succeeded.
                     Ufida.T.EAP.Aop.Util.ServiceMethodResvol.UserCtrlCommitTrans();
+                    //成功数
+                    successCount += 1;
                 }
                 catch (Ufida.T.EAP.ErrorInfo.BusinessException ex)
                 {
