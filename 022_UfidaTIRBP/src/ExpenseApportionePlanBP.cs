@@ -93,9 +93,9 @@ namespace Ufida.T.IR.BP
                     }
                     var v = planDTO.CycleTime.ToString().Split(':')[0];
                     var t = DateTime.Now.Hour;
-                    // Compares strings, so an hour written with a leading zero, such as "09",
-                    // never equals 9.
-                    if (v != t.ToString())
+                    // Compares numbers, so an hour written with a leading zero, such as "09",
+                    // equals 9.
+                    if (int.Parse(v) != t)
                     {
                         continue;
                     }
@@ -119,7 +119,7 @@ namespace Ufida.T.IR.BP
                     }
                     var v = planDTO.CycleTime.ToString().Split(':')[0];
                     var t = DateTime.Now.Hour;
-                    if (v != t.ToString())
+                    if (int.Parse(v) != t)
                     {
                         continue;
                     }
