@@ -917,24 +917,10 @@ namespace Ufida.T.IR.BP
             // part of the name; "-A" gives a single entry "-A" with an empty value.
             while (fieldName.IndexOf("+") > 0 || fieldName.IndexOf("-") > 0 || fieldName.IndexOf("*") > 0 || fieldName.IndexOf("/") > 0)
             {
-                if (fieldName.IndexOf("+") > 0)
-                {
-                    key = "+";
-                }
-                else if (fieldName.IndexOf("-") > 0)
-                {
-                    key = "-";
-                }
-                else if (fieldName.IndexOf("*") > 0)
-                {
-                    key = "*";
-                }
-                else if (fieldName.IndexOf("/") > 0)
-                {
-                    key = "/";
-                }
-                value = fieldName.Substring(0, fieldName.IndexOf(key));
-                fieldName = fieldName.Substring(fieldName.IndexOf(key) + 1);
+                int pos = fieldName.IndexOfAny(new char[] { '+', '-', '*', '/' }, 1);
+                key = fieldName.Substring(pos, 1);
+                value = fieldName.Substring(0, pos);
+                fieldName = fieldName.Substring(pos + 1);
                 // Dictionary.Add throws ArgumentException when the same operand occurs twice, as
                 // in "A+A". The order of entries is not guaranteed by Dictionary, so callers
                 // should not rely on it to rebuild the expression.
