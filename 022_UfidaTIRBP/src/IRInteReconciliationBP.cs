@@ -709,15 +709,15 @@ namespace Ufida.T.IR.BP
                             select @checkAccountBatchNum = replace(replace(replace(replace(CONVERT(varchar(100), GETDATE(), 121),'-',''),' ',''),':',''),'.','')
 
                             insert into IR_OppTcVoucherContrast(CreatedTime,CheckAccountBatchNum,SchemeID,CheckTime,CheckerId)
-                            select GETDATE(), @checkAccountBatchNum + '_" + tickCheckAccountConfig.OppVoucherTypeID + "_' + cast(OppVoucherID as nvarchar(30))," + tickCheckAccountConfig.schemeID + @",GETDATE()," + idCheckerUserID + @"
+                            select DISTINCT GETDATE(), @checkAccountBatchNum + '_" + tickCheckAccountConfig.OppVoucherTypeID + "_' + cast(OppVoucherID as nvarchar(30))," + tickCheckAccountConfig.schemeID + @",GETDATE()," + idCheckerUserID + @"
                             from " + strOppVouchTempName + @" TempTable 
                             insert into IR_OppTcVoucherContrast_OppVoucherID(CreatedTime,idOppVoucherType,OppVoucherID,OppVoucherDetailID,idOppTcVoucherContrast)
-                            select GETDATE()," + tickCheckAccountConfig.OppVoucherTypeID + @",OppVoucherID," + (tickCheckAccountConfig.OppDetailDtoName.Length > 0 ? "OppDetailID" : "null") + @",OppTcVoucherContrast.id  
+                            select DISTINCT GETDATE()," + tickCheckAccountConfig.OppVoucherTypeID + @",OppVoucherID," + (tickCheckAccountConfig.OppDetailDtoName.Length > 0 ? "OppDetailID" : "null") + @",OppTcVoucherContrast.id  
                             from " + strOppVouchTempName + @" TempTable INNER JOIN IR_OppTcVoucherContrast OppTcVoucherContrast ON 
                                 OppTcVoucherContrast.CheckAccountBatchNum = @checkAccountBatchNum + '_" + tickCheckAccountConfig.OppVoucherTypeID + "_' + cast(TempTable.OppVoucherID as nvarchar(30))" +
                 @"
                             insert into IR_OppTcVoucherContrast_TCVoucherID(CreatedTime,idTCVoucherType,TCVoucherID,TCVoucherDetailID,idOppTcVoucherContrast)
-                            select GETDATE()," + tickCheckAccountConfig.TCVoucherTypeID + @",TcVoucherID," + (tickCheckAccountConfig.TCDetailDtoName.Length > 0 ? "TcDetailID" : "null") + @",OppTcVoucherContrast.id  
+                            select DISTINCT GETDATE()," + tickCheckAccountConfig.TCVoucherTypeID + @",TcVoucherID," + (tickCheckAccountConfig.TCDetailDtoName.Length > 0 ? "TcDetailID" : "null") + @",OppTcVoucherContrast.id  
                             from " + strOppVouchTempName + @" TempTable INNER JOIN IR_OppTcVoucherContrast OppTcVoucherContrast ON 
                                 OppTcVoucherContrast.CheckAccountBatchNum = @checkAccountBatchNum + '_" + tickCheckAccountConfig.OppVoucherTypeID + @"_' + cast(TempTable.OppVoucherID as nvarchar(30))";
             dbsession.executeNonQuery(strTickSql);
@@ -1506,8 +1506,10 @@ namespace Ufida.T.IR.BP
             int idBankAccount = -1;
             if (resultTable.DataTable.Rows.Count > 0)
             {
-                int.TryParse(resultTable.DataTable.Rows[0][0].ToString(), out idSettleStyle);
-                int.TryParse(resultTable.DataTable.Rows[0][1].ToString(), out idBankAccount);
+                if (!int.TryParse(resultTable.DataTable.Rows[0][0].ToString(), out idSettleStyle))
+                    idSettleStyle = -1;
+                if (!int.TryParse(resultTable.DataTable.Rows[0][1].ToString(), out idBankAccount))
+                    idBankAccount = -1;
             }
 
             List<DTO> oppDtos = new List<DTO>();//用于生单参数
@@ -1908,11 +1910,11 @@ namespace Ufida.T.IR.BP
                 string oppVouch = irReconciliationSchemeDTO.FromVoucher;
                 UFTable table = dbsession.findTable("select FromVoucherID from IR_Reconciliation_Callback where FromVoucher = '" + oppVouch + "' and SchemeID = " + checkAccountConfig.schemeID);
                 // The result starts with "," whenever the scheme exists. The ids are appended
-                // after it with no separator between them.
+                // after it, separated by commas.
                 strIDs = ",";
                 if (table.DataTable.Rows.Count > 0)
                     for (int i = 0; i < table.DataTable.Rows.Count; ++i)
-                        strIDs = strIDs + table.DataTable.Rows[i]["FromVoucherID"].ToString();
+                        strIDs = strIDs + (i > 0 ? "," : "") + table.DataTable.Rows[i]["FromVoucherID"].ToString();
             }
             return strIDs;
         }
