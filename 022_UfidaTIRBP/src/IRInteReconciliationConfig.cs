@@ -114,10 +114,11 @@ namespace Ufida.T.IR.BP
             schemeCode = spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue;//获取code
             IIRReconciliationSchemeService service = ServiceFactory.getService<IIRReconciliationSchemeService>();
             schemeDTO = service.FindByCode(schemeCode);
-            if (schemeDTO != null)
+            if (schemeDTO == null)
             {
-                schemeID =schemeDTO.ID.ToString();
+                return;
             }
+            schemeID =schemeDTO.ID.ToString();
             
             oppVoucher = schemeDTO.FromVoucher;
             tCVoucher = schemeDTO.TCVoucher;
@@ -676,7 +677,7 @@ namespace Ufida.T.IR.BP
                         }
                         else if (oppVoucherDetailsInfoDic.ContainsKey(oin.FromField) && oppVoucherDetailsInfoDic[oin.FromField].TableInfoName.Length > 0)//明细字段
                         {
-                            strOppOrderBy = oppDtoName + "." + IRHelper.GetDtoDetailsColsName(oppVoucher, oppDtoName, oin.FromField.Substring(0, oin.FromField.IndexOf(".")));
+                            strOppOrderBy = strOppOrderBy + oppDtoName + "." + IRHelper.GetDtoDetailsColsName(oppVoucher, oppDtoName, oin.FromField.Substring(0, oin.FromField.IndexOf("."))) + ",";
                         }
                     }
                 }
@@ -707,7 +708,7 @@ namespace Ufida.T.IR.BP
                         }
                         else if (tcVoucherDetailsInfoDic.ContainsKey(oin.TCField) && tcVoucherDetailsInfoDic[oin.TCField].TableInfoName.Length > 0)//明细字段
                         {
-                            strTCOrderBy =  tCDtoName + "." + IRHelper.GetDtoDetailsColsName(tCVoucher, tCDtoName, oin.TCField.Substring(0, oin.TCField.IndexOf(".")))
+                            strTCOrderBy = strTCOrderBy + tCDtoName + "." + IRHelper.GetDtoDetailsColsName(tCVoucher, tCDtoName, oin.TCField.Substring(0, oin.TCField.IndexOf(".")))
                                                 + "." + oin.TCField.Substring(oin.TCField.IndexOf(".") + 1) + ",";
                         }
                     }
@@ -1157,7 +1158,7 @@ namespace Ufida.T.IR.BP
                 oppVoucherFields.Add("checkerId", "checkerId");
                 oppVoucherFields.Add("checker", "checker");
                 oppVoucherFields.Add("ProduceState_ID", "EI2.ID");
-                oppVoucherFields.Add("ProduceState_Code", "EI2.Name");
+                oppVoucherFields.Add("ProduceState_Code", "EI2.Code");
                 oppVoucherFields.Add("ProduceState_Name", "EI2.Name");
                 oppVoucherFields.Add("produceTime", "produceTime");
                 oppVoucherFields.Add("producerId", "producerId");
