@@ -116,10 +116,15 @@ namespace Ufida.T.IR.BP
             oqlCommand.WithDetailData = true;
 
             DTO viewDTO = DTOObjectPool.getDTOByName(vchFromDtoName);
-            // Only the first page of 1000 rows is read. Rows beyond that are not returned, and
-            // totalSize and totalCount are not checked afterwards.
+            // Reading starts with a page of 1000 rows; while a page comes back full, it is read
+            // again from the start with a doubled page size, so that every row is returned.
             int totalSize = 0, totalCount = 0, start = 0, limit = 1000;
             IList objlist = new NewDTOPersister().SearchPage(out totalSize, out totalCount, start, limit, viewDTO, oqlCommand);
+            while (objlist != null && objlist.Count >= limit)
+            {
+                limit = limit * 2;
+                objlist = new NewDTOPersister().SearchPage(out totalSize, out totalCount, start, limit, viewDTO, oqlCommand);
+            }
 
             if (objlist != null)
             {
