@@ -65,7 +65,7 @@ namespace Ufida.T.IR.BP
                                         "min(VoucherDetailID) as VoucherDetailID,min(DetailID) as DetailID,min(DetailCode) as DetailCode,min(DetailName) as DetailName, min(IdDetailProject) as IdDetailProject,") +
                                   @"IdvoucherType,SourceOrderCode,SourceOrderID,IdsourceOrderType,
                                   IdnoSettlePartner,Iddepartment,Idproject,Idperson,Idcurrency,
-                                  sum(OrigAmount) as OrigAmount,sum(OrigAmount) as Amount,sum(OrigCashAmount) as OrigCashAmount,
+                                  sum(OrigAmount) as OrigAmount,sum(Amount) as Amount,sum(OrigCashAmount) as OrigCashAmount,
                                   sum(CashAmount) as CashAmount,sum(origSaleAllowance) as origSaleAllowance,sum(SaleAllowance) as SaleAllowance,
                                   sum(origSettleAmount) as origSettleAmount,sum(settleAmount) as settleAmount 
                                   FROM ARAP_Detail where voucherID in(" + voucherIds + ")" + strDetailId + @" and idvouchertype=" + voucherType.ID + @" Group by VoucherCode,VoucherDate,VoucherID,ArrivalDate,isnull(Memo,''),
@@ -75,24 +75,31 @@ namespace Ufida.T.IR.BP
 
             UFTable tbl = dbSession.findTable(sql);
 
-            // These totals are summed over every returned row before any detail is built, and the
-            // same document-level values are then copied onto every line.
-            decimal? voucherAmount = 0;   //凭证金额
-            decimal? voucherSaleAllowance = 0;   //凭证金额
-            decimal? voucherNoSettleAmount = 0;   //凭证未核销金额
+            // These totals are summed per document before any detail is built, and each
+            // document's values are then copied onto its own lines.
+            Dictionary<string, decimal?> voucherAmount = new Dictionary<string, decimal?>();   //凭证金额
+            Dictionary<string, decimal?> voucherSaleAllowance = new Dictionary<string, decimal?>();   //凭证金额
+            Dictionary<string, decimal?> voucherNoSettleAmount = new Dictionary<string, decimal?>();   //凭证未核销金额
 
             #region 计算金额
             foreach (DataRow row in tbl.DataTable.Rows)
             {
-                voucherAmount = voucherAmount + Convert.ToDecimal(row["OrigAmount"] == DBNull.Value ? 0 : row["OrigAmount"])
+                string voucherKey = Convert.ToString(row["VoucherID"]);
+                if (!voucherAmount.ContainsKey(voucherKey))
+                {
+                    voucherAmount[voucherKey] = 0;
+                    voucherSaleAllowance[voucherKey] = 0;
+                    voucherNoSettleAmount[voucherKey] = 0;
+                }
+                voucherAmount[voucherKey] = voucherAmount[voucherKey] + Convert.ToDecimal(row["OrigAmount"] == DBNull.Value ? 0 : row["OrigAmount"])
                                     + Convert.ToDecimal(row["OrigCashAmount"] == DBNull.Value ? 0 : row["OrigCashAmount"])
                                     + Convert.ToDecimal(row["OrigSaleAllowance"] == DBNull.Value ? 0 : row["OrigSaleAllowance"]);
-                voucherSaleAllowance = voucherSaleAllowance + Convert.ToDecimal(row["Amount"] == DBNull.Value ? 0 : row["Amount"])
+                voucherSaleAllowance[voucherKey] = voucherSaleAllowance[voucherKey] + Convert.ToDecimal(row["Amount"] == DBNull.Value ? 0 : row["Amount"])
                                     + Convert.ToDecimal(row["CashAmount"] == DBNull.Value ? 0 : row["CashAmount"])
                                     + Convert.ToDecimal(row["SaleAllowance"] == DBNull.Value ? 0 : row["SaleAllowance"]);
                 // The document-level open amount includes the original allowance. For example, an
                 // amount of 100 with 30 settled and an allowance of 5 gives 75.
-                voucherNoSettleAmount = voucherNoSettleAmount + Convert.ToDecimal(row["OrigAmount"] == DBNull.Value ? 0 : row["OrigAmount"])
+                voucherNoSettleAmount[voucherKey] = voucherNoSettleAmount[voucherKey] + Convert.ToDecimal(row["OrigAmount"] == DBNull.Value ? 0 : row["OrigAmount"])
                                     - Convert.ToDecimal(row["origSettleAmount"] == DBNull.Value ? 0 : row["origSettleAmount"])
                                     + Convert.ToDecimal(row["OrigSaleAllowance"] == DBNull.Value ? 0 : row["OrigSaleAllowance"]);
             }
@@ -141,8 +148,8 @@ namespace Ufida.T.IR.BP
                                         + Convert.ToDecimal(row["OrigCashAmount"] == DBNull.Value ? 0 : row["OrigCashAmount"])
                                         + Convert.ToDecimal(row["OrigSaleAllowance"] == DBNull.Value ? 0 : row["OrigSaleAllowance"]);
 
-                // In the query, Amount is an alias of sum(OrigAmount), so this local amount is
-                // built from original-currency figures plus the local cash and allowance columns.
+                // In the query, Amount is sum(Amount), so this local amount is built from the
+                // local amount plus the local cash and allowance columns.
                 detailDTO.Amount = Convert.ToDecimal(row["Amount"] == DBNull.Value ? 0 : row["Amount"])
                                         + Convert.ToDecimal(row["CashAmount"] == DBNull.Value ? 0 : row["CashAmount"])
                                         + Convert.ToDecimal(row["SaleAllowance"] == DBNull.Value ? 0 : row["SaleAllowance"]);
@@ -158,9 +165,9 @@ namespace Ufida.T.IR.BP
                     detailDTO.AllowancesAmount = Convert.ToDecimal(row["SaleAllowance"] == DBNull.Value ? 0 : row["SaleAllowance"]);
                 }
                 //赋值金额信息
-                detailDTO.OrigVoucherAmount = voucherAmount;
-                detailDTO.VoucherAmount = voucherSaleAllowance;
-                detailDTO.OrigVoucherNoSettleAmount = voucherNoSettleAmount;
+                detailDTO.OrigVoucherAmount = voucherAmount[Convert.ToString(row["VoucherID"])];
+                detailDTO.VoucherAmount = voucherSaleAllowance[Convert.ToString(row["VoucherID"])];
+                detailDTO.OrigVoucherNoSettleAmount = voucherNoSettleAmount[Convert.ToString(row["VoucherID"])];
                 //设置行号
                 detailDTO.Code = i.ToString("D4");
                 i++;

@@ -31,5 +31,5 @@ CREATE TABLE IF NOT EXISTS AA_ExchangeRate (id INTEGER, idcurrency INTEGER, Adju
 -- receivables' open lines (022 ReceivePaymentHelper: a receipt made against sale deliveries or invoices takes their unsettled lines) and the expense vouchers' apportionment links (022 ExpenseApportionPlanRunningBP)
 CREATE TABLE IF NOT EXISTS ARAP_Detail (VoucherCode TEXT, VoucherDate TEXT, VoucherID INTEGER, ArrivalDate TEXT, Memo TEXT, VoucherDetailID INTEGER, DetailID INTEGER, DetailCode TEXT, DetailName TEXT, IdDetailProject INTEGER,
   IdvoucherType INTEGER, SourceOrderCode TEXT, SourceOrderID INTEGER, IdsourceOrderType INTEGER, IdnoSettlePartner INTEGER, Iddepartment INTEGER, Idproject INTEGER, Idperson INTEGER, Idcurrency INTEGER,
-  OrigAmount NUMERIC, OrigCashAmount NUMERIC, CashAmount NUMERIC, origSaleAllowance NUMERIC, SaleAllowance NUMERIC, origSettleAmount NUMERIC, settleAmount NUMERIC);
+  OrigAmount NUMERIC, Amount NUMERIC, OrigCashAmount NUMERIC, CashAmount NUMERIC, origSaleAllowance NUMERIC, SaleAllowance NUMERIC, origSettleAmount NUMERIC, settleAmount NUMERIC);
 CREATE TABLE IF NOT EXISTS CS_ExpenseVoucher_b_ExpenseApportionment (idSaleExpenseAllocationDTO INTEGER, idExpenseApportionePlanDTO INTEGER, idExpenseVoucherDetailDTO INTEGER, SaleDeliveryVoucherDate TEXT, createdtime TEXT);
