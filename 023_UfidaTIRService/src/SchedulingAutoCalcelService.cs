@@ -66,11 +66,17 @@ namespace Ufida.T.IR.Service
             else
             {
                 DBSession dbSession = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
-                // Accounts are filtered to cState 1 or 2 and to a versionNo that starts with the
-                // first six characters of the product version. Substring throws if the version is
-                // shorter than six characters.
-                accountTable = dbSession.findTable("SELECT cAcc_num,cAcc_Name FROM Eap_account where cState in (1,2) and versionNo like '" + version.Substring(0, 6) + "%' order by cAcc_num");
-                dbSession.close();
+                try
+                {
+                    // Accounts are filtered to cState 1 or 2 and to a versionNo that starts with the
+                    // first six characters of the product version. Substring throws if the version is
+                    // shorter than six characters.
+                    accountTable = dbSession.findTable("SELECT cAcc_num,cAcc_Name FROM Eap_account where cState in (1,2) and versionNo like '" + version.Substring(0, 6) + "%' order by cAcc_num");
+                }
+                finally
+                {
+                    dbSession.close();
+                }
             }
             if (accountTable.DataTable != null)
             {
