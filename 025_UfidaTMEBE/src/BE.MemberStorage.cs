@@ -18,8 +18,12 @@ namespace Ufida.T.ME.BE
         {
             ServiceFactory.getService();//添加AOP
             MemberStorageDTO dto = base.FindById(id);
+            if (dto == null)
+            {
+                return null;
+            }
             // References must be synced before Member is read below, or Member may not be filled
-            // in yet. A null dto from the base lookup is not checked here.
+            // in yet. A null dto from the base lookup is returned as is.
             Ufida.T.BAP.BusinessApplication.Tools.SyncReferenceHelper.SyncReferenceProperty(dto, null);
             if (dto.Member != null)
             {
