@@ -69,14 +69,14 @@ namespace Ufida.T.ME.BE
 
               public bool ValidateIntegralClear(IntegralClearDTO integralClearDTO)
               {
-                  // Allows the clear when this member has no earlier clear row, or when the latest
-                  // clear date is on or before the new ClearDate and the member state Id matches
-                  // "1636" (case-insensitive). An equal date passes.
+                  // Allows the clear only when the member state Id matches "1636" (case-insensitive),
+                  // and then when this member has no earlier clear row, or when the latest clear
+                  // date is on or before the new ClearDate. An equal date passes.
                   string strSQL = "select top 1 ClearDate from ME_IntegralClear where idmember=" + ToSqlLiteral(integralClearDTO.Member.ID) + " order by cleardate desc";
                   // Holds the latest earlier ClearDate for this member, if any.
                   object objMaxTime = FindValue(strSQL);
                   //如果是第一次清除积分并且会员状态是已开卡状态，则可直接清除
-                  if (objMaxTime == DBNull.Value || (objMaxTime == null && string.Compare(integralClearDTO.Member.MemberState.Id, "1636", true) == 0)) 
+                  if ((objMaxTime == DBNull.Value || objMaxTime == null) && string.Compare(integralClearDTO.Member.MemberState.Id, "1636", true) == 0) 
                   {
                       return true;
                   }
