@@ -104,9 +104,12 @@ namespace Ufida.T.ME.BE
             // Associations are not loaded here. Only the flat price columns are needed to attach
             // to the inventory.
             priceOqlCmd.IncludeAssociation = false;
-            priceOqlCmd.WhereOql = string.Format(priceOqlWhere, invIds[0]);
-
-            IList priceList = new NewDTOPersister().Search(new InventoryPriceDTO(), priceOqlCmd);
+            ArrayList priceList = new ArrayList();
+            foreach (string invIdSql in invIds)
+            {
+                priceOqlCmd.WhereOql = string.Format(priceOqlWhere, invIdSql);
+                priceList.AddRange(new NewDTOPersister().Search(new InventoryPriceDTO(), priceOqlCmd));
+            }
             foreach (InventoryPriceDTO invPriceDTO in priceList)
             {
                 // Both the grouping key and the lookup key below use ToString(). The id types on
