@@ -146,7 +146,7 @@ namespace Ufida.T.ME.BE
         public static void SetBarCodeInfo(DTO voucherDTO, IEnumerable detailList, string voucherCode)
         {
             // Fills InventoryBarCode on detail rows that have an inventory, are not marked deleted
-            // and have no barcode yet.
+            // and have no barcode yet, or are modified while the ReCreateBarCode option is on.
             if (detailList == null) return;
 
             bool recreate = GetOptionReCreateBarCode();
@@ -164,9 +164,9 @@ namespace Ufida.T.ME.BE
             foreach (DTO detailDTO in detailList)
             {
                 detailBarCode = detailDTO.GetFieldValue("InventoryBarCode");
-                // Rows that already have a barcode are always skipped, whatever the
-                // ReCreateBarCode option says.
-                if (detailBarCode != null && !string.IsNullOrWhiteSpace(detailBarCode.ToString()))
+                // Rows that already have a barcode are skipped here unless the
+                // ReCreateBarCode option is on.
+                if (!recreate && detailBarCode != null && !string.IsNullOrWhiteSpace(detailBarCode.ToString()))
                 {
                     continue;
                 }
