@@ -14,6 +14,7 @@ namespace Ufida.T.ME.BE
     using System.Collections.Generic;
     using System.Data;
     using System.Text;
+    using System.Text.RegularExpressions;
     using Ufida.T.BAP.Base;
     using Ufida.T.EAP.Privilege.Interface;
     using Ufida.T.EAP.Domains;
@@ -105,8 +106,11 @@ namespace Ufida.T.ME.BE
             string whereOql = string.Empty;
             foreach (string sIds in ids)
             {
-                whereOql = " AND MemberDTO.id in (" + sIds + ")";
-                FindMemberUpgrade(whereOql, isStandard);
+                whereOql += (whereOql.Length == 0 ? " AND (" : " OR ") + "MemberDTO.id in (" + sIds + ")";
+            }
+            if (whereOql.Length > 0)
+            {
+                FindMemberUpgrade(whereOql + ")", isStandard);
             }
         }
         public int FindMemberUpgrade(string whereOql, bool isStandard)
@@ -247,7 +251,7 @@ namespace Ufida.T.ME.BE
                     INNER JOIN ME_MemberUpgradeSetting MemberUpgradeSettingDTO ON MemberDTO.idmembertype = MemberUpgradeSettingDTO.idbeforememtype AND MemberDTO.totalamount >= MemberUpgradeSettingDTO.LowestTotalConsumAmount 
                     INNER JOIN AA_DR_MemberType OldMemberType ON MemberDTO.idmembertype=OldMemberType.id 
                     LEFT JOIN AA_DR_MemberType NewMemberType ON NewMemberType.id=MemberUpgradeSettingDTO.idafterMemType  WHERE MemberDTO.MemberState = '1636' " + strAuth + " AND " + sqlWhere;
-            if (!String.IsNullOrEmpty(dto.OrderByFields))
+            if (!String.IsNullOrEmpty(dto.OrderByFields) && Regex.IsMatch(dto.OrderByFields, @"^\s*[\w\.\[\]]+(\s+(asc|desc))?(\s*,\s*[\w\.\[\]]+(\s+(asc|desc))?)*\s*$", RegexOptions.IgnoreCase))
             {
                 strSQL = strSQL + " order by " + dto.OrderByFields.Replace("Member.", "MemberDTO.");
             }
@@ -305,7 +309,7 @@ namespace Ufida.T.ME.BE
                             ON MemberDTO.idmembertype = OldMemberType.id
                         LEFT JOIN AA_DR_MemberType NewMemberType
                             ON NewMemberType.id = MemberUpgradeSettingDTO.idaftermemtype
-                    WHERE MemberDTO.memberstate = '{0}' AND {1}", "1636", sqlWhere);
+                    WHERE MemberDTO.memberstate = '{0}' {2} AND {1}", "1636", sqlWhere, strAuth);
             }
             if (totalAmount > 0)
             {
@@ -324,12 +328,12 @@ namespace Ufida.T.ME.BE
                     FROM AA_DR_Member MemberDTO
                         INNER JOIN ME_MemberUpgradeSetting MemberUpgradeSettingDTO
                             ON MemberDTO.idmembertype = MemberUpgradeSettingDTO.idbeforememtype
-                               AND MemberDTO.totalamount >= MemberUpgradeSettingDTO.LowestStorageAmount
+                               AND MemberDTO.totalamount >= MemberUpgradeSettingDTO.LowestTotalConsumAmount
                         INNER JOIN AA_DR_MemberType OldMemberType
                             ON MemberDTO.idmembertype = OldMemberType.id
                         LEFT JOIN AA_DR_MemberType NewMemberType
                             ON NewMemberType.id = MemberUpgradeSettingDTO.idaftermemtype
-                    WHERE MemberDTO.memberstate = '{0}' AND {1}", "1636", sqlWhere);
+                    WHERE MemberDTO.memberstate = '{0}' {2} AND {1}", "1636", sqlWhere, strAuth);
             }
             if (totalStorageAmount > 0)
             {
@@ -348,12 +352,12 @@ namespace Ufida.T.ME.BE
                     FROM AA_DR_Member MemberDTO
                         INNER JOIN ME_MemberUpgradeSetting MemberUpgradeSettingDTO
                             ON MemberDTO.idmembertype = MemberUpgradeSettingDTO.idbeforememtype
-                               AND MemberDTO.totalstorage >= MemberUpgradeSettingDTO.LowestTotalConsumAmount
+                               AND MemberDTO.totalstorage >= MemberUpgradeSettingDTO.LowestStorageAmount
                         INNER JOIN AA_DR_MemberType OldMemberType
                             ON MemberDTO.idmembertype = OldMemberType.id
                         LEFT JOIN AA_DR_MemberType NewMemberType
                             ON NewMemberType.id = MemberUpgradeSettingDTO.idaftermemtype
-                    WHERE MemberDTO.memberstate = '{0}' AND {1}", "1636", sqlWhere);
+                    WHERE MemberDTO.memberstate = '{0}' {2} AND {1}", "1636", sqlWhere, strAuth);
             }
             strSQL.Append(" ) t");
             if (beginIndex != endIndex && endIndex > 0)
