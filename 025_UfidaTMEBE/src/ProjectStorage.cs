@@ -157,9 +157,9 @@ namespace Ufida.T.ME.BE
                     projectPackage.Name = SafeConvert.SafeString(dataRow["PackageName"], "");
                     projectPackage.Code = SafeConvert.SafeString(dataRow["PackageCode"], "");
                     projectPackage.ValidPeriod = SafeConvert.SafeInt(dataRow["PackageValidPeriod"], null);
-                    // IsLimit is set to the opposite of the stored flag: a stored 1 gives false
-                    // and any other value gives true.
-                    projectPackage.IsLimit = !dataRow["PackageIsLimit"].ToString().Trim().Equals("1");
+                    // IsLimit follows the stored flag: a stored 1 gives true and any other value
+                    // gives false.
+                    projectPackage.IsLimit = dataRow["PackageIsLimit"].ToString().Trim().Equals("1");
                     projectPackage.Price = SafeConvert.SafeDecimal(dataRow["PackagePrice"], null);
                     projectPackage.Disabled = dataRow["PackageDisabled"].ToString().Trim().Equals("1");
                     projectPackageList.Add(projectPackage);
