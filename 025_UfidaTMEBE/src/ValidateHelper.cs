@@ -69,6 +69,7 @@ namespace Ufida.T.ME.BE
                 {"IntegralForGiftDTO", true},//积分礼品
                 {"IntegralForStorageDTO", true},//会员积分兑换礼品
                 {"MemberStorageDTO", true},//储值充值卡销售
+                {"ProjectStorageVoucherDTO", true},
             };
             return _MEDict[dtoName];
         }
