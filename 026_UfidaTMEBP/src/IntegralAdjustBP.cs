@@ -130,11 +130,12 @@ namespace Ufida.T.ME.BP
             }
             // Updating ME_Integral_Lock rows inside the open transaction holds their row locks
             // until rollback. A second adjustment on the same members therefore waits here rather
-            // than interleaving balance updates. If no codes match, idlist is empty and the
-            // statement becomes "in ()".
+            // than interleaving balance updates. If no codes match, idlist is empty and no
+            // lock row is updated.
             var updatesql = "update ME_Integral_Lock set code=1 WHERE id in (" + string.Join(",", idlist) + ");";
             LogContext.MemberLog.Warn("hasLock_updatesql:" + updatesql);
-            lock_db.executeNonQuery(updatesql);
+            if (idlist.Count > 0)
+                lock_db.executeNonQuery(updatesql);
             
             return false;
         }
@@ -241,7 +242,7 @@ namespace Ufida.T.ME.BP
                 }
                 if (!string.IsNullOrEmpty(m.Mobilephone))
                 {
-                    wheresql += " or MemberDTO.Telephone in ('" + EscapeSqlValue(m.Mobilephone) + "')";
+                    wheresql += " or MemberDTO.Telephone in ('" + EscapeSqlValue(m.Mobilephone) + "') or MemberDTO.Mobilephone in ('" + EscapeSqlValue(m.Mobilephone) + "')";
                 }
                 oqlcommand.WhereOql = wheresql;
                 var result= tempPersister.Search(new AA.DR.DTO.MemberDTO(), oqlcommand);
@@ -260,8 +261,8 @@ namespace Ufida.T.ME.BP
             }
 
             // All members are resolved before any of them is written. A lookup miss therefore
-            // aborts before any change. State and type checks, however, run member by member,
-            // after earlier members in the list have already been persisted.
+            // aborts before any change. State and type checks also run for every member before
+            // any of them is written.
             foreach (AA.DR.DTO.MemberDTO eme in dataBaseMemberList)
             {
                 // "1636" is compared as a literal enum item id. Any other state, including a null
@@ -287,6 +288,10 @@ namespace Ufida.T.ME.BP
                     throw errorInfo;
                 }
 
+            }
+
+            foreach (AA.DR.DTO.MemberDTO eme in dataBaseMemberList)
+            {
                 // A zero adjustment still runs every validation above, but writes nothing for that
                 // member.
                 if (dto.AdjustIntegral == 0) continue;
