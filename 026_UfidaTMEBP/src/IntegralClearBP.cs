@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.Interface;
 using Ufida.T.AA.DR.Interface;
@@ -156,19 +157,20 @@ namespace Ufida.T.ME.BP
         #region 积分清除
         /// <summary>
         /// Runs a clearing under the RE_TaskLock row named by lockName. If another run holds the
-        /// lock, it returns silently and clears nothing, without raising an error. The finally
-        /// block always deletes the lock row, whether execution finishes or throws.
+        /// lock, it returns silently and clears nothing, without raising an error. The lock row is
+        /// deleted if execution throws, or by the last background batch once it finishes.
         /// </summary>
         private void ClearIntegral(IList<MemberDTO> memberDTOList, ME.DTO.IntegralClearDTO dto)
         {
-            if (CheckLock())
+            if (CheckLock() || !TryCreateLock())
             {//存在正在执行的积分清除任务
                 return;
             }
+            bool queued = false;
             try
             {
-                CreateLock();
                 ExecIntegralClear(memberDTOList, dto);
+                queued = true;
             }
             catch (Exception ex)
             {
@@ -182,7 +184,10 @@ namespace Ufida.T.ME.BP
             }
             finally
             {
-                DeleteLock();
+                if (!queued)
+                {
+                    DeleteLock();
+                }
             }
         }
 
@@ -215,6 +220,7 @@ namespace Ufida.T.ME.BP
             // This is the number of batches, rounded up. For example, 2500 members give 3 batches
             // of 1000, 1000 and 500; exactly 2000 members give 2 batches.
             int pageIndex = memberCount % pageSize == 0 ? memberCount / pageSize : memberCount / pageSize + 1;
+            int remaining = pageIndex;
             //异步执行，先插入积分清除临时表，然后关联批量更新
             for (int i = 0; i < pageIndex; i++)
             {
@@ -248,6 +254,13 @@ namespace Ufida.T.ME.BP
                                 , tempTableName
                                 , ex));
                             throw;
+                        }
+                        finally
+                        {
+                            if (Interlocked.Decrement(ref remaining) == 0)
+                            {
+                                DeleteLock();
+                            }
                         }
                     }
                 });
@@ -450,6 +463,14 @@ namespace Ufida.T.ME.BP
             // window.
             string sql = "INSERT INTO RE_TaskLock(lockKey,value,createdtime) VALUES ('" + lockName + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "','" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "' );";
             DBSessionFactory.getDBSession().executeNonQuery(sql);
+        }
+
+        private bool TryCreateLock()
+        {
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            string sql = "INSERT INTO RE_TaskLock(lockKey,value,createdtime) SELECT '" + lockName + "','" + now + "','" + now + "' WHERE NOT EXISTS (SELECT 1 FROM RE_TaskLock WHERE lockKey='" + lockName + "' AND value>" +
+                             TPDateTime.ToSQL(DateTime.Now.AddHours(-1),TPDateTime.ToSQLStyle.yyyyMMddhhmmss) + ");";
+            return DBSessionFactory.getDBSession().executeNonQuery(sql) > 0;
         }
 
         private void DeleteLock()
