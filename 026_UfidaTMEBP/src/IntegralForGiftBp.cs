@@ -713,7 +713,10 @@ namespace Ufida.T.ME.BP
                     {
                         newDto.Details.RemoveAt(i);
                         newDto.ThisTotalIntegral = newDto.ThisTotalIntegral - inventorySaleOutDetailDto.NeedTotalIntegral;
-                        newDto.IntegralBalance = Convert.ToDecimal(newDto.Member.BalanceIntegral - newDto.ThisTotalIntegral);
+                        if (newDto.Member != null)
+                        {
+                            newDto.IntegralBalance = Convert.ToDecimal(newDto.Member.BalanceIntegral - newDto.ThisTotalIntegral);
+                        }
                     }
                 }
             }
@@ -757,7 +760,10 @@ namespace Ufida.T.ME.BP
             String oqlWhere = typeof(IntegralForGiftDTO).Name + ".ID = '" + EscapeSql(id) + "'";
 
             string sql = new DataAuthSqlBuilder().GetDataAuthSql("ME", "ME25", "findPage");
-            oqlWhere += " and " + sql;
+            if (!string.IsNullOrEmpty(sql))
+            {
+                oqlWhere += " and " + sql;
+            }
             if (int.Parse(persister.GetCount(new IntegralForGiftDTO(), oqlWhere).ToString()) <= 0)
             {
                 throw new BusinessException("PR_UA_00011");
@@ -1059,7 +1065,7 @@ namespace Ufida.T.ME.BP
                 }
                 catch
                 {
-                    canModify = true;
+                    canModify = false;
                 }
             }
             return canModify;
