@@ -477,9 +477,10 @@ namespace Ufida.T.ME.BP
                     if (!string.IsNullOrEmpty(item[i]))
                     {
                         string[] detail = item[i].Split(new char[] { ':' });
-                        if (sqlmembertype.Contains(";" + detail[1] + ";"))
+                        string idMemberTypeInItem = detail[1].Split(new char[] { ',' })[0];
+                        if (sqlmembertype.Contains(";" + idMemberTypeInItem + ";"))
                         {
-                            sqlmembertype = sqlmembertype.Replace(detail[1] + ";", string.Empty);
+                            sqlmembertype = sqlmembertype.Replace(";" + idMemberTypeInItem + ";", ";");
                         }
                         else
                         {
@@ -741,7 +742,10 @@ namespace Ufida.T.ME.BP
                         sqlownmemberJobTitle += ss[0] + ";";
                     }
                 }
-                dr["MemberType"] = sqlownmemberJobTitle.TrimEnd(new char[] { ';' });
+                if (dr.Table.Columns.Contains("MemberType"))
+                {
+                    dr["MemberType"] = sqlownmemberJobTitle.TrimEnd(new char[] { ';' });
+                }
             }
             totalCount = table.DataTable.Rows.Count;
             totalPage = Convert.ToInt32(Math.Ceiling(((Convert.ToDouble(totalCount * 1.0)) / pageSize) * 1.0));
