@@ -305,7 +305,7 @@ namespace Ufida.T.ME.BP
                 if (detailDto.Status != DTOStatus.Deleted&&typeRuleDic.ContainsKey(detailDto.Member.IdmemberType))
                 {
                     var list_RuleDTOs = typeRuleDic[detailDto.Member.IdmemberType];
-                    if (detailDto.ForStorageIntegral < list_RuleDTOs[list_RuleDTOs.Count - 1].FullIntegral)
+                    if (list_RuleDTOs != null && list_RuleDTOs.Count > 0 && detailDto.ForStorageIntegral < list_RuleDTOs[list_RuleDTOs.Count - 1].FullIntegral)
                     {
                         iInvalideIntegralForStorage++;
                     }
