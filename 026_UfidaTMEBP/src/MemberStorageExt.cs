@@ -146,13 +146,28 @@ namespace Ufida.T.ME.BP
         {
             bool isEnablePre = true;
             var dbSession = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            if (dto.StorageDetails == null)
+            {
+                return isEnablePre;
+            }
             foreach (var sd in dto.StorageDetails)
             {
-                // The card code is quoted into the SQL text, so EscapeQuote must run first. A card
-                // code with no matching row yields whatever Convert.ToInt32 makes of the query
-                // result.
-                string sqlId = string.Format(@"select id from aa_dr_member where cardcode='{0}'", EscapeQuote(sd.Member.CardCode));
-                var memberId = Convert.ToInt32(dbSession.findValue(sqlId));
+                if (sd == null || sd.Member == null)
+                {
+                    continue;
+                }
+                // The card code, or else the member code, is quoted into the SQL text, so
+                // EscapeQuote must run first. A member with no matching row is left to the
+                // detail checks, which report it.
+                string sqlId = IsNullOrEmptyOrSpace(sd.Member.CardCode)
+                    ? string.Format(@"select id from aa_dr_member where code='{0}'", EscapeQuote(sd.Member.Code))
+                    : string.Format(@"select id from aa_dr_member where cardcode='{0}'", EscapeQuote(sd.Member.CardCode));
+                object idValue = dbSession.findValue(sqlId);
+                if (idValue == null || idValue is DBNull)
+                {
+                    continue;
+                }
+                var memberId = Convert.ToInt32(idValue);
                 // The loop stops at the first member that is not enabled, so only one such message
                 // is added.
                 if (!IsEnableMemberStorage(memberId, rt))
@@ -172,13 +187,13 @@ namespace Ufida.T.ME.BP
         /// <returns></returns>
         private bool ProcMarketingOrgan(Ufida.T.ME.DTO.MemberStorageDTO dto, MethodReturns returns)
         {
-            if (dto.MarketingOrgan == null)
+            if (dto.MarketingOrgan == null || IsNullOrEmptyOrSpace(dto.MarketingOrgan.Code))
             {
                 returns.AddErrorMessage("请传入机构编码信息！");
                 return false;
             }
 
-            // Code.Trim() throws when the organisation has no Code. Quotes are doubled so the
+            // The organisation always has a Code here. Quotes are doubled so the
             // value cannot end the OQL string.
             string whereOql = " MarketingOrganDTO.Code = '" + EscapeQuote(dto.MarketingOrgan.Code.Trim()) + "'";
             MarketingOrganDTO dtoMarketingOrgan = GetFirst("", whereOql, new MarketingOrganDTO()) as MarketingOrganDTO;
@@ -540,7 +555,7 @@ namespace Ufida.T.ME.BP
                     return false;
                 }
             }
-            returns.AddErrorMessage("会员卡号或编号：" + (IsNullOrEmptyOrSpace(dto.Member.CardCode) ? dto.Member.Code.Trim() : dto.Member.CardCode.Trim()) + "不存在或尚未启用");
+            returns.AddErrorMessage("会员卡号或编号：" + (IsNullOrEmptyOrSpace(dto.Member.CardCode) ? (dto.Member.Code ?? "").Trim() : dto.Member.CardCode.Trim()) + "不存在或尚未启用");
             return false;
 
         }
