@@ -112,12 +112,12 @@ namespace Ufida.T.ME.BP
             StringBuilder jsonarray = new StringBuilder();
 
             jsonarray.Append("[");
-            // Messages are written between quotes exactly as they are. For example, two messages
+            // Messages are written between quotes with JSON escaping applied. For example, two messages
             // "a" and "b" give ["a","b"], and no messages give [].
             for (int index = 0; index < errorMessages.Count; ++index)
             {               
                 jsonarray.Append("\"");
-                jsonarray.Append(errorMessages[index]);
+                jsonarray.Append(EscapeJson(errorMessages[index]));
                 jsonarray.Append("\",");
             }
             // This drops the trailing comma after the last message. With no messages the last
@@ -128,6 +128,37 @@ namespace Ufida.T.ME.BP
             }
             jsonarray.Append("]");
             return jsonarray.ToString();
+        }
+
+        private static string EscapeJson(string text)
+        {
+            if (text == null)
+            {
+                return string.Empty;
+            }
+            StringBuilder escaped = new StringBuilder();
+            foreach (char c in text)
+            {
+                switch (c)
+                {
+                    case '"': escaped.Append("\\\""); break;
+                    case '\\': escaped.Append("\\\\"); break;
+                    case '\n': escaped.Append("\\n"); break;
+                    case '\r': escaped.Append("\\r"); break;
+                    case '\t': escaped.Append("\\t"); break;
+                    default:
+                        if (c < ' ')
+                        {
+                            escaped.Append("\\u").Append(((int)c).ToString("x4"));
+                        }
+                        else
+                        {
+                            escaped.Append(c);
+                        }
+                        break;
+                }
+            }
+            return escaped.ToString();
         }
     }
 }
