@@ -247,7 +247,7 @@ namespace Ufida.T.ME.BP
 
             IArapExtendPrepay iArapExtendPrepay = ServiceFactory.getService<IArapExtendPrepay>();
             var DBSession = DBSessionFactory.getDBSession();
-            ServiceFactory.Async(() =>
+            new Action(() =>
             {
                 try
                 {
@@ -260,7 +260,7 @@ namespace Ufida.T.ME.BP
                 {
                     throw new BusinessException("id为" + dto.ID.ToString() + "的次卡储值单生成收款单发生错误，DetailMessage为：" + exp.DetailMessage + ";ErrorCode为：" + exp.ErrorCode + "ErrorMessage为：" + exp.Message, exp);
                 }
-            });
+            }).Invoke();
             base.Audit(dto);
         }
 
@@ -379,7 +379,7 @@ namespace Ufida.T.ME.BP
         /// <returns>如果成功会返回生成零售单的Code</returns>
         public MbSubCardEntity ServiceProjectInventoryAvailableQuantityCheck(ProjectStorageUseData dto)
         {
-            MbSubCardEntity result = new MbSubCardEntity();
+            MbSubCardEntity result = new MbSubCardEntity() { IsSucceed = true };
 
             try
             {
@@ -926,6 +926,7 @@ namespace Ufida.T.ME.BP
                 if (dto.MarketingOrgan == null)
                 {
                     returns.AddErrorMessage("请传入机构编码信息！");
+                    return returns;
                 }
             }
 
@@ -1293,7 +1294,7 @@ namespace Ufida.T.ME.BP
             var user = us.GetCurrentUser();
             dto.MakerId = user.ID;
             dto.Maker = user.Code;
-            dto.Code = voucherTypeSrv.GetNewAutoCode("ME27", dto);
+            dto.Code = string.IsNullOrEmpty(dto.Code) ? voucherTypeSrv.GetNewAutoCode("ME27", dto) : dto.Code;
             dto.EffectiveDate = dto.EffectiveDate.Date;
             dto.ExpirationDate = dto.ExpirationDate.Date;
             dto.SetDynamicFieldValue("__ManByAuto__", true);
@@ -1464,7 +1465,7 @@ namespace Ufida.T.ME.BP
             byte[] hash = md5.ComputeHash(Encoding.Default.GetBytes(originalText));
             for (int i = 0; i < hash.Length; i++)
             {
-                hashStr.Append(hash[i].ToString("X"));
+                hashStr.Append(hash[i].ToString("X2"));
             }
             String tmp = hashStr.ToString();
             return tmp;

@@ -38,14 +38,16 @@ namespace Ufida.T.Tests.ME
         [Fact]
         public void J064_TimesCardTopUpIsPaidSavedAndAudited()
         {
-            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")));
+            DBSessionFactory.getDBSession().executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) + "insert into AA_MarketingOrgan (id,code,name) values (2,'02','分部');");
             var calls = new List<string>();
             Action<string> log = ServiceStandIn.Log;
             ServiceStandIn.Log = s => { calls.Add(s); log(s); };
             Ufida.T.ME.DTO.MemberMBDTO.MbSubCardEntity result;
             try
             {
-                result = ServiceFactory.getService<IProjectStorage>().SaveByPost(Sale(1));
+                var sale = Sale(1);
+                sale.IdMarketingOrgan = 2;
+                result = ServiceFactory.getService<IProjectStorage>().SaveByPost(sale);
             }
             finally { ServiceStandIn.Log = log; }
             Assert.True(result.IsSucceed, result.ErrorMsg);

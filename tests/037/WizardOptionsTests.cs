@@ -26,7 +26,7 @@ namespace Ufida.T.Tests.SMUIP
             DBSession db = DBSessionFactory.getDBSession(ds);
             // the user's rows: README's member and project data, two consignment rows (from a sale order and a sale delivery)
             db.executeNonQuery(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/points.sql")) + File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data/027/project.sql")) +
-                "insert into LM_DeliverTool(id,IdSourceVoucherType) values (1,43),(2,104)");
+                "insert into LM_DeliverTool(id,IdSourceVoucherType) values (1,43),(2,104);insert into AA_MarketingOrgan (id,code,name) values (2,'02','分部');update AA_Partner set idmarketingOrgan=2 where id=9");
             Wizard.SignIn(89, "a89", "pw89");
             var api = new Ufida.T.SM.UIP.WebApi.OptionSettingApiController { Request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Get, "http://127.0.0.1/tplus/api/OptionSettingApi/GetAccInfos") };
             api.Request.Properties["MS_HttpConfiguration"] = new System.Web.Http.HttpConfiguration();
