@@ -1123,11 +1123,11 @@ namespace Ufida.T.ME.Service.Report
                                     LEFT JOIN (SELECT IdMarketingOrgan,
                                                     id
                                             FROM   eap_user) Maker
-                                    ON Header.makerid = Maker.id and Header.voucherstate='189' 
+                                    ON Header.makerid = Maker.id 
                                     LEFT JOIN  ME_IntegralForStorage_b as integralforstoragedetail
                                     on integralforstoragedetail.idIntegralForStorageDTO = Header.id
                                         LEFT JOIN AA_DR_Member AS integralforstoragedetailmember
-         ON integralforstoragedetail.idmember = integralforstoragedetailmember.id"+ whereSqlString;
+         ON integralforstoragedetail.idmember = integralforstoragedetailmember.id"+ whereSqlString + " and Header.voucherstate='189' ";
                 
             }
             if (context.QueryString["reportname"].ToLower() == "me_memberstoragedetailrpt")
