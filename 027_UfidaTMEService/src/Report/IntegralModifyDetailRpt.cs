@@ -52,7 +52,7 @@ namespace Ufida.T.ME.Service.Report
             {
                 // A free-text reason is a contains-match limited to integral type 1641; the LIKE
                 // pattern uses '/' as its escape character.
-                sqlWheres += string.Format(" And (IntegralModify.integralChangeReason like '%{0}%' ESCAPE '/' and IntegralModify.integraltype='{1}') ", this.sqlContext.SearchPlanInfo.SearchPlanItems["IntegralModify.integralChangeReason"].BeginValue.Replace("'", "''"), "1641");
+                sqlWheres += string.Format(" And (IntegralModify.integralChangeReason like '%{0}%' ESCAPE '/' and IntegralModify.integraltype='{1}') ", this.sqlContext.SearchPlanInfo.SearchPlanItems["IntegralModify.integralChangeReason"].BeginValue.Replace("/", "//").Replace("%", "/%").Replace("_", "/_").Replace("[", "/[").Replace("'", "''"), "1641");
             }
             sql.Append(sqlWheres);
             // Always limits the report to integral types 1640 and 1641, whatever filters came
