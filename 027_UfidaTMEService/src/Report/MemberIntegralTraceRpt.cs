@@ -100,7 +100,7 @@ namespace Ufida.T.ME.Service.Report
                 Replace("sum( MemberIntegralForStorage.Integral )", "0").
                 Replace("sum( MemberIntegralClear.Integral )", "0").
                 Replace("sum( Member.BalanceIntegral )", "0").                
-                Replace("sum( ProjectStorage.integral )", "0");
+                Replace("sum( ProjectStorage.Integral )", "0");
             // With a begin date, the opening balance is the stored opening points plus earned
             // minus spent before that date. For example, open 100, retail 50, gift 20 and clear 10
             // before the begin date give 120. Without a begin date, the column stays as the stored
