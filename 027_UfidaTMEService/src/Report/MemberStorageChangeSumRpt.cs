@@ -133,9 +133,7 @@ namespace Ufida.T.ME.Service.Report
             sqlOpen.Append(BuildeSqlGroup(sqlResult, "Open"));
             sqlEnd.Append(BuildeSqlGroup(sqlResult, "End"));
             sqlMember.Append(BuildeSqlGroup(sqlResult, "Member"));
-            sqlMiddle.Append(BuildeSqlOrder(sqlResult));
-            sqlOpen.Append(BuildeSqlOrder(sqlResult));
-            sqlEnd.Append(BuildeSqlOrder(sqlResult));
+            string orderSql = BuildeSqlOrder(sqlResult).ToLower().Replace("marketingorgan.", "").Replace("marketingorganname_lev", "marketingorgan_name_lev").Replace(".", "_");
             // This rewrite only matches if the incoming select keeps the exact spacing "sum( x )
             // as x". Any other form passes through unchanged, and that column can then sum to
             // NULL. The net columns are derived as amount minus discount. For example, balance 500
@@ -143,7 +141,7 @@ namespace Ufida.T.ME.Service.Report
             selectSql = selectSql.ToLower()
                 .Replace("sum( cashstorage ) as cashstorage", "sum( ISNULL(cashstorage,0) ) as cashstorage")
                 .Replace("sum( storagegive ) as storagegive", "sum( ISNULL(storagegive,0) ) as storagegive")
-                .Replace("sum( integralforstorage ) as Integralforstorage", "sum( ISNULL(integralforstorage,0) ) as Integralforstorage")
+                .Replace("sum( integralforstorage ) as integralforstorage", "sum( ISNULL(integralforstorage,0) ) as Integralforstorage")
                 .Replace("sum( storagecost ) as storagecost", "sum( ISNULL(storagecost,0) ) as storagecost")
                 .Replace("sum( storagecancel ) as storagecancel", "sum( ISNULL(storagecancel,0) ) as storagecancel")
                 .Replace("sum( givechangeforstorage ) as givechangeforstorage", "sum( ISNULL(givechangeforstorage,0) ) as givechangeforstorage")
@@ -175,7 +173,7 @@ namespace Ufida.T.ME.Service.Report
             // and Member rows that share group keys with Middle rows collapse into one row per
             // group. Dots become underscores because inside T the columns are only reachable by
             // their aliases, such as store_id.
-            string finalSql = "SELECT " + selectSql.Replace(".", "_") + " FROM (" + sql + ") AS T "+ (groupBySql != string.Empty ? " Group BY " + groupBySql.Replace(".", "_") : string.Empty);
+            string finalSql = "SELECT " + selectSql.Replace(".", "_") + " FROM (" + sql + ") AS T "+ (groupBySql != string.Empty ? " Group BY " + groupBySql.Replace(".", "_") : string.Empty) + orderSql;
             //保存筛选模板sql
             sqlResult.SqlBufferDict.Add("BAP_ReportSqlTemplateForFilter", finalSql);
             // The earlier ToLower calls turned every N'...' literal into n'...'. This restores the
@@ -593,8 +591,8 @@ namespace Ufida.T.ME.Service.Report
         private string BuildeSqlOrder(ReportSqlResult sqlResult)
         {
             StringBuilder returnSql = new StringBuilder();
-            // Ordering is skipped while filter searching. Each inner select of the UNION ALL gets
-            // this ORDER BY; the member branch does not.
+            // Ordering is skipped while filter searching. This ORDER BY is applied once, to the
+            // outer select over the derived table T.
             if ((queryContext.FilterContext == null) || (!queryContext.FilterContext.IsFilterSearch))
             {
                 returnSql.Append(sqlResult.OrderBySql);
