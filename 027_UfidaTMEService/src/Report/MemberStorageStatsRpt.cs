@@ -317,7 +317,7 @@ namespace Ufida.T.ME.Service.Report
             sbSqlIDs.Append(" left join ME_MemberStorage Voucher on DetailDTO.idMemberStorageDTO=Voucher.id ");
 
             string whereSql = ReportSqlBuilder.GetWhereSql(sqlContext);
-            sbSqlIDs.Append(whereSql);
+            sbSqlIDs.Append(whereSql.Replace("Enum_PostStates.code='01'", "Enum_PostStates.code in('01','03')"));
             sbSqlIDs.Append(GetCustomWhereSql(sqlContext));
             sbSqlIDs.Append(GetMarketingOrganWhereSql(sqlContext));
 
