@@ -212,7 +212,7 @@ namespace Ufida.T.ME.Service.Report
 						{
 							if (resultSql.Contains("as " + item.FieldName)) // 如果主表的查询Sql要不含列名则不做组合计
 							{
-								resultSql2.Append("max(" + item.FieldName + ") " + item.FieldName + ",");
+								resultSql2.Append("min(" + item.FieldName + ") " + item.FieldName + ",");
 							}
 						}
 					}
