@@ -69,10 +69,10 @@ namespace Ufida.T.ME.Service.Report
             totalAmount = 0;
             totalStorageAmount = 0;
 
-            // Removes every lowercase "where" anywhere in the text, not only a leading keyword;
+            // Removes only a leading lowercase "where" keyword;
             // the split below is on the exact-case "And", so a lowercase "and" keeps two
             // conditions in one group.
-            whereSql = whereSql.Replace("where", "");
+            whereSql = System.Text.RegularExpressions.Regex.Replace(whereSql, @"^\s*where", "");
             var whereGroup = whereSql.Replace("And", "|").Split('|');
             // Starts at 1, so the text before the first "And" is never checked for a threshold
             // key; a threshold placed first in the filter is left in the WHERE clause.
