@@ -93,9 +93,7 @@ namespace Ufida.T.ME.Service.Report
             EndsqlBuil.Append(" group by " + sqlResult.GroupBySql + " ");
 
             //排序信息
-            MiddlesqlBuil.Append(BuildeSqlOrder(sqlResult));
-            OpensqlBuil.Append(BuildeSqlOrder(sqlResult));
-            EndsqlBuil.Append(BuildeSqlOrder(sqlResult));
+            string orderSql = BuildeSqlOrder(sqlResult).ToLower().Replace("marketingorgan.", "").Replace("marketingorganname_lev", "marketingorgan_name_lev");
 
             //处理掉.的影响
             selectSql = selectSql.ToLower()
@@ -118,7 +116,7 @@ namespace Ufida.T.ME.Service.Report
             noMaxMinMaxMinSql = MiddlesqlBuil.ToString() + " UNION ALL " + OpensqlBuil.ToString() + " UNION ALL " + EndsqlBuil.ToString() + " ";
             //得到统计Sql。
             string allSelectSql = "SELECT " + selectSql.Replace(".", "_") + " FROM (" + noMaxMinMaxMinSql + ") AS T " + (groupSql != String.Empty
-                    ? " Group BY " + groupSql.Replace(".", "_") : String.Empty);
+                    ? " Group BY " + groupSql.Replace(".", "_") : String.Empty) + " " + orderSql.Replace(".", "_");
             allSelectSql = GetQueryStatusWhereSql(allSelectSql, sqlContext);
 
             sqlResult.SqlBufferDict.Add("BAP_ReportSqlTemplateForFilter", allSelectSql.ToString());
