@@ -430,9 +430,9 @@ public class AbstractSyncReference : ISyncReference
                             dtoTemp = newDTO.GetFieldValue(proFieldName) as DTO;
                             if (dtoTemp != null && dtoTemp.ID != null)
                             {
-                                if (!dtoDictionary.ContainsKey(dtoTemp.ID.ToString()))
+                                if (!dtoDictionary.ContainsKey(dtoTemp.ID.ToString().ToLower()))
                                 {
-                                    dtoDictionary.Add(dtoTemp.ID.ToString(), dtoTemp);
+                                    dtoDictionary.Add(dtoTemp.ID.ToString().ToLower(), dtoTemp);
                                 }
                             }
                         }
@@ -446,7 +446,7 @@ public class AbstractSyncReference : ISyncReference
                             string stringKey = refProp.ToString();
                             // Each Id is queried once, and Ids already held by an attached object
                             // are not queried at all.
-                            if (!reSyncDTOs.ContainsKey(stringKey) && !dtoDictionary.ContainsKey(stringKey))
+                            if (!reSyncDTOs.ContainsKey(stringKey) && !dtoDictionary.ContainsKey(stringKey.ToLower()))
                             {
                                 reSyncDTOs[stringKey] = stringKey;
                                 refList.Add(refProp);
@@ -473,7 +473,7 @@ public class AbstractSyncReference : ISyncReference
                 {
                     // A SyncFlagForCount on the first row overrides the chunk size of 900; it must
                     // hold an int or the cast throws.
-                    object syncFlag = syncData.dtoList[0].GetDynamicFieldValue("SyncFlagForCount");
+                    object syncFlag = syncData.dtoList[0] == null ? null : syncData.dtoList[0].GetDynamicFieldValue("SyncFlagForCount");
                     List<object> pk_list = new List<object>();
                     foreach (object item in refList)
                     {
