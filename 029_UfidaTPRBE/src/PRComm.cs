@@ -199,10 +199,10 @@ namespace Ufida.T.PR.BE
             // so an ID cannot close the literal.
             foreach (SalesPromotionCustomerDTO dto in sendDTOList)
             {
-                if (dto.IdCustomer != null && !string.IsNullOrEmpty(dto.IdCustomer.ToString()))
+                if (dto.IdCustomer != null && !string.IsNullOrEmpty(dto.IdCustomer.ToString()) && dto.Customer != null)
                 {
                     // Reads dto.Customer, not dto.IdCustomer, so a row with an ID whose Customer
-                    // was not filled by the sync above throws.
+                    // was not filled by the sync above is skipped.
                     ids += "'" + dto.Customer.ID?.ToString().Replace("'", "''") + "',";
                 }
             }
