@@ -78,7 +78,7 @@ namespace Ufida.T.PR.BE
                 {
                     tempStr = "'" + id.ToString().Replace("'", "''") + "'";
                     //过滤掉重复的id.
-                    if (!tempList[listIndex].Contains(tempStr))
+                    if (!tempList.Any(l => l.Contains(tempStr)))
                     {
                         //每拆分count个id，给临时列表增加一个初始化对象
                         if (tempList[listIndex].Count >= count)
