@@ -250,7 +250,7 @@ namespace Ufida.T.PR.BP
                         {
                             if (paramInventoryQuantityDIC.ContainsKey(key)
                             && item.QuantityMeet <= paramInventoryQuantityDIC[key]
-                            && InventoryAndCorpBrandDIC[key].Contains(item.Corpbrand.ToString()))
+                            && InventoryAndCorpBrandDIC[key] == item.Corpbrand.ToString())
                             {
                                 SolutionDTO currentSolution = solution.Clone() as SolutionDTO;
                                 InventoryInfoDTO currentItem = item.Clone() as InventoryInfoDTO;
