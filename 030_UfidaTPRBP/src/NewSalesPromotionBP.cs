@@ -447,7 +447,7 @@ namespace Ufida.T.PR.BP
         {
             // A missing discount rate counts as 0. A missing minimum counts as 0 too, so with no
             // minimum every line passes.
-            return ParameterDTO.Details.Where(c => SafeConvert.SafeDecimal(c.DiscountRate, 0) >= SafeConvert.SafeDecimal(salesPromotion.AboveDiscountEffect, 0)).ToList();
+            return ParameterDTO.Details.Where(c => String.IsNullOrWhiteSpace(c.PromotionPresentVoucherID) && SafeConvert.SafeDecimal(c.DiscountRate, 0) >= SafeConvert.SafeDecimal(salesPromotion.AboveDiscountEffect, 0)).ToList();
         }
         #endregion
         #region 促销折扣优先级过滤
@@ -483,7 +483,7 @@ namespace Ufida.T.PR.BP
             Stopwatch sw = new Stopwatch();
             sw.Start();
             //单笔返利
-            List<SalesPromotionDTO> singleCashBackDTOs = SalesPromotionDTOs.Where(c => c.PromotionType.Id == SINGLE_CASH_BACK && c.IsMeetCondition && c.IsPRBatch).ToList();
+            List<SalesPromotionDTO> singleCashBackDTOs = SalesPromotionDTOs.Where(c => c.PromotionType.Id == SINGLE_CASH_BACK && c.IsMeetCondition).ToList();
             if (singleCashBackDTOs.Any() == false)
             {
                 LogPerformance.Info("MatchSalesSingleCashBack_singleCashBackDTOs_NULL", sw);
@@ -583,7 +583,7 @@ namespace Ufida.T.PR.BP
             {
                 case INVENTORY:
                     salesDetailDTOs = detailDTOs.Where(c => SafeConvert.SafeInt(c.Inventory.ID, 0) == SafeConvert.SafeInt(salesPromotionDetail.Idinventory, 0) &&
-                        SafeConvert.SafeInt(c.Inventory.Idunit, 0) == SafeConvert.SafeInt(salesPromotionDetail.Idunit, 0)).ToList();
+                        SafeConvert.SafeInt(c.Idunit, 0) == SafeConvert.SafeInt(salesPromotionDetail.Idunit, 0)).ToList();
                     break;
                 case Inventory_Class:
                     salesDetailDTOs = detailDTOs.Where(c => IsMatchInid(c.Inventory.InventoryClass.InId, salesPromotionDetail.Inid)).ToList();
