@@ -265,9 +265,9 @@ namespace Ufida.T.PR.BP
                         {
 
                             giftReturnDTO.PromotionGifts.AddRange(partGiftsDTOs);
-                            // Collects the gift inventory ids before SubsDetails is cleared on the
-                            // next line.
-                            string strIds = string.Join(",", giftReturnDTO.SubsDetails.Select(c => c.Idinventory.SafeInt(0)));
+                            // Collects the inventory ids of the gifts that got a line, before
+                            // SubsDetails is cleared on the next line.
+                            string strIds = string.Join(",", partGiftsDTOs.Select(c => c.Idinventory.SafeInt(0)));
                             giftReturnDTO.SubsDetails = null;
                             giftReturnDTO.GiftItem = giftReturnDTO.GiftItem.SafeDecimal();
                             giftReturnDTO.ViewInfos = new List<ViewInfoDTO>();
