@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.PR.DTO;
 using Ufida.T.EAP.Domains;
@@ -31,7 +32,8 @@ namespace Ufida.T.PR.BP
 
                     string StrInfo = string.Empty;
                     //整单折扣率不为空，且只有一行未指定商品的明细时，不用检查
-                    if (!dto.OverallDiscountRate.HasValue || (VoucherDetailHelper<SalesPromotionDetailDTO>.GetDetaiRowCount(dto.Details) != 1 || (dto.Details[0].Idinventory != null || dto.Details[0].IdinventoryClass != null || dto.Details[0].CorpBrand != null)))
+                    SalesPromotionDetailDTO liveRow = dto.Details.FirstOrDefault(d => d.Status != DTOStatus.Deleted);
+                    if (!dto.OverallDiscountRate.HasValue || (VoucherDetailHelper<SalesPromotionDetailDTO>.GetDetaiRowCount(dto.Details) != 1 || (liveRow.Idinventory != null || liveRow.IdinventoryClass != null || liveRow.CorpBrand != null)))
                     {
                         //循环单据明细，检查至少应该填写一行值
 
