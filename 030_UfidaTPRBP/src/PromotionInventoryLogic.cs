@@ -41,9 +41,9 @@ namespace Ufida.T.PR.BP
             {
                 if (dto.GetFieldValue("Idinventory").ToString() != string.Empty)
                 {
-                    // The key is the inventory id joined directly to the unit id, with no
-                    // separator. For example, inventory "12" with unit "3" gives "123".
-                    string sIdinventory = dto.GetFieldValue("Idinventory") + dto.GetFieldValue("Idunit").ToString();
+                    // The key is the inventory id joined to the unit id with a "|" separator.
+                    // For example, inventory "12" with unit "3" gives "12|3".
+                    string sIdinventory = dto.GetFieldValue("Idinventory") + "|" + dto.GetFieldValue("Idunit").ToString();
                     int iCount = 0;
                     foreach (DTO existingDTO in list)
                     {
@@ -57,7 +57,7 @@ namespace Ufida.T.PR.BP
                             // the non-empty key of the row being checked.
                             if (existingDTO.GetFieldValue("Idinventory") != null)
                             {
-                                sExistingIdinventory = (existingDTO.GetFieldValue("Idinventory")) + existingDTO.GetFieldValue("Idunit").ToString();
+                                sExistingIdinventory = (existingDTO.GetFieldValue("Idinventory")) + "|" + existingDTO.GetFieldValue("Idunit").ToString();
                             }
 
                             // With type 1, the row must be unique within the list. Any other type
@@ -185,12 +185,12 @@ namespace Ufida.T.PR.BP
                         // The threshold is formatted with six decimals so that equal values
                         // compare equal as text. For example, 5 and 5.0 both become "5.000000".
                         // Convert.ToDecimal turns null into 0, so a missing threshold matches 0.
-                        sInventory = (dto.GetFieldValue("Idinventory")?.ToString() + dto.GetFieldValue("Idunit").ToString() + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
+                        sInventory = (dto.GetFieldValue("Idinventory")?.ToString() + "|" + dto.GetFieldValue("Idunit").ToString() + "|" + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
 
                     }
                     else if (MeetCondition.Code == "01")
                     {
-                        sInventory = (dto.GetFieldValue("Idinventory")?.ToString() + dto.GetFieldValue("Idunit").ToString() + Convert.ToDecimal(dto.GetFieldValue("AmountMeet")).ToString("f6"));
+                        sInventory = (dto.GetFieldValue("Idinventory")?.ToString() + "|" + dto.GetFieldValue("Idunit").ToString() + "|" + Convert.ToDecimal(dto.GetFieldValue("AmountMeet")).ToString("f6"));
 
                     }
                     int iCount = 0;
@@ -203,11 +203,11 @@ namespace Ufida.T.PR.BP
                             {
                                 if (MeetCondition.Code == "00")
                                 {
-                                    sExistingInventory = (existingDTO.GetFieldValue("Idinventory").ToString() + existingDTO.GetFieldValue("Idunit").ToString() + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
+                                    sExistingInventory = (existingDTO.GetFieldValue("Idinventory").ToString() + "|" + existingDTO.GetFieldValue("Idunit").ToString() + "|" + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
                                 }
                                 else if (MeetCondition.Code == "01")
                                 {
-                                    sExistingInventory = (existingDTO.GetFieldValue("Idinventory").ToString() + existingDTO.GetFieldValue("Idunit").ToString() + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
+                                    sExistingInventory = (existingDTO.GetFieldValue("Idinventory").ToString() + "|" + existingDTO.GetFieldValue("Idunit").ToString() + "|" + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
                                 }
 
                                 if (sInventory.Equals(sExistingInventory))
@@ -250,10 +250,10 @@ namespace Ufida.T.PR.BP
                     switch (MeetCondition.Code)
                     {
                         case "00":
-                            sInventoryClass = (dto.GetFieldValue("IdinventoryClass")?.ToString() + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
+                            sInventoryClass = (dto.GetFieldValue("IdinventoryClass")?.ToString() + "|" + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
                             break;
                         case "01":
-                            sInventoryClass = dto.GetFieldValue("IdinventoryClass")?.ToString() + Convert.ToDecimal (dto.GetFieldValue("AmountMeet")).ToString("f6");
+                            sInventoryClass = dto.GetFieldValue("IdinventoryClass")?.ToString() + "|" + Convert.ToDecimal (dto.GetFieldValue("AmountMeet")).ToString("f6");
                             break;
                     }
                     int iCount = 0;
@@ -267,10 +267,10 @@ namespace Ufida.T.PR.BP
                                 switch (MeetCondition.Code)
                                 {
                                     case "00":
-                                        sExistingInventory = (existingDTO.GetFieldValue("IdinventoryClass").ToString() + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
+                                        sExistingInventory = (existingDTO.GetFieldValue("IdinventoryClass").ToString() + "|" + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
                                         break;
                                     case "01":
-                                        sExistingInventory = (existingDTO.GetFieldValue("IdinventoryClass").ToString() + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
+                                        sExistingInventory = (existingDTO.GetFieldValue("IdinventoryClass").ToString() + "|" + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
                                         break;
                                 }
 
@@ -303,7 +303,8 @@ namespace Ufida.T.PR.BP
         /// <param name="MeetCondition">满足条件</param>
         public void CheckCorpBrandAndValueUnique(DTO dto, IEnumerable list, EnumItem MeetCondition)
         {
-            // Brand rows are keyed by the brand EnumItem's Id plus the selected threshold.
+            // Brand rows are keyed by the brand EnumItem's Id and the selected threshold, joined
+            // with a "|" separator.
             if ((dto.GetFieldValue("CorpBrand") != null) && (dto.GetFieldValue("CorpBrand").ToString() != string.Empty))
             {
                 if (dto.GetFieldValue("QuantityMeet") != null || dto.GetFieldValue("AmountMeet") != null)
@@ -312,10 +313,10 @@ namespace Ufida.T.PR.BP
                     switch (MeetCondition.Code)
                     {
                         case "00":
-                            sCorpBrand = (((EnumItem)dto.GetFieldValue("CorpBrand")).Id + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
+                            sCorpBrand = (((EnumItem)dto.GetFieldValue("CorpBrand")).Id + "|" + Convert.ToDecimal(dto.GetFieldValue("QuantityMeet")).ToString("f6"));
                             break;
                         case "01":
-                            sCorpBrand = ((EnumItem)dto.GetFieldValue("CorpBrand")).Id + Convert.ToDecimal (dto.GetFieldValue("AmountMeet")).ToString("f6");
+                            sCorpBrand = ((EnumItem)dto.GetFieldValue("CorpBrand")).Id + "|" + Convert.ToDecimal (dto.GetFieldValue("AmountMeet")).ToString("f6");
                             break;
                     }
                     int iCount = 0;
@@ -331,10 +332,10 @@ namespace Ufida.T.PR.BP
                                 switch (MeetCondition.Code)
                                 {
                                     case "00":
-                                        sExistingInventory = (((EnumItem)existingDTO.GetFieldValue("CorpBrand")).Id + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
+                                        sExistingInventory = (((EnumItem)existingDTO.GetFieldValue("CorpBrand")).Id + "|" + Convert.ToDecimal(existingDTO.GetFieldValue("QuantityMeet")).ToString("f6"));
                                         break;
                                     case "01":
-                                        sExistingInventory = (((EnumItem)existingDTO.GetFieldValue("CorpBrand")).Id + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
+                                        sExistingInventory = (((EnumItem)existingDTO.GetFieldValue("CorpBrand")).Id + "|" + Convert.ToDecimal (existingDTO.GetFieldValue("AmountMeet")).ToString("f6"));
                                         break;
                                 }
                                 if (sCorpBrand.Equals(sExistingInventory))
@@ -382,16 +383,15 @@ namespace Ufida.T.PR.BP
                         {
                             if (existingDetailDTO.Status != DTOStatus.Deleted)
                             {
-                                // The first live row without a class ends the whole check with
-                                // return, not continue, so later rows and the MultDetails are not
-                                // checked.
+                                // A live row without a class is skipped, so later rows and the
+                                // MultDetails are still checked.
                                 if (existingDetailDTO.InventoryClass == null || existingDetailDTO.InventoryClass.ID == null)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 if (existingDetailDTO.InventoryClass.ID.ToString() == string.Empty)
                                 {
-                                    return;
+                                    continue;
                                 }
                                 InventoryClassCompare(existingDetailDTO.InventoryClass, parentIDArray, detail.InventoryClass.Name);
                             }
@@ -415,11 +415,11 @@ namespace Ufida.T.PR.BP
                                     {
                                         if (existingMulDetailDTO.InventoryClass == null || existingMulDetailDTO.InventoryClass.ID == null)
                                         {
-                                            return;
+                                            continue;
                                         }
                                         if (existingMulDetailDTO.InventoryClass.ID.ToString() == string.Empty)
                                         {
-                                            return;
+                                            continue;
                                         }
                                         InventoryClassCompare(existingMulDetailDTO.InventoryClass, parentIDArray, mulDetail.InventoryClass.Name);
                                     }
