@@ -209,6 +209,11 @@ namespace Ufida.T.PR.BP
         private string GetPartCashBackDesc(RetailPromotionReturnDTO returnDTO)
         {
             string promotionDesc = "";
+            // No tier reached: nothing to describe.
+            if (!returnDTO.SubsDetails.Any())
+            {
+                return promotionDesc;
+            }
             string formatStr = "";
             int quantityPrecision = GetQuantityPrecision();
             string quantityPrecisionStr = "F" + quantityPrecision;
@@ -372,6 +377,11 @@ namespace Ufida.T.PR.BP
         private string GetWholeCashBackDesc(RetailPromotionReturnDTO returnDTO)
         {
             string promotionDesc = "";
+            // No tier reached: nothing to describe.
+            if (!returnDTO.Details.Any())
+            {
+                return promotionDesc;
+            }
             int quantityPrecision = GetQuantityPrecision();
             string quantityPrecisionStr = "F" + quantityPrecision;
             switch (returnDTO.CashBackWay.ToString())
@@ -435,7 +445,7 @@ namespace Ufida.T.PR.BP
                     promotionDesc = string.Format(formatStr, SafeConvert.SafeDecimal(returnDTO.Details[0].AmountMeet, 0).ToString("F"), "商品分类为" + inventoryClass);
                     break;
                 case "1627": //品牌
-                    string brandNames = string.Join("、", returnDTO.Details[0].MultDetails.Select(c => c.CorpBrand));
+                    string brandNames = string.Join("、", returnDTO.Details[0].MultDetails.Select(c => c.CorpBrand.Name));
                     promotionDesc = string.Format(formatStr, SafeConvert.SafeDecimal(returnDTO.Details[0].AmountMeet, 0).ToString("F"), "商品品牌为" + brandNames); break;
             }
             return promotionDesc;
@@ -617,7 +627,9 @@ namespace Ufida.T.PR.BP
                             // 100, 300 and 500 and an amount of 350, tier 300 is picked.
                             Ufida.T.PR.DTO.SalesPromotionDetailDTO salesPromotionDetailDTO = returnDTO.Details.OrderByDescending(c => SafeConvert.SafeDecimal(c.AmountMeet, 0)).Where(c => SafeConvert.SafeDecimal(c.AmountMeet, 0) <= maxAmount).FirstOrDefault();
                             returnDTO.Details = new List<SalesPromotionDetailDTO>();
-                            returnDTO.Details.Add(salesPromotionDetailDTO); break;
+                            if (salesPromotionDetailDTO != null)
+                                returnDTO.Details.Add(salesPromotionDetailDTO);
+                            break;
                         case "2113": //满足的全部金额
                             // Every amount tier reached is kept, largest first. With tiers 100,
                             // 300 and 500 and an amount of 350, the result is 300 then 100.
@@ -683,13 +695,15 @@ namespace Ufida.T.PR.BP
                         // and 200 and maxAmount 120, the result is tier 100.
                         Ufida.T.PR.DTO.SalesPromotionSubsDetailDTO salesPromotionSubsDetailDTO1 = returnDTO.SubsDetails.OrderByDescending(c => SafeConvert.SafeDecimal(c.AmountMeet, 0)).Where(c => SafeConvert.SafeDecimal(c.AmountMeet, 0) <= maxAmount).FirstOrDefault();
                         returnDTO.SubsDetails = new List<SalesPromotionSubsDetailDTO>();
-                        returnDTO.SubsDetails.Add(salesPromotionSubsDetailDTO1);
+                        if (salesPromotionSubsDetailDTO1 != null)
+                            returnDTO.SubsDetails.Add(salesPromotionSubsDetailDTO1);
                     }
                     else
                     {
                         Ufida.T.PR.DTO.SalesPromotionSubsDetailDTO salesPromotionSubsDetailDTO = returnDTO.SubsDetails.OrderByDescending(c => SafeConvert.SafeDecimal(c.QuantityMeet, 0)).Where(c => SafeConvert.SafeDecimal(c.QuantityMeet, 0) <= maxQuantity).FirstOrDefault();
                         returnDTO.SubsDetails = new List<SalesPromotionSubsDetailDTO>();
-                        returnDTO.SubsDetails.Add(salesPromotionSubsDetailDTO);
+                        if (salesPromotionSubsDetailDTO != null)
+                            returnDTO.SubsDetails.Add(salesPromotionSubsDetailDTO);
                     }
                     break;
                 case "2113"://成倍返现
