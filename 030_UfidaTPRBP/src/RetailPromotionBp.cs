@@ -667,9 +667,9 @@ namespace Ufida.T.PR.BP
         public List<SalesPromotionDTO> PromotionDiscountFilter(List<SalesPromotionDTO> promotionDTOs, IList<RetailDetailDTO> detailDTOs)
         {
             // This compares the product of the line discount rate and the member discount rate
-            // against the threshold, defaulting each to 100. Two rates of 100 give 10000, so the
-            // scale used by the caller matters.
-            promotionDTOs = promotionDTOs.Where(c => detailDTOs.Any(xx => SafeConvert.SafeDecimal(xx.DiscountRate, 100) * SafeConvert.SafeDecimal(xx.MemberDiscountRate, 100) >= SafeConvert.SafeDecimal(c.AboveDiscountEffect, 100))).ToList();
+            // against the threshold, defaulting each to 100. The product is divided by 100 so it
+            // stays on the same percent scale as the threshold.
+            promotionDTOs = promotionDTOs.Where(c => detailDTOs.Any(xx => SafeConvert.SafeDecimal(xx.DiscountRate, 100) * SafeConvert.SafeDecimal(xx.MemberDiscountRate, 100) / 100 >= SafeConvert.SafeDecimal(c.AboveDiscountEffect, 100))).ToList();
             return promotionDTOs;
         }
 
@@ -958,8 +958,8 @@ namespace Ufida.T.PR.BP
         public   decimal GetLimitedGiftQuantity(decimal? limitedGiftQuantity, decimal? dayLimitedGiftQuantity,string idInventory,string promotionId,string idStore)
         {
             decimal quantity1 = 0, quantity = 0;
-            // When both limits are set, the daily result overwrites the total one, so the daily
-            // remaining quantity is returned. For example, a total limit of 10 with 4 used and a
+            // When both limits are set, the smaller of the total and daily remaining quantities
+            // is returned. For example, a total limit of 10 with 4 used and a
             // daily limit of 3 with 1 used today returns 2. With no limit set, the result is 0.
             if (SafeConvert.SafeDecimal(limitedGiftQuantity, 0) > 0)
             {
@@ -970,7 +970,10 @@ namespace Ufida.T.PR.BP
             if (SafeConvert.SafeDecimal(dayLimitedGiftQuantity, 0) > 0)
             {
                 quantity = this.GetUsedQuantity(idStore, idInventory, promotionId, true);
-                quantity1 = SafeConvert.SafeDecimal(dayLimitedGiftQuantity, 0) - quantity;
+                if (SafeConvert.SafeDecimal(limitedGiftQuantity, 0) > 0)
+                    quantity1 = Math.Min(quantity1, SafeConvert.SafeDecimal(dayLimitedGiftQuantity, 0) - quantity);
+                else
+                    quantity1 = SafeConvert.SafeDecimal(dayLimitedGiftQuantity, 0) - quantity;
             }
             return quantity1;
         }
