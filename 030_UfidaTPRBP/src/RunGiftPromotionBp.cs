@@ -180,7 +180,7 @@ namespace Ufida.T.PR.BP
             //POS已有的赠品数量 大于 当前赠品数量，则直接继续拆分POS已有的数量
             if (posGiftQuantity > currentGiftQuantity)
             {
-                return SpiltGiftDetail(retailDTO,posPureGiftList, currentGiftQuantity);
+                posPureGiftList = SpiltGiftDetail(retailDTO,posPureGiftList, currentGiftQuantity);
             }
             //POS已有的赠品数量 小于 当前赠品数量，则走限量控制
             decimal controlGiftQuantity = currentGiftQuantity - posGiftQuantity;
@@ -249,6 +249,7 @@ namespace Ufida.T.PR.BP
         private int GetMinMultQuantity(RetailPromotionReturnDTO returnDTO)
         {
             int mult = 0;
+            bool multSet = false;
             decimal quantity = 0;
             foreach (var detail in returnDTO.Details)
             {
@@ -272,11 +273,12 @@ namespace Ufida.T.PR.BP
                 // A zero or missing TrussQuantity makes this division throw unless SafeInt absorbs
                 // the error; a detail with no matching goods gives a multiple of 0.
                 int trussQty = SafeConvert.SafeInt(quantity / SafeConvert.SafeDecimal(detail.TrussQuantity, 0), 0);
-                // mult == 0 doubles as "not yet set", so a detail that gives 0 is replaced by any
-                // later detail; the minimum is taken only over the nonzero results.
-                if (mult == 0 || trussQty <= mult)
+                // The minimum is taken over every detail, so a detail that gives 0 makes the
+                // result 0.
+                if (!multSet || trussQty <= mult)
                 {
                     mult = trussQty;
+                    multSet = true;
                 }
             }
             return mult;
