@@ -598,7 +598,7 @@ namespace Ufida.T.PR.BP
             else
             {
                 //未启用会员模块
-                PromotionMemberLogic.MemberUnEnable(dto);
+                PromotionMemberLogic.MemberUnEnable(copiedDTO);
             }
 
             #region 复制促销单时复制赠品数据
@@ -1718,6 +1718,10 @@ namespace Ufida.T.PR.BP
             {
                 promotionQuerySql = string.Format("{0} and {1} and {2}",promotionQuerySql,authCondition, filterCondition);
             }
+            else
+            {
+                promotionQuerySql = string.Format("{0} and {1}", promotionQuerySql, filterCondition);
+            }
                         
             promotionQuerySql = GetReplaceSql(promotionQuerySql);
             
@@ -1788,7 +1792,9 @@ namespace Ufida.T.PR.BP
             if (IsPriceStrategy)
                 sql += " SalesPromotion.IsMeetCondition=0 )";
             else if (Quantity != null)
-                sql += string.Format("(SalesPromotion_b.quantitymeet<={0} and SalesPromotion.IsMeetCondition=1) ", Quantity);
+                sql += string.Format("(SalesPromotion_b.quantitymeet<={0} and SalesPromotion.IsMeetCondition=1) ) ", Quantity);
+            else
+                sql += " 1=1 )";
 
             sql += string.Format(@" and (SalesPromotion_b.idinventory='{0}' and SalesPromotion_b.idunit='{1}'", idInventory, idUnit);
             sql += string.Format(@" or SalesPromotion_b.idinventoryclass in (select idparent from AA_ParentInventoryClass where idSon in(select idinventoryclass from AA_Inventory where id='{0}' and idUnitBySale = '{1}'))", idInventory, idUnit);
@@ -1899,7 +1905,9 @@ namespace Ufida.T.PR.BP
             if (IsPriceStrategy)
                 sql += " SalesPromotion.IsMeetCondition=0 )";
             else if (Quantity != null)
-                sql += string.Format("(SalesPromotion_b.quantitymeet<={0} and SalesPromotion.IsMeetCondition=1) ", Quantity);
+                sql += string.Format("(SalesPromotion_b.quantitymeet<={0} and SalesPromotion.IsMeetCondition=1) ) ", Quantity);
+            else
+                sql += " 1=1 )";
 
             sql += string.Format(@" and (SalesPromotion_b.idinventory='{0}' and SalesPromotion_b.idunit='{1}'", idInventory, idUnit);
             sql += string.Format(@" or SalesPromotion_b.idinventoryclass in (select idparent from AA_ParentInventoryClass where idSon in(select idinventoryclass from AA_Inventory where id='{0}' and idUnitBySale = '{1}'))", idInventory, idUnit);
