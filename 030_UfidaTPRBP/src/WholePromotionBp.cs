@@ -193,8 +193,9 @@ namespace Ufida.T.PR.BP
                         IsEnable = true;
                         continue;
                     }
-                    IsEnable = isEnableForLimitQuantity(item.Details[i], idStore, item.ID.SafeString());
-                    if (!IsEnable)
+                    bool detailEnable = isEnableForLimitQuantity(item.Details[i], idStore, item.ID.SafeString());
+                    IsEnable = IsEnable || detailEnable;
+                    if (!detailEnable)
                     {
                         // This removes the detail from the promotion object passed in, so callers
                         // later see only tiers whose gifts still have stock.
@@ -401,7 +402,7 @@ namespace Ufida.T.PR.BP
                 decimal totalAmount = commonBp.GetTotalAmount(retailDetailList, promotionDTO); //获取零售单单行小计
 
                 //判断金额是否满足
-                if (item.AmountMeet.SafeDecimal() >= totalAmount)
+                if (item.AmountMeet.SafeDecimal() > totalAmount)
                     continue;
 
                 // Each tier works on its own clone so the shared head is not changed by a failed
