@@ -935,9 +935,9 @@ namespace Ufida.T.PW.DTO
 
             dto.isUseProcessSubUnit = this.isUseProcessSubUnit;
             dto.idProcessSubUnit = this.idProcessSubUnit;
-            // Unlike the other reference DTOs, processSubUnit is copied by reference, so the
-            // original and the copy share one UnitDTO instance.
-            dto.processSubUnit = this.processSubUnit;
+            // Like the other reference DTOs, processSubUnit is deep-cloned, so the original and
+            // the copy each hold their own UnitDTO instance.
+            dto.processSubUnit = this.processSubUnit != null ? (UnitDTO)this.processSubUnit.Clone() : null;
             dto.processSubUnitExchangeRate = this.processSubUnitExchangeRate;
             dto.processSubUnitQuantity = this.processSubUnitQuantity;
             dto.processSubUnitUnQualifiedQuantity = this.processSubUnitUnQualifiedQuantity;
