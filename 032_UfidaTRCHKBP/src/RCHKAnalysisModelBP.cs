@@ -92,8 +92,8 @@ namespace Ufida.T.RCHK.BP
                     //文本
                     if (Convert.ToString(var["showType"]) == "51861")
                     {
-                        showInfo.Add(Convert.ToString(var["content"]));
-                        if (var["color"] != null) 
+                        showInfo.Add(ReplaceMember(modeCode, Convert.ToString(var["content"]), memberDic, beginDate, endDate, false));
+                        if (var["color"] != null && var["color"] != System.DBNull.Value)
                         {
                             result.Color = var["color"].ToString();
                         }
@@ -409,7 +409,8 @@ namespace Ufida.T.RCHK.BP
                     parasOfGet.ReportModelCode = modelCode;
                     parasOfGet.RCHKMemberDTO = memberBP.FindByCode(strCode);
 
-                    if (!memberDic.ContainsKey(strCode))
+                    string dicKey = modelCode + "|" + strCode;
+                    if (!memberDic.ContainsKey(dicKey))
                     {
                         parasOfGet.BeginDate = beginDate;
                         parasOfGet.EndDate = endDate;
@@ -424,11 +425,11 @@ namespace Ufida.T.RCHK.BP
                         {
                             memValue = "0";
                         }
-                        memberDic.Add(strCode, memValue);
+                        memberDic.Add(dicKey, memValue);
                     }
                     else
                     {
-                        memValue = memberDic[strCode];
+                        memValue = memberDic[dicKey];
                     }
                     if (!isExprssion) //非表达式条件 格式化取值
                     {
