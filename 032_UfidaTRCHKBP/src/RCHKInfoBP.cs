@@ -28,7 +28,7 @@ namespace Ufida.T.RCHK.BP
             sql = string.Format(sql, infoCode?.Replace("'", "''"));
             if (DBSessionFactory.getDBSession().findValue(sql) != System.DBNull.Value)
             {
-                return DBSessionFactory.getDBSession().findValue(sql).ToString();
+                return DBSessionFactory.getDBSession().findValue(sql)?.ToString() ?? result;
             }
             return result;
         }
