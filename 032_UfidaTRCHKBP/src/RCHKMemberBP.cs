@@ -251,13 +251,13 @@ namespace Ufida.T.RCHK.BP
             }
 
             UFTable table = null;
-            string sql = this.GetmainSql(paras, false);
-            table = DBSessionFactory.getDBSession().findTable(sql);
             //如果数据来源为“系统接口”
             if (paras.RCHKMemberDTO.Datasource.ToLower() == "Interface".ToLower())
             {
-                table = null;
+                return table;
             }
+            string sql = this.GetmainSql(paras, false);
+            table = DBSessionFactory.getDBSession().findTable(sql);
             return table;
 
         }
@@ -284,6 +284,11 @@ namespace Ufida.T.RCHK.BP
             }
 
             object retObject = null;
+            //如果数据来源为“系统接口”
+            if (paras.RCHKMemberDTO.Datasource.ToLower() == "Interface".ToLower())
+            {
+                return retObject;
+            }
             string sql = this.GetmainSql(paras, true);
             try
             {
@@ -296,11 +301,7 @@ namespace Ufida.T.RCHK.BP
                 {
                     log.Error("执行SQL：" + sql + ",异常信息为：" + ex.Message);
                 }
-            }
-            //如果数据来源为“系统接口”
-            if (paras.RCHKMemberDTO.Datasource.ToLower() == "Interface".ToLower())
-            {
-                retObject = null;
+                throw;
             }
             return retObject;
 
