@@ -38,6 +38,7 @@ namespace Ufida.T.RCHK.BP
                 row["isSelected"] = rowList[5];
                 dt.Rows.Add(row);
             }
+            BatchDelete(settingType);
             batchInsert(dt);
         }
 
@@ -142,7 +143,7 @@ namespace Ufida.T.RCHK.BP
 
                     }
                     //封装业务范围settingObject
-                    else if (settingType.ToUpper() == "bmtjfw")
+                    else if (settingType.ToUpper() == "DEPARTMENT")
                     {
                         result.key = "bmtjfw";
                         result.settingObjects = new Dictionary<string, SettingTable>();
