@@ -37,6 +37,7 @@ namespace Ufida.T.RCHK.BP
                 row["dValue"] = rowList[5];
                 dt.Rows.Add(row);
             }
+            BatchDelete(settingType);
             batchInsert(dt);
         }
 
