@@ -282,15 +282,15 @@ namespace Ufida.T.RCHK.UIP
             decimal gdfy = 0;
             decimal zjcb = 0;
             foreach (var item in dlist) {
-                // The emptiness test looks at item[1] for all six columns. A row with an empty
-                // item[1] therefore adds zero to every total, whatever its other cells hold.
+                // Each column's own cell is tested for emptiness, and an empty cell adds zero to
+                // its total.
                 // Non-empty cells must parse as decimals or Convert throws.
                 jl = jl + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[1]);
-                sr = sr + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[2]);
-                cb = cb + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[3]);
-                bdfy = bdfy + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[4]);
-                gdfy = gdfy + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[5]);
-                zjcb = zjcb + Convert.ToDecimal(item[1].Length == 0 ? "0" : item[6]);
+                sr = sr + Convert.ToDecimal(item[2].Length == 0 ? "0" : item[2]);
+                cb = cb + Convert.ToDecimal(item[3].Length == 0 ? "0" : item[3]);
+                bdfy = bdfy + Convert.ToDecimal(item[4].Length == 0 ? "0" : item[4]);
+                gdfy = gdfy + Convert.ToDecimal(item[5].Length == 0 ? "0" : item[5]);
+                zjcb = zjcb + Convert.ToDecimal(item[6].Length == 0 ? "0" : item[6]);
             }
             // Rounding happens once, after summing, so per-row rounding error does not accumulate.
             // Each total keeps two decimal places.
@@ -523,11 +523,14 @@ namespace Ufida.T.RCHK.UIP
         private Root getRealDataFyzl(YlfxRequestContext paras) {
             Dictionary<string, object> pages = new Dictionary<string, object>();
             var service = ServiceFactory.getService<IRCHKReportService>();
-            // DepartmentIds[0] is indexed directly, so this key needs at least one department.
-            // Otherwise it throws where the main loop would have used -1.
-            var root = service.GetChartData("fyzl", paras.QueryPeriodType, paras.range, string.Empty, paras.DepartmentIds[0].ToString(), string.Empty, string.Empty);
+            // Only the first department id is used. -1 is passed when none is given, as in the
+            // main loop.
+            int deptId = -1;
+            if (paras.DepartmentIds != null && paras.DepartmentIds.Length > 0)
+                deptId = paras.DepartmentIds[0];
+            var root = service.GetChartData("fyzl", paras.QueryPeriodType, paras.range, string.Empty, deptId.ToString(), string.Empty, string.Empty);
             pages.Add("chart", root.data);
-            var root1 = service.GetChartData("fyzlDetail", paras.QueryPeriodType, paras.range, string.Empty, paras.DepartmentIds[0].ToString(), string.Empty, string.Empty);
+            var root1 = service.GetChartData("fyzlDetail", paras.QueryPeriodType, paras.range, string.Empty, deptId.ToString(), string.Empty, string.Empty);
             pages.Add("grid", root1.data);
             // The summary root keeps its own tips and other fields. Only data is replaced by
             // {chart, grid}, and the detail call contributes only its data.
