@@ -84,8 +84,7 @@ namespace Ufida.T.RE.BE
 
         /// <summary>
         /// Writes virtualDirectory into the VirtualDirectory element of port.config, creating the
-        /// file first when it is missing or empty. Any exception is swallowed, so the caller gets
-        /// no sign of failure.
+        /// file first when it is missing or empty. Any exception is passed on to the caller.
         /// </summary>
         public void SetPort(string virtualDirectory)
         {
@@ -120,7 +119,7 @@ namespace Ufida.T.RE.BE
                     {
                         xd.LoadXml(sb.ToString());
                         // Only the first VirtualDirectory element is updated; if none exists,
-                        // Item(0) returns null and the exception is swallowed below.
+                        // Item(0) returns null and the exception is passed on below.
                         xd.DocumentElement.GetElementsByTagName("VirtualDirectory").Item(0).InnerText = virtualDirectory;
                         xd.Save(path);
                     }
@@ -133,6 +132,7 @@ namespace Ufida.T.RE.BE
             catch (Exception ex)
             {
                 string a = ex.Message;
+                throw;
             }
         }
 
