@@ -17,7 +17,8 @@ namespace Ufida.T.SM.DBServerOperator.Service
 {
     public class DBOperatorService : MarshalByRefObject, IDBServerOperator
     {
-        private static string connstr = @"Data Source=localhost;Initial Catalog=master;User ID=sa;Password=$password$;pooling=true;Max Pool Size=256";
+        private static readonly string connstrTemplate = @"Data Source=localhost;Initial Catalog=master;User ID=sa;Password=$password$;pooling=true;Max Pool Size=256";
+        private static string connstr = connstrTemplate;
         private static ILog logService = LogManager.GetLogger("DBOperatorService Class ");
 
         public bool CreateAccDataBase(byte[] baseDB, string dataBaseName, string dbSavePath, string idNumber)
@@ -170,6 +171,8 @@ namespace Ufida.T.SM.DBServerOperator.Service
                         }
                     }
 
+                    backFileFullName = destTargetDirectory.TrimEnd('\\') + @"\" + new DataFileHelper().GetDbBackFileNameFromZip(fileName);
+
                     bool hasDecompression = new DataFileHelper().DecompressionWithoutDel(fileName, destTargetDirectory);
                     if (!hasDecompression)
                     {
@@ -197,7 +200,10 @@ namespace Ufida.T.SM.DBServerOperator.Service
             }
             finally
             {
-                RemoveFolder(destTargetDirectory);
+                if (!string.IsNullOrEmpty(destTargetDirectory))
+                {
+                    RemoveFolder(destTargetDirectory);
+                }
             }
         }
 
@@ -208,6 +214,11 @@ namespace Ufida.T.SM.DBServerOperator.Service
 
         public bool BackUpDataBase(string dataBaseName, string backName, string filePath, string idNumber)
         {
+            if (!VerifyIdNumber(idNumber))
+            {
+                return false;
+            }
+
             try
             {
                 using (SqlConnection conn = new SqlConnection(connstr))
@@ -246,7 +257,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
         {
             if (filePath.Length < 1 || filePath.StartsWith("\\")) //用户使用共享目录，则默认存储到当前数据库服务器数据库存放目录
             {
-                filePath = DBServerOperatorHelper.GetDataDirectory();
+                filePath = DBServerOperatorHelper.GetDataDirectory() + "\\" + Path.GetFileName(filePath);
             }
             string strSQL = @"use master;backup database [" + (databaseName ?? string.Empty).Replace("]", "]]") + "] to disk=N'" + filePath.Replace("'", "''") + @"'";
             return strSQL;
@@ -310,7 +321,10 @@ namespace Ufida.T.SM.DBServerOperator.Service
 
             if (!folder.StartsWith("//"))
             {
-                folder = dataDirectory + @"//" + folder;
+                if (!(Path.IsPathRooted(folder) && folder.IndexOf(':') == 1))
+                {
+                    folder = dataDirectory + @"//" + folder;
+                }
             }
             else
             {
@@ -418,7 +432,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
             string pwd = RegistryHelper.ReadSaPassword();
             if (!string.IsNullOrWhiteSpace(pwd))
             {
-                connstr = connstr.Replace("$password$", pwd);
+                connstr = connstrTemplate.Replace("$password$", pwd);
             }
 
             return true;
@@ -625,7 +639,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
                 return String.Empty;
             }
 
-            string saveDataName = DBServerOperatorHelper.GetDataDirectory() + "\\" + backFileName;
+            string saveDataName = DBServerOperatorHelper.GetDataDirectory() + "\\" + Path.GetFileName(backFileName);
             string saveFilePath = string.Empty;
             logService.Error("数据库服务器存储位置：" +saveDataName);
             try
@@ -638,10 +652,12 @@ namespace Ufida.T.SM.DBServerOperator.Service
 
                 byte[] readData = new byte[dataStream.Length];
                 dataStream.Read(readData, 0, readData.Length);
-                FileStream fs = new FileStream(saveDataName, FileMode.Create, FileAccess.ReadWrite);
-                fs.Write(readData, 0, readData.Length);
-                fs.Close();
-                fs.Dispose();
+                using (FileStream fs = new FileStream(saveDataName, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    fs.Write(readData, 0, readData.Length);
+                    fs.Close();
+                    fs.Dispose();
+                }
 
                 saveFilePath = saveDataName;
 
@@ -664,6 +680,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
 
         //临时存储dataStream
         private static byte[] dataStream = new byte[1];
+        private static Dictionary<string, byte[]> dataStreams = new Dictionary<string, byte[]>();
 
         /// <summary>
         /// 1M传输时临时用
@@ -677,12 +694,21 @@ namespace Ufida.T.SM.DBServerOperator.Service
         /// <returns></returns>
         public string SaveData(byte[] btStream, Int64 totalLength, Int64 start, bool over, string backFileName, string idNumber)
         {
-            //判断dataStream大小，是否大于totalLength，如果小于，需要增大dataStream容量
-            if (dataStream.Length < totalLength)
+            byte[] buffer;
+            lock (dataStreams)
             {
-                dataStream = new byte[totalLength];
+                //判断dataStream大小，是否大于totalLength，如果小于，需要增大dataStream容量
+                if (!dataStreams.TryGetValue(backFileName, out buffer) || buffer.Length < totalLength)
+                {
+                    buffer = new byte[totalLength];
+                    dataStreams[backFileName] = buffer;
+                }
+                btStream.CopyTo(buffer, start);
+                if (over)
+                {
+                    dataStreams.Remove(backFileName);
+                }
             }
-            btStream.CopyTo(dataStream, start);
 
             string result;
             if (over)
@@ -690,7 +716,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
                 //全部获取完成后，在进行保存即可
                 try
                 {
-                    result = SaveData(dataStream, backFileName, idNumber);
+                    result = SaveData(buffer, backFileName, idNumber);
                 }
                 finally
                 {
@@ -723,7 +749,7 @@ namespace Ufida.T.SM.DBServerOperator.Service
             }
 
             string saveFilePath = String.Empty;
-            string saveDataName = DBServerOperatorHelper.GetDataDirectory() + "\\" + backFileName;
+            string saveDataName = DBServerOperatorHelper.GetDataDirectory() + "\\" + Path.GetFileName(backFileName);
             try
             {
                 if (File.Exists(saveDataName))
@@ -731,10 +757,12 @@ namespace Ufida.T.SM.DBServerOperator.Service
                     File.Delete(saveDataName);
                 }
 
-                FileStream fs = new FileStream(saveDataName, FileMode.Create, FileAccess.ReadWrite);
-                fs.Write(dataStream, 0, dataStream.Length);
-                fs.Close();
-                fs.Dispose();
+                using (FileStream fs = new FileStream(saveDataName, FileMode.Create, FileAccess.ReadWrite))
+                {
+                    fs.Write(dataStream, 0, dataStream.Length);
+                    fs.Close();
+                    fs.Dispose();
+                }
 
                 saveFilePath = saveDataName;
 
