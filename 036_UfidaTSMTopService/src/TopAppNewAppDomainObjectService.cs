@@ -39,7 +39,7 @@ namespace Ufida.T.SM.Top.Service
         }
         public void CopyDlltoServer(string sourcefullFilePath, string targetFullFileName)
         {
-            // A copy failure is kept here rather than thrown, so the existence check below decides
+            // A copy failure is kept here rather than thrown, so the check below decides
             // whether the call fails.
             Exception ex = null;
             try
@@ -48,14 +48,14 @@ namespace Ufida.T.SM.Top.Service
                 try
                 {
                     fileInfo.CopyTo(targetFullFileName, true);
+                    //修改处理
+                    System.IO.File.SetCreationTime(targetFullFileName, DateTime.Now);
+                    System.IO.File.SetLastWriteTime(targetFullFileName, DateTime.Now);
                 }
                 catch (Exception ee)
                 {
                     ex = ee;
                 }
-                //修改处理
-                fileInfo.CreationTime = DateTime.Now;
-                fileInfo.LastWriteTime = DateTime.Now;
             }
             catch (Exception ee)
             {
@@ -63,9 +63,8 @@ namespace Ufida.T.SM.Top.Service
             }
             finally
             {
-                // The call fails only when the target file is absent; if a file already sits at
-                // the target, a failed copy goes unreported.
-                if (!System.IO.File.Exists(targetFullFileName))
+                // The call fails when the copy failed or the target file is absent.
+                if (ex != null || !System.IO.File.Exists(targetFullFileName))
                 {
                     if (ex != null)
                     {
