@@ -78,7 +78,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("DetaileMerge;", Regex.Match(page, "id=\"_VisibleHidden\" name=\"_VisibleHidden\" value=\"([^\"]*)\"").Groups[1].Value);
             Assert.DoesNotContain("IsMultiMarketing;", Regex.Match(page, "id=\"_VisibleHidden\" name=\"_VisibleHidden\" value=\"([^\"]*)\"").Groups[1].Value);
             Assert.Contains("id=\"_EnableHidden\" name=\"_EnableHidden\" value=\"chkUseRunShop;\"", page); // 048's validator: production lines are in use
-            Assert.Contains("value=\"PriceOpportunity|2;\"", page);
+            Assert.Contains("value=\"PriceOpportunity|2\"", page);
         }
 
         [Fact]

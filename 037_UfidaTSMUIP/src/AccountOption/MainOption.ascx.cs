@@ -177,7 +177,7 @@ namespace Ufida.T.SM.UIP.AccountOption
             {
                 value += dto.Name + "|" + dto.Value + ";";
             }
-            value.TrimEnd(';');
+            value = value.TrimEnd(';');
             _hidPriceOpportunity.Value = value;
         }
 
@@ -593,7 +593,7 @@ namespace Ufida.T.SM.UIP.AccountOption
                         {
                             rad.SelectedValue = ViewState[accName].ToString();
                         }
-                        else if (rad.Items.Count > (int)ViewState[accName])
+                        else if (accInfo.Name == "IsAutoMerger" || rad.Items.Count > (int)ViewState[accName])
                         {
                             if (accInfo.Name == "IsAutoMerger")
                             {
