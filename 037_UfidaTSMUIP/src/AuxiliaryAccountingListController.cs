@@ -344,6 +344,7 @@ namespace Ufida.T.SM.UIP
                     {
                         if (!string.IsNullOrEmpty(namelist[i]) && IsAuxiliaryAccountUsed(namelist[i]))
                         {
+                            service.LogoutFunction("SM/BaseInfo/DocCode/BaseInfoCoding.aspx", "SYS0803");
                             return ResourceHelper.GetResourceValue("Voucher", "Voucher8185");
                         }
                     }
@@ -469,6 +470,7 @@ namespace Ufida.T.SM.UIP
                 catch (Exception ex)
                 {
                     log.Error(ex.Message);
+                    throw;
                 }
 
                 AAcc.SaveAuxiliaryAccounts(dtos);
