@@ -165,6 +165,7 @@ namespace Ufida.T.SM.UIP.Base
             catch (Exception ex)
             {
                 log.Error(ex.Message);
+                throw;
             }
             return items;
         }
