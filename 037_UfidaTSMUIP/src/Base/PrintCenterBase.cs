@@ -377,6 +377,7 @@ namespace Ufida.T.SM.UIP.Base
                 {
                     return "{" + string.Format("\"result\":{0},\"value\":\"{1}\"", "true", "0") + "}"; ;
                 }
+                throw;
             }
             return "{" + string.Format("\"result\":{0},\"value\":\"{1}\"", "true", reportUrl) + "}";
         }
@@ -492,7 +493,7 @@ namespace Ufida.T.SM.UIP.Base
                                 List<Ufida.T.EAP.Domains.DTO> printSetDto = new List<Ufida.T.EAP.Domains.DTO>();
                                 printSetDto.Add(printDto);
                                 printCtr.SetDTO(printSetDto);
-                                printCtr.SetVoucherName("GL_GLSumRpt");//有情况赋值为PrintCenerPrint
+                                printCtr.SetVoucherName(printSolutionDTO.ObjectName);//有情况赋值为PrintCenerPrint
                                 //查询打印模板信息
                                 IPrintService printService = ServiceFactory.getService<IPrintService>();
                                 PrintTemplateDTO text = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
