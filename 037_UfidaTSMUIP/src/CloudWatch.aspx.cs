@@ -48,7 +48,7 @@ namespace Ufida.T.SM.UIP
         {
             if (TPContext.Current.User == null)
             {
-                string colSessionID = TPContext.Current.User.SessionID;
+                string colSessionID = Guid.NewGuid().ToString();
                 CallContext.SetData("c_u_i_d", colSessionID);
                 UserSession userSessionCaller = SessionManager.getSession();
                 userSessionCaller = SessionManager.getSession();
@@ -100,7 +100,7 @@ namespace Ufida.T.SM.UIP
         {
             StringBuilder sb = new StringBuilder();
 
-            if (popCnt < 5)
+            if (popCnt < 10)
             {
                 sb.Append("<b><font color=red>普及版备用模版库数量不够啦，只剩下" + popCnt + "个了！</font></b><br>");
             }
@@ -110,7 +110,7 @@ namespace Ufida.T.SM.UIP
                 sb.Append("<b><font color=red>标准版备用模版库数量不够啦，只剩下" + stdCnt + "个了！</font></b><br>");
             }
 
-            if (proCnt < 5)
+            if (proCnt < 10)
             {
                 sb.Append("<b><font color=red>专业版备用模版库数量不够啦，只剩下" + proCnt + "个了！</font></b><br>");
             }
