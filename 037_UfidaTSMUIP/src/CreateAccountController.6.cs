@@ -131,6 +131,10 @@ namespace Ufida.T.SM.UIP
 			catch (System.Exception e)
 			{
 				log.Error(e.Message, e);
+				if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Private)
+				{
+					ServiceFactory.getService<IAccount>().SetSession(null);
+				}
 				return ResponseUtils.Error<bool>(e.Message);
 			}
 		}
