@@ -420,9 +420,9 @@ namespace Ufida.T.SM.UIP.CustomLogo
                     throw new SessionException();
                 }
                 var bytes = Convert.FromBase64String(strbase64);
-                MemoryStream memLogo = new MemoryStream(bytes);
-
-                Bitmap img = new Bitmap(memLogo);
+                using (MemoryStream memLogo = new MemoryStream(bytes))
+                using (Bitmap img = new Bitmap(memLogo))
+                {
                 if (File.Exists(filePath))
                 {
                     File.Delete(filePath);
@@ -450,6 +450,7 @@ namespace Ufida.T.SM.UIP.CustomLogo
                 }
 
                 memLogo.Close();
+                }
             }
             catch (Exception ex)
             {
