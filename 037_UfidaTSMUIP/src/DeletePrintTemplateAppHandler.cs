@@ -29,7 +29,7 @@ namespace Ufida.T.SM.UIP
                 // the template.
                 if (listErpRule != null && listErpRule.Count > 0)
                 {
-                    dicData["AllowDelete"] = true;
+                    dicData["AllowDelete"] = false;
                 }
             }
         }

@@ -215,7 +215,7 @@ namespace Ufida.T.Tests.SMUIP
             Sql("insert into SM_VoucherMessageRule(id,code,name,template) values('1','01','销货单审核','tpl-1')");
             // as the print-template designer (example 037's host part) raises it: the template's id only
             Func<string, Dictionary<string, object>> raise = id => AppEventBus.Raise(this, new AppEventArgs { Data = new Dictionary<string, object> { { "PrintTemplateID", id } } }).Data;
-            Assert.Equal(true, raise("tpl-1")["AllowDelete"]);
+            Assert.Equal(false, raise("tpl-1")["AllowDelete"]);
             Assert.False(raise("tpl-2").ContainsKey("AllowDelete"));
         }
     }
