@@ -980,6 +980,10 @@ namespace Ufida.T.SM.UIP.EnumControl
 
             CEnumItem[] allCenumitem = new CEnumItem[cenumItem.Count];
             cenumItem.CopyTo(allCenumitem);
+            if (allCenumitem.Length == 0)
+            {
+                return true;
+            }
             GetMinPosition(allCenumitem);   //获取最小顺序号       
 
             CEnumItem Min = allCenumitem[0];
@@ -1028,6 +1032,7 @@ namespace Ufida.T.SM.UIP.EnumControl
                         if (string.IsNullOrEmpty(cenumItem[nIntRowCounter].Name.Trim()))
                         {
                             itemSingle.IsDelete = 1;
+                            cenumItem.RemoveAt(nIntRowCounter);
                             nIntRowCounter--;
                             continue;
                         }
