@@ -221,6 +221,7 @@ namespace Ufida.T.SM.UIP
                 }
                 catch (Exception e)
                 {
+                    isAuth = "false";
                     LogDTO logdto = new LogDTO();
                     logdto.Exception = e.Message;
                     logdto.Function = "RequestLoan";
