@@ -381,7 +381,8 @@ namespace Ufida.T.SM.UIP
 
         private DataTable GetDataTable(AjaxActionContext ctx)
         {
-            DataTable dataTable = GetUFTable(ctx, string.Empty, string.Empty).DataTable;
+            UFTable ufTable = GetUFTable(ctx, string.Empty, string.Empty);
+            DataTable dataTable = ufTable == null ? null : ufTable.DataTable;
             if (dataTable != null)
             {
                 DataTable expTable = new DataTable(ResourceHelper.GetResourceValue("SysManage", "SysLog"));
@@ -397,7 +398,7 @@ namespace Ufida.T.SM.UIP
                 foreach (DataRow sourceRow in dataTable.Rows)
                 {
                     DataRow row = expTable.NewRow();
-                    row[ResourceHelper.GetResourceValue("SysManage", "SysManage2323")] = sourceRow["OperateType"].ToString() == "1" ? ResourceHelper.GetResourceValue("SysManage", "SysManage2328") : ResourceHelper.GetResourceValue("SysManage", "SysManage2329");
+                    row[ResourceHelper.GetResourceValue("SysManage", "SysManage2323")] = sourceRow["OperateType"];
                     row[ResourceHelper.GetResourceValue("Common", "CommonModule")] = sourceRow["ModuleName"];
                     row[ResourceHelper.GetResourceValue("Common", "CommonFunction")] = sourceRow["FunctionName"];
                     row[ResourceHelper.GetResourceValue("Common", "CommonOperate")] = sourceRow["Operate"];
