@@ -88,7 +88,7 @@ namespace Ufida.T.SM.UIP
             IUiFunction.AddItem(new ToolbarItemInfo { Id = "New", Enable = true, Visible = true, HasEvent = true, ShortKey = "N", Text = this.GetGlobalResourceObject("Common", "CommonNewAdd").ToString() });//新增
             IUiFunction.AddItem(new ToolbarItemInfo { Id = "Modify", Enable = true, Visible = true, HasEvent = true, ShortKey = "E", Text = this.GetGlobalResourceObject("Common", "CommonModify").ToString() });//修改
             IUiFunction.AddItem(new ToolbarItemInfo { Id = "Delete", Enable = true, Visible = true, HasEvent = true, ShortKey = "D", Text = this.GetGlobalResourceObject("Common", "CommonDelete").ToString() });
-            IUiFunction.AddItem(new ToolbarItemInfo { Id = "Fresh", Enable = true, Visible = true, HasEvent = true, ShortKey = "D", Text = this.GetGlobalResourceObject("Common", "CommonFresh").ToString() });//刷新
+            IUiFunction.AddItem(new ToolbarItemInfo { Id = "Fresh", Enable = true, Visible = true, HasEvent = true, ShortKey = "R", Text = this.GetGlobalResourceObject("Common", "CommonFresh").ToString() });//刷新
             IUiFunction.AddItem(new ToolbarItemInfo { Id = "Exit", Enable = true, Visible = true, HasEvent = true, Text = this.GetGlobalResourceObject("Account", "Account1272").ToString() });//退出
         }
 
