@@ -211,8 +211,8 @@ using System.Reflection;
         }
         // 增加按钮是否可见
         GetPrivilege();
-        RegisterJS();
         InitDate();
+        RegisterJS();
         InitControls();
         // Control values are filled only on first load; on postback the posted values stay in
         // place.
@@ -271,12 +271,13 @@ using System.Reflection;
       {
         IAccount account = ServiceFactory.getService<IAccount>();
         IUser user = TPContext.Current.User;
-        // When the account's period is carried, both rights are cleared and the method returns
-        // before isHasUpdateOrAdd is recomputed, so that flag keeps its earlier value of true.
+        // When the account's period is carried, both rights and isHasUpdateOrAdd are cleared and
+        // the method returns early.
         if (account.IsCarryPerioded(user.DataSource))
         {
           isHasAdd = false;
           isHasUpdate = false;
+          isHasUpdateOrAdd = false;
           return;
         }
         IHoldFunctionAuthService service = ServiceFactory.getService<IHoldFunctionAuthService>();
