@@ -334,6 +334,10 @@ namespace Ufida.T.SM.UIP
 
             this.InitDomainType();
             this.InitPrivilege();
+            if (this.IsReadOnly)
+            {
+                gridHelper.TableInfo.ReadOnly = true;
+            }
             this.RegisterJS();
             this.AddStyleFile2View();
            
@@ -1655,7 +1659,10 @@ namespace Ufida.T.SM.UIP
                     if (info.UploadPath.StartsWith("http"))
                     {
                         IOssBase service = ServiceFactory.getService<IOssBase>();
-                        excelStream = StreamToMemoryStream(service.GetObjByUri(info.UploadPath));
+                        using (Stream objStream = service.GetObjByUri(info.UploadPath))
+                        {
+                            excelStream = StreamToMemoryStream(objStream);
+                        }
                         excel.Open(excelStream);
                     }
                     else
@@ -1750,7 +1757,10 @@ namespace Ufida.T.SM.UIP
                     if (info.UploadPath.StartsWith("http"))
                     {
                         IOssBase service = ServiceFactory.getService<IOssBase>();
-                        excelStream = StreamToMemoryStream(service.GetObjByUri(info.UploadPath));
+                        using (Stream objStream = service.GetObjByUri(info.UploadPath))
+                        {
+                            excelStream = StreamToMemoryStream(objStream);
+                        }
                         excel.Open(excelStream);
                     }
                     else
