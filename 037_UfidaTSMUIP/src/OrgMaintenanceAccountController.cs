@@ -55,8 +55,10 @@ namespace Ufida.T.SM.UIP
 
 		private static string DBName;
 
+		[ThreadStatic]
 		private static string BackPathReturn;
 
+		[ThreadStatic]
 		private static string BackFileName;
 
 		private Ufida.T.EAP.Privilege.Interface.IUserService user = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>();
@@ -381,6 +383,13 @@ namespace Ufida.T.SM.UIP
 					table.Rows[i]["actualcapacityfloat"] = capacity.ToString("f1");
 				}
 			}
+			if (table == null)
+			{
+				return new UFTable
+				{
+					DataTable = new DataTable()
+				};
+			}
 			DataView dataView = table.DefaultView;
 			dataView.Sort = "Period desc";
 			return new UFTable
@@ -446,7 +455,7 @@ namespace Ufida.T.SM.UIP
 				{
 					for (int i = 0; i < rows.Length; i++)
 					{
-						maxAvailableCapacity += ((rows[i]["availablecapacity"] == null || rows[i]["availablecapacity"].ToString() == "0") ? 15 : int.Parse(rows[i]["availablecapacity"].ToString()));
+						maxAvailableCapacity += ((rows[i]["availablecapacity"] == null || rows[i]["availablecapacity"] == DBNull.Value || rows[i]["availablecapacity"].ToString() == "0") ? 15 : int.Parse(rows[i]["availablecapacity"].ToString()));
 					}
 				}
 				freeCapacity = buyedCapacity - (maxAvailableCapacity - rowCount * 15);
@@ -484,6 +493,10 @@ namespace Ufida.T.SM.UIP
 			}
 			string productDesc = GetVipServerDetail().Item1;
 			float totalCapacity = 0f;
+			if (dataTable == null)
+			{
+				return new Tuple<string, float>(productDesc, totalCapacity);
+			}
 			foreach (DataRow row in dataTable.Rows)
 			{
 				float capacity = ((row["actualcapacity"] != DBNull.Value) ? float.Parse(row["actualcapacity"].ToString()) : 0f);
@@ -567,8 +580,10 @@ namespace Ufida.T.SM.UIP
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
 				Account.AutoSignCapacity(userInfo.CardNo, buyCapacity, isQuery);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				log.Error((object)ex.Message);
+				throw;
 			}
 		}
 
@@ -817,7 +832,10 @@ namespace Ufida.T.SM.UIP
 			{
 				backPath = new DirectoryInfo(Constants.getAbsolutePath("../DBServer/data")).FullName;
 			}
-			BackAccount(AccNum, AccName, AccYear, backPath);
+			if (!BackAccount(AccNum, AccName, AccYear, backPath))
+			{
+				return null;
+			}
 			return new string[3]
 			{
 				BackPathReturn.EndsWith("\\") ? BackPathReturn : (BackPathReturn + "\\"),
