@@ -36,12 +36,13 @@ namespace Ufida.T.SM.UIP.ScheduleManage
                 dt = sm.GetSchedules(true);
                 AddTimeStrFormatColumn(ref dt);
 
-                // The cache is written only when it is absent. A later list call never refreshes
-                // an entry that is already cached, and GetSchedule keeps reading that entry.
-                if (!IsExistCache(cacheKey))
+                // Each list call replaces any cached entry with the current rows, and GetSchedule
+                // reads that entry.
+                if (IsExistCache(cacheKey))
                 {
-                    AddCache(cacheKey, dt);
+                    ClearCache(cacheKey);
                 }
+                AddCache(cacheKey, dt);
                 strRes = ConvertToJsonStr(dt);
             }
 
