@@ -602,9 +602,9 @@ namespace Ufida.T.SM.UIP
                 else if (CurPage.Request.QueryString["rpttype"] != null)
                 {
                     var rpttype = CurPage.Request.QueryString["rpttype"].ToString();
-                    // The indexer throws KeyNotFoundException when rpttype has no entry in the
-                    // dictionary.
-                    var etId = dic[rpttype];
+                    // An rpttype with no entry in the dictionary matches no item.
+                    string etId;
+                    dic.TryGetValue(rpttype, out etId);
                     if (string.Equals(item.Id, etId, StringComparison.OrdinalIgnoreCase))
                     {
                         mObjectCombo.Value = item.Id;
