@@ -51,7 +51,7 @@ namespace Ufida.T.SM.UIP
 
             if (!string.IsNullOrEmpty(temp.ToString()))
             {
-                whereOql = "(" + temp.ToString().TrimEnd().TrimEnd('o', 'r') + ") and " + whereOql;
+                whereOql = "(" + temp.ToString().TrimEnd().TrimEnd('o', 'r') + ")" + (string.IsNullOrWhiteSpace(whereOql) ? string.Empty : " and " + whereOql);
             }
 
             if (!searchMessageRule.IsAdmin())
