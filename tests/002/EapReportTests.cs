@@ -83,6 +83,25 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal(parent.TypeID + "_" + child.TypeID, Assert.Single(new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID))).InId);
         }
 
+        [Fact] // issue 202: a template's second sheet gets its own formula row
+        public void EverySheetsFormulasAreSaved()
+        {
+            string t = Guid.NewGuid().ToString();
+            Assert.True(new ReportTemplateFormulas().Update(new List<ReportTemplateFormulasDTO> { new ReportTemplateFormulasDTO { TemplateID = t, Sheet = 0, SheetName = "Sheet1", FormulaText = "<a/>" }, new ReportTemplateFormulasDTO { TemplateID = t, Sheet = 1, SheetName = "Sheet2", FormulaText = "<b/>" } }));
+            Assert.Equal(new[] { "Sheet1", "Sheet2" }, new ReportTemplateFormulas().GetTemplateFormulasByID(t).ConvertAll(f => f.SheetName).ToArray());
+        }
+
+        [Fact] // issue 202: formats asked for by id come from the cache and, for the rest, from the table
+        public void FormatsAreFoundWhetherCachedOrNot()
+        {
+            ReportTemplateBasicDTO t = SeedTemplate("资产负债表");
+            string id = Guid.NewGuid().ToString(), other = Guid.NewGuid().ToString();
+            ReportBasicDTO basic = new ReportBasicDTO { ReportID = id, TemplateId = t.TemplateID, ReportName = "资产负债表", SubSysId = "GL", ReportFlag = ReportFlagDTO.Approved, Createor = "demo" };
+            Assert.True(new ReportEntity().CreateReport(basic, new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 1 } }, new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, ReportData = "<cells/>" } }, new List<ReportKeyWordsDataDTO>()));
+            ReportWorld.Run("insert into EAP_ReportFormat (ReportID, FormatData) values (@id, x'02')", new SqlParameter("@id", other));
+            Assert.Equal(2, new ReportFormat().GetReportFormatByID(new List<string> { id, other }).Count);
+        }
+
         public class AddOn
         {
             public List<string> GetTemplateId(ReportSubSysDTO s, ReportTypeDTO t, bool f) { return new List<string> { "T1" }; }
