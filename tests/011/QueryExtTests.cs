@@ -124,6 +124,16 @@ namespace Ufida.T.Tests.QueryExt
         }
 
         [Fact]
+        public void J024_prequarter_on_the_31st_starts_on_the_first_day_of_the_previous_quarter()
+        {
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "acc1", LoginDate = new DateTime(2026, 8, 31) });
+            SearchPlanInfo pland = new SearchPlanInfo();
+            pland.SearchPlanItems.Add(new SearchPlanItem { SearchItem = new SearchItem { FieldTitle = "日期", BeginDefault = "", EndDefault = "" }, BeginValue = "prequarter", EndValue = "prequarter" });
+            SearchPlanItem item = new SearchPlanSaver().FormatedSearchPlandItem(pland).SearchPlanItems[0];
+            Assert.Equal("2026-04-01|2026-06-30", item.BeginValue + "|" + item.EndValue);
+        }
+
+        [Fact]
         public void J024_J139_period_keywords_and_the_year_list_come_from_the_accounts_periods()
         {
             DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into SM_Period(id,currentyear,currentperiod,begindate,enddate,FiTerminalState,BizTerminalState) values" +

@@ -93,6 +93,15 @@ namespace Ufida.T.Tests.Sync
             Assert.Equal("0000000000000004", DBSessionFactory.getUserCtrlTranSession().findValue("select posmaxts from Eap_syncfileinfo where reqpos='dev1'"));
         }
 
+        // J039: 值里的引号与换行照 JSON 转义，数据文件读得回来
+        [Fact]
+        public void DataFileValuesWithQuotesAndLineBreaksStayJson()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("insert into AA_Item values (3, 'say \"hi\"' || char(10) || 'ok', x'0000000000000006')");
+            List<string> data = new JsonDataHelper().GenerateData("0000000000000000", "0000000000000005", new List<SyncTableInfo>(), new List<SyncTableInfo> { Item }, 1, "dev1", root + "/json/x");
+            Assert.Equal("say \"hi\"\nok", (string)Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(data[2], Encoding.Default))["AA_Item"][0]["name"]);
+        }
+
         // J039: 上传的压缩 SQLite 库拆回各表
         [Fact]
         public void UnpacksAnUploadedZippedDatabase()
@@ -135,6 +144,20 @@ namespace Ufida.T.Tests.Sync
             Assert.Equal(0L, DBSessionFactory.getDBSession().findValue("select count(*) from T"));
             Assert.Empty(ExecuteBatchSql.ExecuteSqlForOperator(new StringBuilder(), new Dictionary<string, int> { { "insert into T values ('a;b')", 0 } }));
             Assert.Equal("a;b", DBSessionFactory.getDBSession().findValue("select v from T"));
+        }
+
+        // J041: 失败的一批不随下一批再执行，下一批只执行它自己的语句
+        [Fact]
+        public void AFailedBatchIsNotRunAgainWithTheNextBatch()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("create table T (v TEXT)");
+            Dictionary<string, int> sqls = new Dictionary<string, int> { { "insert into Nope values ('x')", 0 } };
+            for (int i = 1; i <= 50; i++)
+            {
+                sqls.Add("insert into T values ('" + i + "')", i);
+            }
+            Assert.Single(ExecuteBatchSql.ExecuteSql(new StringBuilder(), sqls));
+            Assert.Equal("50", DBSessionFactory.getDBSession().findValue("select group_concat(v) from T"));
         }
     }
 }
