@@ -41,6 +41,15 @@ namespace Ufida.T.Tests.VoucherFormula
         }
 
         [Fact]
+        public void PlainTextUserDefinedFieldKeepsItsOperand()
+        {
+            VoucherDTO dto = Voucher();
+            dto.SetDynamicFieldValue("Grade", "abc");
+            string text = new DetailFormulaAdapter().FormulaTranslate("voucher.Grade == 'abc'", dto);
+            Assert.Equal("dto.DynamicPropertyValues[1]==\"abc\"", text);
+        }
+
+        [Fact]
         public void DataRowColumnsBecomeLiterals()
         {
             DataTable table = new DataTable();

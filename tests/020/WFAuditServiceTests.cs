@@ -37,6 +37,17 @@ namespace Ufida.T.Tests.WF
             LogIn("3");
             Assert.Equal(WFProcessStatus.Completed, Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree, Opinion = "岗位同意" }));
         }
+
+        // J044: 岗位审批人不限部门时，没有部门的岗位人员（用户 4：岗位 POS1）也能审批
+        [Fact]
+        public void APositionHolderWithoutADepartmentApproves()
+        {
+            ServiceFactory.getService<IWFSolutionService>().SaveWFSolution(Biz, SolutionXml("<Performer PerformerType='2' PerformerValue='POS1' />"));
+            Audit.Submit(Biz, 7, null);
+            Sql("insert into EAP_User (id, code, name, IdPerson, isStoped) values ('4', 'u4', '无部门', 14, 0); insert into AA_Person(id,code,name,position,iddepartment) values (14, 'p4', '赵', 'POS1', null)");
+            LogIn("4");
+            Assert.Equal(WFProcessStatus.Completed, Audit.Audit(Biz, 7, new WFAuditItemInfo { Action = WFAuditAction.Agree, Opinion = "岗位同意" }));
+        }
     }
 }
 
