@@ -50,6 +50,10 @@ namespace Ufida.T.Tests.IR
             IList<ArapReceivePaymentDetailDTO> lines = ReceivePaymentHelper.ToReceivePaymentDetail(statement, new ArapReceivePaymentDTO(), ReceivePaymentHelper.GetVoucherType("SA04"));
             Assert.NotNull(lines);
             Assert.Equal("XS-31 100", string.Join(",", lines.Select(l => l.VoucherCode + " " + l.OrigAmount.Value.ToString("0"))));
+            // two deliveries: each line carries its own delivery's total, not the sum of both
+            statement.SetDynamicFieldValue("TCVouchers", "31,32");
+            lines = ReceivePaymentHelper.ToReceivePaymentDetail(statement, new ArapReceivePaymentDTO(), ReceivePaymentHelper.GetVoucherType("SA04"));
+            Assert.Equal("XS-31 100,XS-32 70", string.Join(",", lines.Select(l => l.VoucherCode + " " + l.OrigVoucherAmount.Value.ToString("0"))));
         }
 
         [Fact]

@@ -60,6 +60,9 @@ namespace Ufida.T.Tests.ME
             Assert.True(packages.IsSucceed, packages.ErrorMsg);
             ServiceProjectPackage package = Assert.Single((IList<ServiceProjectPackage>)packages.Data);
             Assert.Equal("B01|P01|10|35", package.Code + "|" + string.Join(",", package.ServiceProjectDetail.Select(p => p.Code + "|" + p.Quantity + "|" + p.UnitPrice)));
+            // a package stored as limited (IsLimit 1) is listed as limited
+            db.executeNonQuery("update AA_ServiceProjectPackage set IsLimit=1 where id=1");
+            Assert.True(Assert.Single((IList<ServiceProjectPackage>)projects.GetServiceProjectPackageAndDetail(DataRangeEnum.可用, null, "1").Data).IsLimit);
             var result = projects.SaveByPost(new ProjectStorageVoucherDTO { IdMember = 1, IdStore = 1, VoucherDate = new DateTime(2026, 12, 13), StorageAmount = 300,
                 Details = new List<ProjectStorageVoucherProjectDetailDTO> { new ProjectStorageVoucherProjectDetailDTO { IdServiceProject = 1, Quantity = 10, Amount = 300 } },
                 StorageMutiSettleDetails = new List<ProjectStorageVoucherMutiSettleDetailDTO> { new ProjectStorageVoucherMutiSettleDetailDTO { SettleStyle = new Ufida.T.AA.DTO.SettleStyleDTO { Code = "995" }, PaymentCode = "134567890123456789", StorageAmount = 300 } } });
