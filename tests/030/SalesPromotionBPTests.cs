@@ -244,6 +244,25 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("4 6", read.DiscountAmount + " " + read.PieceMeet);
         }
 
+        // issue 202: the sales order's single-item rebate look-up of a line with a quantity closes its condition's bracket and finds customer 7's rebate
+        [Fact]
+        public void J081_the_single_item_rebate_look_up_of_a_sales_line_finds_its_customers_rebate()
+        {
+            db.executeNonQuery("insert into PR_SalesPromotion (id, code, promotiontype, voucherstate, begindate, enddate, effectdate, ts, ismemberintegral, IsMeetCondition, cashbackway, basePrice) values (20, 'PR-CB1', '2103', '189', '2026-12-01', '2026-12-31', '2026-12-01', X'01', 0, 1, '1634', '1');"
+                + "insert into PR_SalesPromotion_Customer (id, idSalesPromotionDTO, idCustomer) values (20, 20, 7);"
+                + "insert into PR_SalesPromotion_b (id, idSalesPromotionDTO, idinventory, idunit, quantitymeet, discountamount) values (21, 20, 5, 1, 10, 4);");
+            var found = new SalesPromotionBP().GetSaleSingleCashBackInfo(new DateTime(2026, 12, 13), "7", "5", "1", 12M);
+            Assert.Equal("PR-CB1 4", found.Code + " " + found.DiscountValue);
+        }
+
+        // issue 202: a gift with 9 of its total 10 given before today and a daily limit of 3 has 1 left, not the day's 3
+        [Fact]
+        public void J082_a_gift_near_its_total_limit_keeps_to_it_whatever_the_day_allows()
+        {
+            db.executeNonQuery("insert into PR_SalesPromotion_LimitSale (idstore, idinventory, idSalesPromotionDTO, SaleQuantity, createdtime) values (1, 6, 20, 9, '2026-01-01')");
+            Assert.Equal(1M, new RetailPromotionBp().GetLimitedGiftQuantity(10, 3, "6", "20", "1"));
+        }
+
         // issue 130: a sales order's look-up lists and matches the audited single-item gift (type 11) of customer 7 with its gift row, none for customer 9
         [Fact]
         public void J081_the_sales_order_look_up_finds_the_gift_promotion_of_its_customer_only()

@@ -31,5 +31,12 @@ namespace Ufida.T.Tests.Top
             Exception ex = Assert.Throws<Exception>(() => new TopAppNewAppDomainObjectService().CopyDlltoServer(folder + "/x.dll", folder + "/y.dll"));
             Assert.StartsWith(folder + "/x.dll拷贝到" + folder + "/y.dll失败", ex.Message);
         }
+
+        [Fact]
+        public void CopyDlltoServer_that_fails_over_an_older_copy_fails_too()
+        {
+            File.WriteAllText(folder + "/y.dll", "old");
+            Assert.Throws<Exception>(() => new TopAppNewAppDomainObjectService().CopyDlltoServer(folder + "/x.dll", folder + "/y.dll"));
+        }
     }
 }
