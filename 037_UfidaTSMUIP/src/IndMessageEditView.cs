@@ -206,30 +206,9 @@ namespace Ufida.T.SM.UIP
         protected override void ResponseJs()
         {
             base.ResponseJs();
-            // festivalTitle is placed between single quotes in a script literal, with quotes and
-            // markup characters written as \u escapes.
-            this.CurPage.ClientScript.RegisterClientScriptBlock(this.CurPage.GetType(), "mc1", "var festivalTitle ='" + EscapeScriptString(this.festivalTitle) + "'", true);
-        }
-
-        private static string EscapeScriptString(string value)
-        {
-            if (value == null)
-            {
-                return string.Empty;
-            }
-            var sb = new StringBuilder(value.Length);
-            foreach (var c in value)
-            {
-                if (c == '\\' || c == '\'' || c == '"' || c == '<' || c == '>' || c == '&' || c < ' ' || c == '\u2028' || c == '\u2029')
-                {
-                    sb.AppendFormat("\\u{0:x4}", (int)c);
-                }
-                else
-                {
-                    sb.Append(c);
-                }
-            }
-            return sb.ToString();
+            // festivalTitle is placed between single quotes in a script literal, JavaScript-string
+            // encoded, so a quote in a title does not change the script.
+            this.CurPage.ClientScript.RegisterClientScriptBlock(this.CurPage.GetType(), "mc1", "var festivalTitle ='" + System.Web.HttpUtility.JavaScriptStringEncode(this.festivalTitle) + "'", true);
         }
         protected override void LoadData()
         {
