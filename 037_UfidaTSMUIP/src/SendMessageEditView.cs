@@ -142,6 +142,7 @@ namespace Ufida.T.SM.UIP
             catch (Exception ex)
             {
                 ClearSession();
+                (Ctls[ControlType.btnOK] as Button).Enabled = true;
                 HandleException(ex);
             }
         }
@@ -352,7 +353,7 @@ namespace Ufida.T.SM.UIP
             // whichever order the ids come in. When it is set, GetAllPersonAdd skips its
             // per-person user lookup, because GetAllUserAdd will add internal receivers for all
             // users anyway.
-            bool isSelectAll = receivers.IndexOf("1006", StringComparison.OrdinalIgnoreCase) >= 0;
+            bool isSelectAll = receivers.IndexOf("1006", StringComparison.OrdinalIgnoreCase) >= 0 || Array.IndexOf(receiverIds, "937") >= 0;
             foreach (string receiver in receiverIds)
             {
                 if (receiver.Equals("1005", StringComparison.OrdinalIgnoreCase))//选中所有客商联系人
@@ -480,20 +481,22 @@ namespace Ufida.T.SM.UIP
                                         if (dtPerson.Count > 0)
                                         {
                                             // Text and e-mail receivers are added only for a
-                                            // linked, enabled person, and are added even when the
-                                            // phone or e-mail column is empty. Appending
+                                            // linked, enabled person, and only when the phone or
+                                            // e-mail column is not empty. Appending
                                             // string.Empty only keeps the value non-null.
                                             if (string.Compare(dtPerson.DataTable.Rows[0]["disabled"].ToString() + string.Empty, "False", true) == 0)
                                             {
 
                                                 MessageAddress msmTo = new MessageAddress();
                                                 msmTo.Address = dtPerson.DataTable.Rows[0]["mobilePhoneNo"].ToString() + string.Empty;
-                                                SMSTos.Add(msmTo);
+                                                if (!string.IsNullOrEmpty(msmTo.Address))
+                                                    SMSTos.Add(msmTo);
 
                                                 MessageAddress emailTo = new MessageAddress();
                                                 emailTo.Address = dtPerson.DataTable.Rows[0]["emailAddr"].ToString() + string.Empty;
                                                 emailTo.DisplayName = dtPerson.DataTable.Rows[0]["name"].ToString() + string.Empty;
-                                                MailTos.Add(emailTo);
+                                                if (!string.IsNullOrEmpty(emailTo.Address))
+                                                    MailTos.Add(emailTo);
                                             }
                                         }
 
