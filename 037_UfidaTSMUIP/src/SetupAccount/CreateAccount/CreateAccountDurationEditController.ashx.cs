@@ -425,8 +425,8 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
             {
                 string[] periodRows = (string[])JsonHelper.AjaxProDeSerialize(ctx.RequestData["PeriodList"].ToString(), typeof(string[]));
                 int rowCount = periodRows.Length;
-                // CurrentRow limits how many posted rows are parsed, and the loop below also stops
-                // at the array length. Rows after CurrentRow are dropped from accPeriodList.
+                // CurrentRow marks the edited row. Every posted row is parsed, so the rows after
+                // CurrentRow stay in accPeriodList.
                 if (ctx.RequestData.ContainsKey("CurrentRow") && ctx.RequestData["CurrentRow"] != null)
                 {
                     rowCount = int.Parse(ctx.RequestData["CurrentRow"].ToString());
@@ -434,7 +434,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
                 int year = int.Parse(yearValue);
                 int enablePeriod = int.Parse(enablePeriodValue);
                 IList<PeriodDTO> periods = new List<PeriodDTO>();
-                for (int i = 0; i < rowCount && i < periodRows.Length; i++)
+                for (int i = 0; i < periodRows.Length; i++)
                 {
                     // Each posted row must hold "number,begin,end,isEnable" in this order. A row
                     // with fewer fields or a value that does not parse throws.
@@ -530,7 +530,6 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
             var accPeriodDtos = periodService.GenerateAccPeriods(int.Parse(yearValue),
                 Convert.ToInt32(periodValue), Convert.ToDateTime(startDateValue), Convert.ToDateTime(endDateValue));
             accPeriodList = accPeriodDtos;
-            ctx.ResponseData.Data = FindPage(string.Empty, string.Empty);
 
             //当启用会计时段大于会计时段数时，重新计算默认启用会计时段
             if (int.Parse(periodValue) < int.Parse(enablePeriodValue))
@@ -554,6 +553,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
                 }
                 enablePeriodValue = enableIndex.ToString();
             }
+            ctx.ResponseData.Data = FindPage(string.Empty, string.Empty);
             ctx.ResponseData.Infomation["EnablePeriod"] = enablePeriodValue;
         }
 
