@@ -175,7 +175,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     log.Error(e.StackTrace);
                     if (!string.IsNullOrEmpty(key))
                     {
-                        SetCache(key, "resut", e.Message, true);
+                        SetCache(key, "result", e.Message, true);
                         SetCache(key, "msg", e.Message, true);
                     }
                 }
@@ -418,6 +418,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
                     {
                         HandleCloudException(e);
+                        throw;
                     }
                     catch (Exception e)
                     {
@@ -472,6 +473,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                         catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
                         {
                             HandleCloudException(e);
+                            throw;
                         }
                         catch (Exception e)
                         {
@@ -587,7 +589,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             catch (Exception ex)
             {
                 log.Warn("16 建账Result2：" + ex.Message + ex.StackTrace);
-                dataResult = "[{'state':'false','accountnum':'" + AccountS.AccountNum.ToString() + "', 'adminnum':'" + AccountS.AccountAdminName + "'}]";
+                dataResult = "[{'state':'false','accountnum':'" + AccountS?.AccountNum.ToString() + "', 'adminnum':'" + AccountS?.AccountAdminName + "'}]";
                 dataMessage = ex.Message + ex.StackTrace;
                 log.Warn("16 建账Result2：dataResult" + dataResult);
                 log.Warn("16 建账Result2：dataMessage" + dataMessage);
@@ -1188,8 +1190,8 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
         private void FormartCreateAccountMessage()
         {
-            createAccountMessage = createAccountMessage.Replace("\n", string.Empty);
             createAccountMessage = createAccountMessage.Replace("\r\n", string.Empty).Replace(" ", string.Empty);
+            createAccountMessage = createAccountMessage.Replace("\n", string.Empty);
             createAccountMessage = createAccountMessage.Replace(@"\", @"\\");
         }
 
