@@ -831,6 +831,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                                         errorCode = e.Data["errorCode"].ToString();
                                     }
                             }
+                            else
+                            {
+                                throw;
+                            }
                         }
                         break;
                     }
