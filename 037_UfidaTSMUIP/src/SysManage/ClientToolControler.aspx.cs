@@ -17,6 +17,8 @@ namespace Ufida.T.SM.UIP.SysManage
 
     public class ClientToolControler : BasePage
     {
+        private static readonly object zipSync = new object();
+
         /// <summary>
         /// These fields are static and shared by every request; OnLoad resets them each time, and
         /// both hold the same value for any request to the same application root.
@@ -86,19 +88,9 @@ namespace Ufida.T.SM.UIP.SysManage
         /// <returns></returns>
         public bool CreateZipFile(ref string zipFile)
         {
-            try
-            {
-                // Fails when the request has no referrer, because the server host is taken from
-                // it.
-                CeateIniFile();
-            }
-            catch (Exception ex)
-            {
-                return false;
-            }
             ArrayList list = new ArrayList();
             string folderToZIP = fileRoot;
-            string fileZipped = fileRoot + "\\checkenvclient.zip";
+            string fileZipped = fileRoot + "\\" + Guid.NewGuid().ToString("N") + "_checkenvclient.zip";
             
             string checkClientFile = Request.MapPath("~") + "\\components\\checkenvclient.exe";
 
@@ -114,25 +106,37 @@ namespace Ufida.T.SM.UIP.SysManage
                 // folder.
                 object key = "ClientEnveriment";
                 string context = null;
-                if (lck.IsLocked(key, out context))
+                lock (zipSync)
                 {
-                    // Polls every 10 ms with no timeout, so a lock that is never released keeps
-                    // this request waiting indefinitely.
-                    System.Threading.Thread.Sleep(10);//10ms轮询一次
-                    continue;
+                    if (lck.IsLocked(key, out context))
+                    {
+                        // Polls every 10 ms with no timeout, so a lock that is never released keeps
+                        // this request waiting indefinitely.
+                        System.Threading.Thread.Sleep(10);//10ms轮询一次
+                        continue;
+                    }
+                    isLock = false;
+                    lck.AddLock(key, context);
                 }
-                isLock = false;
-                lck.AddLock(key, context);
                 try
                 {
+                    // Fails when the request has no referrer, because the server host is taken from
+                    // it.
+                    CeateIniFile();
                     ZIPPER zIPPER = new ZIPPER
                     {
                         FolderToZIP = folderToZIP,
                         FileNamesToZIP = list,
                         FileNameZipped = fileZipped
                     };
-                    zIPPER.ZipFiles();
-                    zIPPER.Dispose();
+                    try
+                    {
+                        zIPPER.ZipFiles();
+                    }
+                    finally
+                    {
+                        zIPPER.Dispose();
+                    }
                     // The ini file is deleted once it is inside the zip; the zip itself stays
                     // until DownFile removes it.
                     File.Delete(iniFile);
