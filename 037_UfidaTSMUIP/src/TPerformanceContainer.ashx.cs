@@ -49,10 +49,18 @@ namespace Ufida.T.SM.UIP
 		[AjaxPro.AjaxMethod]
 		public string Analyse(string dsName)
 		{
-			this.SetCurrentDbInfo(dsName);
-			var table = (ServiceFactory.getService<IManagement>()).GetIndexFragmentation(dsName);
-			var infos = ServiceFactory.getService<IDTODictService>().getDtos();
-			this.SetCurrentDbInfo("CALVERIXSystem");
+			System.Data.DataTable table = null;
+			DTOInfo[] infos = null;
+			try
+			{
+				this.SetCurrentDbInfo(dsName);
+				table = (ServiceFactory.getService<IManagement>()).GetIndexFragmentation(dsName);
+				infos = ServiceFactory.getService<IDTODictService>().getDtos();
+			}
+			finally
+			{
+				this.SetCurrentDbInfo("CALVERIXSystem");
+			}
 			return this.StructTable(table, infos);
 		}
 
@@ -78,16 +86,22 @@ namespace Ufida.T.SM.UIP
 		[AjaxPro.AjaxMethod]
 		public bool Defragmentation(string dsName)
 		{
-			this.SetCurrentDbInfo(dsName);
-			var user = TPContext.Current.User as UserInfo;
-			var result = new List<DefragItem>();
-			if (user.GetFieldValue("DefragmentInfo") != null)
-				result = user.GetFieldValue("DefragmentInfo") as List<DefragItem>;
 			var bSucess = false;
-			if (result != null && result.Count > 0)
-				bSucess = (ServiceFactory.getService<IManagement>()).IndexFragmentation(dsName, result);
-			this.SetCurrentDbInfo("CALVERIXSystem");
-			TPContext.Current.Session["DATA_Defragmentation_Result"] = bSucess;
+			try
+			{
+				this.SetCurrentDbInfo(dsName);
+				var user = TPContext.Current.User as UserInfo;
+				var result = new List<DefragItem>();
+				if (user != null && user.GetFieldValue("DefragmentInfo") != null)
+					result = user.GetFieldValue("DefragmentInfo") as List<DefragItem>;
+				if (result != null && result.Count > 0)
+					bSucess = (ServiceFactory.getService<IManagement>()).IndexFragmentation(dsName, result);
+			}
+			finally
+			{
+				this.SetCurrentDbInfo("CALVERIXSystem");
+				TPContext.Current.Session["DATA_Defragmentation_Result"] = bSucess;
+			}
 			return bSucess;
 		}
 
@@ -196,7 +210,6 @@ namespace Ufida.T.SM.UIP
 		{
 			base.OnLoad(e);
 			AjaxPro.Utility_RWS.RegisterTypeForAjax(typeof(TConfigrationControler));
-			base.OnLoad(e);
 		}
 
 
@@ -235,7 +248,7 @@ namespace Ufida.T.SM.UIP
 			foreach (string v in vars)
 			{
 				string tmp = "@" + v;
-				string value = varsHs[v].ToString();
+				string value = Convert.ToString(varsHs[v]);
 				if (value == null)
 					value = string.Empty;
 				template = template.Replace(tmp, value);
