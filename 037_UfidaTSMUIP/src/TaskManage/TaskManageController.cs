@@ -357,7 +357,7 @@ namespace Ufida.T.SM.UIP.TaskManage
                         {
                             string dsName = row["dsName"].ToString();
                             AccInformationDTO timeSet = accountOption.GetAccountInfoByName(dsName, key);
-                            if (!string.IsNullOrEmpty(timeSet.Value))
+                            if (timeSet != null && !string.IsNullOrEmpty(timeSet.Value))
                             {
                                 defaultValue = timeSet.Value;
                                 break;
@@ -534,6 +534,11 @@ namespace Ufida.T.SM.UIP.TaskManage
         [AjaxAction]
         public void SaveAction( AjaxActionContext data )
         {
+            if (this.UserInfo == null || !this.UserInfo.IsAdmin)
+            {
+                IsKeepExecuting = false;
+                return;
+            }
             string timeoutValue = data.RequestData["TimeoutValue"].ToString();
             string account = string.Empty;
             string id = string.Empty;
