@@ -98,9 +98,8 @@ namespace Ufida.T.SM.UIP.Tool
                 }
                 if (string.IsNullOrEmpty(dsName))
                 {
-                    // When dsName is passed in, ufTable stays the empty new UFTable, so the check
-                    // below finds no rows and returns "False"; only an empty dsName can lead to
-                    // clearing.
+                    // When dsName is passed in, ufTable stays the empty new UFTable and the passed
+                    // dsName is used as is.
                     ufTable = account.GetAccount(accNumb);
                 }
                 if (ufTable != null && ufTable.DataTable != null && ufTable.DataTable.Rows.Count > 0)
@@ -109,7 +108,7 @@ namespace Ufida.T.SM.UIP.Tool
                     // ClearAccount.
                     dsName = ufTable.DataTable.Rows[0]["DsName"].ToString();
                 }
-                else
+                else if (string.IsNullOrEmpty(dsName))
                 {
                     // Results are strings: "True", "False", or an error message. A caller must
                     // compare against these exact texts.
@@ -200,8 +199,9 @@ namespace Ufida.T.SM.UIP.Tool
             }
             catch (Exception exc)
             {           
-                // An exception from the backup or the account lookup lands here while message is
-                // still empty, so the page receives an empty string.
+                // An exception from the backup or the account lookup lands here, so the page
+                // receives its message.
+                message = exc.Message;
                 return message;
             }
            
