@@ -99,6 +99,12 @@ namespace Ufida.T.SM.UIP.UA
         [AjaxMethod]
         public object Save(string address, string inneraddress, bool isHttps, bool withoutCheckConnect)
         {
+            var userInfo = TPContext.Current.User as UserInfo;
+
+            if (userInfo == null || userInfo.UserName != "admin")
+            {
+                throw new Exception("没有登录，请登录。");
+            }
             string fullAddress = string.Format("http://{0}/tplus/", address);
             if(isHttps)
             {
@@ -155,6 +161,12 @@ namespace Ufida.T.SM.UIP.UA
         [AjaxMethod]
         public object TestConnnect(string address)
         {
+            var userInfo = TPContext.Current.User as UserInfo;
+
+            if (userInfo == null || userInfo.UserName != "admin")
+            {
+                throw new Exception("没有登录，请登录。");
+            }
             address = address.Trim();
             string message = "success";
             string checkAddress = address;
@@ -192,7 +204,7 @@ namespace Ufida.T.SM.UIP.UA
 
         private bool CheckConnnect(string address)
         {
-            if (!address.StartsWith("http"))
+            if (!address.StartsWith("http://") && !address.StartsWith("https://"))
             {
                 address = string.Format("http://{0}/tplus/", address);
             }
