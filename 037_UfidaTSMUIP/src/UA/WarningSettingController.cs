@@ -67,7 +67,7 @@ namespace Ufida.T.SM.UIP.UA
                     warningEntity.WaringCaption = entity.Caption;
                     if (useWarningDays)
                     {
-                        warningDaysName = warningName.TrimStart("Use".ToCharArray());
+                        warningDaysName = warningName.Substring("Use".Length);
                     }
                     else
                     {
@@ -150,7 +150,7 @@ namespace Ufida.T.SM.UIP.UA
                         {
                             var qualityPeriodWarning = allList.FirstOrDefault(m => m.Name == "UseQualityPeriodWarningMode");
                             Tuple<string, string> temup = tupleList.FirstOrDefault(m => m.Item1 == "UseQualityPeriodWarningMode");
-                            if (qualityPeriodWarning!=null && qualityPeriodWarning.Value != temup.Item2)
+                            if (qualityPeriodWarning!=null && temup != null && qualityPeriodWarning.Value != temup.Item2)
                             {
                                 qualityPeriodWarning.Value = temup.Item2;
                                 bool isSucess = accountOptionSvc.Update(qualityPeriodWarning);
@@ -168,7 +168,7 @@ namespace Ufida.T.SM.UIP.UA
                                     }
                                 }
                             }
-                            else if (qualityPeriodWarning != null && qualityPeriodWarning.Value == temup.Item2
+                            else if (qualityPeriodWarning != null && (temup == null || qualityPeriodWarning.Value == temup.Item2)
                                 && entity.Value != warningArray[1])
                             {
                                 entity.Value = warningArray[1];
