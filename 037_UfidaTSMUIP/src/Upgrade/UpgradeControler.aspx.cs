@@ -112,23 +112,24 @@ namespace Ufida.T.SM.UIP.Upgrade
             {
                 if (string.IsNullOrEmpty(hostWithPort))
                 {
-                    hostWithPort = ClientConstants.nowUseHost + ":";
+                    string value = ClientConstants.nowUseHost + ":";
                     switch (CurrentUserInfo.VersionType)
                     {
                         case VersionTypeEnum.UFIDA_T_ONLINE:
-                            hostWithPort += ClientConstants.FENRERENPort.ToString();
+                            value += ClientConstants.FENRERENPort.ToString();
                             currentProduct = CurrentUserInfo.VersionType;
                             break;
                         case VersionTypeEnum.UFIDA_T_PLUS:
                         case VersionTypeEnum.UFIDA_T_PLUS_FLOW:
                         case VersionTypeEnum.UFIDA_T_MINI:
-                            hostWithPort += ClientConstants.AppPort.ToString();
+                            value += ClientConstants.AppPort.ToString();
                             currentProduct = CurrentUserInfo.VersionType;
                             break;
                         default:
-                            hostWithPort += 83.ToString();
+                            value += 83.ToString();
                             break;
                     }
+                    hostWithPort = value;
                 }
                 return hostWithPort;
             }
@@ -395,7 +396,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
                 log.Warn("升级账套过程执行完成");
                 log.Warn("DirectUpgrade end");
-                TPContext.Current.Session["DATA_Upgrade_Result"] = "升级成功！";
+                TPContext.Current.Session["DATA_Upgrade_Result"] = "升级成功！" + hasError;
                 TPContext.Current.Session["DATA_Upgraded_DsName"] = DSName;
                 this.AfterUpgradeSuccess(DSName);
                 
@@ -616,7 +617,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     result[1] = this.GetGlobalResourceObject("SysManage", "LimitVersionCannotUpgrade").ToString();//T+11版和20家试用账套不能升级，请选择正确的账套
                     return result;
                 }
-                else if (additionalInfo.VersionNum.CompareTo("11.300.000.0000") < 0)//账套小于11.3
+                else if (new TongVersion(additionalInfo.VersionNum).CompareTo(new TongVersion("11.300.000.0000")) < 0)//账套小于11.3
                 {
                     result[0] = "1";//错误提示
                     result[1] = this.GetGlobalResourceObject("SysManage", "SysManage6425").ToString();//账套备份版本过低，请选择正确的账套！
@@ -682,6 +683,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
             bool hasDoubleAccount = this.CheckHasDoubleAccount(additionalInfo);
             string newDSName = string.Empty;
+            bool mutexRegistered = false;
             try
             {
                 if (hasDoubleAccount && !isNewCode)
@@ -691,6 +693,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     {
                         throw new Exception(mutexResult);
                     }
+                    mutexRegistered = true;
                 }
 
                 //恢复账套
@@ -728,6 +731,10 @@ namespace Ufida.T.SM.UIP.Upgrade
                 }
                 log.Warn(message);
                 TPContext.Current.Session["DATA_Upgrade_Result"] = message;
+                if (mutexRegistered)
+                {
+                    this.LogoutMutex(additionalInfo.AccountNum, "SYS10004");
+                }
                 return;
             }
 
@@ -981,7 +988,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             IMutex mutexService = ServiceFactory.getService<IMutex>();
             if (mutexService != null)
             {
-                mutexService.LogoutFunction("WebSite\\CommonPage\\SetupAccount\\VersionUpdate\\VersionUpgrade.aspx", accountNum, functionCode);
+                mutexService.LogoutFunction("WebSite\\SM\\SetupAccount\\VersionUpdate\\VersionUpgrade.aspx", accountNum, functionCode);
             }
         }
 
@@ -1031,7 +1038,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             string backDateKey = DateTime.Now.ToString("yyyyMMddHHmmss");
             string numStr = AccountNum.ToString().PadLeft(6, '0');
             string backFileName = "[" + numStr + "]" + AccountName + backDateKey;
-            string backFullName = backupPath + backFileName;
+            string backFullName = Path.Combine(backupPath, backFileName);
 
             DateTime backDate = DateTime.Now;
             string errorMess = string.Empty;
