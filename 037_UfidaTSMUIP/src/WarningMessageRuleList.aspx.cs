@@ -192,7 +192,7 @@ namespace Ufida.T.SM.UIP
         protected override void InitFunction()
         {
             base.InitFunction();
-            if (!MessageCenterHelper.IsHasUpdatesReceiversAuth())
+            if (MessageCenterHelper.IsHasUpdatesReceiversAuth())
             {
                 this.UiFunction.SetFunction("ReceiversUpdates", Ufida.T.BAP.Web.Base.FunctionState.Normal);
             }
