@@ -417,6 +417,7 @@ namespace Ufida.T.SM.UIP.WebApi
                 catch (Exception ex)
                 {
                     log.Warn("获取会计期间出错" + ex.Message + ex.StackTrace);
+                    throw;
                 }
                 finally
                 {
