@@ -55,7 +55,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             catch
             {
                 session.rollback();
-                return new DataTable();
+                throw;
             }
             finally
             {
@@ -86,6 +86,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             catch
             {
                 session.rollback();
+                throw;
             }
             finally
             {
@@ -195,6 +196,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             catch
             {
                 session.rollback();
+                throw;
             }
             finally
             {
@@ -230,6 +232,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             catch
             {
                 session.rollback();
+                throw;
             }
             finally
             {
@@ -265,6 +268,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             catch
             {
                 session.rollback();
+                throw;
             }
             finally
             {

@@ -54,10 +54,17 @@ namespace Ufida.T.Tool.SM.DBConfig
             }
             if (uninstall)
             {
-                AccountManage accountManage = new AccountManage();
-                foreach (AccInfo acc in accountManage.GetAccounts(arg.ProductVersion))
+                try
                 {
-                    lstAccounts.Items.Add(acc.AccountName + " " + acc.VersionNo + (accountManage.CheckIsUninstall(acc.VersionNo) ? " 已卸载" : ""));
+                    AccountManage accountManage = new AccountManage();
+                    foreach (AccInfo acc in accountManage.GetAccounts(arg.ProductVersion))
+                    {
+                        lstAccounts.Items.Add(acc.AccountName + " " + acc.VersionNo + (accountManage.CheckIsUninstall(acc.VersionNo) ? " 已卸载" : ""));
+                    }
+                }
+                catch (Exception ex)
+                {
+                    lblInfo.Text = "账套列表读取失败：" + ex.Message;
                 }
             }
         }
