@@ -49,6 +49,8 @@ namespace Ufida.T.Tool.SM.DBConfig
             int endIndex = fileName.LastIndexOf("\\");
             if (-1 == endIndex)
                 endIndex = fileName.LastIndexOf("/");
+            if (-1 == endIndex)
+                return string.Empty;
             return fileName.Substring(0, endIndex);
         }
 
@@ -273,6 +275,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

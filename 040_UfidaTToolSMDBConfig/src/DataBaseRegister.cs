@@ -100,15 +100,15 @@ namespace Ufida.T.Tool.SM.DBConfig
                 if (memory > 0) ods.SetMsSqlMaxMemory(info, memory * 1024 / 2);
                 ods.ModifyTempdbSize(info);
                 VersiongOperation.SetSysDBServerVersion(arg.ProductVersionNo);
+                Constants.dbInfo = info;
+                Constants.SaveDatabaseConfig(info);
+                Constants.SetConfigLastWriteTime();
             }
             catch (Exception ex)
             {
                 lblInfo.Text = ex.Message;
                 return;
             }
-            Constants.dbInfo = info;
-            Constants.SaveDatabaseConfig(info);
-            Constants.SetConfigLastWriteTime();
             arg.ServerAddress = server;
             arg.LoginUser = info.User;
             arg.LoginPassword = info.Password;
