@@ -106,6 +106,10 @@ namespace Ufida.T.Tool.SM.DBConfig
             string instanceName = ReadSqlCmdText();
             WriteLog("获取默认数据库实例 执行sql：" + sql + "；结果：" + instanceName);
             ReleaseSqlCmdFile();
+            if (string.IsNullOrEmpty(instanceName))
+            {
+                return string.Empty;
+            }
             // The default instance reports MSSQLSERVER and is reached by host name alone, while a
             // named instance needs host\instance.
             if (instanceName.Equals("MSSQLSERVER", StringComparison.CurrentCultureIgnoreCase))
@@ -274,10 +278,9 @@ namespace Ufida.T.Tool.SM.DBConfig
             Process p = new Process();
             p.StartInfo = processStartInfo;
             p.Start();
-            // After 3 seconds the method returns whether or not sqlcmd has finished; a slow server
-            // leaves the output file empty or missing and the read that follows gets an empty
-            // string.
-            p.WaitForExit(3000);//最长等待3s
+            // The method returns only once sqlcmd has finished, so the output file is complete
+            // before it is read.
+            p.WaitForExit();//等待sqlcmd结束
             p.Close();
             p.Dispose();
         }
@@ -416,9 +419,8 @@ namespace Ufida.T.Tool.SM.DBConfig
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message + ex.StackTrace);
-                    // Rethrowing means a log write failure reaches every caller, including the
-                    // catch blocks of the other helpers.
-                    throw ex;
+                    // A log write failure is only reported to the console and does not reach the
+                    // callers.
                 }
                 finally
                 {
