@@ -12,7 +12,7 @@ namespace  Ufida.T.Tool.SM.DBConfig
     public static class DataCloner
     {
         /// <summary>
-        /// Clone methods are cached by the type's GUID, so each type's IL is generated only once.
+        /// Clone methods are cached by type, so each type's IL is generated only once.
         /// </summary>
         private delegate object ObjectCloneMethod(object obj);
         private static readonly System.Collections.Hashtable MethodList = new System.Collections.Hashtable();
@@ -55,8 +55,8 @@ namespace  Ufida.T.Tool.SM.DBConfig
             // add the same key, which would make Hashtable.Add throw.
             lock (MethodList.SyncRoot)
             {
-                if (MethodList.ContainsKey(cloneType.GUID))
-                    return (ObjectCloneMethod)MethodList[cloneType.GUID];
+                if (MethodList.ContainsKey(cloneType))
+                    return (ObjectCloneMethod)MethodList[cloneType];
                 DynamicMethod dm = new DynamicMethod(string.Empty, typeof(object), new Type[] { typeof(object) }, cloneType);
                 ILGenerator il = dm.GetILGenerator();
                 // The type needs a public parameterless constructor; GetConstructor returns null
@@ -71,7 +71,7 @@ namespace  Ufida.T.Tool.SM.DBConfig
                 {
                     // Only public instance properties with both a getter and a setter are copied;
                     // fields and read-only properties keep their constructor values.
-                    if (pi.CanWrite && pi.CanRead)
+                    if (pi.CanWrite && pi.CanRead && pi.GetIndexParameters().Length == 0)
                     {
                         il.Emit(OpCodes.Ldloc_0);//Dto
                         il.Emit(OpCodes.Ldarg_0); //origin
@@ -92,7 +92,7 @@ namespace  Ufida.T.Tool.SM.DBConfig
                     // Rethrowing with "throw e" resets the stack trace to this line.
                     throw e;
                 }
-                MethodList.Add(cloneType.GUID, om);
+                MethodList.Add(cloneType, om);
                 return om;
             }
         }
