@@ -54,16 +54,15 @@ namespace Ufida.T.Tool.SM.DBConfig
                     if (dmi != null)
                     {
                         il.Emit(OpCodes.Ldloc_0);
-                        il.Emit(OpCodes.Ldarg_0);
+                        il.Emit(OpCodes.Ldarg_2);
                         il.Emit(OpCodes.Ldstr, propertyName);
-                        il.Emit(OpCodes.Ldarg_1);
-                        // Ldelem_Ref treats argument 1 as an array, but that argument is typed as
-                        // DataColumnCollection.
-                        il.Emit(OpCodes.Ldelem_Ref);
                         il.Emit(OpCodes.Callvirt, DataRowIndexGetFunc);
-                        // Isinst yields null when the cell does not match the property type, for
-                        // example DBNull.
-                        il.Emit(OpCodes.Isinst, dpi.PropertyType);
+                        // For reference types, Isinst yields null when the cell does not match the
+                        // property type, for example DBNull.
+                        if (dpi.PropertyType.IsValueType)
+                            il.Emit(OpCodes.Unbox_Any, dpi.PropertyType);
+                        else
+                            il.Emit(OpCodes.Isinst, dpi.PropertyType);
                         il.Emit(OpCodes.Callvirt, dmi);
                     }
                 }
