@@ -95,7 +95,12 @@ namespace Ufida.T.Tool.SM.DBConfig
                     return;
                 }
                 string error = string.Empty;
-                if (!ods.testSysDb(info.DbType, server, info.DbInstance, info.User, info.Password, ref error)) ods.CreateCalverixSystemDB(info.LocalMachine, info);
+                if (!ods.testSysDb(info.DbType, server, info.DbInstance, info.User, info.Password, ref error))
+                {
+                    // 系统库在但连不上时不恢复：恢复会 REPLACE 它
+                    if (error.EndsWith("无法连接!")) { lblInfo.Text = error; return; }
+                    ods.CreateCalverixSystemDB(info.LocalMachine, info);
+                }
                 int memory = Util.GetTotalPhysicalMemory();
                 if (memory > 0) ods.SetMsSqlMaxMemory(info, memory * 1024 / 2);
                 ods.ModifyTempdbSize(info);

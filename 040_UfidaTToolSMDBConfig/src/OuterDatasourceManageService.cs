@@ -133,6 +133,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 }
                 catch (Exception)
                 {
+                    bReturn = false;
                     error = "系统库" + dbName + "有异常，无法连接!";
                 }
             }
@@ -353,6 +354,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             {
                 string strErr = e.Message;
                 logService.Error(strErr + "\r\n" + sql);
+                throw;
             }
             finally
             {
@@ -482,7 +484,16 @@ namespace Ufida.T.Tool.SM.DBConfig
             string strDSql = "select   [Name]   from   MSysObjects   where   type=1  and not([Name] like 'MSys%')";
             // SqlBranch holds the INFORMATION_SCHEMA query and the MSysObjects query for Access.
             // type=1 with the MSys% filter leaves only user tables.
-            RenneTiaTable dt = DBSessionFactory.getDBSession(dtype, server, dbName, user, password).search(new SqlBranch(strSql, strDSql));
+            DBSession session = DBSessionFactory.getDBSession(dtype, server, dbName, user, password);
+            RenneTiaTable dt;
+            try
+            {
+                dt = session.search(new SqlBranch(strSql, strDSql));
+            }
+            finally
+            {
+                session.close();
+            }
 
             if (dt != null && dt.Count > 0)
             {
@@ -535,7 +546,14 @@ namespace Ufida.T.Tool.SM.DBConfig
                 // SINGLE_USER WITH ROLLBACK IMMEDIATE rolls back and disconnects other sessions on
                 // the database first. DROP DATABASE fails while another connection is still using
                 // it.
-                dbSession.executeNonQuery("ALTER DATABASE " + QuoteName(dataBaseName) + " SET SINGLE_USER with ROLLBACK IMMEDIATE; drop database " + QuoteName(dataBaseName));
+                try
+                {
+                    dbSession.executeNonQuery("ALTER DATABASE " + QuoteName(dataBaseName) + " SET SINGLE_USER with ROLLBACK IMMEDIATE; drop database " + QuoteName(dataBaseName));
+                }
+                finally
+                {
+                    dbSession.close();
+                }
             }
             catch (Exception ex)
             {
@@ -548,7 +566,14 @@ namespace Ufida.T.Tool.SM.DBConfig
             try
             {
                 DBSession dbSession = DBSessionFactory.getDBSession(DBType.MSSqlServer, server, null, user, password);
-                dbSession.executeNonQuery("create database " + QuoteName(dataBaseName));
+                try
+                {
+                    dbSession.executeNonQuery("create database " + QuoteName(dataBaseName));
+                }
+                finally
+                {
+                    dbSession.close();
+                }
                 // The pools are cleared after creating the database so that later connections to
                 // it are opened fresh rather than reused from earlier pooled connections.
                 SqlConnection.ClearAllPools();
@@ -567,16 +592,24 @@ namespace Ufida.T.Tool.SM.DBConfig
         /// <returns></returns>
         public UFTable getTableValues(string tableName, long pageSize)
         {
+            DBSession session = null;
             try
             {
-                DBSession session = DBSessionFactory.getDBSession();
+                session = DBSessionFactory.getDBSession();
                 // pageSize is a long and goes in as digits, so only the table name needs quoting.
                 return session.findTable("select top " + pageSize.ToString() + " * from " + QuoteName(tableName));
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message);
+                logService.Error(e.Message);
                 return null;
+            }
+            finally
+            {
+                if (session != null)
+                {
+                    session.close();
+                }
             }
         }
 
@@ -600,6 +633,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                     DBSession session = DBSessionFactory.getDBSession(dtype, server, dbName, user, password);
                     RenneTiaTable columns = session.search("SELECT  column_name,data_Type,IS_NULLABLE,character_maximum_length,column_default " +
                                                        "FROM INFORMATION_SCHEMA.COLUMNS WHERE TABLE_NAME='" + (tableName ?? string.Empty).Replace("'", "''") + "'");
+                    session.close();
 
                     TableColumnInfo[] rvs = new TableColumnInfo[columns.Count];
 
@@ -627,6 +661,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 {
                     DBSession session = DBSessionFactory.getDBSession(dtype, server, dbName, user, password);
                     DataTable dt = session.TableFieldInfo(tableName);
+                    session.close();
 
                     TableColumnInfo[] rvs = new TableColumnInfo[dt.Rows.Count];
 
@@ -787,12 +822,12 @@ namespace Ufida.T.Tool.SM.DBConfig
             bool isConnectWMISuccess = false;
 
             // The remote side is asked to reach this machine by name. If that fails, the local IP
-            // is pinged as a fallback, and that result is returned.
+            // is tried the same way as a fallback, and that result is returned.
             isConnectWMISuccess = CreateChecker(remoteHost.HostName).CheckNetConnection(localhost.HostName);
 
             if (!isConnectWMISuccess)
             {
-                isConnectWMISuccess = NetCommunicationHelper.PingHost(localIP);
+                isConnectWMISuccess = CreateChecker(remoteHost.HostName).CheckNetConnection(localIP);
                 return isConnectWMISuccess;
             }
             else
@@ -858,9 +893,9 @@ namespace Ufida.T.Tool.SM.DBConfig
             {
                 path = path.Substring(0, path.Length - "\\".Length);
             }
-            if (path.EndsWith("server"))
+            if (path.EndsWith("\\server"))
             {
-                path = path.TrimEnd("server".ToCharArray());
+                path = path.Substring(0, path.Length - "server".Length);
             }
             if (path.EndsWith("\\"))
             {
@@ -868,7 +903,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             }
             if (path.EndsWith("appserver"))
             {
-                path = path.TrimEnd("appserver".ToCharArray());
+                path = path.Substring(0, path.Length - "appserver".Length);
             }
 
             if (path.EndsWith("\\"))

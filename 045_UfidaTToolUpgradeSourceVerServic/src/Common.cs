@@ -395,9 +395,8 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
 
         /// <summary>
         /// Derives a DBServer folder beside this assembly's folder and returns it lowercased apart
-        /// from the appended name. TrimEnd takes a set of characters, so it strips any trailing run
-        /// of s, e, r and v, not just the word. Example: c:\prog\server\x.dll gives
-        /// c:\prog\DBServer.
+        /// from the appended name. A trailing server or appserver folder is cut off. Example:
+        /// c:\prog\server\x.dll gives c:\prog\DBServer.
         /// </summary>
         public static string GetSqlDataRoot(System.Type type)
 		{
@@ -407,14 +406,14 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
 			if (strSqlDataRoot.EndsWith("\\"))
 				strSqlDataRoot = strSqlDataRoot.Substring(0, strSqlDataRoot.Length - 1);
 
-			if (strSqlDataRoot.EndsWith("server"))
-				strSqlDataRoot = strSqlDataRoot.TrimEnd( 's', 'e', 'r', 'v', 'e', 'r');
+			if (strSqlDataRoot.EndsWith("\\server"))
+				strSqlDataRoot = strSqlDataRoot.Substring(0, strSqlDataRoot.Length - "server".Length);
 
 			if (strSqlDataRoot.EndsWith("\\"))
 				strSqlDataRoot = strSqlDataRoot.Substring(0, strSqlDataRoot.Length - 1);
 
 			if (strSqlDataRoot.EndsWith("appserver"))
-				strSqlDataRoot = strSqlDataRoot.TrimEnd( 'a', 'p', 'p', 's', 'e', 'r', 'v', 'e', 'r');
+				strSqlDataRoot = strSqlDataRoot.Substring(0, strSqlDataRoot.Length - "appserver".Length);
 
 			if (strSqlDataRoot.EndsWith("\\"))
 				strSqlDataRoot += "DBServer";
