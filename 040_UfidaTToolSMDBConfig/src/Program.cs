@@ -169,7 +169,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 {
                     // Make sure that the process is running from the exe file.
                     if (System.Reflection.Assembly.GetExecutingAssembly().
-                         Location.Replace("/ ", "\\ ") == current.MainModule.FileName)
+                         Location.Replace("/ ", "\\ ") == process.MainModule.FileName)
                     {
                         return process;
                     }
