@@ -42,7 +42,8 @@ namespace Ufida.T.Tool.SM.DBConfig
 
             tmpLog.Info("InitDictionary Path:" + tempPath);
 
-            ResXResourceReader rsxr = new ResXResourceReader(tempPath);
+            using (ResXResourceReader rsxr = new ResXResourceReader(tempPath))
+            {
 
             IDictionaryEnumerator tmpIDic = rsxr.GetEnumerator();
 
@@ -54,10 +55,12 @@ namespace Ufida.T.Tool.SM.DBConfig
 
                 string value = tmpIDic.Value.ToString();
 
-                // Add throws on a duplicate key. The reader is not disposed here.
+                // Add throws on a duplicate key.
                 dic.Add(key, value);
 
 
+
+            }
 
             }
 
