@@ -407,7 +407,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             string dbServer = dbInfo.DbServer;
             string user = dbInfo.User;
             string pass = dbInfo.Password;
-            string connStr = "user id=" + user + ";password=" + pass + ";" + "initial catalog=" + dbInfo.DbInstance + "; Server=" + dbServer + ";";
+            string connStr = DBConnectionFactory.getConnectionString(dbInfo.DbType.ToString(), dbServer, dbInfo.DbInstance, user, pass);
             return connStr;
         }
 
@@ -924,7 +924,7 @@ namespace Ufida.T.Tool.SM.DBConfig
 
         public void SetMsSqlMaxMemory(DBInfo dInfo, int num)
         {
-            string connStr = "user id=" + dInfo.User + ";password=" + dInfo.Password + ";" + "initial catalog= master;Server=" + dInfo.DbServer + ";";
+            string connStr = DBConnectionFactory.getConnectionString(dInfo.DbType.ToString(), dInfo.DbServer, "master", dInfo.User, dInfo.Password);
             SqlConnection conn = new SqlConnection(connStr);
 
             try
@@ -958,7 +958,7 @@ namespace Ufida.T.Tool.SM.DBConfig
 
         public string GetMsSqlMaxMemory(DBInfo dInfo)
         {
-            string connStr = "user id=" + dInfo.User + ";password=" + dInfo.Password + ";" + "initial catalog= master;Server=" + dInfo.DbServer + ";";
+            string connStr = DBConnectionFactory.getConnectionString(dInfo.DbType.ToString(), dInfo.DbServer, "master", dInfo.User, dInfo.Password);
             SqlConnection conn = new SqlConnection(connStr);
             try
             {

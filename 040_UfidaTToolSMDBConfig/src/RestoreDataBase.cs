@@ -54,8 +54,12 @@ namespace Ufida.T.Tool.SM.DBConfig
                     }
                     DBSqlCmdUtil.WriteLog("恢复系统库 SQLDataPath：" + SQLDataPath);
                     
-                    string connectString = "user id=" + userName + ";password=" + password + ";";
-                    connectString += "initial catalog= master;Server=" + sqlServerName + ";";
+                    SqlConnectionStringBuilder connectBuilder = new SqlConnectionStringBuilder();
+                    connectBuilder.UserID = userName ?? string.Empty;
+                    connectBuilder.Password = password ?? string.Empty;
+                    connectBuilder.InitialCatalog = "master";
+                    connectBuilder.DataSource = sqlServerName ?? string.Empty;
+                    string connectString = connectBuilder.ConnectionString;
                     DBSqlCmdUtil.WriteLog("恢复系统库 数据库连接串： user id=" + userName + ";password=******;initial catalog= master;Server=" + sqlServerName + ";");
                     SqlConnection sqlConnect = new SqlConnection(connectString);
                     string strsql = GetRestoreString(databaseName, dbFilePath, SQLDataPath, ufLogical);
@@ -65,8 +69,14 @@ namespace Ufida.T.Tool.SM.DBConfig
                     // 30-second default.
                     sqlCommand.CommandTimeout = 180;
                     sqlConnect.Open();
-                    sqlCommand.ExecuteNonQuery();
-                    sqlConnect.Close();
+                    try
+                    {
+                        sqlCommand.ExecuteNonQuery();
+                    }
+                    finally
+                    {
+                        sqlConnect.Close();
+                    }
                 }
                 catch (Exception error)
                 {
@@ -114,8 +124,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 string password = dbInfo.Password;
                 string dbInstanceName = dbInfo.DbInstance;
                 DBSqlCmdUtil.WriteLog("删除系统库 数据库服务器名：" + sqlServerName + " 数据库用户名：" + userName);
-                string connectString = "user id=" + userName + ";password=" + password + ";";
-                connectString += "initial catalog= master;Server=" + sqlServerName + ";";
+                string connectString = Ufida.T.EAP.Dal.DBConnectionFactory.getConnectionString(dbInfo.DbType.ToString(), sqlServerName, "master", userName, password);
                 DBSqlCmdUtil.WriteLog("恢复系统库 数据库连接串： user id=" + userName + ";password=******;initial catalog= master;Server=" + sqlServerName + ";");
                 SqlConnection sqlConnect = new SqlConnection(connectString);
                 // The name goes in as a parameter for the existence check, but the ALTER and DROP
@@ -128,8 +137,14 @@ namespace Ufida.T.Tool.SM.DBConfig
                 sqlCommand.Parameters.AddWithValue("@dbName", dbInstanceName ?? string.Empty);
                 sqlCommand.CommandTimeout = 180;
                 sqlConnect.Open();
-                sqlCommand.ExecuteNonQuery();
-                sqlConnect.Close();
+                try
+                {
+                    sqlCommand.ExecuteNonQuery();
+                }
+                finally
+                {
+                    sqlConnect.Close();
+                }
             }
             catch (Exception error)
             {
@@ -232,8 +247,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             try
             {
                 DataTable dt = new DataTable();
-                string connctStr = "user id=" + dbInfo.User + ";password=" + dbInfo.Password + ";";
-                connctStr += "initial catalog= master;Server=" + dbInfo.DbServer + ";";
+                string connctStr = Ufida.T.EAP.Dal.DBConnectionFactory.getConnectionString(dbInfo.DbType.ToString(), dbInfo.DbServer, "master", dbInfo.User, dbInfo.Password);
                 // RESTORE FILELISTONLY returns one row per file in the backup, with LogicalName,
                 // PhysicalName, Type and FileGroupName columns.
                 string cmd = "restore filelistonly from disk = '" + EscapeLiteral(FileName) + "'";
