@@ -161,7 +161,7 @@ namespace Ufida.T.Tool.SM.DBConfig
 
             if (reverse)
 
-                Array.Reverse(arrByte);
+                Array.Reverse(arrByte = (byte[])arrByte.Clone());
 
             foreach (byte nByte in arrByte)
 
@@ -280,6 +280,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 foreach (PropertyInfo prop in props2Copy)
 
                 {
+                    if (!prop.CanWrite) continue;
                     // The test uses the declared property type, so a property typed as object that
                     // holds a cloneable value is still copied by reference.
                     if (prop.PropertyType.GetInterface("ICloneable", true) != null)
@@ -334,6 +335,7 @@ namespace Ufida.T.Tool.SM.DBConfig
                 foreach (PropertyInfo prop in props2Copy)
 
                 {
+                    if (!prop.CanWrite) continue;
                     if (prop.PropertyType.GetInterface("ICloneable", true) != null)
                     {
                         ICloneable ic = (ICloneable)prop.GetValue(obj, null);
