@@ -101,7 +101,14 @@ namespace Ufida.T.Tool.Sync
                     {
                         // Rows with no same-named target keep a null value, and GetDocType skips
                         // them.
-                        dataGridView1.Rows[i].Cells[1].Value = name;
+                        foreach (object o in obj)
+                        {
+                            if (o.ToString().ToLower().Trim() == name.Trim().ToLower())
+                            {
+                                dataGridView1.Rows[i].Cells[1].Value = o;
+                                break;
+                            }
+                        }
                     }
                 }
             }
