@@ -113,10 +113,10 @@ namespace Ufida.T.Tool.Sync
             int period = 0;
             foreach (PeriodDTO dto in list_Period)
             {
-                // Start is inclusive and end is exclusive. The login time comes from the target
+                // Start and end are both inclusive. The login time comes from the target
                 // ledger, but the periods come from the source ledger.
                 if (dto.BeginDate <= loginTime &&
-                    dto.EndDate > loginTime)
+                    dto.EndDate >= loginTime)
                 {
                     period = dto.CurrentPeriod;
                     break;
