@@ -167,7 +167,13 @@ namespace Ufida.T.Tool.Sync
             {
                 this.Msg("正在校验同步包: " + Path.GetFileName(this._pkgPath));
                 // Runs on a worker thread, so _pkg is only read by the UI once the finally block
-                // re-enables the buttons; a failed Import leaves _pkg as it was before.
+                // re-enables the buttons; a failed Import leaves _pkg null.
+                if (this._pkg != null)
+                {
+                    string oldDir = this._pkg.BlocksDir;
+                    this._pkg = null;
+                    SyncPackageHelper.CleanupImport(oldDir);
+                }
                 this._pkg = SyncPackageHelper.Import(this._pkgPath);
                 this.Msg(string.Format("包校验通过。导出时间: {0}，源端补丁版本: {1}",
                     this._pkg.ExportTime, this._pkg.SourcePatchVersion));
@@ -371,9 +377,9 @@ namespace Ufida.T.Tool.Sync
 
                     // 目标账套已有同步任务在执行时禁止并行导入(避免客户端进度丢失与数据交叉)
                     object tState = LoginControl.GetSyncThreadState(aimAcc);
-                    // Only a Running state blocks the import; null, a non-ThreadState value or any
-                    // other state lets it proceed.
-                    if (tState != null && tState is ThreadState && ((ThreadState)tState) == ThreadState.Running)
+                    // Any state without the Stopped, Unstarted or Aborted flag blocks the import;
+                    // null or a non-ThreadState value lets it proceed.
+                    if (tState != null && tState is ThreadState && (((ThreadState)tState) & (ThreadState.Stopped | ThreadState.Unstarted | ThreadState.Aborted)) == 0)
                     {
                         this.Msg("目标账套已有同步任务正在执行，本次导入未启动。请等待其完成或终止后重试。");
                         this.SafeUiMessageBox("目标账套已有同步任务正在执行，本次导入未启动！\r\n请等待其完成（可通过日志确认）后再重新导入。");
@@ -384,7 +390,7 @@ namespace Ufida.T.Tool.Sync
                     // same _pkg would see these values already set.
                     var config = this._pkg.Config;
                     config.AimAcc = aimAcc;
-                    config.SourceAcc.SyncTaskID = aimAcc.SyncTaskID;
+                    if (config.SourceAcc != null) { config.SourceAcc.SyncTaskID = aimAcc.SyncTaskID; }
                     config.SyncTaskID = aimAcc.SyncTaskID;
                     config.OfflinePackage = true;
 
@@ -478,13 +484,13 @@ namespace Ufida.T.Tool.Sync
                 Thread.Sleep(3000);
                 waited += 3;
                 object o = null;
-                try { o = LoginControl.GetSyncThreadState(aimAcc); } catch { o = null; }
+                try { o = LoginControl.GetSyncThreadState(aimAcc); } catch { continue; }
 
                 if (o == null)
                 {
                     nullCount++;
                     // Three null results in a row, about 9 seconds, count as finished. A single
-                    // null, or a failed query, is tolerated and resets on the next real state.
+                    // null is tolerated and resets on the next real state; a failed query is skipped.
                     if (nullCount >= 3) return true;   // 约定: 线程已被服务器移除 => 导入结束
                     continue;
                 }
