@@ -89,6 +89,20 @@ namespace Ufida.T.Tool.Sync
             return str.Substring(19);
         }
         /// <summary>
+        /// Removes the most recent preprocessing line shown after the start line, if any.
+        /// </summary>
+        private void RemovePreprocessLine()
+        {
+            for (int i = listBox1.Items.Count - 1; i > 0; i--)
+            {
+                if (listBox1.Items[i].ToString().IndexOf("正在预处理") != -1)
+                {
+                    listBox1.Items.RemoveAt(i);
+                    return;
+                }
+            }
+        }
+        /// <summary>
         /// Keys already shown. Each key is displayed at most once for the form's lifetime.
         /// </summary>
         private Hashtable htMessage = new Hashtable();
@@ -149,7 +163,7 @@ namespace Ufida.T.Tool.Sync
                         bz = true;
                         // Item 0 is the start line from StartSync and item 1 holds the
                         // preprocessing line. With only the start line present, the text gets a
-                        // timestamp. Later, a new message removes item 1 and appends at the end.
+                        // timestamp. Later, a new message removes the last preprocessing line and appends at the end.
                         if (listBox1.Items.Count == 1)
                         {
                             if (!CheckHaveMessage(htMessage, str))
@@ -162,7 +176,7 @@ namespace Ufida.T.Tool.Sync
                         {
                             if (!CheckHaveMessage(htMessage, str))
                             {
-                                listBox1.Items.RemoveAt(1);
+                                RemovePreprocessLine();
                                 listBox1.Items.Add(message.Name);
                                 htMessage.Add(str, str);
                             }
@@ -171,11 +185,11 @@ namespace Ufida.T.Tool.Sync
                     else
                     {                        
                         frist = true;
-                        // The first other message after preprocessing replaces item 1 with one
+                        // The first other message after preprocessing replaces the preprocessing line with one
                         // timestamped "预处理完成" line.
                         if (bz)
                         {
-                            listBox1.Items.RemoveAt(1);
+                            RemovePreprocessLine();
                             listBox1.Items.Add(TPDateTime.ToString(DateTime.Now,TPDateTime.ToStringStyle.D_NoSlashAndSpaces) + " 预处理完成");
                             
                             bz = false;
@@ -359,6 +373,7 @@ namespace Ufida.T.Tool.Sync
             if (CommonHelper.ClientExcuteMethodOfGLSyncService(syncConfigInfo.SourceAcc.ServerIP, "Ufida.T.Tool.Sync.Service.SyncServiceHelper", "StartAdvanceGetSourceDataThread", objs) == null)
             {
                 CommonHelper.WarnMessageBoxOfHasOk("传递下载参数错误，请联系管理员");
+                return;
             }
 
             proxyListener = new ProxyListener();
@@ -414,9 +429,11 @@ namespace Ufida.T.Tool.Sync
             //CTRL + H 弹出功能选择界面
             if (e.Control && e.KeyCode == Keys.H)
             {
-                FormFunctionSelection dlgfunctionSelection = new FormFunctionSelection();
-                dlgfunctionSelection.ShowDialog();
-                ContextManager.FunctionSelection = dlgfunctionSelection.FunctionSelection;
+                using (FormFunctionSelection dlgfunctionSelection = new FormFunctionSelection())
+                {
+                    dlgfunctionSelection.ShowDialog();
+                    ContextManager.FunctionSelection = dlgfunctionSelection.FunctionSelection;
+                }
             }
         }
 
