@@ -241,6 +241,16 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         [Fact]
+        public void J150_settle_styles_synced_without_the_bank_accounts_they_name()
+        {
+            Sql("SrcDs", "insert into AA_BankAccount(id,code,name,BankNo) values(1,'B01','基本户','6222')");
+            Sql("SrcDs", "insert into AA_SettleStyle(id,code,name,idbankAccount) values(1,'S01','现金',null),(2,'S02','转账',1)");
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "结算方式" } });
+            Assert.Equal(new[] { "S01", "S02" }, Rows("DstDs", "select code from AA_SettleStyle where code like 'S%' order by code"));
+            Assert.Empty(Rows("DstDs", "select code from AA_BankAccount"));
+        }
+
+        [Fact]
         public void J150_user_defined_archive_entries_created_in_the_targets_archive_of_that_code()
         {
             foreach (string ds in new[] { "SrcDs", "DstDs" })

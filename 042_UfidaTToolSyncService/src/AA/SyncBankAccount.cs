@@ -55,6 +55,10 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 sourcealllist = this.GetDownLoadData("BankAccount") as IList;
             }
+            if (sourcealllist == null)
+            {
+                return null;
+            }
             // 上层可能传进来的ID不是用户指定的，可能是系统分配的，要重新设置
             bool bfind = false;
             foreach (BankAccountDTO sourceDto in sourcealllist)
@@ -78,7 +82,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 if (resultDto.Status == DTOStatus.New)
                 {
+                    int failCountBefore = syncFailCount;
                     this.Sync(resultDto);
+                    if (syncFailCount != failCountBefore)
+                    {
+                        return null;
+                    }
                 }
                 // Marked Unchanged so a later save of the referencing record does not try to
                 // create this account again.
