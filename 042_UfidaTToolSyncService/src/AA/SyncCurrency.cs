@@ -161,6 +161,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     CurrencyDTO syncDto = this.SetDTO(dto);
                     if (syncDto != null)
                     {
+                        targetlist.Add(syncDto);
                         this.Sync(syncDto);
                     }
                 }

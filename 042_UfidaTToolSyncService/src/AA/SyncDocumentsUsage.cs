@@ -14,9 +14,6 @@ namespace Ufida.T.Tool.Sync.Service.AA
     public class SyncDocumentsUsage : SyncBase
     {
         private IDocumentsUsageService service = (ServiceFactory.getService<IDocumentsUsageService>());
-        /// <summary>
-        /// Nothing ever adds to targetlist, so the totals reported from it stay at 0.
-        /// </summary>
         private IList<DocumentsUsageDTO> targetlist = new List<DocumentsUsageDTO>();
         IList sourcealllist = null;
 
@@ -170,6 +167,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     // Status.
                     if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
+                        targetlist.Add(targetDTO);
                         Sync(targetDTO);
                     }
                 }
