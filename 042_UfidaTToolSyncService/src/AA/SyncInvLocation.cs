@@ -124,6 +124,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// <param name="dto"></param>
         public void Sync(InvLocationDTO dto)
         {
+            this.targetlist.Add(dto);
             try
             {
                 service.Create(dto);
