@@ -344,8 +344,8 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     }
                 }
             }
-            // Items whose preparation threw are retried once here; the list is copied because
-            // SetDTO adds to errlist again on a second failure.
+            // Items whose preparation threw are retried once here; a second failure is logged
+            // and counted by SetDTO.
             foreach (Ufida.T.AA.DTO.InventoryDTO dto in new List<InventoryDTO>(errlist))
             {
                 itemcount++;
@@ -602,9 +602,16 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 }
                 return dto;
             }
-            catch
+            catch (Exception ex)
             {
                 CheckAndLogin();
+                if (errlist.Contains(invDto))
+                {
+                    this.syncFailCount++;
+                    Logs.InvFailCount++;
+                    this.WriteErrLog(invDto, Logs.HandleException(ex));
+                    return null;
+                }
                 // A failed item is queued for the retry pass in Sync() instead of stopping the
                 // batch.
                 errlist.Add(invDto);
