@@ -58,6 +58,10 @@ namespace Ufida.T.Tool.Sync.Service.AA
         public InventoryClassDTO SyncReferDto(InventoryClassDTO dto)
         {
             InventoryClassDTO dtonew = SyncReferDtoSelf(dto);
+            if (dtonew == null)
+            {
+                return null;
+            }
             //把存货设置为对应的末级
             if (!dto.IsEndNode && dtonew.IsEndNode)
             {
@@ -103,7 +107,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 if (dtonew.Status == DTOStatus.New)
                 {
+                    var failCount = this.syncFailCount;
                     this.Sync(dtonew);
+                    if (this.syncFailCount != failCount)
+                    {
+                        return null;
+                    }
                 }
                 // Marked Unchanged so callers do not create it a second time.
                 dtonew.Status = DTOStatus.Unchanged;
