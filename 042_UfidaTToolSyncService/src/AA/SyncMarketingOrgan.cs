@@ -65,7 +65,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             MarketingOrganDTO newdto = SetDTO(dto);
             if (newdto.Status == DTOStatus.New)
             {
+                var beforeCount = this.syncSucessCount;
                 this.Sync(newdto);
+                if (this.syncSucessCount == beforeCount)
+                {
+                    throw new Exception("在转换机构时：同步机构失败" + newdto.Code + "");
+                }
             }
             newdto.Status = DTOStatus.Default;
             return newdto;
@@ -123,6 +128,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// <param name="dto"></param>
         public void Sync(MarketingOrganDTO dto)
         {
+            this.targetlist.Add(dto);
             try
             {
                 service.Create(dto);
@@ -188,8 +194,8 @@ namespace Ufida.T.Tool.Sync.Service.AA
             int desorderInfo = 1;//1从编收发送码规则 其他从名称
             bool isNewAdd = true;
             bool shNew = true;
-            string destCode = string.Empty;
-            string destName = string.Empty;
+            string destCode = moDto.Code;
+            string destName = moDto.Name;
 
             if (desorderInfo == 0)
             {
