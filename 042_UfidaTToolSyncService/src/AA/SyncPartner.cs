@@ -36,7 +36,6 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         public SyncPartner(SyncManager manager)
         {
-            manager.syncList.Add(this);
             ModelName = "基础档案-往来单位";
             StructRemoteServicePara para = new StructRemoteServicePara();
             para.Key = "IPartnerService";
