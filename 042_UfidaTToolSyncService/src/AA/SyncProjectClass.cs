@@ -198,7 +198,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
                     if (newDto != null && newDto.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
-                        targetlist.Add(newDto);
+                        this.Sync(newDto);
                     }
 
                 }
