@@ -49,7 +49,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             // The filter argument is not used. The data comes from the registered download task's
             // results.
-            return GetDownLoadData<Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting>("FindList") as IList;
+            return GetDownLoadData<Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting>("GetAuxiliaryAccounts") as IList;
         }
     }
 }
