@@ -161,7 +161,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     // SetDTO is not null-checked here, unlike in the other two classes.
                     if (newDto.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
-                        targetlist.Add(newDto);
+                        this.Sync(newDto);
                     }
                 }
                 if (targetlist != null && targetlist.Count > 0)
