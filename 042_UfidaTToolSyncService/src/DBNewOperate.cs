@@ -151,7 +151,7 @@ namespace Ufida.T.Tool.Sync.Service
             for (int i = 1; i < 1000; i++)
             {
                 str = oldName + i.ToString();
-                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where code ='" + EscapeSqlValue(str) + "'"))
+                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where name ='" + EscapeSqlValue(str) + "'"))
                 {
                     break;
                 }
