@@ -68,9 +68,8 @@ namespace Ufida.T.Tool.Sync.Service.GL
         private string IsControlCapAndARAPDeficit = string.Empty;
         private string IsCashFlowMustInput = string.Empty;
         /// <summary>
-        /// Width that original voucher codes are zero-padded to. The constructor that takes a
-        /// manager keeps this default of 4. The parameterless constructor reads the width from the
-        /// voucher type service instead.
+        /// Width that original voucher codes are zero-padded to, 4 by default. Both constructors
+        /// read the width from the voucher type service.
         /// </summary>
         protected int codeLength = 4;
 
@@ -112,6 +111,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
         {
             this.ModelName = "凭证";
             this.syncManager = manager;
+            codeLength = voucherTypeService.GetOrdinalNumberLength("GL0101 ");
             // PreData builds its query from dr, so dr must be set before the call.
             dr = syncManager.syncConfigInfo.Doc;
             // This queues the remote downloads that HandleData later reads by the keys "docList",
@@ -232,10 +232,10 @@ namespace Ufida.T.Tool.Sync.Service.GL
             StringBuilder logSb = new StringBuilder();
             // DocType here is already the target type mapped by SetDTO, unless SetDTO threw before
             // line 561.
-            logSb.Append("凭证").Append("；凭证类别：").Append(dto.DocType.Name).Append("；编号：").Append(dto.Code).Append("；日期：").Append(TPDateTime.ToString(dto.VoucherDate, default(TPDateTime.ToStringStyle))).AppendLine(Environment.NewLine + "错误原因：" + Logs.HandleException(ex));
+            logSb.Append("凭证").Append("；凭证类别：").Append(dto.DocType == null ? string.Empty : dto.DocType.Name).Append("；编号：").Append(dto.Code).Append("；日期：").Append(TPDateTime.ToString(dto.VoucherDate, default(TPDateTime.ToStringStyle))).AppendLine(Environment.NewLine + "错误原因：" + Logs.HandleException(ex));
             // The failed code is recorded only when the type exists in the target and SetDTO
             // reached line 570. Earlier failures are logged but not listed by type.
-            if (codesByType.Keys.Contains(dto.DocType.Code) && codeByCode.Keys.Contains(dto.ID))
+            if (dto.DocType != null && codesByType.Keys.Contains(dto.DocType.Code) && codeByCode.Keys.Contains(dto.ID))
             {
                 codesByType[dto.DocType.Code].Add(codeByCode[dto.ID]);
             }
