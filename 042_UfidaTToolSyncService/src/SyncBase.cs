@@ -172,7 +172,16 @@ namespace Ufida.T.Tool.Sync.Service
                     {
                         for (int j = 0; j < para.methodArgs.Length; j++)
                         {
-                            if (para.methodArgs[j].GetType().ToString() == downLoadTasksPara[i].methodArgs[j].GetType().ToString())
+                            if (para.methodArgs[j] == null || downLoadTasksPara[i].methodArgs[j] == null
+                                || para.methodArgs[j].GetType().ToString() != downLoadTasksPara[i].methodArgs[j].GetType().ToString())
+                            {
+                                if (para.methodArgs[j] != downLoadTasksPara[i].methodArgs[j])
+                                {
+                                    isSame = false;
+                                    break;
+                                }
+                            }
+                            else
                             {
                                 try
                                 {
