@@ -76,6 +76,8 @@ namespace Ufida.T.Tool.Sync.Service
             SyncRunningTask.SetTask(currentAcc.SyncTaskID);
             //设定线程,5分钟一次
             timer = new System.Threading.Timer(timer_Elapsed, null, 300000, 300000);
+            try
+            {
             // Each SyncXxx(this) constructor here is used for its side effects and the instance is
             // not kept. SyncBase.downLoadTasksPara is cleared above and then read by the loop
             // below, so its entries come only from this call.
@@ -164,8 +166,13 @@ namespace Ufida.T.Tool.Sync.Service
             //通过网络发送给客户端一个要下载的列表
             this.AddDownTaskToListener("收到下载任务共 " + fileInfomations.Count.ToString(), fileInfomations);
             System.Threading.Thread.Sleep(500);
-            //取消任务ID
-            SyncRunningTask.ClearTask();
+            }
+            finally
+            {
+                timer.Dispose();
+                //取消任务ID
+                SyncRunningTask.ClearTask();
+            }
         }
 
         /// <summary>
@@ -183,18 +190,20 @@ namespace Ufida.T.Tool.Sync.Service
                 }
             }
 
+            // This guard runs before the task ID is set and the timer started. A second call
+            // on the same instance returns here.
+            if (syncState == "syncBegin")
+                return;
+            syncState = "syncBegin";
+
             //账套启动标识
             currentAcc = this.syncConfigInfo.AimAcc;
             SyncRunningTask.SetTask(currentAcc.SyncTaskID);
             //设定线程,5分钟一次
             timer = new System.Threading.Timer(timer_Elapsed, null, 300000, 300000);
+            try
+            {
             #region 新下载数据的方式
-
-            // This guard runs after the task ID has been set and the timer started. A second call
-            // on the same instance returns here, leaving that timer running.
-            if (syncState == "syncBegin")
-                return;
-            syncState = "syncBegin";
 
 
             ContextManager.syncConfigInfo = this.syncConfigInfo;
@@ -253,8 +262,7 @@ namespace Ufida.T.Tool.Sync.Service
             }
 
             // Temporary upload files are deleted only after logs are copied and completion is
-            // reported. If an ExecuteSync throws, the timer, task ID and temp directory stay in
-            // place.
+            // reported. If an ExecuteSync throws, the temp directory stays in place.
             CommonHelper.CopyLogs();
             //关闭线程
             timer.Dispose();
@@ -265,8 +273,13 @@ namespace Ufida.T.Tool.Sync.Service
             if (SyncBase.downLoadTasksPara != null)
                 SyncBase.downLoadTasksPara.Clear();
             System.Threading.Thread.Sleep(500);
-            //取消任务ID
-            SyncRunningTask.ClearTask();
+            }
+            finally
+            {
+                timer.Dispose();
+                //取消任务ID
+                SyncRunningTask.ClearTask();
+            }
 
         }
 
@@ -356,12 +369,14 @@ namespace Ufida.T.Tool.Sync.Service
             new SyncUnit(this);
 
             //9. 存货分类
+            if (ExistInCollet(auxList, "InventoryDTO") || ExistInCollet(auxList, "InventoryClassDTO"))
+            {
+                // Inventory classes are exported when InventoryDTO or InventoryClassDTO is
+                // enabled, matching the target side.
+                new SyncInventoryClass(this);
+            }
             if (ExistInCollet(auxList, "InventoryDTO"))
             {
-                // Inventory classes are exported only when InventoryDTO is enabled. The target
-                // side also accepts InventoryClassDTO, so the two conditions differ.
-                new SyncInventoryClass(this);
-
                 //10. 存货
                 new SyncInventory(this);
             }
