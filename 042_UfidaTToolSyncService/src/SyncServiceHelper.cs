@@ -24,6 +24,8 @@ namespace Ufida.T.Tool.Sync.Service
 
         private SyncManager syncManager;
 
+        private static readonly object syncThreadLock = new object();
+
         /// <summary>
         /// 添加一个到服务器上执行方法体,类似调用类方法，在图符里面JS不能直接访问远程调用 只有通过远程方法调用SynchelperService,然后通过服务器调用
         /// </summary>
@@ -92,17 +94,20 @@ namespace Ufida.T.Tool.Sync.Service
 
             syncManager = new SyncManager(sysncconfig, fileList);
 
-            if (SyncRunningTask.advanceGetSourceDataThread == null)
+            lock (syncThreadLock)
             {
-                SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.StartSync));
-                SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
-                SyncRunningTask.advanceGetSourceDataThread.Start();
-            }
-            if (SyncRunningTask.advanceGetSourceDataThread.ThreadState == ThreadState.Stopped)
-            {
-                SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.StartSync));
-                SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
-                SyncRunningTask.advanceGetSourceDataThread.Start();
+                if (SyncRunningTask.advanceGetSourceDataThread == null)
+                {
+                    SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.StartSync));
+                    SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
+                    SyncRunningTask.advanceGetSourceDataThread.Start();
+                }
+                else if (SyncRunningTask.advanceGetSourceDataThread.ThreadState == ThreadState.Stopped)
+                {
+                    SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.StartSync));
+                    SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
+                    SyncRunningTask.advanceGetSourceDataThread.Start();
+                }
             }
         }
 
@@ -143,17 +148,20 @@ namespace Ufida.T.Tool.Sync.Service
 
             syncManager = new SyncManager(sysncconfig);
 
-            if (SyncRunningTask.advanceGetSourceDataThread == null)
+            lock (syncThreadLock)
             {
-                SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.AdvanceGetSourceData));
-                SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
-                SyncRunningTask.advanceGetSourceDataThread.Start();
-            }
-            if (SyncRunningTask.advanceGetSourceDataThread.ThreadState == ThreadState.Stopped)
-            {
-                SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.AdvanceGetSourceData));
-                SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
-                SyncRunningTask.advanceGetSourceDataThread.Start();
+                if (SyncRunningTask.advanceGetSourceDataThread == null)
+                {
+                    SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.AdvanceGetSourceData));
+                    SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
+                    SyncRunningTask.advanceGetSourceDataThread.Start();
+                }
+                else if (SyncRunningTask.advanceGetSourceDataThread.ThreadState == ThreadState.Stopped)
+                {
+                    SyncRunningTask.advanceGetSourceDataThread = new Thread(new ThreadStart(syncManager.AdvanceGetSourceData));
+                    SyncRunningTask.advanceGetSourceDataThread.Name = "AdvanceGetSourceDataThread";
+                    SyncRunningTask.advanceGetSourceDataThread.Start();
+                }
             }
 
             return true;
@@ -347,7 +355,7 @@ namespace Ufida.T.Tool.Sync.Service
 
             o = (object[])CommonHelper.UnSerializeByteArrytoObject(methodPara);
 
-            MethodInfo localMethod = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).First(m => m.Name.Equals(methodName) &&
+            MethodInfo localMethod = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).FirstOrDefault(m => m.Name.Equals(methodName) &&
                                                                                                                                      m.GetParameters().Length == (o == null ? 0 : o.Length));
 
             if (localMethod != null)
