@@ -65,7 +65,12 @@ namespace Ufida.T.Tool.Sync.Service
                 cAcc_Num = CommonHelper.GetMidString(cAcc_Num, '[', ']');
             }
 
-            DBSession dbSession = DBSessionFactory.getUserCtrlTranSession(SimulateLoginHelper.GetAccountInfo(string.Format("cAcc_Num = '{0}'", SqlText(cAcc_Num)))[0]["dsName"].ToString());
+            var accountRows = SimulateLoginHelper.GetAccountInfo(string.Format("cAcc_Num = '{0}'", SqlText(cAcc_Num)));
+            if (accountRows == null || accountRows.Length == 0)
+            {
+                return false;
+            }
+            DBSession dbSession = DBSessionFactory.getUserCtrlTranSession(accountRows[0]["dsName"].ToString());
             string sql = @"select *  from sm_period where '{0}' between begindate and enddate ORDER BY begindate";
             DataTable dt = dbSession.findDataTable(string.Format(sql, SqlText(date)));
             if (dt == null)
