@@ -30,10 +30,10 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             IList<object> result = new List<object>();
             try
             {
-                // Add throws on a repeated key, so this instance supports a single call.
-                // ACCOUNTBOOK and bookId both carry arr[0].
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
-                ParamDic.Add("bookId", arr[0]);
+                // Parameters are set by key, so repeated calls on one instance overwrite the
+                // earlier values. ACCOUNTBOOK and bookId both carry arr[0].
+                ParamDic["ACCOUNTBOOK"] = arr[0];
+                ParamDic["bookId"] = arr[0];
                 IList<AccountObj> jsonArr = JsonConvert.DeserializeObject<List<AccountObj>>(GetResultString());
                 // An empty or "null" response body deserializes to null, which yields an empty
                 // list here instead of an exception.

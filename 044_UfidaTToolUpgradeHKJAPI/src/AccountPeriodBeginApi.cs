@@ -31,11 +31,11 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             IList<object> result = new List<object>();
             try
             {
-                // ParamDic.Add throws on a duplicate key, so each instance can run this method
-                // only once; a second call fails here. ACCOUNTBOOK and bookId both carry arr[0].
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
-                ParamDic.Add("accountId", arr[1]);
-                ParamDic.Add("bookId", arr[0]);
+                // Parameters are set by key, so repeated calls on one instance overwrite the
+                // earlier values. ACCOUNTBOOK and bookId both carry arr[0].
+                ParamDic["ACCOUNTBOOK"] = arr[0];
+                ParamDic["accountId"] = arr[1];
+                ParamDic["bookId"] = arr[0];
                 // A null response or a null AccountPeriodBeginList throws in the loop below, and
                 // the catch rethrows it.
                 AccountPeriodBeginListObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AccountPeriodBeginListObj>(GetResultString());

@@ -31,10 +31,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             IList<object> result = new List<object>();
             try
             {
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
+                ParamDic["ACCOUNTBOOK"] = arr[0];
                 CurrencyListObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<CurrencyListObj>(GetResultString());
-                // A null response or a null data list throws and is rethrown. ParamDic.Add also
-                // throws on a second call.
+                // A null response or a null data list throws and is rethrown.
                 foreach (CurrencyObj item in jsonObj.data)
                 {
                     result.Add(item);

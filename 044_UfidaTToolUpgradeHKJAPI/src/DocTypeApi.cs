@@ -31,9 +31,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             IList<object> result = new List<object>();
             try
             {
-                // Add throws on a repeated key, so one call per instance. A null array throws in
+                // A second call replaces the account book value. A null array throws in
                 // the loop and is rethrown.
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
+                ParamDic["ACCOUNTBOOK"] = arr[0];
                 IList<DocTypeObj> jsonArr = Newtonsoft.Json.JsonConvert.DeserializeObject<List<DocTypeObj>>(GetResultString());
                 foreach (DocTypeObj item in jsonArr)
                 {
