@@ -43,12 +43,13 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             List<object> result = new List<object>();
             try
             {
-                // Add throws on a repeated key, so only the first call on an instance can succeed.
+                // Parameters are set by key, so each call on an instance starts again from page 0.
                 // Later pages overwrite pageNo in place.
-                ParamDic.Add("period", arr[0]);
-                ParamDic.Add("pageSize", pageSize.ToString());
-                ParamDic.Add("pageNo", pageNo.ToString());
-                ParamDic.Add("ACCOUNTBOOK", arr[1]);
+                pageNo = 0;
+                ParamDic["period"] = arr[0];
+                ParamDic["pageSize"] = pageSize.ToString();
+                ParamDic["pageNo"] = pageNo.ToString();
+                ParamDic["ACCOUNTBOOK"] = arr[1];
                 AssetListObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AssetListObj>(GetResultString());
                 if (jsonObj != null && jsonObj.AssetList != null && jsonObj.AssetList.Count > 0)
                 {
@@ -56,8 +57,8 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 }
                 // Pages are zero-based. With totalCount 450 and pageSize 200, the ratios are
                 // 450/200, then 450/400, then 450/600, so pages 1 and 2 are fetched. A null
-                // jsonObj throws here.
-                while (Math.Ceiling((decimal)jsonObj.totalCount / (decimal)(pageSize * (pageNo + 1))) > 1)
+                // jsonObj ends the loop.
+                while (jsonObj != null && Math.Ceiling((decimal)jsonObj.totalCount / (decimal)(pageSize * (pageNo + 1))) > 1)
                 {
                     pageNo = pageNo + 1;
                     ParamDic["pageNo"] = pageNo.ToString();
