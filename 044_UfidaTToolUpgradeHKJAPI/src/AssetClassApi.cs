@@ -31,9 +31,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             IList<object> result = new List<object>();
             try
             {
-                // A second call on the same instance throws on the duplicate key. A null response
+                // A second call on the same instance replaces the account book value. A null response
                 // or list throws in the loop.
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
+                ParamDic["ACCOUNTBOOK"] = arr[0];
                 AssetClassListObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<AssetClassListObj>(GetResultString());
                 foreach (AssetClassObj item in jsonObj.AssetClassList)
                 {
