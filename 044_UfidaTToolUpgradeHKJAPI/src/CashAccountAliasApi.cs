@@ -66,9 +66,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             }
             else
             {
-                // On the first request isLeafNode is always sent as "true", whatever arr[1] holds.
-                // arr[1] is used only once the key already exists.
-                ParamDic.Add("isLeafNode", "true");
+                // On the first request isLeafNode is sent as given in arr[1].
+                // arr[1] is also used once the key already exists.
+                ParamDic.Add("isLeafNode", isLeafNode);
             }
             if (ParamDic.ContainsKey("aliasNames"))
             {
