@@ -20,8 +20,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             m_methodUrl = "trans/acctgplt/CashJournal/listByPage";
             m_httpMethod = ApiMethod.PostByJson;
             m_size = 200;
-            // m_page is never reset, so a second GetResultList on one instance starts from the
-            // last page.
+            // m_page is reset to the first page at the start of each GetResultList call.
             m_page = 1;
         }
         /// <summary>
@@ -69,6 +68,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             glAccountId = arr[1];
             otherParam_key = arr[2];
             period = arr[3];
+            m_page = 1;
             List<object> result = new List<object>();
             CashAccountDetailResponseJsonObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<CashAccountDetailResponseJsonObj>(GetResultString());
             if (jsonObj != null && jsonObj.Item?.Count > 0)
@@ -76,8 +76,8 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 result.AddRange(jsonObj.Item);
             }
             // Pages are one-based. With TotalCount 450 and size 200, pages 2 and 3 are fetched and
-            // the loop stops at 600. A null jsonObj throws.
-            while (m_page * m_size < jsonObj.TotalCount)
+            // the loop stops at 600. A null jsonObj ends the loop.
+            while (jsonObj != null && m_page * m_size < jsonObj.TotalCount)
             {
                 m_page++;
                 jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<CashAccountDetailResponseJsonObj>(GetResultString());
