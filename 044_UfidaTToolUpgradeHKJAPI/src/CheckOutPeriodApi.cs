@@ -28,10 +28,10 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         /// <returns>CheckOutPeriodObj</returns>
         public CheckOutPeriodObj GetResult(string bookID)
         {
-            // Add throws on a repeated key, so a second GetResult on one instance throws outside
-            // the try block.
-            ParamDic.Add("bookID", bookID);
-            ParamDic.Add("ACCOUNTBOOK", bookID);
+            // The indexer replaces a repeated key, so GetResult may be called again on one
+            // instance.
+            ParamDic["bookID"] = bookID;
+            ParamDic["ACCOUNTBOOK"] = bookID;
             try
             {
                 return Newtonsoft.Json.JsonConvert.DeserializeObject<CheckOutPeriodObj>(GetResultString());
