@@ -36,8 +36,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             {
                 return Newtonsoft.Json.JsonConvert.DeserializeObject<CiaUserInfoObj>(GetResultString());
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Ufida.T.Tool.Upgrade.Common.CommonHelper.WriteLogs(string.Format("获取用户信息接口异常：{0}", ex.Message));
                 return null;
             }
         }
