@@ -17,7 +17,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         {
             m_methodUrl = "custom/assistant/list";
             m_size = 200;
-            // Pages are one-based. m_page is never reset after a paging loop.
+            // Pages are one-based. Each GetResultList sets m_page back to 1.
             m_page = 1;
         }
         /// <summary>

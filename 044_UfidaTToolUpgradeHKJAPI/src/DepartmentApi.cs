@@ -28,6 +28,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             m_bookid = arr[0];
+            m_page = 1;
             IList<object> result = new List<object>();
             CustomAsistantReusltObj<DepartmentListObj> jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<CustomAsistantReusltObj<DepartmentListObj>>(GetResultString());
             if (jsonObj != null && jsonObj.resultObj != null)

@@ -22,6 +22,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             m_bookid = arr[0];
+            m_page = 1;
             IList<object> list = new List<object>();
             CustomAsistantReusltObj<PartnerForCustomerListObj> relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<PartnerForCustomerListObj>>(GetResultString());
             if (relsultList != null&&relsultList.resultObj!=null)

@@ -23,6 +23,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             m_bookid = arr[0];
+            m_page = 1;
             IList<object> list = new List<object>();
             CustomAsistantReusltObj<PartnerForVendorListObj> relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<PartnerForVendorListObj>>(GetResultString());
             if (relsultList != null && relsultList.resultObj != null)
@@ -35,8 +36,8 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 // page is skipped and does not stop the loop.
                 while ((m_page * m_size) < relsultList.total)
                 {
-                    // m_page stays advanced after return, so reusing this instance carries on from
-                    // the last page.
+                    // m_page is set back to 1 at the start of each call, so reusing this instance
+                    // starts again from the first page.
                     m_page++;
                     CustomAsistantReusltObj<PartnerForVendorListObj> _listObjs = JsonConvert.DeserializeObject<CustomAsistantReusltObj<PartnerForVendorListObj>>(GetResultString());
                     if (_listObjs != null && _listObjs.resultObj != null)

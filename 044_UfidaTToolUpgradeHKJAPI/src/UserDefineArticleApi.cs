@@ -25,6 +25,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         {
             IList<object> list = new List<object>();
             m_bookid = arr[0];
+            m_page = 1;
             CustomAsistantReusltObj<UserDefineArticleListObj> relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<UserDefineArticleListObj>>(GetResultString());
             if (relsultList != null && relsultList.resultObj != null)
             {
