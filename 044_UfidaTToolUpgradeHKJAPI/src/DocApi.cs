@@ -61,19 +61,20 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         /// <returns>凭证数据列表</returns>
         public override IList<object> GetResultList(params string[] arr)
         {
+            pageCount = 1;
             m_bookid = arr[0];
             startPeriod = arr[1];
             endPeriod = arr[2];
             List<object> result = new List<object>();
             DocResponseJsonObj jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<DocResponseJsonObj>(GetResultString());
-            // A null Doc list throws here. If jsonObj is null, the while condition below throws.
+            // A null Doc list throws here. If jsonObj is null, no further pages are requested.
             if (jsonObj != null && jsonObj.Doc.Count > 0)
             {
                 result.AddRange(jsonObj.Doc);
             }
             // Pages are one-based. With totalCount 450 and pageSize 200, pages 2 and 3 are
             // requested.
-            while (pageCount * pageSize < jsonObj.totalCount)
+            while (jsonObj != null && pageCount * pageSize < jsonObj.totalCount)
             {
                 pageCount++;
                 jsonObj = Newtonsoft.Json.JsonConvert.DeserializeObject<DocResponseJsonObj>(GetResultString());
