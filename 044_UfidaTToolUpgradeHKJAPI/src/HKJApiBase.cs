@@ -51,8 +51,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 {
                     m_nodeToken = nodeToken;
                 }
-                // The header is captured here, so setting NodeToken later does not change the
-                // Authorization header that is sent.
+                // The header is set here and is updated again whenever NodeToken is set.
                 HeaderDic.Add("Authorization", m_nodeToken);
             }
             // A timestamp sent with every request. It is fixed when the instance is built and is
@@ -67,6 +66,14 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             set
             {
                 m_nodeToken = value;
+                if (string.IsNullOrEmpty(value))
+                {
+                    HeaderDic.Remove("Authorization");
+                }
+                else
+                {
+                    HeaderDic["Authorization"] = value.StartsWith("Bearer ") ? value : string.Format("Bearer {0}", value);
+                }
             }
             get
             {
