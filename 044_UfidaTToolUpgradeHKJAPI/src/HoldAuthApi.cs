@@ -31,9 +31,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
             List<object> result = new List<object>();
             try
             {
-                // A second call throws on the duplicate key. A null response throws in the loop
+                // A second call replaces the account book value. A null response throws in the loop
                 // and is rethrown.
-                ParamDic.Add("ACCOUNTBOOK", arr[0]);
+                ParamDic["ACCOUNTBOOK"] = arr[0];
                 List<HoldAuthObj> jsonArr = Newtonsoft.Json.JsonConvert.DeserializeObject<List<HoldAuthObj>>(GetResultString());
                 foreach (HoldAuthObj obj in jsonArr)
                 {
