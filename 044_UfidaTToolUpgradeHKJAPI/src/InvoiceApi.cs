@@ -43,6 +43,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             m_bookid = arr[0];
+            m_page = 0;
             inOutTypeEnum = arr[1];
             startPeriod = arr[2];
             endPeriod = arr[3];
@@ -69,6 +70,10 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                         {
                             list.AddRange(responseJsonOjb.invoices);
                         }
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
