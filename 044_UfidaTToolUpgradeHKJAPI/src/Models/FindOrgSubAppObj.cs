@@ -4,13 +4,13 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI.Models
 {
     public class FindOrgSubAppObj
     {
-        bool result { get; set; }
-        IList<object> errorOrgIdList { get; set; }
-        IList<object> errorAppIdList { get; set; }
+        public bool result { get; set; }
+        public IList<object> errorOrgIdList { get; set; }
+        public IList<object> errorAppIdList { get; set; }
         /// <summary>
         /// 子应用的明细列表
         /// </summary>
-        IList<OrgSubAppDetailListObj> orgSubAppDetailInfoList { get; set; }
+        public IList<OrgSubAppDetailListObj> orgSubAppDetailInfoList { get; set; }
     }
 
     /// <summary>
