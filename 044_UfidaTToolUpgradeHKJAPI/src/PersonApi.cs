@@ -22,6 +22,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             m_bookid = arr[0];
+            m_page = 1;
             IList<object> list = new List<object>();
             CustomAsistantReusltObj<PersonListObj> relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<PersonListObj>>(GetResultString());
             if (relsultList != null&& relsultList.resultObj != null)
@@ -32,11 +33,11 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 }
                 // relsultList is reassigned inside the loop, so each turn uses the latest reply's
                 // total.
-                while ((m_page * m_size) < relsultList.total)
+                while (relsultList != null && (m_page * m_size) < relsultList.total)
                 {
                     m_page++;
-                    // If this reply is null, the next loop test dereferences it and throws
-                    // NullReferenceException.
+                    // If this reply is null, the next loop test ends paging and keeps
+                    // the staff already gathered.
                     relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<PersonListObj>>(GetResultString());
                     if (relsultList != null && relsultList.resultObj != null)
                     {
