@@ -21,10 +21,9 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         {
             try
             {
-                // A second call on the same instance throws on Add, the catch turns that into
-                // null, and so only one lookup works per instance.
-                ParamDic.Add("bookID", bookid);
-                ParamDic.Add("ACCOUNTBOOK", bookid);
+                // Assigning by key lets the same instance serve more than one lookup.
+                ParamDic["bookID"] = bookid;
+                ParamDic["ACCOUNTBOOK"] = bookid;
 
                 QueryBookObj queryBook = JsonConvert.DeserializeObject<QueryBookObj>(GetResultString());
                 // A null reply throws here, and that too ends as null.
