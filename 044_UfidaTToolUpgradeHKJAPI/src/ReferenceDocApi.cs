@@ -20,14 +20,14 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         }
        
         /// <summary>
-        /// arr[0] must be the account book id, and a second call on the same instance throws
-        /// because the keys were already added.
+        /// arr[0] must be the account book id; a second call on the same instance replaces
+        /// the values set by the earlier call.
         /// </summary>
         public override IList<object> GetResultList(params string[] arr)
         {
             IList<object> list = new List<object>();
-            ParamDic.Add("ACCOUNTBOOK", arr[0]);
-            ParamDic.Add("category", "Normal");
+            ParamDic["ACCOUNTBOOK"] = arr[0];
+            ParamDic["category"] = "Normal";
             try
             {
                 IList<ReferenceDocObj> data = JsonConvert.DeserializeObject<List<ReferenceDocObj>>(GetResultString());
