@@ -20,15 +20,18 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         public override IList<object> GetResultList(params string[] arr)
         {
             IList<object> list = new List<object>();
+            HashSet<string> seen = new HashSet<string>();
             m_bookid = arr[0];
+            m_page = 1;
             CustomAsistantReusltObj<InventoryListObj> relsultList = JsonConvert.DeserializeObject<CustomAsistantReusltObj<InventoryListObj>>(GetResultString());
             if (relsultList != null && relsultList.resultObj != null)
             {
-                // Units are taken from uomList, so the same unit can appear once for each stock
-                // page that lists it.
+                // Units are taken from uomList; a unit listed on several stock pages is added
+                // only once.
                 foreach (var item in relsultList.resultObj.uomList)
                 {
-                    list.Add(item);
+                    if (seen.Add(JsonConvert.SerializeObject(item)))
+                        list.Add(item);
                 }
                 // Pages follow the stock-item total, not a unit count.
                 while ((m_page * m_size) < relsultList.total)
@@ -39,7 +42,8 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                     {
                         foreach (var item in _listObjs.resultObj.uomList)
                         {
-                            list.Add(item);
+                            if (seen.Add(JsonConvert.SerializeObject(item)))
+                                list.Add(item);
                         }
                     }
                 }
