@@ -76,6 +76,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
         {
             m_bookid = arr[0];
             m_period = arr[1];
+            m_pageindex = 1;
             IList<object> list = new List<object>();
             WagesObj result = JsonConvert.DeserializeObject<WagesObj>(GetResultString());
             if (result != null)
