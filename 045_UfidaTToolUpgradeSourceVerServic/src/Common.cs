@@ -94,6 +94,22 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
                 DbConnection.Close();
         }
 
+        private static int CompareVer(string a, string b)
+        {
+            string[] x = (a ?? "").Split('.');
+            string[] y = (b ?? "").Split('.');
+            for (int k = 0; k < Math.Max(x.Length, y.Length); k++)
+            {
+                string sx = k < x.Length ? x[k] : "0";
+                string sy = k < y.Length ? y[k] : "0";
+                long nx, ny;
+                int c = (long.TryParse(sx, out nx) && long.TryParse(sy, out ny)) ? nx.CompareTo(ny) : string.Compare(sx, sy);
+                if (c != 0)
+                    return c;
+            }
+            return 0;
+        }
+
         /// <summary>
         /// Wraps a value in double quotes for the osql command line and escapes embedded quotes
         /// with a backslash; null becomes "". Example: ab"c becomes "ab\"c".
@@ -259,12 +275,12 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
         /// <summary>
         /// Returns false when no upgrade is needed, and then sets the backup name to the live
         /// database name. Otherwise it returns true, unless a matching backup exists and the user
-        /// declines to overwrite it. Versions are compared as strings, so "10.0" sorts before
-        /// "9.0".
+        /// declines to overwrite it. Versions are compared by dot-separated parts, numerically
+        /// where both parts are numbers, so "9.0" sorts before "10.0".
         /// </summary>
         public static bool BakSysDataExist()
         {
-            if (string.Compare(LastVer, CurrentSysVer) <= 0) 
+            if (CompareVer(LastVer, CurrentSysVer) <= 0) 
             { 
                 BakSystemDbInitialCatalog = SystemDbInitialCatalog;
                 return false;
@@ -313,7 +329,7 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
         /// </summary>
         public static bool BakDataExist()
         {
-            if (string.Compare(LastVer,CurrentDataVer) <= 0)
+            if (CompareVer(LastVer,CurrentDataVer) <= 0)
             {
                 BakDataDbInitialCatalog = DataDbInitialCatalog;
                 return false;
@@ -327,9 +343,9 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
             int i = (int)cmd.ExecuteScalar();
             if (i > 0)
             {
+                SqlConnection TargetDbConnection2 = new SqlConnection();
                 try
                 {
-                    SqlConnection TargetDbConnection2 = new SqlConnection();
                     OpenConn(ref TargetDbConnection2, BakDataDbInitialCatalog);
                     cmd = TargetDbConnection2.CreateCommand();
                     string cId="";
@@ -360,7 +376,9 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
  
                 }
                 catch
-                { }
+                {
+                    CloseConn(ref TargetDbConnection2);
+                }
             }
 
             return flag;
