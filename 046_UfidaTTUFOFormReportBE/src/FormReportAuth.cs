@@ -750,10 +750,15 @@ namespace Ufida.T.TUFO.FormReport.BE
             // different files do not collide.
             string keyx = resourceFilePath + "_" + key;
             string val = string.Empty;
-            // This is double-checked caching. The lookup before the lock avoids locking on hits,
-            // and the check inside the lock stops a second thread from adding the same key, which
+            // This is double-checked caching. Every lookup takes the lock, and the check inside
+            // the lock stops a second thread from adding the same key, which
             // would throw. Two threads may both fetch the value before one of them stores it.
-            if (!sourceDict.ContainsKey(keyx))
+            bool cached;
+            lock (sourceDict)
+            {
+                cached = sourceDict.ContainsKey(keyx);
+            }
+            if (!cached)
             {
                 val = ResourceHelper.GetResourceOnService(resourceFilePath, key);
                 lock (sourceDict)
@@ -766,7 +771,10 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             else
             {
-                val = sourceDict[keyx];
+                lock (sourceDict)
+                {
+                    val = sourceDict[keyx];
+                }
             }
             return val;
         }
