@@ -41,7 +41,11 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
 
         private string getAsFlag(string k)
         {
-            int i = int.Parse(k);
+            int i;
+            if (!int.TryParse(k, out i))
+            {
+                return string.Empty;
+            }
             
             if (this.industryTypeAsFlag.ContainsKey(i))
             {
@@ -69,7 +73,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             this.createBaseData(calcDate);
             SM.IndustryType.DTO.IndustryTypeDTO industryType = this.GetIndustryTypeDTOByCode();
             this.getTaxSetting();
-            TaxCheckInfo tcinfo = this.CheckBeforeTax(calcDate, this.getDefaultPeriodTypes(industryType.AutoID.ToString()));
+            TaxCheckInfo tcinfo = this.CheckBeforeTax(calcDate, this.getDefaultPeriodTypes(industryType == null ? string.Empty : industryType.AutoID.ToString()));
             UFTable datas = ReportBusinessEntity.GetData(string.Format(@"
                     with tmp1 as (
                         select e.name as taxState,b.id as reportId,b.TemplateId,ttm.periodType,d.KeyYear,d.KeyMonth from TUFO_ReportBasic  b 
@@ -96,7 +100,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                          select * from tmp1 where reportId in (select  max(reportId) from  tmp1 group by TemplateId)
 	                ) f  on a.TemplateId=f.TemplateId
                     where a.TaxArea='{0}'  and a.IDIndustryType='{1}' and a.periodType in ({2}  ) and (a.TaxCatelog='{12}' or a.TaxCatelog='-1') and abs(a.TaxCatelog)!=2 order by showIndex", tcinfo.taxArea, tcinfo.idIndustryType, getCanTaxPeriodTypes("1", tcinfo.idIndustryType),
-                    tcinfo.entName, tcinfo.taxYear, tcinfo.taxPeriod, "月报", "季报", "年报",this.configureDTO.TufoQuartlyYear,this.configureDTO.TufoQuartlyMonth,this.configureDTO.TufoAnnualYear,this.currentTaxDataBase["CompanyTaxCatelog"]));
+                    this.escapeSqlValue(tcinfo.entName), tcinfo.taxYear, tcinfo.taxPeriod, "月报", "季报", "年报",this.configureDTO.TufoQuartlyYear,this.configureDTO.TufoQuartlyMonth,this.configureDTO.TufoAnnualYear,this.currentTaxDataBase["CompanyTaxCatelog"]));
             if (datas != null)
             {
                 tcinfo.reportList = datas.DataTable;
@@ -297,8 +301,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             if (string.IsNullOrEmpty(periodTypes))
             {
                 SM.IndustryType.DTO.IndustryTypeDTO industryType = this.GetIndustryTypeDTOByCode();
-                int idIndustryType = industryType.AutoID;
-                periodTypes = this.getDefaultPeriodTypes(idIndustryType.ToString());
+                periodTypes = this.getDefaultPeriodTypes(industryType == null ? string.Empty : industryType.AutoID.ToString());
             }
 
             periodTypeArray = periodTypes.Split(',');
@@ -448,6 +451,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             {
                 dbSession.rollback();
                 dbSession.Command.Parameters.Clear();
+                throw;
             }
             finally
             {
@@ -476,6 +480,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             {
                 dbSession.rollback();
                 dbSession.Command.Parameters.Clear();
+                throw;
             }
             finally
             {
@@ -646,7 +651,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             this.curTaxDataXml.Append("<");
             this.curTaxDataXml.Append(attrName);
             this.curTaxDataXml.Append(">");
-            this.curTaxDataXml.Append(txt);
+            this.curTaxDataXml.Append(System.Security.SecurityElement.Escape(txt));
             this.curTaxDataXml.Append("</");
             this.curTaxDataXml.Append(attrName);
             this.curTaxDataXml.Append(">");
@@ -668,7 +673,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             if (this.currentTaxDataBase.ContainsKey("TaxAreaCode") && !string.IsNullOrEmpty(this.currentTaxDataBase["TaxAreaCode"]))
             {
                 UFTable datas = ReportBusinessEntity.GetData(string.Format("select code,name,taxArea,[robotDownloadUrl],[periodType],[robotCheckType],ratifyType from tufo_taxSetting where code='{0}'", this.currentTaxDataBase["TaxAreaCode"]));
-                if (datas.DataTable != null)
+                if (datas.DataTable != null && datas.DataTable.Rows.Count > 0)
                 {
                     if (!this.currentTaxDataBase.ContainsKey("robotDownloadUrl"))
                         this.currentTaxDataBase.Add("robotDownloadUrl", this.getDBValue(datas.DataTable.Rows[0][3]));
@@ -865,7 +870,8 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             this.currentTaxDataBaseAdd("KeyMonth", dt.Month.ToString());
             this.currentTaxDataBaseAdd("PeriodString", string.Format("{0}{1}{2}", dt.Year.ToString(), dt.Month < 10 ? "0" : string.Empty, dt.Month.ToString()));
             this.getCompanyInfo();
-            string idIndustryType = this.GetIndustryTypeDTOByCode().AutoID.ToString();
+            SM.IndustryType.DTO.IndustryTypeDTO industryTypeDTO = this.GetIndustryTypeDTOByCode();
+            string idIndustryType = industryTypeDTO == null ? string.Empty : industryTypeDTO.AutoID.ToString();
             string taxArea = this.GetTaxArea();
             this.currentTaxDataBaseAdd("taxArea", taxArea);
             this.currentTaxDataBaseAdd("idIndustryType", idIndustryType);
@@ -946,7 +952,8 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             string  taxCatelog=String.Empty;
             if (string.IsNullOrEmpty(idIndustryType))
             {
-                idIndustryType = this.GetIndustryTypeDTOByCode().AutoID.ToString();
+                SM.IndustryType.DTO.IndustryTypeDTO industryType = this.GetIndustryTypeDTOByCode();
+                idIndustryType = industryType == null ? string.Empty : industryType.AutoID.ToString();
             }
             if (string.IsNullOrEmpty(taxArea))
             {
@@ -981,7 +988,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                     }
                     catch
                     {
-
+                        throw;
                     }
                     finally
                     {
@@ -1140,8 +1147,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             }
 
             SM.IndustryType.DTO.IndustryTypeDTO industryType = this.GetIndustryTypeDTOByCode();
-            int idIndustryType = industryType.AutoID;
-            string ididStr = idIndustryType.ToString();
+            string ididStr = industryType == null ? string.Empty : industryType.AutoID.ToString();
 
             this.createBaseData(curdate);
 
@@ -1152,7 +1158,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             
             //根据当前实际的报税类型形成sql
             string periodTypeInSql = this.getCanTaxPeriodTypes(periodTypes, ididStr);
-            result.industryType = industryType.Name;
+            result.industryType = industryType == null ? string.Empty : industryType.Name;
             result.idIndustryType = ididStr;
            
             result.TaxPayerType = this.currentTaxDataBase["CompanyTaxCatelog"];
@@ -1352,6 +1358,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             {
                 dbSession.rollback();
                 dbSession.Command.Parameters.Clear();
+                throw;
             }
             finally
             {
