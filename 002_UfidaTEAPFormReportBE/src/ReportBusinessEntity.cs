@@ -122,12 +122,12 @@ namespace Ufida.T.EAP.FormReport.BE
         private static int GetSqlResult(string sql)
         {
             int re = 0;
-            // Each read of Command builds a new session, so the session kept here may not be the
-            // one that executeNonQuery ran on.
+            // Each read of Command builds a new session, so the statement runs on the session kept
+            // here, the one closed below.
             DBSession sameSession = Command;
             try
             {
-                re = Command.executeNonQuery(sql);
+                re = sameSession.executeNonQuery(sql);
             }
             catch (Exception ex)
             {
@@ -176,7 +176,7 @@ namespace Ufida.T.EAP.FormReport.BE
             DBSession sameSession = Command;
             try
             {
-                result = Command.executeNonQuery(sql, _SqlParameters);
+                result = sameSession.executeNonQuery(sql, _SqlParameters);
                 // Parameters are cleared on both paths, so the command holds no SqlParameter
                 // objects from this call.
                 sameSession.Command.Parameters.Clear();
@@ -220,7 +220,7 @@ namespace Ufida.T.EAP.FormReport.BE
             DBSession sameSession = Command;
             try
             {
-                Rs = Command.getReader(sql);
+                Rs = sameSession.getReader(sql);
                 result = Rs.HasRows;
             }
             catch (Exception Error)

@@ -21,7 +21,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             DBSession dBSession = Command;
             try
             {
-                result = Command.executeNonQuery(sql);
+                result = dBSession.executeNonQuery(sql);
             }
             catch (Exception ex)
             {
@@ -43,7 +43,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             DBSession dBSession = Command;
             try
             {
-                result = Command.executeNonQuery(sql, _SqlParameters);
+                result = dBSession.executeNonQuery(sql, _SqlParameters);
                 // The parameters are detached on both paths because an ADO.NET parameter can
                 // belong to only one command's collection, so the caller's array can be used
                 // again.
@@ -71,7 +71,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             DBSession dBSession = Command;
             try
             {
-                reader = Command.getReader(sql);
+                reader = dBSession.getReader(sql);
                 hasRows = reader.HasRows;
             }
             catch (Exception ex)
@@ -245,8 +245,8 @@ namespace Ufida.T.TUFO.FormReport.BE
             Dictionary<string, DataRow> dictionary = new Dictionary<string, DataRow>();
             foreach (DataRow row in uFTable.DataTable.Rows)
             {
-                string text = row[keyCol] as string;
-                if (!dictionary.ContainsKey(text))
+                string text = (row[keyCol] == DBNull.Value) ? null : row[keyCol].ToString();
+                if (text != null && !dictionary.ContainsKey(text))
                 {
                     dictionary.Add(text, row);
                 }
@@ -307,7 +307,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         public static T GetDBValue<T>(object obj)
         {
             T result = default(T);
-            if (obj != null)
+            if (obj != null && obj != DBNull.Value)
             {
                 if (typeof(T).IsValueType || typeof(T).Name == "String")
                 {
