@@ -130,6 +130,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     {
                         innerReportID = reportID[i];
                         _innerHashTable = new Dictionary<int, DataTable>();
+                        curRowCount = 0;
                         foreach (DataRow dataRow in _UFTable.DataTable.Rows)
                         {
                             if (string.Compare(dataRow["ReportID"].ToString(), innerReportID, StringComparison.OrdinalIgnoreCase) == 0
@@ -638,7 +639,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     {
                         _StringBuilder.Length = 0;
                         _StringBuilder.Append(
-                           " If Not Exists(Select ReportID From TUFO_ReportData Where ReportID= @ReportID)\r\n  Begin \r\n")
+                           " If Not Exists(Select ReportID From TUFO_ReportData Where ReportID= @ReportID And Sheet= @Sheet)\r\n  Begin \r\n")
 .Append(this.SqlStringHelper(ReportBusinessEntity.BEOperateType.Create, _ReportDataDTO)).Append("\r\n")
 .Append("End \r\n Else \r\n Begin\r\n")
 .Append(this.SqlStringHelper(ReportBusinessEntity.BEOperateType.Update, _ReportDataDTO)).Append("\r\n")
@@ -732,18 +733,25 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             int rtnValue = 0;
             string strSql = " Select TemplateChanged From TUFO_ReportData Where ReportID=N'" + EscapeSqlValue(reportID.ToString()) + "'";
+            DbDataReader _DbDataReader = null;
             try
             {
-                DbDataReader _DbDataReader = this.Reader(strSql);
+                _DbDataReader = this.Reader(strSql);
                 if (_DbDataReader != null)
                 {
                     rtnValue = Convert.ToInt32(_DbDataReader["TemplateChanged"]);
                 }
-                _DbDataReader.Close();
             }
             catch (Exception ex)
             {
                 WiteLog("BE.ReportData.etTemplateChangeFlag Has Exception :" + ex.Message);
+            }
+            finally
+            {
+                if (_DbDataReader != null)
+                {
+                    _DbDataReader.Close();
+                }
             }
             return (TemplateChangeFlagDTO)rtnValue;
         }
@@ -915,6 +923,10 @@ namespace Ufida.T.TUFO.FormReport.BE
             if (innerList.Count > 0)
             {
                 DataTable dt = ConvertToDataTable(innerList[0].ReportData);
+                if (dt == null)
+                {
+                    return string.Empty;
+                }
                 Analyse(cell, ref Row, ref Col);
                 DataRow[] rows = dt.Select(" row='0' and cell_Text='"+Col+"'");
                 if (rows.Length != 0)
@@ -1032,6 +1044,10 @@ namespace Ufida.T.TUFO.FormReport.BE
                     reportIDStr = reportIDStr + "'" + EscapeSqlValue(strID) + "'";
                     reportIDStr = reportIDStr + ((reportIDStr.Length > 0 ) ? "," : string.Empty);
                 }
+            }
+            if (reportIDStr.Length == 0)
+            {
+                return null;
             }
             if (reportIDStr.LastIndexOf(",") == reportIDStr.Length - 1)
             {
@@ -1354,11 +1370,15 @@ namespace Ufida.T.TUFO.FormReport.BE
                     tempValue = "0";
                 }
                 int index = this.IndexOfValidKeyInFormula(formulaStr, tempKey, 0, formulaStr.Length);
-                if (index >= 0)
+                while (index >= 0)
                 {
                     formulaStr = formulaStr.Substring(0, index) +
                         tempValue +
                         formulaStr.Substring(index + tempKey.Length, formulaStr.Length - (index + tempKey.Length));
+                    int nextStart = index + tempValue.Length;
+                    index = nextStart < formulaStr.Length
+                        ? this.IndexOfValidKeyInFormula(formulaStr, tempKey, nextStart, formulaStr.Length - nextStart)
+                        : -1;
                 }
             }
             if (formulaStr.Length > 0)
