@@ -123,19 +123,19 @@ namespace Ufida.T.TUFO.FormReport.BE
                     _StringBuilder.Append("TUFO_ReportKeyWords");
                     _StringBuilder.Append(" Set ");
                     _StringBuilder.Append("KeyName");
-                    _StringBuilder.Append("='");
+                    _StringBuilder.Append("=N'");
                     _StringBuilder.Append(EscapeSql(_ReportKeyWordsDTO.KeyName));
                     _StringBuilder.Append("',");
                     _StringBuilder.Append("KeyText");
-                    _StringBuilder.Append("='");
+                    _StringBuilder.Append("=N'");
                     _StringBuilder.Append(EscapeSql(_ReportKeyWordsDTO.KeyText));
                     _StringBuilder.Append("',");
                     _StringBuilder.Append("KeyType");
-                    _StringBuilder.Append("='");
+                    _StringBuilder.Append("=N'");
                     _StringBuilder.Append(EscapeSql(Convert.ToString(_ReportKeyWordsDTO.KeyType)));
                     _StringBuilder.Append("',");
                     _StringBuilder.Append("SubSysId");
-                    _StringBuilder.Append("='");
+                    _StringBuilder.Append("=N'");
                     _StringBuilder.Append(EscapeSql(_ReportKeyWordsDTO.SubSysId));
                     _StringBuilder.Append("'");
                     _StringBuilder.Append(" Where ");
@@ -331,7 +331,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             string sql = this.SqlStringHelper(BEOperateType.Update, _ReportKeyWordsDTO);
             //按旧关键字名定位待更新的记录
-            sql += "='" + EscapeSql(oldKeyName) + "'";
+            sql += "=N'" + EscapeSql(oldKeyName) + "'";
             int iResult = this.Update(sql);
             if (iResult > 0)
             {
