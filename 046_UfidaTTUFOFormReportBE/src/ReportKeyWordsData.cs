@@ -244,11 +244,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                     strSqlBuilder.Append(EscapeSqlValue(_ReportKeyWordsDataDTO.ID));
                     strSqlBuilder.Append("',");
                     strSqlBuilder.Append("KeyName");
-                    strSqlBuilder.Append("='");
+                    strSqlBuilder.Append("=N'");
                     strSqlBuilder.Append(EscapeSqlValue(_ReportKeyWordsDataDTO.KeyName));
                     strSqlBuilder.Append("',");
                     strSqlBuilder.Append("KeyValue");
-                    strSqlBuilder.Append("='");
+                    strSqlBuilder.Append("=N'");
                     strSqlBuilder.Append(EscapeSqlValue(_ReportKeyWordsDataDTO.KeyValue));
                     strSqlBuilder.Append("',");
                     strSqlBuilder.Append("KeyDataType");
@@ -607,7 +607,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     }
                     else
                     {
-                        selectSqlWhere = "  KeyName='" + EscapeSqlValue(ReportKeyName) + "' And KeyValue = '" + EscapeSqlValue(reportKayValue) +"'";
+                        selectSqlWhere = "  KeyName=N'" + EscapeSqlValue(ReportKeyName) + "' And KeyValue = N'" + EscapeSqlValue(reportKayValue) +"'";
                         retureSql = " select distinct ReportID  from TUFO_ReportKeyWordsData where ReportID in( " + retureSql + ")  And " + selectSqlWhere;
                     }
                     i++;
@@ -657,7 +657,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 }
                 else
                 {
-                    selectSqlWhere = "  KeyName='" + EscapeSqlValue(ReportKeyName) + "' And KeyValue = '" + EscapeSqlValue(reportKayValue) + "'";
+                    selectSqlWhere = "  KeyName=N'" + EscapeSqlValue(ReportKeyName) + "' And KeyValue = N'" + EscapeSqlValue(reportKayValue) + "'";
                     retureSql = " select distinct ReportID  from TUFO_ReportKeyWordsData where ReportID in( " + retureSql + ")  And " + selectSqlWhere;
                 }
                 i++;
