@@ -101,11 +101,11 @@ namespace Ufida.T.TUFO.FormReport.BE
 				strSql.Append("EAP_ReportParameterDefine");
 				strSql.Append(" Set ");
 				strSql.Append("ParamterName" + "=");
-				strSql.Append("'" + SqlEscape(_ReportParameterDefineDTO.ParamterName) + "',");
+				strSql.Append("N'" + SqlEscape(_ReportParameterDefineDTO.ParamterName) + "',");
 				strSql.Append("ParameterText" + "=");
-				strSql.Append("'" + SqlEscape(_ReportParameterDefineDTO.ParameterText) + "',");
+				strSql.Append("N'" + SqlEscape(_ReportParameterDefineDTO.ParameterText) + "',");
 				strSql.Append("ParameterType" + "=");
-				strSql.Append("'" + SqlEscape(_ReportParameterDefineDTO.ParameterType) + "'");
+				strSql.Append("N'" + SqlEscape(_ReportParameterDefineDTO.ParameterType) + "'");
 				strSql.Append(" Where ");
 				// The row is found by the same ParamterName that is also being set, so this
 				// statement cannot rename a parameter; it only rewrites the row with that name.
