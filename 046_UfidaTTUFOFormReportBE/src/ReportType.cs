@@ -149,9 +149,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                         _StringBuilder.Append("=N'");
                         _StringBuilder.Append(FilterSpecialValue(_ReportTypeDTO.TypeCode));
                         _StringBuilder.Append("',");
-                        // IDParent is written only when ParentID is longer than one character;
+                        // IDParent is written only when ParentID is not empty;
                         // otherwise the stored parent is left as it is.
-                        if (_ReportTypeDTO.ParentID.Length > 1)
+                        if (_ReportTypeDTO.ParentID.Length > 0)
                         {
                             _StringBuilder.Append("IDParent");
                             _StringBuilder.Append("=N'");
@@ -755,7 +755,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     + " Where TypeState=" 
                     + Convert.ToInt32(ReportTypeDTO.ReportTypeState.Create) 
                     + " And IDParent='" 
-                    + EscapeSqlText(typeID.ToString()) 
+                    + EscapeSqlText(tempParentId) 
                     + "' And IsSystem=0  Order By NumbID ASC ";
                 
                 
@@ -767,7 +767,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                         + " Where TypeState=" 
                         + Convert.ToInt32(ReportTypeDTO.ReportTypeState.Create) 
                         + " And TypeLevel='" 
-                        + tempParentId 
+                        + "0" 
                         + "' And IsSystem=0  Order By NumbID ASC ";
                 }
                 UFTable _UFTable = GetData(tempStr);
