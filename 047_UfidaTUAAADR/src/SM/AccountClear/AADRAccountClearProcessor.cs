@@ -56,6 +56,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
         public override bool AfterClearOperator(List<EnumItem> enumItemList)
         {
             //只是基础档案账套清理
+            bool settingsReset = true;
             if (enumItemList.Exists(w => w.Id == "1742"))
             {
 
@@ -64,7 +65,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
                 {
                     LogContext.RetailLog.Warn($@"AADRAccountClearProcessor.AfterClearOperator 基础档案数据清理 清除订单同步设置 恢复到默认值");
                     // Deleting and reinserting the default row share one transaction; on failure
-                    // it is rolled back and the error is swallowed, so the base step still runs.
+                    // it is rolled back and logged, and the base step still runs.
                     resultDb.beginTransaction();
                     string sql = @"DELETE FROM dbo.RE_OrderSyncSetting;
                             INSERT INTO RE_OrderSyncSetting(OrderSource, Interval, OrderStatus, RefundOrderStatus, IdWarehouse, createdtime)
@@ -72,9 +73,11 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
                     resultDb.executeNonQuery(sql);
                     resultDb.commit();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     resultDb.rollback();
+                    settingsReset = false;
+                    log.Error("清除订单同步设置出错!" + ex.Message + "\r\n" + ex.StackTrace);
                 }
                 finally
                 {
@@ -82,7 +85,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
                 }
             }
 
-            return base.AfterClearOperator(enumItemList);
+            return base.AfterClearOperator(enumItemList) && settingsReset;
         }
 
         /// <summary>
@@ -108,9 +111,9 @@ namespace Ufida.T.UA.AA.DR.SM.AccountClear
             }
             catch (Exception)
             {
-                // A rollback here is not reported; the encryption and cloud-POS cleanup below
-                // still runs.
+                // After a rollback the error is passed on to the caller.
                 resultDb.rollback();
+                throw;
             }
             finally
             {
