@@ -41,7 +41,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
             {
                 // Any failure is rethrown as UADR0005. The inner message comes from
                 // OperatingValue, or from a resource looked up by the error code prefix before
-                // "_", or from the exception's Message for other exception types.
+                // "_", or from the exception's Message otherwise.
                 BusinessException newEx = new BusinessException("UADR0005");
 
                 if (ex is BusinessException)
@@ -54,6 +54,10 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
                     else if (ex1.ErrorCode.Contains("_"))
                     {
                         newEx.OperatingValue = ResourceHelper.GetResourceValue(ex1.ErrorCode.Split('_')[0], ex1.ErrorCode);
+                    }
+                    else
+                    {
+                        newEx.OperatingValue = ex1.Message;
                     }
                 }
                 else
