@@ -113,7 +113,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
 
             //【储值结转】
             string sqlMemberstorage = "update " + targetDataBaseName + ".dbo.AA_DR_Member_Storage\r\n" +
-                                      "                    Set StorageTimes = (select COUNT(1) from " + srcDataBaseName + ".dbo.AA_DR_MemberStorageDetails where idmember=member.id and (storagetype='2121') and createdate>=@CarrForwardDate),\r\n" +
+                                      "                    Set StorageTimes = (select COUNT(1) from " + srcDataBaseName + ".dbo.AA_DR_MemberStorageDetails where idmember=member.idmember and (storagetype='2121') and createdate>=@CarrForwardDate),\r\n" +
                                       "                        OpenStorage = isnull(OpenStorage,0) + isnull((SELECT SUM(storage) from " + srcDataBaseName + ".dbo.AA_DR_MemberStorageDetails where idmember=member.idmember and createdate<@CarrForwardDate  and storagetype in ('2121','2122','2123','2126') ),0)\r\n" +
                                       "                                                            - isnull((SELECT SUM(storage) from " + srcDataBaseName + ".dbo.AA_DR_MemberStorageDetails where idmember=member.idmember and createdate<@CarrForwardDate  and storagetype in ('2124','2125') ),0), \r\n" +
                                       "                        OpenStorageDiscount = (SELECT balanceStorageDiscount FROM " + srcDataBaseName + ".dbo.AA_DR_Member_Storage WHERE idmember = member.idmember) \r\n" +
@@ -156,13 +156,13 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
         public void CarrForward(SqlConnection conn, DBInfo srcAccoutDBInfo, PeriodDTO carryingPeriodDTO, DBInfo targerAccountDBInfo, PeriodDTO comingPeriodDTO, string whereSql)
         {
             // Opening points are A.balanceintegral - B + C. Every joined total comes from a LEFT
-            // JOIN, so a member with no rows in any one of them gets NULL in the affected columns.
+            // JOIN; a missing total counts as zero in the opening columns.
             string sqlMemberInfo = "update AA_DR_Member\r\n"+
-                                   "                    Set openintegral= A.balanceintegral - B.integral + C.integral,\r\n"+
+                                   "                    Set openintegral= A.balanceintegral - isnull(B.integral,0) + isnull(C.integral,0),\r\n"+
                                    "                    TotalIntegral=B.integral,\r\n"+
-                                   "                    openamount=openamount + D.ConsumeAmount,\r\n"+
+                                   "                    openamount=openamount + isnull(D.ConsumeAmount,0),\r\n"+
                                    "                    TotalAmount = E.ConsumeAmount,\r\n"+
-                                   "                    openConsumTimes = A.openconsumtimes + F.consumtimes,\r\n"+
+                                   "                    openConsumTimes = A.openconsumtimes + isnull(F.consumtimes,0),\r\n"+
                                    "                    TotalConsumTimes = G.consumtimes\r\n"+
                                    "                    FROM AA_DR_Member A\r\n"+
                                    "                    LEFT JOIN  (SELECT SUM(integral) as integral,idmember  \r\n"+
