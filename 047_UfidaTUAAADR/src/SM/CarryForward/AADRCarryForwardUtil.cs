@@ -33,7 +33,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
             foreach (string tableName in tableNames)
             {
                 // Columns are read from the target account so the INSERT and SELECT lists match
-                // the target. If the lookup fails, the list is empty.
+                // the target. If the lookup fails, the error is passed on to the caller.
                 var tableCloms = GetTableColumns(tableName, targerAccountDBInfo.DataSource);
                 var isIdentity = IsIdentity(tableName, targerAccountDBInfo.DataSource);
                 //生成删除sql
@@ -161,6 +161,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
             catch
             {
                 dbSession.rollback();
+                throw;
             }
             finally { dbSession.close(); }
             // Columns are returned bracketed and comma-joined, for example [id],[code].
@@ -188,7 +189,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
             catch (Exception e)
             {
                 dbSession.rollback();
-                // Unlike GetTableColumns, a failure here is rethrown after rollback instead of
+                // As in GetTableColumns, a failure here is rethrown after rollback instead of
                 // being swallowed.
                 throw e;
             }
