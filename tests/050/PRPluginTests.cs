@@ -98,7 +98,7 @@ namespace Ufida.T.Tests.UA
             Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.CurrentMarketOrg = new Ufida.T.EAP.DataStruct.Context.MarketOrg { ID = "1" };
             Ufida.T.EAP.DataStruct.Context.TPContext.Current.User.AccountantYear = DateTime.Today.Year;
             TestAccountDispatcher.Generate();
-            // 单品折扣、单品返现的折扣率随机取 0..0.98，取到 0 的那张被促销单的规则拒绝：只再跑促销的生成器补上（其余档案不重复）
+            // 单品折扣、单品返现的折扣率随机取 0..0.99，取到 0 的那张被促销单的规则拒绝：只再跑促销的生成器补上（其余档案不重复）
             for (int i = 0; i < 5 && Convert.ToInt64(Value("select count(distinct PromotionType) from PR_SalesPromotion")) < 8; i++) new Ufida.T.UA.PR.TestAccount.PRGenerator().Generate();
             Assert.Equal("门店0 W01 D01 SpecialCounter", Value("select code || ' ' || (select code from AA_Warehouse where id=idwarehouse) || ' ' || (select code from AA_Department where id=iddepartment) || ' ' || StoreType from AA_DR_Store"));
             Assert.Equal("00:1 会员类型0:0", Value("select group_concat(code || ':' || IsSystem, ' ') from AA_DR_MemberType"));

@@ -54,13 +54,16 @@ namespace Ufida.T.UA.AA.DR.TestAccount
         /// <returns></returns>
         public static int RandomCount(int min, int max)
         {
-            // A new Random is seeded from the clock on each call, so calls in quick succession can
-            // return the same value.
-            Random random = new Random();
-            // Next excludes its upper bound, so the result lies in [min, max - 2]; for min 1 and
-            // max 10 it is 1 to 8. Next throws if max - 1 is less than min.
-            return random.Next(min, max - 1);
+            // One shared Random is used, so calls in quick succession do not repeat the same seed.
+            // Next excludes its upper bound, so the result lies in [min, max - 1]; for min 1 and
+            // max 10 it is 1 to 9. Next throws if max is less than min.
+            lock (sharedRandom)
+            {
+                return sharedRandom.Next(min, max);
+            }
         }
+
+        private static readonly Random sharedRandom = new Random();
 
         /// <summary>
         /// 给DTO实体赋值

@@ -64,18 +64,21 @@ namespace Ufida.T.UA.PR.TestAccount
             dto.Name = prefix + RandomCount(randomMin, randomMax); ;
         }
         /// <summary>
-        /// Returns a value from min up to max-2, because Random.Next excludes its upper bound and
-        /// max-1 is passed. For example (0,10) gives 0..8. When max-1 &lt; min it returns min.
+        /// Returns a value from min up to max-1, because Random.Next excludes its upper bound. For
+        /// example (0,10) gives 0..9. When max &lt; min it returns min.
         /// </summary>
         public static int RandomCount(int min,int max)
         {
-            // A new Random is made on each call; calls made very close together can be seeded
-            // alike and return the same value.
-            System.Random rd = new Random();
-            if (max - 1 < min)
+            // One shared Random is used, so calls in quick succession do not repeat the same seed.
+            if (max < min)
                 return min;
-            return rd.Next(min, max - 1);
+            lock (sharedRandom)
+            {
+                return sharedRandom.Next(min, max);
+            }
         }
+
+        private static readonly Random sharedRandom = new Random();
         /// <summary>
         /// 设置DTO主属性为有规律的值,用于生成数据
         /// </summary>
