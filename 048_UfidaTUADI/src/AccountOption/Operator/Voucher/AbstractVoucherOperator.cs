@@ -48,10 +48,10 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
 
         public virtual void ChangeRatePrecisionOperator(AbstractOperator o)
         {
-            // This entry uses a colon between the name and the field, while the other hooks join
-            // the strings directly. The name properties therefore need to carry their own
+            // This entry joins the name and the field directly, as the other hooks do. The name
+            // properties therefore need to carry their own
             // separator.
-            o.VoucherDetailsDecimalByPrecision.Add(this.VoucherDetailName+":ChangeRate");
+            o.VoucherDetailsDecimalByPrecision.Add(this.VoucherDetailName+"ChangeRate");
             //精度模型添加精度列，此处的ColumnSetName为如PuArrivalVouchers_cmp
             o.ColumnDecimalPropertyByPrecision.Add(this.ColumnSetName + "ChangeRate");
         }
