@@ -56,9 +56,8 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
         {
             get
             {
-                // Ends in a colon, so VoucherDetailName + ":ChangeRate" gives a double colon,
-                // "DistributionDetails::ChangeRate", while VoucherDetailName + "InvBarCode;" gives
-                // a single one.
+                // Ends in a colon, so VoucherDetailName + "InvBarCode;" gives
+                // "DistributionDetails:InvBarCode;".
                 return "DistributionVoucher:DistributionDetails:";
             }
         }
@@ -136,8 +135,8 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
 		public override void ChangeRatePrecisionOperator(AbstractOperator o)
 		{
 		    BaseOperator baseOperator = ((BaseOperator)(o));
-            // The prefix already ends in a colon, so this key contains "::ChangeRate".
-            baseOperator.VoucherDetailsDecimalByPrecision.Add(VoucherDetailName + ":ChangeRate");
+            // The prefix already ends in a colon, so this key contains ":ChangeRate".
+            baseOperator.VoucherDetailsDecimalByPrecision.Add(VoucherDetailName + "ChangeRate");
             baseOperator.ColumnDecimalPropertyByPrecision.Add((ColumnSetName + "ChangeRate"));
 		}
         
@@ -297,9 +296,9 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
         public override void QuantityPrecisionOperator(AbstractOperator o)
         {
             BaseOperator baseOperator = ((BaseOperator)(o));
-            // The leading colon combines with the prefix's trailing colon to give
-            // "DistributionDetails::Quantity;...".
-            baseOperator.VoucherDetailsDecimalByPrecision.Add((VoucherDetailName + ":Quantity;Quantity2;TotalStockInQuantity;TotalStockInQuantity2;TotalTransQuantity;TotalTransQuantity2;TotalStockOutQuantity;TotalStockOutQuantity2;DifferenceQuantity;DifferenceQuantity2;"));
+            // The prefix's trailing colon gives
+            // "DistributionDetails:Quantity;...".
+            baseOperator.VoucherDetailsDecimalByPrecision.Add((VoucherDetailName + "Quantity;Quantity2;TotalStockInQuantity;TotalStockInQuantity2;TotalTransQuantity;TotalTransQuantity2;TotalStockOutQuantity;TotalStockOutQuantity2;DifferenceQuantity;DifferenceQuantity2;"));
             baseOperator.ColumnDecimalPropertyByPrecision.Add("DistributionVoucherDetail:Quantity;Quantity2;TotalStockInQuantity;TotalStockInQuantity2;TotalTransQuantity;TotalTransQuantity2;TotalStockOutQuantity;TotalStockOutQuantity2;ExecQuantity;ExecQuantity2;");
             baseOperator.ColumnDecimalPropertyByPrecision.Add("DistributionRelation:Quantity;Quantity2;");
             baseOperator.ColumnDecimalPropertyByPrecision.Add((ColumnSetName + "Quantity;Quantity2;TotalStockInQuantity;TotalStockInQuantity2;TotalTransQuantity;TotalTransQuantity2;TotalStockOutQuantity;TotalStockOutQuantity2;DifferenceQuantity;DifferenceQuantity2;"));
@@ -308,9 +307,8 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
             baseOperator.FilterConditionPrecisionByFieldName.Add("DistributionListSearch:DistributionDetailDTO.Quantity;DistributionDetailDTO.Quantity2;");
             baseOperator.VoucherDetailsDecimalByPrecision.Add((VoucherDetailName + "ExistingQuantity"));
             baseOperator.VoucherDetailsDecimalByPrecision.Add((VoucherDetailName + "AvailableQuantity"));
-            // This key begins with the literal text "ColumnSetName:", not the value of the
-            // ColumnSetName property.
-            baseOperator.ColumnDecimalPropertyByPrecision.Add("ColumnSetName:Retailprice;Price;TaxPrice");
+            // This key begins with the value of the ColumnSetName property.
+            baseOperator.ColumnDecimalPropertyByPrecision.Add((ColumnSetName + "Retailprice;Price;TaxPrice"));
         }
     }
 }
