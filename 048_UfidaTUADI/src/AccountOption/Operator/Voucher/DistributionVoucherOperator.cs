@@ -275,8 +275,8 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
 		    // in PricePrecisionOperato.
 		    base.PriceIntegerationOperator(o);
 		    BaseOperator baseOperator = ((BaseOperator)(o));
-            baseOperator.VoucherDetailsDecimalByIntegerLength.Add(("DistributionVoucherDetail:RetailPrice"));
-            baseOperator.VoucherDetailsDecimalByIntegerLength.Add(("DI_DistributionWairingOutBiz:RetailPrice"));
+            baseOperator.ColumnDecimalPropertyByIntegerLength.Add(("DistributionVoucherDetail:RetailPrice"));
+            baseOperator.ColumnDecimalPropertyByIntegerLength.Add(("DI_DistributionWairingOutBiz:RetailPrice"));
 		}
 		
         /// <summary>

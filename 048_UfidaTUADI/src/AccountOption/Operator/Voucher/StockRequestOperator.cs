@@ -201,9 +201,9 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Voucher
         {
             base.PriceIntegerationOperator(o);
 
-            o.VoucherDetailsDecimalByIntegerLength.Add("StockRequestDetail:RetailPrice");
-            o.VoucherDetailsDecimalByIntegerLength.Add("StockRequestRelation:RetailPrice");
-            o.VoucherDetailsDecimalByIntegerLength.Add("DI_StockRequestWaitingSendBiz:RetailPrice");
+            o.ColumnDecimalPropertyByIntegerLength.Add("StockRequestDetail:RetailPrice");
+            o.ColumnDecimalPropertyByIntegerLength.Add("StockRequestRelation:RetailPrice");
+            o.ColumnDecimalPropertyByIntegerLength.Add("DI_StockRequestWaitingSendBiz:RetailPrice");
         }
         /// <summary>
         /// Project class drop-down filters for every select dialog, on top of what the base class

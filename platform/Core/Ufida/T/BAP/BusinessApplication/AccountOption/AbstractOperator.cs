@@ -18,7 +18,7 @@ namespace Ufida.T.BAP.BusinessApplication.AccountOption
     {
         public List<string> VouchersAndPropertyByVisibility = new List<string>(), VoucherDetailsPropertyByVisibility = new List<string>(),
             VoucherDetailsDecimalByPrecision = new List<string>(), VoucherDetailsDecimalByIntegerLength = new List<string>(), VoucherDecimalPropertyByPrecision = new List<string>(),
-            ColumnSetSolutionsAndColumnByVisibity = new List<string>(), ColumnDecimalPropertyByPrecision = new List<string>(),
+            ColumnSetSolutionsAndColumnByVisibity = new List<string>(), ColumnDecimalPropertyByPrecision = new List<string>(), ColumnDecimalPropertyByIntegerLength = new List<string>(),
             FilterConditionVisibilityByFieldName = new List<string>(), FilterConditionIntegerLengthByFieldName = new List<string>(), FilterConditionPrecisionByFieldName = new List<string>(),
             FilterConditionRefCategoryTreeVisiblityByFieldName = new List<string>(), FilterConditionHaveAuditByFieldName = new List<string>(), FilterConditionHaveNotAuditByFieldName = new List<string>(),
             ReportPropertyVisibility = new List<string>(), ReportPropertyPrecision = new List<string>(), ReportGroupVisibility = new List<string>(),
