@@ -168,6 +168,17 @@ namespace Ufida.T.Tests.UA
             Assert.ThrowsAny<System.Data.Common.DbException>(() => ReplacePartnerDispatcher.ReplacePartners(new PartnerDTO { ID = 1 }, new PartnerDTO { ID = 2 })); // PR's merge: PR_SP_ReplacePartner
         }
 
+        // J177: 用过的自定义项再次保存：配送单列表的列名只带一个“(表头)”
+        [Fact]
+        public void UsedItemCaptionKeepsOneSuffixWhenSavedAgain()
+        {
+            Sql("insert into eap_ColumnSetSolution(ID,Name) values (1,'DistributionList'); insert into Eap_ColumnSet(ID,SolutionID,Field,Caption) values (1,1,'Distribution.Customer.priuserdef1','颜色'),(2,1,'Distribution.Store.priuserdef1','尺码')");
+            var items = new List<UserDefineItemInfo> { new UserDefineItemInfo { FieldName = "priuserdef1", beUsed = true } };
+            UDIModifyingDispatcher.Operate(items);
+            UDIModifyingDispatcher.Operate(items);
+            Assert.Equal("颜色(表头),尺码(表头)", Value("select group_concat(Caption) from (select Caption from Eap_ColumnSet order by ID)"));
+        }
+
         // J178: 批号自动分配（选项打开时）：已有批号的行保留，没有的取出库仓库现存量的批号，按行号排
         [Fact]
         public void AutoAllocateBatchKeepsLinesWithBatch()

@@ -43,16 +43,16 @@ namespace Ufida.T.UA.DI.DefineItem
             {
                 return;
             }
-            // The caption suffix is appended on every run and nothing removes an earlier suffix,
-            // so repeated runs stack it. Both the shared and the per-user column sets are changed.
+            // The caption suffix is appended only to captions that do not already end with it,
+            // so repeated runs keep a single suffix. Both the shared and the per-user column sets are changed.
             string sql = @" update Eap_ColumnSet set  caption=caption+'{0}'
                                       from Eap_ColumnSet where SolutionID in 
                                       (select ID from eap_ColumnSetSolution where name='{1}') and
-                                      Field in ({2}) " +
+                                      Field in ({2}) and caption not like '%{0}' " +
                                       " update Eap_ColumnSet_User set  caption=caption+'{0}'\n" +
                                       @"                                      from Eap_ColumnSet_User where SolutionID in 
                                       (select ID from eap_ColumnSetSolution where name='{1}') and
-                                      Field in ({2}) ";
+                                      Field in ({2}) and caption not like '%{0}' ";
             string freeItemSql = GetFreeItem("Distribution.Customer.priuserdef", freeItems);
             string caption = "(表头)";
 

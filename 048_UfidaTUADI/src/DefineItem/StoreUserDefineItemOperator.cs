@@ -34,16 +34,16 @@ namespace Ufida.T.UA.DI.DefineItem
             if (priusderdefList.Count == 0)
                 return;
 
-            // Each run appends the suffix again, so a caption already carrying it gets it twice if
-            // the same field is processed again.
+            // The suffix is appended only to captions that do not already end with it, so
+            // processing the same field again keeps a single suffix.
             string columnUpdateSqlTemplate = @" update Eap_ColumnSet set  caption=caption+'{0}'
                                       from Eap_ColumnSet where SolutionID in 
                                       (select ID from eap_ColumnSetSolution where name='{1}') and
-                                      Field in ({2}) ";
+                                      Field in ({2}) and caption not like '%{0}' ";
             string userColumnUpdateSqlTemplate = @" update Eap_ColumnSet_User set  caption=caption+'{0}'
                                       from Eap_ColumnSet_User where SolutionID in 
                                       (select ID from eap_ColumnSetSolution where name='{1}') and
-                                      Field in ({2}) ";
+                                      Field in ({2}) and caption not like '%{0}' ";
             string columnInFields = GetFreeItem( "Distribution.Store.priuserdef",priusderdefList);
             {
                 string headVoucherCode = "(表头)";
