@@ -49,10 +49,15 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     string strSql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 0 WHERE [ReportName] in ('DI_DistributionDetailRpt') and [ColumnName] in ('Store.code')";
 
                     DBSession db = DBSessionFactory.getDBSession();
-                    db.executeNonQuery(strSql);
-                    // The session is only closed when the statement succeeds, because there is no
-                    // try/finally.
-                    db.close();
+                    try
+                    {
+                        db.executeNonQuery(strSql);
+                    }
+                    finally
+                    {
+                        // The session is closed whether or not the statement succeeds.
+                        db.close();
+                    }
                 }
                 else
                 {
@@ -67,8 +72,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     string strSql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 1 WHERE [ReportName] in ('DI_DistributionDetailRpt') and [ColumnName] in ('Store.code')";
 
                     DBSession db = DBSessionFactory.getDBSession();
-                    db.executeNonQuery(strSql);
-                    db.close();
+                    try
+                    {
+                        db.executeNonQuery(strSql);
+                    }
+                    finally
+                    {
+                        db.close();
+                    }
                 }
             }
         }

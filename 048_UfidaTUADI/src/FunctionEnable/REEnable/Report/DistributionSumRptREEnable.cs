@@ -60,8 +60,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 // are enabled; the else branch sets it back to 1.
                 string sql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 0 WHERE [ReportName] in ('DI_DistributionSummaryRpt') and [ColumnName] in ('Store.code')";
                 DBSession session = DBSessionFactory.getDBSession();
-                session.executeNonQuery(sql);
-                session.close();
+                try
+                {
+                    session.executeNonQuery(sql);
+                }
+                finally
+                {
+                    session.close();
+                }
             }
             else //说明未启用 单店或连锁店模式
             {
@@ -81,8 +87,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 // update in the enable branch.
                 string sql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 1 WHERE [ReportName] in ('DI_DistributionSummaryRpt') and [ColumnName] in ('Store.code')";
                 DBSession session = DBSessionFactory.getDBSession();
-                session.executeNonQuery(sql);
-                session.close();
+                try
+                {
+                    session.executeNonQuery(sql);
+                }
+                finally
+                {
+                    session.close();
+                }
             }
         }
     }

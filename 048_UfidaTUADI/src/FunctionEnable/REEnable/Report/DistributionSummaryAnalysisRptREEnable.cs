@@ -42,8 +42,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     string strSql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 0 WHERE [ReportName] in ('DI_DistributionSummaryAnalysisRpt') and [ColumnName] in ('Store.code')";
 
                     DBSession db = DBSessionFactory.getDBSession();
-                    db.executeNonQuery(strSql);
-                    db.close();
+                    try
+                    {
+                        db.executeNonQuery(strSql);
+                    }
+                    finally
+                    {
+                        db.close();
+                    }
                 }
                 else
                 {
@@ -57,9 +63,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     string strSql = "UPDATE [eap_reportcarrieditem] SET IsSystem = 1 WHERE [ReportName] in ('DI_DistributionSummaryAnalysisRpt') and [ColumnName] in ('Store.code')";
 
                     DBSession db = DBSessionFactory.getDBSession();
-                    db.executeNonQuery(strSql);
-                    // The session is not closed if the statement throws.
-                    db.close();
+                    try
+                    {
+                        db.executeNonQuery(strSql);
+                    }
+                    finally
+                    {
+                        db.close();
+                    }
                 }
             }
         }
