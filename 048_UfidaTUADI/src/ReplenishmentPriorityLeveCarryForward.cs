@@ -43,7 +43,7 @@ namespace Ufida.T.UA.DI
         protected override IList<string> GetNonCarryForwardIdsBySelf()
         {
             // Every row counts as not carried forward, so all ids are returned.
-            string strSql = "select id from DI_ReplenishmentPriorityLevelLevel ";
+            string strSql = "select id from " + Ufida.T.BAP.BusinessApplication.CarryForward.MetaData.GetTableName(voucherDTOType) + " ";
 
             DataTable dt = DataAccess.OldDBSession.findDataTable(strSql);
             IList<string> ids = new List<string>();
