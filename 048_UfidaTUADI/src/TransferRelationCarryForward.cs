@@ -63,10 +63,17 @@ namespace Ufida.T.UA.DI
             // The batch runs on the target data source. The source table is reached through a
             // three-part name, so both databases must be on the same server.
             Ufida.T.EAP.Dal.DBSession dbSession = Ufida.T.EAP.Dal.DBSessionFactory.getUserCtrlTranSession(targerAccountDBInfo.DataSource);
-            // The full SQL is written at error level so it appears in the log whatever level is
-            // configured.
-            Log.Error("期间结转SQL:" + sbExecSql.ToString());
-            dbSession.executeNonQuery(sbExecSql.ToString());
+            try
+            {
+                // The full SQL is written at error level so it appears in the log whatever level is
+                // configured.
+                Log.Error("期间结转SQL:" + sbExecSql.ToString());
+                dbSession.executeNonQuery(sbExecSql.ToString());
+            }
+            finally
+            {
+                dbSession.close();
+            }
         }
         /// <summary>
         /// 创建结转SQL 
@@ -89,7 +96,7 @@ namespace Ufida.T.UA.DI
             string targetDBInstance = targerAccountDBInfo.DbInstance;
             string srcDBInstance = srcAccoutDBInfo.DbInstance;
             string tableColumns = GetTableColumns(tableName, targerAccountDBInfo.DataSource);
-            // An empty column list means the table has no copyable columns, or the lookup failed.
+            // An empty column list means the table has no copyable columns.
             // The caller then gets an empty builder and appends nothing.
             if (tableColumns == string.Empty)
             {
@@ -182,10 +189,10 @@ namespace Ufida.T.UA.DI
             }
             catch (Exception ex)
             {
-                // Errors are logged and rolled back but not rethrown. Whatever columns were
-                // gathered so far are still returned, and this may be an empty string.
+                // Errors are logged, rolled back and rethrown.
                 Log.Error(ex.StackTrace);
                 userCtrlTranSession.rollback();
+                throw;
             }
             finally
             {
