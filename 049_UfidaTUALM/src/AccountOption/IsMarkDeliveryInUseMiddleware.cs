@@ -26,6 +26,7 @@ namespace Ufida.T.UA.LM.AccountOption
             }
             catch
             {
+                ctx.ViewModel.Tag.CanUnInstallMarkDelivery = 0;
             }
         }
 
