@@ -111,14 +111,17 @@ namespace Ufida.T.UA.LM.AccountOptionInner.Voucher
             {
                 // Uninstalling logistics and changing mark-delivery both run the same cleanup
                 // procedure.
-                Ufida.T.EAP.Dal.DBSessionFactory.getDBSession()
-                    .executeNonQuery("EXECUTE [dbo].[LM_SP_UnInstallLM] ");
+                this.dbsession = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+                this.dbsession.executeNonQuery("EXECUTE [dbo].[LM_SP_UnInstallLM] ");
+                this.dbsession.close();
             }
 
             //清除精细化托运单
             if (this.changeParam.IsMarkDeliveryInUse)
             {
-                Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().executeNonQuery("EXECUTE [dbo].[LM_SP_UnInstallLM] ");
+                this.dbsession = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+                this.dbsession.executeNonQuery("EXECUTE [dbo].[LM_SP_UnInstallLM] ");
+                this.dbsession.close();
             }
 
             //显示隐藏标记发货
@@ -218,7 +221,9 @@ namespace Ufida.T.UA.LM.AccountOptionInner.Voucher
             // gets 1 and is hidden.
             var val = Ufida.T.SCM.Base.SCMOption.IsMarkDeliveryInUse ? 0 : 1;
             var sql = string.Format(sqlTemplate,val);
-            Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().executeNonQuery(sql);
+            var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
+            session.executeNonQuery(sql);
+            session.close();
         }
 
         /// <summary>
