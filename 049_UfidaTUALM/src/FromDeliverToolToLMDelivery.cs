@@ -206,9 +206,9 @@ namespace Ufida.T.UA.LM
         {
             foreach (String prop in ConvertHeadProperties)
             {
-                // Only nulls are skipped here, not DBNull, so a DBNull head column falls through
-                // and is written as its empty string text.
-                if (rowHead[prop] != null)
+                // Nulls and DBNull are both skipped here, so an empty head column is not written;
+                // the logistics status does not read its column and is always set.
+                if (rowHead[prop] != null && (rowHead[prop] != DBNull.Value || prop == "LogisticsStatus"))
                 {
                     // Row versions arrive as byte arrays and are stored as hex text.
                     if (prop == "SourceVoucherTs")

@@ -211,6 +211,20 @@ namespace Ufida.T.Tests.UA
             Assert.Equal(new List<string> { "SO1" }, delivery.GetDynamicFieldValue("ListSourceVoucherCode"));
         }
 
+        // J184: 表头的空列（如无标记发货、付款方式）不写进配送单
+        [Fact]
+        public void ConvertsAHeadRowWithEmptyColumns()
+        {
+            var convert = new FromDeliverToolToLMDelivery();
+            DataRow head = Row(convert, "ConvertHeadProperties"), detail = Row(convert, "ConvertDetailProperties");
+            head["TransDocNo"] = detail["TransDocNo"] = "T1";
+            detail["SourceVoucherId"] = "s1"; detail["SourceVoucherCode"] = "SO1"; detail["id"] = "d1";
+            var delivery = new DeliveryDTO();
+            convert.ConvertDeliveryFromDeliverTool(head, new List<DataRow> { detail }, delivery);
+            Assert.Null(delivery.PayType);
+            Assert.Equal("T1", delivery.DeliveryDetailDTOs[0].TransDocNo);
+        }
+
         // 发货工具行：转换要读的列（取自转换类自己的属性表）加上 id、来源
         static DataRow Row(FromDeliverToolToLMDelivery convert, string properties)
         {
