@@ -97,11 +97,17 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             if (!string.IsNullOrEmpty(RTSql) && !string.IsNullOrEmpty(isRESql) && !string.IsNullOrEmpty(shopGuide))
             {
                 DBSession dbSession = DBSessionFactory.getDBSession();
-                // Four updates go to the database as one batch. Each piece starts and ends with
-                // spaces, so the pieces stay apart when joined. The same text is then recorded
-                // below so the renaming can be applied again later.
-                dbSession.executeNonQuery(RTSql + isRESql + shopGuide + retailAmount);
-                dbSession.close();
+                try
+                {
+                    // Four updates go to the database as one batch. Each piece starts and ends with
+                    // spaces, so the pieces stay apart when joined. The same text is then recorded
+                    // below so the renaming can be applied again later.
+                    dbSession.executeNonQuery(RTSql + isRESql + shopGuide + retailAmount);
+                }
+                finally
+                {
+                    dbSession.close();
+                }
                 SetOptionOperatorSql(RTSql + isRESql + shopGuide + retailAmount);
             }
         }
@@ -187,8 +193,14 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             if (!string.IsNullOrEmpty(RTSql) && !string.IsNullOrEmpty(isRESql) && !string.IsNullOrEmpty(shopGuide))
             {
                 DBSession dbSession = DBSessionFactory.getDBSession();
-                dbSession.executeNonQuery(RTSql + isRESql + shopGuide + retailAmount);
-                dbSession.close();
+                try
+                {
+                    dbSession.executeNonQuery(RTSql + isRESql + shopGuide + retailAmount);
+                }
+                finally
+                {
+                    dbSession.close();
+                }
                 SetOptionOperatorSql(RTSql + isRESql + shopGuide + retailAmount);
             }
         }
@@ -261,8 +273,14 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             if (!string.IsNullOrEmpty(RTSql) && !string.IsNullOrEmpty(isRESql) && !string.IsNullOrEmpty(shopGuide))
             {
                 DBSession dbSession = DBSessionFactory.getDBSession();
-                dbSession.executeNonQuery(RTSql + isRESql + shopGuide +retailAmount);
-                dbSession.close();
+                try
+                {
+                    dbSession.executeNonQuery(RTSql + isRESql + shopGuide +retailAmount);
+                }
+                finally
+                {
+                    dbSession.close();
+                }
                 SetOptionOperatorSql(RTSql + isRESql + shopGuide +retailAmount);
             }
         }
