@@ -104,8 +104,14 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
                 DBSession session = DBSessionFactory.getDBSession();
                 // Runs the four updates at once and also queues the same batch through
                 // SetOptionOperatorSql, so the same titles are written twice.
-                session.executeNonQuery(sqlResetGroup2Title + sqlResetColumnTitleForCode + sqlResetGroup3Title + sqlResetColumnTitleForRetailAmount);
-                session.close();
+                try
+                {
+                    session.executeNonQuery(sqlResetGroup2Title + sqlResetColumnTitleForCode + sqlResetGroup3Title + sqlResetColumnTitleForRetailAmount);
+                }
+                finally
+                {
+                    session.close();
+                }
                 base.SetOptionOperatorSql(sqlResetGroup2Title + sqlResetColumnTitleForCode + sqlResetGroup3Title + sqlResetColumnTitleForRetailAmount);
 
             }
