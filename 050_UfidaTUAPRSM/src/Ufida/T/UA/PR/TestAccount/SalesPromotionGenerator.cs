@@ -323,9 +323,9 @@ namespace Ufida.T.UA.PR.TestAccount
                 else
                 {
                     // In the item branch the detail index i is added to the random start, so with
-                    // 6 or more items later details begin further along. The class and brand
-                    // branches leave i out.
-                    int a = listInventory.Count < 6 ? 0 : Helper.RandomCount(0, listInventory.Count - 6) + i;
+                    // 6 or more items later details begin further along, wrapping so the five rows
+                    // stay inside the list. The class and brand branches leave i out.
+                    int a = listInventory.Count < 6 ? 0 : (Helper.RandomCount(0, listInventory.Count - 6) + i) % (listInventory.Count - 4);
                     SalesPromotionDetailDTO dto2 = dto.Details[i];
                     for (int j = 0; j < 5; j++)
                     {
