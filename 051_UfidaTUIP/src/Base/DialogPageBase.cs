@@ -51,7 +51,7 @@ namespace Ufida.T.UIP.Base
             sb.Append("}");
             sb.Append("</script>");
             this.Page.Response.Write(sb.ToString());
-            
+            base.OnLoadComplete(e);
         }
 
         [AjaxMethod]

@@ -66,6 +66,7 @@ namespace Ufida.T.UIP.Base
             stringBuilder.Append("}");
             stringBuilder.Append("</script>");
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "ClearMutexAsClose", stringBuilder.ToString());
+            base.OnLoadComplete(e);
         }
 
         /// <summary>
