@@ -218,9 +218,19 @@ namespace Ufida.T.Tests.UIP
         {
             string html = Get(new Card(), "Card.aspx", "Action=edit&ID=2");
             Assert.Contains("<span id=\"Name\">采购部</span>", html);
+            DBSessionFactory.getDBSession().executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,name,idactor) values('AA1001','Add','1')");
             html = Get(new Card(), "Card.aspx", "Action=copy&ID=1");
             Assert.Contains("<span id=\"Code\">01</span>", html);
             Assert.Contains("var isSave='';", html);
+        }
+
+        // J192: a copy is a new record, so a user without the add right gets no copy
+        [Fact]
+        public void J192_card_copy_needs_the_add_right()
+        {
+            string html = Get(new Card(), "Card.aspx", "Action=copy&ID=1");
+            Assert.DoesNotContain("<span id=\"Code\">01</span>", html);
+            Assert.Contains("无新增权限", html);
         }
 
         /// <summary>A post of the card's form as rendered in html, with its toolbar's function and the fields given (by the voucher's field id).</summary>

@@ -289,6 +289,7 @@ namespace Ufida.T.UIP.BaseInfo
 
             if (isExistException)
             {
+                isExistException = false;
                 HandleException(exceptionList[exceptionList.Count - 1]);
             }
 
@@ -837,6 +838,10 @@ namespace Ufida.T.UIP.BaseInfo
                 if (String.IsNullOrEmpty(id))
                 {
                     throw new Exception("编辑或查看模式下 没有ID");
+                }
+                if (!PrivilegeManager.HasNewPrivilege)
+                {
+                    throw new Exception("无新增权限");
                 }
                 M oldDTO = GetDTOByID(id);
                 md = Copy(oldDTO);

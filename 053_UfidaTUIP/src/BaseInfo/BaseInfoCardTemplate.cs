@@ -909,6 +909,10 @@ namespace Ufida.T.UIP.BaseInfo
                 {
                     throw new Exception("编辑或查看模式下 没有ID");
                 }
+                if (!this.PrivilegeManager.HasNewPrivilege)
+                {
+                    throw new Exception("无新增权限");
+                }
                 dto = this.Copy(GetDTOByID(id));
                 CurrentCardState = CardState.New;
             }
