@@ -48,8 +48,8 @@ namespace Ufida.T.UIP
                 exception = (BusinessException)exec;
                 string detailMessage;
                 string systemId = string.Empty;
-                // systemId collects the letters of the error code. Because the second range is
-                // 65..122, the characters between 'Z' and 'a' also count as letters.
+                // systemId collects the letters of the error code, upper case 65..90 and lower
+                // case 97..122.
                 char[] tmpChar = exception.ErrorCode.ToCharArray();
                 string code = exception.ErrorCode;
                 // A code containing "UA" always uses "UA" as its resource class and skips the
@@ -63,7 +63,7 @@ namespace Ufida.T.UIP
                     for (int i = 0; i < tmpChar.Length; i++)
                     {
                         int tempInt = Convert.ToInt32(tmpChar[i]);
-                        if ((tempInt >= 65 && tempInt <= 90) || (tempInt >= 65 && tempInt <= 122))
+                        if ((tempInt >= 65 && tempInt <= 90) || (tempInt >= 97 && tempInt <= 122))
                         {
                             systemId = systemId + Convert.ToChar(tempInt);
                         }
