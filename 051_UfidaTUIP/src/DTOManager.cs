@@ -141,11 +141,12 @@ namespace Ufida.T.UIP
         {
             get
             {
-                if (string.IsNullOrEmpty(currentDtoId))
+                if (string.IsNullOrEmpty(currentDtoId) && vh != null)
                 {
                     // The ID is cached after the first read. An ID that is still empty leads to
                     // another read on the next access.
-                    return currentDtoId = vh.GetDTO().ID.ToString();
+                    object id = vh.GetDTO().ID;
+                    return currentDtoId = id == null ? "" : id.ToString();
                 }
                 return currentDtoId;
             }
