@@ -57,6 +57,7 @@ namespace Ufida.T.UIP.DataExchange
         /// <summary>
         /// 原始数据库名
         /// </summary>
+        [System.ThreadStatic]
         public static string OriginalDataSource = string.Empty;
         protected void SaveOriginalDataSource()
         {
