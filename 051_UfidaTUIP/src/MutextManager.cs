@@ -100,8 +100,8 @@ namespace Ufida.T.UIP
         /// <param name="functionCode">功能号</param>
         public static void RegisterCheckFun(string url, string functionCode)
         {
-            // A MutexException from registration is caught and goes no further, so callers never
-            // see a conflict raised here.
+            // An exception from registration is passed on to the caller, so a conflict raised here
+            // is seen by the caller.
             try
             {
                 MutexService.RegisterFunction(url, functionCode);
@@ -113,6 +113,7 @@ namespace Ufida.T.UIP
                     MutexException mutexex = ex as MutexException;
                     string msg = mutexex.MutexMessage;
                 }
+                throw;
             }
         }
 
