@@ -230,7 +230,7 @@ namespace Ufida.T.UIP.Util
 			filterList.Add("IdinventoryDTO='" + ToFilterValue(inventoryID) + "'");
 			// A null or empty unit drops the unit condition, so barcodes of every unit of the item
 			// are returned.
-			if (!string.IsNullOrEmpty(unitID.ToString()))
+			if (unitID != null && !string.IsNullOrEmpty(unitID.ToString()))
 			{
 				filterList.Add("Idunit='" + ToFilterValue(unitID) + "'");
 			}
