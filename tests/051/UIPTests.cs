@@ -204,6 +204,19 @@ namespace Ufida.T.Tests.UIP
             Assert.Contains("/tplus/WebHelp/T3Help.htm#navigate=T/Relation.htm", html);
         }
 
+        // J190: the page context as JSON keeps numbers, empty values and quoted text
+        [Fact]
+        public void J190_page_context_json_keeps_numbers_empty_values_and_quotes()
+        {
+            Dictionary<string, object> context = new Dictionary<string, object> { { "AMOUNT", 12.5m }, { "NOTE", "他说\"好\"" }, { "NONE", null } };
+            // ContextBase.ToJson's serializer (internal), on the page context's items
+            string json = (string)typeof(GetAAData).Assembly.GetType("Ufida.T.UIP.Util.JsonHelper").GetMethod("Serialize", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { context });
+            Newtonsoft.Json.Linq.JObject items = Newtonsoft.Json.Linq.JObject.Parse(json);
+            Assert.Equal(12.5m, (decimal)items["AMOUNT"]);
+            Assert.Equal("他说\"好\"", (string)items["NOTE"]);
+            Assert.Equal(Newtonsoft.Json.Linq.JTokenType.Null, items["NONE"].Type);
+        }
+
         [Fact]
         public void J191_related_vouchers_come_from_the_configured_service_GridColumnResized_keeps_the_width()
         {

@@ -33,7 +33,7 @@ namespace Ufida.T.UIP.Util
         Dictionary<Type, IConverter> dic = new Dictionary<Type, IConverter>();
 
         /// <summary>
-        /// The lookup is by exact runtime type, so subclasses and other numeric types such as long
+        /// The lookup is by exact runtime type, so subclasses and unregistered numeric types
         /// do not match any entry.
         /// </summary>
         internal JsonHelper()
@@ -42,6 +42,10 @@ namespace Ufida.T.UIP.Util
             dic.Add(typeof(System.DateTime), new DateTimeConverter());
             dic.Add(typeof(System.Boolean), new PrimitiveConverter());
             dic.Add(typeof(System.Int32), new PrimitiveConverter());
+            dic.Add(typeof(System.Int64), new PrimitiveConverter());
+            dic.Add(typeof(System.Double), new PrimitiveConverter());
+            dic.Add(typeof(System.Decimal), new PrimitiveConverter());
+            dic.Add(typeof(System.Single), new PrimitiveConverter());
             dic.Add(typeof(Dictionary<string, object>), new StringObjectDictionaryConverter());
             dic.Add(typeof(Dictionary<string, EAP.Domains.DTO>), new StringDTODictionaryConverter());
         }
@@ -86,20 +90,21 @@ namespace Ufida.T.UIP.Util
         private string CustomSerialize(object obj)
         {
             // Only a nested DBNull can reach here, because the entry method already returned on
-            // null. DBNull has no public properties, so it is written as {}.
+            // null. DBNull is written as null.
             if (obj == null || obj == DBNull.Value)
             {
+                sb.Append("null");
                 return "null";
             }
             Type type = obj.GetType();
             sb.Append("{");
             //属性
-            PropertyInfo[] piAry = type.GetProperties(BindingFlags.Public | BindingFlags.Instance);
+            PropertyInfo[] piAry = type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0).ToArray();
             //遍历属性
             for (int i = 0, piCount = piAry.Length; i < piCount; i++)
             {
                 PropertyInfo pi = piAry[i];
-                // Property names and string values are not escaped. Quotes or backslashes in them
+                // Property names are not escaped. Quotes or backslashes in them
                 // yield invalid JSON.
                 sb.Append("\"" + pi.Name + "\"");
                 sb.Append(":");
@@ -130,12 +135,39 @@ namespace Ufida.T.UIP.Util
     {
         public string Serialize(object obj)
         {
-            // Values are wrapped in quotes as they are, with no escaping.
+            // Values are escaped and wrapped in quotes.
             if (!(obj is System.String))
             {
                 return "null";
             }
-            return "\"" + obj.ToString() + "\"";
+            return "\"" + Escape(obj.ToString()) + "\"";
+        }
+
+        private static string Escape(string s)
+        {
+            StringBuilder b = new StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                switch (c)
+                {
+                    case '"': b.Append("\\\""); break;
+                    case '\\': b.Append("\\\\"); break;
+                    case '\n': b.Append("\\n"); break;
+                    case '\r': b.Append("\\r"); break;
+                    case '\t': b.Append("\\t"); break;
+                    default:
+                        if (c < ' ' || c == '<' || c == '>' || c == '&' || c == '\u2028' || c == '\u2029')
+                        {
+                            b.Append("\\u" + ((int)c).ToString("x4"));
+                        }
+                        else
+                        {
+                            b.Append(c);
+                        }
+                        break;
+                }
+            }
+            return b.ToString();
         }
     }
 
@@ -148,7 +180,7 @@ namespace Ufida.T.UIP.Util
             {
                 return ((bool)obj) == false ? "false" : "true";
             }
-            else if (obj is System.Int32 || obj is System.Double || obj is System.Decimal || obj is System.Single)
+            else if (obj is System.Int32 || obj is System.Int64 || obj is System.Double || obj is System.Decimal || obj is System.Single)
             {
                 // ToString follows the current culture, so under some cultures decimals come out
                 // with a comma separator.
@@ -192,9 +224,8 @@ namespace Ufida.T.UIP.Util
             foreach (KeyValuePair<string, object> pair in dic)
             {
                 sb.Append("\"" + pair.Key + "\":");
-                // A null value gives an empty string here, which leaves "key": with nothing after
-                // it.
-                sb.Append(JsonHelper.Serialize(pair.Value));
+                // A null value is written as null.
+                sb.Append(pair.Value == null ? "null" : JsonHelper.Serialize(pair.Value));
                 sb.Append(",");
             }
 
