@@ -53,9 +53,10 @@ namespace Ufida.T.UIP.Util
                 existSystem = true;
                 message = HttpContext.GetGlobalResourceObject("UA", "UASessionException").ToString();
             }
-            catch (BusinessException)
+            catch (BusinessException e)
             {
                 succeed = false;
+                message = e.Message;
             }
             catch (Exception e)
             {
