@@ -510,9 +510,12 @@ namespace Ufida.T.UIP.Util
         /// <param name="overlay">true:覆盖原先的参照范围(dropDownWhere);false システム返回设置后的字符串</param>
         public static RefComboBox SetBusiTypeRef(WebVoucher v, string busiTypeName, string dropDownWhere, bool overlay)
         {
-            // Unlike the other voucher helpers, this result is not null-checked, so a missing
-            // control throws here.
+            // SetArchivesRef returns null when the voucher has no such control.
             RefComboBox refBox = SetArchivesRef(v, "BusiType", dropDownWhere, busiTypeName, overlay);
+            if (refBox == null)
+            {
+                return null;
+            }
             // Business types can never be added or edited from this picker, whatever the user's
             // rights. This overrides the add flags that SetArchivesRef just set.
             refBox.AllowAdd = false;
@@ -711,11 +714,11 @@ namespace Ufida.T.UIP.Util
             // In single-currency mode, only the native currency is offered. The filter is appended
             // after the solidify step.
             RefComboBox refcb = SetSolidifyRef(v, "Currency", CurrencyName, SolidifyWhere) as RefComboBox;
-            if (!GetSystemOption.HasMultiCurrency())
+            if (refcb != null && !GetSystemOption.HasMultiCurrency())
             {
                 // Example: an empty filter becomes "IsNative=1", and "A=1" becomes "A=1 and
                 // IsNative=1". The branch avoids a leading " and ".
-                if (refcb.DropDownWhere.Trim() == "")
+                if (refcb.DropDownWhere == null || refcb.DropDownWhere.Trim() == "")
                 {
                     refcb.DropDownWhere = "IsNative=1";
                 }
@@ -749,9 +752,9 @@ namespace Ufida.T.UIP.Util
         {
             RefComboColumn rcc = SetSolidifyRef(grid, "Currency", CurrencyName, SolidifyWhere);
 
-            if (!GetSystemOption.HasMultiCurrency())
+            if (rcc != null && !GetSystemOption.HasMultiCurrency())
             {
-                if (rcc.DropDownWhere.Trim() == "")
+                if (rcc.DropDownWhere == null || rcc.DropDownWhere.Trim() == "")
                 {
                     rcc.DropDownWhere = "IsNative=1";
                 }
@@ -786,6 +789,10 @@ namespace Ufida.T.UIP.Util
             // The native-currency restriction is applied after SetArchivesRef has already built
             // authString + dropDownWhere, so it lands at the end of that filter.
             RefComboBox refCombo = SetArchivesRef(v, "Currency", dropDownWhere, currencyName, overlay) as RefComboBox;
+            if (refCombo == null)
+            {
+                return null;
+            }
             if (!GetSystemOption.HasMultiCurrency())
             {
                  if (refCombo.DropDownWhere.Trim() == "")
@@ -806,6 +813,10 @@ namespace Ufida.T.UIP.Util
         public static RefComboBox SetCurrencyRef(WebVoucher v, string currencyName, string dropDownWhere)
         {
             RefComboBox refCombo = SetArchivesRef(v, "Currency", dropDownWhere, currencyName, false) as RefComboBox;
+            if (refCombo == null)
+            {
+                return null;
+            }
             if (!GetSystemOption.HasMultiCurrency())
             {
                 if (refCombo.DropDownWhere.Trim() == "")
@@ -1363,6 +1374,10 @@ namespace Ufida.T.UIP.Util
             // A combo-style picker: the drop-down filter is reused as the magnifier range, then
             // only the combo button is shown.
             RefComboBox refBox = SetExpenseItemRef(v, epenseItemName, dropDownWhere, dropDownWhere, overlay);
+            if (refBox == null)
+            {
+                return null;
+            }
             refBox.ShowComboButton = true;
             refBox.ShowRefButton = false;
             return refBox;
@@ -1390,6 +1405,10 @@ namespace Ufida.T.UIP.Util
         public static RefComboBox SetExpenseItemRef(string epenseItemName, string dropDownWhere, WebVoucher v)
         {
             RefComboBox refBox = SetExpenseItemRef(v, epenseItemName, dropDownWhere, dropDownWhere, false);
+            if (refBox == null)
+            {
+                return null;
+            }
             refBox.ShowComboButton = true;
             refBox.ShowRefButton = false;
             return refBox;
@@ -1415,6 +1434,10 @@ namespace Ufida.T.UIP.Util
         public static RefComboBox SetExpenseItemRef(WebVoucher v, string dropDownWhere, bool overlay)
         {
             RefComboBox refBox = SetExpenseItemRef(v, "ExpenseItem", dropDownWhere, dropDownWhere, overlay);
+            if (refBox == null)
+            {
+                return null;
+            }
             refBox.ShowComboButton = true;
             refBox.ShowRefButton = false;
             return refBox;
@@ -1439,6 +1462,10 @@ namespace Ufida.T.UIP.Util
         public static RefComboBox SetExpenseItemRef(WebVoucher v, string dropDownWhere)
         {
             RefComboBox refBox = SetExpenseItemRef(v, "ExpenseItem", dropDownWhere, dropDownWhere, false);
+            if (refBox == null)
+            {
+                return null;
+            }
             refBox.ShowComboButton = true;
             refBox.ShowRefButton = false;
             return refBox;
@@ -1545,8 +1572,8 @@ namespace Ufida.T.UIP.Util
         /// <param name="overlay">/// true:覆盖原先的参照范围(dropDownWhere);/// false</param>
         public static RefComboColumn SetExpenseItemRef(TongGrid grid, string epenseItemName, string dropDownWhere, bool overlay)
         {
-            // The overlay argument is not forwarded; this overload always runs with overlay false.
-            RefComboColumn refBox = SetExpenseItemRef(grid, epenseItemName, dropDownWhere, dropDownWhere, false);
+            // The overlay argument is forwarded to the five-argument overload.
+            RefComboColumn refBox = SetExpenseItemRef(grid, epenseItemName, dropDownWhere, dropDownWhere, overlay);
             if (refBox != null)
             {
                 refBox.ShowRefButton = false;
@@ -1591,7 +1618,7 @@ namespace Ufida.T.UIP.Util
         /// <param name="overlay">/// true:覆盖原先的参照范围(dropDownWhere);/// false</param>
         public static RefComboColumn SetExpenseItemRef(TongGrid grid, string dropDownWhere, bool overlay)
         {
-            // Here overlay is forwarded, unlike the four-argument overload above.
+            // Here overlay is forwarded, as in the four-argument overload above.
             RefComboColumn refBox = SetExpenseItemRef(grid, "ExpenseItem", dropDownWhere, dropDownWhere, overlay);
             if (refBox != null)
             {
@@ -2211,7 +2238,9 @@ namespace Ufida.T.UIP.Util
             // Restricts the magnifier to main-unit or single-unit inventory. It is appended after
             // the colon-separated RefWhere has been built, so it ends up at the end of the
             // condition part.
-            refBox.RefWhere += "and ((InventoryDTO.InvUnitPriceDTOs.Unit.isMainUnit=1) or (InventoryDTO.isSingleUnit=1))";
+            refBox.RefWhere += refBox.RefWhere.Trim().EndsWith(":")
+                ? "((InventoryDTO.InvUnitPriceDTOs.Unit.isMainUnit=1) or (InventoryDTO.isSingleUnit=1))"
+                : " and ((InventoryDTO.InvUnitPriceDTOs.Unit.isMainUnit=1) or (InventoryDTO.isSingleUnit=1))";
             return refBox;
         }
 
@@ -2811,17 +2840,17 @@ namespace Ufida.T.UIP.Util
                 }
                 else if (refWhere[refWhere.Length - 1] != ':')
                 {
-                    refWhere = refWhere + typeWhere;
+                    refWhere = refWhere + " and " + typeWhere;
                 }
                 else
                 {
-                    refWhere = refWhere + " and " + typeWhere;
+                    refWhere = refWhere + typeWhere;
                 }
                 // Always true after the prefix above, so the drop-down always receives the partner
                 // conditions.
                 if (typeWhere.Trim().Length > 0)
                 {
-                    refBox.DropDownWhere = refBox.DropDownWhere + " and " + typeWhere;
+                    refBox.DropDownWhere = (refBox.DropDownWhere.Trim().Length > 0 ? refBox.DropDownWhere + " and " : "") + typeWhere;
                 }
 
                 refBox = SetRefWhere(refBox, familyName, partnerName, refWhere);
@@ -2901,15 +2930,15 @@ namespace Ufida.T.UIP.Util
                 }
                 else if (refWhere[refWhere.Length - 1] != ':')
                 {
-                    refWhere = refWhere + typeWhere;
+                    refWhere = refWhere + " and " + typeWhere;
                 }
                 else
                 {
-                    refWhere = refWhere + " and " + typeWhere;
+                    refWhere = refWhere + typeWhere;
                 }
                 if (typeWhere.Trim().Length > 0)
                 {
-                    refBox.DropDownWhere = refBox.DropDownWhere + " and " + typeWhere;
+                    refBox.DropDownWhere = (refBox.DropDownWhere.Trim().Length > 0 ? refBox.DropDownWhere + " and " : "") + typeWhere;
                 }
 
                 refBox = SetRefWhere(refBox, familyName, partnerName, refWhere);
@@ -2991,9 +3020,10 @@ namespace Ufida.T.UIP.Util
                     refWhere = refWhere + " and " + typeWhere;
                 }
 
-                // If SetArchivesRef left DropDownWhere empty, this yields a filter starting with "
-                // and ".
-                refBox.DropDownWhere = refBox.DropDownWhere + " and " + typeWhere;
+                // If SetArchivesRef left DropDownWhere empty, typeWhere alone becomes the filter.
+                refBox.DropDownWhere = (refBox.DropDownWhere != null && refBox.DropDownWhere.Trim().Length > 0)
+                    ? refBox.DropDownWhere + " and " + typeWhere
+                    : typeWhere;
 
                 refBox = SetRefWhere(refBox, familyName, partnerName, refWhere);
             }
@@ -3093,16 +3123,16 @@ namespace Ufida.T.UIP.Util
                 }
                 else if (refWhere[refWhere.Length - 1] != ':')
                 {
-                    refWhere = refWhere + typeWhere;
+                    refWhere = refWhere + " and " + typeWhere;
                 }
                 else
                 {
-                    refWhere = refWhere + " and " + typeWhere;
+                    refWhere = refWhere + typeWhere;
                 }
 
                 if (typeWhere.Trim().Length > 0)
                 {
-                    refBox.DropDownWhere = refBox.DropDownWhere + " and " + typeWhere;
+                    refBox.DropDownWhere = (refBox.DropDownWhere.Trim().Length > 0 ? refBox.DropDownWhere + " and " : "") + typeWhere;
                 }
                 refBox = SetRefWhere(grid, refBox, familyName, partnerName, refWhere);
             }
@@ -3183,16 +3213,16 @@ namespace Ufida.T.UIP.Util
                 }
                 else if (refWhere[refWhere.Length - 1] != ':')
                 {
-                    refWhere = refWhere + typeWhere;
+                    refWhere = refWhere + " and " + typeWhere;
                 }
                 else
                 {
-                    refWhere = refWhere + " and " + typeWhere;
+                    refWhere = refWhere + typeWhere;
                 }
 
                 if (typeWhere.Trim().Length > 0)
                 {
-                    refBox.DropDownWhere = refBox.DropDownWhere + " and " + typeWhere;
+                    refBox.DropDownWhere = (refBox.DropDownWhere.Trim().Length > 0 ? refBox.DropDownWhere + " and " : "") + typeWhere;
 
                 }
                 refBox = SetRefWhere(grid, refBox, familyName, partnerName, refWhere);
@@ -3398,9 +3428,8 @@ namespace Ufida.T.UIP.Util
                 }
             }
 
-            // This check sits outside the null test above, so a missing control fails here when
-            // search fields are given.
-            if (refPopScreenSearchFields != null && refPopScreenSearchFields.Length > 3)
+            // A missing control leaves refBox null, and the search fields are then skipped.
+            if (refBox != null && refPopScreenSearchFields != null && refPopScreenSearchFields.Length > 3)
             {
                 refBox.Attributes["refPopScreenSearchFields"] = refPopScreenSearchFields;
             }
