@@ -46,7 +46,7 @@ namespace Ufida.T.UIP.Util
         {
             // Only absolute http or https addresses ending in .aspx match; otherwise the group is
             // empty.
-            Regex r = new Regex(@"^https?://[^/]+/(.*).aspx");
+            Regex r = new Regex(@"^https?://[^/]+/([^?]*).aspx");
 
             string s = HttpContext.Current.Request.Url.ToString();
             int count = r.Match(s).Groups[1].Value.Split('/').Length - 2;//倒数第一个是当前的文件

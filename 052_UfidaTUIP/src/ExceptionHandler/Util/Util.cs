@@ -12,7 +12,7 @@ namespace Ufida.T.UIP.ExceptionHandler.Util
         /// </summary>
         internal static string GetRelationPath()
         {
-            Regex ereg = new Regex("^https?://[^/]+/(.*).aspx");
+            Regex ereg = new Regex("^https?://[^/]+/([^?]*).aspx");
             string url = HttpContext.Current.Request.Url.ToString();
             int jsLevel = ereg.Match(url).Groups[1].Value.Split('/').Length - 2;
 
