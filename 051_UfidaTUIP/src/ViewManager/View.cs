@@ -85,6 +85,10 @@ namespace Ufida.T.UIP.ViewManager
          
             //获取查询节点
             XmlNode node = SelectNodeByName(menuRoot, "SubSystem/Module/Report", Request.QueryString["ReportName"]);
+            if (node == null)
+            {
+                throw new Exception("report node not config");
+            }
             // reportSearchType is "Type" or "Type,Assembly". With a single part, the assembly is
             // taken from the second part of the node's type attribute.
             if (node.Attributes["reportSearchType"] != null)
