@@ -97,8 +97,8 @@ namespace Ufida.T.UIP
                         if (be.OperatingValue != null)
                         {
                             // {0} is filled from OperatingValue. Variables begin at {2}, because
-                            // tagValue starts at 1 and is incremented before use, so {1} is never
-                            // replaced.
+                            // tagValue starts at 1 and is incremented before use; {1} is left for
+                            // the user field name.
                             detailMessage = detailMessage.Replace("{0}", be.OperatingValue);
                         }
                         if (be.Variables != null)
@@ -110,6 +110,7 @@ namespace Ufida.T.UIP
                             }
                         }
                         string fName = be.UserFieldName;
+                        detailMessage = detailMessage.Replace("{1}", fName);
                         be.DetailMessage = detailMessage;
                     }
                 }
@@ -137,6 +138,7 @@ namespace Ufida.T.UIP
                     }
                 }
                 string fieldName = exception.UserFieldName;
+                detailMessage = detailMessage.Replace("{1}", fieldName);
                 exception.DetailMessage = detailMessage;
             }
             return exception;

@@ -52,7 +52,7 @@ namespace Ufida.T.UIP.ExceptionHandler
             if (ex.Variables != null)
             {
                 // Variables fill {2}, {3} and on, because i is incremented before use; {1} is
-                // never replaced.
+                // left for the user field name.
                 int i = 1;
                 foreach (string item in ex.Variables)
                 {
@@ -60,6 +60,7 @@ namespace Ufida.T.UIP.ExceptionHandler
                 }
             }
             String userFieldName = ex.UserFieldName;
+            reString = reString.Replace("{1}", userFieldName);
             // Overwrites the exception's own DetailMessage, which Message then returns.
             ex.DetailMessage = reString;
         }

@@ -70,8 +70,8 @@ namespace Ufida.T.UIP.Base.ExceptionHandler
             }
             if (ex.Variables != null)
             {
-                // Variables fill {2} onward, because of the pre-increment; {1} is never
-                // substituted.
+                // Variables fill {2} onward, because of the pre-increment; {1} is left for
+                // the user field name.
                 int i = 1;
                 foreach (string item in ex.Variables)
                 {
@@ -79,6 +79,7 @@ namespace Ufida.T.UIP.Base.ExceptionHandler
                 }
             }
             String userFieldName = ex.UserFieldName;
+            reString = reString.Replace("{1}", userFieldName);
             ex.DetailMessage = reString;
         } 
         #endregion
