@@ -64,6 +64,12 @@ namespace Ufida.T.Tests.UIP
         protected override string BusinessCode { get { return "AA1001"; } }
     }
 
+    /// <summary>A card whose own toolbar setting enables Save.</summary>
+    public class SaveCard : Card
+    {
+        protected override void SetToolbar() { SetCardFunction("btnSave", FunctionState.Enable); }
+    }
+
     /// <summary>J198: a card whose archive service refuses for want of memory, for a page of the web app (the registry finds its service).</summary>
     public interface IMemoryCardService { CardDTO FindById(object id); IList FindList(string where); }
     public class MemoryCardService : IMemoryCardService
@@ -235,6 +241,13 @@ namespace Ufida.T.Tests.UIP
             html = Get(new Card(), "Card.aspx", "Action=copy&ID=1");
             Assert.Contains("<span id=\"Code\">01</span>", html);
             Assert.Contains("var isSave='';", html);
+        }
+
+        // J192: a card that enables Save itself still gets Save disabled where the user may only read it
+        [Fact]
+        public void J192_card_read_only_disables_the_save_its_toolbar_enabled()
+        {
+            Assert.Contains("value=\"Save\" disabled=\"disabled\"", Get(new SaveCard(), "Card.aspx", "Action=edit&ID=1"));
         }
 
         // J192: a copy is a new record, so a user without the add right gets no copy

@@ -133,12 +133,11 @@ namespace Ufida.T.UIP.BaseInfo
         #region cardState
 
         /// <summary>
-        /// Add throws on a duplicate function name, so each function state may be set once per
-        /// request.
+        /// Setting the same function again in one request replaces the earlier state.
         /// </summary>
         protected void SetCardFunction(string functionName, FunctionState state)
         {
-            functionStateDic.Add(functionName, state);
+            functionStateDic[functionName] = state;
         }
 
         /// <summary>

@@ -178,8 +178,8 @@ namespace Ufida.T.UIP.BaseInfo
         /// <param name="state">功能的可用状态</param>
         protected void SetCardFunction(string functionName, FunctionState state)
         {
-            // Dictionary.Add throws if the same function is set twice in one request.
-            functionStateDic.Add(functionName, state);
+            // Setting the same function again in one request replaces the earlier state.
+            functionStateDic[functionName] = state;
         }
 
         /// <summary>
@@ -341,8 +341,9 @@ namespace Ufida.T.UIP.BaseInfo
             SetStateWithExceptionCatch(this.SetCardControl);
             if (isExistException)
             {
-                // HandleException shows nothing while isExistException is true, so this call
-                // leaves no visible error.
+                // HandleException shows nothing while isExistException is true, so the flag is
+                // cleared before the last recorded error is reported.
+                isExistException = false;
                 HandleException(exceptionList[exceptionList.Count - 1]);
             }
             if (isUseDefaultProcess)
