@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Ufida.T.EAP.Interface;
 using Ufida.T.EAP.DTS.DTO;
@@ -57,6 +58,7 @@ namespace Ufida.T.UIP.DataExchange
         /// <summary>
         /// 保存原始数据源
         /// </summary>
+        [ThreadStatic]
         public static string OriginalDataSource = string.Empty;
 
         /// <summary>
