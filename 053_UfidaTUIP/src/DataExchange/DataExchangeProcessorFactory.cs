@@ -42,7 +42,7 @@ namespace Ufida.T.UIP.DataExchange
             {
                 throw new Exception("获取此单据：" + voucherName + "　的数据交换处理器时出错，或者没有为它配置数据交换处理器");
             }
-            return null;
+            throw new Exception("获取此单据：" + voucherName + "　的数据交换处理器时出错，未找到配置的数据交换处理器类型");
         }
     }
 }
