@@ -289,6 +289,8 @@ namespace Ufida.T.WA.DTO
             if (this.person != null)
             { dto.person = (Ufida.T.AA.DTO.PersonDTO)this.person.Clone(); }
             dto.idPerson = this.idPerson;
+            if (this.department != null)
+            { dto.department = (DepartmentDTO)this.department.Clone(); }
             
             dto.idDepartment = this.idDepartment;
             dto.identityNo = this.identityNo;
