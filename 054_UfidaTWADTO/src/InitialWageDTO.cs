@@ -483,6 +483,7 @@ namespace Ufida.T.WA.DTO
             dto.period = this.period;
             dto.idPerson = this.idPerson;
             dto.personCode = this.personCode;
+            dto.departmentCode = this.departmentCode;
             dto.personName = this.personName;
             dto.idInitialWageHead = this.idInitialWageHead;
             dto.idDepartment = this.idDepartment;
