@@ -459,6 +459,10 @@ namespace Ufida.T.WA.DTO
                 // A separate PersonDTO means changes to the copy's person do not reach the source.
                 dto.person = (PersonDTO)this.person.Clone();
             }
+            if (this.department != null)
+            {
+                dto.department = (DepartmentDTO)this.department.Clone();
+            }
             // The IDs are object references and are copied as they are, with no conversion.
             dto.idPerson = this.idPerson;
             dto.idDepartment = this.idDepartment;
