@@ -47,6 +47,8 @@ namespace Ufida.T.WA.DTO
 			cloneResult.positionTitle = this.positionTitle;
 			cloneResult.employeeCategory = this.employeeCategory;
 			cloneResult.wagesPeriodNew = this.wagesPeriodNew;
+			cloneResult.personCode = this.personCode;
+			cloneResult.personName = this.personName;
 			// The 42 wage item amounts are nullable decimals, which are value types, so each is
 			// copied independently. A null amount stays null rather than becoming zero.
 			cloneResult.wI_1 = this.wI_1;
@@ -381,8 +383,8 @@ namespace Ufida.T.WA.DTO
 		{
 			get { return personCode; }
 			set { 
-				// Person code and name are tracked through ToChanged like every other field, but
-				// Clone does not copy them, so a clone starts with both unset.
+				// Person code and name are tracked through ToChanged like every other field, and
+				// Clone copies both of them.
 				ToChanged("personCode", this.personCode, value);
 				this.personCode = value; 
 			}
