@@ -210,8 +210,8 @@ namespace Ufida.T.WA.DTO
         #region 克隆
 
         /// <summary>
-        /// Copies the bracket. The owning table is cloned too when it is set, so the copy carries
-        /// its own table object rather than sharing the source's.
+        /// Copies the bracket. The owning table is shared with the source when it is set, not
+        /// cloned, because the table's rows point back to that same table.
         /// </summary>
         public override object Clone()
         {
@@ -231,11 +231,11 @@ namespace Ufida.T.WA.DTO
             obj.delNumber = this.delNumber;
             obj.memo = this.memo;
             obj.createdTime = this.createdTime;
-            // The table is cloned only when it is set. Otherwise the copy keeps a null table and
-            // only the id.
+            // The table reference is copied only when it is set. Otherwise the copy keeps a null
+            // table and only the id.
             if (this.wA_TaxRate != null)
             {
-                obj.wA_TaxRate = (TaxRateDTO)this.wA_TaxRate.Clone();
+                obj.wA_TaxRate = this.wA_TaxRate;
             }
             obj.idwA_TaxRateDTO = this.idwA_TaxRateDTO;
             // The free-item EnumItem values are shared with the source, not copied.
