@@ -817,10 +817,11 @@ namespace Ufida.T.WA.DTO
             public void SetDetailInfo(object obj)
             {
                 // Null, or a value whose text is empty, stops the tracking. Whatever HeadData
-                // already holds is left as it is.
+                // already holds is dropped, since the lines no longer all share it.
                 if (obj == null || string.IsNullOrEmpty(obj.ToString()))
                 {
                     headFlag = false;
+                    headData = null;
                 }
                 if (!headFlag)
                 {
