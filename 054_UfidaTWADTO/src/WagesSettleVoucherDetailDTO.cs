@@ -483,6 +483,8 @@ namespace Ufida.T.WA.DTO
             { dto.project = (Ufida.T.AA.DTO.ProjectDTO)this.project.Clone(); }
 
             dto.personN = this.personN;
+            dto.amount = this.amount;
+            dto.idSalaryItem = this.idSalaryItem;
             dto.isAllYearTaxThreshold = this.isAllYearTaxThreshold;
             dto.taxCount = this.taxCount;
             // The nullable decimal wage items are value types, so plain assignment gives the copy
