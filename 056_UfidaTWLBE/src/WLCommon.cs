@@ -17,7 +17,7 @@ namespace Ufida.T.WL.BE
         {
             IFunctionEnable iService = ServiceFactory.getService<IFunctionEnable>();
             AccInformationDTO accInformation = iService.GetAccountInfo("SM", "WarehousingLogisticsWage");
-            if (accInformation != null)
+            if (accInformation != null && accInformation.EnablePeriod != null)
             {
                 return accInformation.EnablePeriod.BeginDate;
             }
