@@ -15,10 +15,10 @@ namespace Ufida.T.WL.BP
     {
         public static readonly ILog log = LogManager.GetLogger("LogTMSData.log", "");
         /// <summary>
-        /// Read once when the class is first touched, so every later call logs that first context
-        /// user, not whoever is current at the time of the call.
+        /// Read from the context on each access, so every call logs whoever is current at the time
+        /// of the call.
         /// </summary>
-        public static readonly UserInfo userInfo = TPContext.Current.User as UserInfo;
+        public static UserInfo userInfo { get { return TPContext.Current.User as UserInfo; } }
 
         #region 业务日志记录
 
