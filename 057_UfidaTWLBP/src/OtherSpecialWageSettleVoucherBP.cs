@@ -379,9 +379,11 @@ namespace Ufida.T.WL.BP
                     SyncDtoProperty(item);
                     // Create runs the save defaults and CheckCreate again on the grouped DTO.
                     Create(item);
-                    // A failed workflow submission comes back as a message and is not added to
-                    // errorList, so the voucher stays saved and is not reported as failed.
+                    // A failed workflow submission comes back as a message and is added to
+                    // errorList; the voucher stays saved and is reported as failed.
                     var message = CheckWFConditionPass(item);
+                    if (!string.IsNullOrEmpty(message))
+                        errorList.Add(new Exception(message));
                 }
                 catch (Exception ex)
                 {
