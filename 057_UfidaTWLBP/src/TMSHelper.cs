@@ -51,6 +51,7 @@ namespace Ufida.T.WL.BP
             try
             {
                 result = JsonConvert.DeserializeObject<TmsResponseEntity<T>>(successResult);
+                if (result == null) throw new JsonSerializationException("Empty response body");
 
             }
             catch (Exception ex)
