@@ -141,6 +141,7 @@ namespace Ufida.T.WL.DTO
             item.logisticsStatus = this.logisticsStatus;
             item.signedResason = this.signedResason;
             item.idDriver = this.idDriver;
+            item.driver = this.driver;
             // The change list is copied as is, so the copy reports the same pending changes as the
             // source.
             item.ChangedProperty.AddRange(this.ChangedProperty);
