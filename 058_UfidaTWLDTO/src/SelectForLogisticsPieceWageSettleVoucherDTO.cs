@@ -367,7 +367,7 @@ namespace Ufida.T.WL.DTO
         private string inventoryCode;
         public string InventoryCode
         {
-            get { return this.Inventory.Code; }
+            get { return this.inventoryCode ?? (this.Inventory != null ? this.Inventory.Code : null); }
             set { this.ToChanged("inventoryCode", this.inventoryCode, value); this.inventoryCode = value; }
         }
 
@@ -377,7 +377,7 @@ namespace Ufida.T.WL.DTO
         private string inventorySpecification;
         public string InventorySpecification
         {
-            get { return this.Inventory.Specification; }
+            get { return this.inventorySpecification ?? (this.Inventory != null ? this.Inventory.Specification : null); }
             set { this.ToChanged("inventorySpecification", this.inventorySpecification, value); this.inventorySpecification = value; }
         }
 
