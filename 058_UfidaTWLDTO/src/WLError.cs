@@ -14,7 +14,11 @@ namespace Ufida.T.WL.DTO
                 Msg = "仓储物流工资模块未启用，请联系管理员";
             }
             else
-                new Ufida.T.PBC.DTO.Error(code);
+            {
+                Ufida.T.PBC.DTO.Error error = new Ufida.T.PBC.DTO.Error(code);
+                Code = error.Code;
+                Msg = error.Msg;
+            }
 
         }
     }
