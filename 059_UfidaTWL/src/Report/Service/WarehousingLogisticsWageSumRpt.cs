@@ -35,7 +35,10 @@ namespace Ufida.T.WL.Report.Service
             {
                 sb.Append(sqlResult.OrderBySql);
             }
-            sb.Append(sqlResult.OrderBySql);
+            else
+            {
+                sb.Append(sqlResult.OrderBySql);
+            }
             return sb.ToString();
         }
         protected override SumReportSqlContext InitReportSqlContext(ReportQueryContext c)
