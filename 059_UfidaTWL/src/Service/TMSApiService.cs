@@ -596,7 +596,7 @@ namespace Ufida.T.WL.Service
                                 tempData.SignedAuxQuantity = detail.signed2Qty;
                                 tempData.SignedAuxIdUnit = detail.trans2UomId;
                             }
-                            tempData.SignedAuxUnit = GetUnitDTO(tempData.SignedAuxIdUnit);
+                            tempData.SignedAuxUnit = tempData.SignedAuxIdUnit == null ? null : GetUnitDTO(tempData.SignedAuxIdUnit);
                             tempData.SignedAuxUnitName = tempData.SignedAuxUnit?.Name;
 
                         }
@@ -622,7 +622,7 @@ namespace Ufida.T.WL.Service
                                 tempData.UnSignedBaseQuantity = detail.unsignedQty;
                             }
 
-                            tempData.UnSignedAuxUnit = GetUnitDTO(tempData.UnSignedAuxIdUnit);
+                            tempData.UnSignedAuxUnit = tempData.UnSignedAuxIdUnit == null ? null : GetUnitDTO(tempData.UnSignedAuxIdUnit);
                             tempData.UnSignedAuxUnitName = tempData.UnSignedAuxUnit?.Name;
                         }
                     }
@@ -744,10 +744,13 @@ namespace Ufida.T.WL.Service
 
                     tempDataDetailDTO.IdDepartment = item.Person.Department.ID;
                     tempDataDetailDTO.Department = item.Person.Department;
-                    tempDataDetailDTO.IdDistrict = item.Customer.District?.ID;
-                    tempDataDetailDTO.District = item.Customer.District;
-                    tempDataDetailDTO.ReceiveMode = item.Customer.ReceiveMode;
-                    tempDataDetailDTO.CustomerLabourPriceType = item.Customer.CustomerLabourPriceType;
+                    if (item.Customer != null)
+                    {
+                        tempDataDetailDTO.IdDistrict = item.Customer.District?.ID;
+                        tempDataDetailDTO.District = item.Customer.District;
+                        tempDataDetailDTO.ReceiveMode = item.Customer.ReceiveMode;
+                        tempDataDetailDTO.CustomerLabourPriceType = item.Customer.CustomerLabourPriceType;
+                    }
                     tempDataDetailDTO.Specification = tempDataDetailDTO.Inventory.Specification;
                     tempDataDetailDTO.DynamicPropertyKeys.AddRange(item.DynamicPropertyKeys);
                     tempDataDetailDTO.DynamicPropertyValues.AddRange(item.DynamicPropertyValues);
@@ -834,7 +837,7 @@ namespace Ufida.T.WL.Service
                                         // piece unit matches the auxiliary unit, auxiliary
                                         // quantities are used; otherwise the first transaction
                                         // unit is used.
-                                        if (idUnit.ID.ToString() == item.SignedAuxIdUnit.ToString())
+                                        if (idUnit.ID.ToString() == Convert.ToString(item.SignedAuxIdUnit))
                                         {
                                             tempDataDetailDTO.IdUnit = item.SignedAuxIdUnit;
                                             tempDataDetailDTO.Unit = item.SignedAuxUnit;
@@ -860,7 +863,7 @@ namespace Ufida.T.WL.Service
                                     else if (tempDataDetailDTO.LogisticsStatus.Id == WLOperateHelper.WL_NextDistRibution.Id
                                               || tempDataDetailDTO.LogisticsStatus.Id == WLOperateHelper.WL_Rejection.Id)
                                     {
-                                        if (idUnit.ID.ToString() == item.UnSignedAuxIdUnit.ToString())
+                                        if (idUnit.ID.ToString() == Convert.ToString(item.UnSignedAuxIdUnit))
                                         {
                                             tempDataDetailDTO.IdUnit = item.UnSignedAuxIdUnit;
                                             tempDataDetailDTO.Unit = item.UnSignedAuxUnit;
@@ -890,7 +893,7 @@ namespace Ufida.T.WL.Service
                                         // stays one row. Otherwise it is split into a signed row
                                         // and an abnormal row.
                                         if ((item.SignedAuxIdUnit != null && item.UnSignedAuxIdUnit == null) ||
-                                            (item.UnSignedAuxIdUnit != null && item.SignedAuxIdUnit.ToString() == item.UnSignedAuxIdUnit.ToString()))
+                                            (item.UnSignedAuxIdUnit != null && Convert.ToString(item.SignedAuxIdUnit) == item.UnSignedAuxIdUnit.ToString()))
                                         {
                                             if (idUnit.ID.ToString() == item.SignedAuxIdUnit.ToString())
                                             {
@@ -965,7 +968,7 @@ namespace Ufida.T.WL.Service
                                             // otherwise.
                                             tempDataDetailDTO2 = tempDataDetailDTO.Clone() as LogisticsPieceWageSettleVoucherDataDetailDTO;
 
-                                            if (idUnit.ID.ToString() == item.SignedAuxIdUnit.ToString())
+                                            if (idUnit.ID.ToString() == Convert.ToString(item.SignedAuxIdUnit))
                                             {
                                                 tempDataDetailDTO.IdUnit = item.SignedAuxIdUnit;
                                                 tempDataDetailDTO.Unit = item.SignedAuxUnit;
@@ -987,7 +990,7 @@ namespace Ufida.T.WL.Service
                                                                                 ruleSettingDTODTO.SignedQuantityMultiplier);
                                             }
 
-                                            if (idUnit.ID.ToString() == item.UnSignedAuxIdUnit.ToString())
+                                            if (idUnit.ID.ToString() == Convert.ToString(item.UnSignedAuxIdUnit))
                                             {
                                                 tempDataDetailDTO2.IdUnit = item.UnSignedAuxIdUnit;
                                                 tempDataDetailDTO2.Unit = item.UnSignedAuxUnit;
