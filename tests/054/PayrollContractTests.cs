@@ -29,6 +29,16 @@ namespace Ufida.T.Tests.WA
         }
 
         [Fact]
+        public void J199_header_takes_no_project_when_a_later_line_has_none()
+        {
+            WagesSettleVoucherDTO voucher = new WagesSettleVoucherDTO();
+            voucher.Details.Add(new WagesSettleVoucherDetailDTO { IdProject = 7 });
+            voucher.Details.Add(new WagesSettleVoucherDetailDTO());
+            voucher.SetHeadInfoByDetails();
+            Assert.Null(voucher.IdProject);
+        }
+
+        [Fact]
         public void J199_tax_table_must_start_at_zero_run_on_without_gaps_and_end_open()
         {
             Assert.True(Table("0", "3000", "3000", "").CheckDate());

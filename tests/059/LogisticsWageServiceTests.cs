@@ -290,6 +290,18 @@ namespace Ufida.T.Tests.WL
         }
 
         [Fact]
+        public void J208_a_budget_row_without_a_customer_or_with_two_units_besides_its_base_unit_is_priced()
+        {
+            db.executeNonQuery("insert into AA_Inventory (id, code, name, IsUseSettlePieceWage, idDriverPieceUnit, idunit, idinventoryclass) values (5, 'I05', '冰柜', 1, '94061', 1, 1);"
+                + "insert into AA_Person (id, code, name, iddepartment) values (7, 'P07', '王芳', 1); insert into AA_Partner (id, code, name) values (21, 'C21', '客户'); insert into SM_VoucherType (id, code, name) values (1, 'SA01', '销货单');"
+                + "insert into WL_DriverSalaryAccountingRuleSetting (id, LogisticsStatus, SignedQuantityMultiplier) values (1, '94051', 1); insert into WL_WarehousingLogisticsPriceSetting (id, LabourPrice, IdInventoryClass) values (1, 2, 1)");
+            Func<string, string> budget = fields => Rest("TMSApi.BudgetLogisticsSalaryByTmsData", new JObject { ["budgetDataStr"] = "{\"success\":true,\"data\":[{\"id\":41,\"employeeId\":7,\"productId\":5," + fields
+                + "\"refBoName\":\"SA01\",\"refVoucherCode\":\"SA-41\",\"signedDate\":\"2026-12-12T00:00:00\",\"baseUomId\":1,\"baseQty\":10,\"baseSignedQty\":10,\"signedQty\":10,\"logisticsStatusEnum\":\"SIGNED\"}]}" }.ToString(Newtonsoft.Json.Formatting.None));
+            Assert.Contains("\\\"LabourPrice\\\":2.0,", budget("\"transUomId\":1,"));
+            Assert.Contains("\\\"LabourPrice\\\":2.0,", budget("\"custVendorId\":21,\"transUomId\":2,\"trans2UomId\":3,\"signed2Qty\":10,"));
+        }
+
+        [Fact]
         public void J208_TMS_pull_without_an_answer_ends_in_WL_TMSInfo_00001_and_logs_the_request()
         {
             WithTms(Path.GetTempPath(), tms =>
@@ -339,6 +351,15 @@ namespace Ufida.T.Tests.WL
                 { SelectSql = "PieceWageSettle.VoucherTypeCode, count(*)", JoinSql = " from PBC_PieceWageSettle PieceWageSettle", WhereSql = " where 1=1", GroupBySql = "PieceWageSettle.VoucherTypeCode" } }).Data.Rows.Count;
             Assert.Equal(2, rows(Ufida.T.EAP.ReportModel.ReportType.Crosstab));
             Assert.Equal(1, rows(Ufida.T.EAP.ReportModel.ReportType.List));
+        }
+
+        [Fact]
+        public void J211_wage_reports_listed_in_an_order_run_in_that_order()
+        {
+            db.executeNonQuery("insert into PBC_PieceWageSettle (id, code, VoucherTypeCode) values (1, 'B', 'WL10'), (2, 'A', 'WL10')");
+            foreach (string report in new[] { "WL_WarehousingLogisticsWageSumRpt", "WL_WarehousingLogisticsWageDetailRpt" })
+                Assert.Equal("A", ReportEngine.Execute(new ReportQueryContext { ReportName = report, ReportType = Ufida.T.EAP.ReportModel.ReportType.List, SqlResult = new ReportSqlResult
+                    { SelectSql = "PieceWageSettle.code", JoinSql = " from PBC_PieceWageSettle PieceWageSettle", WhereSql = " where 1=1", OrderBySql = " order by PieceWageSettle.code" } }).Data.Rows[0][0]);
         }
 
         [Fact]
