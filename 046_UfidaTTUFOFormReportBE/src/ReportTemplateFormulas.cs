@@ -284,22 +284,26 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         public bool UpgradeTemplateFormula(string templateID)
         {
-            string selcetSql = "select TemplateID,FormulaText from TUFO_ReportTemplateFormulas where TemplateID ='" + EscapeSqlValue(templateID) + "'";
+            string selcetSql = "select TemplateID,FormulaText,Sheet from TUFO_ReportTemplateFormulas where TemplateID ='" + EscapeSqlValue(templateID) + "'";
             var dataTable = GetData(selcetSql);
             if (dataTable.DataTable != null && dataTable.DataTable.Rows.Count > 0)
             {
-                var updateSql = "update TUFO_ReportTemplateFormulas set  FormulaText =@formulatxt where TemplateID ='" + EscapeSqlValue(templateID) + "'";
+                var updateSql = "update TUFO_ReportTemplateFormulas set  FormulaText =@formulatxt where TemplateID ='" + EscapeSqlValue(templateID) + "' and Sheet=@sheet";
                 try
                 {
 
-                    var sqlPara = new SqlParameter[]
+                    foreach (DataRow row in dataTable.DataTable.Rows)
                     {
-                        new SqlParameter("@formulatxt",SqlDbType.Text,-1)
-                    };
-                    // Only the first row's FormulaText is converted. The update has no Sheet
-                    // filter, so every sheet of the template receives that converted text.
-                    sqlPara[0].Value = TUFOCommonUtil.GetNewXML(dataTable.DataTable.Rows[0]["FormulaText"].ToString());
-                    this.ExecuteQuery(updateSql, sqlPara);
+                        var sqlPara = new SqlParameter[]
+                        {
+                            new SqlParameter("@formulatxt",SqlDbType.NText,-1),
+                            new SqlParameter("@sheet",SqlDbType.Int)
+                        };
+                        // Each row's FormulaText is converted and written back to its own sheet.
+                        sqlPara[0].Value = TUFOCommonUtil.GetNewXML(row["FormulaText"].ToString());
+                        sqlPara[1].Value = row["Sheet"];
+                        this.ExecuteQuery(updateSql, sqlPara);
+                    }
 
                     // The flag is set after the formula text is written, so a failure in the first
                     // write leaves the flag unchanged.
