@@ -127,7 +127,7 @@ namespace Ufida.T.EAP.FormReport.BE
                                 break;
                             }
                         }
-                        Command.commit();
+                        if (i > 0) Command.commit();
                     }
                     catch (System.Exception ex)
                     {
@@ -225,11 +225,13 @@ namespace Ufida.T.EAP.FormReport.BE
                         // pass, once per sheet in the list.
                         Command.executeNonQuery("Update EAP_ReportData Set TemplateChanged=" + Convert.ToInt32(TemplateChangeFlagDTO.TemplateModuleChanged) + " Where TemplateId=@TemplateID", this.CreateSqlParameter(modelDTO));
                     }
-                    Command.commit();
-
                     // The cache is replaced with the caller's list as given, not with rows read
-                    // back from the table.
-                    this.UpdateCache(modelList,templateId);
+                    // back from the table, and only when every sheet was updated.
+                    if (i > 0)
+                    {
+                        Command.commit();
+                        this.UpdateCache(modelList,templateId);
+                    }
                 }
                 catch (System.Exception ex)
                 {

@@ -152,9 +152,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                         }
                     }
 
-                    // Commit is also reached after the rollback above, on a transaction that has
+                    // Commit is skipped after the rollback above, since that transaction has
                     // already ended.
-                    cmd.commit();
+                    if (i > 0) cmd.commit();
 
                 }
                 catch (Exception _Err)
@@ -266,11 +266,12 @@ namespace Ufida.T.TUFO.FormReport.BE
                     }
                 }
 
-                cmd.commit();
-
-                // The cache is refreshed even when the loop rolled back, because this line runs
-                // regardless of i.
-                UpdateCache(modelList, templateId);
+                // After the rollback above, neither the commit nor the cache refresh runs.
+                if (i > 0)
+                {
+                    cmd.commit();
+                    UpdateCache(modelList, templateId);
+                }
 
             }
             catch (Exception _Err)
