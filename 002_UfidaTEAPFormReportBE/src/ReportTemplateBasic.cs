@@ -102,14 +102,18 @@ namespace Ufida.T.EAP.FormReport.BE
                     //只有更新成功才需要刷新缓存
                     if (intReturnValue > 0)
                     {
-                        UpdateCache(_ReportTemplateBasicDTO);
                         new FormReportAuth().UpdateMenuCode(_ReportTemplateBasicDTO);
                     }
                 Command.commit();
+                if (intReturnValue > 0)
+                {
+                    UpdateCache(_ReportTemplateBasicDTO);
+                }
             }
             catch(Exception e)
             {
                 Command.rollback();
+                WiteLog("BE:" + GetType().Name.ToString() + " at Update(ReportTemplateBasicDTO _ReportTemplateBasicDTO)" + e.ToString());
                 intReturnValue = 0;
             }
             if (intReturnValue <= 0)
@@ -661,7 +665,7 @@ namespace Ufida.T.EAP.FormReport.BE
         {
             string selectSql = GetSelectSqlMain() + " a"
                 + "   inner join(select ID as b_TypeId from EAP_ReportType where SubSysId='" + CurrentSubSys.ToString() + "') b on a.TypeID=b.b_TypeId"
-                + " inner join (Select TemplateId as c_TemplateId From EAP_ReportBasic) c on a.TemplateID=c.c_TemplateId "
+                + " inner join (Select distinct TemplateId as c_TemplateId From EAP_ReportBasic) c on a.TemplateID=c.c_TemplateId "
                 + "Where a.IsVisible=1 Order By a.Code ASC ";
             UFTable myTable = GetData(selectSql);
             List<ReportTemplateBasicDTO> reportTemplateBasicDTOList = FormReportAdapter<ReportTemplateBasicDTO>.AdaptToList(myTable);

@@ -85,7 +85,8 @@ namespace Ufida.T.TUFO.FormReport.BE
                 }
             }
             // Clears the Hashtable returned by the cache manager after the check.
-            table.Clear();
+            if (table != null)
+                table.Clear();
         }
         #endregion
 
@@ -476,6 +477,8 @@ namespace Ufida.T.TUFO.FormReport.BE
                 throw new BusinessException("FP0019");
             }
             ReportTemplateBasicDTO _ReportTemplateBasicDTO_Temp = GetTemplateBasicByTemplateID(templateID);
+            if (_ReportTemplateBasicDTO_Temp == null)
+                return false;
             if (_ReportTemplateBasicDTO_Temp.IsSysTemplate)
                 throw new BusinessException("FPTool0050", _ReportTemplateBasicDTO_Temp.Name);
             return true;
@@ -512,7 +515,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 // The row update, menu code update and report SubSysId update share one
                 // transaction. Any exception rolls all of them back and makes the method return
-                // false, although the cache may already hold the new DTO.
+                // false; the cache is updated only after the commit.
                 Command.beginTransaction();
                 string _SqlString = string.Empty;
                 _SqlString = SqlStringHelper(BEOperateType.Update, _ReportTemplateBasicDTO);
@@ -520,15 +523,19 @@ namespace Ufida.T.TUFO.FormReport.BE
                 //执行修改后代码
                 if (result > 0)
                 {
-                    UpdateCache(_ReportTemplateBasicDTO);
                     new FormReportAuth().UpdateMenuCode(_ReportTemplateBasicDTO);
                     Command.executeNonQuery("update TUFO_ReportBasic set SubSysId='" + EscapeSqlValue(_ReportTemplateBasicDTO.SubSysId) + "' where TemplateId=N'" + EscapeSqlValue(_ReportTemplateBasicDTO.TemplateID) + "'");
                 }
                 Command.commit();
+                if (result > 0)
+                {
+                    UpdateCache(_ReportTemplateBasicDTO);
+                }
             }
-            catch
+            catch (Exception ex)
             {
                 Command.rollback();
+                WiteLog("BE:" + GetType().Name.ToString() + " at Update(ReportTemplateBasicDTO _ReportTemplateBasicDTO)" + ex.ToString());
                 result = 0;
             }
 
@@ -615,7 +622,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     _StringBuilder.Append(EscapeSqlValue(_ReportTemplateBasicDTO.InSubSys));
                     _StringBuilder.Append("',");
                     // For Create, an empty CopyFrom is stored as NULL; a null CopyFrom throws.
-                    // Update instead stores NULL for null or one-character values.
+                    // Update instead stores NULL for null or empty values.
                     if (_ReportTemplateBasicDTO.CopyFrom.Length > 0)
                     {
                         _StringBuilder.Append("'");
@@ -685,7 +692,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     _StringBuilder.Append("',");
                     _StringBuilder.Append("CopyFrom");
                     _StringBuilder.Append("=");
-                    if (_ReportTemplateBasicDTO.CopyFrom != null && _ReportTemplateBasicDTO.CopyFrom.Length > 1)
+                    if (_ReportTemplateBasicDTO.CopyFrom != null && _ReportTemplateBasicDTO.CopyFrom.Length > 0)
                     {
                         _StringBuilder.Append("'");
                         _StringBuilder.Append(EscapeSqlValue(_ReportTemplateBasicDTO.CopyFrom));
@@ -958,7 +965,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             // drops the rest.
             string sql = GetSelectSqlMain() + " a   inner join"
                 +"(select ID as b_TypeId from TUFO_ReportType where SubSysId=N'" + CurrentSubSys.ToString() + "') b on a.TypeID=b.b_TypeId"
-                +" inner join (Select TemplateId as c_TemplateId From TUFO_ReportBasic) c on a.TemplateID=c.c_TemplateId"
+                +" inner join (Select distinct TemplateId as c_TemplateId From TUFO_ReportBasic) c on a.TemplateID=c.c_TemplateId"
                 + " Where a.IsVisible=1 Order By a.Code ASC ";
             UFTable _UFTable = GetData(sql);
             List<ReportTemplateBasicDTO> _List = FormReportAdapter<ReportTemplateBasicDTO>.AdaptToList(_UFTable);
