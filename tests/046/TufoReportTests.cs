@@ -97,6 +97,32 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal(0L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchItem_Ext where Id < 90000) + (select count(*) from EAP_SearchItemCtrlInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanItem_Ext where Id < 90000)"));
         }
 
+        [Fact] // J160: an update keeps a one-digit copy source; a template with two reports is listed once
+        public void AnUpdatedCopyKeepsItsSourceAndIsListedOnce()
+        {
+            ReportTemplateBasicDTO source = Template("资产负债表"), t = Template("利润表");
+            t.CopyFrom = source.TemplateID;
+            t.IsVisible = true;
+            Assert.True(new ReportTemplateBasic().Update(t));
+            Assert.Equal(source.TemplateID, ReportWorld.Value("select CopyFrom from TUFO_ReportTemplateBasic where TemplateID=@id", new SqlParameter("@id", t.TemplateID)).ToString());
+            Report(t, 1, 2, 3);
+            Report(t, 4, 5, 6);
+            Assert.Single(new ReportTemplateBasic().GetTemplateBasicByTable(ReportSubSysDTO.GL));
+        }
+
+        [Fact] // J163: a category moves under a parent whose id has one digit
+        public void ACategoryMovesUnderItsNewParent()
+        {
+            ReportTypeDTO a = new ReportTypeDTO { TypeName = "资产类", TypeCode = "01", SubSysId = "GL", TypeLevel = 1 }, b = new ReportTypeDTO { TypeName = "负债类", TypeCode = "02", SubSysId = "GL", TypeLevel = 1 };
+            Assert.True(new ReportType().Create(a));
+            Assert.True(new ReportType().Create(b));
+            ReportTypeDTO c = new ReportTypeDTO { TypeName = "流动资产", TypeCode = "0101", ParentID = a.TypeID, SubSysId = "GL", TypeLevel = 2 };
+            Assert.True(new ReportType().Create(c));
+            c.ParentID = b.TypeID;
+            Assert.True(new ReportType().Update(c));
+            Assert.Equal(b.TypeID, ReportWorld.Value("select IDParent from TUFO_ReportType where ID=@id", new SqlParameter("@id", c.TypeID)).ToString());
+        }
+
         private class Converter : ITemplateService
         {
             public Dictionary<string, Cell2000Net> Converted;
@@ -145,6 +171,17 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.False(new ReportEntity().DeleteReport(gone));
             Assert.Equal(gone, Report(t, 7, 8, 9, "KeyYear=2027"));
             Assert.Equal("2027", Assert.Single(new ReportKeyWordsData().GetReportKeyWrodsDataByReportID(gone)).KeyValue);
+        }
+
+        [Fact] // J162: a check may name a cell twice; a report's second sheet is saved beside its first
+        public void ACellNamedTwiceIsCheckedAndASecondSheetIsSaved()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            Assert.True(new ReportFormulaCheck().CreateBaseFormulaCheck(new ReportFormulaCheckDTO { ID = "1", TemplateID = t.TemplateID, CheckName = "c", Formulas = "a1+a1=b1", ErrDescript = "a1+a1<>b1", CheckType = FormulaCheckTypeDTO.Base }));
+            string id = Report(t, 1, 2, 3);
+            Assert.Empty(new ReportData().CheckReportData(id));
+            Assert.True(new ReportData().Update(new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, Sheet = 1, SheetName = "Sheet2", ReportData = "<cells/>", Rows = 1, Cols = 3 } }));
+            Assert.Equal("2", ReportWorld.Value("select count(*) from TUFO_ReportData where ReportID=@id", new SqlParameter("@id", id)).ToString());
         }
 
         [Fact] // J163
