@@ -78,6 +78,22 @@ namespace Ufida.T.Tests.Tool.Upgrade.HKJAPI
             Assert.Equal(5, standIn.Requests.Count);
         }
 
+        // 同一实例再次取数：参数按键覆盖，从第一页重新翻页
+        [Fact]
+        public void AnApiInstanceCanBeCalledAgain()
+        {
+            start();
+            DocApi docApi = new DocApi("hkj1", "nt-001");
+            docApi.GetResultList("b1", "202401", "202402");
+            Assert.Equal(3, docApi.GetResultList("b1", "202401", "202402").Count);
+            InvoiceApi invoiceApi = new InvoiceApi("hkj1", "nt-001");
+            invoiceApi.GetResultList("b1", "OUT", "202401", "202402");
+            Assert.Equal(2, invoiceApi.GetResultList("b1", "OUT", "202401", "202402").Count);
+            QueryBookApi queryBookApi = new QueryBookApi("hkj1", "nt-001", "0");
+            queryBookApi.GetDetailBookInfo("b1");
+            Assert.NotNull(queryBookApi.GetDetailBookInfo("b1"));
+        }
+
         // 失败一律返回 null：无此组织的数据（404）
         [Fact]
         public void BookListIsNullWhenTheServiceFails()

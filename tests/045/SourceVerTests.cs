@@ -44,6 +44,15 @@ namespace Ufida.T.Tests.Tool.Upgrade.SourceVer
             Assert.Equal("UFSystem", Common.BakSystemDbInitialCatalog);
         }
 
+        // J159: 版本按各段数字比较：10.0 比 9.0 新，需要升级，要查备份库
+        [Fact]
+        public void ATwoDigitMajorVersionNeedsTheUpgrade()
+        {
+            reset("10.0", "9.0");
+            Assert.Throws<InvalidOperationException>(() => Common.BakSysDataExist());
+            Assert.Throws<InvalidOperationException>(() => Common.BakDataExist());
+        }
+
         // J159: 需要升级时查备份库、写版本号都要连接服务器
         [Fact]
         public void BackupCheckAndVersionStampNeedTheServer()
