@@ -195,7 +195,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("没有调用此接口的权限！", Assert.Throws<Exception>(() => new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "", false)).Message);
             SignIn("admin");
             Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "", false));
-            Assert.Equal("False", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)); // a data source given finds no account
+            Assert.Equal("True", new Ufida.T.SM.UIP.Tool.AccountClearControler().ExecClear("1", "演示账套", "/tmp", "acc001", false)); // a data source given is cleared as given
         }
 
         [Fact]
@@ -250,6 +250,24 @@ namespace Ufida.T.Tests.SMUIP
             var data = new Dictionary<string, object> { { "Year", "2026" }, { "EnablePeriod", "1" }, { "Period", "13" }, { "StartDate", "2026-01-01" } };
             var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.CreateAccount.CreateAccountDurationEditController(), "PeriodChangedAction", data);
             Assert.EndsWith("11,2026-11-01,2026-11-30;12,2026-12-01,2026-12-29;13,2026-12-30,2026-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+        }
+
+        [Fact]
+        public void J098_moving_a_periods_end_in_the_wizard_spreads_the_later_periods_over_the_rest_of_the_year()
+        {
+            var data = new Dictionary<string, object>(Periods("2026", "1,2026-01-01,2026-02-28,true", "2,2026-03-01,2026-08-31,true", "3,2026-09-01,2026-12-31,true")) { { "EnablePeriod", "1" }, { "Period", "3" }, { "StartDate", "2026-01-01" }, { "CurrentRow", "1" }, { "RowEndDate", "2026-02-28" } };
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.CreateAccount.CreateAccountDurationEditController(), "PeriodEndDateChangedAction", data);
+            Assert.Equal("1,2026-01-01,2026-02-28;2,2026-03-01,2026-03-31;3,2026-04-01,2026-12-31", Rows(ctx.ResponseData.Data, "periodNumber", "startDate", "endDate"));
+        }
+
+        [Fact]
+        public void J098_fewer_periods_than_the_enabled_one_enable_the_period_of_today_and_leave_it_editable()
+        {
+            DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            var data = new Dictionary<string, object> { { "Year", month.Year.ToString() }, { "EnablePeriod", "3" }, { "Period", "2" }, { "StartDate", month.ToString("yyyy-MM-dd") } };
+            var ctx = Run(new Ufida.T.SM.UIP.SetupAccount.CreateAccount.CreateAccountDurationEditController(), "PeriodChangedAction", data);
+            Assert.Equal("1", ctx.ResponseData.Infomation["EnablePeriod"]);
+            Assert.Equal("1,true;2,true", Rows(ctx.ResponseData.Data, "periodNumber", "editable"));
         }
 
         [Fact]
