@@ -161,6 +161,29 @@ namespace Ufida.T.Tests.SyncTool
         }
 
         [Fact]
+        public void J145_voucher_page_presets_the_login_period_also_on_its_last_day()
+        {
+            ServiceFactory.Register(typeof(IPeriodService), new Answer(typeof(IPeriodService), new List<PeriodDTO> { new PeriodDTO { CurrentYear = 2026, CurrentPeriod = 12, BeginDate = new DateTime(2026, 12, 1), EndDate = new DateTime(2026, 12, 31) } }).GetTransparentProxy());
+            cfg.AimAcc.LoginTime = "2026-12-31";
+            SyncController wizard = new SyncController(cfg, new SyncConfig());
+            wizard.Show(0);
+            Assert.Equal("2026.12", Field<ComboBox>(wizard.CurrentForm, "cb_Perid").Text);
+        }
+
+        [Fact]
+        public void J146_archive_page_maps_a_voucher_type_to_the_target_one_that_differs_only_in_case()
+        {
+            SyncServiceTests.Sql("SrcDs", "update AA_DocType set name='Pz'");
+            SyncServiceTests.Sql("DstDs", "update AA_DocType set name='PZ'");
+            SyncController wizard = new SyncController(cfg, new SyncConfig());
+            wizard.Show(1);
+            Assert.Equal("PZ", Field<DataGridView>(wizard.CurrentForm, "dataGridView1").Rows[0].Cells[1].Value);
+            Field<CheckBox>(wizard.CurrentForm, "cb_BaseDoc").Checked = true;
+            Click(wizard.CurrentForm, "btnNext_Click");
+            Assert.Equal("Pz|PZ", cfg.AA.AADocType);
+        }
+
+        [Fact]
         public void J151_a_wrong_password_is_shown_as_a_message_and_the_tool_ends()
         {
             string[] args = { cfg.SourceAcc.ServerIP, cfg.SourceAcc.Acc, cfg.AimAcc.ServerIP, cfg.AimAcc.Acc, "demo", "bad", "2026-12-13", "autorun" };
