@@ -140,34 +140,7 @@ namespace Ufida.T.UIP.Util
             {
                 return "null";
             }
-            return "\"" + Escape(obj.ToString()) + "\"";
-        }
-
-        private static string Escape(string s)
-        {
-            StringBuilder b = new StringBuilder(s.Length);
-            foreach (char c in s)
-            {
-                switch (c)
-                {
-                    case '"': b.Append("\\\""); break;
-                    case '\\': b.Append("\\\\"); break;
-                    case '\n': b.Append("\\n"); break;
-                    case '\r': b.Append("\\r"); break;
-                    case '\t': b.Append("\\t"); break;
-                    default:
-                        if (c < ' ' || c == '<' || c == '>' || c == '&' || c == '\u2028' || c == '\u2029')
-                        {
-                            b.Append("\\u" + ((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            b.Append(c);
-                        }
-                        break;
-                }
-            }
-            return b.ToString();
+            return "\"" + System.Web.HttpUtility.JavaScriptStringEncode(obj.ToString()) + "\"";
         }
     }
 
