@@ -815,7 +815,7 @@ namespace Ufida.T.EAP.Mutex.BE
             UserInfo currUser = TPContext.Current.User as UserInfo;
             MutexMsgInfo mmInfo = new MutexMsgInfo();
             // Multi-organization mode is read on every call, even when no in-account rule exists.
-            bool isOraginOrMutex = (ServiceFactory.getService<IAccountService>()).IsMultiOrgan();
+            bool isOraginOrMutex = ServiceFactory.getService<IAccountService>().IsMultiOrgan();
             string accountInnerMutexFunctionKey = MutexContentCacheManager.GetAccountInnerMutexRelation(dataSource, functionTag);
 
             if (!string.IsNullOrEmpty(accountInnerMutexFunctionKey))

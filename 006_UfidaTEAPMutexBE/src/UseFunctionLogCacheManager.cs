@@ -490,7 +490,7 @@ namespace Ufida.T.EAP.Mutex.BE
         /// <returns>并发数量列表</returns>
         public static DataTable GetDataTableExt(string strWhere, int  cacc_num)
         {
-            IAccount account = ServiceFactory.getService<IAccount>() as IAccount;
+            IAccount account = ServiceFactory.getService<IAccount>();
             AccountStruct accStruct = null;
             if (cacc_num != 0)
             {

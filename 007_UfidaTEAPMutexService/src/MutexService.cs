@@ -1707,7 +1707,7 @@ namespace Ufida.T.EAP.Mutex.Service
             DBSession session = null;
             // The session is tied to the data source that owns acc_num. An unknown account number
             // fails here, before the try block.
-            session = DBSessionFactory.getUserCtrlTranSession((ServiceFactory.getService<IAccount>()).GetAccountByAccNum(acc_num).DsName);
+            session = DBSessionFactory.getUserCtrlTranSession(ServiceFactory.getService<IAccount>().GetAccountByAccNum(acc_num).DsName);
 
             string strwhere = string.Empty;
 

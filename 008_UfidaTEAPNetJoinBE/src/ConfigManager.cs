@@ -599,7 +599,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
             // This runs outside the lock and outside the try, so a failing service call propagates
             // to LoadConfig.
-            PatchBuildInfo buildInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetPatchBuildInfo();
+            PatchBuildInfo buildInfo = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>().GetPatchBuildInfo();
             // This local shadows the static field. The static item is reached explicitly as
             // ConfigManager.item at the end.
             TPServerDTO item = new TPServerDTO();
@@ -895,9 +895,9 @@ namespace Ufida.T.EAP.NetJoin.BE
             List<EnterpriseInfo> entList = new List<EnterpriseInfo>();
             try
             {
-                List<Tuple<string, string, string>> entCollection = (ServiceFactory.getService<ICSPService>()).GetAccountOrgInfo(version, ref appKey);
+                List<Tuple<string, string, string>> entCollection = ServiceFactory.getService<ICSPService>().GetAccountOrgInfo(version, ref appKey);
                 
-                PatchBuildInfo compInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetPatchBuildInfo();
+                PatchBuildInfo compInfo = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>().GetPatchBuildInfo();
                
                 foreach (Tuple<string, string, string> ent in entCollection)
                 {

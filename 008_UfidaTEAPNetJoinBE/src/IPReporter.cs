@@ -77,7 +77,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private string PublishData(List<EnterpriseInfo> list)
         {
-            string outUrl = (ServiceFactory.getService<ISystemOptionService>()).GetValue("tplussite");
+            string outUrl = ServiceFactory.getService<ISystemOptionService>().GetValue("tplussite");
             string ret = string.Empty;
             // Market deployments publish one company at a time, each to its own region's URL;
             // other deployments send the whole list to one URL.

@@ -466,7 +466,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         {
             string[] tplusDomain = new string[3];
             #region  基础代码
-            Dictionary<string, string> domianTemp = (ServiceFactory.getService<IDomainManager>()).GetDomainInfor();
+            Dictionary<string, string> domianTemp = ServiceFactory.getService<IDomainManager>().GetDomainInfor();
             if (domianTemp != null && domianTemp.Count > 0)
             {
                 if (domianTemp.ContainsKey("lanmeriaUserId") && domianTemp.ContainsKey("accessToken")

@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 		/// </summary>
 		static SearchPlanSaver()
 		{
-			SearchPlanSaver.aserver = (ServiceFactory.getService<IPeriodService>());
+			SearchPlanSaver.aserver = ServiceFactory.getService<IPeriodService>();
 			SearchPlanSaver.accService = ServiceFactory.getService<IAccountOptionService>();
 			SearchPlanSaver.log = LogManager.GetLogger("SearchPlanSaver");
 		}
@@ -1499,7 +1499,7 @@ namespace Ufida.T.EAP.QueryExt.BP
 		/// </summary>
 		private ISearchPlanExtender GetExPlanServiceObj(string searchName)
 		{
-			ISearchExtCfg cfgService = (ServiceFactory.getService<ISearchExtCfg>());
+			ISearchExtCfg cfgService = ServiceFactory.getService<ISearchExtCfg>();
 			ISearchPlanExtender rstService = null;
 			try
 			{

@@ -1351,7 +1351,7 @@ namespace Ufida.T.EAP.SearchControl
         private IList<string> GetCanMatrixFieldNameList(string searchName)
         {
             // The empty second argument is passed on to the service as it stands.
-            return (ServiceFactory.getService<IReportFilterItem>()).GetCanMatrixFieldNameList(searchName, string.Empty);
+            return ServiceFactory.getService<IReportFilterItem>().GetCanMatrixFieldNameList(searchName, string.Empty);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Ufida.T.EAP.SearchControl
         /// <summary>
         /// 报表引擎服务
         /// </summary>
-        private IReportService reportService = Ufida.T.EAP.Aop.ServiceFactory.getService<IReportService>() as IReportService;
+        private IReportService reportService = Ufida.T.EAP.Aop.ServiceFactory.getService<IReportService>();
 
         private AdvancedSearchControlFooterTemplateContainer container;
 

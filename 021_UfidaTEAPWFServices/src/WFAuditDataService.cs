@@ -229,7 +229,7 @@ namespace Ufida.T.EAP.WF.Services {
                     needGetUserIdByPositions.Add(new WFAuditor(departmentId, position));
                 }
             }
-            var positionUsers = (ServiceFactory.getService<IWFAuditService>()).GetDepPositionUsers(needGetUserIdByPositions);
+            var positionUsers = ServiceFactory.getService<IWFAuditService>().GetDepPositionUsers(needGetUserIdByPositions);
 
             //将岗位信息获取的所有用户id加入指定用户id集合
             foreach (DepPositionUsers dp in positionUsers) {

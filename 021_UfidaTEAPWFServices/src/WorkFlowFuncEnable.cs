@@ -65,7 +65,7 @@ namespace Ufida.T.EAP.WF.Services
             }
         }
 
-        private IMenuService MenuService = ServiceFactory.getService<IMenuService>() as IMenuService;
+        private IMenuService MenuService = ServiceFactory.getService<IMenuService>();
 
 
 

@@ -69,7 +69,7 @@ namespace Ufida.T.IR.BP
                 ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
                 // Quotes in the account number are doubled before being embedded in the filter
                 // string. If several partners share the account, the first match is used.
-                IList partnerList = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
+                IList partnerList = ServiceFactory.getService<IPartnerService>().FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
                 if (partnerList.Count > 0)
                 {
                     Ufida.T.AA.DTO.PartnerDTO partner = partnerList[0] as Ufida.T.AA.DTO.PartnerDTO;

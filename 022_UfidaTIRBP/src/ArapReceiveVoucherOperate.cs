@@ -68,7 +68,7 @@ namespace Ufida.T.IR.BP
                 ArapReceivePaymentDTO dto = (ArapReceivePaymentDTO)toDTO;
                 // Finds the partner by the counterparty bank account, with quotes doubled. Takes
                 // the first match and fails if there is none.
-                IList partnerList = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='"+ (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
+                IList partnerList = ServiceFactory.getService<IPartnerService>().FindList("PartnerBankInfoDTOs.PartnerBankAccount='"+ (bEIBankAccountStatementDTO.CpAccountNo ?? string.Empty).Replace("'", "''") + "'");
                 if (partnerList.Count > 0)
                 {
                     Ufida.T.AA.DTO.PartnerDTO partner = partnerList[0] as Ufida.T.AA.DTO.PartnerDTO;

@@ -90,7 +90,7 @@ namespace Ufida.T.IR.BP
 
                 // Single quotes are doubled so an account number holding a quote stays inside the
                 // filter literal.
-                var partnerlist = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
+                var partnerlist = ServiceFactory.getService<IPartnerService>().FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
 
                 // When several partners share the counterparty account, the first one returned is
                 // used.
@@ -193,8 +193,8 @@ namespace Ufida.T.IR.BP
         public override void Create(EAP.Domains.DTO toDTO)
         {
             ArapReceivePaymentDTO receiveDTO = (ArapReceivePaymentDTO)toDTO;
-            (ServiceFactory.getService<IArapReceivePayment>()).Create(receiveDTO);
-            (ServiceFactory.getService<IArapCommon>()).submit("ARAP01", receiveDTO);
+            ServiceFactory.getService<IArapReceivePayment>().Create(receiveDTO);
+            ServiceFactory.getService<IArapCommon>().submit("ARAP01", receiveDTO);
         }
 
         /// <summary>
@@ -344,7 +344,7 @@ namespace Ufida.T.IR.BP
                 BEIBankAccountStatementDTO from = (BEIBankAccountStatementDTO)fromDTO;
                 ArapReceivePaymentDTO to = (ArapReceivePaymentDTO)toDTO;
 
-                var partnerlist = (ServiceFactory.getService<IPartnerService>()).FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
+                var partnerlist = ServiceFactory.getService<IPartnerService>().FindList("PartnerBankInfoDTOs.PartnerBankAccount='" + Convert.ToString((object)from.CpAccountNo).Replace("'", "''") + "'");
 
                 if (partnerlist.Count > 0)
                 {
@@ -433,8 +433,8 @@ namespace Ufida.T.IR.BP
         public override void Create(EAP.Domains.DTO toDTO)
         {
             ArapReceivePaymentDTO receiveDTO = (ArapReceivePaymentDTO)toDTO;
-            (ServiceFactory.getService<IArapReceivePayment>()).Create(receiveDTO);
-            (ServiceFactory.getService<IArapCommon>()).submit("ARAP02", receiveDTO);
+            ServiceFactory.getService<IArapReceivePayment>().Create(receiveDTO);
+            ServiceFactory.getService<IArapCommon>().submit("ARAP02", receiveDTO);
         }
 
         private void setDTOFromWLDZDSetDTO(EAP.Domains.DTO fromDTO, EAP.Domains.DTO toDTO, IRReconciliationSchemeDTO schemeDTO)

@@ -39,8 +39,8 @@ namespace Ufida.T.IR.BP
             {
                 toDTO = new EAP.Domains.DTO();
             }
-            (ServiceFactory.getService<IDataTranslateEngine>()).TranslateVoucher(schemeDTO.TranslateCode, fromDTO, toDTO);
-            (ServiceFactory.getService<IDTOPersisterHelper>()).SyncDocDto(toDTO);
+            ServiceFactory.getService<IDataTranslateEngine>().TranslateVoucher(schemeDTO.TranslateCode, fromDTO, toDTO);
+            ServiceFactory.getService<IDTOPersisterHelper>().SyncDocDto(toDTO);
             return toDTO;
         }
 

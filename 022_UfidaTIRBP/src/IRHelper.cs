@@ -656,7 +656,7 @@ namespace Ufida.T.IR.BP
             int recordCount;
             // FindFirst is given a filter expression in terms of the DTO property,
             // VoucherTypeDTO.VoucherName, not a SQL column.
-            return (VoucherTypeDTO)(ServiceFactory.getService<IVoucherTypeService>()).FindFirst(out recordCount, new VoucherTypeDTO(), "VoucherTypeDTO.VoucherName = '" + SqlEscape(voucherName) + "'", 0);
+            return (VoucherTypeDTO)ServiceFactory.getService<IVoucherTypeService>().FindFirst(out recordCount, new VoucherTypeDTO(), "VoucherTypeDTO.VoucherName = '" + SqlEscape(voucherName) + "'", 0);
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace Ufida.T.IR.BP
         public Dictionary<string, Object> getVoucherInfo(string voucherName)
         {
             Dictionary<string, Object> vouKeyInfo = new Dictionary<string, Object>();
-            var vou = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
+            var vou = ServiceFactory.getService<IVoucherService>().getVoucherInfo(voucherName);
             if (vou != null)
             {
                 Dictionary<string, LabelControlInfo> keyValuesControls = new Dictionary<string, LabelControlInfo>();
@@ -701,7 +701,7 @@ namespace Ufida.T.IR.BP
         public static Dictionary<string, VoucherDetailsInfo> getVoucherInfoToKeys(string voucherName)
         {
             Dictionary<string, VoucherDetailsInfo> dicVouKeyInfo = null;
-            var vou = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
+            var vou = ServiceFactory.getService<IVoucherService>().getVoucherInfo(voucherName);
             if (vou != null)
             {
                 dicVouKeyInfo = new Dictionary<string, VoucherDetailsInfo>();

@@ -1691,7 +1691,7 @@ namespace Ufida.T.IR.BP
             }
             else
             {
-                IRReconciliationSchemeDTO dto = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
+                IRReconciliationSchemeDTO dto = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(schemeCode);
                 if (dto != null)
                 {
                     UFTable uf = dbSession.findTable("select * from IR_OppTcVoucherContrastViewSetCode where OppVoucher = '" + dto.FromVoucher +
@@ -1889,7 +1889,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public string GetCreateRuleFromSchemeCode(string schemeCode)
         {
-            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO irReconciliationSchemeDTO = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(schemeCode);
             // Returns "checked" only when the flag id equals "57674"; any other id gives
             // "unchecked".
             string strSuccessCreateFlag = irReconciliationSchemeDTO.SuccessCreateFlag.Id == "57674" ? "checked" : "unchecked";
@@ -1903,7 +1903,7 @@ namespace Ufida.T.IR.BP
         /// <returns></returns>
         public string GetCreatedOppVoucherIDs(string schemeCode)
         {
-            IRReconciliationSchemeDTO irReconciliationSchemeDTO = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO irReconciliationSchemeDTO = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(schemeCode);
             string strIDs = string.Empty;
             if (irReconciliationSchemeDTO != null)
             {

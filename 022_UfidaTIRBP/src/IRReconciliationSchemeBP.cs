@@ -56,7 +56,7 @@ namespace Ufida.T.IR.BP
         public Dictionary<string, object> getVoucherInfo(string voucherName)
         {
             Dictionary<string, object> dic = new Dictionary<string, object>();
-            var voucherInfo = (ServiceFactory.getService<IVoucherService>()).getVoucherInfo(voucherName);
+            var voucherInfo = ServiceFactory.getService<IVoucherService>().getVoucherInfo(voucherName);
             if (voucherInfo != null)
             {
                 Dictionary<string, LabelControlInfo> keyValuesControls = new Dictionary<string, LabelControlInfo>(); //控件集合

@@ -186,7 +186,7 @@ namespace Ufida.T.IR.BP
         {
             // Any stored CheckMode other than "0" or "1" throws a BusinessException, so callers
             // that compare against "DetailCancel" never see a third value.
-            AccInformationDTO accInfor = (ServiceFactory.getService<IAccountOptionService>() as IAccountOptionService).GetAccountInfo("ARAP", "CheckMode");
+            AccInformationDTO accInfor = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("ARAP", "CheckMode");
             if (accInfor.Value == "0")
             {
                 // 凭证核销

@@ -851,7 +851,7 @@ namespace Ufida.T.IR.Service
         private DataTable getEnumItem(string enumName)
         {
             DataTable tb = Ufida.T.IR.DTO.TableUtil.getDatatableInst(new string[] { "id", "name" }, new Type[] { null, null });
-            IEnumService serv = (ServiceFactory.getService<IEnumService>());
+            IEnumService serv = ServiceFactory.getService<IEnumService>();
             // getEnumByName is used with no null check, so an enum name the service does not know
             // makes this method throw.
             var types = serv.getEnumByName(enumName);
@@ -1124,7 +1124,7 @@ namespace Ufida.T.IR.Service
         {
             // Loading goes through the scheme service by id, so this card shows whatever FindById
             // returns, including null for an unknown id.
-            return (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindById(id);
+            return ServiceFactory.getService<IIRReconciliationSchemeService>().FindById(id);
         }
 
         public override DTO getDTOInstance(DataModel mdlInfo, TreeCardRequestContext ctx)

@@ -54,7 +54,7 @@ namespace Ufida.T.IR.Service
         {
             //取所有账套 ,得到运行时间
             string version = string.Empty;
-            version = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductVersion;
+            version = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().ProductVersion;
 
             var cEnv = ServerConstants.GetDeploymentType();
 

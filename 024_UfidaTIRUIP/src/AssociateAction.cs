@@ -11,7 +11,7 @@ namespace Ufida.T.IR.UIP
         {
             // Returns no message; the client is expected to open the URL passed back under
             // "openUrl".
-            String url = (ServiceFactory.getService<IPlanService>()).GetQueryUrl(paras);
+            String url = ServiceFactory.getService<IPlanService>().GetQueryUrl(paras);
             rpsctx.DynamicParameters.Add("openUrl", url);
         }
     }

@@ -131,7 +131,7 @@ namespace Ufida.T.IR.UIP
             }
             ((DTO)GridInfo).SetFieldValue("ColumnForSaveOrder", string.Empty);
             ((DTO)Grid2Info).SetFieldValue("ColumnForSaveOrder", string.Empty);
-            (ServiceFactory.getService<IMutex>()).RegisterFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
+            ServiceFactory.getService<IMutex>().RegisterFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
         }
 
         protected override string GridTitle
@@ -140,7 +140,7 @@ namespace Ufida.T.IR.UIP
             {
                 // The third argument picks which side's title is returned: "Opp" here, "Tc" for
                 // the second grid.
-                return (ServiceFactory.getService<IIRInteReconciliationService>()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Opp");
+                return ServiceFactory.getService<IIRInteReconciliationService>().GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Opp");
             }
         }
 
@@ -148,7 +148,7 @@ namespace Ufida.T.IR.UIP
         {
             get
             {
-                return (ServiceFactory.getService<IIRInteReconciliationService>()).GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Tc");
+                return ServiceFactory.getService<IIRInteReconciliationService>().GetGridTitleByGridName(((DTO)this.GridInfo).Name, ((DTO)this.Grid2Info).Name, "Tc");
             }
         }
 
@@ -180,7 +180,7 @@ namespace Ufida.T.IR.UIP
             {
                 // FindByCode is dereferenced directly, so an unknown scheme code would throw here
                 // rather than leave the flag unset.
-                string toVoucher = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue).ToVoucher;
+                string toVoucher = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(spinfo.SearchPlanItems["IRReconciliationSchemeDTO.Code"].BeginValue).ToVoucher;
                 if (toVoucher == "ArapReceiveVoucher")
                 {
                     this.hiddenGenVoucherVoucherTypeFlag = "AR";
@@ -540,13 +540,13 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetViewSetCodeFromSchemeCode(string schemeCode)
         {
-            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetViewSetCodeFromSchemeCode(schemeCode);
+            return ServiceFactory.getService<IIRInteReconciliationService>().GetViewSetCodeFromSchemeCode(schemeCode);
         }
 
         [AjaxPro.AjaxMethod]
         public string GetVoucherAmountFieldByGridNames(string oppGridName, string tcGridName, string oppOrTc)
         {
-            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetVoucherAmountFieldByGridNames(oppGridName, tcGridName, oppOrTc);
+            return ServiceFactory.getService<IIRInteReconciliationService>().GetVoucherAmountFieldByGridNames(oppGridName, tcGridName, oppOrTc);
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetToVoucherTitleFromSchemeCode(string schemeCode)
         {
-            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetToVoucherTitleFromSchemeCode(schemeCode);
+            return ServiceFactory.getService<IIRInteReconciliationService>().GetToVoucherTitleFromSchemeCode(schemeCode);
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetCreateRuleFromSchemeCode(string schemeCode)
         {
-            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetCreateRuleFromSchemeCode(schemeCode);
+            return ServiceFactory.getService<IIRInteReconciliationService>().GetCreateRuleFromSchemeCode(schemeCode);
         }
 
         /// <summary>
@@ -602,13 +602,13 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public string GetCreatedOppVoucherIDs(string schemeCode)
         {
-            return (ServiceFactory.getService<IIRInteReconciliationService>()).GetCreatedOppVoucherIDs(schemeCode);
+            return ServiceFactory.getService<IIRInteReconciliationService>().GetCreatedOppVoucherIDs(schemeCode);
         }
 
         [AjaxPro.AjaxMethod]
         public void logOutFunction()
         {
-            (ServiceFactory.getService<IMutex>()).LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
+            ServiceFactory.getService<IMutex>().LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
         }
     }
 }

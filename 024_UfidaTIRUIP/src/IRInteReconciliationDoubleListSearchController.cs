@@ -49,7 +49,7 @@ namespace Ufida.T.IR.UIP
         [AjaxPro.AjaxMethod]
         public void logOutFunction()
         {
-            (ServiceFactory.getService<IMutex>()).LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
+            ServiceFactory.getService<IMutex>().LogoutFunction(@"BAPView/DoubleList.aspx?sysId=ARAP&mId=arap0602&pId=doubleListView&SourceType=FromMenu&IsFirst=Yes&taskID=%E6%99%BA%E8%83%BD%E5%AF%B9%E8%B4%A6%E7%94%9F%E5%8D%95", "ARAP06020201");
         }
     }
 }

@@ -256,7 +256,7 @@ namespace Ufida.T.IR.UIP
             // A request without "SchemeCode" throws here, from either the indexer or ToString on
             // null.
             string schemeCode = context.RequestData["SchemeCode"].ToString();
-            IRReconciliationSchemeDTO plan = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO plan = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(schemeCode);
             IRInteReconciliationSettlementInfoSettingDTO settingDTO;
             // An unknown scheme code gets an empty DTO, so the card shows blank fields instead of
             // failing.
@@ -279,7 +279,7 @@ namespace Ufida.T.IR.UIP
             // Read from the page query string; the Ajax Load path reads the same value from
             // RequestData instead.
             string schemeCode = Request["schemeCode"];
-            IRReconciliationSchemeDTO plan = (ServiceFactory.getService<IIRReconciliationSchemeService>()).FindByCode(schemeCode);
+            IRReconciliationSchemeDTO plan = ServiceFactory.getService<IIRReconciliationSchemeService>().FindByCode(schemeCode);
             IRInteReconciliationSettlementInfoSettingDTO settingDTO;
             if (plan != null)
             {

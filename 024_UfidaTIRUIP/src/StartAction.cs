@@ -11,7 +11,7 @@ namespace Ufida.T.IR.UIP
         /// </summary>
         protected override void MyExcute(TreeCardRequestContext paras, TreeCardResponseContext rpsctx)
         {
-            (ServiceFactory.getService<IPlanService>()).Start(paras);
+            ServiceFactory.getService<IPlanService>().Start(paras);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Ufida.T.ME.BE
         {
             // The BarCodeManage option counts as enabled only when its value is exactly "1"; any
             // other value means disabled.
-            AccInformationDTO accInfo = (ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>()).
+            AccInformationDTO accInfo = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.AccountInfo>().
                GetAccountInfo("UA", "BarCodeManage") as AccInformationDTO;
             if (accInfo.Value == "1")
             {
@@ -199,7 +199,7 @@ namespace Ufida.T.ME.BE
             }
 
             //调用条码算法服务得到最终条码串
-            barCodeList = (ServiceFactory.getService<IInvBarCodeSolutionService>()).BarCodeMatch(detailDicList, voucherHeadDic, voucherCode);
+            barCodeList = ServiceFactory.getService<IInvBarCodeSolutionService>().BarCodeMatch(detailDicList, voucherHeadDic, voucherCode);
             //回写明细的条码列barCodeList
             if (barCodeList.Count == 0)
             {
@@ -477,7 +477,7 @@ namespace Ufida.T.ME.BE
         public static void ResetCache(string tableName,string cAcc_num)
         {
             DBSession session = DBSessionFactory.getDBSession();
-            UserDTO user = (UserDTO)(ServiceFactory.getService<IUserService>()).GetCurrentUser();
+            UserDTO user = (UserDTO)ServiceFactory.getService<IUserService>().GetCurrentUser();
             RestCaller caller = new RestCaller();
             string serverPort = ServerConstants.WebPort.ToString();
             caller.ApiUrl = "http://127.0.0.1:" + serverPort + "/tplus/api/rest?IsFree=1";

@@ -17,7 +17,7 @@ namespace Ufida.T.ME.BE
         {
             // Returns the option DTO from the account option service; callers read its Value
             // string.
-            return (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo(sysId, property);
+            return ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(sysId, property);
             
         }
     }

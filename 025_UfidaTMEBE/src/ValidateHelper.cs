@@ -33,7 +33,7 @@ namespace Ufida.T.ME.BE
             // GetPeriodInfo returns 0 when the date is in an open period, 1 or -1 otherwise, and
             // each non-zero result maps to its own error.
             PeriodDTO periodDTO = new PeriodDTO();
-            int result = (ServiceFactory.getService<IPeriodService>()).GetPeriodInfo(bussinessDate, ref periodDTO);
+            int result = ServiceFactory.getService<IPeriodService>().GetPeriodInfo(bussinessDate, ref periodDTO);
             // A date before the function's enable period is treated like result -1.
             if (GetFunctionEnableAcc(dto.GetType().Name).EnablePeriod.BeginDate > bussinessDate)
             {
@@ -92,7 +92,7 @@ namespace Ufida.T.ME.BE
             // information is fetched.
             string[] items = _BmDict[dtoName].Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
             IList<AccInformationDTO> accList = new List<AccInformationDTO>();
-            IFunctionEnable accInfoService = (ServiceFactory.getService<IFunctionEnable>());
+            IFunctionEnable accInfoService = ServiceFactory.getService<IFunctionEnable>();
             for (int i = 0, size = items.Length; i < size; i++)
             {
                 AccInformationDTO accInfoDTO = accInfoService.GetAccountInfo("SM", items[i]) as AccInformationDTO;

@@ -28,7 +28,7 @@ namespace Ufida.T.ME.BE
             string newCode = string.Empty;
             // Delegates to the voucher type service, which builds the code from the voucher type
             // and the DTO's values.
-            newCode = (ServiceFactory.getService<IVoucherTypeService>()).GetNewAutoCode(voucherTypeCode, voucherDto);
+            newCode = ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, voucherDto);
             return newCode;
         }
 

@@ -84,7 +84,7 @@ namespace Ufida.T.ME.BP
         /// <param name="adjustIntegral"></param>
         private void PersistMemberIntegralAdjust(string idmember, decimal adjustIntegral)
         {
-            var member = (ServiceFactory.getService<AA.DR.Interface.IMember>()).FindById(idmember);
+            var member = ServiceFactory.getService<AA.DR.Interface.IMember>().FindById(idmember);
             decimal oldBalanceIntegral = member.BalanceIntegral.SafeDecimal();
             decimal oldTotalIntegral = member.TotalIntegral.SafeDecimal();
 
@@ -219,7 +219,7 @@ namespace Ufida.T.ME.BP
             var persist = new NewDTOPersister();  //会员积分调整表的DTO
             var enumService = ServiceFactory.getService<IEnumService>();
             var memberService = ServiceFactory.getService<AA.DR.Interface.IMember>();
-            var user = (EAP.Privilege.DTO.UserDTO)(ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
+            var user = (EAP.Privilege.DTO.UserDTO)ServiceFactory.getService<EAP.Privilege.Interface.IUserService>().GetCurrentUser();
             //根据前端传入的member查询数据库中的member
             var tempPersister = new NewDTOPersister();
             var oqlcommand = new OqlCommand();

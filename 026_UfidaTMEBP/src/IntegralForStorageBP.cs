@@ -38,7 +38,7 @@ namespace Ufida.T.ME.BP
         public override IntegralForStorageDTO GetInstance(object args)
         {
             IntegralForStorageDTO dto = base.GetInstance(args);
-            var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
+            var user = ServiceFactory.getService<EAP.Privilege.Interface.IUserService>().GetCurrentUser();
             dto.MarketingOrgan = user.MarketingOrganDTO;
             dto.IdmarketingOrgan = user.IdMarketingOrgan;
             return dto;
@@ -194,7 +194,7 @@ namespace Ufida.T.ME.BP
                 SyncReferenceHelper.SyncReferenceProperty(dto, null);
                 CheckUpdate(dto);
 
-                var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
+                var user = ServiceFactory.getService<EAP.Privilege.Interface.IUserService>().GetCurrentUser();
                 var transSrv = new NewDTOPersister();
                 var partnerDto = new AA.DTO.PartnerDTO();
                 var cmd = new OqlCommand();
@@ -337,7 +337,7 @@ namespace Ufida.T.ME.BP
         {
 
             //修改状态
-            EnumItem enumValue = (ServiceFactory.getService<EAP.Interface.IEnumService>()).getEnumValue("DocPostStates", "01");
+            EnumItem enumValue = ServiceFactory.getService<EAP.Interface.IEnumService>().getEnumValue("DocPostStates", "01");
             dto.PostState = enumValue;
             //会员更改
 
@@ -353,7 +353,7 @@ namespace Ufida.T.ME.BP
             parameterDTOByMember.DicMember.Add("MemberStorageSqlWhere", "b.idIntegralForStorageDTO='" + voucherIdLiteral + "'");
             parameterDTOByMember.DicMember.Add("balancestorage", "b.forstorageamount");
             parameterDTOByMember.DicMember.Add("balanceinteforstorage", "b.forstorageamount");
-            var user = (ServiceFactory.getService<EAP.Privilege.Interface.IUserService>()).GetCurrentUser();
+            var user = ServiceFactory.getService<EAP.Privilege.Interface.IUserService>().GetCurrentUser();
             Dictionary<string, string> dicMemberStorage = new Dictionary<string, string>();
             dicMemberStorage.Add("SqlFrom", "ME_IntegralForStorage_b a inner join ME_IntegralForStorage b on a.idIntegralForStorageDTO=b.id inner join aa_dr_member member on a.idmember=member.id");
             dicMemberStorage.Add("SqlWhere", "b.id='" + voucherIdLiteral + "'");

@@ -135,7 +135,7 @@ namespace Ufida.T.ME.BP
             // neither an invoice nor a delivery returns 0 before this check.
             if (dto.IdMember == null || string.IsNullOrEmpty(dto.IdMember.ToString()))
                 return 0;
-            MemberTypeDTO memberType = (ServiceFactory.getService<IMemberType>()).FindById(dto.Member.IdmemberType);
+            MemberTypeDTO memberType = ServiceFactory.getService<IMemberType>().FindById(dto.Member.IdmemberType);
             // The nullable rates are set to 0 on the fetched member type, so later code can
             // compare them without null errors. The type is then attached to the member, because
             // the multiplier calculation reads member.MemberType.

@@ -423,7 +423,7 @@ namespace Ufida.T.ME.BP
                 storeDTO = storeSrv.FindById(dto.Idstore);
             }
             IList<MemberStorageMutiSettleDetailDTO> detailAccountDTOs = dto.StorageMutiSettleDetails;
-            string vouchercheck = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("ME", "IsSettleStyleForStorage").Value;
+            string vouchercheck = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("ME", "IsSettleStyleForStorage").Value;
             //“储值结算方式和银行账户必输”参数为“是”在保存的时候需要检查界面上明细页签的储值结算明细行的条数是否满足“储值结算方式和银行账户必输”参数为“是”的储值结算明细的条数
             if (detailAccountDTOs.Count == 0)
             {
@@ -633,7 +633,7 @@ namespace Ufida.T.ME.BP
                 return;
             }
             //审核通过之后，要判断会员类型是否升级
-            EnumItem EnumState = (ServiceFactory.getService<IEnumService>()).getEnumValue("DocPostStates", "03");
+            EnumItem EnumState = ServiceFactory.getService<IEnumService>().getEnumValue("DocPostStates", "03");
             bool isUpgrade = false;
             dto.PostState = EnumState;
             dto.AuditedTime = DateTime.Now.ToString("HH:mm:ss");
@@ -979,7 +979,7 @@ namespace Ufida.T.ME.BP
             }
             if (Idmembers.Count == 1)
             {
-                MemberDTO member = (ServiceFactory.getService<IMember>()).FindById(Idmembers[0]);
+                MemberDTO member = ServiceFactory.getService<IMember>().FindById(Idmembers[0]);
                 dto.Idmember = member.ID;
                 dto.CardCode = member.CardCode;
             }
@@ -1150,7 +1150,7 @@ namespace Ufida.T.ME.BP
             var persister = new NewDTOPersister();//持久层对象
             OqlCommand cmdBankAccount = new OqlCommand();//账户专用的查询Ogl
             UserDTO userDTO = (UserDTO)ServiceFactory.getService<IUserService>().GetCurrentUser();
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("ME", "IsSettleStyleForStorage").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("ME", "IsSettleStyleForStorage").Value == "1")
             {
                 cmdBankAccount.WhereOql = " disabled=0 and idMarketingOrgan='" + userDTO.IdMarketingOrgan?.ToString() + "' " + bankAccountDTOAuth;
             }
@@ -1775,7 +1775,7 @@ where ME_MemberStorage.PosCode = '" + poscode?.Replace("'", "''") + "' And posts
         }
         public bool DownLoadMemberStorageForApi(string uid)
         {
-            var memberService = ServiceFactory.getService<IMember>() as IMember;
+            var memberService = ServiceFactory.getService<IMember>();
             Dictionary<IList<MemberStorageDTO>, int> dictMemberStorages = new Dictionary<IList<MemberStorageDTO>, int>();
             dictMemberStorages = memberService.DownLoadMemberStorage(uid);
             if (dictMemberStorages.Count > 0)
@@ -1866,7 +1866,7 @@ where ME_MemberStorage.PosCode = '" + poscode?.Replace("'", "''") + "' And posts
         /// <returns></returns>
         private object CheckMemberType(object idMember)
         {
-            var memberSrv = ServiceFactory.getService<IMember>() as IMember;
+            var memberSrv = ServiceFactory.getService<IMember>();
             string sql = @"select Member.id,MemberType.isstorage from AA_DR_Member Member left join AA_DR_MemberType MemberType on Member.idmembertype=MemberType.id where Member.uid = '" + idMember.ToString().Replace("'", "''") + "' ";
             var session = DBSessionFactory.getDBSession();
             DataTable dt = session.findDataTable(sql);

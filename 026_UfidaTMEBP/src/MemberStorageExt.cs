@@ -56,7 +56,7 @@ namespace Ufida.T.ME.BP
             Ufida.T.EAP.DataStruct.Context.UserInfo user = Ufida.T.EAP.DataStruct.Context.TPContext.Current.User as Ufida.T.EAP.DataStruct.Context.UserInfo;
             // The function group "ME26" is passed exactly as written. authName picks the right
             // within it.
-            bool result = ((Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>()).IsHasHoldFunctionAuth(user.UserID, "ME26", authName));
+            bool result = (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>().IsHasHoldFunctionAuth(user.UserID, "ME26", authName));
             if (!result)
             {
                 // The message is the same whatever authName was checked.

@@ -172,7 +172,7 @@ namespace Ufida.T.ME.BP
             string whereOql = " 1=1 ";
             if (query.SearchPlanInfoForMessage != null)
             {
-                whereOql = (ServiceFactory.getService<ISearchService>()).GetSearchPlanSQLWhere(query.SearchPlanInfoForMessage);
+                whereOql = ServiceFactory.getService<ISearchService>().GetSearchPlanSQLWhere(query.SearchPlanInfoForMessage);
             }
 
             // The option value "0" turns the warning off.

@@ -234,7 +234,7 @@ namespace Ufida.T.ME.BP
             try
             {
                 var timesCardDetail = ServiceFactory.getService<ITimesCardDetail>();
-                var verType = (ServiceFactory.getService<IEnumService>()).getEnumValue("TimesCardDetailVoucherType", "02");
+                var verType = ServiceFactory.getService<IEnumService>().getEnumValue("TimesCardDetailVoucherType", "02");
                 timesCardDetail.CreateTimesCardDetail(dto.ID, verType);
             }
             catch (Exception e)
@@ -435,7 +435,7 @@ namespace Ufida.T.ME.BP
 
                 if (checkDto != null)
                 {
-                    feedBackDTO = (ServiceFactory.getService<INewRetailBaseInfo>()).InventoryAvailableQuantityCheck(checkDto);
+                    feedBackDTO = ServiceFactory.getService<INewRetailBaseInfo>().InventoryAvailableQuantityCheck(checkDto);
                 }
 
                 if (!feedBackDTO.IsEnough)

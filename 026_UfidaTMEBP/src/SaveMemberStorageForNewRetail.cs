@@ -144,7 +144,7 @@ namespace Ufida.T.ME.BP
             // When no reconciliation state is given, the "TickState" value "01" is used.
             if (dto.ReconciliationStatus == null || string.IsNullOrEmpty(dto.ReconciliationStatus.Id))
             {
-                var enumValue = (ServiceFactory.getService<IEnumService>()).getEnumValue("TickState", "01");
+                var enumValue = ServiceFactory.getService<IEnumService>().getEnumValue("TickState", "01");
                 dto.ReconciliationStatus = enumValue;
             }
             if (dto.StorageMutiSettleDetails != null && dto.StorageMutiSettleDetails.Count > 0)
@@ -204,7 +204,7 @@ namespace Ufida.T.ME.BP
         protected bool IsHasPOSAuth(string authName)
         {
             UserInfo userInfo = TPContext.Current.User as UserInfo;
-            return (ServiceFactory.getService<IHoldFunctionAuthService>()).IsHasHoldFunctionAuth(userInfo.UserID, "RE3002", authName);
+            return ServiceFactory.getService<IHoldFunctionAuthService>().IsHasHoldFunctionAuth(userInfo.UserID, "RE3002", authName);
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace Ufida.T.ME.BP
         {
             Stopwatch sw = new Stopwatch();
             sw.Start();
-            (ServiceFactory.getService<IMemberStorage>()).CreateMemberStorage(dto, param);
+            ServiceFactory.getService<IMemberStorage>().CreateMemberStorage(dto, param);
             LogPerformance.Info("SaveMemberStorageForNewRetail.SaveMemberStorage", sw);
         }
 

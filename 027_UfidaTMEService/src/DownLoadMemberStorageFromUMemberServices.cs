@@ -28,7 +28,7 @@ namespace Ufida.T.ME.Service
 
         public void RunService(string cAcc_num)
         {
-            (ServiceFactory.getService<IMemberStorage>()).DownLoadMemberStorageFromUMember();
+            ServiceFactory.getService<IMemberStorage>().DownLoadMemberStorageFromUMember();
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Ufida.T.ME.Service
                 {
                     try
                     {
-                        (ServiceFactory.getService<IMemberUpgrade>()).MemberAtuoUpgrade(cAcc_Num);
+                        ServiceFactory.getService<IMemberUpgrade>().MemberAtuoUpgrade(cAcc_Num);
                         context.commitTrans();
                     }
                     catch (Exception ex)
@@ -63,7 +63,7 @@ namespace Ufida.T.ME.Service
 
         public void RunService(string cAcc_num)
         {
-            (ServiceFactory.getService<IMemberUpgrade>()).MemberAtuoUpgrade(cAcc_num);
+            ServiceFactory.getService<IMemberUpgrade>().MemberAtuoUpgrade(cAcc_num);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Ufida.T.ME.Service
                         try
                         {
                             log.Warn("帐套编码：" + cAcc_Num + ",会员储值单记账服务开始");
-                            (ServiceFactory.getService<IMemberStorage>()).MemberStorageAudit(cAcc_Num);
+                            ServiceFactory.getService<IMemberStorage>().MemberStorageAudit(cAcc_Num);
                             ServiceMethodResvol.UserCtrlCommitTrans();
                         }
                         catch (Exception ex)
@@ -75,7 +75,7 @@ namespace Ufida.T.ME.Service
 
         public void RunService(string cAcc_num)
         {
-            (ServiceFactory.getService<IMemberStorage>()).MemberStorageAudit(cAcc_num);
+            ServiceFactory.getService<IMemberStorage>().MemberStorageAudit(cAcc_num);
         }
     }
 }

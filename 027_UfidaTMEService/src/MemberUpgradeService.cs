@@ -93,7 +93,7 @@ namespace Ufida.T.ME.Service
         public string GetMemberCanUpgradeWhereOqlString()
         {
             string UMemberSql = string.Empty;
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("ME", "UMember").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("ME", "UMember").Value == "1")
             {
                 UMemberSql = " AND MemberDTO.Uid=0 ";
             }

@@ -60,7 +60,7 @@ namespace Ufida.T.PR.BE
         /// </summary>
         public static VoucherTypeDTO GetVoucherTypeExt(string code)
         {
-            IList vochTypeLst = (ServiceFactory.getService<IVoucherTypeService>()).FindList("[VoucherTypeDTO].Code='" + (code ?? string.Empty).Replace("'", "''") + "'");
+            IList vochTypeLst = ServiceFactory.getService<IVoucherTypeService>().FindList("[VoucherTypeDTO].Code='" + (code ?? string.Empty).Replace("'", "''") + "'");
             if (vochTypeLst.Count != 1)
             {
                 throw new Exception("单据类型预置数据错误!");

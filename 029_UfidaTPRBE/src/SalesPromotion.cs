@@ -113,7 +113,7 @@ namespace Ufida.T.PR.BE
             // cost. If the inventory is not found, all three stay null. If it is found, a missing
             // cost becomes 0.
             decimal?[] InvCosts = new decimal?[3];
-            InventoryDTO inventory = (Ufida.T.EAP.Aop.ServiceFactory.getService<IInventoryService>()).FindById(idInventory);
+            InventoryDTO inventory = Ufida.T.EAP.Aop.ServiceFactory.getService<IInventoryService>().FindById(idInventory);
             if (inventory != null)
             {
                 InvCosts[0] = inventory.InvSCost == null ? (decimal)0.00 : inventory.InvSCost; //标准成本
@@ -818,7 +818,7 @@ namespace Ufida.T.PR.BE
 
             // The account quantity precision is used as the digit count in "f" formats below. For
             // example, precision 2 formats 3 as "3.00".
-            AccInformationDTO accQuantityPrecession = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("UA", "QuantityPrecision");
+            AccInformationDTO accQuantityPrecession = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision");
             StringBuilder sbString = new StringBuilder();
             string promotionType = dto.PromotionType.Code;
             string dscFlagType = string.Empty;//优惠类型
@@ -1197,7 +1197,7 @@ namespace Ufida.T.PR.BE
                                     // Integral is treated as enabled when the member function has
                                     // any enable period recorded.
                                     bool EnableMemberIntegral = false;//是否启用权益值
-                                    AccInformationDTO accountInfoDTO = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo("SM", "Member");
+                                    AccInformationDTO accountInfoDTO = ServiceFactory.getService<IFunctionEnable>().GetAccountInfo("SM", "Member");
                                     if (accountInfoDTO != null)
                                     {
                                         if (accountInfoDTO.idEnablePeriod.ToString() != string.Empty || accountInfoDTO.idEnablePeriod.ToString().Length > 0)
@@ -1243,7 +1243,7 @@ namespace Ufida.T.PR.BE
         /// <returns></returns>
         private string ConvertToRightDecimalString(decimal? InputValue)
         {
-            AccInformationDTO accPricePrecession = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("UA", "PricePrecision");
+            AccInformationDTO accPricePrecession = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "PricePrecision");
             if (InputValue != null)
             {
                 return Convert.ToDecimal(InputValue).ToString("f" + accPricePrecession.Value);
@@ -1262,7 +1262,7 @@ namespace Ufida.T.PR.BE
         private string GetCashBackWayValue(SalesPromotionDetailDTO detailDTO)
         {
             int percent = 100; //折扣影响折扣率中会使用到 百分比
-            AccInformationDTO accPricePrecession = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("UA", "PricePrecision");
+            AccInformationDTO accPricePrecession = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "PricePrecision");
             string cashBackWayValue = string.Empty;
             if (detailDTO.DiscountPrice.ToString() != string.Empty)
             {
@@ -2158,7 +2158,7 @@ namespace Ufida.T.PR.BE
         private void SetCashBackWayValueForTrussFullCashBack(SalesPromotionSubsDetailDTO subsDetailDTO, ref string meetConditionValue, ref string cashBackWayValue)
         {
             int percent = 100; //折扣影响折扣率中会使用到 百分比
-            AccInformationDTO accQuantityPrecession = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("UA", "QuantityPrecision");
+            AccInformationDTO accQuantityPrecession = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "QuantityPrecision");
             //满足条件的值和优惠方式处理
             if (subsDetailDTO.AmountMeet.ToString() != string.Empty)
             {

@@ -196,7 +196,7 @@ namespace Ufida.T.PR.BE
         /// <param name="name">功能名</param>
         public static bool IsFunctionEnable(string sysId, string name)
         {
-            AccInformationDTO accInfo = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo(sysId, name);
+            AccInformationDTO accInfo = ServiceFactory.getService<IFunctionEnable>().GetAccountInfo(sysId, name);
             if (accInfo != null)
             {
                 if (accInfo.idEnablePeriod.ToString() != string.Empty

@@ -2737,7 +2737,7 @@ namespace Ufida.T.PR.BP
                         }
                         else
                         {
-                            InventoryDTO inventoryDTO = (ServiceFactory.getService<IInventoryService>()).FindById(item.IdInventory);
+                            InventoryDTO inventoryDTO = ServiceFactory.getService<IInventoryService>().FindById(item.IdInventory);
                             if(!string.IsNullOrEmpty(idInventoryClass))
                             {
                                 if(inventoryDTO.IdinventoryClass!=null)
@@ -4124,9 +4124,9 @@ namespace Ufida.T.PR.BP
         public List<string> getAuthIdsInfo(string archivesId)
         {
             List<string> auth = new List<string>();
-            if (!(ServiceFactory.getService<IRowAuthService>()).IsControlArchivesAuth(UserInfo.UserID, archivesId))
+            if (!ServiceFactory.getService<IRowAuthService>().IsControlArchivesAuth(UserInfo.UserID, archivesId))
             {
-                string rowAuth = (ServiceFactory.getService<IHoldRowAuthService>()).GetRowAuth(UserInfo.UserID, archivesId);
+                string rowAuth = ServiceFactory.getService<IHoldRowAuthService>().GetRowAuth(UserInfo.UserID, archivesId);
                 if (!string.IsNullOrEmpty(rowAuth) && rowAuth != " 1=1" && rowAuth != string.Empty)
                 {
                     UFTable ufTable = DBSessionFactory.getDBSession().findTable(rowAuth);

@@ -341,7 +341,7 @@ namespace Ufida.T.PR.BP
             // Only the single newest qualifying promotion is applied; the others are ignored.
             var promotionReturn = ToPromotionReturnDTO(promotionItem, retailDetailList);
 
-            (ServiceFactory.getService<INewRetail>()).RunCashBackPromotion(promotionReturn, _retailDTO);
+            ServiceFactory.getService<INewRetail>().RunCashBackPromotion(promotionReturn, _retailDTO);
         }
 
         /// <summary>

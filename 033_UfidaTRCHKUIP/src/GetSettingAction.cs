@@ -18,7 +18,7 @@ namespace Ufida.T.RCHK.UIP {
         protected override void ExternalExcute(YlfxRequestContext paras)
         {
             // 权限检查
-            if(!(ServiceFactory.getService<IHoldFunctionAuthService>()).IsHasAuth(LoginInfoHelper.GetUserID(), "RCHK1001", "Operation") ){
+            if(!ServiceFactory.getService<IHoldFunctionAuthService>().IsHasAuth(LoginInfoHelper.GetUserID(), "RCHK1001", "Operation") ){
                 throw new Exception("没有盈利分析操作权限！");
             }
             // ---报警线数据处理---

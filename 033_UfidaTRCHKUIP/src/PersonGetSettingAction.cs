@@ -12,7 +12,7 @@ namespace Ufida.T.RCHK.UIP
 {
     public class PersonGetSettingAction:AbsAction<YlfxRequestContext,YlfxLoadInfo>
     {
-        private IRCHKReportService reportService = (ServiceFactory.getService<IRCHKReportService>());
+        private IRCHKReportService reportService = ServiceFactory.getService<IRCHKReportService>();
         private ISettingOperation settingService = ServiceFactory.getService<ISettingOperation>();
 
         public const string PersonAnalysisCode = "PersonAnalysis";

@@ -33,7 +33,7 @@ namespace Ufida.T.RCHK.UIP
             // A "refresh" request rebuilds the data pool before any chart is read. If the rebuild
             // fails, the whole request fails and no partial charts are returned.
             if (paras.fromAction == "refresh") {
-                updateDataPool = (ServiceFactory.getService<IRCHKRun>()).RCHKRunDataPool();
+                updateDataPool = ServiceFactory.getService<IRCHKRun>().RCHKRunDataPool();
                 if (!updateDataPool) {
                     throw new Exception("RCHKRunDataPool error");
                 }
@@ -266,7 +266,7 @@ namespace Ufida.T.RCHK.UIP
         /// </summary>
         private void dealSrykphdRoot(Root srykphdRoot) {
             //单位从设置AmountUnit中获取，启用时除数为1，否则需要除以10000
-            var settingTable = (ServiceFactory.getService<ISettingOperation>()).getSettingList("AmountUnit").settingObjects["default"];
+            var settingTable = ServiceFactory.getService<ISettingOperation>().getSettingList("AmountUnit").settingObjects["default"];
             // The divisor is 1 only when the AmountUnit row's column 0 is "1" and its column 2 is
             // "1" or "True". In every other case the totals are scaled down by 10000, so 123456
             // becomes 12.35 after rounding.

@@ -53,7 +53,7 @@ namespace Ufida.T.SM.UIP
                 refUserID.Value = allEnum.Id;
                 refUserID.Text = allEnum.Name;
 
-                var dataset = (ServiceFactory.getService<IOperationLogService>()).GetFilterAllCategory(true);
+                var dataset = ServiceFactory.getService<IOperationLogService>().GetFilterAllCategory(true);
                 if (dataset == null)
                 {
                     return;

@@ -390,7 +390,7 @@ public class OptionsPage
     public static int OptionsValidate(AccountEnum AE)
     {
         int x = 1;
-        DeploymentType deploymentType =(ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType();
+        DeploymentType deploymentType =ServiceFactory.getService<ISystemRunTime>().GetDeploymentType();
         if (AE == AccountEnum.FunctionEnabledSetModel)//功能启用
         {
             AccountManager.GetSetupVersion();
@@ -478,7 +478,7 @@ public class OptionsPage
 
     public static DeploymentType GetDeployment()
     {
-        return (ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType();
+        return ServiceFactory.getService<ISystemRunTime>().GetDeploymentType();
     }
 
     /// <summary>
@@ -566,7 +566,7 @@ public class OptionsPage
                     return isTPlusPop.Value;
                 }
             }
-            var currentVersion = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
+            var currentVersion = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().VersionType;
             isTPlusPop = currentVersion == VersionTypeEnum.U8CTP_150;
             return isTPlusPop.Value;
         }
@@ -592,7 +592,7 @@ public class OptionsPage
         {
             return "dedicatedcloudhost";
         }
-        var deploymentStr = (ServiceFactory.getService<IAppCrypto>()).Fetch("deployment");
+        var deploymentStr = ServiceFactory.getService<IAppCrypto>().Fetch("deployment");
 
         return deploymentStr;
     }
@@ -603,7 +603,7 @@ public class OptionsPage
     /// <returns></returns>
     public static string GetSpecialEditionType()
     {
-        var productBuildInfo = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
+        var productBuildInfo = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo();
         var productCode = productBuildInfo.ProductFlag;
         string isSpEdition = Convert.ToString(productBuildInfo.SpecialEdition).ToLower();
         log.Warn("获取当前版本GetSpecialEditionType_" + isSpEdition);

@@ -151,7 +151,7 @@ namespace Ufida.T.SM.UIP
                                 if (model == "uprestore")
                                 {
                                     log.Warn($"1.1删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                                    (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                                    ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                                 }
                                 return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                             }
@@ -187,7 +187,7 @@ namespace Ufida.T.SM.UIP
                         if (model == "uprestore")
                         {
                             log.Warn($"1.2删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                            (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                            ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                         }
                         return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                     }
@@ -242,7 +242,7 @@ namespace Ufida.T.SM.UIP
                             if (model == "uprestore")
                             {
                                 log.Warn($"1.3删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                                (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                                ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                             }
                             return new { status = 0, msg = "执行后置出错：" + ex.Message, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
 
@@ -270,7 +270,7 @@ namespace Ufida.T.SM.UIP
                         status = 0;
                         msg = string.Format("产品版本是{0}，账套版本是{1}；需要购买对应版本的卡号和CDKey。", authVersion, acc2.Version);
                         log.Warn($"1.4删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                        (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                        ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                         return new { status, msg = msg, content = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                     }
                     IUserService userService = ServiceFactory.getService<IUserService>();
@@ -448,7 +448,7 @@ namespace Ufida.T.SM.UIP
                     log.Warn("13.0 激活 companySrv.AddToDefaultClass 结束");
 
                     //打印辅助设置
-                    (ServiceFactory.getService<IBack>()).UpdatePrintAdditionalInfoForNewAcount(acc2.DsName);
+                    ServiceFactory.getService<IBack>().UpdatePrintAdditionalInfoForNewAcount(acc2.DsName);
                     log.Warn("14.0 打印辅助设置结束");
 
                     //生成默认字典，同步默认模板
@@ -486,7 +486,7 @@ namespace Ufida.T.SM.UIP
                     #region 处理新零售
                     //激活账套设置人脸识别费率
                     log.Warn("19.0开始处理新零售数据！");
-                    (ServiceFactory.getService<Ufida.T.AA.DR.Interface.IPriritro>()).EnableFaceRecognition(acc2.DsName);
+                    ServiceFactory.getService<Ufida.T.AA.DR.Interface.IPriritro>().EnableFaceRecognition(acc2.DsName);
                     log.Warn("19.1处理新零售数据完成！");
 
                     //减压零售生成的设置数据项在账套激活之后，同步设置数据项到新账套
@@ -499,7 +499,7 @@ namespace Ufida.T.SM.UIP
                         Dictionary<string, string> dicCCBackupInfo = new Dictionary<string, string>();
                         try
                         {
-                            dicCCBackupInfo = (ServiceFactory.getService<ISMRetailAccountService>()).CCAccountCloudUploadRestore(_UploadRdataFile, _UploadRdataCCBackupId, acc2.DsName, acc2.AccountName, acc2.TaxCate.ToString());
+                            dicCCBackupInfo = ServiceFactory.getService<ISMRetailAccountService>().CCAccountCloudUploadRestore(_UploadRdataFile, _UploadRdataCCBackupId, acc2.DsName, acc2.AccountName, acc2.TaxCate.ToString());
                         }
                         catch (Exception ex)
                         {
@@ -589,7 +589,7 @@ namespace Ufida.T.SM.UIP
                     if (model == "uprestore")
                     {
                         log.Warn($"1.5删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
-                        (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                        ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                     }
                 }
             }
@@ -599,7 +599,7 @@ namespace Ufida.T.SM.UIP
                 // earlier checks that delete only in "uprestore" mode.
                 log.Warn($"1.6删除账套acc2:{JsonConvert.SerializeObject(acc2)},busiInfo:{BusiInfoForLog(busiInfo)}");
                 // 临时支持异常删除账套避免死账套
-                (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).DeleteRestoreErrorAccount(acc2, busiInfo);
+                ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().DeleteRestoreErrorAccount(acc2, busiInfo);
                 status = 0;
                 msg = ex.Message;
                 log.Error(ex.StackTrace);

@@ -185,7 +185,7 @@ namespace Ufida.T.SM.UIP
             AjaxEnumService.Refresh();
             Ufida.T.EAP.DataStruct.DataCache.DropDownColumnSetCache.dicCacheRefDropDownGridColumns.Clear();
 
-            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(dsName);
+            ServiceFactory.getService<IPrivilegeCacheService>().ClearPrivilegeCache(dsName);
 
             accSrv.SynCache();
         }
@@ -491,7 +491,7 @@ namespace Ufida.T.SM.UIP
 
         private string GetConfigCloudsys()
         {
-            var cloudsys = (ServiceFactory.getService<ISystemOptionService>()).GetValue("cloudsys");
+            var cloudsys = ServiceFactory.getService<ISystemOptionService>().GetValue("cloudsys");
             if (string.IsNullOrWhiteSpace(cloudsys))
                 cloudsys = "0";
             return cloudsys;
@@ -503,7 +503,7 @@ namespace Ufida.T.SM.UIP
         {
             try
             {
-                ProductBuildInfo buildInfo = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
+                ProductBuildInfo buildInfo = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo();
                 if ((buildInfo.SpecialEdition == SpecialEditionType.Logistics && ServerConstants.GetProductlineType() != ProductLine.Ufida_U8CLOUD_V3_0)
                     || (buildInfo.SpecialEdition == SpecialEditionType.Standard && ServerConstants.GetProductlineType() != ProductLine.U811))
                 {

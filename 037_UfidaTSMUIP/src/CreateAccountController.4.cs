@@ -102,7 +102,7 @@ namespace Ufida.T.SM.UIP
                     ISaasAuthentication saasService = ServiceFactory.getService<ISaasAuthentication>();
                     var dtSaasInfo = saasService.GetSaasAuthenticationInfo(cardNo, cardKey);
                     var saasOrgId = saasService.GetOrderOrgIdByCardNo(cardNo).Item1;
-                    var productFlag = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductFlag.ToLower();
+                    var productFlag = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().ProductFlag.ToLower();
                     var saasProductId = string.Empty;
                     switch (productFlag.ToLower())
                     {

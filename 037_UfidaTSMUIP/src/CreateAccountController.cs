@@ -123,7 +123,7 @@ namespace Ufida.T.SM.UIP
         {
             int num = 0;
             IAccount account = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>();
-            UserInfo info = (Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>()).SimulationLoginByDsName("Admin", string.Empty, "CALVERIXSystem", "0", TPContext.Current.User.SessionID);
+            UserInfo info = Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>().SimulationLoginByDsName("Admin", string.Empty, "CALVERIXSystem", "0", TPContext.Current.User.SessionID);
             if (info != null)
             {
                 if (!string.IsNullOrEmpty(busiInfo.CloudUserId))
@@ -165,7 +165,7 @@ namespace Ufida.T.SM.UIP
         /// <returns></returns>
         private bool IsDemoCard(string cardNo)
         {
-            return (Ufida.T.EAP.Aop.ServiceFactory.getService<ISaasAuthentication>()).IsDemoCard(cardNo);
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<ISaasAuthentication>().IsDemoCard(cardNo);
         }
 
         [AjaxMethod]
@@ -181,7 +181,7 @@ namespace Ufida.T.SM.UIP
             string message = string.Empty;
             string buyinfos = string.Empty;
             //构造卡号密钥
-            VersionTypeEnum versionType = (Ufida.T.EAP.Aop.ServiceFactory.getService<ISaasAuthentication>()).GetVersionType(busiInfo.CardNo, busiInfo.CDKey, out buyinfos);
+            VersionTypeEnum versionType = Ufida.T.EAP.Aop.ServiceFactory.getService<ISaasAuthentication>().GetVersionType(busiInfo.CardNo, busiInfo.CDKey, out buyinfos);
             busiInfo.VersionType = new VersionTypeEnum?(versionType);
             busiInfo.BuyInfos = buyinfos;
             log.Warn(string.Format("2.0CreateAccountController建账开始，Version：{0}", versionType));
@@ -257,7 +257,7 @@ namespace Ufida.T.SM.UIP
                 log.Warn(string.Format("CreateAccountController建账开始，DsName：{0}", accountInfo.DsName));
                 if (num == 1)
                 {
-                    UserInfo info3 = (Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>()).SimulationLoginByDsName("Admin", string.Empty, "CALVERIXSystem", "0", TPContext.Current.User.SessionID);
+                    UserInfo info3 = Ufida.T.EAP.Aop.ServiceFactory.getService<ILogin>().SimulationLoginByDsName("Admin", string.Empty, "CALVERIXSystem", "0", TPContext.Current.User.SessionID);
                     // 代账账套模拟任务[演示完成和未激活的账套登录]                   
                     if (info3 != null)
                     {
@@ -304,7 +304,7 @@ namespace Ufida.T.SM.UIP
             {
                 if (accountInfo != null)
                 {
-                    (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountService>()).DeleteAccountInfo(accountInfo, busiInfo, true, true);
+                    Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountService>().DeleteAccountInfo(accountInfo, busiInfo, true, true);
                 }
                 log.Error(exception.Message);
                 log.Error(exception.StackTrace);
@@ -326,7 +326,7 @@ namespace Ufida.T.SM.UIP
         /// <exception cref="T:System.Exception"></exception>
         private object RestoreAccount(BusinessInfo busiInfo, string accountId, VersionTypeEnum saasVersion, string versionNo)
         {
-            var accountInfo = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>()).GetAccountById(accountId);
+            var accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>().GetAccountById(accountId);
             return this.RestoreAccount(busiInfo, accountInfo, saasVersion, versionNo,"restore");
         }
 
@@ -342,7 +342,7 @@ namespace Ufida.T.SM.UIP
             {
                 log.Warn("1.0开始激活账套：" + accountId);
                  
-                var accountInfo = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>()).GetAccountById(accountId);
+                var accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>().GetAccountById(accountId);
 
                 BusinessInfo busiInfo =CacheManager.getMemoryCache(TPContext.Current.User.SessionID.ToString() + "_BusiInfo_Key")[global::AccountEnum.BusiInfo.ToString()] as BusinessInfo;
 
@@ -360,7 +360,7 @@ namespace Ufida.T.SM.UIP
                 catch (Exception ex2)
                 {
                     log.Warn("2.1激活账套数据库：" + ex2.Message + ex2.StackTrace);
-                    (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountService>()).DeleteRestoreErrorAccount(accountInfo, busiInfo);
+                    Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountService>().DeleteRestoreErrorAccount(accountInfo, busiInfo);
                     return new { code = 0, msg = "账套恢复错误：" + ex2.Message, detail = "用户名：" + busiInfo.UserName + ",cardno :" + busiInfo.CardNo + ",cdkey:" + busiInfo.CDKey + ",账套ID:" + busiInfo.AccountId };
                 }
             }

@@ -40,7 +40,7 @@ namespace Ufida.T.SM.UIP
                 StringBuilder sbOql = new StringBuilder();
 
 
-                SearchPlan searchPlanCustom = (ServiceFactory.getService<ISearchService>()).GetCurrentSearchPlan("IndMessageRuleCondition");
+                SearchPlan searchPlanCustom = ServiceFactory.getService<ISearchService>().GetCurrentSearchPlan("IndMessageRuleCondition");
                 // 构造SearchPlan
                 IList<SearchPlanItem> searchPlan = searchPlanCustom.SearchPlanItems;
                 foreach (SearchPlanItem spi in searchPlan)

@@ -218,7 +218,7 @@ namespace Ufida.T.SM.UIP
                 return new { hasAuth = true, messageType = "other" };
             }
             //单据，组织只有1个
-            UFTable calverix = (ServiceFactory.getService<IVoucherTypeService>()).FindTable(string.Format("[name]='{0}'", tagName.Replace("'", "''")));
+            UFTable calverix = ServiceFactory.getService<IVoucherTypeService>().FindTable(string.Format("[name]='{0}'", tagName.Replace("'", "''")));
             if (calverix.Count == 0)
             {
                 //客户订货预警的名称在后台存的是"客户未订货预警"，而消息中心的来源是"客户订货预警"，"客户销货预警"，"客户拜访预警"，要进行转换。
@@ -236,7 +236,7 @@ namespace Ufida.T.SM.UIP
                 }
 
                 string param = string.Empty;
-                string[] lstEnable=(ServiceFactory.getService<IMessage>()).GetMessageTypeByGroup(new string[] { "alarm" });
+                string[] lstEnable=ServiceFactory.getService<IMessage>().GetMessageTypeByGroup(new string[] { "alarm" });
                 if (lstEnable != null && lstEnable.Length > 0)
                 {
                     for (int i = 0; i < lstEnable.Length; i++)
@@ -269,7 +269,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod,AjaxPreventInjection(true)]
         public string GetTabName(string menuCode)
         {
-            Ufida.T.EAP.Privilege.DTO.MenuDTO context = (ServiceFactory.getService<IMenuService>()).GetMenuNameByCode(menuCode);
+            Ufida.T.EAP.Privilege.DTO.MenuDTO context = ServiceFactory.getService<IMenuService>().GetMenuNameByCode(menuCode);
             if (context != null)
             {
                 return context.Name;
@@ -360,7 +360,7 @@ namespace Ufida.T.SM.UIP
         public bool IsExistsReportSolution(int id)
         {
             bool isExists = false;
-            if ((ServiceFactory.getService<IReportService>()).GetOnlySolutionById(id) != null)
+            if (ServiceFactory.getService<IReportService>().GetOnlySolutionById(id) != null)
             {
                 isExists = true;
             }
@@ -383,7 +383,7 @@ namespace Ufida.T.SM.UIP
         public IList<TreeNodeInfo> GetData(object value, int level)
         {
             IList<TreeNodeInfo> infoList = new List<TreeNodeInfo>();
-            IList<EnumItem> lst = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).GetEnumItems("251", 0);
+            IList<EnumItem> lst = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>().GetEnumItems("251", 0);
             foreach (EnumItem item in lst)
             {
                 TreeNodeInfo info = new TreeNodeInfo

@@ -242,7 +242,7 @@ namespace Ufida.T.SM.UIP
 
         public override void SetPageSize()
         {
-            var value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("AccountPageSize");
+            var value = ServiceFactory.getService<ISystemOptionService>().GetValue("AccountPageSize");
             PageSize = 20; //默认值设置成 20
             if (!string.IsNullOrWhiteSpace(value))
             {
@@ -300,7 +300,7 @@ namespace Ufida.T.SM.UIP
             }
             else
             {
-                var value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("AccountPageSize");
+                var value = ServiceFactory.getService<ISystemOptionService>().GetValue("AccountPageSize");
                 PageSize = 20; //默认值设置成 20
                 if (!string.IsNullOrWhiteSpace(value))
                 {
@@ -312,7 +312,7 @@ namespace Ufida.T.SM.UIP
 
         private void _thrmehtod()
         {
-            (ServiceFactory.getService<ISystemOptionService>()).Update("AccountPageSize", PageSize.ToString());
+            ServiceFactory.getService<ISystemOptionService>().Update("AccountPageSize", PageSize.ToString());
         }
 
         public override UFTable FindPage(String selectedFields, String whereOql)
@@ -694,7 +694,7 @@ namespace Ufida.T.SM.UIP
             }
             try
             {
-                (ServiceFactory.getService<IUpgrade>()).VersionCheck();
+                ServiceFactory.getService<IUpgrade>().VersionCheck();
                 return "true";
             }
             catch (Exception e)
@@ -735,20 +735,20 @@ namespace Ufida.T.SM.UIP
             {
                 throw new SessionException();
             }
-            (ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(dsName);
+            ServiceFactory.getService<IAccount>().SyncAccountUserToSysDB(dsName);
         }
 
         [FeatureMethod("SM.CheckAccountCount2", OrderId = -1)]
         [AjaxMethod]
         public bool CheckAccountCount2()
         {
-            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive();
+            return ServiceFactory.getService<IAccountService>().IsAccountExcessive();
         }
 
         [AjaxMethod]
         public bool CheckAccountCount()
         {
-            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive();
+            return ServiceFactory.getService<IAccountService>().IsAccountExcessive();
         }
 
         [AjaxMethod]
@@ -783,8 +783,8 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDecNotOpenedCloud(string dsName)
         {
-            var accountInfo = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
-            var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
+            var accountInfo = ServiceFactory.getService<IAccount>().GetAccountByDSName(dsName);
+            var patch = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo();
             var patchVersion = patch.PatchVersion;
             var isOfficalVersion = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.Enterprise;
             INetJoinIPReporter reporter = ServiceFactory.getService<INetJoinIPReporter>();
@@ -802,8 +802,8 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDecAccountNotOpenedCloud(string dsName)
         {
-            var accountInfo = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
-            var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
+            var accountInfo = ServiceFactory.getService<IAccount>().GetAccountByDSName(dsName);
+            var patch = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo();
             var patchVersion = patch.PatchVersion;
             var isDec = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.Dec; 
             var isDeCH = Ufida.T.EAP.Aop.Server.ServerConstants.GetProductlineType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.ProductLine.CCPlus;
@@ -818,14 +818,14 @@ namespace Ufida.T.SM.UIP
 
         private bool IsOpenCloud(string dsName)
         {
-            AccInformationDTO accountOption = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfoByName(dsName, "CSPOrgState");
+            AccInformationDTO accountOption = ServiceFactory.getService<IAccountOptionService>().GetAccountInfoByName(dsName, "CSPOrgState");
             if (accountOption == null || (accountOption.Value.ToString().ToLower() != "Opened".ToLower() && accountOption.Value.ToString().ToLower() != "Stopped".ToLower()))
             {
                 return true;
             }
             else
             {
-                return (accountOption.Value.ToString().ToLower() == "Stopped".ToLower() && !(ServiceFactory.getService<IUserService>()).IsHaveAdminCloudUser(dsName));
+                return (accountOption.Value.ToString().ToLower() == "Stopped".ToLower() && !ServiceFactory.getService<IUserService>().IsHaveAdminCloudUser(dsName));
             }
         }
 
@@ -978,7 +978,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool IsDechRds()
         {
-            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
+            return ServiceFactory.getService<IAccountService>().IsDechRds();
         }
 
         private string GetRdsAccountNewNum()
@@ -1072,7 +1072,7 @@ namespace Ufida.T.SM.UIP
                 strResult[3] = Server.UrlEncode(UID);
 
                 string path = strResult[0] + strResult[2] + ".zip";
-                (ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>()).Set(UID, path, Ufida.T.EAP.Cache.Interface.DataType.String, EAP.VCache.CacheLevel.Global);
+                ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>().Set(UID, path, Ufida.T.EAP.Cache.Interface.DataType.String, EAP.VCache.CacheLevel.Global);
             }
 
             int ind = 0;
@@ -1149,7 +1149,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public object SendVerifyCode()
         {
-            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("SendMessage");
+            return ServiceFactory.getService<IAccountService>().DechVerifyCode("SendMessage");
         }
 
         [AjaxMethod]
@@ -1163,7 +1163,7 @@ namespace Ufida.T.SM.UIP
             }
             else { flag = "R"; }
             log.Warn("发送短信flag" + flag);
-            (ServiceFactory.getService<IAccount>()).SendValidCode(flag);
+            ServiceFactory.getService<IAccount>().SendValidCode(flag);
         }
 
         [AjaxMethod]
@@ -1195,13 +1195,13 @@ namespace Ufida.T.SM.UIP
         {
 
            
-            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("VerifyMessage," + code);
+            return ServiceFactory.getService<IAccountService>().DechVerifyCode("VerifyMessage," + code);
         }
 
         [AjaxMethod]
         public object VerifyCodeTips()
         {
-            return (ServiceFactory.getService<IAccountService>()).DechVerifyCode("GetNodifyInfo");
+            return ServiceFactory.getService<IAccountService>().DechVerifyCode("GetNodifyInfo");
         }
 
         [AjaxMethod]
@@ -1212,7 +1212,7 @@ namespace Ufida.T.SM.UIP
             string returnData;
             if (Ufida.T.EAP.Aop.Server.ServerConstants.GetEditionType() == SpecialEditionType.GalvorioActive)
             {
-                dynamic ciaInfo = (ServiceFactory.getService<IDogWrapper>()).GetCloudInfo();
+                dynamic ciaInfo = ServiceFactory.getService<IDogWrapper>().GetCloudInfo();
                 userName = ciaInfo.value.ciaInfo.mobile.phoneNo;
             }
             else { 
@@ -1243,7 +1243,7 @@ namespace Ufida.T.SM.UIP
                     info.Password = CloudPassword;
                     info.CloudUserId = CloudUserId;
 
-                    AccInformationDTO accountOption = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfoByName(dsName, "CSPOrgState");
+                    AccInformationDTO accountOption = ServiceFactory.getService<IAccountOptionService>().GetAccountInfoByName(dsName, "CSPOrgState");
                     if (accountOption == null || (accountOption.Value.ToString().ToLower() != "Opened".ToLower() && accountOption.Value.ToString().ToLower() != "Stopped".ToLower()))
                     {
                         info.Users = 0;
@@ -1254,7 +1254,7 @@ namespace Ufida.T.SM.UIP
                     }
 
 
-                    var curVer = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo();
+                    var curVer = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo();
                     VersionTypeEnum curVersionType = curVer.VersionType;
                     var context = new DTO.ActivateContext()
                     {
@@ -1290,7 +1290,7 @@ namespace Ufida.T.SM.UIP
             }
             try
             {
-                if ((ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsName))
+                if (ServiceFactory.getService<ISMRetailService>().IsOpenCCApp(dsName))
                 {
                     return "启用智慧零售、小畅报销或自配送的账套暂不支持期间结转！";
                 }
@@ -1307,7 +1307,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public void SetSearchAccount(string accountID)
         {
-            (ServiceFactory.getService<IAccount>()).SetSearchAccount(accountID);
+            ServiceFactory.getService<IAccount>().SetSearchAccount(accountID);
         }
 
 

@@ -1645,7 +1645,7 @@ namespace Ufida.T.SM.UIP
         public List<string> ValidateReciversAttachments(string receiversAttachemntId)
         {
             List<string> errorFiles = new List<string>();
-            IList<AttachmentInfo> infos = (ServiceFactory.getService<IAttachmentService>()).GetAttachmentListByAssociateID(receiversAttachemntId);
+            IList<AttachmentInfo> infos = ServiceFactory.getService<IAttachmentService>().GetAttachmentListByAssociateID(receiversAttachemntId);
             if (infos == null || infos.Count < 1)
             {
                 return null;
@@ -1741,7 +1741,7 @@ namespace Ufida.T.SM.UIP
             {
                 return 0;
             }
-            IList<AttachmentInfo> attachmentInfos = (ServiceFactory.getService<IAttachmentService>()).GetAttachmentListByAssociateID(receiversAttachemntId);
+            IList<AttachmentInfo> attachmentInfos = ServiceFactory.getService<IAttachmentService>().GetAttachmentListByAssociateID(receiversAttachemntId);
             if (attachmentInfos == null || attachmentInfos.Count < 1)
             {
                 return 0;

@@ -507,7 +507,7 @@ namespace Ufida.T.SM.UIP
         {
             try
             {
-                VersionTypeEnum verType = (Ufida.T.EAP.Aop.ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
+                VersionTypeEnum verType = Ufida.T.EAP.Aop.ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().VersionType;
                 return verType.ToString();
             }
             catch (Exception e)

@@ -190,7 +190,7 @@ namespace Ufida.T.SM.UIP
 
 		private bool IsDemoCard(string cardNo)
 		{
-			return (ServiceFactory.getService<ISaasAuthentication>()).IsDemoCard(cardNo);
+			return ServiceFactory.getService<ISaasAuthentication>().IsDemoCard(cardNo);
 		}
 
 		protected override void InitControl()
@@ -414,7 +414,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string GetPartnerStoreUrl()
 		{
-			string value = (ServiceFactory.getService<ISystemOptionService>()).GetValue("partnerstore");
+			string value = ServiceFactory.getService<ISystemOptionService>().GetValue("partnerstore");
 			value = (string.IsNullOrWhiteSpace(value) ? "partnerstore.example" : value);
 			return string.Format("https://{0}/corder?productId={1}&orgId={2}", value, 400624, GetOrgId());
 		}
@@ -651,7 +651,7 @@ namespace Ufida.T.SM.UIP
 			try
 			{
 				versionUpdate.SetUserInfo(GetUserInfo());
-				List<string> list = (ServiceFactory.getService<IBack>()).BackupDatabaseWithImpersonation(dsName, bakfilename, bakName, "");
+				List<string> list = ServiceFactory.getService<IBack>().BackupDatabaseWithImpersonation(dsName, bakfilename, bakName, "");
 				if (list != null && list.Count > 0)
 				{
 					string message = string.Empty;
@@ -849,7 +849,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				(ServiceFactory.getService<Ufida.T.SM.Upgrade.Interface.IUpgrade>()).VersionCheck();
+				ServiceFactory.getService<Ufida.T.SM.Upgrade.Interface.IUpgrade>().VersionCheck();
 				return "true";
 			}
 			catch (Exception ex)
@@ -871,7 +871,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				VersionTypeEnum versionType = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
+				VersionTypeEnum versionType = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().VersionType;
 				return versionType.ToString();
 			}
 			catch (Exception ex)
@@ -883,20 +883,20 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public void SyncAccountUserToSysDB(string dsName)
 		{
-			(ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(dsName);
+			ServiceFactory.getService<IAccount>().SyncAccountUserToSysDB(dsName);
 		}
 
 		[FeatureMethod("SM.CheckAccountCount2", "", OrderId = -1)]
 		[AjaxMethod]
 		public bool CheckAccountCount2()
 		{
-			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsAccountExcessive(hasCheckCard: false);
+			return ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsAccountExcessive(hasCheckCard: false);
 		}
 
 		[AjaxMethod]
 		public bool CheckAccountCount()
 		{
-			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsAccountExcessive(hasCheckCard: false);
+			return ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsAccountExcessive(hasCheckCard: false);
 		}
 
 		[AjaxMethod]
@@ -932,7 +932,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public object ValidVerifyCode(string userName, string code, string bus)
 		{
-			return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).ValidVerifyCode(userName, code, bus);
+			return ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().ValidVerifyCode(userName, code, bus);
 		}
 
 		[AjaxMethod]
@@ -940,7 +940,7 @@ namespace Ufida.T.SM.UIP
 		{
 			string codeTypeName = string.Empty;
 			string cdKey = (TPContext.Current.User as UserInfo).CDKey;
-			string verifyCodeType = (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>()).GetBuyInfo(cdKey)["ActiveUser"];
+			string verifyCodeType = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>().GetBuyInfo(cdKey)["ActiveUser"];
 			if (verifyCodeType.Contains("@"))
 			{
 				codeTypeName = "邮箱";
@@ -951,7 +951,7 @@ namespace Ufida.T.SM.UIP
 			}
 			CloudUserDTO currentUser = null;
 			string cloudUserName = string.Empty;
-			(ServiceFactory.getService<ICloudService>()).HasCloudUser(verifyCodeType, ref currentUser, false);
+			ServiceFactory.getService<ICloudService>().HasCloudUser(verifyCodeType, ref currentUser, false);
 			if (currentUser != null)
 			{
 				cloudUserName = currentUser.UserName;
@@ -969,7 +969,7 @@ namespace Ufida.T.SM.UIP
 		{
 			try
 			{
-				return (ServiceFactory.getService<Ufida.T.SM.CarryForward.Interface.ICarryForward>()).CheckCarryForward(caccNum);
+				return ServiceFactory.getService<Ufida.T.SM.CarryForward.Interface.ICarryForward>().CheckCarryForward(caccNum);
 			}
 			catch (Exception ex)
 			{
@@ -990,7 +990,7 @@ namespace Ufida.T.SM.UIP
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
 				IAccount account = ServiceFactory.getService<IAccount>();
 				ISaasAuthentication saasAuthentication = ServiceFactory.getService<ISaasAuthentication>();
-				UFTable versionNoAndSIDByCardNo = (ServiceFactory.getService<IAccount>()).GetVersionNoAndSIDByCardNo(userInfo.CardNo, userInfo.CDKey);
+				UFTable versionNoAndSIDByCardNo = ServiceFactory.getService<IAccount>().GetVersionNoAndSIDByCardNo(userInfo.CardNo, userInfo.CDKey);
 				if (versionNoAndSIDByCardNo != null && versionNoAndSIDByCardNo.Count > 0)
 				{
 					fullVersion = versionNoAndSIDByCardNo.DataTable.Rows[0]["FullVersion"].ToString();
@@ -1030,7 +1030,7 @@ namespace Ufida.T.SM.UIP
 				{
 					userInfo.DataSource = dsName;
 					log.Warn((object)("获取结转期间:GetAccountCarryForwardPeriod:DataSource" + userInfo.DataSource));
-					var periods = (ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>()).GetTerminalProcessedPeriods(dsName, GetPeriodType(dsName));
+					var periods = ServiceFactory.getService<Ufida.T.SM.PeriodSetting.Interface.IPeriodService>().GetTerminalProcessedPeriods(dsName, GetPeriodType(dsName));
 					log.Warn((object)("获取结转期间:GetAccountCarryForwardPeriod:pdsCount" + periods.Count));
 					foreach (var period in periods)
 					{
@@ -1070,7 +1070,7 @@ namespace Ufida.T.SM.UIP
 
 		private bool IsEnable(string dsName, string name)
 		{
-			if ((ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfoByName(dsName, name).Value == "1")
+			if (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfoByName(dsName, name).Value == "1")
 			{
 				return true;
 			}
@@ -1080,7 +1080,7 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public string IsLM(string dsName)
 		{
-			Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accInformationDTO = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).FindRowForAdmin(dsName, "LM");
+			Ufida.T.SM.AccountInfo.DTO.AccInformationDTO accInformationDTO = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().FindRowForAdmin(dsName, "LM");
 			if (accInformationDTO != null && accInformationDTO.Value == "1")
 			{
 				return "1";
@@ -1094,7 +1094,7 @@ namespace Ufida.T.SM.UIP
 			if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Enterprise)
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic accountHasData = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
+				dynamic accountHasData = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
 				int buyedCount = accountHasData.Item1;
 				int createdCount = accountHasData.Item2;
 				int queryBuyedCount = accountHasData.Item3;
@@ -1127,7 +1127,7 @@ namespace Ufida.T.SM.UIP
 			if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Enterprise)
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic cardUsed = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).CheckCardUsed(userInfo.CardNo, userInfo.CDKey);
+				dynamic cardUsed = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().CheckCardUsed(userInfo.CardNo, userInfo.CDKey);
 				int buyedCount = cardUsed.Item2;
 				int usedCount = cardUsed.Item3;
 				int remaining = buyedCount - usedCount;
@@ -1188,9 +1188,9 @@ namespace Ufida.T.SM.UIP
 			UserInfo user = TPContext.Current.User as UserInfo;
 			CreateAccountCloudAuth(account.DsName);
 			ActivateRecoverAccount(account);
-			(ServiceFactory.getService<IAccount>()).SyncAccountUserToSysDB(account.DsName);
+			ServiceFactory.getService<IAccount>().SyncAccountUserToSysDB(account.DsName);
 			log.Warn((object)("12.0 同步系统库User：dsName:" + account.DsName));
-			(ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, user.CardNo);
+			ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>().AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, user.CardNo);
 			log.Warn((object)"13.0 激活 companySrv.AddToDefaultClass 结束");
 		}
 
@@ -1208,18 +1208,18 @@ namespace Ufida.T.SM.UIP
 			activateContext.VersionType = GetCurrentProduct();
 			activateContext.md5Password = true;
 			activateContext.isLogin = true;
-			(ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).ActivateAccount(activateContext);
+			ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().ActivateAccount(activateContext);
 		}
 
 		private VersionTypeEnum GetCurrentProduct()
 		{
-			return (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().CurrentProduct.VersionType;
+			return ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo().CurrentProduct.VersionType;
 		}
 
 		[AjaxMethod]
 		public void SetSearchAccount(string accountID)
 		{
-			(ServiceFactory.getService<IAccount>()).SetSearchAccount(accountID);
+			ServiceFactory.getService<IAccount>().SetSearchAccount(accountID);
 		}
 
 		[AjaxMethod]
@@ -1228,13 +1228,13 @@ namespace Ufida.T.SM.UIP
 			try
 			{
 				UserInfo userInfo = TPContext.Current.User as UserInfo;
-				dynamic accountHasData = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
+				dynamic accountHasData = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().GetAccountHasData(userInfo.CardNo, userInfo.CDKey);
 				int usedCount = accountHasData.Item3;
 				int allCount = accountHasData.Item4;
 				ISaasAuthentication saasAuthentication = ServiceFactory.getService<ISaasAuthentication>();
 				string cardNo = (TPContext.Current.User as UserInfo).CardNo;
 				string orgid = saasAuthentication.GetOrderOrgIdByCardNo(cardNo).Item1;
-				string productFlag = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductFlag.ToLower();
+				string productFlag = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().ProductFlag.ToLower();
 				string productId = string.Empty;
 				switch (productFlag)
 				{
@@ -1278,10 +1278,10 @@ namespace Ufida.T.SM.UIP
 		{
 			UserInfo userInfo = TPContext.Current.User as UserInfo;
 			string cDKey = userInfo.CDKey;
-			string activeUser = (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>()).GetBuyInfo(cDKey)["ActiveUser"];
+			string activeUser = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IUserService>().GetBuyInfo(cDKey)["ActiveUser"];
 			CloudUserDTO currentUser = null;
 			string cloudUserName = string.Empty;
-			(ServiceFactory.getService<ICloudService>()).HasCloudUser(activeUser, ref currentUser, false);
+			ServiceFactory.getService<ICloudService>().HasCloudUser(activeUser, ref currentUser, false);
 			if (currentUser != null)
 			{
 				cloudUserName = currentUser.UserName;
@@ -1299,13 +1299,13 @@ namespace Ufida.T.SM.UIP
 		[AjaxMethod]
 		public bool IsOpenBCRetail(string dsName)
 		{
-			return (ServiceFactory.getService<ISMRetailService>()).IsOpenBCRetailByDsName(dsName);
+			return ServiceFactory.getService<ISMRetailService>().IsOpenBCRetailByDsName(dsName);
 		}
 
 		[AjaxMethod]
 		public bool IsOpenCCApp(string dsName)
 		{
-			return (ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsName);
+			return ServiceFactory.getService<ISMRetailService>().IsOpenCCApp(dsName);
 		}
 	}
 }

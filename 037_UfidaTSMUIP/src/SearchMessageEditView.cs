@@ -137,7 +137,7 @@ namespace Ufida.T.SM.UIP
                 // refused.
                 if (searchMessageRuleDTO.IdsMSTemplate != null && searchMessageRuleDTO.SMSTemplateDTO == null)//--1检查消息模板
                 {
-                    var smsService = ServiceFactory.getService<ISMSTemplate>() as ISMSTemplate;
+                    var smsService = ServiceFactory.getService<ISMSTemplate>();
                     var oldTemp = smsService.FindByID(searchMessageRuleDTO.IdsMSTemplate.ToString());
                     if (String.Compare(oldTemp.MessageObject, searchMessageRuleDTO.MessageObject.Id, true) != 0)
                     {
@@ -252,7 +252,7 @@ namespace Ufida.T.SM.UIP
                     sendtimePointId = dic.ContainsKey(sendtimekey) ? dic[sendtimekey] : string.Empty;
 
 
-                    var staService = ServiceFactory.getService<IStatistic>() as IStatistic;
+                    var staService = ServiceFactory.getService<IStatistic>();
 
                     // The user is read here, on the request thread, and passed into the async
                     // calls below rather than read from the context inside them.
@@ -318,7 +318,7 @@ namespace Ufida.T.SM.UIP
 
         private int GetRowCount(string sql)
         {
-            var dt = (ServiceFactory.getService<ISearchMessageRule>() as ISearchMessageRule).GetDataTable(sql);
+            var dt = ServiceFactory.getService<ISearchMessageRule>().GetDataTable(sql);
             if (dt != null && dt.Rows != null)
             {
                 return dt.Rows.Count;
@@ -334,7 +334,7 @@ namespace Ufida.T.SM.UIP
         /// </summary>
         public int IsBuyCountMoreThanFunctionAuth()
         {
-            var serv = ServiceFactory.getService<ISearchMessageRule>() as ISearchMessageRule;
+            var serv = ServiceFactory.getService<ISearchMessageRule>();
             Tuple<int, string, string> datas = serv.GetCompanyBuyInfoByProductId();
             if (datas == null || datas.Item1 == 0)
             {
@@ -364,7 +364,7 @@ namespace Ufida.T.SM.UIP
         {
             if (isgzq)
             {
-                IAppCrypto _crypto = ServiceFactory.getService<IAppCrypto>() as IAppCrypto;
+                IAppCrypto _crypto = ServiceFactory.getService<IAppCrypto>();
                 string key = TPContext.Current.User.DataSource + "_SearchMessage_CSPSubsRpt";
                 string subsrptdate = _crypto.Fetch(key);//--1读取旧的加密信息
                 if (string.IsNullOrEmpty(subsrptdate))
@@ -391,7 +391,7 @@ namespace Ufida.T.SM.UIP
             // back to the data-source key.
             try
             {
-                return    (ServiceFactory.getService<ICSPService>() as ICSPService).GetOrgId();
+                return    ServiceFactory.getService<ICSPService>().GetOrgId();
             }
             catch(Exception)
             {
@@ -417,7 +417,7 @@ namespace Ufida.T.SM.UIP
                 {
                     return;
                 }
-                var smsService = ServiceFactory.getService<ISMSTemplate>() as ISMSTemplate;
+                var smsService = ServiceFactory.getService<ISMSTemplate>();
                 searchMessageRuleDTO.SMSTemplateDTO = smsService.FindDtoByObject(searchMessageRuleDTO.MessageObject.Id);
                 if (searchMessageRuleDTO.SMSTemplateDTO != null)
                 {
@@ -550,7 +550,7 @@ namespace Ufida.T.SM.UIP
             bool hasSubed = false;
             bool hasOwnOpenWx = false;
 
-            hasOwnOpenWx = (ServiceFactory.getService<ISearchMessageRule>() as ISearchMessageRule).IsHasOwnOpenWx(); //是否自行开通微信账号
+            hasOwnOpenWx = ServiceFactory.getService<ISearchMessageRule>().IsHasOwnOpenWx(); //是否自行开通微信账号
 
             foreach (EnumItem item in enumItem)
             {

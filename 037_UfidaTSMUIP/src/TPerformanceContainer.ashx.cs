@@ -54,7 +54,7 @@ namespace Ufida.T.SM.UIP
 			try
 			{
 				this.SetCurrentDbInfo(dsName);
-				table = (ServiceFactory.getService<IManagement>()).GetIndexFragmentation(dsName);
+				table = ServiceFactory.getService<IManagement>().GetIndexFragmentation(dsName);
 				infos = ServiceFactory.getService<IDTODictService>().getDtos();
 			}
 			finally
@@ -95,7 +95,7 @@ namespace Ufida.T.SM.UIP
 				if (user != null && user.GetFieldValue("DefragmentInfo") != null)
 					result = user.GetFieldValue("DefragmentInfo") as List<DefragItem>;
 				if (result != null && result.Count > 0)
-					bSucess = (ServiceFactory.getService<IManagement>()).IndexFragmentation(dsName, result);
+					bSucess = ServiceFactory.getService<IManagement>().IndexFragmentation(dsName, result);
 			}
 			finally
 			{

@@ -55,7 +55,7 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod()]
         public string GetAppInfo()
         {
-            TAPPInfo info = (ServiceFactory.getService<ISystemRunTime>()).GetLatestPatchInfo();
+            TAPPInfo info = ServiceFactory.getService<ISystemRunTime>().GetLatestPatchInfo();
             // The publish date is parsed and reformatted to the system's date format before
             // serialization.
             info.publishdate = TPDateTime.ToString(TPDateTime.ToDateTime(info.publishdate));

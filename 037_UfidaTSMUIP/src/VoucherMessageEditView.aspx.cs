@@ -619,7 +619,7 @@ namespace Ufida.T.SM.UIP
                 return null;
             }
             VoucherTypeDTO voucherType = voucherService.FindById(idVoucherType);
-            IList<PrintTemplateDTO> tptList = (ServiceFactory.getService<IPrintService>()).GetSelectTemplateList(voucherType.VoucherName, string.Empty, TPContext.Current.User.UserID, "voucher");
+            IList<PrintTemplateDTO> tptList = ServiceFactory.getService<IPrintService>().GetSelectTemplateList(voucherType.VoucherName, string.Empty, TPContext.Current.User.UserID, "voucher");
             // Both total templates (type 3) and ids from the sum list are excluded.
             IList<string> sumTemplateIdList = GetSumPrintTptIdList(tptList);
             IList<PrintTemplateDTO> result = new List<PrintTemplateDTO>();
@@ -918,7 +918,7 @@ namespace Ufida.T.SM.UIP
         /// <returns></returns>
         private IList<string> GetSumPrintTptIdList(IList<PrintTemplateDTO> tptList)
         {
-            return (ServiceFactory.getService<IVoucherMessageRule>()).GetSumPrintTptIdList(tptList);
+            return ServiceFactory.getService<IVoucherMessageRule>().GetSumPrintTptIdList(tptList);
         }
 
         /// <summary>
@@ -940,7 +940,7 @@ namespace Ufida.T.SM.UIP
             // the page still renders.
             try
             {
-                listPrintDTO = (ServiceFactory.getService<IPrintService>()).GetSelectTemplateList(printTemplateName, string.Empty, TPContext.Current.User.UserID, "voucher");
+                listPrintDTO = ServiceFactory.getService<IPrintService>().GetSelectTemplateList(printTemplateName, string.Empty, TPContext.Current.User.UserID, "voucher");
             }
             catch (Exception)
             {

@@ -48,7 +48,7 @@ namespace Ufida.T.SM.UIP
         {
             StringBuilder conditionstring = new StringBuilder();
             //获取一级条件
-            IList<SearchPlanItem> list = (ServiceFactory.getService<ISearchService>()).GetCurrentSearchPlan("VoucherMessageRuleCondition", SearchStyle.First).SearchPlanItems;
+            IList<SearchPlanItem> list = ServiceFactory.getService<ISearchService>().GetCurrentSearchPlan("VoucherMessageRuleCondition", SearchStyle.First).SearchPlanItems;
             foreach (SearchPlanItem item in list)
             {
                 if (!item.SearchItem.CtrlInfo.CanSQL && item.BeginValue == "1")

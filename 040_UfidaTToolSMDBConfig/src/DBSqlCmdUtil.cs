@@ -153,7 +153,7 @@ namespace Ufida.T.Tool.SM.DBConfig
         }
         public string buildCode()
         {
-            string machineKey = (ServiceFactory.getService<ISystemRunTime>()).GetCustomerKey();
+            string machineKey = ServiceFactory.getService<ISystemRunTime>().GetCustomerKey();
             return GettMD5_16(machineKey);
         }
 

@@ -29,7 +29,7 @@ namespace Ufida.T.Tool.Sync.Service
         /// <returns></returns>
         public string GetPatchCompileVersion()
         {
-            return (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().PatchVersion;
+            return ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo().PatchVersion;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             modulesEnumItems = new Dictionary<string, string>();
             if(modulesEnumItems.Keys.Count==0)
             {
-                var it = (ServiceFactory.getService<IEnumService>()).getEnumValuesByName("TufoReportInModule");
+                var it = ServiceFactory.getService<IEnumService>().getEnumValuesByName("TufoReportInModule");
                 foreach (EnumItem ei in it)
                 {
                     modulesEnumItems.Add(ei.Name, ei.Code);

@@ -100,7 +100,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             SessionManager.getSession();
             UserInfo o = (UserInfo)EAP.DataStruct.Context.TPContext.Current.User;
-            IPeriodService perService = ServiceFactory.getService<IPeriodService>() as IPeriodService;
+            IPeriodService perService = ServiceFactory.getService<IPeriodService>();
 
             string kyear = string.Empty;
             string kmonth = string.Empty;

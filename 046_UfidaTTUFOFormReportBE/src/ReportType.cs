@@ -406,7 +406,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             ReportTypeDTO _ReportType = this.GetReportTypeByID(_ReportTypeDTO.TypeID);
             if (!string.IsNullOrEmpty(_ReportType.TypeName))
             {
-                var menuTreeID = (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IMenuService>()).GetAuthMenuTreeID(_ReportType.TypeName);
+                var menuTreeID = ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IMenuService>().GetAuthMenuTreeID(_ReportType.TypeName);
                 // UpdateMenuTree below uses this id to locate the menu entry that belongs to the
                 // category.
                 _ReportTypeDTO.SetDynamicFieldValue("MenuTree_ID", menuTreeID);

@@ -31,7 +31,7 @@ namespace Ufida.T.UA.DI
             // The service returns a comma-separated list of active user-defined field names; when
             // it is null or blank no metadata keys are built, so the visibility calls below run on
             // empty lists.
-            findCustomerInfo = (ServiceFactory.getService<IPartnerService>()).GetUserDefineActiveState();
+            findCustomerInfo = ServiceFactory.getService<IPartnerService>().GetUserDefineActiveState();
             if (!String.IsNullOrWhiteSpace(findCustomerInfo))
             {
                 var queryCustomerInfo1 = new StringBuilder("DI_DistributionDetailRpt:");

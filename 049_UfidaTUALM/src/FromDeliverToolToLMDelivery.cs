@@ -222,12 +222,12 @@ namespace Ufida.T.UA.LM
                     }
                     else if (prop == "PayType")
                     {
-                        EnumItem enumItem = ((ServiceFactory.getService<IEnumService>()).getEnumItem(rowHead[prop].ToString()));
+                        EnumItem enumItem = (ServiceFactory.getService<IEnumService>().getEnumItem(rowHead[prop].ToString()));
                         deliveryDTO.PayType = enumItem;
                     }
                     else if (prop == "ExpressType")
                     {
-                        EnumItem enumItem = ((ServiceFactory.getService<IEnumService>()).getEnumItem(rowHead[prop].ToString()));
+                        EnumItem enumItem = (ServiceFactory.getService<IEnumService>().getEnumItem(rowHead[prop].ToString()));
                         deliveryDTO.ExpressType = enumItem;
                     }
                     else if (prop == "IsMarkDelivery")
@@ -266,12 +266,12 @@ namespace Ufida.T.UA.LM
                     }
                     else if (prop == "PayType")
                     {
-                        EnumItem enumItem = ((ServiceFactory.getService<IEnumService>()).getEnumItem(rowDetail[prop].ToString()));
+                        EnumItem enumItem = (ServiceFactory.getService<IEnumService>().getEnumItem(rowDetail[prop].ToString()));
                         deliveryDetailDTO.PayType = enumItem;
                     }
                     else if (prop == "ExpressType")
                     {
-                        EnumItem enumItem = ((ServiceFactory.getService<IEnumService>()).getEnumItem(rowDetail[prop].ToString()));
+                        EnumItem enumItem = (ServiceFactory.getService<IEnumService>().getEnumItem(rowDetail[prop].ToString()));
                         deliveryDetailDTO.ExpressType = enumItem;
                     }
                     else

@@ -20,7 +20,7 @@ namespace Ufida.T.UIP
         public static void AddLog(string voucherTypeCode, string code, string moduleCode, string operationName, string description)
         {
             IOperationLogService service = ServiceFactory.getService<IOperationLogService>();
-            string value = (ServiceFactory.getService<IEnumService>()).getEnumValue("OperationType", operationName).Name;
+            string value = ServiceFactory.getService<IEnumService>().getEnumValue("OperationType", operationName).Name;
             // Every entry is logged as Native with status Success.
             service.AddLog(BringType.Native, moduleCode, voucherTypeCode, value, Status.Success, code, description);
 

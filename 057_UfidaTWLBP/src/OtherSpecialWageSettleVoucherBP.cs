@@ -604,7 +604,7 @@ namespace Ufida.T.WL.BP
 
             // Only a non-disabled employee with a matching code is accepted. Person and department
             // IDs are then taken from the employee master, not from the imported row.
-            var plist = (ServiceFactory.getService<IPersonService>()).FindList("  PersonDTO.Code ='" + EscapeSqlValue(Detaildto.Person.Code) + "' and disabled=0 ");
+            var plist = ServiceFactory.getService<IPersonService>().FindList("  PersonDTO.Code ='" + EscapeSqlValue(Detaildto.Person.Code) + "' and disabled=0 ");
             if (plist.Count == 0)
                 throw new BusinessException("WL_Voucher_00035", iRow.ToString());
             var person = plist[0] as PersonDTO;
@@ -644,7 +644,7 @@ namespace Ufida.T.WL.BP
             {
                 // A customer is optional. When given, it must match a non-disabled partner by
                 // code, and the district is copied from it.
-                var list = (ServiceFactory.getService<IPartnerService>()).FindList("ID,ReceiveMode,CustomerLabourPriceType,iddistrict,Disabled ", " code ='" + EscapeSqlValue(Detaildto.Customer.Code) + "' and disabled=0 ");
+                var list = ServiceFactory.getService<IPartnerService>().FindList("ID,ReceiveMode,CustomerLabourPriceType,iddistrict,Disabled ", " code ='" + EscapeSqlValue(Detaildto.Customer.Code) + "' and disabled=0 ");
                 if (list.Count == 0)
                     throw new BusinessException("WL_Voucher_00037", iRow.ToString());
                 var customer = list[0] as PartnerDTO;
@@ -667,7 +667,7 @@ namespace Ufida.T.WL.BP
                 // values.
                 if (Detaildto.Inventory != null && !string.IsNullOrEmpty(Detaildto.Inventory.Code))
                 {
-                    var inventoryList = (ServiceFactory.getService<IInventoryService>()).FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled,Specification", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
+                    var inventoryList = ServiceFactory.getService<IInventoryService>().FindList("ID,isSingleUnit,idunit,idunitgroup,Disabled,Specification", " code ='" + EscapeSqlValue(Detaildto.Inventory.Code) + "' and IsUseSettlePieceWage=1 and disabled=0");
                     if (inventoryList.Count == 0)
                         throw new BusinessException("WL_Voucher_00039", iRow.ToString());
                     var inventory = inventoryList[0] as InventoryDTO;
@@ -801,7 +801,7 @@ namespace Ufida.T.WL.BP
                         throw new BusinessException("WL_Voucher_00001", dto.Code);
                     }
                 }
-                var WF = (ServiceFactory.getService<IWFAuditService>());
+                var WF = ServiceFactory.getService<IWFAuditService>();
                 // A voucher still inside a running approval process cannot be deleted.
                 if (WF.ChecHasInProcess(voucherTypeCode, dto.ID.ToString()))
                 {

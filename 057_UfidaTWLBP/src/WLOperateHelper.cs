@@ -93,7 +93,7 @@ namespace Ufida.T.WL.BP
             // description.
             if (operateDesc == string.Empty) operateDesc = OperateDesc;
 
-            (ServiceFactory.getService<IOperationLogService>()).AddLog(BringType.Direct, MODULECODE, funccode, operationtype, Status.Success, strDocNo, operateDesc);
+            ServiceFactory.getService<IOperationLogService>().AddLog(BringType.Direct, MODULECODE, funccode, operationtype, Status.Success, strDocNo, operateDesc);
         }
 
         /// <summary>

@@ -299,7 +299,7 @@ namespace Ufida.T.WL.BP
                 // Every imported row starts in the voucher state whose code is "00", which the
                 // select SQL shows as 未审 (unaudited); the auditor fields below are left blank to
                 // match.
-                tR["VoucherState"] = (ServiceFactory.getService<IEnumService>()).GetEnumItembyCode("VoucherState", "00").Id;
+                tR["VoucherState"] = ServiceFactory.getService<IEnumService>().GetEnumItembyCode("VoucherState", "00").Id;
                 // Auditor is written as an empty string, not NULL, while AuditorId and AuditedDate
                 // are NULL.
                 tR["Auditor"] = string.Empty;

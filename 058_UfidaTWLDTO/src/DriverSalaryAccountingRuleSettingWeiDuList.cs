@@ -31,7 +31,7 @@ namespace Ufida.T.WL.DTO
             var detailList = base.MakeBatchInsertLogStringList();
             // The import mode is looked up in the PW_BatchInsertType enum by code so that its
             // display name can be logged.
-            var batchInsertTypeEnum = (ServiceFactory.getService<IEnumService>()).GetEnumItembyCode("PW_BatchInsertType", BatchInsertTypeCode);
+            var batchInsertTypeEnum = ServiceFactory.getService<IEnumService>().GetEnumItembyCode("PW_BatchInsertType", BatchInsertTypeCode);
             // A null multiplier prints as an empty string, because ToString on an empty nullable
             // returns "".
             detailList.Add("签收数量乘数：" + SignedQuantityMultiplier.ToString());

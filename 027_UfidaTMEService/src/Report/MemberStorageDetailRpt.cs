@@ -169,7 +169,7 @@ namespace Ufida.T.ME.Service.Report
                         }
                         if (sqlContext.QueryString["SourceReportName"] == "ME_MemberStorageChangeSumRpt")
                         {
-                            builder.Append(" where MemberStorageDetailDTO.id IN (" + result.DetailIDSql + ")" + " And MemberStorage.poststate in ('" + (ServiceFactory.getService<IEnumService>()).getEnumValue("DocPostStates", "04").Id + "')");
+                            builder.Append(" where MemberStorageDetailDTO.id IN (" + result.DetailIDSql + ")" + " And MemberStorage.poststate in ('" + ServiceFactory.getService<IEnumService>().getEnumValue("DocPostStates", "04").Id + "')");
                         }
                         if (sqlContext.QueryString["SourceReportName"] == "ME_MemberStorageStatsRpt")
                         {

@@ -785,7 +785,7 @@ namespace Ufida.T.ME.Service.Report
 				fieldIsDisplay_bussinessTypes.Add("StorageConsumAmount", true);
 				fieldIsDisplay_bussinessTypes.Add("Member_logoutbalancestorage", true);
 			}
-			AccInformationDTO storageDiscountInfo = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("SM", "NewRetail");
+			AccInformationDTO storageDiscountInfo = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("SM", "NewRetail");
 			// Storage discount columns appear only when the NewRetail account option is "1".
 			bool isStorageDiscount = "1" == storageDiscountInfo.Value;
 

@@ -176,7 +176,7 @@ namespace Ufida.T.ME.Service.Report
             string currentUserID = BusinessContext.Current.UserInfo.UserID;
             string[] archivesIDs = new string[1] { GetArchiveID(archivesName) };
 
-            IHoldRowAuthService service = ServiceFactory.getService<IHoldRowAuthService>() as IHoldRowAuthService;
+            IHoldRowAuthService service = ServiceFactory.getService<IHoldRowAuthService>();
             IList<string> archivesIsAllAuth = service.GetArchivesIsAllAuth(archivesIDs);
             Dictionary<string, string> archiveDictionary = new Dictionary<string, string>();
             foreach (string item in archivesIsAllAuth)

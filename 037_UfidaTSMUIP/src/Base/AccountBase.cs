@@ -80,7 +80,7 @@ namespace Ufida.T.SM.UIP.Base
             DateTime time = DateTime.Now;//备份时间
             try
             {
-                (ServiceFactory.getService<EAP.Account.Interface.IBack>()).BackupDatabaseWithImpersonation(strDataName, backFileName, BackBackFileName, "");
+                ServiceFactory.getService<EAP.Account.Interface.IBack>().BackupDatabaseWithImpersonation(strDataName, backFileName, BackBackFileName, "");
             }
             catch (EAP.ErrorInfo.PlatformException ex)
             {

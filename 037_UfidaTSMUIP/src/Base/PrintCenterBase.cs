@@ -638,7 +638,7 @@ namespace Ufida.T.SM.UIP.Base
         /// </summary>
         private void RegesterMutex()
         {
-            (ServiceFactory.getService<IMutex>()).RegisterFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
+            ServiceFactory.getService<IMutex>().RegisterFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
         }
 
         /// <summary>
@@ -647,7 +647,7 @@ namespace Ufida.T.SM.UIP.Base
         [AjaxMethod]
         public void LogoutMutex()
         {
-            (ServiceFactory.getService<IMutex>()).LogoutFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
+            ServiceFactory.getService<IMutex>().LogoutFunction("SM/PrintCenter/PrintCenter.aspx?sysId=sys&mId=PrintCenter&pId=PrintTreeView&SourceType=FromMenu", "GL9201");
         }
 
         /// <summary>
@@ -656,7 +656,7 @@ namespace Ufida.T.SM.UIP.Base
         private MutexObject ReadMutex()
         {
             MutexObject mutexObject = new MutexObject();
-            UFTable sysFunc = (ServiceFactory.getService<IMutex>()).GetUseFunctionAsFunction("GL9201");
+            UFTable sysFunc = ServiceFactory.getService<IMutex>().GetUseFunctionAsFunction("GL9201");
             if (sysFunc.DataTable.Rows.Count > 0)
             {
                 mutexObject.result = true;
@@ -729,7 +729,7 @@ namespace Ufida.T.SM.UIP.Base
             context.WhereSql = sqlCondition;
             context.ReportName = reportName;
             context.ReportSearchType = ReportSearchType.Db;
-            ReportSolution reportSolution = (ServiceFactory.getService<IReportService>()).GetSystemReportSolution(reportName);
+            ReportSolution reportSolution = ServiceFactory.getService<IReportService>().GetSystemReportSolution(reportName);
             context.UrlString = "aaa.aspx?SourceType=FromPrintCenter&reportName=" + reportName + "&fromWhere=pc&SolutionID=" + reportSolution.ID.ToString() + "&SearchPlanID=" + searchPlanId;
             AddOtherPropertiesToContext(context);
             this.currentUrl = context.UrlString;

@@ -252,7 +252,7 @@ namespace Ufida.T.SM.UIP.Base
 
             catch (Exception ex)
             {
-                (ServiceFactory.getService<IOperationLogService>())
+                ServiceFactory.getService<IOperationLogService>()
               .AddLog(
               BringType.BRINGTYPE_OPERATION,
               "GL",

@@ -654,7 +654,7 @@ namespace Ufida.T.SM.UIP.EnumControl
             if (myEnumService.IsFreeValuebyEnumId(enumid))//是自由项
             {
                 string freeName = myEnumService.getEnum(enumid).Name.Substring(4);
-                maxLength = (Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherDesignService>()).GetFreeItemInfoByName(freeName).MaxLength;
+                maxLength = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherDesignService>().GetFreeItemInfoByName(freeName).MaxLength;
             }
 
             return maxLength;
@@ -1125,7 +1125,7 @@ namespace Ufida.T.SM.UIP.EnumControl
 
                 //清除缓存的权限数据
                 UserInfo session = (UserInfo)TPContext.Current.User;
-               (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearPrivilegeCache(session.DataSource);
+               Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearPrivilegeCache(session.DataSource);
 
                 //修改档案后进行档案同步
                Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.ISyncDataCommonService>().NewSingleArchiveSyncTableAllSolution("Eap_EnumItemDTO");
@@ -1211,7 +1211,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         {
             List<TreeNodeInfo> treeNodes = new List<TreeNodeInfo>();
 
-            EnumObj[] enums = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).getShowEnums();
+            EnumObj[] enums = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>().getShowEnums();
 
             DataTable dt = new DataTable("elst");
             dt.Columns.Add("Id");
@@ -1468,7 +1468,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         [AjaxMethod]
         public bool IsCanStopEnumItem(string itemId)
         {
-            return !(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.IPartnerService>()).IsEnumItemUsedByPartnerInvoiceType(itemId);
+            return !Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.IPartnerService>().IsEnumItemUsedByPartnerInvoiceType(itemId);
         }
 
         //根据自由项名称查找对应的最大长度
@@ -1476,7 +1476,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         public int GetFreeItemMaxLengthByName(string enumId)
         {
             IVoucherDesignService service = Ufida.T.EAP.Aop.ServiceFactory.getService<IVoucherDesignService>();
-            string freeItemName = (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).getEnum(enumId).Name.Replace("enum", "");
+            string freeItemName = Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>().getEnum(enumId).Name.Replace("enum", "");
             return service.GetFreeItemInfoByName(freeItemName).MaxLength;
         }
 
@@ -1484,7 +1484,7 @@ namespace Ufida.T.SM.UIP.EnumControl
         [AjaxMethod]
         public string GetRepeatItemCodeByEnumId(string enumId)
         {
-            return (Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>()).GetRepeatItemCodeByEnumId(enumId);
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<IEnumService>().GetRepeatItemCodeByEnumId(enumId);
         }
 
         private class CEnumItem

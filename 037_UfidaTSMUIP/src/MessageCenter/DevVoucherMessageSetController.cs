@@ -320,7 +320,7 @@ namespace Ufida.T.SM.UIP.MessageCenter
         {
             // The signature is checked before the body is read, so unsigned bodies are never
             // logged.
-            if (!(ServiceFactory.getService<IDevVoucherMessageSet>()).CheckSignature(nonce, timestamp, token, signature))
+            if (!ServiceFactory.getService<IDevVoucherMessageSet>().CheckSignature(nonce, timestamp, token, signature))
             {
                 return Json<object>(new { code = "1", msg = "参数错误" });
             }

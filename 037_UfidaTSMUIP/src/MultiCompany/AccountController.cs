@@ -66,7 +66,7 @@ namespace Ufida.T.SM.UIP.MultiCompany
             }
             else
             {
-                var patchInfo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
+                var patchInfo = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo();
                 // Single quotes are doubled because the version is spliced into a SQL-style
                 // condition string; a quote in the version would otherwise end the literal early.
                 var patchVersion = (Convert.ToString(patchInfo.PatchVersion) ?? string.Empty).Replace("'", "''");

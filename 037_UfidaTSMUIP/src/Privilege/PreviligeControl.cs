@@ -202,8 +202,8 @@ namespace Ufida.T.SM.UIP.Privilege
             }
             //获取当前渠道的版本type
             string versionType = Convert.ToString((TPContext.Current.User as UserInfo).VersionType);
-            string remoteversionNo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo().PatchVersion;
-            List<AccountStruct> collection = (ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>()).GetAccountList(
+            string remoteversionNo = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo().PatchVersion;
+            List<AccountStruct> collection = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>().GetAccountList(
                 " versionNo = N'" + remoteversionNo?.Replace("'", "''") + "' and Version=N'" + versionType?.Replace("'", "''") + "' and cState<100 ");
             if (data != null && collection.Count > 0)
             {
@@ -258,7 +258,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
             IUserService userService = ServiceFactory.getService<IUserService>();
 
-            int buyUserCount = (ServiceFactory.getService<IDogWrapper>()).GetUserCount();
+            int buyUserCount = ServiceFactory.getService<IDogWrapper>().GetUserCount();
             int hadUserNum = userService.GetUsedUsersWithSystem();
 
             string endTime = string.Empty;
@@ -266,7 +266,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
             if (ServerConstants.GetProductlineType() == TPDeployment.ProductLine.DedicatedCloudHost || ServerConstants.GetProductlineType() == TPDeployment.ProductLine.DedicatedCloud)
             {
-                endTime = (ServiceFactory.getService<IDeCloudHost>()).GetOrderOrgInfo().Item4;
+                endTime = ServiceFactory.getService<IDeCloudHost>().GetOrderOrgInfo().Item4;
                 switchCtrl = true;
             }
 
@@ -577,7 +577,7 @@ namespace Ufida.T.SM.UIP.Privilege
         private bool isPublicCloud()
         {
             bool flag = false;
-            if ((ServiceFactory.getService<ISystemRunTime>()).GetDeploymentType() == TPDeployment.DeploymentType.Public)
+            if (ServiceFactory.getService<ISystemRunTime>().GetDeploymentType() == TPDeployment.DeploymentType.Public)
             {
                 flag = true;
             }
@@ -697,7 +697,7 @@ namespace Ufida.T.SM.UIP.Privilege
 
                 string activator = Convert.ToString(u.GetDynamicFieldValue("_mobileoremail"));//手机或邮箱
 
-                if ((ServiceFactory.getService<ISaasAuthentication>()).ChangeOrgActivator(activator, u.CloudUserId, cardNum))
+                if (ServiceFactory.getService<ISaasAuthentication>().ChangeOrgActivator(activator, u.CloudUserId, cardNum))
                     return new { execResult = 1 };
                 return new { execResult = 0 };
             }

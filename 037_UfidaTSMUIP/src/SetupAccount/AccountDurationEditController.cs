@@ -804,9 +804,9 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 dtoLastUpdateTime.Value = DateTime.Now.Ticks.ToString();
                 accountOptionService.UpdateAccInformation(dtoLastUpdateTime);
                 string dsName = TPContext.Current.User.DataSource;
-                (ServiceFactory.getService<Ufida.T.SM.Interface.ISMRetailService>())
+                ServiceFactory.getService<Ufida.T.SM.Interface.ISMRetailService>()
                           .IsOpenBCRetailByDsName(dsName);
-                var newRetailService = (ServiceFactory.getService<Ufida.T.RE.Interface.INewRetail>());
+                var newRetailService = ServiceFactory.getService<Ufida.T.RE.Interface.INewRetail>();
                 newRetailService.NotifyRetailTerminaPeriodChanged();
             }
             catch (Exception)

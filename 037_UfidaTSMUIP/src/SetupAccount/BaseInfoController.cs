@@ -162,8 +162,8 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxPro.AjaxMethod]
         public string GetMustCloud()
         {
-            string mustCloud = (ServiceFactory.getService<ISystemOptionService>()).GetValue("MustCloud");
-            if ((ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().SpecialEdition != SpecialEditionType.GrowUp)
+            string mustCloud = ServiceFactory.getService<ISystemOptionService>().GetValue("MustCloud");
+            if (ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().SpecialEdition != SpecialEditionType.GrowUp)
             {
                 mustCloud = "1";
             }
@@ -174,7 +174,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             try
             {
-                dynamic ret = (ServiceFactory.getService<IDogWrapper>()).GetCloudInfo();
+                dynamic ret = ServiceFactory.getService<IDogWrapper>().GetCloudInfo();
                 log.Warn(ret);
                 string info = string.IsNullOrEmpty(ret.value.customerInfo.companySubIndustry)
                     ? ret.value.customerInfo.companyIndustry
@@ -244,7 +244,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxPro.AjaxMethod]
         public bool GetNetJionState()
         {
-            return (ServiceFactory.getService<Ufida.T.EAP.NetJoin.Interface.INetJoinIPReporter>()).CheckNetWork();
+            return ServiceFactory.getService<Ufida.T.EAP.NetJoin.Interface.INetJoinIPReporter>().CheckNetWork();
         }
 
         [AjaxPro.AjaxMethod]
@@ -349,7 +349,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
         public bool IsDechRds()
         {
-            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
+            return ServiceFactory.getService<IAccountService>().IsDechRds();
         }
 
         [AjaxPro.AjaxMethod]
@@ -553,7 +553,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                         sessionId = TPContext.Current.User.SessionID;
                     }
                     string sessionKey = sessionId + "_ReserveDechAccounts";
-                    var dic = (ServiceFactory.getService<EAP.Cache.Interface.ICacheService>()).Get(sessionKey, EAP.Cache.Interface.DataType.Json, EAP.VCache.CacheLevel.All) as Dictionary<string, string>;
+                    var dic = ServiceFactory.getService<EAP.Cache.Interface.ICacheService>().Get(sessionKey, EAP.Cache.Interface.DataType.Json, EAP.VCache.CacheLevel.All) as Dictionary<string, string>;
                     if (dic.ContainsKey("accountId"))
                     {
                         accInfo.AccountID = dic["accountId"];
@@ -584,7 +584,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
                 try
                 {
-                    var patch = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
+                    var patch = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo();
                     accInfo.VersionNum = patch.PatchVersion;
                     log.Warn("0.4:patch version:" + patch.PatchVersion);
                 }
@@ -620,19 +620,19 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accountService.UpdateAccount(accInfo, System.Web.HttpContext.Current.Server.MapPath(url));
 
                 //更新云企业名称
-                (ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).UpdateAccountName(Convert.ToString(accInfo.AccountID), accInfo.AccountName);
+                ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>().UpdateAccountName(Convert.ToString(accInfo.AccountID), accInfo.AccountName);
 
                 //更新财务凭证模板
-                (ServiceFactory.getService<IMBVoucherDesignService>()).UpdateMBVoucherTs("AA1003");
+                ServiceFactory.getService<IMBVoucherDesignService>().UpdateMBVoucherTs("AA1003");
                 //更新enum纳税设置
-                (ServiceFactory.getService<IEnumService>()).updateTaxRateEnum(accInfo.TaxCate, accInfo.TaxRate);
+                ServiceFactory.getService<IEnumService>().updateTaxRateEnum(accInfo.TaxCate, accInfo.TaxRate);
                 CacheInstance.EnumCache.Clear();
 
                 //记录账套设置日志
-                (ServiceFactory.getService<IOperationLogService>()).AddLog(EAP.CommonDTO.BringType.Normal, "SYS", "SYS0401", ResourceHelper.GetResourceValue("Account", "Account1196"), EAP.CommonDTO.Status.OK, "", "");
+                ServiceFactory.getService<IOperationLogService>().AddLog(EAP.CommonDTO.BringType.Normal, "SYS", "SYS0401", ResourceHelper.GetResourceValue("Account", "Account1196"), EAP.CommonDTO.Status.OK, "", "");
 
                 //设置账套设置信息缓存
-                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).ClearAccountInfoCache(accInfo.DsName);
+                ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().ClearAccountInfoCache(accInfo.DsName);
                 var ctx = new Ufida.T.SM.DTO.AccountInfo.AccBaseInfoOperatorContext
                 {
                     Old = oldAcc,
@@ -646,7 +646,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 {
                     service.UpdateTaxNo();//更新零售助手税号
                     //更新零售账套
-                    (ServiceFactory.getService<ISMRetailAccountService>()).UpdateCCAccount(accInfo.CloudOrganizationID, accInfo.AccountName);
+                    ServiceFactory.getService<ISMRetailAccountService>().UpdateCCAccount(accInfo.CloudOrganizationID, accInfo.AccountName);
                 }
             }
             catch (Exception ex)

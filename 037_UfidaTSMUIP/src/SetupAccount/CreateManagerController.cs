@@ -61,7 +61,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             
             if (!ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().IsSSO(identify))
             {
-                int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(identify);
+                int identifyType = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsMailOrPhoneNum(identify);
                 resultMap.Add("identifyType", identifyType);
                 if (identifyType != 1)
                 {
@@ -70,7 +70,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
             if (isopencloudapp)
             {
-                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
+                var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
                 Lanmeria.TP.EAP.Cloud.DTO.CloudUserDTO userInfo = null;
                 try
                 {
@@ -98,7 +98,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             bool issuccess = false;
             System.Collections.Generic.Dictionary<string, object> resultMap = new System.Collections.Generic.Dictionary<string, object>();
             
-            int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(mobile);
+            int identifyType = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsMailOrPhoneNum(mobile);
             resultMap.Add("identifyType", identifyType);
             if (identifyType < 0)
             {//判断帐户是手机号或邮箱
@@ -106,7 +106,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
             try
             {
-                issuccess = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>()).SendMobileRegistCode(mobile);
+                issuccess = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>().SendMobileRegistCode(mobile);
             }
             catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
             {
@@ -184,7 +184,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
         
         private bool IsDechRds()
         {
-            return (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsDechRds();
+            return ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsDechRds();
         }
 
         private void DechRdsCreateBaseDB(string sessionId)
@@ -221,7 +221,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
         
         private AccountStruct GetNewBaseDBAccount(int caccNum,string dsName)
         {
-            var version = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetProductBuildInfo();//版本
+            var version = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>().GetProductBuildInfo();//版本
             var asc = new AccountStruct
             {
                 AccountID = Guid.NewGuid(),//账套编号：开辟个新的账套编号
@@ -303,7 +303,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     log.Warn("1.1CreateAccountWrapper:DechRdsCreateBaseDB创建rds模板库结束");
                 }
 
-                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
+                var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
                 AccountS = AccountValue.GetAccount(AccountEnum.BaseModel) as AccountStruct;
 
                 var formatResult = "'state':'{0}',\r\n                'accountnum':'{1}',\r\n                'adminnum':'{2}'";
@@ -311,7 +311,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                  * 2. 验证输入账号有效性
                  */ 
                 log.Warn("2. 验证输入账号有效性");
-                int identifyType = (ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>()).IsMailOrPhoneNum(adminNum);
+                int identifyType = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>().IsMailOrPhoneNum(adminNum);
 
                 var loginSrv = ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>();
                 //若adminNum为email形式并且是SSO账号（系统中已存在该用户），取@左边部分
@@ -346,7 +346,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
                 // ！！09公有云试用权限改造需求
                 // 判断是否为 公有云体验版
-                var productBuildInfo = (ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>()).GetProductBuildInfo();
+                var productBuildInfo = ServiceFactory.getService<Ufida.T.SM.Interface.IBuildInfo>().GetProductBuildInfo();
                 if (type != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.独占
                     && productBuildInfo.SpecialEdition != Ufida.T.EAP.DataStruct.Context.SpecialEditionType.PublicCloudExperience
                     && !isDechRds
@@ -615,7 +615,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             try
             {
                 //验证验证码是否有效
-                issuccess = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>()).ValidateMobileRegistCode(mobile, verifyCode);
+                issuccess = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>().ValidateMobileRegistCode(mobile, verifyCode);
             }
             catch (Ufida.T.EAP.ErrorInfo.PlatformException e)
             {
@@ -697,12 +697,12 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                 var mutex = ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>();
                 mutex.ClearApplyAsUserBySession(sessionIdTenant);
                 mutex.ClearApplyAsUser();
-                (ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>()).UnRegister();//退出登录     
+                ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().UnRegister();//退出登录     
                 account.SetSession(null);//清除session
 
                 if (Ufida.T.EAP.Aop.Server.ServerConstants.GetDeploymentType() == Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.AutoRegistration)
                 {   //删除redis缓存中用户信息
-                    (ServiceFactory.getService<Ufida.T.EAP.RedisTool.Interface.IRedisAccessor>()).HashSet(sessionIdTenant, "UserInfo", null, 0, false);
+                    ServiceFactory.getService<Ufida.T.EAP.RedisTool.Interface.IRedisAccessor>().HashSet(sessionIdTenant, "UserInfo", null, 0, false);
                 }
             } 
             catch (Exception ex)
@@ -881,7 +881,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                         sessionId = TPContext.Current.User.SessionID;
                     }
                     string reserveAccountKey = sessionId + "_ReserveDechAccounts";
-                    (ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>()).Set(reserveAccountKey, new Dictionary<string, string>(), Ufida.T.EAP.Cache.Interface.DataType.Memory);
+                    ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>().Set(reserveAccountKey, new Dictionary<string, string>(), Ufida.T.EAP.Cache.Interface.DataType.Memory);
                 }
                 if (exceptions.Count > 0)
                 {
@@ -895,13 +895,13 @@ namespace Ufida.T.SM.UIP.SetupAccount {
 
                 account.SyncAccountUserToSysDB(AccountS.DsName);
                 log.Warn("11 同步用户数据完成");
-                (ServiceFactory.getService<Ufida.T.SM.Interface.AccountOption.ISYSAccInformationService>()).AccInformationToSysDb(AccountS.DsName, true);
+                ServiceFactory.getService<Ufida.T.SM.Interface.AccountOption.ISYSAccInformationService>().AccInformationToSysDb(AccountS.DsName, true);
                 log.Warn("11.1 同步选项数据完成");
                 Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType deployment = OptionsPage.GetDeployment();
                 log.Warn("12 deployment is null? " + deployment.ToString());
                 log.Warn("12 saasRegistBusiInfo is null? " + (saasRegistBusiInfo == null).ToString());
                 //若为独占SAAS，4.2.3遗留代码逻辑无法执行激活逻辑，所以修改条件为为免费版·注册·激活逻辑一起执行
-                var cloudService = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>());
+                var cloudService = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICloudService>();
                 if (deployment == Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.AutoRegistration)
                 {
                     log.Warn("12.0 激活 username:" + saasRegistBusiInfo.UserName);
@@ -990,7 +990,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     // 判断是否需要开启美团的连接器功能
                     try
                     {
-                        var accountOptionService = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>());
+                        var accountOptionService = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>();
                         var cloudParam = new Lanmeria.TP.EAP.Cloud.DTO.LinkCommonParam
                         {
                             OrgId = businfo.OrgId,
@@ -1060,7 +1060,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                     }
                 }
 
-                (ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>()).AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo);
+                ServiceFactory.getService<Ufida.T.SM.Interface.MultiCompany.IMultiCompanyClass>().AddToDefaultClass(AccountS.AccountID.ToString(), AccountS.AccountNum.ToString(), AccountS.AccountName, businfo.CardNo);
                 log.Warn("13.3 companySrv.AddToDefaultClass 结束");
                 //确保键值存在
                 TPContext.Current.Session.Remove("ImageName");
@@ -1087,12 +1087,12 @@ namespace Ufida.T.SM.UIP.SetupAccount {
                         }
                     }
                 }
-                var optionService = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>());
+                var optionService = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>();
                 var mbmessagechannelOption = optionService.GetAccountInfoByName(AccountS.DsName, "mbmessagechannel");
                 mbmessagechannelOption.Value = businfo.YkjFlag;
                 optionService.UpdateAccInformation(AccountS.DsName, mbmessagechannelOption, false);
 
-                (ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>()).AddLogInf(Ufida.T.EAP.CommonDTO.BringType.BA, "SYS", "SYS100020", "新建账套", Ufida.T.EAP.CommonDTO.Status.Success, "", string.Format("新建账套：账套编码:{0}，账套名称:{1}", AccountS.AccountNum.ToString(), AccountS.AccountName));
+                ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>().AddLogInf(Ufida.T.EAP.CommonDTO.BringType.BA, "SYS", "SYS100020", "新建账套", Ufida.T.EAP.CommonDTO.Status.Success, "", string.Format("新建账套：账套编码:{0}，账套名称:{1}", AccountS.AccountNum.ToString(), AccountS.AccountName));
             }
             catch (Exception e)
             {
@@ -1148,7 +1148,7 @@ namespace Ufida.T.SM.UIP.SetupAccount {
             }
             try
             {
-                var dic = (ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICollaborationAppService>() as Lanmeria.TP.EAP.Cloud.Interface.ICollaborationAppService).GetIdentifysByCloudUserIds(new List<string>() { cloudUserId });
+                var dic = ServiceFactory.getService<Lanmeria.TP.EAP.Cloud.Interface.ICollaborationAppService>().GetIdentifysByCloudUserIds(new List<string>() { cloudUserId });
                 if (dic.Count == 0)
                 {
                     msg = "不存在的示例云账号" + cloudUserId;

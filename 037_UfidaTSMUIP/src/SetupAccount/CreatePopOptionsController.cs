@@ -205,7 +205,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             // The explicit cast throws InvalidCastException if the returned service does not
             // implement IIndustryType.
-            return (ServiceFactory.getService<IIndustryType>()).GetIndustryTypeByCode(industryTypeCode);
+            return ServiceFactory.getService<IIndustryType>().GetIndustryTypeByCode(industryTypeCode);
         }
 
         //控件的可见状态 

@@ -848,7 +848,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         {
             string resMsg = "请先取消基础档案设置-科目-辅助核算设置多余的项“{0}”，才可以切换到普及账表。";
             string otherAuxiliary = string.Empty;
-            IList<AuxiliaryAccountingDTO> list = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAuxiliaryAcconting>()).GetAuxiliaryAccounts(true);
+            IList<AuxiliaryAccountingDTO> list = Ufida.T.EAP.Aop.ServiceFactory.getService<IAuxiliaryAcconting>().GetAuxiliaryAccounts(true);
             foreach (AuxiliaryAccountingDTO dto in list)
             {
                 if (dto.Name != "AuxAccDepartment" && dto.Name != "AuxAccPerson" && dto.Name != "AuxAccCustomer")
@@ -870,7 +870,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
 
         private AccInformationDTO GetAccInformationDTOByID(string InfoID)
         {
-            return (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo(InfoID);
+            return Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(InfoID);
         }
 
         /// <summary>
@@ -1192,7 +1192,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
         [AjaxMethod]
         public string GetAccInfoValueBySysIDAndName(string sysId, string name)
         {
-            AccInformationDTO dto = (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo(sysId, name);
+            AccInformationDTO dto = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>().GetAccountInfo(sysId, name);
             if (dto == null)
                 return null;
             return dto.Value;

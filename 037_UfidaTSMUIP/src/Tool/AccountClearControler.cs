@@ -161,7 +161,7 @@ namespace Ufida.T.SM.UIP.Tool
                             {
                                 //间隔10分钟，执行一次
                                 System.Threading.Thread.Sleep(600000);
-                                (ServiceFactory.getService<IMutex>()).RefreshTaskTime(user.AccountNum, user.UserID, user.VersionType);
+                                ServiceFactory.getService<IMutex>().RefreshTaskTime(user.AccountNum, user.UserID, user.VersionType);
                             }
 
                         });
@@ -262,7 +262,7 @@ namespace Ufida.T.SM.UIP.Tool
         public bool IsDechRds()
         {
 
-            return (ServiceFactory.getService<IAccountService>()).IsDechRds();
+            return ServiceFactory.getService<IAccountService>().IsDechRds();
            
         }
         [AjaxMethod]
@@ -274,7 +274,7 @@ namespace Ufida.T.SM.UIP.Tool
             if (ufTable != null && ufTable.DataTable != null && ufTable.DataTable.Rows.Count > 0)
             {
                 string dsname = ufTable.DataTable.Rows[0]["DsName"].ToString();
-                if ((ServiceFactory.getService<ISMRetailService>()).IsOpenCCApp(dsname))
+                if (ServiceFactory.getService<ISMRetailService>().IsOpenCCApp(dsname))
                 {
                     return true;
                 }

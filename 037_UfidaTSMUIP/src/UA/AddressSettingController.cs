@@ -134,8 +134,8 @@ namespace Ufida.T.SM.UIP.UA
 
                     systemOptionService.Update("tplusinnersite", fullNetAddress);
 
-                    (ServiceFactory.getService<INetJoinIPReporter>()).IPReporting();
-                    (ServiceFactory.getService<Lanmeria.T.DST.Interface.IDSTUser>()).UpdateTPlusSiteToDst(fullAddress);
+                    ServiceFactory.getService<INetJoinIPReporter>().IPReporting();
+                    ServiceFactory.getService<Lanmeria.T.DST.Interface.IDSTUser>().UpdateTPlusSiteToDst(fullAddress);
                 }
                 else
                 {

@@ -16,7 +16,7 @@ namespace Ufida.T.SM.UIP.UA
     public class WarningSettingController
     {
         IAccountOptionService accountOptionSvc = ServiceFactory.getService<IAccountOptionService>();
-        IStockAge stockAgeSvc = (ServiceFactory.getService<IStockAge>());
+        IStockAge stockAgeSvc = ServiceFactory.getService<IStockAge>();
 
         [AjaxMethod()]
         public Dictionary<string, object> LoadWarningData()

@@ -85,7 +85,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             {
                 if (currentVersion.Equals(new TongVersion("0.000.000.0000")))
                 {
-                    string curVersion = (ServiceFactory.getService<IVersionUpdate>()).GetCurProductVersionNum();
+                    string curVersion = ServiceFactory.getService<IVersionUpdate>().GetCurProductVersionNum();
                     currentVersion = new TongVersion(curVersion);
                 }
                 return currentVersion;
@@ -308,7 +308,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                 context.UpgradeInfo.HighEndProduct = (Product)CurrentProduct;
                 context.UpgradeInfo.HighEndVersion = CurrentVersion;
                 //检查账套可否升级（是否可在当前版本挂载账套） 
-                List<BusinessException> exList = (ServiceFactory.getService<IProductPolicy>()).CanUpgrade(context);
+                List<BusinessException> exList = ServiceFactory.getService<IProductPolicy>().CanUpgrade(context);
                 TPContext.Current.Session["DATA_Upgrade_Result"] = string.Empty;//恢复票据标准portal端做的修改
                 if (exList.Count > 0)
                 {
@@ -444,7 +444,7 @@ namespace Ufida.T.SM.UIP.Upgrade
             try
             {
                 //开启云的账套id
-                AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
+                AccountStruct account = ServiceFactory.getService<IAccount>().GetAccountByDSName(dsName);
                 log.Warn("CloudAppService：B2B停用 开始处理");
 
                 B2BMall.Interface.IB2BComm service = ServiceFactory.getService<B2BMall.Interface.IB2BComm>();
@@ -466,13 +466,13 @@ namespace Ufida.T.SM.UIP.Upgrade
         /// </summary>
         private void AddMultiCompanyClass(string dsName)
         {
-            AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
+            AccountStruct account = ServiceFactory.getService<IAccount>().GetAccountByDSName(dsName);
 
-            (ServiceFactory.getService<IMultiCompanyClass>()).AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, string.Empty);
+            ServiceFactory.getService<IMultiCompanyClass>().AddToDefaultClass(account.AccountID.ToString(), account.AccountNum.ToString(), account.AccountName, string.Empty);
             log.Warn("companySrv.AddToDefaultClass 结束");
 
 
-            (ServiceFactory.getService<IBack>()).UpdatePrintAdditionalInfoForNewAcount(dsName);
+            ServiceFactory.getService<IBack>().UpdatePrintAdditionalInfoForNewAcount(dsName);
             log.Warn("打印辅助设置结束");
         }
 
@@ -488,11 +488,11 @@ namespace Ufida.T.SM.UIP.Upgrade
             {
                 return returnValue;
             }
-            PatchBuildInfo patchInfo = (ServiceFactory.getService<IBuildInfo>()).GetPatchBuildInfo();
-            AccountStruct account = (ServiceFactory.getService<IAccount>()).GetAccountByDSName(dsName);
+            PatchBuildInfo patchInfo = ServiceFactory.getService<IBuildInfo>().GetPatchBuildInfo();
+            AccountStruct account = ServiceFactory.getService<IAccount>().GetAccountByDSName(dsName);
             if (patchInfo.PatchVersion == account.VersionNum)
             {
-                string result = (ServiceFactory.getService<IUserService>()).ApplyBuyingUserRule(account.AccountID.ToString(), string.Empty);
+                string result = ServiceFactory.getService<IUserService>().ApplyBuyingUserRule(account.AccountID.ToString(), string.Empty);
                 if (!string.IsNullOrWhiteSpace(result))
                 {
                     returnValue = string.Format("账套号：{0}：{1}。", account.AccountNum.ToString().PadLeft(6, '0'), result);
@@ -649,7 +649,7 @@ namespace Ufida.T.SM.UIP.Upgrade
 
         private bool CheckAccountCount()
         {
-            return (ServiceFactory.getService<IAccountService>()).IsAccountExcessive(false);
+            return ServiceFactory.getService<IAccountService>().IsAccountExcessive(false);
         }
 
         [AjaxMethod]
@@ -778,7 +778,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     }
                 }
 
-                List<BusinessException> exList = (ServiceFactory.getService<IProductPolicy>()).CanUpgrade(context);
+                List<BusinessException> exList = ServiceFactory.getService<IProductPolicy>().CanUpgrade(context);
                 if (exList.Count > 0)
                 {
                     string exListStr = StructAlert(exList);
@@ -1082,7 +1082,7 @@ namespace Ufida.T.SM.UIP.Upgrade
                     cloudInfo.backFileName = backFileName;
                     cloudInfo.backType = "admin";
                     cloudInfo.dataId = dataId;
-                    if ((ServiceFactory.getService<IAccount>()).CloudBackUpAndUpload(cloudInfo, ref errorString))
+                    if (ServiceFactory.getService<IAccount>().CloudBackUpAndUpload(cloudInfo, ref errorString))
                     {
                         log.Warn("备份到云端成功");
                     }
@@ -1155,7 +1155,7 @@ namespace Ufida.T.SM.UIP.Upgrade
         {
             try
             {
-                VersionTypeEnum versionType = (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().VersionType;
+                VersionTypeEnum versionType = ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().VersionType;
                 return versionType.ToString();
             }
             catch (Exception ex)

@@ -186,8 +186,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 accinfoSrv.ClearAccountInfoCache(user.DataSource);
                 //清除凭证下的所有业务类型缓存，保证业务类型中的选项能够及时更新
                 BusinessContext.ClearBusinessContext();
-                (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearCacheIncludeCacheManager(user.DataSource);
-                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).SynCache();
+                ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearCacheIncludeCacheManager(user.DataSource);
+                ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().SynCache();
 
                 if (ServerConstants.GetDeploymentType() != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.PrivateInstallType)
                 {
@@ -414,8 +414,8 @@ namespace Ufida.T.SM.UIP.WebApi
                 //清除凭证下的所有业务类型缓存，保证业务类型中的选项能够及时更新
                 Ufida.T.BAP.Base.BusinessContext.ClearBusinessContext();
                 //清除角色缓存
-                (ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearCacheIncludeCacheManager(user.DataSource);
-                (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).SynCache();
+                ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearCacheIncludeCacheManager(user.DataSource);
+                ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().SynCache();
 
                 if (ServerConstants.GetDeploymentType() != Ufida.T.EAP.DataStruct.Context.TPDeployment.DeploymentType.PrivateInstallType)
                 {

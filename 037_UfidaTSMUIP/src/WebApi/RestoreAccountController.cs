@@ -711,7 +711,7 @@ namespace Ufida.T.SM.UIP.WebApi
             string urlFileName = match.Value.TrimEnd('.');
             log.Warn("url文件名:" + match.Value.TrimEnd('.'));
             var files = new List<string>();
-            var cloudService = (ServiceFactory.getService<IAccount>());
+            var cloudService = ServiceFactory.getService<IAccount>();
             var version = cloudService.GetCloudDownloadDBVersion(dsName, accountDate);
             var back = ServiceFactory.getService<IBack>();
             var accountXml = back.GetAdditionalInfo(dsName);

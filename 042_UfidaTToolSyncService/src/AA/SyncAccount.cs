@@ -152,7 +152,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             syncManager = manager;
             // The source auxiliary list is taken when the object is built; the target list is
             // taken at the start of Sync().
-            ContextManager.sourceAuxList = (ServiceFactory.getService<IAuxiliaryAcconting>()).GetAuxiliaryAccounts();
+            ContextManager.sourceAuxList = ServiceFactory.getService<IAuxiliaryAcconting>().GetAuxiliaryAccounts();
         }
 
 
@@ -183,7 +183,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 DataSet ds = DBNewOperate.FindNewDataSet("select code,depth from AA_Account where name='" + (dto.Name ?? string.Empty).Replace("'", "''") + "' and accountingyear =" + ContextManager.userInfo.AccountantYear.ToString());
                 // The level lengths are stored dash-separated, e.g. "4-2-2". For depth 3, the
                 // first two parts are summed: 4+2 = 6.
-                string precode = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("FI", "AccountCodingLevelItemLength").Value;
+                string precode = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("FI", "AccountCodingLevelItemLength").Value;
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
                     foreach (DataRow dr in ds.Tables[0].Rows)
@@ -287,7 +287,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             // Fetched before the range check, so the target auxiliary list is refreshed even when
             // no accounts will be synced.
-            ContextManager.targetAuxList = (ServiceFactory.getService<IAuxiliaryAcconting>()).GetAuxiliaryAccounts();
+            ContextManager.targetAuxList = ServiceFactory.getService<IAuxiliaryAcconting>().GetAuxiliaryAccounts();
 
             if (ContextManager.syncConfigInfo.AA.AASyncRange == AARange.Null)
                 return;

@@ -277,7 +277,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string oldName = resultDto.Name;
             bool isMultiMarket = false;
             // The account option value "1" means multi-marketing is enabled.
-            if ((ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 isMultiMarket = true;
             }

@@ -306,7 +306,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
             bool isMutl = false;
 
-            if ((Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if (Ufida.T.EAP.Aop.ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 isMutl = true;
             }

@@ -16,7 +16,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
     /// </summary>
     public class SyncDistrict : SyncBase
     {
-        public IDistrictService service = (ServiceFactory.getService<IDistrictService>());
+        public IDistrictService service = ServiceFactory.getService<IDistrictService>();
         IList sourcealllist = null;
 
         public SyncDistrict()

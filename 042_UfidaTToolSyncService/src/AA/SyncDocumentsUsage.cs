@@ -13,7 +13,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 {
     public class SyncDocumentsUsage : SyncBase
     {
-        private IDocumentsUsageService service = (ServiceFactory.getService<IDocumentsUsageService>());
+        private IDocumentsUsageService service = ServiceFactory.getService<IDocumentsUsageService>();
         private IList<DocumentsUsageDTO> targetlist = new List<DocumentsUsageDTO>();
         IList sourcealllist = null;
 

@@ -213,7 +213,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             #region 判断是否启用存货分类
             bool isnotUsedInventoryClass = false;
 
-            if ((Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("AA", "IsInventoryClass").Value == "1")
+            if (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfo("AA", "IsInventoryClass").Value == "1")
             {
                 isnotUsedInventoryClass = true;
             }

@@ -79,7 +79,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             bool IsMultiMarketing = false;
             // The option is read on every call, once per category, including the recursive calls
             // for parents.
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 IsMultiMarketing = true;
             }
@@ -224,7 +224,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             bool IsPartnerClass = false;
             // Nothing is synced unless the account option AA/IsPartnerClass is "1".
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("AA", "IsPartnerClass").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("AA", "IsPartnerClass").Value == "1")
             {
                 IsPartnerClass = true;
             }

@@ -56,7 +56,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
             string Code = perDtoNew.Code;
             string Name = perDtoNew.Name;
             bool IsMultiMarketing = false;
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("APP", "IsMultiMarketing").Value == "1")
             {
                 IsMultiMarketing = true;
             }

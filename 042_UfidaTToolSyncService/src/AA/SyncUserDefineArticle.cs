@@ -136,7 +136,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                (ServiceFactory.getService<IUserDefineArticleService>()).Create(articlename, dto);
+                ServiceFactory.getService<IUserDefineArticleService>().Create(articlename, dto);
                 this.syncSucessCount++;
             }
             catch (Exception ex)

@@ -80,7 +80,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                (ServiceFactory.getService<IUserDefineArticleDictService>()).Create(dto);
+                ServiceFactory.getService<IUserDefineArticleDictService>().Create(dto);
                 this.syncSucessCount++;
             }
             catch (Exception ex)

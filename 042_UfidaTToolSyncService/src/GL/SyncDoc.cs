@@ -972,7 +972,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
         {
             // The slot name such as "ExAuxAcc3" decides which DTO type the slot holds. An empty
             // DTOName leaves the value unmapped.
-            AuxiliaryAccountingDTO oper = (ServiceFactory.getService<Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting>()).GetAuxiliaryAccountingDTOByName(exAuxstr);
+            AuxiliaryAccountingDTO oper = ServiceFactory.getService<Ufida.T.SM.AuxAccounting.Interface.IAuxiliaryAcconting>().GetAuxiliaryAccountingDTOByName(exAuxstr);
             Ufida.T.EAP.Domains.DTO newExAucDto = null;
             if (string.IsNullOrEmpty(oper.DTOName))
                 return newExAucDto;
@@ -1091,7 +1091,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
                 default:
                     // Other DTO names are looked up by code among user-defined articles, and the
                     // first match is taken. No match makes the [0] index throw.
-                    newExAucDto = (ServiceFactory.getService<Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleService>()).SearchPage(oper.DTOName, " Code='" + (auxDto.Code ?? string.Empty).Replace("'", "''") + "'", (string)null)[0];
+                    newExAucDto = ServiceFactory.getService<Ufida.T.AA.Interface.UserDefineArticle.IUserDefineArticleService>().SearchPage(oper.DTOName, " Code='" + (auxDto.Code ?? string.Empty).Replace("'", "''") + "'", (string)null)[0];
                     break;
             }
             return newExAucDto;

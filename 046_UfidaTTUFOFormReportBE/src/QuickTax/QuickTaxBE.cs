@@ -120,7 +120,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
             {
                 return null;
             }
-            (ServiceFactory.getService<IEnumService>()).getEnumValue("TufoTaxState", "20");
+            ServiceFactory.getService<IEnumService>().getEnumValue("TufoTaxState", "20");
 
             return ReportBusinessEntity.GetData(string.Format(@"select distinct taxPeriod,'{0}' as  taxNo, taxState from TUFO_ReportBasic a
                         left  join eap_EnumItem b on a.taxState=b.id 
@@ -265,7 +265,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
         }
         public string getVersion()
         {
-            return (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().ProductVersion;
+            return ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().ProductVersion;
         }
 
         private Extra createExtraData()
@@ -811,7 +811,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                     {
 
                         this.currentTaxDataBase.Add("TaxAreaCode", eaccount.DataTable.Rows[0][3].ToString());
-                        EnumItem eitem = (ServiceFactory.getService<IEnumService>()).getEnumValue("TaxArea", this.currentTaxDataBase["TaxAreaCode"]);
+                        EnumItem eitem = ServiceFactory.getService<IEnumService>().getEnumValue("TaxArea", this.currentTaxDataBase["TaxAreaCode"]);
                         this.currentTaxDataBase.Add("TaxAreaName", eitem == null?string.Empty:eitem.Name.Trim());
                     }
 
@@ -1279,7 +1279,7 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
 
         public SM.IndustryType.DTO.IndustryTypeDTO GetIndustryTypeDTOByCode()
         {
-            string istCode = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfoByName(string.Empty, "TradeKind").Value;
+            string istCode = ServiceFactory.getService<IAccountOptionService>().GetAccountInfoByName(string.Empty, "TradeKind").Value;
             SM.IndustryType.DTO.IndustryTypeDTO itDTO = null;
             DBSession dbSession = DBSessionFactory.getUserCtrlTranSession("CALVERIXCenter");
             string sql = string.Format("select Convert(int,Code) as ID, Code,Name,StepLength,IndexOrder,[Description] from Eap_IndustryType where [Disabled]=0 and code='{0}' order by IndexOrder", istCode);

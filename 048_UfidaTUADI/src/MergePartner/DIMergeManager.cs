@@ -14,7 +14,7 @@ namespace Ufida.T.UA.DI.MergePartner
         /// </summary>
         public void ReplacePartners(PartnerDTO beReplacedPartner, PartnerDTO remainedPartner)
         {
-            (ServiceFactory.getService<IDistributionService>()).ReplacePartners(beReplacedPartner, remainedPartner);
+            ServiceFactory.getService<IDistributionService>().ReplacePartners(beReplacedPartner, remainedPartner);
            
         }
         #endregion

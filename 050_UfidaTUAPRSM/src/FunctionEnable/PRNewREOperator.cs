@@ -41,8 +41,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // is present.
             if (user == null)
                 return;
-            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache();
-            (ServiceFactory.getService<IFunctionAuthService>()).ResetOperationCache(); 
+            ServiceFactory.getService<IPrivilegeCacheService>().ClearPrivilegeCache();
+            ServiceFactory.getService<IFunctionAuthService>().ResetOperationCache(); 
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // cleared and no service call is made.
             if (user == null)
                 return;
-            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
+            ServiceFactory.getService<IPrivilegeCacheService>().ClearPrivilegeCache(user.DataSource);
 
             
         }
@@ -316,7 +316,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
             // The cache is cleared last so the privileges added in this call are read fresh.
             if (user == null)
                 return;
-            (ServiceFactory.getService<IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
+            ServiceFactory.getService<IPrivilegeCacheService>().ClearPrivilegeCache(user.DataSource);
         }
         #endregion
     }

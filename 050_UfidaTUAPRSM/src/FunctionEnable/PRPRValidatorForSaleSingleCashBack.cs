@@ -22,7 +22,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       {
         DBSession dbSession = DBSessionFactory.getDBSession();
         string tableName = ORM.getTableName((DTO) new SalesPromotionDTO());
-        EnumItem enumValue = (ServiceFactory.getService<IEnumService>()).getEnumValue("DR_PromotionType", "01");
+        EnumItem enumValue = ServiceFactory.getService<IEnumService>().getEnumValue("DR_PromotionType", "01");
         // The count is compared as text parsed to int; any count above zero throws the business
         // error.
         if (int.Parse(dbSession.findValue(" Select count(*) from " + tableName + (" WHERE promotiontype = '" + enumValue.Id + "'")).ToString()) > 0)

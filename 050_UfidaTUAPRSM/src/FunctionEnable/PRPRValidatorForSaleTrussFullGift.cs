@@ -22,7 +22,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       {
         DBSession dbSession = DBSessionFactory.getDBSession();
         string tableName = ORM.getTableName((DTO) new SalesPromotionDTO());
-        EnumItem enumValue = (ServiceFactory.getService<IEnumService>()).getEnumValue("DR_PromotionType", "12");
+        EnumItem enumValue = ServiceFactory.getService<IEnumService>().getEnumValue("DR_PromotionType", "12");
         // Any matching row throws, and the message carries the promotion type's name.
         if (int.Parse(dbSession.findValue(" Select count(*) from " + tableName + (" WHERE promotiontype = '" + enumValue.Id + "'")).ToString()) > 0)
           throw new BusinessException("PR_SalesPromotion_00020", enumValue.Name);

@@ -22,7 +22,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       {
         DBSession dbSession = DBSessionFactory.getDBSession();
         string tableName = ORM.getTableName((DTO) new SalesPromotionDTO());
-        EnumItem enumValue = (ServiceFactory.getService<IEnumService>()).getEnumValue("DR_PromotionType", "01");
+        EnumItem enumValue = ServiceFactory.getService<IEnumService>().getEnumValue("DR_PromotionType", "01");
         // Any matching row throws the business error, which here has no type name.
         if (int.Parse(dbSession.findValue(" Select count(*) from " + tableName + (" WHERE promotiontype = '" + enumValue.Id + "'")).ToString()) > 0)
           throw new BusinessException("PR_SalesPromotion_00020");

@@ -30,7 +30,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // Without a current user there is no data source, so the privilege cache is left as it is.
       if (user == null)
         return;
-      (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
+      Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearPrivilegeCache(user.DataSource);
     }
   }
 }

@@ -29,8 +29,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // new option.
       if (user == null)
         return;
-      (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearPrivilegeCache();
-      (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IFunctionAuthService>()).ResetOperationCache();
+      Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearPrivilegeCache();
+      Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IFunctionAuthService>().ResetOperationCache();
     }
   }
 }

@@ -28,7 +28,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // stops here.
       if (user == null)
         return;
-      (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>()).ClearPrivilegeCache(user.DataSource);
+      Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IPrivilegeCacheService>().ClearPrivilegeCache(user.DataSource);
     }
   }
 }

@@ -235,7 +235,7 @@ namespace Ufida.T.UIP.Privilege
         /// <returns></returns>
         public UFTable GetPrivilegeTableByCode(string code)
         {
-            return (ServiceFactory.getService<IOperationAuthService>()).GetFunctionPrivilegeByMenuCode(code);
+            return ServiceFactory.getService<IOperationAuthService>().GetFunctionPrivilegeByMenuCode(code);
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace Ufida.T.UIP.Privilege
         /// <returns></returns>
         public string GetRowAuthSql(string dtoName)
         {
-            return (ServiceFactory.getService<IHoldRowAuthService>()).GetRowAuthSqlByName(userID, dtoName);
+            return ServiceFactory.getService<IHoldRowAuthService>().GetRowAuthSqlByName(userID, dtoName);
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 code = businessCode;
             }
-            return (ServiceFactory.getService<IOperationAuthService>()).IsHasAuth(UserID, code, operation);
+            return ServiceFactory.getService<IOperationAuthService>().IsHasAuth(UserID, code, operation);
         }
 
         /// <summary>
@@ -463,7 +463,7 @@ namespace Ufida.T.UIP.Privilege
             {
                 throw new Ufida.T.EAP.ErrorInfo.SessionException();
             }
-            return (ServiceFactory.getService<IHoldRowAuthService>()).IsHasDetailRowAuth(userId, queryFieldName, id);
+            return ServiceFactory.getService<IHoldRowAuthService>().IsHasDetailRowAuth(userId, queryFieldName, id);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace Ufida.T.UIP.Util
             str += UnitName + ":" + Unit;
              
             //获取打印报表的附加信息（是否显示和要显示的信息）
-            UFTable additionalInfo = (ServiceFactory.getService<IBack>()).GetPrintAdditionalInfo();
+            UFTable additionalInfo = ServiceFactory.getService<IBack>().GetPrintAdditionalInfo();
             // Row 0 holds the extra footer text in column 0 and a show flag in column 1. The text
             // is appended only when that flag converts to 1, so an empty table or any other flag
             // value leaves the footer without it.

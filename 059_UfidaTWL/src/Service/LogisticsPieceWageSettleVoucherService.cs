@@ -46,7 +46,7 @@ namespace Ufida.T.WL.Service
 
         public void ClearSelectTmsDataCache()
         {
-            (ServiceFactory.getService<ITMSApiService>()).ClearSelectTmsDataCache();
+            ServiceFactory.getService<ITMSApiService>().ClearSelectTmsDataCache();
         }
         /// <summary>
         /// 导入卧标计件结算单

@@ -134,7 +134,7 @@ namespace Ufida.T.WL.Service
         private bool ThisFunctionEnable()
         {
             //功能是否启用
-            string tagData = (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable>()).GetAccountInfo(string.Empty, "WarehousingLogisticsWage").Value;
+            string tagData = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.FunctionEnableSetting.Interface.IFunctionEnable>().GetAccountInfo(string.Empty, "WarehousingLogisticsWage").Value;
             // The feature counts as enabled only when the setting is exactly "1". Any other value,
             // including empty, means disabled.
             if (tagData == "1")

@@ -531,7 +531,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 		[AjaxMethod]
 		public string GetSpecialEdition()
 		{
-			return (ServiceFactory.getService<IBuildInfo>()).GetProductBuildInfo().SpecialEdition.ToString();
+			return ServiceFactory.getService<IBuildInfo>().GetProductBuildInfo().SpecialEdition.ToString();
 		}
 		protected override void InitColumnSet()
 		{
@@ -793,7 +793,7 @@ namespace Ufida.T.SM.UIP.SetupAccount.CreateAccount
 		/// </summary>
 		private Boolean GetNetJionState()
 		{
-			return (ServiceFactory.getService<INetJoinIPReporter>()).CheckNetWork();
+			return ServiceFactory.getService<INetJoinIPReporter>().CheckNetWork();
 		}
 
 		/// <summary>

@@ -287,7 +287,7 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
         {
             // The member service is queried only for AfterConn, because of short-circuit
             // evaluation.
-            if ((DataStatus.AfterConn == dataStatus) && (ServiceFactory.getService<IMember>()).IsHaveMemberOfICCard())
+            if ((DataStatus.AfterConn == dataStatus) && ServiceFactory.getService<IMember>().IsHaveMemberOfICCard())
             {
                 throw new BusinessException("UADR0001");
             }

@@ -23,7 +23,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
         {
             // On the dalrevik product line the store menu, privilege and voucher are not
             // registered. GetAccountInfo must return an entry with a non-null Value here.
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("SYS", "ProductLine").Value.Equals("dalrevik", StringComparison.InvariantCultureIgnoreCase))
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("SYS", "ProductLine").Value.Equals("dalrevik", StringComparison.InvariantCultureIgnoreCase))
                 return;
             o.MenuCode.Add("AA1065");
             o.PrivilegeVisibilityByCode.Add("AA1065");

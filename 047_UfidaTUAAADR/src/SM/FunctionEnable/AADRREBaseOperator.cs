@@ -58,7 +58,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
         }
         public virtual void SetVisibleListForRetailBase()
         {
-            AccInformationDTO netShopAcc = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo("SM", "NetShop");
+            AccInformationDTO netShopAcc = ServiceFactory.getService<IFunctionEnable>().GetAccountInfo("SM", "NetShop");
             string isEnablePeriod = "0";
             if (netShopAcc != null)
             {

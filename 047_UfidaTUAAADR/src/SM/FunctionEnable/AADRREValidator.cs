@@ -23,7 +23,7 @@ namespace Ufida.T.UA.AA.DR.SM.FunctionEnable
 		/// <returns></returns>
 		public bool Validate(AccInformationDTO accInformationDto, DataStatus dataStatus)
 		{
-		    var accountInfoDTO = (ServiceFactory.getService<IFunctionEnable>()).GetAccountInfo("SM", "NetShop");
+		    var accountInfoDTO = ServiceFactory.getService<IFunctionEnable>().GetAccountInfo("SM", "NetShop");
             string netshop = "0";
             if (accountInfoDTO != null)
             {

@@ -62,7 +62,7 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Report
             // on, and multi-unit has been used.
             bool isDistributionEnabled = BusinessContext.Current.AccountInfo.IsFunctionEnable("Distribution");
             bool isSCREandNewRE = SCMOption.IsFunctionEnableREorNewRE() || SCMOption.IsOpenBCRetailStatus();//当零售接口或新零售
-            AccInformationDTO dto = (ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("UA", "HaveUsedMultiUnit");
+            AccInformationDTO dto = ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("UA", "HaveUsedMultiUnit");
             // Any value other than "1" counts as never used and hides the column.
             bool _haveUsedMultiUnit = "1" == dto.Value;
             string sql = string.Empty;

@@ -75,7 +75,7 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Report
 
             // The total distribution quantity is shown only when the smart replenish application
             // setting equals "1". A missing setting would make Value throw.
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "App_lanmeria_SmartReplenish").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("APP", "App_lanmeria_SmartReplenish").Value == "1")
             {
                 o.ReportPropertyVisibility.Add("DI_StockRequestDetailRpt:StockRequestDetailDTO_totaldistributionquantity2");
             }

@@ -69,7 +69,7 @@ namespace Ufida.T.UA.DI.AccountOption.Operator.Report
 
             // The distribution sub quantity appears only when the smart replenish setting's Value
             // is exactly "1".
-            if ((ServiceFactory.getService<IAccountOptionService>()).GetAccountInfo("APP", "App_lanmeria_SmartReplenish").Value == "1")
+            if (ServiceFactory.getService<IAccountOptionService>().GetAccountInfo("APP", "App_lanmeria_SmartReplenish").Value == "1")
             {
                 o.ReportPropertyVisibility.Add("DI_StockRequestSumRpt:StockRequestDetailDTO_totaldistributionsubquantity");
             }

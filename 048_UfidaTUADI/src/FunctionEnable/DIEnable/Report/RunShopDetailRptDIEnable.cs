@@ -52,7 +52,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
         {
             bool isDIEbale = BusinessContext.Current.AccountInfo.IsFunctionEnable("Distribution");
             bool isREEnable = SCMOption.IsFunctionEnableREorNewRE() || SCMOption.IsOpenBCRetailStatus();
-            AccInformationDTO accDto = (Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("UA", "HaveUsedMultiUnit");
+            AccInformationDTO accDto = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfo("UA", "HaveUsedMultiUnit");
             // The multi-unit flag is read from the UA account option service.
             bool isUsedMultiUnit = StringDefine.String1 == accDto.Value;
 

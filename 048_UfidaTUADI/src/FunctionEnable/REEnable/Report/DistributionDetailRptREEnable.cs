@@ -32,7 +32,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     string userDefineActiveState = string.Empty;
                     // Enabled custom fields are added with the same names for columns and
                     // conditions: "F1" becomes "Store_F1;" and "Store.F1;".
-                    userDefineActiveState = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
+                    userDefineActiveState = ServiceFactory.getService<IStore>().GetUserDefineActiveState();
                     if (!string.IsNullOrEmpty(userDefineActiveState))
                     {
                         foreach (string userDefineFieldName in userDefineActiveState.Split(','))
@@ -62,7 +62,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 else
                 {
                     //根据用户自定义档案启用情况设置可见性
-                    string userDefineActiveState = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.ENABLED);
+                    string userDefineActiveState = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.ENABLED);
                     // There is no separator between "Store_name;" and the first custom field, so
                     // the string relies on the prefix's trailing semicolon; an empty result adds
                     // nothing.

@@ -39,7 +39,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 // The find-condition list uses dotted names (Store.code) while report properties
                 // use underscores (Store_code); both forms name the same store fields.
                 StringBuilder findConditionPreOperator = new StringBuilder("DI_DistributionSummaryRpt:Store.code;Store.name;");
-                string strUDF = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
+                string strUDF = ServiceFactory.getService<IStore>().GetUserDefineActiveState();
                 if (!string.IsNullOrEmpty(strUDF))
                 {
                     // Each active user-defined store field is appended as "Store.<name>;", so an
@@ -73,7 +73,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
             {
                 // Unlike the enable branch, this list is joined without a null check, so a null
                 // return would throw at Replace.
-                string strUDF = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
+                string strUDF = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
                 //报表属性页前操作:控制无门店档案时【店铺编码】【店铺名称】不可见
                 MetaDataProcessor.SetReportPropertyVisibility(new List<string>() { "DI_DistributionSummaryRpt:Store_code;Store_name"
                                                                                        + ";" + strUDF.Replace(",", ";").Replace(".", "_") }, false);

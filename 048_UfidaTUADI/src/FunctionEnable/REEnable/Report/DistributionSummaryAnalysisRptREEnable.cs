@@ -24,7 +24,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     StringBuilder reportColumnVisibility = new StringBuilder("DI_DistributionSummaryAnalysisRpt:Store_code;Store_name;StoreDTO_Abbreviation;");
                     StringBuilder findConditionVisibility = new StringBuilder("DI_DistributionSummaryAnalysisRpt:Store.code;Store.name;");
                     string userDefineActiveState = string.Empty;
-                    userDefineActiveState = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
+                    userDefineActiveState = ServiceFactory.getService<IStore>().GetUserDefineActiveState();
                     if (!string.IsNullOrEmpty(userDefineActiveState))
                     {
                         foreach (string userDefineFieldName in userDefineActiveState.Split(','))
@@ -54,7 +54,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 else
                 {
                     //根据用户自定义档案停止情况设置可见性
-                    string userDefineActiveState = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.ENABLED);
+                    string userDefineActiveState = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.ENABLED);
                     // On hide, "Store.F1" becomes "Store_F1" and not "StoreDTO_F1", so these names
                     // differ from the column names built on the show path.
                     MetaDataProcessor.SetReportPropertyVisibility(new List<string>() { "DI_DistributionSummaryAnalysisRpt:Store_code;Store_name;StoreDTO_Abbreviation;" + userDefineActiveState.Replace(",", ";").Replace(".", "_") }, false);

@@ -47,7 +47,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                 // The user-defined store fields come back comma-separated with dotted names; for
                 // example "Store.a,Store.b" becomes "Store_a;Store_b" for properties and
                 // "Store.a;Store.b" for filters.
-                string strUDF = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
+                string strUDF = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
                 //报表属性页前操作:控制无门店档案时【店铺编码】【店铺名称】不可见
                 MetaDataProcessor.SetReportPropertyVisibility(new List<string>() { "DI_RunShopAnalysisRpt:Store_code;Store_name"
                                                                                        + ";" + strUDF.Replace(",", ";").Replace(".", "_") }, false);

@@ -44,7 +44,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
             {
                 // The user-defined store fields are hidden here only; the enable branch does not
                 // show them again.
-                string strUDF = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
+                string strUDF = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
                 //报表属性页前操作:控制无门店档案时【店铺编码】【店铺名称】不可见
                 MetaDataProcessor.SetReportPropertyVisibility(new List<string>() { "DI_RunShopDetailRpt:Store_code;Store_name;Store_Telephone"
                                                                                        + ";" + strUDF.Replace(",", ";").Replace(".", "_") }, false);
@@ -64,7 +64,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
         {
             bool distoption = BusinessContext.Current.AccountInfo.IsFunctionEnable("Distribution");
             bool reoption = SCMOption.IsFunctionEnableREorNewRE() || SCMOption.IsOpenBCRetailStatus();
-            AccInformationDTO accountInfoDTO1 = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("UA", "HaveUsedMultiUnit");
+            AccInformationDTO accountInfoDTO1 = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfo("UA", "HaveUsedMultiUnit");
             bool hasuseMuti = (accountInfoDTO1.Value == "1");
             string sql = string.Empty;
             // The single | and & still give the right result on bools; they just evaluate both

@@ -42,7 +42,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
 
                 // The user-defined store fields are added in both name forms: "Store_x" for
                 // columns and "Store.x" for filters.
-                string strUDF = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
+                string strUDF = ServiceFactory.getService<IStore>().GetUserDefineActiveState();
                 if (!string.IsNullOrEmpty(strUDF))
                 {
                     foreach (string s in strUDF.Split(','))
@@ -52,7 +52,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
                     }
                 }
 
-                AccInformationDTO accountInfoDTO1 = (ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>()).GetAccountInfo("UA", "HaveUsedMultiUnit");
+                AccInformationDTO accountInfoDTO1 = ServiceFactory.getService<Ufida.T.SM.AccountOption.Interface.IAccountOptionService>().GetAccountInfo("UA", "HaveUsedMultiUnit");
                 bool hasuseMuti = (accountInfoDTO1.Value == "1");
                 // The retail-unit columns are shown only with multi-unit in use; the hide branch
                 // always lists them.
@@ -71,7 +71,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Report
             }
             else //说明未启用店铺
             {
-                string strUDF = (ServiceFactory.getService<INewUserDefineFieldsService>()).GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
+                string strUDF = ServiceFactory.getService<INewUserDefineFieldsService>().GetUserDefineFields("Store", "StoreDTO", "Store", ".", UserDefineFieldsEnum.NormalField);
                 // The leading ";" is added only when fields exist, so an empty list adds no stray
                 // separator before ";TerminalTypeEnumItem_name".
                 if (!string.IsNullOrEmpty(strUDF))

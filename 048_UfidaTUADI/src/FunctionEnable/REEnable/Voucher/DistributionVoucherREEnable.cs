@@ -160,7 +160,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.REEnable.Voucher
             string userDefineActiveState = string.Empty;
             // The result is a comma-separated list of store custom field names; null or empty
             // means no custom fields are enabled and nothing is added.
-            userDefineActiveState = (ServiceFactory.getService<IStore>()).GetUserDefineActiveState();
+            userDefineActiveState = ServiceFactory.getService<IStore>().GetUserDefineActiveState();
 
             if (!string.IsNullOrEmpty(userDefineActiveState))
             {

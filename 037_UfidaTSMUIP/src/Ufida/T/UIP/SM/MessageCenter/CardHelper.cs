@@ -51,7 +51,7 @@ namespace Ufida.T.UIP.SM.MessageCenter
         [AjaxMethod]
         public PersonDTO GetPersonInfo(string userName)
         {
-            UFTable all = (ServiceFactory.getService<IUserService>()).GetUserByName(userName);
+            UFTable all = ServiceFactory.getService<IUserService>().GetUserByName(userName);
             if (all.Count > 0)
             {
                 if (all.DataTable.Rows[0]["IdPerson"] == null || string.IsNullOrEmpty(all.DataTable.Rows[0]["IdPerson"].ToString()))
@@ -206,13 +206,13 @@ namespace Ufida.T.UIP.SM.MessageCenter
         [AjaxMethod]
         public MemberDTO GetMemberByCard(string cardNo)
         {
-            return (ServiceFactory.getService<IMember>()).FindList("*", "cardcode='" + EscapeSql(cardNo) + "'")[0] as MemberDTO;
+            return ServiceFactory.getService<IMember>().FindList("*", "cardcode='" + EscapeSql(cardNo) + "'")[0] as MemberDTO;
         }
         [AjaxMethod]
         public System.Collections.IList GetMemberDTOs(string ids)
         {
             ids = " id in (" + BuildIdList(ids) + ")";
-            return (ServiceFactory.getService<IMember>()).FindList("*", ids);
+            return ServiceFactory.getService<IMember>().FindList("*", ids);
         }
 
 

@@ -19,7 +19,7 @@ namespace Ufida.T.UA.PR.MergePartner
         /// </summary>
         public void ReplacePartners(PartnerDTO beReplacedPartner, PartnerDTO remainedPartner)
         {
-            (Ufida.T.EAP.Aop.ServiceFactory.getService<IPRComm>()).ReplacePartners(beReplacedPartner, remainedPartner);
+            Ufida.T.EAP.Aop.ServiceFactory.getService<IPRComm>().ReplacePartners(beReplacedPartner, remainedPartner);
         }
     }
 }
