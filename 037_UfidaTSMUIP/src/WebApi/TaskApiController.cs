@@ -1,46 +1,120 @@
 using Lanmeria.TP.Web.Http;
 using System;
+using System.Linq;
 using System.Web.Http;
-using System.Web.Http.Controllers;
 using Ufida.T.EAP.Aop;
 using Ufida.T.EAP.DataStruct;
-using Ufida.T.EAP.DataStruct.Context;
-using Ufida.T.EAP.ErrorInfo;
 using Ufida.T.EAP.Logging;
 using Ufida.T.EAP.TPTask.DTO;
 using Ufida.T.EAP.TPTask.Interface;
 using System.Collections.Concurrent;
+using System.Threading.Tasks;
  
 namespace Ufida.T.SM.UIP.WebApi
 {
-    [Serializable]
-    class fetchResult
+    public class TaskApiController : TApiControllerBase
     {
-        public int type;
-        public string message;
-        public string resultdata;
-    }
-
-    public class SessionAuthorizeAttribute : AuthorizeAttribute
-    {
-        public override void OnAuthorization(HttpActionContext actionContext)
+        private ILog _logger = LogManager.GetLogger(nameof(TaskApiController));
+        /// <summary>
+        /// 取异步任务任务ID
+        /// </summary>
+        /// <param name="requestId"></param>
+        /// <returns>Result</returns>
+        public IHttpActionResult GetTask(string requestId)
         {
-            // AllowAnonymous on either the action or its controller, inherited ones included,
-            // skips the login check. The cast expects a ReflectedHttpActionDescriptor and throws
-            // InvalidCastException for any other descriptor type.
-            if (((System.Web.Http.Controllers.ReflectedHttpActionDescriptor)actionContext.ActionDescriptor).MethodInfo.IsDefined(typeof(AllowAnonymousAttribute), true) ||
-                actionContext.ActionDescriptor.ControllerDescriptor.ControllerType.IsDefined(typeof(AllowAnonymousAttribute), true))
+            // Code starts as "0" and changes to "999" only if an exception reaches the catch
+            // below.
+            var result = new ResponsePayload();
+            result.Code = "0";
+            try
             {
-                return;
-            }
+                var taskService = ServiceFactory.getService<ITaskInfoService>();
+                // Only tasks that are not yet complete are looked up; a finished or unknown
+                // requestId gives null.
+                var task = taskService.GetNotComplete(requestId);
+                if (task != null)
+                {
+                    // The checks run in the background and are not awaited, so the response
+                    // returns without waiting for them. Exceptions thrown inside this lambda never
+                    // reach the catch below.
+                    Task.Run(() =>
+                    {
+                        var functionCode = task.FunctionCode;
+                        var functions = taskService.GetTaskCheckFunctions(functionCode);
+                        // Only check functions whose FunctionCode matches the task's code run; an
+                        // empty or null list runs nothing.
+                        if (functions != null &&
+                            functions.Count > 0 &&
+                            functions.Exists(t => t.FunctionCode == functionCode))
+                        {
+                            functions
+                                .Where(t => t.FunctionCode == functionCode)
+                                .ForEach(func =>
+                                {
+                                    ITaskCheckService service = ServiceFactory.getService(func.TaskCheckServiceName) as ITaskCheckService;
+                                    // MockContext runs before Check so each check sees the task's
+                                    // context rather than the request's.
+                                    service.MockContext(task);
+                                    service.Check(task);
+                                });
+                        }
+                    });
+                }
 
-            // Login state comes from the ambient TPContext, not from the request principal used by
-            // the base AuthorizeAttribute.
-            if (!TPContext.Current.User.IsLogin)
+                if (task == null)
+                {
+                    // "-1" is the marker for "no pending task", so clients must not treat it as a
+                    // task id.
+                    result.Data = "-1";
+                }
+                else
+                {
+                    result.Data = task.TaskId;
+                }
+                return Json(result);
+            }
+            catch (Exception ex)
             {
-                // Rejection is signalled by throwing SessionException rather than setting
-                // actionContext.Response.
-                throw new SessionException();
+                _logger.Error("", ex);
+                result.Message = ex.Message;
+                result.Code = "999";
+                return Json(result);
+            }
+        }
+
+        public IHttpActionResult GetProgress(Guid taskId)
+        {
+            var result = new ResponsePayload();
+            result.Code = "0";
+            try
+            {
+                // Of all progress rows for the task, the one with the highest Id counts as the
+                // latest.
+                var process = ServiceFactory
+                    .getService<ITaskProcessInfoService>()
+                        .Get(taskId).OrderByDescending(o => o.Id)
+                    .FirstOrDefault();
+                if (process == null)
+                {
+                    // With no progress recorded yet, Data is the string "0" instead of an object,
+                    // so clients must handle both shapes.
+                    result.Data = "0";
+                }
+                else
+                {
+                    result.Data = new { 
+                        Percent = process.Percent, 
+                        Text = process.Text, 
+                        Tag = process.Tag };
+                }
+                return Json(result);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("", ex);
+                result.Message = ex.Message;
+                result.Code = "999";
+                return Json(result);
             }
         }
     }
