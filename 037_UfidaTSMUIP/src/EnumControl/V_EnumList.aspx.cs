@@ -1153,8 +1153,8 @@ namespace Ufida.T.SM.UIP.EnumControl
 
             if (dt != null && dt.Rows.Count == 2)
             {
-                firstIndex = Convert.ToInt32(dt.Rows[0][0] == DBNull.Value ? (object)0 : dt.Rows[0][0]);
-                lastIndex = Convert.ToInt32(dt.Rows[1][0] == DBNull.Value ? (object)0 : dt.Rows[1][0]);
+                firstIndex = Convert.ToInt32(dt.Rows[0][0] == DBNull.Value ? 0 : dt.Rows[0][0]);
+                lastIndex = Convert.ToInt32(dt.Rows[1][0] == DBNull.Value ? 0 : dt.Rows[1][0]);
             }
 
             return new string[] { firstIndex.ToString(), lastIndex.ToString() };

@@ -404,13 +404,13 @@ namespace Ufida.T.SM.UIP.SetupAccount
                     if (dic.ContainsKey("accountId"))
                     {
                         var dsName = dic["dsName"];
-                        if (!string.IsNullOrWhiteSpace(dic["accountId"] as string))
+                        if (!string.IsNullOrWhiteSpace(dic["accountId"]))
                         {
                             num = accountService.GetAccountByDSName(dsName).AccountNum;
                         }
                         else
                         {
-                            Int32.TryParse(dic["caccNum"] as string, out num);
+                            Int32.TryParse(dic["caccNum"], out num);
                         }
 
                         return AddPrefixZero(num);

@@ -679,7 +679,7 @@ namespace Ufida.T.SM.UIP.TaskManage
             //添加分页相关
             if (ctx.RequestData.ContainsKey("lastId") && ctx.RequestData["lastId"] != null)
             {
-                string sPreLastId = ctx.RequestData["lastId"].ToString() as string;
+                string sPreLastId = ctx.RequestData["lastId"].ToString();
                 if(!int.TryParse(sPreLastId, out preLastId))
                 {
                      preLastId = 0;
@@ -691,7 +691,7 @@ namespace Ufida.T.SM.UIP.TaskManage
             //添加分页相关
             if( ctx.RequestData.ContainsKey("pageSize") && ctx.RequestData["pageSize"] != null )
             {
-                string sPageSize = ctx.RequestData["pageSize"].ToString() as string;
+                string sPageSize = ctx.RequestData["pageSize"].ToString();
                 if(!int.TryParse(sPageSize, out pageSize))
                 {
                      pageSize = -1;
