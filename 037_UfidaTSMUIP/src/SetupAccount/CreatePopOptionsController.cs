@@ -41,12 +41,12 @@ namespace Ufida.T.SM.UIP.SetupAccount
             // Only options whose names appear in this list are saved. The strings passed to
             // Contains must match these names exactly, and a name missing from the list drops that
             // setting even when the client sent a value.
-            IList<string> list = OptionsPage.GetName();
-            IList<AccInformationDTO> list1 = new List<AccInformationDTO>();
+            IList<string> optionNames = OptionsPage.GetName();
+            IList<AccInformationDTO> optionList = new List<AccInformationDTO>();
 
             //标准的InformationId
             //计价方式
-            if (list.Contains("PriceMode"))
+            if (optionNames.Contains("PriceMode"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "ST";
@@ -60,10 +60,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "1";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list1.Add(accInformation);
+                optionList.Add(accInformation);
             }
             //数量精度位数
-            if (list.Contains("QuantityPrecision"))
+            if (optionNames.Contains("QuantityPrecision"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "UA";
@@ -75,10 +75,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "2";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list1.Add(accInformation);
+                optionList.Add(accInformation);
             }
             //单价精度位数
-            if (list.Contains("PricePrecision"))
+            if (optionNames.Contains("PricePrecision"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "UA";
@@ -90,10 +90,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "2";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list1.Add(accInformation);
+                optionList.Add(accInformation);
             }
             //折算率精度位数
-            if (list.Contains("ProportionRatePrecision"))
+            if (optionNames.Contains("ProportionRatePrecision"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "UA";
@@ -105,10 +105,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "6";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list1.Add(accInformation);
+                optionList.Add(accInformation);
             }
             //折扣显示位数后
-            if (list.Contains("DiscountRateDecimalDigits"))
+            if (optionNames.Contains("DiscountRateDecimalDigits"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "SM";
@@ -120,20 +120,20 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "2";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list1.Add(accInformation);
+                optionList.Add(accInformation);
             }
 
 
             // value直接字符串写入，在内存中的数据要相对应的转换成type类型
-            AccountValue.SaveAccount(AccountEnum.OptionsModel, list1);
+            AccountValue.SaveAccount(AccountEnum.OptionsModel, optionList);
             #endregion
             #region 财务相关的初始值
             // Financial options go into a separate list saved under AccountOptionsModel, apart
             // from the OptionsModel list above.
-            IList<AccInformationDTO> list2 = new List<AccInformationDTO>();
+            IList<AccInformationDTO> financeOptionList = new List<AccInformationDTO>();
             IList<string> list3 = OptionsPage.GetName();
             //标准的InformationId
-            if (list.Contains("IsSetAccountCodingByTradeKind"))
+            if (optionNames.Contains("IsSetAccountCodingByTradeKind"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "FI";
@@ -146,9 +146,9 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "0";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list2.Add(accInformation);
+                financeOptionList.Add(accInformation);
             }
-            if (list.Contains("DocType"))
+            if (optionNames.Contains("DocType"))
             {
                 AccInformationDTO accInformation = new AccInformationDTO();
                 accInformation.SysID = "FI";
@@ -160,7 +160,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "0";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list2.Add(accInformation);
+                financeOptionList.Add(accInformation);
             }
             {
                 // Unlike the gated entries above, the coding-level and trade-kind entries are
@@ -176,7 +176,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "0";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list2.Add(accInformation);
+                financeOptionList.Add(accInformation);
             }
             {
                 //保存行业信息
@@ -195,10 +195,10 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accInformation.Default = "0";
                 accInformation.IsVisible = true;
                 accInformation.IsEnable = true;
-                list2.Add(accInformation);
+                financeOptionList.Add(accInformation);
             }
             // value直接字符串写入，在内存中的数据要相对应的转换成type类型
-            AccountValue.SaveAccount(AccountEnum.AccountOptionsModel, list2);
+            AccountValue.SaveAccount(AccountEnum.AccountOptionsModel, financeOptionList);
             #endregion
         }
         private IndustryTypeDTO GetIndustryTypeByCode(string industryTypeCode)
