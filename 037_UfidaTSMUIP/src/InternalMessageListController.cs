@@ -82,10 +82,10 @@ namespace Ufida.T.SM.UIP
             string currentUserIdOql;
 
             string sortSql = global::ColumnSetHelp.GetSortClauseFromColumnSet(this.UserInfo.UserName, this.ColumnSetName, true);
-            int num = whereOql.IndexOf("order by", StringComparison.OrdinalIgnoreCase);
-            if (num > 0)
+            int orderByIndex = whereOql.IndexOf("order by", StringComparison.OrdinalIgnoreCase);
+            if (orderByIndex > 0)
             {
-                whereOql = whereOql.Remove(num);
+                whereOql = whereOql.Remove(orderByIndex);
             }
 
             if (!string.IsNullOrEmpty(sortSql))

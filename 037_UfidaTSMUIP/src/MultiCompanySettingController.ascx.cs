@@ -102,19 +102,19 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public object Save(string curAccId, string subCompany)
         {
-            bool flag = true;
+            bool saved = true;
             string strMessage = "success";
             try
             {
-                flag = accountSvc.UpdateMultiCompany(curAccId, subCompany);
+                saved = accountSvc.UpdateMultiCompany(curAccId, subCompany);
             }
             catch (Exception ex)
             {
                 strMessage = ex.Message;
-                flag = false;
+                saved = false;
                 Ufida.T.UIP.Base.ExceptionHandler.ExceptionHandlerFactory.GetExceptionHandler(ex).Handle(this);
             }
-            return new { flag = flag, Message = strMessage };
+            return new { flag = saved, Message = strMessage };
         }
 
         /// <summary>

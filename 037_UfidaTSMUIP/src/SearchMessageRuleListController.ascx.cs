@@ -164,7 +164,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool GetIsEnabeEdit(string id)
         {
-            bool flag = true;
+            bool isEnableEdit = true;
             var dto = FindById(id);
             DataTable msgsettdt = searchMessageRule.GetSearchMsgSetting();
             bool IsHasWSetting = false;
@@ -185,15 +185,15 @@ namespace Ufida.T.SM.UIP
                 UserInfo u = user as UserInfo;
                 if (!list.Contains(u.UserID))
                 {
-                    flag = false; //不在授权范围内
+                    isEnableEdit = false; //不在授权范围内
                 }
                 else
                 {
-                    flag = weixin.IsHasOwnOpenWx();
+                    isEnableEdit = weixin.IsHasOwnOpenWx();
                 }
             }
 
-            return flag;
+            return isEnableEdit;
         }
     }
 }

@@ -496,8 +496,8 @@ namespace Ufida.T.SM.UIP.Base
                                 printCtr.SetVoucherName(printSolutionDTO.ObjectName);//有情况赋值为PrintCenerPrint
                                 //查询打印模板信息
                                 IPrintService printService = ServiceFactory.getService<IPrintService>();
-                                PrintTemplateDTO text = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
-                                printCtr.setTemplateID(text.ID.ToString());
+                                PrintTemplateDTO printTemplate = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
+                                printCtr.setTemplateID(printTemplate.ID.ToString());
                                 printCtr.SetParamenter("PrintCatalogue", "print");
                                 //经与移动打印确定，按目录打印默认30行每页
                                 printBusSettingDTO.FixRows = 30;
@@ -571,8 +571,8 @@ namespace Ufida.T.SM.UIP.Base
                                 printCtr.SetVoucherName(printSolutionDTO.ObjectName);//有情况赋值为PrintCenerPrint
                                 //查询打印模板信息
                                 IPrintService printService = ServiceFactory.getService<IPrintService>();
-                                PrintTemplateDTO text = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
-                                printCtr.setTemplateID(text.ID.ToString());
+                                PrintTemplateDTO printTemplate = printService.GetTemplateByTemplateName(printBusSettingDTO.Name);
+                                printCtr.setTemplateID(printTemplate.ID.ToString());
                                 printCtr.SetParamenter("PrintCatalogue", "print");
                                 //经与移动打印确定，按目录打印默认30行每页
                                 printBusSettingDTO.FixRows = 30;

@@ -576,13 +576,13 @@ namespace Ufida.T.SM.UIP.Privilege
         /// <returns></returns>
         private bool isPublicCloud()
         {
-            bool flag = false;
+            bool isPublic = false;
             if (ServiceFactory.getService<ISystemRunTime>().GetDeploymentType() == TPDeployment.DeploymentType.Public)
             {
-                flag = true;
+                isPublic = true;
             }
 
-            return flag;
+            return isPublic;
         }
 
         /// <summary>

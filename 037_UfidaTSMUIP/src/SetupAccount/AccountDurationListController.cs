@@ -317,16 +317,16 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 return false;
             }
 
-            bool flag = false;
+            bool hasEnabledPeriod = false;
             foreach (PeriodDTO pd in PDS)
             {
                 if (pd.IsEnable)
                 {
-                    flag = true;
+                    hasEnabledPeriod = true;
                     break;
                 }
             }
-            return flag;
+            return hasEnabledPeriod;
         }
 
         private bool IsAllowDeletePeriod(int currentYear)

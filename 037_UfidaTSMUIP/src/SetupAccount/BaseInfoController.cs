@@ -360,7 +360,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
                 accountService = ServiceFactory.getService<IAccount>();
             }
 
-            int num = 0;
+            int accountNum = 0;
             if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.SWS)
             {
                 string sessionId = string.Empty;
@@ -379,8 +379,8 @@ namespace Ufida.T.SM.UIP.SetupAccount
                     SM.DTO.BusinessInfo businessInfo = cache[AccountEnum.BusiInfo.ToString()] as SM.DTO.BusinessInfo;
                     if (!string.IsNullOrEmpty(businessInfo.DsName))
                     {
-                        num = accountService.GetAccountByDSName(businessInfo.DsName).AccountNum;
-                        return AddPrefixZero(num);
+                        accountNum = accountService.GetAccountByDSName(businessInfo.DsName).AccountNum;
+                        return AddPrefixZero(accountNum);
                     }
                 }
             }
@@ -406,20 +406,20 @@ namespace Ufida.T.SM.UIP.SetupAccount
                         var dsName = dic["dsName"];
                         if (!string.IsNullOrWhiteSpace(dic["accountId"]))
                         {
-                            num = accountService.GetAccountByDSName(dsName).AccountNum;
+                            accountNum = accountService.GetAccountByDSName(dsName).AccountNum;
                         }
                         else
                         {
-                            Int32.TryParse(dic["caccNum"], out num);
+                            Int32.TryParse(dic["caccNum"], out accountNum);
                         }
 
-                        return AddPrefixZero(num);
+                        return AddPrefixZero(accountNum);
                     }
                 }
 
             }
-            num = accountService.BuildAccountNumb();
-            return AddPrefixZero(num);
+            accountNum = accountService.BuildAccountNumb();
+            return AddPrefixZero(accountNum);
         }
 
         [AjaxPro.AjaxMethod]

@@ -1350,8 +1350,8 @@ namespace Ufida.T.SM.UIP.SetupAccount {
         {
             try
             {
-                object obj = method();
-                dic.Add(name, obj);
+                object value = method();
+                dic.Add(name, value);
             }
             catch(Exception e)
             {

@@ -878,8 +878,8 @@ namespace Ufida.T.SM.UIP.TaskManage
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.Standard)
                 {
                     //获得对应帐套源
-                    IAccount service1 = ServiceFactory.getService<IAccount>();
-                    string dataSourceName = service1.GetAccountByAccNum(cacc_num).DsName;
+                    IAccount accountSrv = ServiceFactory.getService<IAccount>();
+                    string dataSourceName = accountSrv.GetAccountByAccNum(cacc_num).DsName;
 
                     //获得该帐套源的超时时间
                     IAccountOptionService service = ServiceFactory.getService<IAccountOptionService>();
