@@ -770,29 +770,29 @@ namespace Ufida.T.SM.UIP
 				log.Warn((object)"2.1DeleteAccount删除CC账套成功！");
 				Ufida.T.EAP.DataStruct.Context.AccountStruct accountById = ServiceFactory.getService<Ufida.T.EAP.CommonInterface.SystemManagement.IAccount>().GetAccountById(AccID);
 				string accountName = accountById.AccountName;
-				int accountNum2 = accountById.AccountNum;
+				int accountNum = accountById.AccountNum;
 				log.Warn((object)"3.0DeleteAccount删除账套：获取账套数据成功！");
 				Ufida.T.SM.Interface.IAccountService accountService = ServiceFactory.getService<Ufida.T.SM.Interface.IAccountService>();
 				log.Warn((object)"3.0DeleteAccount删除账套：前置校验完成！");
 				string response = accountService.DeleteCloudAccount(AccID);
 				log.Warn((object)("4.0DeleteAccount删除账套：调用接口返回值：" + response));
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
-				Dictionary<string, object> dictionary = new Dictionary<string, object>();
-				dictionary = javaScriptSerializer.Deserialize(response, dictionary.GetType()) as Dictionary<string, object>;
-				if (dictionary.ContainsKey("type"))
+				Dictionary<string, object> deleteResult = new Dictionary<string, object>();
+				deleteResult = javaScriptSerializer.Deserialize(response, deleteResult.GetType()) as Dictionary<string, object>;
+				if (deleteResult.ContainsKey("type"))
 				{
-					isSuccess = dictionary["type"].ToString() == "1";
+					isSuccess = deleteResult["type"].ToString() == "1";
 				}
-				if (dictionary.ContainsKey("message"))
+				if (deleteResult.ContainsKey("message"))
 				{
-					message = dictionary["message"].ToString();
+					message = deleteResult["message"].ToString();
 				}
 				if (!isSuccess)
 				{
 					throw new Exception(message);
 				}
 				log.Warn((object)"4.0DeleteAccount删除账套：返回值解析完成！");
-				ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>().AddLogInf(BringType.operationLog, "SYS", "SYS100020", "删除账套", isSuccess ? Status.OK : Status.Fail, "", $"删除账套  账套编码:{accountNum2}，账套名称:{accountName}:" + message);
+				ServiceFactory.getService<Ufida.T.SM.CommonInterface.IOperationLogService>().AddLogInf(BringType.operationLog, "SYS", "SYS100020", "删除账套", isSuccess ? Status.OK : Status.Fail, "", $"删除账套  账套编码:{accountNum}，账套名称:{accountName}:" + message);
 				log.Warn((object)"4.0DeleteAccount删除账套：记录操作日志！");
 				return isSuccess;
 			}
@@ -1004,11 +1004,11 @@ namespace Ufida.T.SM.UIP
 				}
 				log.Warn((object)("GetMinReserveCloudAccounts新建账套获取模板库成功，账套为：" + minReserveRegionAccount.DsName));
 				ICache memoryCache = CacheManager.getMemoryCache(TPContext.Current.User.SessionID + "_ReserveCloudAccounts");
-				Dictionary<string, string> dictionary = new Dictionary<string, string>();
-				dictionary.Add("accountId", minReserveRegionAccount.AccountID.ToString());
-				dictionary.Add("dsName", minReserveRegionAccount.DsName);
+				Dictionary<string, string> reservedAccount = new Dictionary<string, string>();
+				reservedAccount.Add("accountId", minReserveRegionAccount.AccountID.ToString());
+				reservedAccount.Add("dsName", minReserveRegionAccount.DsName);
 				JavaScriptSerializer javaScriptSerializer = new JavaScriptSerializer();
-				string json = javaScriptSerializer.Serialize(dictionary);
+				string json = javaScriptSerializer.Serialize(reservedAccount);
 				memoryCache.Add("carryforward", json);
 				return true;
 			}

@@ -123,7 +123,7 @@ namespace Ufida.T.SM.UIP.SysManage
                     // Fails when the request has no referrer, because the server host is taken from
                     // it.
                     CeateIniFile();
-                    ZIPPER zIPPER = new ZIPPER
+                    ZIPPER zipper = new ZIPPER
                     {
                         FolderToZIP = folderToZIP,
                         FileNamesToZIP = list,
@@ -131,11 +131,11 @@ namespace Ufida.T.SM.UIP.SysManage
                     };
                     try
                     {
-                        zIPPER.ZipFiles();
+                        zipper.ZipFiles();
                     }
                     finally
                     {
-                        zIPPER.Dispose();
+                        zipper.Dispose();
                     }
                     // The ini file is deleted once it is inside the zip; the zip itself stays
                     // until DownFile removes it.
