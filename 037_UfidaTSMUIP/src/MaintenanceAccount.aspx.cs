@@ -395,9 +395,9 @@ namespace Ufida.T.SM.UIP
             var IsCloud = false;
             if (backPath.Contains(","))
             {
-                string[] strArray = backPath.Split(',');
-                backPath = strArray[0];
-                if (strArray[1].ToString() == "1")
+                string[] backPathParts = backPath.Split(',');
+                backPath = backPathParts[0];
+                if (backPathParts[1].ToString() == "1")
                     IsCloud = true;
             }
             var context = TPContext.Current;
