@@ -94,9 +94,9 @@ namespace Ufida.T.SM.UIP
             string sessionID = pwd;
             DateTime loginDate = dt;
             string languageCode = "000";
-            int month = DateTime.Now.Year;
-            int day = DateTime.Now.Month;
-            UserInfo info = new UserInfo(userName, sessionID, dsName, loginDate, languageCode, month, day) {
+            int year = DateTime.Now.Year;
+            int month = DateTime.Now.Month;
+            UserInfo info = new UserInfo(userName, sessionID, dsName, loginDate, languageCode, year, month) {
                 IsAdmin = isAdmin,
                 VersionType = vte,
                 WebClientIP = webIP,
