@@ -170,14 +170,14 @@ namespace Ufida.T.PR.BE
                 String condition = " Id in('" + string.Join("','", sourceVouchers.Select(v => v.Replace("'", "''")).ToArray()) + "')";
                 // If any referenced source id is not found, the date check is skipped entirely
                 // rather than raising an error.
-                if(((NewDTOPersister)(new NewDTOPersister())).GetCount(sourceType, condition) != sourceVouchers.Count)
+                if(new NewDTOPersister().GetCount(sourceType, condition) != sourceVouchers.Count)
                 {
                     return ;
                 }
                 DateTime voucherDate = (DateTime)currentDTO.GetFieldValue("VoucherDate");
                 condition = " Id in('" + string.Join("','", sourceVouchers.Select(v => v.Replace("'", "''")).ToArray()) + "') and voucherDate >" + TPDateTime.ToSQL(voucherDate);
 
-                if (((NewDTOPersister)(new NewDTOPersister())).GetCount(sourceType, condition) > 0)
+                if (new NewDTOPersister().GetCount(sourceType, condition) > 0)
                 {
                     throw new BusinessException(errorCode);
                 }
