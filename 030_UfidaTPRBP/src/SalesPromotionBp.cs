@@ -1815,11 +1815,11 @@ namespace Ufida.T.PR.BP
                         decimal temp = decimal.Parse(rows[i]["quantitymeet"].ToString());
                         if (Quantity != null)
                         {
-                            int num = (int)System.Math.Floor((decimal)Quantity / temp);
-                            if (num > 0)
+                            int timesMet = (int)System.Math.Floor((decimal)Quantity / temp);
+                            if (timesMet > 0)
                             {
-                                discount += decimal.Parse(rows[i]["discountValue"].ToString()) * num;
-                                Quantity = Quantity - temp * num;
+                                discount += decimal.Parse(rows[i]["discountValue"].ToString()) * timesMet;
+                                Quantity = Quantity - temp * timesMet;
                             }
                         }                        
                     }
@@ -1930,11 +1930,11 @@ namespace Ufida.T.PR.BP
                         decimal temp = decimal.Parse(rows[i]["quantitymeet"].ToString());
                         if (Quantity != null)
                         {
-                            int num = (int)System.Math.Floor((decimal)Quantity / temp);
-                            if (num > 0)
+                            int timesMet = (int)System.Math.Floor((decimal)Quantity / temp);
+                            if (timesMet > 0)
                             {
-                                discount += decimal.Parse(rows[i]["discountValue"].ToString()) * num;
-                                Quantity = Quantity - temp * num;
+                                discount += decimal.Parse(rows[i]["discountValue"].ToString()) * timesMet;
+                                Quantity = Quantity - temp * timesMet;
                             }
                         }
                     }
@@ -2142,11 +2142,11 @@ namespace Ufida.T.PR.BP
                                 decimal temp = decimal.Parse(rows[i]["quantitymeet"].ToString());
                                 if (tmpValue != null)
                                 {
-                                    int num = (int)System.Math.Floor((decimal)tmpValue / temp);
-                                    if (num > 0)
+                                    int timesMet = (int)System.Math.Floor((decimal)tmpValue / temp);
+                                    if (timesMet > 0)
                                     {
-                                        discount += decimal.Parse(rows[i]["discountValue"].ToString()) * num;
-                                        tmpValue = tmpValue - temp * num;
+                                        discount += decimal.Parse(rows[i]["discountValue"].ToString()) * timesMet;
+                                        tmpValue = tmpValue - temp * timesMet;
                                     }
                                 }
                             }
@@ -2458,10 +2458,10 @@ namespace Ufida.T.PR.BP
 
                         if (dr["cashbackway"].ToString().Equals("2113", StringComparison.OrdinalIgnoreCase))
                         {                               
-                            int num = (int)System.Math.Floor((decimal)quantityMeetOfClient / decimal.Parse(dr["quantitymeet"].ToString()));
-                            if (num > 0)
+                            int timesMet = (int)System.Math.Floor(quantityMeetOfClient / decimal.Parse(dr["quantitymeet"].ToString()));
+                            if (timesMet > 0)
                             {
-                                accumulatedDiscount = dto.DiscountValue.GetValueOrDefault() * num;
+                                accumulatedDiscount = dto.DiscountValue.GetValueOrDefault() * timesMet;
                             }
                             dto.DiscountValue = accumulatedDiscount;
                         }
