@@ -659,14 +659,14 @@ namespace Ufida.T.PR.BE
             // seven ';'-separated entries, in Monday to Sunday order.
             if (!(dto.IsMonday && dto.IsTuesday && dto.IsWednesday && dto.IsThursday && dto.IsFriday && dto.IsSaturday && dto.IsSunday))
             {
-                string[] array = ResourceHelper.GetResourceValue("PR", "PR_PromotionDetails_001").Split(';');
-                if (dto.IsMonday) week += array[0] + sign;
-                if (dto.IsTuesday) week += array[1] + sign;
-                if (dto.IsWednesday) week += array[2] + sign;
-                if (dto.IsThursday) week += array[3] + sign;
-                if (dto.IsFriday) week += array[4] + sign;
-                if (dto.IsSaturday) week += array[5] + sign;
-                if (dto.IsSunday) week += array[6] + sign;
+                string[] weekdayNames = ResourceHelper.GetResourceValue("PR", "PR_PromotionDetails_001").Split(';');
+                if (dto.IsMonday) week += weekdayNames[0] + sign;
+                if (dto.IsTuesday) week += weekdayNames[1] + sign;
+                if (dto.IsWednesday) week += weekdayNames[2] + sign;
+                if (dto.IsThursday) week += weekdayNames[3] + sign;
+                if (dto.IsFriday) week += weekdayNames[4] + sign;
+                if (dto.IsSaturday) week += weekdayNames[5] + sign;
+                if (dto.IsSunday) week += weekdayNames[6] + sign;
 
             }
             if (week.Length > 0)
