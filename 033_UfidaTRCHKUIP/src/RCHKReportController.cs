@@ -26,7 +26,7 @@ namespace Ufida.T.RCHK.UIP
         /// <summary>
         /// Instance field; Web API creates a controller per request, so this is true on every call.
         /// </summary>
-        private bool flag = true;
+        private bool defaultSearchUnsaved = true;
 
         #region report
 
@@ -74,12 +74,12 @@ namespace Ufida.T.RCHK.UIP
                 #endregion
             }
             //保存第一次启动后的搜索
-            else if (flag)
+            else if (defaultSearchUnsaved)
             {
-                // flag is always true here, so every call without a selector saves the default
+                // defaultSearchUnsaved is always true here, so every call without a selector saves the default
                 // search.
                 irpt.SaveSearchItem(type, range, selector, user, 0, thisReport.IdParent);
-                flag = false;
+                defaultSearchUnsaved = false;
             }
 
             return irpt.GetChartData(name, type, range, selector, string.Empty, string.Empty, string.Empty);
