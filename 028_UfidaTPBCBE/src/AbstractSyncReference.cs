@@ -632,10 +632,10 @@ public class AbstractSyncReference : ISyncReference
             return propertyInfos;
         }
         // NonPublic is included, so private and protected enum properties are synced too.
-        PropertyInfo[] array = dto.GetType().GetProperties(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        DtoPropertyInfosDic[key] = array;
-        SCMCache.SetCache(key, array);
-        return array;
+        PropertyInfo[] properties = dto.GetType().GetProperties(BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        DtoPropertyInfosDic[key] = properties;
+        SCMCache.SetCache(key, properties);
+        return properties;
     }
 }
 }
