@@ -427,10 +427,10 @@ namespace Ufida.T.RCHK.BP
                                     left join RCHK_Report report on member.id=report.idmembers
                                     where report.code ='{0}'";
             sql = String.Format(sql, (reportName ?? string.Empty).Replace("'", "''"));
-            object obj = DBSessionFactory.getDBSession().findValue(sql);
-            if (obj != null)
+            object memberCode = DBSessionFactory.getDBSession().findValue(sql);
+            if (memberCode != null)
             {
-                result = obj.ToString();
+                result = memberCode.ToString();
             }
             return result;
         }
