@@ -21,7 +21,7 @@ namespace Ufida.T.EAP.Sync.BE
         /// </summary>
         public static List<string> ExecuteSql(StringBuilder builder,Dictionary<string,int> sqlList)
         {
-            List<string> list = new List<string>();
+            List<string> errors = new List<string>();
             foreach (KeyValuePair<string,int> kp in sqlList)
             {
                 builder.Append(kp.Key).Append(";");
@@ -33,15 +33,15 @@ namespace Ufida.T.EAP.Sync.BE
             var conn = DBSessionFactory.getUserCtrlTranSession(TPContext.Current.User.DataSource);
             try
             {
-                int flag = 0;
+                int batchCount = 0;
                 // The SQL is split on ';', so a semicolon inside a statement or a string literal
                 // splits that statement.
-                string[] strs = builder.ToString().Split(';');
-                for (int i = 0; i < strs.Length; i++)
+                string[] statements = builder.ToString().Split(';');
+                for (int i = 0; i < statements.Length; i++)
                 {
-                    subbuilder.Append(strs[i]).Append(";");
-                    flag++;
-                    if (flag == 50 || i == strs.Length - 1)
+                    subbuilder.Append(statements[i]).Append(";");
+                    batchCount++;
+                    if (batchCount == 50 || i == statements.Length - 1)
                     {
                         try
                         {
@@ -51,26 +51,26 @@ namespace Ufida.T.EAP.Sync.BE
                             // statements do not run again in the next batch.
                             subbuilder = new StringBuilder();
                             conn.commit();
-                            flag = 0;
+                            batchCount = 0;
                         }
                         catch (Exception ex)
                         {
                             conn.rollback();
-                            list.Add(ex.Message + subbuilder.ToString());
+                            errors.Add(ex.Message + subbuilder.ToString());
                             log.Fatal(ex.Message + subbuilder.ToString());
                             subbuilder = new StringBuilder();
-                            flag = 0;
+                            batchCount = 0;
                         }
                     }
                 }
-                strs = new string[1];
+                statements = new string[1];
             }
             finally
             {
                 conn.close();
                 subbuilder = new StringBuilder();
             }
-            return list;
+            return errors;
         }
 
 
@@ -80,7 +80,7 @@ namespace Ufida.T.EAP.Sync.BE
         /// </summary>
         public static List<string> ExecuteSqlForOperator(StringBuilder builder, Dictionary<string, int> sqlList)
         {
-            List<string> list = new List<string>();
+            List<string> errors = new List<string>();
             foreach (KeyValuePair<string, int> kp in sqlList)
             {
                 builder.Append(kp.Key).Append("--86F741F8-4AF9-4126-ADA7-B4DF190111D6");
@@ -91,15 +91,15 @@ namespace Ufida.T.EAP.Sync.BE
             var conn = DBSessionFactory.getUserCtrlTranSession(TPContext.Current.User.DataSource);
             try
             {
-                int flag = 0;
+                int batchCount = 0;
                 // The marker begins with "--", so it would turn any text that follows it into a
                 // comment if it were ever left in the SQL; the split removes it.
-                string[] strs = builder.ToString().Split(new string[] { "--86F741F8-4AF9-4126-ADA7-B4DF190111D6" }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < strs.Length; i++)
+                string[] statements = builder.ToString().Split(new string[] { "--86F741F8-4AF9-4126-ADA7-B4DF190111D6" }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < statements.Length; i++)
                 {
-                    subbuilder.Append(strs[i]).Append(";");
-                    flag++;
-                    if (flag == 10 || i == strs.Length - 1)
+                    subbuilder.Append(statements[i]).Append(";");
+                    batchCount++;
+                    if (batchCount == 10 || i == statements.Length - 1)
                     {
                         try
                         {
@@ -107,26 +107,26 @@ namespace Ufida.T.EAP.Sync.BE
                             conn.executeNonQuery(subbuilder.ToString());
                             subbuilder = new StringBuilder();
                             conn.commit();
-                            flag = 0;
+                            batchCount = 0;
                         }
                         catch (Exception ex)
                         {
                             conn.rollback();
-                            list.Add(ex.Message + subbuilder.ToString());
+                            errors.Add(ex.Message + subbuilder.ToString());
                             log.Fatal(ex.Message + subbuilder.ToString());
                             subbuilder = new StringBuilder();
-                            flag = 0;
+                            batchCount = 0;
                         }
                     }
                 }
-                strs = new string[1];
+                statements = new string[1];
             }
             finally
             {
                 conn.close();
                 subbuilder = new StringBuilder();
             }
-            return list;
+            return errors;
         }
 
         //将数据源一致、key字段相同、验证字段相同的合并在一起
