@@ -33,14 +33,14 @@ namespace Ufida.T.EAP.Sync.BE
 
                 Type t = System.Reflection.Assembly.LoadFrom(dllPath).GetType(implateClassName, false, true);
 
-                object obj = Activator.CreateInstance(t);
+                object processor = Activator.CreateInstance(t);
                 QueryAttributeAttribute attr = FindAttribute<QueryAttributeAttribute>(t.GetCustomAttributes(false));
                 if (attr != null)
                 {
                     string tableName = attr.TableName;
                     if (!updateObjList.ContainsKey(tableName))
                     {
-                        updateObjList.Add(tableName, (GeneralProcessor)obj);
+                        updateObjList.Add(tableName, (GeneralProcessor)processor);
                     }
                 }
             }

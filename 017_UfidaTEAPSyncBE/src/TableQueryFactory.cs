@@ -45,7 +45,7 @@ namespace Ufida.T.EAP.Sync.BE
                 // The type lookup ignores case, which lets the lower-cased class name still
                 // resolve.
                 Type qType = Assembly.LoadFrom(dllPath).GetType(queryClass, false, true);
-                object obj = Activator.CreateInstance(qType);
+                object query = Activator.CreateInstance(qType);
                 QueryAttributeAttribute attribute = FindAttribute<QueryAttributeAttribute>(qType.GetCustomAttributes(false));
                 if (attribute != null)
                 {
@@ -54,7 +54,7 @@ namespace Ufida.T.EAP.Sync.BE
                     // are dropped silently.
                     if (!queryObjList.ContainsKey(tableName))
                     {
-                        queryObjList.Add(tableName, (TableQueryBase)obj);
+                        queryObjList.Add(tableName, (TableQueryBase)query);
                     }
                 }
             }
