@@ -56,12 +56,12 @@ namespace Ufida.T.EAP.WF.BE
             Dictionary<string, object> para = new Dictionary<string, object>();
             para.Add("@BizCode", bizCode);
             // This session is never closed here.
-            object obj = DBSessionFactory.getDBSession().executeScalar(sql, para);
-            int num = 0;
+            object scalar = DBSessionFactory.getDBSession().executeScalar(sql, para);
+            int openCount = 0;
             // A null scalar is treated as 0.
-            if (obj != null)
-                num = Convert.ToInt32(obj);
-            if (0 == num)
+            if (scalar != null)
+                openCount = Convert.ToInt32(scalar);
+            if (0 == openCount)
             {
                 return false;
             }
