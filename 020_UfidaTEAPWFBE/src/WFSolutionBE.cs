@@ -13,9 +13,7 @@ namespace Ufida.T.EAP.WF.BE
         public WFSolution GetWFSolutionByID(object id)
         {
             string strWhere = " id=N'" + EscapeSqlLiteral(id) + "'";
-            var obj = PersistUtil.GetFirst(new WFSolution(), strWhere);
-            WFSolution solution = obj as WFSolution;
-            return solution;
+            return PersistUtil.GetFirst(new WFSolution(), strWhere) as WFSolution;
         }
         /// <summary>
         /// True when at least one solution row exists for the business code.
@@ -36,9 +34,7 @@ namespace Ufida.T.EAP.WF.BE
         public WFSolution GetWFSolutionByBizCode(object bizCode)
         {
             string strWhere = " bizCode=N'" + EscapeSqlLiteral(bizCode) + "'";
-            var obj = PersistUtil.GetFirst(new WFSolution(), strWhere, 2);
-            WFSolution solution = obj as WFSolution;
-            return solution;
+            return PersistUtil.GetFirst(new WFSolution(), strWhere, 2) as WFSolution;
         }
 
         public string AddWFSolution(WFSolution solution)
