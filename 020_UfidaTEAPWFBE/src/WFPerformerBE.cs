@@ -329,9 +329,9 @@ namespace Ufida.T.EAP.WF.BE
                        join eap_wfsolution c on b.SolutionID=c.ID
                        join SM_VoucherType d on d.code=c.BizCode
                       where b.id in ( " + idstr + " )";
-            var dt1 = PersistUtil.GetDataTable(sql);
+            var typeNameTable = PersistUtil.GetDataTable(sql);
             var bizCodes = new List<string>();
-            foreach (DataRow dr in dt1.Rows)
+            foreach (DataRow dr in typeNameTable.Rows)
             {
                 bizCodes.Add(dr["name"].ToString());
             }
