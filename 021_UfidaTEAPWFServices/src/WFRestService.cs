@@ -255,11 +255,11 @@ namespace Ufida.T.EAP.WF.Services
 
         public bool CheckHasInProcess(string voucherCode, string bizCode) {
             WFInProcessBP inProcessBp=new WFInProcessBP();
-            Domains.DTO obj = VoucherUtilBP.GetDTOByCode(bizCode, voucherCode);
-            if (obj == null || obj.ID == null) {
+            Domains.DTO voucher = VoucherUtilBP.GetDTOByCode(bizCode, voucherCode);
+            if (voucher == null || voucher.ID == null) {
                 throw new Exception("错误的参数voucherCode或者bizCode，查无此单据");
             }
-            return inProcessBp.CheckHasInProcess(bizCode, obj.ID.ToString());
+            return inProcessBp.CheckHasInProcess(bizCode, voucher.ID.ToString());
         }
 
         public bool HasAudited(string voucherCode, string bizCode) {
