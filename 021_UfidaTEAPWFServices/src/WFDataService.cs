@@ -95,8 +95,8 @@ namespace Ufida.T.EAP.WF.Services
         public bool InProcessAndIsNotFirst(string bizCode, string entityId)
         {
             IWFAuditService wfAuditService = ServiceFactory.getService<IWFAuditService>();
-            var flag = wfAuditService.ChecHasInProcess(bizCode, entityId);
-            if (flag)
+            var inProcess = wfAuditService.ChecHasInProcess(bizCode, entityId);
+            if (inProcess)
             {
                 WFTaskBP taskService = new WFTaskBP();
                 WFAuditRoute wfAuditRoute = taskService.GetCurAuditRoute(bizCode, entityId);
