@@ -961,12 +961,12 @@ namespace Ufida.T.ME.BP
             {
                 //判断会员是否存在
                 MemberStorageBP memberStorageBP = new MemberStorageBP();
-                bool flag = memberStorageBP.IsEnableMemberStorageForMemberId(idmember);
-                if (!flag)
+                bool enabled = memberStorageBP.IsEnableMemberStorageForMemberId(idmember);
+                if (!enabled)
                 {
                     returns.AddErrorMessage(@"会员储值余额尚未同步至U会员，无法储值。U会员可前往会员中心进行储值！");
                 }
-                return flag;
+                return enabled;
             }
             return true;
         }
