@@ -50,8 +50,8 @@ namespace Ufida.T.ME.BP
 
         public override MemberStorageDTO FindById(object id)
         {
-            var obj = base.FindById(id);
-            if (obj == null)
+            var storage = base.FindById(id);
+            if (storage == null)
             {
                 throw new BusinessException("BAP_ConcurrencyException");
             }
@@ -63,7 +63,7 @@ namespace Ufida.T.ME.BP
             var iCount = int.Parse(persister.GetCount(Activator.CreateInstance(typeof(MemberStorageDTO)) as MemberStorageDTO, where).ToString());
             if (iCount > 0)
             {
-                return obj;
+                return storage;
             }
             else
             {
