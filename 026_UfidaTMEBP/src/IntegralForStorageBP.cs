@@ -388,12 +388,12 @@ namespace Ufida.T.ME.BP
 
         public bool UMemberIsIntegralForStorage(string querySql)
         {
-            object obj = DBSessionFactory.getDBSession().executeScalar(querySql, false);
+            object scalar = DBSessionFactory.getDBSession().executeScalar(querySql, false);
 
-            if (obj != null)
+            if (scalar != null)
             {
                 int count = 0;
-                int.TryParse(obj.ToString(), out count);
+                int.TryParse(scalar.ToString(), out count);
                 if (count <= 0)
                 {
                     return false;
