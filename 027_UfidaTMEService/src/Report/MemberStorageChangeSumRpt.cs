@@ -737,10 +737,10 @@ namespace Ufida.T.ME.Service.Report
                     singleSql + " and MemberStorageDetails.storagetype in ('2126')";
                 }
             }
-            object obj = sqlContext.QueryString["Store_id"];
+            object storeId = sqlContext.QueryString["Store_id"];
             // An empty Store_id cell means the row had no store. The store subquery is widened so
             // that storage rows with a NULL store also match.
-            if (obj != null && obj.ToString().Trim() == string.Empty)
+            if (storeId != null && storeId.ToString().Trim() == string.Empty)
             {
                 result = result.Replace("select id from aa_dr_store Store where MemberStorageDetails.idstore=Store.id and", " select id from aa_dr_store Store where (MemberStorageDetails.idstore=Store.id or MemberStorageDetails.idstore is null) and");
             }
