@@ -28,58 +28,58 @@ namespace Ufida.T.ME.BE
         {
             // The returned service is discarded; only the call itself happens here.
             ServiceFactory.getService();
-            ProjectStorageVoucherDTO dto1 = base.FindById(id);
-            SyncReferenceHelper.SyncReferenceProperty(dto1, null);
-            return dto1;
+            ProjectStorageVoucherDTO voucherDTO = base.FindById(id);
+            SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
+            return voucherDTO;
         }
 
         public override ProjectStorageVoucherDTO FindByIdNoAuth(object id)
         {
-            ProjectStorageVoucherDTO dto1 = base.FindByIdNoAuth(id);
-            SyncReferenceHelper.SyncReferenceProperty(dto1, null);
-            return dto1;
+            ProjectStorageVoucherDTO voucherDTO = base.FindByIdNoAuth(id);
+            SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
+            return voucherDTO;
         }
 
         public override ProjectStorageVoucherDTO FindFirst(out int totalCount, ProjectStorageVoucherDTO dto, string whereOql, int standandLevel)
         {
-            ProjectStorageVoucherDTO dto1 = base.FindFirst(out totalCount, dto, whereOql, standandLevel);
+            ProjectStorageVoucherDTO voucherDTO = base.FindFirst(out totalCount, dto, whereOql, standandLevel);
             // The navigation lookups can return null at either end of the list, so the reference
             // sync is skipped then.
-            if (dto1 != null)
+            if (voucherDTO != null)
             {
-                SyncReferenceHelper.SyncReferenceProperty(dto1, null);
+                SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
             }
-            return dto1;
+            return voucherDTO;
         }
 
         public override ProjectStorageVoucherDTO FindLast(out int totalCount, ProjectStorageVoucherDTO dto, string whereOql, int standandLevel)
         {
-            ProjectStorageVoucherDTO dto1 = base.FindLast(out totalCount, dto, whereOql, standandLevel);
-            if (dto1 != null)
+            ProjectStorageVoucherDTO voucherDTO = base.FindLast(out totalCount, dto, whereOql, standandLevel);
+            if (voucherDTO != null)
             {
-                SyncReferenceHelper.SyncReferenceProperty(dto1, null);
+                SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
             }
-            return dto1;
+            return voucherDTO;
         }
 
         public override ProjectStorageVoucherDTO FindNext(out int totalCount, ProjectStorageVoucherDTO dto, out int currentIndex, string whereOql, int standandLevel)
         {
-            ProjectStorageVoucherDTO dto1 = base.FindNext(out totalCount, dto, out currentIndex, whereOql, standandLevel);
-            if (dto1 != null)
+            ProjectStorageVoucherDTO voucherDTO = base.FindNext(out totalCount, dto, out currentIndex, whereOql, standandLevel);
+            if (voucherDTO != null)
             {
-                SyncReferenceHelper.SyncReferenceProperty(dto1, null);
+                SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
             }
-            return dto1;
+            return voucherDTO;
         }
 
         public override ProjectStorageVoucherDTO FindPrevious(out int totalCount, ProjectStorageVoucherDTO dto, out int currentIndex, string whereOql, int standandLevel)
         {
-            ProjectStorageVoucherDTO dto1 = base.FindPrevious(out totalCount, dto, out currentIndex, whereOql, standandLevel);
-            if (dto1 != null)
+            ProjectStorageVoucherDTO voucherDTO = base.FindPrevious(out totalCount, dto, out currentIndex, whereOql, standandLevel);
+            if (voucherDTO != null)
             {
-                SyncReferenceHelper.SyncReferenceProperty(dto1, null);
+                SyncReferenceHelper.SyncReferenceProperty(voucherDTO, null);
             }
-            return dto1;
+            return voucherDTO;
         }
         protected override void OnCreated()
         {
