@@ -844,12 +844,12 @@ namespace Ufida.T.IR.BP
                     break;
                 }
             }
-            UFTable table1 = dbs.findTable(@"SELECT TOP 1 * FROM dbo.eap_DTOProperty 
+            UFTable propertyTable = dbs.findTable(@"SELECT TOP 1 * FROM dbo.eap_DTOProperty 
                                                   WHERE idDTO = (SELECT id FROM eap_dto WHERE name = '" + SqlEscape(dtoName) + @"') 
                                                     AND idToDTO = (SELECT id FROM dbo.eap_DTO WHERE name = '" + SqlEscape(childDto) + @"')");
-            if (table1.DataTable.Rows.Count > 0)
+            if (propertyTable.DataTable.Rows.Count > 0)
             {
-                return table1.DataTable.Rows[0]["Name"].ToString();
+                return propertyTable.DataTable.Rows[0]["Name"].ToString();
             }
             return string.Empty;
         }
@@ -873,10 +873,10 @@ namespace Ufida.T.IR.BP
                     break;
                 }
             }
-            UFTable table1 = dbs.findTable(@"SELECT TOP 1 * FROM dbo.eap_Dto WHERE Name = '" + SqlEscape(dtoName) + "'");
-            if (table1.DataTable.Rows.Count > 0)
+            UFTable dtoTable = dbs.findTable(@"SELECT TOP 1 * FROM dbo.eap_Dto WHERE Name = '" + SqlEscape(dtoName) + "'");
+            if (dtoTable.DataTable.Rows.Count > 0)
             {
-                return table1.DataTable.Rows[0]["TableName"].ToString();
+                return dtoTable.DataTable.Rows[0]["TableName"].ToString();
             }
             return string.Empty;
         }
