@@ -61,31 +61,31 @@ namespace Ufida.T.IR.Service
              // rows.
              DataTable newDt = dt.Clone();
              //增加已启用方案父节点
-             DataRow row0 = newDt.NewRow();
+             DataRow enabledGroupRow = newDt.NewRow();
              // This ID must match the 999999 in the SQL case expression, or enabled schemes lose
              // their parent node.
-             row0["ID"] = 999999;
-             row0["Name"] = "已启用方案";
-             row0["Code"] = null;
+             enabledGroupRow["ID"] = 999999;
+             enabledGroupRow["Name"] = "已启用方案";
+             enabledGroupRow["Code"] = null;
              // Showindex 0 and 1 put the enabled group first. Scheme rows reuse ROW_NUMBER values
              // starting at 1, but they sit under a different parent, so the numbers do not clash.
-             row0["showindex"] = 0;
-             row0["parent"] = 0;
-             row0["dataType"] = 1;
-             row0["parentType"] = 0;
-             newDt.Rows.Add(row0);
+             enabledGroupRow["showindex"] = 0;
+             enabledGroupRow["parent"] = 0;
+             enabledGroupRow["dataType"] = 1;
+             enabledGroupRow["parentType"] = 0;
+             newDt.Rows.Add(enabledGroupRow);
              //增加已停用方案父节点
-             DataRow row = newDt.NewRow();
+             DataRow stoppedGroupRow = newDt.NewRow();
              // This ID must match the 888888 in the SQL case expression, or disabled schemes lose
              // their parent node.
-             row["ID"] = 888888;
-             row["Name"] = "已停用方案";
-             row["Code"] = null;
-             row["showindex"] = 1;
-             row["parent"] = 0;
-             row["dataType"] = 1;
-             row["parentType"] = 0;
-             newDt.Rows.Add(row);
+             stoppedGroupRow["ID"] = 888888;
+             stoppedGroupRow["Name"] = "已停用方案";
+             stoppedGroupRow["Code"] = null;
+             stoppedGroupRow["showindex"] = 1;
+             stoppedGroupRow["parent"] = 0;
+             stoppedGroupRow["dataType"] = 1;
+             stoppedGroupRow["parentType"] = 0;
+             newDt.Rows.Add(stoppedGroupRow);
              foreach (DataRow row1 in dt.Rows)
              {
                  // Rows are copied through ItemArray because a DataRow cannot be added to a second
