@@ -34,45 +34,45 @@ namespace Ufida.T.IR.Service
         protected override void createChildModels(TreeCardRequestContext ctx)
         {  
             //tab
-            TabInfo info = new TabInfo();
-            info.name = "tab11";
-            info.showIndex = 0;
+            TabInfo tabInfo = new TabInfo();
+            tabInfo.name = "tab11";
+            tabInfo.showIndex = 0;
          
             //panel
-            ModelInfo info12 = new ModelInfo();
-            info12.modelKey = "panel1";
-            info12.showIndex = 1;
-            info12.showTitle = true;
-            info12.modelTypeName = "listPanel";
-            info12.title = "方案信息";
-            addPanel(info, info12, getPanel1(ctx));
+            ModelInfo panel1Info = new ModelInfo();
+            panel1Info.modelKey = "panel1";
+            panel1Info.showIndex = 1;
+            panel1Info.showTitle = true;
+            panel1Info.modelTypeName = "listPanel";
+            panel1Info.title = "方案信息";
+            addPanel(tabInfo, panel1Info, getPanel1(ctx));
 
             //panel
-            ModelInfo info1 = new ModelInfo();
-            info1.modelKey = "panel2";
-            info1.showIndex = 2;
-            info1.showTitle = true;
-            info1.modelTypeName = "listPanel";
-            info1.title = "智能对账规则设置";
-            addPanel(info, info1, getPanel2(ctx));
+            ModelInfo panel2Info = new ModelInfo();
+            panel2Info.modelKey = "panel2";
+            panel2Info.showIndex = 2;
+            panel2Info.showTitle = true;
+            panel2Info.modelTypeName = "listPanel";
+            panel2Info.title = "智能对账规则设置";
+            addPanel(tabInfo, panel2Info, getPanel2(ctx));
 
             //panel
-            ModelInfo info2 = new ModelInfo();
-            info2.modelKey = "panel3";
-            info2.showIndex = 3;
-            info2.showTitle = true;
-            info2.modelTypeName = "listPanel";
-            info2.title = "智能生单规则设置";
-            addPanel(info, info2, getPanel3(ctx));
+            ModelInfo panel3Info = new ModelInfo();
+            panel3Info.modelKey = "panel3";
+            panel3Info.showIndex = 3;
+            panel3Info.showTitle = true;
+            panel3Info.modelTypeName = "listPanel";
+            panel3Info.title = "智能生单规则设置";
+            addPanel(tabInfo, panel3Info, getPanel3(ctx));
 
             //panel
-            ModelInfo info3 = new ModelInfo();
-            info3.modelKey = "panel4";
-            info3.showIndex = 4;
-            info3.showTitle = true;
-            info3.modelTypeName = "listPanel";
-            info3.title = "附加生单规则设置";
-            addPanel(info, info3, getPanel4(ctx));
+            ModelInfo panel4Info = new ModelInfo();
+            panel4Info.modelKey = "panel4";
+            panel4Info.showIndex = 4;
+            panel4Info.showTitle = true;
+            panel4Info.modelTypeName = "listPanel";
+            panel4Info.title = "附加生单规则设置";
+            addPanel(tabInfo, panel4Info, getPanel4(ctx));
         }
 
        //获取方案基本信息界面元数据table
