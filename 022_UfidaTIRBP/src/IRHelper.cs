@@ -1109,8 +1109,7 @@ namespace Ufida.T.IR.BP
                 string CheckResultID = table.DataTable.Rows[0]["produceState"].ToString();
                 if (CheckResultID.Length > 0)
                 {
-                    EnumItem actedItem = ies.getEnumItem(CheckResultID);
-                    return actedItem;
+                    return ies.getEnumItem(CheckResultID);
                 }
             }
             else
@@ -1131,8 +1130,7 @@ namespace Ufida.T.IR.BP
                     string CheckResultID = table.DataTable.Rows[0]["produceState"].ToString();
                     if (CheckResultID.Length > 0)
                     {
-                        EnumItem actedItem = ies.getEnumItem(CheckResultID);
-                        return actedItem;
+                        return ies.getEnumItem(CheckResultID);
                     }
                 }
             }
@@ -1172,8 +1170,7 @@ namespace Ufida.T.IR.BP
                 string CheckResultID = table.DataTable.Rows[0]["confirmStatus"].ToString();
                 if (CheckResultID.Length > 0)
                 {
-                    EnumItem actedItem = ies.getEnumItem(CheckResultID);
-                    return actedItem;
+                    return ies.getEnumItem(CheckResultID);
                 }
             }
             return eiTicketStateNo;
