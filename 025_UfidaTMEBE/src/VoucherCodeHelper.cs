@@ -25,11 +25,9 @@ namespace Ufida.T.ME.BE
         /// <returns>最新的自动编码</returns>
         public static string GetNewAutoCode(string voucherTypeCode, DTO voucherDto)
         {
-            string newCode = string.Empty;
             // Delegates to the voucher type service, which builds the code from the voucher type
             // and the DTO's values.
-            newCode = ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, voucherDto);
-            return newCode;
+            return ServiceFactory.getService<IVoucherTypeService>().GetNewAutoCode(voucherTypeCode, voucherDto);
         }
 
 
