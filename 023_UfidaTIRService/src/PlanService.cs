@@ -156,9 +156,9 @@ namespace Ufida.T.IR.Service
              // IsDefault is forced to 0 on every save. Maker and CreatedTime are also overwritten
              // on every update, not just on create.
              iRReconciliationSchemeDTO.IsDefault = 0;
-             UserInfo user1 = EAP.DataStruct.Context.TPContext.Current.User as UserInfo;
-             iRReconciliationSchemeDTO.Maker = user1.PersonName;
-             iRReconciliationSchemeDTO.MakerId = user1.PersonId;
+             UserInfo currentUser = EAP.DataStruct.Context.TPContext.Current.User as UserInfo;
+             iRReconciliationSchemeDTO.Maker = currentUser.PersonName;
+             iRReconciliationSchemeDTO.MakerId = currentUser.PersonId;
              iRReconciliationSchemeDTO.CreatedTime = DateTime.Now;
              iRReconciliationSchemeDTO.SuccessCreateFlag = (EnumItem)enumService.getEnumItem(dt.Rows[0]["SuccessCreateFlag"].ToString());
              iRReconciliationSchemeDTO.FromVoucher = dt.Rows[0]["FromVoucher"].ToString();
@@ -171,43 +171,43 @@ namespace Ufida.T.IR.Service
              {
                  IList<Column> columnList = new List<Column>();
                  columnList = context.ListTableDic["FromVoucherDetails"].columns;
-                 IList<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
-                 foreach (string[] strArray in context.ListTableDic["FromVoucherDetails"].dataArry)
+                 IList<Dictionary<string, string>> ruleRows = new List<Dictionary<string, string>>();
+                 foreach (string[] cells in context.ListTableDic["FromVoucherDetails"].dataArry)
                  {
-                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                     Dictionary<string, string> cellsByField = new Dictionary<string, string>();
                      for (int i = 0; i < columnList.Count; i++)
                      {
                          // This pairs the grid's columns with cell values by position, so each
-                         // strArray must have at least columnList.Count entries. A duplicate
+                         // cells array must have at least columnList.Count entries. A duplicate
                          // fieldName throws inside Dictionary.Add.
-                         dictionary.Add(columnList[i].fieldName, strArray[i]);
+                         cellsByField.Add(columnList[i].fieldName, cells[i]);
                      }
                      IRReconciliationRuleDTO reconciliationRuleDTO = new IRReconciliationRuleDTO();
                      // For a new scheme this copies the ID before Create runs, so it may not be
                      // the final key. The shown code does not reassign it afterwards.
                      reconciliationRuleDTO.SchemeID = iRReconciliationSchemeDTO.ID;
-                     reconciliationRuleDTO.FromField = dictionary["FromField"];
-                     reconciliationRuleDTO.FromName = dictionary["FromName"];
-                     reconciliationRuleDTO.FromNewName = dictionary["FromNewName"];
+                     reconciliationRuleDTO.FromField = cellsByField["FromField"];
+                     reconciliationRuleDTO.FromName = cellsByField["FromName"];
+                     reconciliationRuleDTO.FromNewName = cellsByField["FromNewName"];
                      // Only the exact text "False" gives false. Any other value, including an
                      // empty string or "false", gives true. The same rule applies to the other
                      // flags below.
-                     reconciliationRuleDTO.IsFormula = dictionary["IsFormula"] == "False" ? false : true;
-                     reconciliationRuleDTO.Formula = dictionary["Formula"];
-                     reconciliationRuleDTO.FormulaEditing = dictionary["FormulaEditing"];
-                     reconciliationRuleDTO.TCField = dictionary["TCField"];
-                     reconciliationRuleDTO.TCName = dictionary["TCName"];
-                     reconciliationRuleDTO.TCNewName = dictionary["TCNewName"];
-                     reconciliationRuleDTO.TCIsFormula = dictionary["TCIsFormula"] == "False" ? false : true;
-                     reconciliationRuleDTO.TCFormula = dictionary["TCFormula"];
-                     reconciliationRuleDTO.TCFormulaEditing = dictionary["TCFormulaEditing"];
-                     reconciliationRuleDTO.IsAmount = dictionary["IsAmount"] == "False" ? false : true;
-                     reconciliationRuleDTO.IsChecked = dictionary["IsChecked"] == "False" ? false : true;
-                     reconciliationRuleDTO.Direction = dictionary["Direction"] == "False" ? false : true;//true 同向 false 反向
+                     reconciliationRuleDTO.IsFormula = cellsByField["IsFormula"] == "False" ? false : true;
+                     reconciliationRuleDTO.Formula = cellsByField["Formula"];
+                     reconciliationRuleDTO.FormulaEditing = cellsByField["FormulaEditing"];
+                     reconciliationRuleDTO.TCField = cellsByField["TCField"];
+                     reconciliationRuleDTO.TCName = cellsByField["TCName"];
+                     reconciliationRuleDTO.TCNewName = cellsByField["TCNewName"];
+                     reconciliationRuleDTO.TCIsFormula = cellsByField["TCIsFormula"] == "False" ? false : true;
+                     reconciliationRuleDTO.TCFormula = cellsByField["TCFormula"];
+                     reconciliationRuleDTO.TCFormulaEditing = cellsByField["TCFormulaEditing"];
+                     reconciliationRuleDTO.IsAmount = cellsByField["IsAmount"] == "False" ? false : true;
+                     reconciliationRuleDTO.IsChecked = cellsByField["IsChecked"] == "False" ? false : true;
+                     reconciliationRuleDTO.Direction = cellsByField["Direction"] == "False" ? false : true;//true 同向 false 反向
                      reconciliationRuleDTO.Status = DTOStatus.New;
                      iRReconciliationSchemeDTO.ReconciliationRuleDetails.Add(reconciliationRuleDTO);
                      // The list is filled but never read afterwards.
-                     list.Add(dictionary);
+                     ruleRows.Add(cellsByField);
                  }
              }
              else
@@ -218,30 +218,30 @@ namespace Ufida.T.IR.Service
              {
                  IList<Column> columnList = new List<Column>();
                  columnList = context.ListTableDic["ToVoucherDetails"].columns;
-                 IList<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
-                 foreach (string[] strArray in context.ListTableDic["ToVoucherDetails"].dataArry)
+                 IList<Dictionary<string, string>> ruleRows = new List<Dictionary<string, string>>();
+                 foreach (string[] cells in context.ListTableDic["ToVoucherDetails"].dataArry)
                  {
-                     Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                     Dictionary<string, string> cellsByField = new Dictionary<string, string>();
                      for (int i = 0; i < columnList.Count; i++)
                      {
-                         dictionary.Add(columnList[i].fieldName, strArray[i]);
+                         cellsByField.Add(columnList[i].fieldName, cells[i]);
                      }
                      IRCreateVoucherRuleDTO createVoucherRuleDTO = new IRCreateVoucherRuleDTO();
                      createVoucherRuleDTO.SchemeID = iRReconciliationSchemeDTO.ID;
-                     createVoucherRuleDTO.FromField = dictionary["FromField"];
-                     createVoucherRuleDTO.FromName = dictionary["FromName"];
-                     createVoucherRuleDTO.FromNewName = dictionary["FromNewName"];
-                     createVoucherRuleDTO.IsFormula = dictionary["IsFormula"] == "False" ? false : true;
-                     createVoucherRuleDTO.Formula = dictionary["Formula"];
-                     createVoucherRuleDTO.FormulaEditing = dictionary["FormulaEditing"];
-                     createVoucherRuleDTO.TCField = dictionary["TCField"];
-                     createVoucherRuleDTO.TCName = dictionary["TCName"];
-                     createVoucherRuleDTO.TCNewName = dictionary["TCNewName"];
-                     createVoucherRuleDTO.IsAmount = dictionary["IsAmount"] == "False" ? false : true;
-                     createVoucherRuleDTO.IsChecked = dictionary["IsChecked"] == "False" ? false : true;
+                     createVoucherRuleDTO.FromField = cellsByField["FromField"];
+                     createVoucherRuleDTO.FromName = cellsByField["FromName"];
+                     createVoucherRuleDTO.FromNewName = cellsByField["FromNewName"];
+                     createVoucherRuleDTO.IsFormula = cellsByField["IsFormula"] == "False" ? false : true;
+                     createVoucherRuleDTO.Formula = cellsByField["Formula"];
+                     createVoucherRuleDTO.FormulaEditing = cellsByField["FormulaEditing"];
+                     createVoucherRuleDTO.TCField = cellsByField["TCField"];
+                     createVoucherRuleDTO.TCName = cellsByField["TCName"];
+                     createVoucherRuleDTO.TCNewName = cellsByField["TCNewName"];
+                     createVoucherRuleDTO.IsAmount = cellsByField["IsAmount"] == "False" ? false : true;
+                     createVoucherRuleDTO.IsChecked = cellsByField["IsChecked"] == "False" ? false : true;
                      createVoucherRuleDTO.Status = DTOStatus.New;
                      iRReconciliationSchemeDTO.CreateVoucherRuleDetails.Add(createVoucherRuleDTO);
-                     list.Add(dictionary);
+                     ruleRows.Add(cellsByField);
                  }
              }
              else
@@ -324,9 +324,9 @@ namespace Ufida.T.IR.Service
              IIRReconciliationSchemeService iSchemeService = ServiceFactory.getService<IIRReconciliationSchemeService>();
              IRReconciliationSchemeDTO iRReconciliationSchemeDTO = iSchemeService.FindById(dm.id);
              iRReconciliationSchemeDTO.Ts = dm.ts;
-             UserInfo user1 = EAP.DataStruct.Context.TPContext.Current.User as UserInfo;
-             iRReconciliationSchemeDTO.AuditorId = user1.PersonId;
-             iRReconciliationSchemeDTO.Auditor = user1.PersonName;
+             UserInfo currentUser = EAP.DataStruct.Context.TPContext.Current.User as UserInfo;
+             iRReconciliationSchemeDTO.AuditorId = currentUser.PersonId;
+             iRReconciliationSchemeDTO.Auditor = currentUser.PersonName;
              iRReconciliationSchemeDTO.AuditDate = DateTime.Now;
              EnumItem itemByCode = enumService.GetEnumItembyCode("VoucherState", "01");
              iRReconciliationSchemeDTO.VoucherState = itemByCode;
