@@ -785,12 +785,12 @@ namespace Ufida.T.ME.BP
                 ProjectStorageLogs(dto, "add");
                 voucherTypeSrv.DoCodeConcurrent("ME27", dto); //释放编码
                 LogPerformance.Info("ProjectStorageBP.Create", watch);
-                var ret = FindByIdNoAuth(dto.ID);
+                var createdVoucher = FindByIdNoAuth(dto.ID);
                 if (param.ContainsKey("IsAudit"))
                 {
                     try
                     {
-                        Audit(ret);
+                        Audit(createdVoucher);
                         ProjectStorageLogs(dto, "AutoAudit");
                     }
                     catch (BusinessException exp)
@@ -1242,7 +1242,7 @@ namespace Ufida.T.ME.BP
         /// <returns>查询结果</returns>
         private bool ProcGetRetailPrice(ProjectStorageVoucherDTO dto, MethodReturns returns)
         {
-            bool ret = true;
+            bool allPriced = true;
             string sql;
             var invList = dto.Details.Select(d => Convert.ToInt64(d.ServiceProject.IdInventory).ToString()).Distinct().Select(t => t).ToList();
             DBSession dbSession = DBSessionFactory.getDBSession();
@@ -1260,12 +1260,12 @@ namespace Ufida.T.ME.BP
                 RetailPrice = SafeConvert.SafeDecimal(row["RetailPrice"], default(decimal?));
                 if (!RetailPrice.HasValue)
                 {
-                    ret = false;
+                    allPriced = false;
                     invStr.Append(string.Format("{0} {1}、", row["code"], row["name"]));
                 }
                 retailPriceDic.Add(row["id"], RetailPrice);
             }
-            if (ret)
+            if (allPriced)
             {
                 dto.Details.ForEach(t => t.RetailPrice = retailPriceDic[t.ServiceProject.IdInventory]);
             }
@@ -1273,7 +1273,7 @@ namespace Ufida.T.ME.BP
             {
                 returns.AddErrorMessage(@"请在存货档案上指定以下存货的零售价：" + invStr.ToString().TrimEnd(new char[] { '、' }) + "！");
             }
-            return ret;
+            return allPriced;
         }
         #endregion 预处理
         /// <summary>
@@ -1406,17 +1406,17 @@ namespace Ufida.T.ME.BP
         {
             string settleCode = "undefined";
             var Session = DBSessionFactory.getDBSession();
-            var ret = Session.findTable("select SettleStyleCode,PatternMode from RE_PayCode2SettleRule");
-            if (ret != null && ret.Count > 0)
+            var ruleTable = Session.findTable("select SettleStyleCode,PatternMode from RE_PayCode2SettleRule");
+            if (ruleTable != null && ruleTable.Count > 0)
             {
                 string reg;
                 int matched = 0;
-                foreach (System.Data.DataRow dto in ret.DataTable.Rows)
+                foreach (System.Data.DataRow ruleRow in ruleTable.DataTable.Rows)
                 {
-                    reg = dto[1].ToString();
+                    reg = ruleRow[1].ToString();
                     if (!string.IsNullOrEmpty(reg) && Regex.IsMatch(paymentCode, reg))
                     {
-                        settleCode = SafeConvert.SafeString(dto[0].ToString(), "");
+                        settleCode = SafeConvert.SafeString(ruleRow[0].ToString(), "");
                         matched++;
                     }
                 }
