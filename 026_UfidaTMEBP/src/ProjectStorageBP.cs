@@ -1467,8 +1467,7 @@ namespace Ufida.T.ME.BP
             {
                 hashStr.Append(hash[i].ToString("X2"));
             }
-            String tmp = hashStr.ToString();
-            return tmp;
+            return hashStr.ToString();
         }
 
         /// <summary>
