@@ -205,8 +205,7 @@ namespace Ufida.T.EAP.Sync.BE
             {
                 // Keeps the id of an already active context so RemoveMockContext can restore it
                 // when this nested context is disposed.
-                string temp = CallContext.GetData("c_u_i_d").ToString();
-                oldId = temp;
+                oldId = CallContext.GetData("c_u_i_d").ToString();
             }
             Id = Guid.NewGuid().ToString();
 
@@ -279,8 +278,7 @@ namespace Ufida.T.EAP.Sync.BE
 
             if (SessionManager.CanUseSession())
             {
-                string temp = CallContext.GetData("c_u_i_d").ToString();
-                oldId = temp;
+                oldId = CallContext.GetData("c_u_i_d").ToString();
             }
             Id = Guid.NewGuid().ToString();
 
@@ -339,7 +337,7 @@ namespace Ufida.T.EAP.Sync.BE
 
                 if (SessionManager.CanUseSession())
                 {
-                    string temp = CallContext.GetData("c_u_i_d").ToString();
+                    string currentId = CallContext.GetData("c_u_i_d").ToString();
 
                     UserSession user = SessionManager.getSession();
                     object mock = user["MockContext"];
@@ -349,7 +347,7 @@ namespace Ufida.T.EAP.Sync.BE
                         // The session is cleared only while the slot still holds this instance's
                         // id. If a nested instance has since replaced the id and was not disposed,
                         // the shared session is left untouched.
-                        if (Id.ToLower() == temp.ToLower())
+                        if (Id.ToLower() == currentId.ToLower())
                         {
                             user.clear();
                             CallContext.FreeNamedDataSlot("c_u_i_d");
