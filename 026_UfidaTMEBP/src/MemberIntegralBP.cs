@@ -166,7 +166,7 @@ namespace Ufida.T.ME.BP
             // The precision comes from account settings and is used directly as an exponent; a
             // value of 10 or more makes the factor larger than int can hold, and Convert.ToInt32
             // then throws.
-            int calculatePred = Convert.ToInt32(Math.Pow(10, (double)precision));
+            int calculatePred = Convert.ToInt32(Math.Pow(10, precision));
             // The total is scaled by 10^precision, cut at the decimal point by splitting its
             // string form, then divided back, so extra digits are truncated toward zero rather
             // than rounded; the final Math.Round only fixes the scale. Example: 5.1218 points with
