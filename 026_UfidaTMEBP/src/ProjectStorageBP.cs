@@ -1690,7 +1690,7 @@ namespace Ufida.T.ME.BP
                 int retainingBits = pointKeepDecimal ? precision : 0;                                                                       //保留积分小数的位数，默认不保留小数
                 int baseValue = Convert.ToInt32(Math.Pow(10, retainingBits));
                 //按照保留位数去舍，而不是四舍五入
-                ent = Math.Round(Convert.ToDecimal((ent * integralMultiple * baseValue).ToString().Split('.')[0]) / (decimal)baseValue, retainingBits, MidpointRounding.AwayFromZero);
+                ent = Math.Round(Convert.ToDecimal((ent * integralMultiple * baseValue).ToString().Split('.')[0]) / baseValue, retainingBits, MidpointRounding.AwayFromZero);
 
                 //最终结果
                 dto.Points = ent;
