@@ -67,13 +67,13 @@ namespace Ufida.T.IR.UIP
                 List<DTO> tcDTOs = new List<DTO>();
 
                 this.CurrentService.FindRecoVoucherDtos(out oppDTOs, out tcDTOs);
-                foreach (DTO tmp in oppDTOs)
+                foreach (DTO oppDTO in oppDTOs)
                 {
-                    retDTOs[0].Add(tmp);
+                    retDTOs[0].Add(oppDTO);
                 }
-                foreach (DTO tmp in tcDTOs)
+                foreach (DTO tcDTO in tcDTOs)
                 {
-                    retDTOs[1].Add(tmp);
+                    retDTOs[1].Add(tcDTO);
                 }
             }
 
@@ -409,13 +409,13 @@ namespace Ufida.T.IR.UIP
             IList oppDTOs = oppTable.getDTOs(new IRBankFlowOppVoucherDTO(), UFTable.DataFormat.UFTable);
             IList tcDTOs = tcTable.getDTOs(new IRRecPayAccountVoucherDTO(), UFTable.DataFormat.UFTable);
 
-            foreach (IRBankFlowOppVoucherDTO tmp in oppDTOs)
+            foreach (IRBankFlowOppVoucherDTO oppDTO in oppDTOs)
             {
-                retDTOs[0].Add(tmp);
+                retDTOs[0].Add(oppDTO);
             }
-            foreach (IRRecPayAccountVoucherDTO tmp in tcDTOs)
+            foreach (IRRecPayAccountVoucherDTO tcDTO in tcDTOs)
             {
-                retDTOs[1].Add(tmp);
+                retDTOs[1].Add(tcDTO);
             }
 
 
