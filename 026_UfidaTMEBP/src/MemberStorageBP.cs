@@ -675,19 +675,19 @@ namespace Ufida.T.ME.BP
                 storageType = "2126";//代表本次储值只赠送
             }
             #region 收集储值明细表
-            var tmp = new Dictionary<string, string>();
-            tmp.Add("storagetype", storageType ?? ""); //储值状态
-            tmp.Add("createdate", " Storage.voucherdate ");
-            tmp.Add("vouchercode", " Storage.code ");
-            tmp.Add("storage", " Storage_b.thisstorageamount ");
-            tmp.Add("DiscountAmount", " Storage_b.ThisPresentAmount ");
-            tmp.Add("idmember", " Storage_b.idmember ");
-            tmp.Add("idstore", " Storage.idstore ");
-            tmp.Add("maker", " Storage.maker ");
-            tmp.Add("idmarketingOrgan", " " + userDTO.IdMarketingOrgan?.ToString() + " ");
-            tmp.Add("SqlFrom", "  ME_MemberStorageDetail_b Storage_b left join ME_MemberStorage Storage on Storage_b.idMemberStorageDTO=Storage.id left join aa_dr_member member on Storage.idmember=member.id");
-            tmp.Add("SqlWhere", " Storage.id='" + dto.ID?.ToString() + "' ");
-            param.DicStorages.Add(tmp);
+            var storageEntry = new Dictionary<string, string>();
+            storageEntry.Add("storagetype", storageType ?? ""); //储值状态
+            storageEntry.Add("createdate", " Storage.voucherdate ");
+            storageEntry.Add("vouchercode", " Storage.code ");
+            storageEntry.Add("storage", " Storage_b.thisstorageamount ");
+            storageEntry.Add("DiscountAmount", " Storage_b.ThisPresentAmount ");
+            storageEntry.Add("idmember", " Storage_b.idmember ");
+            storageEntry.Add("idstore", " Storage.idstore ");
+            storageEntry.Add("maker", " Storage.maker ");
+            storageEntry.Add("idmarketingOrgan", " " + userDTO.IdMarketingOrgan?.ToString() + " ");
+            storageEntry.Add("SqlFrom", "  ME_MemberStorageDetail_b Storage_b left join ME_MemberStorage Storage on Storage_b.idMemberStorageDTO=Storage.id left join aa_dr_member member on Storage.idmember=member.id");
+            storageEntry.Add("SqlWhere", " Storage.id='" + dto.ID?.ToString() + "' ");
+            param.DicStorages.Add(storageEntry);
             #endregion
             if (dto.IdIntegralMember != null)
             {
@@ -768,14 +768,14 @@ namespace Ufida.T.ME.BP
             //储值存明细表 AA_DR_Member_Storage 储值状态 2121 储值 常规  2122 赠送
             param.DicMember.Add("MemberStorageSqlFrom", " ME_MemberStorageDetail_b Storage_b,ME_MemberStorage MemberStorage, AA_DR_MemberNew ");
             param.DicMember.Add("MemberStorageSqlWhere", " AA_DR_Member_Storage.idmember=AA_DR_MemberNew.id and AA_DR_Member_Storage.idmember=Storage_b.idmember and MemberStorage.id=Storage_b.idMemberStorageDTO and MemberStorage.id='" + dto.ID?.ToString() + "' ");
-            var tmp = new Dictionary<string, string>();
-            tmp.Add("storagetype", "2121"); //储值状态  2121  储值   2122 赠送
-            tmp.Add("vouchercode", dto.Code);
-            var tmp1 = new Dictionary<string, string>();
-            tmp1.Add("storagetype", "2122"); //储值状态  2121  储值   2122 赠送
-            tmp1.Add("vouchercode", dto.Code);
-            param.DicStorages.Add(tmp);
-            param.DicStorages.Add(tmp1);
+            var storageEntry = new Dictionary<string, string>();
+            storageEntry.Add("storagetype", "2121"); //储值状态  2121  储值   2122 赠送
+            storageEntry.Add("vouchercode", dto.Code);
+            var presentEntry = new Dictionary<string, string>();
+            presentEntry.Add("storagetype", "2122"); //储值状态  2121  储值   2122 赠送
+            presentEntry.Add("vouchercode", dto.Code);
+            param.DicStorages.Add(storageEntry);
+            param.DicStorages.Add(presentEntry);
             IMember ser = ServiceFactory.getService<IMember>();
             ser.DeleteMemberForMemberRelate(param); //因为要删除所有，所以先删除 ，在审核的时候才添加‘审核’时的参数
 
