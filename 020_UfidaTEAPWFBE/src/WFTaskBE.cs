@@ -654,11 +654,11 @@ namespace Ufida.T.EAP.WF.BE
             var auditNodes = new List<WFAuditNode>();
             // The loop groups task rows into audit nodes. seq is the number of the node being
             // filled, and preNodeId keeps the first row's PreNodeID so the first route can start
-            // from it. b turns on at the first row whose audit log is current and stays on, so
+            // from it. reachedCurrent turns on at the first row whose audit log is current and stays on, so
             // every later row is grouped as well.
             var seq = 0;
             var preNodeId = string.Empty;
-            var b = false;
+            var reachedCurrent = false;
             for (var i = 0; i < result.Rows.Count; i++)
             {
                 var row = result.Rows[i];
@@ -670,9 +670,9 @@ namespace Ufida.T.EAP.WF.BE
                 // Rows before the first current audit log are skipped. Because the query orders by
                 // CreateTime and id, the route is built only from the latest round of approval
                 // onward.
-                if (((isCurrent == null ? (int?)null : (int)isCurrent) == 1 || b))
+                if (((isCurrent == null ? (int?)null : (int)isCurrent) == 1 || reachedCurrent))
                 {
-                    b = true;
+                    reachedCurrent = true;
                     var taskStatus = (WFTaskStatus)Enum.Parse(typeof(WFTaskStatus), row["TaskStatus"].ToString());
                     var nodeId = row["NodeId"].ToString();
                     var taskId = int.Parse(row["Id"].ToString());
