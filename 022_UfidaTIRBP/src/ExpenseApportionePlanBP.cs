@@ -91,11 +91,11 @@ namespace Ufida.T.IR.BP
                     {
                         continue;
                     }
-                    var v = planDTO.CycleTime.ToString().Split(':')[0];
-                    var t = DateTime.Now.Hour;
+                    var cycleHour = planDTO.CycleTime.ToString().Split(':')[0];
+                    var currentHour = DateTime.Now.Hour;
                     // Compares numbers, so an hour written with a leading zero, such as "09",
                     // equals 9.
-                    if (int.Parse(v) != t)
+                    if (int.Parse(cycleHour) != currentHour)
                     {
                         continue;
                     }
@@ -117,9 +117,9 @@ namespace Ufida.T.IR.BP
                     {
                         continue;
                     }
-                    var v = planDTO.CycleTime.ToString().Split(':')[0];
-                    var t = DateTime.Now.Hour;
-                    if (int.Parse(v) != t)
+                    var cycleHour = planDTO.CycleTime.ToString().Split(':')[0];
+                    var currentHour = DateTime.Now.Hour;
+                    if (int.Parse(cycleHour) != currentHour)
                     {
                         continue;
                     }
