@@ -101,8 +101,8 @@ namespace Ufida.T.ME.BE
         }
         public void FindMemberUpgrade(IList idList, bool isStandard)
         {
-            MECommonHelper aa = new MECommonHelper();
-            IList<string> ids = aa.GetIdsList(idList, 100);
+            MECommonHelper helper = new MECommonHelper();
+            IList<string> ids = helper.GetIdsList(idList, 100);
             string whereOql = string.Empty;
             foreach (string sIds in ids)
             {
@@ -126,8 +126,8 @@ namespace Ufida.T.ME.BE
             }
             #region 遍历插入表
             StringBuilder sql = new StringBuilder("DELETE ME_MemberUpgrade \r\n");
-            int aa = UpgrideType();
-            switch (aa)
+            int upgradeType = UpgrideType();
+            switch (upgradeType)
             {
                 case 1:  //用累计消费升级
 
