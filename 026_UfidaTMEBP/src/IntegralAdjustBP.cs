@@ -49,10 +49,10 @@ namespace Ufida.T.ME.BP
         public bool IntegralAdjust(string[] ids, IntegralAdjustDTO dto)
         {
             IList<AA.DR.DTO.MemberDTO> mList = new List<AA.DR.DTO.MemberDTO>();
-            var m = ServiceFactory.getService<AA.DR.Interface.IMember>();
+            var memberService = ServiceFactory.getService<AA.DR.Interface.IMember>();
             foreach (string id in ids)
             {
-                AA.DR.DTO.MemberDTO member = m.FindById("ID,Code,BalanceIntegral,TotalIntegral,MemberState,MemberType.{ID,Code,Name,IsDiscount,IsIntegral},ts,uid", id);
+                AA.DR.DTO.MemberDTO member = memberService.FindById("ID,Code,BalanceIntegral,TotalIntegral,MemberState,MemberType.{ID,Code,Name,IsDiscount,IsIntegral},ts,uid", id);
                 mList.Add(member);
             }
             // FindById results are passed on unchecked. A null member from an unknown id would
@@ -101,9 +101,9 @@ namespace Ufida.T.ME.BP
                 // The balance is read before and after the update only for the log line. Neither
                 // read affects what gets written.
                 var befb = db.findValue(sel_sql).SafeDecimal();
-                var ret= db.execute(upd_sql);
+                var executeResult= db.execute(upd_sql);
                 var affb = db.findValue(sel_sql).SafeDecimal();
-                LogContext.MemberLog.Warn($"积分调整_调整前积分余额：{befb},累计积分：{oldTotalIntegral},调整后积分余额：{affb},;更新会员积分的SQL:{upd_sql};执行结果：{ret}");
+                LogContext.MemberLog.Warn($"积分调整_调整前积分余额：{befb},累计积分：{oldTotalIntegral},调整后积分余额：{affb},;更新会员积分的SQL:{upd_sql};执行结果：{executeResult}");
             }
             catch (Exception ex)
             {
@@ -159,13 +159,13 @@ namespace Ufida.T.ME.BP
             // This path stamps server time. GetInstance uses the user's login date instead, and
             // AdjustIntegral overwrites both with DateTime.Now per member anyway.
             adjustInfo.AdjustDate = DateTime.Now;
-            var temp = new List<AA.DR.DTO.MemberDTO>();
+            var members = new List<AA.DR.DTO.MemberDTO>();
 
-            foreach (var m in memberDTOList)
+            foreach (var member in memberDTOList)
             {
-                temp.Add(m);
+                members.Add(member);
             }
-            return ExecAdjustIntegral(temp, adjustInfo);
+            return ExecAdjustIntegral(members, adjustInfo);
         }
 
         /// <summary>
