@@ -53,8 +53,8 @@ namespace Ufida.T.EAP.Sync.BE
 		}
 		public string CreatSQLiteDB(string premaxts, List<SyncTableInfo> periodTables, int acc_num, string deviceId, string syncType, string fileDir)
 		{
-			string str = string.Empty;
-			return this.CreatSQLiteDB(premaxts, periodTables, acc_num, deviceId, syncType, fileDir, out str);
+			string dbFullName = string.Empty;
+			return this.CreatSQLiteDB(premaxts, periodTables, acc_num, deviceId, syncType, fileDir, out dbFullName);
 		}
 		public List<string> CreatSQLiteDB(string premaxts, string preOtherMaxTs, List<SyncTableInfo> periodTables, List<SyncTableInfo> openTables, int acc_num, string deviceId, string syncType, string fileDir, out string dbFullName)
 		{
