@@ -433,8 +433,8 @@ namespace Ufida.T.ME.Service.Report
 			Regex storeReg = new Regex(@"((,|)Voucher_Store\.(\w*)(,|))");
 			foreach (Match item in storeReg.Matches(groupInfo))
 			{
-				string str = item.Groups[1].Value;
-				groupInfo = groupInfo.Replace(str, ",");
+				string matchedText = item.Groups[1].Value;
+				groupInfo = groupInfo.Replace(matchedText, ",");
 			}
 			return groupInfo.Trim(',').Replace(",,,", ",").Replace(",,", ",");
 		}
@@ -450,8 +450,8 @@ namespace Ufida.T.ME.Service.Report
 			Regex regex = new Regex(@"(Voucher_Store.(\w*)((<|>)*)='(\S*)')");
 			foreach (Match item in regex.Matches(name))
 			{
-				string str = item.Groups[1].Value;
-				name = name.Replace(str, "1=1");
+				string matchedText = item.Groups[1].Value;
+				name = name.Replace(matchedText, "1=1");
 			}
 			return name;
 		}
