@@ -23,10 +23,10 @@ namespace Ufida.T.ME.Service.Report
             for (int i = 0; i < strList.Length; i++)
             {
                 Regex reg = new Regex(@"\s+");
-                string str = strList[i];
-                if (str.Contains("SettleStyle_Name") && reg.Replace(str, string.Empty).Equals("SettleStyle.NameasSettleStyle_Name", StringComparison.InvariantCultureIgnoreCase))
+                string selectColumn = strList[i];
+                if (selectColumn.Contains("SettleStyle_Name") && reg.Replace(selectColumn, string.Empty).Equals("SettleStyle.NameasSettleStyle_Name", StringComparison.InvariantCultureIgnoreCase))
                 {
-                    strList[i] = reg.Replace(str, string.Empty);
+                    strList[i] = reg.Replace(selectColumn, string.Empty);
                     strList[i] = strList[i].Replace("SettleStyle.NameasSettleStyle_Name",
                        "(SELECT SettleStyle.Name+' '" +
                        " FROM ME_ProjectStorage_MutiSettle AS ProjectStorageVoucherMutiSettleDetail" +
