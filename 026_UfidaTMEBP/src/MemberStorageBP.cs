@@ -1283,12 +1283,12 @@ namespace Ufida.T.ME.BP
         public void CreateBatch(IList<MemberStorageDTO> dtos, Dictionary<string, object> param)
         {
             var memberStorageExt = new MemberStorageExt(this, base.Be);
-            int n = 0;
+            int voucherNo = 0;
             MemberStorageDTO memberstoragedto = new MemberStorageDTO();
             foreach (var dto in dtos)
             {
                 Exception exceptionExt = null;
-                n++;
+                voucherNo++;
                 MethodReturns preCreateMethod = memberStorageExt.PreCreate(dto);
                 if (preCreateMethod.Succes)
                 {
@@ -1314,7 +1314,7 @@ namespace Ufida.T.ME.BP
                                 {
                                     exceptionExt = new Exception("会员储值单批量记账异常");
                                 }
-                                exceptionExt.Data.Add("storageError", "你传入的第 " + n.ToString() + "个会员储值单记账异常：" + ResourceHelper.GetResourceValue(ExceptionAudit.ErrorCode.Substring(0, 2), ExceptionAudit.ErrorCode));
+                                exceptionExt.Data.Add("storageError", "你传入的第 " + voucherNo.ToString() + "个会员储值单记账异常：" + ResourceHelper.GetResourceValue(ExceptionAudit.ErrorCode.Substring(0, 2), ExceptionAudit.ErrorCode));
                             }
                         }
                     }
@@ -1324,7 +1324,7 @@ namespace Ufida.T.ME.BP
                         {
                             exceptionExt = new Exception("会员储值单批量保存异常");
                         }
-                        exceptionExt.Data.Add("storageError", "你传入的第 " + n.ToString() + "个会员储值单异常：" + ResourceHelper.GetResourceValue(exception.ErrorCode.Substring(0, 2), exception.ErrorCode));
+                        exceptionExt.Data.Add("storageError", "你传入的第 " + voucherNo.ToString() + "个会员储值单异常：" + ResourceHelper.GetResourceValue(exception.ErrorCode.Substring(0, 2), exception.ErrorCode));
                     }
                 }
                 else
@@ -1339,7 +1339,7 @@ namespace Ufida.T.ME.BP
                         sbPreCreate.Append(item);
                     }
                     exceptionExt = new Exception("会员储值单参数异常");
-                    exceptionExt.Data.Add("storageError", "你传入的第 " + n.ToString() + "个会员储值单异常：" + sbPreCreate.ToString());
+                    exceptionExt.Data.Add("storageError", "你传入的第 " + voucherNo.ToString() + "个会员储值单异常：" + sbPreCreate.ToString());
                 }
                 if (exceptionExt != null)
                 {
@@ -1389,11 +1389,11 @@ namespace Ufida.T.ME.BP
                         ((dto.IntegralMember == null) ? "null" : "'" + dto.IntegralMember.Name?.Replace("'", "''") + "'") + "," +
                         (dto.Integral ?? 0).ToString() + ",'" + dto.Maker?.Replace("'", "''") + "'," ;
                 StringBuilder sbLog = new StringBuilder();
-                int n = 1;
+                int detailNo = 1;
                 foreach (MemberStorageDetailDTO detail in dto.StorageDetails)
                 {
-                    sbLog.Append("储值明细" + n.ToString() + "、会员卡号：" + detail.Member.CardCode + "，会员姓名：" + detail.Member.Name + "，本次储值金额：" + (detail.ThisStorageAmount ?? 0).ToString("0.00") + "，本次赠送金额：" + (detail.ThisPresentAmount ?? 0).ToString("0.00") + "，储值后余额：" + (detail.AfterBalanceStorage ?? 0).ToString("0.00") + "；");
-                    n++;
+                    sbLog.Append("储值明细" + detailNo.ToString() + "、会员卡号：" + detail.Member.CardCode + "，会员姓名：" + detail.Member.Name + "，本次储值金额：" + (detail.ThisStorageAmount ?? 0).ToString("0.00") + "，本次赠送金额：" + (detail.ThisPresentAmount ?? 0).ToString("0.00") + "，储值后余额：" + (detail.AfterBalanceStorage ?? 0).ToString("0.00") + "；");
+                    detailNo++;
                  
                 }
                 string strStorageDetails = "'" + sbLog.ToString().Replace("'", "''");
