@@ -637,15 +637,15 @@ namespace Ufida.T.ME.BP
                             StringBuilder sb = new StringBuilder();
                             foreach (string item in items)
                             {
-                                var dto = string.Empty;
+                                var memberTypeId = string.Empty;
                                 Ufida.T.AA.DR.Interface.IMemberType memberTypeService = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.DR.Interface.IMemberType>();
                                 if (item != string.Empty)
                                 {
-                                    var d = item.Split(new char[] { ':' });
-                                    if (d != null && d.Length == 2)
+                                    var pair = item.Split(new char[] { ':' });
+                                    if (pair != null && pair.Length == 2)
                                     {
-                                        dto = d[1].Split(new char[] { ',' })[0];
-                                        var memberTypeDTO = memberTypeService.FindByIdNoAuth(dto);
+                                        memberTypeId = pair[1].Split(new char[] { ',' })[0];
+                                        var memberTypeDTO = memberTypeService.FindByIdNoAuth(memberTypeId);
                                         if (memberTypeDTO != null)
                                         {
                                             sb.Append(memberTypeDTO.Name + ";");
