@@ -166,23 +166,23 @@ namespace Ufida.T.EAP.WF.Services {
         /// </summary>
         private Dictionary<string, UserDTO> GetUserID_NameDic(IList<string> userIDList) {
             IList<UserDTO> userList = GetUserDTOList(userIDList);
-            var dict = new Dictionary<string, UserDTO>();
+            var usersById = new Dictionary<string, UserDTO>();
             foreach (UserDTO user in userList) {
-                dict.Add(user.ID.ToString().ToLower(), user);
+                usersById.Add(user.ID.ToString().ToLower(), user);
             }
-            return dict;
+            return usersById;
         }
         //获取userName
-        private string GetUserName(Dictionary<string, UserDTO> dict, string userId) {
+        private string GetUserName(Dictionary<string, UserDTO> usersById, string userId) {
             var result = string.Empty;
-            if (!string.IsNullOrWhiteSpace(dict[userId].PersionName)) {
-                result = dict[userId].PersionName.ToString();
+            if (!string.IsNullOrWhiteSpace(usersById[userId].PersionName)) {
+                result = usersById[userId].PersionName.ToString();
             }
-            else if (!string.IsNullOrWhiteSpace(dict[userId].Mobile)) {
-                result = dict[userId].Mobile.ToString();
+            else if (!string.IsNullOrWhiteSpace(usersById[userId].Mobile)) {
+                result = usersById[userId].Mobile.ToString();
             }
-            else if (!string.IsNullOrWhiteSpace(dict[userId].Email)) {
-                result = dict[userId].Email.ToString();
+            else if (!string.IsNullOrWhiteSpace(usersById[userId].Email)) {
+                result = usersById[userId].Email.ToString();
             }
             return result;
         }
@@ -238,16 +238,16 @@ namespace Ufida.T.EAP.WF.Services {
             // Merging position users can add duplicates, and Distinct removes exact repeats.
             userIds = userIds.Distinct().ToList();
 
-            Dictionary<string, UserDTO> dict = GetUserID_NameDic(userIds);
+            Dictionary<string, UserDTO> usersById = GetUserID_NameDic(userIds);
 
 
             // Rows whose user is no longer found, and rows of any other auditor type, are dropped
             // from the result.
             foreach (DataRow dr in dt.Rows) {
                 string userId = dr["AuditorID"].ToString().ToLower();
-                if (dict.ContainsKey(userId) && dr["AuditorType"].ToString() == ((int)AuditorType.User).ToString()) {
-                    var auditorName = GetUserName(dict, userId);
-                    dr["User"] = dict[userId].Name + " （" + dict[userId].PersonName + "）";
+                if (usersById.ContainsKey(userId) && dr["AuditorType"].ToString() == ((int)AuditorType.User).ToString()) {
+                    var auditorName = GetUserName(usersById, userId);
+                    dr["User"] = usersById[userId].Name + " （" + usersById[userId].PersonName + "）";
                     var newRow = result.NewRow();
                     CopyRow(newRow, dr);
                     result.Rows.Add(newRow);
@@ -277,9 +277,9 @@ namespace Ufida.T.EAP.WF.Services {
                 foreach (string userID in dpUserIds) {
                     // Dictionary keys are lowercase, and position user IDs are lowercased above
                     // before lookup.
-                    if (dict.ContainsKey(userID)) {
-                        string personName = dict[userID].PersonName;
-                        string userName = dict[userID].Name + " （" + personName + "）";
+                    if (usersById.ContainsKey(userID)) {
+                        string personName = usersById[userID].PersonName;
+                        string userName = usersById[userID].Name + " （" + personName + "）";
                         var newRow = result.NewRow();
                         CopyRow(newRow, dr);
                         newRow["User"] = userName;
