@@ -15,7 +15,7 @@ namespace Ufida.T.FI
         {
             object v = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select top 1 ExchangeRate from AA_ExchangeRate where idCurrency=@id and AdjustDate<=@d order by AdjustDate desc",
                 new System.Data.SqlClient.SqlParameter("@id", idCurrency ?? DBNull.Value), new System.Data.SqlClient.SqlParameter("@d", date));
-            return v == null || v is DBNull ? (decimal?)null : Convert.ToDecimal(v);
+            return v == null || v is DBNull ? null : Convert.ToDecimal(v);
         }
 
         public static decimal? FromOriginalityToNative(decimal? amount, CurrencyDTO currency, decimal? exchangeRate)

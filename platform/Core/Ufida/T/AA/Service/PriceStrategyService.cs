@@ -16,7 +16,7 @@ namespace Ufida.T.AA.Service
         {
             object price = DBSessionFactory.getDBSession().findValue("select retailPriceNew from AA_InventoryPrice where idinventory=@inventory and idunit=@unit",
                 new SqlParameter("@inventory", idInventory), new SqlParameter("@unit", idUnit));
-            return price == null || price is DBNull ? (decimal?)null : Convert.ToDecimal(price);
+            return price == null || price is DBNull ? null : Convert.ToDecimal(price);
         }
 
         public VendorInventoryPriceDTO GetVendorInventoryCode(string vendorId, string inventoryId) { return standIn.GetVendorInventoryCode(vendorId, inventoryId); }

@@ -168,7 +168,7 @@ namespace Ufida.T.EAP.WebControls
             set
             {
                 DateTime date;
-                ViewState["Date"] = !(value is string) ? value : DateTime.TryParse((string)value, out date) ? (object)date : null;
+                ViewState["Date"] = !(value is string) ? value : DateTime.TryParse((string)value, out date) ? date : null;
                 base.Value = value is DateTime ? ((DateTime)value).ToString("yyyy-MM-dd") : Convert.ToString(value);
             }
         }
@@ -177,7 +177,7 @@ namespace Ufida.T.EAP.WebControls
         {
             DateTime date;
             bool changed = base.LoadPostData(postDataKey, postCollection);
-            if (changed) ViewState["Date"] = DateTime.TryParse(base.Value, out date) ? (object)date : null;
+            if (changed) ViewState["Date"] = DateTime.TryParse(base.Value, out date) ? date : null;
             return changed;
         }
 
@@ -197,7 +197,7 @@ namespace Ufida.T.EAP.WebControls
     {
         public new double? Value
         {
-            get { double d; return double.TryParse(base.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : (double?)null; }
+            get { double d; return double.TryParse(base.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out d) ? d : null; }
             set { base.Value = value.HasValue ? value.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) : string.Empty; }
         }
     }

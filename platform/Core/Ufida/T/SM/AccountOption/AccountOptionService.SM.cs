@@ -112,7 +112,7 @@ namespace Ufida.T.SM.AccountOption
             foreach (System.Data.DataRow dr in DBSessionFactory.getDBSession().findDataTable("select * from eap_accInformation where " + where).Rows)
                 list.Add(new AccInformationDTO { Name = Convert.ToString(dr["name"]), Value = Convert.ToString(dr["value"]), SysId = Convert.ToString(dr["SysID"]), Caption = Convert.ToString(dr["Caption"]), idEnablePeriod = Convert.ToString(dr["idEnablePeriod"]),
                     OptionType = dr["OptionType"] is DBNull ? 0 : Convert.ToInt32(dr["OptionType"]), IsVisible = Convert.ToString(dr["isvisible"]) != "0", IsEnable = Convert.ToString(dr["isenable"]) != "0",
-                    ParentName = dr["ParentName"] as string, ShowIndex = dr["ShowIndex"] is DBNull ? (int?)null : Convert.ToInt32(dr["ShowIndex"]), AllowVersions = dr["AllowVersions"] as string, EnumNames = dr["EnumNames"] as string,
+                    ParentName = dr["ParentName"] as string, ShowIndex = dr["ShowIndex"] is DBNull ? null : Convert.ToInt32(dr["ShowIndex"]), AllowVersions = dr["AllowVersions"] as string, EnumNames = dr["EnumNames"] as string,
                     Default = dr["Default"] as string, ClassName = dr["ClassName"] as string, Component = dr["Component"] as string, Description = dr["Description"] as string, JsExpressionName = dr["JsExpressionName"] as string });
             return list;
         }

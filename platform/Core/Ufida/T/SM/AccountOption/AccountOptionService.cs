@@ -59,7 +59,7 @@ namespace Ufida.T.SM.AccountOption
             System.Data.DataRow row = Session(dsName).findDataTable("select value,OptionType from eap_accInformation where name=@name", new SqlParameter("@name", name)).Rows.Cast<System.Data.DataRow>().FirstOrDefault();
             if (row == null) return null;
             string value = Convert.ToString(row["value"]);
-            return Convert.ToString(row["OptionType"]) == "1" ? (object)(value != string.Empty && value != "0") : row["value"];
+            return Convert.ToString(row["OptionType"]) == "1" ? (value != string.Empty && value != "0") : row["value"];
         }
 
         /// <summary>The account of data source dsName; none named (null or ""): the signed-in user's.</summary>
@@ -90,7 +90,7 @@ namespace Ufida.T.SM.AccountOption
             {
                 // a function keeps the period it is enabled from with its value (an empty one stays empty: NULL)
                 string period = Convert.ToString(accInfo.idEnablePeriod);
-                if (session.executeNonQuery("update eap_accInformation set value=@value" + (function ? ",idEnablePeriod=@period" : "") + " where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@period", period == string.Empty ? (object)DBNull.Value : period), new SqlParameter("@name", accInfo.Name)) == 0)
+                if (session.executeNonQuery("update eap_accInformation set value=@value" + (function ? ",idEnablePeriod=@period" : "") + " where name=@name", new SqlParameter("@value", accInfo.Value), new SqlParameter("@period", period == string.Empty ? DBNull.Value : period), new SqlParameter("@name", accInfo.Name)) == 0)
                     session.executeNonQuery("insert into eap_accInformation(name,value,SysID) values(@name,@value,@sys)", new SqlParameter("@value", accInfo.Value), new SqlParameter("@name", accInfo.Name), new SqlParameter("@sys", accInfo.SysId));
                 AccountOptionDispatcher.Operate(accInfo, !function ? DataStatus.Modify : on ? DataStatus.EnableFunction : DataStatus.Del);
                 session.commit();

@@ -33,7 +33,7 @@ namespace Ufida.T.SM.Service
                 new SqlParameter("@f", (object)funcCode ?? DBNull.Value), new SqlParameter("@o", (object)operationType ?? DBNull.Value), new SqlParameter("@s", (int)status), new SqlParameter("@d", (object)docNo ?? DBNull.Value),
                 new SqlParameter("@desc", (object)description ?? DBNull.Value), new SqlParameter("@u", (object)user.UserID ?? DBNull.Value), new SqlParameter("@un", (object)user.UserName ?? DBNull.Value),
                 new SqlParameter("@mn", (object)user.MachineName ?? user.WebClientIP ?? (object)DBNull.Value), new SqlParameter("@t", time.ToString("yyyy-MM-dd HH:mm:ss.fff")),
-                new SqlParameter("@fd", user.LoginDate == DateTime.MinValue ? (object)DBNull.Value : user.LoginDate.ToString("yyyy-MM-dd")));
+                new SqlParameter("@fd", user.LoginDate == DateTime.MinValue ? DBNull.Value : user.LoginDate.ToString("yyyy-MM-dd")));
         }
 
         public UFTable GetLog(bool isExcludeLogicSystemUser, string moduleName, string machineName, string functionName, string userId, DateTime? startTime, DateTime? endTime, string operate, string where, bool isAdmin)

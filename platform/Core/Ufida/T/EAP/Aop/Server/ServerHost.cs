@@ -91,7 +91,7 @@ namespace Ufida.T.EAP.Aop.Server
             DateTime t = after.Date + at;
             if (p.Length > 2 && p[2] != "" && t < DateTime.Parse(p[2])) t = DateTime.Parse(p[2]).Date + at;
             while (t <= after) t = t.AddDays(1);
-            return p.Length > 3 && p[3] != "" && t.Date > DateTime.Parse(p[3]) ? (object)DBNull.Value : t;
+            return p.Length > 3 && p[3] != "" && t.Date > DateTime.Parse(p[3]) ? DBNull.Value : t;
         }
 
         /// <summary>Runs the unit of the schedule now and writes the run to the log.</summary>

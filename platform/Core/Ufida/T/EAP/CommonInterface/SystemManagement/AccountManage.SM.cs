@@ -125,7 +125,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
             SystemSession.Run(s => s.executeNonQuery("insert into EAP_Account(cAcc_Num,cAcc_Name,DsName,cState,iYear,iDuration,cAcc_MasterName,version,VersionNo,CompanyName,CompanyTax,CompanyTaxCatelog,IsUninstall,OpenCloudAppState,CloudOrganizationID,AccountID,IDDBInstance,ImagePath) values(@num,@name,@ds,1,@year,@duration,@master,@version,@versionNo,@company,@tax,@cate,0,@cloud,@org,@id,@db,@img)",
                     new SqlParameter("@num", account.AccountNum), new SqlParameter("@name", account.AccountName), new SqlParameter("@ds", account.DsName), new SqlParameter("@year", (object)account.Year), new SqlParameter("@duration", (object)account.Duration),
                     new SqlParameter("@master", (object)account.AccountAdminName), new SqlParameter("@version", (object)account.Version ?? Ufida.T.EAP.Login.AccountManager.GetSetupVersion().ToString()), new SqlParameter("@versionNo", (object)account.VersionNum), new SqlParameter("@company", (object)account.CompanyName),
-                    new SqlParameter("@tax", (object)account.TaxNum), new SqlParameter("@cate", account.TaxCate), new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance), new SqlParameter("@img", (object)imgUrl)));
+                    new SqlParameter("@tax", (object)account.TaxNum), new SqlParameter("@cate", account.TaxCate), new SqlParameter("@cloud", (object)account.OpenCloudAppState ?? 0), new SqlParameter("@org", (object)account.CloudOrganizationID), new SqlParameter("@id", Convert.ToString(account.AccountID)), new SqlParameter("@db", (object)account.IDDBInstance), new SqlParameter("@img", imgUrl)));
         }
         /// <summary>Makes the data source the running call's user works on.</summary>
         public void SetContext(string dsName) { if (TPContext.Current.User != null) TPContext.Current.User.DataSource = dsName; }
@@ -144,7 +144,7 @@ namespace Ufida.T.EAP.CommonInterface.SystemManagement
         /// <summary>Keeps the account's base information (name, company, tax number and category) and its logo's path in its row of EAP_Account.</summary>
         public void UpdateAccount(AccountStruct account, string imagePath)
         {
-            SystemSession.Run(s => s.executeNonQuery("update EAP_Account set cAcc_Name=@name,CompanyName=@company,CompanyTax=@tax,CompanyTaxCatelog=@cate,ImagePath=@img where cAcc_Num=@num", new SqlParameter("@name", account.AccountName), new SqlParameter("@img", (object)imagePath),
+            SystemSession.Run(s => s.executeNonQuery("update EAP_Account set cAcc_Name=@name,CompanyName=@company,CompanyTax=@tax,CompanyTaxCatelog=@cate,ImagePath=@img where cAcc_Num=@num", new SqlParameter("@name", account.AccountName), new SqlParameter("@img", imagePath),
                 new SqlParameter("@company", (object)account.CompanyName), new SqlParameter("@tax", (object)account.TaxNum), new SqlParameter("@cate", account.TaxCate), new SqlParameter("@num", account.AccountNum)));
         }
         /// <summary>Keeps the account's start period (iDuration).</summary>
