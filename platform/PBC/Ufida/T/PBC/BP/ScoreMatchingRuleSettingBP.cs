@@ -99,7 +99,7 @@ namespace Ufida.T.PBC.BP
                 dtos = dtos.SelectMany(d => ((string)value).Split(',').Select(id =>
                 {
                     Dto c = (Dto)d.Clone();
-                    p.SetValue(c, p.PropertyType == typeof(EnumItem) ? new EnumItem { Id = id } : (object)id, null);
+                    p.SetValue(c, p.PropertyType == typeof(EnumItem) ? new EnumItem { Id = id } : id, null);
                     return c;
                 })).ToList();
             }
@@ -124,7 +124,7 @@ namespace Ufida.T.PBC.BP
         /// <summary>按公式（取值字段名代表原值，如 "LabourPrice*1.1"）重算取值字段；isUpdateAllData 时改全部规则</summary>
         public virtual void BatchUpdate(IList<Dto> dtoLst, bool isUpdateAllData, string formula)
         {
-            IEnumerable list = isUpdateAllData ? Be.Find("") : (IEnumerable)dtoLst;
+            IEnumerable list = isUpdateAllData ? Be.Find("") : dtoLst;
             foreach (Dto dto in list)
             {
                 object old = dto.GetFieldValue(GetValueFieldName()) ?? 0m;
