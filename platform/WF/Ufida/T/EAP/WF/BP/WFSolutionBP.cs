@@ -117,7 +117,7 @@ namespace Ufida.T.EAP.WF.BP
                     Performers = n.Elements("Performer").Select(p => new WFPerformer
                     {
                         PerformerType = (int)p.Attribute("PerformerType"), PerformerValue = (string)p.Attribute("PerformerValue"),
-                        DepartmentId = string.IsNullOrEmpty((string)p.Attribute("DepartmentId")) ? ((int)p.Attribute("PerformerType") == (int)WFPerformerType.User ? 0 : (int?)null) : (int)p.Attribute("DepartmentId")
+                        DepartmentId = string.IsNullOrEmpty((string)p.Attribute("DepartmentId")) ? ((int)p.Attribute("PerformerType") == (int)WFPerformerType.User ? 0 : null) : (int)p.Attribute("DepartmentId")
                     }).ToList()
                 }).ToList(),
                 WFRoutes = e.Elements("Route").Select(r => new WFRoute
