@@ -37,8 +37,8 @@ namespace Ufida.T.DR.Base
         /// <summary>Throws the error of that key when the code stands more than once in the table (another voucher took it).</summary>
         public static void CheckVoucherCode(string table, string code, string where, string errorKey)
         {
-            object n = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from " + table + " where code=@code" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new System.Data.SqlClient.SqlParameter("@code", code));
-            if (System.Convert.ToInt32(n) > 1) throw new Ufida.T.EAP.ErrorInfo.BusinessException(GetResourceValue(errorKey));
+            object count = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession().findValue("select count(*) from " + table + " where code=@code" + (string.IsNullOrEmpty(where) ? "" : " and " + where), new System.Data.SqlClient.SqlParameter("@code", code));
+            if (System.Convert.ToInt32(count) > 1) throw new Ufida.T.EAP.ErrorInfo.BusinessException(GetResourceValue(errorKey));
         }
 
         public static string GetResourceValue(System.Exception ex) { return ex.Message; }

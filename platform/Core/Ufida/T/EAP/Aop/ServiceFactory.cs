@@ -75,8 +75,8 @@ namespace Ufida.T.EAP.Aop
         public static object getService(string serviceName)
         {
             Type type = FindType(serviceName);
-            string x = serviceName.EndsWith("_Service") ? serviceName.Substring(0, serviceName.Length - 8) : null;
-            if (type == null && x != null) type = ProgramTypes().Where(t => t.IsInterface).OrderBy(t => t.Name == "I" + x ? 0 : 1).FirstOrDefault(t => t.Name == "I" + x || t.Namespace != null && t.Namespace.EndsWith("." + x + ".Interface") && t.Name.EndsWith("Service"));
+            string baseName = serviceName.EndsWith("_Service") ? serviceName.Substring(0, serviceName.Length - 8) : null;
+            if (type == null && baseName != null) type = ProgramTypes().Where(t => t.IsInterface).OrderBy(t => t.Name == "I" + baseName ? 0 : 1).FirstOrDefault(t => t.Name == "I" + baseName || t.Namespace != null && t.Namespace.EndsWith("." + baseName + ".Interface") && t.Name.EndsWith("Service"));
             return type == null ? null : getService(type);
         }
 

@@ -20,10 +20,10 @@ namespace Ufida.T.EAP.SystemObject
         public VoucherInfo getVoucherInfo(string voucherName)
         {
             DBSession db = DBSessionFactory.getDBSession();
-            DataTable vou = db.findDataTable("select id, Name, DtoName, Title from eap_Voucher where name = @name", new SqlParameter("@name", voucherName));
-            if (vou.Rows.Count == 0) return null;
-            object id = vou.Rows[0]["id"];
-            VoucherInfo info = new VoucherInfo { ID = id, Name = vou.Rows[0]["Name"].ToString(), DtoName = vou.Rows[0]["DtoName"].ToString(), Title = vou.Rows[0]["Title"].ToString() };
+            DataTable voucher = db.findDataTable("select id, Name, DtoName, Title from eap_Voucher where name = @name", new SqlParameter("@name", voucherName));
+            if (voucher.Rows.Count == 0) return null;
+            object id = voucher.Rows[0]["id"];
+            VoucherInfo info = new VoucherInfo { ID = id, Name = voucher.Rows[0]["Name"].ToString(), DtoName = voucher.Rows[0]["DtoName"].ToString(), Title = voucher.Rows[0]["Title"].ToString() };
             foreach (DataRow r in db.findDataTable("select * from eap_VoucherControls where VoucherID = @id", new SqlParameter("@id", id)).Rows)
                 info.LabelControls.Add(new LabelControlInfo { Name = r["Name"].ToString(), Title = r["Title"].ToString(), FieldName = r["FieldName"].ToString(), FieldType = r["FieldType"].ToString(), DefaultValue = r["DefaultValue"].ToString(), EnumName = r["EnumName"].ToString(), RefDTOName = r["RefDTOName"].ToString() });
             foreach (DataRow t in db.findDataTable("select * from eap_VoucherTable where VoucherID = @id", new SqlParameter("@id", id)).Rows)

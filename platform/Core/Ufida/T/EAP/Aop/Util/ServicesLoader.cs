@@ -54,10 +54,10 @@ namespace Ufida.T.EAP.Aop.Util
         /// </summary>
         private static string GetOutsideName(string interfaceName)
         {
-            string[] array = interfaceName.Replace("Ufida.T", "lanmeria").Replace(".Interface.", ".").Split('.');
-            string s = array[array.Length - 1];
-            array[array.Length - 1] = (s.StartsWith("I") ? s.Substring(1) : s).Replace("Service", "");
-            return string.Join(".", array);
+            string[] parts = interfaceName.Replace("Ufida.T", "lanmeria").Replace(".Interface.", ".").Split('.');
+            string typeName = parts[parts.Length - 1];
+            parts[parts.Length - 1] = (typeName.StartsWith("I") ? typeName.Substring(1) : typeName).Replace("Service", "");
+            return string.Join(".", parts);
         }
     }
 }
