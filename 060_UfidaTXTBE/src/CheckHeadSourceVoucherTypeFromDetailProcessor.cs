@@ -20,12 +20,12 @@ namespace Ufida.T.XT.BE
 		}
 		private void RealExecute()
 		{
-            Ufida.T.XT.DTO.XTDTO DTO = this.paramsDic["dto"] as Ufida.T.XT.DTO.XTDTO;
+            Ufida.T.XT.DTO.XTDTO dto = this.paramsDic["dto"] as Ufida.T.XT.DTO.XTDTO;
 			bool hasSourceVoucherType = false;
 			// A header with no source type is left as it is, and its details are not scanned.
-			if (DTO.SourceVoucherType != null)
+			if (dto.SourceVoucherType != null)
 			{
-                foreach (Ufida.T.XT.DTO.XTDetailDTO detailDTO in DTO.GetDetails())
+                foreach (Ufida.T.XT.DTO.XTDetailDTO detailDTO in dto.GetDetails())
 				{
 					if (detailDTO.Status != EAP.Domains.DTOStatus.Delete && detailDTO.SourceVoucherType != null)
 					{
@@ -35,10 +35,10 @@ namespace Ufida.T.XT.BE
 				}
 				if (!hasSourceVoucherType)
 				{
-                    DTO.SourceVoucherType = null;
+                    dto.SourceVoucherType = null;
                     // IsNoModify is reset together with the source type, since neither applies
                     // once no line has a source.
-                    DTO.IsNoModify = string.Empty;
+                    dto.IsNoModify = string.Empty;
 				}
 			}
 		}

@@ -15,9 +15,9 @@ namespace Ufida.T.XT.BE
 
 		public override void Execute()
 		{
-			Ufida.T.XT.DTO.XTDTO DTO = this.paramsDic["dto"] as Ufida.T.XT.DTO.XTDTO;
+			Ufida.T.XT.DTO.XTDTO dto = this.paramsDic["dto"] as Ufida.T.XT.DTO.XTDTO;
 
-			RealExecute(DTO);
+			RealExecute(dto);
 		}
 
 		private void RealExecute(Ufida.T.XT.DTO.XTDTO dto)
