@@ -670,8 +670,8 @@ namespace Ufida.T.WL.Service
             // kept; the matched plan is stored on each under RuleSettingPlan.
             if (targetDataList.Count > 0)
             {
-                string msgStr1 = string.Empty;
-                if (logisticsPieceWageSettleService.GetDriverSalaryAccountingRuleSetting(targetDataList, out msgStr1))
+                string message = string.Empty;
+                if (logisticsPieceWageSettleService.GetDriverSalaryAccountingRuleSetting(targetDataList, out message))
                 {
                     //租功核算规则过滤
                     targetDataList = targetDataList.Where(t => t.GetDynamicFieldValue("IsGetMatchedRule") != null &&
@@ -698,19 +698,19 @@ namespace Ufida.T.WL.Service
                 tempDataDetailDTOList = new List<LogisticsPieceWageSettleVoucherDataDetailDTO>();
 
             LogisticsPieceWageSettleVoucherDataDetailDTO tempDataDetailDTO = null;
-            LogisticsPieceWageSettleVoucherDataDetailDTO tempDataDetailDTO2 = null;
+            LogisticsPieceWageSettleVoucherDataDetailDTO abnormalDataDetailDTO = null;
 
             SCMEnum.GetEnumValue("TruckSource", "01");
 
             foreach (SelectForLogisticsPieceWageSettleVoucherDTO item in selectTmsData)
             {
-                DriverSalaryAccountingRuleSettingDTO ruleSettingDTODTO = item.GetDynamicFieldValue("RuleSettingPlan") as DriverSalaryAccountingRuleSettingDTO;
-                if (ruleSettingDTODTO != null)
+                DriverSalaryAccountingRuleSettingDTO ruleSettingDTO = item.GetDynamicFieldValue("RuleSettingPlan") as DriverSalaryAccountingRuleSettingDTO;
+                if (ruleSettingDTO != null)
                 {
                     tempDataDetailDTO = new LogisticsPieceWageSettleVoucherDataDetailDTO();
                     // This is reset on every record, so a split row from the previous record is
                     // never added twice.
-                    tempDataDetailDTO2 = null;
+                    abnormalDataDetailDTO = null;
 
                     tempDataDetailDTO.Status = DTOStatus.New;
                     tempDataDetailDTO.DataFrom = dataFrom;
@@ -785,8 +785,8 @@ namespace Ufida.T.WL.Service
                                     // plus unsigned quantity times the abnormal multiplier. For
                                     // example, 10 signed × 1 + 2 unsigned × 0.5 = 11. Missing
                                     // quantities count as 0.
-                                    tempDataDetailDTO.PieceQuantity = (item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                      (item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                    tempDataDetailDTO.PieceQuantity = (item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                      (item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                     tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity);
                                     tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity);
                                 }
@@ -798,8 +798,8 @@ namespace Ufida.T.WL.Service
                                     // during conversion.
                                     tempDataDetailDTO.IdUnit = item.UnSignedBaseIdUnit;
                                     tempDataDetailDTO.Unit = item.UnSignedBaseUnit;
-                                    tempDataDetailDTO.PieceQuantity = (item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                      (item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                    tempDataDetailDTO.PieceQuantity = (item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                      (item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                     tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedBaseQuantity == null ? decimal.Zero : (decimal)item.SignedBaseQuantity);
                                     tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedBaseQuantity == null ? decimal.Zero : (decimal)item.UnSignedBaseQuantity);
                                 }
@@ -808,7 +808,7 @@ namespace Ufida.T.WL.Service
                                 // here because the quantities were summed in a single unit.
                                 tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
                                 tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO.IdUnit);
-                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
 
                                 #endregion
                             }
@@ -841,21 +841,21 @@ namespace Ufida.T.WL.Service
                                         {
                                             tempDataDetailDTO.IdUnit = item.SignedAuxIdUnit;
                                             tempDataDetailDTO.Unit = item.SignedAuxUnit;
-                                            tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                              (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                            tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                              (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                             tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity);
                                             tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity);
-                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
                                         }
                                         else
                                         {
                                             tempDataDetailDTO.IdUnit = item.SignedIdUnit1;
                                             tempDataDetailDTO.Unit = GetUnitDTO(tempDataDetailDTO.IdUnit);
-                                            tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                              (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                            tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                              (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                             tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1);
                                             tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
-                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
                                         }
                                         tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
                                         tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO.IdUnit);
@@ -867,21 +867,21 @@ namespace Ufida.T.WL.Service
                                         {
                                             tempDataDetailDTO.IdUnit = item.UnSignedAuxIdUnit;
                                             tempDataDetailDTO.Unit = item.UnSignedAuxUnit;
-                                            tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                              (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                            tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                              (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                             tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity);
                                             tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity);
-                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
                                         }
                                         else
                                         {
                                             tempDataDetailDTO.IdUnit = item.UnSignedIdUnit1;
                                             tempDataDetailDTO.Unit = GetUnitDTO(tempDataDetailDTO.IdUnit);
-                                            tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                              (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                            tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                              (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                             tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1);
                                             tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
-                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                            SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
                                         }
                                         tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
                                         tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO.IdUnit);
@@ -899,11 +899,11 @@ namespace Ufida.T.WL.Service
                                             {
                                                 tempDataDetailDTO.IdUnit = item.SignedAuxIdUnit;
                                                 tempDataDetailDTO.Unit = item.SignedAuxUnit;
-                                                tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                                  (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                                tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                                  (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity);
                                                 tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity);
-                                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
 
                                                 tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
                                                 tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO.IdUnit);
@@ -913,11 +913,11 @@ namespace Ufida.T.WL.Service
                                             {
                                                 tempDataDetailDTO.IdUnit = item.SignedIdUnit1;
                                                 tempDataDetailDTO.Unit = GetUnitDTO(tempDataDetailDTO.IdUnit);
-                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTODTO.SignedQuantityMultiplier +
-                                                                                  (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTO.SignedQuantityMultiplier +
+                                                                                  (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1);
                                                 tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
-                                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTODTO);
+                                                SetPieceQuantityTypeAndCountWeight(tempDataDetailDTO, ruleSettingDTO);
 
                                                 tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
                                                 tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO.IdUnit);
@@ -929,34 +929,34 @@ namespace Ufida.T.WL.Service
                                                 // AbnormalSignedQuantity and AbnormalPieceworkUomId
                                                 // are recorded on the original row, so estimate
                                                 // results show both sides.
-                                                tempDataDetailDTO2 = tempDataDetailDTO.Clone() as LogisticsPieceWageSettleVoucherDataDetailDTO;
+                                                abnormalDataDetailDTO = tempDataDetailDTO.Clone() as LogisticsPieceWageSettleVoucherDataDetailDTO;
 
 
                                                 tempDataDetailDTO.IdUnit = item.SignedIdUnit1;
                                                 tempDataDetailDTO.Unit = GetUnitDTO(tempDataDetailDTO.IdUnit);
-                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTODTO.SignedQuantityMultiplier;
+                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTO.SignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1);
                                                 tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
-                                                if (ruleSettingDTODTO.SignedQuantityMultiplier != decimal.Zero)
+                                                if (ruleSettingDTO.SignedQuantityMultiplier != decimal.Zero)
                                                 {
                                                     tempDataDetailDTO.PieceQuantityType = WL_PieceQuantityType_01;
                                                     // The 0.#### format drops trailing zeros, so 1.5000
                                                     // prints as 1.5 and 2 prints as 2. With a zero
                                                     // multiplier, no type or text is set for that row.
                                                     tempDataDetailDTO.CountWeight = string.Format("签收数量*{0:0.####}",
-                                                                                     ruleSettingDTODTO.SignedQuantityMultiplier);
+                                                                                     ruleSettingDTO.SignedQuantityMultiplier);
                                                 }
 
-                                                tempDataDetailDTO2.IdUnit = item.UnSignedIdUnit1;
-                                                tempDataDetailDTO2.Unit = GetUnitDTO(tempDataDetailDTO2.IdUnit);
-                                                tempDataDetailDTO2.PieceQuantity = (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
+                                                abnormalDataDetailDTO.IdUnit = item.UnSignedIdUnit1;
+                                                abnormalDataDetailDTO.Unit = GetUnitDTO(abnormalDataDetailDTO.IdUnit);
+                                                abnormalDataDetailDTO.PieceQuantity = (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
-                                                tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO2.IdUnit);
-                                                if (ruleSettingDTODTO.AbnormalSignedQuantityMultiplier != decimal.Zero)
+                                                tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", abnormalDataDetailDTO.IdUnit);
+                                                if (ruleSettingDTO.AbnormalSignedQuantityMultiplier != decimal.Zero)
                                                 {
-                                                    tempDataDetailDTO2.PieceQuantityType = WL_PieceQuantityType_02;
-                                                    tempDataDetailDTO2.CountWeight = string.Format("异常签收数量*{0:0.####}",
-                                                                                     ruleSettingDTODTO.AbnormalSignedQuantityMultiplier);
+                                                    abnormalDataDetailDTO.PieceQuantityType = WL_PieceQuantityType_02;
+                                                    abnormalDataDetailDTO.CountWeight = string.Format("异常签收数量*{0:0.####}",
+                                                                                     ruleSettingDTO.AbnormalSignedQuantityMultiplier);
                                                 }
                                             }
                                         }
@@ -966,50 +966,50 @@ namespace Ufida.T.WL.Service
                                             // independently picks its auxiliary unit if it matches
                                             // the piece unit, or its first transaction unit
                                             // otherwise.
-                                            tempDataDetailDTO2 = tempDataDetailDTO.Clone() as LogisticsPieceWageSettleVoucherDataDetailDTO;
+                                            abnormalDataDetailDTO = tempDataDetailDTO.Clone() as LogisticsPieceWageSettleVoucherDataDetailDTO;
 
                                             if (idUnit.ID.ToString() == Convert.ToString(item.SignedAuxIdUnit))
                                             {
                                                 tempDataDetailDTO.IdUnit = item.SignedAuxIdUnit;
                                                 tempDataDetailDTO.Unit = item.SignedAuxUnit;
-                                                tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTODTO.SignedQuantityMultiplier;
+                                                tempDataDetailDTO.PieceQuantity = (item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity) * ruleSettingDTO.SignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedAuxQuantity == null ? decimal.Zero : (decimal)item.SignedAuxQuantity);
                                             }
                                             else
                                             {
                                                 tempDataDetailDTO.IdUnit = item.SignedIdUnit1;
                                                 tempDataDetailDTO.Unit = GetUnitDTO(tempDataDetailDTO.IdUnit);
-                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTODTO.SignedQuantityMultiplier;
+                                                tempDataDetailDTO.PieceQuantity = (item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1) * ruleSettingDTO.SignedQuantityMultiplier;
                                                 tempDataDetailDTO.SetFieldValue("SignedQuantity", item.SignedQuantity1 == null ? decimal.Zero : (decimal)item.SignedQuantity1);
                                             }
                                             tempDataDetailDTO.SetDynamicFieldValue("PieceworkUomId", tempDataDetailDTO.IdUnit);
-                                            if (ruleSettingDTODTO.SignedQuantityMultiplier != decimal.Zero)
+                                            if (ruleSettingDTO.SignedQuantityMultiplier != decimal.Zero)
                                             {
                                                 tempDataDetailDTO.PieceQuantityType = WL_PieceQuantityType_01;
                                                 tempDataDetailDTO.CountWeight = string.Format("签收数量*{0:0.####}",
-                                                                                ruleSettingDTODTO.SignedQuantityMultiplier);
+                                                                                ruleSettingDTO.SignedQuantityMultiplier);
                                             }
 
                                             if (idUnit.ID.ToString() == Convert.ToString(item.UnSignedAuxIdUnit))
                                             {
-                                                tempDataDetailDTO2.IdUnit = item.UnSignedAuxIdUnit;
-                                                tempDataDetailDTO2.Unit = item.UnSignedAuxUnit;
-                                                tempDataDetailDTO2.PieceQuantity = (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
-                                                tempDataDetailDTO2.SetFieldValue("AbnormalSignedQuantity", item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity);
+                                                abnormalDataDetailDTO.IdUnit = item.UnSignedAuxIdUnit;
+                                                abnormalDataDetailDTO.Unit = item.UnSignedAuxUnit;
+                                                abnormalDataDetailDTO.PieceQuantity = (item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
+                                                abnormalDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedAuxQuantity == null ? decimal.Zero : (decimal)item.UnSignedAuxQuantity);
                                             }
                                             else
                                             {
-                                                tempDataDetailDTO2.IdUnit = item.UnSignedIdUnit1;
-                                                tempDataDetailDTO2.Unit = GetUnitDTO(tempDataDetailDTO2.IdUnit);
-                                                tempDataDetailDTO2.PieceQuantity = (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTODTO.AbnormalSignedQuantityMultiplier;
-                                                tempDataDetailDTO2.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
+                                                abnormalDataDetailDTO.IdUnit = item.UnSignedIdUnit1;
+                                                abnormalDataDetailDTO.Unit = GetUnitDTO(abnormalDataDetailDTO.IdUnit);
+                                                abnormalDataDetailDTO.PieceQuantity = (item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1) * ruleSettingDTO.AbnormalSignedQuantityMultiplier;
+                                                abnormalDataDetailDTO.SetFieldValue("AbnormalSignedQuantity", item.UnSignedQuantity1 == null ? decimal.Zero : (decimal)item.UnSignedQuantity1);
                                             }
-                                            tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", tempDataDetailDTO2.IdUnit);
-                                            if (ruleSettingDTODTO.AbnormalSignedQuantityMultiplier != decimal.Zero)
+                                            tempDataDetailDTO.SetDynamicFieldValue("AbnormalPieceworkUomId", abnormalDataDetailDTO.IdUnit);
+                                            if (ruleSettingDTO.AbnormalSignedQuantityMultiplier != decimal.Zero)
                                             {
-                                                tempDataDetailDTO2.PieceQuantityType = WL_PieceQuantityType_02;
-                                                tempDataDetailDTO2.CountWeight = string.Format("异常签收数量*{0:0.####}",
-                                                                                 ruleSettingDTODTO.AbnormalSignedQuantityMultiplier);
+                                                abnormalDataDetailDTO.PieceQuantityType = WL_PieceQuantityType_02;
+                                                abnormalDataDetailDTO.CountWeight = string.Format("异常签收数量*{0:0.####}",
+                                                                                 ruleSettingDTO.AbnormalSignedQuantityMultiplier);
                                             }
                                         }
                                     }
@@ -1021,10 +1021,10 @@ namespace Ufida.T.WL.Service
                             // The split row is marked New again because it was cloned from the
                             // original row.
                             tempDataDetailDTOList.Add(tempDataDetailDTO);
-                            if (tempDataDetailDTO2 != null)
+                            if (abnormalDataDetailDTO != null)
                             {
-                                tempDataDetailDTO2.Status = DTOStatus.New;
-                                tempDataDetailDTOList.Add(tempDataDetailDTO2);
+                                abnormalDataDetailDTO.Status = DTOStatus.New;
+                                tempDataDetailDTOList.Add(abnormalDataDetailDTO);
                             }
                         }
                     }
