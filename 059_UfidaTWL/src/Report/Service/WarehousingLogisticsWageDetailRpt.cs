@@ -55,11 +55,11 @@ namespace Ufida.T.WL.Report.Service
         protected override DetailReportSqlContext InitReportSqlContext(ReportQueryContext c)
         {
             base.InitReportSqlContext(c);
-            var sqlContext1 = sqlContext as DetailReportSqlContext;
+            var detailSqlContext = sqlContext as DetailReportSqlContext;
             // Sets up the permission field mapping after the base context exists, so the
             // permission SQL can point at this report's columns.
-            sqlContext1.DataAuthFieldMapping = GetDataAuthFieldMapping();
-            return sqlContext1;
+            detailSqlContext.DataAuthFieldMapping = GetDataAuthFieldMapping();
+            return detailSqlContext;
         }
         /// <summary>
         /// Maps each permission dimension to the column that restricts it; the user dimension is

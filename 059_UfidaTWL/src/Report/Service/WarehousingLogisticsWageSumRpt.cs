@@ -44,9 +44,9 @@ namespace Ufida.T.WL.Report.Service
         protected override SumReportSqlContext InitReportSqlContext(ReportQueryContext c)
         {
             base.InitReportSqlContext(c);
-            var sqlContext1 = sqlContext as SumReportSqlContext;
-            sqlContext1.DataAuthFieldMapping = GetDataAuthFieldMapping();
-            return sqlContext1;
+            var sumSqlContext = sqlContext as SumReportSqlContext;
+            sumSqlContext.DataAuthFieldMapping = GetDataAuthFieldMapping();
+            return sumSqlContext;
         }
         protected System.Collections.Generic.Dictionary<string, string> GetDataAuthFieldMapping()
         {
