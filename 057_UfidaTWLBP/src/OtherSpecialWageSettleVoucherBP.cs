@@ -349,7 +349,7 @@ namespace Ufida.T.WL.BP
             {
                 // Every imported voucher must carry ImportVoucherCode. It keys the error result,
                 // and a missing value throws outside the per-row try blocks.
-                string Key = ((LogisticsPieceWageSettleVoucherDTO)item).GetDynamicFieldValue("ImportVoucherCode").ToString();
+                string Key = item.GetDynamicFieldValue("ImportVoucherCode").ToString();
                 IList<Exception> errorList = new List<Exception>();
                 try
                 {
@@ -368,7 +368,7 @@ namespace Ufida.T.WL.BP
                     // same key adds nothing.
                     if (!result.ContainsKey(Key))
                     {
-                        result.Add(((LogisticsPieceWageSettleVoucherDTO)item).GetDynamicFieldValue("ImportVoucherCode").ToString(), errorList);
+                        result.Add(item.GetDynamicFieldValue("ImportVoucherCode").ToString(), errorList);
                     }
                     continue;
                 }
@@ -393,7 +393,7 @@ namespace Ufida.T.WL.BP
                 {
                     if (!result.ContainsKey(Key))
                     {
-                        result.Add(((LogisticsPieceWageSettleVoucherDTO)item).GetDynamicFieldValue("ImportVoucherCode").ToString(), errorList);
+                        result.Add(item.GetDynamicFieldValue("ImportVoucherCode").ToString(), errorList);
                     }
                     continue;
                 }
