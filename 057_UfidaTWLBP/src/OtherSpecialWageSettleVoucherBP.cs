@@ -825,7 +825,7 @@ namespace Ufida.T.WL.BP
         {
             StringBuilder sb = new StringBuilder();
             Dictionary<int, string> personIds = new Dictionary<int, string>();
-            int num = 0;
+            int nextIndex = 0;
             foreach (LogisticsPieceWageSettleVoucherDetailDTO item in dto.Details)
             {
                 if (item.IdPerson != null)
@@ -833,8 +833,8 @@ namespace Ufida.T.WL.BP
                     // IDs are keyed by consecutive index from 0, so the loops below can read
                     // personIds[0..Count-1]. Duplicates stay in, and every ID must parse as int or
                     // a FormatException is thrown.
-                    personIds.Add(num, item.IdPerson.ToString());
-                    ++num;
+                    personIds.Add(nextIndex, item.IdPerson.ToString());
+                    ++nextIndex;
                 }
             }
             personIds.Distinct();
@@ -876,13 +876,13 @@ namespace Ufida.T.WL.BP
         {
             StringBuilder sb = new StringBuilder();
             Dictionary<int, string> departmentIds = new Dictionary<int, string>();
-            int num = 0;
+            int nextIndex = 0;
             foreach (LogisticsPieceWageSettleVoucherDetailDTO item in dto.Details)
             {
                 if (item.IdDepartment != null)
                 {
-                    departmentIds.Add(num, item.IdDepartment.ToString());
-                    ++num;
+                    departmentIds.Add(nextIndex, item.IdDepartment.ToString());
+                    ++nextIndex;
                 }
             }
             departmentIds.Distinct();
