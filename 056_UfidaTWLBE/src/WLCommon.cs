@@ -31,8 +31,7 @@ namespace Ufida.T.WL.BE
         {
             //根据功能启用日期去检查
             IFunctionEnable iService = ServiceFactory.getService<IFunctionEnable>();
-            AccInformationDTO accInformation = new AccInformationDTO();
-            accInformation = iService.GetAccountInfo("SM", "WarehousingLogisticsWage");
+            AccInformationDTO accInformation = iService.GetAccountInfo("SM", "WarehousingLogisticsWage");
             if (accInformation.EnablePeriod != null)
             {
                 return accInformation.EnablePeriod;
@@ -44,8 +43,7 @@ namespace Ufida.T.WL.BE
         public static VoucherTypeDTO GetVoucherType(object idvoucherType)
         {
             IVoucherTypeService voucherTypeSrv = ServiceFactory.getService<IVoucherTypeService>();
-            VoucherTypeDTO resultDTO = voucherTypeSrv.FindById(idvoucherType);
-            return resultDTO;
+            return voucherTypeSrv.FindById(idvoucherType);
         }
 
         /// <summary>
@@ -63,8 +61,7 @@ namespace Ufida.T.WL.BE
             {
                 throw new Exception("单据类型预置数据错误!");
             }
-            VoucherTypeDTO resultDTO = (VoucherTypeDTO)(typeList[0]);
-            return resultDTO;
+            return (VoucherTypeDTO)(typeList[0]);
         }
 
 
