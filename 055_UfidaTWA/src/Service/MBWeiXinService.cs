@@ -757,10 +757,10 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
             try
             {
                 var sql = @"select  EnableSalaryPassword from AA_Person  where id= {0};";
-                var o = ParseSql.GetExecuteValueBySql2(string.Format(sql, _ctx.PersonId),_ctx.UserID);
-                if (o != null && !string.IsNullOrEmpty(o.ToString()))
+                var enableSalaryPassword = ParseSql.GetExecuteValueBySql2(string.Format(sql, _ctx.PersonId),_ctx.UserID);
+                if (enableSalaryPassword != null && !string.IsNullOrEmpty(enableSalaryPassword.ToString()))
                 {
-                    return (MBPersonEnableSalaryPassword)int.Parse(o.ToString());
+                    return (MBPersonEnableSalaryPassword)int.Parse(enableSalaryPassword.ToString());
                 }
                 return MBPersonEnableSalaryPassword.NoSet;
             }
@@ -778,8 +778,8 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
         private bool CheckUserQueryWagePwd(string pwd)
         {
             var sql = @"select SalaryPassword from AA_Person where id= {0};";
-            var o = ParseSql.GetExecuteValueBySql2(string.Format(sql, _ctx.PersonId), _ctx.UserID);
-            return o != null && o.ToString().Equals(GetPwdByMd5Base64(pwd));
+            var salaryPassword = ParseSql.GetExecuteValueBySql2(string.Format(sql, _ctx.PersonId), _ctx.UserID);
+            return salaryPassword != null && salaryPassword.ToString().Equals(GetPwdByMd5Base64(pwd));
         }
 
         /// <summary>
@@ -915,11 +915,11 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
 
         private void RemoveAndInsertByWageCode(List<Wage> wageDetails, string code)
         {
-            var temp = wageDetails.Find(t => t.WageCode.Equals(code));
-            if (temp != null)
+            var wage = wageDetails.Find(t => t.WageCode.Equals(code));
+            if (wage != null)
             {
-                wageDetails.Remove(temp);
-                wageDetails.Insert(0, temp);
+                wageDetails.Remove(wage);
+                wageDetails.Insert(0, wage);
             }
         }
         #endregion
