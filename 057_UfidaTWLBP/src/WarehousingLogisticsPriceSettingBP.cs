@@ -318,10 +318,10 @@ namespace Ufida.T.WL.BP
             if (dto.IdInventory != null)
             {
                 //获取单位
-                var s = ServiceFactory.getService<IPBCCommon>();
+                var pbcCommonService = ServiceFactory.getService<IPBCCommon>();
                 // GetPieceUnitByInventory is dereferenced straight away, so an inventory without a
                 // piece unit throws here.
-                dto.Unit = s.GetPieceUnitByInventory(dto.IdInventory.ToString());
+                dto.Unit = pbcCommonService.GetPieceUnitByInventory(dto.IdInventory.ToString());
                 // IdUnit is overwritten with the inventory's piece unit, so a unit chosen
                 // separately does not survive once an inventory is given.
                 dto.IdUnit = dto.Unit.ID;
