@@ -59,7 +59,7 @@ namespace Ufida.T.Examples
                 DataRow row = dt.NewRow();
                 for (int i = 0; i < v.Length; i++)
                 {
-                    row[i] = v[i] == "" ? (object)DBNull.Value : Convert.ChangeType(v[i], dt.Columns[i].DataType);
+                    row[i] = v[i] == "" ? DBNull.Value : Convert.ChangeType(v[i], dt.Columns[i].DataType);
                 }
                 dt.Rows.Add(row);
             }

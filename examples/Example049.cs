@@ -19,7 +19,7 @@ namespace Ufida.T.Examples
             TPContext.Current.SetUser(new UserInfo { UserID = "1", Name = "demo", DataSource = "example" });
             FromDeliverToolToLMDelivery convert = new FromDeliverToolToLMDelivery();
             DataRow head = Row(convert, "ConvertHeadProperties");
-            foreach (DataColumn c in head.Table.Columns) head[c] = c.ColumnName == "IsMarkDelivery" ? (object)false : c.ColumnName;
+            foreach (DataColumn c in head.Table.Columns) head[c] = c.ColumnName == "IsMarkDelivery" ? false : c.ColumnName;
             head["TransDocNo"] = input[0];
             List<DataRow> details = new List<DataRow>();
             for (int i = 1; i < input.Length; i++)
