@@ -159,10 +159,10 @@ namespace Ufida.T.WA.Report.Service
                 // The whole span from the first to the last wage-item column is taken, including
                 // any other columns in between. For example, first at 5 and last at 9 takes 5
                 // columns.
-                var _WIS1 = cols.Skip(wi_f_index).Take(wi_l_index - wi_f_index + 1).ToList();
+                var _spanWIS = cols.Skip(wi_f_index).Take(wi_l_index - wi_f_index + 1).ToList();
 
-                var _sortableWIS = _WIS1.Where(t => wagesInfosList.ContainsKey(t.FieldName)).OrderBy(t => Array.IndexOf(wagesInfosListToArray, wagesInfosListToArray.FirstOrDefault(m => m.Key.Equals(t.FieldName)))).ToList();
-                var _nonsortableWIS = _WIS1.Where(t => !wagesInfosList.ContainsKey(t.FieldName)).ToList();
+                var _sortableWIS = _spanWIS.Where(t => wagesInfosList.ContainsKey(t.FieldName)).OrderBy(t => Array.IndexOf(wagesInfosListToArray, wagesInfosListToArray.FirstOrDefault(m => m.Key.Equals(t.FieldName)))).ToList();
+                var _nonsortableWIS = _spanWIS.Where(t => !wagesInfosList.ContainsKey(t.FieldName)).ToList();
 
                 // Columns in the class come first, in item order. The rest of the span follows in
                 // its previous order.
