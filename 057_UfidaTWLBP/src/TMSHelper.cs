@@ -26,8 +26,8 @@ namespace Ufida.T.WL.BP
         /// </summary>
         public static T CCRequest<T>(string interfaceName, object param)
         {
-            System.Diagnostics.Stopwatch sw1 = new System.Diagnostics.Stopwatch();
-            sw1.Start();
+            System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
+            stopwatch.Start();
             string strParam = JsonConvert.SerializeObject(param);
             // Logged before the call through Warn, so every request also lands in the database log
             // table.
@@ -64,7 +64,7 @@ namespace Ufida.T.WL.BP
             }
             // The elapsed time covers serialising, the remote call and parsing; the stopwatch is
             // never stopped.
-            LogHelper.Warn("APIName:" + interfaceName + "\tResponseResult：" + successResult + " 耗时：" + sw1.ElapsedMilliseconds + "毫秒");
+            LogHelper.Warn("APIName:" + interfaceName + "\tResponseResult：" + successResult + " 耗时：" + stopwatch.ElapsedMilliseconds + "毫秒");
             // A well-formed response with success false is still a failure; its errorCode and
             // errorMsg go only to the log.
             if (!result.success)
