@@ -58,7 +58,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 // Pages are zero-based. With totalCount 450 and pageSize 200, the ratios are
                 // 450/200, then 450/400, then 450/600, so pages 1 and 2 are fetched. A null
                 // jsonObj ends the loop.
-                while (jsonObj != null && Math.Ceiling((decimal)jsonObj.totalCount / (decimal)(pageSize * (pageNo + 1))) > 1)
+                while (jsonObj != null && Math.Ceiling((decimal)jsonObj.totalCount / (pageSize * (pageNo + 1))) > 1)
                 {
                     pageNo = pageNo + 1;
                     ParamDic["pageNo"] = pageNo.ToString();
