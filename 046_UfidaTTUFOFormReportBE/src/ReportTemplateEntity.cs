@@ -1102,11 +1102,11 @@ namespace Ufida.T.TUFO.FormReport.BE
             dtbl.Columns.Add(dclm5);
 
             DataRow drw = dtbl.NewRow();
-            drw["Code"] = (object)code;
-            drw["OrderIndex"] = (object)orderIndex;
-            drw["MustSelect"] = (object)mustSel;
-            drw["Visible"] = (object)visible;
-            drw["isSystem"] = (object)isSystem;
+            drw["Code"] = code;
+            drw["OrderIndex"] = orderIndex;
+            drw["MustSelect"] = mustSel;
+            drw["Visible"] = visible;
+            drw["isSystem"] = isSystem;
             dtbl.Rows.Add(drw);
 
             return dtbl;
