@@ -79,7 +79,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             
             // Assumes the cache already holds a Hashtable under cacheKey; a missing entry makes
             // the cast return null and Updater then throws.
-            Hashtable _HashTable =(Hashtable) FormReportCacheManager.GetData(cacheKey);
+            Hashtable _HashTable = FormReportCacheManager.GetData(cacheKey);
             Updater(_HashTable, modelList, templateId);
             FormReportCacheManager.Update(cacheKey, _HashTable);
         }
@@ -464,7 +464,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             // lookup case only matters for the cache.
             string templateId = templateID.ToString().ToUpper();
 
-            Hashtable _HashTable = (Hashtable)FormReportCacheManager.GetData(cacheKey);
+            Hashtable _HashTable = FormReportCacheManager.GetData(cacheKey);
 
             // A cached list is returned as the same instance, so callers that modify it change the
             // cached copy.
