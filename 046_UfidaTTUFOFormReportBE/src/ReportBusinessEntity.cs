@@ -18,10 +18,10 @@ namespace Ufida.T.TUFO.FormReport.BE
         private static int GetSqlResult(string sql)
         {
             int result = 0;
-            DBSession dBSession = Command;
+            DBSession session = Command;
             try
             {
-                result = dBSession.executeNonQuery(sql);
+                result = session.executeNonQuery(sql);
             }
             catch (Exception ex)
             {
@@ -29,7 +29,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                dBSession.close();
+                session.close();
             }
             return result;
         }
@@ -40,23 +40,23 @@ namespace Ufida.T.TUFO.FormReport.BE
         protected int ExecuteQuery(string sql, SqlParameter[] _SqlParameters)
         {
             int result = 0;
-            DBSession dBSession = Command;
+            DBSession session = Command;
             try
             {
-                result = dBSession.executeNonQuery(sql, _SqlParameters);
+                result = session.executeNonQuery(sql, _SqlParameters);
                 // The parameters are detached on both paths because an ADO.NET parameter can
                 // belong to only one command's collection, so the caller's array can be used
                 // again.
-                dBSession.Command.Parameters.Clear();
+                session.Command.Parameters.Clear();
             }
             catch (Exception ex)
             {
-                dBSession.Command.Parameters.Clear();
+                session.Command.Parameters.Clear();
                 WiteLog(sql + " Execute: " + ex.Message);
             }
             finally
             {
-                dBSession.close();
+                session.close();
             }
             return result;
         }
@@ -68,10 +68,10 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             bool hasRows = false;
             System.Data.Common.DbDataReader reader = null;
-            DBSession dBSession = Command;
+            DBSession session = Command;
             try
             {
-                reader = dBSession.getReader(sql);
+                reader = session.getReader(sql);
                 hasRows = reader.HasRows;
             }
             catch (Exception ex)
@@ -80,7 +80,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                dBSession.close();
+                session.close();
                 if (reader != null)
                 {
                     reader.Close();
@@ -92,7 +92,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         protected System.Data.Common.DbDataReader Reader(string sql)
         {
             System.Data.Common.DbDataReader reader = null;
-            DBSession dBSession = Command;
+            DBSession session = Command;
             try
             {
                 reader = Command.getReader(sql);
@@ -103,7 +103,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                dBSession.close();
+                session.close();
             }
             return reader;
         }
@@ -165,29 +165,29 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 SessionManager.getSession();
                 UserInfo user = (UserInfo)TPContext.Current.User;
-                string text = CallContext.GetData("UserCtrlTranSessionDsName") as string;
-                if (!string.IsNullOrEmpty(text))
+                string dsName = CallContext.GetData("UserCtrlTranSessionDsName") as string;
+                if (!string.IsNullOrEmpty(dsName))
                 {
-                    string text2 = string.Format("UserCtrlTranSession_{0}", text);
-                    DBSession dBSession = CallContext.GetData(text2) as DBSession;
+                    string slotName = string.Format("UserCtrlTranSession_{0}", dsName);
+                    DBSession session = CallContext.GetData(slotName) as DBSession;
                     // The cached session is replaced when it is missing, has no connection, or its
                     // connection is not open.
-                    if (dBSession == null || dBSession.Conn == null || dBSession.Conn.State != ConnectionState.Open)
+                    if (session == null || session.Conn == null || session.Conn.State != ConnectionState.Open)
                     {
                         try
                         {
-                            dBSession = DBSessionFactory.getUserCtrlTranSession(text);
-                            CallContext.SetData(text2, dBSession);
+                            session = DBSessionFactory.getUserCtrlTranSession(dsName);
+                            CallContext.SetData(slotName, session);
                         }
                         catch (Exception ex)
                         {
                             // Clears the slot before rethrowing, so the next access tries to open
                             // a new session instead of finding a stale one.
-                            CallContext.SetData(text2, null);
+                            CallContext.SetData(slotName, null);
                             throw ex;
                         }
                     }
-                    return dBSession;
+                    return session;
                 }
                 // Without a named data source, each access asks the factory for a session.
                 return DBSessionFactory.getDBSession();
@@ -201,13 +201,13 @@ namespace Ufida.T.TUFO.FormReport.BE
         public static UFTable GetData(string sql, int pageIndex, int pageSize)
         {
             UFTable result = new UFTable();
-            DBSession dBSession = Command;
+            DBSession session = Command;
             try
             {
                 // A pageSize of zero or less means no paging: the whole result is read at once.
                 if (pageSize <= 0)
                 {
-                    result = dBSession.findTable(sql);
+                    result = session.findTable(sql);
                 }
                 else
                 {
@@ -217,7 +217,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     {
                         pageIndex = 0;
                     }
-                    result = dBSession.findTableBatch(sql, pageIndex, pageSize);
+                    result = session.findTableBatch(sql, pageIndex, pageSize);
                 }
             }
             catch (Exception ex)
@@ -226,7 +226,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                dBSession.close();
+                session.close();
             }
             return result;
         }
@@ -245,10 +245,10 @@ namespace Ufida.T.TUFO.FormReport.BE
             Dictionary<string, DataRow> dictionary = new Dictionary<string, DataRow>();
             foreach (DataRow row in uFTable.DataTable.Rows)
             {
-                string text = (row[keyCol] == DBNull.Value) ? null : row[keyCol].ToString();
-                if (text != null && !dictionary.ContainsKey(text))
+                string key = (row[keyCol] == DBNull.Value) ? null : row[keyCol].ToString();
+                if (key != null && !dictionary.ContainsKey(key))
                 {
-                    dictionary.Add(text, row);
+                    dictionary.Add(key, row);
                 }
             }
             return dictionary;
@@ -339,17 +339,17 @@ namespace Ufida.T.TUFO.FormReport.BE
         {
             UFTable uFTable = GetData(sql);
             StringBuilder stringBuilder = new StringBuilder();
-            string text = string.Empty;
+            string value = string.Empty;
             bool keyColIsNumberic = isNumbericColType(uFTable.DataTable.Columns[keyCol]);
             foreach (DataRow row in uFTable.DataTable.Rows)
             {
                 // A NULL becomes "0" in a numeric column and an empty string otherwise.
-                text = ((row[keyCol] != DBNull.Value) ? row[keyCol].ToString() : (keyColIsNumberic ? "0" : string.Empty));
+                value = ((row[keyCol] != DBNull.Value) ? row[keyCol].ToString() : (keyColIsNumberic ? "0" : string.Empty));
                 // The comma goes before every entry except the first, so there is no trailing
                 // comma.
                 stringBuilder.Append((stringBuilder.Length <= 0) ? string.Empty : ",");
                 stringBuilder.Append("'");
-                stringBuilder.Append(FilterSpecialValue(text));
+                stringBuilder.Append(FilterSpecialValue(value));
                 stringBuilder.Append("'");
             }
             return stringBuilder.ToString();
@@ -369,12 +369,12 @@ namespace Ufida.T.TUFO.FormReport.BE
 		public static UFTable GetData(string sql, string dsName)
         {
             UFTable result = new UFTable();
-            DBSession dBSession = DBSessionFactory.getUserCtrlTranSession(dsName);
+            DBSession session = DBSessionFactory.getUserCtrlTranSession(dsName);
             try
             {
-                dBSession.beginTransaction();
-                result = dBSession.findTable(sql);
-                dBSession.commit();
+                session.beginTransaction();
+                result = session.findTable(sql);
+                session.commit();
             }
             catch (Exception ex)
             {
@@ -382,7 +382,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                dBSession.close();
+                session.close();
             }
             return result;
         }
@@ -395,8 +395,8 @@ namespace Ufida.T.TUFO.FormReport.BE
 
 		public bool IsNumber(string strNumber)
 		{
-			double num = 0;
-			if (!double.TryParse(strNumber, out num))
+			double number = 0;
+			if (!double.TryParse(strNumber, out number))
 			{
 				return false;
 			}
