@@ -149,17 +149,17 @@ namespace Ufida.T.TUFO.FormReport.BE
             StringBuilder sbSql = new StringBuilder();
             string strSql = string.Empty;
             int result = -1;
-            bool flag = false;
+            bool canDelete = false;
             if (canThrowException)
             {
                 //仍然可以抛出异常
-                flag = this.OnDelTemplate(templateID);
+                canDelete = this.OnDelTemplate(templateID);
             }
             else
             { //不抛出异常
                 try
                 {
-                    flag = this.OnDelTemplate(templateID);
+                    canDelete = this.OnDelTemplate(templateID);
                 }
                 catch (Exception ex)
                 {
@@ -167,18 +167,18 @@ namespace Ufida.T.TUFO.FormReport.BE
                     // blocks the delete and the method returns false.
                     if (ex is Ufida.T.EAP.ErrorInfo.BusinessException && ((Ufida.T.EAP.ErrorInfo.BusinessException)ex).ErrorCode == "FPTool0050")
                     {
-                        flag = true;
+                        canDelete = true;
                     }
                     else
                     {
-                        flag = false;
+                        canDelete = false;
                     }
                 }
             }
-            // flag is true when every pre-delete check passed, or when the check threw the
+            // canDelete is true when every pre-delete check passed, or when the check threw the
             // BusinessException with code "FPTool0050" in the non-throwing mode, which is treated
             // as deletable.
-            if (flag)
+            if (canDelete)
             {
                 // The basic row is read before the delete batch runs, because its MenuCode is
                 // still needed to remove menu, buttons and workbench entry afterwards.
