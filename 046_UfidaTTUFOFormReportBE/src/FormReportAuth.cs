@@ -457,16 +457,16 @@ namespace Ufida.T.TUFO.FormReport.BE
         private bool IsMenuCodeInFunctionAuth(string menucode)
         {
 
-            bool flag = false;
+            bool inFunctionAuth = false;
             DBSession ddss = DBSessionFactory.getDBSession();
             string sql = string.Format("select id from EAP_FunctionAuth (nolock) where menucode='{0}'", EscapeSqlValue(menucode));
             UFTable table = ddss.findTable(sql);
             // True only when at least one permission row exists for the menu code.
             if (table != null && table.DataTable != null && table.DataTable.Rows.Count > 0)
             {
-                flag = true;
+                inFunctionAuth = true;
             }
-            return flag;
+            return inFunctionAuth;
         }
 
         /// <summary>
