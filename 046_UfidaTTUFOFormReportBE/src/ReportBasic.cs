@@ -1511,20 +1511,20 @@ namespace Ufida.T.TUFO.FormReport.BE
             string[] settingTypeBySet = SearchTypeValues.Split(',');
             Dictionary<string, string> settingSql = new Dictionary<string, string>();
 
-            bool flag = false;  //判断查询语句的类型中是否包含此列
+            bool selected = false;  //判断查询语句的类型中是否包含此列
             foreach (string str in settingTypeByRef)
             {
-                flag = false;
+                selected = false;
                 foreach (string ss in settingTypeBySet)
                 {
                     if (str == ss)
                     {
-                        flag = true;
+                        selected = true;
                         settingSql.Add(str, "1");
                         break;
                     }
                 }
-                if (!flag)
+                if (!selected)
                 {
                     settingSql.Add(str, "0");
                 }
