@@ -153,8 +153,7 @@ namespace Ufida.T.TUFO.FormReport.BE
 		/// </summary>
 		public bool BeChanged(ReportTemplateFormatDTO _ReportTemplateFormatDTO)
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 		/// <summary>
 		/// Parameter order must match SqlStringHelper: the index assignments below depend on it.
