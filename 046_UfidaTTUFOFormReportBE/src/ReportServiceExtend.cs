@@ -334,7 +334,7 @@ namespace Ufida.T.TUFO.FormReport.BE
 				try
 				{
 					Type type = Assembly.LoadFile(dllpath).GetType(serviceDTO.ClassName);
-					object obj = Activator.CreateInstance(type);
+					object plugin = Activator.CreateInstance(type);
 					// The method is looked up by name only. If the name is overloaded, GetMethod
 					// throws AmbiguousMatchException, which the catch below logs.
 					MethodInfo methodInfo = type.GetMethod("GetTemplateId");
@@ -343,14 +343,14 @@ namespace Ufida.T.TUFO.FormReport.BE
 					object[] parameters = { currentSubSys, reportType, isHasFilter};
 					if (methodInfo != null)
 					{
-						object obj1 = methodInfo.Invoke(obj,parameters);
+						object result = methodInfo.Invoke(plugin,parameters);
 						// A non-null result counts as handled and is cast to List<string>. A
 						// different return type throws InvalidCastException, which is caught
 						// below.
-						if (obj1!=null)
+						if (result!=null)
 						{
 							isHasFilter = true;
-							return (List<string>)obj1;
+							return (List<string>)result;
 						}
 						isHasFilter = false;
 						return new List<string>();
@@ -394,18 +394,18 @@ namespace Ufida.T.TUFO.FormReport.BE
 				try
 				{
 					Type type = Assembly.LoadFile(dllpath).GetType(serviceDTO.ClassName);
-					object obj = Activator.CreateInstance(type);
+					object plugin = Activator.CreateInstance(type);
 					MethodInfo methodInfo = type.GetMethod("GetReportId");
 					// Same contract as GetTemplateId: the boxed flag is not read back, and a
 					// non-null return sets isHasFilter to true.
 					object[] parameters = { currentSubSys,templateBasicDTO,isHasFilter};
 					if (methodInfo != null)
 					{
-						object obj1 = methodInfo.Invoke(obj, parameters);
-						if (obj1 != null)
+						object result = methodInfo.Invoke(plugin, parameters);
+						if (result != null)
 						{
 							isHasFilter = true;
-							return (List<string>)obj1;
+							return (List<string>)result;
 						}
 						isHasFilter = false;
 						return new List<string>();
@@ -445,18 +445,18 @@ namespace Ufida.T.TUFO.FormReport.BE
 				try
 				{
 					Type type = Assembly.LoadFile(dllpath).GetType(serviceDTO.ClassName);
-					object obj = Activator.CreateInstance(type);
+					object plugin = Activator.CreateInstance(type);
 					MethodInfo methodInfo = type.GetMethod("ProcessTemplateModel");
 					object[] parameters = { currentSubSys, modelLis ,isHasFilter };
 					if (methodInfo != null)
 					{
 						// A null result yields an empty list, not the input modelLis, so callers
 						// must check isHasFilter before replacing their data.
-						object obj1 = methodInfo.Invoke(obj, parameters);
-						if (obj1 != null)
+						object result = methodInfo.Invoke(plugin, parameters);
+						if (result != null)
 						{
 							isHasFilter = true;
-							return (List<ReportTemplateModelDTO>)obj1;
+							return (List<ReportTemplateModelDTO>)result;
 						}
 						isHasFilter = false;
 						return new List<ReportTemplateModelDTO>();
@@ -496,18 +496,18 @@ namespace Ufida.T.TUFO.FormReport.BE
 				try
 				{
 					Type type = Assembly.LoadFile(dllpath).GetType(serviceDTO.ClassName);
-					object obj = Activator.CreateInstance(type);
+					object plugin = Activator.CreateInstance(type);
 					MethodInfo methodInfo = type.GetMethod("ProcessReportModel");
 					object[] parameters = { currentSubSys, dataList ,isHasFilter};
 					if (methodInfo != null)
 					{
 						// A null result yields an empty list rather than dataList. Callers rely on
 						// isHasFilter to tell the difference.
-						object obj1 = methodInfo.Invoke(obj, parameters);
-						if (obj1 != null)
+						object result = methodInfo.Invoke(plugin, parameters);
+						if (result != null)
 						{
 							isHasFilter = true;
-							return (List<ReportDataDTO>)obj1;
+							return (List<ReportDataDTO>)result;
 						}
 						isHasFilter = false;
 						return new List<ReportDataDTO>();
