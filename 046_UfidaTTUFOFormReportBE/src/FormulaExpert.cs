@@ -18,22 +18,22 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// <summary>
         /// 获得公式所属类别
         /// </summary>
-        private ReportFormulaTypeDTO FindFormulaType(List<ReportFormulaTypeDTO> list1, List<ReportFormulaDTO> list2, string formulaName)
+        private ReportFormulaTypeDTO FindFormulaType(List<ReportFormulaTypeDTO> formulaTypes, List<ReportFormulaDTO> formulas, string formulaName)
         {
             ReportFormulaTypeDTO formulaType = new ReportFormulaTypeDTO();
 
             // Names are compared without regard to case, and the first match wins.
-            foreach (ReportFormulaDTO rfDTO2 in list2)
+            foreach (ReportFormulaDTO formula in formulas)
             {
-                if (string.Compare(rfDTO2.FormulaName, formulaName, true) == 0)
+                if (string.Compare(formula.FormulaName, formulaName, true) == 0)
                 {
-                    string typeId = rfDTO2.TypeID;
+                    string typeId = formula.TypeID;
 
-                    foreach (ReportFormulaTypeDTO rfDTO1 in list1)
+                    foreach (ReportFormulaTypeDTO type in formulaTypes)
                     {
-                        if (rfDTO1.TypeID == typeId)
+                        if (type.TypeID == typeId)
                         {
-                            formulaType = rfDTO1;
+                            formulaType = type;
                             break;
                         }
                     }
@@ -52,8 +52,8 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         public Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>> CreateBusiFormulaList(Dictionary<string, string[]> FormulaDict)
         {
-            List<ReportFormulaDTO> dto = new ReportFormula().GetAllFormula("");
-            List<ReportFormulaTypeDTO> dto1 = new ReportFormulaType().GetAllFormulaType();
+            List<ReportFormulaDTO> allFormulas = new ReportFormula().GetAllFormula("");
+            List<ReportFormulaTypeDTO> allTypes = new ReportFormulaType().GetAllFormulaType();
 
             Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>> returnValue = new Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>>();
             ReportFormulaTypeDTO rtDTO;
@@ -68,7 +68,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 funcName = outValue[outValue.Length - 2];
                 // An unmatched name returns a fresh empty type object, so each unmatched formula
                 // gets its own group unless ReportFormulaTypeDTO overrides equality.
-                rtDTO = FindFormulaType(dto1, dto, funcName);
+                rtDTO = FindFormulaType(allTypes, allFormulas, funcName);
 
                 if (!returnValue.ContainsKey(rtDTO))
                 {
