@@ -1207,9 +1207,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                 {
                     if (s.IndexOf(str, StringComparison.CurrentCultureIgnoreCase) == 0)
                     {
-                        string str1 = s.Substring(str.Length);
+                        string numberPart = s.Substring(str.Length);
                         int tempIter = 0;
-                        int.TryParse(str1, out tempIter);
+                        int.TryParse(numberPart, out tempIter);
                         if (tempIter > maxNum)
                         {
                             maxNum = tempIter;
