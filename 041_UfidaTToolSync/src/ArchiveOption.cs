@@ -64,7 +64,7 @@ namespace Ufida.T.Tool.Sync
 
             DataTable amDocServer = LoginControl.GetDocType(this.syncConfigInfo.AimAcc, this.syncConfigInfo.AimAcc.AccID);
 
-            object[] obj = GetAmDocType(amDocServer);
+            object[] targetNames = GetAmDocType(amDocServer);
 
             // An unbound combo column added by an earlier refresh stays when the grid is rebound.
             // Removing it keeps exactly one target column.
@@ -87,7 +87,7 @@ namespace Ufida.T.Tool.Sync
             col.DefaultCellStyle.ForeColor = Color.Black;
 
             // The first item is an empty string, so a row can be left without a target.
-            col.Items.AddRange(obj);
+            col.Items.AddRange(targetNames);
             col.HeaderCell.Style.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleLeft;
             dataGridView1.Columns.Add(col);
 
@@ -97,11 +97,11 @@ namespace Ufida.T.Tool.Sync
                 if (dataGridView1.Rows[i].Cells[0].Value != null)
                 {
                     name = dataGridView1.Rows[i].Cells[0].Value.ToString();
-                    if (this.CheckDoctype(obj, name))
+                    if (this.CheckDoctype(targetNames, name))
                     {
                         // Rows with no same-named target keep a null value, and GetDocType skips
                         // them.
-                        foreach (object o in obj)
+                        foreach (object o in targetNames)
                         {
                             if (o.ToString().ToLower().Trim() == name.Trim().ToLower())
                             {
@@ -136,24 +136,24 @@ namespace Ufida.T.Tool.Sync
         /// </summary>
         private object[] GetAmDocType(DataTable dt)
         {
-            object[] obj = null;
+            object[] targetNames = null;
             // There is always at least one item, the leading empty string. Three target rows give
             // four items, with names at indexes 1 to 3.
             if (dt != null && dt.Rows.Count > 0)
             {
-                obj = new object[dt.Rows.Count + 1];
-                obj[0] = string.Empty;
+                targetNames = new object[dt.Rows.Count + 1];
+                targetNames[0] = string.Empty;
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    obj[i + 1] = dt.Rows[i][2];
+                    targetNames[i + 1] = dt.Rows[i][2];
                 }
             }
             else
             {
-                obj = new object[1];
-                obj[0] = string.Empty;
+                targetNames = new object[1];
+                targetNames[0] = string.Empty;
             }
-            return obj;
+            return targetNames;
         }
 
         /// <summary>
