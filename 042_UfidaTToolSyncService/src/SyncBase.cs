@@ -296,7 +296,7 @@ namespace Ufida.T.Tool.Sync.Service
         /// <returns></returns>
         public object GetDownLoadData(string keys)
         {
-            object obj = new object();
+            object data = new object();
 
             StructRemoteServicePara p = GetTasksPara(keys);
             if (p == null)
@@ -306,7 +306,7 @@ namespace Ufida.T.Tool.Sync.Service
 
             if (p.objectName == string.Empty)
             {
-                return obj;
+                return data;
             } 
 
             if (p.data == null)
@@ -315,11 +315,11 @@ namespace Ufida.T.Tool.Sync.Service
                 {
                     if (p.divCount == 0)
                     {
-                        obj = CommonHelper.UnSerializeFileToObject("UpLoadBlockFiles", p.Key);
+                        data = CommonHelper.UnSerializeFileToObject("UpLoadBlockFiles", p.Key);
                     }
                     else
                     {
-                        obj = CommonHelper.UnSerializeFileToObject("UpLoadBlockFiles", p.Key, p.divCount);
+                        data = CommonHelper.UnSerializeFileToObject("UpLoadBlockFiles", p.Key, p.divCount);
                     }
                 }
                 catch
@@ -330,10 +330,10 @@ namespace Ufida.T.Tool.Sync.Service
             }
             else
             {
-                obj = p.data;
+                data = p.data;
             }
 
-            return obj;
+            return data;
         }
 
         public object GetDownLoadData<TInterface>(string methodName)
