@@ -382,8 +382,8 @@ namespace Ufida.T.Tool.Sync.Service
         {
             IInterceptService service = ServiceFactory.getService<IInterceptService>();
             int secureLevel = 400;
-            bool flag = service.InterceptCheck(checkStr, secureLevel);
-            if (flag)
+            bool intercepted = service.InterceptCheck(checkStr, secureLevel);
+            if (intercepted)
             {
                 throw new Exception("输入参数不合法!");
             }
