@@ -290,19 +290,19 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
             cmd.CommandText = "Select count(*) From Master..sysdatabases where name=@name";
             cmd.Parameters.AddWithValue("@name", BakSystemDbInitialCatalog ?? "");
             // count(*) yields an int, so the cast holds.
-            int i = (int)cmd.ExecuteScalar();
+            int backupDbCount = (int)cmd.ExecuteScalar();
 
-            bool flag = true;
-            SqlConnection TargetDbConnection2 = new SqlConnection();
-            if (i > 0)
+            bool makeBackup = true;
+            SqlConnection backupDbConnection = new SqlConnection();
+            if (backupDbCount > 0)
             {
                 // Errors while reading the backup database are swallowed and leave the result
                 // true, so a backup is then made.
                 try
                 {
-                    OpenConn(ref TargetDbConnection2, BakSystemDbInitialCatalog);
+                    OpenConn(ref backupDbConnection, BakSystemDbInitialCatalog);
 
-                    cmd = TargetDbConnection2.CreateCommand();
+                    cmd = backupDbConnection.CreateCommand();
                     // Only SourceType "T6" has its version checked here. For other types an
                     // existing backup is overwritten without asking.
                     if (SourceType == "T6")
@@ -313,14 +313,14 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
                         if (value == LastVer)
                             //升级前要求备份，如果目标库已经存在重复备份，是否覆盖重新备份；如果选择不覆盖，则在创建新库的时候退出升级
                             if (MessageBox.Show("当前系统备份库已存在，是否覆盖重新备份？", "", MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
-                                flag = false;
+                                makeBackup = false;
                     }
                 }
                 catch
                 { }
             }
-            CloseConn(ref TargetDbConnection2);
-            return flag;
+            CloseConn(ref backupDbConnection);
+            return makeBackup;
         }
 
         /// <summary>
@@ -335,19 +335,19 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
                 return false;
             }
 
-            bool flag=true;
+            bool makeBackup=true;
 
             SqlCommand cmd = DataDbConnection.CreateCommand();
             cmd.CommandText = "Select count(*) From Master..sysdatabases where name=@name";
             cmd.Parameters.AddWithValue("@name", BakDataDbInitialCatalog ?? "");
-            int i = (int)cmd.ExecuteScalar();
-            if (i > 0)
+            int backupDbCount = (int)cmd.ExecuteScalar();
+            if (backupDbCount > 0)
             {
-                SqlConnection TargetDbConnection2 = new SqlConnection();
+                SqlConnection backupDbConnection = new SqlConnection();
                 try
                 {
-                    OpenConn(ref TargetDbConnection2, BakDataDbInitialCatalog);
-                    cmd = TargetDbConnection2.CreateCommand();
+                    OpenConn(ref backupDbConnection, BakDataDbInitialCatalog);
+                    cmd = backupDbConnection.CreateCommand();
                     string cId="";
                     string colName ="";
 
@@ -367,21 +367,21 @@ namespace Ufida.T.Tool.Upgrade.SourceVer.Service
                     // and the catch leaves the result true.
                     cmd.CommandText = "select " + colName + " from accinformation where csysid='AA'  and cId='" + cId + "'";
                     string value = (string)cmd.ExecuteScalar();
-                    CloseConn(ref TargetDbConnection2);
+                    CloseConn(ref backupDbConnection);
 
                     if (value == LastVer)
                         //升级前要求备份，如果目标库已经存在重复备份，是否覆盖重新备份；如果选择不覆盖，则在创建新库的时候退出升级
                         if (MessageBox.Show("当前帐套备份库已存在，是否覆盖重新备份？", "", MessageBoxButtons.YesNo) != System.Windows.Forms.DialogResult.Yes)
-                            flag = false;
+                            makeBackup = false;
  
                 }
                 catch
                 {
-                    CloseConn(ref TargetDbConnection2);
+                    CloseConn(ref backupDbConnection);
                 }
             }
 
-            return flag;
+            return makeBackup;
         } 
         
         /// <summary>
