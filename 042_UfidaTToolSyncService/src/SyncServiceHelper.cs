@@ -271,8 +271,7 @@ namespace Ufida.T.Tool.Sync.Service
         public byte[] GetSourceDataByService(string assemblyName, string className, string methodName, byte[] methodPara)
         {
             CheckIsLogin();
-            byte[] tmp = CommonHelper.GetSourceDataByService(assemblyName, className, methodName, methodPara);
-            return tmp;
+            return CommonHelper.GetSourceDataByService(assemblyName, className, methodName, methodPara);
         }
         /// <summary>
         /// 从tomcat服务器 调用指定dll文件中类方法 执行的结果为由dataset序列化获取相关数据文件，再序列化为字节数组返回。
@@ -288,8 +287,7 @@ namespace Ufida.T.Tool.Sync.Service
             SimulateLoginHelper.SetCallContextCuid();
 
             CheckIsLogin();
-            byte[] tmp = CommonHelper.GetSourceDataFileByService(assemblyName, className, methodName, methodPara);
-            return tmp;
+            return CommonHelper.GetSourceDataFileByService(assemblyName, className, methodName, methodPara);
         }
 
         public byte[] DownLoadBlockFile(string fileName)
@@ -299,8 +297,7 @@ namespace Ufida.T.Tool.Sync.Service
 
         public byte[] DownLoadBlockFile(string tmpPath, string fileName)
         {
-            byte[] b = CommonHelper.ReadFileToByteArry(tmpPath, fileName);
-            return b;
+            return CommonHelper.ReadFileToByteArry(tmpPath, fileName);
         }
 
         private byte[] SerializeObjectToByte(object obj)
