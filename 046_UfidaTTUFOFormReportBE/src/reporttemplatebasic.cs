@@ -408,8 +408,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             {
                 return false;
             }
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>
