@@ -335,11 +335,11 @@ namespace Ufida.T.Tool.Sync
             }
             else
             {
-                DateTime d1 = this.dt_StarTime.Value;
-                DateTime d2 = this.dt_EndTime.Value;
+                DateTime startDate = this.dt_StarTime.Value;
+                DateTime endDate = this.dt_EndTime.Value;
                 // The year is taken from the start date only. Both dates must fall within that
                 // year's periods in the target.
-                currentYear = int.Parse(d1.ToString("yyyy"));
+                currentYear = int.Parse(startDate.ToString("yyyy"));
                 aDT = aimDs.Tables[2];
                 if (aDT.Rows[0]["currentyear"].ToString() == currentYear.ToString())
                 {
@@ -354,12 +354,12 @@ namespace Ufida.T.Tool.Sync
                 DateTime minTime = TPDateTime.DBToDateTime(aDT.Rows[0]["begindate"]);
                 int rowCount = aDT.Rows.Count - 1;
                 DateTime maxTime = TPDateTime.DBToDateTime(aDT.Rows[rowCount]["enddate"]);
-                if (d1 < minTime || d1 > maxTime)
+                if (startDate < minTime || startDate > maxTime)
                 {
                     CommonHelper.WarnMessageBoxOfHasOk("选择的开始日期不正确，请重新选择！");
                     return false;
                 }
-                if (d2 < minTime || d2 > maxTime)
+                if (endDate < minTime || endDate > maxTime)
                 {
                     CommonHelper.WarnMessageBoxOfHasOk("选择的结束日期不正确，请重新选择！");
                     return false;
@@ -387,18 +387,18 @@ namespace Ufida.T.Tool.Sync
             // differs.
             if (adtCount == sdtCount)
             {
-                string v1 = string.Empty;
-                string v2 = string.Empty;
+                string aimValue = string.Empty;
+                string sourceValue = string.Empty;
                 for (int i = 0; i < adt.Rows.Count; i++)
                 {
                     if (adt.Rows[i]["Name"].ToString().Trim() == sdt.Rows[i]["Name"].ToString().Trim())
                     {
-                        v1 = adt.Rows[i]["Value"].ToString().Trim();
-                        v2 = sdt.Rows[i]["Value"].ToString().Trim();
-                        if (v1 != v2)
+                        aimValue = adt.Rows[i]["Value"].ToString().Trim();
+                        sourceValue = sdt.Rows[i]["Value"].ToString().Trim();
+                        if (aimValue != sourceValue)
                         {
                             // The source value is listed first and the target value second.
-                            sb.Append(string.Format("来源账套和目的账套的[{0}]精度分别为{1},{2} 不同;", adt.Rows[i]["Caption"].ToString(), v2, v1));
+                            sb.Append(string.Format("来源账套和目的账套的[{0}]精度分别为{1},{2} 不同;", adt.Rows[i]["Caption"].ToString(), sourceValue, aimValue));
                         }
                     }
                 }
