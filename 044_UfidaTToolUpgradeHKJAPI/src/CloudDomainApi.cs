@@ -45,10 +45,10 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 // as the message. The roles of key and message are as the code sets them.
                 string strMessage = username + "," + t + ",";
                 byte[] bsplainText = Encoding.UTF8.GetBytes(strMessage);
-                HMACSHA1 jiamihou123 = new HMACSHA1();
-                jiamihou123.Key = bsplainText;
+                HMACSHA1 hmac = new HMACSHA1();
+                hmac.Key = bsplainText;
                 byte[] bskey = Encoding.UTF8.GetBytes(key);
-                string message = Convert.ToBase64String(jiamihou123.ComputeHash(bskey));
+                string message = Convert.ToBase64String(hmac.ComputeHash(bskey));
                 StringBuilder sb = new StringBuilder();
                 byte[] bytes = Encoding.UTF8.GetBytes(message);
                 foreach (byte b in bytes)
