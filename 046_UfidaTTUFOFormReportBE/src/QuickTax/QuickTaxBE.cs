@@ -386,11 +386,11 @@ namespace Ufida.T.TUFO.FormReport.BE.QuickTax
                     }
                 }
 
-                EntData ed1 = new EntData();
-                ed1.entName = this.currentTaxDataBase["nsrmc"];
-                ed1.taxNo = this.currentTaxDataBase["nsrsbh"];
-                ed1.asTag = this.currentTaxDataBase["asTag"];
-                rtd.entData = ed1;
+                EntData entData = new EntData();
+                entData.entName = this.currentTaxDataBase["nsrmc"];
+                entData.taxNo = this.currentTaxDataBase["nsrsbh"];
+                entData.asTag = this.currentTaxDataBase["asTag"];
+                rtd.entData = entData;
             }
             catch
             {
