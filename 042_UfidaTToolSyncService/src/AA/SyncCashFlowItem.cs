@@ -212,13 +212,13 @@ namespace Ufida.T.Tool.Sync.Service.AA
         public CashFlowItemDTO SetDTO(CashFlowItemDTO ciDto)
         {
             CashFlowItemDTO resultDto = (CashFlowItemDTO)ciDto.Clone();
-            bool temp = DBNewOperate.IsTableHasData("select * from AA_CashFlowItem where code ='" + covertstr(ciDto.Code) + "'");
+            bool exists = DBNewOperate.IsTableHasData("select * from AA_CashFlowItem where code ='" + covertstr(ciDto.Code) + "'");
 
             bool bCreate = true;
 
             string oldCode = resultDto.Code;
             string oldName = resultDto.Name;
-            if (temp)
+            if (exists)
             {
                 bCreate = false;
             }
