@@ -106,21 +106,21 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 {
                     return null;
                 }
-                InventoryDTO dto2 = this.SetDTO(dto);
-                if (dto2 != null)
+                InventoryDTO targetDto = this.SetDTO(dto);
+                if (targetDto != null)
                 {
-                    if (dto2.Status == DTOStatus.New)
+                    if (targetDto.Status == DTOStatus.New)
                     {
-                        dto2 = this.Sync(dto2);
+                        targetDto = this.Sync(targetDto);
                     }
-                    if (dto2 != null)
+                    if (targetDto != null)
                     {
                         // Marked Unchanged so the caller treats it as an existing reference and
                         // does not create it again.
-                        dto2.Status = DTOStatus.Unchanged;
+                        targetDto.Status = DTOStatus.Unchanged;
                     }
                 }
-                return dto2;
+                return targetDto;
             }
         }
 
@@ -224,11 +224,11 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 this.CheckAndLogin();
                 
-                IInventoryService service2 = ServiceFactory.getService<IInventoryService>();
+                IInventoryService inventoryService = ServiceFactory.getService<IInventoryService>();
                 bool Exist = DBNewOperate.IsTableHasData("select * from AA_Inventory where code ='" + covertstr(dto.Code) + "'");
                 if (!Exist)
                 {
-                    service2.Create(dto);
+                    inventoryService.Create(dto);
                 }
                 // The cache is cleared, not trimmed, once it passes 200 entries, which keeps
                 // memory bounded at the cost of searching again later.
@@ -333,12 +333,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
                     foreach (Ufida.T.AA.DTO.InventoryDTO dto in sourcealllist)
                     {
                         itemcount++;
-                        InventoryDTO dto2 = this.SetDTO(dto);
-                        if (dto2 != null)
+                        InventoryDTO targetDto = this.SetDTO(dto);
+                        if (targetDto != null)
                         {
-                            if (dto2.Status == DTOStatus.New)
+                            if (targetDto.Status == DTOStatus.New)
                             {
-                                this.Sync(dto2);
+                                this.Sync(targetDto);
                             }
                         }
                     }
@@ -349,12 +349,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             foreach (Ufida.T.AA.DTO.InventoryDTO dto in new List<InventoryDTO>(errlist))
             {
                 itemcount++;
-                InventoryDTO dto2 = this.SetDTO(dto);
-                if (dto2 != null)
+                InventoryDTO targetDto = this.SetDTO(dto);
+                if (targetDto != null)
                 {
-                    if (dto2.Status == DTOStatus.New)
+                    if (targetDto.Status == DTOStatus.New)
                     {
-                        this.Sync(dto2);
+                        this.Sync(targetDto);
                     }
                 }
             }
