@@ -158,11 +158,11 @@ namespace Ufida.T.Tool.Sync.Service.AA
         {
             try
             {
-                IInventoryClassService service2 = ServiceFactory.getService<IInventoryClassService>();
+                IInventoryClassService inventoryClassService = ServiceFactory.getService<IInventoryClassService>();
                 bool isExist = DBNewOperate.IsTableHasData("select * from AA_InventoryClass where code ='" + covertstr(dto.Code) + "'");
                 if (!isExist)
                 {
-                    service2.Create(dto);
+                    inventoryClassService.Create(dto);
                 }
                 this.syncSucessCount++;
                 Logs.InvClsSucCount++;
@@ -229,12 +229,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 foreach (Ufida.T.AA.DTO.InventoryClassDTO dto in sourcealllist)
                 {
-                    Ufida.T.AA.DTO.InventoryClassDTO dto2 = this.SetDTO(dto);
-                    if (dto2 != null)
+                    Ufida.T.AA.DTO.InventoryClassDTO targetDto = this.SetDTO(dto);
+                    if (targetDto != null)
                     {
-                        if (dto2.Status == DTOStatus.New)
+                        if (targetDto.Status == DTOStatus.New)
                         {
-                            this.Sync(dto2);
+                            this.Sync(targetDto);
                         }
 
                     }
