@@ -260,14 +260,14 @@ where optiontype = 1  and idEnablePeriod is not null and  ( Name='Ledger'  or Na
         public bool CheckUserCanReadDoc(string actorid)
         {
             string id = string.Empty;
-            bool b = false;
+            bool canRead = false;
             DataTable tb = DBNewOperate.FindNewTable(string.Format("select id from eap_user where name='{0}' or email='{0}' or mobile='{0}'",SqlText(actorid)));
             if (tb!=null && tb.Rows.Count>0)
             {
                 id = tb.Rows[0]["id"].ToString();
-                b = functionAuthService.IsHasHoldFunctionAuth(id,"GL0101", "Read");
+                canRead = functionAuthService.IsHasHoldFunctionAuth(id,"GL0101", "Read");
             }
-            return b;
+            return canRead;
         }
 
         /// <summary>
@@ -278,14 +278,14 @@ where optiontype = 1  and idEnablePeriod is not null and  ( Name='Ledger'  or Na
         public bool CheckUserCanAddDoc(string actorid)
         {
             string id = string.Empty;
-            bool b = false;
+            bool canAdd = false;
             DataTable tb = DBNewOperate.FindNewTable(string.Format("select id from eap_user where name='{0}' or email='{0}' or mobile='{0}'", SqlText(actorid)));
             if (tb != null && tb.Rows.Count > 0)
             {
                  id = tb.Rows[0]["id"].ToString();
-                b = functionAuthService.IsHasHoldFunctionAuth(id, "GL0101", "Add");
+                canAdd = functionAuthService.IsHasHoldFunctionAuth(id, "GL0101", "Add");
             }
-            return b;
+            return canAdd;
         }
 
         /// <summary>
