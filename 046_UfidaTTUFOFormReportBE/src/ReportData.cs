@@ -1108,8 +1108,8 @@ namespace Ufida.T.TUFO.FormReport.BE
         private Dictionary<string, string> CreateDataDict(DataTable table)
         {
             Dictionary<string, string> tempDict = new Dictionary<string, string>();
-            string x = string.Empty;
-            string y = string.Empty;
+            string cellKey = string.Empty;
+            string cellValue = string.Empty;
             DataRow[] rows = table.Select(" row='0' ");
             int maxRow = 0;
             try
@@ -1126,14 +1126,14 @@ namespace Ufida.T.TUFO.FormReport.BE
                 {
                     if (rows[i][2].ToString().Length > 0)
                     {
-                        x = rows[i][2].ToString() + j.ToString();
+                        cellKey = rows[i][2].ToString() + j.ToString();
                         DataRow[] cols = table.Select(" row='" + j.ToString() + "' and col='" + i.ToString() + "'");
                         if (cols.Length != 0)
                         {
-                            y = cols[0][2].ToString();
-                            if (!tempDict.ContainsKey(x))
+                            cellValue = cols[0][2].ToString();
+                            if (!tempDict.ContainsKey(cellKey))
                             {
-                                tempDict.Add(x, y);
+                                tempDict.Add(cellKey, cellValue);
                             }
                         }
                     }
@@ -1145,8 +1145,8 @@ namespace Ufida.T.TUFO.FormReport.BE
         private Dictionary<string, string> CreateDataDict_SZ(DataTable table)
         {
             Dictionary<string, string> tempDict = new Dictionary<string, string>();
-            string x = string.Empty;
-            string y = string.Empty;
+            string cellKey = string.Empty;
+            string cellValue = string.Empty;
             DataRow[] rows = table.Select(" row='0' ");
             int maxRow = 0;
             try
@@ -1163,14 +1163,14 @@ namespace Ufida.T.TUFO.FormReport.BE
                 {
                     if (rows[i][2].ToString().Length > 0)
                     {
-                        x = j.ToString() + "," + i.ToString();
+                        cellKey = j.ToString() + "," + i.ToString();
                         DataRow[] cols = table.Select(" row='" + j.ToString() + "' and col='" + i.ToString() + "'");
                         if (cols.Length != 0)
                         {
-                            y = cols[0][2].ToString();
-                            if (!tempDict.ContainsKey(x))
+                            cellValue = cols[0][2].ToString();
+                            if (!tempDict.ContainsKey(cellKey))
                             {
-                                tempDict.Add(x, y);
+                                tempDict.Add(cellKey, cellValue);
                             }
                         }
                     }
