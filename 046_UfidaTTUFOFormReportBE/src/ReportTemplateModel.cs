@@ -28,7 +28,6 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// </summary>
         private static string GetSelectSqlMain()
         {
-            string str = string.Empty;
             StringBuilder stb = new StringBuilder();
 
             stb.Append(" Select ");
