@@ -132,14 +132,14 @@ namespace Ufida.T.TUFO.FormReport.BE
 
                 try
                 {
-                    string s = string.Empty;
+                    string sql = string.Empty;
                     DBSession cmd = Command;
                     cmd.beginTransaction();
                     foreach (ReportTemplateModelDTO item in modelList)
                     {
-                        s = SqlStringHelper(BEOperateType.Create, item);
+                        sql = SqlStringHelper(BEOperateType.Create, item);
                         SqlParameter[] _SqlParameters = CreateSqlParameter(item);
-                        i = cmd.executeNonQuery(s, _SqlParameters);
+                        i = cmd.executeNonQuery(sql, _SqlParameters);
                         // Each insert must touch at least one row; the first that does not rolls
                         // the whole batch back and leaves i at -1 so no cache update follows.
                         if (i < 1)
@@ -329,7 +329,7 @@ namespace Ufida.T.TUFO.FormReport.BE
         /// <returns></returns>
         public static string SqlStringHelper(BEOperateType _BEOperateType, ReportTemplateModelDTO _ReportTemplateModelDTO)
         {
-            string str = string.Empty;
+            string sql = string.Empty;
             StringBuilder stb = new StringBuilder();
             switch (_BEOperateType)
             {
@@ -369,7 +369,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     stb.Append("@SheetName");
                     stb.Append(" ) ");
 
-                    str = stb.ToString();
+                    sql = stb.ToString();
 
                     break;
 
@@ -415,7 +415,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     stb.Append("Sheet");
                     stb.Append("=");
                     stb.Append(_ReportTemplateModelDTO.Sheet);
-                    str = stb.ToString();
+                    sql = stb.ToString();
                     break;
 
                 // Delete and unknown types return an empty string here; the object-ID overload
@@ -424,7 +424,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 default:
                     break;
             }
-            return str;
+            return sql;
         }
 
         /// <summary>
