@@ -278,7 +278,6 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// </summary>
         public string GetLogString()
         {
-            string str = string.Empty;
             StringBuilder sb = new StringBuilder();
             sb.Append(" 同步部门成功，总共" + (Logs.DeptSucCount + Logs.DeptFailCount) + "条部门")
                 .Append("， 同步成功" + Logs.DeptSucCount.ToString() + "条部门");

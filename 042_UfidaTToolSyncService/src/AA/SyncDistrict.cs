@@ -263,7 +263,6 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         public string GetLogString()
         {
-            string str = string.Empty;
             StringBuilder sb = new StringBuilder();
             // The totals come only from this instance's counters.
             sb.Append(" 同步地区成功，总共" + (syncFailCount + syncSucessCount) + "条地区")

@@ -189,7 +189,6 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         public string GetLogString()
         {
-            string str = string.Empty;
             StringBuilder sb = new StringBuilder();
             sb.Append(" 同步票据用途成功，总共" + targetlist.Count + "条票据用途")
                 .Append("， 同步成功" + syncSucessCount.ToString() + "条票据用途");
