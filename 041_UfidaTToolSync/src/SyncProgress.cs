@@ -118,10 +118,10 @@ namespace Ufida.T.Tool.Sync
         /// <param name="tasks"></param>
         private void ShowMessage(List<TaskParameter> tasks)
         {
-            string str = string.Empty;
+            string shortName = string.Empty;
             foreach (TaskParameter message in tasks)
             {
-                str = GetShortName(message.Name);
+                shortName = GetShortName(message.Name);
                 try
                 {
                     if (message.Name.IndexOf("同步完成，谢谢使用") != -1)
@@ -149,10 +149,10 @@ namespace Ufida.T.Tool.Sync
                     {
                         if (frist)
                         {
-                            if (!CheckHaveMessage(htMessage, str))
+                            if (!CheckHaveMessage(htMessage, shortName))
                             {
                                 listBox1.Items.Add(message.Name);
-                                htMessage.Add(str, str);
+                                htMessage.Add(shortName, shortName);
                                 frist = false;
                             }                            
                         }
@@ -166,19 +166,19 @@ namespace Ufida.T.Tool.Sync
                         // timestamp. Later, a new message removes the last preprocessing line and appends at the end.
                         if (listBox1.Items.Count == 1)
                         {
-                            if (!CheckHaveMessage(htMessage, str))
+                            if (!CheckHaveMessage(htMessage, shortName))
                             {
                                 listBox1.Items.Add(DateTime.Now.ToString() + " " + message.Name);
-                                htMessage.Add(str, str);
+                                htMessage.Add(shortName, shortName);
                             }
                         }
                         else
                         {
-                            if (!CheckHaveMessage(htMessage, str))
+                            if (!CheckHaveMessage(htMessage, shortName))
                             {
                                 RemovePreprocessLine();
                                 listBox1.Items.Add(message.Name);
-                                htMessage.Add(str, str);
+                                htMessage.Add(shortName, shortName);
                             }
                         }
                     }
@@ -194,10 +194,10 @@ namespace Ufida.T.Tool.Sync
                             
                             bz = false;
                         }
-                        if (!CheckHaveMessage(htMessage, str))
+                        if (!CheckHaveMessage(htMessage, shortName))
                         {
                             listBox1.Items.Add(message.Name);
-                            htMessage.Add(str, str);
+                            htMessage.Add(shortName, shortName);
                         }
                     }
                     listBox1.SelectedIndex = listBox1.Items.Count - 1;
@@ -255,20 +255,20 @@ namespace Ufida.T.Tool.Sync
             //将获取到的任务添加到下载任务列表中
             for (int i = 0; i < tasks.Count; i++)
             {
-                string str = string.Empty;
+                string functionName = string.Empty;
                 if (tasks[i].Caption.Contains("-凭证"))//下载原帐套时，细分如下：期间，业务受控，其他，下载时并不是已选功能中的凭证而发出需要下载凭证的请求，因此此处修改为授权功能
                 {
-                    str = "凭证";                    
+                    functionName = "凭证";                    
                 }
                 else
                 {
-                    str = tasks[i].Caption;
+                    functionName = tasks[i].Caption;
                 }
                 if (ContextManager.FunctionSelection == null)
                 {
                     myDownLoadTasks.AddTask(tasks[i]);
                 }
-                else if (ContextManager.FunctionSelection.Contains(str))
+                else if (ContextManager.FunctionSelection.Contains(functionName))
                 {
                     myDownLoadTasks.AddTask(tasks[i]);
                 }                
@@ -296,14 +296,14 @@ namespace Ufida.T.Tool.Sync
             //将获取到的任务添加到上传任务中
             for (int i = 0; i < downLoadFiles.Count; i++)
             {
-                string str = string.Empty;
+                string functionName = string.Empty;
                 if (downLoadFiles[i].Caption.Contains("-凭证"))
                 {
-                    str = "凭证";
+                    functionName = "凭证";
                 }
                 else
                 {
-                    str = downLoadFiles[i].Caption;
+                    functionName = downLoadFiles[i].Caption;
                 }
                 // The selection is read again here, so a Ctrl+H change during download alters
                 // which downloaded files are uploaded.
@@ -311,7 +311,7 @@ namespace Ufida.T.Tool.Sync
                 {
                     myUpLoadTasks.AddTask(downLoadFiles[i]);                                   
                 }
-                else if (ContextManager.FunctionSelection.Contains(str))
+                else if (ContextManager.FunctionSelection.Contains(functionName))
                 {
                     myUpLoadTasks.AddTask(downLoadFiles[i]);
                 }                  
