@@ -127,16 +127,16 @@ namespace Ufida.T.Tool.Sync.Service
         /// <returns></returns>
         public static string FindANewCode(string tableName, string oldCode)
         {
-            string str = oldCode;
+            string newCode = oldCode;
             for (int i = 1; i < 1000; i++)
             {
-                str = oldCode + i.ToString();
-                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where code ='" + EscapeSqlValue(str) + "'"))
+                newCode = oldCode + i.ToString();
+                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where code ='" + EscapeSqlValue(newCode) + "'"))
                 {
                     break;
                 }
             }
-            return str;
+            return newCode;
         }
 
         /// <summary>
@@ -147,16 +147,16 @@ namespace Ufida.T.Tool.Sync.Service
         /// <returns></returns>
         public static string FindANewName(string tableName, string oldName)
         {
-            string str = oldName;
+            string newName = oldName;
             for (int i = 1; i < 1000; i++)
             {
-                str = oldName + i.ToString();
-                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where name ='" + EscapeSqlValue(str) + "'"))
+                newName = oldName + i.ToString();
+                if (!DBNewOperate.IsTableHasData("select top 1 1 from " + tableName + " where name ='" + EscapeSqlValue(newName) + "'"))
                 {
                     break;
                 }
             }
-            return str;
+            return newName;
         }
 
 
