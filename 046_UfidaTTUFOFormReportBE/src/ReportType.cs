@@ -1155,8 +1155,8 @@ namespace Ufida.T.TUFO.FormReport.BE
                     tempId = _ReportTypeDTO.TypeID;
                 }
             }
-            int temp = parentDTO.TypeLevel + _TypeDTODict.Count;
-            if ( temp >= 5)
+            int depth = parentDTO.TypeLevel + _TypeDTODict.Count;
+            if ( depth >= 5)
             {
                 return false;
             }
