@@ -32,28 +32,28 @@ namespace Ufida.T.Tool.SM.DBConfig
         private static void InitDictionary()
         {
 
-            ILog tmpLog = LogManager.GetLogger("ResourceUtil Class ");
+            ILog log = LogManager.GetLogger("ResourceUtil Class ");
 
-            tmpLog.Info("InitDictionary() Begin");
+            log.Info("InitDictionary() Begin");
 
             dic = new Dictionary<string, string>();
 
-            string tempPath = Application.StartupPath + @"\SetupToolResource.resx";
+            string resxPath = Application.StartupPath + @"\SetupToolResource.resx";
 
-            tmpLog.Info("InitDictionary Path:" + tempPath);
+            log.Info("InitDictionary Path:" + resxPath);
 
-            using (ResXResourceReader rsxr = new ResXResourceReader(tempPath))
+            using (ResXResourceReader reader = new ResXResourceReader(resxPath))
             {
 
-            IDictionaryEnumerator tmpIDic = rsxr.GetEnumerator();
+            IDictionaryEnumerator entries = reader.GetEnumerator();
 
-            while (tmpIDic.MoveNext())
+            while (entries.MoveNext())
 
             {
 
-                string key = tmpIDic.Key.ToString();
+                string key = entries.Key.ToString();
 
-                string value = tmpIDic.Value.ToString();
+                string value = entries.Value.ToString();
 
                 // Add throws on a duplicate key.
                 dic.Add(key, value);
@@ -64,7 +64,7 @@ namespace Ufida.T.Tool.SM.DBConfig
 
             }
 
-            tmpLog.Info("InitDictionary() End");
+            log.Info("InitDictionary() End");
 
         }
 
