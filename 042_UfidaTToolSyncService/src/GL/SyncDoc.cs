@@ -592,7 +592,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
             if (tgCodes.Keys.Count == 0 || sdCodes.Keys.Count == 0)
                 return dict;
 
-            StringBuilder tmpSb = new StringBuilder();
+            StringBuilder unmatchedCodes = new StringBuilder();
             foreach (string countCode in sdCodes.Keys)
             {
                 // A source account absent from the target excludes its vouchers only in the "same
@@ -602,7 +602,7 @@ namespace Ufida.T.Tool.Sync.Service.GL
                         if (ContextManager.syncConfigInfo.AA.AASyncRange == AARange.SdSameAsTarget)
                         {
                             dict.Add(sdCodes[countCode].ID, sdCodes[countCode].Code);
-                            tmpSb.Append(sdCodes[countCode].Code + "  ");
+                            unmatchedCodes.Append(sdCodes[countCode].Code + "  ");
                         }
                     continue;
                 }
@@ -637,13 +637,13 @@ namespace Ufida.T.Tool.Sync.Service.GL
                         )
                     {
                         dict.Add(sdCodes[countCode].ID, sdCodes[countCode].Code);
-                        tmpSb.Append(sdCodes[countCode].Code + "  ");
+                        unmatchedCodes.Append(sdCodes[countCode].Code + "  ");
                         continue;
                     }
                 }
             }
-            if (tmpSb.Length > 0)
-                Logs.WriteLog("来源与目的账套不相匹配的科目：" + tmpSb.ToString(), LogLevel.Warn);
+            if (unmatchedCodes.Length > 0)
+                Logs.WriteLog("来源与目的账套不相匹配的科目：" + unmatchedCodes.ToString(), LogLevel.Warn);
             return dict;
         }
         #endregion
