@@ -288,22 +288,22 @@ namespace Ufida.T.Tool.Sync.Service.AA
             }
             else
             {
-                IList tempList = null;
+                IList sameNameUnits = null;
                 if (null == unDto.IdunitGroup)
                 {
                     if (hasData)
                     {
-                        tempList = service.FindList("*", "name ='" + covertstr(unDto.Name) + "' and idunitgroup is null");
+                        sameNameUnits = service.FindList("*", "name ='" + covertstr(unDto.Name) + "' and idunitgroup is null");
                     }
                 }
                 else
                 {
                     if (hasData)
                     {
-                        tempList = service.FindList("*", "name ='" + covertstr(unDto.Name) + "' and unitgroup.name ='" + covertstr(unDto.UnitGroup.Name) + "'");
+                        sameNameUnits = service.FindList("*", "name ='" + covertstr(unDto.Name) + "' and unitgroup.name ='" + covertstr(unDto.UnitGroup.Name) + "'");
                     }
                 }
-                foreach (UnitDTO item in tempList)
+                foreach (UnitDTO item in sameNameUnits)
                 {
                     dto = item.Clone() as UnitDTO;
                     break;

@@ -256,12 +256,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
             else
             {
-                IList tempList = null;
+                IList sameNameGroups = null;
                 if (hasData)
                 {
-                    tempList = service.FindList("*", "Name ='" + covertstr(ugDto.Name) + "'");
+                    sameNameGroups = service.FindList("*", "Name ='" + covertstr(ugDto.Name) + "'");
                 }
-                foreach (UnitGroupDTO item in tempList)
+                foreach (UnitGroupDTO item in sameNameGroups)
                 {
                     dto = item.Clone() as UnitGroupDTO;
                 }
