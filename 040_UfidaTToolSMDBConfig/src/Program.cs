@@ -197,7 +197,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             {
                 // The Constants instance is created before Constants.dbInfo is read, which may be
                 // what fills the static dbInfo.
-                Constants constarts = new Constants();
+                Constants constants = new Constants();
                 string initDbPassword = Constants.dbInfo.Password;// 初始化的数据库密码
                 DBSqlCmdUtil dbSqlCmdUtil = new DBSqlCmdUtil();
                 // Without a working trusted login the login cannot be created, so setup is
