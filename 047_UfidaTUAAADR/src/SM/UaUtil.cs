@@ -19,35 +19,35 @@ namespace Ufida.T.UA.AA.DR.SM
 
             //动态加载
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string[] strArray = { "Member", "MemberType", "Store" ,"MemberBatchAdd"};
+            string[] suffixes = { "Member", "MemberType", "Store" ,"MemberBatchAdd"};
             
-            object[] array = { para };
+            object[] ctorArgs = { para };
             if (para == null)
             {
                 // A null para means the parameterless constructor is used instead of passing a
                 // one-element array holding null.
-                array = null;
+                ctorArgs = null;
             }
 
-            foreach (var item in strArray)
+            foreach (var suffix in suffixes)
             {
                 // Looks up types named by the convention "<caller full name>For<suffix>" in this
                 // assembly only; missing types are skipped.
-                Type type = assembly.GetType(common + "For" + item);
+                Type type = assembly.GetType(common + "For" + suffix);
                 if (type != null)
                 {
 
-                    Object obj = null;
+                    Object instance = null;
                     try
                     {
-                        if (array == null)
+                        if (ctorArgs == null)
                         {
-                            obj = Activator.CreateInstance(type);
+                            instance = Activator.CreateInstance(type);
 
                         }
                         else
                         {
-                            obj = Activator.CreateInstance(type, array);
+                            instance = Activator.CreateInstance(type, ctorArgs);
                         }
 
                     }
@@ -55,9 +55,9 @@ namespace Ufida.T.UA.AA.DR.SM
                     {
 
                     }
-                    if (obj != null)
+                    if (instance != null)
                     {
-                        list.Add(obj);
+                        list.Add(instance);
                     }
                 }
 
