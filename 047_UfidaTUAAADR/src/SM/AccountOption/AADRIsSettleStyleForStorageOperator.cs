@@ -25,10 +25,10 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
 
         private void DeleteStorageSettleStyle()
         {
-            string obj = Ufida.T.BAP.BusinessApplication.SM.AlterMetaData.MetaDataProcessor.GetProperty("ME", "IsSettleStyleForStorage");
+            string isSettleStyleForStorage = Ufida.T.BAP.BusinessApplication.SM.AlterMetaData.MetaDataProcessor.GetProperty("ME", "IsSettleStyleForStorage");
             // Deletion happens only when the ME option reads "0". The delete log is written before
             // the rows are deleted, for all rows.
-            if (obj == "0")
+            if (isSettleStyleForStorage == "0")
             {
                 //清除删除日志
                 iClearDelLogTable.AddObjectDeleteLog("AA_DR_Store_StorageSettleStyle", " and 1=1 ");
