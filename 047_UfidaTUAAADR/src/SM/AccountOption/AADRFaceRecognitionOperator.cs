@@ -46,18 +46,18 @@ namespace Ufida.T.UA.AA.DR.SM.AccountOption
 
                 if (ex is BusinessException)
                 {
-                    BusinessException ex1 = ex as BusinessException;
-                    if (!string.IsNullOrEmpty(ex1.OperatingValue))
+                    BusinessException businessException = ex as BusinessException;
+                    if (!string.IsNullOrEmpty(businessException.OperatingValue))
                     {
-                        newEx.OperatingValue = ex1.OperatingValue;
+                        newEx.OperatingValue = businessException.OperatingValue;
                     }
-                    else if (ex1.ErrorCode.Contains("_"))
+                    else if (businessException.ErrorCode.Contains("_"))
                     {
-                        newEx.OperatingValue = ResourceHelper.GetResourceValue(ex1.ErrorCode.Split('_')[0], ex1.ErrorCode);
+                        newEx.OperatingValue = ResourceHelper.GetResourceValue(businessException.ErrorCode.Split('_')[0], businessException.ErrorCode);
                     }
                     else
                     {
-                        newEx.OperatingValue = ex1.Message;
+                        newEx.OperatingValue = businessException.Message;
                     }
                 }
                 else
