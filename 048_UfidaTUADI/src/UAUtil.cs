@@ -27,21 +27,21 @@ namespace Ufida.T.UA.DI
                 args = null;
             }
             // The order of the returned list follows voucherNames.
-            foreach (var critem in voucherNames)
+            foreach (var voucherName in voucherNames)
             {
-                var ot = assembly.GetType(common+"For"+critem);
-                if(ot!=null)
+                var type = assembly.GetType(common+"For"+voucherName);
+                if(type!=null)
                 {
                     object operatorObj = null;
                     try
                     {
                         if (args == null)
                         {
-                            operatorObj = Activator.CreateInstance(ot);
+                            operatorObj = Activator.CreateInstance(type);
                         }
                         else
                         {
-                            operatorObj = Activator.CreateInstance(ot, args);
+                            operatorObj = Activator.CreateInstance(type, args);
                         }
                     }
                     catch (Exception)
