@@ -78,12 +78,12 @@ namespace Ufida.T.UA.DI.Common
         {
             foreach (DTO dto in details)
             {
-                object obj = dto.GetDynamicFieldValue(SCMEnum.DynamicPrimaryCode);
-                object obj2 = dto.GetDynamicFieldValue(SCMEnum.DynamicSecondaryCode);
-                string primaryCode = obj == null ? string.Empty : obj.ToString();
+                object primaryCodeValue = dto.GetDynamicFieldValue(SCMEnum.DynamicPrimaryCode);
+                object secondaryCodeValue = dto.GetDynamicFieldValue(SCMEnum.DynamicSecondaryCode);
+                string primaryCode = primaryCodeValue == null ? string.Empty : primaryCodeValue.ToString();
                 // A secondary code adds a suffix, e.g. primary "0003" with secondary 2 gives
                 // "0003-2"; without one the primary code stands alone.
-                string secondaryCode = obj2 == null ? string.Empty : string.Format("-{0}", obj2);
+                string secondaryCode = secondaryCodeValue == null ? string.Empty : string.Format("-{0}", secondaryCodeValue);
                 string code = string.Format("{0}{1}", primaryCode, secondaryCode);
                 dto.Code = code;
             }
