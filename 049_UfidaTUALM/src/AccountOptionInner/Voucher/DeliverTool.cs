@@ -219,8 +219,8 @@ namespace Ufida.T.UA.LM.AccountOptionInner.Voucher
                                   AND i.Code = '04';";
             // When mark-delivery is on, item 04 gets IsDeleted=0 and is shown; when it is off, it
             // gets 1 and is hidden.
-            var val = Ufida.T.SCM.Base.SCMOption.IsMarkDeliveryInUse ? 0 : 1;
-            var sql = string.Format(sqlTemplate,val);
+            var isDeleted = Ufida.T.SCM.Base.SCMOption.IsMarkDeliveryInUse ? 0 : 1;
+            var sql = string.Format(sqlTemplate,isDeleted);
             var session = Ufida.T.EAP.Dal.DBSessionFactory.getDBSession();
             session.executeNonQuery(sql);
             session.close();
