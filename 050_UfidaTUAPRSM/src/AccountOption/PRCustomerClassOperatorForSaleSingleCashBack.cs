@@ -18,21 +18,21 @@ namespace Ufida.T.UA.PR.SM.AccountOption
             o.EnumItemVisibleByIDParaList.Add(paraEnum);
 
             //如果启用经销商分级
-            string str
+            string classifiedSql
                 = @"update Eap_EnumItem set CustomUse=0 where id='2106'";
 
             //否则
-            string str2 =
+            string unclassifiedSql =
                 @"update Eap_EnumItem set CustomUse=1 where id='2106'";
             // Enum item 2106 gets CustomUse 0 when partners are classified and 1 otherwise,
             // decided when the object is built.
             if (BusinessContext.Current.AccountInfo.HasPartnerClassified)
             {
-                o.SetOptionOperatorSql(str);
+                o.SetOptionOperatorSql(classifiedSql);
             }
             else
             {
-                o.SetOptionOperatorSql(str2);
+                o.SetOptionOperatorSql(unclassifiedSql);
             }
         }
     }
