@@ -14,8 +14,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
     {
       // Child results are ignored; any rejection has to come as an exception, because this method
       // always returns true.
-      foreach (object obj in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object)null))
-        (obj as IOptionValidator).Validate(accInformationDto, dataStatus);
+      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object)null))
+        (child as IOptionValidator).Validate(accInformationDto, dataStatus);
       return true;
     }
   }

@@ -15,8 +15,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // validators run.
       if (!this.VaildateVoucher("SalesPromotionDTO"))
         return false;
-      foreach (object obj in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object) null))
-        (obj as IOptionValidator).Validate(accInformationDto, dataStatus);
+      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object) null))
+        (child as IOptionValidator).Validate(accInformationDto, dataStatus);
       return true;
     }
 

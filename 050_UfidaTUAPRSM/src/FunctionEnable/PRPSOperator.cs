@@ -24,8 +24,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // The base step runs first, then the children in list order; a child that is not an
       // AbstractOperator throws here.
       base.Operate(accountInfoDTO, dataStatus);
-      foreach (object obj in (IEnumerable<object>) this.list)
-        (obj as AbstractOperator).Operate(accountInfoDTO, dataStatus);
+      foreach (object child in (IEnumerable<object>) this.list)
+        (child as AbstractOperator).Operate(accountInfoDTO, dataStatus);
       IUser user = TPContext.Current.User;
       // Without a current user there is no data source, so the privilege cache is left as it is.
       if (user == null)

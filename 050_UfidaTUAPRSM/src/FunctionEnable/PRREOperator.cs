@@ -15,9 +15,9 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // The retail visible list is set before the base step, which may depend on it.
       base.SetVisibleListForRetailBase();
       base.Operate(accountInfoDTO, dataStatus);
-      foreach (object obj in (IEnumerable<object>) this.list)
+      foreach (object child in (IEnumerable<object>) this.list)
       {
-        PRREBaseOperator prreBaseOperator = obj as PRREBaseOperator;
+        PRREBaseOperator prreBaseOperator = child as PRREBaseOperator;
         // Children copy the parent's flags so that every one of them sees the same re-enable
         // state.
         prreBaseOperator.isNewReEnable = this.isNewReEnable;

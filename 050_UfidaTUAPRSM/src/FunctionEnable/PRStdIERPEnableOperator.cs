@@ -21,8 +21,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
     public override void Operate(AccInformationDTO accountInfoDTO, BAP.Base.SM.Interface.DataStatus dataStatus)
     {
       base.Operate(accountInfoDTO, dataStatus);
-      foreach (object obj in (IEnumerable<object>) this.list)
-        (obj as AbstractOperator).Operate(accountInfoDTO, dataStatus);
+      foreach (object child in (IEnumerable<object>) this.list)
+        (child as AbstractOperator).Operate(accountInfoDTO, dataStatus);
       Ufida.T.EAP.DataStruct.Context.IUser user = TPContext.Current.User;
       // The cache is only cleared for the current user's data source; without a user the method
       // stops here.
