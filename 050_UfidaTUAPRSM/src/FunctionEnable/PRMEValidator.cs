@@ -14,7 +14,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
     {
       // Child results are ignored; any rejection has to come as an exception, because this method
       // always returns true.
-      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object)null))
+      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, null))
         (child as IOptionValidator).Validate(accInformationDto, dataStatus);
       return true;
     }

@@ -15,7 +15,7 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // validators run.
       if (!this.VaildateVoucher("SalesPromotionDTO"))
         return false;
-      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, (object) null))
+      foreach (object child in (IEnumerable<object>) UaUtil.SMUtil(this.GetType().FullName, null))
         (child as IOptionValidator).Validate(accInformationDto, dataStatus);
       return true;
     }
