@@ -504,11 +504,11 @@ namespace Ufida.T.UIP.Util
 			// rate gives null. A zero rate in the division branch throws DivideByZeroException.
 			if (calcType == "positive")
 			{
-				return amount / (decimal?) exchangeRate;
+				return amount / exchangeRate;
 			}
 			else
 			{
-				return amount * (decimal?)exchangeRate;
+				return amount * exchangeRate;
 			}
 		}
 		/// <summary>
@@ -522,11 +522,11 @@ namespace Ufida.T.UIP.Util
 			// 6.5 turns 100 foreign into 650 local.
 			if (calcType == "positive")
 			{
-				return origAmount * (decimal?)exchangeRate;
+				return origAmount * exchangeRate;
 			}
 			else
 			{
-				return origAmount / (decimal?)exchangeRate;
+				return origAmount / exchangeRate;
 			}
 		}
 		/// <summary>

@@ -61,7 +61,7 @@ namespace Ufida.T.UIP.Util
             // is not a UserInfo, user is null and the method throws.
             UserInfo user = HttpContext.Current.User as UserInfo;
             String str = String.Empty;
-            string PrintDate = (string)GetGlobalResourceObject("UA", "UAListPrintPrintDate");
+            string PrintDate = GetGlobalResourceObject("UA", "UAListPrintPrintDate");
              
                 // The print date is the user's login date, not the time of printing, shown in the
                 // date-only style.
@@ -72,14 +72,14 @@ namespace Ufida.T.UIP.Util
             // The runs of spaces keep the footer parts apart on one printed line. The text after
             // the last part keeps the trailing spacing the same either way.
             str += "                         ";
-            string PrintPerson = (string)GetGlobalResourceObject("UA", "UAListPrintPrintPerson");
+            string PrintPerson = GetGlobalResourceObject("UA", "UAListPrintPrintPerson");
              
                 str += PrintPerson + ":" + user.PersonName;
                
         
            
             str += "                        ";
-            string UnitName = (string)GetGlobalResourceObject("UA", "UAListPrintUnitName");
+            string UnitName = GetGlobalResourceObject("UA", "UAListPrintUnitName");
              
             AccountHandler accountHandlerService = new AccountHandler();
             // Only the first entry of the attach info is used, as the company name. An empty

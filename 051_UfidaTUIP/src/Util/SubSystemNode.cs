@@ -13,8 +13,8 @@ namespace Ufida.T.UIP.Util
         public SubSystemNode(TongNode _root, XmlNode currentNode)
             : base(_root, currentNode.Attributes["name"].Value)
         {
-            this.interfaceAssemblyName = (string)currentNode.Attributes["interface"].Value;
-            this.dtoAssemblyName = (string)currentNode.Attributes["dto"].Value;
+            this.interfaceAssemblyName = currentNode.Attributes["interface"].Value;
+            this.dtoAssemblyName = currentNode.Attributes["dto"].Value;
             this.BuildModule(currentNode);
         }
 
