@@ -32,11 +32,11 @@ namespace Ufida.T.UIP.ForcastWarning
             {
                 // The argument array must match the configured method's parameter list (two
                 // values). Otherwise Invoke throws.
-                object[] objArray1 = new object[] { "", orderByClause };
-                object obj2 = method.Invoke(ServiceFactory.getService(method.DeclaringType), objArray1);
-                if (obj2 is UFTable)
+                object[] args = new object[] { "", orderByClause };
+                object data = method.Invoke(ServiceFactory.getService(method.DeclaringType), args);
+                if (data is UFTable)
                 {
-                    return (UFTable)obj2;
+                    return (UFTable)data;
                 }
             }
             return null;
