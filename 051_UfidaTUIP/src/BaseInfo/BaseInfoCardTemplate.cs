@@ -879,8 +879,8 @@ namespace Ufida.T.UIP.BaseInfo
         internal object InvokeMethod(String name, Object[] param)
         {            
             MethodInfo method = interfaceType.GetMethod(name);
-            object obj = ServiceFactory.getService<I>();
-            return method.Invoke(obj, param);
+            object service = ServiceFactory.getService<I>();
+            return method.Invoke(service, param);
         }
 
         #region 本来是公开接口，但由于泛型，不能使用动态代理调用
