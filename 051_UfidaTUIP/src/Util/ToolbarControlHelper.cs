@@ -20,16 +20,16 @@ namespace Ufida.T.UIP.Util
         /// <param name="btnId"></param>
         public static void HidePopupToolbarItems(WebVoucher voucher, string btnId)
         {
-            string[] arrays = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] buttonIds = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (string item in arrays)
+            foreach (string buttonId in buttonIds)
             {
                 foreach (TongGrid grid in voucher.Grids)
                 {
 
                     foreach (HtmlInputButton button in grid.Buttons)
                     {
-                        if (button.ID == item)
+                        if (button.ID == buttonId)
                         {
                             button.Visible = false;
                         }
@@ -46,13 +46,13 @@ namespace Ufida.T.UIP.Util
         /// <param name="btnId"></param>
         public static void HidePopupToolbarItems(TongGrid grid, string btnId)
         {
-            string[] arrays = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] buttonIds = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (string item in arrays)
+            foreach (string buttonId in buttonIds)
             {
                 foreach (HtmlInputButton button in grid.Buttons)
                 {
-                    if (button.ID == item)
+                    if (button.ID == buttonId)
                     {
                         button.Visible = false;
                     }
@@ -69,16 +69,16 @@ namespace Ufida.T.UIP.Util
         /// <param name="btnId"></param>
         public static void ShowPopupToolbarItems(WebVoucher voucher, string btnId)
         {
-            string[] arrays = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+            string[] buttonIds = btnId.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
-            foreach (string item in arrays)
+            foreach (string buttonId in buttonIds)
             {
                 foreach (TongGrid grid in voucher.Grids)
                 {
 
                     foreach (HtmlInputButton button in grid.Buttons)
                     {
-                        if (button.ID == item)
+                        if (button.ID == buttonId)
                         {
                             button.Visible = true;
                         }
