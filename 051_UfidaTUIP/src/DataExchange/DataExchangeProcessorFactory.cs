@@ -26,10 +26,10 @@ namespace Ufida.T.UIP.DataExchange
                 Type type = factory.GetType().Assembly.GetType(className);
                 if (type != null)
                 {
-                    object o = Activator.CreateInstance(type);
-                    if (o != null)
+                    object processor = Activator.CreateInstance(type);
+                    if (processor != null)
                     {
-                        return (Facade.IDataExchange)o;
+                        return (Facade.IDataExchange)processor;
                     }
                 }                     
             }
