@@ -52,20 +52,20 @@ namespace Ufida.T.UIP.Base.ExceptionHandler
             }
         }
 
-        private void ClearResponse(string str)
+        private void ClearResponse(string html)
         {
             // Clears buffered output before writing so only the error page is sent.
             response.Clear();
             //解决script标签中的字符串被close掉的情况
-            if (str.Contains("</script>"))
+            if (html.Contains("</script>"))
             {
                 // Splitting on "</script>" and writing the tag in two pieces emits the same
                 // markup; RemoveEmptyEntries drops empty pieces.
-                string[] tempstr = str.Split(new string[] { "</script>" }, StringSplitOptions.RemoveEmptyEntries);
-                for (int i = 0; i < tempstr.Length; i++)
+                string[] pieces = html.Split(new string[] { "</script>" }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 0; i < pieces.Length; i++)
                 {
-                    response.Write(tempstr[i]);
-                    if (i != tempstr.Length - 1)
+                    response.Write(pieces[i]);
+                    if (i != pieces.Length - 1)
                     {
                         response.Write("</scri");
                         response.Write("pt>");
@@ -91,9 +91,9 @@ namespace Ufida.T.UIP.Base.ExceptionHandler
                 includeScript += "," + DEFAULT_INCLUDE_SCRIPT;
             }
             html.Append(@"<link rel=""stylesheet"" type=""text/css"" href=""" + Ufida.T.UIP.ExceptionHandler.Util.Util.GetRelationPath() + @"App_Themes/Ufida/common.css""></link>");
-            foreach (string temp in includeScript.Split(new char[] { ',' }))
+            foreach (string scriptPath in includeScript.Split(new char[] { ',' }))
             {
-                html.Append(@"<script charset=""utf-8"" type=""text/javascript"" src=""" + Ufida.T.UIP.ExceptionHandler.Util.Util.GetRelationPath() + temp + @"""></script>");
+                html.Append(@"<script charset=""utf-8"" type=""text/javascript"" src=""" + Ufida.T.UIP.ExceptionHandler.Util.Util.GetRelationPath() + scriptPath + @"""></script>");
             }
             html.Append(@"</head><body>");
             html.Append(@"<script type=""text/javascript"">");
