@@ -33,14 +33,14 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
             // a second time.
             propertyNames.Clear();
 
-            bool b = false;
+            bool subQuantityVisible = false;
             if (unDistribution && isUsedMultiUnit)
             {
-                b = true;
+                subQuantityVisible = true;
             }
 
             propertyNames.Add("DI_StockRequestDetailRpt:StockRequestDetailDTO_totalpurchasequantity2");
-            MetaDataProcessor.SetReportPropertyVisibility(propertyNames, b);
+            MetaDataProcessor.SetReportPropertyVisibility(propertyNames, subQuantityVisible);
 
             base.VoucherDetailsOperator(o);
         }

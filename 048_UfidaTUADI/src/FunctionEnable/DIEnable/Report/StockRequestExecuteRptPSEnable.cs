@@ -37,13 +37,13 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
             propertyNames.Add("DI_StockRequestExecuteRpt:TotalPurchaseSubQuantity;");
             propertyNames.Add("DI_StockRequestExecuteRpt:NoPurchaseSubQuantity;");
 
-            bool b = false;
+            bool subQuantityVisible = false;
             if (isPS && isUsedMultiUnit)
             {
-                b = true;
+                subQuantityVisible = true;
             }
 
-            MetaDataProcessor.SetReportPropertyVisibility(propertyNames, b);
+            MetaDataProcessor.SetReportPropertyVisibility(propertyNames, subQuantityVisible);
             base.VoucherDetailsOperator(o);
         }
 

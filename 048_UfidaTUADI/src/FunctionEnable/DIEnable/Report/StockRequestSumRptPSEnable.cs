@@ -32,10 +32,10 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
                },
                 isPS);
 
-            bool b = false;
+            bool subQuantityVisible = false;
             if (isPS && isUsedMultiUnit)
             {
-                b = true;
+                subQuantityVisible = true;
             }
 
             MetaDataProcessor.SetReportPropertyVisibility
@@ -43,7 +43,7 @@ namespace Ufida.T.UA.DI.FunctionEnable.DIEnable.Report
                {
                    "DI_StockRequestSumRpt:StockRequestDetailDTO_totalpurchasesubquantity"
                },
-                b);
+                subQuantityVisible);
 
             base.VoucherDetailsOperator(o);
         }
