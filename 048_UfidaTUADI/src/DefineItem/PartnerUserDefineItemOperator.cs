@@ -68,15 +68,15 @@ namespace Ufida.T.UA.DI.DefineItem
         /// </summary>
         private string GetFreeItem(string freePreFix, List<string> list)
         {
-            string s = string.Empty;
-            foreach (string str in list)
+            string fieldNames = string.Empty;
+            foreach (string fieldName in list)
             {
-                s += "'" + freePreFix + str + "',";
+                fieldNames += "'" + freePreFix + fieldName + "',";
             }
             // The fixed final entry closes the list, so the trailing comma never leaves an empty
             // IN slot.
-            s += "'keyZfive5'";
-            return s;
+            fieldNames += "'keyZfive5'";
+            return fieldNames;
         }
         #endregion
     }

@@ -56,15 +56,15 @@ namespace Ufida.T.UA.DI.DefineItem
 
         private string GetFreeItem(string freePreFix, List<string> list)
         {
-            string filedNames = string.Empty;
-            foreach (string fName in list)
+            string fieldNames = string.Empty;
+            foreach (string fieldName in list)
             {
                 // Quotes in a name are doubled so the value stays inside its SQL string literal.
-                filedNames += "'" + freePreFix + fName.Replace("'", "''") + "',";
+                fieldNames += "'" + freePreFix + fieldName.Replace("'", "''") + "',";
             }
             // A fixed last entry keeps the IN list ending without a trailing comma.
-            filedNames += "'keyZfive5'";
-            return filedNames;
+            fieldNames += "'keyZfive5'";
+            return fieldNames;
         }
     }
 }
