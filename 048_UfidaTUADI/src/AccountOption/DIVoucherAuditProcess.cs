@@ -57,8 +57,8 @@ namespace Ufida.T.UA.DI.AccountOption
             //需要校验 表体.Item["VoucherState"] = 181，说明已转生成分销出库单
             DBSession dbs = DBSessionFactory.getDBSession();
             // State 181 marks a voucher that has already produced a distribution outbound voucher.
-            string s = "181";
-string condition = " VoucherState = '" + s + "'";
+            string outboundGeneratedState = "181";
+string condition = " VoucherState = '" + outboundGeneratedState + "'";
             // Turning audit off is refused while any row of the processor's table has state 181.
             // Turning audit on is not checked.
             if (dataStatus == 0 && (dbs.getCount(ORM.getTableName(dto), condition) > 0))
