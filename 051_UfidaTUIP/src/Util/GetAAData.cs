@@ -127,16 +127,16 @@ namespace Ufida.T.UIP.Util
 		public static string GetVendorInventoryCode(object vendorID, object inventoryID)
 		{
 			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
-			VendorInventoryPriceDTO o = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString());
-			return o.InventoryCode;
+			VendorInventoryPriceDTO vendorInventory = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString());
+			return vendorInventory.InventoryCode;
 		}
 
 		[AjaxMethod, AjaxPreventInjection(true)]
 		public static string GetSingleVendorInventoryCode(object vendorID, object inventoryID, object unitID)
 		{
 			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
-			VendorInventoryPriceDTO o = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString(), unitID.ToString());
-			return o.InventoryCode;
+			VendorInventoryPriceDTO vendorInventory = service.GetVendorInventoryCode(vendorID.ToString(), inventoryID.ToString(), unitID.ToString());
+			return vendorInventory.InventoryCode;
 		}
 
 		/// <summary>
@@ -148,8 +148,8 @@ namespace Ufida.T.UIP.Util
 		public static VendorInventoryPriceDTO GetVendorInventoryDTO(object inventoryID)
 		{
 			IPriceStrategyService service = ServiceFactory.getService<IPriceStrategyService>();
-			VendorInventoryPriceDTO o = service.FindVendorInventoryById(inventoryID.ToString());
-			return o;
+			VendorInventoryPriceDTO vendorInventory = service.FindVendorInventoryById(inventoryID.ToString());
+			return vendorInventory;
 		}
 		/// <summary>
 		/// 由单据和变动数得到真实的数量
@@ -164,17 +164,17 @@ namespace Ufida.T.UIP.Util
 			// has units.
 			string filter = "idunitgroup = '" + ToFilterValue(IdunitGroup) + " ' order by changerate desc";
 			UFTable tb = service.FindTable(filter);
-			double o = Convert.ToDouble(service.FindById(Idunit).ChangeRate);
-			double qu = 0d;
+			double unitChangeRate = Convert.ToDouble(service.FindById(Idunit).ChangeRate);
+			double mainUnitQuantity = 0d;
 			for (int i = 0; i < tb.DataTable.Rows.Count; i++)
 			{
 				// Example: rows with rates 12 and 1, Quantity {2, 3} and Idunit rate 1 give (2*12
 				// + 3*1) / 1 = 27.
-				qu += Convert.ToDouble(tb.DataTable.Rows[i]["ChangeRate"].ToString()) * Quantity[i];
+				mainUnitQuantity += Convert.ToDouble(tb.DataTable.Rows[i]["ChangeRate"].ToString()) * Quantity[i];
 			}
 			// Zero or empty quantities still add nothing. A zero rate on Idunit makes this double
 			// division return Infinity or NaN rather than throw.
-			return qu / o;
+			return mainUnitQuantity / unitChangeRate;
 		}
 
 		/// <summary>
