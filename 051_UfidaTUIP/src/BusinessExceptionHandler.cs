@@ -50,7 +50,7 @@ namespace Ufida.T.UIP
                 string systemId = string.Empty;
                 // systemId collects the letters of the error code, upper case 65..90 and lower
                 // case 97..122.
-                char[] tmpChar = exception.ErrorCode.ToCharArray();
+                char[] codeChars = exception.ErrorCode.ToCharArray();
                 string code = exception.ErrorCode;
                 // A code containing "UA" always uses "UA" as its resource class and skips the
                 // letter scan.
@@ -60,12 +60,12 @@ namespace Ufida.T.UIP
                 }
                 else
                 {
-                    for (int i = 0; i < tmpChar.Length; i++)
+                    for (int i = 0; i < codeChars.Length; i++)
                     {
-                        int tempInt = Convert.ToInt32(tmpChar[i]);
-                        if ((tempInt >= 65 && tempInt <= 90) || (tempInt >= 97 && tempInt <= 122))
+                        int charCode = Convert.ToInt32(codeChars[i]);
+                        if ((charCode >= 65 && charCode <= 90) || (charCode >= 97 && charCode <= 122))
                         {
-                            systemId = systemId + Convert.ToChar(tempInt);
+                            systemId = systemId + Convert.ToChar(charCode);
                         }
                     }
                 }
