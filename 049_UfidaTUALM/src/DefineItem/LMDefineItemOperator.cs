@@ -112,16 +112,16 @@ namespace Ufida.T.UA.LM.DefineItem
         /// <returns></returns>
         private bool IsNeedUpdateTitle(UserDefineItemInfo item, string voucherId)
         {
-            bool ret = false;
+            bool needUpdate = false;
             // Wrapping both values in commas matches whole ids only: "1,12" contains ",12," but
             // not ",2,".
-            string tempRe = "," + item.VoucherIDs + ",";
+            string paddedVoucherIds = "," + item.VoucherIDs + ",";
             voucherId = "," + voucherId + ",";
-            if (tempRe.IndexOf(voucherId) >= 0)
+            if (paddedVoucherIds.IndexOf(voucherId) >= 0)
             {
-                ret = true;
+                needUpdate = true;
             }
-            return ret;
+            return needUpdate;
         }
 
         /// <summary>
