@@ -204,23 +204,23 @@ namespace Ufida.T.UA.PR.TestAccount
                 // With 6 or more classes the start is in 0..Count-8 (for 10 classes, 0..2), so
                 // start plus 4 stays inside the list. Fewer than 5 classes stops at Count through
                 // the break.
-                int a = listInventoryClass.Count < 6 ? 0 : Helper.RandomCount(0, listInventoryClass.Count - 6);
+                int sourceIndex = listInventoryClass.Count < 6 ? 0 : Helper.RandomCount(0, listInventoryClass.Count - 6);
 
                 for (int i = 0; i < 5; i++)
                 {
                     SalesPromotionDetailDTO dto1 = new SalesPromotionDetailDTO();
                     if (i == listInventoryClass.Count) break;
-                    InventoryClassDTO invCl = listInventoryClass[a] as InventoryClassDTO;
+                    InventoryClassDTO invCl = listInventoryClass[sourceIndex] as InventoryClassDTO;
                     dto1.Status = DTOStatus.Updated;
                     dto1.IdsalesPromotionDTO = dto.ID;
                     dto1.IdinventoryClass = invCl.ID;
                     dto.Details.Add(dto1);
-                    a++;
+                    sourceIndex++;
                 }
             }
             else if (dto.PromotionObject.Code == "02")
             {
-                int a = enumCorpBrand.Items.Count < 6 ? 0 : Helper.RandomCount(0, enumCorpBrand.Items.Count - 6);
+                int sourceIndex = enumCorpBrand.Items.Count < 6 ? 0 : Helper.RandomCount(0, enumCorpBrand.Items.Count - 6);
 
                 for (int i = 0; i < 5; i++)
                 {
@@ -228,23 +228,23 @@ namespace Ufida.T.UA.PR.TestAccount
                     if (i == enumCorpBrand.Items.Count) break;
                     // The brand row is read through the enum indexer, while the count check uses
                     // Items.Count.
-                    EnumItem eniItem = enumCorpBrand[a];
+                    EnumItem eniItem = enumCorpBrand[sourceIndex];
                     dto1.Status = DTOStatus.Updated;
                     dto1.IdsalesPromotionDTO = dto.ID;
                     dto1.CorpBrand = eniItem;
                     dto.Details.Add(dto1);
-                    a++;
+                    sourceIndex++;
                 }
             }
             else
             {
-                int a = listInventory.Count < 6 ? 0 : Helper.RandomCount(0, listInventory.Count - 6);
+                int sourceIndex = listInventory.Count < 6 ? 0 : Helper.RandomCount(0, listInventory.Count - 6);
 
                 for (int i = 0; i < 5; i++)
                 {
                     SalesPromotionDetailDTO dto1 = new SalesPromotionDetailDTO();
                     if (i == listInventory.Count) break;
-                    InventoryDTO inventory = listInventory[a] as InventoryDTO;
+                    InventoryDTO inventory = listInventory[sourceIndex] as InventoryDTO;
                     dto1.Status = DTOStatus.Updated;
                     dto1.IdsalesPromotionDTO = dto.ID;
                     dto1.Idinventory = inventory.ID;
@@ -252,7 +252,7 @@ namespace Ufida.T.UA.PR.TestAccount
                     // inventory query.
                     dto1.Idunit = inventory.IdUnitBySale;
                     dto.Details.Add(dto1);
-                    a++;
+                    sourceIndex++;
                 }
             }
         }
@@ -262,19 +262,19 @@ namespace Ufida.T.UA.PR.TestAccount
         /// <param name="dto">DTO</param>
         public virtual void GenerateSubs(ref SalesPromotionDTO dto, IList listInventory, IList   listInventoryClass, EnumObj enumCorpBrand)
         {
-            int a = listInventory.Count < 6 ? 0 : Helper.RandomCount(0, listInventory.Count - 6);
+            int sourceIndex = listInventory.Count < 6 ? 0 : Helper.RandomCount(0, listInventory.Count - 6);
 
             for (int i = 0; i < 5; i++)
             {
                 SalesPromotionSubsDetailDTO dto1 = new SalesPromotionSubsDetailDTO();
                 if (i == listInventory.Count) break;
-                InventoryDTO inventory = listInventory[a] as InventoryDTO;
+                InventoryDTO inventory = listInventory[sourceIndex] as InventoryDTO;
                 dto1.Status = DTOStatus.Updated;
                 dto1.IdsalesPromotionDTO = dto.ID;
                 dto1.Idinventory = inventory.ID;
                 dto1.Idunit = inventory.IdUnitBySale;
                 dto.SubsDetails.Add(dto1);
-                a++;
+                sourceIndex++;
             }
         }
 
@@ -288,36 +288,36 @@ namespace Ufida.T.UA.PR.TestAccount
             {
                 if (dto.PromotionObject.Code == "01")
                 {
-                    int a = listInventoryClass.Count < 6 ? 0 : Helper.RandomCount(0, listInventoryClass.Count - 6);
+                    int sourceIndex = listInventoryClass.Count < 6 ? 0 : Helper.RandomCount(0, listInventoryClass.Count - 6);
 
                     SalesPromotionDetailDTO dto2 = dto.Details[i];
                     for (int j = 0; j < 5; j++)
                     {
                         SalesPromotionMultDetailDTO dto1 = new SalesPromotionMultDetailDTO();
                         if (j == listInventoryClass.Count) break;
-                        InventoryClassDTO invCl = listInventoryClass[a] as InventoryClassDTO;
+                        InventoryClassDTO invCl = listInventoryClass[sourceIndex] as InventoryClassDTO;
                         dto1.Status = DTOStatus.Updated;
                         dto1.IdsalesPromotionDTO = dto.ID;
                         dto1.IdinventoryClass = invCl.ID;
                         dto2.MultDetails.Add(dto1);
-                        a++;
+                        sourceIndex++;
                     }
                 }
                 else if (dto.PromotionObject.Code == "02")
                 {
-                    int a = enumCorpBrand.Items.Count < 6 ? 0 : Helper.RandomCount(0, enumCorpBrand.Items.Count - 6);
+                    int sourceIndex = enumCorpBrand.Items.Count < 6 ? 0 : Helper.RandomCount(0, enumCorpBrand.Items.Count - 6);
                     SalesPromotionDetailDTO dto2 = dto.Details[i];
                     for (int j = 0; j < 5; j++)
                     {
                         SalesPromotionMultDetailDTO dto1 = new SalesPromotionMultDetailDTO();
                         if (j == enumCorpBrand.Items.Count) break;
 
-                        EnumItem eniItem = enumCorpBrand[a];
+                        EnumItem eniItem = enumCorpBrand[sourceIndex];
                         dto1.Status = DTOStatus.Updated;
                         dto1.IdsalesPromotionDTO = dto.ID;
                         dto1.CorpBrand = eniItem;
                         dto2.MultDetails.Add(dto1);
-                        a++;
+                        sourceIndex++;
                     }
                 }
                 else
@@ -325,13 +325,13 @@ namespace Ufida.T.UA.PR.TestAccount
                     // In the item branch the detail index i is added to the random start, so with
                     // 6 or more items later details begin further along, wrapping so the five rows
                     // stay inside the list. The class and brand branches leave i out.
-                    int a = listInventory.Count < 6 ? 0 : (Helper.RandomCount(0, listInventory.Count - 6) + i) % (listInventory.Count - 4);
+                    int sourceIndex = listInventory.Count < 6 ? 0 : (Helper.RandomCount(0, listInventory.Count - 6) + i) % (listInventory.Count - 4);
                     SalesPromotionDetailDTO dto2 = dto.Details[i];
                     for (int j = 0; j < 5; j++)
                     {
                         SalesPromotionMultDetailDTO dto1 = new SalesPromotionMultDetailDTO();
                         if (j == listInventory.Count) break;
-                        InventoryDTO inventory = listInventory[a] as InventoryDTO;
+                        InventoryDTO inventory = listInventory[sourceIndex] as InventoryDTO;
                         dto1.Status = DTOStatus.Updated;
                         dto1.IdsalesPromotionDTO = dto.ID;
                         // Only item rows set the parent detail ID; class and brand rows leave it
@@ -340,7 +340,7 @@ namespace Ufida.T.UA.PR.TestAccount
                         dto1.Idinventory = inventory.ID;
                         dto1.Idunit = inventory.IdUnitBySale;
                         dto2.MultDetails.Add(dto1);
-                        a++;
+                        sourceIndex++;
                     }
                 }
             }
