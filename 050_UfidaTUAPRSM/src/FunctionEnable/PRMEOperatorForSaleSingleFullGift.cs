@@ -21,23 +21,23 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // removed.
       if (dataStatus != BAP.Base.SM.Interface.DataStatus.Modify)
       {
-        List<string> stringList = new List<string>();
-        stringList.Add("SaleSingleFullGift:IsMemberIntegral");
-        List<string> stringList2 = new List<string>();
-        stringList2.Add("32065");
+        List<string> voucherPropertyNameList = new List<string>();
+        voucherPropertyNameList.Add("SaleSingleFullGift:IsMemberIntegral");
+        List<string> findConditionNameList = new List<string>();
+        findConditionNameList.Add("32065");
         List<string> allColumns = new List<string>();
         allColumns.Add("PR_SaleSingleFullGift_VoucherList:SalesPromotion.IsMemberIntegral");
         // Only the exact string "1" shows the field; any other value hides it.
         if (accountInfoDTO.Value == "1")
         {
-          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, true);
-          MetaDataProcessor.SetFindConditionVisibility(stringList2, true);
+          MetaDataProcessor.SetVoucherPropertyVisibility(voucherPropertyNameList, true);
+          MetaDataProcessor.SetFindConditionVisibility(findConditionNameList, true);
           MetaDataProcessor.SetListFieldVisibility(allColumns, true);
         }
         else
         {
-          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, false);
-          MetaDataProcessor.SetFindConditionVisibility(stringList2, false);
+          MetaDataProcessor.SetVoucherPropertyVisibility(voucherPropertyNameList, false);
+          MetaDataProcessor.SetFindConditionVisibility(findConditionNameList, false);
           MetaDataProcessor.SetListFieldVisibility(allColumns, false);
         }
       }

@@ -21,15 +21,15 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
       // removed.
       if (dataStatus != BAP.Base.SM.Interface.DataStatus.Modify)
       {
-        List<string> stringList = new List<string>();
-        stringList.Add("WholeCashBack:MemberType");
+        List<string> voucherPropertyNameList = new List<string>();
+        voucherPropertyNameList.Add("WholeCashBack:MemberType");
         // One entry can carry several properties, separated by semicolons, for the same voucher.
-        stringList.Add("WholeCashBack:IsMemberIntegral;IsUseIntegralAndCash;IsUseStorage");
-        List<string> stringList2 = new List<string>();
-        stringList2.Add("22044");
-        stringList2.Add("22048");
-        stringList2.Add("32005");
-        stringList2.Add("32006");
+        voucherPropertyNameList.Add("WholeCashBack:IsMemberIntegral;IsUseIntegralAndCash;IsUseStorage");
+        List<string> findConditionNameList = new List<string>();
+        findConditionNameList.Add("22044");
+        findConditionNameList.Add("22048");
+        findConditionNameList.Add("32005");
+        findConditionNameList.Add("32006");
         List<string> allColumns = new List<string>();
         allColumns.Add("PR_WholeCashBack_VoucherList:SalesPromotion.MemberType");
         allColumns.Add("PR_WholeCashBack_VoucherList:SalesPromotion.IsMemberIntegral");
@@ -38,8 +38,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
         // Only the exact string "1" shows the fields; any other value, null included, hides them.
         if (accountInfoDTO.Value == "1")
         {
-          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, true);
-          MetaDataProcessor.SetFindConditionVisibility(stringList2, true);
+          MetaDataProcessor.SetVoucherPropertyVisibility(voucherPropertyNameList, true);
+          MetaDataProcessor.SetFindConditionVisibility(findConditionNameList, true);
           MetaDataProcessor.SetListFieldVisibility(allColumns, true);
           // The MemberTypes tab follows the same switch as the fields, so the tab and its columns
           // stay in step.
@@ -47,8 +47,8 @@ namespace Ufida.T.UA.PR.SM.FunctionEnable
         }
         else
         {
-          MetaDataProcessor.SetVoucherPropertyVisibility(stringList, false);
-          MetaDataProcessor.SetFindConditionVisibility(stringList2, false);
+          MetaDataProcessor.SetVoucherPropertyVisibility(voucherPropertyNameList, false);
+          MetaDataProcessor.SetFindConditionVisibility(findConditionNameList, false);
           MetaDataProcessor.SetListFieldVisibility(allColumns, false);
           MetaDataProcessor.SetVoucherTabVisibilityByName("WholeCashBack", "MemberTypes", false);
         }
