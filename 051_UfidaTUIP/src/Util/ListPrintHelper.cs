@@ -60,32 +60,32 @@ namespace Ufida.T.UIP.Util
             // The footer reads LoginDate and PersonName from this user. If the current principal
             // is not a UserInfo, user is null and the method throws.
             UserInfo user = HttpContext.Current.User as UserInfo;
-            String str = String.Empty;
+            String footer = String.Empty;
             string PrintDate = GetGlobalResourceObject("UA", "UAListPrintPrintDate");
              
                 // The print date is the user's login date, not the time of printing, shown in the
                 // date-only style.
-                str += PrintDate + ":" + TPDateTime.ToString(user.LoginDate, TPDateTime.ToStringStyle.DateFormat);
+                footer += PrintDate + ":" + TPDateTime.ToString(user.LoginDate, TPDateTime.ToStringStyle.DateFormat);
               
   
            
             // The runs of spaces keep the footer parts apart on one printed line. The text after
             // the last part keeps the trailing spacing the same either way.
-            str += "                         ";
+            footer += "                         ";
             string PrintPerson = GetGlobalResourceObject("UA", "UAListPrintPrintPerson");
              
-                str += PrintPerson + ":" + user.PersonName;
+                footer += PrintPerson + ":" + user.PersonName;
                
         
            
-            str += "                        ";
+            footer += "                        ";
             string UnitName = GetGlobalResourceObject("UA", "UAListPrintUnitName");
              
             AccountHandler accountHandlerService = new AccountHandler();
             // Only the first entry of the attach info is used, as the company name. An empty
             // result here throws before the footer is returned.
             string Unit = accountHandlerService.GetAttachInfo()[0];
-            str += UnitName + ":" + Unit;
+            footer += UnitName + ":" + Unit;
              
             //获取打印报表的附加信息（是否显示和要显示的信息）
             UFTable additionalInfo = ServiceFactory.getService<IBack>().GetPrintAdditionalInfo();
@@ -95,12 +95,12 @@ namespace Ufida.T.UIP.Util
             if (additionalInfo.Count != 0 && Convert.ToInt32(additionalInfo.DataTable.Rows[0][1]) == 1)
             {
                 string AdditionalInfo = additionalInfo.DataTable.Rows[0][0].ToString();
-                str += "                        ";
-                str += AdditionalInfo;
+                footer += "                        ";
+                footer += AdditionalInfo;
             }
-            str += "                        ";
+            footer += "                        ";
 
-            return str;
+            return footer;
         }
 
         /// <summary>
