@@ -160,7 +160,6 @@ namespace Ufida.T.UIP.Base.Context
         public AccountInfo()
         {
             IAccountOptionService accOptionService = ServiceFactory.getService<IAccountOptionService>();
-            DateTime tempDate;
             IPeriodService perSvc = ServiceFactory.getService<IPeriodService>();
             int accYear = int.Parse(accOptionService.GetAccountInfo("", "EnableYear").Value);
             int accPeriod = int.Parse(accOptionService.GetAccountInfo("", "EnablePeriod").Value);
@@ -168,8 +167,7 @@ namespace Ufida.T.UIP.Base.Context
             perSvc.GetPeriodInfo(accYear, accPeriod, out period);
             if (period != null)
             {
-                tempDate = period.BeginDate;
-                this.openDate = tempDate;
+                this.openDate = period.BeginDate;
             }
             this.hasMultiCurrency = this.GetAccValue("UA", "IsMultiCurrency");
             this.hasSAProcessMerge = !this.GetAccValue("SA", "SAWorkflow");
