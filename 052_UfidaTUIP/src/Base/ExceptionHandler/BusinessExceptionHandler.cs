@@ -39,8 +39,8 @@ namespace Ufida.T.UIP.Base.ExceptionHandler
             {
                 foreach (BusinessException be in businessException.BusinessExceptions)
                 {
-                    string tempProductCode = this.GetProductCode(be);
-                    this.ArrangeExceptionMessage(tempProductCode, be);
+                    string childProductCode = this.GetProductCode(be);
+                    this.ArrangeExceptionMessage(childProductCode, be);
                 }
             }
         }
