@@ -178,8 +178,7 @@ namespace Ufida.T.UA.AA.DR.SM.CarryForward
             try
             {
                 dbSession.beginTransaction();
-                DataTable dataTable = new DataTable();
-                dataTable = dbSession.findDataTable(sql);
+                DataTable dataTable = dbSession.findDataTable(sql);
                 dbSession.commit();
                 // The table counts as an identity table when at least one of its columns has the
                 // IsIdentity property.
