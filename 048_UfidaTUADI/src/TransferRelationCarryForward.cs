@@ -218,8 +218,7 @@ namespace Ufida.T.UA.DI
             try
             {
                 userCtrlTranSession.beginTransaction();
-                DataTable dtIdentity = new DataTable();
-                dtIdentity = userCtrlTranSession.findDataTable(isIdentity);
+                DataTable dtIdentity = userCtrlTranSession.findDataTable(isIdentity);
                 userCtrlTranSession.commit();
                 if (dtIdentity.Rows.Count > 0)
                 {
