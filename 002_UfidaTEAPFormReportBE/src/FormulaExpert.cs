@@ -12,9 +12,9 @@ namespace Ufida.T.EAP.FormReport.BE
         /// </summary>
         private string[] ResolveOutFormula(string xml)
         {
-            string[] strArray = new string[1];
+            string[] formulaParts = new string[1];
             
-            return strArray;
+            return formulaParts;
         }
 
     
@@ -23,26 +23,26 @@ namespace Ufida.T.EAP.FormReport.BE
         /// Finds the first formula whose name matches, ignoring case, and returns the type with its
         /// TypeID. If there is no match, it returns a new, empty DTO.
         /// </summary>
-        private ReportFormulaTypeDTO FindFormulaType(List<ReportFormulaTypeDTO> list1, List<ReportFormulaDTO> list2, string formulaName)
+        private ReportFormulaTypeDTO FindFormulaType(List<ReportFormulaTypeDTO> formulaTypes, List<ReportFormulaDTO> formulas, string formulaName)
         {
-            ReportFormulaTypeDTO edto = new ReportFormulaTypeDTO();
-            foreach (ReportFormulaDTO entity in list2)
+            ReportFormulaTypeDTO matchedType = new ReportFormulaTypeDTO();
+            foreach (ReportFormulaDTO entity in formulas)
             {
                 if (string.Compare(entity.FormulaName, formulaName, true) == 0)
                 {
                     string tTypeID = entity.TypeID;
-                    foreach (ReportFormulaTypeDTO edto2 in list1)
+                    foreach (ReportFormulaTypeDTO formulaType in formulaTypes)
                     {
-                        if (edto2.TypeID == tTypeID)
+                        if (formulaType.TypeID == tTypeID)
                         {
-                            edto = edto2;
+                            matchedType = formulaType;
                             break;
                         }
                     }
                     break;
                 }
             }
-            return edto;
+            return matchedType;
         }
 
         /// <summary>
@@ -53,48 +53,48 @@ namespace Ufida.T.EAP.FormReport.BE
         {
             List<ReportFormulaDTO> formulaList = new ReportFormula().GetAllFormula();
             List<ReportFormulaTypeDTO> formulaTypeList = new ReportFormulaType().GetAllFormulaType();
-            Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>> dictionary2 = new Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>>();
+            Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>> formulasByType = new Dictionary<ReportFormulaTypeDTO, Dictionary<string, string[]>>();
             ReportFormulaTypeDTO item = null;
             string formulaName = "";
             foreach (KeyValuePair<string, string[]> pair in FormulaDict)
             {
-                string[] strArray = pair.Value;
+                string[] formulaParts = pair.Value;
                 // An array with fewer than two elements throws here, outside the try block, and
                 // stops the whole call.
-                formulaName = strArray[strArray.Length - 2];
+                formulaName = formulaParts[formulaParts.Length - 2];
                 item = this.FindFormulaType(formulaTypeList, formulaList, formulaName);
                 try
                 {
-                    Dictionary<string, string[]> dictionary;
+                    Dictionary<string, string[]> typeFormulas;
                     // The DTO is the dictionary key, so unmatched formulas each get a fresh empty
                     // DTO. Unless the DTO defines its own equality, each of them forms its own
                     // group.
-                    if (!dictionary2.ContainsKey(item))
+                    if (!formulasByType.ContainsKey(item))
                     {
-                        dictionary = new Dictionary<string, string[]>();
-                        dictionary2.Add(item, dictionary);
+                        typeFormulas = new Dictionary<string, string[]>();
+                        formulasByType.Add(item, typeFormulas);
                     }
                     else
                     {
-                        dictionary = dictionary2[item];
+                        typeFormulas = formulasByType[item];
                     }
                     // When the key appears again within a group, the later value replaces the
                     // earlier one.
-                    if (dictionary.ContainsKey(pair.Key))
+                    if (typeFormulas.ContainsKey(pair.Key))
                     {
-                        dictionary[pair.Key] = pair.Value;
+                        typeFormulas[pair.Key] = pair.Value;
                     }
                     else
                     {
-                        dictionary.Add(pair.Key, pair.Value);
+                        typeFormulas.Add(pair.Key, pair.Value);
                     }
-                    dictionary2[item] = dictionary;
+                    formulasByType[item] = typeFormulas;
                 }
                 catch (Exception)
                 {
                 }
             }
-            return dictionary2;
+            return formulasByType;
         }
     }
 }

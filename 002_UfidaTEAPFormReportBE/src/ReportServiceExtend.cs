@@ -429,7 +429,7 @@ namespace Ufida.T.EAP.FormReport.BE
             #region 获取程序集
             Assembly assembly = null;
             Type type;
-            object obj = null;
+            object plugin = null;
             List<string> lis = new List<string>();
             try
             {
@@ -438,7 +438,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 // constructor lands in the catch block.
                 assembly = Assembly.LoadFile(fullFilePath);
                 type = assembly.GetType(reflectionMethodName);
-                obj = Activator.CreateInstance(type);
+                plugin = Activator.CreateInstance(type);
                 // The method is looked up by name only. If the type has overloads with that name,
                 // GetMethod throws AmbiguousMatchException, which is caught below.
                 MethodInfo runMethod = type.GetMethod("GetTemplateId");
@@ -447,13 +447,13 @@ namespace Ufida.T.EAP.FormReport.BE
                 object[] pram = new object[] { currentSubSys, reportType, isHasFilter };
                 if (runMethod != null)
                 {
-                    object obj_ = runMethod.Invoke(obj, pram);
-                    if (obj_ != null)
+                    object returned = runMethod.Invoke(plugin, pram);
+                    if (returned != null)
                     {
                         isHasFilter = true;
                         // The plug-in must return a List<string>. Any other type throws
                         // InvalidCastException and falls into the catch.
-                        lis = (List<string>)obj_;
+                        lis = (List<string>)returned;
                     }
                     else
                     {
@@ -508,24 +508,24 @@ namespace Ufida.T.EAP.FormReport.BE
             #region 获取程序集
             Assembly assembly = null;
             Type type;
-            object obj = null;
+            object plugin = null;
             List<string> lis = new List<string>();
             try
             {
                 assembly = Assembly.LoadFile(fullFilePath);
                 type = assembly.GetType(reflectionMethodName);
-                obj = Activator.CreateInstance(type);
+                plugin = Activator.CreateInstance(type);
                 MethodInfo runMethod = type.GetMethod("GetReportId");
                 // The flag is copied into the array, and the plug-in's changes to it are ignored.
                 // Only a non-null return sets isHasFilter to true.
                 object[] pram = new object[] { currentSubSys, templateBasicDTO, isHasFilter };
                 if (runMethod != null)
                 {
-                    object obj_ = runMethod.Invoke(obj, pram);
-                    if (obj_ != null)
+                    object returned = runMethod.Invoke(plugin, pram);
+                    if (returned != null)
                     {
                         isHasFilter = true;
-                        lis = (List<string>)obj_;
+                        lis = (List<string>)returned;
                     }
                     else
                     {
@@ -580,24 +580,24 @@ namespace Ufida.T.EAP.FormReport.BE
             #region 获取程序集
             Assembly assembly = null;
             Type type;
-            object obj = null;
+            object plugin = null;
             List<ReportTemplateModelDTO> lis = new List<ReportTemplateModelDTO>();
             try
             {
                 assembly = Assembly.LoadFile(fullFilePath);
                 type = assembly.GetType(reflectionMethodName);
-                obj = Activator.CreateInstance(type);
+                plugin = Activator.CreateInstance(type);
                 MethodInfo runMethod = type.GetMethod("ProcessTemplateModel");
                 // modelLis is passed by reference as a List, so the plug-in may change it in place
                 // even if the call later fails.
                 object[] pram = new object[] { currentSubSys, modelLis, isHasFilter };
                 if (runMethod != null)
                 {
-                    object obj_ = runMethod.Invoke(obj, pram);
-                    if (obj_ != null)
+                    object returned = runMethod.Invoke(plugin, pram);
+                    if (returned != null)
                     {
                         isHasFilter = true;
-                        lis = (List<ReportTemplateModelDTO>)obj_;
+                        lis = (List<ReportTemplateModelDTO>)returned;
                     }
                     else
                     {
@@ -652,24 +652,24 @@ namespace Ufida.T.EAP.FormReport.BE
             #region 获取程序集
             Assembly assembly = null;
             Type type;
-            object obj = null;
+            object plugin = null;
             List<ReportDataDTO> lis = new List<ReportDataDTO>();
             try
             {
                 assembly = Assembly.LoadFile(fullFilePath);
                 type = assembly.GetType(reflectionMethodName);
-                obj = Activator.CreateInstance(type);
+                plugin = Activator.CreateInstance(type);
                 MethodInfo runMethod = type.GetMethod("ProcessReportModel");
                 object[] pram = new object[] { currentSubSys, dataList, isHasFilter };
                 if (runMethod != null)
                 {
-                    object obj_ = runMethod.Invoke(obj, pram);
-                    if (obj_ != null)
+                    object returned = runMethod.Invoke(plugin, pram);
+                    if (returned != null)
                     {
                         isHasFilter = true;
                         // The return must be a List<ReportDataDTO>. Any other type causes the cast
                         // to fail, and the catch returns an empty list.
-                        lis = (List<ReportDataDTO>)obj_;
+                        lis = (List<ReportDataDTO>)returned;
                     }
                     else
                     {

@@ -1051,10 +1051,10 @@ namespace Ufida.T.EAP.FormReport.BE
                 List<ReportTypeDTO> reList = GetReportTypeByParentID(new System.Guid(reportSelf.ParentID));
                 if (reList.Count > 0)
                 {
-                    int num = reList.Count;
+                    int siblingCount = reList.Count;
                     // The last element in NumbID order is the last sibling. Top-level categories
                     // always count as last.
-                    if (reList[num-1].TypeID == typeId)
+                    if (reList[siblingCount-1].TypeID == typeId)
                     {
                         return true;
                     }
@@ -1084,8 +1084,8 @@ namespace Ufida.T.EAP.FormReport.BE
                 var reList = GetReportTypeByWhere(where);
                 if (reList.Count > 0)
                 {
-                    int num = reList.Count;
-                    return reList[num-1];
+                    int siblingCount = reList.Count;
+                    return reList[siblingCount-1];
                 }
                 else
                     return new ReportTypeDTO();
@@ -1107,7 +1107,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 var reList = GetReportTypeByWhere(where);
                 if (reList.Count > 0)
                 {
-                    int num = reList.Count;
+                    int siblingCount = reList.Count;
                     return reList[0];
                 }
                 else
