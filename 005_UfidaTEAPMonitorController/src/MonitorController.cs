@@ -52,9 +52,9 @@ namespace Ufida.T.EAP.Monitor.Controller
                 msg = "非cloud版本无需测试redis";
                 data = new List<object>();
             }
-            object obj;
+            object response;
             if (success) {
-                obj = new {
+                response = new {
                     Result = true,
                     Error = new {
                         Code = 0,
@@ -62,7 +62,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             } else {
-                obj = new {
+                response = new {
                     Result = false,
                     Error = new {
                         Code = 2,
@@ -73,7 +73,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                 };
             }
 
-            return Json(obj as object);
+            return Json(response as object);
         }
         [HttpGet]
         public IHttpActionResult MonitorSql() {
@@ -81,9 +81,9 @@ namespace Ufida.T.EAP.Monitor.Controller
             bool success = result.Result;
             string msg = result.Message;
             List<object> data = result.Data;
-            object obj;
+            object response;
             if (success) {
-                obj = new {
+                response = new {
                     Result = true,
                     Error = new {
                         Code = 0,
@@ -91,7 +91,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             } else {
-                obj = new {
+                response = new {
                     Result = false,
                     Error = new {
                         Code = 2,
@@ -101,7 +101,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             }         
-            return Json(obj as object);        
+            return Json(response as object);        
         }
         [HttpGet]
         public IHttpActionResult MonitorSqlSystem() {
@@ -109,9 +109,9 @@ namespace Ufida.T.EAP.Monitor.Controller
             bool success = result.Result;
             string msg = result.Message;
             List<object> data = result.Data;
-            object obj;
+            object response;
             if (success) {
-                obj = new {
+                response = new {
                     Result = true,
                     Error = new {
                         Code = 0,
@@ -119,7 +119,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             } else {
-                obj = new {
+                response = new {
                     Result = false,
                     Error = new {
                         Code = 2,
@@ -129,7 +129,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             }
-            return Json(obj as object);
+            return Json(response as object);
         }
         [HttpGet]
         public object ServiceMonitor(string args) {
@@ -261,12 +261,12 @@ namespace Ufida.T.EAP.Monitor.Controller
             {
                 Assembly ass = Assembly.LoadFrom(path);
                 Type type = ass.GetType(className);           
-                object obj = Activator.CreateInstance(type);
+                object component = Activator.CreateInstance(type);
                 MethodInfo method = type.GetMethod("Execute");
                 object[] param = new object[] { };            
                 if (method != null)
                 {
-                    method.Invoke(obj, param);
+                    method.Invoke(component, param);
                     return new { Result = true, Error = new { Code = 0, Msg = "success" } };
                 }              
                 else
