@@ -732,21 +732,21 @@ namespace Ufida.T.EAP.Mutex.BE
             string[] functions = strFunc.Replace("','", ",").Split(',');
             try
             {
-                bool flag = false;
+                bool isListed = false;
                 if (functions.Length > 0)
                 {
                     foreach (string func in functions)
                     {
                         if (functionTag == func)
                         {
-                            flag = true;
+                            isListed = true;
                             break;
                         }
                     }
                 }
                 // A function that is not in the account list is blocked only by a running listed
                 // function in the same account and version.
-                if (!flag)
+                if (!isListed)
                 {
                     try
                     {
@@ -890,14 +890,14 @@ namespace Ufida.T.EAP.Mutex.BE
             string[] functions = systemMutexKey.Replace("','", ",").Split(',');
             try
             {
-                bool flag = false;
+                bool isListed = false;
                 if (functions.Length > 0)
                 {
                     foreach (string func in functions)
                     {
                         if (functionTag == func)
                         {
-                            flag = true;
+                            isListed = true;
                             break;
                         }
                     }
@@ -905,7 +905,7 @@ namespace Ufida.T.EAP.Mutex.BE
                 try
                 {
                     // 不是系统运维了，则需要判断对应的系统作业和功能标识是否能使用
-                    if (!flag)
+                    if (!isListed)
                     {
                         // 系统运维注册以后，在系统运维退出或者过期之前不能执行功能或者注册第二个系统作业 
                         DataRow[] drs = UseFunctionLogCacheManager.GetDataRows("functiontag in ('" + systemMutexKey + "') and Version = '" + version.ToString() + "'", "begintime");
