@@ -1676,9 +1676,9 @@ namespace Ufida.T.EAP.Mutex.Service
                 // and state arguments are not used. Any failure is logged and the total gathered
                 // so far is returned, so an early error gives 0.
                 List<Dictionary<string, object>> accs = iaa.GetAccountsByCardNo(ui.CardNo, ui.CDKey);
-                foreach (Dictionary<string, object> db2 in accs)
+                foreach (Dictionary<string, object> account in accs)
                 {
-                    string accnum = db2["cacc_num"].ToString();
+                    string accnum = account["cacc_num"].ToString();
                     // Each account's count includes all users and all states, because empty
                     // filters are passed.
                     rowID += GetCount(accnum, string.Empty, string.Empty);
@@ -1726,7 +1726,7 @@ namespace Ufida.T.EAP.Mutex.Service
             try
             {
                 session.beginTransaction();
-                var obj = session.findValue(strwhere);
+                var count = session.findValue(strwhere);
 
                 // The session is committed and closed as soon as the value is read. The finally
                 // block calls close again on every path, including after rollback.
@@ -1734,9 +1734,9 @@ namespace Ufida.T.EAP.Mutex.Service
                 session.close();
 
                 // A null result gives 0.
-                if (obj != null)
+                if (count != null)
                 {
-                    return Convert.ToInt32(obj);
+                    return Convert.ToInt32(count);
                 }
             }
             catch (Exception ex)
