@@ -40,10 +40,10 @@ namespace Ufida.T.EAP.Print.BE
             }
             string templatetype = null;
             string sql = "select templateType from eap_printtemplate where id='" + templateid.Replace("'", "''") + "'";
-            object obj = DBSessionFactory.getDBSession().findValue(sql);
-            if(obj != null)
+            object value = DBSessionFactory.getDBSession().findValue(sql);
+            if(value != null)
             {
-                templatetype = obj.ToString();
+                templatetype = value.ToString();
             }
             return templatetype;
         }
