@@ -55,8 +55,8 @@ namespace Ufida.T.EAP.QueryExt.BE
            
             if (uFTable != null && uFTable.Count > 0 && uFTable.DataTable.Rows.Count > 0)
             {
-                var obj = uFTable.DataTable.Rows[0]["Code"];
-                return obj == null ? string.Empty : obj.ToString();
+                var code = uFTable.DataTable.Rows[0]["Code"];
+                return code == null ? string.Empty : code.ToString();
             }
             return string.Empty;
 
@@ -111,7 +111,7 @@ namespace Ufida.T.EAP.QueryExt.BE
         {
             // Values are placed into the SQL text with single quotes doubled rather than passed as
             // parameters; "select @@identity" returns the new Id in the same batch.
-            object obj=DBHelper.ExecuteScalar(string.Format(@"INSERT INTO [EAP_SearchInfo_Ext]
+            object newId=DBHelper.ExecuteScalar(string.Format(@"INSERT INTO [EAP_SearchInfo_Ext]
            ([Code]
            ,[Name]
            ,[Title]
@@ -122,9 +122,9 @@ namespace Ufida.T.EAP.QueryExt.BE
            ,'{2}'
            ,{3});select @@identity;", EscapeSql(model.Code), EscapeSql(model.Name), EscapeSql(model.Title), (int)model.SearchType));
             // If no identity comes back, model.ID is left unchanged.
-            if (obj != null)
+            if (newId != null)
             {
-                model.ID = obj.ToString();
+                model.ID = newId.ToString();
             }
         }
 
@@ -274,8 +274,8 @@ namespace Ufida.T.EAP.QueryExt.BE
             
             if (uFTable != null && uFTable.Count > 0 && uFTable.DataTable.Rows.Count > 0)
             {
-            var obj= uFTable.DataTable.Rows[0][0];
-                return obj == null ? string.Empty : obj.ToString();
+            var searchName= uFTable.DataTable.Rows[0][0];
+                return searchName == null ? string.Empty : searchName.ToString();
             }
             return string.Empty;
         }
@@ -293,8 +293,8 @@ namespace Ufida.T.EAP.QueryExt.BE
 
             if (uFTable != null && uFTable.Count > 0 && uFTable.DataTable.Rows.Count > 0)
             {
-                var obj = uFTable.DataTable.Rows[0][0];
-                return obj == null ? string.Empty : obj.ToString();
+                var menuName = uFTable.DataTable.Rows[0][0];
+                return menuName == null ? string.Empty : menuName.ToString();
             }
             return string.Empty;
         }

@@ -45,7 +45,7 @@ namespace Ufida.T.EAP.QueryExt.BE
         /// </summary>
         public static void SearchItemInsert(SearchItem model)
         {
-            object obj = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchItem_Ext] ([SearchId],[FieldName],[ColumnName],[FieldTitle],[FieldTitle2],[FieldType],[IsBetween],[LinkSign],[CompareSign],[CanGroupSum],[BeginDefault],[EndDefault],[BeginDefaultText],[EndDefaultText],[OrderNum],[CanFilterSearch],[IsSystem],[RepelGroup],[WhereOrder],[whereName],[RepelItems],[isNotNullValue],[DependItems],[DTOProp],[RefDtoProp],[ExpressionName],[FormatString],[SupportItemType],[SupportMatchMode],[SingleSql],[MultiSql],[RangeSql],[AttachmentType])
+            object newId = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchItem_Ext] ([SearchId],[FieldName],[ColumnName],[FieldTitle],[FieldTitle2],[FieldType],[IsBetween],[LinkSign],[CompareSign],[CanGroupSum],[BeginDefault],[EndDefault],[BeginDefaultText],[EndDefaultText],[OrderNum],[CanFilterSearch],[IsSystem],[RepelGroup],[WhereOrder],[whereName],[RepelItems],[isNotNullValue],[DependItems],[DTOProp],[RefDtoProp],[ExpressionName],[FormatString],[SupportItemType],[SupportMatchMode],[SingleSql],[MultiSql],[RangeSql],[AttachmentType])
  VALUES (@SearchId,@FieldName,@ColumnName,@FieldTitle,@FieldTitle2,@FieldType,@IsBetween,@LinkSign,@CompareSign,@CanGroupSum,@BeginDefault,@EndDefault,@BeginDefaultText,@EndDefaultText,@OrderNum,@CanFilterSearch,@IsSystem,@RepelGroup,@WhereOrder,@whereName,@RepelItems,@isNotNullValue,@DependItems,@DTOProp,@RefDtoProp,@ExpressionName,@FormatString,@SupportItemType,@SupportMatchMode,@SingleSql,@MultiSql,@RangeSql,@AttachmentType);select @@identity;",
                 new SqlParameter("@SearchId", model.SearchId), new SqlParameter("@FieldName", model.FieldName), new SqlParameter("@ColumnName", model.ColumnName),
                 new SqlParameter("@FieldTitle", model.FieldTitle), new SqlParameter("@FieldTitle2", model.FieldTitle2), new SqlParameter("@FieldType", model.FieldType),
@@ -58,9 +58,9 @@ namespace Ufida.T.EAP.QueryExt.BE
                 new SqlParameter("@RefDtoProp", model.RefDtoProp), new SqlParameter("@ExpressionName", model.ExpressionName), new SqlParameter("@FormatString", model.FormatString),
                 new SqlParameter("@SupportItemType", model.SupportItemType), new SqlParameter("@SupportMatchMode", model.SupportMatchMode), new SqlParameter("@SingleSql", model.SingleSql),
                 new SqlParameter("@MultiSql", model.MultiSql), new SqlParameter("@RangeSql", model.RangeSql), new SqlParameter("@AttachmentType", model.AttachmentType));
-            if (obj != null)
+            if (newId != null)
             {
-                model.ID = obj.ToString();
+                model.ID = newId.ToString();
             }
         }
     }
@@ -81,7 +81,7 @@ namespace Ufida.T.EAP.QueryExt.BE
         /// </summary>
         public static void SearchItemCtrlInfoInsert(SearchItemCtrlInfo model)
         {
-            object obj = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchItemCtrlInfo_Ext] ([ItemId],[DtoName],[RefPage],[RefAddPage],[RefWhere],[EnumName],[Status],[ValueType],[AllowEdit],[DropDownStyle],[DropDownPanelID],[ControlType],[DropDownWhere],[RefDataSource],[Precision],[MaxLength],[MultiSelect],[PropTitleCanChange],[SelectButtonItems],[onClientClick],[PrefixCheckCtrlStyle],[GroupLayoutStyle],[RefShowField],[RefSortField])
+            object newId = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchItemCtrlInfo_Ext] ([ItemId],[DtoName],[RefPage],[RefAddPage],[RefWhere],[EnumName],[Status],[ValueType],[AllowEdit],[DropDownStyle],[DropDownPanelID],[ControlType],[DropDownWhere],[RefDataSource],[Precision],[MaxLength],[MultiSelect],[PropTitleCanChange],[SelectButtonItems],[onClientClick],[PrefixCheckCtrlStyle],[GroupLayoutStyle],[RefShowField],[RefSortField])
  VALUES (@ItemId,@DtoName,@RefPage,@RefAddPage,@RefWhere,@EnumName,@Status,@ValueType,@AllowEdit,@DropDownStyle,@DropDownPanelID,@ControlType,@DropDownWhere,@RefDataSource,@Precision,@MaxLength,@MultiSelect,@PropTitleCanChange,@SelectButtonItems,@onClientClick,@PrefixCheckCtrlStyle,@GroupLayoutStyle,@RefShowField,@RefSortField);select @@identity;",
                 new SqlParameter("@ItemId", model.ItemID), new SqlParameter("@DtoName", model.DtoName), new SqlParameter("@RefPage", model.RefPage),
                 new SqlParameter("@RefAddPage", model.RefAddPage), new SqlParameter("@RefWhere", model.RefWhere), new SqlParameter("@EnumName", model.EnumName),
@@ -92,9 +92,9 @@ namespace Ufida.T.EAP.QueryExt.BE
                 new SqlParameter("@SelectButtonItems", SelectButtonItem.DeSerializaStr(model.SelectButtonItems)), new SqlParameter("@onClientClick", model.OnClientClick),
                 new SqlParameter("@PrefixCheckCtrlStyle", (int)model.PrefixCheckCtrlStyle), new SqlParameter("@GroupLayoutStyle", model.GroupLayoutStyle.ToString()),
                 new SqlParameter("@RefShowField", model.RefShowField), new SqlParameter("@RefSortField", model.RefSortField));
-            if (obj != null)
+            if (newId != null)
             {
-                model.ID = obj.ToString();
+                model.ID = newId.ToString();
             }
         }
     }

@@ -82,11 +82,11 @@ namespace Ufida.T.EAP.QueryExt.BE
         /// </summary>
         public static void SearchPlanInfoInsert(SearchPlanInfo model)
         {
-            object obj = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchPlanInfo_Ext] ([SearchId],[SearchName],[PlanName],[SearchStyle],[IsDefault],[IsSystem],[UserId],[MaxItemCount],[IsDirectSearch],[IsPublicPlan],[LayoutStyle],[LayoutColumnCount],[NoDelete],[IsPublish],[IsMenu],[IsDisplay],[IsMobilePlan],[IsMBPublish],[PlanExternalType],[IsExternalPublish])
+            object newId = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchPlanInfo_Ext] ([SearchId],[SearchName],[PlanName],[SearchStyle],[IsDefault],[IsSystem],[UserId],[MaxItemCount],[IsDirectSearch],[IsPublicPlan],[LayoutStyle],[LayoutColumnCount],[NoDelete],[IsPublish],[IsMenu],[IsDisplay],[IsMobilePlan],[IsMBPublish],[PlanExternalType],[IsExternalPublish])
  VALUES (@SearchId,@SearchName,@PlanName,@SearchStyle,@IsDefault,@IsSystem,@UserId,@MaxItemCount,@IsDirectSearch,@IsPublicPlan,@LayoutStyle,@LayoutColumnCount,@NoDelete,@IsPublish,@IsMenu,@IsDisplay,@IsMobilePlan,@IsMBPublish,@PlanExternalType,@IsExternalPublish);select @@identity;", Parameters(model));
-            if (obj != null)
+            if (newId != null)
             {
-                model.ID = obj.ToString();
+                model.ID = newId.ToString();
             }
         }
 

@@ -37,11 +37,11 @@ namespace Ufida.T.EAP.QueryExt.BE
         /// </summary>
         public static void SearchPlanItemInsert(SearchPlanItem model)
         {
-            object obj = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchPlanItem_Ext] ([PlanId],[SearchItemId],[OrderNum],[BeginValue],[EndValue],[BeginText],[EndText],[IsControlPermission],[IsControlFieldPermission],[Selected],[CompareSign],[ItemType],[MatchMode],[IsSimpleSearchItem])
+            object newId = DBHelper.ExecuteScalar(@"INSERT INTO [EAP_SearchPlanItem_Ext] ([PlanId],[SearchItemId],[OrderNum],[BeginValue],[EndValue],[BeginText],[EndText],[IsControlPermission],[IsControlFieldPermission],[Selected],[CompareSign],[ItemType],[MatchMode],[IsSimpleSearchItem])
  VALUES (@PlanId,@SearchItemId,@OrderNum,@BeginValue,@EndValue,@BeginText,@EndText,@IsControlPermission,@IsControlFieldPermission,@Selected,@CompareSign,@ItemType,@MatchMode,@IsSimpleSearchItem);select @@identity;", Parameters(model));
-            if (obj != null)
+            if (newId != null)
             {
-                model.ID = obj.ToString();
+                model.ID = newId.ToString();
             }
         }
 
