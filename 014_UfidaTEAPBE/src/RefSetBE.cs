@@ -2845,10 +2845,10 @@ namespace Ufida.T.EAP.BE
                 Dictionary<string, object> paraDic = new Dictionary<string, object>();
                 paraDic.Add("@strDataSourceKey", strDataSourceKey);
                 UFTable ufTable = dbSession.findTable(strSql.ToString(), paraDic);
-                object obj = ufTable.Count > 0 ? ufTable[0][0] : null;
+                object displayType = ufTable.Count > 0 ? ufTable[0][0] : null;
                 try
                 {
-                    return int.Parse(obj.ToString());
+                    return int.Parse(displayType.ToString());
                 }
                 catch
                 {
@@ -2883,12 +2883,12 @@ namespace Ufida.T.EAP.BE
                 strSql.Append(" SELECT CategoryTree");
                 strSql.Append(" FROM Eap_RefSet");
                 strSql.Append(" WHERE [DataSourceKey] = N'" + EscapeSqlText(strDataSourceKey) + "'");
-                object obj = dbSession.findValue(strSql.ToString());
-                if (obj?.ToString() + string.Empty == string.Empty)
+                object categoryTree = dbSession.findValue(strSql.ToString());
+                if (categoryTree?.ToString() + string.Empty == string.Empty)
                 {
                     throw new Exception("Eap_RefSet表中的CategoryTree字段值没有配置!");
                 }
-                return obj.ToString();
+                return categoryTree.ToString();
             }
             catch (Exception exp)
             {
@@ -2918,12 +2918,12 @@ namespace Ufida.T.EAP.BE
                 strSql.Append(" SELECT CategoryData");
                 strSql.Append(" FROM Eap_RefSet");
                 strSql.Append(" WHERE [DataSourceKey] = N'" + EscapeSqlText(strDataSourceKey) + "'");
-                object obj = dbSession.findValue(strSql.ToString());
-                if (obj?.ToString() + string.Empty == string.Empty)
+                object categoryData = dbSession.findValue(strSql.ToString());
+                if (categoryData?.ToString() + string.Empty == string.Empty)
                 {
                     throw new Exception("Eap_RefSet表中的CategoryData字段值没有配置!");
                 }
-                return obj.ToString();
+                return categoryData.ToString();
             }
             catch (Exception exp)
             {
