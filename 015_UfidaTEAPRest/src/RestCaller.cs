@@ -65,8 +65,8 @@ namespace Ufida.T.EAP.Rest
         {
             Dictionary<string, string> data = new Dictionary<string, string>();
             var js = new JavaScriptSerializer();
-            var obj = new { method = "lanmeria.Authorization.GetToken" };
-            data.Add("Api", js.Serialize(obj));
+            var api = new { method = "lanmeria.Authorization.GetToken" };
+            data.Add("Api", js.Serialize(api));
             Request(data, delegate(dynamic result)
             {
                 Token = result.Value;
@@ -94,8 +94,8 @@ namespace Ufida.T.EAP.Rest
         {
             Dictionary<string, string> data = new Dictionary<string, string>();
             var js = new JavaScriptSerializer();
-            var obj = new { method = "lanmeria.Authorization.Logout" };
-            data.Add("Api", js.Serialize(obj));
+            var api = new { method = "lanmeria.Authorization.Logout" };
+            data.Add("Api", js.Serialize(api));
             Request(data, delegate(dynamic result)
             {
                 success(result);
@@ -114,8 +114,8 @@ namespace Ufida.T.EAP.Rest
         {
             Dictionary<string, string> data = new Dictionary<string, string>();
             var js = new JavaScriptSerializer();
-            var obj = new { method = "lanmeria.Authorization.ReLogin" };
-            data.Add("Api", js.Serialize(obj));
+            var api = new { method = "lanmeria.Authorization.ReLogin" };
+            data.Add("Api", js.Serialize(api));
             Request(data, delegate(dynamic result)
             {
                 success(result);
@@ -200,8 +200,8 @@ namespace Ufida.T.EAP.Rest
                     var str = sr.ReadToEnd();
                     var jss = new JavaScriptSerializer();
                     jss.RegisterConverters(new JsonParser.DynamicJsonConverter[] { new JsonParser.DynamicJsonConverter() });
-                    var obj = jss.Deserialize(str, typeof(object));
-                    success(obj);
+                    var responseData = jss.Deserialize(str, typeof(object));
+                    success(responseData);
                 }
             
             }
@@ -216,8 +216,8 @@ namespace Ufida.T.EAP.Rest
                         var str = sr.ReadToEnd();
                         var jss = new JavaScriptSerializer();
                         jss.RegisterConverters(new JsonParser.DynamicJsonConverter[] { new JsonParser.DynamicJsonConverter() });
-                        var obj = jss.Deserialize(str, typeof(object));
-                        error(obj);
+                        var responseData = jss.Deserialize(str, typeof(object));
+                        error(responseData);
                     }
                     else
                     {

@@ -167,17 +167,17 @@ namespace Ufida.T.EAP.Rest
         private string GetOutsideInterceName(string interfaceName)
         {
             interfaceName = interfaceName.Replace("Ufida.T", "lanmeria").Replace(".Interface.", ".");
-            string[] array = interfaceName.Split(new char[] { '.' });
-            if (array.Length > 0)
+            string[] nameParts = interfaceName.Split(new char[] { '.' });
+            if (nameParts.Length > 0)
             {
-                var s = array[array.Length - 1];
+                var s = nameParts[nameParts.Length - 1];
                 if (s.Substring(0, 1) == "I")
                 {
                     s = s.Substring(1);
                 }
                 s = s.Replace("Service", "").Replace("Services", "");
-                array[array.Length - 1] = s;
-                return String.Join(".", array);
+                nameParts[nameParts.Length - 1] = s;
+                return String.Join(".", nameParts);
             }
             return interfaceName;
         }

@@ -134,22 +134,22 @@ namespace Ufida.T.EAP.Rest
             // Candidate names are tried as method plus resource, then method alone, then resource
             // plus method. For resource "order" and method "Get" that gives GetOrder, Get,
             // OrderGet.
-            string m1 = m + v;
-            string m2 = v + m;
+            string methodThenResource = m + v;
+            string resourceThenMethod = v + m;
             foreach (Type aInterfaceType in interfaceTypes)
             {
                 try
                 {
                     if (aInterfaceType == null) continue;
 
-                    meth = aInterfaceType.GetMethod(m1);
+                    meth = aInterfaceType.GetMethod(methodThenResource);
                     if (meth == null)
                     {
                         meth = aInterfaceType.GetMethod(m);
                     }
                     if (meth == null)
                     {
-                        meth = aInterfaceType.GetMethod(m2);
+                        meth = aInterfaceType.GetMethod(resourceThenMethod);
                     }
                 }
                 catch
