@@ -462,17 +462,17 @@ namespace Ufida.T.EAP.SearchControl
             {//统计方式是明细表或者账簿
                 _IsShowMultiGroupLevelColumn = false;
             }
-            bool flag = false;//默认false
+            bool hasMultiLevelGroup = false;//默认false
 
             foreach (GroupItemInfo item in list)
             {
                 if (item.IsMutiLevelGroup)
                 {
-                    flag = true;
+                    hasMultiLevelGroup = true;
                     break;
                 }
             }
-            if (flag)
+            if (hasMultiLevelGroup)
             {
                 _IsShowMultiGroupLevelColumn = true;
             }

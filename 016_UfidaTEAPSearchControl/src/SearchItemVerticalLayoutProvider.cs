@@ -84,12 +84,12 @@ namespace Ufida.T.EAP.SearchControl
             // Items with no group are never grouped. A group without "/tOR" is always grouped. A
             // "/tOR" group is grouped only when at least two controls share it, so a lone member
             // gets a normal row.
-            var flag = false;
+            var displayGroup = false;
             var i = 0;
             var paraRepelGroup = item.PlanItem.SearchItem.RepelGroup;
             if (String.IsNullOrEmpty(paraRepelGroup))
             {
-                return flag;
+                return displayGroup;
             }
 
 
@@ -104,17 +104,17 @@ namespace Ufida.T.EAP.SearchControl
 
                     if (i > 1)
                     {
-                        flag = true;
+                        displayGroup = true;
                         break;
                     }
                 }
             }
             else
             {
-                flag = true;
+                displayGroup = true;
             }
 
-            return flag;
+            return displayGroup;
         }
 
         public void ApplyLayout(SearchPlanControl planControl)

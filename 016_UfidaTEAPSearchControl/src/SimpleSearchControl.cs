@@ -169,10 +169,10 @@ namespace Ufida.T.EAP.SearchControl
 
         protected override object SaveControlState()
         {
-            Object obj = base.SaveControlState();
+            Object baseState = base.SaveControlState();
             // The layout here is [base state, SearchName, SearchStyle], and LoadControlState reads
             // it by these indexes.
-            return new object[] { obj, SearchName, SearchStyle };
+            return new object[] { baseState, SearchName, SearchStyle };
         }
 
         /// <summary>
