@@ -193,7 +193,7 @@ namespace Ufida.T.EAP.Excel
                 // off before it is computed; without it 27 would come out as "BA" instead of "AA".
                 if (chars.Count > 0) index--;
 
-                chars.Insert(0, ((char)(index % 26 + (int)'A')).ToString());
+                chars.Insert(0, ((char)(index % 26 + 'A')).ToString());
                 // Drops the letter just produced and moves to the next place; the loop ends once
                 // nothing remains.
                 index = (index - index % 26) / 26;
@@ -219,7 +219,7 @@ namespace Ufida.T.EAP.Excel
             {
                 // Each letter is worth 1 to 26 times a power of 26 set by its place from the
                 // right.
-                index += ((int)chars[i] - (int)'A' + 1) * ((int)Math.Pow(26, chars.Length - i-1));
+                index += (chars[i] - 'A' + 1) * ((int)Math.Pow(26, chars.Length - i-1));
             }
             return index;
         }
@@ -819,7 +819,7 @@ namespace Ufida.T.EAP.Excel
             System.Data.DataColumn dc;
             foreach (System.Data.DataColumn column in dt.Columns)
             {
-                dc = (System.Data.DataColumn)column;
+                dc = column;
                 ws.Cells[0, i].PutValue(dc.ColumnName);
                 //将数据行也获取过来
                 System.Int32 j = 1; //数据起始行号
@@ -950,7 +950,7 @@ namespace Ufida.T.EAP.Excel
             {
                 // Each Worksheet element is expected to carry ss:Name, which becomes the sheet
                 // name.
-                XmlAttribute name = (XmlAttribute)worksheet.Attributes["ss:Name"];
+                XmlAttribute name = worksheet.Attributes["ss:Name"];
 
                 XmlSheet sheet = new XmlSheet(name.Value);
 
@@ -1070,7 +1070,7 @@ namespace Ufida.T.EAP.Excel
         {
             //将styleNode 节点的内容转换为XmlStyle类的样式
 
-            XmlAttribute xmlAttribute = (XmlAttribute)styleNode.Attributes["ss:ID"];
+            XmlAttribute xmlAttribute = styleNode.Attributes["ss:ID"];
             if (xmlAttribute != null)
             {
                 this.strID = xmlAttribute.Value;
@@ -1081,8 +1081,8 @@ namespace Ufida.T.EAP.Excel
                 if (node.Name == "Font")
                 {
                     //读取字体和颜色设置
-                    XmlAttribute xmlNode = (XmlAttribute)node.Attributes["ss:FontName"];
-                    XmlAttribute size = (XmlAttribute)node.Attributes["ss:Size"];
+                    XmlAttribute xmlNode = node.Attributes["ss:FontName"];
+                    XmlAttribute size = node.Attributes["ss:Size"];
                     if (xmlNode != null && size != null)
                     {
                         // The font is changed only when both name and size are present. The size
@@ -1090,7 +1090,7 @@ namespace Ufida.T.EAP.Excel
                         this.Font = new System.Drawing.Font(xmlNode.Value, Convert.ToInt32(size.Value));
                     }
 
-                    xmlNode = (XmlAttribute)node.Attributes["ss:Color"];
+                    xmlNode = node.Attributes["ss:Color"];
                     if (xmlNode != null)
                     {
                         // Accepts HTML color text such as "#FF0000" or a color name.
@@ -1104,7 +1104,7 @@ namespace Ufida.T.EAP.Excel
                 else if (node.Name == "NumberFormat")
                 {
                     //读取格式
-                    XmlAttribute xmlNode = (XmlAttribute)node.Attributes["ss:Format"];
+                    XmlAttribute xmlNode = node.Attributes["ss:Format"];
                     if (xmlNode != null)
                     {
                         this.NumberFormat = xmlNode.Value;
