@@ -73,7 +73,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                 };
             }
 
-            return Json(response as object);
+            return Json(response);
         }
         [HttpGet]
         public IHttpActionResult MonitorSql() {
@@ -101,7 +101,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             }         
-            return Json(response as object);        
+            return Json(response);        
         }
         [HttpGet]
         public IHttpActionResult MonitorSqlSystem() {
@@ -129,7 +129,7 @@ namespace Ufida.T.EAP.Monitor.Controller
                     }
                 };
             }
-            return Json(response as object);
+            return Json(response);
         }
         [HttpGet]
         public object ServiceMonitor(string args) {
@@ -231,17 +231,17 @@ namespace Ufida.T.EAP.Monitor.Controller
             LoginManager lm = new LoginManager();
             try
             {
-                return new { Result = (bool)lm.CheckPassword(accNum, uer, ppp, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "browser", "") , Error = new { Code = 0, Msg = "OK" } } as object;
+                return new { Result = (bool)lm.CheckPassword(accNum, uer, ppp, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "browser", "") , Error = new { Code = 0, Msg = "OK" } };
             }
             catch(LoginedException e){
                 try
                 {
                     new Portal.UIP.Portal().UnRegisterPage();
-                    return new { Result = (bool)lm.CheckPassword(accNum, uer, ppp, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "browser", ""), Error = new { Code = 0, Msg = "OK" } } as object;
+                    return new { Result = (bool)lm.CheckPassword(accNum, uer, ppp, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, "browser", ""), Error = new { Code = 0, Msg = "OK" } };
                 }
                 catch(Exception ex)
                 {
-                    return new { Result = false, Error = new { Code = 0, Msg =ex.Message} } as object;
+                    return new { Result = false, Error = new { Code = 0, Msg =ex.Message} };
                 }
             }
             catch (Exception ex)
@@ -249,10 +249,10 @@ namespace Ufida.T.EAP.Monitor.Controller
                 if (ex is LoginException)
                 {
                     //用户名、密码、验证码都在此exception进行检查，验易代登录应该返回true以避免不必要的监控报警,并提供接口service/Portal/UnRegisterPage来切换登陆验易代
-                    return new { Result = true, Error = new { Code = 1, Msg = ex.Message } } as object;
+                    return new { Result = true, Error = new { Code = 1, Msg = ex.Message } };
                 }
                 else
-                    return new { Result = false, Error = new { Code = 1, Msg = ex.Message } } as object;
+                    return new { Result = false, Error = new { Code = 1, Msg = ex.Message } };
             }
         }
         private object Invoke(string assemblyName,string className) {
