@@ -19,7 +19,7 @@ namespace Ufida.T.EAP.Rest
 
         public object Run()
         {
-            IRestServiceLocator locator = this.Context.Version == "v1" ? (IRestServiceLocator)new RestServiceLocatorV1(this.Context) : new RestServiceLocator(this.Context);
+            IRestServiceLocator locator = this.Context.Version == "v1" ? new RestServiceLocatorV1(this.Context) : new RestServiceLocator(this.Context);
             ServiceReflectionInfo info = locator.Locate();
             object service = ServiceFactory.getService(info.InterfaceType);
             ParameterInfo[] paras = info.MethodInfo.GetParameters();
