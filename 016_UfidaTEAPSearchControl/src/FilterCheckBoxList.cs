@@ -84,7 +84,7 @@ namespace Ufida.T.EAP.SearchControl
             checkBoxList.RepeatDirection = RepeatDirection.Horizontal;
             checkBoxList.RepeatLayout = RepeatLayout.Flow;
             //如果下拉表格或下拉表格 配置了下拉明细数据，那加载绑定
-            IList<SelectButtonItem> buttonItems = (this as FilterControl).PlanItem.SearchItem.CtrlInfo.SelectButtonItems;
+            IList<SelectButtonItem> buttonItems = this.PlanItem.SearchItem.CtrlInfo.SelectButtonItems;
             // When no button items are configured, an empty list is returned.
             if (buttonItems == null)
             {

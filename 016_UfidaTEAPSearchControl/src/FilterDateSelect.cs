@@ -44,7 +44,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             if (CheckControlType<DateSelectDropDown>(searchCtrl))
             {
-                ((DateSelectDropDown)searchCtrl).ReadOnly = !(bool)value;
+                ((DateSelectDropDown)searchCtrl).ReadOnly = !value;
             }
         }
         /// <summary>

@@ -68,7 +68,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             if (CheckControlType<MultiRefTextBox>(searchCtrl))
             {
-                ((MultiRefTextBox)searchCtrl).ReadOnly = !(bool)value;
+                ((MultiRefTextBox)searchCtrl).ReadOnly = !value;
             }
         }
         /// <summary>

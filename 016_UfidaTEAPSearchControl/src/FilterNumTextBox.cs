@@ -39,7 +39,7 @@ namespace Ufida.T.EAP.SearchControl
         {
             if (CheckControlType<NumTextBox>(searchCtrl))
             {
-                ((NumTextBox)searchCtrl).ReadOnly = !(bool)value;
+                ((NumTextBox)searchCtrl).ReadOnly = !value;
             }
         }
         /// <summary>
