@@ -168,8 +168,8 @@ namespace Ufida.T.EAP.FormReport.BE
 		private List<ReportKeyWordsDataDTO> GetKeyWrodsDataByID(string sql)
 		{
 			UFTable reader = ReportBusinessEntity.GetData(sql);
-			List<ReportKeyWordsDataDTO> xksObj = FormReportAdapter<ReportKeyWordsDataDTO>.AdaptToList(reader);
-			return xksObj;
+			List<ReportKeyWordsDataDTO> keyWordsData = FormReportAdapter<ReportKeyWordsDataDTO>.AdaptToList(reader);
+			return keyWordsData;
 		}
 		#endregion
 		#region 根据模板ID取关键字值
