@@ -48,20 +48,20 @@ namespace Ufida.T.EAP.Print.BE
         public PrintSettingDTO GetPintSetingDTOByName(string Name)
         {
             PrintSettingDTO dto = new PrintSettingDTO();
-            UFTable dataTable = this.GetPrintSetingByName(Name); 
-           if(dataTable != null && dataTable.DataTable.Rows.Count > 0)
+            UFTable settingTable = this.GetPrintSetingByName(Name); 
+           if(settingTable != null && settingTable.DataTable.Rows.Count > 0)
            {
-               dto.ID = dataTable.DataTable.Rows[0]["id"];
-               dto.Name = dataTable.DataTable.Rows[0]["name"].ToString();
+               dto.ID = settingTable.DataTable.Rows[0]["id"];
+               dto.Name = settingTable.DataTable.Rows[0]["name"].ToString();
 
-               dto.PrintAllPage = dataTable.DataTable.Rows[0]["PrintAllPage"].ToString() != "0";
-               dto.PrintPageRange = dataTable.DataTable.Rows[0]["PrintPageRange"].ToString();
-               dto.PageCopies = int.Parse(dataTable.DataTable.Rows[0]["PageCopies"].ToString());
-               dto.PageVouchers = int.Parse(dataTable.DataTable.Rows[0]["PageVouchers"].ToString());
-               dto.PrintSeparator = dataTable.DataTable.Rows[0]["PrintSeparator"].ToString() != "0";
-               dto.CopiesSpacing = int.Parse(dataTable.DataTable.Rows[0]["CopiesSpacing"].ToString());
-               dto.Collated = dataTable.DataTable.Rows[0]["Collated"].ToString() != "0";
-               dto.DynPropertyString = dataTable.DataTable.Rows[0]["DynPropertyString"].ToString();
+               dto.PrintAllPage = settingTable.DataTable.Rows[0]["PrintAllPage"].ToString() != "0";
+               dto.PrintPageRange = settingTable.DataTable.Rows[0]["PrintPageRange"].ToString();
+               dto.PageCopies = int.Parse(settingTable.DataTable.Rows[0]["PageCopies"].ToString());
+               dto.PageVouchers = int.Parse(settingTable.DataTable.Rows[0]["PageVouchers"].ToString());
+               dto.PrintSeparator = settingTable.DataTable.Rows[0]["PrintSeparator"].ToString() != "0";
+               dto.CopiesSpacing = int.Parse(settingTable.DataTable.Rows[0]["CopiesSpacing"].ToString());
+               dto.Collated = settingTable.DataTable.Rows[0]["Collated"].ToString() != "0";
+               dto.DynPropertyString = settingTable.DataTable.Rows[0]["DynPropertyString"].ToString();
            }
 
            return dto;
