@@ -33,14 +33,14 @@ namespace Ufida.T.EAP.NetJoin.BE
         private static string path = string.Empty;
         private static string path2 = string.Empty;
         private static string configString = string.Empty;
-        private static object o = new object();
+        private static object syncRoot = new object();
         /// <summary>
         /// Lazily creates the single shared instance under lock o. The loadEnterprise argument only
         /// has an effect on the first call.
         /// </summary>
         public static ConfigManager GetInstance(bool loadEnterprise = true)
         {
-            lock (o)
+            lock (syncRoot)
             {
                 if (instance == null)
                 {
@@ -265,7 +265,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         private void ReadSummaryConfig()
         {
 
-            lock (o)
+            lock (syncRoot)
             {
                 XmlDocument doc = new XmlDocument();
                 try
@@ -339,7 +339,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private void ReadWebAppConfig()
         {
-            lock (o)
+            lock (syncRoot)
             {
                 WebAppConfig webApp = item.WebApp != null ? item.WebApp : new WebAppConfig();
 
@@ -441,7 +441,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         {
 
 
-            lock (o)
+            lock (syncRoot)
             {
                 ProxyConfig cfg = new ProxyConfig();
                 XmlDocument doc = new XmlDocument();
@@ -604,7 +604,7 @@ namespace Ufida.T.EAP.NetJoin.BE
             // ConfigManager.item at the end.
             TPServerDTO item = new TPServerDTO();
 
-            lock (o)
+            lock (syncRoot)
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(configString);

@@ -28,7 +28,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
         private Thread monitorThread;
 
-        static object o = new object();
+        static object syncRoot = new object();
 
         /// <summary>
         /// 远程服务
@@ -311,7 +311,7 @@ namespace Ufida.T.EAP.NetJoin.BE
 
             if (this.socketClient == null)
             {
-                lock (TChannel.o)
+                lock (TChannel.syncRoot)
                 {
                     this.GenerateChannel(null);
                 }
@@ -497,7 +497,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                     {
                         if (this.socketClient == null)
                         {
-                            lock (TChannel.o)
+                            lock (TChannel.syncRoot)
                             {
                                 this.GenerateChannel(null);
                             }
@@ -551,7 +551,7 @@ namespace Ufida.T.EAP.NetJoin.BE
         {
             try
             {
-                lock (o)
+                lock (syncRoot)
                 {
                     string s = string.Empty;
                     byte[] curData = (byte[])oData;
