@@ -83,7 +83,7 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal(parent.TypeID + "_" + child.TypeID, Assert.Single(new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID))).InId);
         }
 
-        [Fact] // issue 202: a template's second sheet gets its own formula row
+        [Fact] // a template's second sheet gets its own formula row
         public void EverySheetsFormulasAreSaved()
         {
             string t = Guid.NewGuid().ToString();
@@ -91,7 +91,7 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal(new[] { "Sheet1", "Sheet2" }, new ReportTemplateFormulas().GetTemplateFormulasByID(t).ConvertAll(f => f.SheetName).ToArray());
         }
 
-        [Fact] // issue 202: formats asked for by id come from the cache and, for the rest, from the table
+        [Fact] // formats asked for by id come from the cache and, for the rest, from the table
         public void FormatsAreFoundWhetherCachedOrNot()
         {
             ReportTemplateBasicDTO t = SeedTemplate("资产负债表");

@@ -12,7 +12,7 @@ namespace Ufida.T.Tests.EapFormReport
 {
     public class WizardReportTablesTests
     {
-        [Fact] // J006 J163 (issue 166): keywords, a report's formula values and the account's parameters are kept on a wizard-made account; J160 J162 (issue 196): 002's template and report sizes too
+        [Fact] // J006 J163: keywords, a report's formula values and the account's parameters are kept on a wizard-made account; J160 J162: 002's template and report sizes too
         public void On_a_wizard_account_keywords_formula_values_and_parameters_are_kept()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "formreport-wizard-" + Guid.NewGuid().ToString("N")));
@@ -28,7 +28,7 @@ namespace Ufida.T.Tests.EapFormReport
             string id = Guid.NewGuid().ToString();
             Assert.True(new ReportFormulaValue().UpdateFormulaValue(id, "T1", "<f/>", 0) && new ReportFormulaValue().UpdateFormulaValue(id, "T1", "<g/>", 0));
             Assert.Equal("<g/>", db.findValue("select group_concat(ReportFormulaValue) from EAP_ReportFormulaValue where ReportID=@id", new SqlParameter("@id", id)));
-            // a template's and that report's sheet resized, the new size committed (issue 196)
+            // a template's and that report's sheet resized, the new size committed
             db.executeNonQuery("insert into EAP_ReportTemplateModel(TemplateID,Sheet,Rows,Cols) values('T1',0,1,1);insert into EAP_ReportData(ReportID,TemplateId,Sheet,Rows,Cols) values(@id,'T1',0,1,1)", new SqlParameter("@id", id));
             Assert.True(new ReportTemplateEntity().UpdateSize("T1", 5, 9, 0) && new ReportEntity().UpdateSize(id, 5, 9, 0));
             Assert.Equal("9 5,9 5", db.findValue("select group_concat(Rows || ' ' || Cols) from (select Rows, Cols from EAP_ReportTemplateModel union all select Rows, Cols from EAP_ReportData)"));

@@ -11,7 +11,7 @@ namespace Ufida.T.Tests.QueryExt
 {
     public class WizardViewSetTests
     {
-        [Fact] // J022 (issue 166): the search of a voucher list is found by its menu in the account's views, and copied with its plan
+        [Fact] // J022: the search of a voucher list is found by its menu in the account's views, and copied with its plan
         public void On_a_wizard_account_the_search_found_by_a_menus_view_is_copied()
         {
             DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "query-wizard-" + Guid.NewGuid().ToString("N")));

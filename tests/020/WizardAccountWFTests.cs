@@ -13,7 +13,7 @@ namespace Ufida.T.Tests.WF
 {
     public class WizardAccountWFTests
     {
-        // J044 J053 (issue 150): on an account the wizard makes, the option page lists the workflow option, its operator switches the account's
+        // J044 J053: on an account the wizard makes, the option page lists the workflow option, its operator switches the account's
         // voucher types to workflow, and a design on WA08 is submitted and audited; only business rows (the voucher) are entered
         [Fact]
         public void On_a_wizard_account_the_option_page_switches_workflow_on_and_a_WA08_voucher_is_submitted_and_audited()

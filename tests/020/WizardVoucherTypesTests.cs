@@ -15,7 +15,7 @@ namespace Ufida.T.Tests.WF
     {
         public void Dispose() { System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }
 
-        // J044 J050 J051 (issue 156): on an account the wizard makes, with workflow switched on and only business rows (the vouchers) entered,
+        // J044 J050 J051: on an account the wizard makes, with workflow switched on and only business rows (the vouchers) entered,
         // a WL20 voucher is submitted and audited, the forward processor removes the task of a deleted WA08 voucher, and audited WL20 and WA08
         // vouchers are given up by code by their auditor
         [Fact]

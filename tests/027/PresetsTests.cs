@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.ME
 {
-    /// <summary>Issue 151: on an account made with the wizard, with business rows only, the member and dashboard presets are there.</summary>
+    /// <summary>On an account made with the wizard, with business rows only, the member and dashboard presets are there.</summary>
     public class PresetsTests
     {
         [Fact]

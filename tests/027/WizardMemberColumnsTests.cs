@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.ME
 {
-    /// <summary>Issue 169: the member columns and SQL forms the member calls read, on an account made with the wizard (types 01 and 02 with points and stored value, 03 with neither; members V01 and V02 of type 01).</summary>
+    /// <summary>The member columns and SQL forms the member calls read, on an account made with the wizard (types 01 and 02 with points and stored value, 03 with neither; members V01 and V02 of type 01).</summary>
     public class WizardMemberColumnsTests : IDisposable
     {
         private readonly DBSession db;

@@ -22,7 +22,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.ME
 {
-    /// <summary>Issue 183: the points kinds, the member type's points rules and the project check's row drill, on an account made with the wizard (type 01 with points, members V01 and V02 of it).</summary>
+    /// <summary>The points kinds, the member type's points rules and the project check's row drill, on an account made with the wizard (type 01 with points, members V01 and V02 of it).</summary>
     public class WizardMemberPointsTests : IDisposable
     {
         private readonly DBSession db;

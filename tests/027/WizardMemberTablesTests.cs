@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.ME
 {
-    /// <summary>Issue 166: the member module's tables that no schema made, on an account made with the wizard (member type 01, member V01 of it with 100 points, item 5, store 1 of organ 1).</summary>
+    /// <summary>The member module's tables that no schema made, on an account made with the wizard (member type 01, member V01 of it with 100 points, item 5, store 1 of organ 1).</summary>
     public class WizardMemberTablesTests : IDisposable
     {
         private readonly DBSession db;

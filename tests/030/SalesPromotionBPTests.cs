@@ -91,7 +91,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(reopened + 1, lines("PRUnTerminalProcessorForSingleDiscount SingleDiscount"));
         }
 
-        // issue 123: of two copies of an audited promotion read back, B closes it; A's delete, read before the close, is refused (its byte ts) and the promotion is kept, closed
+        // of two copies of an audited promotion read back, B closes it; A's delete, read before the close, is refused (its byte ts) and the promotion is kept, closed
         [Fact]
         public void J079_a_copy_read_before_another_closed_the_promotion_may_not_delete_it()
         {
@@ -108,7 +108,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("190", db.findValue("select VoucherState from PR_SalesPromotion where id=@id", new SqlParameter("@id", dto.ID)));
         }
 
-        // issue 127: a type-10 promotion names its customer; 029 reads the customer's address contact from AA_PartnerAddress on create, read-back and change
+        // a type-10 promotion names its customer; 029 reads the customer's address contact from AA_PartnerAddress on create, read-back and change
         [Fact]
         public void J079_a_cash_back_promotion_for_a_customer_is_read_back_with_his_address_contact_and_changed()
         {
@@ -145,7 +145,7 @@ namespace Ufida.T.Tests.PR
             Assert.StartsWith("2027-01-20", Convert.ToString(db.findValue("select EndDate from PR_SalesPromotion")));
         }
 
-        // issue 114: the promotion read back (the platform's voucher service, as REST and the cards reach the BP) carries its type's code and name
+        // the promotion read back (the platform's voucher service, as REST and the cards reach the BP) carries its type's code and name
         // from eap_enum, so the extension of an audited promotion's end date is logged and a type-00 promotion's empty detail row is not answered
         [Fact]
         public void J079_extending_an_audited_promotion_read_back_writes_the_operation_log()
@@ -229,7 +229,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(new[] { "I05 0.8", "I06 0.5" }, found.Details.Select(d => d.Inventory.Code + " " + d.DiscountRate).OrderBy(x => x));
         }
 
-        // issue 130: a customer promotion of type 10 (单品返现) keeps its line's cash back and piece condition (PR_SalesPromotion_b's columns)
+        // a customer promotion of type 10 (单品返现) keeps its line's cash back and piece condition (PR_SalesPromotion_b's columns)
         [Fact]
         public void J079_a_single_item_cash_back_promotion_keeps_its_cash_back()
         {
@@ -244,7 +244,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("4 6", read.DiscountAmount + " " + read.PieceMeet);
         }
 
-        // issue 202: the sales order's single-item rebate look-up of a line with a quantity closes its condition's bracket and finds customer 7's rebate
+        // the sales order's single-item rebate look-up of a line with a quantity closes its condition's bracket and finds customer 7's rebate
         [Fact]
         public void J081_the_single_item_rebate_look_up_of_a_sales_line_finds_its_customers_rebate()
         {
@@ -255,7 +255,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal("PR-CB1 4", found.Code + " " + found.DiscountValue);
         }
 
-        // issue 202: a gift with 9 of its total 10 given before today and a daily limit of 3 has 1 left, not the day's 3
+        // a gift with 9 of its total 10 given before today and a daily limit of 3 has 1 left, not the day's 3
         [Fact]
         public void J082_a_gift_near_its_total_limit_keeps_to_it_whatever_the_day_allows()
         {
@@ -263,7 +263,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(1M, new RetailPromotionBp().GetLimitedGiftQuantity(10, 3, "6", "20", "1"));
         }
 
-        // issue 130: a sales order's look-up lists and matches the audited single-item gift (type 11) of customer 7 with its gift row, none for customer 9
+        // a sales order's look-up lists and matches the audited single-item gift (type 11) of customer 7 with its gift row, none for customer 9
         [Fact]
         public void J081_the_sales_order_look_up_finds_the_gift_promotion_of_its_customer_only()
         {
@@ -286,7 +286,7 @@ namespace Ufida.T.Tests.PR
             Assert.Empty(new NewSalesPromotionBP().GetAllSalesPromotions(9, new DateTime(2026, 12, 13)));
         }
 
-        // issue 130: the till's single-item gift look-up gives the gift of an audited 单品满赠 (6 of item 5 give item 6) to a receipt of 20, none to one of 2
+        // the till's single-item gift look-up gives the gift of an audited 单品满赠 (6 of item 5 give item 6) to a receipt of 20, none to one of 2
         [Fact]
         public void J082_the_till_gives_the_single_item_gift_to_a_receipt_that_meets_it()
         {
@@ -312,7 +312,7 @@ namespace Ufida.T.Tests.PR
             Assert.Empty(till(2));
         }
 
-        // issue 131: a deleted promotion (the platform's voucher service) takes its lines' gift rows with it, so the next promotion's line, which takes the deleted line's id, reads back only its own gift
+        // a deleted promotion (the platform's voucher service) takes its lines' gift rows with it, so the next promotion's line, which takes the deleted line's id, reads back only its own gift
         [Fact]
         public void J079_a_deleted_single_item_gift_promotion_leaves_its_gift_rows_to_no_later_promotion()
         {
@@ -336,7 +336,7 @@ namespace Ufida.T.Tests.PR
             Assert.Equal(5L, Convert.ToInt64(Assert.Single(read.MultDetails).Idinventory));
         }
 
-        // issue 135: two audited 单品满赠 of today whose gift rows share unit 1 (6 of item 5 give item 6, 10 of item 7 give 2 of item 5) both give their gift at the till
+        // two audited 单品满赠 of today whose gift rows share unit 1 (6 of item 5 give item 6, 10 of item 7 give 2 of item 5) both give their gift at the till
         [Fact]
         public void J082_the_till_gives_the_gifts_of_two_promotions_whose_gift_rows_share_a_unit()
         {

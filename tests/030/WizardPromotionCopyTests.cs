@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.PR
 {
-    /// <summary>Issue 164: on a wizard-made account, a promotion's copy (J079) and the customer-class switch with partners classified (J186).</summary>
+    /// <summary>On a wizard-made account, a promotion's copy (J079) and the customer-class switch with partners classified (J186).</summary>
     public class WizardPromotionCopyTests : IDisposable
     {
         public WizardPromotionCopyTests()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.PR
 {
-    /// <summary>Issue 166: the promotion's tables on an account the wizard makes, with the account's rows of other modules (inventories, a sale delivery and invoice).</summary>
+    /// <summary>The promotion's tables on an account the wizard makes, with the account's rows of other modules (inventories, a sale delivery and invoice).</summary>
     public class WizardPromotionLimitTests : IDisposable
     {
         public WizardPromotionLimitTests()

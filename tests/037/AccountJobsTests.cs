@@ -69,16 +69,16 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("999", Value("CALVERIXSystem", "select c.code from EAP_MultiCompanyClassMap m join EAP_MultiCompanyClass c on c.id=m.ClassId join EAP_Account a on a.AccountID=m.AccId where a.cAcc_Num=2"));
             Assert.Equal("IsBookkeepOnlyWhenVoucherAudit=1 FI,TradeKind=01 FI,mbmessagechannel=", Value(ds, "select group_concat(name || '=' || value || ifnull(' ' || SysID,''),',') from eap_accInformation where name in ('IsBookkeepOnlyWhenVoucherAudit','DocType','TradeKind','mbmessagechannel')"));
             Assert.Equal("2新账套 2", Value("CALVERIXSystem", "select p.plan_Name || ' ' || a.cAcc_Num from EAP_BackupPlan p join EAP_BackupPlanAccount a on a.plan_ID=p.plan_ID")); // its backup plan
-            // J098 (issue 194): the company's tax number and taxpayer kind are kept, its tax rate is the default of the account's rates
+            // J098: the company's tax number and taxpayer kind are kept, its tax rate is the default of the account's rates
             Assert.Equal("八六商贸有限公司 91110108MA0086 2", Value("CALVERIXSystem", "select CompanyName || ' ' || CompanyTax || ' ' || CompanyTaxCatelog from EAP_Account where cAcc_Num=2"));
             Assert.Equal("3 1", Value(ds, "select group_concat(code || ' ' || DefaultValue) from eap_enum where enumType='TaxRate'"));
-            Assert.EndsWith("\\SM\\SetupAccount\\images\\index.jpg", Value("CALVERIXSystem", "select ImagePath from EAP_Account where cAcc_Num=2")); // issue 199: the wizard's logo
+            Assert.EndsWith("\\SM\\SetupAccount\\images\\index.jpg", Value("CALVERIXSystem", "select ImagePath from EAP_Account where cAcc_Num=2")); // the wizard's logo
             DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into eap_mutex(UseLogID,UserName,Acaa_Num,Version) values('u1','zhang',2,'UFIDA_T_PLUS')"); // J122: a task in it, listed in the task page's account box (accounts of the edition)
             Assert.Equal("2 新账套", string.Join(";", Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Mutex.Interface.IMutex>().GetAccountAllCategory(true).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["acaa_Num"] + " " + r["cAcc_Name"])));
-            // issue 144: signed in to the new account, its administrator is one (a function right passes) and its user list shows him, under the id he signed in with
+            // signed in to the new account, its administrator is one (a function right passes) and its user list shows him, under the id he signed in with
             Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.SM.Login.Interface.ILogin>().SimulationLoginByAccNum("zhang", "pw3", "2", "browser", "s098", DateTime.Today);
             Assert.True(Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Privilege.Interface.IHoldFunctionAuthService>().IsHasAuth("", "GL0101", "Read"));
-            var native = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.ICurrencyService>().GetNative(); // issue 194: its base currency
+            var native = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.AA.Interface.ICurrencyService>().GetNative(); // its base currency
             Assert.Equal("1 CNY 人民币", native.ID + " " + native.Code + " " + native.Name);
             var list = new AjaxActionContext { RequestData = { { "PageIndex", 0 }, { "PageSize", 20 } } };
             Assert.Equal(TPContext.Current.User.UserID + " zhang", string.Join(";", ((Ufida.T.EAP.Data.UFTable)new Ufida.T.SM.UIP.Privilege.UserList().RunAjaxAction("LoadDataAction", list).ResponseData.Data).DataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["id"] + " " + r["name"])));
@@ -136,8 +136,8 @@ namespace Ufida.T.Tests.SMUIP
             Assert.False(File.Exists(Path.Combine(folder, "logs", "CreateAccount.log"))); // the save logged no error
             var load = JsonConvert.DeserializeObject<Newtonsoft.Json.Linq.JObject>(site.Send("ajaxpro/Ufida.T.SM.UIP.SetupAccount.BaseInfoController,Ufida.T.SM.UIP.ashx", "{\"isFromPortal\":true}", ajaxMethod: "LoadBaseInfoData"));
             var info = load["GetAccountInfo"];
-            Assert.Equal("演示公司 91110000X 1", info["CompanyName"] + " " + info["TaxNum"] + " " + info["TaxCate"]); // J111 (issue 194): the page's load from the portal answers what it kept
-            Assert.Equal("/tplus/SM/SetupAccount/images/logo1.png", (string)load["GetImageUrl"]); // issue 199: and the logo the save named
+            Assert.Equal("演示公司 91110000X 1", info["CompanyName"] + " " + info["TaxNum"] + " " + info["TaxCate"]); // J111: the page's load from the portal answers what it kept
+            Assert.Equal("/tplus/SM/SetupAccount/images/logo1.png", (string)load["GetImageUrl"]); // and the logo the save named
         }
 
         [Fact]

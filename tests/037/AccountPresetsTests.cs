@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>J125, J113 (issue 148): the log list and the message centre on an account the wizard makes, its administrator signed in through the web; the
+    /// <summary>J125, J113: the log list and the message centre on an account the wizard makes, its administrator signed in through the web; the
     /// searches, enumerations, menus and functions they read are the account's from its start.</summary>
     public class AccountPresetsTests
     {

@@ -113,7 +113,7 @@ namespace Ufida.T.Tests.SMUIP
             }
             string voucher = web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=" + ids[0]);
             Assert.Contains("value=\"1517\" checked=\"checked\"", voucher);
-            Assert.Contains("var messageRuleId='" + ids[0] + "';", voucher); // J113 (issue 91): the card's script knows the rule it edits
+            Assert.Contains("var messageRuleId='" + ids[0] + "';", voucher); // J113: the card's script knows the rule it edits
             Assert.DoesNotContain("value=\"1516\" checked", voucher);
             Assert.Equal("请查收", Field(web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2520&Action=edit&ID=" + ids[3]), "txtSendText"));
 
@@ -161,7 +161,7 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("2,9", DBSessionFactory.getDBSession("acc7956").findValue("select group_concat(UserId) from (select b.UserId from PLT_MessageBox b join PLT_Message m on m.id=b.idMessage where m.Subject='all' and b.direction=1 order by b.UserId)"));
         }
 
-        // J113 J114 (issue 71): the cards' answers (PageAlert) are shown by the site's message box, which the cards' pages include
+        // J113 J114: the cards' answers (PageAlert) are shown by the site's message box, which the cards' pages include
         [Fact]
         public void J113_J114_the_cards_answers_are_shown_by_the_message_box_their_pages_include()
         {
@@ -203,7 +203,7 @@ namespace Ufida.T.Tests.SMUIP
                 web.Send("SM/MessageCenter/MessageView.aspx?MenuCode=SYS2501&Action=edit&ID=" + acc.findValue("select id from SM_VoucherMessageRule where code='V1'")));
         }
 
-        // J113 J114 J116 (issue 77): a card's boxes are lists of their items by name that post the id picked (still listed once the card is
+        // J113 J114 J116: a card's boxes are lists of their items by name that post the id picked (still listed once the card is
         // posted), its buttons show their captions, and the scripts it includes are served: every card's code check and 取消, the voucher
         // card's templates of the object picked, the report card's users who hold the report's right (its user lists call the card's handler)
         [Fact]

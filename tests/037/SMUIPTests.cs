@@ -355,7 +355,7 @@ namespace Ufida.T.Tests.SMUIP
             var views = new List<Ufida.T.SM.DTO.AccInformationView> { new Ufida.T.SM.DTO.AccInformationView { Name = "IsMultiCurrency", Value = "1" } };
             Assert.Equal("{\"State\":0,\"Message\":\"\"}", api.SetAccInfos(views).ExecuteAsync(default(System.Threading.CancellationToken)).Result.Content.ReadAsStringAsync().Result);
             Assert.Equal("1", DBSessionFactory.getDBSession().findValue("select value from eap_accInformation where name='IsMultiCurrency'"));
-            // J111 J125 (issue 91): the save is logged (function SYS0404), and the log list of module SYS shows the row
+            // J111 J125: the save is logged (function SYS0404), and the log list of module SYS shows the row
             var search = new[] { "StartTime", "EndTime", "MachineName", "UserID", "FunctionStartDate", "FunctionEndDate", "DocNoStart", "DocNoEnd" }.ToDictionary(k => k, k => (object)"");
             search["ModuleName"] = "SYS"; search["FunctionName"] = "SYS0404";
             Assert.Equal("OptionSettings,demo", Rows(Run(new LogManageController(), "LogManageSimpleSearchAction", search).ResponseData.Data, "Operate", "UserName"));

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>Issue 158: on an account the wizard makes, the options the code reads by name are the account's from its start, the wizard's keep their type.</summary>
+    /// <summary>On an account the wizard makes, the options the code reads by name are the account's from its start, the wizard's keep their type.</summary>
     public class WizardOptionsTests
     {
         // J111 J098 J179 J180 J064 J113: the option page opens with the account's values (no Retail or Member module ticked) and lists the wizard's QuantityPrecision and the logistics options; LMDeliverFromSaleOrder

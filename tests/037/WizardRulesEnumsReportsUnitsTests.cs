@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SMUIP
 {
-    /// <summary>Issue 172: on an account the wizard makes, with the user's rows only, message rules are found by id, enumeration items by name,
+    /// <summary>On an account the wizard makes, with the user's rows only, message rules are found by id, enumeration items by name,
     /// report formulas, checks, lists and list settings read the account's tables, and the unit and partner look-ups answer.</summary>
     public class WizardRulesEnumsReportsUnitsTests
     {
@@ -25,7 +25,7 @@ namespace Ufida.T.Tests.SMUIP
             return DBSessionFactory.getDBSession(ds);
         }
 
-        [Fact] // J119 (issue 180): a voucher (SYS2501), warning (SYS2510) and search rule (SYS2515) saved through their cards get GUID ids: each card opens its rule again
+        [Fact] // J119: a voucher (SYS2501), warning (SYS2510) and search rule (SYS2515) saved through their cards get GUID ids: each card opens its rule again
         // with its receiver, the delete button stays enabled for each (SYS2504, SYS2511, SYS2507), not for an id with no rule
         public void J119_CheckDeleteData_finds_the_rules_saved_through_their_cards()
         {

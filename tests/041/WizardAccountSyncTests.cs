@@ -23,7 +23,7 @@ using ThreadState = System.Threading.ThreadState;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 160: two accounts the wizard makes (86, 87), business rows only; the tool's offline import (J148) of the source's extraction (J149) into the target (J150).</summary>
+    /// <summary>Two accounts the wizard makes (86, 87), business rows only; the tool's offline import (J148) of the source's extraction (J149) into the target (J150).</summary>
     public class WizardAccountSyncTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }

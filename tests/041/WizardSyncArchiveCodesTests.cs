@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 174: wizard-made accounts (72 to 73; 74); project classes two levels deep, a parent receive/send style, projects (J150); issue 189 (105 to 106): currencies' rate types and rates (J150); the source's account table over REST (J152).</summary>
+    /// <summary>Wizard-made accounts (72 to 73; 74); project classes two levels deep, a parent receive/send style, projects (J150); accounts 105 to 106: currencies' rate types and rates (J150); the source's account table over REST (J152).</summary>
     public class WizardSyncArchiveCodesTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.SyncTool
 {
-    /// <summary>Issue 164 (J150): two wizard-made accounts (93, 94); a package of the source's inventory with two price lines (their rates, issue 174) and two vouchers, imported twice into the target with 同来源凭证编号.</summary>
+    /// <summary>J150: two wizard-made accounts (93, 94); a package of the source's inventory with two price lines (their rates) and two vouchers, imported twice into the target with 同来源凭证编号.</summary>
     public class WizardSyncPriceLinesAndVouchersTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.ToolSync
 {
-    /// <summary>Issue 166: two accounts the wizard makes (99, 90), the extended auxiliary items applied in both, partner and project classes on; business rows only.</summary>
+    /// <summary>Two accounts the wizard makes (99, 90), the extended auxiliary items applied in both, partner and project classes on; business rows only.</summary>
     public class WizardExAuxAccSyncTests : IDisposable
     {
         public void Dispose() { LocalPubFun.OnTool = false; new Ufida.T.Tool.Sync.Service.SyncServiceHelper().AbortTask(); System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.UA
 {
-    /// <summary>Issue 159: an account the wizard makes with the member and promotion modules, with business rows only (README's 048 testaccount data).</summary>
+    /// <summary>An account the wizard makes with the member and promotion modules, with business rows only (README's 048 testaccount data).</summary>
     public class WizardTestAccountTests : IDisposable
     {
         public WizardTestAccountTests()

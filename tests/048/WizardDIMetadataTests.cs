@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.UA
 {
-    /// <summary>Issue 166: on an account the wizard makes, 048's option, function-enable and user-defined item SQL runs on the account's rows.</summary>
+    /// <summary>On an account the wizard makes, 048's option, function-enable and user-defined item SQL runs on the account's rows.</summary>
     public class WizardDIMetadataTests : IDisposable
     {
         public WizardDIMetadataTests()

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.UA
 {
-    /// <summary>Issue 165: on an account the wizard makes, the rights of 048's stock-request reports and the log's operation names are the account's from its start.</summary>
+    /// <summary>On an account the wizard makes, the rights of 048's stock-request reports and the log's operation names are the account's from its start.</summary>
     public class WizardRightsAndLogNamesTests : IDisposable
     {
         public void Dispose() { HttpContext.Current = null; TPContext.Current.SetUser(null); }

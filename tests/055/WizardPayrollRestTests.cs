@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WA
 {
-    /// <summary>Issue 173: 055's payroll services over REST (lanmeria.WA.*) with a token of account 70's administrator (issue 182: a copy's year and month, the detail report's print finder); the wizard makes the account with the wage module (its wage periods 202601-202612, ids 94412-94423).</summary>
+    /// <summary>055's payroll services over REST (lanmeria.WA.*) with a token of account 70's administrator (a copy's year and month, the detail report's print finder); the wizard makes the account with the wage module (its wage periods 202601-202612, ids 94412-94423).</summary>
     public class WizardPayrollRestTests : IDisposable
     {
         private readonly DBSession db;

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WA
 {
-    /// <summary>Issue 166: an account the wizard makes with the wage module, an unaudited payroll voucher its only row.</summary>
+    /// <summary>An account the wizard makes with the wage module, an unaudited payroll voucher its only row.</summary>
     public class WizardToBeAuditTests : IDisposable
     {
         public void Dispose() { System.Web.HttpContext.Current = null; TPContext.Current.SetUser(null); }

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.WL
 {
-    /// <summary>Issue 152: an account the wizard makes with the wage modules, with business rows only (a person, its administrator bound to him).</summary>
+    /// <summary>An account the wizard makes with the wage modules, with business rows only (a person, its administrator bound to him).</summary>
     public class WizardAccountWageTests : IDisposable
     {
         public WizardAccountWageTests()

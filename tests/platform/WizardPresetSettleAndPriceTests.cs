@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 170: on account 67 made with the wizard and business rows only, the settle styles and pay-code rules (J064, J073), the wage item types (J203) and the wizard's tax rates (J098).</summary>
+    /// <summary>On account 67 made with the wizard and business rows only, the settle styles and pay-code rules (J064, J073), the wage item types (J203) and the wizard's tax rates (J098).</summary>
     public class WizardPresetSettleAndPriceTests : IDisposable
     {
         public WizardPresetSettleAndPriceTests()

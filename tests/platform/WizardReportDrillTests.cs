@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 169: a drill-through from a sum report's row to its detail, on accounts made with the wizard, is narrowed by the source's where clause (ReportSqlBuilder.GetWhereSql).</summary>
+    /// <summary>A drill-through from a sum report's row to its detail, on accounts made with the wizard, is narrowed by the source's where clause (ReportSqlBuilder.GetWhereSql).</summary>
     public class WizardReportDrillTests : IDisposable
     {
         public WizardReportDrillTests()

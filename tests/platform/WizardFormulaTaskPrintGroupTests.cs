@@ -16,12 +16,12 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 175 on wizard-made accounts 76 and 78: formula values read back (J006), running tasks counted and paged (J014, issue 178), README's 009 line (J020), a group by its DTO property (J022).</summary>
-    public class WizardIssue175Tests
+    /// <summary>Wizard-made accounts 76 and 78: formula values read back (J006), running tasks counted and paged (J014), README's 009 line (J020), a group by its DTO property (J022).</summary>
+    public class WizardFormulaTaskPrintGroupTests
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "issue175-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "formulataskprintgroup-" + Guid.NewGuid().ToString("N"));
 
-        public WizardIssue175Tests()
+        public WizardFormulaTaskPrintGroupTests()
         {
             DBSessionFactory.UseDataFolder(folder);
         }

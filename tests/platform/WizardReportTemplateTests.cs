@@ -13,12 +13,12 @@ using Xunit;
 
 namespace Ufida.T.Tests.Platform
 {
-    /// <summary>Issue 181 on wizard-made accounts 88 and 101: a template's keywords and its plan's account item (J163), a system template's import (J160), a plain user's report list by the template's rights, the report list's keyword columns and department tree (J163); issue 196: a template's and a report's new size kept (J160, J162), a subsystem's reports deleted (J162).</summary>
-    public class WizardIssue181Tests
+    /// <summary>Wizard-made accounts 88 and 101: a template's keywords and its plan's account item (J163), a system template's import (J160), a plain user's report list by the template's rights, the report list's keyword columns and department tree (J163); a template's and a report's new size kept (J160, J162), a subsystem's reports deleted (J162).</summary>
+    public class WizardReportTemplateTests
     {
-        public WizardIssue181Tests()
+        public WizardReportTemplateTests()
         {
-            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "issue181-" + Guid.NewGuid().ToString("N")));
+            DBSessionFactory.UseDataFolder(Path.Combine(Path.GetTempPath(), "reporttemplate-" + Guid.NewGuid().ToString("N")));
             CacheManager.ClearAll();
         }
 
@@ -76,7 +76,7 @@ namespace Ufida.T.Tests.Platform
             Assert.Equal("KeyYear=,KeyMonth=,KeyDeptName=,KeyProof=", Keys(new ReportKeyWordsData().GetTemplateKeyWordsDataByTemplateID("900")));
         }
 
-        [Fact] // issue 196: a sheet's new size is committed, read back on another session
+        [Fact] // a sheet's new size is committed, read back on another session
         public void J160_a_templates_new_size_is_kept()
         {
             string ds = Wizard.MakeAccount(88, "a88", "pw88", "GL", "StdAccount");
@@ -86,7 +86,7 @@ namespace Ufida.T.Tests.Platform
             Assert.Equal("9 5", DBSessionFactory.getDBSession(ds).findValue("select Rows || ' ' || Cols from TUFO_ReportTemplateModel where TemplateID=@t", new SqlParameter("@t", t.TemplateID)));
         }
 
-        [Fact] // issue 196: a report's new size is committed; the GL delete removes the GL reports with their rows, the other subsystem's stay
+        [Fact] // a report's new size is committed; the GL delete removes the GL reports with their rows, the other subsystem's stay
         public void J162_a_reports_new_size_is_kept_and_the_subsystems_delete_removes_its_reports()
         {
             string ds = Wizard.MakeAccount(88, "a88", "pw88", "GL", "StdAccount");
