@@ -722,7 +722,7 @@ namespace Ufida.T.SM.UIP.WebApi
             {
                 Directory.CreateDirectory(xmlFilePath);
             }
-            var xml = xmlFilePath + dsName + ".xml";
+            var xml = xmlFilePath + Path.GetFileName(dsName) + ".xml";
             XmlDocument doc = new XmlDocument();
             var accXmlResult = accountXml.ToString();
             doc.LoadXml(accXmlResult);
