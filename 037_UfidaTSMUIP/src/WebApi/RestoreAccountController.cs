@@ -400,6 +400,10 @@ namespace Ufida.T.SM.UIP.WebApi
                 using (WebClient webClient = new WebClient())
                 {
                     url = HttpUtility.UrlDecode(url.DecodeBase64());
+                    if (!url.StartsWith("http://") && !url.StartsWith("https://"))
+                    {
+                        throw new ArgumentException("url");
+                    }
                     webClient.DownloadFile(url, filePath);
                 }
                 log.Warn("UploadRdataFile.OSS下载零售数据完毕");
