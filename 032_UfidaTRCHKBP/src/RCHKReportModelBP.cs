@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data;
+using System.Data.SqlClient;
 
 using Ufida.T.RCHK.DTO;
 using Ufida.T.RCHK.BE;
@@ -48,11 +49,11 @@ namespace Ufida.T.RCHK.BP
 	                                FROM dbo.RCHK_Report a
 	                                INNER JOIN dbo.RCHK_Report b
 	                                ON a.idparent = b.id
-	                                WHERE b.id = {0}
-                                    {1}", parentReportID.ToString(), condition);
+	                                WHERE b.id = @id
+                                    {0}", condition);
 
             string pageSql = GetPagingData(sql, pageSize, pageIndex, "a.showIndex");//分页查询语句
-            foreach (DataRow row in DBSessionFactory.getDBSession().findTable(pageSql).DataTable.Rows)
+            foreach (DataRow row in DBSessionFactory.getDBSession().findTable(pageSql, new SqlParameter("@id", parentReportID)).DataTable.Rows)
             {
                 Set oSet = new Set();
                 oSet.key = row["Code"].ToString();
@@ -63,7 +64,7 @@ namespace Ufida.T.RCHK.BP
             }
 
 
-            UFTable tempTable = DBSessionFactory.getDBSession().findTable(" SELECT " + sql);
+            UFTable tempTable = DBSessionFactory.getDBSession().findTable(" SELECT " + sql, new SqlParameter("@id", parentReportID));
             int yu = tempTable.Count % pageSize;
             result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
             return result;
@@ -163,12 +164,12 @@ namespace Ufida.T.RCHK.BP
 
             string userID = this.UserInfo.UserID;//获取用户ID
             //优先取该报表关联用户喜好设置，如果为空则取该报表关联公共配置
-            string sql = string.Format(@"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy= '{0}' and IdReport = {1} order by IsTop desc", (userID ?? string.Empty).Replace("'", "''"), reportID);
-            UFTable temptable = DBSessionFactory.getDBSession().findTable(sql);
+            string sql = string.Format(@"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy= '{0}' and IdReport = @id order by IsTop desc", (userID ?? string.Empty).Replace("'", "''"));
+            UFTable temptable = DBSessionFactory.getDBSession().findTable(sql, new SqlParameter("@id", reportID));
             if (temptable.Count <= 1)
             {//该用户没有配置
-                sql = string.Format(@"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy is NULL and IdReport = {0} order by IsTop desc", reportID);
-                temptable = DBSessionFactory.getDBSession().findTable(sql);
+                sql = @"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy is NULL and IdReport = @id order by IsTop desc";
+                temptable = DBSessionFactory.getDBSession().findTable(sql, new SqlParameter("@id", reportID));
             }
             foreach (DataRow row in temptable.DataTable.Rows)
             {
@@ -189,8 +190,8 @@ namespace Ufida.T.RCHK.BP
         {
             string userID = this.UserInfo.UserID;//获取用户ID
             int result = 0;//返回结果
-            string sql = string.Format(@"select Theme from RCHK_Theme where UpdatedBy='{0}' and IdReport = {1}", (userID ?? string.Empty).Replace("'", "''"), reportID);
-            object resultValue = DBSessionFactory.getDBSession().findValue(sql);
+            string sql = string.Format(@"select Theme from RCHK_Theme where UpdatedBy='{0}' and IdReport = @id", (userID ?? string.Empty).Replace("'", "''"));
+            object resultValue = DBSessionFactory.getDBSession().findValue(sql, new SqlParameter("@id", reportID));
             if (resultValue != null)
             {
                 result = Convert.ToInt32(resultValue);
