@@ -1,6 +1,8 @@
 using Ufida.T.EAP.Dal;
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Linq;
 namespace Ufida.T.EAP.Print.BE
 {
     public class PrintCountBE
@@ -10,12 +12,11 @@ namespace Ufida.T.EAP.Print.BE
             DBSession session = DBSessionFactory.getUserCtrlTranSession();
             try
             {
-                string condition = string.Join(",", ids);
-                string sql =string.Format(@"begin   
-                exec('update {0} set PrintCount=ISNULL(PrintCount,0)+{2} where id in ({1});');
-                    end", tableName,condition,printCount);
+                SqlParameter[] parameters = ids.Select((id, i) => new SqlParameter("@id" + i, id)).ToArray();
+                string condition = string.Join(",", parameters.Select(p => p.ParameterName));
+                string sql =string.Format(@"update [{0}] set PrintCount=ISNULL(PrintCount,0)+{2} where id in ({1});", tableName.Replace("]", "]]"),condition,printCount);
                 session.beginTransaction();
-                session.executeNonQuery(sql);
+                session.executeNonQuery(sql, parameters);
                 session.commit();
             }
             catch (Exception e)
@@ -34,10 +35,11 @@ namespace Ufida.T.EAP.Print.BE
             DBSession session = DBSessionFactory.getUserCtrlTranSession();
             try
             {
-                string condition = string.Join(",", ids);
-                string sql = string.Format(@"select max(PrintCount) from {0} where id in ({1})",tableName, condition);
+                SqlParameter[] parameters = ids.Select((id, i) => new SqlParameter("@id" + i, id)).ToArray();
+                string condition = string.Join(",", parameters.Select(p => p.ParameterName));
+                string sql = string.Format(@"select max(PrintCount) from [{0}] where id in ({1})",tableName.Replace("]", "]]"), condition);
                 session.beginTransaction();
-                object maxPrintCountObj= session.findValue(sql);
+                object maxPrintCountObj= session.findValue(sql, parameters);
                 int printCount = -1;
                 if (maxPrintCountObj == null || string.IsNullOrEmpty(maxPrintCountObj.ToString()))
                 {
@@ -67,10 +69,11 @@ namespace Ufida.T.EAP.Print.BE
             DBSession session = DBSessionFactory.getUserCtrlTranSession();
             try
             {
-                string condition = string.Join(",", ids);
-                string sql = string.Format(@"select min(PrintCount) from {0} where id in ({1})", tableName, condition);
+                SqlParameter[] parameters = ids.Select((id, i) => new SqlParameter("@id" + i, id)).ToArray();
+                string condition = string.Join(",", parameters.Select(p => p.ParameterName));
+                string sql = string.Format(@"select min(PrintCount) from [{0}] where id in ({1})", tableName.Replace("]", "]]"), condition);
                 session.beginTransaction();
-                object maxPrintCountObj = session.findValue(sql);
+                object maxPrintCountObj = session.findValue(sql, parameters);
                 int printCount = -1;
                 if (maxPrintCountObj == null || string.IsNullOrEmpty(maxPrintCountObj.ToString()))
                 {
