@@ -1291,7 +1291,6 @@ namespace Ufida.T.SM.UIP
 			{
 				IsActiveUser = !string.IsNullOrWhiteSpace(cloudUserName),
 				VerifyCodeType = activeUser,
-				PWD = ((Ufida.T.EAP.Domains.DTO)userInfo).GetDynamicFieldValue("_md5password").ToString(),
 				VerifyCodeTips = tips
 			};
 		}

@@ -62,6 +62,14 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Contains("已扩容<font id='buyedCapacity' style='color:blue;'>0</font>G", new OrgMaintenanceAccountController().GetCapacityInfo());
         }
 
+        // J100: asking whether the signed-in user is the card's active user answers without the user's password hash
+        [Fact]
+        public void J100_verifying_the_active_user_answers_no_password_hash()
+        {
+            ((Ufida.T.EAP.Domains.DTO)TPContext.Current.User).SetDynamicFieldValue("_md5password", "E10ADC3949BA59ABBE56E057F20F883E");
+            Assert.DoesNotContain("E10ADC3949BA59ABBE56E057F20F883E", JsonConvert.SerializeObject(new OrgMaintenanceAccountController().VerifyIsActiveUser()));
+        }
+
         // J100: the organisation's account list loads each account with the capacity given it (none bought: 0, which the list's capacity sums count as the free 15G),
         // its size measured (the data file's, none kept) and its period, the latest first
         [Fact]
