@@ -282,7 +282,7 @@ namespace Ufida.T.EAP.FormReport.BE
                 foreach (ReportDataDTO dataDTO in reportDataDTOList)
                 {
                     temp = new StringBuilder();
-                    temp.Append(" If Not Exists(Select ReportID From EAP_ReportData Where ReportID= '" + dataDTO.ReportID + "' And Sheet=" + dataDTO.Sheet + ")\r\n  Begin \r\n");
+                    temp.Append(" If Not Exists(Select ReportID From EAP_ReportData Where ReportID= @ReportID And Sheet= @Sheet)\r\n  Begin \r\n");
                     temp.Append(new ReportData().SqlStringHelper(ReportBusinessEntity.BEOperateType.Create, dataDTO)).Append("\r\n");
                     temp.Append("End \r\n Else \r\n Begin\r\n");
                     temp.Append(new ReportData().SqlStringHelper(ReportBusinessEntity.BEOperateType.Update, dataDTO)).Append("\r\n");
