@@ -521,7 +521,7 @@ namespace Ufida.T.EAP.Excel
             Cells = new XmlCells();
 
             // Pre-fills colNum empty cells so that gaps left by skipped ss:Index columns still
-            // hold a cell. This keeps every row as wide as the first row.
+            // hold a cell. This keeps every row at least as wide as the first row.
             for (int i = 0; i < colNum; i++)
             {
                 XmlCell cell = new XmlCell();
@@ -546,7 +546,12 @@ namespace Ufida.T.EAP.Excel
                 // Cells are placed by position, not appended. A cell with ss:Index jumps to that
                 // column, and each cell without one goes to the column after the previous cell.
                 // For example, cells with Index 3 and then no index land at slots 2 and 3, and
-                // slots 0 and 1 keep the empty cells made above.
+                // slots 0 and 1 keep the empty cells made above. A cell beyond the first row's
+                // width widens this row with empty cells up to its column.
+                while (Cells.Count <= column)
+                {
+                    Cells.Add(new XmlCell());
+                }
                 Cells[column] = xmlCell;
             }
         }

@@ -115,6 +115,22 @@ namespace Ufida.T.Tests.Excel
         }
 
         [Fact]
+        public void RowWiderThanFirstRowIsRead()
+        {
+            string file = Temp(".xml");
+            File.WriteAllText(file, "<Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"><Worksheet ss:Name=\"S\"><Table>"
+                + "<Row><Cell><Data ss:Type=\"String\">编码</Data></Cell></Row>"
+                + "<Row><Cell><Data ss:Type=\"String\">A01</Data></Cell><Cell ss:Index=\"3\"><Data ss:Type=\"Number\">12</Data></Cell></Row>"
+                + "</Table></Worksheet></Workbook>");
+            XmlExcel book = new XmlExcel();
+            book.Open(file);
+
+            XmlRow row = book.Sheets[0].Data.Rows[1];
+            Assert.Equal(3, row.Cells.Count);
+            Assert.Equal("12", row.Cells[2].Value);
+        }
+
+        [Fact]
         public void MalformedXmlIsAPlatformError()
         {
             string file = Temp(".xml");
