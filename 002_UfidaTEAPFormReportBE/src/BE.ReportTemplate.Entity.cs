@@ -347,16 +347,17 @@ namespace Ufida.T.EAP.FormReport.BE
                     {
                         continue;
                     }
-                    // Each update is joined to the matching system row through TemplateID, so a
-                    // template that has no system original is left unchanged.
+                    // Each update is joined to the matching system row through TemplateID (and the
+                    // model and formula rows through Sheet too), so a template that has no system
+                    // original is left unchanged.
                     templeteIdLike = "=t2.TemplateID and t2.TemplateID='" + templateId[i] + "'";
                     move = "Update EAP_ReportTemplateFormat   Set  EAP_ReportTemplateFormat.TemplateData=t2.TemplateData From EAP_SYSReportTemplateFormat t2  where EAP_ReportTemplateFormat.TemplateID" + templeteIdLike;
                     sb.Append(move);
                     sb.Append(";\r\n");
-                    move = " Update EAP_ReportTemplateModel Set EAP_ReportTemplateModel.TemplateStyle=T2.TemplateStyle,EAP_ReportTemplateModel.Cols=T2.Cols,EAP_ReportTemplateModel.Rows=T2.Rows,EAP_ReportTemplateModel.Sheet=T2.Sheet   From EAP_SYSReportTemplateModel T2   where EAP_ReportTemplateModel.TemplateID" + templeteIdLike;
+                    move = " Update EAP_ReportTemplateModel Set EAP_ReportTemplateModel.TemplateStyle=T2.TemplateStyle,EAP_ReportTemplateModel.Cols=T2.Cols,EAP_ReportTemplateModel.Rows=T2.Rows,EAP_ReportTemplateModel.Sheet=T2.Sheet   From EAP_SYSReportTemplateModel T2   where EAP_ReportTemplateModel.TemplateID" + templeteIdLike + " and EAP_ReportTemplateModel.Sheet=T2.Sheet";
                     sb.Append(move);
                     sb.Append(";\r\n");
-                    move = " Update EAP_ReportTemplateFormulas Set EAP_ReportTemplateFormulas.FormulaText=T2.FormulaText,EAP_ReportTemplateFormulas.Sheet=T2.Sheet   From EAP_SYSReportTemplateFormulas T2   where EAP_ReportTemplateFormulas.TemplateID" + templeteIdLike;
+                    move = " Update EAP_ReportTemplateFormulas Set EAP_ReportTemplateFormulas.FormulaText=T2.FormulaText,EAP_ReportTemplateFormulas.Sheet=T2.Sheet   From EAP_SYSReportTemplateFormulas T2   where EAP_ReportTemplateFormulas.TemplateID" + templeteIdLike + " and EAP_ReportTemplateFormulas.Sheet=T2.Sheet";
                     sb.Append(move);
                     sb.Append(";\r\n");
                     move = " Delete From EAP_ReportKeyWordsData Where ID='" + templateId[i] + "' And KeyDataType=" + Convert.ToInt32(ReportKeyWordsDataTypeDTO.Template);

@@ -567,7 +567,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 {
                     string templateId = EscapeSql(newTemplateIds[i]);
                     // The shared WHERE tail joins each user table to its system copy by TemplateID
-                    // and limits both to one template.
+                    // and limits both to one template; the model and formula rows match by Sheet too.
                     strWhere = "=t2.TemplateID and t2.TemplateID='" + templateId + "'";
 
                     strSql = "Update TUFO_ReportTemplateFormat "
@@ -580,14 +580,14 @@ namespace Ufida.T.TUFO.FormReport.BE
                     strSql = " Update TUFO_ReportTemplateModel "
                         + "Set TUFO_ReportTemplateModel.TemplateStyle=T2.TemplateStyle,TUFO_ReportTemplateModel.Cols=T2.Cols,TUFO_ReportTemplateModel.Rows=T2.Rows,TUFO_ReportTemplateModel.Sheet=T2.Sheet "
                         + "  From TUFO_SYSReportTemplateModel T2"
-                        + "  where TUFO_ReportTemplateModel.TemplateID" + strWhere;
+                        + "  where TUFO_ReportTemplateModel.TemplateID" + strWhere + " and TUFO_ReportTemplateModel.Sheet=T2.Sheet";
                     sbSql.Append(strSql);
                     sbSql.Append(";\r\n");
 
                     strSql = " Update TUFO_ReportTemplateFormulas "
                         + "Set TUFO_ReportTemplateFormulas.FormulaText=T2.FormulaText,TUFO_ReportTemplateFormulas.Sheet=T2.Sheet "
                         + "  From TUFO_SYSReportTemplateFormulas T2"
-                        + "  where TUFO_ReportTemplateFormulas.TemplateID" + strWhere;
+                        + "  where TUFO_ReportTemplateFormulas.TemplateID" + strWhere + " and TUFO_ReportTemplateFormulas.Sheet=T2.Sheet";
                     sbSql.Append(strSql);
                     sbSql.Append(";\r\n");
                     /*此处使用整体拷贝，不能一条一条复制，因为有绑定关联数据，会有问题*/
