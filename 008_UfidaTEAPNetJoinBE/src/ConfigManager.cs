@@ -87,10 +87,9 @@ namespace Ufida.T.EAP.NetJoin.BE
                 using (StreamReader loReader = new StreamReader(configPath, Encoding.Default))
                 {
                     string xString = string.Empty;
-                    // Reading stops at the first empty line as well as at end of file, so anything
-                    // after a blank line in the XML file is never loaded. Lines are joined with no
-                    // separator.
-                    while (!string.IsNullOrEmpty(xString = loReader.ReadLine()))
+                    // Reading runs to the end of the file; a blank line adds nothing. Lines are
+                    // joined with no separator.
+                    while ((xString = loReader.ReadLine()) != null)
                     {
                         sbdoc.Append(xString);
                     }

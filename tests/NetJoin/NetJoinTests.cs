@@ -70,6 +70,12 @@ namespace Ufida.T.Tests.NetJoin
             Assert.Equal(1L, DBSessionFactory.getUserCtrlTranSession().findValue("select count(*) from AA_Project"));
         }
 
+        [Fact] // the config file has a blank line before <Proxy>
+        public void A_blank_line_in_the_config_file_keeps_what_follows_it()
+        {
+            Assert.Equal("http://127.0.0.1:18992/boss", ConfigManager.GetInstance().GetConfig().Proxy.BossService);
+        }
+
         [Fact]
         public void Private_and_loopback_addresses_are_inner()
         {
