@@ -542,7 +542,8 @@ namespace Ufida.T.SM.DBServerOperator.Service
             {
                 logService.Error("ReadData filePath:" + filePath);
 
-                if (filePath.Length > 0 && File.Exists(filePath))
+                string dataDirectory = DBServerOperatorHelper.GetDataDirectory() + Path.DirectorySeparatorChar;
+                if (filePath.Length > 0 && Path.GetFullPath(filePath.Replace('\\', Path.DirectorySeparatorChar)).StartsWith(dataDirectory, StringComparison.OrdinalIgnoreCase) && File.Exists(filePath))
                 {
                     Stream dataStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, System.IO.FileShare.Read);
                     logService.Warn("Read data from file:" + filePath);

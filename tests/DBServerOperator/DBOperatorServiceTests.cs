@@ -81,6 +81,13 @@ namespace Ufida.T.Tests.DBServerOperator
         }
 
         [Fact]
+        public void ReadData_serves_files_of_the_agents_Data_folder_only()
+        {
+            File.WriteAllText(folder + "/notes.txt", "notes");
+            Assert.Null(service.ReadData(folder + "/notes.txt", "pc"));
+        }
+
+        [Fact]
         public void J095_the_adapter_reaches_the_published_agent_its_disks_need_WMI()
         {
             Agent.Publish();
