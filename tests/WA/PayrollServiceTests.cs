@@ -2,8 +2,10 @@ using Ufida.T.BAP.Base.Report;
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using Ufida.T.BAP.BusinessApplication.Report;
 using Ufida.T.EAP.Aop;
+using Ufida.T.EAP.Aop.Session;
 using Ufida.T.EAP.Dal;
 using Ufida.T.EAP.DataStruct.Context;
 using Ufida.T.EAP.Domains;
@@ -134,6 +136,20 @@ namespace Ufida.T.Tests.WA
             Assert.Equal(1003, wx.CheckWagePwd("{\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
             DBSessionFactory.getDBSession().executeNonQuery("update AA_Person set disabled=1 where id=7");
             Assert.Equal(1006, ServiceFactory.getService<IMBWeiXinService>().QueryWageDetail("{\"WageClassID\":\"1\"}").ErrorMsg.Code);
+        }
+
+        [Fact]
+        public void J202_payslip_and_its_switch_behind_a_query_password_wait_for_the_password_checked()
+        {
+            CallContext.SetData(SessionManager.SessionSlot, Guid.NewGuid().ToString()); // a new session
+            SetUser(7);
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='56191' where name='MBWageQueryConfig'");
+            IMBWeiXinService wx = ServiceFactory.getService<IMBWeiXinService>();
+            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"1234\"}").IsSucceed);
+            Assert.Equal(1003, wx.QueryWageDetail("{\"WageClassID\":\"1\"}").ErrorMsg.Code);
+            Assert.Equal(1004, wx.SetWageQueryConfig("{\"IsSelected\":true,\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
+            Assert.True(wx.CheckWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);
+            Assert.True(wx.QueryWageDetail("{\"WageClassID\":\"1\"}").IsSucceed);
         }
 
         [Fact]

@@ -235,6 +235,7 @@ namespace Ufida.T.WA.Service
             result.IsSucceed = CheckUserQueryWagePwd(Ufida.T.EAP.Aop.Encrypt.EncryptUtils.DecodeBase64(o.WagePwd));
             if (result.IsSucceed)
             {
+                SessionCacheHelper.UserCache[wagePwdCacheKey] = true;
                 List<PageShowTypeEnum> pageShowTypeEnum = GetWagePageShoeType();
                 result.PageShowType = pageShowTypeEnum;
                 result.Data= GetWagesBeginEdnDate(pageShowTypeEnum);
@@ -299,6 +300,12 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             RecordAction("SetWageQueryConfig");
+            if (WagePwdNotChecked())
+            {
+                result.IsSucceed = false;
+                result.ErrorMsg = new Error((int)ErrorMsgCode.Code1004);
+                return result;
+            }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
             result = SetUserWageQueryConfig(o.IsSelected, Ufida.T.EAP.Aop.Encrypt.EncryptUtils.DecodeBase64(o.WagePwd));
             return result;
@@ -317,6 +324,12 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             RecordAction("SetWagePwd");
+            if (WagePwdNotChecked())
+            {
+                result.IsSucceed = false;
+                result.ErrorMsg = new Error((int)ErrorMsgCode.Code1004);
+                return result;
+            }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
             SetUserWageQueryConfig(true, o.WagePwd);
             return result;
@@ -340,6 +353,12 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             RecordAction("QueryWageAbstract");
+            if (WagePwdNotChecked())
+            {
+                result.IsSucceed = false;
+                result.ErrorMsg = new Error((int)ErrorMsgCode.Code1003);
+                return result;
+            }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
             DateTime StartDate = new DateTime();
             DateTime EndDate = new DateTime();
@@ -380,6 +399,12 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             RecordAction("QueryWageDetail");
+            if (WagePwdNotChecked())
+            {
+                result.IsSucceed = false;
+                result.ErrorMsg = new Error((int)ErrorMsgCode.Code1003);
+                return result;
+            }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
             if (string.IsNullOrEmpty(o.WageClassID))
             {
@@ -413,6 +438,12 @@ namespace Ufida.T.WA.Service
             {
                 result.IsSucceed = false;
                 result.ErrorMsg = new Error((int)ErrorMsgCode.Code2000);
+                return result;
+            }
+            if (WagePwdNotChecked())
+            {
+                result.IsSucceed = false;
+                result.ErrorMsg = new Error((int)ErrorMsgCode.Code1003);
                 return result;
             }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
@@ -783,6 +814,15 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
         }
 
         /// <summary>
+        /// 需要查询密码而本会话未验证查询密码或手机验证码
+        /// </summary>
+        /// <returns></returns>
+        private bool WagePwdNotChecked()
+        {
+            return GetWageIsNeedPwd().Equals(new { IsNeed = true }) && SessionCacheHelper.UserCache[wagePwdCacheKey] == null;
+        }
+
+        /// <summary>
         /// 获取当前用户手机号
         /// </summary>
         /// <returns></returns>
@@ -1004,6 +1044,7 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
                 return new Error((int)ErrorMsgCode.Code1008);
             }
             SessionCacheHelper.UserCache[mobileCodeCacheKey] = null;
+            SessionCacheHelper.UserCache[wagePwdCacheKey] = true;
             return null;
         }
         private string smTemplateId = "SMS_390";
@@ -1012,6 +1053,8 @@ where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) or
             (TPContext.Current.User as UserInfo).UserName);
 
         private int mobileCodeValidity = 2;
+
+        private string wagePwdCacheKey = "WAWEIXINWAGEPWDCHECKED";
         #endregion
 
         #region 动态服务
