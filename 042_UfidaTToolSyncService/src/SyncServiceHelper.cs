@@ -350,7 +350,8 @@ namespace Ufida.T.Tool.Sync.Service
 
             object[] o = new object[0];
 
-            o = (object[])CommonHelper.UnSerializeByteArrytoObject(methodPara);
+            //免登录的方法也在此还原参数：只还原字符串、数值、字节数组，不还原任何类对象
+            o = methodPara == null || methodPara.Length == 0 ? null : (object[])new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new ArgumentsBinder() }.Deserialize(new MemoryStream(methodPara));
 
             MethodInfo localMethod = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static).FirstOrDefault(m => m.Name.Equals(methodName) &&
                                                                                                                                      m.GetParameters().Length == (o == null ? 0 : o.Length));
@@ -583,6 +584,17 @@ namespace Ufida.T.Tool.Sync.Service
             if (!CheckIsLogined())
             {
                 throw new Exception(string.Format("请先登录!"));
+            }
+        }
+
+        /// <summary>
+        /// 方法参数的还原：工具只传字符串、数值、字节数组，类对象一概不还原
+        /// </summary>
+        private sealed class ArgumentsBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                throw new Exception(string.Format("SyncService No Such Argument Type:{0}!", typeName));
             }
         }
 
