@@ -631,8 +631,7 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public string[] BackAccountForReal(string AccNum, string AccName, string AccYear, string backPath)
         {
-            var context = TPContext.Current;
-            if (!(context.User as Ufida.T.EAP.DataStruct.Context.UserInfo).IsLogin)
+            if (!ChecksLoginAndAdmin())
             {
                 throw new SessionException();
             }

@@ -173,6 +173,15 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Single(Directory.GetFiles(folder, "1演示账套*.zip"));
         }
 
+        // J102: the account list's backup is the administrator's: a plain user's call is refused
+        [Fact]
+        public void J102_a_plain_user_may_not_back_up_an_account()
+        {
+            var page = new MaintenanceAccountController(); // the page as an administrator opened it
+            TPContext.Current.User.IsAdmin = false;
+            Assert.Throws<Ufida.T.EAP.ErrorInfo.SessionException>(() => page.BackAccountForReal("1", "演示账套", "2026", folder + "/bak/"));
+        }
+
         // J102: the account's additional XML (the file a backup carries, which the restore's UploadXml takes) is zipped where the page's answer
         // says, the site's DBServer\data beside its folder
         [Fact]
