@@ -1125,6 +1125,10 @@ namespace Ufida.T.SM.UIP
         [AjaxPro.AjaxMethod(AjaxPro.HttpSessionStateRequirement.None)]
         public String GetTaskidToken()
         {
+            if (!ChecksLoginAndAdmin())
+            {
+                throw new SessionException();
+            }
             string cacheKey = "tctool_verify_taskid";
             var cacheManager = ServiceFactory.getService<ICacheService>();
             var value = cacheManager.Get(cacheKey, DataType.String);

@@ -113,6 +113,17 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new MaintenanceAccountController().GetIsUpdate("true", "30", "13.0")); // an uninstalled account of another version than the installed one
         }
 
+        // J101/J105: the cloud tool's token in the cache is the administrator's, not a caller's who has not signed in
+        [Fact]
+        public void J105_the_cloud_tools_token_is_not_given_without_sign_in()
+        {
+            ServiceFactory.getService<Ufida.T.EAP.Cache.Interface.ICacheService>().Set("tctool_verify_taskid", "{\"taskid\":\"t1\",\"token\":\"tk1\"}", Ufida.T.EAP.Cache.Interface.DataType.String);
+            var page = new MaintenanceAccountController();
+            Assert.Equal("tk1", page.GetTaskidToken());
+            TPContext.Current.SetUser(null);
+            Assert.Throws<Ufida.T.EAP.ErrorInfo.SessionException>(() => page.GetTaskidToken());
+        }
+
         // J101: an account without option CSPOrgState has not opened a cloud org: the org is opened for it (Users 0), the edition's question answers it
         [Fact]
         public void J101_an_account_without_a_cloud_org_state_is_taken_as_not_opened()
