@@ -1310,6 +1310,10 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public void SetSearchAccount(string accountID)
         {
+            if (!ChecksLoginAndAdmin())
+            {
+                throw new SessionException();
+            }
             ServiceFactory.getService<IAccount>().SetSearchAccount(accountID);
         }
 

@@ -113,6 +113,16 @@ namespace Ufida.T.Tests.SMUIP
             Assert.True(new MaintenanceAccountController().GetIsUpdate("true", "30", "13.0")); // an uninstalled account of another version than the installed one
         }
 
+        // J101: a plain user's call of the list's query-account button leaves the account as it is
+        [Fact]
+        public void J101_a_plain_user_may_not_make_an_account_a_query_account()
+        {
+            var page = new MaintenanceAccountController(); // the page as an administrator opened it
+            TPContext.Current.User.IsAdmin = false;
+            Assert.Throws<Ufida.T.EAP.ErrorInfo.SessionException>(() => page.SetSearchAccount("a2"));
+            Assert.Equal("1", Value("CALVERIXSystem", "select cState from EAP_Account where AccountID='a2'"));
+        }
+
         // J101/J105: the cloud tool's token in the cache is the administrator's, not a caller's who has not signed in
         [Fact]
         public void J105_the_cloud_tools_token_is_not_given_without_sign_in()
