@@ -618,6 +618,10 @@ namespace Ufida.T.SM.UIP
         [AjaxMethod]
         public bool AsynBackAccountForReal(string AccNum, string AccName, string AccYear, string backPath)
         {
+            if (!ChecksLoginAndAdmin())
+            {
+                throw new SessionException();
+            }
             //协程
             string sessionid = HttpContext.Current.Session.SessionID;
             var task = System.Threading.Tasks.Task.Run(() =>
