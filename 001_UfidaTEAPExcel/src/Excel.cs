@@ -971,8 +971,8 @@ namespace Ufida.T.EAP.Excel
         {
         }
         /// <summary>
-        /// Builds the 2003 XML spreadsheet text by plain string joining. Author, Company, style and
-        /// sheet text are written as they are.
+        /// Builds the 2003 XML spreadsheet text by plain string joining. Author, Company, style IDs,
+        /// fonts and sheet text are written as they are; a number format is escaped.
         /// </summary>
         public string GetXml()
         {
@@ -1157,7 +1157,7 @@ namespace Ufida.T.EAP.Excel
             xml += "<Font ss:FontName=\"" + this.Font.Name + "\" ss:Size=\"" + this.Font.Size + "\" ss:Color = \"" + this.GetColorCode(this.FontColor) + "\"/>";
             if (this.NumberFormat != null)
             {
-                xml += "<NumberFormat ss:Format=\"" + this.NumberFormat + "\"/>";
+                xml += "<NumberFormat ss:Format=\"" + System.Security.SecurityElement.Escape(this.NumberFormat) + "\"/>";
             }
             xml += "</Style>";
 

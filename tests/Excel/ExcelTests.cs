@@ -115,6 +115,23 @@ namespace Ufida.T.Tests.Excel
         }
 
         [Fact]
+        public void QuotedNumberFormatIsSavedAsReadableXml()
+        {
+            string file = Temp(".xml");
+            File.WriteAllText(file, "<Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\">"
+                + "<Styles><Style ss:ID=\"Money\"><NumberFormat ss:Format=\"&quot;¥&quot;#,##0.00\"/></Style></Styles>"
+                + "<Worksheet ss:Name=\"S\"><Table><Row><Cell ss:StyleID=\"Money\"><Data ss:Type=\"Number\">12</Data></Cell></Row></Table></Worksheet></Workbook>");
+            XmlExcel book = new XmlExcel();
+            book.Open(file);
+            string saved = Temp(".xml");
+            book.Save(saved);
+            XmlExcel again = new XmlExcel();
+            again.Open(saved);
+
+            Assert.Equal("\"¥\"#,##0.00", again.Styles.Cast<XmlStyle>().Single().NumberFormat);
+        }
+
+        [Fact]
         public void RowWiderThanFirstRowIsRead()
         {
             string file = Temp(".xml");
