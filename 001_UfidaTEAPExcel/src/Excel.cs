@@ -972,7 +972,8 @@ namespace Ufida.T.EAP.Excel
         }
         /// <summary>
         /// Builds the 2003 XML spreadsheet text by plain string joining. Author, Company, style IDs,
-        /// fonts and sheet text are written as they are; a number format is escaped.
+        /// fonts and sheet names are written as they are; number formats, cell values and comment
+        /// text are escaped.
         /// </summary>
         public string GetXml()
         {

@@ -815,7 +815,7 @@ namespace Ufida.T.EAP.Excel
             }
             // ss:Type is the CellType name. SetType maps back only "String" and "Number", and
             // anything else reads as String.
-            strResult = strResult + "<Data ss:Type=\"" + cType + "\">" + strValue + "</Data>";
+            strResult = strResult + "<Data ss:Type=\"" + cType + "\">" + System.Security.SecurityElement.Escape(strValue) + "</Data>";
 
             // A comment block is written only when Tag has visible characters. The Tag is wrapped
             // in bold Font markup using TagFontSize and TagFontColor as an HTML colour.
@@ -826,7 +826,7 @@ namespace Ufida.T.EAP.Excel
                 strResult = strResult + "<B>";
                 // ColorTranslator.ToHtml gives a name or #RRGGBB form, so Black is written as
                 // "Black".
-                strResult = strResult + "<Font html:Size=\"" + TagFontSize + "\" html:Color=\"" + System.Drawing.ColorTranslator.ToHtml(TagFontColor) + "\">" + Tag + "</Font>";
+                strResult = strResult + "<Font html:Size=\"" + TagFontSize + "\" html:Color=\"" + System.Drawing.ColorTranslator.ToHtml(TagFontColor) + "\">" + System.Security.SecurityElement.Escape(Tag) + "</Font>";
                 strResult = strResult + "</B>";
                 strResult = strResult + "</ss:Data>";
                 strResult = strResult + "</Comment>";

@@ -132,6 +132,25 @@ namespace Ufida.T.Tests.Excel
         }
 
         [Fact]
+        public void CellTextAndCommentWithAmpersandSaveAsReadableXml()
+        {
+            XmlExcel book = new XmlExcel();
+            book.AddSheet("S");
+            XmlRow row = new XmlRow();
+            XmlCell cell = new XmlCell("R&D <新>");
+            cell.Tag = "A & B";
+            row.Cells.Add(cell);
+            book.Sheets[0].Data.Rows.Add(row);
+            string file = Temp(".xml");
+            book.Save(file);
+            XmlExcel again = new XmlExcel();
+            again.Open(file);
+
+            XmlCell read = again.Sheets[0].Data.Rows[0].Cells[0];
+            Assert.Equal(new[] { "R&D <新>", "A & B" }, new[] { read.Value, read.Tag });
+        }
+
+        [Fact]
         public void RowWiderThanFirstRowIsRead()
         {
             string file = Temp(".xml");
