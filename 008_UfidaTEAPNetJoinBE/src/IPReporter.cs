@@ -182,14 +182,9 @@ namespace Ufida.T.EAP.NetJoin.BE
                                 urlSite = urlSite + "/";
                             }
                             hostName = u.Host;
-                            // Uri.Host holds no port, so this split gives one part and the port
-                            // always falls back to 80, even for https or explicit ports.
-                            string[] tag = hostName.Split(':');
-
-                            if (tag.Length < 2 || !int.TryParse(tag[1], out hostPort))
-                            {
-                                hostPort = 80;                                
-                            }
+                            // Uri.Port is the site's explicit port, else its scheme's default
+                            // (80 for http, 443 for https).
+                            hostPort = u.Port;
                         }                   
                     
                     string dataText = string.Empty;                    

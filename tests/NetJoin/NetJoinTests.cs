@@ -70,6 +70,16 @@ namespace Ufida.T.Tests.NetJoin
             Assert.Equal(1L, DBSessionFactory.getUserCtrlTranSession().findValue("select count(*) from AA_Project"));
         }
 
+        [Fact]
+        public void The_reported_port_is_the_configured_site_s_port()
+        {
+            new Ufida.T.SM.Service.SystemOptionService().Update("tplussite", "https://tplus.example:8443/tplus/");
+            List<EnterpriseInfo> ents = new List<EnterpriseInfo> { new EnterpriseInfo { EntId = "E2", TplusVersion = "T+", TplusVersionNo = "18", ProductVersion = "18" } };
+            Assert.Equal("true", new IPReporter().SendData(ents));
+            ConfigItem reported = new JavaScriptSerializer().Deserialize<ConfigItem>(relay.Reported[relay.Reported.Count - 1]);
+            Assert.Equal("tplus.example:8443", reported.NativeHost + ":" + reported.NativePort);
+        }
+
         [Fact] // the config file has a blank line before <Proxy>
         public void A_blank_line_in_the_config_file_keeps_what_follows_it()
         {
