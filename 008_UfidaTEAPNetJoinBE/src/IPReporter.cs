@@ -94,19 +94,18 @@ namespace Ufida.T.EAP.NetJoin.BE
                     {
                         AccountStruct acc = accountComp.GetCloudAccountByOrgId(item.EntId);
                         this.log.Warn("orgid=" + item.EntId + ";regionCode:" + acc.RegionDomain);
+                        // A company with no RegionDomain is published to tplussite.
+                        string regionUrl = outUrl;
                         if (!string.IsNullOrEmpty(acc.RegionDomain))
                         {
-                            // outUrl is not reset per company, so a company with no RegionDomain
-                            // reuses the previous company's region URL, or tplussite if none came
-                            // before.
-                            outUrl = "https://" + acc.RegionDomain + "/tplus/";
+                            regionUrl = "https://" + acc.RegionDomain + "/tplus/";
                         }
                         tags.Add(item);
-                        this.log.Warn("orgid=" + item.EntId + ";regionCode:" + acc.RegionDomain + " outUrl:"+outUrl);
+                        this.log.Warn("orgid=" + item.EntId + ";regionCode:" + acc.RegionDomain + " outUrl:"+regionUrl);
 
                         // Only the last company's result is returned; earlier results are just
                         // logged.
-                        ret = this.PublishData(outUrl, tags);
+                        ret = this.PublishData(regionUrl, tags);
                         this.log.Warn("ret=" + ret);
                     }
                 }
