@@ -365,9 +365,9 @@ namespace Ufida.T.EAP.NetJoin.BE
                     //安装获取LightHost,不用在登录session是获取
 
                     node = rootNode.SelectSingleNode("WebApp/LightAppHost");
-                    // SelectSingleNode returns null when the element is absent. Here node.Name
-                    // would then throw, failing the whole WebApp read, since the catch rethrows.
-                    if (String.Compare(node.Name, "LightAppHost", StringComparison.OrdinalIgnoreCase) == 0)
+                    // SelectSingleNode returns null when the element is absent; LightAppHost then
+                    // stays as it was.
+                    if (node != null && String.Compare(node.Name, "LightAppHost", StringComparison.OrdinalIgnoreCase) == 0)
                     {
                         webApp.LightAppHost = node.InnerText;
                     }
@@ -398,24 +398,27 @@ namespace Ufida.T.EAP.NetJoin.BE
                     string Name = string.Empty;
                     string URL = string.Empty;
                     Dictionary<string, string> APIS = new Dictionary<string, string>();
-                    // When the APIS element is absent, node is null and this throws. If CSP/Domain
+                    // When the APIS element is absent, the APIS stay as they were. If CSP/Domain
                     // was absent, CSPAPI is null and the assignment below throws.
-                    foreach (XmlNode chilNode in node.ChildNodes)
+                    if (node != null)
                     {
-                        if (chilNode.Attributes != null && chilNode.Attributes["name"] != null)
+                        foreach (XmlNode chilNode in node.ChildNodes)
                         {
-                            Name = chilNode.Attributes["name"].Value.ToString();
-                            URL = chilNode.InnerText.ToString();
-
-                            // On a duplicate name, the first entry wins and later ones are
-                            // ignored.
-                            if (!APIS.ContainsKey(Name))
+                            if (chilNode.Attributes != null && chilNode.Attributes["name"] != null)
                             {
-                                APIS.Add(Name, URL);
+                                Name = chilNode.Attributes["name"].Value.ToString();
+                                URL = chilNode.InnerText.ToString();
+
+                                // On a duplicate name, the first entry wins and later ones are
+                                // ignored.
+                                if (!APIS.ContainsKey(Name))
+                                {
+                                    APIS.Add(Name, URL);
+                                }
                             }
                         }
+                        webApp.CSPAPI.APIS = APIS;
                     }
-                    webApp.CSPAPI.APIS = APIS;
 
                    
 
