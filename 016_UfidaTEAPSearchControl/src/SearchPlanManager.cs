@@ -261,12 +261,10 @@ namespace Ufida.T.EAP.SearchControl
 				{
 					plan2load = SearchService.GetSearchPlanInfoByID(SearchPlanID);
 					plan2load.SetDynamicFieldValue("relsasemenu", "true");
-					MenuCode = "true";
 				}
 				else
 				{
 					plan2load = SearchService.GetDefaultSearchPlanByMenuCode(SearchName, SearchStyle, PlanControl.menuCode);
-					MenuCode = "false";
 				}
 
 				BindSearchPlan(plan2load);

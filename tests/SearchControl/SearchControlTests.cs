@@ -113,6 +113,18 @@ namespace Ufida.T.Tests.SearchControl
             Assert.Equal(new[] { "Code=01", "VoucherDate=" }, mine.SearchPlanItems.Select(i => i.SearchItem.FieldName + "=" + i.BeginValue).OrderBy(x => x));
         }
 
+        [Fact]
+        public void J035_switching_plans_keeps_the_searchs_menu_code()
+        {
+            SiteHost site = SiteHost.Start(Path.Combine(dir, "site"));
+            string html = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition");
+            Assert.Contains("&mc=GL01\"", html);
+            string state = System.Text.RegularExpressions.Regex.Match(html, "id=\"__VIEWSTATE\" value=\"([^\"]*)\"").Groups[1].Value;
+            string shown = site.Send("CommonPage/SearchFilter/SearchPlan.aspx", "SearchName=GL_List&Style=Condition", "__VIEWSTATE=" + Uri.EscapeDataString(state)
+                + "&__EVENTTARGET=spm&__EVENTARGUMENT=" + Uri.EscapeDataString("SelectSearchPlan;" + plan.ID));
+            Assert.Contains("&mc=GL01\"", shown);
+        }
+
         /// <summary>The shared script the page includes (web/v/s/CommonJS.js), which declares every object the page's own scripts make or call.</summary>
         private static string SharedScript(string page)
         {
