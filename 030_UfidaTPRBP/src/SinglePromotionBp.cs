@@ -732,13 +732,13 @@ namespace Ufida.T.PR.BP
             // null.
             if (goList == null || goList.Count == 0) return null;
             returnDTO.PromotionGifts.AddRange(goList);
-            // MultDetails is set to null here; read on the next lines it answers an empty list.
-            // The gift list has to be built from Details[0] before this point, since ToGiftsDTO
-            // reads the same detail.
-            returnDTO.Details[0].MultDetails = null;
+            // MultDetails is set to null once the gift inventory ids are read from it. The gift
+            // list has to be built from Details[0] before this point, since ToGiftsDTO reads the
+            // same detail.
             returnDTO.GiftItem = SafeConvert.SafeDecimal(returnDTO.Details[0].GiftItem);
             returnDTO.ViewInfos = new List<ViewInfoDTO>();
             var reIds = string.Join(",", returnDTO.Details[0].MultDetails.Select(c => SafeConvert.SafeInt(c.Idinventory)));
+            returnDTO.Details[0].MultDetails = null;
             returnDTO.ViewInfos = GetGiftsViewInfo(SafeConvert.SafeDecimal(returnDTO.Details[0].GiftItem), allFreeItems
                 , reIds);
 
