@@ -312,6 +312,19 @@ namespace Ufida.T.Tests.ME
         }
 
         [Fact]
+        public void J072_PointsToStorageDetailDrilledDownFromThePointChangeSumShowsItsAuditedRowsOnly()
+        {
+            // voucher 1 audited (189), voucher 2 not: the point change sum's drill-down reaches voucher 1's line only
+            Sql("insert into ME_IntegralForStorage (id,code,voucherstate,makerid) values (1,'ME28-001','189','1'),(2,'ME28-002','181','1');" +
+                "insert into ME_IntegralForStorage_b (id,idIntegralForStorageDTO,idmember,forstorageintegral) values (1,1,1,200),(2,2,2,50)");
+            ReportQueryContext query = new ReportQueryContext { ReportName = "ME_IntegralForStorageDetailRpt", ReportSearchType = Ufida.T.BAP.Base.ReportSearchType.DrillDown, SearchPlanInfo = new SearchPlanInfo(),
+                QueryString = { { "SourceReportName", "ME_IntegralChangeSumRpt" }, { "reportname", "ME_IntegralForStorageDetailRpt" } },
+                SqlResult = new ReportSqlResult { SelectSql = "IntegralForStorageDetailDTO_IntegralForStorage.code AS Code", WhereSql = " where 1=1",
+                    JoinSql = " FROM ME_IntegralForStorage_b IntegralForStorageDetailDTO JOIN ME_IntegralForStorage IntegralForStorageDetailDTO_IntegralForStorage ON IntegralForStorageDetailDTO_IntegralForStorage.id=IntegralForStorageDetailDTO.idIntegralForStorageDTO" } };
+            Assert.Equal(new[] { "ME28-001" }, ReportEngine.Execute(query).Data.Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToString(r["Code"])));
+        }
+
+        [Fact]
         public void J072_StorageChangeAndProjectCheckSumsFindAMemberByACodeWithALetter()
         {
             Sql("insert into AA_DR_MemberStorageDetails (id,idmember,storagetype,createdate,storage,discountAmount) values (1,1,'2121','2026-12-01 00:00:00',200,20),(2,2,'2121','2026-12-01 00:00:00',80,0);" +

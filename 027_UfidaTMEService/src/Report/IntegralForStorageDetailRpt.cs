@@ -30,9 +30,9 @@ namespace Ufida.T.ME.Service.Report
 
             StringBuilder sql = new StringBuilder("Select ");
             sql.Append(sqlResult.SelectSql).Append(sqlResult.JoinSql);
-            // Direct and Associate searches come from another report, so the user's own where
+            // DrillDown and Associate searches come from another report, so the user's own where
             // clause and organisation filter are not applied on this path.
-            if (this.sqlContext.ReportSearchType == ReportSearchType.Direct || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
+            if (this.sqlContext.ReportSearchType == ReportSearchType.DrillDown || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
             {
                 var service = ServiceFactory.getService<IReportAssociate>();
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];

@@ -31,7 +31,7 @@ namespace Ufida.T.ME.Service.Report
             StringBuilder sql = new StringBuilder("Select ");
             sql.Append(sqlResult.SelectSql);
             sql.Append(tempSqlJoin);
-            if (this.sqlContext.ReportSearchType == ReportSearchType.Direct || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
+            if (this.sqlContext.ReportSearchType == ReportSearchType.DrillDown || this.sqlContext.ReportSearchType == ReportSearchType.Associate)
             {
                 var service = ServiceFactory.getService<IReportAssociate>();
                 queryContext.ReportName = sqlContext.QueryString["SourceReportName"];
