@@ -185,6 +185,16 @@ namespace Ufida.T.Tests.ToolSync
             Assert.Equal(new[] { "02|", "01|", "0101|01" }, rows.Select(r => r[0] + "|" + r[1]));
         }
 
+        [Fact]
+        public void J150_department_not_created_under_a_parent_whose_create_failed_in_the_target()
+        {
+            Sql("SrcDs", "insert into AA_Department(id,code,name,idparent,isEndNode) values(1,'01','总部',null,0),(2,'0101','财务部',1,1)");
+            Sql("DstDs", "insert into AA_Department(id,code,name,isEndNode) values(9,'09','总部',1)");
+            Sql("DstDs", "create unique index AA_Department_name on AA_Department(name)"); // the parent's name is taken: its create fails
+            Move(new SyncConfigInfo { SourceAcc = src, AimAcc = dst, SyncTaskID = "t1", FunctionSelection = new List<string> { "基础档案-部门" } });
+            Assert.Equal(new[] { "09|" }, Rows("DstDs", "select code, idparent from AA_Department"));
+        }
+
         /// <summary>The source extracts the kinds (J149), the target's server imports them (J150): the tool's download and upload between.</summary>
         internal static void Move(SyncConfigInfo cfg)
         {

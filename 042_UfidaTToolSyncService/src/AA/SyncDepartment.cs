@@ -143,9 +143,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 {
                     if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
-                        // The result of Sync is dropped here, so a failed create still returns
-                        // targetDTO. Callers only see a null when SetDTO returned null.
-                        Sync(targetDTO);
+                        // A failed create returns null, so the child is not created under a
+                        // parent that is missing in the target.
+                        if (Sync(targetDTO) == null)
+                        {
+                            return null;
+                        }
                     }
 
                     targetDTO.Status = DTOStatus.Unchanged;
