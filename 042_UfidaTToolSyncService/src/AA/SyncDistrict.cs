@@ -116,7 +116,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         /// <summary>
         /// Matches the source record on ID, ignoring case. The parent is created when missing and
-        /// then marked UNCHANGED, whether or not that create succeeded.
+        /// then marked UNCHANGED; null is returned when that create fails.
         /// </summary>
         public DistrictDTO SyncReferDtoSelf(DistrictDTO dto)
         {
@@ -139,7 +139,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
                 {
                     if (targetDTO.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                     {
+                        var failCount = this.syncFailCount;
                         Sync(targetDTO);
+                        if (this.syncFailCount != failCount)
+                        {
+                            return null;
+                        }
                     }
 
                     targetDTO.Status = Ufida.T.EAP.Domains.DTOStatus.Unchanged;
@@ -212,7 +217,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
 
         /// <summary>
         /// Failures are logged and counted but not rethrown, and nothing is returned, so callers
-        /// cannot tell success from failure.
+        /// can tell a failure only by syncFailCount.
         /// </summary>
         public void Sync(DistrictDTO dto)
         {
