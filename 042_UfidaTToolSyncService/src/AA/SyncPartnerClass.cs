@@ -149,7 +149,7 @@ namespace Ufida.T.Tool.Sync.Service.AA
         /// <summary>
         /// Finds the parent by ID in the source list (case-insensitive), prepares it with SetDTO
         /// and creates it if new. If the ID is not found, the passed DTO is used as it is. The
-        /// result is marked Unchanged so callers do not create it again.
+        /// result is marked Unchanged so callers do not create it again; null when the create fails.
         /// </summary>
         public PartnerClassDTO SyncReferDtoSelf(PartnerClassDTO dto)
         {
@@ -174,7 +174,12 @@ namespace Ufida.T.Tool.Sync.Service.AA
             {
                 if (pcDto.Status == Ufida.T.EAP.Domains.DTOStatus.New)
                 {
+                    var failCount = this.syncFailCount;
                     Sync(pcDto);
+                    if (this.syncFailCount != failCount)
+                    {
+                        return null;
+                    }
                 }
                 pcDto.Status = Ufida.T.EAP.Domains.DTOStatus.Unchanged;
             }
