@@ -100,10 +100,8 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                 // until orgId changes.
                 if (string.IsNullOrEmpty(CloudDomainName) || !EnterprisegId.Equals(orgId))
                 {
-                    // EnterprisegId is updated before the request. If the call fails for a new
-                    // org, CloudDomainName keeps the previous org's domain, and the next call with
-                    // the same orgId won't retry while that domain is non-empty.
-                    EnterprisegId = orgId;
+                    // EnterprisegId is updated only with the domain it belongs to, so a failed
+                    // call for a new org is retried on the next call with that orgId.
                     string str = GetResultString();
                     Ufida.T.Tool.Upgrade.Common.CommonHelper.WriteLogs(string.Format("获取域名信息：{0}", str));
                     CloudDomainModel result = Newtonsoft.Json.JsonConvert.DeserializeObject<CloudDomainModel>(str);
@@ -112,6 +110,7 @@ namespace Ufida.T.Tool.Upgrade.HKJAPI
                     if (result.code.Equals(200) && result.msg.Equals("ok"))
                     {
                         CloudDomainName = result.result.frontUrl;
+                        EnterprisegId = orgId;
                     }
                 }
             }

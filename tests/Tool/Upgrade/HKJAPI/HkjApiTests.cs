@@ -43,6 +43,18 @@ namespace Ufida.T.Tests.Tool.Upgrade.HKJAPI
             Assert.Equal("1", param["isValid"]);
         }
 
+        // 另一组织的域名已在缓存中，新组织取域名失败后再取一次：再次请求，不沿用另一组织的域名
+        [Fact]
+        public void CloudDomainOfANewOrgIsAskedAgainAfterAFailedCall()
+        {
+            start();
+            CloudDomainApi domain = new CloudDomainApi("org2");
+            typeof(ApiBase).GetField("m_url", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(domain, "127.0.0.1:" + standIn.Port); // 替身无此应答：404
+            Assert.ThrowsAny<Exception>(() => domain.GetResult("org2"));
+            Assert.ThrowsAny<Exception>(() => domain.GetResult("org2"));
+            Assert.Equal(2, standIn.Requests.Count);
+        }
+
         // J156: 取节点 Token，再以 Bearer Token 初始化应用
         [Fact]
         public void NodeTokenThenInitHkjApp()
