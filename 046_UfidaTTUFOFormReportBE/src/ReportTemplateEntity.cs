@@ -704,13 +704,13 @@ namespace Ufida.T.TUFO.FormReport.BE
                 {
                     result = dbs.executeNonQuery(sql1, sqlParams1);
                 }
-                // After a rollback here the code goes on and issues commit on the same session;
-                // the return value is still false because result is below 1.
+                // After a rollback here nothing more is written or cached, and false is returned.
                 if (result < 1)
                 {
                     dbs.rollback();
                     dbs.Command.Parameters.Clear();
                     ReportBusinessEntity.WiteLog(sql1 + " Execute: " + "\r\nAt ReportTemplateEntity.UpdateTemplate");
+                    return false;
                 }
                 // The basic row is read back from the database, so the menu update uses the stored
                 // values and not the caller's DTO.
