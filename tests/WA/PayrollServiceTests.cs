@@ -139,6 +139,15 @@ namespace Ufida.T.Tests.WA
         }
 
         [Fact]
+        public void J202_query_password_set_while_the_query_option_is_unset_is_reported_failed()
+        {
+            DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='' where name='MBWageQueryConfig'");
+            MbWinXinResponseEntity set = ServiceFactory.getService<IMBWeiXinService>().SetWagePwd("{\"WagePwd\":\"1234\"}");
+            Assert.False(set.IsSucceed);
+            Assert.Equal(1001, set.ErrorMsg.Code);
+        }
+
+        [Fact]
         public void J202_payslip_and_its_switch_behind_a_query_password_wait_for_the_password_checked()
         {
             CallContext.SetData(SessionManager.SessionSlot, Guid.NewGuid().ToString()); // a new session

@@ -331,7 +331,7 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
-            SetUserWageQueryConfig(true, o.WagePwd);
+            result = SetUserWageQueryConfig(true, o.WagePwd);
             return result;
         }
         /// <summary>
