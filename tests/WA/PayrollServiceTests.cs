@@ -130,7 +130,7 @@ namespace Ufida.T.Tests.WA
             DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='56191' where name='MBWageQueryConfig'");
             DBSessionFactory.getDBSession("CALVERIXSystem").executeNonQuery("insert into eap_user (id,name,mobile,UserID,cAcc_Num) values ('1','u1','13800000000','1',1)");
             IMBWeiXinService wx = ServiceFactory.getService<IMBWeiXinService>();
-            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"1234\"}").IsSucceed);
+            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);
             Assert.Equal(PageShowTypeEnum.InputPwdPage, Assert.Single(wx.GetWXShowPageType().PageShowType));
             Assert.True(wx.CheckWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);
             Assert.Equal(1003, wx.CheckWagePwd("{\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
@@ -142,7 +142,7 @@ namespace Ufida.T.Tests.WA
         public void J202_query_password_set_while_the_query_option_is_unset_is_reported_failed()
         {
             DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='' where name='MBWageQueryConfig'");
-            MbWinXinResponseEntity set = ServiceFactory.getService<IMBWeiXinService>().SetWagePwd("{\"WagePwd\":\"1234\"}");
+            MbWinXinResponseEntity set = ServiceFactory.getService<IMBWeiXinService>().SetWagePwd("{\"WagePwd\":\"MTIzNA==\"}");
             Assert.False(set.IsSucceed);
             Assert.Equal(1001, set.ErrorMsg.Code);
         }
@@ -154,7 +154,7 @@ namespace Ufida.T.Tests.WA
             SetUser(7);
             DBSessionFactory.getDBSession().executeNonQuery("update eap_accInformation set value='56191' where name='MBWageQueryConfig'");
             IMBWeiXinService wx = ServiceFactory.getService<IMBWeiXinService>();
-            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"1234\"}").IsSucceed);
+            Assert.True(wx.SetWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);
             Assert.Equal(1003, wx.QueryWageDetail("{\"WageClassID\":\"1\"}").ErrorMsg.Code);
             Assert.Equal(1004, wx.SetWageQueryConfig("{\"IsSelected\":true,\"WagePwd\":\"OTk5OQ==\"}").ErrorMsg.Code);
             Assert.True(wx.CheckWagePwd("{\"WagePwd\":\"MTIzNA==\"}").IsSucceed);

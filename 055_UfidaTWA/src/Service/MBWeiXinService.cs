@@ -331,7 +331,7 @@ namespace Ufida.T.WA.Service
                 return result;
             }
             MbWinXinRequestEntity o = JavaScriptDeserializer.DeserializeFromJson<MbWinXinRequestEntity>(Param);
-            result = SetUserWageQueryConfig(true, o.WagePwd);
+            result = SetUserWageQueryConfig(true, Ufida.T.EAP.Aop.Encrypt.EncryptUtils.DecodeBase64(o.WagePwd));
             return result;
         }
         /// <summary>
