@@ -345,6 +345,10 @@ namespace Ufida.T.SM.UIP
                 var accountInfo = Ufida.T.EAP.Aop.ServiceFactory.getService<IAccount>().GetAccountById(accountId);
 
                 BusinessInfo busiInfo =CacheManager.getMemoryCache(TPContext.Current.User.SessionID.ToString() + "_BusiInfo_Key")[global::AccountEnum.BusiInfo.ToString()] as BusinessInfo;
+                if (busiInfo == null)
+                {
+                    return new { code = 0, msg = "账套恢复错误：会话超时，请重新登录" };
+                }
 
                 try
                 {

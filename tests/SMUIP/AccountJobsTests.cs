@@ -234,6 +234,37 @@ namespace Ufida.T.Tests.SMUIP
             Directory.Delete(AppDomain.CurrentDomain.BaseDirectory + "Templates", true); // the action's Templates folder
         }
 
+        // J105: activating an account by id when the session no longer holds the card step's business info (e.g. it expired): refused, the account not deleted
+        [Fact]
+        public void J105_a_restore_by_id_without_the_card_steps_info_is_refused_and_deletes_nothing()
+        {
+            var deletes = new Deletes();
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.IAccountService), deletes.GetTransparentProxy());
+            try
+            {
+                TPContext.Current.User.SessionID = "s-expired"; // no business info kept for this session
+                Assert.Contains("\"msg\":\"账套恢复错误：会话超时，请重新登录\"", JsonConvert.SerializeObject(new CreateAccountController().RestoreAccountById("a1")));
+                Assert.Equal(0, deletes.Count);
+            }
+            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.SM.Interface.IAccountService), null); }
+        }
+
+        /// <summary>The platform's account service, its DeleteRestoreErrorAccount calls counted (a test's own).</summary>
+        private class Deletes : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            private readonly object real = Ufida.T.EAP.Aop.ServiceFactory.getService(typeof(Ufida.T.SM.Interface.IAccountService));
+            public int Count;
+
+            public Deletes() : base(typeof(Ufida.T.SM.Interface.IAccountService)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+                if (call.MethodName == "DeleteRestoreErrorAccount") Count++;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(((System.Reflection.MethodInfo)call.MethodBase).Invoke(real, call.Args), null, 0, call.LogicalCallContext, call);
+            }
+        }
+
         /// <summary>The cloud's answer for card C001: its purchase of the product (app 30331), a test's own (the stand-in answers none); else as the stand-in.</summary>
         private class Bought : System.Runtime.Remoting.Proxies.RealProxy
         {
