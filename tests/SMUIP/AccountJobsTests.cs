@@ -140,6 +140,14 @@ namespace Ufida.T.Tests.SMUIP
             Assert.Equal("/tplus/SM/SetupAccount/images/logo1.png", (string)load["GetImageUrl"]); // and the logo the save named
         }
 
+        // J111: a save that fails (here: posted without a logo) answers the failure, which AjaxPro hands the page as its error
+        [Fact]
+        public void J111_a_base_info_save_that_fails_answers_the_failure()
+        {
+            Assert.ThrowsAny<Exception>(() => new BaseInfoController().Save(new AccountStruct { AccountNum = 1, AccountName = "新名", DsName = "acc001" }, null));
+            Assert.Equal("演示账套", Value("CALVERIXSystem", "select cAcc_Name from EAP_Account")); // nothing was saved
+        }
+
         [Fact]
         public void J098_an_unbought_module_is_refused()
         {

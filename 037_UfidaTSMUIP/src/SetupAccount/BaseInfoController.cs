@@ -653,6 +653,7 @@ namespace Ufida.T.SM.UIP.SetupAccount
             {
                 log.Error(ex.Message);
                 log.Error(ex.StackTrace);
+                throw ex;
             }
         }
 
