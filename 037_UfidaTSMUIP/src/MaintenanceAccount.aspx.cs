@@ -67,8 +67,10 @@ namespace Ufida.T.SM.UIP
 
         private static string DBName;
 
+        [ThreadStatic]
         private static string BackPathReturn;
 
+        [ThreadStatic]
         private static string BackFileName;
 
         PlaceHolder tipContainer;
