@@ -286,11 +286,12 @@ namespace Ufida.T.Tests.PR
             Assert.Empty(new NewSalesPromotionBP().GetAllSalesPromotions(9, new DateTime(2026, 12, 13)));
         }
 
-        // the till's single-item gift look-up gives the gift of an audited 单品满赠 (6 of item 5 give item 6) to a receipt of 20, none to one of 2
+        // the till's single-item gift look-up gives the gift of an audited 单品满赠 (6 of item 5 give item 6) to a receipt of 20, none to one of 2;
+        // the gift item is kept by batch, so the gift grid shows its batch column
         [Fact]
         public void J082_the_till_gives_the_single_item_gift_to_a_receipt_that_meets_it()
         {
-            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, '01', 'U')");
+            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, '01', 'U'); update AA_Inventory set isbatch=1 where id=6");
             SalesPromotionBP bp = new SalesPromotionBP();
             // the till takes the promotions that run today
             SalesPromotionDTO dto = NewDiscount(bp, DateTime.Today);
@@ -309,29 +310,8 @@ namespace Ufida.T.Tests.PR
                 return new SinglePromotionBp(new Ufida.T.AA.DR.DTO.StoreDTO { ID = 1, Code = "S01" }, new RetailPromotionBp().AllPromotionBasicFilter(1), retail).GetAllSingleFullGift(new System.Collections.Generic.List<FreeItem>()); };
             RetailPromotionReturnDTO gift = Assert.Single(till(20));
             Assert.Equal("PR-1 6", gift.PromotionCode + " " + Assert.Single(gift.PromotionGifts).Idinventory);
-            Assert.Empty(till(2));
-        }
-
-        // the till's single-item gift of a batch-kept gift item (6 of item 5 give item 6) shows the gift grid's batch column
-        [Fact]
-        public void J082_the_till_shows_the_batch_column_of_a_single_item_gift_kept_by_batch()
-        {
-            db.executeNonQuery("insert into AA_Unit (id, code, name) values (1, '01', 'U'); update AA_Inventory set isbatch=1 where id=6");
-            SalesPromotionBP bp = new SalesPromotionBP();
-            SalesPromotionDTO dto = NewDiscount(bp, DateTime.Today);
-            dto.EndDate = DateTime.Today.AddDays(1);
-            dto.PromotionType = new Ufida.T.EAP.Domains.EnumItem { Id = "1620", Code = "05" };
-            dto.PromotionStore = new Ufida.T.EAP.Domains.EnumItem { Id = "2162" };
-            dto.PromotionObject = new Ufida.T.EAP.Domains.EnumItem { Id = "1625" };
-            dto.Details.Add(new SalesPromotionDetailDTO { Code = "0", Idinventory = 5, Idunit = 1, QuantityMeet = 6, GiftItem = 1 });
-            dto.Details[0].MultDetails.Add(new SalesPromotionMultDetailDTO { Idinventory = 6, Idunit = 1 });
-            bp.Create(dto);
-            dto.MemberType = "1,01,M;";
-            bp.Audit(dto);
-            RetailDTO retail = new RetailDTO { Code = "RE-1", Idstore = 1 };
-            retail.RetailDetails.Add(new RetailDetailDTO { Code = "0001", Idinventory = 5, Idunit = 1, Inventory = new Ufida.T.AA.DTO.InventoryDTO { ID = 5, Idunit = 1, Unit = new Ufida.T.AA.DTO.UnitDTO { ID = 1 } }, Quantity = 20, TaxPrice = 2, RetailPrice = 2, TaxAmount = 40, DiscountRate = 1 });
-            RetailPromotionReturnDTO gift = Assert.Single(new SinglePromotionBp(new Ufida.T.AA.DR.DTO.StoreDTO { ID = 1, Code = "S01" }, new RetailPromotionBp().AllPromotionBasicFilter(1), retail).GetAllSingleFullGift(new System.Collections.Generic.List<FreeItem>()));
             Assert.Contains("Batch", gift.ViewInfos.Select(v => v.key));
+            Assert.Empty(till(2));
         }
 
         // a deleted promotion (the platform's voucher service) takes its lines' gift rows with it, so the next promotion's line, which takes the deleted line's id, reads back only its own gift
