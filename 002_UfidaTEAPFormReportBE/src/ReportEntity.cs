@@ -228,18 +228,20 @@ namespace Ufida.T.EAP.FormReport.BE
                         break;
                     _DBSessionConnection.executeNonQuery(_SqlStringTemp, sqlParametersOfData);
                 }
-                new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
-                new ReportData().UpdateCahce(reportDataDTOList, reportId);
-                List<ReportFormatDTO> formatDTOList = new List<ReportFormatDTO>();
-                formatDTOList.Add(_ReportFormatDTO);
-                new ReportFormat().UpdateCahce(formatDTOList);
                 if (_Return < 1)
                 {
                     _DBSessionConnection.rollback();
                     _Return = -1;
                 }
                 else
+                {
                     _DBSessionConnection.commit();
+                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
+                    new ReportData().UpdateCahce(reportDataDTOList, reportId);
+                    List<ReportFormatDTO> formatDTOList = new List<ReportFormatDTO>();
+                    formatDTOList.Add(_ReportFormatDTO);
+                    new ReportFormat().UpdateCahce(formatDTOList);
+                }
             }
             catch (Exception ex)
             {
@@ -293,14 +295,7 @@ namespace Ufida.T.EAP.FormReport.BE
                     {
 
                         _Return = _DBSessionConnection.executeNonQuery(_SqlStringTemp, sqlParametersOfData);
-                        new ReportData().UpdateCahce(reportDataDTOList, reportId);
-                        List<ReportFormatDTO> formatDTOList = new List<ReportFormatDTO>();
-                        formatDTOList.Add(_ReportFormatDTO);
-                        new ReportFormat().UpdateCahce(formatDTOList);
                     }
-                    //先删除，再创建
-                    new ReportKeyWordsData().DeleteReportKeyWordsData(new Guid(reportId));
-                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
 
                     if (_Return < 1)
                     {
@@ -319,7 +314,17 @@ namespace Ufida.T.EAP.FormReport.BE
                     _Return = -1;
                 }
                 else
+                {
                     _DBSessionConnection.commit();
+                    if (reportDataDTOList.Count > 0)
+                        new ReportData().UpdateCahce(reportDataDTOList, reportId);
+                    List<ReportFormatDTO> formatDTOList = new List<ReportFormatDTO>();
+                    formatDTOList.Add(_ReportFormatDTO);
+                    new ReportFormat().UpdateCahce(formatDTOList);
+                    //先删除，再创建
+                    new ReportKeyWordsData().DeleteReportKeyWordsData(new Guid(reportId));
+                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
+                }
             }
             catch (Exception ex)
             {

@@ -62,6 +62,9 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.StartsWith(t.Code + "-", basic.ReportCode);
             Assert.True(new ReportEntity().UpdateReport(basic, format, data, new List<ReportKeyWordsDataDTO>()));
             Assert.Equal(1L, ReportWorld.Value("select count(*) from EAP_ReportData"));
+            // an update without sheets still saves its keywords
+            Assert.True(new ReportEntity().UpdateReport(basic, format, new List<ReportDataDTO>(), new List<ReportKeyWordsDataDTO> { new ReportKeyWordsDataDTO { ID = id, KeyName = "KeyYear", KeyValue = "2027", KeyDataType = ReportKeyWordsDataTypeDTO.Report } }));
+            Assert.Equal("2027", ReportWorld.Value("select group_concat(KeyValue) from EAP_ReportKeyWordsData where ID=@id", new SqlParameter("@id", id)));
             Assert.True(new ReportEntity().DeleteBySubSysId("GL"));
             Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportBasic"));
         }
