@@ -242,15 +242,6 @@ namespace Ufida.T.TUFO.FormReport.BE
                     dBSession.executeNonQuery(sql, dataParameter);
                 }
 
-                new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
-
-                
-                new ReportData().UpdateCahce(reportDataDTOList,id);
-                List<ReportFormatDTO> lstfdto = new List<ReportFormatDTO>();
-                lstfdto.Add(_ReportFormatDTO);
-                new ReportFormat().UpdateCahce(lstfdto);
-                
-                
                 if (iResult < 1)
                 {
                     dBSession.rollback();
@@ -259,6 +250,11 @@ namespace Ufida.T.TUFO.FormReport.BE
                 else
                 {
                     dBSession.commit();
+                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
+                    new ReportData().UpdateCahce(reportDataDTOList,id);
+                    List<ReportFormatDTO> lstfdto = new List<ReportFormatDTO>();
+                    lstfdto.Add(_ReportFormatDTO);
+                    new ReportFormat().UpdateCahce(lstfdto);
                 }
             }
             catch (Exception ex)
@@ -312,13 +308,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                     if (iResult > 0)
                     {
                         iResult = dBSession.executeNonQuery(sql, dataParameter);
-                        new ReportData().UpdateCahce(reportDataDTOList,id);
-                        List<ReportFormatDTO> lstfdto = new List<ReportFormatDTO>();
-                        lstfdto.Add(_ReportFormatDTO);
-                        new ReportFormat().UpdateCahce(lstfdto);
                     }
-                    new ReportKeyWordsData().DeleteReportKeyWordsData(id);
-                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
                     if (iResult < 1)
                     {
                         dBSession.rollback();
@@ -337,6 +327,13 @@ namespace Ufida.T.TUFO.FormReport.BE
                 else
                 {
                     dBSession.commit();
+                    if (reportDataDTOList.Count > 0)
+                        new ReportData().UpdateCahce(reportDataDTOList,id);
+                    List<ReportFormatDTO> lstfdto = new List<ReportFormatDTO>();
+                    lstfdto.Add(_ReportFormatDTO);
+                    new ReportFormat().UpdateCahce(lstfdto);
+                    new ReportKeyWordsData().DeleteReportKeyWordsData(id);
+                    new ReportKeyWordsData().CreateReportKeyValue(keyWordsList);
                 }
             }
             catch (Exception ex)

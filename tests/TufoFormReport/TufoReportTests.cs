@@ -182,6 +182,10 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Empty(new ReportData().CheckReportData(id));
             Assert.True(new ReportData().Update(new List<ReportDataDTO> { new ReportDataDTO { ReportID = id, TemplateId = t.TemplateID, Sheet = 1, SheetName = "Sheet2", ReportData = "<cells/>", Rows = 1, Cols = 3 } }));
             Assert.Equal("2", ReportWorld.Value("select count(*) from TUFO_ReportData where ReportID=@id", new SqlParameter("@id", id)).ToString());
+            // an update without sheets still saves its keywords
+            Assert.True(new ReportEntity().UpdateReport(new ReportBasicDTO { ReportID = id, TemplateId = t.TemplateID, ReportName = t.Name, SubSysId = "GL", ReportFlag = ReportFlagDTO.Report }, new ReportFormatDTO { ReportID = id, FormatData = new byte[] { 2 } },
+                new List<ReportDataDTO>(), new List<ReportKeyWordsDataDTO> { new ReportKeyWordsDataDTO { ID = id, KeyName = "KeyYear", KeyValue = "2027", KeyDataType = ReportKeyWordsDataTypeDTO.ReportKeyWordsData } }));
+            Assert.Equal("2027", Assert.Single(new ReportKeyWordsData().GetReportKeyWrodsDataByReportID(id)).KeyValue);
         }
 
         [Fact] // each sheet of a restored template takes its own sheet's system rows
