@@ -303,7 +303,7 @@ namespace Ufida.T.EAP.FormReport.BE
             : base()
         {
             // Loads the whole table into the cache on first construction. Start returns at once if
-            // the cache key already exists.
+            // the cache already holds formulas.
             this.Start();
         }
 
@@ -546,9 +546,9 @@ namespace Ufida.T.EAP.FormReport.BE
 		   // Throws if GetData returns null, even though the next check allows for null.
 		   if(hsbTable.Count ==0)
 		   {
-		   		// Start skips loading when the key already exists, so an existing but empty cache
-		   		// stays empty and this method returns null.
+		   		// Start loads the table into the cache, which is read again here.
 		   		Start();
+		   		hsbTable = FormReportCacheManager.GetData(cacheKey);
 		   }
            if (hsbTable != null && hsbTable.Count >0 )
            {
@@ -580,9 +580,9 @@ namespace Ufida.T.EAP.FormReport.BE
                }
                return lstDTO;
            }
-           // Returns null, not an empty list, when nothing is cached. GetFormulaByName iterates
-           // this result without a null check.
-           return null;
+           // An empty list when the table holds no formulas: GetFormulaByName and FormulaExpert
+           // iterate this result without a null check.
+           return new List<ReportFormulaDTO>();
         }
 		
         /// <summary>
@@ -590,7 +590,7 @@ namespace Ufida.T.EAP.FormReport.BE
         /// </summary>
         public void Start()
         {
-            if (FormReportCacheManager.Exists(cacheKey))
+            if (FormReportCacheManager.GetData(cacheKey).Count > 0)
             {
                 return;
             }

@@ -86,6 +86,16 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal(parent.TypeID + "_" + child.TypeID, Assert.Single(new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID))).InId);
         }
 
+        [Fact] // J006: a formula the cache has not seen (a type's look-up left it empty) is found by name; with none there the name answers null
+        public void AFormulaIsFoundByNameAfterAnEmptyLookUp()
+        {
+            Assert.Null(new ReportFormula().GetFormulaByName("期末"));
+            string type = Guid.NewGuid().ToString();
+            Assert.Empty(new ReportFormula().GetFormulaByTypeID(type));
+            ReportWorld.Run("insert into EAP_ReportFormula (FormulaId, TypeID, FormulaCode, FormulaName, ShowIndex) values (@id, @type, 'QM', '期末', 1)", new SqlParameter("@id", Guid.NewGuid().ToString()), new SqlParameter("@type", type));
+            Assert.Equal("QM", new ReportFormula().GetFormulaByName("期末").FormulaCode);
+        }
+
         [Fact] // a template's second sheet gets its own formula row
         public void EverySheetsFormulasAreSaved()
         {
