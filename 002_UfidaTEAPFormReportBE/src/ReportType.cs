@@ -46,7 +46,8 @@ namespace Ufida.T.EAP.FormReport.BE
         */
         private string CreateXml()
         {
-            string sql = GetSelectSqlMain();
+            // Only enabled categories are cached, as the lookups' query fallbacks read them.
+            string sql = GetSelectSqlMain() + " Where TypeState=" + (int)ReportTypeDTO.ReportTypeState.Enabled;
             // NumbID order keeps the cached XML in the same sibling order that the lookups rely
             // on.
             sql = sql + " Order By NumbID ASC ";

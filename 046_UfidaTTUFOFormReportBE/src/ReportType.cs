@@ -56,9 +56,9 @@ namespace Ufida.T.TUFO.FormReport.BE
         private string CreateXml()
         {
             ModulesOfTufoHelper _ModulesOfTufoHelper = new ModulesOfTufoHelper();
-            // Only categories of subsystems whose functions are enabled go into the cache, ordered
-            // by NumbID so readers get creation order.
-            UFTable _UFTable = GetData(GetSelectSqlMain() + " where SubSysId in (" + _ModulesOfTufoHelper.GetModulesStringByFunctionEnabled() + ") Order By NumbID ASC ");
+            // Only categories in the Create state, of subsystems whose functions are enabled, go
+            // into the cache, ordered by NumbID so readers get creation order.
+            UFTable _UFTable = GetData(GetSelectSqlMain() + " where TypeState=" + Convert.ToInt32(ReportTypeDTO.ReportTypeState.Create) + " and SubSysId in (" + _ModulesOfTufoHelper.GetModulesStringByFunctionEnabled() + ") Order By NumbID ASC ");
 
             return this._ReportXmlFactory.CreateXml(_UFTable.DataTable);
         }

@@ -96,6 +96,15 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal("QM", new ReportFormula().GetFormulaByName("期末").FormulaCode);
         }
 
+        [Fact] // J006: a disabled category is not among its parent's children
+        public void ADisabledCategoryIsNotListed()
+        {
+            ReportTypeDTO parent = new ReportTypeDTO { TypeID = Guid.NewGuid().ToString(), TypeName = "资产类", TypeCode = "01", SubSysId = "EAP_Report", TypeLevel = 1 };
+            Assert.True(new ReportType().Create(parent));
+            ReportWorld.Run("insert into EAP_ReportType (ID, Name, Code, IDParent, SubSysId, TypeLevel, HasChild, IsSystem, TypeState) values (@id, '停用类', '0101', @p, 'EAP_Report', 2, 0, 0, 1)", new SqlParameter("@id", Guid.NewGuid().ToString()), new SqlParameter("@p", parent.TypeID));
+            Assert.Empty(new ReportType().GetReportTypeByParentID(new Guid(parent.TypeID)));
+        }
+
         [Fact] // a template's second sheet gets its own formula row
         public void EverySheetsFormulasAreSaved()
         {
