@@ -57,8 +57,8 @@ namespace Ufida.T.EAP.FormReport.BE
                 {
                     result = Del(move);
                     // These menu, permission and workbench removals are not inside a transaction,
-                    // so when one of them throws, the table rows are already gone while result is
-                    // set to 0 and the caches are kept.
+                    // so when one of them throws, the table rows are already gone and result keeps
+                    // the batch's count.
                     new FormReportAuth().DeleteMenuCode(basicDTO);
                     new FormReportAuth().DelButtonAndAuth(basicDTO);
                     var planForm = Ufida.T.EAP.Aop.ServiceFactory.getService<Ufida.T.EAP.Portal.Interface.IWorkPlanForm>();
@@ -66,10 +66,9 @@ namespace Ufida.T.EAP.FormReport.BE
                     DataTable dt = CreateTable(basicDTO.MenuCode, code, false, true, false);
                     planForm.DeleteWorkPlatFormTable("FiReport", dt, Portal.DTO.WorkPlanForm.ListType.List);
                 }
-                catch (Exception) { result = 0; }
+                catch (Exception) { /* the rows are gone either way: result keeps the batch's count */ }
 
-                // Caches are cleared only when the delete batch affected rows and no later step
-                // threw.
+                // Caches are cleared only when the delete batch affected rows.
                 if (result > 0)
                 {
                     new ReportTemplateFormat().RemoveCache("EAP_ReportTemplateFormat", templateID.ToString());

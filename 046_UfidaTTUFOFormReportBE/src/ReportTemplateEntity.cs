@@ -203,9 +203,8 @@ namespace Ufida.T.TUFO.FormReport.BE
                 strSql = sbSql.ToString();
                 try
                 {
-                    // The batch has no transaction of its own here; if a later step throws, result
-                    // becomes 0 but rows already deleted stay deleted and the caches are not
-                    // cleared.
+                    // The batch has no transaction of its own here; if a later step throws, the
+                    // rows already deleted stay deleted and result keeps the batch's count.
                     result = Del(strSql);
                     ISearchService searchService = ServiceFactory.getService<ISearchService>();
                     // The query scheme of a template is found by the name TUFO_ plus the template
@@ -226,7 +225,8 @@ namespace Ufida.T.TUFO.FormReport.BE
                 }
                 catch
                 {
-                    result = 0;
+                    // A failing search, menu or workbench cleanup leaves the delete's result, so
+                    // the caches of the deleted rows are cleared below.
                 }
                 // Caches are cleared only after a successful delete, so a failed delete leaves
                 // cached entries that still match the database rows.
@@ -944,8 +944,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                             string templateId = btemp.TemplateID;
 
                             // ToImportTemplate runs in its own transaction on the shared Command
-                            // session and also returns true when it catches an unexpected
-                            // exception, so success here does not prove every row was written.
+                            // session and returns false when it catches an unexpected exception.
                             success = ToImportTemplate(btemp, modelListTemp, temp);
                             if (success)
                             {
@@ -1355,7 +1354,7 @@ namespace Ufida.T.TUFO.FormReport.BE
                 ReportBusinessEntity.WiteLog(ex.Message);
             }
             // Reached only after the outer catch; the normal paths return earlier.
-            return true;
+            return false;
         }
 
 

@@ -50,6 +50,17 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal("资产类2", ReportWorld.Value(node, new SqlParameter("@code", t.MenuCode)));
         }
 
+        [Fact] // J004: a delete whose workbench entry cannot be dropped is done all the same: its rows are gone
+        public void ADeleteWhoseWorkbenchFailsIsDone()
+        {
+            ReportTemplateBasicDTO t = NewTemplate("资产负债表");
+            Assert.True(new ReportTemplateEntity().CreateTemplate(t, new List<ReportTemplateModelDTO> { new ReportTemplateModelDTO { TemplateID = t.TemplateID, SheetName = "Sheet1" } }, new ReportTemplateFormatDTO { TemplateID = t.TemplateID }));
+            Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.EAP.Portal.Interface.IWorkPlanForm), new TufoReportTests.FailingWorkbench());
+            try { Assert.True(new ReportTemplateEntity().DelTemplate(new Guid(t.TemplateID))); }
+            finally { Ufida.T.EAP.Aop.ServiceFactory.Register(typeof(Ufida.T.EAP.Portal.Interface.IWorkPlanForm), null); }
+            Assert.Equal(0L, ReportWorld.Value("select count(*) from EAP_ReportTemplateBasic"));
+        }
+
         [Fact] // J005
         public void ReportsAreCreatedUpdatedAndDeletedBySubSystem()
         {

@@ -18,7 +18,7 @@ namespace Ufida.T.Tests.TufoFormReport
     {
         public TufoReportTests() { ReportWorld.Open(); }
 
-        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); }
+        public void Dispose() { ServiceFactory.Register(typeof(ITemplateService), null); ServiceFactory.Register(typeof(Ufida.T.EAP.Portal.Interface.IWorkPlanForm), null); }
 
         private static ReportTemplateBasicDTO Template(string name)
         {
@@ -95,6 +95,24 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal(4L, keys(new[] { "KeyYear", "KeyDeptName" }));
             Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
             Assert.Equal(0L, ReportWorld.Value("select (select count(*) from EAP_SearchInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchItem_Ext where Id < 90000) + (select count(*) from EAP_SearchItemCtrlInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanInfo_Ext where Id < 90000) + (select count(*) from EAP_SearchPlanItem_Ext where Id < 90000)"));
+        }
+
+        /// <summary>A workbench that cannot drop an entry.</summary>
+        public class FailingWorkbench : Ufida.T.EAP.Portal.Interface.IWorkPlanForm
+        {
+            public void SaveDefaultWorkPlatFormTable(string moduleName, DataTable table, Ufida.T.EAP.Portal.DTO.WorkPlanForm.ListType listType) { }
+            public void DeleteWorkPlatFormTable(string moduleName, DataTable table, Ufida.T.EAP.Portal.DTO.WorkPlanForm.ListType listType) { throw new InvalidOperationException("workbench unavailable"); }
+            public void SetIsSystem(string code, bool isSystem) { }
+        }
+
+        [Fact] // J160: a delete whose workbench entry cannot be dropped is done all the same: its rows gone, its sheets no longer cached
+        public void ADeleteWhoseWorkbenchFailsIsDone()
+        {
+            ReportTemplateBasicDTO t = Template("利润表");
+            Assert.Single(new ReportTemplateModel().GetTemplateModelByID(t.TemplateID));
+            ServiceFactory.Register(typeof(Ufida.T.EAP.Portal.Interface.IWorkPlanForm), new FailingWorkbench());
+            Assert.True(new ReportTemplateEntity().DelTemplate(t.TemplateID));
+            Assert.Empty(new ReportTemplateModel().GetTemplateModelByID(t.TemplateID));
         }
 
         [Fact] // J160: an update keeps a one-digit copy source; a template with two reports is listed once
