@@ -251,7 +251,7 @@ namespace Ufida.T.EAP.BE
                         {
                             if (strInner[i].Contains("."))
                             {
-                                sbSearch.Append(" ( " + strInner[i].Split('.')[1] + " LIKE N'%" + strInputString.Trim() + "%') ");
+                                sbSearch.Append(" OR (" + strInner[i].Split('.')[1] + " LIKE N'%" + strInputString.Trim() + "%') ");
                             }
                             else
                             {
@@ -2507,8 +2507,8 @@ namespace Ufida.T.EAP.BE
                     {
                         foreach (DataRow dr in uftbRes.DataTable.Rows)
                         {
-                            string val = dr["Code"].ToString().PadLeft(6, '0');
-                            dr["Code"] = val;
+                            string val = dr["TCode"].ToString().PadLeft(6, '0');
+                            dr["TCode"] = val;
                         }
                     }
 
@@ -3169,7 +3169,7 @@ namespace Ufida.T.EAP.BE
                         }
                         else
                         {
-                            strMidWhere = "(" + strSqlWhereClause.ToString() + ") or (" + AppendSelectPrefix(dtoInfoRefType, "isEndNode") + " = 0 )  order by " +
+                            strMidWhere = (strSqlWhereClause.Length == 0 ? string.Empty : "(" + strSqlWhereClause.ToString() + ") or (" + AppendSelectPrefix(dtoInfoRefType, "isEndNode") + " = 0 )") + "  order by " +
                                  strSqlOrderbyClause.ToString();
                         }
 

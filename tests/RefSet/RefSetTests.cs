@@ -23,6 +23,14 @@ namespace Ufida.T.Tests.RefSet
             public string inId { get; set; }
         }
 
+        public class RefMultiCompanyClassMapDTO : DTO
+        {
+            public int IsStoped { get; set; }
+            public int IsEndNode { get; set; }
+            public string IdParent { get; set; }
+            public string inId { get; set; }
+        }
+
         private readonly RefSetBE be = new RefSetBE();
         private readonly DTOInfo info = new DTOInfo { Name = "RefPartnerDTO", Title = "往来单位", TableName = "RefPartner", CodeField = "Code", NameField = "Name",
             Properties = new[] { "Code", "Name", "Disabled", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n, Title = n + "!" }).ToList() };
@@ -53,6 +61,27 @@ namespace Ufida.T.Tests.RefSet
             Assert.Equal(new[] { "2", "3" }, be.GetSpecificRefGridTable(info, all).Rows.Cast<System.Data.DataRow>().Select(r => r["ID"].ToString()));
             UFTable tree = be.GetRefSelectTreeTable("RefPartner", info, null, null, true);
             Assert.Equal(new[] { "01:华东:", "0101:上海甲:1" }, tree.Rows.Cast<System.Data.DataRow>().Take(2).Select(r => r["Value"] + ":" + r["Text"] + ":" + r["IdParent"]));
+        }
+
+        [Fact]
+        public void J027_custom_search_over_two_qualified_fields_and_the_whole_tree()
+        {
+            DataParas custom = Paras();
+            custom.CustomDefined = "select id, code, name from RefPartner where disabled=0 and ('search' in ('search'))";
+            custom.Search = "RefPartnerDTO.Code#RefPartnerDTO.Name,杭州";
+            Assert.Equal(new[] { "3" }, be.GetRefGridTable(info, custom).Rows.Cast<System.Data.DataRow>().Select(r => r["id"].ToString()));
+            Assert.Equal(4, be.GetRefSelectTreeTable("RefPartner", info, null, null, false).Rows.Count);
+        }
+
+        [Fact]
+        public void J027_multi_company_class_tree_pads_the_codes()
+        {
+            DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("create table RefMultiCompanyClassMap (id int, code nvarchar, name nvarchar, IsStoped int, IsEndNode int, IdParent nvarchar, inId nvarchar); insert into RefMultiCompanyClassMap values (1,'7','总部',0,1,null,null)");
+            DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into Eap_RefSet (DataSourceKey,TreeLevelIdField,TreeLevelNameField,TreeLevelGradeField) values ('RefMultiCompanyClassMapDTO','Code','Name','IdParent')");
+            DTOInfo classInfo = new DTOInfo { Name = "RefMultiCompanyClassMapDTO", TableName = "RefMultiCompanyClassMap", CodeField = "Code", NameField = "Name",
+                Properties = new[] { "Code", "Name", "IsStoped", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n }).ToList() };
+            string title = null;
+            Assert.Equal("000007", be.GetRefSelectListTreeTable("RefMultiCompanyClassMapDTO", classInfo, ref title, null, null).Rows[0]["TCode"]);
         }
 
         [Fact]
