@@ -66,7 +66,8 @@ namespace Ufida.T.RCHK.BP
 
             UFTable tempTable = DBSessionFactory.getDBSession().findTable(" SELECT " + sql, new SqlParameter("@id", parentReportID));
             int yu = tempTable.Count % pageSize;
-            result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
+            if (result.Count > 0)
+                result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
             return result;
         }
         #endregion
@@ -133,7 +134,8 @@ namespace Ufida.T.RCHK.BP
 
                 UFTable tempTable = DBSessionFactory.getDBSession().findTable(" SELECT " + dSql);
                 int yu = tempTable.Count % pageSize;
-                result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
+                if (result.Count > 0)
+                    result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
 
                 string pageSql = GetPagingData(dSql, pageSize, pageIndex, "showIndex");//分页查询语句 
                 foreach (DataRow row in DBSessionFactory.getDBSession().findTable(pageSql).DataTable.Rows)

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Web.Http;
@@ -90,6 +91,14 @@ namespace Ufida.T.RCHK.Tests
             JToken r = call("YlfxSaveZlSetting", "{\"reportName\":\"lrfx\",\"settings\":{\"fytjfw\":{\"key\":\"fytjfw\",\"settingObjects\":{\"EXPENSE\":{\"rowData\":[[\"1\",\"F01\",\"差旅费\",\"ChangeExpense\",\"变动\",\"1\"]]}}}}}");
             Assert.Equal((int)EnumErrorType.RuntimeError, (int)r["Msg"]["Type"]);
             Assert.Contains("connection", (string)r["Msg"]["Text"]);
+        }
+
+        [Fact]
+        public void J085_a_report_without_cards_answers_no_settings()
+        {
+            Assert.Empty(call("GetSettings?reportName=ywy_sale")["settings"]);
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS033", IsLogin = true });
+            Assert.Equal("ywy_sale", new RCHKReportModelBP().GetRepoetDetailModelInfo("PersonAnalysis", "wechat", 1, 1)[0].key); // no main card
         }
 
         [Fact]
