@@ -114,6 +114,7 @@ namespace Ufida.T.RCHK.BP
                 {
                     //封装数据
                     result.settingObjects = new Dictionary<string, SettingTable>();
+                    SettingTable settingDetail = new SettingTable();
 
                     //封装红色部分收支统计范围settingObject
                     if (settingType.ToUpper() == "EXPENSE")
@@ -123,7 +124,6 @@ namespace Ufida.T.RCHK.BP
                         result.key = "fytjfw";
                         result.show = true;
                         result.settingObjects = new Dictionary<string, SettingTable>();
-                        SettingTable settingDetail = new SettingTable();
                         settingDetail.columnMaps.Add("key", 0);
                         settingDetail.columnMaps.Add("tj", 1);
                         settingDetail.columnMaps.Add("fylx", 2);
@@ -135,7 +135,6 @@ namespace Ufida.T.RCHK.BP
                     {
                         result.key = "srtjfw";
                         result.settingObjects = new Dictionary<string, SettingTable>();
-                        SettingTable settingDetail = new SettingTable();
                         settingDetail.columnMaps.Add("key", 0);
                         settingDetail.columnMaps.Add("title", 1);
                         settingDetail.columnMaps.Add("checked", 2);
@@ -147,12 +146,17 @@ namespace Ufida.T.RCHK.BP
                     {
                         result.key = "bmtjfw";
                         result.settingObjects = new Dictionary<string, SettingTable>();
-                        SettingTable settingDetail = new SettingTable();
                         settingDetail.columnMaps.Add("key", 0);
                         settingDetail.columnMaps.Add("title", 1);
                         settingDetail.columnMaps.Add("checked", 2);
                         settingDetail.keyColumn = "key";
                     }
+
+                    foreach (DataRow row in tableResult.Rows)
+                    {
+                        settingDetail.rowData.Add(Array.ConvertAll(row.ItemArray, Convert.ToString));
+                    }
+                    result.settingObjects.Add("default", settingDetail);
 
                 }
                 return result;

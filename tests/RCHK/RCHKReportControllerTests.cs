@@ -127,6 +127,16 @@ namespace Ufida.T.RCHK.Tests
         }
 
         [Fact]
+        public void J087_profit_analysis_settings_carry_their_stored_rows()
+        {
+            DBSessionFactory.getDBSession("DS033").executeNonQuery("insert into EAP_HoldFunctionAuth(menucode,idFunctionAuth,name,idactor) select menucode,id,name,'1' from EAP_FunctionAuth where menucode='RCHK1001' and name='Operation';" +
+                "insert into RCHK_Setting(settingType,settingID,settingCode,settingName,isSelected) values ('INCOME',1,'S01','主营业务收入',1),('AmountUnit',2,'1','万元',1)");
+            JToken set = data(call("YlfxGetSetting", "{\"reportName\":\"lrfx\",\"querySettingsKeys\":[\"srtjfw\",\"jedwawyxs\"]}"))["settings"];
+            Assert.Equal("S01 主营业务收入 1", string.Join(" ", set["srtjfw"]["settingObjects"]["default"]["rowData"][0].Take(3)));
+            Assert.Equal("1 万元 1", string.Join(" ", set["jedwawyxs"]["settingObjects"]["default"]["rowData"][0].Take(3)));
+        }
+
+        [Fact]
         public void A_session_that_is_no_longer_online_is_refused()
         {
             ServiceFactory.getService<ILogin>().UnRegister("s033", "browser");
