@@ -61,7 +61,7 @@ namespace Ufida.T.WA.Report.Service
 
             // Items with no matching salary item or column still have placeholders at this point.
             // They are replaced with 0.00 so the select list stays valid SQL.
-            foreach (var item in new string[] { "商业健康保险", "税延养老保险", "其他", "准予扣除的捐赠额" })
+            foreach (var item in new string[] { "商业健康保险", "税延养老保险", "其他", "准予扣除的捐赠额", "010280" })
             {
                 sbSQL.Replace(string.Format("W_bDTO.[selectFieldName_{0}]", item), "0.00");
             }
