@@ -599,14 +599,16 @@ namespace Ufida.T.EAP.Sync.BE
                     {
                         try
                         {
-                            // If Commit throws, the transaction is not disposed, but the
-                            // connection is still closed below.
+                            // If Commit throws, the connection is closed and the error goes on to
+                            // the caller with the database named.
                             ctp.Tran.Commit();
                             ctp.Tran.Dispose();
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
                             string ex2Msg = "错误补充：" + ctp.Conn.Database + "; At ServiceMethodResvol.commitTrans";
+                            ctp.Conn.Close();
+                            throw new DatabaseException(ex.Message + ex2Msg);
                         }
                     }
                     // The connection is closed after commit, so the collection cannot be reused
