@@ -387,6 +387,7 @@ namespace Ufida.T.Tool.SM.DBConfig
             {
                 string strErr = e.Message;
                 logService.Error(strErr + "\r\n" + sql);
+                throw;
             }
             finally
             {
@@ -1264,8 +1265,14 @@ namespace Ufida.T.Tool.SM.DBConfig
             end
             ";
             logService.Info("执行修改tempdb的初始化大小的脚本:" + strSql);
-            // This runs through execSql, so an error is only logged and does not reach the caller.
-            execSql(strSql, con);
+            // execSql logs an error and rethrows it; here it stops, so it does not reach the caller.
+            try
+            {
+                execSql(strSql, con);
+            }
+            catch (Exception)
+            {
+            }
         }
         #endregion
         static Ufida.T.EAP.Logging.ILog logService = Ufida.T.EAP.Logging.LogManager.GetLogger("OuterDatasourceManageService");
