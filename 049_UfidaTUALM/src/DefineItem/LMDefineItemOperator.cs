@@ -90,6 +90,7 @@ namespace Ufida.T.UA.LM.DefineItem
                     session.executeNonQuery(tmpSql.ToString());
                 }
             }
+            session.close();
         }
 
         /// <summary>
@@ -133,7 +134,9 @@ namespace Ufida.T.UA.LM.DefineItem
         {
             string voucherId = string.Empty;
             string sql = @"select id,name  from eap_Voucher where name in ('SaleDispatchVoucher','SaleDelivery','SaleOrder')";
-            UFTable table = DBSessionFactory.getDBSession().findTable(sql);
+            DBSession session = DBSessionFactory.getDBSession();
+            UFTable table = session.findTable(sql);
+            session.close();
             Dictionary<string, string> di = new Dictionary<string, string>();
             foreach (System.Data.DataRow row in table.DataTable.Rows)
             {
