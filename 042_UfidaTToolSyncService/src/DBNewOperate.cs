@@ -249,9 +249,16 @@ namespace Ufida.T.Tool.Sync.Service
         public static DataTable FindNewDtNoLogin(String strsql)
         {
             DBSession db = DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem");
-            db.beginTransaction();
-            DataTable dt = db.findTable(strsql).DataTable ;
-            return dt;
+            try
+            {
+                db.beginTransaction();
+                DataTable dt = db.findTable(strsql).DataTable ;
+                return dt;
+            }
+            finally
+            {
+                db.close();
+            }
         }
 
 

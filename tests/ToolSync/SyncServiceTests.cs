@@ -302,6 +302,18 @@ namespace Ufida.T.Tests.ToolSync
         }
 
         [Fact]
+        public void J152_a_query_without_login_leaves_no_transaction_behind()
+        {
+            Assert.Single(Ufida.T.Tool.Sync.Service.DBNewOperate.FindNewDtNoLogin("select name from eap_user").Rows);
+            Sql("CALVERIXSystem", "insert into eap_user(id,name,password) values('2','demo2','pw')");
+            object seen = null;
+            Thread other = new Thread(() => seen = DBSessionFactory.getDBSession("CALVERIXSystem").findValue("select count(*) from eap_user"));
+            other.Start();
+            other.Join();
+            Assert.Equal(2, Convert.ToInt32(seen));
+        }
+
+        [Fact]
         public void J151_wrong_password_is_refused()
         {
             src.UserPwd = "bad";
