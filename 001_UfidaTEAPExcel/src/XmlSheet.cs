@@ -596,12 +596,12 @@ namespace Ufida.T.EAP.Excel
             }
             set
             {
-                if (!string.IsNullOrEmpty(strValue))
+                if (value == CellType.Number && !string.IsNullOrEmpty(strValue))
                 {
                     try
                     {
-                        // Changing Type is refused with an exception when the cell already holds a
-                        // non-empty value that does not parse as Int32, whatever the new type is.
+                        // Changing Type to Number is refused with an exception when the cell already
+                        // holds a non-empty value that does not parse as Int32.
                         Convert.ToInt32(strValue);
                         cType = value;
                     }

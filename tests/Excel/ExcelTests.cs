@@ -151,6 +151,15 @@ namespace Ufida.T.Tests.Excel
         }
 
         [Fact]
+        public void TextCellTakesTypeStringButNotNumber()
+        {
+            XmlCell cell = new XmlCell("编码");
+            cell.Type = CellType.String;
+            Assert.Throws<Exception>(() => cell.Type = CellType.Number);
+            Assert.Equal(CellType.String, cell.Type);
+        }
+
+        [Fact]
         public void RowWiderThanFirstRowIsRead()
         {
             string file = Temp(".xml");
