@@ -398,10 +398,13 @@ namespace Ufida.T.EAP.NetJoin.BE
                     string Name = string.Empty;
                     string URL = string.Empty;
                     Dictionary<string, string> APIS = new Dictionary<string, string>();
-                    // When the APIS element is absent, the APIS stay as they were. If CSP/Domain
-                    // was absent, CSPAPI is null and the assignment below throws.
+                    // When the APIS element is absent, the APIS stay as they were.
                     if (node != null)
                     {
+                        if (webApp.CSPAPI == null)
+                        {
+                            webApp.CSPAPI = new WebAppConfig.CSP();
+                        }
                         foreach (XmlNode chilNode in node.ChildNodes)
                         {
                             if (chilNode.Attributes != null && chilNode.Attributes["name"] != null)

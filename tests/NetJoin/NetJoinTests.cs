@@ -80,10 +80,12 @@ namespace Ufida.T.Tests.NetJoin
             Assert.Equal("tplus.example:8443", reported.NativeHost + ":" + reported.NativePort);
         }
 
-        [Fact] // the config file (Debug 1) has a WebApp element without LightAppHost or CSP
+        [Fact] // the config file (Debug 1) has a WebApp element without LightAppHost or CSP/Domain
         public void A_WebApp_element_without_LightAppHost_is_read()
         {
-            Assert.Equal("http://127.0.0.1:18992/data/", ConfigManager.GetInstance().GetConfig().WebApp.DataHttp);
+            WebAppConfig webApp = ConfigManager.GetInstance().GetConfig().WebApp;
+            Assert.Equal("http://127.0.0.1:18992/data/", webApp.DataHttp);
+            Assert.Equal("http://127.0.0.1:18992/log", webApp.CSPAPI.APIS["log"]);
         }
 
         [Fact] // the config file has a blank line before <Proxy>
