@@ -448,13 +448,16 @@ namespace Ufida.T.EAP.WebControls
             // The date boxes get 37% each and the combo gets 28% of the width less 20 pixels. For
             // example, a Width of 300 gives w = 298, a combo of floor(278 * 0.28) = 77 and date
             // boxes of floor(278 * 0.37) = 102. Width is overwritten with w, so each call narrows
-            // it by 2.
+            // it by 2. Without a Width of at least 22 the widths are left as they are.
             int w = (int)(this.Width.Value - 2);
 
-            this.Width = w;
-            table.Width = this.Width;
-            int selWidth = int.Parse(Math.Floor((w - 20) * 0.28).ToString());
-            sel.Width = Unit.Pixel(selWidth);
+            if (w >= 20)
+            {
+                this.Width = w;
+                table.Width = this.Width;
+                int selWidth = int.Parse(Math.Floor((w - 20) * 0.28).ToString());
+                sel.Width = Unit.Pixel(selWidth);
+            }
 
             if (!this.SelVisible)
             {// 隐藏下拉列表
@@ -464,9 +467,12 @@ namespace Ufida.T.EAP.WebControls
             // 修正间距
             ((TableCell)(leb.Parent)).Width = Unit.Pixel(10);
             this.leb.Style[HtmlTextWriterStyle.Margin] = "2px";
-            Unit dateControlWidth = Unit.Pixel(int.Parse(Math.Floor((w - 20) * 0.37).ToString()));
-            dateDrop1.Width = dateControlWidth;
-            dateDrop2.Width = dateControlWidth;
+            if (w >= 20)
+            {
+                Unit dateControlWidth = Unit.Pixel(int.Parse(Math.Floor((w - 20) * 0.37).ToString()));
+                dateDrop1.Width = dateControlWidth;
+                dateDrop2.Width = dateControlWidth;
+            }
             // All three inner controls share the outer TabIndex, so tab order among them follows
             // their order in the markup.
             sel.TabIndex = base.TabIndex;
