@@ -2694,7 +2694,7 @@ namespace Ufida.T.EAP.BE
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
-                    strSqlWhereClause.Append(string.Format(" cardno='{0}' and ", TPContext.Current.User.CardNo));
+                    strSqlWhereClause.Append(string.Format(" cardno='{0}' ", TPContext.Current.User.CardNo));
                 }
             }
             else
@@ -2731,7 +2731,7 @@ namespace Ufida.T.EAP.BE
                 AppendOrderByFieldToSelectFields(strSqlSelectFieldsLeft, strTreeLeftOrderByClause);
                 if (strWheres != null && string.IsNullOrEmpty(strWheres[0]) == false)
                 {
-                    strSqlWhereClause.Append(strWheres[0]);
+                    strSqlWhereClause.Append((strSqlWhereClause.Length > 0 ? " and " : string.Empty) + strWheres[0]);
                 }
                 if (string.IsNullOrEmpty(strTreeLeftOrderByClause) == false)
                 {
@@ -3068,7 +3068,7 @@ namespace Ufida.T.EAP.BE
                 dp = new NewDTOPersister(sessionUftcenter);
                 if (ServerConstants.GetDeploymentType() == TPDeployment.DeploymentType.MultiCompany)
                 {
-                    strSqlWhereClause.Append(string.Format(" cardno='{0}' and ", TPContext.Current.User.CardNo));
+                    strSqlWhereClause.Append(string.Format(" cardno='{0}' ", TPContext.Current.User.CardNo));
                 }
             }
             else
@@ -3133,7 +3133,7 @@ namespace Ufida.T.EAP.BE
                     if (!string.IsNullOrEmpty(strPara[0]))
                     {
                         //方便加括号的时候 防止SQL语法问题
-                        strSqlWhereClause.Append(" ( " + strPara[0] + " ) ");
+                        strSqlWhereClause.Append((strSqlWhereClause.Length > 0 ? " and " : string.Empty) + " ( " + strPara[0] + " ) ");
                     }
                 }
 
@@ -3158,7 +3158,7 @@ namespace Ufida.T.EAP.BE
                             {
                                 if (dtoInfoRefType.Name != "MarketingOrganDTO")
                                 {
-                                    strSqlWhereClause.Append(" ( " + AppendSelectPrefix(dtoInfoRefType, "isEndNode") + " = 1 ) ");
+                                    strSqlWhereClause.Append((strSqlWhereClause.Length > 0 ? " and " : string.Empty) + " ( " + AppendSelectPrefix(dtoInfoRefType, "isEndNode") + " = 1 ) ");
                                 }
                             }
                         }

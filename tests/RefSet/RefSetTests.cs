@@ -31,6 +31,13 @@ namespace Ufida.T.Tests.RefSet
             public string inId { get; set; }
         }
 
+        public class EapMultiCompanyClassArchDTO : DTO
+        {
+            public int IsEndNode { get; set; }
+            public string IdParent { get; set; }
+            public string inId { get; set; }
+        }
+
         private readonly RefSetBE be = new RefSetBE();
         private readonly DTOInfo info = new DTOInfo { Name = "RefPartnerDTO", Title = "往来单位", TableName = "RefPartner", CodeField = "Code", NameField = "Name",
             Properties = new[] { "Code", "Name", "Disabled", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n, Title = n + "!" }).ToList() };
@@ -82,6 +89,30 @@ namespace Ufida.T.Tests.RefSet
                 Properties = new[] { "Code", "Name", "IsStoped", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n }).ToList() };
             string title = null;
             Assert.Equal("000007", be.GetRefSelectListTreeTable("RefMultiCompanyClassMapDTO", classInfo, ref title, null, null).Rows[0]["TCode"]);
+        }
+
+        [Fact]
+        public void J027_multi_company_class_trees_without_a_filter_list_the_card_s_classes()
+        {
+            Environment.SetEnvironmentVariable("TPLUS_DeploymentType", "MultiCompany");
+            try
+            {
+                TPContext.Current.User.CardNo = "c1";
+                DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("create table RefMultiCompanyClassMap (id int, code nvarchar, name nvarchar, cardno nvarchar, IsStoped int, IsEndNode int, IdParent nvarchar, inId nvarchar); insert into RefMultiCompanyClassMap values (1,'7','总部','c1',0,1,null,null),(2,'8','他户','c2',0,1,null,null)");
+                DBSessionFactory.getDBSession("CALVERIXCenter").executeNonQuery("create table EapMultiCompanyClassArch (id int, code nvarchar, name nvarchar, cardno nvarchar, IsEndNode int, IdParent nvarchar, inId nvarchar, Depth int); insert into EapMultiCompanyClassArch values (1,'7','总部','c1',1,null,null,1),(2,'8','他户','c2',1,null,null,1)");
+                DBSessionFactory.getDBSession("acc1").executeNonQuery("insert into Eap_RefSet (DataSourceKey,CategoryTree,RelationCodeField,TreeLevelIdField,TreeLevelNameField,TreeLevelGradeField) values ('RefMultiCompanyClassMapDTO','RefMultiCompanyClassMapDTO','Code','Code','Name','IdParent'),('EapMultiCompanyClassArchDTO','EapMultiCompanyClassArchDTO','Code','Code','Name','IdParent')");
+                DTOInfo mapInfo = new DTOInfo { Name = "RefMultiCompanyClassMapDTO", TableName = "RefMultiCompanyClassMap", CodeField = "Code", NameField = "Name",
+                    Properties = new[] { "Code", "Name", "IsStoped", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n }).ToList() };
+                DTOInfo archInfo = new DTOInfo { Name = "EapMultiCompanyClassArchDTO", TableName = "EapMultiCompanyClassArch", CodeField = "Code", NameField = "Name",
+                    Properties = new[] { "Code", "Name", "IsEndNode", "IdParent", "inId" }.Select(n => new DTOPropertyInfo { Name = n }).ToList() };
+                string title = null;
+                Assert.Equal(new object[] { "7" }, be.GetRefSelectListTreeDataSet("RefMultiCompanyClassMapDTO", "x", "x", mapInfo, archInfo, ref title, "acc1", null).Tables[0].Rows.Cast<System.Data.DataRow>().Select(r => r["Value"]));
+                Assert.Equal(new object[] { "7" }, be.GetRefSelectTreeTable("EapMultiCompanyClassArchDTO", archInfo, null, null, false).Rows.Cast<System.Data.DataRow>().Select(r => r["Value"]));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TPLUS_DeploymentType", null);
+            }
         }
 
         [Fact]
