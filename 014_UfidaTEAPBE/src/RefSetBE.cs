@@ -459,7 +459,7 @@ namespace Ufida.T.EAP.BE
                 if (paras.Where + string.Empty != string.Empty)
                 {
                     //过滤条件可以省略 where
-                    if (paras.Where.ToUpper().IndexOf("WHERE") > 0 &&
+                    if (paras.Where.ToUpper().IndexOf("WHERE") >= 0 &&
                         paras.Where.ToUpper().IndexOf("WHERE") < 3)
                     {
                         paras.Where = paras.Where.Replace("where", string.Empty)
@@ -1250,7 +1250,7 @@ namespace Ufida.T.EAP.BE
                 if (paras.Where + string.Empty != string.Empty)
                 {
                     //过滤条件可以省略 where
-                    if (paras.Where.ToUpper().IndexOf("WHERE") > 0 &&
+                    if (paras.Where.ToUpper().IndexOf("WHERE") >= 0 &&
                         paras.Where.ToUpper().IndexOf("WHERE") < 3)
                     {
                         paras.Where = paras.Where.Replace("where", string.Empty)
@@ -3124,7 +3124,7 @@ namespace Ufida.T.EAP.BE
                 if (strWhere + string.Empty != string.Empty)
                 {
                     //过滤条件可以省略 where
-                    if (strWhere.ToUpper().IndexOf("WHERE") > 0 &&
+                    if (strWhere.ToUpper().IndexOf("WHERE") >= 0 &&
                         strWhere.ToUpper().IndexOf("WHERE") < 3)
                     {
                         strWhere = strWhere.Replace("where", string.Empty).Replace("WHERE", string.Empty);
@@ -3383,7 +3383,7 @@ namespace Ufida.T.EAP.BE
                 {
                     #region  处理表的Where条件
                     //过滤条件可以省略 where
-                    if (strRefWhere.ToUpper().IndexOf("WHERE") > 0 &&
+                    if (strRefWhere.ToUpper().IndexOf("WHERE") >= 0 &&
                         strRefWhere.ToUpper().IndexOf("WHERE") < 3)
                     {
                         strRefWhere = strRefWhere.Replace("where", string.Empty).Replace("WHERE", string.Empty);

@@ -92,6 +92,17 @@ namespace Ufida.T.Tests.RefSet
         }
 
         [Fact]
+        public void J027_a_filter_that_begins_with_where()
+        {
+            DataParas paras = Paras();
+            paras.Mode = "3";
+            paras.IsLoadAll = true;
+            paras.Where = " where RefPartnerDTO.IsEndNode=1";
+            Assert.Equal(new[] { "2", "3" }, be.GetRefGridTable(info, paras).Rows.Cast<System.Data.DataRow>().Select(r => r["ID"].ToString()));
+            Assert.Equal(new[] { "01", "0101", "0102", "0103" }, be.GetRefSelectTreeTable("RefPartner", info, null, "where RefPartnerDTO.IsEndNode=1", false).Rows.Cast<System.Data.DataRow>().Select(r => r["Value"].ToString()));
+        }
+
+        [Fact]
         public void J027_multi_company_class_trees_without_a_filter_list_the_card_s_classes()
         {
             Environment.SetEnvironmentVariable("TPLUS_DeploymentType", "MultiCompany");
