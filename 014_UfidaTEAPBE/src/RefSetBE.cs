@@ -332,7 +332,15 @@ namespace Ufida.T.EAP.BE
                 {
                     #region Select语句处理-取需要返回的列，默认 ID,Code,Name
                     string StrSql = HandleCustomDefinedSql(dinfo, paras, strSearch, strSqlOrderbyClause);
-                    return DBSessionFactory.getDBSession().findTableBatch(StrSql, paras.CurrentPage, paras.PageSize);
+                    DBSession customDbSession = GetDBSession(paras.DBAccount);
+                    try
+                    {
+                        return customDbSession.findTableBatch(StrSql, paras.CurrentPage, paras.PageSize);
+                    }
+                    finally
+                    {
+                        customDbSession.close();
+                    }
                     #endregion
                 }
 
@@ -1177,7 +1185,15 @@ namespace Ufida.T.EAP.BE
                 {
                     #region Select语句处理-取需要返回的列，默认 ID,Code,Name
                     string StrSql = HandleCustomDefinedSql(dinfo, paras, strSearch, strSqlOrderbyClause);
-                    return DBSessionFactory.getDBSession().findTableBatch(StrSql, paras.CurrentPage, paras.PageSize);
+                    DBSession customDbSession = GetDBSession(paras.DBAccount);
+                    try
+                    {
+                        return customDbSession.findTableBatch(StrSql, paras.CurrentPage, paras.PageSize);
+                    }
+                    finally
+                    {
+                        customDbSession.close();
+                    }
                     #endregion
                 }
 

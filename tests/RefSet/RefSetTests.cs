@@ -92,6 +92,16 @@ namespace Ufida.T.Tests.RefSet
         }
 
         [Fact]
+        public void J027_custom_search_reads_the_requested_account()
+        {
+            TPContext.Current.User.DataSource = "acc2";
+            DataParas custom = Paras();
+            custom.CustomDefined = "select id, code, name from RefPartner where IsEndNode=0";
+            Assert.Equal(new[] { "1" }, be.GetRefGridTable(info, custom).Rows.Cast<System.Data.DataRow>().Select(r => r["id"].ToString()));
+            Assert.Equal(new[] { "1" }, be.GetSpecificRefGridTable(info, custom).Rows.Cast<System.Data.DataRow>().Select(r => r["id"].ToString()));
+        }
+
+        [Fact]
         public void J027_a_filter_that_begins_with_where()
         {
             DataParas paras = Paras();
