@@ -1039,6 +1039,10 @@ namespace Ufida.T.EAP.BE
                 {
                     throw exp;
                 }
+                finally
+                {
+                    dbSession.close();
+                }
                 #endregion
 
 
