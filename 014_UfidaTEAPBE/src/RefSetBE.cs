@@ -1837,6 +1837,10 @@ namespace Ufida.T.EAP.BE
                 {
                     throw exp;
                 }
+                finally
+                {
+                    dbSession.close();
+                }
                 #endregion
                 if (ufGridRef != null)
                 {
