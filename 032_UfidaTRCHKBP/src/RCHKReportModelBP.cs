@@ -134,8 +134,6 @@ namespace Ufida.T.RCHK.BP
 
                 UFTable tempTable = DBSessionFactory.getDBSession().findTable(" SELECT " + dSql);
                 int yu = tempTable.Count % pageSize;
-                if (result.Count > 0)
-                    result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
 
                 string pageSql = GetPagingData(dSql, pageSize, pageIndex, "showIndex");//分页查询语句 
                 foreach (DataRow row in DBSessionFactory.getDBSession().findTable(pageSql).DataTable.Rows)
@@ -147,6 +145,8 @@ namespace Ufida.T.RCHK.BP
                     oSet.ismain = Convert.ToBoolean((row["isMain"]) == DBNull.Value ? 0 : row["isMain"]);
                     result.Add(oSet);
                 }
+                if (result.Count > 0)
+                    result[0].TotalPage = (tempTable.Count - yu) / pageSize + ((yu > 0) ? 1 : 0);
             }
 
             return result;

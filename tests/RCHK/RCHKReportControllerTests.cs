@@ -102,6 +102,13 @@ namespace Ufida.T.RCHK.Tests
         }
 
         [Fact]
+        public void J086_a_wechat_report_without_a_main_card_keeps_its_page_count()
+        {
+            TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS033", IsLogin = true });
+            Assert.Equal(1, new RCHKReportModelBP().GetRepoetDetailModelInfo("PersonAnalysis", "wechat", 1, 1)[0].TotalPage);
+        }
+
+        [Fact]
         public void J086_catalogue_dimensions_and_info_for_api_callers()
         {
             TPContext.Current.SetUser(new UserInfo { UserID = "1", DataSource = "DS033", IsLogin = true });
