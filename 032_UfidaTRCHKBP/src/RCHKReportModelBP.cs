@@ -168,7 +168,7 @@ namespace Ufida.T.RCHK.BP
             //优先取该报表关联用户喜好设置，如果为空则取该报表关联公共配置
             string sql = string.Format(@"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy= '{0}' and IdReport = @id order by IsTop desc", (userID ?? string.Empty).Replace("'", "''"));
             UFTable temptable = DBSessionFactory.getDBSession().findTable(sql, new SqlParameter("@id", reportID));
-            if (temptable.Count <= 1)
+            if (temptable.Count == 0)
             {//该用户没有配置
                 sql = @"select Type,Range,Selector from RCHK_SearchItem where UpdatedBy is NULL and IdReport = @id order by IsTop desc";
                 temptable = DBSessionFactory.getDBSession().findTable(sql, new SqlParameter("@id", reportID));

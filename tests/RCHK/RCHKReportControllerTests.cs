@@ -86,6 +86,14 @@ namespace Ufida.T.RCHK.Tests
         }
 
         [Fact]
+        public void J085_a_users_single_saved_search_item_is_read_back_as_the_users()
+        {
+            DBSessionFactory.getDBSession("DS033").executeNonQuery("insert into RCHK_SearchItem(Type,Range,Selector,IsTop,IdReport) values (-1,'','acc_SAAmount',1,93110),(-1,'','acc_SAAmount',0,93110)");
+            call("GetChartData?name=AccountBalance&type=2&selector=acc_SAAmount&" + Month);
+            Assert.Equal("2 acc_SAAmount", string.Join(",", call("GetSettings?reportName=FundAnalysis")["searchItem"].Select(i => i["type"] + " " + i["selector"])));
+        }
+
+        [Fact]
         public void J085_bulk_saving_a_setting_table_runs_up_to_the_sql_server_bulk_copy()
         {
             JToken r = call("YlfxSaveZlSetting", "{\"reportName\":\"lrfx\",\"settings\":{\"fytjfw\":{\"key\":\"fytjfw\",\"settingObjects\":{\"EXPENSE\":{\"rowData\":[[\"1\",\"F01\",\"差旅费\",\"ChangeExpense\",\"变动\",\"1\"]]}}}}}");
