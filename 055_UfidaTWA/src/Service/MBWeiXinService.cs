@@ -599,7 +599,7 @@ where wab.idPerson={0} and wageclass.isEndNode=1 and wageclass.isMobileShow=1";
 join dbo.AA_SalaryItem salary on wage.idSalaryItem=salary.id  
 where wage.wageClassId={0} and   (wage.isMobileShow=1 OR salary.code IN({1})) order by     salary.sequenceNumber asc ,salary.code asc ;";
                     sql = string.Format(sql, r["idWagesType"].ToString(),
-                        string.Join(",", sumSalaryItems.Select(t => string.Format("'{0}'", t.Code.Replace("'", "''")))).TrimEnd(','));
+                        string.Join(",", sumSalaryItems.Select(t => string.Format("'{0}'", t.Code.Replace("'", "''"))).DefaultIfEmpty("NULL")).TrimEnd(','));
                     List<Wage> wages = new List<Wage>();
                     StringBuilder sqlFields = new StringBuilder();
                     foreach (DataRow subRow in ParseSql.GetExecuteDataBySqlForNI(sql.ToString(),_ctx.UserID).DataTable.Rows)
