@@ -147,26 +147,35 @@ namespace Ufida.T.EAP.Sync.BE
         /// </summary>
         public ContextManager(int cAcc_num, bool isUseCurrent, bool isService)
         {
-            // A null entry cached by an earlier failed lookup is dropped from both dictionaries,
-            // so the account is looked up again instead of staying unresolved.
-            if (dicUserInfo.ContainsKey(cAcc_num) && dicUserInfo[cAcc_num] == null)
+            // The shared dictionaries are read, checked and filled under one lock, so service
+            // threads entering the same account at once look it up and add it only once.
+            lock (dicUserInfo)
             {
-                dicUserInfo.Remove(cAcc_num);
-                dicDsInfo.Remove(cAcc_num);
-            }
+                // A null entry cached by an earlier failed lookup is dropped from both dictionaries,
+                // so the account is looked up again instead of staying unresolved.
+                if (dicUserInfo.ContainsKey(cAcc_num) && dicUserInfo[cAcc_num] == null)
+                {
+                    dicUserInfo.Remove(cAcc_num);
+                    dicDsInfo.Remove(cAcc_num);
+                }
 
-            if (!dicUserInfo.ContainsKey(cAcc_num))
-            {
-                //初始化数据状态
-                InitDSUserInfo(cAcc_num);
+                if (!dicUserInfo.ContainsKey(cAcc_num))
+                {
+                    //初始化数据状态
+                    InitDSUserInfo(cAcc_num);
+                }
+
+                if (dicUserInfo.ContainsKey(cAcc_num) && dicUserInfo[cAcc_num] != null)
+                {
+                    this.dataSource = dicDsInfo[cAcc_num];
+                    this.userContext = dicUserInfo[cAcc_num];
+                }
             }
 
             // When no account row was found or the lookup failed, dataSource and userContext stay
             // null and no context is created; callers should check UserContext before use.
-            if (dicUserInfo.ContainsKey(cAcc_num) && dicUserInfo[cAcc_num] != null)
+            if (this.userContext != null)
             {
-                this.dataSource = dicDsInfo[cAcc_num];
-                this.userContext = dicUserInfo[cAcc_num];
                 if (isService)
                 {
                     CreateMockContext2(isUseCurrent);

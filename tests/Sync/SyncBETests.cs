@@ -134,6 +134,31 @@ namespace Ufida.T.Tests.Sync
             Assert.Throws<DatabaseException>(() => new ContextManager(901, false, true));
         }
 
+        // J040: 两个服务线程同时进同一账套，各自拿到账套的上下文
+        [Fact]
+        public void TwoThreadsEnterTheSameAccountAtOnce()
+        {
+            DBSessionFactory.getUserCtrlTranSession("CALVERIXSystem").executeNonQuery("insert into Eap_account (cAcc_num, cAcc_Name, DsName, cState) values (902, 'acc', 'acc1', 1)");
+            Exception error = null;
+            System.Threading.Barrier start = new System.Threading.Barrier(8);
+            System.Threading.Thread[] threads = Enumerable.Range(0, 8).Select(i => new System.Threading.Thread(() =>
+            {
+                start.SignalAndWait();
+                try
+                {
+                    new ContextManager(902, false, false).Dispose();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            })).ToArray();
+            Array.ForEach(threads, t => t.Start());
+            Array.ForEach(threads, t => t.Join());
+            Assert.Null(error);
+            Assert.Equal("acc1", ContextManager.DicDsInfo[902]);
+        }
+
         // J041: 分批执行语句，失败的一批整批回滚并报告；按标记分隔时语句里的分号不拆开
         [Fact]
         public void RunsStatementsInBatchesAndReportsTheFailures()
