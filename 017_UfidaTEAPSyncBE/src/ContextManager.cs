@@ -107,7 +107,7 @@ namespace Ufida.T.EAP.Sync.BE
                 throw new ArgumentNullException("dsName");
             }
             this.dataSource = dsName;
-            this.userContext = new UserInfo("1", string.Empty, "CALVERIXData802658350_001", System.DateTime.Now, "1", 2012, 5);
+            this.userContext = new UserInfo("1", string.Empty, dsName, System.DateTime.Now, "1", 2012, 5);
 
             CreateMockContext(isUseCurrent);
         }

@@ -159,6 +159,16 @@ namespace Ufida.T.Tests.Sync
             Assert.Equal("acc1", ContextManager.DicDsInfo[902]);
         }
 
+        // J040: 只给数据源名时，会话的数据源就是给的那个
+        [Fact]
+        public void ADataSourceNameAloneIsTheSessionsDataSource()
+        {
+            using (new ContextManager("acc1"))
+            {
+                Assert.Equal("acc1", SessionManager.getSession()["dsName"]);
+            }
+        }
+
         // J041: 分批执行语句，失败的一批整批回滚并报告；按标记分隔时语句里的分号不拆开
         [Fact]
         public void RunsStatementsInBatchesAndReportsTheFailures()
