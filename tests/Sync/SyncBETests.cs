@@ -116,6 +116,20 @@ namespace Ufida.T.Tests.Sync
             Assert.Equal(new[] { "a", "b'c" }, tables["aa_item"].Rows.Cast<DataRow>().Select(r => r["name"]));
         }
 
+        // J039: 表的时间戳列（字节数组 ts）照十六进制文本打进库里与数据文件，拆回来仍是那串文本
+        [Fact]
+        public void ATimestampColumnIsSentAsHexText()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("id", typeof(int));
+            table.Columns.Add("name", typeof(string));
+            table.Columns.Add("ts", typeof(byte[]));
+            table.Rows.Add(1, "a", new byte[] { 0, 0, 0, 0, 0, 0, 0x1e, 0x10 });
+            byte[] zip = new SqlListBE().CreateSqLiteDB(1, "dev1", "up", new Dictionary<string, UFTable> { { "AA_Item", new UFTable(table) } }, Path.Combine(root, "pos") + "/");
+            Assert.Equal("0000000000001e10", new SqlListBE().GenerateTable(zip)["aa_item"].Rows[0]["ts"]);
+            Assert.EndsWith("\"ts\":\"0000000000001e10\"}]}", File.ReadAllText(DataTools.GenerateJosn(Item, 1, table), Encoding.Default));
+        }
+
         // J040: 以账套管理员的身份：另开会话，结束后回到原来的会话
         [Fact]
         public void ActsForAnAccountInItsOwnSession()
