@@ -362,7 +362,7 @@ namespace Ufida.T.EAP.FormReport.BE
                     move = " Delete From EAP_ReportKeyWordsData Where ID='" + templateId[i] + "' And KeyDataType=" + Convert.ToInt32(ReportKeyWordsDataTypeDTO.Template);
                     sb.Append(move);//将恢复的模板中的关键字的缓存字段清为 空
                     sb.Append(";\r\n");
-                    move = " Insert Into EAP_ReportKeyWordsData(ID,KeyDataType,KeyName,KeyValue,SortId)  Select '" + templateId[i] + "',KeyDataType,KeyName,KeyValue,SortId From EAP_SYSReportKeyWordsData Where ID='" + templateId[i] + "'";
+                    move = " Insert Into EAP_ReportKeyWordsData(ID,KeyDataType,KeyName,KeyValue,SortId)  Select '" + templateId[i] + "',KeyDataType,KeyName,KeyValue,SortId From EAP_SYSReportKeyWordsData Where ID='" + templateId[i] + "' And KeyDataType=" + Convert.ToInt32(ReportKeyWordsDataTypeDTO.Template);
                     sb.Append(move);//恢复关键字的缓存字段
                     sb.Append(";\r\n");
                     // UpdateDate is set to DateTime.MaxValue in its local string form, which

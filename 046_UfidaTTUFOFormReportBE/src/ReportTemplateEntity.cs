@@ -595,10 +595,9 @@ namespace Ufida.T.TUFO.FormReport.BE
                         "Where ReportID=N'" + templateId + "' And KeyDataType=" + ((int)ReportKeyWordsDataTypeDTO.FillFormulaKey).ToString();
                     sbSql.Append(strSql);
                     sbSql.Append(";\r\n");
-                    // Unlike the delete above, this insert takes every keyword type of the system
-                    // template, not just fill-formula keys.
+                    // As the delete above, this insert takes only the system template's fill-formula keys.
                     strSql = " Insert Into TUFO_ReportKeyWordsData(ReportID,KeyDataType,KeyName,KeyValue,SortId) " +
-                        " Select '" + templateId + "',KeyDataType,KeyName,KeyValue,SortId From TUFO_SYSReportKeyWordsData Where id =N'" + templateId + "'";
+                        " Select '" + templateId + "',KeyDataType,KeyName,KeyValue,SortId From TUFO_SYSReportKeyWordsData Where id =N'" + templateId + "' And KeyDataType=" + ((int)ReportKeyWordsDataTypeDTO.FillFormulaKey).ToString();
                     sbSql.Append(strSql);
                     sbSql.Append(";\r\n");
 

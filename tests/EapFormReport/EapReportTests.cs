@@ -124,14 +124,16 @@ namespace Ufida.T.Tests.EapFormReport
             Assert.Equal(new[] { "Sheet1", "Sheet2" }, new ReportTemplateFormulas().GetTemplateFormulasByID(t).ConvertAll(f => f.SheetName).ToArray());
         }
 
-        [Fact] // each sheet of a restored template takes its own sheet's system rows
+        [Fact] // each sheet of a restored template takes its own sheet's system rows; its template keywords are the system's, its other keywords stay once
         public void ARestoredTemplatesSheetsTakeTheirOwnSystemRows()
         {
             string t = Guid.NewGuid().ToString();
             ReportWorld.Run("insert into EAP_ReportTemplateModel (TemplateID, Sheet, Rows, Cols) values (@t, 0, 1, 1), (@t, 1, 1, 1); insert into EAP_SYSReportTemplateModel (TemplateID, Sheet, Rows, Cols) values (@t, 0, 10, 2), (@t, 1, 20, 3);"
-                + "insert into EAP_ReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (@t, 0, ''), (@t, 1, ''); insert into EAP_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (@t, 0, '<a/>'), (@t, 1, '<b/>')", new SqlParameter("@t", t));
+                + "insert into EAP_ReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (@t, 0, ''), (@t, 1, ''); insert into EAP_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (@t, 0, '<a/>'), (@t, 1, '<b/>');"
+                + "insert into EAP_ReportKeyWordsData (ID, KeyDataType, KeyName) values (@t, 0, 'KeyYear'), (@t, 1, 'f0'); insert into EAP_SYSReportKeyWordsData (ID, KeyDataType, KeyName) values (@t, 0, 'KeyYear'), (@t, 1, 'f1')", new SqlParameter("@t", t));
             Assert.True(new ReportTemplateEntity().RestoreTemplate(t));
             Assert.Equal("0 10 <a/>,1 20 <b/>", ReportWorld.Value("select group_concat(s) from (select m.Sheet || ' ' || m.Rows || ' ' || f.FormulaText as s from EAP_ReportTemplateModel m join EAP_ReportTemplateFormulas f on f.Sheet=m.Sheet order by s)"));
+            Assert.Equal("0 KeyYear,1 f1", ReportWorld.Value("select group_concat(s) from (select KeyDataType || ' ' || KeyName as s from EAP_ReportKeyWordsData where ID=@t order by s)", new SqlParameter("@t", t)));
         }
 
         [Fact] // formats asked for by id come from the cache and, for the rest, from the table

@@ -206,13 +206,15 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal("2027", Assert.Single(new ReportKeyWordsData().GetReportKeyWrodsDataByReportID(id)).KeyValue);
         }
 
-        [Fact] // each sheet of a restored template takes its own sheet's system rows
+        [Fact] // each sheet of a restored template takes its own sheet's system rows; its fill-formula keys are the system's, its other keywords stay once
         public void ARestoredTemplatesSheetsTakeTheirOwnSystemRows()
         {
             ReportWorld.Run("insert into TUFO_ReportTemplateModel (TemplateID, Sheet, Rows, Cols) values (900, 0, 1, 1), (900, 1, 1, 1); insert into TUFO_SYSReportTemplateModel (TemplateID, Sheet, Rows, Cols) values (900, 0, 10, 2), (900, 1, 20, 3);"
-                + "insert into TUFO_ReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, ''), (900, 1, ''); insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, '<a/>'), (900, 1, '<b/>')");
+                + "insert into TUFO_ReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, ''), (900, 1, ''); insert into TUFO_SYSReportTemplateFormulas (TemplateID, Sheet, FormulaText) values (900, 0, '<a/>'), (900, 1, '<b/>');"
+                + "insert into TUFO_ReportKeyWordsData (ReportID, KeyDataType, KeyName) values ('900', 2, 'KeyYear'), ('900', 3, 'f0'); insert into TUFO_SYSReportKeyWordsData (ID, KeyDataType, KeyName) values ('900', 2, 'KeyYear'), ('900', 3, 'f1')");
             Assert.True(new ReportTemplateEntity().RestoreTemplate("900"));
             Assert.Equal("0 10 <a/>,1 20 <b/>", ReportWorld.Value("select group_concat(s) from (select m.Sheet || ' ' || m.Rows || ' ' || f.FormulaText as s from TUFO_ReportTemplateModel m join TUFO_ReportTemplateFormulas f on f.Sheet=m.Sheet order by s)"));
+            Assert.Equal("2 KeyYear,3 f1", ReportWorld.Value("select group_concat(s) from (select KeyDataType || ' ' || KeyName as s from TUFO_ReportKeyWordsData where ReportID='900' order by s)"));
         }
 
         [Fact] // J163
