@@ -99,7 +99,7 @@ namespace Ufida.T.EAP.FormReport.BE
 
     /// <summary>
     /// Base for report entities. Each helper opens a session through Command, logs any failure
-    /// instead of throwing it and closes the session in finally.
+    /// instead of throwing it and closes the session in finally (Reader only when it returns no reader).
     /// </summary>
     public abstract class ReportBusinessEntity
     {
@@ -252,8 +252,8 @@ namespace Ufida.T.EAP.FormReport.BE
             }
         }
         /// <summary>
-        /// The session is closed in finally before the reader is returned, and the result is null
-        /// when the query fails.
+        /// The reader is read on the session kept here, which stays open for the caller (who closes
+        /// the reader); the session is closed only when the query fails, and the result is then null.
         /// </summary>
         protected DbDataReader Reader(string sql)
         {
@@ -261,7 +261,7 @@ namespace Ufida.T.EAP.FormReport.BE
             DBSession sameSession = Command;
             try
             {
-                result = Command.getReader(sql);
+                result = sameSession.getReader(sql);
             }
             catch (Exception Error)
             {
@@ -269,7 +269,10 @@ namespace Ufida.T.EAP.FormReport.BE
             }
             finally
             {
-                sameSession.close();
+                if (result == null)
+                {
+                    sameSession.close();
+                }
             }
             return result;
         }

@@ -95,7 +95,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             DBSession session = Command;
             try
             {
-                reader = Command.getReader(sql);
+                reader = session.getReader(sql);
             }
             catch (Exception ex)
             {
@@ -103,7 +103,10 @@ namespace Ufida.T.TUFO.FormReport.BE
             }
             finally
             {
-                session.close();
+                if (reader == null)
+                {
+                    session.close();
+                }
             }
             return reader;
         }

@@ -737,7 +737,7 @@ namespace Ufida.T.TUFO.FormReport.BE
             try
             {
                 _DbDataReader = this.Reader(strSql);
-                if (_DbDataReader != null)
+                if (_DbDataReader != null && _DbDataReader.Read())
                 {
                     rtnValue = Convert.ToInt32(_DbDataReader["TemplateChanged"]);
                 }

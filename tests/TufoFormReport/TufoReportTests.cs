@@ -217,6 +217,14 @@ namespace Ufida.T.Tests.TufoFormReport
             Assert.Equal("2 KeyYear,3 f1", ReportWorld.Value("select group_concat(s) from (select KeyDataType || ' ' || KeyName as s from TUFO_ReportKeyWordsData where ReportID='900' order by s)"));
         }
 
+        [Fact] // a report's template-change flag is read back as set
+        public void AReportsTemplateChangeFlagIsReadBack()
+        {
+            string id = Report(Template("利润表"), 1, 2, 3);
+            Assert.True(new ReportData().ChangeTemplateFlag(id, TemplateChangeFlagDTO.CheckToUpgrade));
+            Assert.Equal(TemplateChangeFlagDTO.CheckToUpgrade, new ReportData().GetTemplateChangeFlag(id));
+        }
+
         [Fact] // J163
         public void FormulasTypesAndKeywordsAreKept()
         {
