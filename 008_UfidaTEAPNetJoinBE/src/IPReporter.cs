@@ -397,7 +397,7 @@ namespace Ufida.T.EAP.NetJoin.BE
                 host = HttpContext.Current.Request.Url.Host;
             }
             mainObject.NativeHost = (host.Length > 0) ? host : mainObject.NativeHost;
-            mainObject.NativeDomain = host.Length > 0 ? host : mainObject.NativeHost;
+            mainObject.NativeDomain = host.Length > 0 ? host : mainObject.NativeDomain;
             // Without a request host, LoginUrl takes the NativeHost value rather than a URL;
             // PublishData later overwrites LoginUrl anyway.
             mainObject.LoginUrl = (host.Length > 0) ? "http://" + host + "/" : mainObject.NativeHost;

@@ -80,6 +80,14 @@ namespace Ufida.T.Tests.NetJoin
             Assert.Equal("tplus.example:8443", reported.NativeHost + ":" + reported.NativePort);
         }
 
+        [Fact] // outside a web request (not a Market deployment) the configured native domain is reported
+        public void The_reported_domain_is_the_configured_one()
+        {
+            List<EnterpriseInfo> ents = new List<EnterpriseInfo> { new EnterpriseInfo { EntId = "E3", TplusVersion = "T+", TplusVersionNo = "18", ProductVersion = "18" } };
+            Assert.Equal("true", new IPReporter().SendData(ents));
+            Assert.Equal("site.example", new JavaScriptSerializer().Deserialize<TransmitObject>(relay.Reported[relay.Reported.Count - 1]).NativeDomain);
+        }
+
         [Fact] // the config file (Debug 1) has a WebApp element without LightAppHost or CSP/Domain
         public void A_WebApp_element_without_LightAppHost_is_read()
         {
