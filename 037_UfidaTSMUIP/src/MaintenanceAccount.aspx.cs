@@ -1052,7 +1052,7 @@ namespace Ufida.T.SM.UIP
             BackPath = BackPath.Substring(0, len);
             BackPath += "\\DBServer\\data";
             var dateTime = DateTime.Now.ToString("yyyyMMddHHmmss");
-            var tempPath = BackPath + accNum + accName + dateTime;
+            var tempPath = BackPath + "\\" + accNum + accName + dateTime;
             var FileName = accNum + accName + dateTime;
             IBack backObj = ServiceFactory.getService<IBack>();
             result = backObj.BackupAdditionalXml(dsName, tempPath, FileName);
